@@ -1,0 +1,158 @@
+/// <summary>
+/// Plain record for a decimal setting. No setter checks that min &lt;= current &lt;= max, that
+/// alarm limits lie inside the limits, or that step is positive; callers that need those rules must
+/// enforce them.
+/// </summary>
+internal sealed class AnalogSetting
+{
+  /// <summary>
+  /// Free-form type tag; stored and returned unchanged.
+  /// </summary>
+  private string _type;
+  private double _currentValue;
+  private double _defaultValue;
+  private double _maxValue;
+  private double _minValue;
+  private double _maxAlarmValue;
+  private double _minAlarmValue;
+  private double _stepValue;
+  /// <summary>
+  /// Number of decimal places for the value; not applied to currentvalue here, so stored values
+  /// keep full precision.
+  /// </summary>
+  private int _decimals;
+  private string _toolTip;
+  private string _showName;
+  private string _unit;
+  /// <summary>
+  /// visible and enable start false, so a newly created setting is hidden and disabled until set.
+  /// </summary>
+  private bool _visible;
+  private bool _enable;
+
+  public string Type
+  {
+    get    {        
+      return _type;
+    }
+
+    set => _type = value;
+  }
+
+  public double currentvalue
+  {
+    get      {        
+      return _currentValue;
+    }
+
+    set => _currentValue = value;
+  }
+
+  public double defaultvalue
+  {
+    get      {        
+      return _defaultValue;
+    }
+
+    set => _defaultValue = value;
+  }
+
+  public double maxvalue
+  {
+    get      {        
+      return _maxValue;
+    }
+
+    set => _maxValue = value;
+  }
+
+  public double minvalue
+  {
+    get      {        
+      return _minValue;
+    }
+
+    set => _minValue = value;
+  }
+
+  public double maxalarmvalue
+  {
+    get      {        
+      return _maxAlarmValue;
+    }
+
+    set => _maxAlarmValue = value;
+  }
+
+  public double minalarmvalue
+  {
+    get      {        
+      return _minAlarmValue;
+    }
+
+    set => _minAlarmValue = value;
+  }
+
+  public double stepvalue
+  {
+    get      {        
+      return _stepValue;
+    }
+
+    set => _stepValue = value;
+  }
+
+  public int @decimal
+  {
+    get      {        
+      return _decimals;
+    }
+
+    set => _decimals = value;
+  }
+
+  public string tooltip
+  {
+    get      {        
+      return _toolTip;
+    }
+
+    set => _toolTip = value;
+  }
+
+  public string showname
+  {
+    get      {        
+      return _showName;
+    }
+
+    set => _showName = value;
+  }
+
+  public string Unit
+  {
+    get      {        
+      return _unit;
+    }
+
+    set => _unit = value;
+  }
+
+  public bool visible
+  {
+    get      {        
+      return _visible;
+    }
+
+    set => _visible = value;
+  }
+
+  public bool enable
+  {
+    get      {        
+      return _enable;
+    }
+
+    set => _enable = value;
+  }
+}

@@ -1,0 +1,538 @@
+#nullable disable
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using MiteZa.fsettings;
+using MiteZa.objects;
+
+internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDisposable
+{
+  private AutoOrientateOptimization optimization;
+  private int stepCount;
+  private double overhangAngle;
+  private float baseHeight;
+  private Vector32 buildVolume;
+  private List<StlModel> models;
+
+  public AutoOrientator(ProgressCallback callback, ExportContext context, Machine machine, OrientOptions options)
+    : base(context, callback)
+  {
+    this.optimization = options.awds;
+    this.stepCount = options.awdt;
+    this.baseHeight = options.awdu;
+    this.overhangAngle = options.awdv;
+    this.models = options.uvi;
+    this.buildVolume = BuildPlatformTools.GetBuildBox(null, null).aefd();
+  }
+
+  protected override void __nc885941863de6cebb31da6e7()
+  {
+    // Integer division: 360 / stepCount truncates before the float conversion, so a stepCount of 7
+    // gives 51° steps rather than 51.43°; a stepCount of zero throws DivideByZeroException.
+    float step = 360 / this.stepCount;
+    double degreesPerRadian = 57.29577951308232;
+    foreach (StlModel model in this.models)
+    {
+      FoldableMesh solid = model.GetChildren().First<FoldableMesh>();
+      solid.agos();
+      float[] faceAreas = new float[solid.GetTriangles().Length];
+      if (this.optimization == AutoOrientateOptimization.MinimizeSupportArea)
+      {
+        for (int index = 0; index < solid.GetTriangles().Length; ++index)
+          faceAreas[index] = solid.GetFaceAreaSum(index);
+      }
+      List<RenderState> candidates = new List<RenderState>();
+      List<Vector2> directions = new List<Vector2>();
+      // The seven axis-aligned orientations are always tried first, so even a coarse step still
+      // evaluates every quarter turn.
+      directions.Add(new Vector2(0f, 0f));
+      directions.Add(new Vector2(90f, 0f));
+      directions.Add(new Vector2(180f, 0f));
+      directions.Add(new Vector2(270f, 0f));
+      directions.Add(new Vector2(0f, 90f));
+      directions.Add(new Vector2(0f, 180f));
+      directions.Add(new Vector2(0f, 270f));
+      for (float angleX = 0f; angleX < 360f; angleX += step)
+      {
+        for (float angleY = 0f; angleY < 360f; angleY += step)
+        {
+          // Angle pairs where both values are multiples of 90° are skipped because they duplicate
+          // or overlap the fixed axis-aligned set; with step 45 the grid gives 64 pairs, of which
+          // 16 are skipped.
+          if (angleX % 90f != 0f || angleY % 90f != 0f)
+            directions.Add(new Vector2(angleX, angleY));
+        }
+      }
+      Logger.Write(0, directions.Count, ResourceStrings.GetText143(), model);
+      if (this.optimization == AutoOrientateOptimization.LargestFlatSurface)
+      {
+        RenderState flatState = this.FindLargestFlatSurface(solid, model);
+        candidates.Add(flatState);
+      }
+      else
+      {
+        // Updated from parallel iterations through Interlocked, so the reported progress count
+        // stays exact.
+        int completed = 0;
+        int total = directions.Count;
+        Matrix42 baseRotation = Matrix42.rqq(solid.GetDisplayedTransform(false).rqd());
+        Action<int, ParallelLoopState> evaluateRotation = (index, loopState) =>
+        {
+          // Cancellation is checked before each rotation; iterations already running still finish
+          // and add their candidate.
+          if (!this.running)
+          {
+            loopState?.Break();
+            return;
+          }
+          Vector2 angles = directions[index];
+          // The X angle feeds rqn and the Y angle feeds rqm; the angles are kept in Scale and
+          // Offset so the chosen candidate records which rotation it came from.
+          Matrix42 rotation = Matrix42.rqn(angles.dje_z5XAZZ6P4_ejd * MathUtil.DegToRad) * Matrix42.rqm(angles.dje_zVHWSGFPQ_ejd * MathUtil.DegToRad);
+          // Face normals are brought into the rotated frame through this inverse instead of
+          // rotating each normal by the forward matrix.
+          Matrix42 inverse = Matrix42.rpt(rotation);
+          RenderState state = new RenderState();
+          state.Transform = rotation;
+          state.Scale = angles.dje_z5XAZZ6P4_ejd;
+          state.Offset = angles.dje_zVHWSGFPQ_ejd;
+          Vector32[] vertices = new Vector32[solid.GetVertices().Length];
+          for (int vertex = 0; vertex < solid.GetVertices().Length; ++vertex)
+          {
+            // Vertices combine the current display rotation with the trial rotation, so the bounds
+            // describe the model as it would sit after reorientation.
+            vertices[vertex] = Vector32.avbc(solid.GetVertices()[vertex], baseRotation * rotation);
+            state.minCorner = Vector32.avam(vertices[vertex], state.minCorner);
+            state.maxCorner = Vector32.avan(vertices[vertex], state.maxCorner);
+          }
+          state.aary = state.maxCorner - state.minCorner;
+          // The fit test uses strict comparisons, so an extent exactly equal to the build volume
+          // still counts as not fitting.
+          if (state.aary.dje_z5XAZZ6P4_ejd < this.buildVolume.dje_z5XAZZ6P4_ejd && state.aary.dje_zVHWSGFPQ_ejd < this.buildVolume.dje_zVHWSGFPQ_ejd && state.aary.dje_zHB4QJAM3_ejd < this.buildVolume.dje_zHB4QJAM3_ejd)
+            state.IsEnabled = true;
+          // aase holds the rotated Z extent, which is the build height the Speed goal minimises.
+          state.aase = state.aary.dje_zHB4QJAM3_ejd;
+          // Height holds the footprint area X times Y, which the MaximumObjects goal minimises;
+          // the field name does not match its content.
+          state.Height = state.aary.dje_z5XAZZ6P4_ejd * state.aary.dje_zVHWSGFPQ_ejd;
+          if (this.optimization == AutoOrientateOptimization.MinimizeSupportArea)
+          {
+            for (int face = 0; face < solid.GetTriangles().Length; ++face)
+            {
+              Vector32 normal;
+              Vector32.avba(ref solid.GetTriangles()[face].oke, ref inverse, out normal);
+              // A face counts as overhang when the angle between its normal and straight down is
+              // within overhangAngle; a normal of (0,0,-1) gives 0°.
+              if (MathUtil.AcosRad(-normal.dje_zHB4QJAM3_ejd) * degreesPerRadian <= this.overhangAngle)
+                state.Width += faceAreas[face];
+            }
+          }
+          else if (this.optimization == AutoOrientateOptimization.MinimizeIslandCount)
+          {
+            Vector32[] normals = new Vector32[solid.CountTriangles()];
+            for (int face = 0; face < normals.Length; ++face)
+              Vector32.avba(ref solid.GetTriangles()[face].oke, ref inverse, out normals[face]);
+            this.AnalyseIslands(solid, vertices, normals, state);
+          }
+          else if (this.optimization == AutoOrientateOptimization.MinimizeUnsupportedVolume)
+          {
+            for (int face = 0; face < solid.GetTriangles().Length; ++face)
+            {
+              Vector32 normal;
+              Vector32.avba(ref solid.GetTriangles()[face].oke, ref inverse, out normal);
+              // Only faces whose normal points downward contribute; the !(>= 0) form also lets a
+              // NaN Z component through.
+              if (!(normal.dje_zHB4QJAM3_ejd >= 0f))
+              {
+                Vector32 first = vertices[solid.GetTriangles()[face].okf[0]];
+                Vector32 second = vertices[solid.GetTriangles()[face].okf[1]];
+                Vector32 third = vertices[solid.GetTriangles()[face].okf[2]];
+                // The centroid height above the lowest point weights each face's area, so downward
+                // faces high above the plate cost more.
+                float height = 0.3333333f * (first.dje_zHB4QJAM3_ejd + second.dje_zHB4QJAM3_ejd + third.dje_zHB4QJAM3_ejd) - state.minCorner.dje_zHB4QJAM3_ejd;
+                state.aash += height * solid.GetTriangles()[face].oky(ref first, ref second, ref third);
+              }
+            }
+          }
+          // candidates is a plain List shared by every parallel iteration, so each Add has to be
+          // made under a lock.
+          lock (PrintSession.SyncLock)
+            candidates.Add(state);
+          Interlocked.Add(ref completed, 1);
+          Logger.Write(completed, total, ResourceStrings.GetText143(), model);
+        };
+        ParallelHelper.ParallelFor(true, 0, total, evaluateRotation);
+      }
+      // Results are applied only when the job finished normally; a stopped job leaves the model
+      // unchanged.
+      if (!this.stopped && this.running)
+      {
+        List<RenderState> usable = candidates.Where<RenderState>(candidate => candidate.IsEnabled).ToList<RenderState>();
+        // If no orientation fits the build volume, every candidate is kept and a header line
+        // reports the model by name.
+        if (usable.Count > 0)
+          candidates = usable;
+        else
+          this.headerLines.Add(ResourceStrings.ResourceString313696277() + StringPool.GetString(313760777) + model.Name);
+        RenderState best = null;
+        if (this.optimization == AutoOrientateOptimization.MaximumObjects)
+          best = candidates.OrderBy<RenderState, float>(candidate => candidate.Height).First<RenderState>();
+        else if (this.optimization == AutoOrientateOptimization.Speed)
+          best = candidates.OrderBy<RenderState, float>(candidate => candidate.aase).First<RenderState>();
+        else if (this.optimization == AutoOrientateOptimization.MinimizeUnsupportedVolume)
+          best = candidates.OrderBy<RenderState, float>(candidate => candidate.aash).First<RenderState>();
+        else if (this.optimization == AutoOrientateOptimization.LargestFlatSurface)
+          best = candidates.First<RenderState>();
+        else if (this.optimization == AutoOrientateOptimization.MinimizeIslandCount)
+          best = candidates.OrderBy<RenderState, int>(candidate => candidate.Weights.Count + candidate.Indices.Count).ThenBy<RenderState, float>(candidate => candidate.Tolerance).First<RenderState>();
+        else
+          best = candidates.OrderBy<RenderState, float>(candidate => candidate.Width).First<RenderState>();
+        PrintSession.IsOrthographic = true;
+        Vector32 center = model.GetBoundingBox().aefc();
+        Matrix42 inverseDisplayed = solid.GetDisplayedTransform(false).rpx();
+        // The transform removes the displayed transform, then reapplies its rotation part together
+        // with the chosen rotation, matching the frame used for the candidate bounds.
+        Matrix42 transform = inverseDisplayed * Matrix42.rqq(solid.GetDisplayedTransform(false).rqd()) * best.Transform;
+        Vector32 middle = (best.maxCorner + best.minCorner) / 2f;
+        // Only X and Y are shifted, so the candidate's centre lands on the model's original
+        // bounding-box centre.
+        Vector2 shift = center.avbg() - middle.avbg();
+        Vector2 upper = best.maxCorner.avbg() + shift;
+        Vector2 lower = best.minCorner.avbg() + shift;
+        float correctionX = 0f;
+        // If the shifted bounds pass half the build volume on either side, the model is pushed
+        // back inside; for a part wider than the plate the lower-edge check runs last and wins.
+        if (upper.dje_z5XAZZ6P4_ejd > this.buildVolume.dje_z5XAZZ6P4_ejd / 2f)
+          correctionX = this.buildVolume.dje_z5XAZZ6P4_ejd / 2f - upper.dje_z5XAZZ6P4_ejd;
+        if (lower.dje_z5XAZZ6P4_ejd < -this.buildVolume.dje_z5XAZZ6P4_ejd / 2f)
+          correctionX = -this.buildVolume.dje_z5XAZZ6P4_ejd / 2f - lower.dje_z5XAZZ6P4_ejd;
+        float correctionY = 0f;
+        if (upper.dje_zVHWSGFPQ_ejd > this.buildVolume.dje_zVHWSGFPQ_ejd / 2f)
+          correctionY = this.buildVolume.dje_zVHWSGFPQ_ejd / 2f - upper.dje_zVHWSGFPQ_ejd;
+        if (lower.dje_zVHWSGFPQ_ejd < -this.buildVolume.dje_zVHWSGFPQ_ejd / 2f)
+          correctionY = -this.buildVolume.dje_zVHWSGFPQ_ejd / 2f - lower.dje_zVHWSGFPQ_ejd;
+        model.SetTransformForAll(transform);
+        // Z is lifted so the lowest rotated point rests at baseHeight.
+        model.ScaleChildren(shift.dje_z5XAZZ6P4_ejd + correctionX, shift.dje_zVHWSGFPQ_ejd + correctionY, -best.minCorner.dje_zHB4QJAM3_ejd + this.baseHeight);
+        PrintSession.IsOrthographic = false;
+        PrintSession.ApplyDocumentState(false);
+      }
+    }
+    this.running = false;
+    this.resultCallback?.Invoke(false, null);
+  }
+
+  public RenderState FindLargestConnectedPatch(FoldableMesh mesh, StlModel model)
+  {
+    PolylineNode best = null;
+    Matrix42 displayRotation = Matrix42.rqq(mesh.GetDisplayedTransform(false).rqd());
+    int triangleCount = mesh.CountTriangles();
+    bool[] visited = new bool[triangleCount];
+    int visitedCount = 0;
+    Queue<int> queue = new Queue<int>();
+    // For fewer than 100 triangles progressStep is zero, so progress advances at every seed.
+    int progressStep = triangleCount / 100;
+    int progress = 0;
+    Stopwatch stopwatch = new Stopwatch();
+    stopwatch.Start();
+    float[] areas = new float[triangleCount];
+    for (int index = 0; index < triangleCount; ++index)
+      areas[index] = mesh.GetTriangles()[index].okz(mesh.GetVertices());
+    stopwatch.Stop();
+    DebugDraw.LogDebugOutput(StringPool.GetString(313769119) + stopwatch.Elapsed.ToString());
+    while (visitedCount < visited.Length)
+    {
+      int seed = -1;
+      // This picks the highest unvisited index, and the scan is repeated for every patch, which
+      // makes the search quadratic in the triangle count.
+      for (int index = 0; index < visited.Length; ++index)
+      {
+        if (!visited[index])
+          seed = index;
+      }
+      if (seed == -1)
+        break;
+      queue.Enqueue(seed);
+      ++visitedCount;
+      visited[seed] = true;
+      Vector32 normal = mesh.GetTriangles()[seed].oke;
+      float area = areas[seed];
+      if (progress * progressStep < visitedCount)
+      {
+        ++progress;
+        Logger.Write(progress, 100, ResourceStrings.GetText143(), model);
+      }
+      while (queue.Count > 0)
+      {
+        int current = queue.Dequeue();
+        for (int edge = 0; edge < 3; ++edge)
+        {
+          int neighbour = mesh.GetTriangles()[current].okg[edge];
+          if (neighbour != -1 && !visited[neighbour])
+          {
+            Vector32 difference = mesh.GetTriangles()[neighbour].oke - normal;
+            // Neighbours join a patch only when their normal matches the seed's normal within
+            // 0.001 on each axis, not the previous face's normal.
+            if (Math.Abs(difference.dje_z5XAZZ6P4_ejd) < 0.001f && Math.Abs(difference.dje_zVHWSGFPQ_ejd) < 0.001f && Math.Abs(difference.dje_zHB4QJAM3_ejd) < 0.001f)
+            {
+              queue.Enqueue(neighbour);
+              ++visitedCount;
+              visited[neighbour] = true;
+              area += areas[neighbour];
+            }
+          }
+        }
+      }
+      if (best == null)
+      {
+        best = new PolylineNode()
+        {
+          Link = seed,
+          Anchor = normal,
+          Thickness = area
+        };
+      }
+      else if (area > best.Thickness)
+      {
+        best.Link = seed;
+        best.Thickness = area;
+        best.Anchor = normal;
+      }
+      if (this.stopped)
+        break;
+    }
+    RenderState state = new RenderState();
+    state.IsEnabled = true;
+    // Turns the winning normal to face -Z about the model centre, which places that face on the
+    // plate.
+    state.Transform = Matrix42.rqj(best.Anchor, new Vector32(0f, 0f, -1f), model.GetBoundingBox().aefc());
+    for (int index = 0; index < mesh.GetVertices().Length; ++index)
+    {
+      Vector32 vertex = Vector32.avbc(mesh.GetVertices()[index], displayRotation * state.Transform);
+      state.minCorner = Vector32.avam(vertex, state.minCorner);
+      state.maxCorner = Vector32.avan(vertex, state.maxCorner);
+    }
+    return state;
+  }
+
+  public RenderState FindLargestFlatSurface(FoldableMesh mesh, StlModel model)
+  {
+    Matrix42 displayRotation = Matrix42.rqq(mesh.GetDisplayedTransform(false).rqd());
+    int count = mesh.CountTriangles();
+    int progressStep = count / 100;
+    int progress = 0;
+    float[] areas = new float[count];
+    for (int index = 0; index < count; ++index)
+      areas[index] = mesh.GetTriangles()[index].okz(mesh.GetVertices());
+    int bins = 10;
+    // Normal components lie in [-1, 1], so ten bins across a span of 2 give a bin width of 0.2.
+    float binSize = 2f / (float) bins;
+    float binScale = 1f / binSize;
+    float[,,] binAreas = new float[bins, bins, bins];
+    List<int>[,,] binFaces = new List<int>[bins, bins, bins];
+    for (int x = 0; x < bins; ++x)
+    {
+      for (int y = 0; y < bins; ++y)
+      {
+        for (int z = 0; z < bins; ++z)
+          binFaces[x, y, z] = new List<int>();
+      }
+    }
+    for (int index = 0; index < count; ++index)
+    {
+      Vector32 normal = mesh.GetTriangles()[index].oke;
+      if (!float.IsNaN(normal.dje_zHB4QJAM3_ejd) && !float.IsNaN(normal.dje_z5XAZZ6P4_ejd) && !float.IsNaN(normal.dje_zVHWSGFPQ_ejd))
+      {
+        // The clamp keeps a component of exactly 1 in the last bin: (1+1)*5 = 10 would be out of
+        // range.
+        int x = Math.Min((int) ((normal.dje_z5XAZZ6P4_ejd + 1f) * binScale), bins - 1);
+        int y = Math.Min((int) ((normal.dje_zVHWSGFPQ_ejd + 1f) * binScale), bins - 1);
+        int z = Math.Min((int) ((normal.dje_zHB4QJAM3_ejd + 1f) * binScale), bins - 1);
+        binAreas[x, y, z] += areas[index];
+        binFaces[x, y, z].Add(index);
+        // For fewer than 100 triangles progressStep is zero, so progress advances at every face.
+        if (progress * progressStep < index)
+        {
+          ++progress;
+          Logger.Write(progress, 100, ResourceStrings.GetText143(), model);
+        }
+      }
+    }
+    List<int> bestFaces = null;
+    float bestArea = -1f;
+    for (int x = 0; x < bins; ++x)
+    {
+      for (int y = 0; y < bins; ++y)
+      {
+        for (int z = 0; z < bins; ++z)
+        {
+          // Strict greater-than keeps the first bin found when two bins have equal area; bestArea
+          // starts at -1, so an empty bin can still win, and with no valid normals at all
+          // bestFaces is an empty list.
+          if (binAreas[x, y, z] > bestArea)
+          {
+            bestArea = binAreas[x, y, z];
+            bestFaces = binFaces[x, y, z];
+          }
+        }
+      }
+    }
+    List<PolylineNode> groups = new List<PolylineNode>();
+    foreach (int face in bestFaces)
+    {
+      bool merged = false;
+      Vector32 normal = mesh.GetTriangles()[face].oke;
+      foreach (PolylineNode group in groups)
+      {
+        Vector32 difference = group.Anchor - normal;
+        // Within the winning bin, faces are grouped by almost identical normals, within 0.0001, so
+        // the chosen face is truly flat and not just similar in direction.
+        if (Math.Abs(difference.dje_z5XAZZ6P4_ejd) < 0.0001f && Math.Abs(difference.dje_zVHWSGFPQ_ejd) < 0.0001f && Math.Abs(difference.dje_zHB4QJAM3_ejd) < 0.0001f)
+        {
+          group.Thickness += areas[face];
+          ++group.Rank;
+          merged = true;
+          // Link follows the largest single face of the group.
+          if (areas[face] > areas[group.Link])
+            group.Link = face;
+        }
+      }
+      if (!merged)
+        groups.Add(new PolylineNode()
+        {
+          Thickness = areas[face],
+          Anchor = normal,
+          Link = face,
+          Rank = 1
+        });
+    }
+    groups = groups.OrderByDescending<PolylineNode, int>(group => group.Rank).ToList<PolylineNode>();
+    RenderState state = new RenderState();
+    // The group with the largest total area decides the orientation; if there are no groups,
+    // largest is null and the next line throws.
+    PolylineNode largest = groups.OrderByDescending<PolylineNode, float>(group => group.Thickness).FirstOrDefault<PolylineNode>();
+    state.IsEnabled = true;
+    state.Transform = Matrix42.rqj(largest.Anchor, new Vector32(0f, 0f, -1f), model.GetBoundingBox().aefc());
+    for (int index = 0; index < mesh.GetVertices().Length; ++index)
+    {
+      Vector32 vertex = Vector32.avbc(mesh.GetVertices()[index], displayRotation * state.Transform);
+      state.minCorner = Vector32.avam(vertex, state.minCorner);
+      state.maxCorner = Vector32.avan(vertex, state.maxCorner);
+    }
+    return state;
+  }
+
+  private void AnalyseIslands(FoldableMesh mesh, Vector32[] vertices, Vector32[] normals, RenderState state)
+  {
+    List<VertexRecord> segments = mesh.FindFoldCandidates(vertices, normals, null, false);
+    List<float> islandAreas = new List<float>();
+    List<int> floatingVertices = new List<int>();
+    List<int>[] vertexFaces = mesh.agot();
+    // Mark values are 0 for unvisited, 1 for a face in a supported overhang region and 2 for a
+    // face that does not overhang.
+    byte[] marks = new byte[mesh.CountTriangles()];
+    foreach (VertexRecord segment in segments)
+    {
+      Queue<int> queue = new Queue<int>();
+      float area = 0f;
+      int touching = 0;
+      foreach (int face in vertexFaces[segment.Id])
+      {
+        bool facesDown = MathUtil.AcosRad(-normals[face].dje_zHB4QJAM3_ejd) * MathUtil.RadToDeg <= this.overhangAngle;
+        if (marks[face] == (byte) 0)
+        {
+          if (facesDown)
+          {
+            marks[face] = (byte) 1;
+            area += mesh.GetFaceArea(face);
+            queue.Enqueue(face);
+          }
+          else
+            marks[face] = (byte) 2;
+        }
+        else if (facesDown)
+          ++touching;
+      }
+      while (queue.Count > 0)
+      {
+        int current = queue.Dequeue();
+        for (int edge = 0; edge < 3; ++edge)
+        {
+          int neighbour = mesh.GetTriangles()[current].okg[edge];
+          if (neighbour != -1 && marks[neighbour] == (byte) 0)
+          {
+            if (MathUtil.AcosRad(-normals[neighbour].dje_zHB4QJAM3_ejd) * MathUtil.RadToDeg <= this.overhangAngle)
+            {
+              marks[neighbour] = (byte) 1;
+              area += mesh.GetFaceArea(neighbour);
+              queue.Enqueue(neighbour);
+            }
+            else
+              marks[neighbour] = (byte) 2;
+          }
+        }
+      }
+      // A point that starts no new region and touches no earlier one is kept as a possible
+      // floating point.
+      if (area > 0f)
+        islandAreas.Add(area);
+      else if (touching == 0)
+        floatingVertices.Add(segment.Id);
+    }
+    state.Indices = new List<int>();
+    if (floatingVertices.Count > 0)
+    {
+      // Marks are cleared so the floating-point pass measures its downward regions afresh with the
+      // stricter test used below.
+      Array.Clear((Array) marks, 0, marks.Length);
+      foreach (int vertex in floatingVertices)
+      {
+        Queue<int> queue = new Queue<int>();
+        float area = 0f;
+        foreach (int face in vertexFaces[vertex])
+        {
+          if (marks[face] == (byte) 0)
+          {
+            // Here any downward-facing normal counts, not only faces within overhangAngle.
+            if (normals[face].dje_zHB4QJAM3_ejd < 0f)
+            {
+              marks[face] = (byte) 1;
+              area += mesh.GetFaceArea(face);
+              queue.Enqueue(face);
+            }
+            else
+              marks[face] = (byte) 2;
+          }
+        }
+        while (queue.Count > 0)
+        {
+          int current = queue.Dequeue();
+          for (int edge = 0; edge < 3; ++edge)
+          {
+            int neighbour = mesh.GetTriangles()[current].okg[edge];
+            if (neighbour != -1 && marks[neighbour] == (byte) 0)
+            {
+              if (normals[neighbour].dje_zHB4QJAM3_ejd < 0f)
+              {
+                marks[neighbour] = (byte) 1;
+                area += mesh.GetFaceArea(neighbour);
+                queue.Enqueue(neighbour);
+              }
+              else
+                marks[neighbour] = (byte) 2;
+            }
+          }
+        }
+        if (area > 0f)
+          state.Indices.Add(vertex);
+      }
+    }
+    state.Segments = segments;
+    state.Weights = islandAreas;
+    // Tolerance holds the total island area, used as the tie-breaker for the island goal.
+    state.Tolerance = islandAreas.Sum();
+  }
+}

@@ -1,0 +1,68 @@
+using System;
+
+[MenuItem(CommandCategory.Supports, "The basic support is the simplest of supports. It's only a vertical column with a configurable tip and foot. It can be used in simple scenario's where a vertical support to the ground needs to be placed.", 0)]
+internal sealed partial class BasicSupport2 : DocumentBase
+{
+    public BasicSupport2() : base(StringPool.GetString(313601755))
+    {
+        SetTag(StringPool.GetString(313725537));
+        SetDescription(StringPool.GetString(313710556));
+        SetItemType(typeof(OverlayLayout));
+        SetModified(true);
+        DefaultHeight = 1038;
+        SetCategory(ResourceStrings.GetText051());
+    }
+
+    public override string GetToolName()
+    {
+        return ResourceStrings.LocalizedString2432();
+    }
+
+    public override string GetToolDescription()
+    {
+        return ResourceStrings.LocalizedString2442();
+    }
+
+    /// <summary>
+    /// Runs when the tool is chosen. The batch action routes every kind of input to hru, so placing
+    /// supports shares one code path.
+    /// </summary>
+    protected override void OnChanged(EventArgs a)
+    {
+        base.OnChanged(a);
+        ItemBatchAction action = new ItemBatchAction(ResourceStrings.GetText031(), new Action(hrv), new Action(OnCancel), true, 1, true);
+        action.SetOnCommand(new Action<PathSegment>(ApplyState));
+        // A connection supplies no existing id, so hru gets null and treats this as a new support.
+        action.SetOnPayload(new Action<ConnectionArgs>(args => hru(args.owner, args.startVector, args.endVector, null)));
+        action.SetOnEvent(new Action<ObjectRecord>(ApplyRecord));
+        // The highlight, active state and settings panel are set up only when the session accepts
+        // this as the active tool.
+        if (PrintSession.SetActiveTool(action, false))
+        {
+            SetHighlighted(true);
+            SetActive(true);
+            Document document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313748856), true);
+            AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetCurrentSupportProfile().SupportBasicSettings);
+            AppBootstrap.GetMainForm().lxj(panel, document, true);
+        }
+    }
+
+    private void ApplyRecord(ObjectRecord record)
+    {
+        // Records carry an existing Guid, unlike segments and connections, which pass null.
+        hru(record.ants, record.antu, record.antv, new Guid?(record.antw));
+    }
+
+    public void ApplyState(PathSegment segment)
+    {
+        hru(segment.Source, segment.Start, segment.End, null);
+    }
+
+    /// <summary>
+    /// Cancelling only clears the active flag; the tool stays registered with the session.
+    /// </summary>
+    public void OnCancel()
+    {
+        SetActive(false);
+    }
+}

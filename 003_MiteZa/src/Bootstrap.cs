@@ -1,0 +1,40 @@
+using System;
+using System.Windows.Forms;
+using MiteZa;
+
+public static class Bootstrap
+{
+    [STAThread]
+    public static void Main(string[] args)
+    {
+    }
+
+    /// <summary>
+    /// Order matters. The exception mode, DPI mode and text-rendering default must be set before
+    /// any window is created, or WinForms throws.
+    /// </summary>
+    public static void RunApplication(string[] args)
+    {
+        Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+        Application.ThreadException +=
+            new System.Threading.ThreadExceptionEventHandler(CrashReporter.OnThreadException);
+        ServiceFactory serviceFactory = new ServiceFactory();
+        IServiceFactory factory = new ServiceFactoryImpl();
+        GlApi glApi = new GlWrapper();
+        LicenseService licenseService = new GeometryBoundsBuilder();
+        ActionLog actionLog = new DialogService();
+        Application.SetHighDpiMode(HighDpiMode.DpiUnaware);
+        Application.EnableVisualStyles();
+        Application.SetDefaultFont(new System.Drawing.Font("Segoe UI", 8.25F));
+        Application.SetCompatibleTextRenderingDefault(false);
+        AppBootstrap.SetCrossPlatformMode(false);
+        AppBootstrap.Initialize(serviceFactory, factory, new IconConverter(), new KeyMapper(), actionLog, glApi, licenseService, default(WhiteLabel?));
+        // Command-line input is handled after services are initialised but before the main form
+        // exists.
+        FileImportExport.HandleCommandLine(args);
+        IEditorHost editorHost = AppBootstrap.ResourceProvider.GetCache();
+        AppBootstrap.SetMainForm(new MainPresenter(editorHost));
+        // Throws InvalidCastException if the cached host is not a MainForm.
+        Application.Run((MainForm)editorHost);
+    }
+}

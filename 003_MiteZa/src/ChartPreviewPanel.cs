@@ -1,0 +1,43 @@
+using System;
+
+/// <summary>
+/// Panel with a caption, a preview toggle and a chart.
+/// </summary>
+internal sealed class ChartPreviewPanel : ControlPanelBase
+{
+    private ImageView imageView = AppBootstrap.ViewRegistry.__nc55adf1a8e3a8ce1cb6133d0(16, 16, null, null, null);
+    private IPreviewItem previewToggle = AppBootstrap.ViewRegistry.__n8271098fc9a1388f2d77ffeb(StringPool.GetString(313634975), ResourceStrings.ResourceString153(), false, string.Empty);
+    private GridLayout layout = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
+    public ChartPreviewPanel(IPanelView view, string title, string caption, SkiaSharp.SKBitmap icon = null)
+        : base(view, title, true, true, false)
+    {
+        BuildLayout(caption);
+        if (icon != null)
+        {
+            view.SetIcon(icon);
+        }
+    }
+    public bool IsChecked()
+    {
+        return previewToggle.__ne074c53568eaede92b955960();
+    }
+    private void BuildLayout(string caption)
+    {
+        InitializeCharts(true);
+        // A single full-width column, so the caption and toggle stack vertically.
+        layout.AddColumns(new float[1] { 100f });
+        layout.__n0df8ebce75f2e9fae65329bb(new object[1] { caption });
+        layout.__n0df8ebce75f2e9fae65329bb(new object[1] { previewToggle });
+        secondarySeries.SetIsLocked(false);
+        ((Document)baseControl).AddItems(new INamedObject[] { layout, chart });
+    }
+    /// <summary>
+    /// Overridden with empty bodies, so series changes do nothing in this panel.
+    /// </summary>
+    protected override void OnPrimaryChanged(object sender, EventArgs e)
+    {
+    }
+    protected override void OnSecondaryChanged(object sender, EventArgs e)
+    {
+    }
+}

@@ -1,0 +1,53 @@
+using MiteZa.interfaces;
+using MiteZa.objects;
+using Microsoft.Win32;
+using OpenTK.Graphics.OpenGL;
+using SkiaSharp;
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Windows.Forms;
+using Button = System.Windows.Forms.Button;
+using CheckBox = System.Windows.Forms.CheckBox;
+using Control = System.Windows.Forms.Control;
+
+
+/// <summary>
+/// Tool entry whose panel is a grid of two columns.
+/// </summary>
+internal sealed class DashedSymbol : TreeItemBase
+{
+    private GridLayout gridLayout = AppBootstrap.ControlFactory.CreateGridLayout(null);
+
+    public DashedSymbol() : base(StringPool.GetString(313783161), ResourceStrings.LocalizedString2012(), (Type)null, (List<TreeItemBase>)null)
+    {
+    }//end function
+
+    public override void Activate()
+    {
+        // The widths 70 and 30 give the first column 70 percent and the second 30 percent when
+        // read as parts of 100.
+        gridLayout.AddColumns(new float[] { 70f, 30f });
+        // Each Activate adds two more columns to the same grid, since the grid is created once per
+        // instance.
+        GetHandle().AddItems(new INamedObject[] { gridLayout });
+    }//end procedure
+
+    public override void Deactivate()
+    {
+    }//end procedure
+
+    public override bool IsExclusive()
+    {
+        return false;
+    }//end function
+
+    /// <summary>
+    /// Frees the handle's resources; Deactivate does nothing.
+    /// </summary>
+    public override void Reset()
+    {        
+        GetHandle().ReleaseResources();
+    }//end procedure
+
+}//end class

@@ -1,0 +1,43 @@
+using System.Linq;
+
+[FileType(MiteZa.io.FTypes.FDrainagePlug)]
+internal sealed class DrainagePlugElement : SceneObject, IPersistable
+{
+    public short PropertyCount => 0;
+    /// <summary>
+    /// PropertyCount is zero, so this writes only the base data plus the property-count marker.
+    /// </summary>
+    public void WriteProperties(DataWriter a)
+    {
+        if (!TypeRegistry.adse) base.WriteProperties(a);
+        TypeRegistry.ApplyDepth(a, PropertyCount);
+    }
+
+    public void WriteHeader(ISettingsReader a)
+    {
+        if (!TypeRegistry.adse) base.WriteHeader(a);
+        TypeRegistry.LoadDepth(a);
+    }
+
+    public DrainagePlugElement CloneTyped()
+    {
+        return (DrainagePlugElement)__ne5786031783a3837976abec7();
+    }
+
+    protected override Part __ne5786031783a3837976abec7()
+    {
+        return (DrainagePlugElement)base.__ne5786031783a3837976abec7();
+    }
+
+    /// <summary>
+    /// First() throws if the element has no children, so at least one child must exist before
+    /// reset.
+    /// </summary>
+    public override void ResetFlags()
+    {
+        // The flags are set on the first child only; any other children are left unchanged.
+        GetChildren().First().agma.gad(false);
+        GetChildren().First().agma.fzr = true;
+        GetChildren().First().agma.fzs = true;
+    }
+}

@@ -1,0 +1,9 @@
+internal sealed class EmptyDemo : GlyphRenderer
+{
+	/// <summary>
+	/// Draws nothing, so the glyph stays blank.
+	/// </summary>
+	protected override void Initialize()
+	{
+	}
+}

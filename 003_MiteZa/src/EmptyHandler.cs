@@ -1,0 +1,12 @@
+/// <summary>
+/// Step that ignores flips.
+/// </summary>
+internal sealed class EmptyHandler : BaseStep
+{
+    /// <summary>
+    /// A flip leaves the layer unchanged.
+    /// </summary>
+    public override void ApplyFlip(Layer layer)
+    {
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+
+[MenuItem("Export Configuration", CommandCategory.File, "Will export your current configuration as an .xml file.", 0)]
+internal sealed class ExportConfigurationCommand : DocumentBase
+{
+	public ExportConfigurationCommand() : base("Export config")
+	{
+		SetTag(StringPool.GetString(313747735));
+		SetDescription(StringPool.GetString(313747735));
+		SetItemType(typeof(ArrowIcon));
+		SetCategory(ResourceStrings.GetText298());
+		SetVisible(true);
+	}
+
+	public override string GetToolName()
+	{
+		return ResourceStrings.ResourceString251();
+	}
+
+	public override string GetToolDescription()
+	{
+		return ResourceStrings.ResourceString251();
+	}
+
+	/// <summary>
+	/// Runs the save dialog filtered to .xml and exports only when the dialog reports success.
+	/// </summary>
+	protected override void OnChanged(EventArgs e)
+	{
+		using (DialogBase dialog = AppBootstrap.Dialogs2.__nb55d19ce6a5eee9ff74b3e3b())
+		{
+			dialog.__n3835b360d604027d2f7399c1(new List<TypeKey> { new TypeKey("Xml file", "*.xml") }, false);
+			if (dialog.__n052786cc4e11f40ad12774f3())
+			{
+				// The chosen file path is carried in LicensePath.
+				var setting = new LicensePathSetting();
+				setting.LicensePath = dialog.__n1e274ca642c2cd069095ad8c();
+				ExportToFile(setting);
+			}
+		}
+	}
+
+	public CommandResult ExportToFile(LicensePathSetting setting)
+	{
+		CommandResult result = default;
+		// IsNullOrEmpty already covers the zero-length case; an empty path is reported as an error
+		// and nothing is written.
+		if (string.IsNullOrEmpty(setting.LicensePath) || setting.LicensePath.Length == 0)
+		{
+			AppBootstrap.WriteHeadlessLine("Invalid arguments.");
+			return CommandResult.Error;
+		}
+		try
+		{
+			SettingsManager.SaveSettings(PrintSession.GetAppSettings(), setting.LicensePath);
+			AppBootstrap.GetLogger().__n407a7e358e387fed6fe8cd17(ResourceStrings.LocalizedString0292() + " " + setting.LicensePath, ResourceStrings.ResourceString313701234());
+			result = CommandResult.Success;
+		}
+		catch (Exception ex)
+		{
+			AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.ResourceString228() + StringPool.GetString(313760777) + ex.Message);
+			result = CommandResult.Error;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Command-line entry point; arguments that fail ValidateFilters give InvalidArguments before
+	/// anything is written.
+	/// </summary>
+	public override CommandResult ExportToFile(params string[] args)
+	{
+		var setting = new LicensePathSetting();
+		if (!setting.ValidateFilters(args))
+		{
+			return CommandResult.InvalidArguments;
+		}
+		return ExportToFile(setting);
+	}
+
+	public override void Persist()
+	{
+		var setting = new LicensePathSetting();
+		// Prints the title without its "Export " prefix, followed by the setting's property
+		// description.
+		AppBootstrap.WriteHeadlessLine(Title().Replace("Export ", string.Empty) + " " + setting.DescribeProperties());
+	}
+}

@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+internal sealed class ExportPanel : ControlPanelBase
+{
+  private readonly FileDialog fileDialog;
+  private readonly ExportService exportService;
+  private List<ExportTarget> exportTargets;
+  private Label2 targetLabel;
+  private GridLayout targetLayout;
+  private ISelectableList<ExportTarget> targetList;
+  private IFileEntry refreshEntry;
+  private Label2 outputLabel;
+  private GridLayout outputLayout;
+  private TextBox2 outputPathBox;
+  private TextBox2 outputNameBox;
+  private IFileEntry browseEntry;
+  private ProgressBar progressBar;
+
+  /// <summary>
+  /// Reloads the targets; on failure the old list and ready state are left as they were.
+  /// </summary>
+  private void OnRefreshTargetsClick(object sender, EventArgs e)
+  {
+    try
+    {
+      this.exportTargets = this.exportService.GetTargets();
+    }
+    catch (Exception ex)
+    {
+      AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString216() + Environment.NewLine + ex.Message);
+      return;
+    }
+    // An empty list still reaches the selector, so the earlier entries are cleared before the
+    // warning.
+    this.targetList.FObjects = this.exportTargets;
+    if (this.exportTargets.Count == 0)
+      AppBootstrap.GetLogger().ShowWarning(ResourceStrings.ResourceText270());
+    this.SetReady(this.exportTargets.Count > 0);
+  }
+
+  private void OnBrowseClick(object sender, EventArgs e)
+  {
+    // Only a confirmed dialog changes the path and name boxes.
+    if (!this.fileDialog.ShowDialog(null, false, false, ResourceStrings.ResourceString313706548(), -1))
+      return;
+    this.outputPathBox.SetText(this.fileDialog.GetSelectedPath());
+    this.outputNameBox.SetText(Path.GetFileName(this.fileDialog.GetSelectedPath()));
+  }
+
+  /// <summary>
+  /// Refuses to start while an export runs, so a second Prepare never overwrites the running job.
+  /// </summary>
+  protected override void OnPrimaryChanged(object sender, EventArgs e)
+  {
+    if (this.exportService.IsBusy())
+    {
+      AppBootstrap.GetLogger().ShowMessage(ResourceStrings.GetString109(), ResourceStrings.GetText217(), AlertLevel.Warning);
+      return;
+    }
+    // SingleOrDefault matches on the ToString text; no selection gives null, and a duplicate name
+    // throws.
+    ExportTarget target = this.exportTargets.SingleOrDefault<ExportTarget>(this.IsSelectedTarget);
+    // A non-empty string from Prepare is the error to show; null or empty means ready to run.
+    string error = this.exportService.Prepare(target, this.outputPathBox.GetText(), this.outputNameBox.GetText(), new CompletionCallback(this.OnExportFinished), new ProgressCallback(this.OnExportProgress));
+    if (!string.IsNullOrEmpty(error))
+    {
+      AppBootstrap.GetLogger().ShowMessage(error, ResourceStrings.ResourceString216(), AlertLevel.Error);
+      return;
+    }
+    // Inputs are hidden before Run so they cannot change while the export works.
+    this.SetEditable(false);
+    this.exportService.Run();
+  }
+
+  /// <summary>
+  /// The export calls back off the UI thread, so updates go through InvokeOnMain.
+  /// </summary>
+  private void OnExportProgress(string message, int current, int total, string detail)
+  {
+    SelectionHelper.InvokeOnMain(() =>
+    {
+      this.captionLabel.SetText(message);
+      this.progressBar.SetValue(MathUtil.Percent(current, total));
+    });
+  }
+
+  private void OnExportFinished(bool failed, object result, string message)
+  {
+    SelectionHelper.InvokeOnMain(() =>
+    {
+      this.SetEditable(true);
+      this.progressBar.SetValue(0);
+      if (failed)
+      {
+        // A failure whose message equals GetText235 is only shown in the caption, with no error
+        // dialog.
+        if (message != ResourceStrings.GetText235())
+        {
+          AppBootstrap.GetLogger().ShowMessage(message, ResourceStrings.ResourceString216(), AlertLevel.Error);
+          this.captionLabel.SetText(ResourceStrings.ResourceString227());
+          return;
+        }
+        this.captionLabel.SetText(ResourceStrings.GetText235());
+        return;
+      }
+      this.captionLabel.SetText(ResourceStrings.GetString108());
+      // On success the user may open the output, named by the current name box.
+      if (AppBootstrap.GetLogger().Confirm(ResourceStrings.ResourceString161(), ResourceStrings.LocalizedString2122() + StringPool.GetString(313761328)))
+        this.exportService.OpenOutput(this.outputNameBox.GetText());
+    });
+  }
+
+  /// <summary>
+  /// Cancels any running export before closing the panel.
+  /// </summary>
+  protected override void OnSecondaryChanged(object sender, EventArgs e)
+  {
+    if (this.exportService.IsBusy())
+      this.exportService.Cancel();
+    this.baseControl.Close();
+  }
+
+  /// <summary>
+  /// The primary and secondary series swap visibility, so only one is shown at a time.
+  /// </summary>
+  public void SetEditable(bool editable)
+  {
+    this.primarySeries.SetIsVisible(editable);
+    this.secondarySeries.SetIsVisible(!editable);
+    this.browseEntry.SetIsVisible(editable);
+    this.outputPathBox.SetIsVisible(editable);
+    this.targetList.SetIsVisible(editable);
+    this.refreshEntry.SetIsVisible(editable);
+    this.outputNameBox.SetIsVisible(editable);
+  }
+
+  public void SetReady(bool ready)
+  {
+    this.primarySeries.SetIsVisible(ready);
+    this.secondarySeries.SetIsVisible(ready);
+    this.browseEntry.SetIsVisible(ready);
+    this.outputNameBox.SetIsVisible(ready);
+    this.outputPathBox.SetIsVisible(ready);
+  }
+
+  private bool IsSelectedTarget(ExportTarget target)
+  {
+    return target.ToString().Equals(this.targetList.FSelectedObject);
+  }
+}

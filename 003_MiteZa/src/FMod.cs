@@ -1,0 +1,267 @@
+using MiteZa.objects;
+using SkiaSharp;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+internal sealed class MachineIdSetting : PropertyAttributeBase
+{
+    public MachineIdSetting() : base()
+    {
+    }
+
+    [GuidPropertyEditor("MachineId", null)]
+    public Guid MachineId { get; set; } = Guid.Empty;
+}
+
+/// <summary>
+/// Panel that builds a base plate from the outside outlines of the current build platform, previews
+/// it, and on confirm adds it as a support-base model.
+/// </summary>
+internal sealed class SupportGeneratorPanel : ComponentBase
+{
+    Label2 _panel;
+    GridLayout _grid;
+    NumericInput _height;
+    NumericInput _offset;
+    NumericInput _thickness;
+    IPreviewItem _onlyNearModels;
+
+    public SupportGeneratorPanel(Document m) : base(m, ToolbarCommands.qge)
+    {
+        Initialize();
+
+        MessageBus.GetInstance().Subscribe<AreasChangedArgs>(OnAreasChanged, GetInstanceId());
+        MessageBus.GetInstance().Subscribe<bzq>(OnRefreshRequested, GetInstanceId());
+
+        __nb8dcbcb8c8c1afef1327b272();
+    }
+
+    protected override void CreateControls()
+    {
+        BuildThreeColumnLayout();
+        _panel = AppBootstrap.ControlFactory.__n80a3855caf47d6c55e55fef3(ResourceStrings.ResourceString313727834(), null);
+        _grid = AppBootstrap.ControlFactory.__n2d6df8083f91be2f9a9d2874(null);
+        _height = AppBootstrap.ControlFactory.__na616362cbc01325b4be4c028(StringPool.GetString(313599254), 5f, 1f, 50f, 1f, StringPool.GetString(313765065), string.Empty);
+        _thickness = AppBootstrap.ControlFactory.__na616362cbc01325b4be4c028(StringPool.GetString(313598979), 5f, 1f, 50f, 1f, StringPool.GetString(313765065), string.Empty);
+        _offset = AppBootstrap.ControlFactory.__na616362cbc01325b4be4c028(StringPool.GetString(313610657), 5f, 1f, 50f, 1f, StringPool.GetString(313765065), string.Empty);
+        _onlyNearModels = AppBootstrap.ControlFactory.__n8271098fc9a1388f2d77ffeb(StringPool.GetString(313610642), ResourceStrings.ResourceText317(), false, string.Empty);
+
+        _grid.AddColumns(new float[] { 60f, 40f });
+        _grid.__n0df8ebce75f2e9fae65329bb(new object[] { ResourceStrings.ResourceString313703662() });
+        _grid.__n0df8ebce75f2e9fae65329bb(new object[] { ResourceStrings.LocalizedString099(), _height });
+        _grid.__n0df8ebce75f2e9fae65329bb(new object[] { ResourceStrings.ResourceText304(), _offset });
+        _grid.__n0df8ebce75f2e9fae65329bb(new object[] { ResourceStrings.GetString020(), _thickness });
+        _grid.__n0df8ebce75f2e9fae65329bb(new object[] { _onlyNearModels });
+
+        _panel.AddChild(_grid);
+        source.AddItems(new INamedObject[] { _panel, layout });
+    }
+
+    protected override void OnLoaded()
+    {
+        _height.__nc542bba40667ccb1447020c0(5f);
+        _thickness.__nc542bba40667ccb1447020c0(2f);
+        _offset.__nc542bba40667ccb1447020c0(2f);
+        _onlyNearModels.SetIsSelected(true);
+    }
+
+    protected override void OnInitialized()
+    {
+        _thickness.__nf3fe9a5798972a7872503a0e(OnValueChanged);
+        _height.__nf3fe9a5798972a7872503a0e(OnValueChanged);
+        _offset.__nf3fe9a5798972a7872503a0e(OnValueChanged);
+        _onlyNearModels.AddSelectionChanged(OnValueChanged);
+    }
+
+    void OnValueChanged(object sender, EventArgs e)
+    {
+        __nb8dcbcb8c8c1afef1327b272();
+    }
+
+    void OnRefreshRequested(bzq args)
+    {
+        __nb8dcbcb8c8c1afef1327b272();
+    }
+
+    void OnAreasChanged(AreasChangedArgs args)
+    {
+        __nb8dcbcb8c8c1afef1327b272();
+    }
+
+    protected override void __nb8dcbcb8c8c1afef1327b272()
+    {
+        // Rebuilds run on the main thread because the triggers include message-bus events as well
+        // as control changes.
+        SelectionHelper.InvokeOnMain(RefreshPreview);
+    }
+
+    /// <summary>
+    /// Returns null when no outline yields triangles, or as soon as any outline's top offset
+    /// collapses to nothing.
+    /// </summary>
+    ConnectedMesh BuildMesh(SliceOutlines outlines)
+    {
+        DebugDraw.FlushAll();
+        List<Triangle2> triangles = new List<Triangle2>();
+
+        foreach (var outline in outlines.GetOutsideOutlines())
+        {
+            List<Vector2> points = outline.Select(p => new Vector2((float)p.dje_z5XAZZ6P4_ejd, (float)p.dje_zVHWSGFPQ_ejd)).ToList();
+
+            // Skips outlines whose bounds do not overlap, within 0.001, the clip box of any
+            // enabled model.
+            if (_onlyNearModels.__ne074c53568eaede92b955960())
+            {
+                bool touching = false;
+                QuadNode bounds = GeometryHelpers.ComputeInflatedBounds(points, 0f);
+                foreach (StlModel model in PrintSession.GetEnabledModels())
+                {
+                    QuadNode box = model.GetClipBox().aegb();
+                    if (bounds.IntersectsWithMargin(box, 0.001f))
+                    {
+                        touching = true;
+                        break;
+                    }
+                }
+                if (!touching)
+                {
+                    continue;
+                }
+            }
+
+            // The outline is grown by the wall thickness and simplified; every other ring is
+            // derived from this outer ring. With thickness 2 and offset 2, the top ring sits 2
+            // inside it and the top's inner ring 4 inside it.
+            List<Vector2> outer = GeometryHelpers.OffsetPolygonOutline(points, _thickness.__ne074c53568eaede92b955960());
+            outer = PolylineTools.SimplifyPolyline(outer, 0.1f);
+            // The bottom face is inset 0.5 from the outer ring; the outer side wall then slopes
+            // from it at height 0 to the outer ring at 0.5.
+            List<Vector2> inner = GeometryHelpers.OffsetPolygonOutline(outer, -0.5f);
+            List<Vector2> wallInner = GeometryHelpers.OffsetPolygonOutline(outer, -_thickness.__ne074c53568eaede92b955960());
+            // Inner rings are reversed so they wind opposite to the outer ring and act as holes in
+            // the layer faces.
+            wallInner.Reverse();
+            List<Vector2> topInner = GeometryHelpers.OffsetPolygonOutline(outer, -(_offset.__ne074c53568eaede92b955960() + _thickness.__ne074c53568eaede92b955960()));
+            List<Vector2> top = GeometryHelpers.OffsetPolygonOutline(outer, -_offset.__ne074c53568eaede92b955960());
+            // An offset that swallows the whole outline aborts the entire mesh, not just this
+            // outline.
+            if (top.Count == 0)
+            {
+                return null;
+            }
+            topInner.Reverse();
+
+            List<List<Vector2>> bottomLayer = new List<List<Vector2>>();
+            bottomLayer.Add(inner);
+            // The hole is cut only when the top's inner ring exists; otherwise the plate is solid.
+            if (topInner.Count > 0)
+            {
+                bottomLayer.Add(wallInner);
+            }
+            triangles.AddRange(FaceBuilder.BuildLayerFaces(bottomLayer, 0f, true, 5000f, null));
+
+            List<List<Vector2>> topLayer = new List<List<Vector2>>();
+            topLayer.Add(top);
+            if (topInner.Count > 0)
+            {
+                topLayer.Add(topInner);
+            }
+            triangles.AddRange(FaceBuilder.BuildLayerFaces(topLayer, _height.__ne074c53568eaede92b955960(), false, 5000f, null));
+
+            triangles.AddRange(FaceBuilder.BuildSheetFaces(outer, top, 0.5f, _height.__ne074c53568eaede92b955960(), false));
+            triangles.AddRange(FaceBuilder.BuildSheetFaces(outer, inner, 0.5f, 0f, true));
+            if (topInner.Count > 0)
+            {
+                // Inner wall runs from the bottom hole at 0 up to the top hole at the set height.
+                triangles.AddRange(FaceBuilder.BuildSheetFaces(wallInner, topInner, 0f, _height.__ne074c53568eaede92b955960(), true));
+            }
+        }
+
+        if (triangles.Count > 0)
+        {
+            return new ConnectedMesh(PrintSession.GetAppSettings().NodeColor, triangles);
+        }
+        return null;
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        AppBootstrap.GetMainForm().lwf.aili(true);
+        MessageBus.GetInstance().Publish(new ToggleOptions());
+    }
+
+    protected override void OnSecondaryChanged(object s, EventArgs e)
+    {
+        // The platform outline must already be cached under the platform's STL file name;
+        // otherwise only a message is shown.
+        string platformFile = PrintSession.GetCurrentBuildPlatform().BpPlatformStlFileName;
+        if (string.IsNullOrEmpty(platformFile) || !PrintSession.ComponentCache.ContainsKey(platformFile))
+        {
+            caption.SetTitle(ResourceStrings.ResourceText243());
+            return;
+        }
+
+        SelectionHelper.ShowBusy();
+        SliceOutlines outlines = PrintSession.ComponentCache[platformFile];
+        StlModel model = new StlModel(ResourceStrings.ResourceString313727834());
+        ConnectedMesh mesh = BuildMesh(outlines);
+        if (mesh == null)
+        {
+            SelectionHelper.HideBusy();
+            return;
+        }
+
+        // The generated mesh replaces the model's children and positions the model from the mesh
+        // bounds.
+        model.GetChildren().Clear();
+        model.GetChildren().Add(mesh);
+        model.SetPlacement(mesh.GetBounds().aefd());
+        model.GetTotalWidth();
+        model.GetTotalHeight();
+        model.SetMode(ObjectKind.SupportBase);
+
+        // Adding the new base and storing every existing support base go in one batch, so only one
+        // base plate remains.
+        CompositeNode batch = new CompositeNode();
+        batch.Add(new SelectedStlItem(model));
+        foreach (StlModel existing in PrintSession.Models.Where(m => m.GetMode() == ObjectKind.SupportBase))
+        {
+            batch.Add(new StoreItemCommand(existing));
+        }
+        PrintSession.ActiveDocument.agvm(batch, false);
+        SelectionHelper.HideBusy();
+    }
+
+    void RefreshPreview()
+    {
+        // The isLoaded flag is set while the preview is rebuilt and cleared after; the early
+        // return leaves it set.
+        isLoaded = true;
+        AppBootstrap.GetMainForm().lwf.aili(true);
+        string platformFile = PrintSession.GetCurrentBuildPlatform().BpPlatformStlFileName;
+        if (string.IsNullOrEmpty(platformFile) || !PrintSession.ComponentCache.ContainsKey(platformFile))
+        {
+            caption.SetTitle(ResourceStrings.ResourceText243());
+            return;
+        }
+
+        SliceOutlines outlines = PrintSession.ComponentCache[platformFile];
+        if (outlines != null)
+        {
+            ConnectedMesh mesh = BuildMesh(outlines);
+            if (mesh != null)
+            {
+                AppBootstrap.GetMainForm().lwf.aikm(mesh, default(Matrix42?), default(SKColor?), 0.5f);
+                caption.SetTitle(string.Empty);
+            }
+            else
+            {
+                caption.SetTitle(ResourceStrings.ResourceText266());
+            }
+        }
+        isLoaded = false;
+        MessageBus.GetInstance().Publish(new ToggleOptions());
+    }
+}

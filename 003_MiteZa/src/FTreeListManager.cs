@@ -1,0 +1,730 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using SkiaSharp;
+
+internal interface IBlockInfo {
+    int GetBlockCount();
+    byte[] GetBlockData();
+    long GetBlockLength();
+}
+
+internal interface IKeyGenerator {
+    int GetKeySize();
+    int GetBlockSize();
+    int FillKey(byte[] input, int inputOffset, int count, byte[] output, int outputOffset, RandomNumberGenerator random);
+}
+
+internal sealed class TimestampedBlob {
+    public byte[] Data;
+    public int Offset;
+    public int Length;
+    public DateTime Timestamp;
+}
+
+internal abstract class ByteSource {
+    public abstract byte ReadByte();
+}
+
+internal struct IntPair2 {
+    public int First;
+    public int Second;
+}
+
+internal interface IByteStream : IDisposable {
+    int GetPosition();
+    /// <summary>
+    /// Because value is out, every normal return assigns it, even when nothing could be read. The
+    /// method returns nothing, so success cannot be told from value alone.
+    /// </summary>
+    void TryReadByte(int index, out byte value);
+    /// <summary>
+    /// value is passed by ref, so it must be assigned before the call, and the implementation may
+    /// replace it.
+    /// </summary>
+    void UpdateByte(int index, ref byte value);
+    void Flush();
+    IByteStream Clone();
+}
+
+internal abstract class SettingsLoader {
+    /// <summary>
+    /// Both out parameters are assigned on every normal return, so success and message hold values
+    /// even when no Machine is resolved.
+    /// </summary>
+    public abstract MiteZa.fsettings.Machine ResolveMachine(string path, out bool success, out string message);
+}
+
+public interface ITreeNodeHost : INamedObject {
+    ObservableCollection<FTreeListObjects.FTreeNode> GetNodes();
+    void SetNodes(ObservableCollection<FTreeListObjects.FTreeNode> nodes);
+    void AddNode(FTreeListObjects.FTreeNode node);
+    void RemoveNode(FTreeListObjects.FTreeNode node);
+    void ClearNodes();
+}
+
+public interface ByteSink {
+    List<ByteWriterBase> GetItems();
+    void SetItems(List<ByteWriterBase> items);
+    bool IsRunning();
+    int GetLayerCount();
+    int GetCurrentLayer();
+    int GetTotalLayers();
+    void SetCurrentLayer(int layer);
+    byte[] GetLayerData();
+    /// <summary>
+    /// pixels and rle_counter are ref, so they must be assigned before the call. Any update the
+    /// implementation makes is left in the caller's variables, and passing the same variables to
+    /// each call lets the counts carry over between layers.
+    /// </summary>
+    void ExportLayer(int index, int size, int totalPixels, byte value, bool skip, ref long pixels, ref long rle_counter);
+    /// <summary>
+    /// Works like the overload above, but the value is read from an array starting at offset
+    /// instead of being a single byte.
+    /// </summary>
+    void ExportLayer(int index, int size, int totalPixels, byte[] value, int offset, bool skip, ref long pixels, ref long rle_counter);
+    void SkipLayers(int count);
+    void SetDelay(int value);
+    void Reset();
+    void Attach(SlotPool pool, int index);
+}
+
+/// <summary>
+/// Unknown is 0, so default(LicenseMode) and an unset field read as Unknown.
+/// </summary>
+internal enum LicenseMode : int {
+    Unknown = 0,
+    Trial = 1,
+    MachineLocked = 2,
+    Floating = 3,
+    Subscription = 4,
+}
+
+/// <summary>
+/// In default(ShadedTriangle), Color is SKColor's zero value, which is fully transparent black, and
+/// Width is 0.
+/// </summary>
+internal struct ShadedTriangle {
+    public Vector32 Point1;
+    public Vector32 Point2;
+    public Vector32 Point3;
+    public SKColor Color;
+    public float Width;
+}
+
+/// <summary>
+/// Accessors are declared as get_/set_ methods rather than properties. C# reserves these names for
+/// property accessors, so an implementing type cannot also declare a Value, Minimum, Maximum, Step,
+/// Label or SpinnerShown property with matching accessor signatures.
+/// </summary>
+public interface IValueControl : IVisualItem, INamedObject {
+    int get_Value();
+    void set_Value(int value);
+    int get_Minimum();
+    void set_Minimum(int value);
+    int get_Maximum();
+    void set_Maximum(int value);
+    int get_Step();
+    void set_Step(int value);
+    string get_Label();
+    void set_Label(string value);
+    bool get_SpinnerShown();
+    void set_SpinnerShown(bool value);
+    void AddValueChanged(EventHandler handler);
+    void RemoveValueChanged(EventHandler handler);
+    void ShowIcon(int icon);
+}
+
+internal interface EventBus {
+    void Subscribe<T>(T subscriber) where T : ConnectionBase;
+    void Unsubscribe<T>(T subscriber) where T : ConnectionBase;
+    void ClearSubscribers<T>();
+    void ClearAll();
+    int GetSubscriberCount();
+    void SubscribeWithId<T>(Action<T> handler, Guid id) where T : ConnectionBase;
+    void Listen<T>(Action<T> handler) where T : ConnectionBase;
+    void UnsubscribeById(Guid id);
+    int GetListenerCount(Guid id);
+}
+
+public interface ILayerBuilder {
+    bool GetShowOutline();
+    void SetShowOutline(bool value);
+    bool GetShowLabels();
+    void SetShowLabels(bool value);
+    bool GetShowDimensions();
+    void SetShowDimensions(bool value);
+    int ItemCount();
+    LayerInfo GetItem(int index);
+    List<LayerInfo> Items();
+    void BuildLayers(List<MiteZa.objects.StlModel> models, MiteZa.fsettings.PrintProfile profile);
+    int GetExposureTime(int layer, MiteZa.fsettings.PrintProfile profile, MiteZa.fsettings.Machine machine);
+    List<string> GetLabels(int layer);
+    List<float> GetValues(int layer);
+    SKBitmap RenderLayer(int layer, int size, SKColor background);
+}
+
+public interface IPanelHost : IItemContainer, INamedObject {
+    void AddChild(INamedObject child);
+    void AddChild(Document child);
+    void Expand();
+    void Collapse();
+}
+
+internal interface AssetLoaderBase {
+    SKBitmap LoadImage(string path);
+    SKBitmap LoadImageWithOptions(string path, bool option);
+    byte[] ReadFileBytes(string path);
+}
+
+internal interface Sequence<T0> : IEnumeratorSource {
+    IEnumerator2<T0> GetEnumerator();
+}
+
+internal interface IRefreshable {
+    void Refresh();
+}
+
+/// <summary>
+/// No member has the value 0, so default(ChoiceKind) and unset fields hold 0, which matches no
+/// name, and Enum.IsDefined returns false for it.
+/// </summary>
+public enum ChoiceKind : int {
+    Value1 = 1,
+    Value2 = 2,
+    Value3 = 3,
+    Value4 = 4,
+    Value5 = 5,
+    Value6 = 6,
+    Value7 = 7,
+    Value8 = 8,
+    Value9 = 9,
+    Value10 = 10,
+    Value11 = 11,
+    Value12 = 12,
+    Value13 = 13,
+    Value14 = 14,
+}
+
+internal interface IEnumeratorSource {
+    ICursor CreateCursor();
+}
+
+internal struct LookupEntry {
+    public int X;
+    public int Y;
+    public int Z;
+}
+
+public interface DialogBase : IDisposable {
+    string GetFilePath();
+    void SetFilePath(string path);
+    int GetVersion();
+    void SetVersion(int version);
+    bool IsModified();
+    string GetTitle();
+    void SetTitle(string title);
+    void Load(List<TypeKey> keys, bool append);
+    void Save(string path, string name);
+    bool IsReadOnly();
+    string GetOwner();
+}
+
+/// <summary>
+/// Codes are explicit and not contiguous: -1 sits below NoError, and 99 stands apart from 1 to 16.
+/// Casting any other int, such as 50, to ErrorCode2 succeeds without error but yields a value with
+/// no name.
+/// </summary>
+internal enum ErrorCode2 : int {
+    ModuleNotFound = -1,
+    NoError = 0,
+    PowerTableNotFound = 1,
+    InvalidLayerCount = 2,
+    NullString = 3,
+    InvalidDirectory = 4,
+    InvalidFileSize = 5,
+    GenPrintFileTimeOut = 6,
+    GenPrintFileFailed = 7,
+    OpenFileFailed = 8,
+    PrintTypeFailed = 9,
+    Invalid3wnFile = 10,
+    FileNotFound = 11,
+    InvalidLayerType = 12,
+    InvalidSpeedIndex = 13,
+    InvalidMaterialIndex = 14,
+    InvalidProfileFormat = 15,
+    InvalidProfileType = 16,
+    UnknownError = 99,
+}
+
+public interface IntEditor : IVisualItem, INamedObject {
+    int GetWidth();
+    void SetWidth(int value);
+    int GetHeight();
+    void SetHeight(int value);
+    int GetX();
+    void SetX(int value);
+    int GetDepth();
+    void SetDepth2(int value);
+    string GetLabel();
+    void SetLabel(string value);
+    void AddChanged(EventHandler handler);
+    void RemoveChanged(EventHandler handler);
+    void SetPriority(int value);
+    bool IsFrozen();
+    void AddStateChanged(EventHandler handler);
+    void RemoveStateChanged(EventHandler handler);
+    void AddSaved(EventHandler handler);
+    void RemoveSaved(EventHandler handler);
+    void Commit();
+}
+
+public interface FileDialog : IDisposable {
+    string GetFileName();
+    string[] GetFileNames();
+    int GetVersion();
+    bool WriteFile(List<TypeKey> keys, bool append, bool overwrite, string layerFormat, int type);
+}
+
+internal sealed class MatchResult {
+    public LongPoint[] Layers;
+    public List<IntVector3> Items;
+}
+
+internal interface EdgeCursor {
+    void SetLayer(int layer);
+    void SetRange(int start, int end);
+    void Clear();
+    int GetCount();
+    MatchEntry GetFirst();
+    MatchEntry GetLast();
+    int GetCapacity();
+    byte[] GetData();
+    void Fill(int start, int count);
+    void Copy(int source, int target, int count);
+}
+
+/// <summary>
+/// default(Intersection) has IsValid false and Indices null, so a zero-initialized entry, such as
+/// one in a new array, reads as invalid.
+/// </summary>
+public struct Intersection {
+    public Vector32 Start;
+    public Vector32 End;
+    public int StartIndex;
+    public int EndIndex;
+    public int[] Indices;
+    public bool IsValid;
+}
+
+public interface ExportSink : IVisualItem, INamedObject {
+    string GetName4();
+    void SetName4(string name);
+    void AddChanged(EventHandler handler);
+    void RemoveChanged(EventHandler handler);
+}
+
+public interface ToolBase : IDisposable {
+    string GetTitle();
+    void SetTitle(string title);
+    SKBitmap GetImage();
+    void SetImage(SKBitmap image);
+    Type GetSourceType();
+    void SetSourceType(Type type);
+    bool IsLoaded();
+    void SetLoaded(bool value);
+    void Load();
+    void Unload();
+}
+
+/// <summary>
+/// Arguments come in the order message, layer, total, filename. Because layer and total are both
+/// int, swapping them at a call site still compiles.
+/// </summary>
+public delegate void ProgressCallback(string message, int layer, int total, string filename);
+
+public interface IItemContainer : INamedObject {
+    List<INamedObject> GetChildren();
+    void SetChildren(List<INamedObject> children);
+}
+
+internal interface IGizmoHandle {
+    List<Vector32> GetModels();
+    void SetModels(List<Vector32> models);
+    void InsertModel(Vector32 model, int index);
+}
+
+internal abstract class DrawItem {
+    public abstract void Bind();
+    public abstract void Unbind();
+    /// <summary>
+    /// handle is ref, so it must hold a value before the call and may be changed by it.
+    /// </summary>
+    public abstract void Link(ref int handle);
+}
+
+/// <summary>
+/// GeometryShader and GeometryShaderExt share 36313. Enum.ToString and Enum.GetName on that value
+/// may return either name, and a switch cannot list both as separate cases. Since every value is
+/// explicit, reordering members does not change any of them.
+/// </summary>
+public enum ShaderType : int {
+    FragmentShader = 35632,
+    VertexShader = 35633,
+    GeometryShader = 36313,
+    GeometryShaderExt = 36313,
+    TessEvaluationShader = 36487,
+    TessControlShader = 36488,
+    ComputeShader = 37305,
+}
+
+public interface ColorField : IVisualItem, INamedObject {
+    SKColor GetColor();
+    void SetColor(SKColor color);
+    void AddColorChanged(EventHandler handler);
+    void RemoveColorChanged(EventHandler handler);
+}
+
+/// <summary>
+/// Copying this struct copies the UdpClient reference, not the socket. Every copy refers to the
+/// same client, so disposing it through one copy affects them all.
+/// </summary>
+internal struct UdpEndpoint {
+    public UdpClient Client;
+    public IPEndPoint Endpoint;
+}
+
+public sealed class ImageItem {
+    public SKBitmap Image;
+    public string Title;
+    public string Description;
+}
+
+public interface StatusLabel : INamedObject {
+    string GetName2();
+    void SetName2(string name);
+    bool IsVisible();
+    void SetVisible(bool value);
+    SKColor GetColor();
+    void SetColor(SKColor color);
+    void ApplyMaterial(AlertLevel level);
+}
+
+public interface ImageView : INamedObject {
+    SKBitmap GetImage();
+    void SetImage(SKBitmap image);
+    bool IsSelected();
+    void SetSelected(bool value);
+    bool IsHidden();
+    void SetHidden(bool value);
+    SKColor GetColor();
+    void SetColor(SKColor color);
+    void AddClicked(EventHandler handler);
+    void RemoveClicked(EventHandler handler);
+    void AddHovered(EventHandler handler);
+    void RemoveHovered(EventHandler handler);
+    void AddPressed(EventHandler handler);
+    void RemovePressed(EventHandler handler);
+    void AddReleased(EventHandler handler);
+    void RemoveReleased(EventHandler handler);
+}
+
+public interface ChartSeries : IItemContainer, INamedObject {
+    void AddChild(INamedObject child);
+    void AddChild(Document child);
+    SKBitmap GetImage();
+    void SetImage(SKBitmap image);
+    SKColor GetColor();
+    void SetColor(SKColor color);
+    void AddClicked(EventHandler handler);
+    void RemoveClicked(EventHandler handler);
+    void Expand();
+    bool IsExpanded();
+    void SetExpanded(bool value);
+    SKSizeI GetImageSize();
+}
+
+internal interface IProcessRunner : IDisposable {
+    bool IsRunning();
+    CompletionCallback GetSettings();
+    void SetSettings(CompletionCallback settings);
+    ProgressCallback GetCallback();
+    void SetCallback(ProgressCallback callback);
+    string Run(ProcessStep step, string inputPath, string outputPath, CompletionCallback completed, ProgressCallback progress);
+    void Stop();
+    string GetInputPath();
+    void SetInputPath(string path);
+    string GetOutputPath();
+    void SetOutputPath(string path);
+    void Reset();
+    List<ProcessStep> GetSteps();
+    string GetLastError();
+    List<string> GetLogs();
+    string Translate(string text);
+}
+
+internal sealed class Transform {
+    public Vector32 Position;
+    public Vector32 Rotation;
+    public Vector32 Scale;
+    public Vector2 Matrix;
+    public double Weight;
+}
+
+internal interface LicenseBase {
+    bool IsAuthorized();
+    void Revoke();
+    bool CanUse(FeatureKind feature);
+    bool IsTrial();
+    string GetLicenseKey();
+    string GetMachineId();
+    string GetCustomerName();
+    void Refresh();
+    string GetExpiry();
+    bool IsExpired();
+}
+
+/// <summary>
+/// default(VertexBounds) has IsValid false and Index 0. Index 0 alone does not mark an entry as
+/// unset, so check IsValid.
+/// </summary>
+public struct VertexBounds {
+    public Vector32 Start;
+    public Vector32 End;
+    public int Index;
+    public bool IsValid;
+}
+
+public interface IPersistable {
+    void WriteProperties(DataWriter writer);
+    void ReadProperties(ISettingsReader reader);
+    /// <summary>
+    /// PropertyCount is a short, so it cannot exceed 32767.
+    /// </summary>
+    short PropertyCount {
+        get;
+    }
+}
+
+public interface TextBox2 : IVisualItem, INamedObject {
+    bool IsEnabled();
+    void SetEnabled(bool value);
+    bool IsExpanded();
+    void SetExpanded(bool value);
+    string GetName3();
+    void SetName3(string name);
+    SKColor GetColor();
+    void SetColor(SKColor color);
+    bool IsSelected();
+    void SetSelected(bool value);
+    void Save();
+    void AddChanged(EventHandler handler);
+    void RemoveChanged(EventHandler handler);
+    void AddSaved(EventHandler handler);
+    void RemoveSaved(EventHandler handler);
+    void SetTitle(string title);
+}
+
+/// <summary>
+/// The Enum constraint also admits System.Enum itself, which is not a concrete enum type.
+/// SetValueType takes a plain Type, which gets no compile-time check at all.
+/// </summary>
+internal interface EnumSelector<T0> : IVisualItem, INamedObject where T0 : Enum {
+    T0 GetValue();
+    void SetValue(T0 value);
+    void SetValueType(Type type);
+    void AddChanged(EventHandler handler);
+    void RemoveChanged(EventHandler handler);
+    void SetMinimum(int value);
+    void SetMaximum(int value);
+    string GetLabel();
+    void SetLabel(string label);
+}
+
+internal sealed class TimingEntry {
+    public long Size;
+    public string Path;
+    public bool IsCompressed;
+}
+
+/// <summary>
+/// Default is 0, so default(FeatureKind) and unset fields read as Default.
+/// </summary>
+internal enum FeatureKind : int {
+    Default = 0,
+    Hobby = 1,
+    Commercial = 2,
+    Industrial = 3,
+    ServerLicense = 4,
+    Sprues = 5,
+    DrabeTec = 6,
+}
+
+public struct ImageFilter {
+    public int FirstIndex;
+    public int LastIndex;
+    public int Width;
+    public int Height;
+    public int Depth;
+    public int Priority;
+    public int Flags;
+    public Vector32 Minimum;
+    public Vector32 Maximum;
+    public Vector32 Center;
+}
+
+public interface CommandItemBase {
+    string Title();
+    void SetTitle(string title);
+    List<ActionSet> ChildItems();
+    void SetChildItems(List<ActionSet> items);
+    void RaiseThumbnailChanged(SKBitmap thumbnail);
+    /// <summary>
+    /// size is int?, so implementations must accept null.
+    /// </summary>
+    SKBitmap CreateThumbnail(int? size);
+    Type ItemType();
+    string GetToolDescription();
+    string GetToolName();
+    string GetToolTip();
+    bool Highlighted();
+    void SetHighlighted(bool value);
+    bool IsActive();
+    void SetActive(bool value);
+    MiteZa.fservices.KeyService.FKey Key();
+    void SetKey(MiteZa.fservices.KeyService.FKey key);
+    bool Hidden();
+    void SetHidden(bool value);
+    bool Printable();
+    void SetPrintable(bool value);
+    List<ImageItem> GetProperties2();
+    void RaiseChanged();
+    void RaiseChanged(EventArgs args);
+    bool Expanded();
+    void SetExpanded(bool value);
+    bool Frozen();
+    void SetFrozen(bool value);
+    bool Locked();
+    void SetLocked(bool value);
+    bool Deletable();
+    void SetDeletable(bool value);
+    bool Draggable();
+    void SetDraggable(bool value);
+    void Refresh();
+}
+
+internal interface IRequestHandler {
+    string GetText();
+    void SetText(string text);
+    string GetFolder();
+    void SetFolder(string folder);
+    string GetFileName();
+    void SetFileName(string fileName);
+    bool IsValid();
+    string Format(string first, string second, string third);
+}
+
+public sealed class CachedItem {
+    public float Height;
+    public List<IndexedPoint> Segments;
+}
+
+internal struct LineIntersection {
+    public Vector32 Position;
+    public bool IsAnchored;
+    public float Radius;
+    public float Length;
+}
+
+/// <summary>
+/// Unknown is 0, so default(ChangeKind) reads as Unknown.
+/// </summary>
+public enum ChangeKind : int {
+    Unknown = 0,
+    BugFix = 1,
+    FeatureAdded = 2,
+    FeatureImproved = 3,
+    DocumentationUpdated = 4,
+    Other = 5,
+}
+
+/// <summary>
+/// Values run without gaps from 0 to 38. Because each is explicit, reordering members does not
+/// change any stored or compared number.
+/// </summary>
+internal enum CommandCategory : int {
+    Layout = 0,
+    Navigation = 1,
+    Shortcuts = 2,
+    File = 3,
+    Open = 4,
+    Save = 5,
+    Edit = 6,
+    View = 7,
+    Move = 8,
+    Supports = 9,
+    SupportGenerationBasic = 10,
+    SupportGenerationAdvanced = 11,
+    SupportEditing = 12,
+    Mesh = 13,
+    Slice = 14,
+    Job = 15,
+    Help = 16,
+    Configuration = 17,
+    General = 18,
+    Viewport = 19,
+    ToolBelt = 20,
+    Appearance = 21,
+    Slicing = 22,
+    Graphics = 23,
+    Logging = 24,
+    Machines = 25,
+    MachineBuildPlatform = 26,
+    MachineSupportProfiles = 27,
+    MachinePrintProfiles = 28,
+    MachinePrintProfilePreProcessing = 29,
+    MachinePrintProfilesPostProcessing = 30,
+    MachinePrintProfilesDLP = 31,
+    MachinePrintProfilesSLA = 32,
+    MachineCalibration = 33,
+    MachineSliceSetup = 34,
+    MachineWorkflow = 35,
+    PrintChecks = 36,
+    MachinePrintProfilesAdaptiveLayerHeight = 37,
+    SliceCurves = 38,
+}
+
+internal sealed class ChildItem {
+    public MiteZa.objects.StlModel Model;
+    public float Scale;
+    public Vector2[] Parts;
+    public WireframeRenderer Material;
+}
+
+internal interface MeshEdgeSet {
+    int GetLayerCount();
+    int GetWidthPixels();
+    int GetHeightPixels();
+    int GetCurrentLayer();
+    bool SliceLayer(EdgeCursor cursor);
+    void Flush();
+    void Process(List<Contour> contours, Vector2 offset, IntRange range);
+    bool IsComplete();
+}
+
+/// <summary>
+/// None is 0, so default(PanelSlot) and unset fields read as None.
+/// </summary>
+public enum PanelSlot : int {
+    None = 0,
+    MachinePrintProfile = 1,
+    PartList = 2,
+    JobList = 3,
+    SupportProfile = 4,
+    Tool = 5,
+    CustomControl = 6,
+    Toolbelt = 7,
+}

@@ -1,0 +1,37 @@
+using System.Diagnostics;
+using System.IO;
+
+internal sealed class FileLauncher
+{
+    public static void LaunchFile(string filename, string args)
+    {
+        // A null or empty filename does nothing and throws no exception.
+        if (string.IsNullOrEmpty(filename))
+            return;
+        // Shell execute lets a document open in its associated program as well as an executable
+        // run directly.
+        ProcessStartInfo psi = new ProcessStartInfo()
+        {
+            UseShellExecute = true,
+            FileName = filename,
+        };
+        if (!string.IsNullOrEmpty(args))
+            psi.Arguments = args;
+        Process.Start(psi);
+    }
+    public static void LaunchExistingFile(string filename, string args, bool waitForExit)
+    {
+        // Nothing is launched when the file does not exist.
+        if (!System.IO.File.Exists(filename))
+            return;
+        ProcessStartInfo psi = new ProcessStartInfo()
+        {
+            FileName = filename,
+            UseShellExecute = waitForExit,
+        };
+        if (!string.IsNullOrEmpty(args))
+            psi.Arguments = args;
+
+        Process.Start(psi);
+    }
+}

@@ -1,0 +1,32 @@
+using static MiteZa.io.FTypes;
+
+[FileType(FInfillFlattened)]
+internal sealed class FlattenedInfill : SceneObject, IPersistable
+{
+	/// <summary>
+	/// property count
+	/// </summary>
+	public short PropertyCount => 0;
+
+	public void WriteAttributes(DataWriter writer)
+	{
+		// Base properties are skipped inside an undo block; ReadAttributes must keep this same
+		// order and condition.
+		if (!TypeRegistry.InUndoBlock) base.WriteProperties(writer);
+		TypeRegistry.ApplyDepth(writer, PropertyCount);
+	}
+
+	public void ReadAttributes(ISettingsReader reader)
+	{
+		if (!TypeRegistry.InUndoBlock) base.ReadProperties(reader);
+		TypeRegistry.LoadDepth(reader);
+	}
+
+	/// <summary>
+	/// Clone this instance
+	/// </summary>
+	public FlattenedInfill Copy() => (FlattenedInfill)CreateCopy();
+
+	/// <inheritdoc/>
+	protected override Part CreateCopy() => (FlattenedInfill)base.CreateCopy();
+}

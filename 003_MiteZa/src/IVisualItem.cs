@@ -1,0 +1,13 @@
+/// <summary>
+/// Visual item with a caption, a second tag slot and a lock flag, exposed as accessor methods
+/// rather than properties.
+/// </summary>
+public interface IVisualItem : INamedObject
+{
+    string GetCaption();
+    void SetCaption(string caption);
+    void SetTag2(object tag);
+    object GetTag2();
+    bool get_Locked();
+    void set_Locked(bool value);
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Text;
+
+[MenuItem(CommandCategory.Supports, "The internal support can be used to support internal cavities. Select multiple points and press enter to generate the geometry.", 0)]
+internal sealed partial class InternalSupportFeature : ToolWindowBase
+{
+	public InternalSupportFeature()
+		: base(StringPool.GetString(313602022))
+	{
+		SetTag(StringPool.GetString(313737090));
+		SetDescription(StringPool.GetString(313737090));
+		SetModified(true);
+		SetItemType(typeof(DoubleBarSymbol));
+		SetCategory(ResourceStrings.GetText031());
+	}
+
+	[SpecialName]
+	public override string GetToolName()
+	{
+		return ResourceStrings.GetText031();
+	}
+
+	[SpecialName]
+	public override string GetToolDescription()
+	{
+		return ResourceStrings.GetText031();
+	}
+
+	protected override void OnChanged(EventArgs e)
+	{
+		base.OnChanged(e);
+		// Each change event builds a new batch action wiring picks, payloads and records to the
+		// same geometry call.
+		ItemBatchAction action = new ItemBatchAction(ResourceStrings.GetText031(), abnl, OnCancel, true, 0, true);
+		action.SetOnCommand(ApplyPointSet);
+		action.SetOnPayload(delegate(ConnectionArgs args)
+		{
+			abnj(args.owner, args.startVector, args.endVector);
+		});
+		action.SetOnEvent(ApplyRecord);
+		// The panel and highlight are set up only when the session accepts this action as the
+		// active tool.
+		if (PrintSession.SetActiveTool(action, false))
+		{
+			SetHighlighted(true);
+			SetActive(true);
+			Document document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313748856), true);
+			// The panel edits the internal-support setting of the current support profile.
+			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetCurrentSupportProfile().SupportInternalSetting);
+			AppBootstrap.GetMainForm().lxj(panel, document, true);
+		}
+	}
+
+	/// <summary>
+	/// Records, picked point sets and connection payloads all end in one abnj call with a source,
+	/// start and end.
+	/// </summary>
+	private void ApplyRecord(ObjectRecord record)
+	{
+		abnj(record.ants, record.antu, record.antv);
+	}
+
+	public void ApplyPointSet(PathSegment segment)
+	{
+		abnj(segment.Source, segment.Start, segment.End);
+	}
+
+	public void OnCancel()
+	{
+		SetActive(false);
+	}
+}

@@ -1,0 +1,14 @@
+using MiteZa.code;
+
+internal sealed class ItemWeightUpdater : LabelledItem
+{
+    public void SetItemWeight(float weight)
+    {
+        // A negative Index means no uniform location, so the GL call is skipped.
+        if (Index < 0)
+            return;
+
+        GlApi api = AppBootstrap.GetDeviceService();
+        api.GlUniform1Float(Index, weight);
+    }
+}

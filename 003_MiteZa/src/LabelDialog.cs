@@ -1,0 +1,95 @@
+using System;
+
+using MiteZa.objects;
+using MiteZa.io.FTypes;
+
+internal sealed class LabelDialog : ControlPanelBase
+{
+  private string label;
+
+  private bool isChecked;
+
+  /// <summary>
+  /// Field initializers run before the constructor, so the text box exists when BuildLayout adds
+  /// it.
+  /// </summary>
+  private TextBox2 textBox = AppBootstrap.ViewRegistry.__na322ace49fba005a7c218518(StringPool.GetString(313768725), string.Empty);
+
+  private GridLayout grid = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
+
+  public LabelDialog(string caption, string text) : base(AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313635013), true), string.Empty, true, true, false)
+  {
+    this.BuildLayout(caption);
+    // The initial text is set after the layout is built.
+    this.textBox.__nb1373c6852ea7d915392f4ea(text);
+  }
+
+  public string GetLabel()
+  {
+    LabelDialog dialog = this;
+    
+    string result = dialog.label;
+
+    return result;
+  }
+
+  public void SetLabel(string value)
+  {
+    label = value;
+  }
+
+  public bool GetChecked()
+  {
+    LabelDialog dialog = this;
+    
+    bool result = dialog.isChecked;
+
+    return result;
+  }
+
+  public void SetChecked(bool value)
+  {
+    isChecked = value;
+  }
+
+  private void BuildLayout(string caption)
+  {
+    this.InitializeCharts(true);
+    this.baseControl.__n8034cc49db9f2e6dde7e932e(400);
+    this.grid.AddColumns(new float[]
+    {
+      100f
+    });
+    this.grid.__n0df8ebce75f2e9fae65329bb(new object[]
+    {
+      caption
+    });
+    this.grid.__n0df8ebce75f2e9fae65329bb(new object[]
+    {
+      this.textBox
+    });
+    this.secondarySeries.__n81839aeb06525317e4368d3e(false);
+    ((Document)this.baseControl).AddItems(new INamedObject[]
+    {
+      this.grid,
+      this.chart
+    });
+  }
+
+  protected override void OnPrimaryChanged(object sender, EventArgs e)
+  {
+    LabelDialog dialog = this;
+    // Label and flag are set only when the primary action fires; until then GetLabel returns null
+    // and GetChecked false.
+    dialog.SetChecked(true);
+    // The text is read at the moment of the event, so later edits are not picked up.
+    dialog.SetLabel(textBox.__n1664f8e7f9cdd2306dbd39dc());
+  }
+
+  /// <summary>
+  /// The secondary action leaves label and flag unchanged.
+  /// </summary>
+  protected override void OnSecondaryChanged(object sender, EventArgs e)
+  {
+  }
+}

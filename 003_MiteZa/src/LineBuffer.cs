@@ -1,0 +1,94 @@
+using System.Windows.Forms;
+
+/// <summary>
+/// Vertex array that ResetState uploads to the device and the Apply methods draw as points; the
+/// count drawn comes from ItemCount, which SetVertices sets.
+/// </summary>
+internal sealed class LineBuffer : RenderItem
+{
+    private Vector32[] vertices;
+
+    public override void ResetState()
+    {
+        // With no vertices set there is nothing to upload, so nothing is created; SetVertices must
+        // run first.
+        if (vertices == null)
+        {
+            return;
+        }
+
+        AppBootstrap.GetDeviceService().__n13738aacbd4e16eb0cf4a346(1, out LayoutHandle);
+        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(LayoutHandle);
+        BoundsHandle = AppBootstrap.GetDeviceService().__n72bdf62166efe73381eada8f();
+        AppBootstrap.GetDeviceService().__nf6e8020621577860b630ba86(BufferTarget.BufferTypeArrayBuffer, BoundsHandle);
+        // Byte size is vertex count times Vector32.dje_zVPLQDSMKP2VLHT2_ejd, the same value used
+        // as the stride below, so the two must stay in step.
+        AppBootstrap.GetDeviceService().__n56d9811b465656b1676380c7<Vector32>(BufferTarget.BufferTypeArrayBuffer, new System.IntPtr(this.vertices.Length * Vector32.dje_zVPLQDSMKP2VLHT2_ejd), this.vertices, BufferUsage.StaticDraw);
+        // Slot 0 reads three Float components per vertex, starting at offset 0.
+        AppBootstrap.GetDeviceService().__nca3eea2e884ac5286fd5162b(0, 3, AttribType.Float, false, Vector32.dje_zVPLQDSMKP2VLHT2_ejd, 0);
+        AppBootstrap.GetDeviceService().__nfc3a61e7b52675a3c921a46e(0);
+        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(0);
+        AppBootstrap.GetDeviceService().__nf6e8020621577860b630ba86(BufferTarget.BufferTypeArrayBuffer, 0);
+    }
+
+    protected override void __n5602bf39feec07dfec253c7d()
+    {
+    }
+
+    public void ApplyScaled(Matrix42 matrix, ColorValue color, float scale)
+    {
+        // When TryUpdate fails nothing is drawn and the program state set below is never touched.
+        if (this.TryUpdate() == false)
+        {
+            return;
+        }
+
+        ChartViewport viewport = ServiceLocator.GetPrinterManager();
+        viewport.UpdateViewport(matrix, color, scale);
+        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(this.LayoutHandle);
+        // Draws ItemCount points from index 0; after replacing vertices, ResetState must run again
+        // so the uploaded data matches this count.
+        AppBootstrap.GetDeviceService().__nee44a52208df9ee9208d93ea(PrimitiveType.Points, 0, this.ItemCount);
+        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(0);
+        // Pairs with the UpdateViewport call above and runs after the draw.
+        ServiceLocator.GetPrinterManager().ResetProgram();
+    }
+
+    public void ApplyMode(Matrix42 matrix, uint selectionId)
+    {
+        if (this.TryUpdate() == false)
+        {
+            return;
+        }
+
+        PickSupportTool picker = ServiceLocator.GetPreviewManager();
+        picker.UpdateSelection(matrix, OverlayMode.Highlight, selectionId, false);
+        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(this.LayoutHandle);
+        AppBootstrap.GetDeviceService().__nee44a52208df9ee9208d93ea(PrimitiveType.Points, 0, this.ItemCount);
+        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(0);
+        ServiceLocator.GetPreviewManager().ResetProgram();
+    }
+
+    public void SetVertices(Vector32[] points)
+    {
+        this.vertices = points;
+        // A null array throws here, since Length is read without a check.
+        this.ItemCount = points.Length;
+    }
+
+    public static void ApplyScaledToShared(Vector32 position, ColorValue color, float scale)
+    {
+        // Both static helpers draw through the one shared instance, placed with
+        // Matrix42.rqp(position).
+        LineBuffer target = AppBootstrap.GetMainForm().lwf.aign;
+        Matrix42 matrix = Matrix42.rqp(position);
+        target.ApplyScaled(matrix, color, scale);
+    }
+
+    public static void ApplyModeToShared(Vector32 position, uint selectionId)
+    {
+        LineBuffer target = AppBootstrap.GetMainForm().lwf.aign;
+        Matrix42 matrix = Matrix42.rqp(position);
+        target.ApplyMode(matrix, selectionId);
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+
+/// <summary>
+/// Printer picker: a status label and machine list stacked in a side column, with a preview image
+/// beside it.
+/// </summary>
+internal sealed class MachineSelectionPanel : ControlPanelBase
+{
+	private GridLayout mainLayout;
+
+	private ImageView previewImage;
+
+	private GridLayout sideLayout;
+
+	private StatusLabel statusLabel;
+
+	public MiteZa.fsettings.Machine SelectedMachine;
+
+	private ISelectableList<MiteZa.fsettings.Machine> machineList;
+
+	private static readonly int ThumbnailSize = 100;
+
+	private void InitializeLayout()
+	{
+		InitializeCharts(true);
+		statusLabel.SetAutoSize(true);
+		previewImage.SetBackgroundColor(SkiaSharp.SKColors.White);
+		previewImage.SetZoomToFit(true);
+		mainLayout.AddColumn(2, false, 100f);
+		mainLayout.AddColumn(2, true, 110f);
+		sideLayout.AddColumns(new float[1] { 100f });
+		sideLayout.AddControls(new object[] { statusLabel });
+		sideLayout.AddControls(new object[] { machineList });
+		mainLayout.AddControls(new object[] { sideLayout, previewImage });
+		((Document)baseControl).AddItems(new INamedObject[] { mainLayout, chart });
+	}
+
+	protected override void OnPrimaryChanged(object sender, EventArgs e)
+	{
+		// Selecting in the list copies the list's current object; clearing the secondary choice
+		// resets it to null, so callers must handle a null machine.
+		SelectedMachine = machineList.FSelectedObject;
+	}
+
+	protected override void OnSecondaryChanged(object sender, EventArgs e)
+	{
+		SelectedMachine = null;
+	}
+}

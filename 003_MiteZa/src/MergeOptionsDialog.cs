@@ -1,0 +1,106 @@
+using System;
+using System.Drawing.Drawing2D;
+using System.Security.Cryptography;
+using System.Windows.Forms;
+using MiteZa.fsettings;
+using MiteZa.fui.Configuration;
+using MiteZa.fui.Configuration.Dialogs;
+using MiteZa.fui.Configuration.Shortcuts;
+using MiteZa.fui.Visualization;
+using MiteZa.fui.Visualization.Manipulation;
+using MiteZa.fui.Visualization.Tools;
+using MiteZa.fui.Visualization.TreeLists;
+using MiteZa.fui.Visualization.ViewManagement;
+using MiteZa.fui.DataManagement.ModelImporting;
+using MiteZa.fui.Visualization.Annotation;
+using MiteZa.fui.Visualization.Manipulation.GrabItem;
+using MiteZa.fui.Visualization.GalleryManagement;
+using MiteZa.fui.Visualization.Support;
+using MiteZa.fui.Project;
+using MiteZa.fui.Printing;
+using MiteZa.Scripting;
+using MiteZa.fui.Dialogs;
+using MiteZa.fui.tb2c7de03;
+using MiteZa.fui.toRM3D8;
+using MiteZa.fui.toRM3D8.Dialogs;
+using MiteZa.fgui;
+using MiteZa.fgl;
+using MiteZa.miteza;
+using MiteZa.fmod;
+using MiteZa.fgi;
+using MiteZa.fgl.Help;
+using MiteZa.Licensing;
+using MiteZa.fpath;
+using MiteZa.Database;
+using MiteZa.Net;
+using MiteZa.fwininterop;
+using FTreeListObjects;
+
+#pragma warning disable IDE1006
+
+/// <summary>
+/// Dialog offering two merge option groups; callers read the chosen options or Cancelled after it
+/// closes.
+/// </summary>
+internal sealed class MergeOptionsDialog : ControlPanelBase
+{
+    public MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions PrimaryMergeOption;
+
+    public MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions SecondaryMergeOption;
+
+    public bool Cancelled;
+
+    private Label2 primaryGroup;
+
+    private Label2 secondaryGroup;
+
+    private GridLayout mainLayout;
+
+    private GridLayout primaryLayout;
+
+    private GridLayout secondaryLayout;
+
+    private ISelectionGroup<MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions> primarySelector;
+
+    private ISelectionGroup<MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions> secondarySelector;
+
+    /// <summary>
+    /// Both selectors get a depth of 400, and each is placed in its own one-column layout inside a
+    /// labelled group, stacked in the main layout.
+    /// </summary>
+    private void BuildLayout()
+    {
+        InitializeCharts(true);
+        primarySelector.SetDepth(400);
+        secondarySelector.SetDepth(400);
+        mainLayout.AddColumns(100f);
+        primaryLayout.AddColumns(100f);
+        secondaryLayout.AddColumns(100f);
+        primaryLayout.AddControls(primarySelector);
+        secondaryLayout.AddControls(secondarySelector);
+        primaryGroup.AddChild(primaryLayout);
+        secondaryGroup.AddChild(secondaryLayout);
+        mainLayout.AddControls(primaryGroup);
+        mainLayout.AddControls(secondaryGroup);
+        ((Document)baseControl).AddItems(mainLayout, chart);
+    }
+
+    /// <summary>
+    /// Both options are read only on the primary action; until then the public fields keep their
+    /// default values.
+    /// </summary>
+    protected override void OnPrimaryChanged(object? sender, EventArgs e)
+    {
+        PrimaryMergeOption = primarySelector.GetSelectedEnum();
+        SecondaryMergeOption = secondarySelector.GetSelectedEnum();
+    }
+
+    /// <summary>
+    /// Cancelling leaves both option fields untouched, so callers should check Cancelled before
+    /// using them.
+    /// </summary>
+    protected override void OnSecondaryChanged(object sender, EventArgs e)
+    {
+        Cancelled = true;
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace MiteZa.code
+{
+    /// <summary>
+    /// Members take implicit values 0 and 1, so inserting a member before Advanced changes its
+    /// stored value.
+    /// </summary>
+    [Serializable]
+    public enum UIStyle
+    {
+        [bfe("BasicInterface", null, null)]
+        Basic,
+
+        [bfe("AdvancedInterface", null, null)]
+        Advanced
+    }
+}

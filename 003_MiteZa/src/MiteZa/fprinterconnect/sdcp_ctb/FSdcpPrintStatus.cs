@@ -1,0 +1,19 @@
+namespace MiteZa.fprinterconnect.sdcp_ctb;
+/// <summary>
+/// Implicit ordinals from IDLE = 0 to FILE_CHECKING = 10. Inserting a member would shift every
+/// value after it.
+/// </summary>
+internal enum FSdcpPrintStatus
+{
+	SDCP_PRINT_STATUS_IDLE,
+	SDCP_PRINT_STATUS_HOMING,
+	SDCP_PRINT_STATUS_DROPPING,
+	SDCP_PRINT_STATUS_EXPOSURING,
+	SDCP_PRINT_STATUS_LIFTING,
+	SDCP_PRINT_STATUS_PAUSING,
+	SDCP_PRINT_STATUS_PAUSED,
+	SDCP_PRINT_STATUS_STOPPING,
+	SDCP_PRINT_STATUS_STOPED,
+	SDCP_PRINT_STATUS_COMPLETE,
+    SDCP_PRINT_STATUS_FILE_CHECKING
+}

@@ -1,0 +1,22 @@
+/// <summary>
+/// Plain property bag for one numeric setting, with its limits, alarm limits, step, decimal places
+/// and display text.
+/// </summary>
+internal sealed class NumericParameter2
+{
+    public string type { get; set; }
+
+    public double currentvalue { get; set; }
+    public double defaultvalue { get; set; }
+    public double maxvalue { get; set; }
+    public double minvalue { get; set; }
+    public double maxalarmvalue { get; set; }
+    public double minalarmvalue { get; set; }
+    public double stepvalue { get; set; }
+    public int @decimal { get; set; }
+    public string tooltip { get; set; }
+    public string showname { get; set; }
+    public string unit { get; set; }
+    public bool visible { get; set; }
+    public bool enable { get; set; }
+}

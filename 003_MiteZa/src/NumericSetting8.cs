@@ -1,0 +1,20 @@
+/// <summary>
+/// Plain property bag for one numeric setting; names mirror the serialized keys, so renaming a
+/// property changes the format it reads and writes.
+/// </summary>
+internal sealed class NumericSetting8 {
+    public string DataType { get; set; }
+    public double currentvalue { get; set; }
+    public double defaultvalue { get; set; }
+    public double maxvalue { get; set; }
+    public double minvalue { get; set; }
+    public double maxalarmvalue { get; set; }
+    public double minalarmvalue { get; set; }
+    public double stepvalue { get; set; }
+    public int @decimal { get; set; }
+    public string tooltip { get; set; }
+    public string showname { get; set; }
+    public string Unit { get; set; }
+    public bool visible { get; set; }
+    public bool enable { get; set; }
+}

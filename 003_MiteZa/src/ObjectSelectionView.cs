@@ -1,0 +1,96 @@
+using System;
+using System.Linq;
+using MiteZa.objects;
+
+/// <summary>
+/// Face selection panel. Selected face indices are passed to the mesh of the model that owns the
+/// first selected item.
+/// </summary>
+internal sealed class ObjectSelectionView : ComponentBase
+{
+	private Label2 panelGroup = AppBootstrap.ViewRegistry.CreateGroup(ResourceStrings.LocalizedString1682(), null);
+
+	private GridLayout grid = AppBootstrap.ViewRegistry.CreateGrid(null);
+
+	public ObjectSelectionView(Document document)
+		: base(document, (DocumentBase)ToolbarCommands.FaceSelection)
+	{
+		Initialize();
+		MessageBus.GetInstance().Subscribe<ItemList>(OnItemsSelected, GetInstanceId());
+		RefreshControls();
+		// Runs after RefreshControls, so the secondary control starts unlocked.
+		secondaryControl.SetIsLocked(false);
+	}
+
+	protected override void CreateControls()
+	{
+		BuildThreeColumnLayout();
+		grid.AddColumns(new float[] { 50f, 50f });
+		grid.AddRow(new object[] { ResourceStrings.LocalizedString1692() });
+		panelGroup.AddChild(grid);
+		source.AddItems(new INamedObject[] { panelGroup, layout });
+	}
+
+	/// <summary>
+	/// Empty or null selections are ignored. The model is matched by the group id of the first item
+	/// only, and every index is assumed to belong to that same model.
+	/// </summary>
+	private void OnItemsSelected(ItemList message)
+	{
+		if (message.Items == null)
+		{
+			return;
+		}
+		if (message.Items.Count == 0)
+		{
+			return;
+		}
+		StlModel model = PrintSession.Models.FirstOrDefault(m => m.Id.Equals(message.Items[0].GetGroupId()));
+		if (model == null)
+		{
+			return;
+		}
+		// First() throws if the model has no children, and only the first child receives the
+		// indices.
+		FoldableMesh mesh = model.GetChildren().First();
+		mesh.CollectFaceVertices(message.Items.Select(item => item.GetIndex()).ToList());
+		mesh.Invalidate();
+	}
+
+	protected override void OnSecondaryChanged(object sender, EventArgs e)
+	{
+	}
+
+	protected override void RefreshControls()
+	{
+		SelectionHelper.InvokeOnMain(ApplyState);
+	}
+
+	/// <summary>
+	/// Clears viewport selection, active panel and hover state, then publishes default options so
+	/// other views reset.
+	/// </summary>
+	public override void Dispose()
+	{
+		base.Dispose();
+		AppBootstrap.GetMainForm().Viewport.ClearSelection();
+		AppBootstrap.GetMainForm().SetActivePanel(null);
+		AppBootstrap.GetMainForm().Viewport.SetHoverState(HoverState.Normal);
+		MessageBus.GetInstance().Publish(new ToggleOptions());
+	}
+
+	protected override void OnActiveChanged(bool active)
+	{
+		base.OnActiveChanged(active);
+		panelGroup.SetIsVisible(active);
+	}
+
+	/// <summary>
+	/// Sets isLoaded and clears it straight away, so no change handler ever sees it set.
+	/// </summary>
+	private void ApplyState()
+	{
+		isLoaded = true;
+		isLoaded = false;
+	}
+}

@@ -1,0 +1,33 @@
+using System;
+
+internal sealed class ObjectTreeNode2 : FTreeListObjects.FTreeNode
+{
+  private Guid mParent;
+
+  public Guid FParentObjectId
+  {
+    get
+    {
+      return mParent;
+    }
+
+    set
+    {
+      mParent = value;
+    }
+  }
+
+  public void UpdateName(FoldableMesh mesh)
+  {
+    // Five parts are joined with the triangle count in the middle. The name is only rebuilt when
+    // this is called again.
+    string[] strArray = new string[5];
+    strArray[0] = ResourceStrings.ResourceText124();
+    strArray[1] = StringPool.GetString(313757252);
+    strArray[2] = mesh.CountTriangles().ToString();
+    strArray[3] = StringPool.GetString(313760837);
+    strArray[4] = ResourceStrings.ResourceString304();
+    string str = string.Concat(strArray);
+    FName = str;
+  }
+}

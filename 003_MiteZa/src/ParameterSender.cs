@@ -1,0 +1,20 @@
+using System;
+
+internal sealed class ParameterSender : LabelledItem
+{
+    /// <summary>
+    /// A negative Index means the uniform has no location, so the upload is skipped rather than
+    /// sent to the device.
+    /// </summary>
+    public void SendParameters(ref Category2 matrix, bool transpose)
+    {
+        if (this.Index < 0)
+        {
+            return;
+        }
+        GlApi api = AppBootstrap.GetDeviceService();
+        // Sends the nine matrix values in the order the Category2 accessors are listed, with
+        // transpose passed through unchanged.
+        api.GlUniformMatrix3(this.Index, transpose, matrix.gyh(), matrix.gyj(), matrix.gyl(), matrix.gyn(), matrix.gyp(), matrix.gyr(), matrix.gyt(), matrix.gyv(), matrix.gyx());
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+
+/// <summary>
+/// Base for layer exporters. The render hooks are empty, so subclasses override only the stages
+/// they need: prepare, each layer, then finish.
+/// </summary>
+public class PrintJobBase : TimedTask
+{
+    protected int pixelsX;
+
+    protected int pixelsY;
+
+    public bool IsExporting;
+
+    public bool IsAborted;
+
+    public PrintJobBase(MiteZa.fsettings.Machine machine, string name) : base(name)
+    {
+        pixelsX = machine.PixelsX;
+        pixelsY = machine.PixelsY;
+    }
+
+    public virtual void PrepareRender(SliceRendererBase renderer, Func<bool> isCancelled)
+    {
+    }
+
+    public virtual void RenderLayer(SliceRendererBase renderer, SliceDataBase slice, int layerIndex)
+    {
+    }
+
+    public virtual void FinishRender()
+    {
+    }
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Processing steps named in this enum.
+/// </summary>
+internal enum ProcessingStep {
+    Disk,
+    MirrorDisk,
+    Orientation,
+    Tips,
+    BasePlate,
+    UnifyMesh,
+}

@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using MiteZa.code;
+
+internal sealed partial class ReflectionMapper
+{
+    /// <summary>
+    /// Retrieve an enumerated members description
+    /// </summary>
+    /// <param name="en">Enumerated value</param>
+    /// <returns>Returns an ImageItem2 that contains the userfriendly string from the description attribute to show at various locations.</returns>
+    public static ImageItem2 GetEnumInfo( Enum en )
+    {
+        string  enumName;
+        var     type    = en.GetType();
+        string  name    = en.ToString();
+
+        enumName = name;
+
+        // Flag combinations and undefined values have no single field of that name, so they get
+        // the pooled fallback label.
+        var memInfo = type.GetField( enumName );
+        if( memInfo == null )
+        {
+            var result = new ImageItem2();
+            result.SetLabel( StringPool.GetString( 313608194 ) );
+
+            return result;
+        }
+
+        // Only the first LocalizedDescriptionAttribute is used. Without one, the raw member name
+        // becomes the label.
+        var attribs = memInfo.GetCustomAttributes( false ).OfType<LocalizedDescriptionAttribute>().FirstOrDefault();
+        if( attribs == null )
+        {
+            var result = new ImageItem2();
+            result.SetLabel( enumName );
+
+            return result;
+        }
+        else
+        {
+            var result = new ImageItem2();
+            result.SetLabel( attribs.Description );
+            result.SetCaption( attribs.resourceName );
+
+            // A thumbnail is set only when the attribute names a resource type.
+            if( attribs.resourceType != null )
+            {
+                result.Thumbnail = IconCache.GetIcon( attribs.resourceType, null );
+            }
+
+            return result;
+        }
+    }
+
+    /// <summary>
+    /// Retrieve all members description and options
+    /// </summary>
+    /// <param name="type">Enumerated type</param>
+    /// <returns>Returns a collection of ImageItem2 objects, one for each value of the provided Enum type</returns>
+    public static List<ImageItem2> GetEnumInfos( Type type )
+    {
+        var                     result        = new List<ImageItem2>(); 
+        // Enum.GetValues orders members by the unsigned magnitude of their values, not by
+        // declaration order.
+        var                     enumTypeValues = Enum.GetValues( type );
+
+        foreach( Enum enumVal in enumTypeValues )
+        {
+            string enumName = Enum.GetName( type, enumVal );
+            // A null or empty name still adds an entry, so the list keeps exactly one item per
+            // value.
+            if( string.IsNullOrEmpty( enumName ) )
+            {
+                var empty = new ImageItem2();
+                empty.SetLabel( StringPool.GetString( 313608417 ) );
+                result.Add( empty );
+                continue;
+            }
+
+            var memInfo     = type.GetField( enumName );
+            if( memInfo == null )
+            {
+                var missing = new ImageItem2();
+                missing.SetLabel( StringPool.GetString( 313608194 ) );
+                result.Add( missing );
+                continue;
+            }
+
+            var attribs     = memInfo.GetCustomAttributes(false).OfType<LocalizedDescriptionAttribute>().FirstOrDefault();
+            if (attribs == null)
+            {
+                var plain = new ImageItem2();
+                plain.SetLabel( enumName );
+                result.Add( plain );
+                continue;
+            }
+            else
+            {
+				var ce = new ImageItem2();
+				ce.SetLabel( attribs.Description );
+				ce.SetCaption( attribs.resourceName );
+
+				if( attribs.resourceType != null )
+                    ce.Thumbnail = IconCache.GetIcon( attribs.resourceType, null );
+
+                result.Add( ce );
+            }
+        }
+        return result;
+    }
+
+
+    /// <summary>
+    /// Create list items that contain all the value/descriptions for the associated Enum type.
+    /// </summary>
+    /// <param name="type">Enumerated type</param>
+    public static List<ImageListItem> GetEnumOptions( Type type )
+    {
+        var attribs = GetEnumInfos( type );
+        var opts    = new List<ImageListItem>();
+
+        int i = 0;
+        foreach( var ans in attribs )
+        {
+            // The option value is the item's position, not the enum's numeric value. For example,
+            // members with values 0 and 5 become options "0" and "1".
+            opts.Add( new ImageListItem( ans.GetLabel(), i.ToString(), ans.Thumbnail ) );
+            ++i;
+        }
+
+        return opts;
+    }
+
+    public static List<ImageListItem> ToOptions( List<string> strValues )
+    {
+        var opts    = new List<ImageListItem>();
+
+        int i = 0;
+        foreach( var ans in strValues )
+        {
+            // As above, each option's value is the string's index in the list.
+            opts.Add( new ImageListItem( ans, i.ToString() ) );
+            ++i;
+        }
+
+        return opts;
+    }
+
+    public static Label2 BuildLayout( List<SettingsPropertyAttribute> properties, SettingsFormat format, FSettings settings )
+    {
+        var group = AppBootstrap.ControlFactory.CreateGroup( Localizer.Localize( format.ToString() ), null );
+        var grid  = AppBootstrap.ControlFactory.CreateGrid( null );
+        // Relative column widths of 60, 20 and 20 for the setting rows.
+        grid.AddColumns( new float[] { 60f, 20f, 20f } );
+
+        // Only settings whose Scope equals the requested format get a row.
+        foreach( var property in properties.Where( x => x.Scope.Equals( format ) ) )
+        {
+            AddSettingRow( property, grid, settings );
+        }
+
+        group.AddChild( grid );
+        return group;
+    }
+
+    public static void ReadParameters( object source, Document document )
+    {
+        var props = source.GetType().GetProperties();
+        foreach( var item in document.GetItems() )
+        {
+            // Items are matched to public properties by exact, case-sensitive name. Items with no
+            // matching property are skipped.
+            var prop = props.FirstOrDefault( x => x.Name.Equals( item.GetName() ) );
+            if( prop == null )
+                continue;
+
+            item.SetTag2( prop.GetValue( source ) );
+        }
+    }
+
+    public static void WriteParameters( object target, Document document )
+    {
+        var props = target.GetType().GetProperties();
+        foreach( var item in document.GetItems() )
+        {
+            var prop = props.FirstOrDefault( x => x.Name.Equals( item.GetName() ) );
+            if( prop == null )
+                continue;
+
+            // PropertyInfo.SetValue throws when the stored value's type does not fit the property
+            // or the property has no setter.
+            prop.SetValue( target, item.GetTag2() );
+        }
+    }
+}

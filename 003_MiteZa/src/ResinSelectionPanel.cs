@@ -1,0 +1,52 @@
+/// <summary>
+/// Shows the layer info of the first print job in PrintSession.Markers that reports busy.
+/// </summary>
+internal sealed class ResinSelectionPanel : ComponentBase {
+    private ITagged resinInfo;
+    public ResinSelectionPanel(Document document) : base(document, (DocumentBase)ToolbarCommands.ResinSelection) {
+        Initialize();
+        MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(new System.Action<SelectionChangedMessage>(OnSelectionChanged), GetInstanceId());
+        UpdateState();
+    }
+
+    protected override void CreateControls()
+    {
+        this.resinInfo = AppBootstrap.ViewRegistry.CreatePropertyView();
+        BuildTwoColumnLayout();
+        source.AddItems(new INamedObject[]{resinInfo, layout});
+    }
+
+    private void OnSelectionChanged(SelectionChangedMessage message)
+    {
+        this.UpdateState();
+    }
+
+    protected override void UpdateState()
+    {
+        // isLoaded is set only for the duration of the update.
+        isLoaded = true;
+        var jobs = PrintSession.Markers;
+        var job = System.Linq.Enumerable.FirstOrDefault<PrintJob>(jobs, IsSelectedResin);
+        // With no busy job, the view keeps whatever it showed before.
+        if (job != null)
+        {
+            resinInfo.SetTag3(job.CreateLayerInfo());
+        }
+
+        isLoaded = false;
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+    }
+
+    protected override void OnSecondaryChanged(object sender, System.EventArgs e)
+    {
+    }
+
+    private bool IsSelectedResin(PrintJob job)
+    {
+        return job.GetIsBusy();
+    }
+}

@@ -1,0 +1,350 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+internal sealed class ScalePage : ComponentBase
+{
+	private Label2 scaleTitle;
+
+	private Label2 sizeTitle;
+
+	private Label2 shrinkageTitle;
+
+	private Label2 fitTitle;
+
+	private GridLayout scaleGrid;
+
+	private GridLayout sizeGrid;
+
+	private GridLayout shrinkageGrid;
+
+	private GridLayout fitGrid;
+
+	private NumericInput uniformScaleInput;
+
+	private StatusLabel uniformScaleLabel;
+
+	private NumericInput shrinkageXInput;
+
+	private NumericInput shrinkageYInput;
+
+	private NumericInput shrinkageZInput;
+
+	private IFileEntry loadShrinkageButton;
+
+	private IFileEntry applyShrinkageButton;
+
+	private StatusLabel shrinkageXLabel;
+
+	private StatusLabel shrinkageYLabel;
+
+	private StatusLabel shrinkageZLabel;
+
+	private NumericInput sizeXInput;
+
+	private NumericInput sizeYInput;
+
+	private NumericInput sizeZInput;
+
+	private IPreviewItem keepProportionsToggle;
+
+	private NumericInput fitSizeInput;
+
+	private NumericInput fitCountInput;
+
+	private IFileEntry fitButton;
+
+	private IFileEntry resetButton;
+
+	private IFileEntry inchButton;
+
+	public ScalePage(Document document)
+		: base(document, (DocumentBase)ToolbarCommands.qfk)
+	{
+		document.IsCompact(true);
+		Initialize();
+		secondaryControl.SetIsLocked(false);
+		MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
+		__nb8dcbcb8c8c1afef1327b272();
+		UpdateShrinkageLabels();
+	}
+
+	protected override void OnInitialized()
+	{
+		resetButton.AddNameChanged(OnResetScale);
+		inchButton.AddNameChanged(OnInchToMm);
+		applyShrinkageButton.AddNameChanged(OnApplyShrinkage);
+		uniformScaleInput.__nf3fe9a5798972a7872503a0e(OnUniformScaleChanged);
+		loadShrinkageButton.AddNameChanged(OnLoadShrinkage);
+		sizeXInput.__nf3fe9a5798972a7872503a0e(OnSizeXChanged);
+		sizeYInput.__nf3fe9a5798972a7872503a0e(OnSizeYChanged);
+		sizeZInput.__nf3fe9a5798972a7872503a0e(OnSizeZChanged);
+		fitButton.AddNameChanged(delegate
+		{
+			MiteZa.objects.StlModel model = PrintSession.GetModelsForView().FirstOrDefault();
+			if (model != null)
+			{
+				PrintSession.IsOrthographic = true;
+				// The count is clamped to at least 1, so a zero or negative entry still fits one
+				// copy.
+				model.FitToViewport(fitSizeInput.__ne074c53568eaede92b955960(), true, Math.Max(1, (int)fitCountInput.__ne074c53568eaede92b955960()), true);
+				PrintSession.IsOrthographic = false;
+				PrintSession.ApplyDocumentState(false);
+				__nb8dcbcb8c8c1afef1327b272();
+				PrintSession.UpdateModelCounts();
+				MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
+			}
+		});
+		shrinkageXInput.__nf3fe9a5798972a7872503a0e(OnShrinkageValueChanged);
+		shrinkageYInput.__nf3fe9a5798972a7872503a0e(OnShrinkageValueChanged);
+		shrinkageZInput.__nf3fe9a5798972a7872503a0e(OnShrinkageValueChanged);
+	}
+
+	private void OnLoadShrinkage(object sender, EventArgs e)
+	{
+		shrinkageXInput.__nc542bba40667ccb1447020c0(PrintSession.GetCurrentPrintProfile().ShrinkageScaleX);
+		shrinkageYInput.__nc542bba40667ccb1447020c0(PrintSession.GetCurrentPrintProfile().ShrinkageScaleY);
+		shrinkageZInput.__nc542bba40667ccb1447020c0(PrintSession.GetCurrentPrintProfile().ShrinkageScaleZ);
+		if (PrintSession.GetCurrentPrintProfile().ShrinkageScaleCorrection)
+		{
+			AppBootstrap.GetLogger().__na3cceed5b6028a56b93b8550(ResourceStrings.LocalizedString0762());
+		}
+	}
+
+	private void OnShrinkageValueChanged(object sender, EventArgs e)
+	{
+		// This runs only for user edits; during a refresh the labels are rebuilt elsewhere.
+		if (!isLoaded)
+		{
+			UpdateShrinkageLabels();
+		}
+	}
+
+	private void UpdateShrinkageLabels()
+	{
+		shrinkageXLabel.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313759784) + shrinkageXInput.__ne074c53568eaede92b955960().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
+		shrinkageYLabel.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313759784) + shrinkageYInput.__ne074c53568eaede92b955960().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
+		shrinkageZLabel.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313759784) + shrinkageZInput.__ne074c53568eaede92b955960().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
+	}
+
+	private void OnApplyShrinkage(object sender, EventArgs e)
+	{
+		float scaleX = shrinkageXInput.__ne074c53568eaede92b955960();
+		float scaleY = shrinkageYInput.__ne074c53568eaede92b955960();
+		float scaleZ = shrinkageZInput.__ne074c53568eaede92b955960();
+		// A scale of exactly 1 on every axis is skipped. The inputs are reset to 1 either way, so
+		// shrinkage is applied only once.
+		if (scaleX != 1f || scaleY != 1f || scaleZ != 1f)
+		{
+			ApplyScale(scaleX, scaleY, scaleZ, false, false);
+		}
+		shrinkageXInput.__nc542bba40667ccb1447020c0(1f);
+		shrinkageYInput.__nc542bba40667ccb1447020c0(1f);
+		shrinkageZInput.__nc542bba40667ccb1447020c0(1f);
+	}
+
+	private void OnInchToMm(object sender, EventArgs e)
+	{
+		// This is a relative factor: 1 inch is 25.4 mm, so a 2-unit model becomes 50.8.
+		float factor = 25.4f;
+		ApplyScale(factor, factor, factor, false, false);
+	}
+
+	protected override void OnSecondaryChanged(object sender, EventArgs e)
+	{
+	}
+
+	protected override void __nb8dcbcb8c8c1afef1327b272()
+	{
+		// isLoaded stays true while the inputs are filled, so their change handlers do not call
+		// ApplyScale. It must be cleared at the end or all editing stops.
+		isLoaded = true;
+		fitTitle.SetIsVisible(false);
+		switch (PrintSession.GetModelCountCategory())
+		{
+		case 0:
+			scaleTitle.SetIsVisible(false);
+			sizeTitle.SetIsVisible(false);
+			uniformScaleInput.__nc542bba40667ccb1447020c0(1f);
+			sizeXInput.__nc542bba40667ccb1447020c0(1f);
+			sizeYInput.__nc542bba40667ccb1447020c0(1f);
+			sizeZInput.__nc542bba40667ccb1447020c0(1f);
+			break;
+		case 1:
+		{
+			scaleTitle.SetIsVisible(true);
+			sizeTitle.SetIsVisible(true);
+			fitTitle.SetIsVisible(true);
+			MiteZa.objects.StlModel model = PrintSession.GetModelsForView().First();
+			Vector32 transform = model.GetChildren().First().GetTransformMatrix();
+			uniformScaleInput.__nc542bba40667ccb1447020c0(transform.VectorX);
+			sizeXInput.__nc542bba40667ccb1447020c0(model.GetBoundingBox().Size().VectorX);
+			sizeYInput.__nc542bba40667ccb1447020c0(model.GetBoundingBox().Size().VectorY);
+			sizeZInput.__nc542bba40667ccb1447020c0(model.GetBoundingBox().Size().Amount);
+			break;
+		}
+		default:
+		{
+			List<MiteZa.objects.StlModel> models = PrintSession.GetModelsForView();
+			List<float> scalesX = new List<float>();
+			List<float> scalesY = new List<float>();
+			List<float> scalesZ = new List<float>();
+			foreach (MiteZa.objects.StlModel item in models)
+			{
+				Vector32 transform = item.GetChildren().First().GetTransformMatrix();
+				// Scales are rounded to four decimals so that float noise does not make equal
+				// scales look different.
+				float scaleX = (float)Math.Round(transform.VectorX, 4);
+				float scaleY = (float)Math.Round(transform.VectorY, 4);
+				float scaleZ = (float)Math.Round(transform.Amount, 4);
+				CoreExtensions.AddIfMissing(scalesX, scaleX);
+				CoreExtensions.AddIfMissing(scalesY, scaleY);
+				CoreExtensions.AddIfMissing(scalesZ, scaleZ);
+			}
+			// A total of 3 means every model shares one X, one Y and one Z scale. Only then is the
+			// shared X scale shown as the uniform scale; otherwise 1 is shown.
+			if (scalesX.Count + scalesY.Count + scalesZ.Count == 3)
+			{
+				uniformScaleInput.__nc542bba40667ccb1447020c0(scalesX[0]);
+			}
+			else
+			{
+				uniformScaleInput.__nc542bba40667ccb1447020c0(1f);
+			}
+			// With several models the size inputs show the combined bounds, but the size title is
+			// hidden.
+			BoundingBox3 bounds = new BoundingBox3(models, false);
+			sizeXInput.__nc542bba40667ccb1447020c0(bounds.Size().VectorX);
+			sizeYInput.__nc542bba40667ccb1447020c0(bounds.Size().VectorY);
+			sizeZInput.__nc542bba40667ccb1447020c0(bounds.Size().Amount);
+			scaleTitle.SetIsVisible(true);
+			sizeTitle.SetIsVisible(false);
+			break;
+		}
+		}
+		uniformScaleLabel.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313759784) + uniformScaleInput.__ne074c53568eaede92b955960().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
+		isLoaded = false;
+	}
+
+	private void OnSelectionChanged(SelectionChangedMessage message)
+	{
+		__nb8dcbcb8c8c1afef1327b272();
+	}
+
+	private void OnSizeZChanged(object sender, EventArgs e)
+	{
+		if (!isLoaded)
+		{
+			MiteZa.objects.StlModel model = PrintSession.GetModelsForView().First();
+			// The ratio is the desired size over the first model's current size. For example, 50
+			// over 25 gives 2, applied as a relative factor to every selected model. A zero
+			// current size gives an infinite ratio.
+			float ratio = sizeZInput.__ne074c53568eaede92b955960() / model.GetBoundingBox().Size().Amount;
+			// The other axes follow the ratio only when keep-proportions is on; otherwise they are
+			// scaled by 1 and stay unchanged.
+			float scaleX = (keepProportionsToggle.__ne074c53568eaede92b955960() ? ratio : 1f);
+			float scaleY = (keepProportionsToggle.__ne074c53568eaede92b955960() ? ratio : 1f);
+			ApplyScale(scaleX, scaleY, ratio, false, false);
+		}
+	}
+
+	private void OnSizeYChanged(object sender, EventArgs e)
+	{
+		if (!isLoaded)
+		{
+			MiteZa.objects.StlModel model = PrintSession.GetModelsForView().First();
+			float ratio = sizeYInput.__ne074c53568eaede92b955960() / model.GetBoundingBox().Size().VectorY;
+			float scaleX = (keepProportionsToggle.__ne074c53568eaede92b955960() ? ratio : 1f);
+			float scaleZ = (keepProportionsToggle.__ne074c53568eaede92b955960() ? ratio : 1f);
+			ApplyScale(scaleX, ratio, scaleZ, false, false);
+		}
+	}
+
+	private void OnSizeXChanged(object sender, EventArgs e)
+	{
+		if (!isLoaded)
+		{
+			MiteZa.objects.StlModel model = PrintSession.GetModelsForView().First();
+			float ratio = sizeXInput.__ne074c53568eaede92b955960() / model.GetBoundingBox().Size().VectorX;
+			float scaleY = (keepProportionsToggle.__ne074c53568eaede92b955960() ? ratio : 1f);
+			float scaleZ = (keepProportionsToggle.__ne074c53568eaede92b955960() ? ratio : 1f);
+			ApplyScale(ratio, scaleY, scaleZ, false, false);
+		}
+	}
+
+	private void OnUniformScaleChanged(object sender, EventArgs e)
+	{
+		if (!isLoaded)
+		{
+			float scale = uniformScaleInput.__ne074c53568eaede92b955960();
+			// A uniform value is an absolute target scale (toAbsolute), not a multiplier.
+			ApplyScale(scale, scale, scale, true, false);
+		}
+	}
+
+	private void OnResetScale(object sender, EventArgs e)
+	{
+		// Reset uses per-axis absolute targets of 1, which undoes any non-uniform scaling.
+		ApplyScale(1f, 1f, 1f, true, true);
+	}
+
+	public override void Dispose()
+	{
+		base.Dispose();
+	}
+
+	protected override void OnActiveChanged(bool active)
+	{
+		base.OnActiveChanged(active);
+		scaleTitle.SetIsVisible(active);
+		sizeTitle.SetIsVisible(active);
+		fitTitle.SetIsVisible(active);
+	}
+
+	private void ApplyScale(float x, float y, float z, bool toAbsolute, bool perAxis)
+	{
+		// This guard stops the input setters in the refresh method from feeding their own values
+		// back as scale operations.
+		if (isLoaded)
+		{
+			return;
+		}
+		PrintSession.IsOrthographic = true;
+		foreach (MiteZa.objects.StlModel item in PrintSession.GetModelsForView())
+		{
+			float scaleX = x;
+			float scaleY = y;
+			float scaleZ = z;
+			if (toAbsolute)
+			{
+				Vector32 transform = item.GetChildren().FirstOrDefault().GetTransformMatrix();
+				scaleX = x / transform.VectorX;
+				scaleY = scaleX;
+				scaleZ = scaleY;
+				// Without perAxis, all three axes use the X-derived factor, so Y and Z follow X
+				// even if they were scaled differently before.
+				if (perAxis)
+				{
+					scaleY = y / transform.VectorY;
+					scaleZ = z / transform.Amount;
+				}
+			}
+			item.GetClipBox().GetMin();
+			Vector32 center = item.GetBoundingBox().Center();
+			// The pivot is the bounding-box centre in X and Y but the model's base height in Z, so
+			// scaling keeps the model resting on the same base.
+			center.Amount = item.GetBaseHeight();
+			Matrix42.rqq(scaleX, scaleY, scaleZ, center);
+			item.TransformChildren(scaleX, scaleY, scaleZ, center);
+		}
+		// IsOrthographic is set only around the transforms and cleared before the document state
+		// is reapplied. The fit handler follows the same order.
+		PrintSession.IsOrthographic = false;
+		PrintSession.ApplyDocumentState(false);
+		// The inputs are re-read after scaling so they show the new transform and size. This is
+		// safe because isLoaded suppresses their change handlers.
+		__nb8dcbcb8c8c1afef1327b272();
+		PrintSession.UpdateModelCounts();
+		MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
+	}
+}

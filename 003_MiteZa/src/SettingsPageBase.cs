@@ -1,0 +1,25 @@
+using MiteZa.code;
+
+/// <summary>
+/// Settings pages share a category and cannot be deleted.
+/// </summary>
+internal abstract class SettingsPageBase : DocumentBase
+{
+    public SettingsPageBase(string name)
+    : base(name)
+    {
+        SetCategory(ResourceStrings.ResourceString313701798());
+        SetDeletable(false);
+    }
+
+    /// <summary>
+    /// Deactivates all four option commands.
+    /// </summary>
+    public void ResetFeatureFlags()
+    {
+        ToolbarCommands.OptionCommand2.SetActive(false);
+        ToolbarCommands.OptionCommand3.SetActive(false);
+        ToolbarCommands.OptionCommand4.SetActive(false);
+        ToolbarCommands.OptionCommand1.SetActive(false);
+    }
+}

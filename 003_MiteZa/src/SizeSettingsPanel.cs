@@ -1,0 +1,134 @@
+using System.Collections.Generic;
+using System.Linq;
+
+internal sealed partial class SizeSettingsPanel : ProgressDialogBase
+{
+    private Label2 groupLabel = AppBootstrap.ViewRegistry.CreateGroupLabel(ResourceStrings.ResourceString113(), null);
+    private GridLayout grid = AppBootstrap.ViewRegistry.CreateGridLayout(null);
+    private TextBox2 nameBox = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313607967), string.Empty);
+    private ImageView firstImage = AppBootstrap.ViewRegistry.CreateImageView(100, 200, null, null, null);
+    private ImageView secondImage = AppBootstrap.ViewRegistry.CreateImageView(100, 200, null, null, null);
+    private StatusLabel firstStatus = AppBootstrap.ViewRegistry.CreateStatusLabel(string.Empty);
+    private StatusLabel secondStatus = AppBootstrap.ViewRegistry.CreateStatusLabel(string.Empty);
+
+    public SizeSettingsPanel(Document document)
+    : base(document, ResourceStrings.ResourceString113(), typeof(GridPainter2))
+    {
+        InitializeLayout();
+        // Any selection change re-checks whether the action is available.
+        MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(new System.Action<SelectionChangedMessage>(OnSelectionChanged), GetSubscriptionId());
+        UpdateAvailability();
+    }
+
+    protected override void CreateControls()
+    {
+        InitializeControls(true);
+        grid.AddColumns(new float[] { 50f, 50f });
+        grid.AddRow(new object[] { ResourceStrings.ResourceString114() });
+
+        nameBox.MakeReadOnly();
+        grid.AddRow(new object[] { ResourceStrings.LocalizedString253(), nameBox });
+        grid.AddRow(new object[] { ResourceStrings.GetString067(), ResourceStrings.LocalizedString306() });
+        grid.AddRow(new object[] { firstImage, secondImage });
+        grid.AddRow(new object[] { firstStatus, secondStatus });
+        // Both images start hidden, with the images cleared on each run.
+        firstImage.SetHidden(true);
+        secondImage.SetHidden(true);
+        firstImage.SetSelected(true);
+        secondImage.SetSelected(true);
+        groupLabel.AddChild(grid);
+        contentArea.AddItems(new INamedObject[] { groupLabel, buttonBar });
+    }
+
+    protected override void OnInitialized()
+    {
+        base.OnInitialized();
+    }
+
+    protected override void OnSecondaryChanged(object sender, System.EventArgs e)
+    {
+        // The button text doubles as the running flag. Any other text starts a run, and this label
+        // cancels the current one.
+        if (actionButton.GetText() != ResourceStrings.GetText234())
+        {
+            // Clears results from the previous run before starting.
+            secondStatus.SetName2(string.Empty);
+            firstStatus.SetName2(string.Empty);
+            secondImage.SetImage(null);
+            firstImage.SetImage(null);
+            nameBox.SetName3(string.Empty);
+
+            ProgressCallback progress = new ProgressCallback(ReportProgress);
+            CompletionCallback completion = new CompletionCallback(OnCompleted);
+            List<PrintJob> markers = PrintSession.Markers;
+
+            // Runs on the first busy job, or on null when none is busy.
+            PrintSession.SetActiveOverlay(new ComponentLabeler(progress, completion, markers.Where(job => job.GetIsBusy()).FirstOrDefault()));
+
+            ShowRunningState();
+            // The completed flag is reset only after the overlay is active and the running state
+            // is shown.
+            PrintSession.GetActiveOverlay().SetCompleted(false);
+            return;
+        }
+        CancelCurrentTask();
+    }
+
+    /// <summary>
+    /// Navigating away cancels the running task.
+    /// </summary>
+    private void OnNavigationRequested(NavigationRequest request)
+    {
+        CancelCurrentTask();
+    }
+
+    private void OnCompleted(bool isModal, object state, string message)
+    {
+        // Captures the result so that ShowResult can run later with it.
+        DialogRequest request = new DialogRequest();
+        request.message = message;
+        request.owner = this;
+        request.isModal = isModal;
+        request.state = state;
+        // InvokeOnMain routes ShowResult onto the main thread, so the completion callback need not
+        // run there.
+        SelectionHelper.InvokeOnMain(new System.Action(request.ShowResult));
+    }
+
+    private void OnSelectionChanged(SelectionChangedMessage message)
+    {
+        UpdateAvailability();
+    }
+
+    protected override void UpdateAvailability()
+    {
+        // Availability stays frozen while an overlay is active, so selection changes cannot toggle
+        // it mid-run.
+        if (PrintSession.GetActiveOverlay() != null)
+            return;
+        // isUpdating is set around OnActiveChanged to mark changes made here rather than by the
+        // user.
+        isUpdating = true;
+        List<PrintJob> markers = PrintSession.Markers;
+
+        // Enabled only when exactly one job is busy. Zero or several jobs disable it.
+        base.OnActiveChanged(markers.Count(job => job.GetIsBusy()) == 1);
+        isUpdating = false;
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+    }
+
+    private sealed partial class DialogRequest
+    {
+        public string message;
+
+        public SizeSettingsPanel owner;
+
+        public bool isModal;
+
+        public object state;
+    }
+}

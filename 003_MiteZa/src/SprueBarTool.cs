@@ -1,0 +1,49 @@
+using System;
+
+internal sealed partial class SprueBarTool : DocumentBase
+{
+	/// <summary>
+	/// Tag and description both use the same pooled string.
+	/// </summary>
+	public SprueBarTool()
+		: base(StringPool.GetString(313601310))
+	{
+		SetTag(StringPool.GetString(313725254));
+		SetDescription(StringPool.GetString(313725254));
+		SetModified(true);
+		SetItemType(typeof(LineIconPainter));
+		SetCategory(ResourceStrings.LocalizedString2012());
+	}
+
+	protected override void OnChanged(EventArgs e)
+	{
+		base.OnChanged(e);
+		// The panel opens only when the session accepts this as the active tool; HideBar runs when
+		// the tool is dismissed.
+		if (PrintSession.SetActiveTool(new ItemBatchAction(ResourceStrings.GetText016(), new Action(ApplyBar), new Action(HideBar), true, 0, false), false))
+		{
+			SetHighlighted(true);
+			SetActive(true);
+			// The panel is bound to the shared sprue-bar settings, so changes in it go straight to
+			// the app settings.
+			Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313748856), true);
+			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetAppSettings().SprueBarSettings);
+			AppBootstrap.GetMainForm().ShowToolPanel(panel, document, true);
+		}
+	}
+
+	public void HideBar()
+	{
+		SetActive(false);
+	}
+
+	public override string GetToolName()
+	{
+		return ResourceStrings.LocalizedString1932();
+	}
+
+	public override string GetToolDescription()
+	{
+		return ResourceStrings.LocalizedString1932();
+	}
+}

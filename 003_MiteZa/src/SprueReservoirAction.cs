@@ -1,0 +1,50 @@
+using System;
+
+internal sealed partial class SprueReservoirAction : DocumentBase
+{
+    public SprueReservoirAction() : base(StringPool.GetString(313601472))
+    {
+        this.SetTag(StringPool.GetString(313711522));
+        this.SetDescription(StringPool.GetString(313711522));
+        this.SetItemType(typeof(CornerMarksShape));
+        this.SetModified(true);
+        this.SetCategory(ResourceStrings.LocalizedString2012());
+    }
+
+    public override string GetToolName()
+    {
+        return ResourceStrings.LocalizedString1952();
+    }
+
+    public override string GetToolDescription()
+    {
+        return ResourceStrings.LocalizedString1952();
+    }
+
+
+    protected override void OnChanged(EventArgs e)
+    {
+        base.OnChanged(e);
+
+        // The panel is opened and this command marked active only if the session accepts the new
+        // batch tool. ReleaseSprue is handed to that tool as a callback.
+        if (PrintSession.SetActiveTool(new ItemBatchAction(ResourceStrings.LocalizedString1952(), EndUpdated, ReleaseSprue, false, 2, false), false))
+        {
+            this.SetHighlighted(true);
+            this.SetActive(true);
+
+            Document document = AppBootstrap.ResourceProvider.OpenDocument(StringPool.GetString(313748856), true);
+            AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetAppSettings().SprueReservoirInternalSettings);
+
+            AppBootstrap.GetMainForm().ShowPanel(panel, document, true);
+        }
+    }
+
+    /// <summary>
+    /// Clears the active state set when the tool started.
+    /// </summary>
+    public void ReleaseSprue()
+    {
+        this.SetActive(false);
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+
+internal sealed partial class SprueRingTool : DocumentBase
+{
+	public SprueRingTool()
+		: base(StringPool.GetString(313601436))
+	{
+		SetTag(StringPool.GetString(313725417));
+		SetDescription(StringPool.GetString(313725417));
+		SetModified(true);
+		SetItemType(typeof(ShapeScene));
+		SetCategory(ResourceStrings.LocalizedString2012());
+	}
+
+	public override string GetToolName()
+	{
+		return ResourceStrings.LocalizedString2002();
+	}
+
+	public override string GetToolDescription()
+	{
+		return ResourceStrings.LocalizedString2002();
+	}
+
+	protected override void OnChanged(EventArgs e)
+	{
+		base.OnChanged(e);
+		if (PrintSession.SetActiveTool(new ItemBatchAction(ResourceStrings.LocalizedString2002(), Execute, ReleaseLock, true, 0, false), false))
+		{
+			SetHighlighted(true);
+			SetActive(true);
+			Document document = AppBootstrap.ResourceProvider.LoadResourceDocument(StringPool.GetString(313748856), true);
+			AttachedObjectPanel2 value = new AttachedObjectPanel2(document, true, PrintSession.GetAppSettings().SprueRingSettings);
+			AppBootstrap.GetMainForm().ShowAttachedPanel(value, document, true);
+		}
+	}
+
+	public void ReleaseLock()
+	{
+		SetActive(false);
+	}
+}

@@ -1,0 +1,90 @@
+using System.Linq;
+using MiteZa.objects;
+
+[FileType(MiteZa.io.FTypes.FSprueSingle)]
+internal sealed class SprueSingle : AttachedLine, IPersistable
+{
+    /// <summary>
+    /// Base data is written only when TypeRegistry.adse is false, but the depth record is always
+    /// written, so readers must expect it either way.
+    /// </summary>
+    public void Serialize(DataWriter writer)
+    {
+        if (!TypeRegistry.adse)
+        {
+            base.Serialize(writer);
+        }
+        TypeRegistry.ApplyDepth(writer, PropertyCount);
+    }
+
+    /// <summary>
+    /// Mirrors Serialize: base state is read only when TypeRegistry.adse is false, and LoadDepth
+    /// always runs last.
+    /// </summary>
+    public void OnRemoved(ISettingsReader reader)
+    {
+        if (!TypeRegistry.adse)
+        {
+            base.OnRemoved(reader);
+        }
+        TypeRegistry.LoadDepth(reader);
+    }
+
+    /// <summary>
+    /// This type adds no properties of its own, so ApplyDepth gets zero.
+    /// </summary>
+    public short PropertyCount
+    {
+        get { return 0; }
+    }
+
+    public SprueSingle Clone()
+    {
+        return (SprueSingle)__ne5786031783a3837976abec7();
+    }
+
+    /// <summary>
+    /// The settings object is cloned so that the copy and the original never share one settings
+    /// instance.
+    /// </summary>
+    protected override Part __ne5786031783a3837976abec7()
+    {
+        SprueSingle sprue = (SprueSingle)base.__ne5786031783a3837976abec7();
+        sprue.tdn(tdm().Clone());
+        return sprue;
+    }
+
+    /// <summary>
+    /// Rebuilds the sprue from scratch as a single Middle link between a Begin node and an End
+    /// node.
+    /// </summary>
+    public void BuildSprue(Vector32 hangingPoint, Vector32 normalHangingPoint)
+    {
+        // Clearing first keeps repeated builds from stacking extra nodes and links.
+        ClearAll();
+        FSprueSingleSettings settings = (FSprueSingleSettings)tdm();
+        // The tip lies settings.Length away from the hanging point, in the direction given by avah
+        // on the normal.
+        var tip = hangingPoint + normalHangingPoint.avah() * settings.Length;
+
+        var beginEdge = new TraceSegment(tdo(), NodeKind2.Begin, hangingPoint, settings.DiameterBegin, 0f, NodeFlag.None, 1f);
+        var endEdge = new TraceSegment(tdo(), NodeKind2.End, tip, settings.DiameterEnd, 0f, NodeFlag.None, 1f);
+        var middleEdge = new NodeLinkElement(LinkKind.Middle, beginEdge, endEdge, settings.DiameterMiddle, LineKind.Round);
+
+        AddLink(middleEdge);
+    }
+
+    /// <summary>
+    /// Needs BuildSprue to have run first, because it expects one Begin node, one End node and one
+    /// Middle link to exist.
+    /// </summary>
+    public override void ApplySettings(FAttachedObjectSettings attachedObjectSettings)
+    {
+        FSprueSingleSettings s = (FSprueSingleSettings)attachedObjectSettings;
+        // Stores the new settings before rescaling, so a later Clone copies the values now in use.
+        tdn(s);
+        GetItems().Where(j => j.GetKind() == NodeKind2.Begin).FirstOrDefault().Rescale(s.DiameterBegin, true);
+        GetItems().Where(j => j.GetKind() == NodeKind2.End).FirstOrDefault().Rescale(s.DiameterEnd, false);
+        GetLinks().Where(j => j.GetOwner() == LinkKind.Middle).FirstOrDefault().SetDimensionOffset(s.DiameterMiddle);
+    }
+}

@@ -1,0 +1,89 @@
+using MiteZa.io;
+using MiteZa.objects;
+using System.Collections.Generic;
+using System.Linq;
+
+[FileType(FTypes.FSprueStarInternal)]
+internal sealed class SprueStarBuilder : AttachedLine, IPersistable
+{
+
+    #region Methods - Public
+
+    public void Serialize(DataWriter a)
+    {
+        // When TypeRegistry.adse is set, base data is skipped, but the depth is always written.
+        if (!TypeRegistry.adse)
+            base.Serialize(a);
+        TypeRegistry.ApplyDepth(a, PropertyCount);
+    }
+    public void ReadProperties(ISettingsReader a)
+    {
+        if (!TypeRegistry.adse)
+            base.ReadProperties(a);
+        // Reads mirror Serialize, so base properties are read only under the same flag.
+        TypeRegistry.LoadDepth(a);
+    }
+
+    #endregion
+
+    #region Propreties
+
+    public short PropertyCount => 0;
+
+    #endregion
+
+    #region Methods
+
+    public Model BuildModel()
+    {
+        return (Model)this.__ne5786031783a3837976abec7();
+    }
+
+    protected override Part __ne5786031783a3837976abec7()
+    {
+        var attachedobject = (Model)base.__ne5786031783a3837976abec7();
+        attachedobject.tdn(tdm().Clone());
+        return attachedobject;
+    }
+
+    /// <summary>
+    /// Rebuilds from scratch with one joint node at the centroid and a cylinder link from each
+    /// point to it. Points (0,0,0) and (2,4,6) put the joint at (1,2,3). An empty list makes
+    /// Average throw after ClearAll has already run.
+    /// </summary>
+    public void BuildDiameterLayout(List<Vector32> listgeometry)
+    {
+        ClearAll();
+        var setting = (FSprueStarInternalSettings)tdm();
+        var vc = new Vector32(listgeometry.Average(io => io.dje_z5XAZZ6P4_ejd), listgeometry.Average(io => io.dje_zVHWSGFPQ_ejd), listgeometry.Average(io => io.dje_zHB4QJAM3_ejd));
+        var fly = new TraceSegment(tdo(), NodeKind2.mid, vc, setting.DiameterJoint, 0, NodeFlag.xyz, 1);
+        foreach (var item in listgeometry)
+        {
+            var cross = new TraceSegment(tdo(), NodeKind2.sgl, item, setting.DiameterObject, 0, NodeFlag.xyz, 1);
+            var line = new NodeLinkElement(LinkKind.cyl, cross, fly, setting.DiameterMiddle, LineKind.ss);
+            this.AddLink(line);
+        }
+    }
+
+    public override void ApplyDiameters(FAttachedObjectSettings settings)
+    {
+        var setting = (FSprueStarInternalSettings)settings;
+        this.tdn(setting);
+        // Snapshot with ToList before rescaling, so the query is not enumerated while items
+        // change.
+        var sg = this.GetItems().Where(io => io.GetKind() == NodeKind2.sgl);
+        foreach (var item in sg.ToList())
+        {
+            item.Rescale(setting.DiameterObject, true);
+        }
+        // Last throws if no joint node exists, as after a failed build.
+        this.GetItems().Where(io => io.GetKind() == NodeKind2.mid).Last().Rescale(setting.DiameterJoint, false);
+        foreach (var item in this.GetLinks().Where(io => io.GetOwner() == LinkKind.cyl).ToList())
+        {
+            item.SetDimensionOffset(setting.DiameterMiddle);
+        }
+    }
+
+    #endregion
+
+}

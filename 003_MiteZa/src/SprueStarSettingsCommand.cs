@@ -1,0 +1,51 @@
+using System;
+
+internal sealed partial class SprueStarSettingsCommand : DocumentBase
+{
+	public SprueStarSettingsCommand()
+		: base(StringPool.GetString(313601644))
+	{
+		SetTag(StringPool.GetString(313711495));
+		SetDescription(StringPool.GetString(313711495));
+		SetModified(state: true);
+		SetItemType(typeof(CornerMarkRenderer));
+		SetCategory(ResourceStrings.LocalizedString2012());
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	public override string GetToolName()
+	{
+		return ResourceStrings.LocalizedString1962();
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	public override string GetToolDescription()
+	{
+		return ResourceStrings.LocalizedString1962();
+	}
+
+	/// <summary>
+	/// Opens the sprue settings panel only when the session takes this tool as active; if it
+	/// refuses, nothing is highlighted.
+	/// </summary>
+	protected override void OnChanged(EventArgs eventArgs)
+	{
+		base.OnChanged(eventArgs);
+		if (PrintSession.SetActiveTool(new ItemBatchAction(ResourceStrings.LocalizedString1962(), aqzz, HideSettingsPanel, mAllowSelfFinish: true, 0, false), false))
+		{
+			SetHighlighted(state: true);
+			SetActive(state: true);
+			Document document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313748856), createNew: true);
+			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, mInitialRun: true, PrintSession.GetAppSettings().SprueStarInternalSettings);
+			AppBootstrap.GetMainForm().lxj(panel, document, createNew: true);
+		}
+	}
+
+	/// <summary>
+	/// Called when the tool finishes, so the command no longer shows as active.
+	/// </summary>
+	public void HideSettingsPanel()
+	{
+		SetActive(state: false);
+	}
+}

@@ -1,0 +1,42 @@
+using Axtra3D.Bridge.SDK;
+using System;
+
+[MenuItem(CommandCategory.Supports, "The internal props can be used to support narrow area's between to sections of a part. They generate a single beam connecting part to part.", 0)]
+internal sealed partial class SupportBeamTool : DocumentBase {
+    public SupportBeamTool() : base(StringPool.GetString(313601995)) {
+        SetTag(StringPool.GetString(313725933));
+        SetDescription(StringPool.GetString(313709281));
+        SetModified(true);
+        DefaultHeight = 1038;
+        SetItemType(typeof(SupportFrameSketch));
+        SetCategory(ResourceStrings.GetText031());
+    }
+    [System.Runtime.CompilerServices.SpecialName] public override string GetToolName() => ResourceStrings.LocalizedString2712();
+    [System.Runtime.CompilerServices.SpecialName] public override string GetToolDescription() => ResourceStrings.LocalizedString2722();
+    /// <summary>
+    /// Runs on every change: builds a fresh batch action and only highlights and opens the settings
+    /// panel when the session accepts it as the active tool.
+    /// </summary>
+    protected override void OnChanged(EventArgs e) {
+        base.OnChanged(e);
+        ItemBatchAction action = new(ResourceStrings.LocalizedString2712(), ActivateTool, DeactivateTool, false, 2, true);
+        action.SetOnCommand(ApplySelection);
+        // Payload, selected segment and record inputs all resolve to the same owner, start and end
+        // triple, so beam creation stays in one place.
+        action.SetOnPayload(args => { CreateBeam(args.owner, args.startVector, args.endVector); });
+        action.SetOnEvent(ApplyRecord);
+        // If the session refuses the tool, the item stays unhighlighted and no panel is attached.
+        if (PrintSession.SetActiveTool(action, false)) {
+            SetHighlighted(true);
+            SetActive(true);
+            Document document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313748856), true);
+            // The panel edits the current support profile's internal-prop settings, so values
+            // picked here feed later beams.
+            var panel = new AttachedObjectPanel2(document, true, PrintSession.GetCurrentSupportProfile().SupportInternalPropSettings);
+            AppBootstrap.GetMainForm().lxj(panel, document, true);
+        }
+    }
+    private void ApplyRecord(ObjectRecord record) => CreateBeam(record.ants, record.antu, record.antv);
+    public void ApplySelection(PathSegment segment) => CreateBeam(segment.Source, segment.Start, segment.End);
+    public void DeactivateTool() => SetActive(false);
+}

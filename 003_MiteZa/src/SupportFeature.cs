@@ -1,0 +1,26 @@
+using MiteZa.io;
+
+[FileType(FTypes.FSupport)]
+internal sealed class SupportFeature : SceneObject, IPersistable
+{
+    /// <summary>
+    /// No own properties, so only the depth marker is written and read.
+    /// </summary>
+    public short PropertyCount
+    {
+        get
+        {
+            return 0;
+        }
+    }
+
+    public void SerializeProperties(DataWriter writer)
+    {
+        TypeRegistry.ApplyDepth(writer, this.PropertyCount);
+    }
+
+    public void DeserializeProperties(ISettingsReader reader)
+    {
+        TypeRegistry.LoadDepth(reader);
+    }
+}

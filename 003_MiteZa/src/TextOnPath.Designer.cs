@@ -1,0 +1,381 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SkiaSharp;
+
+internal sealed class SelectionTool2 : ComponentBase
+{
+    private Label2 titleLabel;
+
+    private GridLayout layout;
+
+    private TextBox2 textBox;
+
+    private NumericInput heightInput;
+
+    private NumericInput depthInput;
+
+    private NumericInput spacingInput;
+
+    private ISelectableList<ImageListItem> fontList;
+
+    private EnumSelector<MiteZa.fui.ToolsUI.ScaleSimple.TextShape> placementSelector;
+
+    private IPreviewItem mirrorCheck;
+
+    private IPreviewItem refreshCheck;
+
+    private IPreviewItem useNameCheck;
+
+    private IFileEntry placeEntry;
+
+    private StlModel model;
+    private List<string> fontNames = new List<string>();
+
+    public SelectionTool2(Document document)
+        : base(document, ToolbarCommands.qil)
+    {
+        Initialize();
+
+        MessageBus.GetInstance().Subscribe<SupportSegmentData>(new Action<SupportSegmentData>(OnSegmentPicked), GetInstanceId());
+        MessageBus.GetInstance().Subscribe<ElementHolder>(new Action<ElementHolder>(holder => {
+            if (model == null) {
+                model = holder.Owner.Owner;
+            }
+            __nb8dcbcb8c8c1afef1327b272();
+        }), GetInstanceId());
+        __nb8dcbcb8c8c1afef1327b272();
+    }
+
+    protected override void OnInitialized() {
+        base.OnInitialized();
+
+        textBox.__n7d0a683ad6a824dbb6d06294(TextChangedEvent);
+        spacingInput.__nf3fe9a5798972a7872503a0e(SpacingChangedEvent);
+        heightInput.__nf3fe9a5798972a7872503a0e(delegate(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); });
+        depthInput.__nf3fe9a5798972a7872503a0e(delegate(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); });
+        placementSelector.__n0391119c8a6d817ee17b11bd(PlacementChangedEvent);
+        fontList.AddFinished(FontChangedEvent);
+        mirrorCheck.AddSelectionChanged(MirrorChangedEvent);
+        useNameCheck.AddSelectionChanged(UseNameChangedEvent);
+        refreshCheck.AddSelectionChanged(delegate(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); });
+        placeEntry.AddNameChanged(PlaceEntryChangedEvent);
+    }
+
+    private void TextChangedEvent(object sender, EventArgs e) {
+        __nb8dcbcb8c8c1afef1327b272();
+    }
+
+    protected override void OnSecondaryChanged(object sender, EventArgs e) { PlaceText(false); }
+    private void PlaceEntryChangedEvent(object sender, EventArgs e) { PlaceText(true); }
+    private void PlaceText(bool autoPlace) {
+        if (!PrintSession.IsCustomToolActive()) return;
+
+        if (!autoPlace && AppBootstrap.GetMainForm().lwf.aige.pxz.Count != 2)
+            return;
+
+        if (textBox.__n1664f8e7f9cdd2306dbd39dc().Length == 0)
+            return;
+
+        if (model == null)
+            return;
+
+        TextShapeSettings settings = CreateSettings(autoPlace);
+        if (settings != null) {
+            settings.AutoPlace = autoPlace;
+            ToolbarCommands.qil.ajjg(settings);
+        }
+
+        AppBootstrap.GetMainForm().lwf.ailf();
+        __nb8dcbcb8c8c1afef1327b272();
+    }
+
+    private void OnSegmentPicked(SupportSegmentData data) {
+        if (model == null) {
+            model = data.model;
+        }
+        else if (model != data.model) {
+            model = data.model;
+            AppBootstrap.GetMainForm().lwf.ailf();
+        }
+
+        if (useNameCheck.__ne074c53568eaede92b955960() && textBox.__n1664f8e7f9cdd2306dbd39dc() != model.Name) {
+            textBox.__nb1373c6852ea7d915392f4ea(model.Name.Replace(StringPool.GetString(313769306), string.Empty));
+        }
+
+        List<PickablePanel> anchors = AppBootstrap.GetMainForm().lwf.aige.pxz;
+        CompositeNode node = new CompositeNode();
+        if (anchors.Count == 2) {
+            float firstDistance = (anchors[0].anchor - data.startPoint).avaf();
+            float secondDistance = (anchors[1].anchor - data.startPoint).avaf();
+            if (firstDistance > secondDistance)
+                node.Add(new ItemAddAction(anchors[1]));
+            else
+                node.Add(new ItemAddAction(anchors[0]));
+        }
+
+        node.Add(new ItemSelectionNotifier(new PickablePanel(model, data.startPoint, data.endPoint, null, null, 0.5f)));
+        PrintSession.ActiveDocument.agvm(node, false);
+        __nb8dcbcb8c8c1afef1327b272();
+    }
+
+    private TextShapeSettings CreateSettings(bool autoPlace) {
+        if (model == null) return null;
+        if (textBox.__n1664f8e7f9cdd2306dbd39dc().Length == 0) return null;
+        if (!autoPlace && AppBootstrap.GetMainForm().lwf.aige.pxz.Count != 2)
+            return null;
+
+        Vector32 firstPoint = Vector32.None2;
+        Vector32 secondPoint = Vector32.None2;
+
+        Vector32 firstNormal = Vector32.None2;
+        Vector32 secondNormal = Vector32.None2;
+        if (!autoPlace) {
+            PickablePanel first = AppBootstrap.GetMainForm().lwf.aige.pxz[0];
+            PickablePanel second = AppBootstrap.GetMainForm().lwf.aige.pxz[1];
+            firstPoint = first.anchor;
+            secondPoint = second.anchor;
+            firstNormal = first.alignment;
+            secondNormal = second.alignment;
+        }
+
+        return new TextShapeSettings {
+            PartId = model.Id,
+            Depth = depthInput.__ne074c53568eaede92b955960(),
+            FontFamily = fontNames[fontList.GetSelectedIndex()],
+            Height = heightInput.__ne074c53568eaede92b955960(),
+            Spacing = spacingInput.__ne074c53568eaede92b955960(),
+            Mirror = mirrorCheck.__ne074c53568eaede92b955960(),
+            Text = textBox.__n1664f8e7f9cdd2306dbd39dc(),
+            Point2 = firstPoint,
+            Normal1 = firstNormal,
+            Normal2 = secondNormal,
+            Point2Other = secondPoint,
+            Placement = placementSelector.__ncebfdcd29d29a9e2ace27a42(),
+            selectedObjects = { model }
+        };
+    }
+
+    protected override void __nb8dcbcb8c8c1afef1327b272()
+    {
+        if (!PrintSession.IsCustomToolActive()) return;
+        isLoaded = true;
+        AppBootstrap.GetMainForm().lwf.aili(true);
+        secondaryControl.__n8675f6d22d43604343e168a7(false);
+        TextShapeSettings settings = CreateSettings(false);
+        if (settings != null) {
+            FoldableMesh preview = ToolbarCommands.qil.ajji(settings);
+            AppBootstrap.GetMainForm().lwf.aikm(preview, null, SKColors.LightGray, 1f);
+
+            secondaryControl.__n8675f6d22d43604343e168a7(true);
+        }
+        placeEntry.__n8675f6d22d43604343e168a7(model != null);
+        isLoaded = false;
+
+        MessageBus.GetInstance().Publish(new ToggleOptions());
+    }
+
+    protected override void OnActiveChanged(bool active) {
+        base.OnActiveChanged(active);
+
+        titleLabel.__n8675f6d22d43604343e168a7(active);
+    }
+
+    public override void Dispose() {
+        base.Dispose();
+        AppBootstrap.GetMainForm().lwf.aili(true);
+        AppBootstrap.GetMainForm().lwf.ailf();
+        MessageBus.GetInstance().Publish(new ToggleOptions());
+    }
+
+    private void SpacingChangedEvent(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); }
+
+    private void PlacementChangedEvent(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); }
+
+    private void FontChangedEvent(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); }
+
+    private void MirrorChangedEvent(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); }
+
+    private void UseNameChangedEvent(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); }
+}
+
+internal sealed class PathTool : ComponentBase
+{
+    private StlModel model;
+
+    private Label2 titleLabel = AppBootstrap.ControlFactory.__n80a3855caf47d6c55e55fef3(ResourceStrings.ResourceString302(), null);
+    private GridLayout layout = AppBootstrap.ControlFactory.__n2d6df8083f91be2f9a9d2874(null);
+    private IPreviewItem previewCheck = AppBootstrap.ControlFactory.__n8271098fc9a1388f2d77ffeb(StringPool.GetString(313599219), ResourceStrings.ResourceString330(), true, String.Empty);
+    private TextBox2 nameBox = AppBootstrap.ControlFactory.__na322ace49fba005a7c218518(StringPool.GetString(313606192), String.Empty);
+    private HashSet<Guid> processedModels = new HashSet<Guid>();
+
+    public PathTool(Document document) : base(document, ToolbarCommands.qih) {
+        Initialize();
+
+        PrintSession.ajnh = true;
+        PrintSession.ajna = true;
+
+        nameBox.__nb1373c6852ea7d915392f4ea(String.Empty);
+
+        MessageBus.GetInstance().Subscribe<SupportSegmentData>(new Action<SupportSegmentData>(OnSegmentPicked), GetInstanceId());
+        MessageBus.GetInstance().Subscribe<CommitEvent>(new Action<CommitEvent>(OnCommit), GetInstanceId());
+
+        if (PrintSession.CountVisibleModels() == 1) {
+            SelectModel(PrintSession.GetVisibleModels().First<StlModel>());
+        }
+        else if (PrintSession.GetModelCountCategory() == 1) {
+            SelectModel(PrintSession.GetModelsForView().First<StlModel>());
+        }
+
+        __nb8dcbcb8c8c1afef1327b272();
+    }
+
+    protected override void OnInitialized() {
+    }
+
+    private void OnSegmentPicked(SupportSegmentData data) {
+        ToolbarCommands.qde.RaiseChanged(EventArgs.Empty);
+        ToolbarCommands.qdj.zco(new List<StlModel> { data.model });
+
+        SelectModel(data.model);
+        __nb8dcbcb8c8c1afef1327b272();
+    }
+
+    private void OnCommit(CommitEvent commit) {
+        SelectModel(PrintSession.GetVisibleModels().FirstOrDefault<StlModel>());
+        __nb8dcbcb8c8c1afef1327b272();
+    }
+
+    protected override void OnSecondaryChanged(object sender, EventArgs e)
+    {
+        SelectionHelper.ShowBusy();
+
+        if (model == null) {
+            SelectionHelper.HideBusy();
+            return;
+        }
+
+        ConnectedMesh mesh = (ConnectedMesh)model.GetChildren().First();
+        ConnectedMesh wall = BuildWall(mesh, true);
+
+        if (wall == null)
+        {
+            SelectionHelper.HideBusy();
+            return;
+        }
+
+        ConnectedMesh combined = ConnectedMesh.CombineMeshes(new List<FoldableMesh> { mesh, wall }, mesh.GetColor());
+
+        ItemBinding2 binding = new ItemBinding2(model, combined);
+        PrintSession.ActiveDocument.agvm(binding, false);
+
+        SelectionHelper.HideBusy();
+
+        processedModels.Clear();
+        model = null;
+        nameBox.__nb1373c6852ea7d915392f4ea(String.Empty);
+        ToolbarCommands.qde.RaiseChanged();
+
+        MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
+    }
+
+    protected override void __nb8dcbcb8c8c1afef1327b272() {
+
+        SelectionHelper.InvokeOnMain(() => {
+            isLoaded = true;
+
+            isLoaded = false;
+
+            MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
+        });
+
+    }
+
+    private void SelectModel(StlModel selected) {
+        AppBootstrap.GetMainForm().lwf.aili(false);
+
+        if (selected == null) return;
+
+        model = selected;
+        nameBox.__nb1373c6852ea7d915392f4ea(selected.Name);
+
+        SelectionHelper.ShowBusy();
+        ConnectedMesh mesh = (ConnectedMesh)selected.GetChildren().First();
+        if (processedModels.Add(selected.Id))
+            mesh.BuildBoundaryLoopsIndexed();
+        SelectionHelper.HideBusy();
+
+        ConnectedMesh preview = BuildWall(mesh, false);
+        if (preview != null) {
+            AppBootstrap.GetMainForm().lwf.aikm(preview, null, null, 0.5f);
+        }
+    }
+
+    private ConnectedMesh BuildWall(ConnectedMesh mesh, bool closeBottom) {
+        List<List<IndexPair>> loops = new List<List<IndexPair>>();
+
+        if (mesh.agnd != null) { loops.AddRange(mesh.agnd); }
+        if (mesh.agnc != null) { loops.AddRange(mesh.agnc); }
+
+        List<Triangle2> triangles = new List<Triangle2>();
+        List<List<Vector2>> outlines = new List<List<Vector2>>();
+
+        foreach (List<IndexPair> loop in loops) {
+            List<Vector2> outline = new List<Vector2>();
+
+            foreach (IndexPair pair in loop) {
+                Vector32 top1 = mesh.GetWorldVertexAt(pair.FirstIndex);
+                Vector32 top2 = mesh.GetWorldVertexAt(pair.SecondIndex);
+
+                Vector32 bottom1 = new Vector32(top1.dje_z5XAZZ6P4_ejd, top1.dje_zVHWSGFPQ_ejd, 0f);
+                Vector32 bottom2 = new Vector32(top2.dje_z5XAZZ6P4_ejd, top2.dje_zVHWSGFPQ_ejd, 0f);
+
+                triangles.Add(new Triangle2(top2, top1, bottom1));
+                triangles.Add(new Triangle2(bottom1, bottom2, top2));
+
+                if (closeBottom) outline.Add(bottom1.avbg());
+            }
+
+            if (outline.Count > 0) outlines.Add(outline);
+        }
+
+        if (closeBottom) {
+            List<Triangle2> faces = null;
+            try {
+                if (outlines.Count > 0) {
+                    faces = FaceBuilder.BuildLayerFaces(outlines, 0f, true, 5000f, null);
+                    triangles.AddRange(faces);
+                }
+            }
+            catch (Exception) {
+                AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.ResourceString222());
+            }
+        }
+
+        if (triangles.Count == 0) {
+            return null;
+        }
+
+        return new ConnectedMesh(
+                            SKColors.AliceBlue,
+                            triangles
+                            );
+    }
+
+    public override void Dispose() {
+        base.Dispose();
+
+        AppBootstrap.GetMainForm().lwf.aili(true);
+
+        PrintSession.ajnh = false;
+        PrintSession.ajna = false;
+
+        MessageBus.GetInstance().Publish(new ToggleOptions());
+    }
+
+    protected override void OnActiveChanged(bool active) {
+        base.OnActiveChanged(active);
+
+        titleLabel.__n8675f6d22d43604343e168a7(active);
+    }
+}

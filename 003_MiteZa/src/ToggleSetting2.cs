@@ -1,0 +1,104 @@
+/// <summary>
+/// On/off setting with display metadata. The default is stored but never applied to the current
+/// value here.
+/// </summary>
+internal sealed class ToggleSetting2
+{
+	private string typeName;
+
+	private bool current;
+
+	private bool defaultValue;
+
+	private string tooltipText;
+
+	private string displayName;
+
+	private bool isVisible;
+
+	private bool isEnabled;
+
+	public string type
+	{
+		get
+		{
+			return typeName;
+		}
+		set
+		{
+			typeName = value;
+		}
+	}
+
+	public bool currentvalue
+	{
+		get
+		{
+			return current;
+		}
+		set
+		{
+			current = value;
+		}
+	}
+
+	public bool defaultvalue
+	{
+		get
+		{
+			return defaultValue;
+		}
+		set
+		{
+			defaultValue = value;
+		}
+	}
+
+	public string tooltip
+	{
+		get
+		{
+			return tooltipText;
+		}
+		set
+		{
+			tooltipText = value;
+		}
+	}
+
+	public string showname
+	{
+		get
+		{
+			return displayName;
+		}
+		set
+		{
+			displayName = value;
+		}
+	}
+
+	public bool visible
+	{
+		get
+		{
+			return isVisible;
+		}
+		set
+		{
+			isVisible = value;
+		}
+	}
+
+	public bool enable
+	{
+		get
+		{
+			return isEnabled;
+		}
+		set
+		{
+			isEnabled = value;
+		}
+	}
+}

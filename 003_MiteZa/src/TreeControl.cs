@@ -1,0 +1,29 @@
+using System;
+using System.Collections.ObjectModel;
+using FTreeListObjects;
+
+/// <summary>
+/// Tree view of FTreeItem nodes with selection, double-click and reorder operations.
+/// </summary>
+public interface TreeControl : INamedObject
+{
+    ObservableCollection<FTreeItem> get_Items();
+    void set_Items(ObservableCollection<FTreeItem> value);
+    FTreeItem get_SelectedItem();
+    void set_SelectedItem(FTreeItem value);
+    void add_SelectionChanged(EventHandler eventHandler);
+    void remove_SelectionChanged(EventHandler eventHandler);
+    void add_DoubleClicked(EventHandler eventHandler);
+    void remove_DoubleClicked(EventHandler eventHandler);
+    void UpdateItem(FTreeItem control);
+    /// <summary>
+    /// Adds the item under the given parent node.
+    /// </summary>
+    void AddItem(FTreeItem control, FTreeItem parent);
+    void RemoveItem(FTreeItem control);
+    /// <summary>
+    /// Moves an item up or down among the items in the tree.
+    /// </summary>
+    void MoveItemUp(FTreeItem control);
+    void MoveItemDown(FTreeItem control);
+}

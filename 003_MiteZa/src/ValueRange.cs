@@ -1,0 +1,33 @@
+/// <summary>
+/// Ray with a normalized direction and a precomputed reciprocal for each axis.
+/// </summary>
+public struct ValueRange {
+    public Vector32 origin;
+    public Vector32 step;
+    public Vector32 inverseStep;
+
+    public ValueRange(Vector32 aStart, Vector32 aDirection) {
+        this.origin = aStart;
+        this.step = aDirection.avah();
+
+        // A zero direction component gives an infinite reciprocal, which float division allows
+        // without throwing.
+        this.inverseStep = new Vector32(
+            1.0f / this.step.dje_z5XAZZ6P4_ejd,
+            1.0f / this.step.dje_zVHWSGFPQ_ejd,
+            1.0f / this.step.dje_zHB4QJAM3_ejd);
+    }
+
+    /// <summary>
+    /// Since step is normalized, t is the distance from origin along the ray.
+    /// </summary>
+    public Vector32 Evaluate(float t) {
+        return this.origin + t * this.step;
+    }
+
+    public void Evaluate(float t, out Vector32 aOut) {
+        aOut.dje_z5XAZZ6P4_ejd = this.origin.dje_z5XAZZ6P4_ejd + t * this.step.dje_z5XAZZ6P4_ejd;
+        aOut.dje_zVHWSGFPQ_ejd = this.origin.dje_zVHWSGFPQ_ejd + t * this.step.dje_zVHWSGFPQ_ejd;
+        aOut.dje_zHB4QJAM3_ejd = this.origin.dje_zHB4QJAM3_ejd + t * this.step.dje_zHB4QJAM3_ejd;
+    }
+}

@@ -1,0 +1,380 @@
+using System;
+using System.Collections.Generic;
+using MiteZa.fsettings;
+
+/// <summary>
+/// Panel for loading a grayscale calibration filter and previewing it as strips, a filtered image
+/// and a lookup chart.
+/// </summary>
+internal sealed class MachineSetupPanel : ControlPanelBase
+{
+	private Machine machine;
+
+	private GrayscaleCalibration calibration;
+
+	private GridLayout mainGrid;
+
+	private Label2 fileGroup;
+
+	private GridLayout fileGrid;
+
+	private ExportSink fileNameField;
+
+	private Label2 filterGroup;
+
+	private GridLayout filterGrid;
+
+	private TextBox2 filterTextBox;
+
+	private IFileEntry fileEntry;
+
+	private GridLayout previewGrid;
+
+	private Label2 previewGroup;
+
+	private ImageView stripsView;
+
+	private ImageView filteredView;
+
+	private GridLayout imageGrid;
+
+	private ChartRenderer lookupChart;
+
+	private ImageView chartView;
+
+	private bool loaded;
+
+	private void BuildLayout()
+	{
+		InitializeCharts(true);
+		fileGrid.AddColumns(new float[2] { 80f, 20f });
+		// Each call adds one grid row whose cells follow the column widths declared just before
+		// it.
+		fileGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { fileNameField });
+		fileGroup.AddChild(fileGrid);
+		filterGrid.AddColumns(new float[2] { 80f, 20f });
+		filterTextBox.__n920523786c772c986b54073e(true);
+		filterTextBox.__n43b41cd3a9902b1bb3877171(150);
+		filterGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { filterTextBox });
+		// The empty first cell places the file entry under the text box's row.
+		filterGrid.__n0df8ebce75f2e9fae65329bb(new object[2] { string.Empty, fileEntry });
+		filterGroup.AddChild(filterGrid);
+		imageGrid.AddColumns(new float[1] { 100f });
+		imageGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { ResourceStrings.LocalizedString223() });
+		imageGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { stripsView });
+		imageGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { ResourceStrings.ResourceString313697813() });
+		imageGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { filteredView });
+		imageGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { string.Empty });
+		// Images take the left half and the chart the right half.
+		previewGrid.AddColumns(new float[2] { 50f, 50f });
+		previewGrid.__n0df8ebce75f2e9fae65329bb(new object[2] { imageGrid, chartView });
+		previewGroup.AddChild(previewGrid);
+		mainGrid.AddColumns(new float[1] { 100f });
+		mainGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { fileGroup });
+		mainGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { filterGroup });
+		mainGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { previewGroup });
+		((Document)baseControl).AddItems(new INamedObject[2] { mainGrid, chart });
+	}
+
+	private void OnFilterChanged(object sender, EventArgs e)
+	{
+		ApplyFilter();
+	}
+
+	private void OnSourceChanged(object sender, EventArgs e)
+	{
+		ApplyFilter();
+	}
+
+	private void OnLayoutChanged(object sender, EventArgs e)
+	{
+		ApplyFilter();
+	}
+
+	/// <summary>
+	/// All change events lead here. Previews are redrawn only when the filter text parses;
+	/// otherwise the failure is logged and the old images stay.
+	/// </summary>
+	private void ApplyFilter()
+	{
+		if (calibration.TryParseFilter(filterTextBox.__n1664f8e7f9cdd2306dbd39dc()))
+		{
+			calibration.filterActive = true;
+			stripsView.__n1ad43d016742898ccf18805c(calibration.RenderGrayscaleStrips(stripsView.__nc1fa23d0efdeba8126162261(), stripsView.__nf6b3e40196ee1711ec7d5fc8()));
+			filteredView.__n1ad43d016742898ccf18805c(calibration.CreateFilteredBitmap(filteredView.__nc1fa23d0efdeba8126162261(), filteredView.__nf6b3e40196ee1711ec7d5fc8()));
+			// The chart plots all 256 lookup entries, one per gray input level from 0 to 255.
+			for (int i = 0; i < 256; i++)
+			{
+				lookupChart.YValues[i] = calibration.filterTable[i];
+			}
+			chartView.__n1ad43d016742898ccf18805c(lookupChart.RenderChart(chartView.__nc1fa23d0efdeba8126162261(), chartView.__nf6b3e40196ee1711ec7d5fc8()));
+			// Set only after a successful parse. A later failure does not clear it.
+			SetLoaded(true);
+		}
+		else
+		{
+			AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.ResourceString069() + StringPool.GetString(313760837) + ResourceStrings.LocalizedString241());
+		}
+	}
+
+	protected override void OnSecondaryChanged(object sender, EventArgs e)
+	{
+	}
+
+	protected override void OnPrimaryChanged(object sender, EventArgs e)
+	{
+		ApplyFilter();
+	}
+
+	public bool IsLoaded()
+	{
+		return loaded;
+	}
+
+	public void SetLoaded(bool flag)
+	{
+		loaded = flag;
+	}
+
+	public string FileName()
+	{
+		return fileNameField.__nb7481454037ae848560625cd();
+	}
+
+	public string FilePath()
+	{
+		return filterTextBox.__n1664f8e7f9cdd2306dbd39dc();
+	}
+
+	private sealed class PickerContext
+	{
+		public MachineSetupPanel owner;
+
+		public List<Type> types;
+
+		internal void ShowPicker(object sender, EventArgs e)
+		{
+			// Choosing a file replaces the filter text with that file's exported lookup table and
+			// reapplies it, so the text box reflects the file contents.
+			PartTreeDialog dialog = new PartTreeDialog(AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313635669), true), ResourceStrings.ResourceText255() + StringPool.GetString(313760837) + ResourceStrings.LocalizedString032(), owner.fileNameField.__nb7481454037ae848560625cd(), types, null);
+			dialog.__n052786cc4e11f40ad12774f3();
+			// Checks a static flag on the dialog type, not a result from this instance.
+			if (PartTreeDialog.IsOpen)
+			{
+				owner.fileNameField.__ne23b2d2ded34498bd562af31(dialog.GetOutputPath());
+				owner.filterTextBox.__nb1373c6852ea7d915392f4ea(owner.calibration.ExportLookupTable(owner.fileNameField.__nb7481454037ae848560625cd()));
+				owner.ApplyFilter();
+			}
+		}
+	}
+}
+
+/// <summary>
+/// Plain holder of one setting's type, current and default values, tooltip, display name,
+/// visibility and enabled state.
+/// </summary>
+internal sealed class SettingDefinition
+{
+	private string typeName;
+
+	private string currentValue;
+
+	private string defaultValue;
+
+	private string toolTip;
+
+	private string showName;
+
+	private bool isVisible;
+
+	private bool isEnabled;
+
+	public string Type
+	{
+		get
+		{
+			return typeName;
+		}
+		set
+		{
+			typeName = value;
+		}
+	}
+
+	public string currentvalue
+	{
+		get
+		{
+			return currentValue;
+		}
+		set
+		{
+			currentValue = value;
+		}
+	}
+
+	public string defaultvalue
+	{
+		get
+		{
+			return defaultValue;
+		}
+		set
+		{
+			defaultValue = value;
+		}
+	}
+
+	public string tooltip
+	{
+		get
+		{
+			return toolTip;
+		}
+		set
+		{
+			toolTip = value;
+		}
+	}
+
+	public string showname
+	{
+		get
+		{
+			return showName;
+		}
+		set
+		{
+			showName = value;
+		}
+	}
+
+	public bool visible
+	{
+		get
+		{
+			return isVisible;
+		}
+		set
+		{
+			isVisible = value;
+		}
+	}
+
+	public bool enable
+	{
+		get
+		{
+			return isEnabled;
+		}
+		set
+		{
+			isEnabled = value;
+		}
+	}
+}
+
+/// <summary>
+/// Has the same fields as SettingDefinition but is a separate type, so the two are not
+/// interchangeable.
+/// </summary>
+internal sealed class SettingRecord
+{
+	private string typeName;
+
+	private string currentValue;
+
+	private string defaultValue;
+
+	private string toolTip;
+
+	private string showName;
+
+	private bool isVisible;
+
+	private bool isEnabled;
+
+	public string Type
+	{
+		get
+		{
+			return typeName;
+		}
+		set
+		{
+			typeName = value;
+		}
+	}
+
+	public string currentvalue
+	{
+		get
+		{
+			return currentValue;
+		}
+		set
+		{
+			currentValue = value;
+		}
+	}
+
+	public string defaultvalue
+	{
+		get
+		{
+			return defaultValue;
+		}
+		set
+		{
+			defaultValue = value;
+		}
+	}
+
+	public string tooltip
+	{
+		get
+		{
+			return toolTip;
+		}
+		set
+		{
+			toolTip = value;
+		}
+	}
+
+	public string showname
+	{
+		get
+		{
+			return showName;
+		}
+		set
+		{
+			showName = value;
+		}
+	}
+
+	public bool visible
+	{
+		get
+		{
+			return isVisible;
+		}
+		set
+		{
+			isVisible = value;
+		}
+	}
+
+	public bool enable
+	{
+		get
+		{
+			return isEnabled;
+		}
+		set
+		{
+			isEnabled = value;
+		}
+	}
+}
