@@ -63,7 +63,7 @@ internal sealed class DeployCommand : DocumentBase
     /// <summary>
     /// Arguments are parsed into filters; invalid input returns InvalidArguments before any lookup.
     /// </summary>
-    public override CommandResult Deploy(params string[] args)
+    public override CommandResult Execute(params string[] args)
     {
         var command = new MachineIdentity();
         if (!command.ValidateFilters(args))

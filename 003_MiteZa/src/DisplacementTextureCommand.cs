@@ -83,7 +83,7 @@ internal sealed class DisplacementTextureCommand
   /// Arguments that fail the filter check return InvalidArguments. Otherwise the typed overload
   /// runs with null progress and completion callbacks.
   /// </summary>
-  public override CommandResult ExecuteCommand(params string[] a)
+  public override CommandResult Execute(params string[] a)
   {
     DisplacementSettings invokerArgs = new DisplacementSettings();
     return !invokerArgs.ValidateFilters(a) ? CommandResult.InvalidArguments : ExecuteCommand((ProgressCallback) null, (CompletionCallback) null, invokerArgs);

@@ -69,7 +69,7 @@ internal sealed class ExportConfigurationCommand : DocumentBase
 	/// Command-line entry point; arguments that fail ValidateFilters give InvalidArguments before
 	/// anything is written.
 	/// </summary>
-	public override CommandResult ExportToFile(params string[] args)
+	public override CommandResult Execute(params string[] args)
 	{
 		var setting = new LicensePathSetting();
 		if (!setting.ValidateFilters(args))

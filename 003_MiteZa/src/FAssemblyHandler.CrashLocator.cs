@@ -64,7 +64,7 @@ internal sealed class SliceToMeshCommand : DocumentBase
         return CommandResult.BackgroundWorkStarted;
     }
 
-    public override CommandResult Run(params string[] parameters)
+    public override CommandResult Execute(params string[] parameters)
     {
         var settings = new ReductionSettings();
         if (!settings.ValidateFilters(parameters))

@@ -438,7 +438,7 @@ internal sealed class MachineExportCommand : DocumentBase
             StringPool.GetString(313757252)));
         return CommandResult.Success;
     }
-    public override CommandResult Run(params string[] args)
+    public override CommandResult Execute(params string[] args)
     {
         MachineFilter filter = new MachineFilter();
         filter.Command = new MachineIdentity2();

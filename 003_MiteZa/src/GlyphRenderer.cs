@@ -17,6 +17,16 @@ internal class GlyphRenderer
     protected float OutlineWidth = 0.5f;
 
     /// <summary>
+    /// Side length for glyphs that declare no (int size) constructor; IconCache sets it just before
+    /// creating one.
+    /// </summary>
+    [ThreadStatic] internal static int NextSize;
+
+    protected GlyphRenderer() : this(NextSize > 0 ? NextSize : IconCache.GetIconSize(), null)
+    {
+    }
+
+    /// <summary>
     /// The canvas only lives inside the using block below, so every Draw helper must be called from
     /// Initialize; after construction only Bitmap stays usable.
     /// </summary>

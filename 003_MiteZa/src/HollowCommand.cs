@@ -53,7 +53,7 @@ internal sealed class HollowCommand : DocumentBase
 		return CommandResult.BackgroundWorkStarted;
 	}
 
-	public override CommandResult RunHollow(params string[] args)
+	public override CommandResult Execute(params string[] args)
 	{
 		HollowingSettings settings = new HollowingSettings();
 		if (!settings.ValidateFilters(args))

@@ -9,7 +9,7 @@ using System.Linq;
 internal sealed class IconCache
 {
     public static Dictionary<Type, List<SKBitmap>> BitmapCache = new Dictionary<Type, List<SKBitmap>>();
-    public static SKBitmap GetIcon(Type type, int? requestedSize)
+    public static SKBitmap GetIcon(Type type, int? requestedSize = null)
     {
         if (type == null)
         {
@@ -24,7 +24,7 @@ internal sealed class IconCache
         }
         if (AppBootstrap.GetMainForm() != null)
         {
-            double scale = AppBootstrap.GetMainForm().lyi();
+            double scale = AppBootstrap.GetMainForm().GetHostScale();
             if (scale != 1.0)
             {
                 size = (int)(size * scale);
@@ -46,9 +46,10 @@ internal sealed class IconCache
         {
             return cached;
         }
-        // The type needs a constructor taking one int, or Activator throws. A type that is not a
+        // A type without a constructor taking one int gets the size through NextSize. A type that is not a
         // GlyphRenderer returns null, and nothing is cached.
-        GlyphRenderer renderer = Activator.CreateInstance(type, size) as GlyphRenderer;
+        GlyphRenderer.NextSize = size;
+        GlyphRenderer renderer = (type.GetConstructor(new[] { typeof(int) }) != null ? Activator.CreateInstance(type, size) : Activator.CreateInstance(type)) as GlyphRenderer;
         if (renderer == null)
         {
             return null;

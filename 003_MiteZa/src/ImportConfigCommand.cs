@@ -85,7 +85,7 @@ internal sealed class ImportConfigCommand : DocumentBase
     }
   }
 
-  public override CommandResult ImportConfiguration(params string[] args)
+  public override CommandResult Execute(params string[] args)
   {
     OutputPathSettings settings = new OutputPathSettings();
     // Arguments that fail validation return InvalidArguments without loading anything.

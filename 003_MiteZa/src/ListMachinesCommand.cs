@@ -31,7 +31,7 @@ internal sealed class ListMachinesCommand : DocumentBase
     /// version list is loaded and that machine is outdated. Always returns Success, even with no
     /// machines.
     /// </summary>
-    public override CommandResult __nc885941863de6cebb31da6e7(params string[] args)
+    public override CommandResult Execute(params string[] args)
     {
         foreach (MiteZa.fsettings.Machine machine in PrintSession.GetAppSettings().Machines2)
         {

@@ -49,7 +49,7 @@ internal sealed class NanoDlpSelectProfileCommand : DocumentBase
         return CommandResult.Success;
     }
 
-    public override CommandResult Select(params string[] args)
+    public override CommandResult Execute(params string[] args)
     {
         PrintProfileSettings settings = new PrintProfileSettings();
         // Arguments that fail to parse return InvalidArguments before any profile lookup.

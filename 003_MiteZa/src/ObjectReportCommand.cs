@@ -53,7 +53,7 @@ internal sealed class ObjectReportCommand : DocumentBase
 	}
 
 	/// <inheritdoc/>
-	public override CommandResult ExecuteWithArguments(params string[] args)
+	public override CommandResult Execute(params string[] args)
 	{
 		var a = new PartOnlyOption();
 		// Arguments that fail filter validation stop the command before any output.

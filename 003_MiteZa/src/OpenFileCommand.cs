@@ -143,7 +143,7 @@ internal sealed class OpenFileCommand : DocumentBase
         return CommandResult.BackgroundWorkStarted;
     }
 
-    public override CommandResult Run(params string[] args)
+    public override CommandResult Execute(params string[] args)
     {
         var parameters = new AppPathSetting();
 

@@ -75,7 +75,7 @@ using System.Runtime.CompilerServices;
         /// Parses command-line style arguments into options; unparsable input returns
         /// InvalidArguments without starting anything.
         /// </summary>
-        public override CommandResult StartOrientation(params string[] args)
+        public override CommandResult Execute(params string[] args)
         {
             var e = new OrientOptions();
             var decoded = e.TryParse(args);

@@ -56,7 +56,7 @@ internal sealed class ActivateSupportProfileCommand : DocumentBase
         return CommandResult.Error;
     }
 
-    public override CommandResult ActivateProfile(params string[] args)
+    public override CommandResult Execute(params string[] args)
     {
         SupportProfileSettings settings = new SupportProfileSettings();
         if (!settings.ValidateFilters(args))
@@ -141,7 +141,7 @@ internal sealed class LoadMachineCommand : DocumentBase
         return CommandResult.Success;
     }
 
-    public override CommandResult LoadMachine(params string[] args)
+    public override CommandResult Execute(params string[] args)
     {
         TypeIdHolder request = new TypeIdHolder();
         if (!request.ValidateFilters(args))

@@ -300,7 +300,7 @@ internal sealed class PartReportCommand : DocumentBase
         base.OnChanged(e);
     }
 
-    public override CommandResult __nc885941863de6cebb31da6e7(params string[] obj)
+    public override CommandResult Execute(params string[] obj)
     {
         // Every model in the session is reported, not only the selected ones.
         foreach (StlModel sEntity in PrintSession.Models)

@@ -43,7 +43,7 @@ internal sealed class RedoCommand : DocumentBase
         PrintSession.ActiveDocument.agvp();
     }
 
-    public override CommandResult __nc885941863de6cebb31da6e7(params string[] a)
+    public override CommandResult Execute(params string[] a)
     {
         PrintSession.ActiveDocument.agvp();
         return CommandResult.Success;

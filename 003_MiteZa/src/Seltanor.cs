@@ -325,7 +325,7 @@ internal sealed class SliceCommand : DocumentBase
         return CommandResult.BackgroundWorkStarted;
     }
 
-    public override CommandResult StartSlicing(params string[] a)
+    public override CommandResult Execute(params string[] a)
     {
         PathSettings pathSettings = new PathSettings();
         // Invalid filter arguments stop the command before any slicing job is created.

@@ -88,7 +88,7 @@ internal sealed class SetCommand : DocumentBase {
 		return CommandResult.Success;
 	}
 
-	public override CommandResult ApplySetting(params string[] args) {
+	public override CommandResult Execute(params string[] args) {
 		SettingEntry2 setting = new SettingEntry2();
 		// Arguments are checked before any setting is touched; failure returns InvalidArguments,
 		// not Error.

@@ -75,7 +75,7 @@ internal sealed class SupportCommand : DocumentBase
 	/// Argument path runs without a progress callback or export context. Arguments that fail
 	/// ValidateFilters stop before any profile change.
 	/// </summary>
-	public override CommandResult Run(params string[] args)
+	public override CommandResult Execute(params string[] args)
 	{
 		SupportProfileSetting settings = new SupportProfileSetting();
 		if (!settings.ValidateFilters(args))

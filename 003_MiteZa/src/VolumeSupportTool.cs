@@ -67,7 +67,7 @@ internal sealed class VolumeSupportTool : DocumentBase
         PrintSession.GetActiveOverlay().SetActive(false);
         return CommandResult.BackgroundWorkStarted;
     }
-    public override CommandResult Generate(params string[] arguments)
+    public override CommandResult Execute(params string[] arguments)
     {
         VolumeSupportSettings aprofilelite = new VolumeSupportSettings();
         if (aprofilelite.ValidateFilters(arguments) == false)

@@ -111,7 +111,7 @@ sealed class ExitCommand : DocumentBase
     /// <summary>
     /// Exits at once, with no prompt and no saving.
     /// </summary>
-    public override CommandResult DoCommand(params string[] a)
+    public override CommandResult Execute(params string[] a)
     {
         AppBootstrap.CloseAppResources();
         AppBootstrap.ExitApp();

@@ -438,7 +438,7 @@ internal sealed class NestingPlugin : DocumentBase
     /// Headless entry: arguments only filter a fresh settings object. The work starts with no
     /// progress or context callbacks and an inactive overlay.
     /// </summary>
-    public override CommandResult StartNesting(params string[] args)
+    public override CommandResult Execute(params string[] args)
     {
         var settings = new NestingSettings();
         if (!settings.ValidateFilters(args))

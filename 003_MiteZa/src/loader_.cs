@@ -146,7 +146,7 @@ internal sealed class PixelAlignCommand : DocumentBase
 		return CommandResult.Success;
 	}
 
-	public override CommandResult ApplyAlignment(params string[] darfyguyadfhuiafdauia)
+	public override CommandResult Execute(params string[] darfyguyadfhuiafdauia)
 	{
 		var fk = new OrientationSettings2();
 		// On a parse failure nothing is moved.
