@@ -471,7 +471,7 @@ internal sealed class MoveToHeightCommand : ObjectAdjustAction
     }
 }
 
-internal sealed class ArrowIcon3 : GlyphRenderer
+internal sealed class IntersectingFacesIcon : GlyphRenderer
 {
     protected override void Initialize()
     {

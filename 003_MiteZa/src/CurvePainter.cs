@@ -1,6 +1,6 @@
 using SkiaSharp;
 
-internal sealed class CurvePainter : GlyphRenderer
+internal sealed class CurveSampleView : GlyphRenderer
 {
     protected override void Initialize()
     {

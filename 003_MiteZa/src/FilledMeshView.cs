@@ -14,21 +14,21 @@ internal sealed class FilledMeshView : SettingsPageBase
         SetKey(MiteZa.fservices.KeyService.FKey.F7);
     }
 
-    public override string GetDisplayName()
+    public override string GetToolName()
     {
         return ResourceStrings.ResourceString329();
     }
 
-    public override string GetDescription()
+    public override string GetToolDescription()
     {
         return ResourceStrings.ResourceString329();
     }
 
-    protected override void OnShown(EventArgs e)
+    protected override void OnChanged(EventArgs e)
     {
         // Feature flags are reset before the filled mode is set and the view activated. The toggle
         // options are published last.
-        base.OnShown(e);
+        base.OnChanged(e);
         ResetFeatureFlags();
         PrintSession.SliceMode = RenderPass.Filled;
         SetActive(true);

@@ -1,6 +1,6 @@
 using SkiaSharp;
 
-internal sealed class LayerInspectIcon : GlyphRenderer
+internal sealed class JobPropertiesPanel : GlyphRenderer
 {
 	protected override void Initialize()
 	{

@@ -3,7 +3,7 @@ using SkiaSharp;
 /// <summary>
 /// Icon drawn in unit coordinates: two posts, a dot, and a red quarter arc from 0 to 90 degrees.
 /// </summary>
-internal sealed class OffsetArcFigure : GlyphRenderer
+internal sealed class UnsupportedIcon : GlyphRenderer
 {
     protected override void Initialize()
     {

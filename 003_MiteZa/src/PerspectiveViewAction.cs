@@ -7,29 +7,29 @@ internal sealed class PerspectiveViewAction : ToolWindowBase
     public PerspectiveViewAction()
         : base(StringPool.GetString(313774366))
     {
-        fnh(StringPool.GetString(313727708));
-        fnj(StringPool.GetString(313727708));
-        fnl(typeof(SupportDefaults));
-        __ncf5f757aa77a1849ea7523cd(MiteZa.fservices.KeyService.FKey.Escape | MiteZa.fservices.KeyService.FKey.F1 | MiteZa.fservices.KeyService.FKey.F3 | MiteZa.fservices.KeyService.FKey.F7 | MiteZa.fservices.KeyService.FKey.A | MiteZa.fservices.KeyService.FKey.Control);
-        this.__n9fdc98d029d0948a05584afb(true);
+        SetTag(StringPool.GetString(313727708));
+        SetDescription(StringPool.GetString(313727708));
+        SetItemType(typeof(SupportDefaults));
+        SetKey(MiteZa.fservices.KeyService.FKey.Escape | MiteZa.fservices.KeyService.FKey.F1 | MiteZa.fservices.KeyService.FKey.F3 | MiteZa.fservices.KeyService.FKey.F7 | MiteZa.fservices.KeyService.FKey.A | MiteZa.fservices.KeyService.FKey.Control);
+        this.SetFrozen(true);
     }
 
-    public override string DisplayName()
+    public override string GetToolName()
     {
         return ResourceStrings.ResourceString313727708();
     }
 
-    public override string Tooltip()
+    public override string GetToolDescription()
     {
         return ResourceStrings.ResourceString313727708();
     }
 
-    protected override void OnViewLoaded(System.EventArgs e)
+    protected override void OnChanged(System.EventArgs e)
     {
-        base.OnViewLoaded(e);
+        base.OnChanged(e);
 
         this.DisableToolbarItems();
-        this.__na5b7818888c379d709fce257(true);
+        this.SetActive(true);
         // Passing default for both values keeps the printer-sized defaults.
         this.ResetCamera(default, default);
     }

@@ -7,7 +7,7 @@ using MiteZa.fsettings;
 
 internal static class ToolbarCommands
 {
-    public static cky NewFile = new cky();
+    public static NewDocumentCommand NewFile = new NewDocumentCommand();
 
     public static OpenFileCommand OpenFile = new OpenFileCommand();
 
@@ -75,7 +75,7 @@ internal static class ToolbarCommands
 
     public static ToolActivationCommand ToolActivation = new ToolActivationCommand();
 
-    public static bry DefaultView = new bry();
+    public static PerspectiveViewAction DefaultView = new PerspectiveViewAction();
     public static IsometricViewCommand IsometricView = new IsometricViewCommand();
     public static SwitchLeftViewCommand LeftView = new SwitchLeftViewCommand();
     public static SwitchViewCommand SwitchView = new SwitchViewCommand();
@@ -87,7 +87,7 @@ internal static class ToolbarCommands
 
     public static WireframeViewMode WireframeView = new WireframeViewMode();
 
-    public static alb AlternateViewMode = new alb();
+    public static FilledMeshView AlternateViewMode = new FilledMeshView();
 
     public static TransparentViewCommand TransparentView = new TransparentViewCommand();
     public static SupportViewCommand SupportView = new SupportViewCommand();
@@ -125,7 +125,7 @@ internal static class ToolbarCommands
     public static MoveToHeightTool MoveToHeight = new MoveToHeightTool();
 
     public static MoveToHeightAction MoveToHeightStep = new MoveToHeightAction();
-    public static bow HeightAdjust = new bow();
+    public static MoveToHeightCommand HeightAdjust = new MoveToHeightCommand();
 
     public static FloorAssignmentTool FloorAssignment = new FloorAssignmentTool();
     public static FloorTool Floor = new FloorTool();
@@ -189,7 +189,7 @@ internal static class ToolbarCommands
 
     public static EyewearModule Eyewear = new EyewearModule();
 
-    public static abi SupportMarker = new abi();
+    public static SupportRegionTool SupportMarker = new SupportRegionTool();
     public static axc SupportGroup = new axc();
 
     public static LateralSupportCommand LateralSupport = new LateralSupportCommand();
@@ -212,7 +212,7 @@ internal static class ToolbarCommands
     public static GenericDeviceConnectorCommand GenericDeviceConnector = new GenericDeviceConnectorCommand();
     public static PrintChecksCommand PrintChecks = new PrintChecksCommand();
 
-    public static cdy HelpContents = new cdy();
+    public static HelpDocument HelpContents = new HelpDocument();
 
     public static HelpCommand3 Help3 = new HelpCommand3();
 
@@ -238,7 +238,7 @@ internal static class ToolbarCommands
 
     public static SprueStarSettingsCommand SprueStarSettings = new SprueStarSettingsCommand();
 
-    public static cef SprueConnection = new cef();
+    public static SprueRingTool SprueConnection = new SprueRingTool();
 
     public static CurveCommand Curve = new CurveCommand();
 
@@ -286,7 +286,7 @@ internal static class ToolbarCommands
 
     public static DisplacementTextureCommand DisplacementTexture = new DisplacementTextureCommand();
 
-    public static bov JobOverview = new bov();
+    public static ImportSliceCommand JobOverview = new ImportSliceCommand();
 
     public static ayg JobSummary = new ayg();
 
