@@ -248,7 +248,7 @@ internal static class ToolbarCommands
 
     public static SplitDisjointTool SplitDisjoint = new SplitDisjointTool();
 
-    public static bog MeshCombine = new bog();
+    public static MeshCombineCommand MeshCombine = new MeshCombineCommand();
 
     public static ConnectSupportsTool ConnectSupports = new ConnectSupportsTool();
 
