@@ -7,6 +7,9 @@ using MiteZa.objects;
 
 internal sealed class LocalizedKeyAttribute : System.Attribute
 {
+    public LocalizedKeyAttribute()
+    {
+    }
     public LocalizedKeyAttribute(string key)
     {
         Key = key;
@@ -19,7 +22,7 @@ internal sealed class LocalizedKeyAttribute : System.Attribute
     }
     public string Key { get; set; }
 }
-internal sealed class SettingEntry
+public sealed class SettingEntry
 {
     public string Kind { get; set; }
     public int currentvalue { get; set; }

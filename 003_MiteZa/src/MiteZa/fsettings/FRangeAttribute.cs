@@ -15,7 +15,7 @@ namespace MiteZa.fsettings {
         public string Letter { get; set; }
         public bool ControlVisible { get; set; }
         public string Category { get; set; }
-        private FRangeAttribute() {
+        public FRangeAttribute() {
 
         }
 

@@ -22,7 +22,7 @@ namespace MiteZa.fsettings
         private string VariablesUnit;
         private bool VariablesHidden;
         // Zugriffsfunktionen mit Properties  ***************************************************
-        public Guid Id
+        public Guid VId
         {
             get { return VariablesId; }
             set { VariablesId = value; }
@@ -90,7 +90,7 @@ namespace MiteZa.fsettings
         /// <summary>
         /// Maps the stored int onto CustomValueKind for callers that branch on the kind.
         /// </summary>
-        public CustomValueKind GetValueKind()
+        public CustomValueKind atbb()
         {
             // The cast is not checked: an int with no matching CustomValueKind member still yields
             // a value, which then matches no named case.
@@ -108,13 +108,13 @@ namespace MiteZa.fsettings
             classMachineCustomValues.VMachineId = machineId;
             // A fresh Id keeps the clone distinct from its source; name, range, step, decimals and
             // default carry over unchanged.
-            classMachineCustomValues.Id = Guid.NewGuid();
+            classMachineCustomValues.VId = Guid.NewGuid();
             return classMachineCustomValues;
         }
         /// <summary>
         /// Returns false with result 0 when VDefaultValue is null, empty or not a number.
         /// </summary>
-        public bool TryGetDefaultFloat(out float result)
+        public bool GetFloatValue(out float result)
         {
             // Invariant culture makes "2.5" parse on every system locale; "2,5" fails, since
             // NumberStyles.Float allows no group separator.

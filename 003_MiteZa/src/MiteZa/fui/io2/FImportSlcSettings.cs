@@ -1,7 +1,6 @@
 using System;
-using MiteZa.fsettings.v2;
 
-namespace MiteZa.fui.io2;
+namespace MiteZa.fsettings;
 
 /// <summary>
 /// Needs its own [Serializable] because SerializableAttribute is not inherited from FSubSettings.

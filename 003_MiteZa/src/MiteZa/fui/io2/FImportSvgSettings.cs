@@ -1,7 +1,6 @@
 using System;
-using MiteZa.fsettings.v2;
 
-namespace MiteZa.fui.io2;
+namespace MiteZa.fsettings;
 
 /// <summary>
 /// Same fields, defaults and limits as FImportSlcSettings, shown on the Svg panel. It also carries
