@@ -1,0 +1,93 @@
+using System;
+
+using MiteZa.fsettings;
+using MiteZa.io;
+
+namespace MiteZa.objects
+{
+    /// <summary>
+    /// Parameters of a two-level multi sprue: as the multi sprue with a second junction.
+    /// </summary>
+    [Serializable]
+    [FileType(FTypes.FSprueMulti2Settings)]
+    public sealed class FSprueMulti2Settings : FAttachedObjectSettings, IPersistable
+    {
+        [FRange(Category = "PartConnection", Min = 0.1f, Max = 20.0f, Delta = 0.1f, Editable = true, Name = "DiameterObject", NameVisible = true)]
+        public float DiameterObject = 1.0f;
+
+        [FRange(Category = "Structure", Min = 0.1f, Max = 20.0f, Delta = 0.1f, Editable = true, Name = "DiameterMiddle", NameVisible = true)]
+        public float DiameterMiddle = 2.0f;
+
+        [FRange(Category = "Structure", Min = 0.1f, Max = 20.0f, Delta = 0.1f, Editable = true, Name = "DiameterJunction", NameVisible = true)]
+        public float DiameterJunction = 1.5f;
+
+        [FRange(Category = "Structure", Min = 0.1f, Max = 100.0f, Delta = 0.5f, Editable = true, Name = "DistanceJunction", NameVisible = true)]
+        public float DistanceJunction = 5.0f;
+
+        [FRange(Category = "Structure", Min = 0.1f, Max = 20.0f, Delta = 0.1f, Editable = true, Name = "DiameterJunction2", NameVisible = true)]
+        public float DiameterJunction2 = 2.0f;
+
+        [FRange(Category = "Structure", Min = 0.1f, Max = 100.0f, Delta = 0.5f, Editable = true, Name = "DistanceJunction2", NameVisible = true)]
+        public float DistanceJunction2 = 5.0f;
+
+        [FRange(Category = "Structure", Min = 0.1f, Max = 30.0f, Delta = 0.1f, Editable = true, Name = "DiameterEnd", NameVisible = true)]
+        public float DiameterEnd = 3.0f;
+
+        [FRange(Category = "Structure", Min = 0.1f, Max = 200.0f, Delta = 0.5f, Editable = true, Name = "Length", NameVisible = true)]
+        public float Length = 10.0f;
+
+        public FSprueMulti2Settings() : base()
+        {
+        }
+
+        /// <summary>
+        /// Every field is a value type, so a memberwise copy shares nothing with the source.
+        /// </summary>
+        public override FAttachedObjectSettings Clone()
+        {
+            return (FSprueMulti2Settings)MemberwiseClone();
+        }
+
+        /// <summary>
+        /// Number of values written after the depth marker.
+        /// </summary>
+        public short PropertyCount => 8;
+
+        /// <summary>
+        /// The write order is the file format; ReadSettings reads the same values in the same order.
+        /// </summary>
+        public void WriteSettings(DataWriter bw)
+        {
+            if (!TypeRegistry.BigChanges)
+            {
+                base.WriteSettings(bw);
+            }
+            TypeRegistry.ApplyDepth(bw, PropertyCount);
+            bw.Write(DiameterObject);
+            bw.Write(DiameterMiddle);
+            bw.Write(DiameterJunction);
+            bw.Write(DistanceJunction);
+            bw.Write(DiameterJunction2);
+            bw.Write(DistanceJunction2);
+            bw.Write(DiameterEnd);
+            bw.Write(Length);
+        }
+
+        public void ReadSettings(ISettingsReader br)
+        {
+            if (!TypeRegistry.BigChanges)
+            {
+                base.ReadSettings(br);
+            }
+            TypeRegistry.LoadDepth(br);
+            DiameterObject = br.GetFloat();
+            DiameterMiddle = br.GetFloat();
+            DiameterJunction = br.GetFloat();
+            DistanceJunction = br.GetFloat();
+            DiameterJunction2 = br.GetFloat();
+            DistanceJunction2 = br.GetFloat();
+            DiameterEnd = br.GetFloat();
+            Length = br.GetFloat();
+        }
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+
+using MiteZa.fsettings;
+using MiteZa.io;
+
+namespace MiteZa.objects
+{
+    /// <summary>
+    /// Parameters of an internal star sprue: diameters at the object, along the arms and at the joint.
+    /// </summary>
+    [Serializable]
+    [FileType(FTypes.FSprueStarInternalSettings)]
+    public sealed class FSprueStarInternalSettings : FAttachedObjectSettings, IPersistable
+    {
+        [FRange(Category = "PartConnection", Min = 0.1f, Max = 20.0f, Delta = 0.1f, Editable = true, Name = "DiameterObject", NameVisible = true)]
+        public float DiameterObject = 1.0f;
+
+        [FRange(Category = "Structure", Min = 0.1f, Max = 20.0f, Delta = 0.1f, Editable = true, Name = "DiameterMiddle", NameVisible = true)]
+        public float DiameterMiddle = 2.0f;
+
+        [FRange(Category = "Structure", Min = 0.1f, Max = 30.0f, Delta = 0.1f, Editable = true, Name = "DiameterJoint", NameVisible = true)]
+        public float DiameterJoint = 3.0f;
+
+        public FSprueStarInternalSettings() : base()
+        {
+        }
+
+        /// <summary>
+        /// Every field is a value type, so a memberwise copy shares nothing with the source.
+        /// </summary>
+        public override FAttachedObjectSettings Clone()
+        {
+            return (FSprueStarInternalSettings)MemberwiseClone();
+        }
+
+        /// <summary>
+        /// Number of values written after the depth marker.
+        /// </summary>
+        public short PropertyCount => 3;
+
+        /// <summary>
+        /// The write order is the file format; ReadSettings reads the same values in the same order.
+        /// </summary>
+        public void WriteSettings(DataWriter bw)
+        {
+            if (!TypeRegistry.BigChanges)
+            {
+                base.WriteSettings(bw);
+            }
+            TypeRegistry.ApplyDepth(bw, PropertyCount);
+            bw.Write(DiameterObject);
+            bw.Write(DiameterMiddle);
+            bw.Write(DiameterJoint);
+        }
+
+        public void ReadSettings(ISettingsReader br)
+        {
+            if (!TypeRegistry.BigChanges)
+            {
+                base.ReadSettings(br);
+            }
+            TypeRegistry.LoadDepth(br);
+            DiameterObject = br.GetFloat();
+            DiameterMiddle = br.GetFloat();
+            DiameterJoint = br.GetFloat();
+        }
+    }
+}

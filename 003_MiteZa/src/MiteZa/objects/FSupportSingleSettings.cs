@@ -1,0 +1,118 @@
+using System;
+
+using MiteZa.fsettings;
+using MiteZa.io;
+
+namespace MiteZa.objects
+{
+    /// <summary>
+    /// Parameters of a single support: tip, middle and bottom diameters, foot and optional brace and tilt angle.
+    /// </summary>
+    [Serializable]
+    [FileType(FTypes.FSupportSingleSettings)]
+    public sealed class FSupportSingleSettings : FAttachedObjectSettings, IPersistable
+    {
+        [FRange(Category = "Structure", Min = 0.0f, Max = 10.0f, Delta = 1.0f, Editable = false, Name = "Type", NameVisible = true)]
+        public FSupportGeometryType Type = FSupportGeometryType.Cylinder;
+
+        [FRange(Category = "PartConnection", Min = 0.01f, Max = 5.0f, Delta = 0.1f, Editable = true, Name = "TipDiameter", NameVisible = true)]
+        public float DiameterTop = 0.5f;
+
+        [FRange(Category = "PartConnection", Min = 0.01f, Max = 5.0f, Delta = 0.1f, Editable = true, Name = "TipBeamDiameter", NameVisible = true)]
+        public float TipBeamDiameter = 0.3f;
+
+        [FRange(Category = "PartConnection", Min = -5.0f, Max = 5.0f, Delta = 0.1f, Editable = false, Name = "TipContactDepth", NameVisible = true)]
+        public float TipContactDepth = 0.3f;
+
+        [FRange(Category = "Structure", Min = 0.1f, Max = 25.0f, Delta = 0.1f, Editable = false, Name = "SupportTopLength", NameVisible = true)]
+        public float TopBeamLength = 2.0f;
+
+        [FRange(Category = "Structure", Min = 0.1f, Max = 20.0f, Delta = 0.1f, Editable = true, Name = "DiameterMiddle", NameVisible = true)]
+        public float DiameterMiddle = 0.8f;
+
+        [FRange(Category = "Structure", Min = 0.1f, Max = 20.0f, Delta = 0.1f, Editable = true, Name = "DiameterBottom", NameVisible = true)]
+        public float DiameterBottom = 1.0f;
+
+        [FRange(Category = "Feet", Min = 0.1f, Max = 25.0f, Delta = 1.0f, Editable = false, Name = "FootHeight", NameVisible = true)]
+        public float FootHeight = 1.0f;
+
+        [FRange(Category = "Feet", Min = 0.1f, Max = 25.0f, Delta = 0.5f, Editable = true, Name = "DiameterFootTop", NameVisible = true)]
+        public float DiameterFootTop = 4.0f;
+
+        [FRange(Category = "Feet", Min = 1.0f, Max = 25.0f, Delta = 1.0f, Editable = true, Name = "DiameterFootBottom", NameVisible = true)]
+        public float DiameterFootBottom = 6.0f;
+
+        [FRange(Category = "Structure", Min = 0.0f, Max = 1.0f, Delta = 1.0f, Editable = true, Name = "Brace", NameVisible = true)]
+        public bool Brace = false;
+
+        [FRange(Category = "Structure", Min = 0.0f, Max = 1.0f, Delta = 1.0f, Editable = true, Name = "UseCustomAngle", NameVisible = true)]
+        public bool UseCustomAngle = false;
+
+        [FRange(Category = "Structure", Min = 0.0f, Max = 90.0f, Delta = 1.0f, Editable = true, Name = "CustomAngle", NameVisible = true)]
+        public float CustomAngle = 45.0f;
+
+        public FSupportSingleSettings() : base()
+        {
+        }
+
+        /// <summary>
+        /// Every field is a value type, so a memberwise copy shares nothing with the source.
+        /// </summary>
+        public override FAttachedObjectSettings Clone()
+        {
+            return (FSupportSingleSettings)MemberwiseClone();
+        }
+
+        /// <summary>
+        /// Number of values written after the depth marker.
+        /// </summary>
+        public short PropertyCount => 13;
+
+        /// <summary>
+        /// The write order is the file format; ReadSettings reads the same values in the same order.
+        /// </summary>
+        public void WriteSettings(DataWriter bw)
+        {
+            if (!TypeRegistry.BigChanges)
+            {
+                base.WriteSettings(bw);
+            }
+            TypeRegistry.ApplyDepth(bw, PropertyCount);
+            bw.Write(Type);
+            bw.Write(DiameterTop);
+            bw.Write(TipBeamDiameter);
+            bw.Write(TipContactDepth);
+            bw.Write(TopBeamLength);
+            bw.Write(DiameterMiddle);
+            bw.Write(DiameterBottom);
+            bw.Write(FootHeight);
+            bw.Write(DiameterFootTop);
+            bw.Write(DiameterFootBottom);
+            bw.Write(Brace);
+            bw.Write(UseCustomAngle);
+            bw.Write(CustomAngle);
+        }
+
+        public void ReadSettings(ISettingsReader br)
+        {
+            if (!TypeRegistry.BigChanges)
+            {
+                base.ReadSettings(br);
+            }
+            TypeRegistry.LoadDepth(br);
+            Type = br.GetGeometryType();
+            DiameterTop = br.GetFloat();
+            TipBeamDiameter = br.GetFloat();
+            TipContactDepth = br.GetFloat();
+            TopBeamLength = br.GetFloat();
+            DiameterMiddle = br.GetFloat();
+            DiameterBottom = br.GetFloat();
+            FootHeight = br.GetFloat();
+            DiameterFootTop = br.GetFloat();
+            DiameterFootBottom = br.GetFloat();
+            Brace = br.GetBool();
+            UseCustomAngle = br.GetBool();
+            CustomAngle = br.GetFloat();
+        }
+    }
+}
