@@ -266,6 +266,33 @@ static class AppBootstrap
     }
 
     /// <summary>
+    /// Fills the shared services before any window exists. The brand is applied before anything
+    /// reads UiTheme, the image loader is set before UiTheme.InitializeLists loads its bitmaps, and
+    /// the licence session is created once the brand (its white label and folder name) is known.
+    /// </summary>
+    public static void Initialize(IAppServices resourceProvider, IServiceFactory viewRegistry, IFileStore printerService, CacheService cacheService, ActionLog logger, GlApi deviceService, LicenseService licenseService, WhiteLabel? whiteLabel)
+    {
+        UiThreadId = Thread.CurrentThread.ManagedThreadId;
+        AppDomain.CurrentDomain.AssemblyResolve += ResolveAssembly;
+        ResourceProvider = resourceProvider;
+        ViewRegistry = viewRegistry;
+        SetPrinterService(printerService);
+        SetCacheService(cacheService);
+        SetLogger(logger);
+        SetDeviceService(deviceService);
+        SetLicenseService(licenseService);
+        BrandSetup.ApplyBrand(whiteLabel);
+        SetNetworkService(new ImageLoader(GetEntryDirectory() + FileSystemUtils.GetDirectorySeparator()));
+        UiTheme.InitializeLists();
+        BuildLocalizedLists();
+        // The session reads its licence file once here; it holds a licence only when that file
+        // validates (see LicenseManager2.IsActivated). The source names no product number, so 0 is
+        // passed and the file's product id must match it.
+        SetAppSession(new LicenseManager2((int)UiTheme.GetWhiteLabel(), 0));
+        GetAppSession().IsActivated();
+    }
+
+    /// <summary>
     /// Platform stays Unknown when cross-platform mode is on but none of the three checks matches.
     /// </summary>
     public static void SetCrossPlatformMode(bool crossPlatform)
@@ -650,7 +677,7 @@ static class AppBootstrap
     {
         GetMainForm()?.SubscribeEvents();
         SiAppHost.CloseSiApp();
-        GetAppSession().Close();
+        GetAppSession().Revoke();
         // Sends message 1127 after the session is closed.
         WindowMessenger.SendMessageToTarget(1127);
     }

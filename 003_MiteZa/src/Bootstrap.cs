@@ -7,6 +7,7 @@ public static class Bootstrap
     [STAThread]
     public static void Main(string[] args)
     {
+        RunApplication(args);
     }
 
     /// <summary>
@@ -23,14 +24,22 @@ public static class Bootstrap
         GlApi glApi = new GlWrapper();
         LicenseService licenseService = new GeometryBoundsBuilder();
         ActionLog actionLog = new DialogService();
-        Application.SetHighDpiMode(HighDpiMode.DpiUnaware);
+        // net48 has no SetHighDpiMode; a process without a DPI manifest entry is DPI-unaware already.
         Application.EnableVisualStyles();
-        Application.SetDefaultFont(new System.Drawing.Font("Segoe UI", 8.25F));
+        // net48 has no SetDefaultFont, so the controls keep the framework default font.
         Application.SetCompatibleTextRenderingDefault(false);
         AppBootstrap.SetCrossPlatformMode(false);
         AppBootstrap.Initialize(serviceFactory, factory, new IconConverter(), new KeyMapper(), actionLog, glApi, licenseService, default(WhiteLabel?));
         // Command-line input is handled after services are initialised but before the main form
         // exists.
+        // A first argument that names a console command is a console start, the same test
+        // CommandConsole.EnqueueCommands uses to split the command line.
+        AppBootstrap.Headless = args.Length != 0 && ToolbarCommands.FindCommandByName(args[0]) != null;
+        if (AppBootstrap.Headless)
+        {
+            AppBootstrap.StartFromCommandLine(args);
+            return;
+        }
         FileImportExport.HandleCommandLine(args);
         IEditorHost editorHost = AppBootstrap.ResourceProvider.GetCache();
         AppBootstrap.SetMainForm(new MainPresenter(editorHost));

@@ -42,14 +42,14 @@ internal sealed class ExportToProgram : DocumentBase
     {
         ImageItem __alq;
         System.Collections.Generic.List<ImageItem> outList = new System.Collections.Generic.List<ImageItem>();
-        System.Collections.Generic.List<string> neighbors = AppBootstrap.GetPrinterService().__nebbdb911ed5b11858bc3eaa9(StringPool.GetString(313755577));
+        System.Collections.Generic.List<string> neighbors = AppBootstrap.GetPrinterService().ListFiles(StringPool.GetString(313755577));
         foreach (string pathStl in neighbors)
         {
             // A path whose thumbnail fails to load is skipped and logged, so the others still
             // appear.
             try
             {
-                SKBitmap bitmap = AppBootstrap.GetPrinterService().__nac93e296267612733b05364d(pathStl);
+                SKBitmap bitmap = AppBootstrap.GetPrinterService().LoadImage(pathStl);
                 string text = System.IO.Path.GetFileName(pathStl);
                 __alq = new ImageItem();
                 __alq.pcn = bitmap;

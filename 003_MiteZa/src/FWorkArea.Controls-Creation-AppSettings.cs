@@ -356,7 +356,7 @@ internal sealed class SliceSetupPanel : ControlPanelBase
             return false;
         }
 
-        string formatNotice = AppBootstrap.GetPrinterService().GetFormatNotice(PrintSession.GetCurrentMachine().SliceFormatId);
+        string formatNotice = AppBootstrap.GetPrinterService().GetFormatName(PrintSession.GetCurrentMachine().SliceFormatId);
         if (!string.IsNullOrEmpty(formatNotice))
         {
             AppBootstrap.GetLogger().ShowMessage(formatNotice, ResourceStrings.GetString179(), AlertLevel.Information);

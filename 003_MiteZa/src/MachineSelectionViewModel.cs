@@ -195,7 +195,7 @@ internal sealed class MachineSelectionViewModel
     {
       Machine m = (Machine) d;
       MachineHelpers.AssignMachineIds(m);
-      string message = AppBootstrap.GetPrinterService().__n8f73442fcbf68e044e7e9cc0(m.SliceFormatId);
+      string message = AppBootstrap.GetPrinterService().GetFormatName(m.SliceFormatId);
       if (!string.IsNullOrEmpty(message))
         AppBootstrap.GetLogger().__n30c8941b51ba4cd221c4c693(message, ResourceStrings.GetString179(), AlertLevel.Warning);
       PrintSession.GetAppSettings().Machines2.Add(m);

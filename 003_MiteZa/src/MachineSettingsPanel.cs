@@ -558,7 +558,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 			{
 				if (!string.IsNullOrEmpty(externalProgramPathText.GetText()) && File.Exists(externalProgramPathText.GetText()))
 				{
-					SKBitmap programIcon = AppBootstrap.GetPrinterService().GetFileIcon(externalProgramPathText.GetText());
+					SKBitmap programIcon = AppBootstrap.GetPrinterService().LoadImage(externalProgramPathText.GetText());
 					if (programIcon != null)
 					{
 						externalProgramIcon.SetThumbnail(SkiaHelpers.ResizeBitmap(programIcon, 16, 16));

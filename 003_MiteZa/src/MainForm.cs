@@ -529,7 +529,7 @@ public sealed partial class MainForm : Form, IEditorHost
             int xsp = cursorImage.Width / 2;
             int ysp = cursorImage.Height / 2;
 
-            defaultCursor = (Cursor)AppBootstrap.GetPrinterService().__n3154c773836ccc1a2e8ad290(cursorImage, xsp, ysp);
+            defaultCursor = (Cursor)AppBootstrap.GetPrinterService().CropImage(cursorImage, xsp, ysp);
             handCursor = defaultCursor;
             return;
         }
@@ -588,10 +588,10 @@ public sealed partial class MainForm : Form, IEditorHost
         handCursor = Cursors.Hand;
         try
         {
-            Cursor jboatl = (Cursor)AppBootstrap.GetPrinterService().__n3154c773836ccc1a2e8ad290(IconCache.GetIcon(typeof(CornerMarks), 24), 0, 0);
-            hSplitCursor = (Cursor)AppBootstrap.GetPrinterService().__n3154c773836ccc1a2e8ad290(IconCache.GetIcon(typeof(SupportShapeBuilder), 24), 0, 0);
-            vSplitCursor = (Cursor)AppBootstrap.GetPrinterService().__n3154c773836ccc1a2e8ad290(IconCache.GetIcon(typeof(CircleSample), 24), 0, 0);
-            move2DCursor = (Cursor)AppBootstrap.GetPrinterService().__n3154c773836ccc1a2e8ad290(IconCache.GetIcon(typeof(GuideLineRenderer), 24), 0, 0);
+            Cursor jboatl = (Cursor)AppBootstrap.GetPrinterService().CropImage(IconCache.GetIcon(typeof(CornerMarks), 24), 0, 0);
+            hSplitCursor = (Cursor)AppBootstrap.GetPrinterService().CropImage(IconCache.GetIcon(typeof(SupportShapeBuilder), 24), 0, 0);
+            vSplitCursor = (Cursor)AppBootstrap.GetPrinterService().CropImage(IconCache.GetIcon(typeof(CircleSample), 24), 0, 0);
+            move2DCursor = (Cursor)AppBootstrap.GetPrinterService().CropImage(IconCache.GetIcon(typeof(GuideLineRenderer), 24), 0, 0);
 
             moveCursor = jboatl;
 

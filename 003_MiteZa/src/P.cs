@@ -118,7 +118,7 @@ internal sealed class LoadMachineCommand : DocumentBase
                 {
                     machine = (MiteZa.fsettings.Machine)result;
                     MachineHelpers.AssignMachineIds(machine);
-                    string formatWarning = AppBootstrap.GetPrinterService().GetFormatWarning(machine.SliceFormatId);
+                    string formatWarning = AppBootstrap.GetPrinterService().GetFormatName(machine.SliceFormatId);
                     if (!string.IsNullOrEmpty(formatWarning))
                         AppBootstrap.WriteHeadlessLine(formatWarning);
                     // The machine is added first and renamed afterwards, so the uniqueness check

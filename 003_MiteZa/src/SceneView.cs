@@ -191,7 +191,7 @@ internal sealed class SceneView
 
 	public int GetWidth()
 	{
-		return host.__nc1fa23d0efdeba8126162261();
+		return host.GetPriority();
 	}
 
 	public void SetWidth(int width)
@@ -211,7 +211,7 @@ internal sealed class SceneView
 
 	public void SetHoverState(HoverState state)
 	{
-		host.__ndadd7377bf48df0e4fa2333f(state);
+		host.SetHoverState(state);
 	}
 
 	public DragTracker SceneLayout()
@@ -2128,19 +2128,19 @@ internal sealed class SceneView
 		if (x < 0)
 		{
 			// The cursor is moved by a full width or height to reappear on the opposite edge.
-			host.SetBounds(new GridPoint(host.__nea0185beca92bcbe2b0f2945().aqls + GetWidth(), host.__nea0185beca92bcbe2b0f2945().aqlt));
+			host.SetBounds(new GridPoint(host.GetBounds().Width + GetWidth(), host.GetBounds().Height));
 		}
 		if (x > GetWidth())
 		{
-			host.SetBounds(new GridPoint(host.__nea0185beca92bcbe2b0f2945().aqls - GetWidth(), host.__nea0185beca92bcbe2b0f2945().aqlt));
+			host.SetBounds(new GridPoint(host.GetBounds().Width - GetWidth(), host.GetBounds().Height));
 		}
 		if (y < 0)
 		{
-			host.SetBounds(new GridPoint(host.__nea0185beca92bcbe2b0f2945().aqls, host.__nea0185beca92bcbe2b0f2945().aqlt + GetHeight()));
+			host.SetBounds(new GridPoint(host.GetBounds().Width, host.GetBounds().Height + GetHeight()));
 		}
 		if (y > GetHeight())
 		{
-			host.SetBounds(new GridPoint(host.__nea0185beca92bcbe2b0f2945().aqls, host.__nea0185beca92bcbe2b0f2945().aqlt - GetHeight()));
+			host.SetBounds(new GridPoint(host.GetBounds().Width, host.GetBounds().Height - GetHeight()));
 		}
 	}
 

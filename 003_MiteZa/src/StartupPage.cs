@@ -22,7 +22,7 @@ internal sealed class StartupPage : ProgressDialogBase
         // The repair tool must sit beside the entry executable; otherwise the option is hidden and
         // forced on below.
         string toolPath = AppBootstrap.GetEntryDirectory() + FileSystemUtils.GetDirectorySeparator() + MeshRepairJob.ToolFileName;
-        if (AppBootstrap.GetPrinterService().IsAvailable() && File.Exists(toolPath))
+        if (AppBootstrap.GetPrinterService().Exists() && File.Exists(toolPath))
         {
             repairOption.SetIsVisible(true);
             repairOption.SetIsLocked(false);
