@@ -286,7 +286,7 @@ internal abstract class ActionCommandBase
     /// </summary>
     public virtual void Deactivate(bool del)
     {
-        MessageBus.GetInstance().__ndffadeb923583b173cb1a362(GetId());
+        MessageBus.GetInstance().UnsubscribeByToken(GetId());
         if (GetIsOverlay())
         {
             AppBootstrap.GetMainForm().lxp();

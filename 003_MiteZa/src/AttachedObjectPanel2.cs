@@ -211,7 +211,7 @@ sealed class AttachedObjectPanel2 : ComponentBase
                 }
             }
         }
-        AppBootstrap.GetMainForm().RefreshLayout();
+        AppBootstrap.GetMainForm().ResetHostLayout();
     }
 
     /// <summary>

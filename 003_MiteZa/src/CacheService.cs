@@ -5,6 +5,6 @@ using MiteZa.fservices.KeyService;
 /// </summary>
 internal interface CacheService
 {
-    FKey ToFKey(int key, bool control, bool shift, bool alt, bool meta);
+    FKey ToFKey(int key, bool control, bool alt, bool shift, bool meta);
     object ToKeys(FKey key);
 }

@@ -205,7 +205,7 @@ public abstract class DocumentBase : CommandItemBase
   {
     highlighted = value;
     foreach (ActionSet item in ChildItems())
-      SelectionHelper.InvokeOnMain(() => item.OnHighlighted?.Invoke(value));
+      SelectionHelper.InvokeOnMain(() => item.OnEnabled?.Invoke(value));
   }
 
   public object GetData()
@@ -433,7 +433,7 @@ public abstract class DocumentBase : CommandItemBase
   public string GetTenantLabel()
   {
     // Returns empty for an unlicensed trial session, and also when no app identifier is set.
-    if (!AppBootstrap.GetAppSession().IsLicensed() && AppBootstrap.GetAppSession().IsTrial())
+    if (!AppBootstrap.GetAppSession().IsActivated() && AppBootstrap.GetAppSession().IsTrial())
       return string.Empty;
     if (string.IsNullOrEmpty(UiTheme.GetAppIdentifier()))
       return string.Empty;
@@ -442,7 +442,7 @@ public abstract class DocumentBase : CommandItemBase
 
   public string GetTenantLabelNormalized()
   {
-    if (!AppBootstrap.GetAppSession().IsLicensed() && AppBootstrap.GetAppSession().IsTrial())
+    if (!AppBootstrap.GetAppSession().IsActivated() && AppBootstrap.GetAppSession().IsTrial())
       return string.Empty;
     if (string.IsNullOrEmpty(UiTheme.GetAppIdentifier()))
       return string.Empty;
@@ -460,7 +460,7 @@ public abstract class DocumentBase : CommandItemBase
       return true;
     if (AppBootstrap.GetAppSession().HasFeature(FeatureKind.ServerLicense))
       return true;
-    if (AppBootstrap.GetAppSession().IsLicensed())
+    if (AppBootstrap.GetAppSession().IsActivated())
       return true;
     return false;
   }

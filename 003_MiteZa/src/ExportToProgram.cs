@@ -52,9 +52,9 @@ internal sealed class ExportToProgram : DocumentBase
                 SKBitmap bitmap = AppBootstrap.GetPrinterService().LoadImage(pathStl);
                 string text = System.IO.Path.GetFileName(pathStl);
                 __alq = new ImageItem();
-                __alq.pcn = bitmap;
-                __alq.pcp = pathStl;
-                __alq.pco = text;
+                __alq.Image = bitmap;
+                __alq.Description = pathStl;
+                __alq.Title = text;
                 outList.Add(__alq);
             }
             catch (Exception ex)

@@ -32,7 +32,7 @@ internal sealed class EyewearModule : DocumentBase
 		bool flag = UiTheme.GetWhiteLabel() == WhiteLabel.DordaNor;
 		if (flag)
 		{
-			flag = AppBootstrap.GetAppSession().IsFeatureEnabled(FeatureKind.DrabeTec);
+			flag = AppBootstrap.GetAppSession().HasFeature(FeatureKind.DrabeTec);
 		}
 		return flag;
 	}

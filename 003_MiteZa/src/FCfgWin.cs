@@ -182,7 +182,7 @@ internal sealed class ConfigurationPage : DocumentBase
 		// Sprue pages appear only when the session allows the feature. Each panel wraps one
 		// settings object taken from the shared app settings, so edits act on those live
 		// instances.
-		if (AppBootstrap.GetAppSession().IsFeatureAllowed(FeatureKind.Sprues))
+		if (AppBootstrap.GetAppSession().HasFeature(FeatureKind.Sprues))
 		{
 			DashedSymbol sprues = new DashedSymbol();
 			sprues.GetChildren().Add(new AttachedObjectPanel(PrintSession.GetAppSettings().SprueSingleSettings));

@@ -139,15 +139,15 @@ public interface IValueControl : IVisualItem, INamedObject {
 }
 
 internal interface EventBus {
-    void Subscribe<T>(T subscriber) where T : ConnectionBase;
-    void Unsubscribe<T>(T subscriber) where T : ConnectionBase;
-    void ClearSubscribers<T>();
-    void ClearAll();
-    int GetSubscriberCount();
-    void SubscribeWithId<T>(Action<T> handler, Guid id) where T : ConnectionBase;
-    void Listen<T>(Action<T> handler) where T : ConnectionBase;
-    void UnsubscribeById(Guid id);
-    int GetListenerCount(Guid id);
+    void Publish<T>(T message) where T : ConnectionBase;
+    void EnqueueUnique<T>(T message) where T : ConnectionBase;
+    void FlushPending<T>();
+    void ClearPending();
+    int GetPendingCount();
+    void Subscribe<T>(Action<T> handler, Guid token = new Guid()) where T : ConnectionBase;
+    void Unsubscribe<T>(Action<T> handler) where T : ConnectionBase;
+    void UnsubscribeByToken(Guid token);
+    int CountByToken(Guid token);
 }
 
 public interface ILayerBuilder {
@@ -175,8 +175,8 @@ public interface IPanelHost : IItemContainer, INamedObject {
 }
 
 internal interface AssetLoaderBase {
-    SKBitmap LoadImage(string path);
-    SKBitmap LoadImageWithOptions(string path, bool option);
+    SKBitmap LoadBitmap(string path);
+    SKBitmap LoadBitmapVariant(string path, bool option);
     byte[] ReadFileBytes(string path);
 }
 
@@ -477,14 +477,14 @@ internal sealed class Transform {
 internal interface LicenseBase {
     bool IsAuthorized();
     void Revoke();
-    bool CanUse(FeatureKind feature);
+    bool HasFeature(FeatureKind feature);
     bool IsTrial();
     string GetLicenseKey();
-    string GetMachineId();
-    string GetCustomerName();
+    bool IsActivated();
+    string GetStatus();
     void Refresh();
-    string GetExpiry();
-    bool IsExpired();
+    string DeactivateLicense();
+    string GetConsoleText();
 }
 
 /// <summary>

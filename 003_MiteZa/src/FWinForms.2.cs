@@ -263,7 +263,7 @@ internal abstract class ComponentBase : ToolBase, IDisposable
         // receives no more messages.
         if (MessageBus.GetInstance().CountByToken(GetInstanceId()) > 0)
         {
-            MessageBus.GetInstance().RemoveByToken(GetInstanceId());
+            MessageBus.GetInstance().UnsubscribeByToken(GetInstanceId());
         }
     }
 }

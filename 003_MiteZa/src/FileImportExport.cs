@@ -105,7 +105,7 @@ internal static class FileImportExport
 
     public static void ImportFile(string path, bool replaceExisting, bool activate, bool keepCurrentFile, bool skipExisting, Action<ImporterBase> onCompleted)
     {
-        AppBootstrap.GetAppSession().__n49982f712ec290fd9013e5d5();
+        AppBootstrap.GetAppSession().Refresh();
         PrintSession.CheckLicenseExpiry();
         // The callback is registered before any validation, so a rejected path still leaves its
         // entry until the queue finishes. TryAdd keeps the first callback for a path.
@@ -120,7 +120,7 @@ internal static class FileImportExport
         }
         if (PrintSession.GetActiveOverlay() == null)
         {
-            ToolbarCommands.qde.__n3509fd964c5c4f98d3cea8b8();
+            ToolbarCommands.qde.RaiseChanged();
         }
         FileInfo fileInfo = new FileInfo(path);
         // The extension is lowercased and stripped of a pooled substring, so all comparisons below
@@ -352,7 +352,7 @@ internal static class FileImportExport
 
     public static void ExportFile(string path, bool skipDialog, bool selectedOnly)
     {
-        AppBootstrap.GetAppSession().__n49982f712ec290fd9013e5d5();
+        AppBootstrap.GetAppSession().Refresh();
         PrintSession.CheckLicenseExpiry();
         // An export is refused while any import or export overlay is active.
         if (PrintSession.GetActiveOverlay() != null)
@@ -499,7 +499,7 @@ internal static class FileImportExport
             }
             if (ToolbarCommands.qcq.anze)
             {
-                ToolbarCommands.qcq.__n3509fd964c5c4f98d3cea8b8(EventArgs.Empty);
+                ToolbarCommands.qcq.RaiseChanged(EventArgs.Empty);
             }
             if (ToolbarCommands.qgy.agto)
             {

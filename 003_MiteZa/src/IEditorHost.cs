@@ -8,10 +8,9 @@ using SkiaSharp;
 /// </summary>
 public interface IEditorHost
 {
-    string get_Title();
-    void set_Title(string value);
+    string Title { get; set; }
 
-    IModelItem GetSelectedItem();
+    IModelItem Viewport { get; }
     bool HasFocusInPanels();
 
     void AddToolMenu(List<CommandItemBase> panels, string note, string identifier);
@@ -39,6 +38,8 @@ public interface IEditorHost
     void ShowEditMenu(int x, int y);
 
     void RefreshLayout();
+    void BeginPanelUpdate();
+    void EndPanelUpdate();
 
     void SetSecondPanelWidth(int width);
     int GetSecondPanelWidth();
@@ -71,7 +72,7 @@ public interface IEditorHost
     /// <summary>
     /// Returns the display scale factor that the UI uses to size its elements.
     /// </summary>
-    double GetUiScale();
+    double GetDpiScale();
     void ReloadPanelLayout(bool value);
     void ExitApplication();
 }

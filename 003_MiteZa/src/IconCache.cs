@@ -75,7 +75,7 @@ internal sealed class IconCache
             return null;
         }
         bool supportIconOpensource = UiTheme.acyb;
-        SKBitmap bitmap = AppBootstrap.GetNetworkService().__n487ca8a9d3359d4042cdda7b(label, supportIconOpensource);
+        SKBitmap bitmap = AppBootstrap.GetNetworkService().LoadBitmapVariant(label, supportIconOpensource);
         if (bitmap == null)
         {
             return null;

@@ -70,26 +70,26 @@ internal sealed class ImageTile: LayoutElement
 	{
 		m_comboItems = new List<ImageTile>();
 		m_needInit = true;
-		itemType = pdf.__n86d895c1a56cf01b662064e0();
-		labelText = pdf.__nf6b6734b58d76041ea69725f();
+		itemType = pdf.ItemType();
+		labelText = pdf.GetToolName();
 		// A non-zero shortcut is added to the label text.
-		if (pdf.__n552d6b299b9c7ea1cca9b65d() != 0)
+		if (pdf.Key() != 0)
 		{
-			labelText = labelText + StringPool.GetString(313760844) + KeyExtensions.ToDisplayString(pdf.__n552d6b299b9c7ea1cca9b65d()) + StringPool.GetString(313757229);
+			labelText = labelText + StringPool.GetString(313760844) + KeyExtensions.ToDisplayString(pdf.Key()) + StringPool.GetString(313757229);
 		}
 		m_needInit = true;
-		isVisible = pdf.__n77c3db16cdd46f39cc291e52();
-		isEnabled = pdf.__nc9652b9cd0fd9d1a81566f1e();
-		isSelected = pdf.__n1023f6ce9985897ce5908d52();
+		isVisible = pdf.Printable();
+		isEnabled = pdf.Highlighted();
+		isSelected = pdf.IsActive();
 		Clicked += delegate(object sender, EventArgs e)
 		{
-			pdf.__n3509fd964c5c4f98d3cea8b8(e);
+			pdf.RaiseChanged(e);
 		};
 		ActionSet actions = new ActionSet();
 		actions.OnReset = delegate
 		{
 			// On reset the icon is reloaded for the command's current type.
-			itemType = pdf.__n86d895c1a56cf01b662064e0();
+			itemType = pdf.ItemType();
 			Create();
 		};
 		actions.OnVisible = delegate(bool c)
@@ -98,7 +98,7 @@ internal sealed class ImageTile: LayoutElement
 			// The host is null until the tile is placed in a grid, hence the null check.
 			host?.__nceda31838964c005168a7fb1();
 		};
-		actions.apbe = delegate(bool c)
+		actions.OnEnabled = delegate(bool c)
 		{
 			isEnabled = c;
 		};
@@ -106,7 +106,7 @@ internal sealed class ImageTile: LayoutElement
 		{
 			isVisible = c;
 		};
-		pdf.__nd9530bbfc056a111d9807b8d().Add(actions);
+		pdf.ChildItems().Add(actions);
 		Create();
 	}
 
@@ -154,11 +154,11 @@ internal sealed class ImageTile: LayoutElement
 			{
 				if (c)
 				{
-					itemType = icon.__n86d895c1a56cf01b662064e0();
+					itemType = icon.ItemType();
 					Create();
 				}
 			};
-			icon.__nd9530bbfc056a111d9807b8d().Add(actions);
+			icon.ChildItems().Add(actions);
 		}
 		Create();
 	}

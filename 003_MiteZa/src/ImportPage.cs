@@ -102,11 +102,11 @@ internal sealed class ImportPage : ControlPanelBase
     }
     protected override void OnPrimaryChanged(object sender, EventArgs e)
     {
-        MessageBus.GetInstance().Notify(GetIdentifier());
+        MessageBus.GetInstance().UnsubscribeByToken(GetIdentifier());
     }
     protected override void OnSecondaryChanged(object sender, EventArgs e)
     {
-        MessageBus.GetInstance().Notify(GetIdentifier());
+        MessageBus.GetInstance().UnsubscribeByToken(GetIdentifier());
     }
     /// <summary>
     /// Copies label, opacity and level from the row controls into each checked entry, then starts

@@ -6,7 +6,7 @@ public sealed class KeyMapper : CacheService
     /// Maps by enum member name, so an FKey value is produced only where both enumerations use the
     /// same name; otherwise the result holds just the modifier flags.
     /// </summary>
-    public override MiteZa.fservices.KeyService.FKey ToFKey(int _key, bool _ctrl, bool _alt, bool _shift, bool _meta)
+    public MiteZa.fservices.KeyService.FKey ToFKey(int _key, bool _ctrl, bool _alt, bool _shift, bool _meta)
     {
         System.Windows.Forms.Keys key = (System.Windows.Forms.Keys)_key;
         var skey = key.ToString();
@@ -25,7 +25,7 @@ public sealed class KeyMapper : CacheService
         return fk;
     }
 
-    public override object ToKeys(MiteZa.fservices.KeyService.FKey _fkey)
+    public object ToKeys(MiteZa.fservices.KeyService.FKey _fkey)
     {
         System.Windows.Forms.Keys rez = System.Windows.Forms.Keys.None;
         if ((_fkey & MiteZa.fservices.KeyService.FKey.Control) != 0) rez |= System.Windows.Forms.Keys.Control;

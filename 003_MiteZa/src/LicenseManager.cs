@@ -52,7 +52,7 @@ internal sealed class LicenseManager : LicenseBase
         customerName = value;
     }
 
-    public bool IsCompatible(FeatureKind feature)
+    public bool HasFeature(FeatureKind feature)
     {
         // Every runtime call casts its result directly. A result of another type throws
         // InvalidCastException, and a null result where a bool is expected throws
@@ -263,6 +263,19 @@ internal sealed class LicenseManager : LicenseBase
     private void ApplyBranding(MiteZa.WhiteLabel whiteLabel)
     {
         EmbeddedResources.Instance().Execute(EmbeddedResources.GetResourceStream(), ":A4AQoCDE`", new object[] { this, whiteLabel });
+    }
+
+    // LicenseBase members, each answered by the runtime call named on its right.
+    public bool IsAuthorized() => IsActivated();
+    public void Revoke() => ClearLicense();
+    public bool IsTrial() => RequiresActivation();
+    public string GetStatus() => GetEditionName();
+    public void Refresh() => CheckState();
+    public string GetConsoleText() => GetLicenseText(false);
+    public string DeactivateLicense()
+    {
+        ClearLicense();
+        return string.Empty;
     }
 
     public void ClearLicense()

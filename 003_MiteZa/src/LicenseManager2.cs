@@ -88,7 +88,7 @@ internal sealed class LicenseManager2 : LicenseBase
     /// Returns true only for a valid non-trial licence, and only then starts the timer. A valid
     /// trial is still kept in `license` even though the call returns false.
     /// </summary>
-    public bool LoadLicense()
+    public bool IsActivated()
     {
         LicenseData loaded = ReadLicenseFile();
         if (loaded == null)
@@ -171,7 +171,7 @@ internal sealed class LicenseManager2 : LicenseBase
     /// Applies the same 10 to 15 second expiry as a failed renewal, but only when the current
     /// status is not Success.
     /// </summary>
-    public void ScheduleRetry()
+    public void Refresh()
     {
         if (status != LicenseStatus.Success)
         {
@@ -184,7 +184,7 @@ internal sealed class LicenseManager2 : LicenseBase
     /// written to the file and then the file is deleted, so the file is gone only if the delete
     /// succeeds.
     /// </summary>
-    public string Deactivate()
+    public string DeactivateLicense()
     {
         if (license == null)
         {
@@ -317,7 +317,7 @@ internal sealed class LicenseManager2 : LicenseBase
         return false;
     }
 
-    public bool IsLicenseLoaded()
+    public bool IsAuthorized()
     {
         return this.license != null;
     }
@@ -327,7 +327,7 @@ internal sealed class LicenseManager2 : LicenseBase
         return this.license != null && this.license.LicenseType == LicenseMode.Trial;
     }
 
-    public string GetLicenseDescription()
+    public string GetConsoleText()
     {
         if (license == null)
         {
@@ -342,7 +342,7 @@ internal sealed class LicenseManager2 : LicenseBase
         return text;
     }
 
-    public string GetLicenseTypeName()
+    public string GetLicenseKey()
     {
         if (license == null)
         {
@@ -420,13 +420,13 @@ internal sealed class LicenseManager2 : LicenseBase
     /// Stops renewal and forgets the licence in memory only. The file and the server lease are
     /// untouched, and `status` keeps its last value.
     /// </summary>
-    public void Release()
+    public void Revoke()
     {
         renewTimer.Stop();
         license = null;
     }
 
-    public string GetStatusName()
+    public string GetStatus()
     {
         return status.ToString();
     }

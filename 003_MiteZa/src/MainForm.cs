@@ -54,7 +54,7 @@ public sealed partial class MainForm : Form, IEditorHost
 
         this.toolPanelHost.Controls.Add(this.panelScroller);
 
-        this.viewport = (GlViewport)AppBootstrap.ResourceProvider.__n02ee1b26d30c7c8753553da5(
+        this.viewport = (GlViewport)AppBootstrap.ResourceProvider.GetSlot(
             SettingsHelpers.GetSampleCount(PrintSession.GetAppSettings()));
 
         this.viewportHost.Controls.Add(this.viewport);
@@ -222,12 +222,12 @@ public sealed partial class MainForm : Form, IEditorHost
         {
             // Items that fail this check are left out, and their trailing separator is skipped as
             // well.
-            if (!item.__n0ff20ac6c9b85658555a4865())
+            if (!item.Expanded())
                 continue;
 
             toplevelItem.DropDownItems.Add(CreateToolMenuItem(item));
 
-            if (item.__n0c6fa9dc300c4fc20d3d51f6())
+            if (item.Frozen())
             {
                 toplevelItem.DropDownItems.Add(new ToolStripSeparator());
             }
@@ -261,8 +261,8 @@ public sealed partial class MainForm : Form, IEditorHost
 
         foreach (CommandItemBase item in menuItems)
         {
-            var sdbild = item.__n1d5cec12ab48188c8d068265();
-            if (item.__n0ff20ac6c9b85658555a4865() && sdbild != null)
+            var sdbild = item.CreateThumbnail(null);
+            if (item.Expanded() && sdbild != null)
             {
                 toplevelItem.DropDownItems.Add(CreateToolButton(item, IconCache.GetIconSize()));
             }
@@ -270,7 +270,7 @@ public sealed partial class MainForm : Form, IEditorHost
 
             // The item that passes this check supplies the drop-down's image and tooltip. If
             // several match, the last one wins.
-            if (item.__n89d6fa0e8a77d9bcb8a7e391())
+            if (item.Locked())
             {
                 if (sdbild != null)
                     toplevelItem.Image = BitmapExtensions.SkBitmapToBitmap(sdbild);
@@ -297,9 +297,9 @@ public sealed partial class MainForm : Form, IEditorHost
         ochoolbar.GripStyle = ToolStripGripStyle.Hidden;
         foreach (CommandItemBase item in menuItems)
         {
-            var sdbild = item.__n1d5cec12ab48188c8d068265();
+            var sdbild = item.CreateThumbnail(null);
 
-            if (item.__n0ff20ac6c9b85658555a4865() && sdbild != null)
+            if (item.Expanded() && sdbild != null)
             {
                 ochoolbar.Items.Add(CreateToolButton(item, IconCache.GetIconSize()));
             }
@@ -319,7 +319,7 @@ public sealed partial class MainForm : Form, IEditorHost
     {
         var item = new ToolStripButton();
 
-        var sdbild = menuitem.__n1d5cec12ab48188c8d068265();
+        var sdbild = menuitem.CreateThumbnail(null);
         if (sdbild != null)
         {
             item.Image = BitmapExtensions.SkBitmapToBitmap(sdbild);
@@ -328,15 +328,15 @@ public sealed partial class MainForm : Form, IEditorHost
 
         }
 
-        if (menuitem.__n23a9c1d941919afd87975983() != null)
-            item.ToolTipText = menuitem.__n23a9c1d941919afd87975983();
-        item.Enabled = menuitem.__nc9652b9cd0fd9d1a81566f1e();
-        item.Click += (sender, eventArgs) => { menuitem.__n3509fd964c5c4f98d3cea8b8(); };
+        if (menuitem.GetToolDescription() != null)
+            item.ToolTipText = menuitem.GetToolDescription();
+        item.Enabled = menuitem.Highlighted();
+        item.Click += (sender, eventArgs) => { menuitem.RaiseChanged(); };
 
-        item.Checked = menuitem.__n1023f6ce9985897ce5908d52();
-        item.Visible = menuitem.__n77c3db16cdd46f39cc291e52();
+        item.Checked = menuitem.IsActive();
+        item.Visible = menuitem.Printable();
 
-        item.Tag = menuitem.__na427162223d3af63bb9c0f8e();
+        item.Tag = menuitem.Title();
 
         // The ActionSet lets the command push later state changes into this button. The handlers
         // are paired by the names of the setters they call, not by the names of the fields. The
@@ -354,7 +354,7 @@ public sealed partial class MainForm : Form, IEditorHost
                 //set visible
                 item.Visible = b;
             }),
-            apbe = (b =>
+            OnEnabled = (b =>
             {
                 //set enabled
                 item.Enabled = b;
@@ -365,57 +365,57 @@ public sealed partial class MainForm : Form, IEditorHost
                 item.Image = BitmapExtensions.SkBitmapToBitmap(b);
             })
         };
-        menuitem.__nd9530bbfc056a111d9807b8d().Add(set);
+        menuitem.ChildItems().Add(set);
 
         return item;
     }
 
     public ToolStripMenuItem CreateToolMenuItem(CommandItemBase menuitem)
     {
-        var item = new ToolStripMenuItem(menuitem.__nf6b6734b58d76041ea69725f());
-        var sdbild = menuitem.__n1d5cec12ab48188c8d068265();
+        var item = new ToolStripMenuItem(menuitem.GetToolName());
+        var sdbild = menuitem.CreateThumbnail(null);
         if (sdbild != null)
         {
             item.Image = BitmapExtensions.SkBitmapToBitmap(sdbild);
         }
         // A hover tooltip is wired only when the text differs from the caption, so the same words
         // never show twice.
-        if (menuitem.__n23a9c1d941919afd87975983() != null && !menuitem.__nf6b6734b58d76041ea69725f().Equals(menuitem.__n23a9c1d941919afd87975983()))
+        if (menuitem.GetToolDescription() != null && !menuitem.GetToolName().Equals(menuitem.GetToolDescription()))
         {
             void EventHandler(object sender, EventArgs args)
             {
                 ToolStripMenuItem tsmi = sender as ToolStripMenuItem;
                 // The tooltip is attached to the owning strip, because ToolStripItem is not a
                 // Control and ToolTip cannot target it.
-                toolTip.SetToolTip(tsmi.Owner, menuitem.__n23a9c1d941919afd87975983());
+                toolTip.SetToolTip(tsmi.Owner, menuitem.GetToolDescription());
             }
 
             item.MouseEnter += EventHandler;
         }
 
-        item.Tag = menuitem.__na427162223d3af63bb9c0f8e();
+        item.Tag = menuitem.Title();
 
-        item.Enabled = menuitem.__nc9652b9cd0fd9d1a81566f1e();
+        item.Enabled = menuitem.Highlighted();
 
-        item.Click += (sender, eventArgs) => { menuitem.__n3509fd964c5c4f98d3cea8b8(); };
+        item.Click += (sender, eventArgs) => { menuitem.RaiseChanged(); };
 
-        item.Checked = menuitem.__n1023f6ce9985897ce5908d52();
+        item.Checked = menuitem.IsActive();
         // A zero key means no shortcut. Otherwise the key is either only shown as text or bound as
         // a real ShortcutKeys value. A key that cannot be mapped is logged and left unbound, so
         // menu building continues.
-        if (menuitem.__n552d6b299b9c7ea1cca9b65d() != 0)
+        if (menuitem.Key() != 0)
         {
             item.ShowShortcutKeys = true;
-            if (menuitem.__nf66da23a52630e4e08d00ce1())
+            if (menuitem.Hidden())
             {
-                item.ShortcutKeyDisplayString = KeyExtensions.ToDisplayString(menuitem.__n552d6b299b9c7ea1cca9b65d());
+                item.ShortcutKeyDisplayString = KeyExtensions.ToDisplayString(menuitem.Key());
             }
             else
             {
                 try
                 {
                     item.ShortcutKeys = (Keys)AppBootstrap.GetCacheService()
-                        .__n4549a2e6ef5ad22df5cc11d8(menuitem.__n552d6b299b9c7ea1cca9b65d());
+                        .ToKeys(menuitem.Key());
                 }
                 catch (Exception eq)
                 {
@@ -425,24 +425,24 @@ public sealed partial class MainForm : Form, IEditorHost
         }
 
 
-        item.Visible = menuitem.__n77c3db16cdd46f39cc291e52();
+        item.Visible = menuitem.Printable();
 
         // Sub-entries each carry their own payload, which is passed to the command in
         // ValueEventArgs when that entry is clicked.
-        List<ImageItem> items = menuitem.__n97bdd343c71948efb4394f9c();
+        List<ImageItem> items = menuitem.GetProperties2();
         if (items.Count > 0)
         {
             foreach (ImageItem dd in items)
             {
-                var newitemik = new ToolStripMenuItem(dd.pco, BitmapExtensions.SkBitmapToBitmap(dd.pcn));
+                var newitemik = new ToolStripMenuItem(dd.Title, BitmapExtensions.SkBitmapToBitmap(dd.Image));
 
                 newitemik.Click += (sender, eventArgs) =>
                 {
                     var args = new ValueEventArgs();
-                    args.SetPayload(dd.pcp);
-                    menuitem.__n3509fd964c5c4f98d3cea8b8(args);
+                    args.SetPayload(dd.Description);
+                    menuitem.RaiseChanged(args);
                 };
-                newitemik.ToolTipText = dd.pcp;
+                newitemik.ToolTipText = dd.Description;
                 item.DropDownItems.Add(newitemik);
             }
         }
@@ -460,7 +460,7 @@ public sealed partial class MainForm : Form, IEditorHost
                 //set visible
                 item.Visible = b;
             }),
-            apbe = (b =>
+            OnEnabled = (b =>
             {
                 //set enabled
                 item.Enabled = b;
@@ -470,7 +470,7 @@ public sealed partial class MainForm : Form, IEditorHost
                 //set image
                 item.Image = BitmapExtensions.SkBitmapToBitmap(b);
             }),
-            apbi = b =>
+            OnImagesLoaded = b =>
             {
                 //set DropDowns
                 item.DropDownItems.Clear();
@@ -478,20 +478,20 @@ public sealed partial class MainForm : Form, IEditorHost
                 // new list.
                 foreach (var dd in b)
                 {
-                    var newitem = new ToolStripMenuItem(dd.pco, BitmapExtensions.SkBitmapToBitmap(dd.pcn));
+                    var newitem = new ToolStripMenuItem(dd.Title, BitmapExtensions.SkBitmapToBitmap(dd.Image));
 
                     newitem.Click += (sender, eventArgs) =>
                     {
                         var args = new ValueEventArgs();
-                        args.SetPayload(dd.pcp);
-                        menuitem.__n3509fd964c5c4f98d3cea8b8(args);
+                        args.SetPayload(dd.Description);
+                        menuitem.RaiseChanged(args);
                     };
-                    newitem.ToolTipText = dd.pcp;
+                    newitem.ToolTipText = dd.Description;
                     item.DropDownItems.Add(newitem);
                 }
             }
         };
-        menuitem.__nd9530bbfc056a111d9807b8d().Add(set);
+        menuitem.ChildItems().Add(set);
 
         return item;
     }
@@ -831,7 +831,7 @@ public sealed partial class MainForm : Form, IEditorHost
 
         // Every command key is reported to keyCommand before the base class runs, so listeners see
         // it even when a menu shortcut also handles it.
-        var echtpress = AppBootstrap.GetCacheService().__na2631ef4b076202edd5813fb((int)k, control, alt, shift, false);
+        var echtpress = AppBootstrap.GetCacheService().ToFKey((int)k, control, alt, shift, false);
         this.keyCommand((object)echtpress, System.EventArgs.Empty);
         // The base result is returned unchanged, so menu shortcuts still fire and keys are never
         // swallowed here.
@@ -938,18 +938,38 @@ public sealed partial class MainForm : Form, IEditorHost
         }
     }
 
-    public double GetDpiScalingFactor()
+    /// <summary>
+    /// Lays the tool panels out again after one of them changed its size or visibility.
+    /// </summary>
+    public void RefreshLayout()
+    {
+        this.panelTable.PerformLayout();
+        this.PerformLayout();
+    }
+
+    public void EnterFullScreen()
+    {
+        this.FormBorderStyle = FormBorderStyle.None;
+        this.WindowState = FormWindowState.Maximized;
+    }
+
+    public void ResetCustomCursor()
+    {
+        SetCustomCursor(null);
+    }
+
+    public double GetDpiScale()
     {
         // Always reports 1, in line with AutoScaleMode.None.
         return 1;
     }
 
-    void IEditorHost.__n5652910e36298bb868e3fd5d()
+    void IEditorHost.BeginPanelUpdate()
     {
         this.SuspendLayout();
     }
 
-    void IEditorHost.__n98eac7b2eb4a55db694e7560()
+    void IEditorHost.EndPanelUpdate()
     {
         this.ResumeLayout();
     }

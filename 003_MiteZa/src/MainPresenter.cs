@@ -37,7 +37,7 @@ internal sealed class MainPresenter
         // This runs before Canvas exists, so the title may rely only on the file path, theme and
         // session state.
         UpdateWindowTitle();
-        Canvas = new SceneView(guiBridge.GetGuiCanvas());
+        Canvas = new SceneView(guiBridge.Viewport);
         this.guiBridge.AddLoadedHandler(OnStartup);
         guiBridge.AddKeyCommandHandler(GuiBridge_Action);
         guiBridge.AddFilesDroppedHandler(GuiBridge_FilesDropped);
@@ -949,7 +949,7 @@ internal sealed class MainPresenter
 
     public void ResetHostLayout()
     {
-        guiBridge.ResetLayout();
+        guiBridge.RefreshLayout();
     }
 
     public int GetHostIndex()
@@ -1021,13 +1021,13 @@ internal sealed class MainPresenter
 
         if (AppBootstrap.GetAppSession() != null)
         {
-            if (AppBootstrap.GetAppSession().IsEvaluation())
+            if (AppBootstrap.GetAppSession().IsTrial())
             {
                 Appendix = Appendix + StringPool.GetString(313762144) + ResourceStrings.ResourceString235() + StringPool.GetString(313762152);
             }
         }
 
-        guiBridge.SetWindowTitleAppendix(Appendix);
+        guiBridge.Title = Appendix;
     }
 
     public void SetScrollPosition(int x, int y)

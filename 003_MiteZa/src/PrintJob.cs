@@ -475,7 +475,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
         else
             slicejob.SpatialFilter = string.Empty;
         slicejob.Machine = PrintSession.GetCurrentMachine().Name;
-        slicejob.SoftwareLicenseId = AppBootstrap.GetAppSession().__nb750168390d28d88f58c9ce4();
+        slicejob.SoftwareLicenseId = AppBootstrap.GetAppSession().GetLicenseKey();
         slicejob.SoftwarePlatform = AppBootstrap.Platform.ToString();
         slicejob.SoftwareVersion = PrintSession.ajos.ToString();
 

@@ -198,7 +198,7 @@ internal static class PrintSession
         // is set.
         if (GetLicenseExpiry().Value < DateTime.Now)
         {
-            AppBootstrap.WriteHeadlessLine(StringPool.GetString(313761035) + AppBootstrap.GetAppSession().GetLicenseName() + StringPool.GetString(313761255));
+            AppBootstrap.WriteHeadlessLine(StringPool.GetString(313761035) + AppBootstrap.GetAppSession().GetLicenseKey() + StringPool.GetString(313761255));
             AppBootstrap.ReadHeadlessLine();
             Environment.Exit(0);
         }

@@ -222,7 +222,7 @@ internal sealed class ProfileSelectionPanel : ComponentBase
     }
     private void OnDeviceClicked(object sender, EventArgs e)
     {
-        ToolbarCommands.qhb.__n3509fd964c5c4f98d3cea8b8();
+        ToolbarCommands.qhb.RaiseChanged();
     }
     public void DisableEditing()
     {

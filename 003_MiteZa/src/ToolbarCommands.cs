@@ -381,7 +381,7 @@ internal static class ToolbarCommands
         functionsToolbarsLines = new List<ToolbarDefinition>();
         globalFunctionsCommandsCommandsFlat = new List<DocumentBase>();
 
-        if (!AppBootstrap.GetAppSession().__n3fedd3d53816bec926860b39())
+        if (!AppBootstrap.GetAppSession().IsAuthorized())
         {
             return;
         }

@@ -276,7 +276,7 @@ internal sealed class LicenseHelpCommand : DetailPage
             ToolbarCommands.ResetCache();
             AppBootstrap.GetMainForm()?.RefreshMenus();
             AppBootstrap.GetMainForm()?.RefreshTitle();
-            if (AppBootstrap.GetAppSession().IsValid())
+            if (AppBootstrap.GetAppSession().IsActivated())
             {
                 // A trial offers buying a licence, while a full licence offers managing it. When
                 // the licence is not valid, neither setting is touched.
