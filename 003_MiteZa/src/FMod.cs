@@ -27,7 +27,7 @@ internal sealed class SupportGeneratorPanel : ComponentBase
     NumericInput _thickness;
     IPreviewItem _onlyNearModels;
 
-    public SupportGeneratorPanel(Document m) : base(m, ToolbarCommands.qge)
+    public SupportGeneratorPanel(Document m) : base(m, ToolbarCommands.PlatformClosure)
     {
         Initialize();
 

@@ -51,8 +51,8 @@ internal static class FileImportExport
             ModelCacheLoader.SetDataRoot(args[1]);
             ModelCacheLoader.SetOutputDirectory(args[3]);
             ModelCacheLoader.SetIsReady(args.Length == 5);
-            ToolbarCommands.qcn.__n8d068638c9c8004bce3a078f(false);
-            ToolbarCommands.qco.__n8d068638c9c8004bce3a078f(false);
+            ToolbarCommands.Save.SetEnabled(false);
+            ToolbarCommands.SaveAs.SetEnabled(false);
             return;
         }
         foreach (string text in args)
@@ -120,7 +120,7 @@ internal static class FileImportExport
         }
         if (PrintSession.GetActiveOverlay() == null)
         {
-            ToolbarCommands.qde.RaiseChanged();
+            ToolbarCommands.DeselectAll.RaiseChanged();
         }
         FileInfo fileInfo = new FileInfo(path);
         // The extension is lowercased and stripped of a pooled substring, so all comparisons below
@@ -241,9 +241,9 @@ internal static class FileImportExport
         }
         // When this flag is set, every import is replaced by an STL importer with its parameters,
         // whatever the extension.
-        if (ToolbarCommands.qcj.arai)
+        if (ToolbarCommands.ImportMagicsThinSupports.arai)
         {
-            importer = new StlImporter(ReportResult, ReportLocation, path, ToolbarCommands.qcj.arak, ToolbarCommands.qcj.araj);
+            importer = new StlImporter(ReportResult, ReportLocation, path, ToolbarCommands.ImportMagicsThinSupports.arak, ToolbarCommands.ImportMagicsThinSupports.araj);
         }
         // Reached for recognized extensions with no branch here; nothing is queued or recorded.
         if (importer == null)
@@ -280,7 +280,7 @@ internal static class FileImportExport
         {
             PrintSession.GetAppSettings().RecentFiles.RemoveRange(num, PrintSession.GetAppSettings().RecentFiles.Count - num);
         }
-        ToolbarCommands.qch.gbw();
+        ToolbarCommands.RecentFiles.gbw();
     }
 
     public static void StartImport(ImporterBase importer, bool activate)
@@ -368,7 +368,7 @@ internal static class FileImportExport
         if (FileOperationBase.CountFilteredObjects(selectedOnly) == 0)
         {
             AppBootstrap.GetLogger().__na3cceed5b6028a56b93b8550(ResourceStrings.ResourceText267());
-            ToolbarCommands.qgy.agto = false;
+            ToolbarCommands.StlLinkExport.agto = false;
             return;
         }
         string x = Path.GetExtension(path).ToLower();
@@ -383,7 +383,7 @@ internal static class FileImportExport
             StringPool.GetString(313769262)
         }.Contains(x) && FileOperationBase.HasSpecialItems(selectedOnly) && !AppBootstrap.GetLogger().__n75a5244cbe069d51ce239e00(ResourceStrings.LocalizedString120(), ResourceStrings.GetString179(), AlertLevel.Warning))
         {
-            ToolbarCommands.qgy.agto = false;
+            ToolbarCommands.StlLinkExport.agto = false;
             return;
         }
         FileOperationBase value = null;
@@ -495,16 +495,16 @@ internal static class FileImportExport
             if (RefreshRequested)
             {
                 RefreshRequested = false;
-                ToolbarCommands.qcd.gbt(false, false, null);
+                ToolbarCommands.OpenFile.gbt(false, false, null);
             }
-            if (ToolbarCommands.qcq.anze)
+            if (ToolbarCommands.Exit.resetMachine)
             {
-                ToolbarCommands.qcq.RaiseChanged(EventArgs.Empty);
+                ToolbarCommands.Exit.RaiseChanged(EventArgs.Empty);
             }
-            if (ToolbarCommands.qgy.agto)
+            if (ToolbarCommands.StlLinkExport.agto)
             {
-                ToolbarCommands.qgy.agto = false;
-                ToolbarCommands.qgy.agtr();
+                ToolbarCommands.StlLinkExport.agto = false;
+                ToolbarCommands.StlLinkExport.agtr();
             }
         });
     }

@@ -34,7 +34,7 @@ internal sealed class FocusCommand : DocumentBase {
 	}
 
 	public void ToggleFocus(FStl item) {
-		ToolbarCommands.qde.RaiseChanged(new ValueEventArgs());
+		ToolbarCommands.DeselectAll.RaiseChanged(new ValueEventArgs());
 
 		// A visible item that is the only enabled model, with no enabled linked copies, is already
 		// focused. In that case the others are shown again; in every other case they are hidden.
@@ -69,7 +69,7 @@ internal sealed class FocusCommand : DocumentBase {
 		// Set last so the item ends visible whichever branch ran, including when it started
 		// hidden.
 		item.IsVisible = true;
-		ToolbarCommands.qds.yuo(item.GetBoundingBox().aefc() + 3f * item.GetBoundingBox().aefd(), item.GetBoundingBox().aefc());
+		ToolbarCommands.DefaultView.yuo(item.GetBoundingBox().aefc() + 3f * item.GetBoundingBox().aefd(), item.GetBoundingBox().aefc());
 		MessageBus.GetInstance().Publish(new SelectionChangedMessage());
         MessageBus.GetInstance().Publish(new ToggleOptions(true, true, false, true, false, true));
 		PrintSession.UpdateModelCounts();

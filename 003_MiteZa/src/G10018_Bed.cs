@@ -385,7 +385,7 @@ internal sealed class SliceOptimizationRunner : ProgressDialogBase
             options.uvi = models;
             ShowRunningState();
             // If background work did not start, the dialog leaves its running state at once.
-            if (ToolbarCommands.qfi.aeek(new ProgressCallback(ReportProgress), new ExportContext(OnOptimizationFinished), options) != CommandResult.BackgroundWorkStarted)
+            if (ToolbarCommands.Orientation.aeek(new ProgressCallback(ReportProgress), new ExportContext(OnOptimizationFinished), options) != CommandResult.BackgroundWorkStarted)
             {
                 __n08107ffab46f0827358754d1(null);
                 return;

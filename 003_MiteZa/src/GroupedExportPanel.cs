@@ -9,7 +9,7 @@ internal sealed class GroupedExportPanel : ComponentBase
     private IPreviewItem splitOption = AppBootstrap.ViewRegistry.__n8271098fc9a1388f2d77ffeb(StringPool.GetString(313610834), ResourceStrings.LocalizedString1852(), true, string.Empty);
     private IPreviewItem largestOnlyOption = AppBootstrap.ViewRegistry.__n8271098fc9a1388f2d77ffeb(StringPool.GetString(313610814), ResourceStrings.LocalizedString281(), true, string.Empty);
     private TextBox2 infoBox = AppBootstrap.ViewRegistry.__na322ace49fba005a7c218518(StringPool.GetString(313607768), string.Empty);
-    public GroupedExportPanel(Document a) : base(a, (DocumentBase)ToolbarCommands.qii)
+    public GroupedExportPanel(Document a) : base(a, (DocumentBase)ToolbarCommands.RemoveFaces)
     {
         Initialize();
         MessageBus.GetInstance().Subscribe<ConnectionSet>(new System.Action<ConnectionSet>(OnItemsCounted), GetInstanceId());

@@ -48,7 +48,7 @@ internal sealed class ImportMagicsThinSupportsCommand : DocumentBase
 			SupportSuffix = support.SupportFilesSuffix;
 			IsImported = true;
 			// Raised last so listeners see thickness, suffix and IsImported already set.
-			ToolbarCommands.qce.RaiseChanged();
+			ToolbarCommands.Import.RaiseChanged();
 		}
 	}
 }

@@ -275,11 +275,11 @@ internal abstract class ImporterBase : StyledControl
 			PrintSession.ActiveDocument.agvm(commandHistory, accNotify: false);
 			if (PrintSession.GetAppSettings().SelectImportedObject && !replaceExisting && !AppBootstrap.Headless)
 			{
-				ToolbarCommands.qdj.zco(importedParts);
+				ToolbarCommands.ResetObjects.zco(importedParts);
 			}
 			else
 			{
-				ToolbarCommands.qde.aebz(qOne: true);
+				ToolbarCommands.DeselectAll.aebz(qOne: true);
 			}
 			if (refreshAfterImport)
 			{
@@ -481,7 +481,7 @@ internal abstract class ImporterBase : StyledControl
 
 	public virtual void ReplaceMatchingPart(MiteZa.objects.StlModel part)
 	{
-		List<Guid> selectedIds = ToolbarCommands.qci.kjn;
+		List<Guid> selectedIds = ToolbarCommands.ReplaceFile.kjn;
 		MiteZa.objects.StlModel existing = null;
 		// With exactly one model selected, that model is replaced; otherwise the first model with
 		// the same name is.

@@ -140,7 +140,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
             PrintSession.ActiveDocument.agvm(new SelectedStlItem(model), false);
             PrintSession.SetIsSessionActive(true);
             AppBootstrap.GetLogger().ShowInfo(ResourceStrings.ResourceText083());
-            ToolbarCommands.qgt.RaiseChanged();
+            ToolbarCommands.Slice.RaiseChanged();
         });
         draw_line_mask.AddNameChanged(draw_line_mask_Click);
         show_mask_bitmap.AddNameChanged((sender, e) =>

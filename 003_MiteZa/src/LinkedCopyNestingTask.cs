@@ -114,7 +114,7 @@ internal sealed class LinkedCopyNestingTask : BackgroundJobBase, IReportSession,
             }
         }
 
-        ToolbarCommands.qde.aebz(false);
+        ToolbarCommands.DeselectAll.aebz(false);
         foreach (OrientationSettings item2 in from a in orientationSettings
                                               where a.IsEnabled
                                               select a)
@@ -194,7 +194,7 @@ internal sealed class LinkedCopyNestingTask : BackgroundJobBase, IReportSession,
                 }
             }
 
-            ToolbarCommands.qfj.eud(GetWriter(), (ExportContext)null, nesting, true);
+            ToolbarCommands.Nesting.eud(GetWriter(), (ExportContext)null, nesting, true);
             NestAreaFactory.ClearNestAreas();
             // Success is reported only when nesting ran; without nesting the method returns
             // without calling resultCallback.

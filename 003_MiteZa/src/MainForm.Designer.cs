@@ -87,7 +87,7 @@ partial class MainForm
         this.WindowState = FormWindowState.Maximized;
         this.FormClosing += (sender, e) =>
         {
-            if (!ToolbarCommands.qcq.anzd && ToolbarCommands.qcq.anzf())
+            if (!ToolbarCommands.Exit.exitMachine && ToolbarCommands.Exit.SaveAndExit())
                 e.Cancel = true;
         };
         this.Shown += this.MainForm_Shown;

@@ -446,9 +446,9 @@ internal sealed class MainPresenter
         Canvas.NotifyOverlays();
         Canvas.UpdateHintVisibility();
 
-        ToolbarCommands.StartupViewCommand.RaiseChanged();
+        ToolbarCommands.DefaultView.RaiseChanged();
 
-        ToolbarCommands.StartupSelectCommand.RaiseChanged();
+        ToolbarCommands.Startup.RaiseChanged();
 
         ResetEditorState();
 

@@ -24,7 +24,7 @@ internal sealed class MeshPanel : ComponentBase
     private HashSet<Guid> excludedIds = new HashSet<Guid>();
 
     public MeshPanel(Document owner)
-    : base(owner, ToolbarCommands.qij)
+    : base(owner, ToolbarCommands.ExtrudeOpen)
     {
         Initialize();
         currentTarget.SetTitle(ResourceStrings.GetText269());
@@ -106,7 +106,7 @@ internal sealed class MeshPanel : ComponentBase
     private void onSupportPicked(SupportSegmentData a)
     {
         DebugDraw.LogDebugOutput(StringPool.GetString(313617815));
-        ToolbarCommands.qde.RaiseChanged();
+        ToolbarCommands.DeselectAll.RaiseChanged();
         setNewTarget(a.model);
     }
 

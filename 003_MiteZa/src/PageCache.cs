@@ -110,7 +110,7 @@ internal sealed class PageCache : ProgressDialogBase
                 // the mesh has been added to the document.
                 if (_chkFinishInfill.__ne074c53568eaede92b955960())
                 {
-                    ToolbarCommands.qec.RaiseChanged();
+                    ToolbarCommands.TransparentView.RaiseChanged();
                 }
 
                 if (PrintSession.GetAppSettings().FinishInfillShowTip)

@@ -23,7 +23,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
     public StructureModel ActiveView;
     private PlaneSelectionTool selectionTool;
 
-    public PlaneSettingsPanel(Document document) : base(document, ToolbarCommands.qgh)
+    public PlaneSettingsPanel(Document document) : base(document, ToolbarCommands.ShellSupport)
     {
         Initialize();
         MessageBus.GetInstance().Subscribe<SupportSegmentData>(OnSegmentData, GetInstanceId());
@@ -190,7 +190,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
 
     private void OnSegmentData(SupportSegmentData data)
     {
-        ToolbarCommands.qde.RaiseChanged(EventArgs.Empty);
+        ToolbarCommands.DeselectAll.RaiseChanged(EventArgs.Empty);
         // Segment data for another model drops the current view so it does not stay tied to a
         // stale model.
         if (ActiveView != null && !ReferenceEquals(ActiveView.tdo(), data.model))

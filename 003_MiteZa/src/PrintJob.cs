@@ -580,7 +580,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
             else if (file.FTypeId == MachineExportFileType.PreviewPng)
             {
                 SKColor col = SkiaHelpers.ParseColor(file.FPreviewBgColor);
-                using (SKBitmap unsizedSkBitmap = ToolbarCommands.qcp.mcm(file.FPreviewWidth, file.FPreviewHeight,
+                using (SKBitmap unsizedSkBitmap = ToolbarCommands.TopViewExport.mcm(file.FPreviewWidth, file.FPreviewHeight,
                            file.FPreviewTransparentBg, col, file.FPreviewWatermark, null))
                 using (FileStream fs = new FileStream(path, FileMode.Create))
                 {
@@ -589,7 +589,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
             }
             else if (file.FTypeId == MachineExportFileType.TopViewWithNames)
             {
-                using (SKBitmap skBitmap = ToolbarCommands.qcp.mck())
+                using (SKBitmap skBitmap = ToolbarCommands.TopViewExport.mck())
                 using (FileStream fs = new FileStream(path, FileMode.Create))
                 {
                     skBitmap.Encode(SKEncodedImageFormat.Png, 100).SaveTo(fs);
@@ -625,7 +625,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
                     panelType = ViewMode2.Back;
                 }
 
-                using (SKBitmap skBitmap = ToolbarCommands.qcp.mcl(file.FPreviewWidth, file.FPreviewHeight,
+                using (SKBitmap skBitmap = ToolbarCommands.TopViewExport.mcl(file.FPreviewWidth, file.FPreviewHeight,
                            panelType, file.FPreviewTransparentBg, col, file.FPreviewWatermark, file.FPreviewUseMachineBoundingBox))
                 using (FileStream fs = new FileStream(path, FileMode.Create))
                 {

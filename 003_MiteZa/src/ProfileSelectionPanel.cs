@@ -200,7 +200,7 @@ internal sealed class ProfileSelectionPanel : ComponentBase
     {
         // All three settings handlers open the same page, keyed by a pooled prefix plus the
         // machine Guid. Only the second argument differs.
-        ConfigurationPage page = ToolbarCommands.qcr;
+        ConfigurationPage page = ToolbarCommands.Configuration;
         string prefix = StringPool.GetString(313604185);
         // Guid.ToString() uses the default "D" form, 36 characters with hyphens.
         Guid machineId = PrintSession.GetCurrentMachine().Id;
@@ -208,21 +208,21 @@ internal sealed class ProfileSelectionPanel : ComponentBase
     }
     private void OnPrintSettingsClicked(object sender, EventArgs e)
     {
-        ConfigurationPage page = ToolbarCommands.qcr;
+        ConfigurationPage page = ToolbarCommands.Configuration;
         string prefix = StringPool.GetString(313604185);
         Guid machineId = PrintSession.GetCurrentMachine().Id;
         page.LoadSettingsPages(prefix + machineId.ToString(), StringPool.GetString(313617087));
     }
     private void OnSupportSettingsClicked(object sender, EventArgs e)
     {
-        ConfigurationPage page = ToolbarCommands.qcr;
+        ConfigurationPage page = ToolbarCommands.Configuration;
         string prefix = StringPool.GetString(313604185);
         Guid machineId = PrintSession.GetCurrentMachine().Id;
         page.LoadSettingsPages(prefix + machineId.ToString(), StringPool.GetString(313617062));
     }
     private void OnDeviceClicked(object sender, EventArgs e)
     {
-        ToolbarCommands.qhb.RaiseChanged();
+        ToolbarCommands.PrintChecks.RaiseChanged();
     }
     public void DisableEditing()
     {

@@ -1357,7 +1357,7 @@ internal sealed class SceneView
 					// through the rectangle's center.
 					HashSet<uint> ids = PickBuffer().GetPixelsInRegion(mouseDownPoint.X, mouseDownPoint.Y, selectionRect.Width, selectionRect.Height);
 					UpdatePickRay(new SKPointI(mouseDownPoint.X + selectionRect.Width / 2, mouseDownPoint.Y + selectionRect.Height / 2));
-					ToolbarCommands.qdk.nga(ids, pickRay);
+					ToolbarCommands.ClickHandling.nga(ids, pickRay);
 					// The rectangle is cleared here so it is no longer drawn. It stays set if
 					// another button was released.
 					selectionRect = SKSizeI.Empty;
@@ -1375,14 +1375,14 @@ internal sealed class SceneView
 					else
 					{
 						UpdatePickRay(new SKPointI(x, y));
-						ToolbarCommands.qdk.nga(id, button, pickRay, x, y, flippedY, mouseDownTicks);
+						ToolbarCommands.ClickHandling.nga(id, button, pickRay, x, y, flippedY, mouseDownTicks);
 					}
 				}
 				else if (button == EntrySource.Right && mouseDownPoint.X == x && mouseDownPoint.Y == GetHeight() - y && DateTime.Now.Ticks - mouseDownTicks < PrintSession.GetAppSettings().ContextMenuRightClickSpeedMs * 10000)
 				{
 					UpdatePickRay(new SKPointI(x, y));
 					uint id = PickBuffer().GetPixel(x, GetHeight() - y);
-					ToolbarCommands.qdk.nga(id, button, pickRay, x, y, flippedY, mouseDownTicks);
+					ToolbarCommands.ClickHandling.nga(id, button, pickRay, x, y, flippedY, mouseDownTicks);
 				}
 			}
 			AppBootstrap.GetMainForm().lya(HoverState.Default);
@@ -2032,19 +2032,19 @@ internal sealed class SceneView
 			}
 			if (siEvent.arpz().dje_z4RRULWFATMHXYW2_ejd == MiteZa.fcode.ui.SiApp.dje_zKZGM5338CB5TUYQ_ejd.V3DCMD_VIEW_TOP)
 			{
-				ToolbarCommands.qdw.RaiseChanged();
+				ToolbarCommands.TopView.RaiseChanged();
 			}
 			else if (siEvent.arpz().dje_z4RRULWFATMHXYW2_ejd == MiteZa.fcode.ui.SiApp.dje_zKZGM5338CB5TUYQ_ejd.V3DCMD_VIEW_BOTTOM)
 			{
-				ToolbarCommands.qdx.RaiseChanged();
+				ToolbarCommands.BottomView.RaiseChanged();
 			}
 			else if (siEvent.arpz().dje_z4RRULWFATMHXYW2_ejd == MiteZa.fcode.ui.SiApp.dje_zKZGM5338CB5TUYQ_ejd.V3DCMD_VIEW_LEFT)
 			{
-				ToolbarCommands.qdu.RaiseChanged();
+				ToolbarCommands.LeftView.RaiseChanged();
 			}
 			else if (siEvent.arpz().dje_z4RRULWFATMHXYW2_ejd == MiteZa.fcode.ui.SiApp.dje_zKZGM5338CB5TUYQ_ejd.V3DCMD_VIEW_FRONT)
 			{
-				ToolbarCommands.qdy.RaiseChanged();
+				ToolbarCommands.FrontView.RaiseChanged();
 			}
 		}
 	}
@@ -2194,13 +2194,13 @@ internal sealed class SceneView
 			return;
 		}
 		List<ImageTile> list = new List<ImageTile>();
-		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.qdl, this));
-		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.qdm, this));
-		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.qdn, this));
-		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.qdo, this));
-		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.qdp, this));
-		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.qdq, this));
-		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.qdr, this));
+		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.MachineStatus, this));
+		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.ShowEditor, this));
+		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.DeviceStatus, this));
+		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.StartupExtension, this));
+		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.ProfileRefresh, this));
+		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.ExportActionItem, this));
+		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.ToolActivation, this));
 		ItemGridControl item = new ItemGridControl(StringPool.GetString(313616220), list, this, Anchor.BottomMid);
 		Overlays().Add(item);
 	}
@@ -2501,17 +2501,17 @@ internal sealed class SceneView
 		// setups, settings, then the single commands.
 		if (list5.Count > 0)
 		{
-			ImageTile item2 = new ImageTile(ToolbarCommands.qdz.ItemType(), ResourceStrings.ResourceString313701798(), this, list5);
+			ImageTile item2 = new ImageTile(ToolbarCommands.ShadedView.ItemType(), ResourceStrings.ResourceString313701798(), this, list5);
 			list.Insert(0, item2);
 		}
 		if (list4.Count > 0)
 		{
-			ImageTile item3 = new ImageTile(ToolbarCommands.qeg.ItemType(), ResourceStrings.LocalizedString3172(), this, list4);
+			ImageTile item3 = new ImageTile(ToolbarCommands.ViewMode.ItemType(), ResourceStrings.LocalizedString3172(), this, list4);
 			list.Insert(0, item3);
 		}
 		if (list3.Count > 0)
 		{
-			ImageTile item4 = new ImageTile(ToolbarCommands.qds.ItemType(), ResourceStrings.GetString154(), this, list3);
+			ImageTile item4 = new ImageTile(ToolbarCommands.DefaultView.ItemType(), ResourceStrings.GetString154(), this, list3);
 			list.Insert(0, item4);
 		}
 		ItemGridControl result = new ItemGridControl(StringPool.GetString(313614902), list, this, Anchor.BottomMid);

@@ -386,7 +386,7 @@ internal sealed class SliceCommand : DocumentBase
                 // connector, HTTP upload, UDP upload, external program.
                 if (PrintSession.GetCurrentMachine().NanoDLP)
                 {
-                    ToolbarCommands.qgx.hsd(this.outputPath);
+                    ToolbarCommands.NanoDlp.hsd(this.outputPath);
                     return;
                 }
                 if (PrintSession.GetCurrentMachine().DeviceConnectorStartAfterSlicing)
@@ -396,22 +396,22 @@ internal sealed class SliceCommand : DocumentBase
                     if (PrintSession.GetCurrentMachine().DeviceConnectorShowInToolPane)
                     {
                         PrintChecksCommand.ActiveProfile = this.outputPath;
-                        ToolbarCommands.qhb.RaiseChanged();
+                        ToolbarCommands.PrintChecks.RaiseChanged();
                         return;
                     }
-                    ToolbarCommands.qha.anzg(this.outputPath);
+                    ToolbarCommands.GenericDeviceConnector.anzg(this.outputPath);
                     return;
                 }
                 else
                 {
                     if (PrintSession.GetCurrentMachine().HttpUploadStartAfterSlicing)
                     {
-                        ToolbarCommands.qgv.rig(this.outputPath);
+                        ToolbarCommands.HttpUpload.rig(this.outputPath);
                         return;
                     }
                     if (PrintSession.GetCurrentMachine().UdpUploadStartAfterSlicing)
                     {
-                        ToolbarCommands.qgw.kbb(this.outputPath);
+                        ToolbarCommands.UdpUpload.kbb(this.outputPath);
                         return;
                     }
                     if (PrintSession.GetCurrentMachine().ExternalProgram)
@@ -429,7 +429,7 @@ internal sealed class SliceCommand : DocumentBase
                         {
                             if (!string.IsNullOrEmpty(this.outputPath))
                             {
-                                ToolbarCommands.qgu.uqv(this.outputPath);
+                                ToolbarCommands.ExternalProgram.uqv(this.outputPath);
                             }
                         }
                     }

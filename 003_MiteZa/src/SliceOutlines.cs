@@ -76,9 +76,9 @@ internal sealed class SliceOutlines : StlModel, IPersistable
         {
             return;
         }
-        int anti_aliasing = ToolbarCommands.qem.ugq();
+        int anti_aliasing = ToolbarCommands.CriticalArea.ugq();
         bool showFirstLayerColor = PrintSession.GetAppSettings().ShowFirstLayerColor;
-        ToolbarCommands.qem.ugr(0);
+        ToolbarCommands.CriticalArea.ugr(0);
         PrintSession.GetAppSettings().ShowFirstLayerColor = false;
         bool drawOutsideBuildTableWarning = PrintSession.GetAppSettings().DrawOutsideBuildTableWarning;
         PrintSession.GetAppSettings().DrawOutsideBuildTableWarning = false;
@@ -87,7 +87,7 @@ internal sealed class SliceOutlines : StlModel, IPersistable
         this.GetChildren().First<FoldableMesh>().Draw(null, null, null);
         PrintSession.GetAppSettings().DrawOutsideBuildTableWarning = drawOutsideBuildTableWarning;
         PrintSession.SliceMode = transparentMode;
-        ToolbarCommands.qem.ugr(anti_aliasing);
+        ToolbarCommands.CriticalArea.ugr(anti_aliasing);
         PrintSession.GetAppSettings().ShowFirstLayerColor = showFirstLayerColor;
     }
 

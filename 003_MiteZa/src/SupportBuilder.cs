@@ -97,7 +97,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         // If the large lattice type is not available, the profile is switched to split scaffolding
         // before any diameter is read. Every later diameter and spacing lookup then follows the
         // substituted type.
-        if (GetProfile().SupportStructureType == SupportStructureType.LargeLattice && !ToolbarCommands.qfp.kot())
+        if (GetProfile().SupportStructureType == SupportStructureType.LargeLattice && !ToolbarCommands.Support.kot())
         {
             GetProfile().SupportStructureType = SupportStructureType.SplitScaffolding;
         }

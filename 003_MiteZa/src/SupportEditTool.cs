@@ -83,7 +83,7 @@ sealed class SupportEditTool : DocumentBase
             // instead.
             if (selection.Count == 1 && selection[0].awbe.Equals(ResourceStrings.GetString166()))
             {
-                ToolbarCommands.qfx.RaiseChanged();
+                ToolbarCommands.VolumeSupport.RaiseChanged();
                 return;
             }
 

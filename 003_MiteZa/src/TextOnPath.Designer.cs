@@ -33,7 +33,7 @@ internal sealed class SelectionTool2 : ComponentBase
     private List<string> fontNames = new List<string>();
 
     public SelectionTool2(Document document)
-        : base(document, ToolbarCommands.qil)
+        : base(document, ToolbarCommands.Text)
     {
         Initialize();
 
@@ -83,7 +83,7 @@ internal sealed class SelectionTool2 : ComponentBase
         TextShapeSettings settings = CreateSettings(autoPlace);
         if (settings != null) {
             settings.AutoPlace = autoPlace;
-            ToolbarCommands.qil.ajjg(settings);
+            ToolbarCommands.Text.ajjg(settings);
         }
 
         AppBootstrap.GetMainForm().lwf.ailf();
@@ -164,7 +164,7 @@ internal sealed class SelectionTool2 : ComponentBase
         secondaryControl.__n8675f6d22d43604343e168a7(false);
         TextShapeSettings settings = CreateSettings(false);
         if (settings != null) {
-            FoldableMesh preview = ToolbarCommands.qil.ajji(settings);
+            FoldableMesh preview = ToolbarCommands.Text.ajji(settings);
             AppBootstrap.GetMainForm().lwf.aikm(preview, null, SKColors.LightGray, 1f);
 
             secondaryControl.__n8675f6d22d43604343e168a7(true);
@@ -209,7 +209,7 @@ internal sealed class PathTool : ComponentBase
     private TextBox2 nameBox = AppBootstrap.ControlFactory.__na322ace49fba005a7c218518(StringPool.GetString(313606192), String.Empty);
     private HashSet<Guid> processedModels = new HashSet<Guid>();
 
-    public PathTool(Document document) : base(document, ToolbarCommands.qih) {
+    public PathTool(Document document) : base(document, ToolbarCommands.ExtrudeHoles) {
         Initialize();
 
         PrintSession.ajnh = true;
@@ -234,8 +234,8 @@ internal sealed class PathTool : ComponentBase
     }
 
     private void OnSegmentPicked(SupportSegmentData data) {
-        ToolbarCommands.qde.RaiseChanged(EventArgs.Empty);
-        ToolbarCommands.qdj.zco(new List<StlModel> { data.model });
+        ToolbarCommands.DeselectAll.RaiseChanged(EventArgs.Empty);
+        ToolbarCommands.ResetObjects.zco(new List<StlModel> { data.model });
 
         SelectModel(data.model);
         __nb8dcbcb8c8c1afef1327b272();
@@ -274,7 +274,7 @@ internal sealed class PathTool : ComponentBase
         processedModels.Clear();
         model = null;
         nameBox.__nb1373c6852ea7d915392f4ea(String.Empty);
-        ToolbarCommands.qde.RaiseChanged();
+        ToolbarCommands.DeselectAll.RaiseChanged();
 
         MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
     }

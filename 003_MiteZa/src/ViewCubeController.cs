@@ -276,11 +276,11 @@ internal sealed class ViewCubeController
         {
             if (PrintSession.SupportMode == ViewMode2.Normal)
             {
-                ToolbarCommands.qdt.ajie(null, null);
+                ToolbarCommands.IsometricView.ajie(null, null);
                 return;
             }
 
-            ToolbarCommands.qds.yuo(null, null);
+            ToolbarCommands.DefaultView.yuo(null, null);
             return;
         }
 
@@ -308,7 +308,7 @@ internal sealed class ViewCubeController
         // Leave the current special view mode before rotating, matching the compass behaviour.
         if (MpExtensions.IsValidValue(PrintSession.SupportMode))
         {
-            ToolbarCommands.qdt.ajie(null, null);
+            ToolbarCommands.IsometricView.ajie(null, null);
         }
         AppBootstrap.GetMainForm().lwf.RotateToAxis(direction);
     }

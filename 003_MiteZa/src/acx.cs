@@ -278,7 +278,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
 
     public Stopwatch RenderTimer = new Stopwatch();
 
-    public ImageEditorPage(Document document) : base(document, ResourceStrings.GetText060(), ToolbarCommands.qim.GetTargetType())
+    public ImageEditorPage(Document document) : base(document, ResourceStrings.GetText060(), ToolbarCommands.DisplacementTexture.GetTargetType())
     {
         this.Initialize();
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
@@ -501,7 +501,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
             this.ShowRunningState();
             // If the command does not report background work, the completion callback will never
             // fire, so the page is finished here with no message.
-            if (ToolbarCommands.qim.ipf(new ProgressCallback(ReportProgress), new CompletionCallback(this.OnProcessingCompleted), settings) != CommandResult.BackgroundWorkStarted)
+            if (ToolbarCommands.DisplacementTexture.ipf(new ProgressCallback(ReportProgress), new CompletionCallback(this.OnProcessingCompleted), settings) != CommandResult.BackgroundWorkStarted)
             {
                 this.__n08107ffab46f0827358754d1(null);
                 return;
