@@ -589,7 +589,6 @@ public interface CommandItemBase {
     Type ItemType();
     string GetToolDescription();
     string GetToolName();
-    string GetToolTip();
     bool Highlighted();
     void SetHighlighted(bool value);
     bool IsActive();
