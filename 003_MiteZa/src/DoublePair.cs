@@ -1,6 +1,5 @@
 using Axtra3D;
-using OpenTK.Mathematics;
-using Quaternion = OpenTK.Mathematics.Quaternion;
+using Quaternion = OpenTK.Quaternion;
 
 /// <summary>
 /// Pair of doubles, compared per component.

@@ -1,5 +1,4 @@
 using Axtra3D;
-using OpenTK.Mathematics;
 
 /// <summary>
 /// A vector with three long elements, X, Y and Z.

@@ -7,7 +7,6 @@ using Microsoft.Win32;
 using OpenTK;
 using OpenTK.Graphics.OpenGL;
 using SkiaSharp;
-using OpenTK.Mathematics;
 using MiteZa.fsettings;
 using System.Management;
 using System.Text.Json;

@@ -571,7 +571,7 @@ abstract class FormulaNode
     }
     public abstract double Evaluate(double[] elements);
 }
-struct IntVector3
+partial struct IntVector3
 {
     public int X;
     public int Y;

@@ -1,6 +1,5 @@
 using MiteZa.fsettings;
 using FSimpleMath;
-using OpenTK.Mathematics;
 using System.Text.Json;
 using static FauxCore.FauxDGCode;
 using static FauxCore.FauxScript;

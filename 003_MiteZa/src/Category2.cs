@@ -1,0 +1,78 @@
+using System;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// 3x3 float matrix in OpenTK Matrix3 layout (three rows in sequence, 36 bytes), row vectors.
+/// gyh..gyx are the element getters M11..M33, gzo CreateFromQuaternion, gxy the Identity constant.
+/// </summary>
+[Serializable]
+[StructLayout(LayoutKind.Sequential)]
+public struct Category2 : IEquatable<Category2>
+{
+    public Vector32 Row0;
+
+    public Vector32 Row1;
+
+    public Vector32 Row2;
+
+    public Category2(Vector32 row0, Vector32 row1, Vector32 row2)
+    {
+        Row0 = row0;
+        Row1 = row1;
+        Row2 = row2;
+    }
+
+    /// <summary>Upper-left 3x3 block of the 4x4 matrix (OpenTK Matrix3(Matrix4)).</summary>
+    public Category2(Matrix42 matrix)
+    {
+        Row0 = matrix.Row0.GetXyz();
+        Row1 = matrix.Row1.GetXyz();
+        Row2 = matrix.Row2.GetXyz();
+    }
+
+    public Category2(ref Matrix42 matrix)
+        : this(matrix)
+    {
+    }
+
+    public static readonly Category2 Identity = new Category2(Vector32.UnitX, Vector32.UnitY, Vector32.UnitZ);
+
+    public static readonly Category2 gxy = Identity;
+
+    public Vector32 AxisX => Row0;
+
+    public Vector32 AxisY => Row1;
+
+    public Vector32 AxisZ => Row2;
+
+    public float GetTrace() => Row0.X + Row1.Y + Row2.Z;
+
+    public float gyh() => Row0.X;
+    public float gyj() => Row0.Y;
+    public float gyl() => Row0.Z;
+    public float gyn() => Row1.X;
+    public float gyp() => Row1.Y;
+    public float gyr() => Row1.Z;
+    public float gyt() => Row2.X;
+    public float gyv() => Row2.Y;
+    public float gyx() => Row2.Z;
+
+    public static Category2 CreateFromQuaternion(Quaternion2 q) => new Category2(Matrix42.CreateFromQuaternion(q));
+
+    public static Category2 gzo(Quaternion2 q) => CreateFromQuaternion(q);
+
+    public static bool operator ==(Category2 left, Category2 right) => left.Row0 == right.Row0 && left.Row1 == right.Row1 && left.Row2 == right.Row2;
+
+    public static bool operator !=(Category2 left, Category2 right) => !(left == right);
+
+    public bool Equals(Category2 other) => this == other;
+
+    public override bool Equals(object obj) => obj is Category2 other && this == other;
+
+    public override int GetHashCode() => Row0.GetHashCode() ^ Row1.GetHashCode() ^ Row2.GetHashCode();
+
+    public override string ToString()
+    {
+        return string.Format("{0}\n{1}\n{2}", Row0, Row1, Row2);
+    }
+}

@@ -1,0 +1,10 @@
+// Names under which the program writes the maths types declared beside this file.
+global using dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd = FLanguage.Vector2d;
+global using Vector2d = FLanguage.Vector2d;
+global using Vector2D = FLanguage.Vector2d;
+global using Vector64 = FLanguage.Vector2d;
+global using Point2D = FLanguage.Vector2d;
+global using PlanarVector = FLanguage.Vector2d;
+global using PointD = FLanguage.Vector2d;
+global using Vector3D = FLanguage.Vector2d;
+global using IntVector32 = IntVector3;

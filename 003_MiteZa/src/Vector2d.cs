@@ -1,0 +1,116 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace FLanguage;
+
+/// <summary>
+/// 2-D double vector (OpenTK Vector2d: X, Y in sequence). The program writes it under several
+/// names (dje_z3XQ..., Vector2D, Vector2d, Vector64, Point2D, PlanarVector, Vector3D in
+/// TrackBuilder; aliases in MathAliases.cs) and once qualified as FLanguage.Vector2d. aupa/aupb/
+/// aupe are Length/LengthSquared/Normalized, aupu/aupv ComponentMin/Max.
+/// </summary>
+[Serializable]
+[StructLayout(LayoutKind.Sequential)]
+public struct Vector2d : IEquatable<Vector2d>
+{
+    public double X;
+
+    public double Y;
+
+    public Vector2d(double value)
+    {
+        X = value;
+        Y = value;
+    }
+
+    public Vector2d(double x, double y)
+    {
+        X = x;
+        Y = y;
+    }
+
+    public double VectorX { get => X; set => X = value; }
+
+    public double VectorY { get => Y; set => Y = value; }
+
+    public double dje_z5XAZZ6P4_ejd { get => X; set => X = value; }
+
+    public double dje_zVHWSGFPQ_ejd { get => Y; set => Y = value; }
+
+    public static readonly Vector2d Zero = new Vector2d(0.0, 0.0);
+
+    public static readonly Vector2d dje_zUW4BXDKL_ejd = Zero;
+
+    public static readonly Vector2d Default2 = Zero;
+
+    public static readonly Vector2d None2 = Zero;
+
+    public static readonly Vector2d UnitX = new Vector2d(1.0, 0.0);
+
+    public static readonly Vector2d UnitY = new Vector2d(0.0, 1.0);
+
+    public static readonly Vector2d dje_zU3QLF8JZ_ejd = UnitX;
+
+    public static readonly Vector2d dje_z7UAX3JJQ_ejd = UnitY;
+
+    public double Length() => Math.Sqrt(X * X + Y * Y);
+
+    public double aupa() => Length();
+
+    public double LengthSquared() => X * X + Y * Y;
+
+    public double aupb() => LengthSquared();
+
+    public void Normalize()
+    {
+        double scale = 1.0 / Length();
+        X *= scale;
+        Y *= scale;
+    }
+
+    public Vector2d Normalized()
+    {
+        Vector2d v = this;
+        v.Normalize();
+        return v;
+    }
+
+    public Vector2d aupe() => Normalized();
+
+    public static double Dot(Vector2d a, Vector2d b) => a.X * b.X + a.Y * b.Y;
+
+    public static Vector2d ComponentMin(Vector2d a, Vector2d b) => new Vector2d(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y));
+
+    public static Vector2d ComponentMax(Vector2d a, Vector2d b) => new Vector2d(Math.Max(a.X, b.X), Math.Max(a.Y, b.Y));
+
+    public static Vector2d aupu(Vector2d a, Vector2d b) => ComponentMin(a, b);
+
+    public static Vector2d aupv(Vector2d a, Vector2d b) => ComponentMax(a, b);
+
+    public static Vector2d operator +(Vector2d a, Vector2d b) => new Vector2d(a.X + b.X, a.Y + b.Y);
+
+    public static Vector2d operator -(Vector2d a, Vector2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
+
+    public static Vector2d operator -(Vector2d v) => new Vector2d(-v.X, -v.Y);
+
+    public static Vector2d operator *(Vector2d v, double s) => new Vector2d(v.X * s, v.Y * s);
+
+    public static Vector2d operator *(double s, Vector2d v) => new Vector2d(v.X * s, v.Y * s);
+
+    public static Vector2d operator /(Vector2d v, double s) => new Vector2d(v.X / s, v.Y / s);
+
+    public static bool operator ==(Vector2d a, Vector2d b) => a.X == b.X && a.Y == b.Y;
+
+    public static bool operator !=(Vector2d a, Vector2d b) => !(a == b);
+
+    public bool Equals(Vector2d other) => this == other;
+
+    public override bool Equals(object obj) => obj is Vector2d other && this == other;
+
+    public override int GetHashCode() => (X.GetHashCode() * 397) ^ Y.GetHashCode();
+
+    public override string ToString()
+    {
+        return string.Format("({0}, {1})", X, Y);
+    }
+}

@@ -1,0 +1,387 @@
+using System;
+using System.Globalization;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// 3-D float vector (OpenTK Vector3 layout: X, Y, Z in sequence, 12 bytes), uploaded as is to GL
+/// vertex buffers. The components are also reached as VectorX/VectorY/Amount (VectorZ), as the
+/// hashed names and in lower case; the 3-4 letter statics are the OpenTK operations in their
+/// declaration order (avab Add, avaj Subtract, avam/avan ComponentMin/Max, avat Dot, avau/avav
+/// Cross, avba TransformNormalInverse, avbc TransformPosition, avcc TryParse).
+/// </summary>
+[Serializable]
+[StructLayout(LayoutKind.Sequential)]
+public struct Vector32 : IEquatable<Vector32>
+{
+    public float X;
+
+    public float Y;
+
+    public float Z;
+
+    public Vector32(float value)
+    {
+        X = value;
+        Y = value;
+        Z = value;
+    }
+
+    public Vector32(float x, float y, float z)
+    {
+        X = x;
+        Y = y;
+        Z = z;
+    }
+
+    public Vector32(Vector2 v, float z)
+    {
+        X = v.X;
+        Y = v.Y;
+        Z = z;
+    }
+
+    public Vector32(Vector32 v)
+    {
+        X = v.X;
+        Y = v.Y;
+        Z = v.Z;
+    }
+
+    public Vector32(ColorValue v)
+    {
+        X = v.X;
+        Y = v.Y;
+        Z = v.Z;
+    }
+
+    public float VectorX { get => X; set => X = value; }
+
+    public float VectorY { get => Y; set => Y = value; }
+
+    public float Amount { get => Z; set => Z = value; }
+
+    public float VectorZ { get => Z; set => Z = value; }
+
+    public float dje_z5XAZZ6P4_ejd { get => X; set => X = value; }
+
+    public float dje_zVHWSGFPQ_ejd { get => Y; set => Y = value; }
+
+    public float dje_zHB4QJAM3_ejd { get => Z; set => Z = value; }
+
+    public float x { get => X; set => X = value; }
+
+    public float y { get => Y; set => Y = value; }
+
+    public float z { get => Z; set => Z = value; }
+
+    public static readonly Vector32 None2 = new Vector32(0f, 0f, 0f);
+
+    public static readonly Vector32 Zero = None2;
+
+    public static readonly Vector32 Zero2 = None2;
+
+    public static readonly Vector32 One = new Vector32(1f, 1f, 1f);
+
+    public static readonly Vector32 One2 = One;
+
+    public static readonly Vector32 UnitX = new Vector32(1f, 0f, 0f);
+
+    public static readonly Vector32 UnitY = new Vector32(0f, 1f, 0f);
+
+    public static readonly Vector32 UnitZ = new Vector32(0f, 0f, 1f);
+
+    public static readonly Vector32 Right = UnitX;
+
+    public static readonly Vector32 Front = UnitY;
+
+    public static readonly Vector32 Up2 = UnitZ;
+
+    public static readonly Vector32 Up = UnitZ;
+
+    public static readonly Vector32 axisX = UnitX;
+
+    public static readonly Vector32 dje_zU3QLF8JZ_ejd = UnitX;
+
+    public static readonly int SizeInBytes = Marshal.SizeOf(typeof(Vector32));
+
+    public static readonly int sizeInBytes = SizeInBytes;
+
+    public static readonly int dje_zVPLQDSMKP2VLHT2_ejd = SizeInBytes;
+
+    public float Length()
+    {
+        return (float)Math.Sqrt(X * X + Y * Y + Z * Z);
+    }
+
+    public float length() => Length();
+
+    public float avaf() => Length();
+
+    public float LengthSquared()
+    {
+        return X * X + Y * Y + Z * Z;
+    }
+
+    public float avag() => LengthSquared();
+
+    public Vector32 Normalized()
+    {
+        Vector32 v = this;
+        v.Normalize();
+        return v;
+    }
+
+    public Vector32 avah() => Normalized();
+
+    /// <summary>Normalises in place and also returns the result (callers use both forms).</summary>
+    public Vector32 Normalize()
+    {
+        float scale = 1f / Length();
+        X *= scale;
+        Y *= scale;
+        Z *= scale;
+        return this;
+    }
+
+    public Vector32 avai() => Normalize();
+
+    public Vector32 Initialize() => Normalize();
+
+    public Vector32 Abs()
+    {
+        return new Vector32(Math.Abs(X), Math.Abs(Y), Math.Abs(Z));
+    }
+
+    public float GetX() => X;
+
+    public Vector2 ToVector() => new Vector2(X, Y);
+
+    public Vector2 ToVector2() => new Vector2(X, Y);
+
+    public Vector2 ToXY() => new Vector2(X, Y);
+
+    public Vector2 Xy() => new Vector2(X, Y);
+
+    public Vector2 XY() => new Vector2(X, Y);
+
+    public Vector2 GetXY() => new Vector2(X, Y);
+
+    public Vector2 avbg() => new Vector2(X, Y);
+
+    public Vector2 ToPlanar() => new Vector2(X, Y);
+
+    public Vector2 GetVector2DXY() => new Vector2(X, Y);
+
+    public Vector2 ProjectXY() => new Vector2(X, Y);
+
+    public Vector2 ProjectYZ() => new Vector2(Y, Z);
+
+    public Vector2 ProjectXZ() => new Vector2(X, Z);
+
+    public void SetXY(Vector2 value)
+    {
+        X = value.X;
+        Y = value.Y;
+    }
+
+    public void avbh(Vector2 value) => SetXY(value);
+
+    public static Vector32 Add(Vector32 a, Vector32 b) => new Vector32(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
+
+    public static Vector32 avab(Vector32 a, Vector32 b) => Add(a, b);
+
+    public static Vector32 Subtract(Vector32 a, Vector32 b) => new Vector32(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
+
+    public static Vector32 avaj(Vector32 a, Vector32 b) => Subtract(a, b);
+
+    public static Vector32 ComponentMin(Vector32 a, Vector32 b)
+    {
+        return new Vector32(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y), Math.Min(a.Z, b.Z));
+    }
+
+    public static void ComponentMin(ref Vector32 a, ref Vector32 b, out Vector32 result)
+    {
+        result = ComponentMin(a, b);
+    }
+
+    public static Vector32 ComponentMax(Vector32 a, Vector32 b)
+    {
+        return new Vector32(Math.Max(a.X, b.X), Math.Max(a.Y, b.Y), Math.Max(a.Z, b.Z));
+    }
+
+    public static void ComponentMax(ref Vector32 a, ref Vector32 b, out Vector32 result)
+    {
+        result = ComponentMax(a, b);
+    }
+
+    public static Vector32 avam(Vector32 a, Vector32 b) => ComponentMin(a, b);
+
+    public static void avam(ref Vector32 a, ref Vector32 b, out Vector32 result) => result = ComponentMin(a, b);
+
+    public static Vector32 avan(Vector32 a, Vector32 b) => ComponentMax(a, b);
+
+    public static void avan(ref Vector32 a, ref Vector32 b, out Vector32 result) => result = ComponentMax(a, b);
+
+    public static Vector32 Min(Vector32 a, Vector32 b) => ComponentMin(a, b);
+
+    public static void Min(ref Vector32 a, ref Vector32 b, out Vector32 result) => result = ComponentMin(a, b);
+
+    public static Vector32 Max(Vector32 a, Vector32 b) => ComponentMax(a, b);
+
+    public static void Max(ref Vector32 a, ref Vector32 b, out Vector32 result) => result = ComponentMax(a, b);
+
+    public static Vector32 FComputeMinPosition(Vector32 a, Vector32 b) => ComponentMin(a, b);
+
+    public static Vector32 FComputeMaxPosition(Vector32 a, Vector32 b) => ComponentMax(a, b);
+
+    /// <summary>Lowers a bound by margin: bound - margin.</summary>
+    public static Vector32 DownBV(Vector32 margin, Vector32 bound) => bound - margin;
+
+    /// <summary>Counterpart of DownBV for the other bound; called with the negated margin, so
+    /// bound - margin raises it.</summary>
+    public static Vector32 UpBV(Vector32 margin, Vector32 bound) => bound - margin;
+
+    public static float Length(ref Vector32 v) => v.Length();
+
+    public static Vector32 Normalize(Vector32 v) => v.Normalized();
+
+    public static bool IsZero(ref Vector32 v) => v.X == 0f && v.Y == 0f && v.Z == 0f;
+
+    public static float Dot(Vector32 a, Vector32 b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
+
+    public static float Dot(ref Vector32 a, ref Vector32 b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
+
+    public static void Dot(ref Vector32 a, ref Vector32 b, out float result) => result = a.X * b.X + a.Y * b.Y + a.Z * b.Z;
+
+    public static float avat(Vector32 a, Vector32 b) => Dot(a, b);
+
+    public static float avat(ref Vector32 a, ref Vector32 b) => Dot(a, b);
+
+    public static void avat(ref Vector32 a, ref Vector32 b, out float result) => result = Dot(a, b);
+
+    public static Vector32 Cross(Vector32 a, Vector32 b)
+    {
+        return new Vector32(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
+    }
+
+    public static void Cross(ref Vector32 a, ref Vector32 b, out Vector32 result) => result = Cross(a, b);
+
+    public static Vector32 avau(Vector32 a, Vector32 b) => Cross(a, b);
+
+    public static void avau(ref Vector32 a, ref Vector32 b, out Vector32 result) => result = Cross(a, b);
+
+    public static void avav(ref Vector32 a, ref Vector32 b, out Vector32 result) => result = Cross(a, b);
+
+    /// <summary>Face normal from two edges: their cross product, normalised.</summary>
+    public static Vector32 CalculateNormals(Vector32 edge1, Vector32 edge2) => Cross(edge1, edge2).Normalized();
+
+    /// <summary>Position transform (w = 1, translation included), row vector times matrix.</summary>
+    public static Vector32 Transform(Vector32 v, Matrix42 m)
+    {
+        return new Vector32(
+            v.X * m.Row0.X + v.Y * m.Row1.X + v.Z * m.Row2.X + m.Row3.X,
+            v.X * m.Row0.Y + v.Y * m.Row1.Y + v.Z * m.Row2.Y + m.Row3.Y,
+            v.X * m.Row0.Z + v.Y * m.Row1.Z + v.Z * m.Row2.Z + m.Row3.Z);
+    }
+
+    public static void Transform(ref Vector32 v, ref Matrix42 m, out Vector32 result) => result = Transform(v, m);
+
+    public static Vector32 Transform(Vector32 v, Quaternion2 q)
+    {
+        Vector32 xyz = q.GetVectorPart();
+        Vector32 t = 2f * Cross(xyz, v);
+        return v + q.GetW() * t + Cross(xyz, t);
+    }
+
+    public static Vector32 TransformPoint(Vector32 v, Matrix42 m) => Transform(v, m);
+
+    public static Vector32 TransformPosition(Vector32 v, Matrix42 m) => Transform(v, m);
+
+    public static Vector32 avbc(Vector32 v, Matrix42 m) => Transform(v, m);
+
+    public static void avbc(ref Vector32 v, ref Matrix42 m, out Vector32 result) => result = Transform(v, m);
+
+    /// <summary>Direction transform (w = 0): the translation row is left out.</summary>
+    public static Vector32 TransformVector(Vector32 v, Matrix42 m)
+    {
+        return new Vector32(
+            v.X * m.Row0.X + v.Y * m.Row1.X + v.Z * m.Row2.X,
+            v.X * m.Row0.Y + v.Y * m.Row1.Y + v.Z * m.Row2.Y,
+            v.X * m.Row0.Z + v.Y * m.Row1.Z + v.Z * m.Row2.Z);
+    }
+
+    /// <summary>Normal transform given the inverse of the matrix: normal times the transposed
+    /// upper 3x3 of the inverse.</summary>
+    public static Vector32 TransformNormalInverse(Vector32 n, Matrix42 inverse)
+    {
+        return new Vector32(
+            n.X * inverse.Row0.X + n.Y * inverse.Row0.Y + n.Z * inverse.Row0.Z,
+            n.X * inverse.Row1.X + n.Y * inverse.Row1.Y + n.Z * inverse.Row1.Z,
+            n.X * inverse.Row2.X + n.Y * inverse.Row2.Y + n.Z * inverse.Row2.Z);
+    }
+
+    public static Vector32 avba(Vector32 n, Matrix42 inverse) => TransformNormalInverse(n, inverse);
+
+    public static void avba(ref Vector32 n, ref Matrix42 inverse, out Vector32 result) => result = TransformNormalInverse(n, inverse);
+
+    /// <summary>Translation that brings the transformed minimum corner to the origin.</summary>
+    public static Vector32 GetOriginTranslation(Vector32 minBounds, Matrix42 transform) => Transform(minBounds, transform);
+
+    /// <summary>Parses "x, y, z" or "(x; y; z)" (invariant culture, separators , ; or blanks).</summary>
+    public static bool TryParse(string text, out Vector32 result)
+    {
+        result = None2;
+        if (text == null)
+        {
+            return false;
+        }
+        string[] parts = text.Trim().Trim('(', ')', '[', ']').Split(new[] { ',', ';', ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length != 3
+            || !float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float px)
+            || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float py)
+            || !float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float pz))
+        {
+            return false;
+        }
+        result = new Vector32(px, py, pz);
+        return true;
+    }
+
+    public static bool avcc(string text, out Vector32 result) => TryParse(text, out result);
+
+    public static Vector32 operator +(Vector32 a, Vector32 b) => new Vector32(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
+
+    public static Vector32 operator -(Vector32 a, Vector32 b) => new Vector32(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
+
+    public static Vector32 operator -(Vector32 v) => new Vector32(-v.X, -v.Y, -v.Z);
+
+    public static Vector32 operator *(Vector32 v, float s) => new Vector32(v.X * s, v.Y * s, v.Z * s);
+
+    public static Vector32 operator *(float s, Vector32 v) => new Vector32(v.X * s, v.Y * s, v.Z * s);
+
+    public static Vector32 operator *(Vector32 a, Vector32 b) => new Vector32(a.X * b.X, a.Y * b.Y, a.Z * b.Z);
+
+    public static Vector32 operator /(Vector32 v, float s) => new Vector32(v.X / s, v.Y / s, v.Z / s);
+
+    public static Vector32 operator /(Vector32 a, Vector32 b) => new Vector32(a.X / b.X, a.Y / b.Y, a.Z / b.Z);
+
+    public static bool operator ==(Vector32 a, Vector32 b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
+
+    public static bool operator !=(Vector32 a, Vector32 b) => !(a == b);
+
+    public bool Equals(Vector32 other) => this == other;
+
+    public override bool Equals(object obj) => obj is Vector32 other && this == other;
+
+    public override int GetHashCode()
+    {
+        int hash = X.GetHashCode();
+        hash = (hash * 397) ^ Y.GetHashCode();
+        return (hash * 397) ^ Z.GetHashCode();
+    }
+
+    public override string ToString()
+    {
+        return string.Format("({0}, {1}, {2})", X, Y, Z);
+    }
+}
