@@ -1,3 +1,5 @@
+global using IntVector32 = IntVector3;
+
 /// <summary>
 /// Conversion of a float position to whole grid/pixel coordinates (IntVector3 is also written
 /// IntVector32).

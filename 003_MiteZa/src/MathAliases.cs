@@ -7,4 +7,3 @@ global using Point2D = FLanguage.Vector2d;
 global using PlanarVector = FLanguage.Vector2d;
 global using PointD = FLanguage.Vector2d;
 global using Vector3D = FLanguage.Vector2d;
-global using IntVector32 = IntVector3;

@@ -97,12 +97,10 @@ public struct Point3D : IEquatable<Point3D>
 
     public static Point3D Max(Point3D a, Point3D b) => new Point3D(Math.Max(a.X, b.X), Math.Max(a.Y, b.Y), Math.Max(a.Z, b.Z));
 
-    /// <summary>Rotates the point by the quaternion (q v q*).</summary>
-    public static Point3D Rotate(Point3D v, Quaternion rotation)
+    /// <summary>Rotates the point about the Z axis by the 2-D rotation; Z is kept.</summary>
+    public static Point3D Rotate(Point3D v, Rotation2d rotation)
     {
-        Point3D xyz = rotation.GetVector();
-        Point3D t = 2.0 * Cross(xyz, v);
-        return v + rotation.GetW() * t + Cross(xyz, t);
+        return new Point3D(v.X * rotation.Cos - v.Y * rotation.Sin, v.X * rotation.Sin + v.Y * rotation.Cos, v.Z);
     }
 
     public static Point3D operator +(Point3D a, Point3D b) => new Point3D(a.X + b.X, a.Y + b.Y, a.Z + b.Z);

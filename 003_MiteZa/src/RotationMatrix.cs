@@ -52,3 +52,22 @@ public struct AxisAngle
         Z = axis.Z;
     }
 }
+
+/// <summary>
+/// Rotation in the XY plane kept as the cosine and sine of its angle (counter-clockwise for a
+/// positive angle), applied by Point3D.Rotate.
+/// </summary>
+public struct Rotation2d
+{
+    public double Cos;
+
+    public double Sin;
+
+    public static Rotation2d FromAngle(double angle)
+    {
+        Rotation2d r;
+        r.Cos = Math.Cos(angle);
+        r.Sin = Math.Sin(angle);
+        return r;
+    }
+}
