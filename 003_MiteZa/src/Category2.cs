@@ -45,6 +45,31 @@ public struct Category2 : IEquatable<Category2>
 
     public Vector32 AxisZ => Row2;
 
+    /// <summary>Element at (row, column), both 0-2.</summary>
+    public float this[int rowIndex, int columnIndex]
+    {
+        get
+        {
+            switch (rowIndex)
+            {
+                case 0: return Row0[columnIndex];
+                case 1: return Row1[columnIndex];
+                case 2: return Row2[columnIndex];
+                default: throw new IndexOutOfRangeException("You tried to access this matrix at: (" + rowIndex + ", " + columnIndex + ")");
+            }
+        }
+        set
+        {
+            switch (rowIndex)
+            {
+                case 0: Row0[columnIndex] = value; break;
+                case 1: Row1[columnIndex] = value; break;
+                case 2: Row2[columnIndex] = value; break;
+                default: throw new IndexOutOfRangeException("You tried to set this matrix at: (" + rowIndex + ", " + columnIndex + ")");
+            }
+        }
+    }
+
     public float GetTrace() => Row0.X + Row1.Y + Row2.Z;
 
     public float gyh() => Row0.X;

@@ -85,6 +85,32 @@ public struct ColorValue : IEquatable<ColorValue>
 
     public static readonly int SizeInBytes = Marshal.SizeOf(typeof(ColorValue));
 
+    public float this[int index]
+    {
+        get
+        {
+            switch (index)
+            {
+                case 0: return X;
+                case 1: return Y;
+                case 2: return Z;
+                case 3: return W;
+                default: throw new IndexOutOfRangeException("You tried to access this vector at index: " + index);
+            }
+        }
+        set
+        {
+            switch (index)
+            {
+                case 0: X = value; break;
+                case 1: Y = value; break;
+                case 2: Z = value; break;
+                case 3: W = value; break;
+                default: throw new IndexOutOfRangeException("You tried to set this vector at index: " + index);
+            }
+        }
+    }
+
     public Vector32 GetXyz() => new Vector32(X, Y, Z);
 
     public void SetXyz(Vector32 value)

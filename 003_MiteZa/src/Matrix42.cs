@@ -100,6 +100,33 @@ public struct Matrix42 : IEquatable<Matrix42>
     public float rpa() => Row2.Y;
     public float rpc() => Row2.Z;
 
+    /// <summary>Element at (row, column), both 0-3.</summary>
+    public float this[int rowIndex, int columnIndex]
+    {
+        get
+        {
+            switch (rowIndex)
+            {
+                case 0: return Row0[columnIndex];
+                case 1: return Row1[columnIndex];
+                case 2: return Row2[columnIndex];
+                case 3: return Row3[columnIndex];
+                default: throw new IndexOutOfRangeException("You tried to access this matrix at: (" + rowIndex + ", " + columnIndex + ")");
+            }
+        }
+        set
+        {
+            switch (rowIndex)
+            {
+                case 0: Row0[columnIndex] = value; break;
+                case 1: Row1[columnIndex] = value; break;
+                case 2: Row2[columnIndex] = value; break;
+                case 3: Row3[columnIndex] = value; break;
+                default: throw new IndexOutOfRangeException("You tried to set this matrix at: (" + rowIndex + ", " + columnIndex + ")");
+            }
+        }
+    }
+
     public float Determinant()
     {
         float m11 = Row0.X, m12 = Row0.Y, m13 = Row0.Z, m14 = Row0.W;
@@ -192,20 +219,14 @@ public struct Matrix42 : IEquatable<Matrix42>
 
     public Quaternion2 rqe(bool rowNormalise) => ExtractRotation(rowNormalise);
 
-    /// <summary>Inverts in place (Gauss-Jordan with pivoting); throws on a singular matrix.</summary>
-    public void Invert()
-    {
-        this = Invert(this);
-    }
+    /// <summary>The inverse (Gauss-Jordan with pivoting); throws on a singular matrix. Callers use
+    /// the returned value.</summary>
+    public Matrix42 Invert() => Invert(this);
 
+    /// <summary>The inverse, or the matrix unchanged when it is singular (OpenTK Inverted).</summary>
     public Matrix42 Inverted()
     {
-        Matrix42 m = this;
-        if (m.Determinant() != 0f)
-        {
-            m.Invert();
-        }
-        return m;
+        return Determinant() != 0f ? Invert(this) : this;
     }
 
     public Matrix42 Inverse() => Inverted();

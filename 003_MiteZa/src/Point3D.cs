@@ -84,6 +84,32 @@ public struct Point3D : IEquatable<Point3D>
 
     public Vector2d ToVector2D() => new Vector2d(X, Y);
 
+    public Vector2d ToVector2d() => new Vector2d(X, Y);
+
+    public double this[int index]
+    {
+        get
+        {
+            switch (index)
+            {
+                case 0: return X;
+                case 1: return Y;
+                case 2: return Z;
+                default: throw new IndexOutOfRangeException("You tried to access this vector at index: " + index);
+            }
+        }
+        set
+        {
+            switch (index)
+            {
+                case 0: X = value; break;
+                case 1: Y = value; break;
+                case 2: Z = value; break;
+                default: throw new IndexOutOfRangeException("You tried to set this vector at index: " + index);
+            }
+        }
+    }
+
     public static double Dot(Point3D a, Point3D b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
 
     public static void Dot(ref Point3D a, ref Point3D b, out double result) => result = a.X * b.X + a.Y * b.Y + a.Z * b.Z;

@@ -66,9 +66,33 @@ public struct Vector2 : IEquatable<Vector2>
 
     public float avcg() => Length();
 
+    public float avch() => LengthSquared();
+
     public float LengthSquared()
     {
         return X * X + Y * Y;
+    }
+
+    public float this[int index]
+    {
+        get
+        {
+            switch (index)
+            {
+                case 0: return X;
+                case 1: return Y;
+                default: throw new IndexOutOfRangeException("You tried to access this vector at index: " + index);
+            }
+        }
+        set
+        {
+            switch (index)
+            {
+                case 0: X = value; break;
+                case 1: Y = value; break;
+                default: throw new IndexOutOfRangeException("You tried to set this vector at index: " + index);
+            }
+        }
     }
 
     public Vector2 Normalized()

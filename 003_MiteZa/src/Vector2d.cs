@@ -53,6 +53,28 @@ public struct Vector2d : IEquatable<Vector2d>
 
     public static readonly Vector2d dje_z7UAX3JJQ_ejd = UnitY;
 
+    public double this[int index]
+    {
+        get
+        {
+            switch (index)
+            {
+                case 0: return X;
+                case 1: return Y;
+                default: throw new IndexOutOfRangeException("You tried to access this vector at index: " + index);
+            }
+        }
+        set
+        {
+            switch (index)
+            {
+                case 0: X = value; break;
+                case 1: Y = value; break;
+                default: throw new IndexOutOfRangeException("You tried to set this vector at index: " + index);
+            }
+        }
+    }
+
     public double Length() => Math.Sqrt(X * X + Y * Y);
 
     public double aupa() => Length();
@@ -98,6 +120,10 @@ public struct Vector2d : IEquatable<Vector2d>
     public static Vector2d operator *(double s, Vector2d v) => new Vector2d(v.X * s, v.Y * s);
 
     public static Vector2d operator /(Vector2d v, double s) => new Vector2d(v.X / s, v.Y / s);
+
+    public static explicit operator Vector2(Vector2d v) => new Vector2((float)v.X, (float)v.Y);
+
+    public static explicit operator Vector2d(Vector2 v) => new Vector2d(v.X, v.Y);
 
     public static bool operator ==(Vector2d a, Vector2d b) => a.X == b.X && a.Y == b.Y;
 

@@ -33,6 +33,22 @@ public struct Vector32 : IEquatable<Vector32>
         Z = z;
     }
 
+    /// <summary>X and Y given, Z = 0.</summary>
+    public Vector32(float x, float y)
+    {
+        X = x;
+        Y = y;
+        Z = 0f;
+    }
+
+    /// <summary>X and Y from the 2-D vector, Z = 0.</summary>
+    public Vector32(Vector2 v)
+    {
+        X = v.X;
+        Y = v.Y;
+        Z = 0f;
+    }
+
     public Vector32(Vector2 v, float z)
     {
         X = v.X;
@@ -45,6 +61,22 @@ public struct Vector32 : IEquatable<Vector32>
         X = v.X;
         Y = v.Y;
         Z = v.Z;
+    }
+
+    /// <summary>XY of the 2-D double vector and a double Z, narrowed to float.</summary>
+    public Vector32(Vector2d v, double z)
+    {
+        X = (float)v.X;
+        Y = (float)v.Y;
+        Z = (float)z;
+    }
+
+    /// <summary>The double vector narrowed to float.</summary>
+    public Vector32(Point3D v)
+    {
+        X = (float)v.X;
+        Y = (float)v.Y;
+        Z = (float)v.Z;
     }
 
     public Vector32(ColorValue v)
@@ -115,6 +147,8 @@ public struct Vector32 : IEquatable<Vector32>
 
     public float length() => Length();
 
+    public float GetLength() => Length();
+
     public float avaf() => Length();
 
     public float LengthSquared()
@@ -147,12 +181,43 @@ public struct Vector32 : IEquatable<Vector32>
 
     public Vector32 Initialize() => Normalize();
 
+    /// <summary>Brings the vector to unit length in place (FitViewToBounds starts one unit outside
+    /// the corner).</summary>
+    public Vector32 Grow() => Normalize();
+
     public Vector32 Abs()
     {
         return new Vector32(Math.Abs(X), Math.Abs(Y), Math.Abs(Z));
     }
 
     public float GetX() => X;
+
+    /// <summary>The vector widened to double.</summary>
+    public Point3D To64() => new Point3D(X, Y, Z);
+
+    public float this[int index]
+    {
+        get
+        {
+            switch (index)
+            {
+                case 0: return X;
+                case 1: return Y;
+                case 2: return Z;
+                default: throw new IndexOutOfRangeException("You tried to access this vector at index: " + index);
+            }
+        }
+        set
+        {
+            switch (index)
+            {
+                case 0: X = value; break;
+                case 1: Y = value; break;
+                case 2: Z = value; break;
+                default: throw new IndexOutOfRangeException("You tried to set this vector at index: " + index);
+            }
+        }
+    }
 
     public Vector2 ToVector() => new Vector2(X, Y);
 
