@@ -1,5 +1,6 @@
-// Stand-in: outside namespaces that __default.cs imports globally and that no served package provides.
-// They hold no code the program calls; each type below only makes its namespace exist.
+// Stand-in: outside namespaces that MiteZa imports (global usings in __default.cs, using directives in
+// single files) and that no served package provides. MiteZa calls nothing in them; each type below only
+// makes its namespace exist so the using directive resolves.
 namespace FFmpegAudio { public static class NamespaceMarker { } }
 namespace FloatParameterUpDown { public static class NamespaceMarker { } }
 namespace Global { public static class NamespaceMarker { } }
@@ -8,6 +9,16 @@ namespace HSPI_FWinForms { public static class NamespaceMarker { } }
 namespace Skia { public static class NamespaceMarker { } }
 namespace CTBSDK { public static class NamespaceMarker { } }
 namespace MTXTPlugin { public static class NamespaceMarker { } }
-namespace LogicNP.CryptoLicensing { public static class NamespaceMarker { } }
-namespace LogicNP.CryptoLicensingUI { public static class NamespaceMarker { } }
-namespace Axtra3D.Bridge.SDK { public static class NamespaceMarker { } }
+namespace DAL { public static class NamespaceMarker { } }
+namespace FTools { public static class NamespaceMarker { } }
+namespace BridgeTypes { public static class NamespaceMarker { } }
+namespace FArtBasics.Measurements { public static class NamespaceMarker { } }
+namespace FArtBasics.PolarCoordinates { public static class NamespaceMarker { } }
+namespace FwNT { public static class NamespaceMarker { } }
+namespace FwNT.utils { public static class NamespaceMarker { } }
+namespace FSlicer.core { public static class NamespaceMarker { } }
+namespace FSimulationBasic.Simulations.SimulationAttach { public static class NamespaceMarker { } }
+namespace FSimpleMath { public static class NamespaceMarker { } }
+namespace FPng { public static class NamespaceMarker { } }
+namespace FInteropSDK { public static class NamespaceMarker { } }
+namespace FTreeListObjects.ElementModel { public static class NamespaceMarker { } }

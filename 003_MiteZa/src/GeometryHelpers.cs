@@ -1843,7 +1843,7 @@ internal sealed class GeometryHelpers
         // round joins.
         ClipperOffset clipperOffset = new ClipperOffset(MathUtil.Clamp(PrintSession.GetAppSettings().CurveOffsetMiterLimit, 1, 25), 0.25);
 
-        switch (PrintSession.GetAppSettings().CurveOffsetType)
+        switch ((ClipperLib.JoinType)PrintSession.GetAppSettings().CurveOffsetType)
         {
             case ClipperLib.JoinType.jtMiter:
                 {
@@ -1935,7 +1935,7 @@ internal sealed class GeometryHelpers
     /// </summary>
     public static FClipper2.JoinType GetFClipperJoinType()
     {
-        return PrintSession.GetAppSettings().CurveOffsetType switch
+        return (ClipperLib.JoinType)PrintSession.GetAppSettings().CurveOffsetType switch
         {
             ClipperLib.JoinType.jtMiter => FClipper2.JoinType.Miter,
             ClipperLib.JoinType.jtRound => FClipper2.JoinType.Round,

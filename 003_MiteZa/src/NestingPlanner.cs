@@ -16,7 +16,7 @@ internal sealed class NestingPlanner : BackgroundJobBase
     List<FLinkedCopy> linkedCopies;
     int rotationCount = 7;
     long scale = 1000;
-    List<List<DoublePoint>> outlines = new List<List<DoublePoint>>();
+    List<List<ClipperLib.DoublePoint>> outlines = new List<List<ClipperLib.DoublePoint>>();
     bool placePartInPart = true;
     List<List<Vector2>> nestAreas;
     List<float> rotationAngles;
