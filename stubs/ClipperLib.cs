@@ -150,11 +150,6 @@ public class Clipper
         return C2.Clipper.Area(ToPath64(poly));
     }
 
-    public static bool Orientation(List<IntPoint> poly)
-    {
-        return Area(poly) >= 0;
-    }
-
     public static List<List<IntPoint>> MinkowskiDiff(List<IntPoint> poly1, List<IntPoint> poly2)
     {
         List<List<IntPoint>> result = new List<List<IntPoint>>();

@@ -4,23 +4,9 @@
 // never activates.
 namespace LogicNP.CryptoLicensing
 {
-    /// <summary>A licence that is never valid.</summary>
+    /// <summary>A licence object that carries no licence: nothing in it can validate or activate.</summary>
     public class CryptoLicense
     {
-        public CryptoLicense()
-        {
-        }
-
-        public CryptoLicense(string licenseCode)
-        {
-            LicenseCode = licenseCode;
-        }
-
-        public string LicenseCode { get; set; }
-
-        public bool IsValid => false;
-
-        public bool IsActivated => false;
     }
 }
 

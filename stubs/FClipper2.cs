@@ -229,15 +229,6 @@ namespace FClipper2
             }
             return result;
         }
-
-        public static Path64 SimplifyPath(Path64 path, double epsilon, bool isClosedPath = true)
-        {
-            return SimplifyPaths(new Paths64 { path }, epsilon, isClosedPath)[0];
-        }
-
-        public static double Area(Path64 path) => C2.Clipper.Area(ZSupport.To2D(path));
-
-        public static bool IsPositive(Path64 poly) => Area(poly) >= 0;
     }
 
     internal static class ZSupport
