@@ -9,6 +9,8 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 {
 	public ConnectedMesh(SKColor someColorInformation, List<Triangle2> theTriangles) : base(someColorInformation) => LoadTriangles(theTriangles);
 
+	public ConnectedMesh(SKColor someColorInformation) : base(someColorInformation) { }
+
 	public short PropertyCount => 0;
 
 	public void WriteData(DataWriter sdr) {

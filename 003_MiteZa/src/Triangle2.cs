@@ -13,6 +13,7 @@ public sealed class Triangle2
     public Vector32 VertexA; // vertex 1
     public Vector32 VertexB; // vertex 2
     public Vector32 VertexC; // vertex 3
+    public ref Vector32 fix => ref VertexC; // vertex 3, as the callers name it
     private Vector32 __normal; // normal
 
     private SKColor __color;
