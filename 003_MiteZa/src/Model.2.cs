@@ -6,7 +6,7 @@ using System.Xml;
 /// Root of a 3MF model document; child elements must be in the core namespace to bind.
 /// </summary>
 [System.Xml.Serialization.XmlRootAttribute("model", Namespace="http://schemas.microsoft.com/3dmanufacturing/core/2015/02")]
-public sealed class Model {
+public sealed class ThreeMfModel {
     
     private System.Collections.Generic.List<Metadata2> metadata;
     

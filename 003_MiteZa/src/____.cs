@@ -247,6 +247,9 @@ public sealed class Triangles {
     
     private System.Collections.Generic.List<MeshTriangle> triangleList;
 
+    [System.Xml.Serialization.XmlIgnoreAttribute()]
+    public System.Collections.Generic.List<MeshTriangle> Items { get { return this.triangleList; } set { this.triangleList = value; } }
+
     [System.Xml.Serialization.XmlElementAttribute(ElementName="triangle", Namespace="http://schemas.microsoft.com/3dmanufacturing/core/2015/02")]
     public System.Collections.Generic.List<MeshTriangle> TriangleList {
         get {
@@ -262,6 +265,9 @@ public sealed class Triangles {
 public sealed class Vertices {
     
     private System.Collections.Generic.List<Vertex> vertexList;
+
+    [System.Xml.Serialization.XmlIgnoreAttribute()]
+    public System.Collections.Generic.List<Vertex> Items { get { return this.vertexList; } set { this.vertexList = value; } }
 
     [System.Xml.Serialization.XmlElementAttribute(ElementName="vertex", Namespace="http://schemas.microsoft.com/3dmanufacturing/core/2015/02")]
     public System.Collections.Generic.List<Vertex> VertexList {

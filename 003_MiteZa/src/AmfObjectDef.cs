@@ -1,0 +1,127 @@
+global using dje_zQVWQTATT2P4NGX7CMRPUQNEG36X9ZBU5GVTDZTXN_ejd = AmfMesh;
+global using dje_zKV62BJQ5BXWPAHVFBCYD8QRW6KVDNCF64NN3ALQHYKBGBT2_ejd = AmfVertices;
+global using dje_zXH45VA8U63GYEZ7TSC497XS7QRUQGJG684JVSAE2_ejd = Vertex2;
+global using dje_zPNPCF935C857VL8URSHD9C9WQMMFW99KH9LTC3W5_ejd = Coordinates;
+global using positionType = Coordinates;
+
+using System.Collections.Generic;
+using System.Xml.Serialization;
+
+// The AMF object tree read by AmfImporter and written by AdditiveManufacturingExporter
+// (G10018_Bed.cs): <object id><mesh><vertices><vertex><coordinates><x/><y/><z/>...</vertices>
+// <volume materialid><triangle><v1/><v2/><v3/></triangle></volume></mesh></object>. AMF has no
+// XML namespace. The exporter names some members and types by their scrambled names; those are
+// the same members under a second name, kept out of the XML with XmlIgnore.
+
+/// <summary>
+/// One AMF object: an id and one mesh.
+/// </summary>
+[XmlRoot(ElementName = "object")]
+public sealed class ObjectDef
+{
+    [XmlElement(ElementName = "mesh")]
+    public AmfMesh Mesh { get; set; }
+
+    [XmlIgnore]
+    public AmfMesh dje_z9S9LE22Z_ejd { get => Mesh; set => Mesh = value; }
+
+    [XmlAttribute(AttributeName = "id")]
+    public string Id { get; set; }
+
+    /// <summary>
+    /// Triangles over all volumes of the mesh; 0 when the mesh or its volumes are missing.
+    /// </summary>
+    public int GetTriangleCount()
+    {
+        int count = 0;
+        if (Mesh == null || Mesh.Volumes == null)
+        {
+            return 0;
+        }
+        foreach (VolumeDef volume in Mesh.Volumes)
+        {
+            if (volume.Triangles != null)
+            {
+                count += volume.Triangles.Count;
+            }
+        }
+        return count;
+    }
+}
+
+/// <summary>
+/// The mesh of an AMF object: one shared vertex list and any number of volumes whose triangles
+/// index into it.
+/// </summary>
+[XmlRoot(ElementName = "mesh")]
+public sealed class AmfMesh
+{
+    [XmlElement(ElementName = "vertices")]
+    public AmfVertices Vertices { get; set; }
+
+    [XmlIgnore]
+    public AmfVertices dje_zPNACEGZ4AEDX7U27H3HYQ_ejd { get => Vertices; set => Vertices = value; }
+
+    [XmlElement(ElementName = "volume")]
+    public List<VolumeDef> Volumes { get; set; }
+
+    [XmlIgnore]
+    public List<VolumeDef> dje_zLU5T42ZX_ejd { get => Volumes; set => Volumes = value; }
+}
+
+/// <summary>
+/// The vertex elements repeat directly under vertices, without a wrapper.
+/// </summary>
+[XmlRoot(ElementName = "vertices")]
+public sealed class AmfVertices
+{
+    [XmlElement(ElementName = "vertex")]
+    public List<Vertex2> Vertex { get; set; }
+
+    [XmlIgnore]
+    public List<Vertex2> dje_zXZAKK5V5_ejd { get => Vertex; set => Vertex = value; }
+}
+
+/// <summary>
+/// A volume: triangles of one material.
+/// </summary>
+[XmlRoot(ElementName = "volume")]
+public sealed class VolumeDef
+{
+    [XmlAttribute(AttributeName = "materialid")]
+    public string Materialid { get; set; }
+
+    [XmlElement(ElementName = "triangle")]
+    public List<TriangleDef> Triangles { get; set; }
+
+    [XmlIgnore]
+    public List<TriangleDef> TriangleList { get => Triangles; set => Triangles = value; }
+
+    [XmlIgnore]
+    public List<TriangleDef> dje_zDKTXRB7U_ejd { get => Triangles; set => Triangles = value; }
+}
+
+/// <summary>
+/// A triangle as three indices into the mesh's vertex list, written as child elements.
+/// </summary>
+[XmlRoot(ElementName = "triangle")]
+public sealed class TriangleDef
+{
+    [XmlElement(ElementName = "v1")]
+    public int V1 { get; set; }
+
+    [XmlElement(ElementName = "v2")]
+    public int V2 { get; set; }
+
+    [XmlElement(ElementName = "v3")]
+    public int V3 { get; set; }
+
+    [XmlIgnore]
+    public int dje_zUYSJN9XC_ejd { get => V1; set => V1 = value; }
+
+    [XmlIgnore]
+    public int dje_zGGT7K2WS_ejd { get => V2; set => V2 = value; }
+
+    [XmlIgnore]
+    public int dje_z8DFEVZPR_ejd { get => V3; set => V3 = value; }
+}
