@@ -520,7 +520,7 @@ public class StructureModel : SceneObject, IPersistable
         {
             return brace.FirstEdge.SplitAt(ref point, added, removed);
         }
-        float width = GetSettings() == AttachmentKind.Default && nodes.Count > 0 ? nodes.Average(n => n.Width) : 1f;
+        float width = nodes.Count > 0 ? nodes.Average(n => n.Width) : 1f;
         BeamNode created = new BeamNode(kind, ref point, width);
         added.Solids.Add(created);
         return created;
