@@ -30,9 +30,9 @@ public static class BitmapExtensions
 		}
 		// 24-bit images are redrawn into a 32-bit ARGB bitmap so each pixel has four bytes for the
 		// platform colour type.
-		if (image.PixelFormat == PixelFormat.Format24bppRgb)
+		if (image.PixelFormat == System.Drawing.Imaging.PixelFormat.Format24bppRgb)
 		{
-			using (System.Drawing.Bitmap converted = new System.Drawing.Bitmap(image.Width, image.Height, PixelFormat.Format32bppArgb))
+			using (System.Drawing.Bitmap converted = new System.Drawing.Bitmap(image.Width, image.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
 			{
 				using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(converted))
 				{

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MiteZa;
+using fsettings = MiteZa.fsettings;
 using SkiaSharp;
 
 /// <summary>

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 
 using MiteZa;
+using fsettings = MiteZa.fsettings;
 
 internal sealed class ExposureLayer : SliceDataBase
 {

@@ -90,12 +90,12 @@ public sealed class GlWrapper : GlApi
 
     public void GlBlendFunc(BlendFactor sFactor, BlendFactor dFactor)
     {
-        OpenTK.Graphics.OpenGL.GL.BlendFunc(sFactor, dFactor);
+        OpenTK.Graphics.OpenGL.GL.BlendFunc(sFactor, (BlendingFactorDest)dFactor);
     }
 
     public void GlBlendFuncSeparate(BlendFactor rSFactor, BlendFactor rDFactor, BlendFactor aSFactor, BlendFactor aDFactor)
     {
-        OpenTK.Graphics.OpenGL.GL.BlendFuncSeparate(rSFactor, rDFactor, aSFactor, aDFactor);
+        OpenTK.Graphics.OpenGL.GL.BlendFuncSeparate(rSFactor, (BlendingFactorDest)rDFactor, aSFactor, (BlendingFactorDest)aDFactor);
     }
 
     public void GlBlendEquation(BlendEquationMode a)

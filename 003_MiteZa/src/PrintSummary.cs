@@ -1,4 +1,5 @@
 using MiteZa;
+using fsettings = MiteZa.fsettings;
 using System.Text.Json.Serialization;
 
 /// <summary>

@@ -13,6 +13,7 @@ internal sealed partial class ResourceStrings
     private static global::System.Resources.ResourceManager resourceManager;
     
     private static global::System.Globalization.CultureInfo resourceCulture;
+    private static global::System.Globalization.CultureInfo akge => resourceCulture;
     
     /// <summary>
     ///   Returns the cached ResourceManager instance used by this class.

@@ -615,7 +615,7 @@ public sealed class SettingsDialog2 : Form, IPanelView, Document
 		{
 			// Copies the image into a 24-bit RGB bitmap so the background has no alpha channel.
 			// The form keeps this copy while the converted source bitmap is disposed.
-			Bitmap bitmap2 = new Bitmap(bitmap.Width, bitmap.Height, PixelFormat.Format24bppRgb);
+			Bitmap bitmap2 = new Bitmap(bitmap.Width, bitmap.Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
 			using (Graphics graphics = Graphics.FromImage(bitmap2))
 			{
 				graphics.DrawImage(bitmap, 0, 0);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 using MiteZa;
+using fsettings = MiteZa.fsettings;
 
 internal static class SupportProfileTools
 {

@@ -48,4 +48,7 @@ global using CTBSDK;
 global using MTXTPlugin;
 global using HSPI_FWinForms;
 global using system = global::System;
+global using FWinForms;
+global using MiteZa.objects;
+global using KeyService = MiteZa.fservices.KeyService;
 #endregion
