@@ -99,7 +99,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
                 {
                     // Normal z is taken absolute, so upward and downward facing slopes of equal
                     // steepness give the same value.
-                    float integrationZ = MathF.Abs( norms[ii].Amount );
+                    float integrationZ = Math.Abs( norms[ii].Amount );
 
                     /// skip horizontal faces.
                     if ( integrationZ > 0.99999f ) continue;
@@ -110,8 +110,8 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
                     Vector32 v2 = vert[ idx[2] ];
 
 
-                    float maxZ = MathF.Max( MathF.Max( v0.Amount, v1.Amount ), v2.Amount );
-                    float minZ = MathF.Min( MathF.Min( v0.Amount, v1.Amount ), v2.Amount );
+                    float maxZ = Math.Max( Math.Max( v0.Amount, v1.Amount ), v2.Amount );
+                    float minZ = Math.Min( Math.Min( v0.Amount, v1.Amount ), v2.Amount );
 
                     // Clamped to the last sublayer, so triangles above the sliced height cannot
                     // index past the list; maxID below zero means the triangle lies entirely below
@@ -123,7 +123,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
                         for ( int iii = minID; iii <= maxID; iii++ )
                         {
                             /// keep the largest normal z found for each sublayer.
-                            sublayers[iii].ozg = MathF.Max( sublayers[iii].ozg, integrationZ );
+                            sublayers[iii].ozg = Math.Max( sublayers[iii].ozg, integrationZ );
                         }
                     }
                 }

@@ -195,8 +195,8 @@ internal sealed partial class AxtraErpLauncher : DocumentBase
             }
 
             if (!string.IsNullOrEmpty(file.Label))
-                fileLabels.TryAdd(file.Path, file.Label);
-            fileTransforms.TryAdd(file.Path, file.GetTransform());
+                if (!fileLabels.ContainsKey(file.Path)) fileLabels.Add(file.Path, file.Label);
+            if (!fileTransforms.ContainsKey(file.Path)) fileTransforms.Add(file.Path, file.GetTransform());
             FileImportExport.ImportFile(file.Path, false, false, true, false,
                 OnFileImported);
         }

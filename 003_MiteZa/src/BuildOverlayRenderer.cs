@@ -373,7 +373,7 @@ internal sealed class BuildOverlayRenderer
         {
             // Axis length is a quarter of the smaller plate side, e.g. 200 x 120 mm gives 30 mm
             // axes.
-            axisLength = MathF.Min(PrintSession.GetCurrentMachine().SizeY / 4f, PrintSession.GetCurrentMachine().SizeX / 4f);
+            axisLength = Math.Min(PrintSession.GetCurrentMachine().SizeY / 4f, PrintSession.GetCurrentMachine().SizeX / 4f);
             List<DimensionLine> axes = new List<DimensionLine>();
             axes.Add(new DimensionLine(origin, origin + new Vector32(axisLength, 0f, 0f), PrintSession.GetAppSettings().XAxisColor, (string)null, 1f, false, false));
             axes.Add(new DimensionLine(origin, origin + new Vector32(0f, axisLength, 0f), PrintSession.GetAppSettings().YAxisColor, (string)null, 1f, false, false));

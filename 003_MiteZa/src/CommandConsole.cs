@@ -98,7 +98,7 @@ internal sealed class CommandConsole
         }
 
         // A line made only of spaces is rejected before tokenizing.
-        if (line.Split(' ', StringSplitOptions.RemoveEmptyEntries).Length == 0)
+        if (line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Length == 0)
         {
             AppBootstrap.WriteHeadlessLine(StringPool.GetString(313782434));
             return;

@@ -19,7 +19,7 @@ public abstract class ConfigEntry
     public ConfigEntry(string key)
     {
         // A '$' key is kept as is, so the prefix is never added twice.
-        if (key.StartsWith('$'))
+        if (key.StartsWith("$"))
         {
             SetKey(key);
             return;

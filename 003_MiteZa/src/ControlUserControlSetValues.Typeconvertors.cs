@@ -8,7 +8,7 @@ internal sealed class ListPropertyEditor : PropertyBindingAttribute
     {
         // Splits on PairSeparator and drops empty entries, so doubled or trailing separators are
         // ignored.
-        string[] array = o.Split(PropertyBindingAttribute.PairSeparator, StringSplitOptions.RemoveEmptyEntries);
+        string[] array = o.Split(new[] { PropertyBindingAttribute.PairSeparator }, StringSplitOptions.RemoveEmptyEntries);
 
         // Empty input or separators alone are rejected instead of producing an empty list.
         if (array.Length == 0)

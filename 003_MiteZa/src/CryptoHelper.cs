@@ -47,7 +47,7 @@ internal sealed class CryptoHelper
     public static byte[] RandomBytes(int length)
     {
         byte[] result = new byte[length];
-        RandomNumberGenerator.Fill(result);
+        using (RandomNumberGenerator rng = RandomNumberGenerator.Create()) rng.GetBytes(result);
         return result;
     }
 

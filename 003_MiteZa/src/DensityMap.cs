@@ -37,8 +37,8 @@ internal sealed class DensityMap
     /// </summary>
     public float SampleBilinear(float inputX, float inputY)
     {
-        inputY = Math.Clamp(1f - inputY, 0f, 1f);
-        inputX = Math.Clamp(inputX, 0f, 1f);
+        inputY = Math.Min(Math.Max(1f - inputY, 0f), 1f);
+        inputX = Math.Min(Math.Max(inputX, 0f), 1f);
         int num = (int)((inputX - _offsetX) / _xScale);
         int num2 = num + 1;
         int num3 = (int)((inputY - _offsetY) / _yScale);

@@ -12,7 +12,7 @@ internal sealed class DistinctItemSet : Timestamp, IProgressReporter
     public DistinctItemSet(List<Triangle2> newItems, bool _istOriginal) : base()
     {
         // Duplicates by index are dropped, keeping the first of each.
-        SetItems(newItems.DistinctBy(static i => i.GetIndex()).ToList());
+        SetItems(newItems.GroupBy(static i => i.GetIndex()).Select(static g => g.First()).ToList());
         isOriginal = _istOriginal;
     }
 

@@ -11,7 +11,7 @@ internal sealed class FaceListConverter : PropertyBindingAttribute
     {
         // Empty entries are dropped, so a string holding only separators counts as empty and is
         // rejected.
-        string[] array = value.Split(PropertyBindingAttribute.PairSeparator, StringSplitOptions.RemoveEmptyEntries);
+        string[] array = value.Split(new[] { PropertyBindingAttribute.PairSeparator }, StringSplitOptions.RemoveEmptyEntries);
         if (array.Length == 0)
         {
             AppBootstrap.WriteHeadlessLine(string.Format(StringPool.GetString(313723186), SourceName, value, this.GetFormatHint()));

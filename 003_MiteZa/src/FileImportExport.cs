@@ -111,7 +111,7 @@ internal static class FileImportExport
         // entry until the queue finishes. TryAdd keeps the first callback for a path.
         if (onCompleted != null)
         {
-            CompletionCallbacks.TryAdd(path, onCompleted);
+            if (!CompletionCallbacks.ContainsKey(path)) CompletionCallbacks.Add(path, onCompleted);
         }
         if (!File.Exists(path))
         {

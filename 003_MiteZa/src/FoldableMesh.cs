@@ -3155,11 +3155,11 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         Vector32[] normals = GetDisplayVertices();
         for (int face = 0; face < triangles.Length; face++)
         {
-            int side = MathF.Sign(normals[face].Amount);
+            int side = Math.Sign(normals[face].Amount);
             for (int k = 0; k < 3; k++)
             {
                 int neighbor = GetTriangles()[face].Neighbors[k];
-                if (neighbor >= 0 && !done[neighbor] && MathF.Sign(normals[neighbor].Amount) != side)
+                if (neighbor >= 0 && !done[neighbor] && Math.Sign(normals[neighbor].Amount) != side)
                 {
                     Vector32 top1 = world[GetTriangles()[face].Vertices[k]];
                     Vector32 top2 = world[GetTriangles()[face].Vertices[(k + 1) % 3]];

@@ -940,7 +940,7 @@ internal sealed class GeometryHelpers
             }
         }
         // Distances are compared squared and converted to a length once at the end.
-        return MathF.Sqrt(lenSqrd);
+        return (float)Math.Sqrt(lenSqrd);
     }
 
     /// <summary>
@@ -1413,7 +1413,7 @@ internal sealed class GeometryHelpers
         }
 
         // The rotation step is 360/count degrees, negated for clockwise. count 0 divides by zero.
-        Matrix42 mtx = Matrix42.CreateRotation(sinus * 360f / count * MathF.PI / 180f);
+        Matrix42 mtx = Matrix42.CreateRotation(sinus * 360f / count * (float)Math.PI / 180f);
         for (i = 0; i < count; i++)
         {
             // The pivot rotates before the first point is added, so the first point sits one step
@@ -1474,7 +1474,7 @@ internal sealed class GeometryHelpers
             sinus = -1;
         }
 
-        Rotation2d qtr = Rotation2d.FromAngle((double)(sinus * 360f / count * MathF.PI / 180f));
+        Rotation2d qtr = Rotation2d.FromAngle((double)(sinus * 360f / count * (float)Math.PI / 180f));
         for (i = 0; i < count; i++)
         {
             // This has the same step and order as the Vector2 overload, using a double-precision

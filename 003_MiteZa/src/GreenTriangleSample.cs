@@ -17,8 +17,13 @@ internal interface IPickable
     void SetMask(uint value);
     void Reset();
     bool HasFlag(uint flag);
-    public void SetPick()
+}
+
+// net48 has no default interface methods, so the default SetPick is an extension method.
+internal static class PickableExtensions
+{
+    public static void SetPick(this IPickable pickable)
     {
-        DragLimits.WriteSeedState(this);
+        DragLimits.WriteSeedState(pickable);
     }
 }

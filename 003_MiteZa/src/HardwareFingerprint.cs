@@ -20,19 +20,19 @@ internal sealed class HardwareFingerprint
     {
         string uniqueId = string.Empty;
 
-        if (OperatingSystem.IsWindows())
+        if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
 
         {
             uniqueId = GetBaseBoardId() +
                               ";" + GetProcessorId() +
                               ";" + GetSystemSerial();
         }
-        else if (OperatingSystem.IsLinux())
+        else if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
         {
             uniqueId = GetProcessorId() +
                           ";" + GetSystemSerial();
         }
-        else if (OperatingSystem.IsMacOS())
+        else if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
         {
             uniqueId = GetPlatformUuid() +
                               ";" + GetSystemSerial();
@@ -87,7 +87,7 @@ internal sealed class HardwareFingerprint
     /// <returns>Serial Number</returns>
     public static string? GetSystemSerial()
     {
-        if (OperatingSystem.IsWindows())
+        if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
         {
             // Any WMI failure is swallowed and ends in null.
             try
@@ -135,7 +135,7 @@ internal sealed class HardwareFingerprint
             return null;
         }
 
-        if (OperatingSystem.IsLinux())
+        if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
         {
             var cmdrccl = ExecuteCommand("lsblk -J -o NAME,MOUNTPOINTS");
 
@@ -174,7 +174,7 @@ internal sealed class HardwareFingerprint
             return snparts[1];
         }
 
-        if (OperatingSystem.IsMacOS())
+        if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
         {
             string? serial = string.Empty;
             try
@@ -199,7 +199,7 @@ internal sealed class HardwareFingerprint
     /// </summary>
     public static string? GetProcessorId()
     {
-        if (OperatingSystem.IsWindows())
+        if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
         {
             List<string> machineGuids = new List<string>();
             const string query = "select SerialNumber from Win32_BaseBoard ";
@@ -231,7 +231,7 @@ internal sealed class HardwareFingerprint
             return (machineGuids.Count > 0) ? string.Join(";", machineGuids.ToArray()) : null;
         }
 
-        if (OperatingSystem.IsLinux())
+        if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
         {
             string idpath = "/sys/class/dmi/id/board_serial";
             try
@@ -251,7 +251,7 @@ internal sealed class HardwareFingerprint
 
         }
 
-        if (OperatingSystem.IsMacOS())
+        if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
         {
             return string.Empty;
         }
@@ -259,7 +259,7 @@ internal sealed class HardwareFingerprint
     }
     public static string? GetBaseBoardId()
     {
-        if (OperatingSystem.IsWindows())
+        if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
         {
             List<string> machineGuids = new List<string>();
             const string query = "SELECT VolumeSerialNumber FROM Win32_LogicalDisk";
@@ -291,11 +291,11 @@ internal sealed class HardwareFingerprint
             // value.
             return (machineGuids.Count > 0) ? string.Join(";", machineGuids.ToArray()) : null;
         }
-        if (OperatingSystem.IsLinux())
+        if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
         {
             return string.Empty;
         }
-        if (OperatingSystem.IsMacOS())
+        if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
         {
             return string.Empty;
         }
@@ -304,17 +304,17 @@ internal sealed class HardwareFingerprint
 
     public static string GetPlatformUuid()
     {
-        if (OperatingSystem.IsWindows())
+        if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
         {
             return string.Empty;
         }
 
-        if (OperatingSystem.IsLinux())
+        if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
         {
             return string.Empty;
         }
 
-        if (OperatingSystem.IsMacOS())
+        if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
         {
             return ExecuteCommand("ioreg -rd1 -c IOPlatformExpertDevice | awk -F'\"' '/IOPlatformUUID/{print $4}'");
         }

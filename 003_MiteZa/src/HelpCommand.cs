@@ -36,7 +36,7 @@ internal sealed class HelpCommand : DetailPage
 		string text = AppBootstrap.GetAppSession().GetConsoleText();
 		if (AppBootstrap.Headless)
 		{
-			string[] array = text.Split(Environment.NewLine, StringSplitOptions.None);
+			string[] array = text.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
 			foreach (string line in array)
 			{
 				AppBootstrap.WriteHeadlessLine(line);

@@ -55,11 +55,16 @@ public interface IPanelView : Document
     void SetImage(SKBitmap image);
     bool IsOpen();
     void SetOpen(bool value);
+}
+
+// net48 has no default interface methods, so the default FBringToFront is an extension method.
+public static class PanelViewExtensions
+{
     /// <summary>
     /// Default interface method with an empty body; implementers that need it must provide their
     /// own.
     /// </summary>
-    public void FBringToFront()
+    public static void FBringToFront(this IPanelView view)
     {
     }
 }

@@ -24,9 +24,9 @@ internal sealed partial class InkjetSupportGenerator : PrintJobBase {
         // Each colour is narrowed to a byte. Layers are matched against these exact values, so the
         // model, support and background colours must differ from each other and from the hole
         // colour.
-        this._backgroundColor = (byte)Math.Clamp((byte)machineSettings.InkjetBgColor, (byte)0, (byte)255);
-        this._modelColor = (byte)Math.Clamp((byte)machineSettings.InkjetModelColor, (byte)0, (byte)255);
-        this._supportColor = (byte)Math.Clamp((byte)machineSettings.InkjetSupportColor, (byte)0, (byte)255);
+        this._backgroundColor = (byte)Math.Min(Math.Max((byte)machineSettings.InkjetBgColor, (byte)0), (byte)255);
+        this._modelColor = (byte)Math.Min(Math.Max((byte)machineSettings.InkjetModelColor, (byte)0), (byte)255);
+        this._supportColor = (byte)Math.Min(Math.Max((byte)machineSettings.InkjetSupportColor, (byte)0), (byte)255);
         // Pixel pitch in mm per pixel. Every mm setting below is divided by it, and the result is
         // truncated to whole pixels.
         this._pixelSizeX = machineSettings.SizeX / machineSettings.PixelsX;
@@ -56,7 +56,7 @@ internal sealed partial class InkjetSupportGenerator : PrintJobBase {
         this._supportOffsetPixels = (int)(machineSettings.InkjetSupportOffset / this._pixelSizeX);
         // Limited to 0 or 1 because ErodeSupport strips at most one pixel ring per call. 0
         // disables erosion.
-        this._supportOffsetPixels = Math.Clamp(this._supportOffsetPixels, 0, 1);
+        this._supportOffsetPixels = Math.Min(Math.Max(this._supportOffsetPixels, 0), 1);
         this._bucketEnabled = machineSettings.InkjetBucketEnabled;
         this._bucketCount = machineSettings.InkjetBucketCount;
         this._bucketOnRight = machineSettings.InkjetBucketOnRight;

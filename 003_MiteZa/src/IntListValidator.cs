@@ -10,7 +10,7 @@ internal sealed class IntListValidator : PropertyBindingAttribute
     /// </summary>
     public override bool TrySetBoundValue(object target, PropertyInfo property, string text)
     {
-        string[] floors = text.Split(PairSeparator, StringSplitOptions.RemoveEmptyEntries);
+        string[] floors = text.Split(new[] { PairSeparator }, StringSplitOptions.RemoveEmptyEntries);
         if (floors.Length == 0)
         {
             AppBootstrap.WriteHeadlessLine(string.Format(StringPool.GetString(313724497), (SourceName), text, GetFormatHint()));

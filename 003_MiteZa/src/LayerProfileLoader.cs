@@ -54,7 +54,7 @@ internal sealed class LayerProfileLoader : ItemSequence, ILayerBuilder
             string line = reader.ReadLine();
             if (!string.IsNullOrEmpty(line))
             {
-                List<string> parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries).ToList();
+                List<string> parts = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ToList();
                 labels = parts;
             }
 
@@ -90,7 +90,7 @@ internal sealed class LayerProfileLoader : ItemSequence, ILayerBuilder
 
             while ((rowLine = reader.ReadLine()) != null)
             {
-                string[] Columns = rowLine.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                string[] Columns = rowLine.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 if (Columns.Length >= 2)
                 {
                     // Thickness is given in micrometres and scaled by 0.001 below. Commas are

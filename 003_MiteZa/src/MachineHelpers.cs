@@ -339,7 +339,7 @@ internal static class MachineHelpers {
         if (!string.IsNullOrEmpty(machine.ButtonsPrintProfileRemoved)) {
             // Names that do not parse, or parse to Unknown, are ignored. Enum.TryParse also
             // accepts numeric strings.
-            string[] items = machine.ButtonsPrintProfileRemoved.Split(',', StringSplitOptions.RemoveEmptyEntries);
+            string[] items = machine.ButtonsPrintProfileRemoved.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             PrintProfileCommand uc = PrintProfileCommand.Unknown;
             foreach (string Sitem in items) if (Enum.TryParse<PrintProfileCommand>(Sitem, out uc)) if (uc != PrintProfileCommand.Unknown) rtnList.Remove(uc);
         }
@@ -352,7 +352,7 @@ internal static class MachineHelpers {
         foreach (SupportProfileCommand item in Enum.GetValues(typeof(SupportProfileCommand))) rtnList.Add(item);
         // remove cmds
         if (!string.IsNullOrEmpty(machine.ButtonsSupportProfileRemoved)) {
-            string[] items = machine.ButtonsSupportProfileRemoved.Split(',', StringSplitOptions.RemoveEmptyEntries);
+            string[] items = machine.ButtonsSupportProfileRemoved.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             SupportProfileCommand uc = SupportProfileCommand.Unknown;
             foreach (string Sitem in items) if (Enum.TryParse<SupportProfileCommand>(Sitem, out uc)) if (uc != SupportProfileCommand.Unknown) rtnList.Remove(uc);
         }

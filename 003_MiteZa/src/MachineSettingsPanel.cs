@@ -308,7 +308,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 			OnSelected();
 			// The scene name is the MachineViewTab member name, because every tab is registered
 			// under MachineViewTab.ToString() in Activate; Enum.Parse throws for any other name.
-			MiteZa.fui.Configuration.Panels.MachineViewTab machineViewTab = Enum.Parse<MiteZa.fui.Configuration.Panels.MachineViewTab>(tabs.GetSceneName());
+			MiteZa.fui.Configuration.Panels.MachineViewTab machineViewTab = (MiteZa.fui.Configuration.Panels.MachineViewTab)Enum.Parse(typeof(MiteZa.fui.Configuration.Panels.MachineViewTab), tabs.GetSceneName());
 			if (machineViewTab == MiteZa.fui.Configuration.Panels.MachineViewTab.PrintProfilesTab)
 			{
 				// Profile lists are rebuilt on entering their tab so profiles added or changed
@@ -327,7 +327,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 		// The flag stops OnTabChanged from reacting while this method itself moves the tab back to
 		// the build platform tab.
 		isChangingTab = true;
-		MiteZa.fui.Configuration.Panels.MachineViewTab machineViewTab = Enum.Parse<MiteZa.fui.Configuration.Panels.MachineViewTab>(tabs.GetSceneName());
+		MiteZa.fui.Configuration.Panels.MachineViewTab machineViewTab = (MiteZa.fui.Configuration.Panels.MachineViewTab)Enum.Parse(typeof(MiteZa.fui.Configuration.Panels.MachineViewTab), tabs.GetSceneName());
 		// Tabs listed as restricted may only stay open when LicenseGate accepts SelectedMachineId
 		// for this machine; otherwise the view falls back to the build platform tab.
 		if (restrictedTabs.Count > 0 && restrictedTabs.Contains(machineViewTab) && !IsSelectedMachine())

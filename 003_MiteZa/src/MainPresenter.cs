@@ -960,7 +960,7 @@ internal sealed class MainPresenter
     public void SetZoomLevel(int width)
     {
         // The width is clamped to 0..1000. For example, 1500 becomes 1000 and -20 becomes 0.
-        width = Math.Clamp(width, 0, 1000);
+        width = Math.Min(Math.Max(width, 0), 1000);
 
         guiBridge.SetSecondPanelWidth(width);
     }

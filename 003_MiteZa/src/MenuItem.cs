@@ -93,7 +93,7 @@ internal sealed class MenuItem {
 		// Splits on single spaces: "Open file dialog" gives "Open" written on its own and "file
 		// dialog" joined back. A name without spaces, including an empty one, takes the else
 		// branch.
-		string[] words = GetName().Split(' ', StringSplitOptions.None);
+		string[] words = GetName().Split(new[] { ' ' }, StringSplitOptions.None);
 		if (words.Length > 1) {
 			string[] rest = new string[words.Length - 1];
 			Array.Copy(words, 1, rest, 0, words.Length - 1);

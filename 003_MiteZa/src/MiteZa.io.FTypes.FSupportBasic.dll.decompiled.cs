@@ -232,10 +232,10 @@ internal sealed class PatchTessellator
 		Vector32 edgeB = p3 - p2;
 		// The longer of the two opposite edges sets the count. For example, with length 2.5 and
 		// maxSegmentLength 1 the count is 3.
-		int uSegments = (int)(MathF.Sqrt(Math.Max(edgeA.LengthSquared(), edgeB.LengthSquared())) / maxSegmentLength) + 1;
+		int uSegments = (int)((float)Math.Sqrt(Math.Max(edgeA.LengthSquared(), edgeB.LengthSquared())) / maxSegmentLength) + 1;
 		Vector32 edgeC = p2 - p1;
 		Vector32 edgeD = p0 - p3;
-		int vSegments = (int)(MathF.Sqrt(Math.Max(edgeC.LengthSquared(), edgeD.LengthSquared())) / maxSegmentLength) + 1;
+		int vSegments = (int)((float)Math.Sqrt(Math.Max(edgeC.LengthSquared(), edgeD.LengthSquared())) / maxSegmentLength) + 1;
 		float uStep = 1f / uSegments;
 		float vStep = 1f / vSegments;
 		// The 0.9999 bound absorbs float drift from the repeated additions, so no extra row past 1

@@ -9,7 +9,7 @@ internal sealed class NestedListConverter : PropertyBindingAttribute
         var list = new List<List<Vector2>>();
         // Empty groups are dropped, so leading, trailing or doubled separators do not create empty
         // lists.
-        var array = value.Split(KeySeparator, StringSplitOptions.RemoveEmptyEntries);
+        var array = value.Split(new[] { KeySeparator }, StringSplitOptions.RemoveEmptyEntries);
         // An input made only of separators gives no groups and is rejected.
         if (array.Length == 0)
         {
@@ -22,7 +22,7 @@ internal sealed class NestedListConverter : PropertyBindingAttribute
         // property is set only after everything parses, so a failure leaves the target unchanged.
         foreach (var text2 in array)
         {
-            var array2 = text2.Split(PairSeparator, StringSplitOptions.RemoveEmptyEntries);
+            var array2 = text2.Split(new[] { PairSeparator }, StringSplitOptions.RemoveEmptyEntries);
             if (array2.Length == 0)
             {
                 AppBootstrap.WriteHeadlessLine(string.Format(StringPool.GetString(313722978), SourceName, value, GetFormatHint()));

@@ -98,12 +98,12 @@ internal sealed class OcclusionRenderer : IDisposable
             if (stl.GetChildren().First().anyDirty == false)
                 continue;
 
-            dictStlCullList.TryAdd(stl, false);
+            if (!dictStlCullList.ContainsKey(stl)) dictStlCullList.Add(stl, false);
 
             foreach (var stlOnBack in PrintSession.Models.Where(m => m.GetMode() == ObjectKind.Model && m.Id != stl.Id))
             {
                 if (stl.GetClipBox().Intersects(stlOnBack.GetBoundingBox()))
-                    dictStlCullList.TryAdd(stlOnBack, false);
+                    if (!dictStlCullList.ContainsKey(stlOnBack)) dictStlCullList.Add(stlOnBack, false);
             }
 
             // The old overlap map is read here before BuildOverlapMap replaces it, which is what
@@ -250,8 +250,8 @@ internal sealed class OcclusionRenderer : IDisposable
 
         foreach (var stl in obstacles)
         {
-            zMaxOnBack = MathF.Max(stl.GetClipBox().GetMax().Amount, zMaxOnBack);
-            zMaxOnFront = MathF.Min(stl.GetClipBox().GetMin().Amount, zMaxOnFront);
+            zMaxOnBack = Math.Max(stl.GetClipBox().GetMax().Amount, zMaxOnBack);
+            zMaxOnFront = Math.Min(stl.GetClipBox().GetMin().Amount, zMaxOnFront);
         }
 
         // The camera sits one unit above the highest clip box and looks straight down; the far

@@ -377,7 +377,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
         {
             // Empty entries are dropped, so a trailing separator still yields the final folder
             // name rather than an empty string.
-            string[] filenameparts = this.FilePath.Split(FileSystemUtils.GetDirectorySeparator(), StringSplitOptions.RemoveEmptyEntries);
+            string[] filenameparts = this.FilePath.Split(new[] { FileSystemUtils.GetDirectorySeparator() }, StringSplitOptions.RemoveEmptyEntries);
             if (filenameparts.Length > 0)
             {
                 stringExtension.SetValue(filenameparts[filenameparts.Length - 1]);

@@ -362,7 +362,7 @@ internal sealed class ResinPrintFile2 : FileExporter
                 : StringPool.GetString(313563299);
         }
 
-        string[] parts = modelName.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        string[] parts = modelName.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         if (parts.Length != 0)
         {
             modelName = parts[0];

@@ -571,7 +571,7 @@ internal sealed class SceneView
 				farPlane = 50000f;
 				// The perspective field of view is π/5 (36°). The near plane at 1 keeps depth
 				// precision usable up to the 50000 far plane.
-				PrintSession.SetAuxTransform(Matrix42.rqv(MathF.PI / 5f, num, nearPlane, farPlane));
+				PrintSession.SetAuxTransform(Matrix42.rqv((float)Math.PI / 5f, num, nearPlane, farPlane));
 			}
 			else
 			{

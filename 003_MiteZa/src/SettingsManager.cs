@@ -338,7 +338,7 @@ internal sealed class SettingsManager
                 {
                     // The ISO week is compared only within the same calendar year, so around New
                     // Year a week split across two years can produce a second backup.
-                    if (result.Year == DateTime.Now.Year && ISOWeek.GetWeekOfYear(result) == ISOWeek.GetWeekOfYear(DateTime.Now))
+                    if (result.Year == DateTime.Now.Year && CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(result, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday) == CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(DateTime.Now, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday))
                     {
                         flag = true;
                     }

@@ -567,9 +567,9 @@ internal sealed class SoftwareRenderer : IDisposable {
     }
 
     public static Vector32 ToVector4(SKColor color) {
-        var red = Math.Clamp(color.Red / 255.0f, 0, 1);
-        var green = Math.Clamp(color.Green / 255.0f, 0, 1);
-        var blue = Math.Clamp(color.Blue / 255.0f, 0, 1);
+        var red = Math.Min(Math.Max(color.Red / 255.0f, 0), 1);
+        var green = Math.Min(Math.Max(color.Green / 255.0f, 0), 1);
+        var blue = Math.Min(Math.Max(color.Blue / 255.0f, 0), 1);
         Vector32 result = new Vector32(red, green, blue);
         return result;
     }

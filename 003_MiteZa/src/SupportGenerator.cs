@@ -55,7 +55,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
             // Ray-casting cell size grows with the largest model dimension but stays within half
             // to three times the tip diameter. Example: a 300 mm model with a 1 mm tip gives
             // 300/150 = 2 mm.
-            float fmax = System.Math.Clamp(b / 150f, 0.5f * tipDiameter, tipDiameter * 3f);
+            float fmax = System.Math.Min(System.Math.Max(b / 150f, 0.5f * tipDiameter), tipDiameter * 3f);
             raycast = new VolumeMesher(mesh, fmax, false, 0f, false, true, transformedVertices, vertices);
             // The offset is set slightly larger than the cell size, at 1.1 times it.
             raycast.Offset = fmax * 1.1f;

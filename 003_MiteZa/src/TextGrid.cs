@@ -59,7 +59,7 @@ internal sealed class TextGrid
         string[] lineSeparators = new string[] { StringPool.GetString(313769905), StringPool.GetString(313758690), StringPool.GetString(313769894) };
         foreach (string line in text.Split(lineSeparators, StringSplitOptions.RemoveEmptyEntries))
         {
-            string[] cells = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            string[] cells = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (cells.Length == 0)
             {
                 continue;

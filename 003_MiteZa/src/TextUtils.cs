@@ -192,7 +192,7 @@ internal static class TextUtils
 	{
 		if (name.Contains(StringPool.GetString(313760837)))
 		{
-			string[] array = name.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			string[] array = name.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			if (array.Length == 1)
 			{
 				if (array[0].Length == 1)

@@ -12,7 +12,7 @@ internal sealed class UniqueItemSelector : Timestamp, IProgressReporter {
     public UniqueItemSelector(List<Triangle2> items, bool skipNextRemoval) {
         // Duplicates by index are dropped here, so removing and re-adding never touches the same
         // triangle twice.
-        this.SetItems(items.DistinctBy(o => o.GetIndex()).ToList());
+        this.SetItems(items.GroupBy(o => o.GetIndex()).Select(g => g.First()).ToList());
         this.skipNextRemoval = skipNextRemoval;
     }
 

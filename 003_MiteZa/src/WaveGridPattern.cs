@@ -13,8 +13,8 @@ internal sealed class WaveGridPattern : GlyphRenderer
 
         float xi, yi, xj, yj;
 
-        float cos = MathF.Cos(0);
-        float sin = MathF.Sin(0);
+        float cos = (float)Math.Cos(0);
+        float sin = (float)Math.Sin(0);
         SKColor gridcolor = SKColors.LightGray;
 
         // Samples a 20 by 20 grid in steps of 0.05 and plots points where the wave expression is
@@ -22,13 +22,13 @@ internal sealed class WaveGridPattern : GlyphRenderer
         for (xi = 0; xi < 1f; xi += delta)
         {
             float a = xi * div;
-            cosDiv = MathF.Cos(a);
-            sinDiv = MathF.Sin(a);
+            cosDiv = (float)Math.Cos(a);
+            sinDiv = (float)Math.Sin(a);
             for (yi = 0; yi < 1f; yi += delta)
             {
                 float phi = yi * div;
-                yj = MathF.Sin(phi);
-                xj = MathF.Cos(phi);
+                yj = (float)Math.Sin(phi);
+                xj = (float)Math.Cos(phi);
                 // Because the angle is 0, cos is 1 and sin is 0, so the test reduces to
                 // |sin(a)·cos(phi) + sin(phi)| / div < 0.1.
                 if (Math.Abs((sinDiv * xj + yj * cos + sin * cosDiv) / div) < 0.1f)

@@ -448,7 +448,7 @@ internal sealed class ThreeMfImporter : ImporterBase
             // The transform is split on single spaces and each token is parsed with the invariant
             // culture. A malformed or empty token, such as one produced by a double space, throws
             // a FormatException.
-            float[] values = Array.ConvertAll<string, float>(transform.Split(' ', StringSplitOptions.None), s => float.Parse(s, CultureInfo.InvariantCulture));
+            float[] values = Array.ConvertAll<string, float>(transform.Split(new[] { ' ' }, StringSplitOptions.None), s => float.Parse(s, CultureInfo.InvariantCulture));
             bool flag2 = values.Length == 12;
             if (flag2)
             {

@@ -67,8 +67,8 @@ internal sealed class SvgImportJob : ImporterBase {
 					for (int i = 0; i < pairs.Length; i++) {
 						// Each pair must contain a comma; a pair without one throws and ends the
 						// whole import.
-						float x = float.Parse(pairs[i].Split(',', StringSplitOptions.None)[0]);
-						float y = float.Parse(pairs[i].Split(',', StringSplitOptions.None)[1]);
+						float x = float.Parse(pairs[i].Split(new[] { ',' }, StringSplitOptions.None)[0]);
+						float y = float.Parse(pairs[i].Split(new[] { ',' }, StringSplitOptions.None)[1]);
 						Vector32 point = new Vector32(x, y, z);
 						// Bounds take the layer z as well, so the box spans every layer height,
 						// not just the outline extent.
@@ -88,8 +88,8 @@ internal sealed class SvgImportJob : ImporterBase {
 							string[] segmentPairs = segment.Replace(StringPool.GetString(313573213), string.Empty).Replace(StringPool.GetString(313722211), string.Empty).Split(new string[] { StringPool.GetString(313760837) }, StringSplitOptions.RemoveEmptyEntries);
 							Vector2[] contour = new Vector2[segmentPairs.Length];
 							for (int i = 0; i < segmentPairs.Length; i++) {
-								float x = float.Parse(segmentPairs[i].Split(',', StringSplitOptions.None)[0]);
-								float y = float.Parse(segmentPairs[i].Split(',', StringSplitOptions.None)[1]);
+								float x = float.Parse(segmentPairs[i].Split(new[] { ',' }, StringSplitOptions.None)[0]);
+								float y = float.Parse(segmentPairs[i].Split(new[] { ',' }, StringSplitOptions.None)[1]);
 								Vector32 point = new Vector32(x, y, z);
 								max = Vector32.avan(point, max);
 								min = Vector32.avam(point, min);

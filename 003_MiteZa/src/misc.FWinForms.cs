@@ -296,7 +296,7 @@ internal sealed class TemplateRenderer
                     }
 
                     telo.Add(radky[j]);
-                    if (radky[j].EndsWith(','))
+                    if (radky[j].EndsWith(","))
                     {
                         posledniCarka = telo.Count - 1;
                     }
@@ -488,7 +488,7 @@ internal sealed class TemplateRenderer
         {
             // RemoveEmptyEntries drops empty fields, so "a||de-DE" makes the culture name act as
             // the format string.
-            string[] parts = token.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+            string[] parts = token.Split(new[] { separator }, StringSplitOptions.RemoveEmptyEntries);
             token = parts[0];
             if (parts.Length > 1)
             {
@@ -512,7 +512,7 @@ internal sealed class TemplateRenderer
         float value = 0f;
         // A token wrapped in parentheses is evaluated as a formula against the current variable
         // snapshot instead of being looked up as a single entry.
-        if (token.StartsWith('(') && token.EndsWith(')'))
+        if (token.StartsWith("(") && token.EndsWith(")"))
         {
             string error = EvaluateFormula(token, out value);
             if (!string.IsNullOrEmpty(error))

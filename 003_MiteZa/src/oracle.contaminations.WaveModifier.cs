@@ -39,13 +39,13 @@ internal sealed class WaveModifier : ImplicitSurface
         // cycle. Zero would make os infinite.
         float os = pii / octavelevel; // pi*2 / octv
         var u = v * os; // v * (pi*2/osctave)
-        sinusx = MathF.Sin(u.X);
-        sinusy = MathF.Sin(u.Y);
-        sinusz = MathF.Sin(u.Z);
+        sinusx = (float)Math.Sin(u.X);
+        sinusy = (float)Math.Sin(u.Y);
+        sinusz = (float)Math.Sin(u.Z);
 
-        float cosux = MathF.Cos(u.X);
-        float cosuy = MathF.Cos(u.Y);
-        float cosuz = MathF.Cos(u.Z);
+        float cosux = (float)Math.Cos(u.X);
+        float cosuy = (float)Math.Cos(u.Y);
+        float cosuz = (float)Math.Cos(u.Z);
 
         float fsin = sinusx * cosuy + sinusy * cosuz + sinusz * cosux;
         // Components are partial derivatives divided by os. Where all three are zero the length is

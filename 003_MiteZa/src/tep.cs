@@ -336,7 +336,7 @@ class StlImporter : ImporterBase
             {
                 inter = true;
                 n = v1 = v2 = v3 = false;
-                onesplit = inputLine.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                onesplit = inputLine.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 // A normal line must split into exactly five tokens, or the normal is recomputed
                 // from the vertices at endloop.
                 if (onesplit.Length == 5 && float.TryParse(onesplit[2], out normal.VectorX) &&
@@ -348,7 +348,7 @@ class StlImporter : ImporterBase
             }
             else if (inputLine.Contains("vertex"))
             {
-                onesplit = inputLine.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                onesplit = inputLine.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 if (onesplit.Length == 4)
                 {
                     // Each vertex line fills the first unfilled slot, so vertices keep their file

@@ -422,7 +422,7 @@ internal class PropertyAttributeBase
                         }
                         // Empty parts are dropped, so "key=" and "=value" both fail the two-part
                         // check, as does a value that contains another '='.
-                        var parts=filter.Split('=', StringSplitOptions.RemoveEmptyEntries );
+                        var parts=filter.Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries );
                         if(parts.Length!=2)
                         {
                             AppBootstrap.WriteHeadlessLine(StringPool.GetString(313782660)+filter);
