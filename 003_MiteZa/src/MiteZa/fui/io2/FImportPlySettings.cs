@@ -1,4 +1,5 @@
 using System;
+using MiteZa.fsettings;
 using MiteZa.fsettings.v2;
 
 namespace MiteZa.fui.io2;

@@ -1,3 +1,4 @@
+using MiteZa.fsettings;
 using MiteZa.fsettings.v2;
 using System;
 using System.Text;
