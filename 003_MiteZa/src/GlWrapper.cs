@@ -403,7 +403,7 @@ public sealed class GlWrapper : GlApi
         return OpenTK.Graphics.OpenGL.GL.GetShaderInfoLog(a);
     }
 
-    public void GlGetShader(int a, OpenTK.Graphics.OpenGL.GetShaderParameter d, out int o)
+    public void GlGetShader(int a, ShaderParameter d, out int o)
     {
         OpenTK.Graphics.OpenGL.GL.GetShader(a, d, out o);
     }

@@ -48,7 +48,4 @@ global using CTBSDK;
 global using MTXTPlugin;
 global using HSPI_FWinForms;
 global using system = global::System;
-global using FWinForms;
-global using MiteZa.objects;
-global using KeyService = MiteZa.fservices.KeyService;
 #endregion
