@@ -9,7 +9,7 @@ using System.Linq;
 internal sealed class ActiveSelectionPanel : ComponentBase
 {
     private ITagged selectionButton;
-    public ActiveSelectionPanel(Document mainForm) : base(mainForm, ToolbarCommands.ActiveSelection)
+    public ActiveSelectionPanel(Document mainForm) : base(mainForm, ToolbarCommands.ShowJobProperties)
     {
         Initialize();
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(new Action<SelectionChangedMessage>(OnSelectionChanged), GetInstanceId());

@@ -34,7 +34,7 @@ internal sealed class AlignFacesToPixelGrid : DocumentBase
     base.OnChanged(e);
     if (!PrintSession.GetAppSettings().ShowPixelGrid)
     {
-      ToolbarCommands.TogglePixelGrid.RaiseChanged();
+      ToolbarCommands.ShowPixelGrid.RaiseChanged();
       AlignFacesToPixelGrid.pixelGridShownByTool = true;
     }
     ActionCommand command = new ActionCommand(ResourceStrings.ResourceText076(), new Action<SupportSegmentData>(this.AlignSelectedFace), new Action(this.RestorePixelGrid), true);
@@ -65,7 +65,7 @@ internal sealed class AlignFacesToPixelGrid : DocumentBase
     if (!AlignFacesToPixelGrid.pixelGridShownByTool)
       return;
     AlignFacesToPixelGrid.pixelGridShownByTool = false;
-    ToolbarCommands.TogglePixelGrid.RaiseChanged();
+    ToolbarCommands.ShowPixelGrid.RaiseChanged();
   }
 
   /// <summary>
@@ -90,7 +90,7 @@ internal sealed class AlignFacesToPixelGrid : DocumentBase
     if (!AlignFacesToPixelGrid.pixelGridShownByTool)
       return;
     AlignFacesToPixelGrid.pixelGridShownByTool = false;
-    ToolbarCommands.TogglePixelGrid.RaiseChanged();
+    ToolbarCommands.ShowPixelGrid.RaiseChanged();
   }
 
   /// <summary>

@@ -28,7 +28,7 @@ internal sealed class ArrangeToolPage : DocumentBase
   protected override void OnChanged(EventArgs e)
   {
     base.OnChanged(e);
-    ToolbarCommands.ImportCommand.Execute(true, false, new Action<ImporterBase>(ArrangeImportedParts));
+    ToolbarCommands.OpenFile.ShowOpenDialog(true, false, new Action<ImporterBase>(ArrangeImportedParts));
   }
 
   private void ArrangeImportedParts(ImporterBase importer)

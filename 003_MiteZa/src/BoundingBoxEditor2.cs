@@ -44,7 +44,7 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
     private IPreviewItem secondOption;
 
     public BoundingBoxEditor2(Document document)
-        : base(document, ToolbarCommands.BoundingBox)
+        : base(document, ToolbarCommands.Move)
     {
         Initialize();
         // The secondary control starts unlocked.
@@ -204,7 +204,7 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
         operation.MoveX = dtx;
         operation.MoveY = dty;
         operation.MoveZ = dtz;
-        ToolbarCommands.BoundingBox.Execute(operation);
+        ToolbarCommands.Move.ApplyMove(operation);
     }
 
 
@@ -219,7 +219,7 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
         operation.MoveX = dtx;
         operation.MoveY = dty;
         operation.MoveZ = dtz;
-        ToolbarCommands.BoundingBox.Execute(operation);
+        ToolbarCommands.Move.ApplyMove(operation);
     }
 
 
@@ -233,6 +233,6 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
         operation.SizeX = dtx;
         operation.SizeY = dty;
         operation.SizeZ = dtz;
-        ToolbarCommands.BoundingBox.Execute(operation);
+        ToolbarCommands.Move.ApplyMove(operation);
     }
 }

@@ -136,7 +136,7 @@ internal sealed class SliceSetupPanel : ControlPanelBase
         var profileId = this.profileList.FSelectedObject.PId;
         var machineId = this.machineList.FSelectedObject.Id;
 
-        ToolbarCommands.SettingsPage.LoadSettingsPages(StringPool.GetString(313604185) + PrintSession.GetCurrentMachine().Id.ToString(), StringPool.GetString(313617087));
+        ToolbarCommands.Configuration.LoadSettingsPages(StringPool.GetString(313604185) + PrintSession.GetCurrentMachine().Id.ToString(), StringPool.GetString(313617087));
         this.RestoreSelection(machineId, profileId);
         this.RefreshOverview();
     }

@@ -495,7 +495,7 @@ internal static class FileImportExport
             if (RefreshRequested)
             {
                 RefreshRequested = false;
-                ToolbarCommands.OpenFile.gbt(false, false, null);
+                ToolbarCommands.OpenFile.ShowOpenDialog(false, false, null);
             }
             if (ToolbarCommands.Exit.resetMachine)
             {

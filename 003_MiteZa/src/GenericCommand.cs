@@ -44,7 +44,7 @@ sealed class GenericCommand : DocumentBase
         if (ModelCacheLoader.GetIsReady())
         {
             
-            ToolbarCommands.SaveCommand.RaiseChanged(EventArgs.Empty);
+            ToolbarCommands.Save.RaiseChanged(EventArgs.Empty);
         }
 
         FileImportExport.RunExport(new ModelExporter(FileImportExport.ReportStatus, FileImportExport.ReportProgress));

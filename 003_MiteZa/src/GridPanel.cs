@@ -25,7 +25,7 @@ internal sealed class GridPanel : ComponentBase
     /// Seeds height to half the machine bound's Amount and sizes columns and rows so each cell is
     /// about one height wide, plus two. Example: 200 wide, height 100 gives 200/100+2 = 4 columns.
     /// </summary>
-    public GridPanel(Document document) : base(document, ToolbarCommands.GridSupport)
+    public GridPanel(Document document) : base(document, ToolbarCommands.Floor)
     {
         Initialize();
         BoundingBox3 bounds = BuildPlatformTools.GetMachineBounds();

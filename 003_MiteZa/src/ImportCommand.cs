@@ -34,6 +34,6 @@ sealed class ImportCommand : DocumentBase
 	{
 		base.OnChanged(a);
 		// Base handling runs first, then the open command is executed.
-		ToolbarCommands.OpenCommand.Execute(true, false, null);
+		ToolbarCommands.OpenFile.ShowOpenDialog(true, false, null);
 	}
 }

@@ -10,7 +10,7 @@ internal sealed class BoundingBoxEditor : ComponentBase
     private IntEditor pixelMultipleEditor;
     private EnumSelector<MiteZa.fsettings.BoundingBoxSideLocation> sideLocationSelector;
     private bool isReady;
-    public BoundingBoxEditor(Document document) : base(document, ToolbarCommands.AlignToPixelGrid)
+    public BoundingBoxEditor(Document document) : base(document, ToolbarCommands.PixelAlign)
     {
         Initialize();
         // The flag is set only after Initialize, so value-change events raised while controls are
@@ -49,7 +49,7 @@ internal sealed class BoundingBoxEditor : ComponentBase
         settings.linkedCopies = PrintSession.GetVisibleLinkedCopies();
         settings.AlignToMultipleOfPixels = pixelMultipleEditor.GetValue();
         settings.BoundingBoxPoint = sideLocationSelector.GetSelectedValue();
-        ToolbarCommands.AlignToPixelGrid.Execute(settings);
+        ToolbarCommands.PixelAlign.ApplyAlignment(settings);
         UpdatePreview();
     }
 

@@ -52,7 +52,7 @@ internal sealed class NewDocumentCommand : DocumentBase
             // Yes runs the Save command. No discards the objects by resetting the scene.
             if (answer.Value)
             {
-                ToolbarCommands.Save.Run(true, false);
+                ToolbarCommands.Save.NotifyChanged(true, false);
             }
             else
             {

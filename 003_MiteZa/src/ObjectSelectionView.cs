@@ -13,7 +13,7 @@ internal sealed class ObjectSelectionView : ComponentBase
 	private GridLayout grid = AppBootstrap.ViewRegistry.CreateGrid(null);
 
 	public ObjectSelectionView(Document document)
-		: base(document, (DocumentBase)ToolbarCommands.FaceSelection)
+		: base(document, (DocumentBase)ToolbarCommands.Smooth)
 	{
 		Initialize();
 		MessageBus.GetInstance().Subscribe<ItemList>(OnItemsSelected, GetInstanceId());

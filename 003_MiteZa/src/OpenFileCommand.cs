@@ -51,7 +51,7 @@ internal sealed class OpenFileCommand : DocumentBase
             // Yes hands the work to the clear-platform command; No keeps the current meshes and
             // only shows the dialog.
             if ((bool)r)
-                ToolbarCommands.ClearPlatform.ClearAndImport(false, true);
+                ToolbarCommands.Save.NotifyChanged(false, true);
             else if (!(bool)r) ShowOpenDialog(false, false, null);
         }
     }

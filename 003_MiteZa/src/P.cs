@@ -884,7 +884,7 @@ internal sealed class SaveCommand : DocumentBase
     {
         // Flags are set before the event is raised, so the handler and export see the requested
         // behaviour.
-        FileImportExport.SaveRequested = saveRequested;
+        FileImportExport.ResetAfterExport = saveRequested;
         FileImportExport.RefreshRequested = refreshRequested;
         RaiseChanged(EventArgs.Empty);
     }

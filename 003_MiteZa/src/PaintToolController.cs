@@ -105,13 +105,13 @@ internal sealed class PaintToolController : ActionCommandBase
             AppBootstrap.GetMainForm().sceneView.ShowNotice(title);
         }
 
-        ToolbarCommands.PickButton.SetChecked(false);
-        ToolbarCommands.BrushButton.SetChecked(false);
-        ToolbarCommands.PlaneButton.SetChecked(false);
-        ToolbarCommands.RegionButton.SetChecked(false);
-        ToolbarCommands.PartButton.SetChecked(false);
-        ToolbarCommands.OverhangButton.SetChecked(false);
-        ToolbarCommands.LassoButton.SetChecked(false);
+        ToolbarCommands.MachineStatus.SetActive(false);
+        ToolbarCommands.ShowEditor.SetActive(false);
+        ToolbarCommands.DeviceStatus.SetActive(false);
+        ToolbarCommands.StartupExtension.SetActive(false);
+        ToolbarCommands.ProfileRefresh.SetActive(false);
+        ToolbarCommands.ExportActionItem.SetActive(false);
+        ToolbarCommands.ToolActivation.SetActive(false);
 
         SetIsExpanded(false);
         SetIsHighlighted(false);
@@ -120,12 +120,12 @@ internal sealed class PaintToolController : ActionCommandBase
 
         if (mode == DeviceRole.Pick)
         {
-            ToolbarCommands.PickButton.SetChecked(true);
+            ToolbarCommands.MachineStatus.SetActive(true);
             SetIsHighlighted(true);
         }
         else if (mode == DeviceRole.Brush)
         {
-            ToolbarCommands.BrushButton.SetChecked(true);
+            ToolbarCommands.ShowEditor.SetActive(true);
             SetIsExpanded(true);
             SetBrushSize(brushSize);
             // Each switch to brush mode starts a new tracked set for the brush pick.
@@ -133,23 +133,23 @@ internal sealed class PaintToolController : ActionCommandBase
         }
         else if (mode == DeviceRole.Plane)
         {
-            ToolbarCommands.PlaneButton.SetChecked(true);
+            ToolbarCommands.DeviceStatus.SetActive(true);
         }
         else if (mode == DeviceRole.Region)
         {
-            ToolbarCommands.RegionButton.SetChecked(true);
+            ToolbarCommands.StartupExtension.SetActive(true);
         }
         else if (mode == DeviceRole.Part)
         {
-            ToolbarCommands.PartButton.SetChecked(true);
+            ToolbarCommands.ProfileRefresh.SetActive(true);
         }
         else if (mode == DeviceRole.Overhang)
         {
-            ToolbarCommands.OverhangButton.SetChecked(true);
+            ToolbarCommands.ExportActionItem.SetActive(true);
         }
         else if (mode == DeviceRole.Lasso)
         {
-            ToolbarCommands.LassoButton.SetChecked(true);
+            ToolbarCommands.ToolActivation.SetActive(true);
 
             // The lasso uses the fixed cursor from ResetBrush in place of the brush cross sized by
             // brushSize.

@@ -17,7 +17,7 @@ internal sealed class PartsPreviewView : ComponentBase
     private IFileEntry showTemplateButton = AppBootstrap.ViewRegistry.CreateButton(null, ResourceStrings.GetString014(), null, null);
     private SKColor backgroundHighLighter = SKColors.White;
 
-    public PartsPreviewView(Document document) : base(document, ToolbarCommands.PartsPreview)
+    public PartsPreviewView(Document document) : base(document, ToolbarCommands.PartInfo)
     {
         RefreshPrintProfileSelector();
         Initialize();

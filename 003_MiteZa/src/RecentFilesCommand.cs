@@ -55,7 +55,7 @@ internal sealed class RecentFilesCommand : DocumentBase
 
             // Opening goes through the shared open command, so the same empty-path check and
             // background import apply.
-            ToolbarCommands.Open.OpenFile(p);
+            ToolbarCommands.OpenFile.OpenFile(p);
         }
     }
 

@@ -138,7 +138,7 @@ internal sealed class SupportEditor : ComponentBase
     /// </summary>
     private float circleRadius = 10f;
 
-    public SupportEditor(Document document) : base(document, (DocumentBase)ToolbarCommands.SupportEditorDocument)
+    public SupportEditor(Document document) : base(document, (DocumentBase)ToolbarCommands.Eyewear)
     {
         Initialize();
         SetAutoUpdate(true);
@@ -1236,7 +1236,7 @@ internal sealed class SupportEditor : ComponentBase
     {
         // Undo goes through the global undo command, so it reverts the last document action,
         // whatever it was.
-        ToolbarCommands.UndoCommand.RaiseChanged();
+        ToolbarCommands.Undo.RaiseChanged();
         UpdateDisplay();
         orientApplyButton.SetIsVisible(true);
         orientUndoButton.SetIsVisible(false);

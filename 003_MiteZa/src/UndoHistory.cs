@@ -199,8 +199,8 @@ internal sealed class UndoHistory
 	public void UpdateUndoRedoState()
 	{
 		// Reads the counts from the active document, which may not be this history.
-		ToolbarCommands.RedoCommand.SetHighlighted(PrintSession.ActiveDocument.GetRedoCount() > 0);
-		ToolbarCommands.UndoCommand.SetHighlighted(PrintSession.ActiveDocument.GetUndoCount() > 0);
+		ToolbarCommands.Redo.SetHighlighted(PrintSession.ActiveDocument.GetRedoCount() > 0);
+		ToolbarCommands.Undo.SetHighlighted(PrintSession.ActiveDocument.GetUndoCount() > 0);
 	}
 
 	public int GetUndoCount()

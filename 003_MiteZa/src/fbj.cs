@@ -41,7 +41,7 @@ internal sealed class PatternPanel : ComponentBase
     private NumericInput spacingZ;
 
     public PatternPanel(Document document)
-        : base(document, ToolbarCommands.Pattern)
+        : base(document, ToolbarCommands.ArrayCopies)
     {
         Initialize();
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());

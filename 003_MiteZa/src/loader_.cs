@@ -111,7 +111,7 @@ internal sealed class PixelAlignCommand : DocumentBase
 		// Switches the pixel grid on when it is off.
 		if (!PrintSession.GetAppSettings().ShowPixelGrid)
 		{
-			ToolbarCommands.PixelGrid.RaiseChanged();
+			ToolbarCommands.ShowPixelGrid.RaiseChanged();
 		}
 
 		if (AppBootstrap.GetMainForm().CanOpenDialog<BoundingBoxEditor>())

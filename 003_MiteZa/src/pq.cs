@@ -478,7 +478,7 @@ internal sealed class ImportCommand2 : DocumentBase
         }
         base.OnChanged(e);
         // Runs after the base handler.
-        ToolbarCommands.Loader.BackgroundLoad(true, true, null);
+        ToolbarCommands.OpenFile.ShowOpenDialog(true, true, null);
     }
 }
 
