@@ -330,7 +330,7 @@ static class AppBootstrap
             // Runs the delayed refresh only when a host was set beforehand.
             AppHost.RunDelayed();
         }
-        ToolbarCommands.Instance.Initialize();
+        ToolbarCommands.GetAllCommands();
         SettingsManager.LoadOrCreateSettings();
         ShowLanguageSelectionIfNeeded();
         if (!string.IsNullOrEmpty(SettingsManager.LastError))
@@ -354,7 +354,7 @@ static class AppBootstrap
     /// </summary>
     public static void StartFromCommandLine(string[] args)
     {
-        ToolbarCommands.Instance.Initialize();
+        ToolbarCommands.GetAllCommands();
         SettingsManager.LoadOrCreateSettings();
         ShowLanguageSelectionIfNeeded();
         PrintSession.ActiveDocument = new UndoHistory();

@@ -605,10 +605,10 @@ internal abstract class SetupBase : DocumentBase
     /// </summary>
     public void RegisterSettings()
     {
-        ToolbarCommands.CommandA.SetActive(false);
-        ToolbarCommands.CommandB.SetActive(false);
-        ToolbarCommands.CommandC.SetActive(false);
-        ToolbarCommands.CommandD.SetActive(false);
+        ToolbarCommands.SupportView.SetActive(false);
+        ToolbarCommands.PointMode.SetActive(false);
+        ToolbarCommands.IntersectionMode.SetActive(false);
+        ToolbarCommands.ViewMode.SetActive(false);
         PrintSession.ActiveDocument.Update(typeof(StlSourceItem));
         PrintSession.ActiveDocument.Update(typeof(ModelTreeNode));
     }

@@ -112,12 +112,12 @@ internal sealed class ConfigurationPage : DocumentBase
 		// This is the same list instance, so the conditional adds below change the list that is
 		// handed to the flagging group.
 		List<SettingsFormat> flagging = flaggingItems;
-		if (ToolbarCommands.CollisionCheck.IsSupported())
+		if (ToolbarCommands.CollisionDetection.IsSupported())
 		{
 			flagging.Add(SettingsFormat.Collisions);
 		}
 
-		if (ToolbarCommands.PrintabilityCheck.IsSupported())
+		if (ToolbarCommands.Printability.IsSupported())
 		{
 			flagging.Add(SettingsFormat.Printability);
 		}

@@ -390,7 +390,7 @@ internal sealed class SliceSetupPanel : ControlPanelBase
         MessageHelper.ShowMessageById(NotificationKind.MachineMessage, PrintSession.GetCurrentPrintProfile().PMachineMessageId);
         MessageBus.GetInstance().Publish<ToggleOptions>(new ToggleOptions());
         ToolbarCommands.SceneDocument.RaiseChanged();
-        ToolbarCommands.SelectionTool.SetRange(default(Vector32?), default(Vector32?));
+        ToolbarCommands.DefaultView.ResetCamera(default(Vector32?), default(Vector32?));
         MessageBus.GetInstance().Publish<ToggleOptions>(new ToggleOptions(true, false, false, true, false, true));
         PrintSession.SetActiveOverlay(new SliceJob2(this.BuildOutputPath(), new ProgressCallback(this.ReportProgress), new CompletionCallback(this.OnSliceFinished), PrintSession.GetCurrentMachine(), PrintSession.GetCurrentPrintProfile()));
         this.SetControlsEnabled(false);

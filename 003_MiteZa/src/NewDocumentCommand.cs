@@ -61,6 +61,6 @@ internal sealed class NewDocumentCommand : DocumentBase
         }
 
         // This runs on every path except cancel.
-        ToolbarCommands.ViewFit.Apply(default(Vector32?), default(Vector32?));
+        ToolbarCommands.DefaultView.ResetCamera(default(Vector32?), default(Vector32?));
     }
 }

@@ -76,6 +76,6 @@ internal sealed class PerspectiveViewCommand : ToolWindowBase {
             target = new Vector32(sum.X / PrintSession.CountEnabledModels(), sum.Y / PrintSession.CountEnabledModels(), sum.Z / PrintSession.CountEnabledModels());
         }
 
-        ToolbarCommands.Camera.LookAt(eye, target);
+        ToolbarCommands.DefaultView.ResetCamera(eye, target);
     }
 }

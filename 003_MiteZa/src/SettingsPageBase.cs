@@ -17,9 +17,9 @@ internal abstract class SettingsPageBase : DocumentBase
     /// </summary>
     public void ResetFeatureFlags()
     {
-        ToolbarCommands.OptionCommand2.SetActive(false);
-        ToolbarCommands.OptionCommand3.SetActive(false);
-        ToolbarCommands.OptionCommand4.SetActive(false);
-        ToolbarCommands.OptionCommand1.SetActive(false);
+        ToolbarCommands.WireframeView.SetActive(false);
+        ToolbarCommands.AlternateViewMode.SetActive(false);
+        ToolbarCommands.TransparentView.SetActive(false);
+        ToolbarCommands.ShadedView.SetActive(false);
     }
 }

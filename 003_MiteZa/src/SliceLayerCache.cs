@@ -260,7 +260,7 @@ public sealed class SliceLayerCache : IDisposable
     this.IsSlicing = true;
     // The printability texture is requested only when both the command is available and the
     // setting is on.
-    bool flag = ToolbarCommands.PrintabilityCommand.IsAvailable() && PrintSession.GetAppSettings().DrawPrintibility;
+    bool flag = ToolbarCommands.Printability.IsSupported() && PrintSession.GetAppSettings().DrawPrintibility;
     this.analyzer = new SupportAnalyzer(null, new ExportContext(this.OnSliceFinished), new List<StlModel>()
     {
       this.model

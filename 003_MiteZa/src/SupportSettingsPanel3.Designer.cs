@@ -280,7 +280,7 @@ internal sealed class SupportSettingsPanel3 : IDisposable
             {
                 if (sst == MiteZa.fsettings.SupportStructureType.LargeLattice)
                 {
-                    if (!ToolbarCommands.Features.IsAvailable())
+                    if (!ToolbarCommands.LatticeSupport.IsSupported())
                     {
                         continue;
                     }

@@ -14,12 +14,12 @@ internal abstract class ToolWindowBase : DocumentBase
     /// </summary>
     public void DisableToolbarItems()
     {
-        ToolbarCommands.ToolbarItem1.SetActive(false);
-        ToolbarCommands.ToolbarItem5.SetActive(false);
-        ToolbarCommands.ToolbarItem3.SetActive(false);
-        ToolbarCommands.ToolbarItem6.SetActive(false);
-        ToolbarCommands.ToolbarItem7.SetActive(false);
-        ToolbarCommands.ToolbarItem2.SetActive(false);
-        ToolbarCommands.ToolbarItem4.SetActive(false);
+        ToolbarCommands.DefaultView.SetActive(false);
+        ToolbarCommands.TopView.SetActive(false);
+        ToolbarCommands.LeftView.SetActive(false);
+        ToolbarCommands.BottomView.SetActive(false);
+        ToolbarCommands.FrontView.SetActive(false);
+        ToolbarCommands.IsometricView.SetActive(false);
+        ToolbarCommands.SwitchView.SetActive(false);
     }
 }

@@ -1221,7 +1221,7 @@ namespace FWinForms
         private void handleBoundingBoxLowerPointCollisionWithGroundPlane()
         {
             if (!PrintSession.GetAppSettings().CollisionDetectionGroundPlane) { return; }
-            if (!ToolbarCommands.MeasureCommand.IsSupported()) { return; }
+            if (!ToolbarCommands.CollisionGroundPlane.IsSupported()) { return; }
             if (!HasEditableSelection()) { return; }
             float raySize = 10;
             // The drag matrix is wrapped once, so every path point can be moved into the dragged

@@ -1584,7 +1584,7 @@ namespace MiteZa.objects
 			{
 				return;
 			}
-			if (!ToolbarCommands.GroundCollisionButton.IsChecked())
+			if (!ToolbarCommands.CollisionGroundPlane.IsSupported())
 			{
 				return;
 			}
