@@ -33,6 +33,6 @@ internal sealed class AboutPanel : DocumentBase
 	protected override void OnChanged(EventArgs e)
 	{
 		base.OnChanged(e);
-		new AboutPage(AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313757829), true)).Update();
+		new AboutPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313757829), true)).Update();
 	}
 }

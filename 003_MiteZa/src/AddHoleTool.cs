@@ -36,7 +36,7 @@ internal sealed partial class AddHoleTool : DocumentBase
         {
             SetHighlighted(true);
             SetActive(true);
-            Document document = AppBootstrap.ResourceProvider.GetApp(StringPool.GetString(313748856), true);
+            Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
             // The panel edits the drainage hole settings of the support profile current at
             // activation, not a copy tied to this tool.
             AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetCurrentSupportProfile().DrainageHoleSettings);

@@ -312,7 +312,7 @@ internal abstract class TreeItemBase
     {
         // The document handle is looked up by key before SetKey runs, so it depends only on the
         // constructor argument.
-        document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(key, false);
+        document = AppBootstrap.ResourceProvider.OpenFile(key, false);
         GetHandle().IsCompact(true);
         SetKey(key);
         SetChildren(childrens);
@@ -330,7 +330,7 @@ internal abstract class TreeItemBase
 
     public TreeItemBase(System.String key, System.String text, SkiaSharp.SKBitmap image = null)
     {
-        document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(key, false);
+        document = AppBootstrap.ResourceProvider.OpenFile(key, false);
         GetHandle().IsCompact(true);
         SetKey(key);
         SetChildren(new System.Collections.Generic.List<TreeItemBase>());

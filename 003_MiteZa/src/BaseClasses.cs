@@ -427,10 +427,10 @@ internal sealed class ImportSliceCommand : DocumentBase
         // command not printable in that case.
         if (UiTheme.acyr.Count == 0)
             return;
-        using FileDialog dialog = AppBootstrap.ResourceProvider.__n729279bf9e18059b8071180e();
+        using FileDialog dialog = AppBootstrap.ResourceProvider.GetPathProvider();
         if (!dialog.WriteFile(UiTheme.acyr, true, false, ResourceStrings.LocalizedString177(), -1))
             return;
-        SessionView sessionView = new SessionView(AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313597622), true), ResourceStrings.LocalizedString177());
+        SessionView sessionView = new SessionView(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313597622), true), ResourceStrings.LocalizedString177());
         IReportSession session = new ProgramLoadTask(new CompletionCallback(sessionView.ScheduleValueUpdate), new ProgressCallback(sessionView.ScheduleTrackUpdate), dialog.GetFileName(), false);
         sessionView.AttachSession(session);
         // A null pendingValue leaves the session's markers unchanged.

@@ -41,7 +41,7 @@ internal sealed partial class BasicSupport2 : DocumentBase
         {
             SetHighlighted(true);
             SetActive(true);
-            Document document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313748856), true);
+            Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
             AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetCurrentSupportProfile().SupportBasicSettings);
             AppBootstrap.GetMainForm().lxj(panel, document, true);
         }

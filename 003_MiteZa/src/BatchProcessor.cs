@@ -27,7 +27,7 @@ internal sealed class BatchProcessor : DocumentBase {
 	/// </summary>
 	protected override void OnChanged(EventArgs e) {
 		base.OnChanged(e);
-		new SupportSettingsPanel(AppBootstrap.ResourceProvider.GetPanelHost(StringPool.GetString(313643602), true)).Update();
+		new SupportSettingsPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313643602), true)).Update();
 		MessageBus.GetInstance().Publish<ToggleOptions>(new ToggleOptions());
 	}
 }

@@ -80,7 +80,7 @@ internal sealed partial class BatchTestPanel : ControlPanelBase
 
 	private void OnSourceFolderClick(object sender, EventArgs e)
 	{
-		using ConfirmDialog picker = AppBootstrap.ResourceProvider.CreateFolderPicker();
+		using ConfirmDialog picker = AppBootstrap.ResourceProvider.GetStorage();
 		if (picker.ShowPicker())
 		{
 			sourceFolderBox.SetText(picker.GetPath());
@@ -90,7 +90,7 @@ internal sealed partial class BatchTestPanel : ControlPanelBase
 
 	private void OnOutputFolderClick(object sender, EventArgs e)
 	{
-		using ConfirmDialog picker = AppBootstrap.ResourceProvider.CreateFolderPicker();
+		using ConfirmDialog picker = AppBootstrap.ResourceProvider.GetStorage();
 		if (picker.ShowPicker())
 		{
 			outputFolderBox.SetText(picker.GetPath());

@@ -37,7 +37,7 @@ internal sealed class BitmapTreeNode(string name, int indexe, System.Guid parent
 
         // The index is not range-checked against the job's image list.
         SkiaSharp.SKBitmap img = job.GetBitmaps()[BitmapIndex];
-        using (BitmapViewer editor_image = new BitmapViewer(AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313604199), true), img, FName))
+        using (BitmapViewer editor_image = new BitmapViewer(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313604199), true), img, FName))
         {
             editor_image.Show();
         }

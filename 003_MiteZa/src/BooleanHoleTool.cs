@@ -43,7 +43,7 @@ internal sealed partial class BooleanHoleTool : DocumentBase
         {
             SetHighlighted(true);
             SetActive(true);
-            var document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313748856), true);
+            var document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
             // The panel is built on the current support profile's drainage hole settings, so hole
             // parameters follow the chosen profile.
             AttachedObjectPanel2 panel = new(document, true, PrintSession.GetCurrentSupportProfile().DrainageHoleSettings);

@@ -426,7 +426,7 @@ internal sealed class ZBleedCorrectionCommand : DocumentBase
 		{
 			// A fresh document is made each time, so the editor does not work on the active print
 			// document itself.
-			Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313717843), false);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313717843), false);
 			StashEditor editor = new StashEditor(document);
 			Attach(editor, document);
 		}

@@ -139,7 +139,7 @@ internal sealed partial class CrashReporter : ControlPanelBase
 		{
 			try
 			{
-				using DialogBase dialog = AppBootstrap.ResourceProvider.CreateSaveFileDialog();
+				using DialogBase dialog = AppBootstrap.ResourceProvider.GetLogger();
 				dialog.SetFilter(AppBootstrap.GetExtraMenuItems(), false);
 				Exceptions exceptions1 = GenerateReport();
 				dialog.SetDefaultFileName(StringPool.GetString(313608309) + FileSystemUtils.FormatTimestamp(DateTime.UtcNow) + StringPool.GetString(313769127) + exceptions1.UniqueId.ToString() + StringPool.GetString(313608294));

@@ -33,7 +33,7 @@ internal sealed class DiagnoseJob : DocumentBase
 		// true.
 		if (AppBootstrap.GetMainForm().lxk<SizeSettingsPanel>())
 		{
-			Document document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313721217), false);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313721217), false);
 			SizeSettingsPanel panel = new SizeSettingsPanel(document);
 			Attach(panel, document);
 		}

@@ -9,7 +9,7 @@ internal sealed class DiameterDialog : ControlPanelBase
     private Label2 captionLabel = AppBootstrap.ViewRegistry.SetItemProgressBar(string.Empty, null);
     private TextBox2 valueBox = AppBootstrap.ViewRegistry.SetItemTextBox(StringPool.GetString(313634998), string.Empty);
     private GridLayout contentLayout = AppBootstrap.ViewRegistry.SetLayout(null);
-    public DiameterDialog(int containerwidth, int containerheight, string wintitle, string objname, string command = null) : base(AppBootstrap.ResourceProvider.SetForm2(StringPool.GetString(313634989), true), wintitle, true, true, false)
+    public DiameterDialog(int containerwidth, int containerheight, string wintitle, string objname, string command = null) : base(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313634989), true), wintitle, true, true, false)
     {
         this.SetupForm(objname, command);
         // Leaves 100 pixels of the container height for the other rows and the buttons. For

@@ -36,7 +36,7 @@ internal sealed class DisplacementTextureCommand
     // so a change alone opens no editor.
     if (AppBootstrap.GetMainForm().lxk<ImageEditorPage>())
     {
-      Document document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313600271), false);
+      Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313600271), false);
       Attach(new ImageEditorPage(document), document);
     }
   }

@@ -136,7 +136,7 @@ internal sealed class HelpCommand2 : DocumentBase
 	protected override void OnChanged(EventArgs e)
 	{
 		base.OnChanged(e);
-		new UpdatePanel(AppBootstrap.ResourceProvider.OpenDocument(StringPool.GetString(313643771), true), PrintSession.CurrentVersion, true, PrintSession.PublishedVersions).Update();
+		new UpdatePanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313643771), true), PrintSession.CurrentVersion, true, PrintSession.PublishedVersions).Update();
 	}
 }
 [MenuItem(CommandCategory.Mesh, "\r\nWith the text command you can add text to your mesh. You can click 2 points along which the text will be placed.\r\n", 0)]
@@ -179,7 +179,7 @@ internal sealed class TextCommand : DocumentBase
 			SetActive(true);
 			if (AppBootstrap.GetMainForm().HasTool<SelectionTool2>())
 			{
-				Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313643056), false);
+				Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313643056), false);
 				SelectionTool2 tool = new SelectionTool2(document);
 				menuItem.SetOnEnter(tool.RaiseSecondaryClick);
 				Attach(tool, document);
@@ -547,7 +547,7 @@ internal sealed partial class CurveCommand : DocumentBase
 		{
 			SetHighlighted(true);
 			SetActive(true);
-			Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313748856), true);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
 			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetAppSettings().SprueLongSettings);
 			AppBootstrap.GetMainForm().ShowPanel(panel, document, true);
 		}

@@ -33,7 +33,7 @@ internal sealed class TopViewExporter : DocumentBase
         var b2d = RenderTopViewImage();
         if (b2d == null) return;
 
-        using (DialogBase dialog = AppBootstrap.ResourceProvider.CreateSaveFileDialog())
+        using (DialogBase dialog = AppBootstrap.ResourceProvider.GetLogger())
         {
             dialog.SetFilter(StringPool.GetString(313754229), StringPool.GetString(313600509));
             dialog.SetTitle(StringPool.GetString(313641496));

@@ -33,7 +33,7 @@ internal sealed class ExportSelectedTool : DocumentBase
         else
         {
             // The dialog is disposed when the block ends, also if the export throws.
-            using (DialogBase saveFileDialog = AppBootstrap.ResourceProvider.CreateSaveDialog())
+            using (DialogBase saveFileDialog = AppBootstrap.ResourceProvider.GetLogger())
             {
                 saveFileDialog.SetTitle(ResourceStrings.ResourceString264());
                 saveFileDialog.SetFileTypes(AppBootstrap.GetLanguageItems(), false);

@@ -29,7 +29,7 @@ internal sealed class ExtrudeOpenHoles : DocumentBase
     if (!AppBootstrap.GetMainForm().CanShowPanel<MeshPanel>())
       return;
     // A fresh document is created for each panel and attached together with it.
-    Document command = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313710886), false);
+    Document command = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313710886), false);
     MeshPanel meshPanel = new MeshPanel(command);
     this.Attach(meshPanel, command);
   }

@@ -49,7 +49,7 @@ internal sealed class EyewearModule : DocumentBase
 		// The editor panel is created only when the main form reports that it still needs one.
 		if (AppBootstrap.GetMainForm().NeedsPanel<SupportEditor>())
 		{
-			Document document = AppBootstrap.ResourceProvider.GetDocument(StringPool.GetString(313596011), false);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313596011), false);
 			SupportEditor editor = new SupportEditor(document);
 			Attach(editor, document);
 		}

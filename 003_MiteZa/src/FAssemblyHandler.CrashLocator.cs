@@ -46,7 +46,7 @@ internal sealed class SliceToMeshCommand : DocumentBase
 
         if (AppBootstrap.GetMainForm().CanOpenPage<SliceToMeshPage>())
         {
-            Document dialogSettings = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313601356), false);
+            Document dialogSettings = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313601356), false);
             SliceToMeshPage currentConfigurationPage = new SliceToMeshPage(dialogSettings);
             this.Attach(currentConfigurationPage, dialogSettings);
         }

@@ -218,7 +218,7 @@ internal sealed class ConfigurationPage : DocumentBase
 		pages.Add(root);
 		MachineListView item = new MachineListView();
 		pages.Add(item);
-		using CacheSyncController controller = new CacheSyncController(AppBootstrap.ResourceProvider.GetValue("primary_settings/user/misc/settingsmanagerpasswords/filter_language", true), pages, object_ID, part_ID);
+		using CacheSyncController controller = new CacheSyncController(AppBootstrap.ResourceProvider.CreateEntry("primary_settings/user/misc/settingsmanagerpasswords/filter_language", true), pages, object_ID, part_ID);
 		controller.Update();
 	}
 }

@@ -108,7 +108,7 @@ internal sealed class SliceSetupPanel : ControlPanelBase
 
     private void OnBrowseFolderClick(object sender, EventArgs e)
     {
-        using (ConfirmDialog dialog = AppBootstrap.ResourceProvider.CreateFolderPicker())
+        using (ConfirmDialog dialog = AppBootstrap.ResourceProvider.GetStorage())
         {
             if (dialog.ShowPicker())
             {

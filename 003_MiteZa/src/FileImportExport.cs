@@ -343,7 +343,7 @@ internal static class FileImportExport
                 // skipExisting.
                 if (string.IsNullOrEmpty(message) && importer != null && importer.skipExisting)
                 {
-                    new ImportPage(CombinedImports, AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313769092), true)).Update();
+                    new ImportPage(CombinedImports, AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313769092), true)).Update();
                     CombinedImports.Clear();
                 }
             }

@@ -19,7 +19,7 @@ internal sealed class FloorAssignmentTool : DocumentBase
     // The filtered list is built and then discarded.
     PrintSession.Models.Where<StlModel>(FloorAssignmentTool.FloorPredicates.FloorFilter ?? (FloorAssignmentTool.FloorPredicates.FloorFilter = new Func<StlModel, bool>(FloorAssignmentTool.FloorPredicates.Instance.IsOnFloor))).ToList<StlModel>();
     // Refreshes the control looked up by its pooled name after every change.
-    new ItemBatchSync(AppBootstrap.ResourceProvider.GetControl(StringPool.GetString(313593972), true)).Update();
+    new ItemBatchSync(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313593972), true)).Update();
   }
 
   public FloorAssignmentTool()

@@ -29,7 +29,7 @@ internal sealed class HollowCommand : DocumentBase
 		base.OnChanged(e);
 		if (AppBootstrap.GetMainForm().NeedsPanel<AnalysisSettingsView>())
 		{
-			Document document = AppBootstrap.ResourceProvider.GetDocument(StringPool.GetString(313721744), false);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313721744), false);
 			AnalysisSettingsView view = new AnalysisSettingsView(document);
 			Attach(view, document);
 		}

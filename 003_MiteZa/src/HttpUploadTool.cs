@@ -37,10 +37,10 @@ internal sealed class HttpUploadTool : DocumentBase
             AppBootstrap.GetLogger().__na3cceed5b6028a56b93b8550(ResourceStrings.LocalizedString040());
             return;
         }
-        FileDialog form = AppBootstrap.ResourceProvider.__n729279bf9e18059b8071180e();
+        FileDialog form = AppBootstrap.ResourceProvider.GetPathProvider();
         string name = StringPool.GetString(313596578);
         bool renew = true;
-        IPanelView window = AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(name, renew);
+        IPanelView window = AppBootstrap.ResourceProvider.CreateEntry(name, renew);
         string httpUploadUrl = PrintSession.GetCurrentMachine().HttpUploadUrl;
         // Called from the menu with a null path, which passes to the upload view model as is.
         string buildfile = path;

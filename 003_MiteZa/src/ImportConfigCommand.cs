@@ -27,7 +27,7 @@ internal sealed class ImportConfigCommand : DocumentBase
   protected override void OnChanged(EventArgs e)
   {
     TypeKey select = new TypeKey(StringPool.GetString(313759533), StringPool.GetString(313597448));
-    using (FileDialog dialog = AppBootstrap.ResourceProvider.__n729279bf9e18059b8071180e())
+    using (FileDialog dialog = AppBootstrap.ResourceProvider.GetPathProvider())
     {
       if (dialog.__n052786cc4e11f40ad12774f3(new System.Collections.Generic.List<TypeKey>
       {

@@ -33,7 +33,7 @@ internal sealed class InfillCommand : DocumentBase
         // otherwise the command does nothing beyond the base handling.
         if (AppBootstrap.GetMainForm().lxk<PageCache>())
         {
-            Document document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313728202), false);
+            Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313728202), false);
             PageCache page = new PageCache(document);
             Attach(page, document);
         }

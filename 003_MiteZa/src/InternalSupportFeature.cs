@@ -45,7 +45,7 @@ internal sealed partial class InternalSupportFeature : ToolWindowBase
 		{
 			SetHighlighted(true);
 			SetActive(true);
-			Document document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313748856), true);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
 			// The panel edits the internal-support setting of the current support profile.
 			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetCurrentSupportProfile().SupportInternalSetting);
 			AppBootstrap.GetMainForm().lxj(panel, document, true);

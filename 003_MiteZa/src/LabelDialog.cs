@@ -17,7 +17,7 @@ internal sealed class LabelDialog : ControlPanelBase
 
   private GridLayout grid = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
 
-  public LabelDialog(string caption, string text) : base(AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313635013), true), string.Empty, true, true, false)
+  public LabelDialog(string caption, string text) : base(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313635013), true), string.Empty, true, true, false)
   {
     this.BuildLayout(caption);
     // The initial text is set after the layout is built.

@@ -51,7 +51,7 @@ internal sealed class LateralSupportCommand : DocumentBase
 		base.OnChanged(e);
 		if (AppBootstrap.GetMainForm().CanShowPanel<LateralSupportPanel>())
 		{
-			Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313596800), false);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313596800), false);
 			LateralSupportPanel panel = new LateralSupportPanel(document);
 			Attach(panel, document);
 		}

@@ -32,7 +32,7 @@ internal sealed partial class LatticeSupportTool : DocumentBase
         {
             SetHighlighted(true);
             SetActive(true);
-            Document asetting = AppBootstrap.ResourceProvider.FindDocument(StringPool.GetString(313748856), true);
+            Document asetting = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
             AttachedObjectPanel2 acm = new AttachedObjectPanel2(asetting, true, PrintSession.GetCurrentSupportProfile().SupportLatticeSetting);
             AppBootstrap.GetMainForm().ShowPanel(acm, asetting, true);
         }

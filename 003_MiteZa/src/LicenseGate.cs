@@ -11,7 +11,7 @@ static class LicenseGate
 
     public static string ComputeMachineKey()
     {
-        TextFieldPanel _code = new TextFieldPanel(AppBootstrap.ResourceProvider.GetEntry(StringPool.GetString(313768725), true),
+        TextFieldPanel _code = new TextFieldPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313768725), true),
             ResourceStrings.ResourceString313696879(), ResourceStrings.ResourceString313703569());
         _code.Update();
         return _code.GetText();

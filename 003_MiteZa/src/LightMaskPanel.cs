@@ -151,7 +151,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
                 // the point count is previewed at once.
                 HeatmapRenderer renderer = new HeatmapRenderer(machine.PixelsX, machine.PixelsY, line_mask_x_num.__ne074c53568eaede92b955960(), line_mask_y_num.__ne074c53568eaede92b955960(), machine.SizeX, machine.SizeY, GetByteValuesText());
                 SkiaSharp.SKBitmap img = renderer.BuildBitmap();
-                using (BitmapViewer editor_image = new BitmapViewer(AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313604199), true), img, ResourceStrings.ResourceText028()))
+                using (BitmapViewer editor_image = new BitmapViewer(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313604199), true), img, ResourceStrings.ResourceText028()))
                 {
                     editor_image.Show();
                 }

@@ -218,7 +218,7 @@ internal sealed class MachineListView : TreeItemBase
         if (this.GetSelectedMachines().Count == 1)
         {
             MiteZa.fsettings.Machine mach = this.GetSelectedMachines().First();
-            DialogBase saveDialog = AppBootstrap.ResourceProvider.CreateSaveDialog();
+            DialogBase saveDialog = AppBootstrap.ResourceProvider.GetLogger();
             try
             {
                 saveDialog.SetFilters(new List<TypeKey>()
@@ -255,7 +255,7 @@ internal sealed class MachineListView : TreeItemBase
         }
         else if (this.GetSelectedMachines().Count > 1)
         {
-            ConfirmDialog folderDialog = AppBootstrap.ResourceProvider.CreateFolderDialog();
+            ConfirmDialog folderDialog = AppBootstrap.ResourceProvider.GetStorage();
             try
             {
                 if ((bool)folderDialog.ShowPicker())
@@ -293,7 +293,7 @@ internal sealed class MachineListView : TreeItemBase
 
     private void OnImport(object sender, EventArgs e)
     {
-        using (FileDialog openDialog = AppBootstrap.ResourceProvider.CreateOpenDialog())
+        using (FileDialog openDialog = AppBootstrap.ResourceProvider.GetPathProvider())
         {
             if ((bool)openDialog.ShowDialog(UiTheme.MachineFileFilter, true, true, ResourceStrings.LocalizedString170(), -1))
             {
@@ -373,7 +373,7 @@ internal sealed class MachineListView : TreeItemBase
 
     private void OnAdd(object sender, EventArgs e)
     {
-        new MachineSelectionViewModel(AppBootstrap.ResourceProvider.CreateDialog(StringPool.GetString(313594145), true)).Update();
+        new MachineSelectionViewModel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313594145), true)).Update();
         MessageBus.GetInstance().Publish(new MachinesChangedMessage());
         this.LoadMachines();
     }
@@ -463,7 +463,7 @@ internal sealed class MachineListView : TreeItemBase
         if (this.updateQueue.Count > 0)
         {
             // Optionen abfragen
-            MergeOptionsDialog mergeDialog = new MergeOptionsDialog(AppBootstrap.ResourceProvider.CreateDialog(StringPool.GetString(313609751), true));
+            MergeOptionsDialog mergeDialog = new MergeOptionsDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313609751), true));
             mergeDialog.Update();
             if ((bool)mergeDialog.Cancelled)
             {

@@ -757,7 +757,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 	{
 		// Show is modal. The list is rebuilt afterwards because the editor may have changed or
 		// added the platform.
-		new BuildPlatformEditor(AppBootstrap.ResourceProvider.CreatePanel(StringPool.GetString(313602588), true), platform, machine, isNew).Show();
+		new BuildPlatformEditor(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602588), true), platform, machine, isNew).Show();
 		RefreshBuildPlatforms();
 		OnTextChanged();
 	}
@@ -905,7 +905,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 				return;
 			}
 		}
-		SupportSettingsPage page = new SupportSettingsPage(AppBootstrap.ResourceProvider.CreatePanel(StringPool.GetString(313602568), true), profile);
+		SupportSettingsPage page = new SupportSettingsPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602568), true), profile);
 		page.Show();
 		// A new profile is added only if the page reports it as modified, so a cancelled create
 		// adds nothing.
@@ -960,7 +960,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 		importPrintProfileButton.AddNameChanged(delegate
 		{
 			// The dialog is disposed in finally, even when an import fails.
-			FileDialog dialog = AppBootstrap.ResourceProvider.CreateOpenFileDialog();
+			FileDialog dialog = AppBootstrap.ResourceProvider.GetPathProvider();
 			try
 			{
 				if (dialog.Show(new List<TypeKey> { new TypeKey(StringPool.GetString(313759533), ResourceStrings.ResourceString313702958()) }, false, true, ResourceStrings.ResourceText319(), -1))
@@ -1118,7 +1118,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 			}
 		}
 
-		ProfileSettingsPage page = new ProfileSettingsPage(AppBootstrap.ResourceProvider.CreatePanel(StringPool.GetString(313602801), true), profile, machine);
+		ProfileSettingsPage page = new ProfileSettingsPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602801), true), profile, machine);
 		page.Show();
 		// A new profile is added only when page.IsLoaded is true.
 		if (isNew && page.IsLoaded)
@@ -1148,7 +1148,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 		{
 			// After the modal mask editor closes, the custom mask is ticked and its path shown,
 			// and the preview is reloaded.
-			new LightMaskPanel(AppBootstrap.ResourceProvider.CreatePanel(StringPool.GetString(313602893), true), machine).Show();
+			new LightMaskPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602893), true), machine).Show();
 			customLightMaskCheck.SetIsSelected(true);
 			lightMaskPathText.SetText(machine.LightMaskCustomPath);
 			OnTextChanged();
@@ -1230,7 +1230,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 	{
 		if (!exportFile.FLocked)
 		{
-			new MachineExportPanel(AppBootstrap.ResourceProvider.CreatePanel(StringPool.GetString(313602776), true), machine, exportFile).Show();
+			new MachineExportPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602776), true), machine, exportFile).Show();
 			this.RefreshExportFiles();
 		}
 	}
@@ -1377,7 +1377,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 
 	private void OnMachineImageClick(object sender, EventArgs e)
 	{
-		FileDialog dialog = AppBootstrap.ResourceProvider.CreateOpenFileDialog();
+		FileDialog dialog = AppBootstrap.ResourceProvider.GetPathProvider();
 		try
 		{
 			if (dialog.Show(AppBootstrap.GetHelpMenuItems(), true, false, ResourceStrings.ResourceString313708192(), -1))
@@ -1548,7 +1548,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 		if (supportProfileList.GetResults().Count() == 1)
 		{
 			SupportProfile first = supportProfileList.GetResults().First();
-			using DialogBase saveDialog = AppBootstrap.ResourceProvider.CreateSaveFileDialog();
+			using DialogBase saveDialog = AppBootstrap.ResourceProvider.GetLogger();
 			saveDialog.SetFileTypes(new List<TypeKey>
 			{
 				new TypeKey(StringPool.GetString(313759533), StringPool.GetString(313653676))
@@ -1566,7 +1566,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 				return;
 			}
 			{
-				using ConfirmDialog folderDialog = AppBootstrap.ResourceProvider.CreateFolderDialog();
+				using ConfirmDialog folderDialog = AppBootstrap.ResourceProvider.GetStorage();
 				if (folderDialog.ShowPicker())
 				{
 					List<SupportProfile> selected = supportProfileList.GetResults();
@@ -1589,7 +1589,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 
 	private void OnImportSupportProfileClick(object sender, EventArgs e)
 	{
-		using FileDialog dialog = AppBootstrap.ResourceProvider.CreateOpenFileDialog();
+		using FileDialog dialog = AppBootstrap.ResourceProvider.GetPathProvider();
 		if (dialog.Show(new List<TypeKey> { new TypeKey(StringPool.GetString(313759533), StringPool.GetString(313653676)) }, false, true, ResourceStrings.ResourceText319(), -1))
 		{
 			string[] fileNames = dialog.GetFileNames();
@@ -1618,7 +1618,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 
 	private void OnCopySupportProfileToMachineClick(object sender, EventArgs e)
 	{
-		MachinePickerDialog picker = new MachinePickerDialog(AppBootstrap.ResourceProvider.CreatePanel(StringPool.GetString(313602913), true), machine);
+		MachinePickerDialog picker = new MachinePickerDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602913), true), machine);
 		picker.Show();
 		if (picker.SelectedMachine != null)
 		{
@@ -1721,7 +1721,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 		if (printProfileList.GetResults().Count() == 1)
 		{
 			PrintProfile first = printProfileList.GetResults().First();
-			using DialogBase saveDialog = AppBootstrap.ResourceProvider.CreateSaveFileDialog();
+			using DialogBase saveDialog = AppBootstrap.ResourceProvider.GetLogger();
 			saveDialog.SetFileTypes(new List<TypeKey>
 			{
 				new TypeKey(StringPool.GetString(313759533), ResourceStrings.ResourceString313702958())
@@ -1739,7 +1739,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 				return;
 			}
 			{
-				using ConfirmDialog folderDialog = AppBootstrap.ResourceProvider.CreateFolderDialog();
+				using ConfirmDialog folderDialog = AppBootstrap.ResourceProvider.GetStorage();
 				if (folderDialog.ShowPicker())
 				{
 					List<PrintProfile> selected = printProfileList.GetResults();
@@ -1762,7 +1762,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 
 	private void OnCopyPrintProfileToMachineClick(object sender, EventArgs e)
 	{
-		MachinePickerDialog picker = new MachinePickerDialog(AppBootstrap.ResourceProvider.CreatePanel(StringPool.GetString(313602913), true), machine);
+		MachinePickerDialog picker = new MachinePickerDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602913), true), machine);
 		picker.Show();
 		if (picker.SelectedMachine != null)
 		{
@@ -1786,14 +1786,14 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 		if (!string.IsNullOrEmpty(lightMaskPathText.GetText()) && File.Exists(lightMaskPathText.GetText()))
 		{
 			using SKBitmap lightMask = SKBitmap.Decode(lightMaskPathText.GetText());
-			using BitmapViewer viewer = new BitmapViewer(AppBootstrap.ResourceProvider.CreatePanel(StringPool.GetString(313604199), true), lightMask, ResourceStrings.ResourceText028());
+			using BitmapViewer viewer = new BitmapViewer(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313604199), true), lightMask, ResourceStrings.ResourceText028());
 			viewer.Show();
 		}
 	}
 
 	private void OnBrowseLightMaskClick(object sender, EventArgs e)
 	{
-		FileDialog dialog = AppBootstrap.ResourceProvider.CreateOpenFileDialog();
+		FileDialog dialog = AppBootstrap.ResourceProvider.GetPathProvider();
 		try
 		{
 			if (dialog.Show(AppBootstrap.GetHelpMenuItems().Where((TypeKey key) => key.GetNormalizedName().Equals(StringPool.GetString(313754229))).ToList(), false, false, ResourceStrings.ResourceString313708192(), -1))
@@ -1876,7 +1876,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 
 	private void OnEditGCodeClick(object sender, EventArgs e)
 	{
-		new GCodeExportPage(AppBootstrap.ResourceProvider.CreatePanel(StringPool.GetString(313602874), true), machine).Show();
+		new GCodeExportPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602874), true), machine).Show();
 		OnTextChanged();
 	}
 
@@ -1963,7 +1963,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 
 	private void OnBrowseExternalProgramClick(object sender, EventArgs e)
 	{
-		FilePicker picker = new FilePicker(AppBootstrap.ResourceProvider.CreatePanel(StringPool.GetString(313601592), true));
+		FilePicker picker = new FilePicker(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313601592), true));
 		picker.Show();
 		// The path is taken only when the picker was confirmed and returned a path that is not
 		// empty.

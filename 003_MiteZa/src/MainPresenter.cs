@@ -666,7 +666,7 @@ internal sealed class MainPresenter
         // is skipped if control creation returns null.
         if (UiTheme.GetWhiteLabel() == WhiteLabel.Axtra3d && AppBootstrap.IsCrossPlatform)
         {
-            Document importDocument = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313608513), false);
+            Document importDocument = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313608513), false);
             Set_ImportPanel(AppBridge.CreateAxtraControl(importDocument));
             if (Get_ImportPanel() != null)
             {
@@ -674,11 +674,11 @@ internal sealed class MainPresenter
             }
         }
 
-        Document profileDocument = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313608475), true);
+        Document profileDocument = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313608475), true);
         Set_MachinePrintProfile(new ProfileSelectionPanel(profileDocument));
         guiBridge.AddPanel(PanelSlot.MachinePrintProfile, profileDocument, Get_MachinePrintProfile().GetTargetType(), Get_MachinePrintProfile().GetName(), true, true, false, UiTheme.GetAutoSave());
 
-        Document partListDocument = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313608457), true);
+        Document partListDocument = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313608457), true);
         Set_PartList(new PartListPanel(partListDocument));
         guiBridge.AddPanel(PanelSlot.PartList, partListDocument, Get_PartList().GetTargetType(), Get_PartList().GetName(), true, true, false, true);
 
@@ -710,7 +710,7 @@ internal sealed class MainPresenter
         CachedMedia media = CachedMedia.GetFirstMedia();
         if (media != null)
         {
-            Document previewDocument = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313608696), true);
+            Document previewDocument = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313608696), true);
             ActivateTool(new ImagePreviewDialog(previewDocument, media), previewDocument, false);
             guiBridge.ShowPanel(PanelSlot.SupportProfile, false, false);
         }

@@ -36,7 +36,7 @@ internal sealed class MeshErrorHelp : DocumentBase
         {
             // The second argument is passed as true; the opened model is shared by the new panel
             // and the attach call.
-            var model = AppBootstrap.ResourceProvider.OpenDocument(StringPool.GetString(313728722), true);
+            var model = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313728722), true);
             var layer = new MeshCheckPanel(model);
             // Attaching ties the panel to this document together with its model.
             Attach(layer, model);

@@ -37,7 +37,7 @@ internal sealed class MeshReduceNode : DocumentBase
         {
             // Each change that passes the check creates a fresh document and page, which are then
             // attached together.
-            Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313595779), false);
+            Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313595779), false);
             SliceJobPage page = new SliceJobPage(document);
             Attach(page, document);
         }

@@ -341,7 +341,7 @@ internal sealed class ExtrudeHolesCommand : DocumentBase
 		// The path tool opens only when the main form permits the panel.
 		if (AppBootstrap.GetMainForm().CanOpenPanel<PathTool>())
 		{
-			Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313721482), isQuickExp: false);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313721482), isQuickExp: false);
 			PathTool tool = new PathTool(document);
 			Attach(tool, document);
 		}
@@ -412,7 +412,7 @@ internal sealed partial class CrossSupportCommand : DocumentBase
 		{
 			SetHighlighted(true);
 			SetActive(true);
-			Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313748856), isQuickExp: true);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), isQuickExp: true);
 			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetCurrentSupportProfile().SupportCrossSettings);
 			AppBootstrap.GetMainForm().ShowPanel(panel, document, focus: true);
 		}

@@ -33,7 +33,7 @@ internal sealed class MoveAction : DocumentBase
         // BoundingBoxEditor2.
         if (AppBootstrap.GetMainForm().CanOpen<BoundingBoxEditor2>())
         {
-            Document document = AppBootstrap.ResourceProvider.OpenDocument(StringPool.GetString(313783022), false);
+            Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313783022), false);
             BoundingBoxEditor2 editor = new BoundingBoxEditor2(document);
             this.Attach(editor, document);
         }

@@ -35,7 +35,7 @@ internal sealed class NanoDlpConnection : DocumentBase
     /// </summary>
     public void OpenConnection(string ipaddress)
     {
-        IPanelView view = AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313593954), true);
+        IPanelView view = AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313593954), true);
         NanoDlpUploadPanel item = new NanoDlpUploadPanel(view, ipaddress);
         // The panel is cleared right after it is created, so it never starts with earlier upload
         // state.

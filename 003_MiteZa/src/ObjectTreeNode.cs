@@ -462,7 +462,7 @@ internal sealed class ObjectTreeNode : FTreeNode
 		{
 			// SKColor.Empty from the picker means no choice was made; the mesh and node colors are
 			// then left unchanged.
-			using (IColorMapper picker = AppBootstrap.ResourceProvider.CreateColorMapper())
+			using (IColorMapper picker = AppBootstrap.ResourceProvider.GetColorMapper())
 			{
 				SKColor colorButton = picker.MapColor(FColor);
 				if (colorButton != SKColor.Empty)
@@ -500,7 +500,7 @@ internal sealed class ObjectTreeNode : FTreeNode
 				}
 			}
 
-			var a3 = new PrintProfilePicker(AppBootstrap.ResourceProvider.CreateDialogOwner(StringPool.GetString(313607415), true), list, AlnoTorProfileId);
+			var a3 = new PrintProfilePicker(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313607415), true), list, AlnoTorProfileId);
 			a3.ShowPicker();
 			if (a3.SelectedProfile != null)
 			{

@@ -65,7 +65,7 @@ internal sealed class OpenFileCommand : DocumentBase
         Action<ImporterBase>? finalizer)
     {
         string[] temp;
-        var dialog = AppBootstrap.ResourceProvider.CreateFileDialog();
+        var dialog = AppBootstrap.ResourceProvider.GetPathProvider();
 
         try
         {

@@ -40,7 +40,7 @@ using System.Runtime.CompilerServices;
             // plate document each time this command changes.
             if (AppBootstrap.GetMainForm().HasTool<SliceOptimizationRunner>())
             {
-                var plateObject = AppBootstrap.ResourceProvider.GetDocument(StringPool.GetString(313593877), false);
+                var plateObject = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313593877), false);
 
 			    var orientation = new SliceOptimizationRunner(plateObject);
 			    Attach(orientation, plateObject);

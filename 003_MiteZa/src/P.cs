@@ -910,7 +910,7 @@ internal sealed class SaveCommand : DocumentBase
                 FileImportExport.ExportFile(FileImportExport.GetCurrentFilePath(), false, false);
             }
             else
-                using (DialogBase saveFileDialog = AppBootstrap.ResourceProvider.CreateSaveFileDialog())
+                using (DialogBase saveFileDialog = AppBootstrap.ResourceProvider.GetLogger())
                 {
                     saveFileDialog.SetTitle(ResourceStrings.ResourceString313726208());
                     saveFileDialog.SetFilter(AppBootstrap.GetLanguageItems(), false);

@@ -115,7 +115,7 @@ internal sealed class PageCache : ProgressDialogBase
 
                 if (PrintSession.GetAppSettings().FinishInfillShowTip)
                 {
-                    ChartPreviewPanel o2 = new ChartPreviewPanel(AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313606087), true), ResourceStrings.GetString025() + StringPool.GetString(313760777) + ResourceStrings.GetString078(), ResourceStrings.GetString038(), IconCache.GetIcon(typeof(SupportSketch), null));
+                    ChartPreviewPanel o2 = new ChartPreviewPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313606087), true), ResourceStrings.GetString025() + StringPool.GetString(313760777) + ResourceStrings.GetString078(), ResourceStrings.GetString038(), IconCache.GetIcon(typeof(SupportSketch), null));
                     o2.Update();
 
                     // Checking the box in the tip dialog turns the tip off and saves the setting

@@ -30,7 +30,7 @@ internal sealed class PartInfoTool : DocumentBase
     protected override void OnChanged(EventArgs e)
     {
         base.OnChanged(e);
-        Document document = AppBootstrap.ResourceProvider.OpenDocument(StringPool.GetString(313601175), true);
+        Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313601175), true);
         PartsPreviewView view = new PartsPreviewView(document);
         Attach(view, document);
     }

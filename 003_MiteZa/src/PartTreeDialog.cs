@@ -258,7 +258,7 @@ internal sealed class PartTreeDialog : ControlPanelBase
     public static void Show(ExportSink a, string d, List<Type> o, string t)
     {
         sink = a;
-        PartTreeDialog dialog = new PartTreeDialog(AppBootstrap.ResourceProvider.SetForm2(StringPool.GetString(313635669), true), d, sink.GetTag(), o, t);
+        PartTreeDialog dialog = new PartTreeDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313635669), true), d, sink.GetTag(), o, t);
         dialog.Update();
         if (IsOpen)
         {

@@ -49,7 +49,7 @@ internal sealed class PlaneCutCommand : DocumentBase
             // handler wired to the view.
             if (AppBootstrap.GetMainForm().CanOpenPanel<PlaneSettingsView>())
             {
-                var document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313727851), false);
+                var document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313727851), false);
                 var view = new PlaneSettingsView(document);
                 tool.SetOnEnter(view.RaiseSecondaryClick);
                 Attach(view, document);

@@ -44,7 +44,7 @@ internal sealed class PlatformClosureTool : ToolWindowBase
         // The panel is only created when the main form check passes.
         if (AppBootstrap.GetMainForm().lxk<SupportGeneratorPanel>())
         {
-            Document line = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313727834), false);
+            Document line = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313727834), false);
 
             SupportGeneratorPanel alert = new SupportGeneratorPanel(line);
 

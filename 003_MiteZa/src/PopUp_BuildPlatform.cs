@@ -200,7 +200,7 @@ internal sealed partial class BuildPlatformEditor : ControlPanelBase
 
     private void ShowPreview(object sender, EventArgs e)
     {
-        new NestPatternPreviewPanel(AppBootstrap.ResourceProvider.CreatePanelView(StringPool.GetString(313599568), true), currentMachine).Update();
+        new NestPatternPreviewPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313599568), true), currentMachine).Update();
 
         // Opening the preview switches model drawing on when a model is present.
         if (!string.IsNullOrEmpty(currentBuildPlatform.BpPlatformStlFileName))
@@ -212,7 +212,7 @@ internal sealed partial class BuildPlatformEditor : ControlPanelBase
 
     private void SelectSTLFile(object sender, EventArgs e)
     {
-        using (FileDialog openFileDialog = AppBootstrap.ResourceProvider.CreateFileDialog())
+        using (FileDialog openFileDialog = AppBootstrap.ResourceProvider.GetPathProvider())
         {
             if (openFileDialog.Show(AppBootstrap.GetContextMenuItems(), true, false, ResourceStrings.GetText211(), -1))
             {

@@ -69,8 +69,8 @@ internal sealed class PrintChecksCommand : DocumentBase
             // true, and it is built with the current ActiveProfile.
             if (AppBootstrap.GetMainForm().lxk<MachinePageViewModel>())
             {
-                Document document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313695613), false);
-                MachinePageViewModel dialog = new MachinePageViewModel(document, AppBootstrap.ResourceProvider.__n729279bf9e18059b8071180e(), ActiveProfile);
+                Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313695613), false);
+                MachinePageViewModel dialog = new MachinePageViewModel(document, AppBootstrap.ResourceProvider.GetPathProvider(), ActiveProfile);
                 Attach(dialog, document);
             }
         }

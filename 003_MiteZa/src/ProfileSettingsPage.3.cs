@@ -153,7 +153,7 @@ internal sealed partial class ProfileSettingsPage
         {
             // The calibration panel starts from the current exposure time.
             var panel = new ExposureCalibrationPanel(
-                    AppBootstrap.ResourceProvider.Translate(StringPool.GetString(313599687), true), this.Profile,
+                    AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313599687), true), this.Profile,
                         this.Owner.exposureTimeInput.GetValue());
 
             panel.Update();
@@ -253,7 +253,7 @@ internal sealed partial class ProfileSettingsPage
         internal void ApplyGrayScaleFormula(object sender, System.EventArgs e)
         {
             var panel = new MachineSetupPanel(
-                    AppBootstrap.ResourceProvider.Translate(StringPool.GetString(313599669), true), this.Profile,
+                    AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313599669), true), this.Profile,
                         this.Owner.machine);
 
             panel.Update();

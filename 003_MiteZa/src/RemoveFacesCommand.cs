@@ -60,7 +60,7 @@ internal sealed class RemoveFacesCommand : DocumentBase
 			// The panel's secondary click is bound to pressing Enter in the tool.
 			if (AppBootstrap.GetMainForm().lxk<GroupedExportPanel>())
 			{
-				Document document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313732886), false);
+				Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313732886), false);
 				GroupedExportPanel panel = new GroupedExportPanel(document);
 				controller.SetOnEnter(new global::System.Action(panel.RaiseSecondaryClick));
 				Attach(panel, document);

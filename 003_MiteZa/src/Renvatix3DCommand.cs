@@ -35,6 +35,6 @@ internal sealed class Renvatix3DCommand : DocumentBase
     {
         base.OnChanged(e);
         // Second argument true passed to both the text lookup and the dialog.
-        new EulaDialog(AppBootstrap.ResourceProvider.GetText(StringPool.GetString(313597566), true), true).Update();
+        new EulaDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313597566), true), true).Update();
     }
 }

@@ -42,7 +42,7 @@ internal sealed class ReplaceFileCommand : DocumentBase
         // be matched against the set as it was when the command started.
         SelectedIds.Clear();
         foreach (StlModel model in PrintSession.GetVisibleModels()) SelectedIds.Add(model.Id);
-        var dialog = AppBootstrap.ResourceProvider.CreateOpenFileDialog();
+        var dialog = AppBootstrap.ResourceProvider.GetPathProvider();
         try
         {
             // Every chosen file is imported in turn; a cancelled dialog imports nothing.

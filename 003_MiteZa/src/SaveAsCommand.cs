@@ -36,7 +36,7 @@ sealed class SaveAsCommand : DocumentBase
       AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceText261());
       return;
     }
-    using (DialogBase saveFileDialog = AppBootstrap.ResourceProvider.CreateSaveDialog())
+    using (DialogBase saveFileDialog = AppBootstrap.ResourceProvider.GetLogger())
     {
       saveFileDialog.SetTitle(ResourceStrings.ResourceString313726455());
       saveFileDialog.ApplyDefaultFileName(AppBootstrap.GetLanguageItems(), false);

@@ -23,7 +23,7 @@ internal sealed class ScaleTool : DocumentBase {
 	protected override void OnChanged(System.EventArgs a) {
 		base.OnChanged(a);
 		if (AppBootstrap.GetMainForm().NeedsPage<ScalePage>()) {
-			Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313707637), false);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313707637), false);
 			ScalePage page = new ScalePage(document);
 			Attach(page, document);
 		}

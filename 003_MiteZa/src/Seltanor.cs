@@ -313,7 +313,7 @@ internal sealed class SliceCommand : DocumentBase
     protected override void OnChanged(EventArgs a)
     {
         base.OnChanged(a);
-        new SliceSetupPanel(AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313601372), true)).Update();
+        new SliceSetupPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313601372), true)).Update();
     }
 
     public CommandResult StartSlicing(PathSettings a)

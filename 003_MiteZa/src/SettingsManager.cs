@@ -231,7 +231,7 @@ internal sealed class SettingsManager
         SaveSettings(fSettings, string.Empty);
         PrintSession.SetAppSettings(fSettings);
         // Runs after the defaults are set as app settings and before the reload from disk.
-        new LanguageDialog(AppBootstrap.ResourceProvider.GetResource(StringPool.GetString(313755289), true)).Update();
+        new LanguageDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313755289), true)).Update();
         PrintSession.SetAppSettings(LoadSettings(SettingsPath()));
         if (keepMachines)
         {

@@ -37,7 +37,7 @@ internal sealed partial class SettingsPage : DocumentBase
         {
             SetHighlighted(true);
             SetActive(true);
-            Document mitezaObject = AppBootstrap.ResourceProvider.SelectedObject(StringPool.GetString(313748856), true);
+            Document mitezaObject = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
             AttachedObjectPanel2 sdMenuSettings = new AttachedObjectPanel2(mitezaObject, true, PrintSession.GetAppSettings().SprueMultiSettings);
             AppBootstrap.GetMainForm().DoClickContextMenu(sdMenuSettings, mitezaObject, true);
         }

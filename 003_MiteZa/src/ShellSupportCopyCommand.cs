@@ -37,7 +37,7 @@ internal sealed class ShellSupportCopyCommand : DocumentBase
             // panel.
             if (AppBootstrap.GetMainForm().ContainsPanel<FloorPlanner>())
             {
-                var fld = AppBootstrap.ResourceProvider.FindDocument(StringPool.GetString(313732150), false);
+                var fld = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313732150), false);
                 var csel = new FloorPlanner(fld);
                 Attach(csel, fld);
 

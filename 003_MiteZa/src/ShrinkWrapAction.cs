@@ -29,7 +29,7 @@ internal sealed class ShrinkWrapAction : DocumentBase
         // SurfaceSettingsPanel.
         if (AppBootstrap.GetMainForm().CanOpen<SurfaceSettingsPanel>())
         {
-            Document document = AppBootstrap.ResourceProvider.OpenDocument(StringPool.GetString(313724995), false);
+            Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313724995), false);
             SurfaceSettingsPanel panel = new SurfaceSettingsPanel(document);
             this.Attach(panel, document);
         }

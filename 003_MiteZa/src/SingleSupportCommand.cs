@@ -47,7 +47,7 @@ internal sealed partial class SingleSupportCommand : DocumentBase
 		{
 			SetHighlighted(state: true);
 			SetActive(state: true);
-			Document document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313748856), createNew: true);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), createNew: true);
 			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, mInitialRun: true, PrintSession.GetCurrentSupportProfile().SupportSingleSetting);
 			AppBootstrap.GetMainForm().lxj(panel, document, createNew: true);
 		}

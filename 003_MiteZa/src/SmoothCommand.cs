@@ -34,7 +34,7 @@ internal sealed class SmoothCommand : DocumentBase
 			SetActive(value: true);
 			if (AppBootstrap.GetMainForm().NeedsPanel<ObjectSelectionView>())
 			{
-				Document document = AppBootstrap.ResourceProvider.GetDocument(StringPool.GetString(313710924), false);
+				Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313710924), false);
 				ObjectSelectionView view = new ObjectSelectionView(document);
 				Attach(view, document);
 			}

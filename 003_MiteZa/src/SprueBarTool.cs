@@ -26,7 +26,7 @@ internal sealed partial class SprueBarTool : DocumentBase
 			SetActive(true);
 			// The panel is bound to the shared sprue-bar settings, so changes in it go straight to
 			// the app settings.
-			Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313748856), true);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
 			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetAppSettings().SprueBarSettings);
 			AppBootstrap.GetMainForm().ShowToolPanel(panel, document, true);
 		}

@@ -33,7 +33,7 @@ internal sealed partial class SprueReservoirAction : DocumentBase
             this.SetHighlighted(true);
             this.SetActive(true);
 
-            Document document = AppBootstrap.ResourceProvider.OpenDocument(StringPool.GetString(313748856), true);
+            Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
             AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetAppSettings().SprueReservoirInternalSettings);
 
             AppBootstrap.GetMainForm().ShowPanel(panel, document, true);

@@ -29,7 +29,7 @@ internal sealed partial class SprueRingTool : DocumentBase
 		{
 			SetHighlighted(true);
 			SetActive(true);
-			Document document = AppBootstrap.ResourceProvider.LoadResourceDocument(StringPool.GetString(313748856), true);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
 			AttachedObjectPanel2 value = new AttachedObjectPanel2(document, true, PrintSession.GetAppSettings().SprueRingSettings);
 			AppBootstrap.GetMainForm().ShowAttachedPanel(value, document, true);
 		}

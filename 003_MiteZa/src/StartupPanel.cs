@@ -31,7 +31,7 @@ internal sealed partial class StartupPanel : DocumentBase
 		{
 			SetHighlighted(true);
 			SetActive(true);
-			Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313748856), true);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
 			// The new panel binds to a freshly created document and to the SprueMulti2Settings
 			// from the app settings.
 			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetAppSettings().SprueMulti2Settings);

@@ -47,7 +47,7 @@ internal sealed class StlLinkExporter : DocumentBase
 		{
 			if (AppBootstrap.GetLogger().AskYesNo(ResourceStrings.LocalizedString2282(), ResourceStrings.LocalizedString0302()))
 			{
-				FilePicker picker = new FilePicker(AppBootstrap.ResourceProvider.CreateOpenDialog(StringPool.GetString(313601592), true));
+				FilePicker picker = new FilePicker(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313601592), true));
 				picker.Update();
 				if (!picker.Accepted || string.IsNullOrEmpty(picker.GetFileName()))
 				{

@@ -29,7 +29,7 @@ internal sealed partial class SupportBeamTool : DocumentBase {
         if (PrintSession.SetActiveTool(action, false)) {
             SetHighlighted(true);
             SetActive(true);
-            Document document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313748856), true);
+            Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
             // The panel edits the current support profile's internal-prop settings, so values
             // picked here feed later beams.
             var panel = new AttachedObjectPanel2(document, true, PrintSession.GetCurrentSupportProfile().SupportInternalPropSettings);

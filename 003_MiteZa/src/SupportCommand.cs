@@ -42,7 +42,7 @@ internal sealed class SupportCommand : DocumentBase
 		base.OnChanged(e);
 		if (AppBootstrap.GetMainForm().CanOpen<SupportController>())
 		{
-			Document document = AppBootstrap.ResourceProvider.OpenDocument(StringPool.GetString(313710234), true);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313710234), true);
 			SupportController controller = new SupportController(document, false);
 			Attach(controller, document);
 		}

@@ -84,7 +84,7 @@ sealed class SupportSettingsPage : ControlPanelBase
 
     void OnLoadImageClicked(object sender, EventArgs e)
     {
-        using var dialog = AppBootstrap.ResourceProvider.CreateOpenFileDialog();
+        using var dialog = AppBootstrap.ResourceProvider.GetPathProvider();
         if (dialog.Show(AppBootstrap.GetHelpMenuItems(), true, false, ResourceStrings.ResourceString313708192(), -1))
         {
             var bitmap = SKBitmap.Decode(dialog.GetSelectedPath());
@@ -145,7 +145,7 @@ sealed class SupportSettingsPage : ControlPanelBase
         if (settingsList.GetResults().Count == 1)
         {
             FAttachedObjectSettings item = settingsList.GetResults().First();
-            SupportPageView view = new(AppBootstrap.ResourceProvider.GetWindow(StringPool.GetString(313599290), true), Profile, item);
+            SupportPageView view = new(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313599290), true), Profile, item);
             // Resources are released once the view returns, and the list is rebuilt so that
             // changed values appear.
             view.ReleaseResources();
@@ -185,7 +185,7 @@ sealed class SupportSettingsPage : ControlPanelBase
 
         internal void OnSaveClicked(object sender, EventArgs e)
         {
-            new SaveAction(AppBootstrap.ResourceProvider.GetWindow(StringPool.GetString(313599342), true), Profile).Execute();
+            new SaveAction(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313599342), true), Profile).Execute();
             // After saving, the panel and list are refreshed from the profile so that they show
             // what was saved.
             Owner.settingsPanel.ApplyProfile(Profile);

@@ -857,7 +857,7 @@ internal static class ToolbarCommands
             return;
         }
 
-        ToolbarItemsPage addRTC = new ToolbarItemsPage(AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313783133), true), extraCommandsToBeAvailable, settings);
+        ToolbarItemsPage addRTC = new ToolbarItemsPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313783133), true), extraCommandsToBeAvailable, settings);
 
         addRTC.RefreshHost();
     }

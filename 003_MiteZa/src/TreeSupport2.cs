@@ -43,7 +43,7 @@ sealed partial class TreeSupport2 : ToolWindowBase
             SetHighlighted(true);
             SetActive(true);
 
-            Document item4 = AppBootstrap.ResourceProvider.GetDocument(StringPool.GetString(313748856), true);
+            Document item4 = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
             // The panel edits the tree settings of the current support profile directly.
             AttachedObjectPanel2 support = new AttachedObjectPanel2(item4, true, PrintSession.GetCurrentSupportProfile().SupportTreeSetting);
             AppBootstrap.GetMainForm().ShowPanel(support, item4, true);

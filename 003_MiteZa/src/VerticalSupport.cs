@@ -160,7 +160,7 @@ internal sealed partial class InternalTreeSupport : ToolWindowBase
         {
             SetHighlighted(true);
             SetActive(true);
-            Document renderableObject = AppBootstrap.ResourceProvider.CreateDocument(
+            Document renderableObject = AppBootstrap.ResourceProvider.OpenFile(
                     StringPool.GetString(313748856),
                     true);
             AttachedObjectPanel2 drToolAction = new AttachedObjectPanel2(renderableObject, true, PrintSession.GetCurrentSupportProfile().SupportInternalTreeSetting);

@@ -32,7 +32,7 @@ internal sealed class VolumeSupportTool : DocumentBase
         base.OnChanged(e);
         if (AppBootstrap.GetMainForm().CanShowPanel<VolumeSupportPanel>() == true)
         {
-            Document asetting = AppBootstrap.ResourceProvider.FindDocument(StringPool.GetString(313600136), false);
+            Document asetting = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313600136), false);
             VolumeSupportPanel cms = new VolumeSupportPanel(asetting);
             Attach(cms, asetting);
         }

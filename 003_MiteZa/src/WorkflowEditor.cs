@@ -76,7 +76,7 @@ internal sealed class WorkflowEditor : TreeItemBase
 
         importWorkflowButton.AddNameChanged((_, _) =>
         {
-            using (FileDialog dialog = AppBootstrap.ResourceProvider.CreateFileDialog())
+            using (FileDialog dialog = AppBootstrap.ResourceProvider.GetPathProvider())
             {
                 if (dialog.ShowDialog(UiTheme.WorkflowFile, true, true, ResourceStrings.LocalizedString156(), -1))
                 {
@@ -119,7 +119,7 @@ internal sealed class WorkflowEditor : TreeItemBase
             }
 
             FWorkFlow workFlow = wfs[selectedIndex];
-            using (DialogBase dialog = AppBootstrap.ResourceProvider.CreateSaveDialog())
+            using (DialogBase dialog = AppBootstrap.ResourceProvider.GetLogger())
             {
                 dialog.SetFileType(UiTheme.WorkflowFile, false);
                 dialog.SetFileName(workFlow.Name + StringPool.GetString(313758631));

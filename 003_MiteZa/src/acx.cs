@@ -366,7 +366,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
 
     private void OnOpenFileClicked(object sender, System.EventArgs e)
     {
-        using (FileDialog dialog = AppBootstrap.ResourceProvider.__n729279bf9e18059b8071180e())
+        using (FileDialog dialog = AppBootstrap.ResourceProvider.GetPathProvider())
         {
             if (dialog.__n052786cc4e11f40ad12774f3(AppBootstrap.GetHelpMenuItems(), true, false, ResourceStrings.ResourceString313706548(), -1))
             {
@@ -377,7 +377,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
 
     private void OnLibraryClicked(object sender, System.EventArgs e)
     {
-        ItemBrowser browser = new ItemBrowser(AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313594145), true), ListState.Images, ResourceStrings.ResourceString140(), false);
+        ItemBrowser browser = new ItemBrowser(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313594145), true), ListState.Images, ResourceStrings.ResourceString140(), false);
         browser.__n052786cc4e11f40ad12774f3();
         if (browser.SelectedItems.Count > 0)
         {

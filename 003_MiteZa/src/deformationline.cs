@@ -609,7 +609,7 @@ internal sealed class FloorTool : DocumentBase {
 		// A GridPanel is attached only when the main form check for that type succeeds.
 		if (AppBootstrap.GetMainForm().lxk<GridPanel>())
 		{
-			Document document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313643068), false);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313643068), false);
 			GridPanel panel = new GridPanel(document);
 			Attach(panel, document);
 		}

@@ -392,7 +392,7 @@ internal sealed class NestingPlugin : DocumentBase
         base.OnChanged(e);
         if (AppBootstrap.GetMainForm().lxk<NestingSettingsPanel>())
         {
-            var document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313593940), false);
+            var document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313593940), false);
             var panel = new NestingSettingsPanel(document, ShouldUseEldera());
             Attach(panel, document);
         }
@@ -501,7 +501,7 @@ internal sealed class ExportJobPlugin : DocumentBase
             if (UiTheme.acyr.Count == 0)
                 return;
 
-            using (var dialog = AppBootstrap.ResourceProvider.__nb55d19ce6a5eee9ff74b3e3b())
+            using (var dialog = AppBootstrap.ResourceProvider.GetLogger())
             {
                 // Offers only the file types whose normalized name equals the exporter's extension
                 // with the separator string removed.
@@ -514,7 +514,7 @@ internal sealed class ExportJobPlugin : DocumentBase
         }
         else if (job.Zipped)
         {
-            using (var dialog = AppBootstrap.ResourceProvider.__nb55d19ce6a5eee9ff74b3e3b())
+            using (var dialog = AppBootstrap.ResourceProvider.GetLogger())
             {
                 dialog.__n3835b360d604027d2f7399c1(UiTheme.acyr.Where(type => type.GetNormalizedName() == job.ZipExtension).ToList(), false);
                 if (!dialog.__n052786cc4e11f40ad12774f3())
@@ -526,7 +526,7 @@ internal sealed class ExportJobPlugin : DocumentBase
         }
         else
         {
-            using (var picker = AppBootstrap.ResourceProvider.__nfb78af9b0a7f20cc17d7e0fe())
+            using (var picker = AppBootstrap.ResourceProvider.GetStorage())
             {
                 if (!picker.ShowPicker())
                     return;
@@ -542,7 +542,7 @@ internal sealed class ExportJobPlugin : DocumentBase
         if (!job.__nefbe2b77a94604104895bc36())
             return;
 
-        using (var view = new SessionView(AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313597622), true), ResourceStrings.ResourceString257()))
+        using (var view = new SessionView(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313597622), true), ResourceStrings.ResourceString257()))
         {
             IReportSession session = new PollingTask(new ExportContext(view.ScheduleRelease), new ProgressCallback(view.ScheduleTrackUpdate), job);
             view.AttachSession(session);

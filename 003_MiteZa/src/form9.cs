@@ -539,7 +539,7 @@ internal sealed class ArrayTool : DocumentBase
         bool flag = AppBootstrap.GetMainForm().CanOpenPanel<PatternPanel>();
         if (flag)
         {
-            Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313643192), false);
+            Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313643192), false);
             PatternPanel panel = new PatternPanel(document);
             this.Attach(panel, document);
         }

@@ -77,7 +77,7 @@ internal sealed class UpdatePanel : ControlPanelBase
             {
                 fileName = UiTheme.ProductName + StringPool.GetString(313769127) + selected.Version.ToString() + StringPool.GetString(313570913);
             }
-            using (DialogBase dialog = AppBootstrap.ResourceProvider.CreateSaveDialog())
+            using (DialogBase dialog = AppBootstrap.ResourceProvider.GetLogger())
             {
                 dialog.SetInitialPath(desktop + FileSystemUtils.GetDirectorySeparator() + fileName);
                 dialog.AddFilter(StringPool.GetString(313570900), StringPool.GetString(313570890));

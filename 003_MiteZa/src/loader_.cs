@@ -116,7 +116,7 @@ internal sealed class PixelAlignCommand : DocumentBase
 
 		if (AppBootstrap.GetMainForm().CanOpenDialog<BoundingBoxEditor>())
 		{
-			Document wt = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313722389), false);
+			Document wt = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313722389), false);
 			var wtf = new BoundingBoxEditor(wt);
 			Attach(wtf, wt);
 		}

@@ -156,7 +156,7 @@ internal sealed class MachineSetupPanel : ControlPanelBase
 		{
 			// Choosing a file replaces the filter text with that file's exported lookup table and
 			// reapplies it, so the text box reflects the file contents.
-			PartTreeDialog dialog = new PartTreeDialog(AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313635669), true), ResourceStrings.ResourceText255() + StringPool.GetString(313760837) + ResourceStrings.LocalizedString032(), owner.fileNameField.__nb7481454037ae848560625cd(), types, null);
+			PartTreeDialog dialog = new PartTreeDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313635669), true), ResourceStrings.ResourceText255() + StringPool.GetString(313760837) + ResourceStrings.LocalizedString032(), owner.fileNameField.__nb7481454037ae848560625cd(), types, null);
 			dialog.__n052786cc4e11f40ad12774f3();
 			// Checks a static flag on the dialog type, not a result from this instance.
 			if (PartTreeDialog.IsOpen)

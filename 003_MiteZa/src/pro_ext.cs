@@ -149,7 +149,7 @@ internal sealed class ShowJobPropertiesCommand : DocumentBase
         // open a second copy.
         if (AppBootstrap.GetMainForm().IsPanelClosed<ActiveSelectionPanel>())
         {
-            Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313728381), true);
+            Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313728381), true);
             ActiveSelectionPanel panel = new ActiveSelectionPanel(document);
             Attach(panel, document);
         }
@@ -264,11 +264,11 @@ internal sealed class LicenseHelpCommand : DetailPage
                 // LicenseManager, so it throws if the session is neither type.
                 if (AppBootstrap.GetAppSession() is LicenseManager2 manager)
                 {
-                    new ViewHost(AppBootstrap.ResourceProvider.CreateDialog(StringPool.GetString(313644634), true), manager).Update();
+                    new ViewHost(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313644634), true), manager).Update();
                 }
                 else
                 {
-                    new EditorController(AppBootstrap.ResourceProvider.CreateDialog(StringPool.GetString(313644634), true), (LicenseManager)AppBootstrap.GetAppSession()).Update();
+                    new EditorController(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313644634), true), (LicenseManager)AppBootstrap.GetAppSession()).Update();
                 }
             }
             // Menus, title and toolbar are refreshed after the dialog because activation can
@@ -478,7 +478,7 @@ internal sealed class ChoiceEditorDialog : ControlPanelBase
     private List<TextBox2> textBoxes = new List<TextBox2>();
 
     public ChoiceEditorDialog(TextGrid source, TextGrid selected)
-        : base(AppBootstrap.ResourceProvider.CreateDialog(StringPool.GetString(313635042), true), ResourceStrings.ResourceString185(), true, true, false)
+        : base(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313635042), true), ResourceStrings.ResourceString185(), true, true, false)
     {
         SetSourceItems(source);
         SetSelectedItems(selected);

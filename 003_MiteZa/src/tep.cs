@@ -486,7 +486,7 @@ sealed class ResetConfigurationCommand : DocumentBase
             SettingsManager.ResetSettings(AppBootstrap.GetLogger().Confirm(ResourceStrings.LocalizedString283(), ResourceStrings.LocalizedString282()));
             if (PrintSession.GetAppSettings().Machines2.Count == 0)
             {
-                new MachineSelectionViewModel(AppBootstrap.ResourceProvider.GetDialog(StringPool.GetString(313594145), true)).Update();
+                new MachineSelectionViewModel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313594145), true)).Update();
             }
             MessageBus.GetInstance().Publish<RefreshEvent>(new RefreshEvent());
             AppBootstrap.GetMainForm().RefreshAll();

@@ -29,7 +29,7 @@ internal sealed class ShowSlicePropertiesCommand : DocumentBase
         // selection-changed message is published either way.
         if (AppBootstrap.GetMainForm().CanOpenEditor<SliceViewerEditor>())
         {
-            Document document=AppBootstrap.ResourceProvider.GetDocument(StringPool.GetString(313728362),true);
+            Document document=AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313728362),true);
             var editor=new SliceViewerEditor(document);
             Attach(editor,document);
         }
