@@ -108,7 +108,7 @@ internal sealed class SliceSetupPanel : ControlPanelBase
 
     private void OnBrowseFolderClick(object sender, EventArgs e)
     {
-        using (ConfirmDialog dialog = AppBootstrap.ResourceProvider.CreateFolderPicker())
+        using (ConfirmDialog dialog = AppBootstrap.ResourceProvider.GetStorage())
         {
             if (dialog.ShowPicker())
             {
@@ -136,7 +136,7 @@ internal sealed class SliceSetupPanel : ControlPanelBase
         var profileId = this.profileList.FSelectedObject.PId;
         var machineId = this.machineList.FSelectedObject.Id;
 
-        ToolbarCommands.SettingsPage.LoadSettingsPages(StringPool.GetString(313604185) + PrintSession.GetCurrentMachine().Id.ToString(), StringPool.GetString(313617087));
+        ToolbarCommands.Configuration.LoadSettingsPages(StringPool.GetString(313604185) + PrintSession.GetCurrentMachine().Id.ToString(), StringPool.GetString(313617087));
         this.RestoreSelection(machineId, profileId);
         this.RefreshOverview();
     }
@@ -390,7 +390,7 @@ internal sealed class SliceSetupPanel : ControlPanelBase
         MessageHelper.ShowMessageById(NotificationKind.MachineMessage, PrintSession.GetCurrentPrintProfile().PMachineMessageId);
         MessageBus.GetInstance().Publish<ToggleOptions>(new ToggleOptions());
         ToolbarCommands.SceneDocument.RaiseChanged();
-        ToolbarCommands.SelectionTool.SetRange(default(Vector32?), default(Vector32?));
+        ToolbarCommands.DefaultView.ResetCamera(default(Vector32?), default(Vector32?));
         MessageBus.GetInstance().Publish<ToggleOptions>(new ToggleOptions(true, false, false, true, false, true));
         PrintSession.SetActiveOverlay(new SliceJob2(this.BuildOutputPath(), new ProgressCallback(this.ReportProgress), new CompletionCallback(this.OnSliceFinished), PrintSession.GetCurrentMachine(), PrintSession.GetCurrentPrintProfile()));
         this.SetControlsEnabled(false);
