@@ -273,7 +273,8 @@ internal sealed class ArraySupportPlacer : ComponentBase
         return true;
     }
 
-    protected override void RequestUpdate()
+    protected override void __nb8dcbcb8c8c1afef1327b272() => RequestUpdate();
+    private void RequestUpdate()
     {
         SelectionHelper.InvokeOnMain(new Action(UpdateCommand));
     }

@@ -186,7 +186,8 @@ sealed class AttachedObjectPanel2 : ComponentBase
         RefreshView();
     }
 
-    protected override void RefreshView()
+    protected override void __nb8dcbcb8c8c1afef1327b272() => RefreshView();
+    private void RefreshView()
     {
         // applyToAll is read first, since it decides whether the button counts matching objects or
         // reflects the active tool.

@@ -40,7 +40,7 @@ public abstract class BackgroundJobBase : IReportSession, IDisposable
         writer = value;
     }
 
-    protected abstract void ExecuteCore();
+    protected abstract void __nc885941863de6cebb31da6e7();
 
     //
     // Summary:
@@ -152,7 +152,7 @@ public abstract class BackgroundJobBase : IReportSession, IDisposable
         Initialize();
         try
         {
-            ExecuteCore();
+            __nc885941863de6cebb31da6e7();
         }
         catch (Exception ex)
         {

@@ -51,7 +51,7 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
         secondaryControl.SetIsLocked(false);
         // The panel refreshes whenever the selection changes.
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
-        UpdateControls();
+        __nb8dcbcb8c8c1afef1327b272();
     }
 
     protected override void OnInitialized()
@@ -68,10 +68,10 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
 
     private void OnSelectionChanged(SelectionChangedMessage message)
     {
-        UpdateControls();
+        __nb8dcbcb8c8c1afef1327b272();
     }
 
-    protected override void UpdateControls()
+    protected override void __nb8dcbcb8c8c1afef1327b272()
     {
         // While isLoaded is set, setting the position fields must not raise MoveTo; the flag is
         // cleared at the end.

@@ -53,7 +53,7 @@ internal sealed class CliFileImporter : ImporterBase
         this.ySliceStack = value;
     }
 
-    protected override void slice()
+    protected override void __nc885941863de6cebb31da6e7()
     {
         using (Stream inStream = File.OpenRead(base.GetSourcePath()))
         {

@@ -33,7 +33,7 @@ internal sealed class ExposureSettingsPage : ProgressDialogBase
         UpdateState();
     }
 
-    protected override void BuildControls()
+    protected override void CreateControls()
     {
         InitializeControls(true);
         this.section = AppBootstrap.ViewRegistry.CreateSection(ResourceStrings.LocalizedString1302(), null);
@@ -78,9 +78,9 @@ internal sealed class ExposureSettingsPage : ProgressDialogBase
         });
     }
 
-    protected override void ClearControls()
+    protected override void OnInitialized()
     {
-        base.ClearControls();
+        base.OnInitialized();
     }
 
     private void OnSelectionChanged(SelectionChangedMessage message)
@@ -91,7 +91,7 @@ internal sealed class ExposureSettingsPage : ProgressDialogBase
     /// <summary>
     /// The same action starts the reduction when idle and cancels it while it runs.
     /// </summary>
-    protected override void OnActionInvoked(object sender, EventArgs e)
+    protected override void OnSecondaryChanged(object sender, EventArgs e)
     {
         if (!this.isRunning)
         {
@@ -150,7 +150,8 @@ internal sealed class ExposureSettingsPage : ProgressDialogBase
             .ToList();
     }
 
-    protected override void UpdateState()
+    protected override void __nb8dcbcb8c8c1afef1327b272() => UpdateState();
+    private void UpdateState()
     {
         // While an overlay is active, the panel state is left unchanged.
         if (PrintSession.GetActiveOverlay() != null)

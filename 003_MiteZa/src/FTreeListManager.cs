@@ -328,16 +328,16 @@ public interface ExportSink : IVisualItem, INamedObject {
 }
 
 public interface ToolBase : IDisposable {
-    string GetTitle();
-    void SetTitle(string title);
-    SKBitmap GetImage();
-    void SetImage(SKBitmap image);
-    Type GetSourceType();
-    void SetSourceType(Type type);
-    bool IsLoaded();
-    void SetLoaded(bool value);
-    void Load();
-    void Unload();
+    string GetName();
+    void SetName(string value);
+    SKBitmap GetIcon();
+    void SetIcon(SKBitmap value);
+    Type GetTargetType();
+    void SetTargetType(Type value);
+    bool IsEnabled();
+    void SetEnabled(bool value);
+    void Refresh();
+    void RaiseSecondaryClick();
 }
 
 /// <summary>

@@ -163,7 +163,7 @@ internal abstract class ComponentBase : ToolBase, IDisposable
     {
         AppBootstrap.GetMainForm().ShowConfiguration();
     }
-    protected abstract void UpdateControls();
+    protected abstract void __nb8dcbcb8c8c1afef1327b272();
     protected abstract void OnSecondaryChanged(object sender, EventArgs e);
     protected virtual void OnActiveChanged(bool active)
     {
@@ -278,7 +278,7 @@ internal sealed class MeshProcessingTask : BackgroundJobBase, IReportSession, ID
     /// Models whose first child is missing or not a ConnectedMesh are skipped and report no
     /// progress.
     /// </summary>
-    protected override void Execute()
+    protected override void __nc885941863de6cebb31da6e7()
     {
         foreach (StlModel model in models)
         {

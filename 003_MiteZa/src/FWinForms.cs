@@ -179,7 +179,7 @@ internal sealed class FaceMeshBuilder : StyledControl, IReportSession, IDisposab
         this.componentAreas = value;
     }
 
-    protected override void Run()
+    protected override void __nc885941863de6cebb31da6e7()
     {
         // The stop flag is checked per model, per ray and after each group, so a stop takes effect
         // within one ray.
@@ -544,14 +544,14 @@ internal sealed class ModelImportPanel : ComponentBase
     {
         this.type = in_type;
         this.Initialize();
-        this.UpdateEnabledState();
+        this.__nb8dcbcb8c8c1afef1327b272();
     }
     public ModelImportPanel(Document in_manager, string in_mitezaName, string in_name) : base(in_manager, (DocumentBase)ToolbarCommands.ModelInfoDocument)
     {
         this.mitezaName = in_mitezaName;
         this.name = in_name;
         this.Initialize();
-        this.UpdateEnabledState();
+        this.__nb8dcbcb8c8c1afef1327b272();
     }
     protected override void CreateControls()
     {
@@ -570,7 +570,7 @@ internal sealed class ModelImportPanel : ComponentBase
     protected override void OnSecondaryChanged(object sender, System.EventArgs e)
     {
     }
-    protected override void UpdateEnabledState()
+    protected override void __nb8dcbcb8c8c1afef1327b272()
     {
         if (PrintSession.GetActiveOverlay() != null)
         {

@@ -129,7 +129,8 @@ internal sealed class GridPanel : ComponentBase
         SelectionHelper.HideBusy();
     }
 
-    protected override void RefreshPreview()
+    protected override void __nb8dcbcb8c8c1afef1327b272() => RefreshPreview();
+    private void RefreshPreview()
     {
         // isLoaded is true only while the preview mesh is rebuilt and shown.
         isLoaded = true;

@@ -571,7 +571,8 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 		MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
 	}
 
-	protected override void RefreshControls()
+	protected override void __nb8dcbcb8c8c1afef1327b272() => RefreshControls();
+	private void RefreshControls()
 	{
 		// isLoaded is true only while the control states below are being set.
 		isLoaded = true;

@@ -674,7 +674,7 @@ internal sealed class MachinePageViewModel : ComponentBase {
 
         base.Dispose();
     }
-    protected override void OnReloaded()
+    protected override void __nb8dcbcb8c8c1afef1327b272()
     {
         isLoaded = true;
         isLoaded = false;

@@ -58,7 +58,7 @@ internal sealed class MeshSliceJob : StyledControl, IReportSession, System.IDisp
 	/// Each step checks stopped so a cancel takes effect between stages; a model with no mesh child
 	/// ends the whole loop, not just that model.
 	/// </summary>
-	protected override void Run()
+	protected override void __nc885941863de6cebb31da6e7()
 	{
 		foreach (StlModel stl in models)
 		{

@@ -58,7 +58,8 @@ internal sealed class BoundingBoxEditor : ComponentBase
         UpdatePreview();
     }
 
-    protected override void UpdatePreview()
+    protected override void __nb8dcbcb8c8c1afef1327b272() => UpdatePreview();
+    private void UpdatePreview()
     {
         if (!isReady)
         {

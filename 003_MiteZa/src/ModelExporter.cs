@@ -9,7 +9,7 @@ using SkiaSharp;
 
 internal sealed class ModelExporter : FileOperationBase
 {
-    protected override void Execute()
+    protected override void __nc885941863de6cebb31da6e7()
     {
         // The callback's first argument is true only when the index update fails; every later
         // outcome, including success, passes false.

@@ -446,7 +446,8 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
         SyncAreas();
     }
 
-    protected override void UpdateControls()
+    protected override void __nb8dcbcb8c8c1afef1327b272() => UpdateControls();
+    private void UpdateControls()
     {
         // Nothing is refreshed while an overlay is shown, which includes the result text shown
         // after a run.

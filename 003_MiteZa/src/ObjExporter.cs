@@ -18,7 +18,7 @@ internal sealed class ObjExporter : FileOperationBase {
         this.meshes = value;
     }
 
-    protected override void Execute() {
+    protected override void __nc885941863de6cebb31da6e7() {
         BeginProgress();
         System.Diagnostics.Stopwatch stopWatch = new System.Diagnostics.Stopwatch();
         stopWatch.Start();

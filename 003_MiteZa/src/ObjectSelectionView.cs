@@ -17,7 +17,7 @@ internal sealed class ObjectSelectionView : ComponentBase
 	{
 		Initialize();
 		MessageBus.GetInstance().Subscribe<ItemList>(OnItemsSelected, GetInstanceId());
-		RefreshControls();
+		__nb8dcbcb8c8c1afef1327b272();
 		// Runs after RefreshControls, so the secondary control starts unlocked.
 		secondaryControl.SetIsLocked(false);
 	}
@@ -61,7 +61,7 @@ internal sealed class ObjectSelectionView : ComponentBase
 	{
 	}
 
-	protected override void RefreshControls()
+	protected override void __nb8dcbcb8c8c1afef1327b272()
 	{
 		SelectionHelper.InvokeOnMain(ApplyState);
 	}

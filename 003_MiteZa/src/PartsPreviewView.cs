@@ -151,7 +151,8 @@ internal sealed class PartsPreviewView : ComponentBase
         RefreshDisplayData();
     }
 
-    protected override void RefreshDisplayData()
+    protected override void __nb8dcbcb8c8c1afef1327b272() => RefreshDisplayData();
+    private void RefreshDisplayData()
     {
         // The flag is set only for the duration of one render.
         this.isLoaded = true;

@@ -139,7 +139,8 @@ internal sealed class PlaneSettingsPanel : ComponentBase
         RefreshState();
     }
 
-    protected override void RefreshState()
+    protected override void __nb8dcbcb8c8c1afef1327b272() => RefreshState();
+    private void RefreshState()
     {
         // Read before moving to the main thread so the whole refresh uses a single value.
         bool hasSelection = HasPinnedView();

@@ -19,7 +19,7 @@ internal sealed class PlyExporter : FileOperationBase
         firstFaceFromFStl = new List<int>();
     }
 
-    protected override void fsaveModelsVectors()
+    protected override void __nc885941863de6cebb31da6e7()
     {
         if (string.IsNullOrEmpty(GetSourcePath()))
         {

@@ -19,7 +19,7 @@ internal sealed class ProgressRunner : StyledControl, IReportSession, IDisposabl
         resultNode = new CompositeNode();
     }
 
-    protected override void Execute()
+    protected override void __nc885941863de6cebb31da6e7()
     {
         StlModel model = default(StlModel);
         foreach (StlModel item in models)

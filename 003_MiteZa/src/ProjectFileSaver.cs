@@ -8,7 +8,7 @@ using MiteZa.io;
 [MenuItem("PRJFILE_EXT", CommandCategory.Save, "\r\n    The program's own project files are files which contain objects and supports created by the software. \r\n    You can use this to open previous print jobs to edit/process them again.\r\n    ", 0)]
 internal sealed class ProjectFileSaver : FileOperationBase
 {
-    protected override void Execute()
+    protected override void __nc885941863de6cebb31da6e7()
     {
         if (string.IsNullOrEmpty(GetSourcePath()))
         {

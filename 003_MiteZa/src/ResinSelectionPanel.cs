@@ -6,7 +6,7 @@ internal sealed class ResinSelectionPanel : ComponentBase {
     public ResinSelectionPanel(Document document) : base(document, (DocumentBase)ToolbarCommands.ResinSelection) {
         Initialize();
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(new System.Action<SelectionChangedMessage>(OnSelectionChanged), GetInstanceId());
-        UpdateState();
+        __nb8dcbcb8c8c1afef1327b272();
     }
 
     protected override void CreateControls()
@@ -18,10 +18,10 @@ internal sealed class ResinSelectionPanel : ComponentBase {
 
     private void OnSelectionChanged(SelectionChangedMessage message)
     {
-        this.UpdateState();
+        this.__nb8dcbcb8c8c1afef1327b272();
     }
 
-    protected override void UpdateState()
+    protected override void __nb8dcbcb8c8c1afef1327b272()
     {
         // isLoaded is set only for the duration of the update.
         isLoaded = true;

@@ -45,7 +45,7 @@ internal sealed class StlExporter : FileOperationBase
     /// Writes either one file per model and per linked copy into a folder, or everything into a
     /// single file, then reports completion through the result callback.
     /// </summary>
-    protected override void Execute()
+    protected override void __nc885941863de6cebb31da6e7()
     {
         if (string.IsNullOrEmpty(GetSourcePath()))
         {

@@ -59,7 +59,7 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 		findShallowParts = generateShallowParts;
 	}
 
-	protected override void Execute()
+	protected override void __nc885941863de6cebb31da6e7()
 	{
 		AppBootstrap.GetConfigService().BeginProfiling(ResourceStrings.GetText228(), AlertLevel.Trace, LogLevel.Diagnostics);
 		foreach (StlModel item in models)

@@ -725,7 +725,8 @@ internal sealed class SupportController : ComponentBase
     /// while UpdateButtons is marshalled to the main thread, so nested refreshes triggered by that
     /// update return early.
     /// </summary>
-    protected override void RefreshView()
+    protected override void __nb8dcbcb8c8c1afef1327b272() => RefreshView();
+    private void RefreshView()
     {
         if (PrintSession.GetActiveOverlay() != null)
         {

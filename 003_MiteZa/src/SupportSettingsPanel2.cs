@@ -33,7 +33,7 @@ internal sealed class SupportSettingsPanel2 : ProgressDialogBase {
         // The subscription is keyed to the instance id so the selection handler is tied to this
         // panel.
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(new Action<SelectionChangedMessage>(OnSelectionChanged), GetInstanceId());
-        RefreshState();
+        __nb8dcbcb8c8c1afef1327b272();
     }
 
     protected override void CreateControls() {
@@ -192,13 +192,13 @@ internal sealed class SupportSettingsPanel2 : ProgressDialogBase {
         if (PrintSession.GetActiveOverlay() != null) {
             return;
         }
-        RefreshState();
+        __nb8dcbcb8c8c1afef1327b272();
     }
 
     /// <summary>
     /// Skipped while an overlay is active, so a running analysis keeps its layout.
     /// </summary>
-    protected override void RefreshState() {
+    protected override void __nb8dcbcb8c8c1afef1327b272() {
         if (PrintSession.GetActiveOverlay() != null) {
             return;
         }

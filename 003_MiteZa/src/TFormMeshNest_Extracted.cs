@@ -973,7 +973,7 @@ internal sealed class CallbackTask : StyledControl
 		Callback = callback;
 	}
 
-	protected override void Execute()
+	protected override void __nc885941863de6cebb31da6e7()
 	{
 		// A null callback makes the task do nothing instead of throwing.
 		Callback?.Invoke();

@@ -157,7 +157,8 @@ internal sealed class PatternPanel : ComponentBase
     /// The flag stays set while the panel refreshes, so control changes made here do not re-enter
     /// the value handlers.
     /// </summary>
-    protected override void UpdateState()
+    protected override void __nb8dcbcb8c8c1afef1327b272() => UpdateState();
+    private void UpdateState()
     {
         isLoaded = true;
         OnActiveChanged(PrintSession.GetModelCountCategory() > 0);

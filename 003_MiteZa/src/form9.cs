@@ -313,7 +313,7 @@ internal sealed class ThreeMfImporter : ImporterBase
         this.hasPartTransforms = true;
     }
 
-    protected override void Import()
+    protected override void __nc885941863de6cebb31da6e7()
     {
         bool flag = string.IsNullOrEmpty(this.GetSourcePath());
         if (flag)

@@ -35,7 +35,7 @@ class StlImporter : ImporterBase
         RemoveDisabledWarnings = false;
         autoPlaceSingle = false;
     }
-    protected override void ExecutePre()
+    protected override void __nc885941863de6cebb31da6e7()
     {
         if (String.IsNullOrEmpty(GetSourcePath()))
         {
