@@ -83,7 +83,7 @@ public class AttachedLine : SceneObject, IPersistable
 	/// link's position in the link list, so cross-references survive as plain indices; a missing
 	/// entry is stored as -1.
 	/// </summary>
-	public void Serialize(DataWriter writer)
+	public void WriteProperties(DataWriter writer)
 	{
 		if (!TypeRegistry.SuppressBase)
 		{

@@ -114,7 +114,7 @@ public sealed class Beam : BaseElement, IPersistable, IPickable
 		}
 	}
 
-	public void Write(DataWriter writer)
+	public void WriteProperties(DataWriter writer)
 	{
 		// The property count written here must match the seven values below and the order that
 		// Read consumes them in.
@@ -132,7 +132,7 @@ public sealed class Beam : BaseElement, IPersistable, IPickable
 	/// Reads the fields in exactly the order Write emits them. The nodes and connections are not
 	/// stored here, so they must be attached afterwards.
 	/// </summary>
-	public void Read(ISettingsReader reader)
+	public void ReadProperties(ISettingsReader reader)
 	{
 		TypeRegistry.LoadDepth(reader);
 		this.Id = reader.GetGuid();

@@ -129,7 +129,7 @@ public sealed class BeamElement : IPersistable, BaseElement, IPickable
     /// The beams themselves are not written, only the ratios, so the reader has to reattach
     /// FirstEdge and SecondEdge by other means. The field order here must match ReadFrom exactly.
     /// </summary>
-    public void WriteTo(DataWriter writer)
+    public void WriteProperties(DataWriter writer)
     {
         TypeRegistry.ApplyDepth(writer, PropertyCount);
         writer.Write(Id);
@@ -142,7 +142,7 @@ public sealed class BeamElement : IPersistable, BaseElement, IPickable
         writer.Write(GetConnectedIds());
     }
 
-    public void ReadFrom(ISettingsReader reader)
+    public void ReadProperties(ISettingsReader reader)
     {
         TypeRegistry.LoadDepth(reader);
         Id = reader.GetGuid();

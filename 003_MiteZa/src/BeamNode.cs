@@ -73,7 +73,7 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
   /// The order written here must match Deserialize field for field; Height comes last after the
   /// point indices.
   /// </summary>
-  public void Serialize(DataWriter writer)
+  public void WriteProperties(DataWriter writer)
   {
     TypeRegistry.ApplyDepth(writer, this.PropertyCount);
     writer.Write(this.Id);
@@ -86,7 +86,7 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     writer.Write(this.Height);
   }
 
-  public void Deserialize(ISettingsReader reader)
+  public void ReadProperties(ISettingsReader reader)
   {
     TypeRegistry.LoadDepth(reader);
     this.Id = reader.GetGuid();

@@ -189,7 +189,7 @@ internal sealed class CachedMedia : IPersistable
     /// 硬盘写入
     /// </summary>
     /// <param name="exporter"></param>
-    public void WriteFields(DataWriter exporter)
+    public void WriteProperties(DataWriter exporter)
     {
         // The property count is written first and LoadDepth consumes it on read. The field writes
         // that follow are positional with no names, so their order is the file format.
@@ -221,7 +221,7 @@ internal sealed class CachedMedia : IPersistable
     /// 硬盘读取
     /// </summary>
     /// <param name="importer"></param>
-    public void ReadFields(ISettingsReader importer)
+    public void ReadProperties(ISettingsReader importer)
     {
         // Reads must mirror WriteFields exactly: same types, same order. A string read where an
         // int was written shifts every later field.
@@ -267,7 +267,7 @@ internal sealed class CachedMedia : IPersistable
             {
                 using (BinaryStateWriter write = new BinaryStateWriter(stream))
                 {
-                    WriteFields(write);
+                    WriteProperties(write);
                 }
             }
             catch (Exception ex)
@@ -386,7 +386,7 @@ internal sealed class CachedMedia : IPersistable
                     using (StreamDataReader import = new StreamDataReader(stream))
                     {
                         CachedMedia media = new CachedMedia();
-                        media.ReadFields(import);
+                        media.ReadProperties(import);
                         result.Add(media);
                     }
                 }

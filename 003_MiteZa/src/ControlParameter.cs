@@ -260,13 +260,13 @@ internal sealed class SerializableItemList : SettingsData, IPersistable
 		propertyCount = count;
 	}
 
-	public void SerializeTo(DataWriter writer)
+	public void WriteProperties(DataWriter writer)
 	{
 		// When the registry flag is set, base fields are left out and the stream starts at the
 		// depth marker, so a reader has to use the same flag setting.
 		if (!TypeRegistry.SkipBaseSerialization)
 		{
-			base.SerializeTo(writer);
+			base.WriteProperties(writer);
 		}
 		// The depth marker comes before any field, so a reader can check PropertyCount before
 		// reading the rest.

@@ -13,9 +13,9 @@ internal sealed class DrainagePlugElement : SceneObject, IPersistable
         TypeRegistry.ApplyDepth(a, PropertyCount);
     }
 
-    public void WriteHeader(ISettingsReader a)
+    public void ReadProperties(ISettingsReader a)
     {
-        if (!TypeRegistry.adse) base.WriteHeader(a);
+        if (!TypeRegistry.adse) base.ReadProperties(a);
         TypeRegistry.LoadDepth(a);
     }
 

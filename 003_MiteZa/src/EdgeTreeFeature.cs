@@ -24,13 +24,13 @@ internal sealed class EdgeTreeFeature : IPersistable
 
     public short PropertyCount => 1;
 
-    public void SaveTo(DataWriter writer)
+    public void WriteProperties(DataWriter writer)
     {
         TypeRegistry.ApplyDepth(writer, PropertyCount);
         writer.Write(EdgeGroups);
     }
 
-    public void LoadFrom(ISettingsReader reader)
+    public void ReadProperties(ISettingsReader reader)
     {
         TypeRegistry.LoadDepth(reader);
         EdgeGroups = reader.GetLayerGroups();

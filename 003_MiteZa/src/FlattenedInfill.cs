@@ -8,7 +8,7 @@ internal sealed class FlattenedInfill : SceneObject, IPersistable
 	/// </summary>
 	public short PropertyCount => 0;
 
-	public void WriteAttributes(DataWriter writer)
+	public void WriteProperties(DataWriter writer)
 	{
 		// Base properties are skipped inside an undo block; ReadAttributes must keep this same
 		// order and condition.
@@ -16,7 +16,7 @@ internal sealed class FlattenedInfill : SceneObject, IPersistable
 		TypeRegistry.ApplyDepth(writer, PropertyCount);
 	}
 
-	public void ReadAttributes(ISettingsReader reader)
+	public void ReadProperties(ISettingsReader reader)
 	{
 		if (!TypeRegistry.InUndoBlock) base.ReadProperties(reader);
 		TypeRegistry.LoadDepth(reader);

@@ -240,7 +240,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
 
     public void SetPropertyCount(short value) { propertyCount = value; }
 
-    public void WriteData(DataWriter writer)
+    public void WriteProperties(DataWriter writer)
     {
         // The field order below is the saved format, and PropertyCount (13 by default) is written
         // first as the depth. Adding, removing or reordering writes requires matching changes to
@@ -354,7 +354,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         }
     }
 
-    public long EstimateMemorySize()
+    public long GetMemoryUsage()
     {
         // Rough size: 12 bytes per vertex (three floats) plus 24 per triangle. 100 vertices and 50
         // faces give 1200 + 1200 = 2400.

@@ -40,7 +40,7 @@ public struct GumballFlags : IPersistable
     /// Reads the eight flags in the same order WriteTo writes them; changing either order breaks
     /// saved files.
     /// </summary>
-    public void ReadFrom(ISettingsReader a)
+    public void ReadProperties(ISettingsReader a)
     {
         TypeRegistry.LoadDepth(a);
         this.Enabled = a.GetBool();
@@ -56,7 +56,7 @@ public struct GumballFlags : IPersistable
         _ = TypeRegistry.NestingDepth;
     }
 
-    public void WriteTo(DataWriter a)
+    public void WriteProperties(DataWriter a)
     {
         TypeRegistry.ApplyDepth(a, this.PropertyCount);
         a.Write(this.Enabled);

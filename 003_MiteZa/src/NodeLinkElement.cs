@@ -99,7 +99,7 @@ public sealed class NodeLinkElement : IPersistable
     /// <summary>
     /// Field order here must match Deserialize exactly, or saved files read back shifted.
     /// </summary>
-    public void Serialize(DataWriter writer)
+    public void WriteProperties(DataWriter writer)
     {
         TypeRegistry.ApplyDepth(writer, PropertyCount);
         writer.Write(GetNodeId());
@@ -110,7 +110,7 @@ public sealed class NodeLinkElement : IPersistable
         writer.Write(GetPointIndices());
     }
 
-    public void Deserialize(ISettingsReader reader)
+    public void ReadProperties(ISettingsReader reader)
     {
         TypeRegistry.LoadDepth(reader);
         SetNodeId(reader.GetGuid());

@@ -104,9 +104,9 @@ public class Part : IPersistable, IVariableProvider
     /// Must equal the number of Write calls in WriteProperties, currently seven; change both
     /// together.
     /// </summary>
-    public short PropertyCount => 7;
+    public virtual short PropertyCount => 7;
 
-    public void WriteProperties(DataWriter serializer)
+    public virtual void WriteProperties(DataWriter serializer)
     {
         // Field order below is the stored layout; reordering or inserting a field changes the
         // stored format.
@@ -118,6 +118,18 @@ public class Part : IPersistable, IVariableProvider
         serializer.Write(this.GetPlacement());
         serializer.Write(this.PrintProfileId);
         serializer.Write(this.GetPrintTemplate());
+    }
+
+    public virtual void ReadProperties(ISettingsReader reader)
+    {
+        TypeRegistry.LoadDepth(reader);
+        this.Id = reader.GetGuid();
+        this.Name = reader.GetText();
+        this.IsVisible = reader.GetBool();
+        this.SetChildren(reader.GetObjectList<FoldableMesh>());
+        this.SetPlacement(reader.GetPoint());
+        this.PrintProfileId = reader.GetGuid();
+        this.SetPrintTemplate(reader.GetText());
     }
 
     public bool GetIsPinned()
@@ -166,12 +178,12 @@ public class Part : IPersistable, IVariableProvider
         return cloned;
     }
 
-    public virtual long GetMemorySize()
+    public virtual long GetMemoryUsage()
     {
         long sumSize = 0L;
         foreach (var element in GetChildren())
         {
-            sumSize += element.GetMemorySize();
+            sumSize += element.GetMemoryUsage();
         }
         return sumSize;
     }

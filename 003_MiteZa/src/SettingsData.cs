@@ -46,7 +46,7 @@ class SettingsData : IPersistable
     /// The write order is the file format, and a reader must use the same order. PropertyCount is
     /// applied to the writer before any field is written.
     /// </summary>
-    public void SerializeTo(DataWriter writer)
+    public void WriteProperties(DataWriter writer)
     {
         TypeRegistry.ApplyDepth(writer, PropertyCount);
         writer.Write(intValue1);
@@ -61,5 +61,20 @@ class SettingsData : IPersistable
         writer.Write(GetTransform());
         writer.Write(intBuffer);
         writer.Write(floatBuffer);
+    }
+
+    public void ReadProperties(ISettingsReader reader)
+    {
+        TypeRegistry.LoadDepth(reader);
+        intValue1 = reader.GetInt();
+        intValue2 = reader.GetInt();
+        intValue3 = reader.GetInt();
+        intValue4 = reader.GetInt();
+        records = reader.GetObjectList<RecordBase>();
+        shortRecords = reader.GetObjectList<RecordBase>();
+        matrix = reader.GetMatrix();
+        SetTransform(reader.GetTransform());
+        intBuffer = reader.GetIntArray();
+        floatBuffer = reader.GetFloatArray();
     }
 }

@@ -9,7 +9,7 @@ internal sealed class SupportConnector : SceneObject, IPersistable
 {
     private List<Guid> childrenList;
 
-    public void Save(DataWriter serializer)
+    public void WriteProperties(DataWriter serializer)
     {
         if (!TypeRegistry.SkipBaseData)
         {
@@ -25,7 +25,7 @@ internal sealed class SupportConnector : SceneObject, IPersistable
         get { return (short)1; }
     }
 
-    public void Load(ISettingsReader reader)
+    public void ReadProperties(ISettingsReader reader)
     {
         if (!TypeRegistry.SkipBaseData)
         {

@@ -7,7 +7,7 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
 {
     public short PropertyCount => 0;
 
-    public void WriteState(DataWriter writer)
+    public void WriteProperties(DataWriter writer)
     {
         // Base properties are written only when adse is false. ReadState checks the same flag, so
         // both sides must keep matching.
@@ -18,7 +18,7 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
         TypeRegistry.ApplyDepth(writer, PropertyCount);
     }
 
-    public void ReadState(ISettingsReader reader)
+    public void ReadProperties(ISettingsReader reader)
     {
         if (!TypeRegistry.adse)
         {

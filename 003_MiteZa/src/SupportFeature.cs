@@ -14,12 +14,12 @@ internal sealed class SupportFeature : SceneObject, IPersistable
         }
     }
 
-    public void SerializeProperties(DataWriter writer)
+    public void WriteProperties(DataWriter writer)
     {
         TypeRegistry.ApplyDepth(writer, this.PropertyCount);
     }
 
-    public void DeserializeProperties(ISettingsReader reader)
+    public void ReadProperties(ISettingsReader reader)
     {
         TypeRegistry.LoadDepth(reader);
     }

@@ -91,7 +91,7 @@ public sealed class SupportPoint : IPersistable, IPickable {
     /// </summary>
     public short PropertyCount => 10;
 
-    public void Serialize(DataWriter a)
+    public void WriteProperties(DataWriter a)
     {
         // Field order here must match Deserialize exactly; the constant 0 keeps a slot that
         // Deserialize reads and discards.
@@ -108,7 +108,7 @@ public sealed class SupportPoint : IPersistable, IPickable {
         a.Write(Indices);
     }
 
-    public void Deserialize(ISettingsReader a)
+    public void ReadProperties(ISettingsReader a)
     {
         TypeRegistry.LoadDepth(a);
         Origin = a.GetPoint();

@@ -14,24 +14,24 @@ internal class SupportVolumeFeature : SceneObject, IPersistable
 		}
 	}
 
-	public void SaveState(DataWriter writer)
+	public void WriteProperties(DataWriter writer)
 	{
 		// When the flag is set, base state is neither written nor read, so both paths must check
 		// the same flag for the stream to stay aligned.
 		if (!TypeRegistry.adse)
 		{
-			base.SaveState(writer);
+			base.WriteProperties(writer);
 		}
 		// The height is the only property written, matching PropertyCount of 1.
 		TypeRegistry.ApplyDepth(writer, this.PropertyCount);
 		writer.Write(this.GetHeight());
 	}
 
-	public void LoadState(ISettingsReader reader)
+	public void ReadProperties(ISettingsReader reader)
 	{
 		if (!TypeRegistry.adse)
 		{
-			base.LoadState(reader);
+			base.ReadProperties(reader);
 		}
 		TypeRegistry.LoadDepth(reader);
 		this.SetHeight(reader.GetFloat());

@@ -26,11 +26,11 @@ internal sealed class SvgFileDisplay : StlModel, IPersistable
         TypeRegistry.ApplyDepth(writer, PropertyCount);
     }
 
-    public void DrawDisplay(ISettingsReader reader)
+    public void ReadProperties(ISettingsReader reader)
     {
         if (!TypeRegistry.UpdatingState)
         {
-            base.DrawDisplay(reader);
+            base.ReadProperties(reader);
         }
         TypeRegistry.LoadDepth(reader);
     }

@@ -163,7 +163,7 @@ public sealed class TraceSegment : IPersistable
     /// </summary>
     public short PropertyCount => 8;
 
-    public void Serialize(DataWriter writer)
+    public void WriteProperties(DataWriter writer)
     {
         // Read and write order must stay the same in both methods; children and the drawable are
         // not persisted.
@@ -179,7 +179,7 @@ public sealed class TraceSegment : IPersistable
         writer.Write(GetIndices());
     }
 
-    public void Deserialize(ISettingsReader reader)
+    public void ReadProperties(ISettingsReader reader)
     {
         TypeRegistry.LoadDepth(reader);
 

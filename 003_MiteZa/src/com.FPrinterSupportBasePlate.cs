@@ -11,7 +11,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 
 	public short PropertyCount => 0;
 
-	public void SaveState(DataWriter writer)
+	public void WriteProperties(DataWriter writer)
 	{
 		if (!TypeRegistry.adse)
 		{
@@ -20,7 +20,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 		TypeRegistry.ApplyDepth(writer, PropertyCount);
 	}
 
-	public void LoadState(ISettingsReader reader)
+	public void ReadProperties(ISettingsReader reader)
 	{
 		if (!TypeRegistry.adse)
 		{

@@ -232,7 +232,7 @@ public class Part2 : IPersistable, IDisposable
     /// Field order and count must match Deserialize exactly, and PropertyCount must equal the
     /// number of values written.
     /// </summary>
-    public void Serialize(DataWriter bt)
+    public void WriteProperties(DataWriter bt)
     {
         TypeRegistry.ApplyDepth(bt, PropertyCount);
         bt.Write(GetId());         // 1
@@ -243,7 +243,7 @@ public class Part2 : IPersistable, IDisposable
         bt.Write(GetColor());      // 5
     }
 
-    public void Deserialize(ISettingsReader st)
+    public void ReadProperties(ISettingsReader st)
     {
         TypeRegistry.LoadDepth(st);
         SetId(st.GetGuid());

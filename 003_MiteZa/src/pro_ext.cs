@@ -27,11 +27,11 @@ internal sealed class CountedRecord : PersistentRecord, IPersistable
         propertyCount = count;
     }
 
-    public void ReadData(ISettingsReader reader)
+    public void ReadProperties(ISettingsReader reader)
     {
         if (!TypeRegistry.SkipBase)
         {
-            base.ReadData(reader);
+            base.ReadProperties(reader);
         }
         // Reads must follow the same order as WriteData: base data (unless skipped), depth,
         // firstValue, secondValue.
@@ -40,11 +40,11 @@ internal sealed class CountedRecord : PersistentRecord, IPersistable
         secondValue = reader.GetInt();
     }
 
-    public void WriteData(DataWriter writer)
+    public void WriteProperties(DataWriter writer)
     {
         if (!TypeRegistry.SkipBase)
         {
-            base.WriteData(writer);
+            base.WriteProperties(writer);
         }
         // PropertyCount is written with the depth. SetCount changes it for later writes only and
         // does not affect what ReadData expects.

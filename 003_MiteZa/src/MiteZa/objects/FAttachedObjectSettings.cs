@@ -20,12 +20,12 @@ namespace MiteZa.objects
         /// </summary>
         public short PropertyCount => 0;
 
-        public void WriteSettings(DataWriter writer)
+        public void WriteProperties(DataWriter writer)
         {
             TypeRegistry.ApplyDepth(writer, PropertyCount);
         }
         
-        public void ReadSettings(ISettingsReader reader)
+        public void ReadProperties(ISettingsReader reader)
         {
             TypeRegistry.LoadDepth(reader);
         }

@@ -33,11 +33,11 @@ namespace MiteZa.objects
         /// FAttachedObjectSettings reference writes only the base marker. When the flag is off, the
         /// base marker is written first, giving two depth records.
         /// </summary>
-        public new void WriteSettings(DataWriter writer)
+        public new void WriteProperties(DataWriter writer)
         {
             if (!TypeRegistry.APP_USING_MANAGER_STL_2023_06_07)
             {
-                base.WriteSettings(writer);
+                base.WriteProperties(writer);
             }
             
             // Field order must match ReadSettings: outside diameter, inside diameter, then plug
@@ -49,13 +49,13 @@ namespace MiteZa.objects
             writer.Write(this.AddPlug);
         }
         
-        public new void ReadSettings(ISettingsReader reader)
+        public new void ReadProperties(ISettingsReader reader)
         {
             // Must test the same flag as WriteSettings, or the base depth record is read where the
             // diameters are.
             if (!TypeRegistry.APP_USING_MANAGER_STL_2023_06_07)
             {
-                base.ReadSettings(reader);
+                base.ReadProperties(reader);
             }
             
             TypeRegistry.LoadDepth(reader);

@@ -126,13 +126,13 @@ namespace MiteZa.objects
         /// The write order below is the file format; ReadSettings must read the same values in the
         /// same order and with the same types.
         /// </summary>
-        public void WriteSettings(DataWriter bw)
+        public void WriteProperties(DataWriter bw)
         {
             // Base settings are only written when BigChanges is off; ReadSettings applies the same
             // test, so both sides must agree or the stream gets out of step.
             if (!TypeRegistry.BigChanges)
             {
-                base.WriteSettings(bw);
+                base.WriteProperties(bw);
             }
 
             // fast serialization
@@ -165,11 +165,11 @@ namespace MiteZa.objects
         /// <summary>
         /// Mirrors WriteSettings value for value; any change to one must be made in the other.
         /// </summary>
-        public void ReadSettings(ISettingsReader br)
+        public void ReadProperties(ISettingsReader br)
         {
             if (!TypeRegistry.BigChanges)
             {
-                base.ReadSettings(br);
+                base.ReadProperties(br);
             }
 
             // Consumes the depth marker written by ApplyDepth before any property value.

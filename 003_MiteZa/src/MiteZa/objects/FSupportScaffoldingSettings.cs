@@ -18,21 +18,21 @@ namespace MiteZa.objects
         /// </summary>
         public short PropertyCount => 0;
 
-        public void WriteSettings(DataWriter writer)
+        public void WriteProperties(DataWriter writer)
         {
             if (!TypeRegistry.BigChanges)
             {
-                base.WriteSettings(writer);
+                base.WriteProperties(writer);
             }
 
             TypeRegistry.ApplyDepth(writer, PropertyCount);
         }
 
-        public void ReadSettings(ISettingsReader reader)
+        public void ReadProperties(ISettingsReader reader)
         {
             if (!TypeRegistry.BigChanges)
             {
-                base.ReadSettings(reader);
+                base.ReadProperties(reader);
             }
 
             // Must consume the depth marker even with no properties so the stream stays aligned
