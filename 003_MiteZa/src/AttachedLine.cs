@@ -124,6 +124,19 @@ public class AttachedLine : SceneObject, IPersistable
 		writer.Write<NodeLinkElement>(GetLinks());
 	}
 
+	public void ReadProperties(ISettingsReader reader)
+	{
+		if (!TypeRegistry.SuppressBase)
+		{
+			base.ReadProperties(reader);
+		}
+		TypeRegistry.LoadDepth(reader);
+		SetClosed(reader.GetBool());
+		SetEnabled(reader.GetBool());
+		SetItems(reader.GetObjectList<TraceSegment>());
+		SetLinks(reader.GetObjectList<NodeLinkElement>());
+	}
+
 	/// <summary>
 	/// Clears children as well, so no drawable outlives the node or link that owned it.
 	/// </summary>

@@ -261,6 +261,24 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         writer.Write<GumballFlags>(gumballFlags);
     }
 
+    public void ReadProperties(ISettingsReader reader)
+    {
+        TypeRegistry.LoadDepth(reader);
+        SetId(reader.GetGuid());
+        SetParentId(reader.GetGuid());
+        SetColor(reader.GetSkColor());
+        SetScale(reader.GetFloat());
+        SetVertices(reader.GetPointArray());
+        SetTriangles(reader.GetItemArray());
+        SetCreases(reader.GetSegmentArray());
+        creasesHidden = reader.GetBool();
+        SetSurfaceArea(reader.GetFloat());
+        SetVolume(reader.GetFloat());
+        transform = reader.GetTransform();
+        SetBounds(reader.GetVector());
+        gumballFlags = reader.GetObject<GumballFlags>();
+    }
+
     private Vector32[] GetPendingVertices() { return pendingVertices; }
 
     private void SetPendingVertices(Vector32[] value) { pendingVertices = value; }

@@ -53,6 +53,17 @@ public sealed class ModelDataSet : IPersistable, IDisposable
         writer.Write<SurfaceSelection>(GetMetadata());
     }
 
+    public void ReadProperties(ISettingsReader reader)
+    {
+        TypeRegistry.LoadDepth(reader);
+        SetShapes(reader.GetObjectList<SupportPoint>());
+        SetElementIds(reader.GetIntList());
+        SetGroupIds(reader.GetIntList());
+        SetChildren(reader.GetObjectList<Part2>());
+        SetLinkIds(reader.GetIntList());
+        SetMetadata(reader.GetObject<SurfaceSelection>());
+    }
+
     /// <summary>
     /// Rebinds every support point and part to the given model, for example after loading.
     /// </summary>
