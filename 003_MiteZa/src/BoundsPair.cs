@@ -30,7 +30,7 @@ internal sealed class BoundsPair : ImplicitSurface {
 		return new Vector32(x, y, z);
 	}
 
-	public override float __n39cdd15cd8eccd0d695d034d(ref Vector32 point) {
+	public override float Evaluate(ref Vector32 point) {
 		// Signed distance to a capsule around the segment from start to end: negative inside the
 		// radius, zero on its surface, positive outside.
 		return Intersections.DistanceToSegmentRef(ref point, ref start, ref end) - radius;

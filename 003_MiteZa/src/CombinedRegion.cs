@@ -25,11 +25,11 @@ internal sealed class CombinedRegion : ImplicitSurface {
     /// Takes the larger of the two field values, so a point counts as inside only where both
     /// surfaces say so, when negative means inside.
     /// </summary>
-    public override float __n39cdd15cd8eccd0d695d034d(ref Vector32 point) {
-        float value = first.__n39cdd15cd8eccd0d695d034d(ref point);
+    public override float Evaluate(ref Vector32 point) {
+        float value = first.Evaluate(ref point);
         // Both surfaces get the same point by reference; the second sees any change the first
         // makes to it.
-        float result = Math.Max(value, second.__n39cdd15cd8eccd0d695d034d(ref point));
+        float result = Math.Max(value, second.Evaluate(ref point));
         return result;
     }
 }

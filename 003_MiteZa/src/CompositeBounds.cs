@@ -37,7 +37,7 @@ internal sealed class CompositeBounds : ImplicitSurface
         };
     }
 
-    public override float GetDistance(ref Vector32 point)
+    public override float Evaluate(ref Vector32 point)
     {
         int count = surfaces.Length;
         // With no surfaces every point counts as infinitely far away.

@@ -21,7 +21,7 @@ sealed class CompositeDistance : ImplicitSurface
     {
         return _First.GetMax();
     }
-    public override float SignedDistance(ref Vector32 p)
+    public override float Evaluate(ref Vector32 p)
     {
         float sd = _First.SignedDistance(ref p);
         int length = _Next.Length;

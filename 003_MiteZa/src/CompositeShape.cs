@@ -25,7 +25,7 @@ internal sealed class CompositeShape : ImplicitSurface
     return Vector32.Max(this.first.GetMax(), this.second.GetMax());
   }
 
-  public override float Distance(
+  public override float Evaluate(
     ref Vector32 point)
   {
     // Taking the minimum is exact for the union outside both shapes but only approximate inside an

@@ -38,7 +38,7 @@ internal sealed class CompositeShape2 : ImplicitSurface
 		};
 	}
 
-	public override float __n39cdd15cd8eccd0d695d034d(ref Vector32 a)
+	public override float Evaluate(ref Vector32 a)
 	{
 		int num = shapes.Length;
 		if (num == 0)
@@ -46,10 +46,10 @@ internal sealed class CompositeShape2 : ImplicitSurface
 			// With no shapes the value is float.MaxValue, so any point counts as outside.
 			return float.MaxValue;
 		}
-		float num2 = shapes[0].__n39cdd15cd8eccd0d695d034d(ref a);
+		float num2 = shapes[0].Evaluate(ref a);
 		for (int i = 1; i < num; i++)
 		{
-			num2 = Math.Max(num2, shapes[i].__n39cdd15cd8eccd0d695d034d(ref a));
+			num2 = Math.Max(num2, shapes[i].Evaluate(ref a));
 		}
 		return num2;
 	}

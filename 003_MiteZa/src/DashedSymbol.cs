@@ -37,7 +37,7 @@ internal sealed class DashedSymbol : TreeItemBase
     {
     }//end procedure
 
-    public override bool IsExclusive()
+    public override bool CanActivate()
     {
         return false;
     }//end function

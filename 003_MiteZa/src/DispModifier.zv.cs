@@ -28,5 +28,5 @@ internal sealed class CircularBound : ImplicitSurface
 	/// Negative inside, zero on the sphere: a center at the origin with radius 2 gives 1 at
 	/// (3,0,0).
 	/// </summary>
-	public override float GetSignedDistance(ref Vector32 p) => (_point - p).Length() - _radius;
+	public override float Evaluate(ref Vector32 p) => (_point - p).Length() - _radius;
 }

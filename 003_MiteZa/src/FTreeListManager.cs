@@ -358,12 +358,12 @@ internal interface IGizmoHandle {
 }
 
 internal abstract class DrawItem {
-    public abstract void Bind();
-    public abstract void Unbind();
+    public abstract void Undo();
+    public abstract void Redo();
     /// <summary>
     /// handle is ref, so it must hold a value before the call and may be changed by it.
     /// </summary>
-    public abstract void Link(ref int handle);
+    public abstract void AccumulateHash(ref int handle);
 }
 
 /// <summary>

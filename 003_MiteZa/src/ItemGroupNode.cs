@@ -72,7 +72,7 @@ internal sealed class ItemGroupNode : TreeItemBase
     /// Writes every property, not only the changed ones, and returns true if at least one differed
     /// from the stored settings before writing.
     /// </summary>
-    public override bool __nc7921451105abff96547e49d()
+    public override bool CanActivate()
     {
         bool flag = false;
         foreach (SettingsPropertyAttribute property in GetProperties())

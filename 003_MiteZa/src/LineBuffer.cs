@@ -31,7 +31,7 @@ internal sealed class LineBuffer : RenderItem
         AppBootstrap.GetDeviceService().__nf6e8020621577860b630ba86(BufferTarget.BufferTypeArrayBuffer, 0);
     }
 
-    protected override void __n5602bf39feec07dfec253c7d()
+    protected override void UpdateBuffers()
     {
     }
 

@@ -150,7 +150,7 @@ sealed class LineVertexBuffer : RenderItem
         AppliedVersion = CurrentVersion;
     }
 
-    protected override void UploadData()
+    protected override void UpdateBuffers()
     {
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
         AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(positions.Length * Vector32.SizeInBytes), positions, BufferUsage.StaticDraw);

@@ -626,7 +626,7 @@ internal sealed class MachineListView : TreeItemBase
         GetHandle().Invalidate();
     }
 
-    public override bool HasChanges()
+    public override bool CanActivate()
     {
         return false;
     }

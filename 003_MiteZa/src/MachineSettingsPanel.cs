@@ -431,7 +431,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 	/// Copies control values back into the machine, the reverse of Deactivate. Always returns
 	/// false.
 	/// </summary>
-	public override bool ApplyChanges()
+	public override bool CanActivate()
 	{
 		ReflectionMapper.WriteParameters(machine, GetHandle());
 		machine.SliceFormatId = GetSelectedSliceFormat();

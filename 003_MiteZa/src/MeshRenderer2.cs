@@ -33,7 +33,7 @@ internal sealed class MeshRenderer2 : RenderItem
         AppBootstrap.GetDeviceService().GlBindVertexArray(0);
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
     }
-    protected override void ReleaseResources()
+    protected override void UpdateBuffers()
     {
     }
     public void ApplyTransform(Matrix42 transform)

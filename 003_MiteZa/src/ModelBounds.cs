@@ -59,7 +59,7 @@ internal sealed class ModelBounds : ImplicitSurface
 		return minCorner;
 	}
 
-	public override float GetDistance(ref Vector32 point)
+	public override float Evaluate(ref Vector32 point)
 	{
 		// Depth is positive for points below Z = 0.
 		float depth = 0f - point.Z;

@@ -24,9 +24,9 @@ sealed class OffsetTransform : ImplicitSurface
         return inner.GetMax() - new Vector32(offset);
     }
 
-    public override float __n39cdd15cd8eccd0d695d034d(ref Vector32 point)
+    public override float Evaluate(ref Vector32 point)
     {
         // Subtracting the offset moves the zero level of the field by that distance.
-        return inner.__n39cdd15cd8eccd0d695d034d(ref point) - offset;
+        return inner.Evaluate(ref point) - offset;
     }
 }

@@ -33,14 +33,14 @@ internal sealed class ParameterEditCommand : DrawItem
         EditedUdp = beam.Kind;
     }
 
-    public override void ApplyEdited()
+    public override void Redo()
     {
         Target.StartWidth = EditedUdr;
         Target.EndWidth = EditedUds;
         Target.Kind = EditedUdp;
     }
 
-    public override void RestoreOriginal()
+    public override void Undo()
     {
         Target.StartWidth = OriginalUdr;
         Target.EndWidth = OriginalUds;
@@ -51,7 +51,7 @@ internal sealed class ParameterEditCommand : DrawItem
     /// Only the beam id goes into the hash, so edits of the same beam hash the same way whatever
     /// their values are.
     /// </summary>
-    public override void CombineHash(ref int hash)
+    public override void AccumulateHash(ref int hash)
     {
         hash = hash * 31 + Target.Id.GetHashCode();
     }

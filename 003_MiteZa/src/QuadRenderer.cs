@@ -48,7 +48,7 @@ sealed class QuadRenderer : RenderItem
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
     }
 
-    protected override void OnDispose()
+    protected override void UpdateBuffers()
     {
     }
 

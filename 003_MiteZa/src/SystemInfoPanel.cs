@@ -117,7 +117,7 @@ internal sealed class SystemInfoPanel : TreeItemBase
         _rtxtOpenGLInformation.SetFileName(mystr);
     }
 
-    public override bool IsInvalid()
+    public override bool CanActivate()
     {
         FSettings fs = PrintSession.GetAppSettings();
         fs.LogOpenGLErrors = _cbOpenGLErrors.GetIsSelected();

@@ -225,7 +225,7 @@ sealed class ToolbarEditor : TreeItemBase
     /// its name is new, then replaces the saved list with clones. Toolbars that were deleted, and
     /// changes to the show flags alone, do not set the result.
     /// </summary>
-    public override bool Apply()
+    public override bool CanActivate()
     {
         bool flag = false;
         foreach (MiteZa.fsettings.FToolbar item in toolbars)

@@ -51,6 +51,7 @@ internal sealed class VertexBuffer<T0> : IResettable where T0 : struct
     {
         NeedsUpload = true;
     }
+    void IResettable.Invalidate() => MarkDirty();
 
     /// <summary>
     /// Releases the GPU buffer and marks the data dirty, so a later Bind recreates it.

@@ -135,7 +135,8 @@ internal sealed class VertexBuffer2 : RenderItem
     /// Re-uploads the entire array, sized by its length, so the GPU copy matches after any change
     /// or growth.
     /// </summary>
-    protected override void __n5602bf39feec07dfec253c7d()
+    protected override void UpdateBuffers() => __n5602bf39feec07dfec253c7d();
+    private void __n5602bf39feec07dfec253c7d()
     {
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, this.BoundsHandle);
         AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(this.lineVertexData.Length * Vector32.dje_zVPLQDSMKP2VLHT2_ejd), this.lineVertexData, BufferUsage.StreamDraw);

@@ -211,6 +211,7 @@ internal sealed class VolumeTexture : IResettable
     {
         SetDirty(true);
     }
+    void IResettable.Invalidate() => MarkDirty();
 
     /// <summary>
     /// Frees the GPU texture and marks the handle unset. Because the voxel data is already gone, a

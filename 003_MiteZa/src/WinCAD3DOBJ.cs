@@ -99,7 +99,7 @@ using System.Collections.Generic;
 			AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
 		}
 
-		protected override void ReleaseResources()
+		protected override void UpdateBuffers()
 		{
 		}
 

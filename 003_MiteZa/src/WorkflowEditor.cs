@@ -276,7 +276,7 @@ internal sealed class WorkflowEditor : TreeItemBase
         loading = false;
     }
 
-    public override bool Save()
+    public override bool CanActivate()
     {
         // The stored list is replaced as a whole, so workflows deleted on this page disappear from
         // the settings. Save returns false on every path.

@@ -12,7 +12,7 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
             return 0;
         }
     }
-    public void ApplyVisuals(DataWriter writer)
+    public void WriteProperties(DataWriter writer)
 	{
 		// Base properties are written only when adse is false. ApplyPlacement reads them under the
 		// same condition, so the two must stay in step.
@@ -22,7 +22,7 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
 		}
 		TypeRegistry.ApplyDepth(writer, PropertyCount);
 	}
-    public void ApplyPlacement(ISettingsReader reader)
+    public void ReadProperties(ISettingsReader reader)
 	{
 		if (!TypeRegistry.adse)
 		{

@@ -604,7 +604,7 @@ internal interface IReportSession : System.IDisposable {
 internal interface IResettable {
 	void ResetState();
 
-	void Revert();
+	void Invalidate();
 
 	void Apply();
 }

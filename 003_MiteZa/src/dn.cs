@@ -21,7 +21,7 @@ internal abstract class RenderItem : IResettable, IPickable
     uint _mask;
 
     public abstract void ResetState();
-    protected abstract void UploadBuffers();
+    protected abstract void UpdateBuffers();
 
     protected int LayoutHandle = -1;
     protected int BoundsHandle = -1;
@@ -80,6 +80,7 @@ internal abstract class RenderItem : IResettable, IPickable
     {
         Dirty = true;
     }
+    void IResettable.Invalidate() => RequestUpdate();
 
     public void ClearDirty()
     {
@@ -118,7 +119,7 @@ internal abstract class RenderItem : IResettable, IPickable
             }
             else
             {
-                UploadBuffers();
+                UpdateBuffers();
             }
             // Recording the version here makes the next dirty pass take the cheaper upload path
             // unless CurrentVersion moves again.

@@ -343,7 +343,7 @@ internal sealed class VertexBufferMesh : RenderItem
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
     }
 
-    protected override void ReleaseBuffers()
+    protected override void UpdateBuffers()
     {
     }
 

@@ -258,6 +258,7 @@ public class BaseGlTexture : IResettable
     {
         this.SetDirty(true);
     }
+    void IResettable.Invalidate() => MarkDirty();
 
     /// <summary>
     /// Deletes the GPU texture and resets the id, so the next Bind recreates it from whatever

@@ -231,6 +231,7 @@ internal abstract class LayoutElement : IResettable
     {
         NeedsRefresh = true;
     }
+    void IResettable.Invalidate() => MakeDirty();
 
     /// <summary>
     /// Liefert einen spezifischen Namen für ein Item.
