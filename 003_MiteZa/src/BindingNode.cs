@@ -118,7 +118,7 @@ internal sealed class BindingNode : ConfigEntry
     /// <summary>
     /// Both key and culture are ignored; the display value is always the group path.
     /// </summary>
-    public override string GetDisplayValue(string key, CultureInfo culture)
+    public override string FormatValue(string key, CultureInfo culture)
     {
         return GetPath();
     }

@@ -21,7 +21,7 @@ internal sealed class BoolValueItem : ConfigEntry
     {
         this.flag = b;
     }
-    public override string ValueToString(string au, CultureInfo ab)
+    public override string FormatValue(string au, CultureInfo ab)
     {
         return this.GetFlag().ToString();
     }

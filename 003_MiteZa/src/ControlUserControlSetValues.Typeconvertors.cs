@@ -4,7 +4,7 @@ using System.Reflection;
 
 internal sealed class ListPropertyEditor : PropertyBindingAttribute
 {
-    public override bool TryParseValue(object a, PropertyInfo d, string o)
+    public override bool SetBoundValue(object a, PropertyInfo d, string o)
     {
         // Splits on PairSeparator and drops empty entries, so doubled or trailing separators are
         // ignored.

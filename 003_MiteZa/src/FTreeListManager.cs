@@ -55,7 +55,7 @@ internal abstract class SettingsLoader {
     /// Both out parameters are assigned on every normal return, so success and message hold values
     /// even when no Machine is resolved.
     /// </summary>
-    public abstract MiteZa.fsettings.Machine ResolveMachine(string path, out bool success, out string message);
+    public abstract MiteZa.fsettings.Machine LoadMachine(string path, out bool success, out string message);
 }
 
 public interface ITreeNodeHost : INamedObject {

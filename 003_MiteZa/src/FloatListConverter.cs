@@ -7,7 +7,7 @@ internal sealed class FloatListConverter : PropertyBindingAttribute
     /// Splits on PairSeparator and drops empty entries. Any part that fails to parse logs a message
     /// and rejects the whole text, leaving the property unchanged.
     /// </summary>
-    public override bool __ncd03fbfe262bd522fabae042( object target,          System.Reflection.PropertyInfo property,          string text)
+    public override bool SetBoundValue( object target,          System.Reflection.PropertyInfo property,          string text)
     {
         string[] parts = text.Split(PairSeparator, System.
         StringSplitOptions.

@@ -43,7 +43,7 @@ internal sealed class FloatOption : PropertyBindingAttribute
         set { unit = value; }
     }
 
-    public override bool __ncd03fbfe262bd522fabae042(object target, System.Reflection.PropertyInfo property, string text)
+    public override bool SetBoundValue(object target, System.Reflection.PropertyInfo property, string text)
     {
         float value = 0f;
         // Parsing uses the current culture, so the decimal separator depends on the machine's

@@ -3,7 +3,7 @@ using System.Reflection;
 
 internal sealed class GuidPropertyEditor : PropertyBindingAttribute
 {
-  public override bool TrySetValue(
+  public override bool SetBoundValue(
     object component,
     PropertyInfo propertyInfo,
     string text)

@@ -8,7 +8,7 @@ internal sealed class IntListValidator : PropertyBindingAttribute
     /// Empty pieces are dropped, so "1,,2" yields two values, and blank text yields none and is
     /// rejected.
     /// </summary>
-    public override bool TrySetBoundValue(object target, PropertyInfo property, string text)
+    public override bool SetBoundValue(object target, PropertyInfo property, string text)
     {
         string[] floors = text.Split(PairSeparator, StringSplitOptions.RemoveEmptyEntries);
         if (floors.Length == 0)

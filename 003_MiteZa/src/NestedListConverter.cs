@@ -4,7 +4,7 @@ using System.Reflection;
 
 internal sealed class NestedListConverter : PropertyBindingAttribute
 {
-    public override bool TrySetBoundValue(object target, PropertyInfo property, string value)
+    public override bool SetBoundValue(object target, PropertyInfo property, string value)
     {
         var list = new List<List<Vector2>>();
         // Empty groups are dropped, so leading, trailing or doubled separators do not create empty

@@ -19,11 +19,11 @@ sealed class PrismMesh : RenderableMesh
     {
         // Adjacency must be built after the geometry exists, because UpdateVertices reads both
         // Adjacency and Faces.
-        DoCreationWork();
+        Build();
         BuildAdjacency();
     }
 
-    public override void DoCreationWork()
+    public override void Build()
     {
         //erstelle das Flächenobjekt
         Vertices2 = new Vector32[SegmentCount * 2 * 3];

@@ -24,7 +24,7 @@ internal sealed class ScalarParameter2 : ConfigEntry
   /// If the value can't be formatted with the given format string, a message wrapping that format
   /// string is returned instead of throwing.
   /// </summary>
-  public override string Format(
+  public override string FormatValue(
     string toStringFormat,
     CultureInfo culture)
   {

@@ -159,7 +159,7 @@ internal sealed class QuantityItem : ConfigEntry
         this.quantity = a;
     }
 
-    public override string __n1a2c1dc6f11cf1cdeb9f82ad(string a, CultureInfo d)
+    public override string FormatValue(string a, CultureInfo d)
     {
         // Falls back to "- (format)" when the quantity cannot be rendered with the given format,
         // so a bad format string shows up in the text instead of throwing.
@@ -174,12 +174,12 @@ internal sealed class QuantityItem : ConfigEntry
     {
         // Same text as BuildDescription plus a line break, so entries can be joined straight into
         // a multi-line listing.
-        return this.GetKey() + "=" + this.__n1a2c1dc6f11cf1cdeb9f82ad("0", CultureInfo.InvariantCulture) + StringPool.GetString(313757252) + this.GetCaption() + StringPool.GetString(313762152) + Environment.NewLine;
+        return this.GetKey() + "=" + this.FormatValue("0", CultureInfo.InvariantCulture) + StringPool.GetString(313757252) + this.GetCaption() + StringPool.GetString(313762152) + Environment.NewLine;
     }
 
     public override string BuildDescription()
     {
-        return this.GetKey() + "=" + this.__n1a2c1dc6f11cf1cdeb9f82ad("0", CultureInfo.InvariantCulture) + StringPool.GetString(313757252) + this.GetCaption() + StringPool.GetString(313762152);
+        return this.GetKey() + "=" + this.FormatValue("0", CultureInfo.InvariantCulture) + StringPool.GetString(313757252) + this.GetCaption() + StringPool.GetString(313762152);
     }
 
     /// <summary>

@@ -12,11 +12,11 @@ internal sealed class SphereMesh : RenderableMesh
         : base(StringPool.GetString(313657452))
     {
         Slices = slices;
-        GenerateVertices();
+        Build();
         BuildAdjacency();
     }
 
-    public override void GenerateVertices()
+    public override void Build()
     {
         int triangle = 0;
         float radius = 0.5f;

@@ -8,11 +8,11 @@ internal sealed class SpiralMeshBuilder : RenderableMesh {
     public int Segments = 9; /* Number of sides */
     public SpiralMeshBuilder(int sides) : base(StringPool.GetString(313659296)) {
         Segments = sides;
-        __n44729ebbc71aedd4454df785();
+        Build();
         BuildAdjacency();
         }
 
-    public override void __n44729ebbc71aedd4454df785() {
+    public override void Build() {
         int i, h;
         float r;
         double a, da;

@@ -23,13 +23,13 @@ internal sealed class TubeMesh : RenderableMesh
         : base(StringPool.GetString(313659272) + sides.ToString())
     {
         Sides = sides;
-        BuildGeometry();
+        Build();
         // Adjacency is built after the geometry because AppendRingQuads reads the template
         // vertices through Adjacency.
         BuildAdjacency();
     }
 
-    public override void BuildGeometry()
+    public override void Build()
     {
         int side;
         int verticesPerSide;

@@ -6,7 +6,7 @@ using System.Reflection;
 /// </summary>
 internal sealed class VectorPropertyEditor : PropertyBindingAttribute
 {
-    public override bool __ncd03fbfe262bd522fabae042(object target, PropertyInfo property, string text)
+    public override bool SetBoundValue(object target, PropertyInfo property, string text)
     {
         // On a failed parse the property is left unchanged and false is returned.
         if(!Vector32.avcc(text,out var parsedValue))
