@@ -130,7 +130,7 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
         // every vertex sits equally far out.
         return (agpz(GetVertices()[0]) - Centroid()).avaf();
     }
-    public override float __n026c513da9ec5a1bf2f1eded()
+    public override float ComputeMeshArea()
     {
         // The area is cached and recomputed only while the flag is set: 4πr², so r = 2 gives about
         // 50.27.

@@ -103,9 +103,9 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
         _radius_middle = value;
     }
 
-    public CappedCylinderShape CloneShape()         {            return (CappedCylinderShape)_Clone();         }
+    public CappedCylinderShape CloneShape()         {            return (CappedCylinderShape)CloneCore();         }
 
-    protected override FoldableMesh _Clone()         {            return (CappedCylinderShape)base._Clone();         }
+    protected override FoldableMesh CloneCore()         {            return (CappedCylinderShape)base.CloneCore();         }
 
     /// <summary>
     /// Profile from bottom centre to top centre: base radius over 0 to 0.1, middle over 0.3 to 0.7,

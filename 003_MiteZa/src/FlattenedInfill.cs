@@ -25,8 +25,8 @@ internal sealed class FlattenedInfill : SceneObject, IPersistable
 	/// <summary>
 	/// Clone this instance
 	/// </summary>
-	public FlattenedInfill Copy() => (FlattenedInfill)CreateCopy();
+	public FlattenedInfill Copy() => (FlattenedInfill)__ne5786031783a3837976abec7();
 
 	/// <inheritdoc/>
-	protected override Part CreateCopy() => (FlattenedInfill)base.CreateCopy();
+	protected override Part __ne5786031783a3837976abec7() => (FlattenedInfill)base.__ne5786031783a3837976abec7();
 }

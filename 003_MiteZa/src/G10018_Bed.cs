@@ -97,13 +97,13 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
 
     public CylinderMesh CloneShape()
     {
-        CylinderMesh result = (CylinderMesh)__ne5786031783a3837976abec7();
+        CylinderMesh result = (CylinderMesh)CloneCore();
         return result;
     }
 
-    protected override FoldableMesh __ne5786031783a3837976abec7()
+    protected override FoldableMesh CloneCore()
     {
-        CylinderMesh o = (CylinderMesh)base.__ne5786031783a3837976abec7();
+        CylinderMesh o = (CylinderMesh)base.CloneCore();
         return o;
     }
 
@@ -208,7 +208,7 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
         ConnectNeighbors();
     }
 
-    public override float __n026c513da9ec5a1bf2f1eded()
+    public override float ComputeMeshArea()
     {
         // The area is recomputed only while the flag is set, then cached until it is set again.
         if (agmo)

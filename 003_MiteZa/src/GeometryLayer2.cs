@@ -153,15 +153,15 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
     /// </returns>
     public GeometryLayer2 Clone()
     {
-        return (GeometryLayer2)__ne5786031783a3837976abec7();
+        return (GeometryLayer2)CloneCore();
     }
 
     /// <inheritdoc/>
-    protected override FoldableMesh __ne5786031783a3837976abec7()
+    protected override FoldableMesh CloneCore()
     {
         // The line mesh is cleared so the copy builds its own mesh from its own layers on the next
         // draw.
-        GeometryLayer2 toReturn = (GeometryLayer2)base.__ne5786031783a3837976abec7();
+        GeometryLayer2 toReturn = (GeometryLayer2)base.CloneCore();
         toReturn.lineMesh = null; // Force line mesh regeneration
         // The copied dictionary holds the same loop lists as the original, so later edits to a
         // list show up in both displays; only adding or removing keys is independent.
@@ -554,8 +554,8 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
     }
 
     /// <inheritdoc/>
-    public override float __n026c513da9ec5a1bf2f1eded()
+    public override float ComputeMeshArea()
     {
-        return base.__n026c513da9ec5a1bf2f1eded();
+        return base.ComputeMeshArea();
     }
 }

@@ -38,14 +38,14 @@ internal sealed class InfillItem : AttachedLine, IPersistable
 
     public InfillItem CloneInfill()
     {
-        return (InfillItem)CreateCopy();
+        return (InfillItem)__ne5786031783a3837976abec7();
     }
 
     /// <summary>
     /// Returns a copy made by the base class, cast to InfillItem.
     /// </summary>
-    protected override Part CreateCopy()
+    protected override Part __ne5786031783a3837976abec7()
     {
-        return (InfillItem)base.CreateCopy();
+        return (InfillItem)base.__ne5786031783a3837976abec7();
     }
 }

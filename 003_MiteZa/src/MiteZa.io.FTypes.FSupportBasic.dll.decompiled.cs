@@ -36,12 +36,12 @@ internal sealed class SupportBody : AttachedLine, IPersistable
 
 	public SupportBody CloneSupport()
 	{
-		return (SupportBody)CreateCopy();
+		return (SupportBody)__ne5786031783a3837976abec7();
 	}
 
-	protected override Part CreateCopy()
+	protected override Part __ne5786031783a3837976abec7()
 	{
-		SupportBody obj = (SupportBody)base.CreateCopy();
+		SupportBody obj = (SupportBody)base.__ne5786031783a3837976abec7();
 		// The geometry is cloned so the copy can be edited without changing the original support.
 		obj.SetGeometry(GetGeometry().Clone());
 		return obj;

@@ -184,7 +184,7 @@ internal sealed class MeshRenderer : RenderItem
 		AppBootstrap.GetDeviceService().GlBindVertexArray(0);
 		AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
 	}
-	protected override void UploadBuffers()
+	protected override void UpdateBuffers()
 	{
 		AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
 		AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, (IntPtr)(_points.Length * Vector32.SizeInBytes), _points, BufferUsage.StreamDraw);

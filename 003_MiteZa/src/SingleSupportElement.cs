@@ -27,11 +27,11 @@ internal sealed class SingleSupportElement : AttachedLine, IPersistable {
 	}
 
 	public new SingleSupportElement Duplicate() {
-		return (SingleSupportElement)AllObjectPropertiesClone();
+		return (SingleSupportElement)__ne5786031783a3837976abec7();
 	}
 
-	protected override Part AllObjectPropertiesClone() {
-		SingleSupportElement obj = base.AllObjectPropertiesClone() as SingleSupportElement;
+	protected override Part __ne5786031783a3837976abec7() {
+		SingleSupportElement obj = base.__ne5786031783a3837976abec7() as SingleSupportElement;
 		obj.AddProperties(GetProperties().Clone());
 		return obj;
 	}

@@ -33,14 +33,14 @@ internal sealed class SprueLongElement : AttachedLine, IPersistable
 
     public SprueLongElement CloneSprue()
     {
-        return (SprueLongElement)CloneCore();
+        return (SprueLongElement)__ne5786031783a3837976abec7();
     }
 
-    protected override Part CloneCore()
+    protected override Part __ne5786031783a3837976abec7()
     {
         // The settings are cloned so that the copy does not share its settings object with the
         // original.
-        SprueLongElement copy = (SprueLongElement)base.CloneCore();
+        SprueLongElement copy = (SprueLongElement)base.__ne5786031783a3837976abec7();
         copy.SetSettings(GetSettings().Clone());
         return copy;
     }

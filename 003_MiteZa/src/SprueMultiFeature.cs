@@ -30,13 +30,13 @@ sealed class SprueMultiFeature : AttachedLine, IPersistable
 
     public SprueMultiFeature CopyFeature()
     {
-        var o = (SprueMultiFeature)CreateCopy();
+        var o = (SprueMultiFeature)__ne5786031783a3837976abec7();
         return o;
     }
 
-    protected override Part CreateCopy()
+    protected override Part __ne5786031783a3837976abec7()
     {
-        var o = (SprueMultiFeature)base.CreateCopy();
+        var o = (SprueMultiFeature)base.__ne5786031783a3837976abec7();
 
         // The copy gets its own cloned settings, so later changes to one feature do not resize the
         // other.

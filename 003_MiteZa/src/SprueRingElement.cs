@@ -29,12 +29,12 @@ sealed class SprueRingElement : AttachedLine, IPersistable
     /// <summary>
     /// direkte Repräsentation
     /// </summary>
-    public SprueRingElement CloneRing() { return (SprueRingElement)CreateInstanceCopy(); }
+    public SprueRingElement CloneRing() { return (SprueRingElement)__ne5786031783a3837976abec7(); }
 
     /// <summary>
     /// The settings are cloned, so the copy does not share its settings object with the original.
     /// </summary>
-    protected override Part CreateInstanceCopy() { SprueRingElement o = (SprueRingElement)base.CreateInstanceCopy(); o.AssignSettings(GetSettings().Clone()); return o; }
+    protected override Part __ne5786031783a3837976abec7() { SprueRingElement o = (SprueRingElement)base.__ne5786031783a3837976abec7(); o.AssignSettings(GetSettings().Clone()); return o; }
 
     /// <summary>
     /// Create Lines

@@ -21,11 +21,11 @@ internal sealed class SupportTree : AttachedLine, IPersistable {
     }
 
     public SupportTree CloneSupportTree() {
-        return (SupportTree)CloneCore();
+        return (SupportTree)__ne5786031783a3837976abec7();
     }
 
-    protected override Part CloneCore() {
-        var item = (SupportTree)base.CloneCore();
+    protected override Part __ne5786031783a3837976abec7() {
+        var item = (SupportTree)base.__ne5786031783a3837976abec7();
         item.SetBoundingBox(GetBoundingBox().Clone());
         return item;
     }

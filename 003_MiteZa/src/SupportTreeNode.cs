@@ -24,16 +24,16 @@ internal sealed class SupportTreeNode : AttachedLine, IPersistable
 
 	public SupportTreeNode Duplicate()
 	{
-		return (SupportTreeNode)CreateCopy();
+		return (SupportTreeNode)__ne5786031783a3837976abec7();
 	}
 
 
 	/// <summary>
 	/// The support data is deep-copied so edits to the copy do not reach the original node.
 	/// </summary>
-	protected override Part CreateCopy()
+	protected override Part __ne5786031783a3837976abec7()
 	{
-		SupportTreeNode c = (SupportTreeNode)base.CreateCopy();
+		SupportTreeNode c = (SupportTreeNode)base.__ne5786031783a3837976abec7();
 		c.SetSupportData(GetSupportData().DeepCopy());
 		return c;
 	}

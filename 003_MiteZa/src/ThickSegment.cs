@@ -87,9 +87,9 @@ internal sealed class ThickSegment : VisitableNode
   /// The base clone is filled with all four fields here, so a Clone4 copy carries the same
   /// thickness, ends and offset.
   /// </summary>
-  protected override VisitableNode CreateClone()
+  protected override VisitableNode CloneCore()
   {
-    ThickSegment segment = (ThickSegment)base.CreateClone();
+    ThickSegment segment = (ThickSegment)base.CloneCore();
     ThickSegment copy = segment;
     
  

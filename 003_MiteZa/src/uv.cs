@@ -85,7 +85,7 @@ internal sealed class BufferedMesh2 : FoldableMesh, IPersistable
     	return triangles;
     }
 
-    public override float ComputeArea()
+    public override float ComputeMeshArea()
     {
     	return 0;
     }
@@ -169,7 +169,8 @@ internal sealed class BufferedMesh2 : FoldableMesh, IPersistable
     	instanceOverlayColors = null;
     }
 
-    public override void LineRenderCore()
+    public override void RenderBuffers() => LineRenderCore();
+    private void LineRenderCore()
     {
     	// Uploads lazily on first draw or after new data; if ResetState returned early,
     	// elementBufferId stays -1 and the draw binds nothing.

@@ -516,11 +516,11 @@ internal sealed class ThickTriangle:FoldableMesh,IPersistable
     }
     public BoxShape Clone()
     {
-        return (BoxShape)(object)CloneMesh();
+        return (BoxShape)(object)CloneCore();
     }
-    protected override FoldableMesh CloneMesh()
+    protected override FoldableMesh CloneCore()
     {
-        return (ThickTriangle)base.CloneMesh();
+        return (ThickTriangle)base.CloneCore();
     }
     public void BuildTriangle(Vector32 a,Vector32 b,Vector32 c,float thickness)
     {
