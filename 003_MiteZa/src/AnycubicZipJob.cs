@@ -198,7 +198,19 @@ internal sealed class AnycubicZipJob : FileExporter
         slice.ReadFrom(stream, this);
     }
 
-    protected override void CloseStream(System.IO.Stream stream)
+    protected override void WriteBody(System.IO.Stream stream)
+    {
+        zipArchive = new System.IO.Compression.ZipArchive(stream, System.IO.Compression.ZipArchiveMode.Read, leaveOpen: true);
+        bool read;
+        SetSettingsManifest(ReadJsonEntry<MiteZa.fjobV2.fpixeljob.fjobsinglefile.anycubiczip.SettingsManifest>(zipArchive, StringPool.GetString(313557955), out read));
+        SetLayersControllerManifest(ReadJsonEntry<MiteZa.fjobV2.fpixeljob.fjobsinglefile.anycubiczip.LayersControllerManifest>(zipArchive, StringPool.GetString(313557921), out read));
+        SetExposureSettings(ReadJsonEntry<PrintSummary>(zipArchive, StringPool.GetString(313557890), out read));
+        SetMetadata(ReadJsonEntry<EnvironmentInfo>(zipArchive, StringPool.GetString(313564268), out read));
+        SliceCount = GetLayersControllerManifest().Count;
+        LoadPreviews(zipArchive);
+    }
+
+    protected override void WriteFooter(System.IO.Stream stream)
     {
         zipArchive.Dispose();
     }

@@ -24,7 +24,7 @@ internal sealed class BitmapElement : Element
         var imageBitmap = SkiaHelpers.ResizeToWidth(GetBitmap(), (int)legend.GetInnerWidth());
         canvas.DrawBitmap(imageBitmap, skRegion);
     }
-    public override SKSize GetDesiredSize(LegendBuilder legend)
+    public override SKSize Measure(LegendBuilder legend)
     {
         // An empty size means nothing is cached yet, so the size is worked out once and reused.
         if (DesiredSize != SKSize.Empty)

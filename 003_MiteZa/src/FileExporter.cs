@@ -64,7 +64,7 @@ internal abstract class FileExporter : SliceRendererBase
     {
     }
 
-    public override bool CanExport()
+    public override bool InitExport()
     {
         if (!FileSystemUtils.DeleteFileWithConfirmation(FilePath))
         {

@@ -15,7 +15,7 @@ internal sealed class InkjetSupportLayers : PrintJobBase {
     /// and their files are renamed from last to first so a new name cannot collide with a file that
     /// has not moved yet.
     /// </summary>
-    public override void __n628acde2ff40d33dcb4d6685(SliceRendererBase renderer, System.Func<bool> isCancelled) {
+    public override void RenderAll(SliceRendererBase renderer, System.Func<bool> isCancelled) {
         // With zero or negative count, slices and files are left untouched.
         if (bottomLayerCount < 1) return;
         renderer.SliceCount += bottomLayerCount;

@@ -20,7 +20,7 @@ public class PrintJobBase : TimedTask
         pixelsY = machine.PixelsY;
     }
 
-    public virtual void PrepareRender(SliceRendererBase renderer, Func<bool> isCancelled)
+    public virtual void RenderAll(SliceRendererBase renderer, Func<bool> isCancelled)
     {
     }
 

@@ -488,7 +488,7 @@ internal sealed class ResinPrintFile2 : FileExporter
         binaryWriter.Write(arr);
     }
 
-    protected override void WriteChecksum(Stream stream)
+    protected override void WriteFooter(Stream stream)
     {
         BinaryWriter binaryWriter = new BinaryWriter(stream);
         // The hash covers the whole stream from its start to its current length, so it has to run

@@ -271,7 +271,7 @@ internal sealed class ResinPrintFile3 : FileExporter
         }
     }
 
-    public override void BuildLayers(System.Collections.Generic.List<Layer> layers)
+    public override void LoadSlices(System.Collections.Generic.List<Layer> layers)
     {
         // Indices continue from Slices.Count, so new layers append after any existing slices.
         // Every layer takes the header's ZUpHeight and ZDownSpeed.
