@@ -318,7 +318,7 @@ internal abstract class ActionCommandBase
         OnUnloaded();
     }
 
-    public virtual void RunOnEnter()
+    public virtual void __n73debcef49708db6003656fa()
     {
         Action action = GetOnEnter();
         if (action == null)

@@ -128,7 +128,7 @@ internal sealed class EvreViaConnector : DeviceConnectorBase
 
         ValueHolder<bool> status;
 
-        status = await listenPrinterStatus();
+        status = await ValidateAsync();
         if (!status.GetValue())
         {
             return status;
@@ -175,7 +175,7 @@ internal sealed class EvreViaConnector : DeviceConnectorBase
         while (connected)
         {
             var s = GetStatus().GetStatusDetail();
-            await listenPrinterStatus();
+            await ValidateAsync();
             var sNew = GetStatus().GetStatusDetail();
             // The model list is reloaded only on one specific change of status detail between two
             // polls, not on every poll.
@@ -187,7 +187,7 @@ internal sealed class EvreViaConnector : DeviceConnectorBase
         }
     }
 
-    public override async Task<ValueHolder<bool>> listenPrinterStatus()
+    public override async Task<ValueHolder<bool>> ValidateAsync()
     {
         string urlPrinterStatus = baseUrl + StringPool.GetString(313625083);
 

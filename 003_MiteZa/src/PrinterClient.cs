@@ -22,7 +22,8 @@ internal sealed class PrinterClient : DeviceConnectorBase
 
 	private FMiiCraftFwVersion firmwareVersion;
 
-	public override async Task<ValueHolder<bool>> RefreshStatusAsync()
+	public override Task<ValueHolder<bool>> InitializeAsync() => RefreshStatusAsync();
+	private async Task<ValueHolder<bool>> RefreshStatusAsync()
 	{
 		string url = baseUrl + StringPool.GetString(313630478);
 		string text = string.Empty;
@@ -494,7 +495,7 @@ internal sealed class PrinterClient : DeviceConnectorBase
 		return new ValueHolder<bool>(true);
 	}
 
-	public override async Task<ValueHolder<bool>> StopOperationAsync()
+	public override async Task<ValueHolder<bool>> CancelAsync()
 	{
 		// Sends two commands in order. If the first one fails, the second is never sent.
 		ValueHolder<bool> result = await PostCommandAsync(StringPool.GetString(313630512), null);

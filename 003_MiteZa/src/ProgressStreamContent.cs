@@ -48,7 +48,7 @@ internal sealed class ProgressStreamContent : HttpContent
             CancellationToken));
     }
 
-    protected override Task SerializeToStreamAsync(System.IO.Stream stream,
+    protected Task SerializeToStreamAsync(System.IO.Stream stream,
     TransportContext context, CancellationToken cancellationToken)
     {
         // Runs before the copy so that a second send rewinds the stream, or throws when the stream

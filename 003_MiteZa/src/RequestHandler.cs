@@ -56,7 +56,7 @@ internal sealed class RequestHandler : ActionCommandBase
         PrintSession.ActiveDocument.Execute(new StlSourceItem(model, supportPoint), false);  //用松散的方式加入组合体
     }
 
-    public override void HandlePathSegment(PathSegment segment)
+    public override void HandlePathMessage(PathSegment segment)
     {
 
     }

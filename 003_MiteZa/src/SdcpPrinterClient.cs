@@ -624,7 +624,8 @@ sealed partial class SdcpPrinterClient : DeviceConnectorBase
         }
     }
 
-    public override async Task<ValueHolder<bool>> RequestStatusAsync()
+    public override Task<ValueHolder<bool>> ValidateAsync() => RequestStatusAsync();
+    private async Task<ValueHolder<bool>> RequestStatusAsync()
     {
         ValueHolder<bool> nod = await SendCommandAsync(FSdcpCmd.UpdateStatus, null);
         if (nod.GetValue() == false)

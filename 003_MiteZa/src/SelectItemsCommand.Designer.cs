@@ -15,7 +15,7 @@ internal sealed class SelectItemsCommand : ActionCommandBase
     /// <inheritdoc/>
     public override void HandleLoadMessage(SupportSegmentData a) { }
     /// <inheritdoc/>
-    public override void __nb0e80300b878f4ac6cdaf082(PathSegment a) { }
+    public override void HandlePathMessage(PathSegment a) { }
     private void SetStatusBarSelF(FacesCollectedEvent a)
     {
         int under = 0;

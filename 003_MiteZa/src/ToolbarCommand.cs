@@ -33,7 +33,7 @@ sealed class ToolbarCommand : ActionCommandBase
     }
   }
 
-  public override void Commit()
+  public override void __n73debcef49708db6003656fa()
   {
     GetOnEnter()?.Invoke();
     AppBootstrap.GetMainForm().Toolbar.CloseGroup();

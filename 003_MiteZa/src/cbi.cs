@@ -76,9 +76,9 @@ internal sealed class ViewStateSnapshot : SetupPage
         modeValue.SetValue((int)shape);
     }
 
-    public override void Initialize()
+    public override void ResetProgram()
     {
-        base.Initialize();
+        base.ResetProgram();
     }
 }
 

@@ -82,7 +82,7 @@ internal abstract class LayoutElement : IResettable
         // Only a real change marks the element for refresh.
         if (value != Autoflow)
         {
-            MakeDirty();
+            __nceda31838964c005168a7fb1();
         }
         Autoflow = value;
     }
@@ -227,11 +227,11 @@ internal abstract class LayoutElement : IResettable
         }
     }
 
-    public virtual void MakeDirty()
+    public virtual void __nceda31838964c005168a7fb1()
     {
         NeedsRefresh = true;
     }
-    void IResettable.Invalidate() => MakeDirty();
+    void IResettable.Invalidate() => __nceda31838964c005168a7fb1();
 
     /// <summary>
     /// Liefert einen spezifischen Namen für ein Item.

@@ -103,7 +103,7 @@ internal sealed class ActionCommand : ActionCommandBase
         AppBootstrap.GetMainForm()?.Viewer?.Redraw();
     }
 
-    public override void HandleSegment(PathSegment segment)
+    public override void HandlePathMessage(PathSegment segment)
     {
         GetOnCommand()?.Invoke(segment);
     }

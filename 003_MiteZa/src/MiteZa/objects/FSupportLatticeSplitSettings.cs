@@ -323,7 +323,7 @@ namespace MiteZa.objects
             return set.Diameter.ToString(StringPool.GetString(313765072)) + StringPool.GetString(313765065);
         }
 
-        public override string GetBottomDiText()
+        public override string GetPropertyValuesString()
         {
             FSupportLatticeSplitSettings set = this;
             // Bottom text shows the upper foot diameter, not the bottom one.
