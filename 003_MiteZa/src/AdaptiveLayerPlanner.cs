@@ -24,7 +24,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
 
 
     /// <summary> computes the adaptive layer stack for the given models. </summary>
-    public void ComputeAdaptiveLayers(
+    public void BuildLayers(
         List< MiteZa.objects.StlModel > stls,
         MiteZa.fsettings.PrintProfile printProfile )
     {
@@ -242,7 +242,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
     /// Returns exposure time for a layer: bottom and transition rules first, then the adaptive
     /// curve chosen in the profile, otherwise the normal exposure.
     /// </summary>
-    public int GetLayerExposure( int layer, MiteZa.fsettings.PrintProfile printProfile,
+    public int GetExposureTime( int layer, MiteZa.fsettings.PrintProfile printProfile,
         MiteZa.fsettings.Machine machine )
     {
         if ( printProfile.AdaptiveLayerThicknessSkipBottomLayers )
@@ -318,7 +318,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
     }
 
 
-    public SKBitmap CreatePreviewBitmap( int width, int height, SKColor color )
+    public SKBitmap RenderLayer( int width, int height, SKColor color )
     {
         SKBitmap bitmap = SkiaHelpers.CreateBlankBitmap( width, height );
 

@@ -13,7 +13,7 @@ using SkiaSharp;
 /// </summary>
 internal sealed class LayerBuilder : ItemSequence, ILayerBuilder {
     #region implementation
-    public void RebuildLayers(List<StlModel> stls, PrintProfile pp) {
+    public void BuildLayers(List<StlModel> stls, PrintProfile pp) {
         float _tLayerZ = TickHelper.GetMaxExtent(stls);
         float _fLayerH = pp?.GetLayerThicknessMm() ?? 0f;
         int _fTotalLayerCounts = 0;
@@ -43,7 +43,7 @@ internal sealed class LayerBuilder : ItemSequence, ILayerBuilder {
     /// Bottom layers get the bottom exposure, then transition layers step linearly toward the
     /// normal exposure, excluding both end values.
     /// </summary>
-    public int GetLayerExposureTime(int pLayerIndex, PrintProfile pp, Machine m) {
+    public int GetExposureTime(int pLayerIndex, PrintProfile pp, Machine m) {
         int _btmLayerCounts = pp.GetBottomLayerCount(m.Type);
         int _transitionLayers = pp.TransitionLayers;
 
@@ -62,7 +62,7 @@ internal sealed class LayerBuilder : ItemSequence, ILayerBuilder {
         return pp.ExposureTime;
     }
 
-    public SKBitmap CreateFilledBitmap(int width, int height, SKColor pBackColor) {
+    public SKBitmap RenderLayer(int width, int height, SKColor pBackColor) {
         SKBitmap _bitmap = SkiaHelpers.CreateBlankBitmap(width, height);
         using (SKCanvas g = new SKCanvas(_bitmap)) {
             g.Clear(pBackColor);

@@ -27,7 +27,7 @@ internal sealed class LayerProfileLoader : ItemSequence, ILayerBuilder
     public LayerProfileLoader() : base(true, false, false)
     {
     }
-    public void LoadProfile(List<StlModel> Stls, PrintProfile Profile)
+    public void BuildLayers(List<StlModel> Stls, PrintProfile Profile)
     {
         float ModelHeight = TickHelper.GetMaxExtent(Stls);
         // Ensures the table has a header line, so the first line read below can be treated as
@@ -106,7 +106,7 @@ internal sealed class LayerProfileLoader : ItemSequence, ILayerBuilder
                             // thickness.
                             LayerInfo BaseLayer = new LayerInfo(fdsf, Height + 0.5f * fdsf, lc);
                             Height += fdsf;
-                            OutthicknessV2 = ExposureValueCi.GetLayerExposureTime(lc,
+                            OutthicknessV2 = ExposureValueCi.GetExposureTime(lc,
                                 PrintSession.GetCurrentPrintProfile(), PrintSession.GetCurrentMachine());
                             if (hasExposureColumn)
                             {
@@ -186,7 +186,7 @@ internal sealed class LayerProfileLoader : ItemSequence, ILayerBuilder
     /// Layers beyond the table use the profile's exposure time, and stored values are truncated to
     /// int.
     /// </summary>
-    public int GetLayerExposure(int layerIndex, PrintProfile prf, Machine mc)
+    public int GetExposureTime(int layerIndex, PrintProfile prf, Machine mc)
     {
         if (exposureTimes.Count <= layerIndex)
         {
@@ -228,7 +228,7 @@ internal sealed class LayerProfileLoader : ItemSequence, ILayerBuilder
     /// Draws one horizontal band per layer, bottom-up, within a 16-pixel margin at top and bottom.
     /// Bands are at least 1 pixel tall and coloured from thin layers to thick ones.
     /// </summary>
-    public SKBitmap RenderThicknessMap(int imageWidth, int imageHeight, SKColor color)
+    public SKBitmap RenderLayer(int imageWidth, int imageHeight, SKColor color)
     {
         SKBitmap Imagemap = SkiaHelpers.CreateBlankBitmap(imageWidth, imageHeight);
         using (SKCanvas canvas = new SKCanvas(Imagemap))

@@ -236,7 +236,7 @@ internal sealed class LayerPreviewBuilder : ItemSequence, ILayerBuilder
 		return d.ExposureTime;
 	}
 
-	public SKBitmap RenderPreview(int width, int height, SKColor background)
+	public SKBitmap RenderLayer(int width, int height, SKColor background)
 	{
 		SKBitmap bitmap = SkiaHelpers.CreateBlankBitmap(width, height);
 		using (var canvas = new SKCanvas(bitmap))
