@@ -32,6 +32,8 @@ public sealed class ColumnPanel : TableLayoutPanel, GridLayout, IItemContainer, 
 			this.items = value;
 		}
 	}
+	public System.Collections.Generic.List<INamedObject> GetChildren() => Items;
+	public void SetChildren(System.Collections.Generic.List<INamedObject> children) => Items = children;
 
 	public void AddColumn(int columnCount, bool absolute, float size) {
 		base.ColumnCount = columnCount;

@@ -19,7 +19,7 @@ public sealed class DockedTabControl : TabControl, IScene , IItemContainer , INa
         SetName( Guid.NewGuid().ToString() );
         SetStateCode( 1 );
         Height = 330;
-        SetPanels( [] );
+        SetChildren( [] );
         AutoSize = true;
         Dock = DockStyle.Fill;
     }
@@ -45,9 +45,9 @@ public sealed class DockedTabControl : TabControl, IScene , IItemContainer , INa
 
     private List< INamedObject > _panels;
 
-    public List< INamedObject > GetPanels() => _panels;
+    public List< INamedObject > GetChildren() => _panels;
 
-    public void SetPanels( List< INamedObject > value ) => _panels = value;
+    public void SetChildren( List< INamedObject > value ) => _panels = value;
 
 
     /// <summary> remove TabPage with the specified Key. </summary>
@@ -75,7 +75,7 @@ public sealed class DockedTabControl : TabControl, IScene , IItemContainer , INa
         foreach ( Control control in page.Controls.Cast< Control >().ToArray() )
         {
             control.Dispose();
-            GetPanels().Remove( (INamedObject)control );
+            GetChildren().Remove( (INamedObject)control );
         }
 
         page.Controls.Clear();
@@ -109,7 +109,7 @@ public sealed class DockedTabControl : TabControl, IScene , IItemContainer , INa
         }
 
         ( (Control)TabPages[tabGroupName] ).Controls.Add( (Control)control );
-        GetPanels().Add( control );
+        GetChildren().Add( control );
     }
 
     /// <summary> Adds a page to be populated with <see cref="AddObject(INamedObject,string,bool)" />.</summary>

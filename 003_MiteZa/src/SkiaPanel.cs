@@ -37,6 +37,8 @@ public SKSizeI GetSize()
             children = value;
         }
     }
+    public System.Collections.Generic.List<INamedObject> GetChildren() => Children;
+    public void SetChildren(System.Collections.Generic.List<INamedObject> children) => Children = children;
 
 	/// <summary>
 	/// Column panels get blank cells before being shown; the item is cast to Control, so a

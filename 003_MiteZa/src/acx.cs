@@ -32,6 +32,8 @@ public sealed class ScrollPanel : NoAutoScrollPanel, IPanelHost, IItemContainer,
         get { return this.items; }
         set { this.items = value; }
     }
+    public System.Collections.Generic.List<INamedObject> GetChildren() => Items;
+    public void SetChildren(System.Collections.Generic.List<INamedObject> children) => Items = children;
 
     public void ResetScroll()
     {
