@@ -240,7 +240,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
 
     public void SetPropertyCount(short value) { propertyCount = value; }
 
-    public void WriteData(DataWriter writer)
+    public void WriteProperties(DataWriter writer)
     {
         // The field order below is the saved format, and PropertyCount (13 by default) is written
         // first as the depth. Adding, removing or reordering writes requires matching changes to
@@ -259,6 +259,24 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         writer.Write(transform);
         writer.Write(GetBounds());
         writer.Write<GumballFlags>(gumballFlags);
+    }
+
+    public void ReadProperties(ISettingsReader reader)
+    {
+        TypeRegistry.LoadDepth(reader);
+        SetId(reader.GetGuid());
+        SetParentId(reader.GetGuid());
+        SetColor(reader.GetSkColor());
+        SetScale(reader.GetFloat());
+        SetVertices(reader.GetPointArray());
+        SetTriangles(reader.GetItemArray());
+        SetCreases(reader.GetSegmentArray());
+        creasesHidden = reader.GetBool();
+        SetSurfaceArea(reader.GetFloat());
+        SetVolume(reader.GetFloat());
+        transform = reader.GetTransform();
+        SetBounds(reader.GetVector());
+        gumballFlags = reader.GetObject<GumballFlags>();
     }
 
     private Vector32[] GetPendingVertices() { return pendingVertices; }
@@ -354,7 +372,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         }
     }
 
-    public long EstimateMemorySize()
+    public long GetMemoryUsage()
     {
         // Rough size: 12 bytes per vertex (three floats) plus 24 per triangle. 100 vertices and 50
         // faces give 1200 + 1200 = 2400.

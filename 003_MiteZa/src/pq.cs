@@ -39,7 +39,7 @@ internal abstract class LayoutElement : IResettable
     public abstract bool Intersects(int X, int Y, int b, bool press);
     public abstract void MoveBy(int X, int Y);
     public abstract bool TryResize(int X, int Y);
-    public abstract bool OnKeyDown(FKey key);
+    public abstract bool __n1ecfc0ffecca6be461125ee9(FKey key);
     public abstract void OnAttached();
     public abstract void Apply();
 
@@ -82,7 +82,7 @@ internal abstract class LayoutElement : IResettable
         // Only a real change marks the element for refresh.
         if (value != Autoflow)
         {
-            MakeDirty();
+            __nceda31838964c005168a7fb1();
         }
         Autoflow = value;
     }
@@ -227,10 +227,11 @@ internal abstract class LayoutElement : IResettable
         }
     }
 
-    public virtual void MakeDirty()
+    public virtual void __nceda31838964c005168a7fb1()
     {
         NeedsRefresh = true;
     }
+    void IResettable.Invalidate() => __nceda31838964c005168a7fb1();
 
     /// <summary>
     /// Liefert einen spezifischen Namen für ein Item.
