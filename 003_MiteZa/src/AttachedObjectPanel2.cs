@@ -27,7 +27,7 @@ sealed class AttachedObjectPanel2 : ComponentBase
         secondaryControl = AppBootstrap.ViewRegistry.CreateButton(OnSecondaryChanged, ResourceStrings.ResourceText312(), IconCache.GetIcon(typeof(PolylineIconDrawer), null), null);
         primaryControl = AppBootstrap.ViewRegistry.CreateButton(OnPrimaryClick, ResourceStrings.GetText280(), IconCache.GetIcon(typeof(CrossGuidePainter), null), null);
         caption = AppBootstrap.ViewRegistry.CreateLabel(string.Empty);
-        layout.SetColumnWidths([31, 13, 13, 13, 30]);
+        layout.AddColumns([31, 13, 13, 13, 30]);
         layout.AddControls([primaryControl, profileEditEntry, profileEntry, reloadEntry, secondaryControl]);
         source.AddChildren([settingsPanel, layout]);
     }

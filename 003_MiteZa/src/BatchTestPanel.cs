@@ -292,7 +292,7 @@ internal sealed partial class BatchTestPanel : ControlPanelBase
 
 	private void RunBatch(List<string> files)
 	{
-		if (allMachinesCheckBox.GetIsChecked())
+		if (allMachinesCheckBox.GetIsSelected())
 		{
 			machinesByBrand.Clear();
 			totalMachines = 0;
@@ -396,7 +396,7 @@ internal sealed partial class BatchTestPanel : ControlPanelBase
 			// Files whose paths contain either marker skip orienting, supports and fitting. When
 			// preparing is switched off, every file skips them.
 			bool flag = filePath.Contains(StringPool.GetString(313759669)) || filePath.Contains(StringPool.GetString(313576685));
-			if (!prepareCheckBox.GetIsChecked())
+			if (!prepareCheckBox.GetIsSelected())
 			{
 				flag = true;
 			}

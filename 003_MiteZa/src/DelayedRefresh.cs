@@ -31,7 +31,7 @@ internal sealed class DelayedRefresh : ControlPanelBase
 
         internal void OnClicked(object sender, EventArgs e)
         {
-            window.FBringToFront();
+            window.BringToFront();
             window.SetDirty(true);
         }
     }

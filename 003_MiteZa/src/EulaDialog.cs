@@ -19,11 +19,11 @@ internal sealed class EulaDialog : ControlPanelBase
         secondarySeries.SetIsLocked(!showdisclaimer);
         if (showdisclaimer)
         {
-            primarySeries.SetText(ResourceStrings.GetText280());
+            primarySeries.SetFileName(ResourceStrings.GetText280());
         }
         else
         {
-            primarySeries.SetText(ResourceStrings.LocalizedString145());
+            primarySeries.SetFileName(ResourceStrings.LocalizedString145());
         }
         header_eula.SetText(string.Format(ResourceStrings.ResourceString231(), UiTheme.GetHeaderText()));
         header_eula.SetMultiline(true);

@@ -317,7 +317,7 @@ internal sealed class AboutPage : ControlPanelBase
     public AboutPage(IPanelView a) : base(a, ResourceStrings.GetText005(), true, true, false)
     {
         InitializeLayout();
-        a.SetTitle(string.Format("About {0}", UiTheme.GetPreviewText()));
+        a.SetName(string.Format("About {0}", UiTheme.GetPreviewText()));
     }
 
     private void InitializeLayout()

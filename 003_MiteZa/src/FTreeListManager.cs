@@ -115,24 +115,13 @@ internal struct ShadedTriangle {
     public float Width;
 }
 
-/// <summary>
-/// Accessors are declared as get_/set_ methods rather than properties. C# reserves these names for
-/// property accessors, so an implementing type cannot also declare a Value, Minimum, Maximum, Step,
-/// Label or SpinnerShown property with matching accessor signatures.
-/// </summary>
 public interface IValueControl : IVisualItem, INamedObject {
-    int get_Value();
-    void set_Value(int value);
-    int get_Minimum();
-    void set_Minimum(int value);
-    int get_Maximum();
-    void set_Maximum(int value);
-    int get_Step();
-    void set_Step(int value);
-    string get_Label();
-    void set_Label(string value);
-    bool get_SpinnerShown();
-    void set_SpinnerShown(bool value);
+    int Value { get; set; }
+    int Minimum { get; set; }
+    int Maximum { get; set; }
+    int Step { get; set; }
+    string Unit { get; set; }
+    bool SpinnerShown { get; set; }
     void AddValueChanged(EventHandler handler);
     void RemoveValueChanged(EventHandler handler);
     void ShowIcon(int icon);
@@ -261,6 +250,8 @@ internal enum ErrorCode2 : int {
 }
 
 public interface IntEditor : IVisualItem, INamedObject {
+    int GetValue();
+    void SetValue(int value);
     int GetWidth();
     void SetWidth(int value);
     int GetHeight();
@@ -280,6 +271,7 @@ public interface IntEditor : IVisualItem, INamedObject {
     void AddSaved(EventHandler handler);
     void RemoveSaved(EventHandler handler);
     void Commit();
+    void Refresh();
 }
 
 public interface FileDialog : IDisposable {
@@ -404,13 +396,11 @@ public sealed class ImageItem {
 }
 
 public interface StatusLabel : INamedObject {
-    string GetName2();
-    void SetName2(string name);
-    bool IsVisible();
-    void SetVisible(bool value);
-    SKColor GetColor();
-    void SetColor(SKColor color);
-    void ApplyMaterial(AlertLevel level);
+    string Caption { get; set; }
+    bool Bold { get; set; }
+    bool AutoSize { get; set; }
+    SKColor TextColor { get; set; }
+    void ApplyStyle(AlertLevel level);
 }
 
 public interface ImageView : INamedObject {

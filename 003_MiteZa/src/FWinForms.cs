@@ -384,8 +384,8 @@ internal abstract class ControlPanelBase : IDisposable
     private bool visible = true;
     public ControlPanelBase(IPanelView in_manager, string in_caption, bool in_visible = true, bool in_willBeThumbnail = true, bool in_addInHeadTree = false)
     {
-        in_manager.SetCaption(in_caption);
-        in_manager.SetVisible(in_visible);
+        in_manager.Caption(in_caption);
+        in_manager.SetAcceptEnabled(in_visible);
         in_manager.SetLocked(in_willBeThumbnail);
         in_manager.SetChecked(in_addInHeadTree);
         in_manager.SetExpanded(true);

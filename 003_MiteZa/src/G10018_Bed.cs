@@ -376,7 +376,7 @@ internal sealed class SliceOptimizationRunner : ProgressDialogBase
                 return;
             }
             // The count is turned into a square grid side, truncated. For example, 10 gives 3.
-            int gridSize = (int)Math.Sqrt((double)_countInput.__ne074c53568eaede92b955960());
+            int gridSize = (int)Math.Sqrt((double)_countInput.Value);
             OrientOptions options = new OrientOptions();
             options.awdt = gridSize;
             options.awdv = _secondaryInput.__ne074c53568eaede92b955960();

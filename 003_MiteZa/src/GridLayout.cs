@@ -10,26 +10,22 @@ public interface GridLayout : IItemContainer, INamedObject
     /// </summary>
     void AddColumn(int width, bool autoSize, float weight);
 
-    void AddColumns(float[] widths);
+    void AddColumns(params float[] widths);
 
     /// <summary>
     /// Each object in the array is one cell of the row.
     /// </summary>
-    void AddRow(object[] cells);
+    void AddRow(params object[] cells);
 
-    bool get_ScrollEnabled();
-    void set_ScrollEnabled(bool value);
+    bool ScrollEnabled { get; set; }
 
-    SKColor get_SkBackColor();
-    void set_SkBackColor(SKColor value);
+    SKColor SkBackColor { get; set; }
 
-    void SetRowHeight(int height);
+    int CellPadding { set; }
 
-    int get_MaxHeight();
-    void set_MaxHeight(int value);
+    int MaxHeight { get; set; }
 
-    int get_MinHeight();
-    void set_MinHeight(int value);
+    int MinHeight { get; set; }
 
-    void Clear();
+    void ClearAll();
 }

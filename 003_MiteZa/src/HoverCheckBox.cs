@@ -66,6 +66,7 @@ public sealed class HoverCheckBox : CheckBox, IPreviewItem, IVisualItem, INamedO
     {
         CheckedChanged += clickEvent;
     }
+    public void RemoveSelectionChanged(EventHandler clickEvent) => CheckedChanged -= clickEvent;
     /// <summary>
     /// Same subscription as AddSelectionChanged; both fire on every CheckedChanged.
     /// </summary>
@@ -257,7 +258,7 @@ public sealed class HoverCheckBox : CheckBox, IPreviewItem, IVisualItem, INamedO
         this.Height = height;
     }
 
-    public int GetWidth()
+    public int GetDepth()
     {
         return this.Width;
     }
@@ -294,7 +295,7 @@ public sealed class HoverCheckBox : CheckBox, IPreviewItem, IVisualItem, INamedO
         this.Location = new Point(this.Location.X, y);
     }
 
-    public int GetX_Position()
+    public int GetGroupId()
     {
         return this.Location.X;
     }

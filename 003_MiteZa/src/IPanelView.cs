@@ -10,8 +10,8 @@ public interface IPanelView : Document
     string GetName();
     void SetName(string name);
     void SetIcon(SKBitmap icon);
-    bool IsVisible();
-    void SetVisible(bool value);
+    bool IsAcceptEnabled();
+    void SetAcceptEnabled(bool value);
     bool IsExpanded();
     void SetExpanded(bool value);
     bool IsLocked();
@@ -23,6 +23,9 @@ public interface IPanelView : Document
     void Hide();
     void Focus();
     void Reset();
+    void Close();
+    void Update();
+    void Refresh();
     void AddClicked(EventHandler handler);
     void RemoveClicked(EventHandler handler);
     void AddLoaded(EventHandler handler);
@@ -55,11 +58,5 @@ public interface IPanelView : Document
     void SetImage(SKBitmap image);
     bool IsOpen();
     void SetOpen(bool value);
-    /// <summary>
-    /// Default interface method with an empty body; implementers that need it must provide their
-    /// own.
-    /// </summary>
-    public void FBringToFront()
-    {
-    }
+    void BringToFront();
 }

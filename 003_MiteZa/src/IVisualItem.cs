@@ -8,6 +8,5 @@ public interface IVisualItem : INamedObject
     void SetCaption(string caption);
     void SetTag2(object tag);
     object GetTag2();
-    bool get_Locked();
-    void set_Locked(bool value);
+    bool Locked { get; set; }
 }

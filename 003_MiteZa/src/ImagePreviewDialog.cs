@@ -48,7 +48,7 @@ internal sealed class ImagePreviewDialog : ComponentBase
                 // Clicking the image opens the same Url as the link.
                 imageView = AppBootstrap.ControlFactory.CreateImageView(sKBitmap2.Width, sKBitmap2.Height, sKBitmap2, OnOpenClicked, null);
                 imageView.SetClickable(true);
-                grid.SetPadding(5);
+                grid.CellPadding = 5;
                 grid.AddRow(new object[1] { imageView });
             }
         }

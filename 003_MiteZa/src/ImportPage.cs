@@ -169,7 +169,7 @@ internal sealed class ImportPage : ControlPanelBase
             progressBar.SetValue(MathUtil.Percent(current, total));
             captionLabel.SetTitle(current.ToString(StringPool.GetString(313730350)) + StringPool.GetString(313761022) + total.ToString(StringPool.GetString(313730350)) + StringPool.GetString(313625041) + item);
             if (!string.IsNullOrEmpty(detail))
-                captionLabel.SetTitle(captionLabel.GetTitle() + StringPool.GetString(313625041) + detail);
+                captionLabel.SetTitle(captionLabel.GetText() + StringPool.GetString(313625041) + detail);
         });
     }
     /// <summary>

@@ -55,7 +55,7 @@ internal sealed class LabelDialog : ControlPanelBase
   private void BuildLayout(string caption)
   {
     this.InitializeCharts(true);
-    this.baseControl.__n8034cc49db9f2e6dde7e932e(400);
+    this.baseControl.SetWidth(400);
     this.grid.AddColumns(new float[]
     {
       100f

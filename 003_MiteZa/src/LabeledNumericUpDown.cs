@@ -383,17 +383,13 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     
     
 
-    public bool get_Locked()
-    {
-        return _locked;
-    }
-
     /// <summary>
-    /// The flag is only stored. Nothing in this class reads it beyond get_Locked.
+    /// The flag is only stored. Nothing in this class reads it beyond the getter.
     /// </summary>
-    public void set_Locked(bool value)
+    public bool Locked
     {
-        this._locked = value;
+        get { return _locked; }
+        set { this._locked = value; }
     }
 
     protected override void Dispose(bool disposing)

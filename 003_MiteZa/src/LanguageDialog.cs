@@ -27,7 +27,7 @@ sealed class LanguageDialog : ControlPanelBase
         cultureGroup.SetTitle(ResourceStrings.LocalizedString230());
         packageGroup.SetTitle(ResourceStrings.LocalizedString064());
         packageLabel.SetTitle(ResourceStrings.LocalizedString0272());
-        baseControl.SetCaption(ResourceStrings.LocalizedString0302());
+        baseControl.Caption(ResourceStrings.LocalizedString0302());
         primarySeries.SetTitle(ResourceStrings.ResourceText312());
     }
 
@@ -98,18 +98,18 @@ sealed class LanguageDialog : ControlPanelBase
 
     public void PostStatus(string text, int progress, int maximum, string detail)
     {
-        if (baseControl.GetIsDisposed())
+        if (baseControl.IsReadOnly())
             return;
         // The text is set through RunOnUiThread, because this can be called off the UI thread.
         // Nothing happens once the control is disposed.
-        baseControl.RunOnUiThread(new Action(() => statusLabel.SetTitle(text)));
+        baseControl.SetCompletedAction(new Action(() => statusLabel.SetTitle(text)));
     }
 
     public void ApplyLoadResult(bool failed, object result, string error)
     {
-        if (baseControl.GetIsDisposed())
+        if (baseControl.IsReadOnly())
             return;
-        baseControl.RunOnUiThread(new Action(() =>
+        baseControl.SetCompletedAction(new Action(() =>
         {
             // The status is cleared before any early return, so it never stays showing after a
             // load.

@@ -523,7 +523,7 @@ internal sealed class MachinePageViewModel : ComponentBase {
         if (connector == null || newMachine.SectionDeviceConnector == false)
         {
             statusLabel.SetText(ResourceStrings.ResourceText244());
-            statusLabel.SetColor(SkiaSharp.SKColors.Gray);
+            statusLabel.TextColor = SkiaSharp.SKColors.Gray;
             connectedPanel.SetVisible(false);
             notConnectedLabel.SetVisible(false);
             return;
@@ -568,7 +568,7 @@ internal sealed class MachinePageViewModel : ComponentBase {
         }
         statusLabel.SetText(connector.GetStatusText());
         statusLabel.SetBold(true);
-        statusLabel.SetColor(connector.GetStatusColor());
+        statusLabel.TextColor = connector.GetStatusColor();
         if (string.IsNullOrEmpty(machine.DeviceConnectorMachineAddress) == false)
         {
             addressTextBox.SetText(machine.DeviceConnectorMachineAddress);
@@ -695,7 +695,7 @@ internal sealed class MachinePageViewModel : ComponentBase {
             machineNameLabel.SetText(machine.Name + StringPool.GetString(313611844) + printerType + StringPool.GetString(313757229));
         }
 
-        statusLabel.SetColor(connector.GetStatusColor());
+        statusLabel.TextColor = connector.GetStatusColor();
         statusLabel.SetText(connector.GetStatusText());
 
         ipLabel.SetVisible(connector.IsConnected());

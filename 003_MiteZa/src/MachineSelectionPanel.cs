@@ -23,7 +23,7 @@ internal sealed class MachineSelectionPanel : ControlPanelBase
 	private void InitializeLayout()
 	{
 		InitializeCharts(true);
-		statusLabel.SetAutoSize(true);
+		statusLabel.AutoSize = true;
 		previewImage.SetBackgroundColor(SkiaSharp.SKColors.White);
 		previewImage.SetZoomToFit(true);
 		mainLayout.AddColumn(2, false, 100f);

@@ -144,7 +144,7 @@ internal sealed class MachineSelectionViewModel
     this.typeSelector.SetIsVisible(a);
     this.previewItem.SetIsVisible(a);
     this.searchBox.SetIsVisible(a);
-    this.progressBar.SetIsSelected(0);
+    this.progressBar.SetValue(0);
     this.captionLabel.SetFileName(string.Empty);
     // Keeps the add button hidden while nothing is selected, even after the other controls are
     // shown again.
@@ -208,7 +208,7 @@ internal sealed class MachineSelectionViewModel
     if (this.pendingMachines.Count > 0)
       this.ProcessNext(this.pendingMachines.Dequeue());
     else
-      this.baseControl.__n3a9c1cab8ada6d12ffc7ff56();
+      this.baseControl.Reset();
   }
 
   private void OnSearchChanged(object a, EventArgs d) => this.RefreshList();
@@ -273,7 +273,7 @@ internal sealed class MachineSelectionViewModel
     internal void ApplyProgress()
     {
       this.Owner.captionLabel.SetFileName(this.Message);
-      this.Owner.progressBar.SetIsSelected(this.Percent);
+      this.Owner.progressBar.SetValue(this.Percent);
     }
   }
 
@@ -332,7 +332,7 @@ internal sealed class MachineSelectionViewModel
     internal void ApplyStatus()
     {
       this.Owner.Owner.captionLabel.SetFileName(this.Status);
-      this.Owner.Owner.progressBar.SetIsSelected(this.Progress);
+      this.Owner.Owner.progressBar.SetValue(this.Progress);
     }
   }
 
@@ -378,7 +378,7 @@ internal sealed class MachineSelectionViewModel
 
     internal void ShowReady()
     {
-      this.Owner.baseControl.__n3a9c1cab8ada6d12ffc7ff56();
+      this.Owner.baseControl.Reset();
     }
 
     internal void ReportConnectProgress(string a, int d, int o, string t)

@@ -250,10 +250,10 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 	{
 		remarksText.SetMultiline(true);
 		remarksGrid.AddColumns(new float[1] { 100f });
-		remarksGrid.Add(ResourceStrings.GetString134());
-		remarksGrid.Add(remarksText);
+		remarksGrid.AddRow(ResourceStrings.GetString134());
+		remarksGrid.AddRow(remarksText);
 		remarksSection.AddChild(remarksGrid);
-		userRemarksTab.Add(remarksSection);
+		userRemarksTab.AddRow(remarksSection);
 	}
 
 	/// <summary>
@@ -674,8 +674,8 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 			OnTextChanged();
 		});
 		platformHeightInput.AddValueChanged(OnPlatformHeightChanged);
-		resolutionXInput.AddValueChanged(OnResolutionXChanged);
-		resolutionYInput.AddValueChanged(delegate
+		resolutionXInput.AddChanged(OnResolutionXChanged);
+		resolutionYInput.AddChanged(delegate
 		{
 			OnTextChanged();
 		});

@@ -80,9 +80,9 @@ internal sealed class MeshPanel : ComponentBase
     /// </summary>
     protected override void OnInitialized()
     {
-        maximumLoop.__nf3fe9a5798972a7872503a0e(onValueChanged);
+        maximumLoop.AddChanged(onValueChanged);
         angleFlatTolerance.__nf3fe9a5798972a7872503a0e(onValueChanged);
-        minSid.__nf3fe9a5798972a7872503a0e(onValueChanged);
+        minSid.AddChanged(onValueChanged);
         changeBackgroundColor.AddSelectionChanged((sender, e) =>
         {
             maxSidUpperBound.SetIsVisible(changeBackgroundColor.__ne074c53568eaede92b955960());

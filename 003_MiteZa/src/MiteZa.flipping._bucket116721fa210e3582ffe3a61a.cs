@@ -21,7 +21,7 @@ internal sealed class BoundingBoxEditor : ComponentBase
     protected override void OnInitialized()
     {
         sideLocationSelector.AddValueChangedHandler(new EventHandler(OnSideLocationChanged));
-        pixelMultipleEditor.AddValueChangedHandler(new EventHandler(OnPixelMultipleChanged));
+        pixelMultipleEditor.AddChanged(new EventHandler(OnPixelMultipleChanged));
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
     }
 

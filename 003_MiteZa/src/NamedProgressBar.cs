@@ -21,7 +21,7 @@ public sealed class NamedProgressBar : System.Windows.Forms.ProgressBar, Progres
         SetIsLocked(false);
         SetMinimum(0);
         SetMaximum(100);
-        SetClampedValue(0);
+        SetValue(0);
     }
 
     #endregion
@@ -37,7 +37,7 @@ public sealed class NamedProgressBar : System.Windows.Forms.ProgressBar, Progres
     /// Clamps to Minimum..Maximum before assigning, because the Value setter throws outside that
     /// range.
     /// </summary>
-    public void       SetClampedValue(int a)
+    public void       SetValue(int a)
     {
         if (a > GetMaximum()) a = GetMaximum();
         if (a < GetMinimum()) a = GetMinimum();

@@ -66,7 +66,7 @@ internal sealed class ObjectGraphPage : ControlPanelBase
 				compositeNode.Add(component);
 				num++;
 			}
-			if (previewItem.IsChecked())
+			if (previewItem.GetIsSelected())
 			{
 				StoreItemCommand component2 = new StoreItemCommand(item);
 				compositeNode.Add(component2);

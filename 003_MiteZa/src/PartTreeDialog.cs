@@ -44,7 +44,7 @@ internal sealed class PartTreeDialog : ControlPanelBase
         a.SetCanExecute(new Func<bool>(ValidatePath));
         valueTextBox.SetTitle(o);
         renderer = new TemplateRenderer(t.ToArray());
-        a.SetTitle(ResourceStrings.LocalizedString032() + StringPool.GetString(313760777) + d);
+        a.SetName(ResourceStrings.LocalizedString032() + StringPool.GetString(313760777) + d);
         FTreeItem fTreeItem, fTreeItem2, fTreeItem3;
         ObservableCollection<FTreeItem> observableCollection = new ObservableCollection<FTreeItem>();
         foreach (NamedEntryList formTreeData in renderer.sections)

@@ -34,7 +34,7 @@ abstract class ProgressDialogBase : ComponentBase
 
         if (addToLayout)
         {
-            layout.__ncf3ca1318742aa2e3696a8de(new float[] { 30f, 40f, 30f });
+            layout.AddColumns(new float[] { 30f, 40f, 30f });
             layout.__n0df8ebce75f2e9fae65329bb(new object[] { primaryControl, progressIndicator, secondaryControl });
             layout.__n0df8ebce75f2e9fae65329bb(new object[] { caption });
         }

@@ -52,8 +52,8 @@ internal sealed partial class SizeSettingsPanel : ProgressDialogBase
         if (actionButton.GetText() != ResourceStrings.GetText234())
         {
             // Clears results from the previous run before starting.
-            secondStatus.SetName2(string.Empty);
-            firstStatus.SetName2(string.Empty);
+            secondStatus.SetText(string.Empty);
+            firstStatus.SetText(string.Empty);
             secondImage.SetImage(null);
             firstImage.SetImage(null);
             nameBox.SetName3(string.Empty);

@@ -54,7 +54,7 @@ internal sealed class SliceJobPage : ProgressDialogBase
 
 	protected override void OnInitialized()
 	{
-		percentageControl.AddValueChangedHandler(new EventHandler(OnSettingChanged));
+		percentageControl.AddValueChanged(new EventHandler(OnSettingChanged));
 		modeCombo.AddSelectionChangedHandler(new EventHandler(OnSettingChanged));
 	}
 

@@ -93,7 +93,7 @@ internal sealed class StartupPage : ProgressDialogBase
             outputBox.SetText(string.Empty);
             showElapsedTime = true;
             PrintSession.SetActiveOverlay(new MeshRepairJob(ReportProgress, OnRepairCompleted, PrintSession.GetModelsForView().ToList(),
-                repairOption.IsChecked()));
+                repairOption.GetIsSelected()));
             ShowRunningState();
             // The overlay is deactivated right after starting so the running state stays shown.
             PrintSession.GetActiveOverlay().SetActive(false);

@@ -1131,7 +1131,7 @@ internal sealed class SupportEditor : ComponentBase
     {
         // Preview width follows the layout minus 20 px. Sizes of 0 or less, or 2000 and over, skip
         // drawing, which covers an unlaid-out panel.
-        int width = cheekImageLayout.GetWidth() - 20;
+        int width = cheekImageLayout.GetDepth() - 20;
         if (AppBootstrap.IsCrossPlatform)
         {
             width = 400;

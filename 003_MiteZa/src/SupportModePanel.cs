@@ -37,7 +37,7 @@ internal sealed partial class SupportModePanel : ControlPanelBase
 		supportOption.AddNameChanged(delegate(object sender, System.EventArgs e)
 		{
 			SetMode(SupportModeKind.SelectedInSupportMode);
-			baseControl.NotifyChanged();
+			baseControl.Reset();
 		});
 	}
 
@@ -65,18 +65,18 @@ internal sealed partial class SupportModePanel : ControlPanelBase
 	private void OnClosedModeSelected(object sender, System.EventArgs e)
 	{
 		SetMode(SupportModeKind.SelectedInClosedMode1);
-		baseControl.NotifyChanged();
+		baseControl.Reset();
 	}
 	private void OnNowarpModeSelected(object sender, System.EventArgs e)
 	{
 		SetMode(SupportModeKind.SelectedInNowarpMode);
-		baseControl.NotifyChanged();
+		baseControl.Reset();
 	}
 	
 	private void OnOpenModeSelected(object sender, System.EventArgs e)
 	{
 		SetMode(SupportModeKind.SelectedInOpenMode);
-		baseControl.NotifyChanged();
+		baseControl.Reset();
 	}
 
 	/// <summary>

@@ -20,7 +20,7 @@ internal sealed class SupportPageView : ControlPanelBase
 		this.settings = settings;
 		// Layout needs the renderer, so it is created before this call.
 		InitializeLayout();
-		view.__n69cceb360099278db8a11a79(settings.GetLabel());
+		view.Caption(settings.GetLabel());
 		view.SetIcon(settings.GetIcon());
 	}
 

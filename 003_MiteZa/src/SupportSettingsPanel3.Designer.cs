@@ -340,21 +340,21 @@ internal sealed class SupportSettingsPanel3 : IDisposable
     }
     public void ApplyProfile(MiteZa.fsettings.SupportProfile profile)
     {
-        this.btnDensity.SetValue((int)profile.Density);
+        this.btnDensity.Value = (int)profile.Density;
         SelectStructureType(profile.SupportStructureType);
         this.objectControlFootType.SetValue(profile.SupportFootType);
         this.btnCriticalSurface.SetIsSelected(profile.CriticalSurface);
         this.btnCriticalDensity.SetValue(profile.CriticalSurfaceDensity);
         this.objectControlCriticalSurfacePointSampling.SetValue(profile.PointSampling);
         this.btnCriticalOffset.SetValue(profile.CriticalSurfaceOffset);
-        this.btnCriticalAngle.SetValue((int)profile.CriticalAngle);
+        this.btnCriticalAngle.Value = (int)profile.CriticalAngle;
         this.btnIgnoreSmallSurfaces.SetIsSelected(profile.IgnoreSmallSurfaces);
         this.btnCriticalIgnoreMinSize.SetValue(profile.IgnoreSmallSurfacesAmount);
         this.btnNonCriticalSurface.SetIsSelected(profile.NonCriticalSurface);
         this.btnNonCriticalDensity.SetValue(profile.NonCriticalSurfaceDensity);
         this.objectControlNonCriticalPointSampling.SetValue(profile.NonCriticalSurfacePointSampling);
         this.btnNonCriticalOffset.SetValue(profile.NonCriticalSurfaceOffset);
-        this.btnNonCriticalAngle.SetValue((int)profile.NonCriticalAngle);
+        this.btnNonCriticalAngle.Value = (int)profile.NonCriticalAngle;
         this.btnNonCriticalIgnoreMinSize.SetIsSelected(profile.NonCriticalSurfaceIgnoreSmall);
         this.btnNonCriticalMinSize.SetValue(profile.NonCriticalSurfaceMinSize);
         this.btnCrease.SetIsSelected(profile.Crease);

@@ -62,7 +62,7 @@ internal sealed class SurfaceSettingsPanel : ProgressDialogBase
 
     protected override void OnInitialized()
     {
-        sizeInput.AddChangedHandler(new EventHandler(OnSizeChanged));
+        sizeInput.AddValueChanged(new EventHandler(OnSizeChanged));
 
         stepInput.AddChangedHandler(new EventHandler(OnStepChanged));
     }

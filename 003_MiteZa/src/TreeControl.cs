@@ -7,14 +7,10 @@ using FTreeListObjects;
 /// </summary>
 public interface TreeControl : INamedObject
 {
-    ObservableCollection<FTreeItem> get_Items();
-    void set_Items(ObservableCollection<FTreeItem> value);
-    FTreeItem get_SelectedItem();
-    void set_SelectedItem(FTreeItem value);
-    void add_SelectionChanged(EventHandler eventHandler);
-    void remove_SelectionChanged(EventHandler eventHandler);
-    void add_DoubleClicked(EventHandler eventHandler);
-    void remove_DoubleClicked(EventHandler eventHandler);
+    ObservableCollection<FTreeItem> Items { get; set; }
+    FTreeItem SelectedItem { get; set; }
+    event EventHandler SelectionChanged;
+    event EventHandler DoubleClicked;
     void UpdateItem(FTreeItem control);
     /// <summary>
     /// Adds the item under the given parent node.

@@ -188,7 +188,7 @@ internal sealed class ItemBrowser : ControlPanelBase
             return;
         }
 
-        baseControl.NotifyCompleted();
+        baseControl.Reset();
     }
 
     private void OnSearchText(object sender, EventArgs e)

@@ -619,7 +619,7 @@ internal sealed class WorkflowEditor : TreeItemBase
 
         // The item is selected again after moving so that the buttons keep acting on the same
         // item.
-        workflowTree.SelectItem(selectedItem);
+        workflowTree.SelectedItem = selectedItem;
         UpdateControls();
     }
 
@@ -667,7 +667,7 @@ internal sealed class WorkflowEditor : TreeItemBase
             step.CommandsIds.Insert(d1, commandId);
         }
 
-        workflowTree.SelectItem(selectedItem);
+        workflowTree.SelectedItem = selectedItem;
     }
 
     private void RemoveCommand(object a, EventArgs d)

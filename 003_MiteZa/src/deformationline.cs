@@ -162,7 +162,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 	protected override void OnInitialized()
 	{
 		applyEntry.AddNameChanged(OnApplyClicked);
-		searchModeInput.__nf3fe9a5798972a7872503a0e(OnSearchModeChanged);
+		searchModeInput.AddValueChanged(OnSearchModeChanged);
 	}
 
 	private void OnSearchModeChanged(object sender, EventArgs e)
@@ -224,7 +224,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 				AppBootstrap.GetConfigService().__n53c9b150348ef38ef787a8a9(ResourceStrings.ResourceString112(), AlertLevel.Info, LogLevel.Status);
 				// The clicked component is passed as the final argument. The secondary action
 				// passes -1 there instead.
-				PrintSession.SetActiveOverlay(new OrientationSearch(new ProgressCallback(ReportProgress), new CompletionCallback(OnSearchFinished), (SearchMode)searchModeInput.__ne074c53568eaede92b955960(), model, vertices, spacingInput.__ne074c53568eaede92b955960(), baseComponent, componentIds, componentCount, component));
+				PrintSession.SetActiveOverlay(new OrientationSearch(new ProgressCallback(ReportProgress), new CompletionCallback(OnSearchFinished), (SearchMode)searchModeInput.Value, model, vertices, spacingInput.__ne074c53568eaede92b955960(), baseComponent, componentIds, componentCount, component));
 				baseLabel.__n8675f6d22d43604343e168a7(false);
 				resultEntry.__n8675f6d22d43604343e168a7(false);
 				applyEntry.__n8675f6d22d43604343e168a7(false);
@@ -353,7 +353,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 				return;
 			}
 			AppBootstrap.GetConfigService().__n53c9b150348ef38ef787a8a9(ResourceStrings.ResourceString112(), AlertLevel.Info, LogLevel.Status);
-			PrintSession.SetActiveOverlay(new OrientationSearch(new ProgressCallback(ReportProgress), new CompletionCallback(OnSearchFinished), (SearchMode)searchModeInput.__ne074c53568eaede92b955960(), model, vertices, spacingInput.__ne074c53568eaede92b955960(), baseComponent, componentIds, componentCount, -1));
+			PrintSession.SetActiveOverlay(new OrientationSearch(new ProgressCallback(ReportProgress), new CompletionCallback(OnSearchFinished), (SearchMode)searchModeInput.Value, model, vertices, spacingInput.__ne074c53568eaede92b955960(), baseComponent, componentIds, componentCount, -1));
 			baseLabel.__n8675f6d22d43604343e168a7(false);
 			resultEntry.__n8675f6d22d43604343e168a7(false);
 			applyEntry.__n8675f6d22d43604343e168a7(false);

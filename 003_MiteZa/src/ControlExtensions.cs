@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// The names callers use for the members of the UI control interfaces. Each forwards to the
+/// member the interface declares: INamedObject's IsVisible slot is the control's Enabled and its
+/// IsLocked slot is Visible; a status label's text is its Caption; a check box's value is its
+/// selected (checked) state.
+/// </summary>
+internal static class ControlExtensions
+{
+    public static void SetEnabled(this INamedObject item, bool enabled) => item.SetIsVisible(enabled);
+
+    public static void __n8675f6d22d43604343e168a7(this INamedObject item, bool enabled) => item.SetIsVisible(enabled);
+
+    public static void SetVisible(this INamedObject item, bool visible) => item.SetIsLocked(visible);
+
+    public static void __n81839aeb06525317e4368d3e(this INamedObject item, bool visible) => item.SetIsLocked(visible);
+
+    public static void SetEnabled(this Document view, bool enabled) => view.Enabled = enabled;
+
+    public static string GetText(this StatusLabel label) => label.Caption;
+
+    public static void SetText(this StatusLabel label, string text) => label.Caption = text;
+
+    public static void SetTitle(this StatusLabel label, string text) => label.Caption = text;
+
+    public static void SetFileName(this StatusLabel label, string text) => label.Caption = text;
+
+    public static void __nb1373c6852ea7d915392f4ea(this StatusLabel label, string text) => label.Caption = text;
+
+    public static void SetBold(this StatusLabel label, bool bold) => label.Bold = bold;
+
+    public static void SetAlertLevel(this StatusLabel label, AlertLevel level) => label.ApplyStyle(level);
+
+    public static void SetTitle(this IFileEntry entry, string text) => entry.SetFileName(text);
+
+    public static bool GetValue(this IPreviewItem item) => item.GetIsSelected();
+
+    public static bool __ne074c53568eaede92b955960(this IPreviewItem item) => item.GetIsSelected();
+
+    public static bool GetChecked(this IPreviewItem item) => item.GetIsSelected();
+
+    public static void AddControls(this GridLayout grid, params object[] cells) => grid.AddRow(cells);
+
+    public static void AddCells(this GridLayout grid, params object[] cells) => grid.AddRow(cells);
+
+    public static void __n0df8ebce75f2e9fae65329bb(this GridLayout grid, params object[] cells) => grid.AddRow(cells);
+
+    public static List<INamedObject> __n777c873fd9d9ce1c7626ece1(this GridLayout grid) => grid.GetChildren();
+
+    public static int __ne074c53568eaede92b955960(this IntEditor editor) => editor.GetValue();
+
+    public static void __nc542bba40667ccb1447020c0(this IntEditor editor, int value) => editor.SetValue(value);
+
+    public static void __nc542bba40667ccb1447020c0(this ProgressBar bar, int value) => bar.SetValue(value);
+
+    public static int GetValue(this IValueControl control) => control.Value;
+}
