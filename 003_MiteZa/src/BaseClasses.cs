@@ -428,7 +428,7 @@ internal sealed class ImportSliceCommand : DocumentBase
         if (UiTheme.acyr.Count == 0)
             return;
         using FileDialog dialog = AppBootstrap.ResourceProvider.__n729279bf9e18059b8071180e();
-        if (!dialog.WriteFile(UiTheme.acyr, true, false, ResourceStrings.LocalizedString177(), -1))
+        if (!dialog.Show(UiTheme.acyr, true, false, ResourceStrings.LocalizedString177(), -1))
             return;
         SessionView sessionView = new SessionView(AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313597622), true), ResourceStrings.LocalizedString177());
         IReportSession session = new ProgramLoadTask(new CompletionCallback(sessionView.ScheduleValueUpdate), new ProgressCallback(sessionView.ScheduleTrackUpdate), dialog.GetFileName(), false);

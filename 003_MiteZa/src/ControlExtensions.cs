@@ -56,4 +56,8 @@ internal static class ControlExtensions
     public static void __nc542bba40667ccb1447020c0(this ProgressBar bar, int value) => bar.SetValue(value);
 
     public static int GetValue(this IValueControl control) => control.Value;
+
+    public static bool ShowDialog(this FileDialog dialog, List<TypeKey> fileTypes, bool onlyFilter, bool multiSelect, string title, int defaultIndex = -1) => dialog.Show(fileTypes, onlyFilter, multiSelect, title, defaultIndex);
+
+    public static string GetSelectedPath(this FileDialog dialog) => dialog.GetFileName();
 }

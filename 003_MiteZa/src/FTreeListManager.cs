@@ -277,8 +277,8 @@ public interface IntEditor : IVisualItem, INamedObject {
 public interface FileDialog : IDisposable {
     string GetFileName();
     string[] GetFileNames();
-    int GetVersion();
-    bool WriteFile(List<TypeKey> keys, bool append, bool overwrite, string layerFormat, int type);
+    int SelectedFilterIndex();
+    bool Show(List<TypeKey> fileTypes, bool onlyFilter, bool multiSelect, string title, int defaultIndex = -1);
 }
 
 internal sealed class MatchResult {
@@ -554,16 +554,16 @@ internal enum FeatureKind : int {
 }
 
 public struct ImageFilter {
-    public int FirstIndex;
-    public int LastIndex;
-    public int Width;
-    public int Height;
-    public int Depth;
-    public int Priority;
-    public int Flags;
-    public Vector32 Minimum;
-    public Vector32 Maximum;
-    public Vector32 Center;
+    public int Columns;
+    public int Rows;
+    public int LayerCount;
+    public int TilesPerRow;
+    public int TilesPerColumn;
+    public int AtlasWidth;
+    public int AtlasHeight;
+    public Vector32 Min;
+    public Vector32 Max;
+    public Vector32 CellSize;
 }
 
 public interface CommandItemBase {

@@ -20,12 +20,12 @@ internal sealed class FileOpenPicker : FileDialog, System.IDisposable {
     }
 
     [SpecialName]
-    public string SelectedFileName() {
+    public string GetFileName() {
         return GetDialog().FileName;
     }
 
     [SpecialName]
-    public string[] SelectedFileNames() {
+    public string[] GetFileNames() {
         return GetDialog().FileNames;
     }
 
@@ -46,7 +46,7 @@ internal sealed class FileOpenPicker : FileDialog, System.IDisposable {
     /// Returns true only when the user confirms and, if types were given, every selection has an
     /// allowed extension. A null type list clears the filter and skips the check.
     /// </summary>
-    public bool ShowDialog2(List<TypeKey> pAocFileInfos, bool pIsOnlyFilter, bool pIsMultiSelect, string pTitle, int pDefaultIndex = -1) {
+    public bool Show(List<TypeKey> pAocFileInfos, bool pIsOnlyFilter, bool pIsMultiSelect, string pTitle, int pDefaultIndex = -1) {
         if (pAocFileInfos is not null) {
             BuildFilter(pAocFileInfos, pIsOnlyFilter);
         }
@@ -163,7 +163,7 @@ internal sealed class FileOpenPicker : FileDialog, System.IDisposable {
             return string.Empty;
         }
 
-        string _extension = Path.GetExtension(SelectedFileName()).Replace(".", string.Empty).ToLower();
+        string _extension = Path.GetExtension(GetFileName()).Replace(".", string.Empty).ToLower();
         return _extension;
     }
 }

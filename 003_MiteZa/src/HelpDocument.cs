@@ -159,13 +159,13 @@ internal sealed class HelpDocument : DocumentBase
 		machinesItem.SubItems().Add(new MenuItem(StringPool.GetString(313647152), CommandCategory.MachineWorkflow, 2, commandAttributes));
 		// Only the first top-level section starts selected, so the page opens on it; the later
 		// replace of the Layout placeholder names the same category.
-		menuItems[0].SetSelected(true);
+		menuItems[0].SetIsExpanded(true);
 		// Navigation and content are written in the same loop, so both keep the same section
 		// order.
 		foreach (MenuItem item in menuItems)
 		{
-			item.WriteNavigation(navigationBuilder);
-			item.WriteContent(contentBuilder);
+			item.AppendTree(navigationBuilder);
+			item.AppendSummary(contentBuilder);
 		}
 		string text = htmlTemplate.Replace(StringPool.GetString(313647139), navigationBuilder.ToString());
 		text = text.Replace(StringPool.GetString(313647120), contentBuilder.ToString());

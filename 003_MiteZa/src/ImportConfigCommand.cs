@@ -29,13 +29,13 @@ internal sealed class ImportConfigCommand : DocumentBase
     TypeKey select = new TypeKey(StringPool.GetString(313759533), StringPool.GetString(313597448));
     using (FileDialog dialog = AppBootstrap.ResourceProvider.__n729279bf9e18059b8071180e())
     {
-      if (dialog.__n052786cc4e11f40ad12774f3(new System.Collections.Generic.List<TypeKey>
+      if (dialog.Show(new System.Collections.Generic.List<TypeKey>
       {
         select
       }, false, false, ResourceStrings.ResourceText319(), -1))
       {
         OutputPathSettings settings = new OutputPathSettings();
-        settings.Path = dialog.__n1e274ca642c2cd069095ad8c();
+        settings.Path = dialog.GetFileName();
         ImportConfiguration(settings);
       }
     }

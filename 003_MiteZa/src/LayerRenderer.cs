@@ -185,18 +185,18 @@ internal sealed class LayerRenderer : SetupPage
 			DrawPrintability.SetValue(PrintSession.GetAppSettings().DrawPrintibility ? 1 : 0);
 			Vector32 printability = SkiaHelpers.ToHsv(PrintSession.GetAppSettings().PrintabilityColor);
 			PrintabilityColor.ApplyPosition(ref printability);
-			vector = filter.Value.BottomColor;
+			vector = filter.Value.Min;
 			PrintabilityTint.ApplyPosition(ref vector);
-			vector = filter.Value.TopColor;
+			vector = filter.Value.Max;
 			PrintabilityHighlight.ApplyPosition(ref vector);
-			PrintabilityPhase1.SetItemWeight(filter.Value.InsideBottomAngle);
-			PrintabilityPhase2.SetItemWeight(filter.Value.OutsideBottomAngle);
-			PrintabilityPhase3.SetItemWeight(filter.Value.InsideTopAngle);
-			PrintabilityPhase4.SetItemWeight(filter.Value.OutsideTopAngle);
-			PrintabilityPhase5.SetItemWeight(filter.Value.FixAngleBottom);
-			PrintabilityPhase6.SetItemWeight(filter.Value.FixAngleTop);
-			PrintabilityPhase7.SetItemWeight(filter.Value.FixDistance);
-			vector = filter.Value.BorderLineColor;
+			PrintabilityPhase1.SetItemWeight(filter.Value.Columns);
+			PrintabilityPhase2.SetItemWeight(filter.Value.Rows);
+			PrintabilityPhase3.SetItemWeight(filter.Value.LayerCount);
+			PrintabilityPhase4.SetItemWeight(filter.Value.TilesPerRow);
+			PrintabilityPhase5.SetItemWeight(filter.Value.TilesPerColumn);
+			PrintabilityPhase6.SetItemWeight(filter.Value.AtlasWidth);
+			PrintabilityPhase7.SetItemWeight(filter.Value.AtlasHeight);
+			vector = filter.Value.CellSize;
 			PrintabilityEdge.ApplyPosition(ref vector);
 		}
 		// Only the minimum corner of the bounds is uploaded.

@@ -278,16 +278,16 @@ internal sealed class MachinePageViewModel : ComponentBase {
             items = null;
         }
 
-        if (fileDialog.ShowOpenDialog(items, true, false, ResourceStrings.ResourceString313706548(), -1))
+        if (fileDialog.Show(items, true, false, ResourceStrings.ResourceString313706548(), -1))
         {
-            localFileTextBox.SetText(fileDialog.GetSelectedFile());
+            localFileTextBox.SetText(fileDialog.GetFileName());
             if (connector != null)
             {
                 // The remote name defaults to the chosen file's name without its folder, and only
                 // on hosts that allow a remote name.
                 if (connector.GetHost().CanSetRemoteFileName())
                 {
-                    remoteFileNameTextBox.SetText(System.IO.Path.GetFileName(fileDialog.GetSelectedFile()));
+                    remoteFileNameTextBox.SetText(System.IO.Path.GetFileName(fileDialog.GetFileName()));
                 }
             }
         }

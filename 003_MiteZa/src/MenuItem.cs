@@ -56,6 +56,8 @@ internal sealed class MenuItem {
 	public void SetEntries(List<ImageEntry2> value) {
 		entries = value;
 	}
+	public List<ImageEntry2> Entries() => GetEntries();
+	public List<MenuItem> SubItems() => GetChildren();
 	public bool GetIsExpanded() {
 		return isExpanded;
 	}

@@ -368,9 +368,9 @@ internal sealed class ImageEditorPage : ProgressDialogBase
     {
         using (FileDialog dialog = AppBootstrap.ResourceProvider.__n729279bf9e18059b8071180e())
         {
-            if (dialog.__n052786cc4e11f40ad12774f3(AppBootstrap.GetHelpMenuItems(), true, false, ResourceStrings.ResourceString313706548(), -1))
+            if (dialog.Show(AppBootstrap.GetHelpMenuItems(), true, false, ResourceStrings.ResourceString313706548(), -1))
             {
-                this.LoadImageFromFile(dialog.__n1e274ca642c2cd069095ad8c());
+                this.LoadImageFromFile(dialog.GetFileName());
             }
         }
     }
