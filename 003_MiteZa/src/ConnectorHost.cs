@@ -305,4 +305,52 @@ internal sealed class ConnectorHost
     {
         this.flag27 = value;
     }
+
+    /// <summary>
+    /// The capability each flag stands for, under the names the machine pages ask for it.
+    /// </summary>
+    public bool SupportsDeviceSearch() => this.flag1;
+    public bool CanDiscoverDevices() => this.flag1;
+    public bool SupportsConnect() => this.flag2;
+    public bool CanConnect() => this.flag2;
+    public bool SupportsProfiles() => this.flag3;
+    public bool CanListProfiles() => this.flag3;
+    public bool SupportsUpload() => this.flag4;
+    public bool CanUpload() => this.flag4;
+    public bool CanBrowseFiles() => this.flag5;
+    public bool SupportsRemoteFileName() => this.flag6;
+    public bool CanSetRemoteFileName() => this.flag6;
+    public bool SupportsPrintControl() => this.flag7;
+    public bool CanControl() => this.flag7;
+    public bool SupportsPrinting() => this.flag8;
+    public bool CanPrint() => this.flag8;
+    public bool SupportsStop() => this.flag9;
+    public bool CanStop() => this.flag9;
+    public bool SupportsExposure() => this.flag10;
+    public bool SupportsExposeOn() => this.flag11;
+    public bool SupportsExposeOff() => this.flag12;
+    public bool SupportsExposeTest() => this.flag13;
+    public bool SupportsFileManagement() => this.flag14;
+    public bool CanListFiles() => this.flag14;
+    public bool SupportsFileList() => this.flag15;
+    public bool CanShowFileList() => this.flag15;
+    public bool SupportsFirmwareUpdate() => this.flag16;
+    public bool CanUpdateFirmware() => this.flag16;
+    public bool SupportsReadFile() => this.flag17;
+    public bool CanReadFiles() => this.flag17;
+    public bool SupportsDeleteFile() => this.flag18;
+    public bool CanDeleteFiles() => this.flag18;
+    public bool SupportsPowerOff() => this.flag19;
+    public bool CanPowerOff() => this.flag19;
+    public bool SupportsMaintenance() => this.flag20;
+    public bool SupportsRestart() => this.flag21;
+    public bool CanMove() => this.flag22;
+    public bool AllowsUploadWhilePrinting() => this.flag23;
+    public bool UploadWhilePrinting() => this.flag23;
+    public bool AutoConnectOnStart() => this.flag24;
+    public bool AutoSearchOnStart() => this.flag25;
+    public bool SupportsPrintFromFile() => this.flag26;
+    public bool RequiresFileSelection() => this.flag26;
+    public bool SupportsProfileSelection() => this.flag27;
+    public bool UsesPrintProfile() => this.flag27;
 }
