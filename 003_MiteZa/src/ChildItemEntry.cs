@@ -40,7 +40,7 @@ internal sealed class ChildItemEntry(
     {
         GetChildren().Remove(GetOwner());
         // The removed owner's render data is queued to the GL helper after it leaves the list.
-        GlHelper.Enqueue(GetOwner().RenderData);
+        GlHelper.Enqueue(GetOwner().Material);
     }
 
     public void Complete()

@@ -348,7 +348,7 @@ internal sealed class SliceCurveJoinCommand : DocumentBase
 		// curve came from.
 		foreach (ChildItem item in selectionTool.SelectedItems)
 		{
-			ElementSelector selector = new ElementSelector(item.Owner, item.Layer, item.Curve);
+			ElementSelector selector = new ElementSelector(item.Owner, item.Level, item.Points);
 			node.Add(selector);
 		}
 		// With nothing selected, nothing is executed, so an empty selection leaves the document

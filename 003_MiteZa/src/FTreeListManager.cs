@@ -687,9 +687,9 @@ internal enum CommandCategory : int {
 }
 
 internal sealed class ChildItem {
-    public MiteZa.objects.StlModel Model;
-    public float Scale;
-    public Vector2[] Parts;
+    public MiteZa.objects.StlModel Owner;
+    public float Level;
+    public Vector2[] Points;
     public WireframeRenderer Material;
 }
 

@@ -258,15 +258,15 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
         // selection or body color, and once in gray at the displayed transform.
         if (PrintSession.History.kcf && pendingTransform != Matrix42.rnt && !PrintSession.IsSliceTracking)
         {
-            ServiceLocator.GetCameraManager().aizo(GetCombinedTransform(),
+            ServiceLocator.GetCameraManager().ApplyOutsideTableStyle(GetCombinedTransform(),
                 IsSelected() ? SkiaHelpers.ToHsla(PrintSession.GetAppSettings().SelectionColor) : SkiaHelpers.ToHsla(GetColor()), false);
             lineMesh?.Draw();
-            ServiceLocator.GetCameraManager().aizo(GetDisplayedTransform(false), SkiaHelpers.ToHsla(SKColors.Gray), false);
+            ServiceLocator.GetCameraManager().ApplyOutsideTableStyle(GetDisplayedTransform(false), SkiaHelpers.ToHsla(SKColors.Gray), false);
             lineMesh?.Draw();
         }
         else
         {
-            ServiceLocator.GetCameraManager().aizo(GetDisplayedTransform(false), IsSelected() ? SkiaHelpers.ToHsla(PrintSession.GetAppSettings().SelectionColor) :
+            ServiceLocator.GetCameraManager().ApplyOutsideTableStyle(GetDisplayedTransform(false), IsSelected() ? SkiaHelpers.ToHsla(PrintSession.GetAppSettings().SelectionColor) :
                 SkiaHelpers.ToHsla(GetColor()), true);
             lineMesh?.Draw();
         }

@@ -91,7 +91,7 @@ internal sealed class ItemGridControl : LayoutElement
 		{
 			item.Container = base.Container;
 			item.host = this;
-			foreach (ImageTile subItem in item.qrv())
+			foreach (ImageTile subItem in item.GetComboItems())
 			{
 				subItem.host = this;
 				subItem.Container = base.Container;
@@ -120,9 +120,9 @@ internal sealed class ItemGridControl : LayoutElement
 	{
 		foreach (ImageTile item in items)
 		{
-			if (item.qrx())
+			if (item.comboBoxIsOpen())
 			{
-				item.qsh();
+				item.setComboBoxClosed();
 			}
 		}
 	}
@@ -213,47 +213,47 @@ internal sealed class ItemGridControl : LayoutElement
 			}
 			float left = X + ScaledMargin() + ScaledPadding() + i * (ResolveFlagSize(colWhenOdd: false) + 2f * ScaledPadding());
 			float top = Y + ScaledPadding();
-			items[i].qsb(left, top, ResolveFlagSize(colWhenOdd: false), ResolveFlagSize(colWhenOdd: false), Depth + 0.9f, Foreground);
+			items[i].UpdateCanvasSize(left, top, ResolveFlagSize(colWhenOdd: false), ResolveFlagSize(colWhenOdd: false), Depth + 0.9f, Foreground);
 			items[i].Refresh();
-			if (!items[i].qrx())
+			if (!items[i].comboBoxIsOpen())
 			{
 				continue;
 			}
 			float subLeft = left - ScaledPadding();
 			float subTop = top + ResolveFlagSize(colWhenOdd: false) + ScaledPadding();
-			for (int j = 0; j < items[i].qrv().Count; j++)
+			for (int j = 0; j < items[i].GetComboItems().Count; j++)
 			{
 				// hoverRow is one above the sub-item index because row 0 is the main row.
-				if (j == hoverRow - 1 || items[i].qrv()[j].isSelected)
+				if (j == hoverRow - 1 || items[i].GetComboItems()[j].isSelected)
 				{
 					DrawFrame(left - ScaledPadding(), subTop + j * (ResolveFlagSize(colWhenOdd: false) + 2f * ScaledPadding()), ResolveFlagSize(colWhenOdd: false) + 2f * ScaledPadding(), 2f * ScaledPadding() + ResolveFlagSize(colWhenOdd: false), Depth + 0.9f, img, null, Border: false);
 				}
-				items[i].qrv()[j].qsb(left, subTop + j * (ResolveFlagSize(colWhenOdd: false) + 2f * ScaledPadding()) + ScaledPadding(), ResolveFlagSize(colWhenOdd: false), ResolveFlagSize(colWhenOdd: false), Depth + 0.9f, Foreground);
-				items[i].qrv()[j].Refresh();
+				items[i].GetComboItems()[j].UpdateCanvasSize(left, subTop + j * (ResolveFlagSize(colWhenOdd: false) + 2f * ScaledPadding()) + ScaledPadding(), ResolveFlagSize(colWhenOdd: false), ResolveFlagSize(colWhenOdd: false), Depth + 0.9f, Foreground);
+				items[i].GetComboItems()[j].Refresh();
 				if (j == hoverRow - 1)
 				{
-					items[i].qrv()[j].qrs();
+					items[i].GetComboItems()[j].GetIconHovered();
 					float x = subLeft + ScaledPadding() * 2f + ResolveFlagSize(colWhenOdd: false);
 					float y = subTop + j * (ResolveFlagSize(colWhenOdd: false) + 2f * ScaledPadding()) + (ScaledPadding() * 2f + ResolveFlagSize(colWhenOdd: false)) / 2f;
-					items[i].qrv()[j].qsc(x, y);
+					items[i].GetComboItems()[j].RenderAsCombo(x, y);
 				}
 			}
 		}
 		// The label goes above the bar for top anchors and below it for others, so it stays clear
 		// of the screen edge the bar sits against.
-		if (hoverColumn > -1 && !items[hoverColumn].qrx())
+		if (hoverColumn > -1 && !items[hoverColumn].comboBoxIsOpen())
 		{
 			if (GetAnchor() == Anchor.TopMid || GetAnchor() == Anchor.TopLeft || GetAnchor() == Anchor.TopRight)
 			{
 				float y = Y - ScaledPadding() * 2f;
 				float x = X + ScaledMargin() + (0.5f + hoverColumn) * (ScaledPadding() * 2f + ResolveFlagSize(colWhenOdd: false));
-				items[hoverColumn].qse(x, y);
+				items[hoverColumn].RenderAsComboUp(x, y);
 			}
 			else
 			{
 				float y = Y + Height + ScaledPadding() * 2f;
 				float x = X + ScaledMargin() + (0.5f + hoverColumn) * (ScaledPadding() * 2f + ResolveFlagSize(colWhenOdd: false));
-				items[hoverColumn].qsd(x, y);
+				items[hoverColumn].RenderAsComboDown(x, y);
 			}
 		}
 	}
@@ -279,7 +279,7 @@ internal sealed class ItemGridControl : LayoutElement
 		}
 		for (int i = 0; i < items.Count; i++)
 		{
-			if (!items[i].qrx())
+			if (!items[i].comboBoxIsOpen())
 			{
 				continue;
 			}
@@ -288,7 +288,7 @@ internal sealed class ItemGridControl : LayoutElement
 			float subLeft = left - ScaledPadding();
 			float subTop = top + ResolveFlagSize(colWhenOdd: false) + ScaledPadding();
 			bool insideX = x >= subLeft && x <= subLeft + ScaledPadding() * 2f + ResolveFlagSize(colWhenOdd: false);
-			bool insideY = y > subTop && y <= subTop + items[i].qrv().Count * (ScaledPadding() * 2f + ResolveFlagSize(colWhenOdd: false));
+			bool insideY = y > subTop && y <= subTop + items[i].GetComboItems().Count * (ScaledPadding() * 2f + ResolveFlagSize(colWhenOdd: false));
 			if (insideX && insideY)
 			{
 				return true;
@@ -366,13 +366,13 @@ internal sealed class ItemGridControl : LayoutElement
 					ImageTile tile = items[column];
 					// Rows past the sub-item count are taken in by the grid without firing
 					// anything.
-					if (tile.qrv() == null || row > tile.qrv().Count)
+					if (tile.GetComboItems() == null || row > tile.GetComboItems().Count)
 					{
 						return true;
 					}
-					if (row - 1 < tile.qrv().Count)
+					if (row - 1 < tile.GetComboItems().Count)
 					{
-						tile.qrv()[row - 1].Clicked?.Invoke(this, EventArgs.Empty);
+						tile.GetComboItems()[row - 1].Clicked?.Invoke(this, EventArgs.Empty);
 						CollapseExpanded();
 					}
 				}
@@ -400,10 +400,10 @@ internal sealed class ItemGridControl : LayoutElement
 	{
 		foreach (ImageTile item in items)
 		{
-			item.qrz();
-			foreach (ImageTile subItem in item.qrv())
+			item.Create();
+			foreach (ImageTile subItem in item.GetComboItems())
 			{
-				subItem.qrz();
+				subItem.Create();
 			}
 		}
 		Relayout();

@@ -43,7 +43,7 @@ internal sealed class ItemRemovalAction : Timestamp, IProgressReporter
     public void Begin()
     {
         Items().Remove(Target());
-        GlHelper.Enqueue(Target().GlResource);
+        GlHelper.Enqueue(Target().Material);
     }
 
     public void Advance()

@@ -157,15 +157,15 @@ internal sealed class LineGeometry : FoldableMesh, IPersistable
         // transform in the normal or selection colour, then at the displayed transform in gray.
         if (PrintSession.History.IsActive && pendingTransform != Matrix42.Identity && !PrintSession.IsSliceTracking)
         {
-            ServiceLocator.GetCameraManager().PrepareDraw(GetCombinedTransform(), IsSelected() ? SkiaHelpers.ToHsla(PrintSession.GetAppSettings().SelectionColor) : SkiaHelpers.ToHsla(GetColor()), false);
+            ServiceLocator.GetCameraManager().ApplyOutsideTableStyle(GetCombinedTransform(), IsSelected() ? SkiaHelpers.ToHsla(PrintSession.GetAppSettings().SelectionColor) : SkiaHelpers.ToHsla(GetColor()), false);
             lineMesh.Draw();
 
-            ServiceLocator.GetCameraManager().PrepareDraw(GetDisplayedTransform(false), SkiaHelpers.ToHsla(SKColors.Gray), false);
+            ServiceLocator.GetCameraManager().ApplyOutsideTableStyle(GetDisplayedTransform(false), SkiaHelpers.ToHsla(SKColors.Gray), false);
             lineMesh.Draw();
         }
         else
         {
-            ServiceLocator.GetCameraManager().PrepareDraw(GetDisplayedTransform(false), IsSelected() ? SkiaHelpers.ToHsla(PrintSession.GetAppSettings().SelectionColor) : SkiaHelpers.ToHsla(GetColor()), true);
+            ServiceLocator.GetCameraManager().ApplyOutsideTableStyle(GetDisplayedTransform(false), IsSelected() ? SkiaHelpers.ToHsla(PrintSession.GetAppSettings().SelectionColor) : SkiaHelpers.ToHsla(GetColor()), true);
             lineMesh.Draw();
         }
 

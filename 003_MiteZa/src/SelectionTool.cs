@@ -40,22 +40,22 @@ internal sealed class SelectionTool : ActionCommandBase
             return;
         // Outlines are matched by reference, so clicking the same layer again removes it instead
         // of adding a duplicate.
-        if (SelectedItems.Where(item => item.tvf == linemesh).Count() > 0)
+        if (SelectedItems.Where(item => item.Points == linemesh).Count() > 0)
         {
-            ChildItem tmp = SelectedItems.First(u => u.tvf == linemesh);
+            ChildItem tmp = SelectedItems.First(u => u.Points == linemesh);
             PrintSession.ActiveDocument.agvm(new ItemRemovalAction(tmp, SelectedItems), false);
             return;
         }
         var fanimcom = new ChildItem()
         {
-            tve = height,
-            tvf = linemesh,
-            tvd = a.afsp,
-            tvg = new WireframeRenderer("Information")
+            Level = height,
+            Points = linemesh,
+            Owner = a.afsp,
+            Material = new WireframeRenderer("Information")
         };
         // Builds the wire mesh in the layer's displayed transform, coloured with the selection
         // colour.
-        fanimcom.tvg.BuildEdgeMesh(fanimcom, layer.GetDisplayedTransform(false), SkiaHelpers.ToHsv(PrintSession.GetAppSettings().SelectionColor));
+        fanimcom.Material.BuildEdgeMesh(fanimcom, layer.GetDisplayedTransform(false), SkiaHelpers.ToHsv(PrintSession.GetAppSettings().SelectionColor));
         // Adding and removing both go through the active document as actions, never by editing the
         // list directly.
         PrintSession.ActiveDocument.agvm(new ChildItemEntry(fanimcom, SelectedItems), false);
@@ -88,7 +88,7 @@ internal sealed class SelectionTool : ActionCommandBase
         WireframeRenderer tmp;
         foreach (ChildItem i in SelectedItems)
         {
-            tmp = i.tvg;
+            tmp = i.Material;
             // When that flag is set the outlines are reset instead of drawn.
             if (PrintSession.ajon)
             {
@@ -110,6 +110,6 @@ internal sealed class SelectionTool : ActionCommandBase
         base.OnUnloaded();
         // The renderers are queued for the GL helper when the tool unloads.
         foreach (var e in SelectedItems)
-            GlHelper.Enqueue(e.tvg);
+            GlHelper.Enqueue(e.Material);
     }
 }

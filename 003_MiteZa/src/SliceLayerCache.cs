@@ -168,9 +168,9 @@ public sealed class SliceLayerCache : IDisposable
     {
       if (!this.cupMesh.HasLayout())
         this.cupMesh.SetContours(this.cupContours);
-      ServiceLocator.GetCameraManager().BeginOverlay(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().CupColor), false);
+      ServiceLocator.GetCameraManager().ApplyOutsideTableStyle(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().CupColor), false);
       this.cupMesh.Draw();
-      ServiceLocator.GetCameraManager().EndOverlay();
+      ServiceLocator.ClearCache();
     }
     if (this.islandContours != null && (PrintSession.GetAppSettings().ShowIslands || this.IsPreview))
     {
@@ -186,26 +186,26 @@ public sealed class SliceLayerCache : IDisposable
       {
         if (!this.islandMesh.HasLayout())
           this.islandMesh.SetContours(this.islandContours);
-        ServiceLocator.GetCameraManager().BeginOverlay(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().IslandColor), false);
+        ServiceLocator.GetCameraManager().ApplyOutsideTableStyle(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().IslandColor), false);
         this.islandMesh.Draw();
-        ServiceLocator.GetCameraManager().EndOverlay();
+        ServiceLocator.ClearCache();
       }
     }
     if (this.intersectingSupportContours != null && (PrintSession.GetAppSettings().CalculateExactPartSupportCollision || this.IsPreview))
     {
       if (!this.intersectingSupportMesh.HasLayout())
         this.intersectingSupportMesh.SetContours(this.intersectingSupportContours);
-      ServiceLocator.GetCameraManager().BeginOverlay(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().IntersectingSupportColor), false);
+      ServiceLocator.GetCameraManager().ApplyOutsideTableStyle(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().IntersectingSupportColor), false);
       this.intersectingSupportMesh.Draw();
-      ServiceLocator.GetCameraManager().EndOverlay();
+      ServiceLocator.ClearCache();
     }
     if (this.largeCrossSectionContours != null && (PrintSession.GetAppSettings().ShowLargeCrossSections || this.IsPreview))
     {
       if (!this.largeCrossSectionMesh.HasLayout())
         this.largeCrossSectionMesh.SetContours(this.largeCrossSectionContours);
-      ServiceLocator.GetCameraManager().BeginOverlay(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().LargeCrossSectionColor), false);
+      ServiceLocator.GetCameraManager().ApplyOutsideTableStyle(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().LargeCrossSectionColor), false);
       this.largeCrossSectionMesh.Draw();
-      ServiceLocator.GetCameraManager().EndOverlay();
+      ServiceLocator.ClearCache();
     }
     if (this.shallowPartQuads != null && PrintSession.GetAppSettings().CalculateShallowParts)
     {
