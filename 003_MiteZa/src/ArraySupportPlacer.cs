@@ -46,7 +46,7 @@ internal sealed class ArraySupportPlacer : ComponentBase
         supportTypeSelector.SelectionChanged += new EventHandler(OnSupportTypeChanged);
         directionSelector.SelectionChanged += new EventHandler(OnDirectionChanged);
 
-        braceStrategySelector.SelectionChanged += new EventHandler(OnBraceStrategyChanged);
+        braceStrategySelector.AddSelectionListener(new EventHandler(OnBraceStrategyChanged));
     }
 
     private ArrayPlaceSupportDirection GetDirection()

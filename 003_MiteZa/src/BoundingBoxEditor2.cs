@@ -59,7 +59,7 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
         positionX.SubscribeValueChanged(OnPositionChanged);
         positionY.SubscribeValueChanged(OnPositionChanged);
         positionZ.SubscribeValueChanged(OnPositionChanged);
-        sideLocationSelector.SubscribeSelectionChanged(OnSideLocationChanged);
+        sideLocationSelector.AddSelectionListener(OnSideLocationChanged);
     }
 
     protected override void OnSecondaryChanged(object sender, EventArgs e)

@@ -57,7 +57,11 @@ internal static class ControlExtensions
 
     public static int GetValue(this IValueControl control) => control.Value;
 
-    public static bool ShowDialog(this FileDialog dialog, List<TypeKey> fileTypes, bool onlyFilter, bool multiSelect, string title, int defaultIndex = -1) => dialog.Show(fileTypes, onlyFilter, multiSelect, title, defaultIndex);
-
     public static string GetSelectedPath(this FileDialog dialog) => dialog.GetFileName();
+
+    public static T GetSelectedValue<T>(this EnumSelector<T> selector) where T : Enum => selector.GetValue();
+
+    public static T GetSelected<T>(this EnumSelector<T> selector) where T : Enum => selector.GetValue();
+
+    public static T GetSelectedEnum<T>(this EnumSelector<T> selector) where T : Enum => selector.GetValue();
 }

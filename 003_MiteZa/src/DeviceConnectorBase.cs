@@ -251,6 +251,8 @@ internal abstract class DeviceConnectorBase
         return busy;
     }
 
+    public bool IsPrinting() => IsBusy();
+
     public bool IsEnabled()
     {
         return enabled;

@@ -232,7 +232,7 @@ internal sealed partial class DimensionOverlayView : ComponentBase
             }
             ApplyEdits(list);
         }));
-        shapeSelector.AddSelectedChanged(new EventHandler(OnShapeChanged));
+        shapeSelector.AddSelectionListener(new EventHandler(OnShapeChanged));
         curveXInput.AddValueChanged(new EventHandler((object sender, EventArgs e) =>
         {
             if (isLoading)

@@ -44,7 +44,7 @@ internal sealed class ExportPanel : ControlPanelBase
   private void OnBrowseClick(object sender, EventArgs e)
   {
     // Only a confirmed dialog changes the path and name boxes.
-    if (!this.fileDialog.ShowDialog(null, false, false, ResourceStrings.ResourceString313706548(), -1))
+    if (!this.fileDialog.Show(null, false, false, ResourceStrings.ResourceString313706548(), -1))
       return;
     this.outputPathBox.SetText(this.fileDialog.GetSelectedPath());
     this.outputNameBox.SetText(Path.GetFileName(this.fileDialog.GetSelectedPath()));

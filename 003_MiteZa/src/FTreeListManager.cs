@@ -520,18 +520,17 @@ public interface TextBox2 : IVisualItem, INamedObject {
 
 /// <summary>
 /// The Enum constraint also admits System.Enum itself, which is not a concrete enum type.
-/// SetValueType takes a plain Type, which gets no compile-time check at all.
+/// LoadEnumItems takes a plain Type, which gets no compile-time check at all.
 /// </summary>
 internal interface EnumSelector<T0> : IVisualItem, INamedObject where T0 : Enum {
     T0 GetValue();
     void SetValue(T0 value);
-    void SetValueType(Type type);
-    void AddChanged(EventHandler handler);
-    void RemoveChanged(EventHandler handler);
-    void SetMinimum(int value);
-    void SetMaximum(int value);
-    string GetLabel();
-    void SetLabel(string label);
+    void LoadEnumItems(Type type);
+    void AddSelectionListener(EventHandler handler);
+    void RemoveSelectionListener(EventHandler handler);
+    void MarkDisabledIndex(int index);
+    void UnmarkDisabledIndex(int index);
+    string UnitSuffix { get; set; }
 }
 
 internal sealed class TimingEntry {

@@ -87,7 +87,7 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 	protected override void OnInitialized()
 	{
 		base.OnInitialized();
-		selectionTypeSelector.AddValueChanged(OnSelectionTypeChanged);
+		selectionTypeSelector.AddSelectionListener(OnSelectionTypeChanged);
 		faceList.AddEditClicked(delegate
 		{
 			PaintToolController paintTool = new PaintToolController(DeviceRole.FStls, OnFaceToolCanceled, delegate
@@ -143,12 +143,12 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 		polygonList.AddClosed(OnPolygonListClosed);
 		shapeOffsetInput.AddValueChanged(OnShapeOffsetChanged);
 		modelOffsetInput.AddValueChanged(OnModelOffsetChanged);
-		shapeSelector.AddValueChanged(delegate
+		shapeSelector.AddSelectionListener(delegate
 		{
 			RebuildSupports();
 		});
 		subtractBackSideCheck.AddSelectionChanged(OnSubtractBackSideChanged);
-		infillTypeSelector.AddValueChanged(OnInfillTypeChanged);
+		infillTypeSelector.AddSelectionListener(OnInfillTypeChanged);
 		outerWallInput.AddValueChanged(delegate
 		{
 			RebuildSupports();

@@ -1159,12 +1159,12 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 
 	private void InitInkjet()
 	{
-		inkjetTypeSelector.AddFinished(OnInkjetTypeChanged);
+		inkjetTypeSelector.AddSelectionListener(OnInkjetTypeChanged);
 		supportSizeInput.AddValueChanged(OnSupportSizeChanged);
 		supportWidthInput.AddValueChanged(OnSupportWidthChanged);
 		supportHeightInput.AddValueChanged(OnSupportHeightChanged);
 		inkjetSupportCheck.AddSelectionChanged(OnInkjetSupportChanged);
-		supportShapeSelector.AddFinished(delegate
+		supportShapeSelector.AddSelectionListener(delegate
 		{
 			OnTextChanged();
 		});

@@ -20,7 +20,7 @@ internal sealed class BoundingBoxEditor : ComponentBase
     }
     protected override void OnInitialized()
     {
-        sideLocationSelector.AddValueChangedHandler(new EventHandler(OnSideLocationChanged));
+        sideLocationSelector.AddSelectionListener(new EventHandler(OnSideLocationChanged));
         pixelMultipleEditor.AddChanged(new EventHandler(OnPixelMultipleChanged));
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
     }

@@ -41,7 +41,7 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
     {
         areaMarginInput.AddValueChanged(OnAreaMarginChanged);
         useCustomAnglesCheck.AddSelectionChanged(OnCustomAnglesToggled);
-        algorithmSelector.AddFinished((a, d) => UpdateControls());
+        algorithmSelector.AddSelectionListener((a, d) => UpdateControls());
         areaList.AddProgressChanged((a, d) =>
         {
             if (a == null) return;

@@ -362,7 +362,7 @@ internal sealed class PrinterConnectPage : ControlPanelBase
     private async void OnRestartClick(object sender, EventArgs e)
     {
         SetControlsEnabled(false);
-        ValueHolder<bool> result = await connector.RestartAsync();
+        ValueHolder<bool> result = await connector.ResetAsync();
         SetControlsEnabled(true);
         result.LogTextIfPresent();
     }

@@ -212,7 +212,7 @@ internal sealed class SupportController : ComponentBase
         applyButton.SetIsVisible(total > 0);
         doneButton.SetIsVisible(total > 0);
         densityInput.SetValue(density);
-        samplingSelector.SetSelectedValue(sampling);
+        samplingSelector.SetValue(sampling);
         sampleBorderToggle.SetIsSelected(sampleBorder);
         offsetInput.SetValue(offset);
         creaseDensityInput.SetValue(creaseDensity);

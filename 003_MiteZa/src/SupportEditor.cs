@@ -266,7 +266,7 @@ internal sealed class SupportEditor : ComponentBase
         columnScaleInput.AddClicked(OnColumnScaleClicked);
         columnWidthInput.AddClicked(OnColumnWidthClicked);
         topCenterSizeInput.AddClicked(OnTopCenterSizeClicked);
-        columnStartSelector.AddSelectedValueChanged(OnColumnStartChanged);
+        columnStartSelector.AddSelectionListener(OnColumnStartChanged);
         tipBelowInput.AddValueCommitted(OnTipBelowCommitted);
         tipAboveInput.AddValueCommitted(OnTipAboveCommitted);
         tipSizeInput.AddValueCommitted(delegate (object sender, EventArgs e)
@@ -287,7 +287,7 @@ internal sealed class SupportEditor : ComponentBase
         slotWidthInput.AddValueCommitted(OnSlotWidthCommitted);
         hollowBottomCheck.AddSelectionChanged(OnHollowBottomChanged);
         autoBranchCheck.AddSelectionChanged(OnAutoBranchChanged);
-        columnShapeSelector.AddSelectedValueChanged(OnColumnShapeChanged);
+        columnShapeSelector.AddSelectionListener(OnColumnShapeChanged);
         previewCheck.AddSelectionChanged(OnPreviewChanged);
         tipsPreviewImage.AddSizeChanged(OnTipsPreviewResized);
         tipsPickButton.AddNameChanged(delegate (object sender, EventArgs e)

@@ -129,7 +129,7 @@ internal sealed class SupportSettingsPanel : ControlPanelBase
   private void OnAllOptimizationChanged(object sender, EventArgs e)
   {
     foreach (EnumSelector<AutoOrientateOptimization> selector in this.optimizationSelectors)
-      selector.SetSelectedValue(this.allOptimizationSelector.GetSelectedValue());
+      selector.SetValue(this.allOptimizationSelector.GetSelectedValue());
   }
 
   private void OnAllVersionChanged(object sender, EventArgs e)

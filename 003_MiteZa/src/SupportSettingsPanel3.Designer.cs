@@ -140,7 +140,7 @@ internal sealed class SupportSettingsPanel3 : IDisposable
             structureTypeChanged?.Invoke(sender, e);
             UpdateEnabledStates();
         });
-        objectControlFootType.AddValueChanged((sender, e) => footTypeChanged?.Invoke(sender, e));
+        objectControlFootType.AddSelectionListener((sender, e) => footTypeChanged?.Invoke(sender, e));
         btnCriticalAngle.AddValueChanged((sender, e) => angleChanged?.Invoke(sender, e));
         btnNonCriticalAngle.AddValueChanged((sender, e) => angleChanged?.Invoke(sender, e));
         List<Type> allowedTypes = new List<Type> { typeof(SupportPoint2) };

@@ -54,7 +54,7 @@ internal sealed class SelectionTool2 : ComponentBase
         spacingInput.__nf3fe9a5798972a7872503a0e(SpacingChangedEvent);
         heightInput.__nf3fe9a5798972a7872503a0e(delegate(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); });
         depthInput.__nf3fe9a5798972a7872503a0e(delegate(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); });
-        placementSelector.__n0391119c8a6d817ee17b11bd(PlacementChangedEvent);
+        placementSelector.AddSelectionListener(PlacementChangedEvent);
         fontList.AddFinished(FontChangedEvent);
         mirrorCheck.AddSelectionChanged(MirrorChangedEvent);
         useNameCheck.AddSelectionChanged(UseNameChangedEvent);
@@ -151,7 +151,7 @@ internal sealed class SelectionTool2 : ComponentBase
             Normal1 = firstNormal,
             Normal2 = secondNormal,
             Point2Other = secondPoint,
-            Placement = placementSelector.__ncebfdcd29d29a9e2ace27a42(),
+            Placement = placementSelector.GetValue(),
             selectedObjects = { model }
         };
     }

@@ -78,7 +78,7 @@ internal sealed class WorkflowEditor : TreeItemBase
         {
             using (FileDialog dialog = AppBootstrap.ResourceProvider.CreateFileDialog())
             {
-                if (dialog.ShowDialog(UiTheme.WorkflowFile, true, true, ResourceStrings.LocalizedString156(), -1))
+                if (dialog.Show(UiTheme.WorkflowFile, true, true, ResourceStrings.LocalizedString156(), -1))
                 {
                     string[] selectedPaths = dialog.GetFileNames();
                     foreach (var path in selectedPaths)

@@ -160,6 +160,8 @@ public sealed class EnumComboBox<T0>:ComboBox, EnumSelector<T0>,IVisualItem,INam
     {
         SelectedIndexChanged-=handler;
     }
+    public T0 GetValue() => SelectedValue;
+    public void SetValue(T0 value) => SelectedValue = value;
     public new T0 SelectedValue
     {
         get
