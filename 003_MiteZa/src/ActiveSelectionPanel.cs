@@ -17,7 +17,7 @@ internal sealed class ActiveSelectionPanel : ComponentBase
     }
     protected override void CreateControls()
     {
-        selectionButton = AppBootstrap.ViewRegistry.SetItemButton();
+        selectionButton = AppBootstrap.ViewRegistry.CreateTagItem();
         BuildTwoColumnLayout();
         this.source.AddItems(new INamedObject[]
         {

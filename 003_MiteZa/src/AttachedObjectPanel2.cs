@@ -23,10 +23,10 @@ sealed class AttachedObjectPanel2 : ComponentBase
         profileEditEntry.SetIsVisible(PrintSession.CanEditSupportProfile());
         profileEntry.SetIsVisible(true);
         reloadEntry.SetNote(ResourceStrings.ResourceString313702072());
-        layout = AppBootstrap.ViewRegistry.CreateLayout(null);
-        secondaryControl = AppBootstrap.ViewRegistry.CreateButton(OnSecondaryChanged, ResourceStrings.ResourceText312(), IconCache.GetIcon(typeof(PolylineIconDrawer), null), null);
-        primaryControl = AppBootstrap.ViewRegistry.CreateButton(OnPrimaryClick, ResourceStrings.GetText280(), IconCache.GetIcon(typeof(CrossGuidePainter), null), null);
-        caption = AppBootstrap.ViewRegistry.CreateLabel(string.Empty);
+        layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        secondaryControl = AppBootstrap.ViewRegistry.CreateFileEntry(OnSecondaryChanged, ResourceStrings.ResourceText312(), IconCache.GetIcon(typeof(PolylineIconDrawer), null), null);
+        primaryControl = AppBootstrap.ViewRegistry.CreateFileEntry(OnPrimaryClick, ResourceStrings.GetText280(), IconCache.GetIcon(typeof(CrossGuidePainter), null), null);
+        caption = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
         layout.SetColumnWidths([31, 13, 13, 13, 30]);
         layout.AddControls([primaryControl, profileEditEntry, profileEntry, reloadEntry, secondaryControl]);
         source.AddChildren([settingsPanel, layout]);
@@ -58,7 +58,7 @@ sealed class AttachedObjectPanel2 : ComponentBase
         {
             SetIcon(idLogo);
         }
-        AppBootstrap.ViewRegistry.CreateLayout(null);
+        AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
         settingsPanel.ClearItems();
         settingsPanel.AddItem(renderer.ViewHost);
         isLoading = false;

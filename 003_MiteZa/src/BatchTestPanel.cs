@@ -28,37 +28,37 @@ internal sealed partial class BatchTestPanel : ControlPanelBase
 
 	private int processedMachines;
 
-	private Label2 titleLabel = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.ResourceString313727444(), null);
+	private Label2 titleLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.ResourceString313727444(), null);
 
-	private GridLayout headerGrid = AppBootstrap.ViewRegistry.CreateGrid(null);
+	private GridLayout headerGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
-	private TextBox2 sourceFolderBox = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313569955), string.Empty);
+	private TextBox2 sourceFolderBox = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313569955), string.Empty);
 
-	private TextBox2 outputFolderBox = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313569937), string.Empty);
+	private TextBox2 outputFolderBox = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313569937), string.Empty);
 
 	private IFileEntry sourceFolderPicker = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.ResourceString313708086(), null, null);
 
 	private IFileEntry outputFolderPicker = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.ResourceString313708086(), null, null);
 
-	private GridLayout optionsGrid = AppBootstrap.ViewRegistry.CreateGrid(null);
+	private GridLayout optionsGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
-	private GridLayout logGrid = AppBootstrap.ViewRegistry.CreateGrid(null);
+	private GridLayout logGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
-	private IPreviewItem allMachinesCheckBox = AppBootstrap.ViewRegistry.CreateCheckBox(StringPool.GetString(313616671), StringPool.GetString(313570172), false, string.Empty);
+	private IPreviewItem allMachinesCheckBox = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313616671), StringPool.GetString(313570172), false, string.Empty);
 
-	private TextBox2 fileSummaryBox = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313570145), string.Empty);
+	private TextBox2 fileSummaryBox = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313570145), string.Empty);
 
-	private TextBox2 machineListBox = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313570126), string.Empty);
+	private TextBox2 machineListBox = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313570126), string.Empty);
 
-	private TextBox2 logBox = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313570106), string.Empty);
+	private TextBox2 logBox = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313570106), string.Empty);
 
 	private IFileEntry loadMachinesEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, StringPool.GetString(313570094), null, null);
 
-	private ProgressBar progressBar = AppBootstrap.ViewRegistry.CreateProgressBar();
+	private ProgressBar progressBar = AppBootstrap.ViewRegistry.CreateSeparatorItem();
 
-	private ProgressBar overallProgressBar = AppBootstrap.ViewRegistry.CreateProgressBar();
+	private ProgressBar overallProgressBar = AppBootstrap.ViewRegistry.CreateSeparatorItem();
 
-	private IPreviewItem prepareCheckBox = AppBootstrap.ViewRegistry.CreateCheckBox(StringPool.GetString(313709173), StringPool.GetString(313570070), false, string.Empty);
+	private IPreviewItem prepareCheckBox = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313709173), StringPool.GetString(313570070), false, string.Empty);
 
 	public BatchTestPanel(ConfirmDialog dialog, IPanelView view)
 		: base(view, StringPool.GetString(313600304), true, true, false)

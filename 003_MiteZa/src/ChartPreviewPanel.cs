@@ -5,9 +5,9 @@ using System;
 /// </summary>
 internal sealed class ChartPreviewPanel : ControlPanelBase
 {
-    private ImageView imageView = AppBootstrap.ViewRegistry.__nc55adf1a8e3a8ce1cb6133d0(16, 16, null, null, null);
-    private IPreviewItem previewToggle = AppBootstrap.ViewRegistry.__n8271098fc9a1388f2d77ffeb(StringPool.GetString(313634975), ResourceStrings.ResourceString153(), false, string.Empty);
-    private GridLayout layout = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
+    private ImageView imageView = AppBootstrap.ViewRegistry.CreateImageItem(16, 16, null, null, null);
+    private IPreviewItem previewToggle = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313634975), ResourceStrings.ResourceString153(), false, string.Empty);
+    private GridLayout layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
     public ChartPreviewPanel(IPanelView view, string title, string caption, SkiaSharp.SKBitmap icon = null)
         : base(view, title, true, true, false)
     {

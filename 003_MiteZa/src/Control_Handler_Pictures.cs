@@ -324,7 +324,7 @@ internal sealed class BitmapViewer : ControlPanelBase
         int photoHeight = image.Height;
         if (photoHeight > 800)
             photoHeight = 800;
-        onlyImage = AppBootstrap.ViewRegistry.CreateImageView(photoWidth, photoHeight, image, null, null);
+        onlyImage = AppBootstrap.ViewRegistry.CreateImageItem(photoWidth, photoHeight, image, null, null);
         onlyImage.SetAutoScale(true);
         InitializeCharts(true);
         ((Document)ap).AddItems(new INamedObject[] { onlyImage });

@@ -12,21 +12,21 @@ internal sealed partial class CrashReporter : ControlPanelBase
 	private static Exception _CrashException;
 	private CultureInfo reportCulture;
 	private bool NoShutDownInClose = false;
-	public ChartSeries Logger = AppBootstrap.ViewRegistry.CreateChartSeries();
-	public GridLayout ConfirmButton = AppBootstrap.ViewRegistry.CreateGridLayout(null);
-	public StatusLabel TitleLabel = AppBootstrap.ViewRegistry.CreateStatusLabel(StringPool.GetString(313760863));
-	public StatusLabel MessageLabel = AppBootstrap.ViewRegistry.CreateStatusLabel(StringPool.GetString(313760863));
-	public StatusLabel StatusLabel = AppBootstrap.ViewRegistry.CreateStatusLabel(StringPool.GetString(313760863));
-	public Label2 ErrorPanel = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.ResourceString313701918(), null);
-	public GridLayout CancelButton = AppBootstrap.ViewRegistry.CreateGridLayout(null);
-	public TextBox2 RemarksInput = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313610164), string.Empty);
-	public TextBox2 EmailInput = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313610154), string.Empty);
-	public GridLayout CloseButton = AppBootstrap.ViewRegistry.CreateGridLayout(null);
-	public ProgressBar ProgressBar = AppBootstrap.ViewRegistry.CreateProgressBar();
-	public StatusLabel ProgressLabel = AppBootstrap.ViewRegistry.CreateStatusLabel(StringPool.GetString(313760837));
-	public IFileEntry SendButton = AppBootstrap.ViewRegistry.CreateButton(null, ResourceStrings.ResourceString313701208(), null, null);
-	public IFileEntry RetryButton = AppBootstrap.ViewRegistry.CreateButton(null, ResourceStrings.LocalizedString0162(), null, null);
-	public IFileEntry DismissButton = AppBootstrap.ViewRegistry.CreateButton(null, ResourceStrings.ResourceString154(), null, null);
+	public ChartSeries Logger = AppBootstrap.ViewRegistry.CreateLayoutItem();
+	public GridLayout ConfirmButton = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+	public StatusLabel TitleLabel = AppBootstrap.ViewRegistry.CreateFolderItem(StringPool.GetString(313760863));
+	public StatusLabel MessageLabel = AppBootstrap.ViewRegistry.CreateFolderItem(StringPool.GetString(313760863));
+	public StatusLabel StatusLabel = AppBootstrap.ViewRegistry.CreateFolderItem(StringPool.GetString(313760863));
+	public Label2 ErrorPanel = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.ResourceString313701918(), null);
+	public GridLayout CancelButton = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+	public TextBox2 RemarksInput = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313610164), string.Empty);
+	public TextBox2 EmailInput = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313610154), string.Empty);
+	public GridLayout CloseButton = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+	public ProgressBar ProgressBar = AppBootstrap.ViewRegistry.CreateSeparatorItem();
+	public StatusLabel ProgressLabel = AppBootstrap.ViewRegistry.CreateFolderItem(StringPool.GetString(313760837));
+	public IFileEntry SendButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.ResourceString313701208(), null, null);
+	public IFileEntry RetryButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.LocalizedString0162(), null, null);
+	public IFileEntry DismissButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.ResourceString154(), null, null);
 	private string issue_url = StringPool.GetString(313760984);
 
 	public CrashReporter(IPanelView view) : base(view, ResourceStrings.GetText141(), false, false, false)

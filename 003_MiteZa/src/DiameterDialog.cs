@@ -6,9 +6,9 @@ using System;
 /// </summary>
 internal sealed class DiameterDialog : ControlPanelBase
 {
-    private Label2 captionLabel = AppBootstrap.ViewRegistry.SetItemProgressBar(string.Empty, null);
-    private TextBox2 valueBox = AppBootstrap.ViewRegistry.SetItemTextBox(StringPool.GetString(313634998), string.Empty);
-    private GridLayout contentLayout = AppBootstrap.ViewRegistry.SetLayout(null);
+    private Label2 captionLabel = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+    private TextBox2 valueBox = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313634998), string.Empty);
+    private GridLayout contentLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
     public DiameterDialog(int containerwidth, int containerheight, string wintitle, string objname, string command = null) : base(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313634989), true), wintitle, true, true, false)
     {
         this.SetupForm(objname, command);

@@ -7,9 +7,9 @@ using System;
 internal sealed class EulaDialog : ControlPanelBase
 {
     bool showdisclaimer;
-    TextBox2 header_eula = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313577214), string.Empty);
-    StatusLabel eula_lines = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.ResourceString313703615());
-    GridLayout rowsmargin = AppBootstrap.ViewRegistry.CreateGrid(null);
+    TextBox2 header_eula = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313577214), string.Empty);
+    StatusLabel eula_lines = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.ResourceString313703615());
+    GridLayout rowsmargin = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
     public EulaDialog(IPanelView aneditorpanel, bool mustdisplaydialog) : base(aneditorpanel, ResourceStrings.ResourceString210(), true, true, false)
     {

@@ -36,13 +36,13 @@ internal sealed class ExposureSettingsPage : ProgressDialogBase
     protected override void BuildControls()
     {
         InitializeControls(true);
-        this.section = AppBootstrap.ViewRegistry.CreateSection(ResourceStrings.LocalizedString1302(), null);
-        this.grid = AppBootstrap.ViewRegistry.CreateGrid(null);
-        this.statusLabel = AppBootstrap.ViewRegistry.CreateStatusLabel(ResourceStrings.LocalizedString1312());
-        this.xyResolutionInput = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313617749), 0.1f, 0.05f, 1f, 0.01f, StringPool.GetString(313765065), string.Empty);
-        this.reduceMeshOption = AppBootstrap.ViewRegistry.CreateCheckBox(StringPool.GetString(313617728), ResourceStrings.ResourceString313726068(), true, string.Empty);
-        this.reducePercentInput = AppBootstrap.ViewRegistry.CreateIntEditor(StringPool.GetString(313617713), 70, 0, 95, 1, StringPool.GetString(313764406), string.Empty);
-        this.keepSliceCurvesOption = AppBootstrap.ViewRegistry.CreateCheckBox(StringPool.GetString(313617697), ResourceStrings.LocalizedString286(), false, string.Empty);
+        this.section = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.LocalizedString1302(), null);
+        this.grid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        this.statusLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.LocalizedString1312());
+        this.xyResolutionInput = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313617749), 0.1f, 0.05f, 1f, 0.01f, StringPool.GetString(313765065), string.Empty);
+        this.reduceMeshOption = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313617728), ResourceStrings.ResourceString313726068(), true, string.Empty);
+        this.reducePercentInput = AppBootstrap.ViewRegistry.CreateRangeItem(StringPool.GetString(313617713), 70, 0, 95, 1, StringPool.GetString(313764406), string.Empty);
+        this.keepSliceCurvesOption = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313617697), ResourceStrings.LocalizedString286(), false, string.Empty);
         this.grid.AddColumns(new float[]
         {
             40f,

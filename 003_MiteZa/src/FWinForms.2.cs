@@ -111,10 +111,10 @@ internal abstract class ComponentBase : ToolBase, IDisposable
     }
     protected void BuildThreeColumnLayout()
     {
-        layout = AppBootstrap.ViewRegistry.CreateGridLayout(null);
+        layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
         CreatePrimaryControl();
-        secondaryControl = AppBootstrap.ViewRegistry.CreateButton(OnSecondaryChanged, ResourceStrings.ResourceText312(), IconCache.GetIcon(typeof(PolylineIconDrawer), null), null);
-        caption = AppBootstrap.ViewRegistry.CreateLabel(string.Empty);
+        secondaryControl = AppBootstrap.ViewRegistry.CreateFileEntry(OnSecondaryChanged, ResourceStrings.ResourceText312(), IconCache.GetIcon(typeof(PolylineIconDrawer), null), null);
+        caption = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
         // Column widths are percentages that add up to 100 and line up one to one with the three
         // controls added next.
         layout.AddColumns(30f, 40f, 30f);
@@ -122,23 +122,23 @@ internal abstract class ComponentBase : ToolBase, IDisposable
     }
     protected void BuildTwoColumnLayout()
     {
-        layout = AppBootstrap.ViewRegistry.CreateGridLayout(null);
+        layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
         CreatePrimaryControl();
         layout.AddColumns(30f, 70f);
         layout.AddControls(primaryControl, StringPool.GetString(313760837));
     }
     protected void CreatePrimaryControl()
     {
-        primaryControl = AppBootstrap.ViewRegistry.CreateButton(OnPrimaryClick, ResourceStrings.GetText280(), IconCache.GetIcon(typeof(CrossGuidePainter), null), null);
+        primaryControl = AppBootstrap.ViewRegistry.CreateFileEntry(OnPrimaryClick, ResourceStrings.GetText280(), IconCache.GetIcon(typeof(CrossGuidePainter), null), null);
         primaryControl.SetNote(ResourceStrings.GetText281());
     }
     protected void CreateCaption()
     {
-        caption = AppBootstrap.ViewRegistry.CreateLabel(string.Empty);
+        caption = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
     }
     protected void CreateSecondaryControl()
     {
-        secondaryControl = AppBootstrap.ViewRegistry.CreateButton(OnSecondaryChanged, ResourceStrings.ResourceText312(), IconCache.GetIcon(typeof(PolylineIconDrawer), null), null);
+        secondaryControl = AppBootstrap.ViewRegistry.CreateFileEntry(OnSecondaryChanged, ResourceStrings.ResourceText312(), IconCache.GetIcon(typeof(PolylineIconDrawer), null), null);
     }
     /// <summary>
     /// Order matters: controls must exist before stored captions are applied, and the loaded,

@@ -430,18 +430,18 @@ internal abstract class ControlPanelBase : IDisposable
     /// </summary>
     protected void InitializeCharts(bool in_withTextures)
     {
-        primarySeries = AppBootstrap.ViewRegistry.CreateEntry(null, ResourceStrings.ResourceText312(), null, null);
+        primarySeries = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.ResourceText312(), null, null);
         primarySeries.AddItem(baseControl);
-        captionLabel = AppBootstrap.ViewRegistry.CreateStatusLabel(StringPool.GetString(313760837));
-        secondarySeries = AppBootstrap.ViewRegistry.CreateEntry(null, ResourceStrings.GetText234(), null, null);
+        captionLabel = AppBootstrap.ViewRegistry.CreateFolderItem(StringPool.GetString(313760837));
+        secondarySeries = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.GetText234(), null, null);
         secondarySeries.RemoveItem(baseControl);
         if (in_withTextures)
         {
-            chart = AppBootstrap.ViewRegistry.CreateGridLayout(null);
+            chart = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
             // Column widths are percentages 30/40/30: secondary entry, caption, primary entry.
             chart.AddColumns(new float[]{30f, 40f, 30f});
             // A light grey 2-pixel separator forms the first row, above the entry row.
-            chart.AddRow(new object[]{AppBootstrap.ViewRegistry.CreateSeparator(new SkiaSharp.SKColor(220, 220, 220), 2)});
+            chart.AddRow(new object[]{AppBootstrap.ViewRegistry.CreateColorHolder(new SkiaSharp.SKColor(220, 220, 220), 2)});
             chart.AddRow(new object[]{secondarySeries, captionLabel, primarySeries});
         }
     }
@@ -452,12 +452,12 @@ internal abstract class ControlPanelBase : IDisposable
     /// </summary>
     protected void InitializeChartsWithEvents()
     {
-        chart = AppBootstrap.ViewRegistry.CreateGridLayout(null);
-        primarySeries = AppBootstrap.ViewRegistry.CreateEntry(null, ResourceStrings.ResourceText312(), null, null); primarySeries.AddNameChanged(OnPrimaryChanged);
-        captionLabel = AppBootstrap.ViewRegistry.CreateStatusLabel(StringPool.GetString(313760837));
-        secondarySeries = AppBootstrap.ViewRegistry.CreateEntry(null, ResourceStrings.GetText234(), null, null); secondarySeries.AddNameChanged(OnSecondaryChanged);
+        chart = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        primarySeries = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.ResourceText312(), null, null); primarySeries.AddNameChanged(OnPrimaryChanged);
+        captionLabel = AppBootstrap.ViewRegistry.CreateFolderItem(StringPool.GetString(313760837));
+        secondarySeries = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.GetText234(), null, null); secondarySeries.AddNameChanged(OnSecondaryChanged);
         chart.AddColumns(new float[]{30f, 40f, 30f});
-        chart.AddRow(new object[]{AppBootstrap.ViewRegistry.CreateSeparator(new SkiaSharp.SKColor(220, 220, 220), 2)});
+        chart.AddRow(new object[]{AppBootstrap.ViewRegistry.CreateColorHolder(new SkiaSharp.SKColor(220, 220, 220), 2)});
         chart.AddRow(new object[]{secondarySeries, captionLabel, primarySeries});
     }
 
@@ -559,10 +559,10 @@ internal sealed class ModelImportPanel : ComponentBase
         // A given type takes precedence over the name pair.
         if (this.type != null)
         {
-            view = AppBootstrap.ViewRegistry.CreateModelInfoView(type);
+            view = AppBootstrap.ViewRegistry.CreatePropertyItem(type);
         } else
         {
-            view = AppBootstrap.ViewRegistry.CreateModelInfoView(name, mitezaName);
+            view = AppBootstrap.ViewRegistry.CreatePropertyItem(name, mitezaName);
         }
         view.Initialize();
         this.source.AddItems(new INamedObject[] { view });

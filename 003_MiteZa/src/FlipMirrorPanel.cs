@@ -23,13 +23,13 @@ internal sealed class FlipMirrorPanel : ComponentBase
     protected override void CreateControls()
     {
         this.BuildThreeColumnLayout();
-        this.titleLabel = AppBootstrap.ViewRegistry.CreateGroup(ResourceStrings.ResourceText153(), null);
-        this.grid = AppBootstrap.ViewRegistry.CreateGrid(null);
+        this.titleLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.ResourceText153(), null);
+        this.grid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
         // Only the X checkbox starts checked.
-        this.flipXBox = AppBootstrap.ViewRegistry.CreateCheckBox(StringPool.GetString(313641261), ResourceStrings.ResourceText154(), true, string.Empty);
-        this.flipYBox = AppBootstrap.ViewRegistry.CreateCheckBox(StringPool.GetString(313595200), ResourceStrings.ResourceText155(), false, string.Empty);
-        this.flipZBox = AppBootstrap.ViewRegistry.CreateCheckBox(StringPool.GetString(313611809), ResourceStrings.ResourceText156(), false, string.Empty);
-        this.copyBox = AppBootstrap.ViewRegistry.CreateCheckBox(StringPool.GetString(313611801), ResourceStrings.GetText320(), false, string.Empty);
+        this.flipXBox = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313641261), ResourceStrings.ResourceText154(), true, string.Empty);
+        this.flipYBox = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313595200), ResourceStrings.ResourceText155(), false, string.Empty);
+        this.flipZBox = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313611809), ResourceStrings.ResourceText156(), false, string.Empty);
+        this.copyBox = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313611801), ResourceStrings.GetText320(), false, string.Empty);
         this.grid.AddColumns(new float[]
         {
             100f

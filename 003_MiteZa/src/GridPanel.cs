@@ -42,20 +42,20 @@ internal sealed class GridPanel : ComponentBase
     protected override void CreateControls()
     {
         BuildThreeColumnLayout();
-        groupLabel = AppBootstrap.ViewRegistry.CreateGroup(ResourceStrings.GetText046(), null);
-        table = AppBootstrap.ViewRegistry.CreateGrid(null);
-        heightLabel = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.LocalizedString100());
-        heightInput = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313599254), 50f, 10f, 200f, 1f, StringPool.GetString(313765065), string.Empty);
-        thicknessLabel = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.GetText291());
-        thicknessInput = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313606175), 4f, 1f, 200f, 1f, StringPool.GetString(313765065), string.Empty);
-        columnsLabel = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.LocalizedString041());
-        columnsInput = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313606156), 2f, 1f, 100f, 1f, StringPool.GetString(313760863), string.Empty);
-        rowsLabel = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.LocalizedString042());
-        rowsInput = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313606144), 2f, 1f, 100f, 1f, StringPool.GetString(313760863), string.Empty);
-        minThicknessLabel = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.ResourceText151());
-        minThicknessInput = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313606388), 0.5f, 0.1f, 1000f, 1f, StringPool.GetString(313765065), string.Empty);
-        angleLabel = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.LocalizedString019());
-        angleInput = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313746021), 30f, 0.1f, 180f, 1f, StringPool.GetString(313768189), string.Empty);
+        groupLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.GetText046(), null);
+        table = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        heightLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.LocalizedString100());
+        heightInput = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313599254), 50f, 10f, 200f, 1f, StringPool.GetString(313765065), string.Empty);
+        thicknessLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.GetText291());
+        thicknessInput = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313606175), 4f, 1f, 200f, 1f, StringPool.GetString(313765065), string.Empty);
+        columnsLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.LocalizedString041());
+        columnsInput = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313606156), 2f, 1f, 100f, 1f, StringPool.GetString(313760863), string.Empty);
+        rowsLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.LocalizedString042());
+        rowsInput = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313606144), 2f, 1f, 100f, 1f, StringPool.GetString(313760863), string.Empty);
+        minThicknessLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.ResourceText151());
+        minThicknessInput = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313606388), 0.5f, 0.1f, 1000f, 1f, StringPool.GetString(313765065), string.Empty);
+        angleLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.LocalizedString019());
+        angleInput = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313746021), 30f, 0.1f, 180f, 1f, StringPool.GetString(313768189), string.Empty);
         table.AddColumns(new float[] { 70f, 30f });
         table.AddRow(new object[] { heightLabel, heightInput });
         table.AddRow(new object[] { thicknessLabel, thicknessInput });

@@ -4,11 +4,11 @@
 /// </summary>
 internal sealed class GroupedExportPanel : ComponentBase
 {
-    private Label2 section = AppBootstrap.ViewRegistry.__n80a3855caf47d6c55e55fef3(ResourceStrings.ResourceString313732886(), null);
-    private GridLayout grid = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
-    private IPreviewItem splitOption = AppBootstrap.ViewRegistry.__n8271098fc9a1388f2d77ffeb(StringPool.GetString(313610834), ResourceStrings.LocalizedString1852(), true, string.Empty);
-    private IPreviewItem largestOnlyOption = AppBootstrap.ViewRegistry.__n8271098fc9a1388f2d77ffeb(StringPool.GetString(313610814), ResourceStrings.LocalizedString281(), true, string.Empty);
-    private TextBox2 infoBox = AppBootstrap.ViewRegistry.__na322ace49fba005a7c218518(StringPool.GetString(313607768), string.Empty);
+    private Label2 section = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.ResourceString313732886(), null);
+    private GridLayout grid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+    private IPreviewItem splitOption = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313610834), ResourceStrings.LocalizedString1852(), true, string.Empty);
+    private IPreviewItem largestOnlyOption = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313610814), ResourceStrings.LocalizedString281(), true, string.Empty);
+    private TextBox2 infoBox = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313607768), string.Empty);
     public GroupedExportPanel(Document a) : base(a, (DocumentBase)ToolbarCommands.RemoveFaces)
     {
         Initialize();

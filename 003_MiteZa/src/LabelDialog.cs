@@ -13,9 +13,9 @@ internal sealed class LabelDialog : ControlPanelBase
   /// Field initializers run before the constructor, so the text box exists when BuildLayout adds
   /// it.
   /// </summary>
-  private TextBox2 textBox = AppBootstrap.ViewRegistry.__na322ace49fba005a7c218518(StringPool.GetString(313768725), string.Empty);
+  private TextBox2 textBox = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313768725), string.Empty);
 
-  private GridLayout grid = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
+  private GridLayout grid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
   public LabelDialog(string caption, string text) : base(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313635013), true), string.Empty, true, true, false)
   {

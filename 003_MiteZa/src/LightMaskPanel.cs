@@ -18,32 +18,32 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
 {
     private MiteZa.fsettings.Machine machine;
 
-    private IScene scene = AppBootstrap.ViewRegistry.__n9479d34e2c576caaca28771c();
-    private GridLayout points_layout = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
-    private GridLayout line_layout = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
-    private GridLayout pixel_layout = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
-    private GridLayout model_layout = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
+    private IScene scene = AppBootstrap.ViewRegistry.CreateScene();
+    private GridLayout points_layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+    private GridLayout line_layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+    private GridLayout pixel_layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+    private GridLayout model_layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
-    private IntEditor line_mask_x_num = AppBootstrap.ViewRegistry.__n23e26c4996ff061465d581c4(StringPool.GetString(313606045), 8, 1, 50, 1, StringPool.GetString(313641261), string.Empty);
-    private IntEditor line_mask_y_num = AppBootstrap.ViewRegistry.__n23e26c4996ff061465d581c4(StringPool.GetString(313606032), 8, 1, 50, 1, StringPool.GetString(313595200), string.Empty);
+    private IntEditor line_mask_x_num = AppBootstrap.ViewRegistry.CreateRangeItem(StringPool.GetString(313606045), 8, 1, 50, 1, StringPool.GetString(313641261), string.Empty);
+    private IntEditor line_mask_y_num = AppBootstrap.ViewRegistry.CreateRangeItem(StringPool.GetString(313606032), 8, 1, 50, 1, StringPool.GetString(313595200), string.Empty);
 
-    private IFileEntry draw_pixel_mask = AppBootstrap.ViewRegistry.__nced76373a806d71928f80af4(null, ResourceStrings.GetString103(), null, null);
-    private IFileEntry load_mask_model = AppBootstrap.ViewRegistry.__nced76373a806d71928f80af4(null, ResourceStrings.LocalizedString075(), null, null);
+    private IFileEntry draw_pixel_mask = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.GetString103(), null, null);
+    private IFileEntry load_mask_model = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.LocalizedString075(), null, null);
 
     //line light mask 
-    private IFileEntry clear_percent_line_mask = AppBootstrap.ViewRegistry.__nced76373a806d71928f80af4(null, ResourceStrings.GetText266(), null, null);
-    private IFileEntry get_line_mask_value = AppBootstrap.ViewRegistry.__nced76373a806d71928f80af4(null, ResourceStrings.GetText323(), null, null);
-    private IFileEntry draw_line_mask = AppBootstrap.ViewRegistry.__nced76373a806d71928f80af4(null, ResourceStrings.LocalizedString076(), null, null);
-    private ChartSeries line_mask_view = AppBootstrap.ViewRegistry.__nd4c0a09483a9072a135dbb32();
-    private GridLayout line_input_list = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
+    private IFileEntry clear_percent_line_mask = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.GetText266(), null, null);
+    private IFileEntry get_line_mask_value = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.GetText323(), null, null);
+    private IFileEntry draw_line_mask = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.LocalizedString076(), null, null);
+    private ChartSeries line_mask_view = AppBootstrap.ViewRegistry.CreateLayoutItem();
+    private GridLayout line_input_list = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
-    private IFileEntry clear_pixel_mask = AppBootstrap.ViewRegistry.__nced76373a806d71928f80af4(null, ResourceStrings.GetText266(), null, null);
-    private IFileEntry get_pixel_value = AppBootstrap.ViewRegistry.__nced76373a806d71928f80af4(null, ResourceStrings.GetText323(), null, null);
-    private IFileEntry show_mask_bitmap = AppBootstrap.ViewRegistry.__nced76373a806d71928f80af4(null, ResourceStrings.LocalizedString074(), null, null);
-    private ChartSeries pixel_mask_view = AppBootstrap.ViewRegistry.__nd4c0a09483a9072a135dbb32();
-    private GridLayout pixel_input_list = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
+    private IFileEntry clear_pixel_mask = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.GetText266(), null, null);
+    private IFileEntry get_pixel_value = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.GetText323(), null, null);
+    private IFileEntry show_mask_bitmap = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.LocalizedString074(), null, null);
+    private ChartSeries pixel_mask_view = AppBootstrap.ViewRegistry.CreateLayoutItem();
+    private GridLayout pixel_input_list = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
-    private IFileEntry preview_mask_model = AppBootstrap.ViewRegistry.__nced76373a806d71928f80af4(null, ResourceStrings.LocalizedString079(), null, null);
+    private IFileEntry preview_mask_model = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.LocalizedString079(), null, null);
 
     public LightMaskPanel(IPanelView parent, MiteZa.fsettings.Machine m) : base(parent, ResourceStrings.LocalizedString1462(), true, true, false)
     {
@@ -185,7 +185,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
     public void SetMmValues(string points_mask)
     {
         // A new layout is created every time, so the old editors and their values are thrown away.
-        line_input_list = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
+        line_input_list = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
         line_mask_view.__ncae75aacc98dcde1dc3d6e54();
 
@@ -204,7 +204,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
             List<INamedObject> inputs = new List<INamedObject>();
             for (int ii = 0; ii < value_per_row; ii++)
             {
-                NumericInput temp = AppBootstrap.ViewRegistry.__na616362cbc01325b4be4c028(i.ToString() + StringPool.GetString(313769127) + ii.ToString(), 6f, 0f, 100f, 1f, StringPool.GetString(313760863), string.Empty);
+                NumericInput temp = AppBootstrap.ViewRegistry.CreateBoxItem(i.ToString() + StringPool.GetString(313769127) + ii.ToString(), 6f, 0f, 100f, 1f, StringPool.GetString(313760863), string.Empty);
                 temp.__n99580c3a6764e26ffdffeb7b(2);
                 temp.__nc542bba40667ccb1447020c0(6f);
                 inputs.Add(temp);
@@ -244,7 +244,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
     /// </summary>
     public void SetByteValues(string points_mask)
     {
-        pixel_input_list = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
+        pixel_input_list = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
         pixel_mask_view.__ncae75aacc98dcde1dc3d6e54();
 
@@ -261,7 +261,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
             List<INamedObject> inputs = new List<INamedObject>();
             for (int ii = 0; ii < value_per_row; ii++)
             {
-                IntEditor temp = AppBootstrap.ViewRegistry.__n23e26c4996ff061465d581c4(i.ToString() + StringPool.GetString(313758032) + ii.ToString(), 255, 0, 255, 1, StringPool.GetString(313760863), string.Empty);
+                IntEditor temp = AppBootstrap.ViewRegistry.CreateRangeItem(i.ToString() + StringPool.GetString(313758032) + ii.ToString(), 255, 0, 255, 1, StringPool.GetString(313760863), string.Empty);
                 inputs.Add(temp);
             }
             pixel_input_list.__n0df8ebce75f2e9fae65329bb(inputs.ToArray());

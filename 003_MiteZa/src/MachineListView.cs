@@ -36,15 +36,15 @@ internal sealed class MachineListView : TreeItemBase
 
     private IFileEntry editButton;
 
-    private GridLayout layout = AppBootstrap.ViewRegistry.CreateGridLayout(null);
+    private GridLayout layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
     private static readonly int ThumbnailSize = 100;
 
     private IMessageBox machineList = AppBootstrap.ViewRegistry.CreateMessageBox(ThumbnailSize);
 
-    private ProgressBar progressBar = AppBootstrap.ViewRegistry.CreateProgressBar();
+    private ProgressBar progressBar = AppBootstrap.ViewRegistry.CreateSeparatorItem();
 
-    private StatusLabel statusLabel = AppBootstrap.ViewRegistry.CreateStatusLabel(string.Empty);
+    private StatusLabel statusLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
 
     MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions printProfileOption;
     MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions supportProfileOption;

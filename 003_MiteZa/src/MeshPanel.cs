@@ -10,17 +10,17 @@ using MiteZa.objects;
 internal sealed class MeshPanel : ComponentBase
 {
     private StlModel? target;
-    private Label2 toolBoxView = AppBootstrap.ViewRegistry.__n80a3855caf47d6c55e55fef3(ResourceStrings.ResourceString331());
-    private GridLayout mainLayout = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874();
-    private TextBox2 currentTarget = AppBootstrap.ViewRegistry.__na322ace49fba005a7c218518(StringPool.GetString(313617678), string.Empty);
-    private TextBox2 currentInfo = AppBootstrap.ViewRegistry.__na322ace49fba005a7c218518(StringPool.GetString(313607768), string.Empty);
-    private IntEditor maximumLoop = AppBootstrap.ViewRegistry.__n23e26c4996ff061465d581c4(StringPool.GetString(313617914), 1, 1, 30, 1, StringPool.GetString(313760863));
-    private NumericInput angleFlatTolerance = AppBootstrap.ViewRegistry.__na616362cbc01325b4be4c028(StringPool.GetString(313617899), 150, 10, 170, 1, ResourceKeys.ThirdKey);
-    private Label2 advancedLabel = AppBootstrap.ViewRegistry.__n80a3855caf47d6c55e55fef3(ResourceStrings.LocalizedString1702());
-    private GridLayout advancedLayout = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874();
-    private IPreviewItem changeBackgroundColor = AppBootstrap.ViewRegistry.__n8271098fc9a1388f2d77ffeb(StringPool.GetString(313617878), ResourceStrings.LocalizedString1702(), true);
-    private IntEditor minSid = AppBootstrap.ViewRegistry.__n23e26c4996ff061465d581c4(StringPool.GetString(313617861), 3, 0, 5, 1, StringPool.GetString(313760863));
-    private IntEditor maxSidUpperBound = AppBootstrap.ViewRegistry.__n23e26c4996ff061465d581c4(StringPool.GetString(313617836), 1, 0, 10, 1, StringPool.GetString(313760863));
+    private Label2 toolBoxView = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.ResourceString331());
+    private GridLayout mainLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem();
+    private TextBox2 currentTarget = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313617678), string.Empty);
+    private TextBox2 currentInfo = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313607768), string.Empty);
+    private IntEditor maximumLoop = AppBootstrap.ViewRegistry.CreateRangeItem(StringPool.GetString(313617914), 1, 1, 30, 1, StringPool.GetString(313760863));
+    private NumericInput angleFlatTolerance = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313617899), 150, 10, 170, 1, ResourceKeys.ThirdKey);
+    private Label2 advancedLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.LocalizedString1702());
+    private GridLayout advancedLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem();
+    private IPreviewItem changeBackgroundColor = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313617878), ResourceStrings.LocalizedString1702(), true);
+    private IntEditor minSid = AppBootstrap.ViewRegistry.CreateRangeItem(StringPool.GetString(313617861), 3, 0, 5, 1, StringPool.GetString(313760863));
+    private IntEditor maxSidUpperBound = AppBootstrap.ViewRegistry.CreateRangeItem(StringPool.GetString(313617836), 1, 0, 10, 1, StringPool.GetString(313760863));
     private HashSet<Guid> excludedIds = new HashSet<Guid>();
 
     public MeshPanel(Document owner)

@@ -8,23 +8,23 @@ using SkiaSharp;
 sealed class NestPatternPreviewPanel : ControlPanelBase
 {
   private Machine machine;
-  private GridLayout mainGrid = AppBootstrap.ViewRegistry.CreateGridLayout(null);
-  private ImageView previewImage = AppBootstrap.ViewRegistry.CreateImageView(250, 250, null, null, null);
-  private Label2 settingsLabel = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.GetText208(), null);
-  private GridLayout settingsGrid = AppBootstrap.ViewRegistry.CreateGridLayout(null);
-  private NumericInput spacingInput = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313598979), 5.0f, 0.1f, 1000.0f, 1.0f, StringPool.GetString(313765065), string.Empty);
+  private GridLayout mainGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+  private ImageView previewImage = AppBootstrap.ViewRegistry.CreateImageItem(250, 250, null, null, null);
+  private Label2 settingsLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.GetText208(), null);
+  private GridLayout settingsGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+  private NumericInput spacingInput = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313598979), 5.0f, 0.1f, 1000.0f, 1.0f, StringPool.GetString(313765065), string.Empty);
 
-  private IPreviewItem showPatternCheck = AppBootstrap.ViewRegistry.CreateCheckBox(StringPool.GetString(313599219), ResourceStrings.GetText025(), true, string.Empty);
+  private IPreviewItem showPatternCheck = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313599219), ResourceStrings.GetText025(), true, string.Empty);
 
-  private NumericInput itemSizeInput = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313599207), 8f, 0.1f, 1000.0f, 1.0f, StringPool.GetString(313765065), string.Empty);
+  private NumericInput itemSizeInput = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313599207), 8f, 0.1f, 1000.0f, 1.0f, StringPool.GetString(313765065), string.Empty);
 
-  private NumericInput countXInput = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313599190), 8.0f, 1.0f, 1000.0f, 1.0f, StringPool.GetString(313760863), string.Empty);
+  private NumericInput countXInput = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313599190), 8.0f, 1.0f, 1000.0f, 1.0f, StringPool.GetString(313760863), string.Empty);
 
-  private NumericInput countYInput = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313599177), 5.0f, 1.0f, 1000.0f, 1.0f, StringPool.GetString(313760863), string.Empty);
+  private NumericInput countYInput = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313599177), 5.0f, 1.0f, 1000.0f, 1.0f, StringPool.GetString(313760863), string.Empty);
 
-  private NumericInput distanceXInput = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313599160), 10.0f, 1.0f, 1000.0f, 1.0f, StringPool.GetString(313765065), string.Empty);
+  private NumericInput distanceXInput = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313599160), 10.0f, 1.0f, 1000.0f, 1.0f, StringPool.GetString(313765065), string.Empty);
 
-  private NumericInput distanceYInput = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313599144), 10.0f, 1.0f, 1000.0f, 1.0f, StringPool.GetString(313765065), string.Empty);
+  private NumericInput distanceYInput = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313599144), 10.0f, 1.0f, 1000.0f, 1.0f, StringPool.GetString(313765065), string.Empty);
 
   public NestPatternPreviewPanel(IPanelView view, Machine machine)
       : base(view, ResourceStrings.ResourceString017(), true, true, false)

@@ -8,9 +8,9 @@ using MiteZa.objects;
 /// </summary>
 internal sealed class ObjectSelectionView : ComponentBase
 {
-	private Label2 panelGroup = AppBootstrap.ViewRegistry.CreateGroup(ResourceStrings.LocalizedString1682(), null);
+	private Label2 panelGroup = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.LocalizedString1682(), null);
 
-	private GridLayout grid = AppBootstrap.ViewRegistry.CreateGrid(null);
+	private GridLayout grid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
 	public ObjectSelectionView(Document document)
 		: base(document, (DocumentBase)ToolbarCommands.Smooth)

@@ -41,19 +41,19 @@ internal sealed class PageCache : ProgressDialogBase
     protected override void CreateControls()
     {
         InitializeControls(true);
-        _guiGroup = AppBootstrap.ViewRegistry.__n80a3855caf47d6c55e55fef3(ResourceStrings.LocalizedString187(), null);
-        _gridLayout = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
-        _lblHeader = AppBootstrap.ViewRegistry.__n3b17be18f7e9d9b78f3e5454(ResourceStrings.LocalizedString188());
-        _lblSurfDeviation = AppBootstrap.ViewRegistry.__n3b17be18f7e9d9b78f3e5454(ResourceStrings.ResourceString116());
+        _guiGroup = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.LocalizedString187(), null);
+        _gridLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        _lblHeader = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.LocalizedString188());
+        _lblSurfDeviation = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.ResourceString116());
         // Surface deviation input: default 1, range 0.1 to 30, step 0.1.
-        _numSurfDeviation = AppBootstrap.ViewRegistry.__na616362cbc01325b4be4c028(StringPool.GetString(313606077), 1f, 0.1f, 30f, 0.1f, StringPool.GetString(313765065), string.Empty);
-        _lblMinDeviation = AppBootstrap.ViewRegistry.__n3b17be18f7e9d9b78f3e5454(ResourceStrings.GetText244());
+        _numSurfDeviation = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313606077), 1f, 0.1f, 30f, 0.1f, StringPool.GetString(313765065), string.Empty);
+        _lblMinDeviation = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.GetText244());
         // Minimum deviation input: default 8, range 2 to 100, step 0.1.
-        _numMinDeviation = AppBootstrap.ViewRegistry.__na616362cbc01325b4be4c028(StringPool.GetString(313613123), 8f, 2f, 100f, 0.1f, StringPool.GetString(313765065), string.Empty);
+        _numMinDeviation = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313613123), 8f, 2f, 100f, 0.1f, StringPool.GetString(313765065), string.Empty);
         // The preview option is created and passed to the mesh builder but is never added to the
         // grid, so it keeps its default of true.
-        _chkPreview = AppBootstrap.ViewRegistry.__n8271098fc9a1388f2d77ffeb(StringPool.GetString(313613106), ResourceStrings.LocalizedString271(), true, string.Empty);
-        _chkFinishInfill = AppBootstrap.ViewRegistry.__n8271098fc9a1388f2d77ffeb(StringPool.GetString(313613091), ResourceStrings.GetString003(), false, string.Empty);
+        _chkPreview = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313613106), ResourceStrings.LocalizedString271(), true, string.Empty);
+        _chkFinishInfill = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313613091), ResourceStrings.GetString003(), false, string.Empty);
         // Two columns at 70 and 30, so labels take the wider share and inputs sit on the right.
         _gridLayout.AddColumns(new float[] { 70f, 30f });
         _gridLayout.__n0df8ebce75f2e9fae65329bb(new object[] { _lblHeader });

@@ -23,10 +23,10 @@ internal sealed class PartTreeDialog : ControlPanelBase
     /// how the last dialog was closed.
     /// </summary>
     public static bool IsOpen;
-    private GridLayout mainLayout = AppBootstrap.ViewRegistry.SetLayout(null);
-    private TextBox2 valueTextBox = AppBootstrap.ViewRegistry.SetItemTextBox(StringPool.GetString(313635227), string.Empty);
-    private TreeControl tree = AppBootstrap.ViewRegistry.SetItemTreeView();
-    private GridLayout buttonLayout = AppBootstrap.ViewRegistry.SetLayout(null);
+    private GridLayout mainLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+    private TextBox2 valueTextBox = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313635227), string.Empty);
+    private TreeControl tree = AppBootstrap.ViewRegistry.CreateNullItem();
+    private GridLayout buttonLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
     List<string> firstGroup = new List<string>() { StringPool.GetString(313635213) };
     List<string> secondGroup = new List<string>() { StringPool.GetString(313717676), StringPool.GetString(313717640), StringPool.GetString(313761593), StringPool.GetString(313717669), StringPool.GetString(313717658), StringPool.GetString(313717651) };
     List<string> thirdGroup = new List<string>() { StringPool.GetString(313635423), StringPool.GetString(313760863), StringPool.GetString(313754959), StringPool.GetString(313764406), StringPool.GetString(313635415) };
@@ -102,7 +102,7 @@ internal sealed class PartTreeDialog : ControlPanelBase
     /// </summary>
     private GridLayout BuildButtonGrid(List<string> a)
     {
-        GridLayout formLayout = AppBootstrap.ViewRegistry.SetLayout(null);
+        GridLayout formLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
         int num = 1;
         if (a.Count >= 5)
         {
@@ -138,7 +138,7 @@ internal sealed class PartTreeDialog : ControlPanelBase
         {
             // Each button captures its own loop variable, so every button writes its own text into
             // the value box.
-            INamedObject formItemButton = AppBootstrap.ViewRegistry.SetItemButton(delegate(object sender, EventArgs e)
+            INamedObject formItemButton = AppBootstrap.ViewRegistry.CreateFileEntry(delegate(object sender, EventArgs e)
             {
                 valueTextBox.SetValue(text);
             }, text, null, null);
@@ -155,7 +155,7 @@ internal sealed class PartTreeDialog : ControlPanelBase
         // count, the list is empty here, so the row gets only that filler.
         if (list.Count < num)
         {
-            list.Add((INamedObject)AppBootstrap.ViewRegistry.SetItemEmpty(StringPool.GetString(313760837)));
+            list.Add((INamedObject)AppBootstrap.ViewRegistry.CreateFolderItem(StringPool.GetString(313760837)));
         }
         GridLayout formLayout3 = formLayout;
         object[] array2 = list.ToArray();

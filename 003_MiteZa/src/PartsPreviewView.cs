@@ -11,10 +11,10 @@ internal sealed class PartsPreviewView : ComponentBase
     private TemplateRenderer selPrintProfile;
     private string _value;
     private bool _firstPrintProfileDisplay;
-    private GridLayout layout = AppBootstrap.ViewRegistry.CreateGrid(null);
-    private TextBox2 chosenProfileName = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313611094), String.Empty);
-    private IFileEntry selector = AppBootstrap.ViewRegistry.CreateButton(null, ResourceStrings.ResourceString200(), IconCache.GetIcon(typeof(CurveSampleView), default(int?)), null);
-    private IFileEntry showTemplateButton = AppBootstrap.ViewRegistry.CreateButton(null, ResourceStrings.GetString014(), null, null);
+    private GridLayout layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+    private TextBox2 chosenProfileName = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313611094), String.Empty);
+    private IFileEntry selector = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.ResourceString200(), IconCache.GetIcon(typeof(CurveSampleView), default(int?)), null);
+    private IFileEntry showTemplateButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.GetString014(), null, null);
     private SKColor backgroundHighLighter = SKColors.White;
 
     public PartsPreviewView(Document document) : base(document, ToolbarCommands.PartInfo)

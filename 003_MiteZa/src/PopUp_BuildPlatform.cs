@@ -30,36 +30,36 @@ internal sealed partial class BuildPlatformEditor : ControlPanelBase
     bool isAutoScaling;
     bool isUpdating;
 
-    Label2 nameHeader = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.ResourceString313729734(), null);
-    GridLayout nameGrid = AppBootstrap.ViewRegistry.CreateGrid(null);
-    TextBox2 C_p_es__BpName = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313729630), string.Empty);
+    Label2 nameHeader = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.ResourceString313729734(), null);
+    GridLayout nameGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+    TextBox2 C_p_es__BpName = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313729630), string.Empty);
 
-    NumericInput D_p_es__deadzonex = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313599266), 0f, 0f, 200000f, 1f, "mm", ResourceStrings.GetString191());
-    NumericInput D_p_es__deadzoney = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313599254), 0f, 0f, 200000f, 1f, "mm", ResourceStrings.LocalizedString099());
+    NumericInput D_p_es__deadzonex = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313599266), 0f, 0f, 200000f, 1f, "mm", ResourceStrings.GetString191());
+    NumericInput D_p_es__deadzoney = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313599254), 0f, 0f, 200000f, 1f, "mm", ResourceStrings.LocalizedString099());
 
-    Label2 deadZoneHeader = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.ResourceString070(), null);
-    GridLayout deadZoneGrid = AppBootstrap.ViewRegistry.CreateGrid(null);
+    Label2 deadZoneHeader = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.ResourceString070(), null);
+    GridLayout deadZoneGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
-    NumericInput C_p_es__BpDeadzoneXmin = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313599243), 0f, 0f, 20000f, 1f, "mm", ResourceStrings.LocalizedString0472());
-    NumericInput C_p_es__BpDeadzoneXmax = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313599486), 0f, 0f, 20000f, 1f, "mm", ResourceStrings.LocalizedString0472());
-    NumericInput C_p_es__BpDeadzoneYmin = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313599477), 0f, 0f, 20000f, 1f, "mm", ResourceStrings.LocalizedString0472());
-    NumericInput C_p_es__BpDeadzoneYmax = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313599464), 0f, 0f, 20000f, 1f, "mm", ResourceStrings.LocalizedString0472());
+    NumericInput C_p_es__BpDeadzoneXmin = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313599243), 0f, 0f, 20000f, 1f, "mm", ResourceStrings.LocalizedString0472());
+    NumericInput C_p_es__BpDeadzoneXmax = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313599486), 0f, 0f, 20000f, 1f, "mm", ResourceStrings.LocalizedString0472());
+    NumericInput C_p_es__BpDeadzoneYmin = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313599477), 0f, 0f, 20000f, 1f, "mm", ResourceStrings.LocalizedString0472());
+    NumericInput C_p_es__BpDeadzoneYmax = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313599464), 0f, 0f, 20000f, 1f, "mm", ResourceStrings.LocalizedString0472());
 
-    IPreviewItem C_p_es__BpScaleBuildBoxToDeadZone = AppBootstrap.ViewRegistry.CreateCheckBox(StringPool.GetString(313599455), ResourceStrings.ResourceString313707599(), false, string.Empty);
+    IPreviewItem C_p_es__BpScaleBuildBoxToDeadZone = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313599455), ResourceStrings.ResourceString313707599(), false, string.Empty);
 
-    IPreviewItem C_p_es__BpHideDeadZone = AppBootstrap.ViewRegistry.CreateCheckBox(StringPool.GetString(313599426), ResourceStrings.LocalizedString108(), false, ResourceStrings.LocalizedString0472());
+    IPreviewItem C_p_es__BpHideDeadZone = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313599426), ResourceStrings.LocalizedString108(), false, ResourceStrings.LocalizedString0472());
 
-    Label2 platformHeader = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.GetText211(), null);
-    GridLayout platformGrid = AppBootstrap.ViewRegistry.CreateGrid(null);
+    Label2 platformHeader = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.GetText211(), null);
+    GridLayout platformGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
-    IPreviewItem C_p_es__BpPlatformDraw = AppBootstrap.ViewRegistry.CreateCheckBox(StringPool.GetString(313599407), ResourceStrings.ResourceString176(), false, string.Empty);
-    IPreviewItem C_p_es__BpPlatformAutoCenter = AppBootstrap.ViewRegistry.CreateCheckBox(StringPool.GetString(313599386), ResourceStrings.GetText140(), false, string.Empty);
-    TextBox2 C_p_es__BpPlatformStlFileName = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313599363), string.Empty);
-    ColorField C_p_es__BpPlatformStlColor = AppBootstrap.ViewRegistry.CreateColorField(StringPool.GetString(313599593), SKColors.Gray, true);
+    IPreviewItem C_p_es__BpPlatformDraw = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313599407), ResourceStrings.ResourceString176(), false, string.Empty);
+    IPreviewItem C_p_es__BpPlatformAutoCenter = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313599386), ResourceStrings.GetText140(), false, string.Empty);
+    TextBox2 C_p_es__BpPlatformStlFileName = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313599363), string.Empty);
+    ColorField C_p_es__BpPlatformStlColor = AppBootstrap.ViewRegistry.CreateColorItem(StringPool.GetString(313599593), SKColors.Gray, true);
 
-    IFileEntry previewButton = AppBootstrap.ViewRegistry.CreateButton(null, ResourceStrings.LocalizedString066(), null, null);
-    IFileEntry deleteStlButton = AppBootstrap.ViewRegistry.CreateButton(null, string.Empty, IconCache.GetIcon(typeof(FrameDecoration), null), ResourceStrings.ResourceString085());
-    IFileEntry selectStlButton = AppBootstrap.ViewRegistry.CreateButton(null, string.Empty, IconCache.GetIcon(typeof(CurveSampleView), null), ResourceStrings.GetText015() + StringPool.GetString(313761022) + ResourceStrings.ResourceString185());
+    IFileEntry previewButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.LocalizedString066(), null, null);
+    IFileEntry deleteStlButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, IconCache.GetIcon(typeof(FrameDecoration), null), ResourceStrings.ResourceString085());
+    IFileEntry selectStlButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, IconCache.GetIcon(typeof(CurveSampleView), null), ResourceStrings.GetText015() + StringPool.GetString(313761022) + ResourceStrings.ResourceString185());
 
     public BuildPlatformEditor(IPanelView view, BuildPlatform selectedBuildPlatform, Machine currentMachine, bool addNew)
         : base(view, ResourceStrings.ResourceString185(), true, true, false)

@@ -166,8 +166,8 @@ internal sealed class TileRecord2 : ConnectionBase
 internal sealed class TextFieldPanel : ControlPanelBase
 {
     private string text;
-    private TextBox2 textBox = AppBootstrap.ViewRegistry.CreateTextBox("", string.Empty);
-    private GridLayout grid = AppBootstrap.ViewRegistry.CreateGridLayout(null);
+    private TextBox2 textBox = AppBootstrap.ViewRegistry.CreateTextItem("", string.Empty);
+    private GridLayout grid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
     public TextFieldPanel(IPanelView view, string title, string label) : base(view, title, true, true, false)
     {
         BuildLayout(label);

@@ -11,7 +11,7 @@ internal sealed class ResinSelectionPanel : ComponentBase {
 
     protected override void CreateControls()
     {
-        this.resinInfo = AppBootstrap.ViewRegistry.CreatePropertyView();
+        this.resinInfo = AppBootstrap.ViewRegistry.CreateTagItem();
         BuildTwoColumnLayout();
         source.AddItems(new INamedObject[]{resinInfo, layout});
     }

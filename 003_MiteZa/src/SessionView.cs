@@ -9,11 +9,11 @@ internal sealed class SessionView : ControlPanelBase
 
     public object pendingValue;
 
-    private GridLayout layout = AppBootstrap.ViewRegistry.CreateGridLayout(null);
+    private GridLayout layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
-    private StatusLabel statusLabel = AppBootstrap.ViewRegistry.CreateStatusLabel(string.Empty);
+    private StatusLabel statusLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
 
-    private ProgressBar progressBar = AppBootstrap.ViewRegistry.CreateProgressBar();
+    private ProgressBar progressBar = AppBootstrap.ViewRegistry.CreateSeparatorItem();
 
     public SessionView(IPanelView view, string title)
         : base(view, title, false, true, false)

@@ -3,13 +3,13 @@ using System.Linq;
 
 internal sealed partial class SizeSettingsPanel : ProgressDialogBase
 {
-    private Label2 groupLabel = AppBootstrap.ViewRegistry.CreateGroupLabel(ResourceStrings.ResourceString113(), null);
-    private GridLayout grid = AppBootstrap.ViewRegistry.CreateGridLayout(null);
-    private TextBox2 nameBox = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313607967), string.Empty);
-    private ImageView firstImage = AppBootstrap.ViewRegistry.CreateImageView(100, 200, null, null, null);
-    private ImageView secondImage = AppBootstrap.ViewRegistry.CreateImageView(100, 200, null, null, null);
-    private StatusLabel firstStatus = AppBootstrap.ViewRegistry.CreateStatusLabel(string.Empty);
-    private StatusLabel secondStatus = AppBootstrap.ViewRegistry.CreateStatusLabel(string.Empty);
+    private Label2 groupLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.ResourceString113(), null);
+    private GridLayout grid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+    private TextBox2 nameBox = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313607967), string.Empty);
+    private ImageView firstImage = AppBootstrap.ViewRegistry.CreateImageItem(100, 200, null, null, null);
+    private ImageView secondImage = AppBootstrap.ViewRegistry.CreateImageItem(100, 200, null, null, null);
+    private StatusLabel firstStatus = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+    private StatusLabel secondStatus = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
 
     public SizeSettingsPanel(Document document)
     : base(document, ResourceStrings.ResourceString113(), typeof(GridPainter2))

@@ -32,17 +32,17 @@ internal sealed class SliceJobPage : ProgressDialogBase
 	protected override void CreateControls()
 	{
 		InitializeControls(true);
-		section = AppBootstrap.ViewRegistry.CreateSection(ResourceStrings.ResourceString313726068(), null);
-		grid = AppBootstrap.ViewRegistry.CreateGrid(null);
-		infoLabel = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.ResourceString313701581());
-		modeCombo = AppBootstrap.ViewRegistry.CreateCombo(StringPool.GetString(313610869), new List<string>
+		section = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.ResourceString313726068(), null);
+		grid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		infoLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.ResourceString313701581());
+		modeCombo = AppBootstrap.ViewRegistry.CreateComboItem(StringPool.GetString(313610869), new List<string>
 		{
 			ResourceStrings.GetString071(),
 			ResourceStrings.GetString072()
 		}, null);
-		resultLabel = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.ResourceString313702382());
+		resultLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.ResourceString313702382());
 		// Percentage input starts at 35 and is limited to 0..100 in steps of 1.
-		percentageControl = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313610853), 35, 0, 100, 1, StringPool.GetString(313764406), false, string.Empty);
+		percentageControl = AppBootstrap.ViewRegistry.CreateRangeToggleItem(StringPool.GetString(313610853), 35, 0, 100, 1, StringPool.GetString(313764406), false, string.Empty);
 		grid.AddColumns(new float[1] { 100f });
 		grid.AddRow(new object[1] { infoLabel });
 		grid.AddRow(new object[1] { modeCombo });

@@ -66,7 +66,7 @@ sealed class SupportSettingsPage : ControlPanelBase
         if (AppBootstrap.IsCrossPlatform)
         {
             tabView.SetOrder(800);
-            panelHost = AppBootstrap.ViewRegistry.CreatePanelHost(400);
+            panelHost = AppBootstrap.ViewRegistry.CreateListBoxItem(400);
             panelHost.SetContent((INamedObject)tabView);
             ((Document)baseControl).AddItems(new INamedObject[] { mainLayout, panelHost, chart });
         }

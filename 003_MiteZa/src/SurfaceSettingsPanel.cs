@@ -33,20 +33,20 @@ internal sealed class SurfaceSettingsPanel : ProgressDialogBase
     protected override void CreateControls()
     {
         InitializeControls(true);
-        groupLabel = AppBootstrap.ViewRegistry.CreateGroup(ResourceStrings.LocalizedString0772(), null);
-        grid = AppBootstrap.ViewRegistry.CreateGrid(null);
-        headerLabel = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.LocalizedString0782());
-        infoLabel = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.ResourceString313702382());
+        groupLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.LocalizedString0772(), null);
+        grid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        headerLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.LocalizedString0782());
+        infoLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.ResourceString313702382());
 
         // The slider is created but never added to the grid; its change handler still triggers a
         // refresh.
-        sizeInput = AppBootstrap.ViewRegistry.CreateSlider(StringPool.GetString(313617786), 100, 100, 300, 1, StringPool.GetString(313764406), false, string.Empty);
-        stepInput = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313617777), 0.1f, 0.01f, 5, 0.01f, StringPool.GetString(313765065), string.Empty);
-        offsetLabel = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.ResourceText304());
-        offsetInput = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313610657), 0f, -5f, 5f, 0.1f, StringPool.GetString(313765065), string.Empty);
-        volumeLabel = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.LocalizedString0792());
+        sizeInput = AppBootstrap.ViewRegistry.CreateRangeToggleItem(StringPool.GetString(313617786), 100, 100, 300, 1, StringPool.GetString(313764406), false, string.Empty);
+        stepInput = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313617777), 0.1f, 0.01f, 5, 0.01f, StringPool.GetString(313765065), string.Empty);
+        offsetLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.ResourceText304());
+        offsetInput = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313610657), 0f, -5f, 5f, 0.1f, StringPool.GetString(313765065), string.Empty);
+        volumeLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.LocalizedString0792());
 
-        warningLabel = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.GetString179());
+        warningLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.GetString179());
         warningLabel.SetAlertLevel(AlertLevel.Warning);
 
         grid.AddColumns(new float[] { 60f, 40f });

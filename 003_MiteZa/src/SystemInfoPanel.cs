@@ -8,13 +8,13 @@ using System.Reflection;
 /// </summary>
 internal sealed class SystemInfoPanel : TreeItemBase
 {
-    private readonly GridLayout _layout = AppBootstrap.ViewRegistry.CreateGridLayout(null);
+    private readonly GridLayout _layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
     private readonly IFileEntry _lblVersions = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.GetText323(), null, null);
-    private readonly TextBox2 _rtxtVersions = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313604154), string.Empty);
-    private readonly IPreviewItem _cbOpenGLErrors = AppBootstrap.ViewRegistry.CreateCheckBox(StringPool.GetString(313604141), ResourceStrings.ResourceText320(), false, string.Empty);
+    private readonly TextBox2 _rtxtVersions = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313604154), string.Empty);
+    private readonly IPreviewItem _cbOpenGLErrors = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313604141), ResourceStrings.ResourceText320(), false, string.Empty);
     private readonly IFileEntry _lblOpenGLInformation = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.GetText323(), null, null);
-    private readonly TextBox2 _rtxtOpenGLInformation = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313604122), string.Empty);
-    private readonly TextBox2 _rtxtLoadedAssemblies = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313604106), string.Empty);
+    private readonly TextBox2 _rtxtOpenGLInformation = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313604122), string.Empty);
+    private readonly TextBox2 _rtxtLoadedAssemblies = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313604106), string.Empty);
     public SystemInfoPanel() : base("About", ResourceStrings.ResourceText049(), null, null)
     {
     }

@@ -13,8 +13,8 @@ internal sealed class ToolbarItemsPage : ControlPanelBase
 {
     private FSettings settings;
     private List<CommandItemBase> items;
-    private GridLayout grid = AppBootstrap.ViewRegistry.CreateGridLayout(null);
-    private StatusLabel headerLabel = AppBootstrap.ViewRegistry.CreateStatusLabel(ResourceStrings.ResourceText234());
+    private GridLayout grid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+    private StatusLabel headerLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.ResourceText234());
     private IFileEntry selectAllEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.ResourceString313726380(), null, null);
     private List<IPreviewItem> previews = new List<IPreviewItem>();
 

@@ -422,7 +422,7 @@ internal sealed class PartListPanel : ComponentBase
 
     protected override void CreateControls()
     {
-        treeHost = AppBootstrap.ViewRegistry.__ndb2fbcedef9a0c34526c65d7(ResourceStrings.ResourceString313727444(), 150, 16);
+        treeHost = AppBootstrap.ViewRegistry.CreateTreeNodeHost(ResourceStrings.ResourceString313727444(), 150, 16);
         source.AddItems(new INamedObject[] { treeHost });
     }
 

@@ -449,11 +449,11 @@ internal interface IServiceFactory {
 
 	IPropertyEditor CreatePropertyItem(System.Type type);
 
-	IPreviewItem CreatePreviewItem(string name, string text, bool isSelected, string toolTip);
+	IPreviewItem CreatePreviewItem(string name, string text, bool isSelected, string toolTip = "");
 
-	NumericInput CreateBoxItem(string label, float value, float minimum, float maximum, float increment, string unit, string toolTip);
+	NumericInput CreateBoxItem(string label, float value, float minimum, float maximum, float increment, string unit, string toolTip = "");
 
-	IntEditor CreateRangeItem(string label, int value, int minimum, int maximum, int increment, string unit, string toolTip);
+	IntEditor CreateRangeItem(string label, int value, int minimum, int maximum, int increment, string unit, string toolTip = "");
 
 	IValueControl CreateRangeToggleItem(string label, int value, int minimum, int maximum, int increment, string unit, bool isEnabled, string toolTip);
 
@@ -486,15 +486,15 @@ internal interface IServiceFactory {
 
 	IMessageBox CreateMessageBox(int kind);
 
-	Label2 CreateGroupItem(string title, System.Collections.Generic.List<INamedObject> children);
+	Label2 CreateGroupItem(string title, System.Collections.Generic.List<INamedObject> children = null);
 
-	GridLayout CreateMultiGroupItem(System.Collections.Generic.List<INamedObject> children);
+	GridLayout CreateMultiGroupItem(System.Collections.Generic.List<INamedObject> children = null);
 
 	IColorHolder CreateColorHolder(SkiaSharp.SKColor color, int index);
 
 	ProgressBar CreateSeparatorItem();
 
-	ImageView CreateImageItem(int width, int height, SkiaSharp.SKBitmap image, System.EventHandler onClick, object tag);
+	ImageView CreateImageItem(int width, int height, SkiaSharp.SKBitmap image, System.EventHandler onClick = null, object tag = null);
 
 	ITagged CreateTagItem();
 

@@ -119,33 +119,33 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 
 	private BoundingBox3 baseBounds;
 
-	private Label2 titleLabel = AppBootstrap.ViewRegistry.__n80a3855caf47d6c55e55fef3(ResourceStrings.ResourceString313697781(), null);
+	private Label2 titleLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.ResourceString313697781(), null);
 
-	private Label2 baseLabel = AppBootstrap.ViewRegistry.__n80a3855caf47d6c55e55fef3(ResourceStrings.LocalizedString0402(), null);
+	private Label2 baseLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.LocalizedString0402(), null);
 
-	private Label2 cellsLabel = AppBootstrap.ViewRegistry.__n80a3855caf47d6c55e55fef3(ResourceStrings.LocalizedString2862(), null);
+	private Label2 cellsLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.LocalizedString2862(), null);
 
-	private GridLayout topLayout = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
+	private GridLayout topLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
-	private GridLayout baseLayout = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
+	private GridLayout baseLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
-	private GridLayout cellsLayout = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
+	private GridLayout cellsLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
-	private GridLayout applyLayout = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
+	private GridLayout applyLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
-	private TextBox2 baseText = AppBootstrap.ViewRegistry.__na322ace49fba005a7c218518(StringPool.GetString(313618252), ResourceStrings.GetText269());
+	private TextBox2 baseText = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313618252), ResourceStrings.GetText269());
 
-	private TextBox2 cellsText = AppBootstrap.ViewRegistry.__na322ace49fba005a7c218518(StringPool.GetString(313618237), ResourceStrings.ResourceString313706961());
+	private TextBox2 cellsText = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313618237), ResourceStrings.ResourceString313706961());
 
-	private NumericInput spacingInput = AppBootstrap.ViewRegistry.__na616362cbc01325b4be4c028(StringPool.GetString(313618218), 1f, 0f, 100f, 1f, StringPool.GetString(313764406), string.Empty);
+	private NumericInput spacingInput = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313618218), 1f, 0f, 100f, 1f, StringPool.GetString(313764406), string.Empty);
 
-	private IValueControl searchModeInput = AppBootstrap.ViewRegistry.__n504214fbda8c7b62759fb7e9(StringPool.GetString(313618203), 1, 0, 2, 1, StringPool.GetString(313760863), false, string.Empty);
+	private IValueControl searchModeInput = AppBootstrap.ViewRegistry.CreateRangeToggleItem(StringPool.GetString(313618203), 1, 0, 2, 1, StringPool.GetString(313760863), false, string.Empty);
 
-	private TextBox2 floorText = AppBootstrap.ViewRegistry.__na322ace49fba005a7c218518(StringPool.GetString(313618186), ResourceStrings.ResourceString313703911());
+	private TextBox2 floorText = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313618186), ResourceStrings.ResourceString313703911());
 
-	private IPreviewItem previewToggle = AppBootstrap.ViewRegistry.__n8271098fc9a1388f2d77ffeb(StringPool.GetString(313611998), ResourceStrings.GetText303(), true, string.Empty);
+	private IPreviewItem previewToggle = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313611998), ResourceStrings.GetText303(), true, string.Empty);
 
-	private IFileEntry applyEntry = AppBootstrap.ViewRegistry.__nced76373a806d71928f80af4(null, ResourceStrings.GetText321(), null, null);
+	private IFileEntry applyEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.GetText321(), null, null);
 
 	private IFileEntry resultEntry;
 

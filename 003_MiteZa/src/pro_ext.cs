@@ -473,8 +473,8 @@ internal sealed class ChoiceEditorDialog : ControlPanelBase
     private TextGrid sourceItems;
     private TextGrid selectedItems;
     private bool isDirty;
-    private TextBox2 titleBox = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313768725), string.Empty);
-    private GridLayout grid = AppBootstrap.ViewRegistry.CreateGrid(null);
+    private TextBox2 titleBox = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313768725), string.Empty);
+    private GridLayout grid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
     private List<TextBox2> textBoxes = new List<TextBox2>();
 
     public ChoiceEditorDialog(TextGrid source, TextGrid selected)
@@ -522,7 +522,7 @@ internal sealed class ChoiceEditorDialog : ControlPanelBase
         grid.AddColumns(new float[] { 50f, 50f });
         for (int i = 0; i < GetSourceItems().GetRows().Count; i++)
         {
-            TextBox2 textBox = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313635020) + i.ToString(), string.Empty);
+            TextBox2 textBox = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313635020) + i.ToString(), string.Empty);
             textBoxes.Add(textBox);
             // There may be fewer selected rows than source rows, so rows without a match start
             // empty.
