@@ -506,11 +506,15 @@ internal sealed class GridIcon3 : GlyphRenderer
 
 public sealed class UiElementFactory : IServiceFactory
 {
-    public IFileEntry __nced76373a806d71928f80af4(EventHandler onClick, string text = "", SKBitmap image = null, string toolTip = null) => new ImageButton(onClick, text, image, toolTip);
+    public IFileEntry CreateFileEntry(EventHandler onClick, string text = "", SKBitmap image = null, string toolTip = null) => new ImageButton(onClick, text, image, toolTip);
 
     public IRenderJob<T> CreateRenderJob<T>(int size) => new DataListView<T>(size);
 
-    public IPreviewItem __n8271098fc9a1388f2d77ffeb(
+    public IPropertyEditor CreatePropertyItem(string name, string propertyName) => new PropertyEditorView(name, propertyName);
+
+    public IPropertyEditor CreatePropertyItem(Type type) => new PropertyEditorView(type);
+
+    public IPreviewItem CreatePreviewItem(
       string text,
       string description,
       bool value = false,
@@ -570,7 +574,7 @@ public sealed class UiElementFactory : IServiceFactory
 
     public ISelectableList<T> CreateObjectItem<T>(string label, string toolTip = "") where T : PlatformBase => new ObjectComboBox<T>(label, toolTip);
 
-    public ComboControl __n9e41bcafe2d58d681553720f(
+    public ComboControl CreateComboItem(
       string label,
       List<string> items,
       List<SKBitmap> images = null)
@@ -603,19 +607,19 @@ public sealed class UiElementFactory : IServiceFactory
 
     public ITagged CreateTagItem() => new ObjectInspector();
 
-    public ITreeNodeHost __ndb2fbcedef9a0c34526c65d7(string title, int width, int height) => new TreeListPanel(title, width, height);
+    public ITreeNodeHost CreateTreeNodeHost(string title, int width, int height) => new TreeListPanel(title, width, height);
 
     public ChartSeries CreateLayoutItem() => new SkiaPanel();
 
     public IPanelHost CreateListBoxItem(int size) => new ScrollPanel(size);
 
-    public IScene __n9479d34e2c576caaca28771c() => new DockedTabControl();
+    public IScene CreateScene() => new DockedTabControl();
 
     EnumSelector<T> IServiceFactory.CreateEnumItem<T>(string label, string toolTip) => new EnumComboBox<T>(label, toolTip);
 
     ISelectionGroup<T> IServiceFactory.CreateEnumListItem<T>(string label) => new EnumRadioGroup<T>(label);
 
-    public IEditorView __n542d878acfa93c3d43606452(string[] lines) => new ScriptEditor(lines);
+    public IEditorView CreateEditorView(string[] lines) => new ScriptEditor(lines);
 
     public IMessageBox CreateMessageBox(int kind) => new cgy(kind);
 
