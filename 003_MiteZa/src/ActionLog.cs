@@ -7,7 +7,7 @@ internal interface ActionLog
 {
     void ShowNoticeWithTitle(string message, string title);
     void ShowNotice(string message);
-    void ShowMessage(string message, string title, AlertLevel level);
+    void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION);
     void ShowReport(string message, bool isError);
     bool Confirm(string message, string title);
     bool ConfirmWithLevel(string message, string title, AlertLevel level);
@@ -24,5 +24,5 @@ internal interface ActionLog
     /// Shows an exception together with a message and a title.
     /// </summary>
     void ShowException(Exception ex, string message, string title);
-    void ShowStatus(string message, bool isError);
+    void CopyToClipboard(string text, bool showMessage);
 }

@@ -335,7 +335,7 @@ static class AppBootstrap
         ShowLanguageSelectionIfNeeded();
         if (!string.IsNullOrEmpty(SettingsManager.LastError))
         {
-            GetLogger().Log(SettingsManager.LastError);
+            GetLogger().ShowError(SettingsManager.LastError);
         }
         PrintSession.ActiveDocument = new UndoHistory();
         // Starts the update check before the toolbar and status steps, so the check may overlap
@@ -537,7 +537,7 @@ static class AppBootstrap
             }
             catch (Exception ex)
             {
-                GetLogger().Log(StringPool.GetString(313755494) + ex.Message);
+                GetLogger().ShowError(StringPool.GetString(313755494) + ex.Message);
             }
         }
     }

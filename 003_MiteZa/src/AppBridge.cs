@@ -30,7 +30,7 @@ internal sealed class AppBridge
         }
         catch (Exception e)
         {
-            AppBootstrap.GetLogger()?.__nb47d80861d96686e7d3dcb4f(e, StringPool.GetString(313786223), string.Empty);
+            AppBootstrap.GetLogger()?.ShowException(e, StringPool.GetString(313786223), string.Empty);
         }
 
         // Profiles are loaded even when initialization throws; if the SDK is not ready, the
@@ -47,7 +47,7 @@ internal sealed class AppBridge
         }
         catch (Exception e)
         {
-            AppBootstrap.GetLogger()?.__nb47d80861d96686e7d3dcb4f(e, StringPool.GetString(313786164), string.Empty);
+            AppBootstrap.GetLogger()?.ShowException(e, StringPool.GetString(313786164), string.Empty);
         }
 
         return false;
@@ -61,7 +61,7 @@ internal sealed class AppBridge
         }
         catch (Exception e)
         {
-            AppBootstrap.GetLogger()?.__nb47d80861d96686e7d3dcb4f(e, StringPool.GetString(313786352), string.Empty);
+            AppBootstrap.GetLogger()?.ShowException(e, StringPool.GetString(313786352), string.Empty);
         }
 
         return null;
@@ -77,7 +77,7 @@ internal sealed class AppBridge
         }
         catch (Exception e)
         {
-            AppBootstrap.GetLogger()?.__nb47d80861d96686e7d3dcb4f(e, StringPool.GetString(313786276), string.Empty);
+            AppBootstrap.GetLogger()?.ShowException(e, StringPool.GetString(313786276), string.Empty);
             return;
         }
 
@@ -139,7 +139,7 @@ internal sealed class AppBridge
         if (errors.Count > 0)
         {
             string errorMsg = TextUtils.JoinWithSeparator(errors, StringPool.GetString(313760863));
-            AppBootstrap.GetLogger()?.__n6c4caac93812bbe4e0453351(errorMsg);
+            AppBootstrap.GetLogger()?.ShowError(errorMsg);
         }
 
         // Replaces the whole machine list, so machines that failed to load are dropped from the
@@ -340,7 +340,7 @@ internal sealed class AppBridge
         }
         catch (Exception e)
         {
-            AppBootstrap.GetLogger()?.__n6c4caac93812bbe4e0453351(e.Message);
+            AppBootstrap.GetLogger()?.ShowError(e.Message);
             return null;
         }
 
@@ -354,7 +354,7 @@ internal sealed class AppBridge
         }
         catch (Exception e)
         {
-            AppBootstrap.GetLogger()?.__n6c4caac93812bbe4e0453351(e.Message);
+            AppBootstrap.GetLogger()?.ShowError(e.Message);
             return null;
         }
     }
@@ -370,7 +370,7 @@ internal sealed class AppBridge
         }
         catch (Exception ex)
         {
-            AppBootstrap.GetLogger()?.__nb47d80861d96686e7d3dcb4f(ex, StringPool.GetString(313785183), string.Empty);
+            AppBootstrap.GetLogger()?.ShowException(ex, StringPool.GetString(313785183), string.Empty);
         }
     }
 

@@ -90,7 +90,7 @@ internal static class AutoSaveService
 		warnMessage += fi.FullName + Environment.NewLine;
 
 		// Declining deletes every file in the folder, not just snapshots.
-		if (!AppBootstrap.GetLogger().Ask(warnMessage, ResourceStrings.ResourceString313702345()))
+		if (!AppBootstrap.GetLogger().Confirm(warnMessage, ResourceStrings.ResourceString313702345()))
 		{
 			// Restoring not wanted. Remove all files.
 			ClearSnapshots();

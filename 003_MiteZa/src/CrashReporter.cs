@@ -111,7 +111,7 @@ internal sealed partial class CrashReporter : ControlPanelBase
 			// The logger may not exist yet if the crash came early in startup, so the failure is
 			// dropped rather than throwing again from the handler.
 			if (AppBootstrap.GetLogger() == null) { return; }
-			AppBootstrap.GetLogger().MessageError(ResourceStrings.ResourceString227());
+			AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString227());
 		}
 	}
 
@@ -150,12 +150,12 @@ internal sealed partial class CrashReporter : ControlPanelBase
 					{
 						GenReportZip(fs1, exceptions1);
 					}
-					AppBootstrap.GetLogger().MessageInformation(ResourceStrings.ResourceString313701222() + StringPool.GetString(313760777) + Environment.NewLine + dialog.GetSelectedPath());
+					AppBootstrap.GetLogger().ShowInfo(ResourceStrings.ResourceString313701222() + StringPool.GetString(313760777) + Environment.NewLine + dialog.GetSelectedPath());
 				}
 			}
 			catch (Exception)
 			{
-				AppBootstrap.GetLogger().MessageError(ResourceStrings.ResourceString228());
+				AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString228());
 			}
 		}
 		CloseReport();
@@ -256,7 +256,7 @@ internal sealed partial class CrashReporter : ControlPanelBase
 			string errorMessage = ResourceStrings.ResourceString227();
 			SelectionHelper.InvokeOnMain(() =>
 			{
-				AppBootstrap.GetLogger().MessageError(string.Concat(errorMessage, StringPool.GetString(313610177)));
+				AppBootstrap.GetLogger().ShowError(string.Concat(errorMessage, StringPool.GetString(313610177)));
 				CloseReport();
 			});
 			return;
@@ -267,7 +267,7 @@ internal sealed partial class CrashReporter : ControlPanelBase
 	private void UploadCompletedMessage()
 	{
 		SetBusy(true);
-		AppBootstrap.GetLogger().MessageInformation(ResourceStrings.GetString108());
+		AppBootstrap.GetLogger().ShowInfo(ResourceStrings.GetString108());
 		CloseReport();
 	}
 }

@@ -54,12 +54,12 @@ internal sealed class ExportConfigurationCommand : DocumentBase
 		try
 		{
 			SettingsManager.SaveSettings(PrintSession.GetAppSettings(), setting.LicensePath);
-			AppBootstrap.GetLogger().__n407a7e358e387fed6fe8cd17(ResourceStrings.LocalizedString0292() + " " + setting.LicensePath, ResourceStrings.ResourceString313701234());
+			AppBootstrap.GetLogger().ShowInfoWithTitle(ResourceStrings.LocalizedString0292() + " " + setting.LicensePath, ResourceStrings.ResourceString313701234());
 			result = CommandResult.Success;
 		}
 		catch (Exception ex)
 		{
-			AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.ResourceString228() + StringPool.GetString(313760777) + ex.Message);
+			AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString228() + StringPool.GetString(313760777) + ex.Message);
 			result = CommandResult.Error;
 		}
 		return result;

@@ -115,7 +115,7 @@ internal static class FileImportExport
         }
         if (!File.Exists(path))
         {
-            AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.ResourceString323() + Environment.NewLine + path);
+            AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString323() + Environment.NewLine + path);
             return;
         }
         if (PrintSession.GetActiveOverlay() == null)
@@ -131,12 +131,12 @@ internal static class FileImportExport
         // dropped.
         if (!list.Select((TypeKey x) => x.GetNormalizedName()).Contains(text))
         {
-            AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.GetString096() + StringPool.GetString(313761014) + Environment.NewLine + text);
+            AppBootstrap.GetLogger().ShowError(ResourceStrings.GetString096() + StringPool.GetString(313761014) + Environment.NewLine + text);
             return;
         }
         if (fileInfo.Length == 0)
         {
-            AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.ResourceString320() + StringPool.GetString(313760777) + fileInfo.Name);
+            AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString320() + StringPool.GetString(313760777) + fileInfo.Name);
             return;
         }
         // Files over 500,000,000 bytes prompt only when the warning setting is on; declining
@@ -145,7 +145,7 @@ internal static class FileImportExport
         {
             // Size is shown in decimal megabytes, truncated toward zero.
             long num = (long)((float)fileInfo.Length / 1000000f);
-            if (!AppBootstrap.GetLogger().__n75a5244cbe069d51ce239e00(string.Format(ResourceStrings.LocalizedString297(), fileInfo.Name, num.ToString()), ResourceStrings.GetString179(), AlertLevel.Warning))
+            if (!AppBootstrap.GetLogger().ConfirmWithLevel(string.Format(ResourceStrings.LocalizedString297(), fileInfo.Name, num.ToString()), ResourceStrings.GetString179(), AlertLevel.Warning))
             {
                 return;
             }
@@ -311,7 +311,7 @@ internal static class FileImportExport
             // A non-empty message counts as failure even when failed is false.
             if (!string.IsNullOrEmpty(message) || failed || importer == null)
             {
-                AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(message);
+                AppBootstrap.GetLogger().ShowError(message);
             }
             else
             {
@@ -357,17 +357,17 @@ internal static class FileImportExport
         // An export is refused while any import or export overlay is active.
         if (PrintSession.GetActiveOverlay() != null)
         {
-            AppBootstrap.GetLogger().__na3cceed5b6028a56b93b8550(ResourceStrings.GetString173());
+            AppBootstrap.GetLogger().ShowNotice(ResourceStrings.GetString173());
             return;
         }
         if (string.IsNullOrEmpty(path))
         {
-            AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.ResourceString324() + StringPool.GetString(313769321));
+            AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString324() + StringPool.GetString(313769321));
             return;
         }
         if (FileOperationBase.CountFilteredObjects(selectedOnly) == 0)
         {
-            AppBootstrap.GetLogger().__na3cceed5b6028a56b93b8550(ResourceStrings.ResourceText267());
+            AppBootstrap.GetLogger().ShowNotice(ResourceStrings.ResourceText267());
             ToolbarCommands.StlLinkExport.agto = false;
             return;
         }
@@ -381,7 +381,7 @@ internal static class FileImportExport
             StringPool.GetString(313769284),
             StringPool.GetString(313769275),
             StringPool.GetString(313769262)
-        }.Contains(x) && FileOperationBase.HasSpecialItems(selectedOnly) && !AppBootstrap.GetLogger().__n75a5244cbe069d51ce239e00(ResourceStrings.LocalizedString120(), ResourceStrings.GetString179(), AlertLevel.Warning))
+        }.Contains(x) && FileOperationBase.HasSpecialItems(selectedOnly) && !AppBootstrap.GetLogger().ConfirmWithLevel(ResourceStrings.LocalizedString120(), ResourceStrings.GetString179(), AlertLevel.Warning))
         {
             ToolbarCommands.StlLinkExport.agto = false;
             return;
@@ -444,7 +444,7 @@ internal static class FileImportExport
         }
         else
         {
-            AppBootstrap.GetLogger().__n407a7e358e387fed6fe8cd17(ResourceStrings.GetString096());
+            AppBootstrap.GetLogger().ShowInfo(ResourceStrings.GetString096());
             return;
         }
         if (value != null)
@@ -465,7 +465,7 @@ internal static class FileImportExport
         }
         catch (IOException ex)
         {
-            AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.ResourceString228() + StringPool.GetString(313760777) + ex.Message);
+            AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString228() + StringPool.GetString(313760777) + ex.Message);
         }
     }
 

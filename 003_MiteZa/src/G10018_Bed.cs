@@ -302,7 +302,7 @@ internal sealed class CompactSliceCurvesCommand : DocumentBase
         // Return before ShowBusy so no busy state is left open.
         if (list.Count == 0)
         {
-            AppBootstrap.GetLogger().__n407a7e358e387fed6fe8cd17(ResourceStrings.ResourceText241());
+            AppBootstrap.GetLogger().ShowInfo(ResourceStrings.ResourceText241());
             return;
         }
         SelectionHelper.ShowBusy();

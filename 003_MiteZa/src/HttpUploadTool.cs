@@ -34,7 +34,7 @@ internal sealed class HttpUploadTool : DocumentBase
     {
         if (!PrintSession.GetCurrentMachine().SectionHttpUpload)
         {
-            AppBootstrap.GetLogger().__na3cceed5b6028a56b93b8550(ResourceStrings.LocalizedString040());
+            AppBootstrap.GetLogger().ShowNotice(ResourceStrings.LocalizedString040());
             return;
         }
         FileDialog form = AppBootstrap.ResourceProvider.GetPathProvider();

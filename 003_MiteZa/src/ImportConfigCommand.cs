@@ -59,13 +59,13 @@ internal sealed class ImportConfigCommand : DocumentBase
       // applied.
       if (!string.IsNullOrEmpty(text))
       {
-        AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(text);
+        AppBootstrap.GetLogger().ShowError(text);
         return CommandResult.Error;
       }
       // The configuration becomes active only after loading and checking both pass.
       PrintSession.SetAppSettings(configuration);
 
-      AppBootstrap.GetLogger().__n407a7e358e387fed6fe8cd17(ResourceStrings.LocalizedString0282() + StringPool.GetString(313760837) + settings.Path, ResourceStrings.ResourceString313701234());
+      AppBootstrap.GetLogger().ShowInfoWithTitle(ResourceStrings.LocalizedString0282() + StringPool.GetString(313760837) + settings.Path, ResourceStrings.ResourceString313701234());
       var mainForm = AppBootstrap.GetMainForm();
       // The main form can be absent, as in a headless run, and the refresh is then skipped.
       if (mainForm != null)
@@ -80,7 +80,7 @@ internal sealed class ImportConfigCommand : DocumentBase
     {
       // Any exception from loading or applying ends up here as an Error result with its message
       // logged.
-      AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.ResourceString225() + StringPool.GetString(313760777) + ex.Message);
+      AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString225() + StringPool.GetString(313760777) + ex.Message);
       return CommandResult.Error;
     }
   }

@@ -370,7 +370,7 @@ internal abstract class ImporterBase : StyledControl
 		}
 		else if (partSize.dje_z5XAZZ6P4_ejd < minimumSize && partSize.dje_zVHWSGFPQ_ejd < minimumSize && partSize.dje_zHB4QJAM3_ejd < minimumSize)
 		{
-			if (!AppBootstrap.GetLogger().__n75a5244cbe069d51ce239e00(ResourceStrings.GetString088(), ResourceStrings.GetString087()))
+			if (!AppBootstrap.GetLogger().Confirm(ResourceStrings.GetString088(), ResourceStrings.GetString087()))
 			{
 				return false;
 			}
@@ -489,7 +489,7 @@ internal abstract class ImporterBase : StyledControl
 		if (existing != null)
 		{
 			// The existing model is renamed only when names differ and the user confirms.
-			if ((!part.Name.Equals(existing.Name)) && AppBootstrap.GetLogger().__n75a5244cbe069d51ce239e00(ResourceStrings.ResourceString313696489() + StringPool.GetString(313760844) + part.Name + StringPool.GetString(313757229), ResourceStrings.ResourceString313696502()))
+			if ((!part.Name.Equals(existing.Name)) && AppBootstrap.GetLogger().Confirm(ResourceStrings.ResourceString313696489() + StringPool.GetString(313760844) + part.Name + StringPool.GetString(313757229), ResourceStrings.ResourceString313696502()))
 			{
 				existing.Name = part.Name;
 			}
@@ -512,7 +512,7 @@ internal abstract class ImporterBase : StyledControl
 		}
 		else
 		{
-			AppBootstrap.GetLogger().__na3cceed5b6028a56b93b8550(ResourceStrings.ResourceString313696449() + StringPool.GetString(313760844) + part.Name + StringPool.GetString(313757229));
+			AppBootstrap.GetLogger().ShowNotice(ResourceStrings.ResourceString313696449() + StringPool.GetString(313760844) + part.Name + StringPool.GetString(313757229));
 		}
 	}
 

@@ -56,11 +56,11 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
 
         get_pixel_value.AddNameChanged((sender, e) =>
         {
-            AppBootstrap.GetLogger().__n7ef352ccbaed3a61a9d8befe(GetByteValuesText(), true);
+            AppBootstrap.GetLogger().CopyToClipboard(GetByteValuesText(), true);
         });
         get_line_mask_value.AddNameChanged((sender, e) =>
         {
-            AppBootstrap.GetLogger().__n7ef352ccbaed3a61a9d8befe(GetMmValuesText(), true);
+            AppBootstrap.GetLogger().CopyToClipboard(GetMmValuesText(), true);
         });
         clear_pixel_mask.AddNameChanged((sender, e) =>
         {

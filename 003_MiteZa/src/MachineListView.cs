@@ -302,7 +302,7 @@ internal sealed class MachineListView : TreeItemBase
                 foreach (string fileName in openDialog.GetFileNames())
                 {
                     MachineHelpers.ImportMachineFile(fileName, out bool success, out String message);
-                    AppBootstrap.GetLogger().ShowResult(message, !success);
+                    AppBootstrap.GetLogger().ShowReport(message, !success);
                 }
                 this.LoadMachines();
             }

@@ -36,7 +36,7 @@ internal sealed class MachineSelectionViewModel
 
     if (this.machineList.GetResults().Count == 0)
     {
-      AppBootstrap.GetLogger().__n407a7e358e387fed6fe8cd17(ResourceStrings.ResourceString313708374(), ResourceStrings.ResourceString313706644());
+      AppBootstrap.GetLogger().ShowInfoWithTitle(ResourceStrings.ResourceString313708374(), ResourceStrings.ResourceString313706644());
       return false;
     }
 
@@ -74,7 +74,7 @@ internal sealed class MachineSelectionViewModel
     // otherwise a single DLP machine is added so the list is never empty.
     if (PrintSession.GetAppSettings().Machines2.Count != 0)
       return;
-    if (AppBootstrap.GetLogger().__n75a5244cbe069d51ce239e00(ResourceStrings.GetString197(), ResourceStrings.GetText280()))
+    if (AppBootstrap.GetLogger().Confirm(ResourceStrings.GetString197(), ResourceStrings.GetText280()))
     {
       Environment.Exit(0);
     }
@@ -188,7 +188,7 @@ internal sealed class MachineSelectionViewModel
     if (a)
     {
       if (!string.IsNullOrEmpty(o))
-        AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(o.Replace(StringPool.GetString(313761006), string.Empty));
+        AppBootstrap.GetLogger().ShowError(o.Replace(StringPool.GetString(313761006), string.Empty));
       return;
     }
     if (d != null)
@@ -197,7 +197,7 @@ internal sealed class MachineSelectionViewModel
       MachineHelpers.AssignMachineIds(m);
       string message = AppBootstrap.GetPrinterService().GetFormatName(m.SliceFormatId);
       if (!string.IsNullOrEmpty(message))
-        AppBootstrap.GetLogger().__n30c8941b51ba4cd221c4c693(message, ResourceStrings.GetString179(), AlertLevel.Warning);
+        AppBootstrap.GetLogger().ShowMessage(message, ResourceStrings.GetString179(), AlertLevel.Warning);
       PrintSession.GetAppSettings().Machines2.Add(m);
       // The name is made unique after the machine is added, so duplicate profile names end up
       // distinct.
@@ -294,7 +294,7 @@ internal sealed class MachineSelectionViewModel
       if (this.IsError)
       {
         if (!string.IsNullOrEmpty(this.Message))
-          AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.ResourceString002() + Environment.NewLine + Environment.NewLine + Environment.NewLine + this.Message.Replace(StringPool.GetString(313761006), string.Empty));
+          AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString002() + Environment.NewLine + Environment.NewLine + Environment.NewLine + this.Message.Replace(StringPool.GetString(313761006), string.Empty));
       }
       else
         this.Owner.machines = (List<FMachineListDto>) this.Result;

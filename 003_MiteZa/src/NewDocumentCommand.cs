@@ -40,7 +40,7 @@ internal sealed class NewDocumentCommand : DocumentBase
         }
         else
         {
-            bool? answer = AppBootstrap.GetLogger().AskYesNoCancel(ResourceStrings.ResourceString313701297(), ResourceStrings.ResourceString313701180());
+            bool? answer = AppBootstrap.GetLogger().AskYesNo(ResourceStrings.ResourceString313701297(), ResourceStrings.ResourceString313701180());
 
             // A null answer means the dialog was cancelled. Returning here also skips ViewFit, so
             // the view is not refitted.

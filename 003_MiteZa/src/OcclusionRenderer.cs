@@ -203,7 +203,7 @@ internal sealed class OcclusionRenderer : IDisposable
         if (!HasGlError())
             isInitialized = true;
         else
-            AppBootstrap.GetLogger().LogError(StringPool.GetString(313615902) + CoreExtensions.ToStringOrEmpty(glError) + StringPool.GetString(313760837) + CoreExtensions.ToStringOrEmpty(glFramebufferInfo));
+            AppBootstrap.GetLogger().ShowError(StringPool.GetString(313615902) + CoreExtensions.ToStringOrEmpty(glError) + StringPool.GetString(313760837) + CoreExtensions.ToStringOrEmpty(glFramebufferInfo));
     }
     public void EnsureSize(int newWidth, int newHeight)
     {

@@ -43,7 +43,7 @@ internal sealed class OpenFileCommand : DocumentBase
         if (PrintSession.ActiveDocument.MeshCount() == 0) ShowOpenDialog(false, false, null);
         else
         {
-            var r = AppBootstrap.GetLogger().AskYesNoCancel(ResourceStrings.ResourceString313701297(), ResourceStrings.ResourceString313701180());
+            var r = AppBootstrap.GetLogger().AskYesNo(ResourceStrings.ResourceString313701297(), ResourceStrings.ResourceString313701180());
 
             // A null answer means the user cancelled, so nothing is opened and the platform stays
             // as it is.

@@ -366,7 +366,7 @@ internal sealed class DeleteSupportsCommand : ToolWindowBase
             return;
         }
 
-        if (AppBootstrap.GetLogger().__n75a5244cbe069d51ce239e00(ResourceStrings.LocalizedString3232(), ResourceStrings.GetText119()))
+        if (AppBootstrap.GetLogger().Confirm(ResourceStrings.LocalizedString3232(), ResourceStrings.GetText119()))
         {
             CompositeNode list = new CompositeNode();
             foreach (StlModel fStl in PrintSession.GetModelsForView())

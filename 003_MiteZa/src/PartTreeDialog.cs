@@ -284,7 +284,7 @@ internal sealed class PartTreeDialog : ControlPanelBase
         {
             return true;
         }
-        AppBootstrap.GetLogger().mbox1(text);
+        AppBootstrap.GetLogger().ShowError(text);
         return false;
     }
     protected override void OnPrimaryChanged(object sender, EventArgs ea)

@@ -37,7 +37,7 @@ internal sealed class PlatformClosureTool : ToolWindowBase
         // An empty name and a name not yet cached both end here with only a log entry.
         if (string.IsNullOrEmpty(filename) || !PrintSession.ComponentCache.ContainsKey(filename))
         {
-            AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.ResourceText243());
+            AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceText243());
             return;
         }
 

@@ -61,7 +61,7 @@ internal sealed class PrintChecksCommand : DocumentBase
                 FDeviceConnectorType.Chitubox_SDCP
             }.Contains(PrintSession.GetCurrentMachine().DeviceConnectorType))
         {
-            AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(StringPool.GetString(313595545));
+            AppBootstrap.GetLogger().ShowError(StringPool.GetString(313595545));
         }
         else
         {

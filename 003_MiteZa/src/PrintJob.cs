@@ -426,7 +426,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
         }
         catch (Exception ex)
         {
-            AppBootstrap.GetLogger().__nb47d80861d96686e7d3dcb4f(ex, ResourceStrings.GetText325() + StringPool.GetString(313761014), FilePath);
+            AppBootstrap.GetLogger().ShowException(ex, ResourceStrings.GetText325() + StringPool.GetString(313761014), FilePath);
             return false;
         }
         return true;

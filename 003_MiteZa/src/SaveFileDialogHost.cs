@@ -102,7 +102,7 @@ internal sealed class SaveFileDialogHost : DialogBase, IDisposable
         {
             return true;
         }
-        AppBootstrap.GetLogger().OutputWarning(ResourceStrings.GetString096() + StringPool.GetString(313760777) + this.SaveDialog.FileName);
+        AppBootstrap.GetLogger().ShowWarning(ResourceStrings.GetString096() + StringPool.GetString(313760777) + this.SaveDialog.FileName);
         return false;
     }
 

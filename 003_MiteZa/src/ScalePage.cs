@@ -107,7 +107,7 @@ internal sealed class ScalePage : ComponentBase
 		shrinkageZInput.__nc542bba40667ccb1447020c0(PrintSession.GetCurrentPrintProfile().ShrinkageScaleZ);
 		if (PrintSession.GetCurrentPrintProfile().ShrinkageScaleCorrection)
 		{
-			AppBootstrap.GetLogger().__na3cceed5b6028a56b93b8550(ResourceStrings.LocalizedString0762());
+			AppBootstrap.GetLogger().ShowNotice(ResourceStrings.LocalizedString0762());
 		}
 	}
 

@@ -457,7 +457,7 @@ internal sealed class SceneView
 		if (major < 3)
 		{
 			string format = major + StringPool.GetString(313757245) + minor;
-			AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(string.Format(ResourceStrings.ResourceText315(), (object)format));
+			AppBootstrap.GetLogger().ShowError(string.Format(ResourceStrings.ResourceText315(), (object)format));
 		}
 		StringBuilder obj = new StringBuilder();
 		obj.Append(StringPool.GetString(313614496)).Append(AppBootstrap.GetDeviceService().__n6e2a2bbee685db86b5b37059(cih.Vendor))

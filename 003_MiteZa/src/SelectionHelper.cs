@@ -214,10 +214,10 @@ sealed class SelectionHelper
             }
         }
 
-        if (AppBootstrap.GetLogger().AskQuestion
+        if (AppBootstrap.GetLogger().Confirm
         (
-            titel:          ResourceStrings.LocalizedString3062(),
-            meldung:        ResourceStrings.GetText307() + StringPool.GetString(313761328)
+            title:          ResourceStrings.LocalizedString3062(),
+            message:        ResourceStrings.GetText307() + StringPool.GetString(313761328)
         ))
         {
             var dialog = new CompositeNode();
@@ -268,10 +268,10 @@ sealed class SelectionHelper
             }
         }
 
-        if (AppBootstrap.GetLogger().AskQuestion
+        if (AppBootstrap.GetLogger().Confirm
         (
-            titel:          ResourceStrings.ResourceString313701826(),
-            meldung:        ResourceStrings.GetText307() + StringPool.GetString(313761328)
+            title:          ResourceStrings.ResourceString313701826(),
+            message:        ResourceStrings.GetText307() + StringPool.GetString(313761328)
         ))
         {
             var dialog = new CompositeNode();

@@ -425,7 +425,7 @@ internal sealed class SliceCommand : DocumentBase
                         }
                         // The question is skipped when the machine suppresses it. Even after the
                         // user confirms, nothing opens when there is no output path.
-                        if (PrintSession.GetCurrentMachine().ExternalProgramSurpressQuestionToOpen || AppBootstrap.GetLogger().__n75a5244cbe069d51ce239e00(ResourceStrings.GetString200() + " " + programName + " ?", ResourceStrings.ResourceString296()))
+                        if (PrintSession.GetCurrentMachine().ExternalProgramSurpressQuestionToOpen || AppBootstrap.GetLogger().Confirm(ResourceStrings.GetString200() + " " + programName + " ?", ResourceStrings.ResourceString296()))
                         {
                             if (!string.IsNullOrEmpty(this.outputPath))
                             {

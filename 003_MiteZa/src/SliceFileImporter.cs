@@ -383,7 +383,7 @@ sealed class SliceFileImporter : ImporterBase
             if (Math.Abs(pjf.GetSpacing() - PrintSession.GetCurrentPrintProfile().LayerThickness) > 0.01f)
             {
                 string msg = string.Format(ResourceStrings.GetString101(), pjf.GetSpacing(), PrintSession.GetCurrentPrintProfile().LayerThickness);
-                if (AppBootstrap.GetLogger().ShowQuestion(msg, ResourceStrings.GetString179()))
+                if (AppBootstrap.GetLogger().Confirm(msg, ResourceStrings.GetString179()))
                 {
                     PrintSession.GetCurrentPrintProfile().LayerThickness = pjf.GetSpacing();
                     SettingsManager.SaveSettings(PrintSession.GetAppSettings(), string.Empty);

@@ -166,7 +166,7 @@ internal sealed class SupportVolumeRenderer : IDisposable
             IsInitialized = true;
             return;
         }
-        AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(StringPool.GetString(313616091) + CoreExtensions.ToStringOrEmpty(PrimaryCachePath) + StringPool.GetString(313760837) + CoreExtensions.ToStringOrEmpty(SecondaryCachePath));
+        AppBootstrap.GetLogger().ShowError(StringPool.GetString(313616091) + CoreExtensions.ToStringOrEmpty(PrimaryCachePath) + StringPool.GetString(313760837) + CoreExtensions.ToStringOrEmpty(SecondaryCachePath));
     }
     public void EnsureSize(int width, int height)
     {

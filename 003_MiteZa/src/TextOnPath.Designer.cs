@@ -348,7 +348,7 @@ internal sealed class PathTool : ComponentBase
                 }
             }
             catch (Exception) {
-                AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.ResourceString222());
+                AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString222());
             }
         }
 

@@ -353,7 +353,7 @@ internal sealed class UdpTransferClient : TCPUnsupervisedBase, IDisposable
         }
         catch (Exception)
         {
-            AppBootstrap.GetLogger().Show(ResourceStrings.ResourceString323());
+            AppBootstrap.GetLogger().ShowNotice(ResourceStrings.ResourceString323());
         }
     }
 

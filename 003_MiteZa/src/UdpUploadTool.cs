@@ -45,7 +45,7 @@ internal sealed class UdpUploadTool : DocumentBase
 		// sent.
 		if (!PrintSession.GetCurrentMachine().SectionUdpUpload)
 		{
-			AppBootstrap.GetLogger().Show(ResourceStrings.LocalizedString040());
+			AppBootstrap.GetLogger().ShowNotice(ResourceStrings.LocalizedString040());
 			return;
 		}
 		UdpTransferClient client = new UdpTransferClient(PrintSession.GetCurrentMachine().UdpServerPort, PrintSession.GetCurrentMachine().UdpClientPort);

@@ -53,7 +53,7 @@ internal sealed class ValueHolder<T0>
 		}
 		if (!string.IsNullOrEmpty(GetText()))
 		{
-			AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(GetText());
+			AppBootstrap.GetLogger().ShowError(GetText());
 		}
 		return true;
 	}

@@ -423,7 +423,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         }
         catch (System.Exception ex)
         {
-            AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.ResourceString216() + System.Environment.NewLine + ex.Message);
+            AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString216() + System.Environment.NewLine + ex.Message);
         }
     }
 
@@ -474,7 +474,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         // starts.
         if (string.IsNullOrEmpty(imagePath))
         {
-            AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.ResourceString313703934() + StringPool.GetString(313616719));
+            AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString313703934() + StringPool.GetString(313616719));
             return;
         }
         DebugDraw.LogDebugOutput(StringPool.GetString(313610717) + aeny.ToString());

@@ -387,7 +387,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 					// unchanged.
 					if (selectable.Count == 0)
 					{
-						AppBootstrap.GetLogger().__n407a7e358e387fed6fe8cd17(ResourceStrings.ResourceText245());
+						AppBootstrap.GetLogger().ShowInfo(ResourceStrings.ResourceText245());
 					}
 					foreach (GridAccumulator candidate in selectable)
 					{

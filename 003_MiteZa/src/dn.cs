@@ -492,7 +492,7 @@ internal sealed class ExportJobPlugin : DocumentBase
         var job = PrintSession.Markers.FirstOrDefault(item => item.GetIsBusy());
         if (job == null)
         {
-            AppBootstrap.GetLogger().__n407a7e358e387fed6fe8cd17(ResourceStrings.ResourceText247(), ResourceStrings.ResourceString313706644());
+            AppBootstrap.GetLogger().ShowInfoWithTitle(ResourceStrings.ResourceText247(), ResourceStrings.ResourceString313706644());
             return;
         }
 

@@ -113,7 +113,7 @@ internal sealed class MachineSetupPanel : ControlPanelBase
 		}
 		else
 		{
-			AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.ResourceString069() + StringPool.GetString(313760837) + ResourceStrings.LocalizedString241());
+			AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString069() + StringPool.GetString(313760837) + ResourceStrings.LocalizedString241());
 		}
 	}
 

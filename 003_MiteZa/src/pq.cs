@@ -526,12 +526,12 @@ internal sealed class JoinSliceCurvesCommand : DocumentBase
         // Joining needs at least two parts; zero or one only shows a message and changes nothing.
         if (project.Count == 0)
         {
-            AppBootstrap.GetLogger().ShowInformationMessage(ResourceStrings.ResourceText241());
+            AppBootstrap.GetLogger().ShowInfo(ResourceStrings.ResourceText241());
             return;
         }
         else if (project.Count == 1)
         {
-            AppBootstrap.GetLogger().ShowInformationMessage(ResourceStrings.LocalizedString0122());
+            AppBootstrap.GetLogger().ShowInfo(ResourceStrings.LocalizedString0122());
             return;
         }
         // Every path from here on reaches HideBusy, but only if nothing throws on the way.
