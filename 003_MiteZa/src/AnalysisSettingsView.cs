@@ -111,7 +111,7 @@ internal sealed class AnalysisSettingsView : ProgressDialogBase {
 
             // If the command does not start background work, the running state is ended here,
             // since the completion callback will not run.
-            if(ToolbarCommands.HollowCommand.Run(new ProgressCallback(ReportProgress), new CompletionCallback(OnHollowingCompleted), job) != CommandResult.BackgroundWorkStarted) {
+            if(ToolbarCommands.Hollow.Run(new ProgressCallback(ReportProgress), new CompletionCallback(OnHollowingCompleted), job) != CommandResult.BackgroundWorkStarted) {
                 EndRunningState(null);
             }
         } else {

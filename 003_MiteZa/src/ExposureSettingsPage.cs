@@ -105,7 +105,7 @@ internal sealed class ExposureSettingsPage : ProgressDialogBase
             // BackgroundWorkStarted ends the task at once, so the panel does not stay in the
             // running state.
             this.ShowRunningState();
-            if (ToolbarCommands.ReduceMesh.Execute(new ProgressCallback(ReportProgress), new CompletionCallback(OnCompleted), settings) != CommandResult.BackgroundWorkStarted)
+            if (ToolbarCommands.MeshReduce.Execute(new ProgressCallback(ReportProgress), new CompletionCallback(OnCompleted), settings) != CommandResult.BackgroundWorkStarted)
             {
                 this.EndTask(null);
                 return;

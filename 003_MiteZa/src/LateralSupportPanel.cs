@@ -462,7 +462,7 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 			ShowRunningState();
 			// Any result other than BackgroundWorkStarted means no completion callback will come,
 			// so the panel goes back to idle here.
-			if (ToolbarCommands.LateralSupports.Run(new ProgressCallback(ReportProgress), new CompletionCallback(OnSupportsCompleted), settings) != CommandResult.BackgroundWorkStarted)
+			if (ToolbarCommands.LateralSupport.Run(new ProgressCallback(ReportProgress), new CompletionCallback(OnSupportsCompleted), settings) != CommandResult.BackgroundWorkStarted)
 			{
 				ShowIdleState(null);
 				return;

@@ -141,7 +141,7 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
             // The panel switches to its running state before the command starts, and
             // CompleteRun(null) undoes that when no background work was started.
             ShowRunningState();
-            if (ToolbarCommands.NestCommand.Run(ReportProgress, OnNestingFinished, settings, false) !=
+            if (ToolbarCommands.Nesting.Run(ReportProgress, OnNestingFinished, settings, false) !=
                 CommandResult.BackgroundWorkStarted)
                 CompleteRun(null);
         }

@@ -2160,12 +2160,12 @@ internal static class PrintSession
 
     private static void OnInfoNoticeClicked(object sender, EventArgs e)
     {
-        ToolbarCommands.UpdateAppCommand.Execute();
+        ToolbarCommands.Help2.Execute();
     }
 
     private static void OnUpdateNoticeClicked(object sender, EventArgs e)
     {
-        ToolbarCommands.MachineUpdatesCommand.ExecuteWith(StringPool.GetString(313760790), null);
+        ToolbarCommands.MachineUpdate.ExecuteWith(StringPool.GetString(313760790), null);
     }
 
     private static void OnUpdateInfoDownloaded(object sender, DownloadDataCompletedEventArgs e)

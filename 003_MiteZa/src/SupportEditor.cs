@@ -2501,7 +2501,7 @@ internal sealed class SupportEditor : ComponentBase
         {
             child.ShowForLayer(0U);
         }
-        ToolbarCommands.RefreshCommand.Invoke();
+        ToolbarCommands.Refresh.Invoke();
         UpdateDisplay();
     }
 

@@ -282,13 +282,13 @@ internal sealed class LicenseHelpCommand : DetailPage
                 // the licence is not valid, neither setting is touched.
                 if (AppBootstrap.GetAppSession().IsTrial())
                 {
-                    ToolbarCommands.BuyLicense.SetPrintable(true);
-                    ToolbarCommands.ManageLicense.SetPrintable(false);
+                    ToolbarCommands.LicenseHelp.SetPrintable(true);
+                    ToolbarCommands.LicenseActivation.SetPrintable(false);
                 }
                 else
                 {
-                    ToolbarCommands.BuyLicense.SetPrintable(false);
-                    ToolbarCommands.ManageLicense.SetPrintable(true);
+                    ToolbarCommands.LicenseHelp.SetPrintable(false);
+                    ToolbarCommands.LicenseActivation.SetPrintable(true);
                 }
             }
             BuildOverlayRenderer.BitmapDirty = true;
