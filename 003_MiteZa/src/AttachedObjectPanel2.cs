@@ -16,6 +16,30 @@ sealed class AttachedObjectPanel2 : ComponentBase
     private string titleSuffix;
     private static bool isImportingProfile;
 
+    /// <summary>
+    /// applyToAll makes the secondary button write the settings to every matching object instead
+    /// of the active tool.
+    /// </summary>
+    public AttachedObjectPanel2(Document document, bool applyToAll, FAttachedObjectSettings settings)
+        : base(document, settings.GetLabel(), settings.GetType())
+    {
+        this.applyToAll = applyToAll;
+        settingsPanel = AppBootstrap.ViewRegistry.CreateChartSeries();
+        profileEditEntry = AppBootstrap.ViewRegistry.CreateButton((sender, e) =>
+        {
+            SaveProfile();
+            PrintSession.OnEditSupportProfile(sender, e);
+        }, string.Empty, null, null);
+        profileEntry = AppBootstrap.ViewRegistry.CreateButton(OnGlobalChange, string.Empty, null, null);
+        reloadEntry = AppBootstrap.ViewRegistry.CreateButton(null, string.Empty, null, null);
+        Initialize();
+        LoadSettings(settings);
+        MessageBus.GetInstance().Subscribe<ProfileChangedMessage>(OnProfileChanged, GetInstanceId());
+        MessageBus.GetInstance().Subscribe<ModelsChangedMessage>(OnModelsChanged, GetInstanceId());
+        MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
+        RefreshView();
+    }
+
     protected override void CreateControls()
     {
         profileEditEntry.SetNote(ResourceStrings.ResourceString313701326());

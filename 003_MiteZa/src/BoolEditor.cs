@@ -2,6 +2,10 @@ using System.Reflection;
 
 internal sealed class BoolEditor : PropertyBindingAttribute
 {
+    public BoolEditor(string sourceName, string targetName) : base(sourceName, targetName)
+    {
+    }
+
     /// <summary>
     /// Returns false and logs when the text is not "true" or "false" (case-insensitive), leaving
     /// the property unchanged.

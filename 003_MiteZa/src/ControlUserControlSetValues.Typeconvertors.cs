@@ -4,6 +4,10 @@ using System.Reflection;
 
 internal sealed class ListPropertyEditor : PropertyBindingAttribute
 {
+    public ListPropertyEditor(string sourceName, string targetName) : base(sourceName, targetName)
+    {
+    }
+
     public override bool TryParseValue(object a, PropertyInfo d, string o)
     {
         // Splits on PairSeparator and drops empty entries, so doubled or trailing separators are

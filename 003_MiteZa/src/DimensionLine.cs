@@ -81,6 +81,10 @@ public struct DimensionLine
         }
     }
 
+    public DimensionLine(Vector32 start, Vector32 end) : this(start, end, SKColors.Blue)
+    {
+    }
+
     /// <summary>
     /// Same as the Vector32 constructor, after converting the 2D points.
     /// </summary>

@@ -1,5 +1,9 @@
 internal sealed class ElementPropertyWriter : LabelledItem
 {
+    public ElementPropertyWriter(string name) : base(name, "mat4")
+    {
+    }
+
     public void WriteParameters(ref Matrix42 matrix, bool transpose)
     {
         // A negative index means there is no uniform location to write to, so nothing is uploaded.

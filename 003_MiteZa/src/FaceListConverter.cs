@@ -7,6 +7,10 @@ using System.Reflection;
 /// </summary>
 internal sealed class FaceListConverter : PropertyBindingAttribute
 {
+    public FaceListConverter(string sourceName, string targetName) : base(sourceName, targetName)
+    {
+    }
+
     public override bool SetBoundValue(object target, PropertyInfo property, string value)
     {
         // Empty entries are dropped, so a string holding only separators counts as empty and is

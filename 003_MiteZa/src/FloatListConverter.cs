@@ -3,6 +3,10 @@ using System.Collections.Generic;
 
 internal sealed class FloatListConverter : PropertyBindingAttribute
 {
+    public FloatListConverter(string sourceName, string targetName) : base(sourceName, targetName)
+    {
+    }
+
     /// <summary>
     /// Splits on PairSeparator and drops empty entries. Any part that fails to parse logs a message
     /// and rejects the whole text, leaving the property unchanged.

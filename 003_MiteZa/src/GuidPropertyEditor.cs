@@ -3,6 +3,10 @@ using System.Reflection;
 
 internal sealed class GuidPropertyEditor : PropertyBindingAttribute
 {
+  public GuidPropertyEditor(string sourceName, string targetName) : base(sourceName, targetName)
+  {
+  }
+
   public override bool TrySetValue(
     object component,
     PropertyInfo propertyInfo,

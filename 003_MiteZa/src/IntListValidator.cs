@@ -4,6 +4,10 @@ using System.Reflection;
 using System.Windows.Forms;
 internal sealed class IntListValidator : PropertyBindingAttribute
 {
+    public IntListValidator(string sourceName, string targetName) : base(sourceName, targetName)
+    {
+    }
+
     /// <summary>
     /// Empty pieces are dropped, so "1,,2" yields two values, and blank text yields none and is
     /// rejected.

@@ -1,5 +1,9 @@
 internal sealed class ItemPositionSetter : LabelledItem
 {
+    public ItemPositionSetter(string name) : base(name, "vec3")
+    {
+    }
+
     public void ApplyPosition(ref Vector32 position)
     {
         // A negative index means no target is bound, so nothing is sent to the device.

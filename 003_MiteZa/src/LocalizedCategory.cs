@@ -6,6 +6,10 @@ using System.ComponentModel;
 /// </summary>
 internal sealed class LocalizedCategory : CategoryAttribute
 {
+    public LocalizedCategory(string category) : base(category)
+    {
+    }
+
     protected override string GetLocalizedString(string value)
     {
         try

@@ -4,6 +4,10 @@ using System.Reflection;
 
 internal sealed class NestedListConverter : PropertyBindingAttribute
 {
+    public NestedListConverter(string sourceName, string targetName) : base(sourceName, targetName)
+    {
+    }
+
     public override bool TrySetBoundValue(object target, PropertyInfo property, string value)
     {
         var list = new List<List<Vector2>>();

@@ -2,6 +2,10 @@ using System;
 
 internal sealed class ParameterSender : LabelledItem
 {
+    public ParameterSender(string name) : base(name, "mat3")
+    {
+    }
+
     /// <summary>
     /// A negative Index means the uniform has no location, so the upload is skipped rather than
     /// sent to the device.

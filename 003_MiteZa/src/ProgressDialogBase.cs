@@ -6,6 +6,10 @@ using FwNT.utils;
 
 abstract class ProgressDialogBase : ComponentBase
 {
+    public ProgressDialogBase(Document source, string name, Type targetType) : base(source, name, targetType)
+    {
+    }
+
     #region Variables
 
     protected ProgressBar progressIndicator;

@@ -3,6 +3,10 @@ using System.Text;
 
 internal sealed class PropertyTextBinder : PropertyBindingAttribute
 {
+	public PropertyTextBinder(string sourceName, string targetName) : base(sourceName, targetName)
+	{
+	}
+
 	/// <summary>
 	/// Null gives a fixed string instead of the name-prefixed value.
 	/// </summary>

@@ -2,6 +2,10 @@ using System;
 
 internal sealed class SegmentTransformer : LabelledItem
 {
+	public SegmentTransformer(string name) : base(name, "vec4")
+	{
+	}
+
 	public void ApplyTransform(ref ColorValue value)
 	{
 		// A negative index means no uniform location, so nothing is sent to the device.

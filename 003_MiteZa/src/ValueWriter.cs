@@ -3,6 +3,10 @@
 /// </summary>
 internal sealed class ValueWriter : LabelledItem
 {
+    public ValueWriter(string name) : base(name, "int")
+    {
+    }
+
     public void SetValue(int value)
     {
         if (Index < 0)

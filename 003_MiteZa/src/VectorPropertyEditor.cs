@@ -6,6 +6,10 @@ using System.Reflection;
 /// </summary>
 internal sealed class VectorPropertyEditor : PropertyBindingAttribute
 {
+    public VectorPropertyEditor(string sourceName, string targetName) : base(sourceName, targetName)
+    {
+    }
+
     public override bool __ncd03fbfe262bd522fabae042(object target, PropertyInfo property, string text)
     {
         // On a failed parse the property is left unchanged and false is returned.
