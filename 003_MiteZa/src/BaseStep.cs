@@ -3,5 +3,9 @@
 /// </summary>
 internal abstract class BaseStep : TimedTask
 {
+    public BaseStep(string label) : base(label)
+    {
+    }
+
     public abstract void ApplyFlip(Layer layer);
 }

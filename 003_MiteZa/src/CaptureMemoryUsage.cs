@@ -4,6 +4,10 @@ using System.Linq;
 
 internal sealed class CaptureMemoryUsage : Layer
 {
+    public CaptureMemoryUsage(int layerNr, float zMm, float tMm, string name = null) : base(layerNr, zMm, tMm, name)
+    {
+    }
+
     public override void Dispose()
     {
     }

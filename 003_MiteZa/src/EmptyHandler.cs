@@ -3,6 +3,10 @@
 /// </summary>
 internal sealed class EmptyHandler : BaseStep
 {
+    public EmptyHandler() : base(nameof(EmptyHandler))
+    {
+    }
+
     /// <summary>
     /// A flip leaves the layer unchanged.
     /// </summary>

@@ -2,6 +2,10 @@ using System.Linq;
 
 internal sealed class GeometryMetrics : Layer
 {
+    public GeometryMetrics(int layerNr, float zMm, float tMm, string name = null) : base(layerNr, zMm, tMm, name)
+    {
+    }
+
     public override void Dispose()
     {
     }

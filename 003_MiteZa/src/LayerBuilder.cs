@@ -12,6 +12,10 @@ using SkiaSharp;
 /// changes.
 /// </summary>
 internal sealed class LayerBuilder : ItemSequence, ILayerBuilder {
+    public LayerBuilder() : base(true, false, false)
+    {
+    }
+
     #region implementation
     public void RebuildLayers(List<StlModel> stls, PrintProfile pp) {
         float _tLayerZ = TickHelper.GetMaxExtent(stls);

@@ -3,6 +3,10 @@ using System.Linq;
 
 internal sealed class LayerMemoryEstimator : Layer
 {
+    public LayerMemoryEstimator(int layerNr, float zMm, float tMm, string name = null) : base(layerNr, zMm, tMm, name)
+    {
+    }
+
     public override void Dispose()
     {
     }

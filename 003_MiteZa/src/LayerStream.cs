@@ -2,6 +2,10 @@ using System.Linq;
 
 internal sealed class LayerStream : Layer
 {
+    public LayerStream(int layerNr, float zMm, float tMm, string name = null) : base(layerNr, zMm, tMm, name)
+    {
+    }
+
     public override void Dispose()
     {
     }

@@ -2,6 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 
 internal sealed class LengthCalculator : Layer {
+    public LengthCalculator(int layerNr, float zMm, float tMm, string name = null) : base(layerNr, zMm, tMm, name)
+    {
+    }
+
     public override void Dispose()
     {
     }

@@ -6,6 +6,10 @@ using System.Windows.Forms;
 /// </summary>
 internal sealed class LineBuffer : RenderItem
 {
+    public LineBuffer(string name) : base(name, 1)
+    {
+    }
+
     private Vector32[] vertices;
 
     public override void ResetState()

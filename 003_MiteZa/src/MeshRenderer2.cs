@@ -7,6 +7,10 @@ using System.Collections.Generic;
 /// </summary>
 internal sealed class MeshRenderer2 : RenderItem
 {
+    public MeshRenderer2(string name) : base(name, 3)
+    {
+    }
+
     private Vector32[] vertices;
     private Vector32[] colors;
     public override void ResetState()

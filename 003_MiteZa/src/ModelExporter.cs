@@ -9,6 +9,10 @@ using SkiaSharp;
 
 internal sealed class ModelExporter : FileOperationBase
 {
+    public ModelExporter(ExportContext context, ProgressCallback progress) : base(context, progress, null, false)
+    {
+    }
+
     protected override void Execute()
     {
         // The callback's first argument is true only when the index update fails; every later

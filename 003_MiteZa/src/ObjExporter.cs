@@ -8,6 +8,10 @@ using System.Text;
 /// </summary>
 [MenuItem(".obj", CommandCategory.Save, "\r\n    (Wavefront .obj file) Similar to .stl also .obj files can be exported. These are created with only triangles and no textures.\r\n    ", 0)]
 internal sealed class ObjExporter : FileOperationBase {
+    public ObjExporter(ExportContext context, ProgressCallback progress, string filePath, bool selectedOnly) : base(context, progress, filePath, selectedOnly)
+    {
+    }
+
     private List<FoldableMesh> meshes;
 
     public List<FoldableMesh> GetMeshes() {

@@ -7,6 +7,10 @@ using System.Runtime.InteropServices;
 /// </summary>
 internal sealed class PixelUploader : SliceDataBase
 {
+    public PixelUploader(int layerNr, float zMm, float tMm, string name = null) : base(layerNr, zMm, tMm, name)
+    {
+    }
+
     private byte[] pixelData;
 
     // 把托管对象锁定到固定地址

@@ -328,6 +328,11 @@ internal sealed class PngEncoder : ByteSink
 		}
 	}
 
+	public PngEncoder(IntRange size, Vector2 resolution, int pixelBits, bool interleavedRgb)
+		: this(size.Start, size.End, resolution.VectorX, resolution.VectorY, pixelBits, interleavedRgb)
+	{
+	}
+
 	public PngEncoder(int lineWidth, int lineCount, float scaleX, float scaleY, int pixelBits, bool interleavedRgb)
 	{
 		// The sample buffer keeps the full input width. The pixel width is divided by three only

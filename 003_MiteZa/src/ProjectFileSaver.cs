@@ -8,6 +8,10 @@ using MiteZa.io;
 [MenuItem("PRJFILE_EXT", CommandCategory.Save, "\r\n    The program's own project files are files which contain objects and supports created by the software. \r\n    You can use this to open previous print jobs to edit/process them again.\r\n    ", 0)]
 internal sealed class ProjectFileSaver : FileOperationBase
 {
+    public ProjectFileSaver(ExportContext context, ProgressCallback progress, string filePath, bool selectedOnly) : base(context, progress, filePath, selectedOnly)
+    {
+    }
+
     protected override void Execute()
     {
         if (string.IsNullOrEmpty(GetSourcePath()))

@@ -9,6 +9,10 @@ using H = ServiceLocator;
 /// </summary>
 sealed class QuadRenderer : RenderItem
 {
+    public QuadRenderer(string name) : base(name, 3)
+    {
+    }
+
     private Vector2[] uvData;
 
     private Vector32[] vertexData;

@@ -9,6 +9,10 @@ using ClipperLib;
 /// </summary>
 class SliceClipper : BaseStep
 {
+  public SliceClipper() : base(nameof(SliceClipper))
+  {
+  }
+
   public override void ApplyFlip(Layer layer)
   {
 

@@ -3,6 +3,10 @@
 /// </summary>
 internal abstract class SliceStepBase : TimedTask
 {
+	public SliceStepBase(string label) : base(label)
+	{
+	}
+
 	public bool IsSelected;
 
 	public abstract void AppendSegments(System.Collections.Generic.List<Polygon> polygons, int index, System.Collections.Generic.List<Layer> layers);

@@ -3,6 +3,10 @@ using System.Collections.Generic;
 
 internal sealed class WireframeRenderer : RenderItem
 {
+    public WireframeRenderer(string name) : base(name, 3)
+    {
+    }
+
     private Vector32[] vertices, normals, colors;
 
     /// <summary>

@@ -5,6 +5,10 @@ using System.Threading;
 using BitMiracle.LibTiff.Classic;
 using SkiaSharp;
 internal sealed class TiffImageCodec : SliceDataBase {
+    public TiffImageCodec(int layerNr, float zMm, float tMm, string name = null) : base(layerNr, zMm, tMm, name)
+    {
+    }
+
     public override string ExpandPlaceholders(string text, PrintJob job) {
         string source = text;
         PrintJob printJob = job;

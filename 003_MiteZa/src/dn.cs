@@ -177,6 +177,13 @@ public class Part2 : IPersistable, IDisposable
     bool _selected;
     public StlModel Style;
 
+    /// <summary>
+    /// For reading back: Deserialize sets the id, name, visibility and colour.
+    /// </summary>
+    public Part2()
+    {
+    }
+
     public Part2(string title, SKColor colors, StlModel stl)
     {
         this.Style = stl;

@@ -310,6 +310,10 @@ internal sealed class PatternPanel : ComponentBase
 /// </summary>
 internal sealed class VertexBufferMesh : RenderItem
 {
+    public VertexBufferMesh(string name) : base(name, 2)
+    {
+    }
+
     private Vector32[] vertices = null;
 
     private Vector32[] normals = null;

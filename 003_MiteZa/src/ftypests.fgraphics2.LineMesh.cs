@@ -6,6 +6,10 @@ using System.Linq;
 
 internal sealed class LineMesh : RenderItem
 {
+    public LineMesh(string name) : base(name, 2)
+    {
+    }
+
     private Vector32[] points;
 
     /// <summary>

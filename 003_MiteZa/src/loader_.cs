@@ -161,6 +161,10 @@ internal sealed class PixelAlignCommand : DocumentBase
 
 internal sealed class LayerPreviewBuilder : ItemSequence, ILayerBuilder
 {
+	public LayerPreviewBuilder() : base(true, false, false)
+	{
+	}
+
 	public void BuildLayers(List<StlModel> a, PrintProfile d)
 	{
 		float maxHeight = TickHelper.GetMaxExtent(a);

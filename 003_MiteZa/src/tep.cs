@@ -523,6 +523,10 @@ sealed class NestedArcSketch : GlyphRenderer
 
 sealed class EmptyStream : Layer
 {
+    public EmptyStream(int layerNr, float zMm, float tMm, string name = null) : base(layerNr, zMm, tMm, name)
+    {
+    }
+
     public override long GetEstimatedSize()
     {
         return 0;
