@@ -11,6 +11,10 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
     private Vector32 max;
     private Vector32 min;
 
+    public BoundingBox3() : this(new Vector32(float.MaxValue), new Vector32(float.MinValue))
+    {
+    }
+
     /// <summary>
     /// Stores a as the min and b as the max as given, without ordering them per component, so a
     /// caller that swaps them gets a box with negative size.

@@ -15,6 +15,15 @@ internal interface IVariableProvider
 [FileType(MiteZa.io.FTypes.FSupportBasicMesh)]
 internal sealed class BasicMeshSupport : SceneObject, IPersistable
 {
+    public BasicMeshSupport()
+    {
+    }
+
+    public BasicMeshSupport(StlModel parent, FoldableMesh mesh, string name) : base(parent, null, name)
+    {
+        GetChildren().Add(mesh);
+    }
+
     public List<int> touchedIndices;
     /// <summary>
     /// No own properties. Write and Read must stay symmetric, since LoadDepth reads the depth

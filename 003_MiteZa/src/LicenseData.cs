@@ -60,6 +60,13 @@ public int Quota8;
 private byte[] signature;
 
 /// <summary>
+/// Empty, for TryParseLicense to fill from a licence string.
+/// </summary>
+public LicenseData()
+{
+}
+
+/// <summary>
 /// Only the identity and issue date are set; every other field keeps its default until assigned.
 /// </summary>
 public LicenseData(int whiteLabelId,

@@ -8,6 +8,10 @@ using MiteZa.objects;
 /// </summary>
 internal class ObjectAdjustAction : DocumentBase
 {
+    public ObjectAdjustAction(string name) : base(name)
+    {
+    }
+
     public override string GetToolName()
     {
         return ResourceStrings.ResourceText194();

@@ -3,6 +3,19 @@ using System.Linq;
 [FileType(MiteZa.io.FTypes.FSupportFeetConnector)]
 internal sealed class SupportFeetConnector : SceneObject, IPersistable
 {
+    public SupportFeetConnector()
+    {
+    }
+
+    /// <summary>
+    /// Named like the feet connector section of the support panel; the mesh is built at once.
+    /// </summary>
+    public SupportFeetConnector(MiteZa.objects.StlModel model, MiteZa.objects.FSupportFeetConnectorSettings settings) : base(model, settings, ResourceStrings.ResourceString315())
+    {
+        this.RebuildConnector();
+        this.ApplyDefaultBorder();
+    }
+
     public short PropertyCount
     {
         get

@@ -9,6 +9,23 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 {
 	private bool _rebuildPending;
 
+	public BasePlateSupport()
+	{
+	}
+
+	public BasePlateSupport(string name, StlModel model, FSupportBasePlateSetting setting) : this(name, model, null, setting)
+	{
+	}
+
+	/// <summary>
+	/// Without an outline the plate follows BuildPlateOutline around the model.
+	/// </summary>
+	public BasePlateSupport(string name, StlModel model, List<Vector2> outline, FSupportBasePlateSetting setting) : base(model, setting, name)
+	{
+		GenerateSupportMesh(outline);
+		ApplyDefaultBorder();
+	}
+
 	public short PropertyCount => 0;
 
 	public void SaveState(DataWriter writer)

@@ -11,6 +11,22 @@ namespace MiteZa.fsettings
     [Serializable]
     public sealed class FMachineListDto
     {
+        public FMachineListDto()
+        {
+        }
+
+        /// <summary>
+        /// A default entry: a new machine of this type, named after it, made without a download.
+        /// </summary>
+        public FMachineListDto(MachineType type)
+        {
+            MachineId = Guid.NewGuid();
+            Type = type;
+            Name = type.ToString();
+            IsDefault = true;
+            LoadImage();
+        }
+
         public Guid MachineId { get; set; }
 
         public Guid TypeId { get; set; }
