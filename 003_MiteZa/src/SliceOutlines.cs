@@ -7,6 +7,14 @@ using MiteZa.objects;
 [FileType(FTypes.FBuildPlatform)]
 internal sealed class SliceOutlines : StlModel, IPersistable
 {
+    public SliceOutlines()
+    {
+    }
+
+    public SliceOutlines(string name) : base(name)
+    {
+    }
+
     public List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>> GetOutsideOutlines()
     {
         return this.printOutline;
