@@ -17,13 +17,14 @@ sealed class AttachedObjectPanel2 : ComponentBase
     private static bool isImportingProfile;
 
     /// <summary>
-    /// applyToAll makes the secondary button write the settings to every matching object instead
-    /// of the active tool.
+    /// mInitialRun is set by the tools that place new objects: the secondary button then applies
+    /// the active tool. The edit tool passes false, and the panel follows the selection and
+    /// writes the settings to every matching object.
     /// </summary>
-    public AttachedObjectPanel2(Document document, bool applyToAll, FAttachedObjectSettings settings)
+    public AttachedObjectPanel2(Document document, bool mInitialRun, FAttachedObjectSettings settings)
         : base(document, settings.GetLabel(), settings.GetType())
     {
-        this.applyToAll = applyToAll;
+        applyToAll = !mInitialRun;
         settingsPanel = AppBootstrap.ViewRegistry.CreateChartSeries();
         profileEditEntry = AppBootstrap.ViewRegistry.CreateButton((sender, e) =>
         {
@@ -36,7 +37,10 @@ sealed class AttachedObjectPanel2 : ComponentBase
         LoadSettings(settings);
         MessageBus.GetInstance().Subscribe<ProfileChangedMessage>(OnProfileChanged, GetInstanceId());
         MessageBus.GetInstance().Subscribe<ModelsChangedMessage>(OnModelsChanged, GetInstanceId());
-        MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
+        if (applyToAll)
+        {
+            MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
+        }
         RefreshView();
     }
 

@@ -13,13 +13,13 @@ internal sealed class CircleTriangleIconPainter : GlyphRenderer
 			new SKPoint(0.25f, 0.25f),
 			new SKPoint(0.25f, 0.75f),
 			new SKPoint(0.75f, 0.5f)
-		}, BackgroundColor(), doFill: false, StringPool.GetString(313769862), 1f);
+		}, BackgroundColor(), false, StringPool.GetString(313769862), 1f);
 		// The smaller inner outline sits inside the first triangle, giving a two-tone edge.
 		DrawPolygon(new SKPoint[3]
 		{
 			new SKPoint(0.35f, 0.35f),
 			new SKPoint(0.35f, 0.66f),
 			new SKPoint(0.65f, 0.5f)
-		}, ForegroundColor(), doFill: false, StringPool.GetString(313769862), 1f);
+		}, ForegroundColor(), false, StringPool.GetString(313769862), 1f);
 	}
 }

@@ -16,7 +16,7 @@ internal sealed class CurveTestPattern : GlyphRenderer
 			new SKPoint(0.9f, 0.3f),
 			new SKPoint(0.6f, 0f)
 		};
-		DrawPolygon(pts, BackgroundColor(), inner: true, StringPool.GetString(313722127), 1f);
+		DrawPolygon(pts, BackgroundColor(), true, StringPool.GetString(313722127), 1f);
 		// These two lines trace the folded corner, which runs from (0.6, 0) to (0.9, 0.3) and
 		// matches the cut edge of the polygon.
 		DrawLine(0.6f, 0f, 0.6f, 0.3f, ForegroundColor(), OutlineWidth);

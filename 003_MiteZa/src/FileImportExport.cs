@@ -100,7 +100,7 @@ internal static class FileImportExport
         PrintSession.ActiveDocument.ResetChangeCount();
         PrintSession.UpdateModelCounts();
         PrintSession.RefreshSliceState();
-        MessageBus.GetInstance().Publish(new ToggleOptions(reset: true, ignoreLocked: true, focus: false, tryToKeepHidden: true, skipTableBuildUp: false, raiseEvent: true));
+        MessageBus.GetInstance().Publish(new ToggleOptions(true, true, false, true, false, true));
     }
 
     public static void ImportFile(string path, bool replaceExisting, bool activate, bool keepCurrentFile, bool skipExisting, Action<ImporterBase> onCompleted)

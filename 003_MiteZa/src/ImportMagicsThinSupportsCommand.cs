@@ -16,7 +16,7 @@ internal sealed class ImportMagicsThinSupportsCommand : DocumentBase
 		SetTag(StringPool.GetString(313694452));
 		SetDescription(StringPool.GetString(313694452));
 		SetCategory(ResourceStrings.ResourceText319());
-		SetFrozen(state: true);
+		SetFrozen(true);
 		SetItemType(typeof(PolygonIcon));
 	}
 

@@ -342,7 +342,7 @@ internal abstract class ImporterBase : StyledControl
 		{
 			if (PrintSession.GetAppSettings().AutoScaleOnImport || autoScaleAccepted)
 			{
-				part.FitToViewport(1f, qAbs: true, 1, qReset: false);
+				part.FitToViewport(1f, true, 1, false);
 				return true;
 			}
 			SupportModePanel dialog = new SupportModePanel(ResourceStrings.ResourceText171(), ResourceStrings.ResourceString313707760() + StringPool.GetString(313760844) + part.Name + StringPool.GetString(313757229));
@@ -364,7 +364,7 @@ internal abstract class ImporterBase : StyledControl
 				{
 					autoScaleAccepted = true;
 				}
-				part.FitToViewport(1f, qAbs: true, 1, qReset: false);
+				part.FitToViewport(1f, true, 1, false);
 				return true;
 			}
 		}

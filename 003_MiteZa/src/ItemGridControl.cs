@@ -204,7 +204,7 @@ internal sealed class ItemGridControl : LayoutElement
 		{
 			ResetState();
 		}
-		DrawFrame(X, Y, Width, Height, Depth, SKColors.White, texture, Border: true);
+		DrawFrame(X, Y, Width, Height, Depth, SKColors.White, texture, true);
 		for (int i = 0; i < items.Count; i++)
 		{
 			if (!items[i].isVisible)
@@ -226,7 +226,7 @@ internal sealed class ItemGridControl : LayoutElement
 				// hoverRow is one above the sub-item index because row 0 is the main row.
 				if (j == hoverRow - 1 || items[i].qrv()[j].isSelected)
 				{
-					DrawFrame(left - ScaledPadding(), subTop + j * (ResolveFlagSize(colWhenOdd: false) + 2f * ScaledPadding()), ResolveFlagSize(colWhenOdd: false) + 2f * ScaledPadding(), 2f * ScaledPadding() + ResolveFlagSize(colWhenOdd: false), Depth + 0.9f, img, null, Border: false);
+					DrawFrame(left - ScaledPadding(), subTop + j * (ResolveFlagSize(colWhenOdd: false) + 2f * ScaledPadding()), ResolveFlagSize(colWhenOdd: false) + 2f * ScaledPadding(), 2f * ScaledPadding() + ResolveFlagSize(colWhenOdd: false), Depth + 0.9f, img, null, false);
 				}
 				items[i].qrv()[j].qsb(left, subTop + j * (ResolveFlagSize(colWhenOdd: false) + 2f * ScaledPadding()) + ScaledPadding(), ResolveFlagSize(colWhenOdd: false), ResolveFlagSize(colWhenOdd: false), Depth + 0.9f, Foreground);
 				items[i].qrv()[j].Refresh();

@@ -376,7 +376,7 @@ internal sealed class ShadedViewCommand : SettingsPageBase
 		// Shaded mode shows solid shading only, with wireframe and borders switched off.
 		PrintSession.SliceMode = RenderPass.Hand;
 		SetActive(true);
-		MessageBus.GetInstance().Publish(new ToggleOptions(selection: true, solid: false, wireframe: false, deltaellipse: false, solidRing: false, solidShaded: true));
+		MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, false, false, true));
 	}
 }
 [MenuItem(CommandCategory.Supports, "The cross shaped support allows you to create a wall type support with multiple contact points. 2 by default. ", 0)]

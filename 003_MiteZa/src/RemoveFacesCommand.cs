@@ -55,8 +55,8 @@ internal sealed class RemoveFacesCommand : DocumentBase
 		// Highlighting and the side panel are set up only when the tool actually becomes active.
 		if (PrintSession.SetActiveTool(controller, false))
 		{
-			SetHighlighted(qF: true);
-			SetActive(newValue: true);
+			SetHighlighted(true);
+			SetActive(true);
 			// The panel's secondary click is bound to pressing Enter in the tool.
 			if (AppBootstrap.GetMainForm().lxk<GroupedExportPanel>())
 			{
@@ -70,7 +70,7 @@ internal sealed class RemoveFacesCommand : DocumentBase
 
 	public void OnFinished()
 	{
-		SetActive(newValue: false);
+		SetActive(false);
 	}
 }
 

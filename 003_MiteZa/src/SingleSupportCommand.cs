@@ -11,7 +11,7 @@ internal sealed partial class SingleSupportCommand : DocumentBase
 		SetDescription(StringPool.GetString(313735564));
 		SetItemType(typeof(BorderDrawing));
 		SetKey(KeyService.FKey.Control | KeyService.FKey.A | KeyService.FKey.F15);
-		SetModified(state: true);
+		SetModified(true);
 		SetCategory(ResourceStrings.GetText051());
 	}
 
@@ -35,7 +35,7 @@ internal sealed partial class SingleSupportCommand : DocumentBase
 	protected override void OnChanged(EventArgs eventArgs)
 	{
 		base.OnChanged(eventArgs);
-		ItemBatchAction action = new ItemBatchAction(ResourceStrings.GetText031(), arao, HideSupportPanel, mAllowSelfFinish: true, 1, true);
+		ItemBatchAction action = new ItemBatchAction(ResourceStrings.GetText031(), arao, HideSupportPanel, true, 1, true);
 		action.SetOnCommand(new Action<PathSegment>(ApplyFromSelection));
 		// Connection payloads carry no fourth value, so null is passed, the same as for a selected
 		// segment.
@@ -45,8 +45,8 @@ internal sealed partial class SingleSupportCommand : DocumentBase
 		// them.
 		if (PrintSession.SetActiveTool(action, false))
 		{
-			SetHighlighted(state: true);
-			SetActive(state: true);
+			SetHighlighted(true);
+			SetActive(true);
 			Document document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313748856), createNew: true);
 			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, mInitialRun: true, PrintSession.GetCurrentSupportProfile().SupportSingleSetting);
 			AppBootstrap.GetMainForm().lxj(panel, document, createNew: true);
@@ -65,6 +65,6 @@ internal sealed partial class SingleSupportCommand : DocumentBase
 
 	public void HideSupportPanel()
 	{
-		SetActive(state: false);
+		SetActive(false);
 	}
 }

@@ -7,7 +7,7 @@ internal sealed partial class SprueStarSettingsCommand : DocumentBase
 	{
 		SetTag(StringPool.GetString(313711495));
 		SetDescription(StringPool.GetString(313711495));
-		SetModified(state: true);
+		SetModified(true);
 		SetItemType(typeof(CornerMarkRenderer));
 		SetCategory(ResourceStrings.LocalizedString2012());
 	}
@@ -31,10 +31,10 @@ internal sealed partial class SprueStarSettingsCommand : DocumentBase
 	protected override void OnChanged(EventArgs eventArgs)
 	{
 		base.OnChanged(eventArgs);
-		if (PrintSession.SetActiveTool(new ItemBatchAction(ResourceStrings.LocalizedString1962(), aqzz, HideSettingsPanel, mAllowSelfFinish: true, 0, false), false))
+		if (PrintSession.SetActiveTool(new ItemBatchAction(ResourceStrings.LocalizedString1962(), aqzz, HideSettingsPanel, true, 0, false), false))
 		{
-			SetHighlighted(state: true);
-			SetActive(state: true);
+			SetHighlighted(true);
+			SetActive(true);
 			Document document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313748856), createNew: true);
 			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, mInitialRun: true, PrintSession.GetAppSettings().SprueStarInternalSettings);
 			AppBootstrap.GetMainForm().lxj(panel, document, createNew: true);
@@ -46,6 +46,6 @@ internal sealed partial class SprueStarSettingsCommand : DocumentBase
 	/// </summary>
 	public void HideSettingsPanel()
 	{
-		SetActive(state: false);
+		SetActive(false);
 	}
 }

@@ -791,7 +791,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                     if (!(item.agsu < minimumArea))
                     {
                         SurfaceCount++;
-                        PointScatterNode item2 = new PointScatterNode(ResourceStrings.LocalizedString3242() + StringPool.GetString(313760837) + SurfaceCount, totalArea_Faces, in item, pointSampling, GetCurrentObject(), nonCriticalSurfaceOffset, borders, isCriticalsurface: false);
+                        PointScatterNode item2 = new PointScatterNode(ResourceStrings.LocalizedString3242() + StringPool.GetString(313760837) + SurfaceCount, totalArea_Faces, in item, pointSampling, GetCurrentObject(), nonCriticalSurfaceOffset, borders, false);
                         list.Add(item2);
                     }
                 }
@@ -816,7 +816,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
             {
                 break;
             }
-            List<List<Edge>> creaseStack = GetMeshModel().TraceCreases(creases, visited, item, canHaveBent: true, GetProfile().CriticalAngle, criticalCosine, GetSurfaceNormals(), GetSurfacePoints());
+            List<List<Edge>> creaseStack = GetMeshModel().TraceCreases(creases, visited, item, true, GetProfile().CriticalAngle, criticalCosine, GetSurfaceNormals(), GetSurfacePoints());
             float num = GeometryHelpers2.SumSegmentLengths(creaseStack);
             if (num > minimumLength)
             {
@@ -867,7 +867,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                     {
                         continue;
                     }
-                    List<List<Edge>> list2 = GetMeshModel().TraceCreases(creases, visited, creaseEdge.Row, canHaveBent: false, GetProfile().CriticalAngle, criticalCosine, GetSurfaceNormals(), GetSurfacePoints());
+                    List<List<Edge>> list2 = GetMeshModel().TraceCreases(creases, visited, creaseEdge.Row, false, GetProfile().CriticalAngle, criticalCosine, GetSurfaceNormals(), GetSurfacePoints());
                     float num = GeometryHelpers2.SumSegmentLengths(list2);
                     // A too-short trace ends the whole bucket, not just this edge. The remaining
                     // quads in the list are not tried.
@@ -1385,7 +1385,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         }
         flagger.Segments = GetCurrentObject().supportModel.GetShapes().Where((SupportPoint a) => a.IsEnabled).ToList();
 
-        ParallelHelper.ParallelFor(runNon: true, 0, flagger.Segments.Count, new Action<int, ParallelLoopState>(flagger.FlagConnected));
+        ParallelHelper.ParallelFor(true, 0, flagger.Segments.Count, new Action<int, ParallelLoopState>(flagger.FlagConnected));
     }
 
     private void FlagObstructedPoints()
@@ -1398,7 +1398,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         checker.Candidates = (from a in GetCurrentObject().supportModel.GetShapes()
                               where a.IsEnabled
                               select a).ToList();
-        ParallelHelper.ParallelFor(runNon: false, 0, checker.Candidates.Count, new Action<int, ParallelLoopState>(checker.MarkIfObstructed));
+        ParallelHelper.ParallelFor(false, 0, checker.Candidates.Count, new Action<int, ParallelLoopState>(checker.MarkIfObstructed));
     }
 
     /// <summary>
@@ -1481,7 +1481,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         linker.MaxDistanceSquared = linker.SpacingSquared;
         linker.Buckets = BuildBuckets(GetCurrentObject().supportModel.GetShapes().Where((SupportPoint a) => a.IsEnabled && a.PointType != LineStyle.Manual).OrderBy((SupportPoint a) => a.WorldPosition.dje_zHB4QJAM3_ejd).ToList());
 
-        ParallelHelper.ParallelFor(runNon: true, 0, linker.Buckets.Length, new Action<int, ParallelLoopState>(linker.LinkBucket));
+        ParallelHelper.ParallelFor(true, 0, linker.Buckets.Length, new Action<int, ParallelLoopState>(linker.LinkBucket));
     }
 
     /// <summary>
@@ -1560,7 +1560,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                 Owner.SetContactGrid(new VolumeMesher(Owner.GetMeshModel(), num3, false, 0f, false, true, Owner.GetSurfaceNormals(), Owner.GetSurfacePoints()));
                 Owner.GetContactGrid().Offset = Owner.GetSupportDiameter();
                 Owner.GetContactGrid().Compute(null);
-                Owner.GetProgress().AddEntry(Owner.GetContactGrid().TotalElapsedMs(), StringPool.GetString(313572312), canCancel: true);
+                Owner.GetProgress().AddEntry(Owner.GetContactGrid().TotalElapsedMs(), StringPool.GetString(313572312), true);
             }
             catch (Exception ex)
             {

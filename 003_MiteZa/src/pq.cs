@@ -127,11 +127,11 @@ internal abstract class LayoutElement : IResettable
         return 24 * GetScale();
     }
 
-    public int ResolveFlagSize(bool hmiFontSize)
+    public int ResolveFlagSize(bool colWhenOdd)
     {
         // The HMI font size keeps icons at their cached pixel size whatever the zoom; otherwise
         // they follow it.
-        if (hmiFontSize) return IconCache.GetIconSize();
+        if (colWhenOdd) return IconCache.GetIconSize();
         return (int)(IconCache.GetIconSize() * GetScale());
     }
 
