@@ -16,6 +16,34 @@ sealed class AttachedObjectPanel2 : ComponentBase
     private string titleSuffix;
     private static bool isImportingProfile;
 
+    /// <summary>
+    /// mInitialRun is set by the tools that place new objects: the secondary button then applies
+    /// the active tool. The edit tool passes false, and the panel follows the selection and
+    /// writes the settings to every matching object.
+    /// </summary>
+    public AttachedObjectPanel2(Document document, bool mInitialRun, FAttachedObjectSettings settings)
+        : base(document, settings.GetLabel(), settings.GetType())
+    {
+        applyToAll = !mInitialRun;
+        settingsPanel = AppBootstrap.ViewRegistry.CreateChartSeries();
+        profileEditEntry = AppBootstrap.ViewRegistry.CreateButton((sender, e) =>
+        {
+            SaveProfile();
+            PrintSession.OnEditSupportProfile(sender, e);
+        }, string.Empty, null, null);
+        profileEntry = AppBootstrap.ViewRegistry.CreateButton(OnGlobalChange, string.Empty, null, null);
+        reloadEntry = AppBootstrap.ViewRegistry.CreateButton(null, string.Empty, null, null);
+        Initialize();
+        LoadSettings(settings);
+        MessageBus.GetInstance().Subscribe<ProfileChangedMessage>(OnProfileChanged, GetInstanceId());
+        MessageBus.GetInstance().Subscribe<ModelsChangedMessage>(OnModelsChanged, GetInstanceId());
+        if (applyToAll)
+        {
+            MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
+        }
+        RefreshView();
+    }
+
     protected override void CreateControls()
     {
         profileEditEntry.SetNote(ResourceStrings.ResourceString313701326());
