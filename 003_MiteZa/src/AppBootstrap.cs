@@ -499,9 +499,9 @@ static class AppBootstrap
     public static void ApplyCulture()
     {
         System.Globalization.CultureInfo uiCulture = SettingsHelpers.GetCultureInfo(PrintSession.GetAppSettings());
-        Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(StringPool.GetString(313755143), false);
+        Thread.CurrentThread.CurrentCulture = StringPool.GetCulture(313755143);
         Thread.CurrentThread.CurrentUICulture = uiCulture;
-        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo(StringPool.GetString(313755143), false);
+        System.Globalization.CultureInfo.CurrentCulture = StringPool.GetCulture(313755143);
         System.Globalization.CultureInfo.CurrentUICulture = uiCulture;
         // The defaults copy this thread's values, so threads started later, such as the update
         // check, get the same cultures.

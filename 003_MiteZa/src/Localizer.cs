@@ -16,7 +16,7 @@ internal sealed class Localizer {
         string text = ResourceStrings.GetResourceManager().GetString(a, ResourceStrings.GetResourceCulture());
         if (string.IsNullOrEmpty(text))
         {
-            string fallback = ResourceStrings.GetResourceManager().GetString(a, new CultureInfo(StringPool.GetString(313755143)));
+            string fallback = ResourceStrings.GetResourceManager().GetString(a, StringPool.GetCulture(313755143));
             if (!string.IsNullOrEmpty(fallback))
             {
                 text = fallback;

@@ -6,4 +6,13 @@ internal static class StringPool
     {
         return "s" + id;
     }
+
+    /// <summary>
+    /// A culture named by a pooled string. A placeholder names no culture, so the stand-in gives
+    /// the invariant culture for every id (no name is decoded or guessed).
+    /// </summary>
+    public static System.Globalization.CultureInfo GetCulture(int id)
+    {
+        return System.Globalization.CultureInfo.InvariantCulture;
+    }
 }
