@@ -9,7 +9,7 @@ using SkiaSharp;
 /// Binary printer file. Every multi-byte number is big-endian, and the field order in WriteHeader
 /// must mirror the read order in WriteBody exactly.
 /// </summary>
-internal sealed class ResinSliceFile : FileExporter
+internal sealed partial class CbddlpDecoder : FileExporter
 {
 	private byte[] magic;
 

@@ -2,6 +2,8 @@ using System.Linq;
 
 internal sealed class LayerStream : Layer
 {
+    public LayerStream(int sliceNr, float z, float thickness, string fromFile) : base(sliceNr, z, thickness, fromFile) { }
+
     public override void Dispose()
     {
     }

@@ -3,7 +3,7 @@
 /// layer images. Properties marked ReadOnly show as read-only in a property grid; exposure and
 /// movement values stay editable.
 /// </summary>
-internal sealed class ResinPrintFile3 : FileExporter
+internal sealed partial class ResinPrintFile3 : FileExporter
 {
     public char[] magic;
     private uint version;
@@ -271,7 +271,7 @@ internal sealed class ResinPrintFile3 : FileExporter
         }
     }
 
-    public override void BuildLayers(System.Collections.Generic.List<Layer> layers)
+    public override void LoadSlices(System.Collections.Generic.List<Layer> layers)
     {
         // Indices continue from Slices.Count, so new layers append after any existing slices.
         // Every layer takes the header's ZUpHeight and ZDownSpeed.
@@ -328,12 +328,12 @@ internal sealed class ResinPrintFile3 : FileExporter
         bw.Write(this.headerExtra1);
         bw.Write(this.headerExtra2);
         bw.Write(this.headerExtra3);
-        bw.Write(value: this.previewMark);
+        bw.Write(this.previewMark);
         bw.Write(this.previewLength);
         bw.Write(this.previewWidth);
         bw.Write(this.previewSeparator);
         bw.Write(value: this.previewHeight);
-        bw.Write(value: this.previewData);
+        bw.Write(this.previewData);
         bw.Write(this.layerDefinitionMark);
         bw.Write(this.layerDefinitionLength);
         bw.Write(this.LayersCount);
@@ -412,7 +412,7 @@ internal sealed class ResinPrintFile3 : FileExporter
         this.layerDefinitionLength = br.ReadUInt32();
         this.LayersCount = br.ReadUInt32();
         // The print area is resolution × XyPixelSize / 1000; for example, 1440 × 50 / 1000 = 72.
-        this.SetPrintArea(this.ResolutionX * this.XyPixelSize / 1000f, this.ResolutionY * this.XyPixelSize / 1000f, this.ResolutionX, this.ResolutionY, (int)this.LayersCount);
+        this.SetSliceGeometry(this.ResolutionX * this.XyPixelSize / 1000f, this.ResolutionY * this.XyPixelSize / 1000f, this.ResolutionX, this.ResolutionY, (int)this.LayersCount);
     }
 
     protected override void WriteLayer(System.IO.Stream stream, int index)
