@@ -8,6 +8,8 @@ using System.IO;
 /// </summary>
 internal class PngImageHandler : SliceDataBase
 {
+    public PngImageHandler(int layerNr, float zMm, float tMm, string name) : base(layerNr, zMm, tMm, name) { }
+
     public override string ExpandPlaceholders(string text, PrintJob job)
     {
         return base.ExpandPlaceholders(text, job) + StringPool.GetString(313759914);

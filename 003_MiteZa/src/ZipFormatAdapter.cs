@@ -3,6 +3,8 @@ using SkiaSharp;
 
 internal sealed class ZipFormatAdapter : PngImageHandler
 {
+    public ZipFormatAdapter(int layerNr, float zMm, float tMm, string name) : base(layerNr, zMm, tMm, name) { }
+
     /// <summary>
     /// Defers to the base class entirely; this override adds no placeholders of its own.
     /// </summary>
