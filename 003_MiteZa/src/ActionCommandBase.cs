@@ -289,7 +289,7 @@ internal abstract class ActionCommandBase
         MessageBus.GetInstance().UnsubscribeByToken(GetId());
         if (GetIsOverlay())
         {
-            AppBootstrap.GetMainForm().lxp();
+            AppBootstrap.GetMainForm().CloseActiveTool();
         }
 
         // Models hidden while the tool ran are made visible again, then the list is emptied so the

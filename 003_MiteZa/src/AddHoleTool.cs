@@ -40,7 +40,7 @@ internal sealed partial class AddHoleTool : DocumentBase
             // The panel edits the drainage hole settings of the support profile current at
             // activation, not a copy tied to this tool.
             AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetCurrentSupportProfile().DrainageHoleSettings);
-            AppBootstrap.GetMainForm().StartDTab(panel, document, true);
+            AppBootstrap.GetMainForm().ActivateTool(panel, document, true);
         }
     }
     /// <summary>

@@ -245,11 +245,11 @@ internal sealed class ClickHandler : DocumentBase
                         // right drag from opening the menu.
                         if ((tt.Ticks - clickTicks) < PrintSession.GetAppSettings().ContextMenuRightClickSpeedMs*10000)
                         {
-                            AppBootstrap.GetMainForm().ShowModelContextMenu(mouseX, mouseY);
+                            AppBootstrap.GetMainForm().SetScrollPosition(mouseX, mouseY);
                         }
                     }
 
-                    if (source == EntrySource.Left && AppBootstrap.GetMainForm().IsPropertiesAutoOpen())
+                    if (source == EntrySource.Left && AppBootstrap.GetMainForm().HasNoActiveTool())
                     {
                         ToolbarCommands.ModelPropertiesTool.RaiseChanged(new EventArgs());
                     }
@@ -278,11 +278,11 @@ internal sealed class ClickHandler : DocumentBase
                         DateTime tt = DateTime.Now;
                         if ((tt.Ticks - clickTicks) < PrintSession.GetAppSettings().ContextMenuRightClickSpeedMs*10000)
                         {
-                            AppBootstrap.GetMainForm().ShowPointContextMenu(mouseX, mouseY);
+                            AppBootstrap.GetMainForm().SetZoomOffset(mouseX, mouseY);
                         }
                     }
 
-                    if (source == EntrySource.Left && AppBootstrap.GetMainForm().IsPropertiesAutoOpen())
+                    if (source == EntrySource.Left && AppBootstrap.GetMainForm().HasNoActiveTool())
                     {
                         ToolbarCommands.PointPropertiesTool.RaiseChanged(new EventArgs());
                     }
@@ -303,7 +303,7 @@ internal sealed class ClickHandler : DocumentBase
                         DateTime tt = DateTime.Now;
                         if ((tt.Ticks - clickTicks) < PrintSession.GetAppSettings().ContextMenuRightClickSpeedMs*10000)
                         {
-                            AppBootstrap.GetMainForm().ShowMarkerContextMenu(mouseX, mouseY);
+                            AppBootstrap.GetMainForm().SetCursorPosition(mouseX, mouseY);
                         }
                     }
 

@@ -192,7 +192,7 @@ internal sealed class RefreshCommand : DocumentBase {
         // The import panel is opened through the main form, after the base change handling has
         // run.
         AppBootstrap.GetMainForm()
-            .ShowPanel<ModelImportPanel>();
+            .IsActiveToolType<ModelImportPanel>();
     }
 
     #endregion

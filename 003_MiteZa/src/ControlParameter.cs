@@ -422,7 +422,7 @@ internal sealed class ZBleedCorrectionCommand : DocumentBase
 	{
 		base.OnChanged(e);
 		// No new editor or document is made when the main form says this editor cannot be shown.
-		if (AppBootstrap.GetMainForm().CanShowEditor<StashEditor>())
+		if (AppBootstrap.GetMainForm().IsActiveToolType<StashEditor>())
 		{
 			// A fresh document is made each time, so the editor does not work on the active print
 			// document itself.

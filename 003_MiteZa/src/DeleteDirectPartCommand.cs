@@ -144,7 +144,7 @@ internal sealed class DeleteDirectPartCommand : DocumentBase
         MessageBus.GetInstance().EnqueueUnique(new SelectionChangedMessage());
         MessageBus.GetInstance().Publish(new ToggleOptions(true, true, false, true, false, true));
 
-        AppBootstrap.GetMainForm().UpdatePanel<PartsPreviewView>();
-        AppBootstrap.GetMainForm().UpdatePanel<AttachedObjectPanel2>();
+        AppBootstrap.GetMainForm().CloseToolOfType<PartsPreviewView>();
+        AppBootstrap.GetMainForm().CloseToolOfType<AttachedObjectPanel2>();
     }
 }

@@ -177,7 +177,7 @@ internal sealed class TextCommand : DocumentBase
 		{
 			SetHighlighted(true);
 			SetActive(true);
-			if (AppBootstrap.GetMainForm().HasTool<SelectionTool2>())
+			if (AppBootstrap.GetMainForm().IsActiveToolType<SelectionTool2>())
 			{
 				Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313643056), false);
 				SelectionTool2 tool = new SelectionTool2(document);

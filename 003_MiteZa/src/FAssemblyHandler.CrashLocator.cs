@@ -44,7 +44,7 @@ internal sealed class SliceToMeshCommand : DocumentBase
     {
         base.OnChanged(e);
 
-        if (AppBootstrap.GetMainForm().CanOpenPage<SliceToMeshPage>())
+        if (AppBootstrap.GetMainForm().IsActiveToolType<SliceToMeshPage>())
         {
             Document dialogSettings = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313601356), false);
             SliceToMeshPage currentConfigurationPage = new SliceToMeshPage(dialogSettings);

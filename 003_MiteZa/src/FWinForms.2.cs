@@ -164,7 +164,7 @@ internal abstract class ComponentBase : ToolBase, IDisposable
     }
     protected virtual void OnPrimaryClick(object sender, EventArgs e)
     {
-        AppBootstrap.GetMainForm().ShowConfiguration();
+        AppBootstrap.GetMainForm().CloseActiveTool();
     }
     protected abstract void UpdateControls();
     protected abstract void OnSecondaryChanged(object sender, EventArgs e);

@@ -70,7 +70,7 @@ internal sealed class ImportConfigCommand : DocumentBase
       // The main form can be absent, as in a headless run, and the refresh is then skipped.
       if (mainForm != null)
       {
-        mainForm.lxu();
+        mainForm.ResetEditorState();
       }
       // The refresh goes out only after a successful import.
       MessageBus.GetInstance().Publish<RefreshEvent>(new RefreshEvent());

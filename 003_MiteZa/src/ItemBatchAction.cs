@@ -56,7 +56,7 @@ internal sealed class ItemBatchAction : ActionCommandBase
                     e.endPoint,
                     null,
                     null,
-                    AppBootstrap.GetMainForm().lxm())),
+                    AppBootstrap.GetMainForm().GetToolScale())),
             false);
 
         // Runs after recording so the new item is already counted against BatchSize.
@@ -144,7 +144,7 @@ internal sealed class ItemBatchAction : ActionCommandBase
             if (AppBootstrap.GetMainForm().lwf.aige.pya() == 0)
                 return;
 
-            float scale = AppBootstrap.GetMainForm().lxm();
+            float scale = AppBootstrap.GetMainForm().GetToolScale();
             foreach (PickablePanel panel in AppBootstrap.GetMainForm().lwf.aige.pxz)
             {
                 panel.SetScale(scale);

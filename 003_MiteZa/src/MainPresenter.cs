@@ -17,6 +17,18 @@ internal sealed class MainPresenter
 {
     private IEditorHost guiBridge;
     public SceneView Canvas;
+    public SceneView Viewport => Canvas;
+    public SceneView lwf => Canvas;
+    public SceneView SceneView => Canvas;
+    public SceneView Workspace => Canvas;
+    public SceneView sceneView => Canvas;
+    public SceneView Viewer => Canvas;
+    public SceneView View => Canvas;
+    public SceneView Scene => Canvas;
+    public SceneView Sidebar => Canvas;
+    public SceneView Primitives => Canvas;
+    public SceneView FlatGraphicsLayer => Canvas;
+    public SceneView Toolbar => Canvas;
     private ProfileSelectionPanel machinePrintProfile;
     private PartListPanel partList;
     private ModelImportPanel importPanel;
@@ -730,6 +742,10 @@ internal sealed class MainPresenter
         Set_GuiBridge_Tool_AddNew_After(Tool, toolBar);
     }
 
+    public void ShowPanel(ToolBase panel, Document document, bool focus) => ActivateTool(panel, document, focus);
+
+    public void lxj(ToolBase panel, Document document, bool createNew) => ActivateTool(panel, document, createNew);
+
     private bool Set_GuiBridge_Tool_AddNew(ToolBase Tool, bool force)
     {
         // Types must match exactly. A subclass of the active tool's type counts as different, so
@@ -805,6 +821,16 @@ internal sealed class MainPresenter
 
         return true;
     }
+
+    public bool lxk<T>() => IsActiveToolType<T>();
+
+    public bool CanOpen<T>() => IsActiveToolType<T>();
+
+    public bool CanOpenPanel<T>() => IsActiveToolType<T>();
+
+    public bool CanShowPanel<T>() => IsActiveToolType<T>();
+
+    public bool NeedsPanel<T>() => IsActiveToolType<T>();
 
     public ToolBase GetCurrentTool()
     {
@@ -947,6 +973,8 @@ internal sealed class MainPresenter
         ThreeDLayoutChange(new ToggleOptions(true, false, false, true, false, true));
     }
 
+    public void RefreshView() => ResetEditorState();
+
     public void ResetHostLayout()
     {
         guiBridge.RefreshLayout();
@@ -1001,10 +1029,16 @@ internal sealed class MainPresenter
         guiBridge.SetCursorMode(movabilityStatus);
     }
 
+    public void lya(HoverState movabilityStatus) => SetPanelMode(movabilityStatus);
+
     public void SetPreviewImage(SKBitmap drawingLayer)
     {
         guiBridge.SetCustomCursor(drawingLayer);
     }
+
+    public void lyb(SKBitmap drawingLayer) => SetPreviewImage(drawingLayer);
+
+    public void SetCursorImage(SKBitmap drawingLayer) => SetPreviewImage(drawingLayer);
 
     public void UpdateWindowTitle()
     {
@@ -1076,6 +1110,8 @@ internal sealed class MainPresenter
 
         Canvas.SetOverlayEnabled(value);
     }
+
+    public void lyh(bool value) => SetEditingEnabled(value);
 
     public double GetHostScale()
     {

@@ -194,8 +194,8 @@ internal sealed class DeleteSelectionCommand : DocumentBase
 		}
 
 		MessageBus.GetInstance().Publish(new ToggleOptions(true, true, false, true, false, true));
-		AppBootstrap.GetMainForm().RefreshView<PartsPreviewView>();
-		AppBootstrap.GetMainForm().RefreshView<AttachedObjectPanel2>();
+		AppBootstrap.GetMainForm().CloseToolOfType<PartsPreviewView>();
+		AppBootstrap.GetMainForm().CloseToolOfType<AttachedObjectPanel2>();
 	}
 }
 

@@ -32,7 +32,7 @@ internal sealed class MeshErrorHelp : DocumentBase
         base.OnChanged(e);
         // The check panel is built and attached only when the main form reports that it has a mesh
         // check panel.
-        if (AppBootstrap.GetMainForm().HasPanel<MeshCheckPanel>())
+        if (AppBootstrap.GetMainForm().IsActiveToolType<MeshCheckPanel>())
         {
             // The second argument is passed as true; the opened model is shared by the new panel
             // and the attach call.

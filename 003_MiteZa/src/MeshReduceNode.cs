@@ -33,7 +33,7 @@ internal sealed class MeshReduceNode : DocumentBase
     protected override void OnChanged(EventArgs e)
     {
         base.OnChanged(e);
-        if (AppBootstrap.GetMainForm().CanShowPage<SliceJobPage>())
+        if (AppBootstrap.GetMainForm().IsActiveToolType<SliceJobPage>())
         {
             // Each change that passes the check creates a fresh document and page, which are then
             // attached together.

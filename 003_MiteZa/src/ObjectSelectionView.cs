@@ -74,7 +74,7 @@ internal sealed class ObjectSelectionView : ComponentBase
 	{
 		base.Dispose();
 		AppBootstrap.GetMainForm().Viewport.ClearSelection();
-		AppBootstrap.GetMainForm().SetActivePanel(null);
+		AppBootstrap.GetMainForm().SetPreviewImage(null);
 		AppBootstrap.GetMainForm().Viewport.SetHoverState(HoverState.Normal);
 		MessageBus.GetInstance().Publish(new ToggleOptions());
 	}

@@ -38,7 +38,7 @@ using System.Runtime.CompilerServices;
 
             // When a slice optimization runner tool is available, attaches a new runner to the
             // plate document each time this command changes.
-            if (AppBootstrap.GetMainForm().HasTool<SliceOptimizationRunner>())
+            if (AppBootstrap.GetMainForm().IsActiveToolType<SliceOptimizationRunner>())
             {
                 var plateObject = AppBootstrap.ResourceProvider.GetDocument(StringPool.GetString(313593877), false);
 

@@ -468,7 +468,7 @@ internal static class PrintSession
         float angle = 30f;
         if (AppBootstrap.GetMainForm() != null)
         {
-            object activePanel = AppBootstrap.GetMainForm().GetActivePanel();
+            object activePanel = AppBootstrap.GetMainForm().GetCurrentTool();
             if (activePanel is SupportController controller)
             {
                 return controller.GetTopDiameter();
@@ -494,7 +494,7 @@ internal static class PrintSession
         }
         if (AppBootstrap.GetMainForm() != null)
         {
-            object activePanel = AppBootstrap.GetMainForm().GetActivePanel();
+            object activePanel = AppBootstrap.GetMainForm().GetCurrentTool();
             if (activePanel is SupportController controller)
             {
                 angle = controller.GetBottomDiameter();
@@ -536,12 +536,12 @@ internal static class PrintSession
 
     public static void RefreshSettings()
     {
-        AppBootstrap.GetMainForm().RefreshSettingsPanel();
+        AppBootstrap.GetMainForm().RefreshToolPanelSettings();
     }
 
     public static T GetAttachedSettings<T>() where T : FAttachedObjectSettings
     {
-        FAttachedObjectSettings settings = AppBootstrap.GetMainForm().GetSelectedAttachedSettings();
+        FAttachedObjectSettings settings = AppBootstrap.GetMainForm().GetAttachedObjectSettings();
         if (settings == null)
         {
             // When nothing is selected, the current support profile is searched for a public field
@@ -640,11 +640,11 @@ internal static class PrintSession
         MessageBus.GetInstance().Publish(new WorkFlowEventArgs(workflow));
         if (workflow == null)
         {
-            AppBootstrap.GetMainForm().SetWorkflowHidden(true);
+            AppBootstrap.GetMainForm().RefreshHostState(true);
         }
         else
         {
-            AppBootstrap.GetMainForm().SetWorkflowHidden(false);
+            AppBootstrap.GetMainForm().RefreshHostState(false);
         }
         AppBootstrap.GetMainForm().Sidebar.RefreshWorkflow();
     }
@@ -684,7 +684,7 @@ internal static class PrintSession
         {
             DebugDraw.LogDebugOutput(StringPool.GetString(313761192) + index.ToString());
         }
-        AppBootstrap.GetMainForm().RefreshStep();
+        AppBootstrap.GetMainForm().ResetEditorState();
         AppBootstrap.GetMainForm().Sidebar.ShowStep(index);
     }
 

@@ -22,7 +22,7 @@ internal sealed class ScaleTool : DocumentBase {
 	/// </summary>
 	protected override void OnChanged(System.EventArgs a) {
 		base.OnChanged(a);
-		if (AppBootstrap.GetMainForm().NeedsPage<ScalePage>()) {
+		if (AppBootstrap.GetMainForm().IsActiveToolType<ScalePage>()) {
 			Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313707637), false);
 			ScalePage page = new ScalePage(document);
 			Attach(page, document);

@@ -2439,7 +2439,7 @@ internal sealed class SceneView
 		{
 			SizeEventArgs obj = (SizeEventArgs)(object)d;
 			resizeStartX = obj.GetWidth();
-			resizeStartWidth = AppBootstrap.GetMainForm().lxw();
+			resizeStartWidth = AppBootstrap.GetMainForm().GetHostIndex();
 		});
 		toggle.AddReleasedHandler(OnPanelResize);
 		Overlays().Add(toggle);
@@ -2532,12 +2532,12 @@ internal sealed class SceneView
 			num *= -1;
 		}
 		int newWidth = resizeStartWidth - num;
-		AppBootstrap.GetMainForm().lxx(newWidth);
+		AppBootstrap.GetMainForm().SetZoomLevel(newWidth);
 	}
 
 	private void OnTogglePanel(object a, EventArgs d)
 	{
-		AppBootstrap.GetMainForm().lxv();
+		AppBootstrap.GetMainForm().ResetHostLayout();
 	}
 
 	private void BuildSliceSlider()

@@ -22,7 +22,7 @@ sealed class SelectionHelper
             if (IsOnMainThread() == false)
             {
                 var threadInvoker = AppBootstrap.GetMainForm();
-                threadInvoker?.RunOnUiThread(action);
+                threadInvoker?.RunOnHost(action);
             }
             else
             {
@@ -46,14 +46,14 @@ sealed class SelectionHelper
     #region ShowBusy
     public static void ShowBusy()
     {
-        AppBootstrap.GetMainForm().SetHoverState(HoverState.Busy);
+        AppBootstrap.GetMainForm().SetPanelMode(HoverState.Busy);
     }
     #endregion
 
     #region HideBusy
     public static void HideBusy()
     {
-        AppBootstrap.GetMainForm().SetHoverState(HoverState.Idle);
+        AppBootstrap.GetMainForm().SetPanelMode(HoverState.Idle);
     }
     #endregion
 

@@ -39,7 +39,7 @@ internal sealed partial class SettingsPage : DocumentBase
             SetActive(true);
             Document mitezaObject = AppBootstrap.ResourceProvider.SelectedObject(StringPool.GetString(313748856), true);
             AttachedObjectPanel2 sdMenuSettings = new AttachedObjectPanel2(mitezaObject, true, PrintSession.GetAppSettings().SprueMultiSettings);
-            AppBootstrap.GetMainForm().DoClickContextMenu(sdMenuSettings, mitezaObject, true);
+            AppBootstrap.GetMainForm().ActivateTool(sdMenuSettings, mitezaObject, true);
         }
     }
 

@@ -110,7 +110,7 @@ internal sealed partial class SettingsRenderer : IDisposable
         // as it was.
         if (width <= 0 || height <= 0) return;
 
-        if (AppBootstrap.GetMainForm() != null && AppBootstrap.GetMainForm().GetDpiScale() != 1.0) { double v = AppBootstrap.GetMainForm().GetDpiScale(); };
+        if (AppBootstrap.GetMainForm() != null && AppBootstrap.GetMainForm().GetHostScale() != 1.0) { double v = AppBootstrap.GetMainForm().GetHostScale(); };
 
         // The bitmap is reused while the control size is unchanged and replaced, disposing the old
         // one, on any size change.

@@ -35,7 +35,7 @@ internal sealed class ShellSupportCopyCommand : DocumentBase
             SetActive(true);
             // A new FloorPlanner is attached only when the main form already contains such a
             // panel.
-            if (AppBootstrap.GetMainForm().ContainsPanel<FloorPlanner>())
+            if (AppBootstrap.GetMainForm().IsActiveToolType<FloorPlanner>())
             {
                 var fld = AppBootstrap.ResourceProvider.FindDocument(StringPool.GetString(313732150), false);
                 var csel = new FloorPlanner(fld);

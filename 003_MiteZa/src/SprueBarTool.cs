@@ -28,7 +28,7 @@ internal sealed partial class SprueBarTool : DocumentBase
 			// the app settings.
 			Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313748856), true);
 			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetAppSettings().SprueBarSettings);
-			AppBootstrap.GetMainForm().ShowToolPanel(panel, document, true);
+			AppBootstrap.GetMainForm().ActivateTool(panel, document, true);
 		}
 	}
 

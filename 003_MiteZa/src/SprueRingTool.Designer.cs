@@ -31,7 +31,7 @@ internal sealed partial class SprueRingTool : DocumentBase
 			SetActive(true);
 			Document document = AppBootstrap.ResourceProvider.LoadResourceDocument(StringPool.GetString(313748856), true);
 			AttachedObjectPanel2 value = new AttachedObjectPanel2(document, true, PrintSession.GetAppSettings().SprueRingSettings);
-			AppBootstrap.GetMainForm().ShowAttachedPanel(value, document, true);
+			AppBootstrap.GetMainForm().ActivateTool(value, document, true);
 		}
 	}
 

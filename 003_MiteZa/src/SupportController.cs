@@ -561,7 +561,7 @@ internal sealed class SupportController : ComponentBase
         // and RefreshView already see a build in progress when progress callbacks arrive.
         PrintSession.SetActiveOverlay(builder);
         builder.StartBuild(includeStructure, includeBase, includePoints);
-        AppBootstrap.GetMainForm()?.SetEnabled(false);
+        AppBootstrap.GetMainForm()?.SetEditingEnabled(false);
         generateButton.SetFileName(ResourceStrings.GetText234());
         SetControlsEnabled(false);
         statusLabel.SetText(string.Empty);

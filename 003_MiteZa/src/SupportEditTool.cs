@@ -67,7 +67,7 @@ sealed class SupportEditTool : DocumentBase
                 return;
             }
 
-            DimensionOverlayView activeEditor = AppBootstrap.GetMainForm().lxl() as DimensionOverlayView;
+            DimensionOverlayView activeEditor = AppBootstrap.GetMainForm().GetCurrentTool() as DimensionOverlayView;
 
             if (activeEditor != null)
             {
@@ -77,7 +77,7 @@ sealed class SupportEditTool : DocumentBase
         }
         else
         {
-            AppBootstrap.GetMainForm().lxp();
+            AppBootstrap.GetMainForm().CloseActiveTool();
             System.Collections.Generic.List<SceneObject> selection = PrintSession.GetVisibleSubObjects();
             // If the only visible sub-object matches the given name, the toolbar command is raised
             // instead.

@@ -353,7 +353,7 @@ internal sealed class SupportEditor : ComponentBase
     /// </summary>
     protected override void OnSecondaryChanged(object sender, EventArgs e)
     {
-        if (!AppBootstrap.GetMainForm().IsReady())
+        if (!AppBootstrap.GetMainForm().IsHostReady())
         {
             return;
         }

@@ -37,7 +37,7 @@ internal sealed class SupportsCommand : DocumentBase
 			SetActive( true );
 
 			// No placer or document is created unless the main form offers the array placer tool.
-			if( AppBootstrap.GetMainForm().IsToolAvailable<ArraySupportPlacer>() )
+			if( AppBootstrap.GetMainForm().IsActiveToolType<ArraySupportPlacer>() )
 			{
 				var document = AppBootstrap.Dialogs2.CreateDocument( StringPool.GetString( 313600063 ), false );
 				var placer   = new ArraySupportPlacer( document );

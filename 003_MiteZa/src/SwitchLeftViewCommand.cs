@@ -25,6 +25,6 @@ internal sealed class SwitchLeftViewCommand : ToolWindowBase
 
 		SetActive(true);
 		PrintSession.SupportMode = ViewMode2.Left;
-		AppBootstrap.GetMainForm().Camera.SetViewDirection(-Vector32.UnitX);
+		AppBootstrap.GetMainForm().Canvas.SetViewDirection(-Vector32.UnitX);
 	}
 }

@@ -90,7 +90,7 @@ internal sealed class SystemInfoPanel : TreeItemBase
         // Handlers are added on each call, so repeated calls subscribe again.
         _lblVersions.AddNameChanged(VersionsEntry_NameChanged);
         _lblOpenGLInformation.AddNameChanged(OpenGLEntry_NameChanged);
-        _rtxtVersions.SetFileName(AppBootstrap.GetMainForm().AppInfo.GetAppName());
+        _rtxtVersions.SetFileName(AppBootstrap.GetMainForm().Canvas.StatusText());
         // True only on Windows 10 or later.
         _rtxtVersions.SetFileName(_rtxtVersions.GetFileName() + "Is Windows: " + OperatingSystem.IsWindowsVersionAtLeast(10) + System.Environment.NewLine);
         _rtxtVersions.SetFileName(_rtxtVersions.GetFileName() + "CompiledTime: " + GetLinkerTime(System.Reflection.Assembly.GetExecutingAssembly()) + System.Environment.NewLine);

@@ -164,7 +164,7 @@ internal sealed partial class InternalTreeSupport : ToolWindowBase
                     StringPool.GetString(313748856),
                     true);
             AttachedObjectPanel2 drToolAction = new AttachedObjectPanel2(renderableObject, true, PrintSession.GetCurrentSupportProfile().SupportInternalTreeSetting);
-            AppBootstrap.GetMainForm().AttachPanel(drToolAction, renderableObject, true);
+            AppBootstrap.GetMainForm().ActivateTool(drToolAction, renderableObject, true);
         }
     }
 

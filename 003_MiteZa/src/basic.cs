@@ -83,7 +83,7 @@ sealed class ExitCommand : DocumentBase
         // save and the app exit.
         try
         {
-            AppBootstrap.GetMainForm()?.SaveWorkspace();
+            AppBootstrap.GetMainForm()?.RefreshToolView();
         }
         catch (Exception)
         {

@@ -114,7 +114,7 @@ internal sealed class PixelAlignCommand : DocumentBase
 			ToolbarCommands.PixelGrid.RaiseChanged();
 		}
 
-		if (AppBootstrap.GetMainForm().CanOpenDialog<BoundingBoxEditor>())
+		if (AppBootstrap.GetMainForm().IsActiveToolType<BoundingBoxEditor>())
 		{
 			Document wt = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313722389), false);
 			var wtf = new BoundingBoxEditor(wt);

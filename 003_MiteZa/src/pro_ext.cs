@@ -147,7 +147,7 @@ internal sealed class ShowJobPropertiesCommand : DocumentBase
         base.OnChanged(e);
         // The selection panel is created only if it is closed, so repeating the command does not
         // open a second copy.
-        if (AppBootstrap.GetMainForm().IsPanelClosed<ActiveSelectionPanel>())
+        if (AppBootstrap.GetMainForm().IsActiveToolType<ActiveSelectionPanel>())
         {
             Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313728381), true);
             ActiveSelectionPanel panel = new ActiveSelectionPanel(document);
@@ -199,8 +199,8 @@ internal sealed class DeleteSupportCommand : DocumentBase
         {
             PrintSession.ActiveDocument.ExecuteChange(changes, false);
         }
-        AppBootstrap.GetMainForm().RefreshPanel<PartsPreviewView>();
-        AppBootstrap.GetMainForm().RefreshPanel<AttachedObjectPanel2>();
+        AppBootstrap.GetMainForm().CloseToolOfType<PartsPreviewView>();
+        AppBootstrap.GetMainForm().CloseToolOfType<AttachedObjectPanel2>();
     }
 }
 
@@ -274,8 +274,8 @@ internal sealed class LicenseHelpCommand : DetailPage
             // Menus, title and toolbar are refreshed after the dialog because activation can
             // change which commands are available.
             ToolbarCommands.ResetCache();
-            AppBootstrap.GetMainForm()?.RefreshMenus();
-            AppBootstrap.GetMainForm()?.RefreshTitle();
+            AppBootstrap.GetMainForm()?.ApplyCommandVisibility();
+            AppBootstrap.GetMainForm()?.UpdateWindowTitle();
             if (AppBootstrap.GetAppSession().IsActivated())
             {
                 // A trial offers buying a licence, while a full licence offers managing it. When

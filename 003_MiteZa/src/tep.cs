@@ -489,7 +489,7 @@ sealed class ResetConfigurationCommand : DocumentBase
                 new MachineSelectionViewModel(AppBootstrap.ResourceProvider.GetDialog(StringPool.GetString(313594145), true)).Update();
             }
             MessageBus.GetInstance().Publish<RefreshEvent>(new RefreshEvent());
-            AppBootstrap.GetMainForm().RefreshAll();
+            AppBootstrap.GetMainForm().ResetEditorState();
         }
     }
 }

@@ -27,7 +27,7 @@ internal sealed class ShowSlicePropertiesCommand : DocumentBase
         base.OnChanged(e);
         // The viewer opens only when the main form allows another editor of this type. The
         // selection-changed message is published either way.
-        if (AppBootstrap.GetMainForm().CanOpenEditor<SliceViewerEditor>())
+        if (AppBootstrap.GetMainForm().IsActiveToolType<SliceViewerEditor>())
         {
             Document document=AppBootstrap.ResourceProvider.GetDocument(StringPool.GetString(313728362),true);
             var editor=new SliceViewerEditor(document);
