@@ -78,7 +78,7 @@ internal sealed class AlignFacesToPixelGrid : DocumentBase
       return;
     DebugDraw.FlushShapes();
     Vector32 vertex = AlignFacesToPixelGrid.GetNearestFaceVertex(model, measureApplier.startPoint, measureApplier.index);
-    AppBootstrap.GetMainForm()?.Viewport?.ClearHighlight();
+    AppBootstrap.GetMainForm()?.Viewport?.ClearTransient(false);
     Vector32 snapped = AlignFacesToPixelGrid.SnapToGrid(vertex);
     // IsOrthographic is set true only around the move, then reset before the document state is
     // applied. The same order is used in MoveObject.

@@ -289,7 +289,7 @@ internal sealed class ArraySupportPlacer : ComponentBase
         isLoaded = true;
 
         AppBootstrap.GetMainForm().Viewport.ClearPreview(true);
-        AppBootstrap.GetMainForm().Viewport.ResetOverlay();
+        AppBootstrap.GetMainForm().Viewport.ResetScene();
 
         createdCount = 0;
 
@@ -723,7 +723,7 @@ internal sealed class ArraySupportPlacer : ComponentBase
             if (doit)
                 cjt?.MergeFrom(cjs);
             else
-                AppBootstrap.GetMainForm().Viewport.ShowPreview(cjs);
+                AppBootstrap.GetMainForm().Viewport.AddPreview(cjs);
         }
 
         else if (GetSupportType() == ArrayPlaceSupportType.BasicSupport)
@@ -739,7 +739,7 @@ internal sealed class ArraySupportPlacer : ComponentBase
             if (doit)
                 cjt?.MergeFrom(cjs);
             else
-                AppBootstrap.GetMainForm().Viewport.ShowPreview(cjs);
+                AppBootstrap.GetMainForm().Viewport.AddPreview(cjs);
         }
 
         else if (GetSupportType() == ArrayPlaceSupportType.InternalProp)
@@ -877,11 +877,11 @@ internal sealed class ArraySupportPlacer : ComponentBase
 
         for (int c = 0; c < points.Count - 1; c++)
         {
-            AppBootstrap.GetMainForm().Viewport.DrawPoint(points[c]);
+            AppBootstrap.GetMainForm().Viewport.AddTarget(points[c]);
             AppBootstrap.GetMainForm().Viewport.DrawLine(points[c], points[c + 1], PrintSession.GetAppSettings().NodeLineColor, 2f);
         }
 
-        AppBootstrap.GetMainForm().Viewport.DrawPoint(points.Last());
+        AppBootstrap.GetMainForm().Viewport.AddTarget(points.Last());
     }
 
     /// <summary>

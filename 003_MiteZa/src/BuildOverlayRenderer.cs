@@ -445,7 +445,7 @@ internal sealed class BuildOverlayRenderer
                 * Matrix42.CreateRotationZ(heading)
                 * Matrix42.CreateTranslation(position.X, position.Y, position.Z);
             label.Bind(true);
-            AppBootstrap.GetMainForm().Canvas.TextureQuad.Draw(transform);
+            AppBootstrap.GetMainForm().Canvas.planeRenderer.Draw(transform);
             label.Unbind();
         }
     }
@@ -768,7 +768,7 @@ internal sealed class BuildOverlayRenderer
         AppBootstrap.GetDeviceService().Enable(GlCapability.Blend);
         // Colour is alpha-blended while destination alpha is kept as it is.
         AppBootstrap.GetDeviceService().BlendFuncSeparate(BlendFactor.SrcAlpha, BlendFactor.OneMinusSrcAlpha, BlendFactor.Zero, BlendFactor.One);
-        AppBootstrap.GetMainForm().Canvas.TextureQuad.Draw(width, height, x + width / 2f + padding, y + height / 2f + -offsetY, rotation, SkiaHelpers.ToHsla(color), DrawLayer.Overlay);
+        AppBootstrap.GetMainForm().Canvas.planeRenderer.Draw(width, height, x + width / 2f + padding, y + height / 2f + -offsetY, rotation, SkiaHelpers.ToHsla(color), DrawLayer.Overlay);
         AppBootstrap.GetDeviceService().Disable(GlCapability.Blend);
     }
 

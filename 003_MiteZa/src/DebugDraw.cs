@@ -258,7 +258,7 @@ internal static class DebugDraw
 		// to face the view direction, then moved to its anchor point.
 		var mat = Matrix42.CreateScale(rot, s, 1f) * Matrix42.CreateRotationX(90 * MathUtil.DegToRad) * Matrix42.CreateRotationX(r * MathUtil.DegToRad) * Matrix42.CreateRotationZ(dir) * Matrix42.CreateTranslation(a.VectorX, a.VectorY, a.Amount);
 		b.Bind(true);
-		AppBootstrap.GetMainForm().Viewport.TextureRenderer.Draw(mat);
+		AppBootstrap.GetMainForm().Viewport.planeRenderer.Draw(mat);
 		b.Unbind();
 	}
 	public static void Log(string a)

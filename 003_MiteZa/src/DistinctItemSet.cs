@@ -30,14 +30,14 @@ internal sealed class DistinctItemSet : Timestamp, IProgressReporter
         }
         else
         {
-            AppBootstrap.GetMainForm().Viewer.Highlights.AddItems(GetItems(), true);
+            AppBootstrap.GetMainForm().Viewer.selectionTriangles.AddItems(GetItems(), true);
         }
         MessageBus.GetInstance().Publish(new ConnectionSet(GetItems(), null));
     }
 
     public void Advance()
     {
-        AppBootstrap.GetMainForm().Viewer.Highlights.RemoveItemsByKey(GetItems());
+        AppBootstrap.GetMainForm().Viewer.selectionTriangles.RemoveItemsByKey(GetItems());
         MessageBus.GetInstance().Publish(new ConnectionSet(null, GetItems()));
     }
 

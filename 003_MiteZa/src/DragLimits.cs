@@ -248,15 +248,15 @@ internal sealed class DragLimits : IDisposable
 		{
 			AppBootstrap.GetMainForm().Viewport.SelectedTriangles.Reset();
 		}
-		if (AppBootstrap.GetMainForm().Viewport.HighlightedItems.GetCount() > 0)
+		if (AppBootstrap.GetMainForm().Viewport.items.GetCount() > 0)
 		{
-			AppBootstrap.GetMainForm().Viewport.HighlightedItems.Clear();
+			AppBootstrap.GetMainForm().Viewport.items.Clear();
 		}
 		if (AppBootstrap.GetMainForm().Viewport.HelperTips.Count > 0)
 		{
 			AppBootstrap.GetMainForm().Viewport.HelperTips.ForEach(tip => tip.Reset());
 		}
-		AppBootstrap.GetMainForm().Viewport.GetRenderer().RenderPickingBuffer(Width, Height, AppBootstrap.GetMainForm().Viewport.GetCamera(), true);
+		AppBootstrap.GetMainForm().Viewport.SelectionSet().RenderPickingBuffer(Width, Height, AppBootstrap.GetMainForm().Viewport.GetZoom(), true);
 		AppBootstrap.GetDeviceService().GlReadBuffer(ClearBuffer.ColorAttachment0);
 		if (UseIntegerIds)
 		{

@@ -189,9 +189,9 @@ internal sealed class TextCommand : DocumentBase
 
 	public void OnPointPicked(PathSegment segment)
 	{
-		if (AppBootstrap.GetMainForm().Viewport.Picker.Picks.Count == 1)
+		if (AppBootstrap.GetMainForm().Viewport.items.Items.Count == 1)
 		{
-			PickablePanel pick = AppBootstrap.GetMainForm().Viewport.Picker.Picks[0];
+			PickablePanel pick = AppBootstrap.GetMainForm().Viewport.items.Items[0];
 			if (pick.Owner == segment.Source)
 			{
 				AppBootstrap.GetMainForm().Viewport.DrawLine(segment.Start + segment.End * 0.1f, pick.anchor + pick.alignment * 0.1f, SkiaSharp.SKColors.Blue, 2f);

@@ -1922,7 +1922,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             IEnumerable<SupportPoint> enabled = points.Where(p => p.IsEnabled);
             // More than 500 enabled tips, when that option holds, are skipped entirely to keep
             // drawing responsive.
-            if (enabled.Count() > 500 && AppBootstrap.GetMainForm().lwf.aikl())
+            if (enabled.Count() > 500 && AppBootstrap.GetMainForm().lwf.IsAnimating())
             {
                 return;
             }

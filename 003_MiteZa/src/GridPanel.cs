@@ -138,7 +138,7 @@ internal sealed class GridPanel : ComponentBase
         // visible.
         AppBootstrap.GetMainForm().Viewport.ClearPreview(true);
         ConnectedMesh mesh = BuildGrid(false);
-        AppBootstrap.GetMainForm().Viewport.ShowPreview(mesh, default(Matrix42?), default(SKColor?), 0.5f);
+        AppBootstrap.GetMainForm().Viewport.AddBillboard(mesh, default(Matrix42?), default(SKColor?), 0.5f);
         isLoaded = false;
         MessageBus.GetInstance().Publish<ToggleOptions>(new ToggleOptions());
     }

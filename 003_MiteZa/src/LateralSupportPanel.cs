@@ -194,7 +194,7 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 			List<Vector32> list = LateralSupportCommand.Current.GetPoints();
 			for (int i = 0; i < list.Count; i++)
 			{
-				AppBootstrap.GetMainForm().Viewport.AddHelperTip(list[i], i.ToString());
+				AppBootstrap.GetMainForm().Viewport.AddLabelItem(list[i], i.ToString());
 			}
 			OnActiveChanged(false);
 			editPointsButton.SetFileName(ResourceStrings.GetText104());
@@ -257,8 +257,8 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 	/// </summary>
 	private void ClearSelection()
 	{
-		AppBootstrap.GetMainForm().Viewport.ClearHighlightedFaces();
-		AppBootstrap.GetMainForm().Viewport.RefreshFaceColors();
+		AppBootstrap.GetMainForm().Viewport.ClearSelectionOutline();
+		AppBootstrap.GetMainForm().Viewport.RegisterViewTypes();
 		AppBootstrap.GetMainForm().Viewport.ClearPolygon();
 		AppBootstrap.GetMainForm().Viewport.ClearOverlays(true);
 		faceList.Reset();
@@ -291,9 +291,9 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 		}
 		if (previousFaces.Count > 0)
 		{
-			AppBootstrap.GetMainForm().Viewport.HighlightFaces(previousFaces);
+			AppBootstrap.GetMainForm().Viewport.SetSelectionOutline(previousFaces);
 		}
-		AppBootstrap.GetMainForm().Viewport.RefreshFaceColors();
+		AppBootstrap.GetMainForm().Viewport.RegisterViewTypes();
 		faceList.SetIsReadOnly(false);
 		OnActiveChanged(true);
 		RefreshControls();
@@ -417,14 +417,14 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 		{
 			if (addMarkers)
 			{
-				AppBootstrap.GetMainForm().Viewport.AddMarker(points[i]);
+				AppBootstrap.GetMainForm().Viewport.AddTarget(points[i]);
 			}
 			if (points.Count > 1)
 			{
 				// Wrapping the index closes the outline. With 4 points, the last line runs from
 				// point 3 back to point 0. A single point draws no line.
 				int i2 = (i + 1) % points.Count;
-				AppBootstrap.GetMainForm().Viewport.AddLine(points[i], points[i2], SkiaSharp.SKColors.Gray);
+				AppBootstrap.GetMainForm().Viewport.AddLabel(points[i], points[i2], SkiaSharp.SKColors.Gray, 2f);
 			}
 		}
 	}
@@ -482,7 +482,7 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 	{
 		SelectionHelper.InvokeOnMain(delegate
 		{
-			AppBootstrap.GetMainForm().Viewport.ClearHighlightedFaces();
+			AppBootstrap.GetMainForm().Viewport.ClearSelectionOutline();
 			AppBootstrap.GetMainForm().Viewport.ClearPolygon();
 			AppBootstrap.GetMainForm().Viewport.ClearOverlays(true);
 			faceList.Reset();
@@ -561,11 +561,11 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 	private void ShowSupports()
 	{
 		ImplicitSurface current = default(ImplicitSurface);
-		AppBootstrap.GetMainForm().Viewport.ClearSupportPreviews();
+		AppBootstrap.GetMainForm().Viewport.ClearSceneNodes();
 		foreach (ImplicitSurface surface in LateralSupportCommand.Results)
 		{
 			current = surface;
-			AppBootstrap.GetMainForm().Viewport.AddSupportPreview(current);
+			AppBootstrap.GetMainForm().Viewport.AddSceneNode(current);
 		}
 		RefreshControls();
 		MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));

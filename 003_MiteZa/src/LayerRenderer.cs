@@ -214,7 +214,7 @@ internal sealed class LayerRenderer : SetupPage
 				bool canEdit = false;
 				// The boundary is editable only with no viewport selection, no pending items and
 				// no custom tool active. If the main form is missing, it stays false.
-				if (AppBootstrap.GetMainForm() != null && AppBootstrap.GetMainForm().Viewport.Selection.GetCount() == 0 && AppBootstrap.GetMainForm().Viewport.GetPendingItems().Count == 0 && !PrintSession.IsCustomToolActive())
+				if (AppBootstrap.GetMainForm() != null && AppBootstrap.GetMainForm().Viewport.Selection.GetItemCount() == 0 && AppBootstrap.GetMainForm().Viewport.GetSelectionOutline().Count == 0 && !PrintSession.IsCustomToolActive())
 				{
 					canEdit = true;
 				}

@@ -80,14 +80,14 @@ internal sealed class LineBuffer : RenderItem
     {
         // Both static helpers draw through the one shared instance, placed with
         // Matrix42.rqp(position).
-        LineBuffer target = AppBootstrap.GetMainForm().lwf.aign;
+        LineBuffer target = AppBootstrap.GetMainForm().lwf.pointBuffer;
         Matrix42 matrix = Matrix42.rqp(position);
         target.ApplyScaled(matrix, color, scale);
     }
 
     public static void ApplyModeToShared(Vector32 position, uint selectionId)
     {
-        LineBuffer target = AppBootstrap.GetMainForm().lwf.aign;
+        LineBuffer target = AppBootstrap.GetMainForm().lwf.pointBuffer;
         Matrix42 matrix = Matrix42.rqp(position);
         target.ApplyMode(matrix, selectionId);
     }

@@ -848,7 +848,7 @@ public sealed partial class MainForm : Form, IEditorHost
         {
             MiteZa.fcode.ui.SiApp.dje_zACZ9ZW34B2R2F2Q_ejd val = new MiteZa.fcode.ui.SiApp.dje_zACZ9ZW34B2R2F2Q_ejd();
             MiteZa.fcode.ui.SiApp.SiGetEventWinInit(val, msg.Msg, msg.WParam, msg.LParam);
-            AppBootstrap.GetMainForm()?.lwf?.ailk(val);
+            AppBootstrap.GetMainForm()?.lwf?.OnSpaceMouseEvent(val);
         }
 
         base.WndProc(ref msg);

@@ -28,7 +28,6 @@ internal sealed class MainPresenter
     public SceneView Sidebar => Canvas;
     public SceneView Primitives => Canvas;
     public SceneView FlatGraphicsLayer => Canvas;
-    public SceneView Toolbar => Canvas;
     private ProfileSelectionPanel machinePrintProfile;
     private PartListPanel partList;
     private ModelImportPanel importPanel;

@@ -405,7 +405,7 @@ internal sealed class MeshPanel : ComponentBase
             SelectionHelper.ShowBusy();
             ConnectedMesh mesh = (ConnectedMesh)target.GetChildren().First();
             DebugDraw.FlushShapes();
-            AppBootstrap.GetMainForm().lwf.ailh();
+            AppBootstrap.GetMainForm().lwf.ResetScene();
             if (changeBackgroundColor.__ne074c53568eaede92b955960())
             {
                 int[] creaseLevels = mesh.ComputeCreaseLevels(minSid.__ne074c53568eaede92b955960());
@@ -415,7 +415,7 @@ internal sealed class MeshPanel : ComponentBase
                     if (creaseLevels[i] == minSid.__ne074c53568eaede92b955960())
                     {
                         Vector32 vertex = mesh.GetWorldVertexAt(i);
-                        AppBootstrap.GetMainForm().lwf.aila(vertex);
+                        AppBootstrap.GetMainForm().lwf.AddTarget(vertex);
                     }
                 }
             }

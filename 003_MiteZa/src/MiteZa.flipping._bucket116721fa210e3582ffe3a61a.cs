@@ -71,7 +71,7 @@ internal sealed class BoundingBoxEditor : ComponentBase
         OnActiveChanged(modelCount > 0);
         // Old overlay lines are cleared first; each redraw appends new lines, so skipping this
         // would stack stale rectangles.
-        AppBootstrap.GetMainForm().Viewport.ClearOverlayLines(true);
+        AppBootstrap.GetMainForm().Viewport.ClearTransient(true);
         foreach (MiteZa.objects.StlModel model in PrintSession.GetModelsForView())
         {
             DrawBoundingBox(model.GetBoundingBox());
@@ -96,7 +96,7 @@ internal sealed class BoundingBoxEditor : ComponentBase
             // 2-wide line joins the anchor to its snapped position.
             DrawRectangle(box, UiTheme.GetSkyColor(), 1f, Vector2.Default2);
             DrawRectangle(box, UiTheme.GetModeOkColor(), 1f, offset.ToVector2());
-            AppBootstrap.GetMainForm().Viewport.AddOverlayLine(new Vector32(anchor.ToVector2(), 0.01f), new Vector32((anchor + offset).ToVector2(), 0.01f), UiTheme.GetModeOkColor(), 2f);
+            AppBootstrap.GetMainForm().Viewport.AddLabel(new Vector32(anchor.ToVector2(), 0.01f), new Vector32((anchor + offset).ToVector2(), 0.01f), UiTheme.GetModeOkColor(), 2f);
         }
         else
         {
@@ -111,7 +111,7 @@ internal sealed class BoundingBoxEditor : ComponentBase
         for (int i = 0; i < 4; i++)
         {
             int next = (i + 1) % 4;
-            AppBootstrap.GetMainForm().Viewport.AddOverlayLine(new Vector32(box.Corners()[i].ToVector2() + offset, 0.01f), new Vector32(box.Corners()[next].ToVector2() + offset, 0.01f), color, width);
+            AppBootstrap.GetMainForm().Viewport.AddLabel(new Vector32(box.Corners()[i].ToVector2() + offset, 0.01f), new Vector32(box.Corners()[next].ToVector2() + offset, 0.01f), color, width);
         }
     }
     public override void Dispose()
@@ -119,7 +119,7 @@ internal sealed class BoundingBoxEditor : ComponentBase
         base.Dispose();
         // Overlay lines are cleared after base disposal so the preview does not stay in the
         // viewport once the panel closes.
-        AppBootstrap.GetMainForm().Viewport.ClearOverlayLines(true);
+        AppBootstrap.GetMainForm().Viewport.ClearTransient(true);
     }
     protected override void OnActiveChanged(bool active)
     {

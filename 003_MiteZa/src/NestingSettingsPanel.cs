@@ -417,7 +417,7 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
     public void CancelEditing()
     {
         // Clearing picked points keeps a cancelled pick from leaking into the next drawing tool.
-        AppBootstrap.GetMainForm().Viewer.ClearPickedPoints();
+        AppBootstrap.GetMainForm().Viewer.RegisterScreenTypes();
         OnActiveChanged(true);
         MessageBus.GetInstance()
             .Publish<ToggleOptions>(new ToggleOptions(true, false, false, true, false, true));

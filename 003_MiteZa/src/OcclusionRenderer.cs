@@ -345,7 +345,7 @@ internal sealed class OcclusionRenderer : IDisposable
         AppBootstrap.GetDeviceService().GlStencilFunc(StencilFunction.Notequal, 0, uint.MaxValue);
         AppBootstrap.GetDeviceService().GlStencilOp(StencilOperation.Keep, StencilOperation.Keep, StencilOperation.Keep);
 
-        AppBootstrap.GetMainForm().Viewport.Renderer.DrawQuad(viewSize, viewSize, centerX, centerY, planeZ, SkiaHelpers.ToHsla(SKColors.White), DrawLayer.Overlay);
+        AppBootstrap.GetMainForm().Viewport.planeRenderer.Draw(viewSize, viewSize, centerX, centerY, planeZ, SkiaHelpers.ToHsla(SKColors.White), DrawLayer.Overlay);
         AppBootstrap.GetDeviceService().GlReadBuffer(ClearBuffer.ColorAttachment0);
         AppBootstrap.GetDeviceService().GlReadPixels(0, 0, width, height, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
         bool wasInterferenced = false;

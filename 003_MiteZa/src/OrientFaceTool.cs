@@ -57,8 +57,8 @@ internal sealed class OrientFaceTool : DocumentBase
         }
         Vector32 startPoint = hitInfo.Start;
         Vector32 direction = hitInfo.End;
-        AppBootstrap.GetMainForm().FlatGraphicsLayer.AddArrowCylinderLine(startPoint, startPoint + direction * scale, PrintSession.GetAppSettings().NodeColor, 2f);
-        AppBootstrap.GetMainForm().FlatGraphicsLayer.AddArrowHead(BuildOverlayRenderer.BuildArrow(startPoint, startPoint + direction * scale, PrintSession.GetAppSettings().NodeColor));
+        AppBootstrap.GetMainForm().FlatGraphicsLayer.AddLabelAt(startPoint, startPoint + direction * scale, PrintSession.GetAppSettings().NodeColor, 2f);
+        AppBootstrap.GetMainForm().FlatGraphicsLayer.SetGridOverlay(BuildOverlayRenderer.BuildArrow(startPoint, startPoint + direction * scale, PrintSession.GetAppSettings().NodeColor));
     }
 
     public void ResetOrientation()
@@ -76,7 +76,7 @@ internal sealed class OrientFaceTool : DocumentBase
         if (stlModel.GetMode() != default) { return; }
         if (!SelectionHelper.SelectItem(stlModel)) { return; }
 
-        AppBootstrap.GetMainForm()?.FlatGraphicsLayer?.Clear();
+        AppBootstrap.GetMainForm()?.FlatGraphicsLayer?.ResetScene();
         PrintSession.IsOrthographic = true;
         // Turns the model about its box centre so the picked face points straight down (0, 0, -1).
         stlModel.Rotate(worldPickPos, new Vector32(0f, 0f, -1f), stlModel.GetBoundingBox().GetCenter());

@@ -226,7 +226,7 @@ internal sealed class PagedSlider : LayoutElement
     {
         // The height is two thirds of what the container reports. All other sizes follow from the
         // width: the labels are 5 by 3 handle widths, for example 80 by 48 at a width of 16.
-        Height = Container.aiib() * 2 / 3;
+        Height = Container.GetHeight() * 2 / 3;
         Width = 16f * GetScale();
         labelWidth = (int)(Width * 5f);
         labelHeight = (int)(Width * 3f);

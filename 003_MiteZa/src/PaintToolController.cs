@@ -510,7 +510,7 @@ internal sealed class PaintToolController : ActionCommandBase
     {
         if (GetMode() != DeviceRole.Lasso || lassoTexture == null || lassoPixels == null || lassoHeight <= 0 || lassoWidth <= 0) return;
 
-        SceneView.BeginFrame(lassoWidth, lassoHeight);
+        SceneView.BeginOverlay(lassoWidth, lassoHeight);
         lassoTexture.Bind(true);
 
         AppBootstrap.GetMainForm().sceneView.planeRenderer.DrawQuad(lassoWidth, lassoHeight, lassoWidth / 2, lassoHeight / 2, 0.9f);
@@ -970,8 +970,8 @@ internal sealed class PaintToolController : ActionCommandBase
             }
             else if (GetMode() == DeviceRole.Lasso)
             {
-                lassoHeight = AppBootstrap.GetMainForm().sceneView.GetViewportHeight();
-                lassoWidth = AppBootstrap.GetMainForm().sceneView.GetViewportWidth();
+                lassoHeight = AppBootstrap.GetMainForm().sceneView.GetHeight();
+                lassoWidth = AppBootstrap.GetMainForm().sceneView.GetWidth();
                 // The buffer holds 4 bytes per viewport pixel and starts all zero, so every pixel
                 // is transparent and unfilled. For example, an 800 by 600 view gives 1,920,000
                 // bytes.

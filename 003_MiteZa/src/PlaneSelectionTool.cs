@@ -98,13 +98,13 @@ sealed class PlaneSelectionTool : ActionCommandBase
     }
     public void ResetSelectionState()
     {
-        AppBootstrap.GetMainForm().Workspace.ClearCircle(true);
+        AppBootstrap.GetMainForm().Workspace.ClearTransient(true);
         PrintSession.History.SetGizmoMode(0);
         PrintSession.History.Gizmo.SetVisible(false);
     }
     public override void HandleLoadMessage(SupportSegmentData hit)
     {
-        AppBootstrap.GetMainForm()?.Workspace?.StopCircle();
+        AppBootstrap.GetMainForm()?.Workspace?.ClearTitleBanner();
         if (hit.model != null)
         {
             BeginSelection(hit.model, new Vector32?(hit.startPoint), (Vector32?)null);

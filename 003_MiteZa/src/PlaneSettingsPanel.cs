@@ -167,7 +167,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
                 Matrix42 transform = Matrix42.rqk(circle.GetWorldVertexAt(circle.aibn), circle.GetTransformedVertex(circle.aibo));
                 // This preview copy writes into the main form's own buffers, not into a document
                 // group.
-                ActiveView?.CopySelection(ref transform, copyOption.__ne074c53568eaede92b955960(), AppBootstrap.GetMainForm().lwf.aifv, AppBootstrap.GetMainForm().lwf.aifw, AppBootstrap.GetMainForm().lwf.aifx);
+                ActiveView?.CopySelection(ref transform, copyOption.__ne074c53568eaede92b955960(), AppBootstrap.GetMainForm().lwf.previewVisuals, AppBootstrap.GetMainForm().lwf.previewTexts, AppBootstrap.GetMainForm().lwf.previewElements);
             }
             else
             {

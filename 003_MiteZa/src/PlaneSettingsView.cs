@@ -76,7 +76,7 @@ internal sealed class PlaneSettingsView : ComponentBase
 
 	protected override void OnSecondaryChanged(object sender, EventArgs e)
 	{
-		SupportCircle hovered = AppBootstrap.GetMainForm().Viewport.HoveredItem;
+		SupportCircle hovered = AppBootstrap.GetMainForm().Viewport.titleBanner;
 		if (hovered == null || hovered.Model == null)
 		{
 			return;
@@ -199,7 +199,7 @@ internal sealed class PlaneSettingsView : ComponentBase
 		normalYInput.SetIsVisible(directionSelector.GetSelectedEnum() == PlaneDirection.Custom);
 		normalZInput.SetIsVisible(directionSelector.GetSelectedEnum() == PlaneDirection.Custom);
 		// The panel group is visible only while a model is hovered.
-		if (AppBootstrap.GetMainForm().Viewport.HoveredItem != null)
+		if (AppBootstrap.GetMainForm().Viewport.titleBanner != null)
 		{
 			OnActiveChanged(true);
 		}

@@ -63,14 +63,14 @@ internal sealed class PointProbeTool : ActionCommandBase {
     if (GetPrimaryHits() == null) return;
 
     // The search uses half of searchRadius.
-    var hObjectIds = AppBootstrap.GetMainForm().lwf.aiik().acly(x, z, searchRadius / 2, hitThrottle, true);
+    var hObjectIds = AppBootstrap.GetMainForm().lwf.PickBuffer().acly(x, z, searchRadius / 2, hitThrottle, true);
 
     if (hObjectIds.Count <= 0) return;
     var locker1 = new List<Triangle2>();
     var locker2 = new List<int>();
 
     StlModel fi = null;
-    var range = AppBootstrap.GetMainForm().lwf.ailm(new SKPointI(x, y), null, null);
+    var range = AppBootstrap.GetMainForm().lwf.UpdatePickRay(new SKPointI(x, y), null, null);
 
     foreach (var tmpObjectId in hObjectIds) {
       fi = PrintSession.Models.FirstOrDefault(a => a.ContainsLayer(tmpObjectId));

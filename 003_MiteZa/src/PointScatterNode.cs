@@ -1044,7 +1044,7 @@ internal sealed class PointScatterNode : Part2, IPersistable
             color = PrintSession.GetAppSettings().SelectionColor;
         }
 
-        if (HitTest(AppBootstrap.GetMainForm().Viewport.HoveredPickId))
+        if (HitTest(AppBootstrap.GetMainForm().Viewport.hoveredId))
         {
             color = SkiaHelpers.OffsetChannels(color, 30);
         }

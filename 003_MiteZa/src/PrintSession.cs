@@ -646,7 +646,7 @@ internal static class PrintSession
         {
             AppBootstrap.GetMainForm().RefreshHostState(false);
         }
-        AppBootstrap.GetMainForm().Sidebar.RefreshWorkflow();
+        AppBootstrap.GetMainForm().Sidebar.BuildWorkflowPanels();
     }
 
     public static void SelectStepByName(string name)
@@ -685,7 +685,7 @@ internal static class PrintSession
             DebugDraw.LogDebugOutput(StringPool.GetString(313761192) + index.ToString());
         }
         AppBootstrap.GetMainForm().ResetEditorState();
-        AppBootstrap.GetMainForm().Sidebar.ShowStep(index);
+        AppBootstrap.GetMainForm().Sidebar.SetActivePanel(index);
     }
 
     public static void ApplyDocumentState(bool record)
@@ -1424,11 +1424,11 @@ internal static class PrintSession
             {
                 return;
             }
-            if (!AppBootstrap.GetMainForm().Sidebar.IsReady())
+            if (!AppBootstrap.GetMainForm().Sidebar.IsInitialized())
             {
                 return;
             }
-            AppBootstrap.GetMainForm().Sidebar.SetLayerCount(GetSlicer().GetLayerCount());
+            AppBootstrap.GetMainForm().Sidebar.SetSliceMax(GetSlicer().GetLayerCount());
             if (AppBootstrap.GetConfigService() == null)
             {
                 return;

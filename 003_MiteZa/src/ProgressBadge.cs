@@ -181,7 +181,7 @@ sealed class ProgressBadge : LayoutElement
 
             Background = SkiaHelpers.OffsetChannels(Background, IsLocked ? 15 : -15);
             Invalidate();
-            Container.SetCursor(IsLocked ? HoverState.Hover : HoverState.Normal);
+            Container.SetHoverState(IsLocked ? HoverState.Hover : HoverState.Normal);
         }
 
         return num;

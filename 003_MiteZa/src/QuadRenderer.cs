@@ -94,7 +94,7 @@ sealed class QuadRenderer : RenderItem
         AppBootstrap.GetMainForm().Viewport.SupportQuad.Draw();
         H.GetPreviewManager().ResetProgram();
 
-        AppBootstrap.GetMainForm().Viewport.EnableCulling();
+        AppBootstrap.GetMainForm().Viewport.ApplyGuideState();
     }
 
     public void Draw(Matrix42 a, ColorValue d, DrawLayer o)
@@ -179,7 +179,7 @@ sealed class QuadRenderer : RenderItem
         AppBootstrap.GetMainForm().Viewport.SupportQuad.Draw();
         H.GetPreviewManager().ResetProgram();
 
-        AppBootstrap.GetMainForm().Viewport.EnableCulling();
+        AppBootstrap.GetMainForm().Viewport.ApplyGuideState();
     }
 
     /// <summary>

@@ -28,6 +28,8 @@ internal sealed class SceneView
 
 	public uint hoveredId;
 
+	public uint aifg => hoveredId;
+
 	private long lastMoveTime;
 
 	private long moveElapsed = 41L;
@@ -50,6 +52,8 @@ internal sealed class SceneView
 
 	public List<HelperTip> labels = new List<HelperTip>();
 
+	public List<HelperTip> HelperTips => labels;
+
 	public List<BeamNode> supportNodes = new List<BeamNode>();
 
 	public List<Beam> supportBeams = new List<Beam>();
@@ -58,15 +62,23 @@ internal sealed class SceneView
 
 	public List<BeamNode> previewVisuals = new List<BeamNode>();
 
+	public List<BeamNode> PreviewSolids => previewVisuals;
+
 	public List<Beam> previewTexts = new List<Beam>();
 
+	public List<Beam> PreviewEdges => previewTexts;
+
 	public List<BeamElement> previewElements = new List<BeamElement>();
+
+	public List<BeamElement> PreviewNotes => previewElements;
 
 	public List<ImplicitSurface> sceneNodes = new List<ImplicitSurface>();
 
 	public List<IResettable> disposeQueue = new List<IResettable>();
 
 	private QuadBatch markerTriangles;
+
+	public QuadBatch Measurements => markerTriangles;
 
 	private QuadBatch gridTriangles;
 
@@ -76,9 +88,51 @@ internal sealed class SceneView
 
 	public QuadBatch selectionTriangles;
 
+	public QuadBatch aigd => selectionTriangles;
+
+	
+
+	public QuadBatch selectionLayer => selectionTriangles;
+
+	
+
+	public QuadBatch SelectedTriangles => selectionTriangles;
+
+	
+
+	public QuadBatch Selection => selectionTriangles;
+
 	public ItemCollection items;
 
+	public ItemCollection aige => items;
+
+	
+
+	public ItemCollection PickedPoints => items;
+
+	
+
+	public ItemCollection PointPicker => items;
+
+	
+
+	public ItemCollection PolygonSelector => items;
+
+	
+
+	public ItemCollection PointSelection => items;
+
+	
+
+	public ItemCollection ConnectState => items;
+
+	
+
+	public ItemCollection Panels => items;
+
 	public QuadRenderer planeRenderer;
+
+	public QuadRenderer SupportQuad => planeRenderer;
 
 	public LineMesh axisLine;
 
@@ -103,6 +157,16 @@ internal sealed class SceneView
 	private List<BoundingBox3> annotations = new List<BoundingBox3>();
 
 	public SupportCircle titleBanner;
+
+	public SupportCircle aigr => titleBanner;
+
+	
+
+	public SupportCircle ActiveCircle { get => titleBanner; set => titleBanner = value; }
+
+	
+
+	public SupportCircle ActiveSupportCircle { get => titleBanner; set => titleBanner = value; }
 
 	public SupportVolumeRenderer supportRenderer = new SupportVolumeRenderer();
 
@@ -194,6 +258,20 @@ internal sealed class SceneView
 		return host.GetPriority();
 	}
 
+	public int aihz() => GetWidth();
+
+	
+
+	public int GetViewWidth() => GetWidth();
+
+	
+
+	public int GetScaleX() => GetWidth();
+
+	
+
+	public int GetScrollX() => GetWidth();
+
 	public void SetWidth(int width)
 	{
 		host.SetPriority(width);
@@ -204,6 +282,12 @@ internal sealed class SceneView
 		return host.GetOrder();
 	}
 
+	public int GetViewHeight() => GetHeight();
+
+	
+
+	public int GetScaleY() => GetHeight();
+
 	public void SetHeight(int height)
 	{
 		host.SetOrder(height);
@@ -213,6 +297,8 @@ internal sealed class SceneView
 	{
 		host.SetHoverState(state);
 	}
+
+	public void aiid(HoverState state) => SetHoverState(state);
 
 	public DragTracker SceneLayout()
 	{
@@ -512,6 +598,8 @@ internal sealed class SceneView
 		MessageBus.GetInstance().Publish(new ToggleOptions(true, false, true, true, false, true));
 	}
 
+	public void SetViewDirection(Vector32 a) => RotateToAxis(a);
+
 	private void ResetZoom()
 	{
 		PrintSession.ScaleX = 1f;
@@ -599,6 +687,12 @@ internal sealed class SceneView
 	{
 		return (float)GetWidth() / (float)GetHeight();
 	}
+
+	public float GetMinBound() => nearPlane;
+
+	
+
+	public float GetMaxBound() => farPlane;
 
 	public void Invalidate(bool a)
 	{
@@ -1722,6 +1816,8 @@ internal sealed class SceneView
 		billboards.Add(obj);
 	}
 
+	public void aikm(FoldableMesh a, Matrix42? b, SKColor? color, float valuefordouble) => AddBillboard(a, b, color, valuefordouble);
+
 	public void AddAnnotation(BoundingBox3 a)
 	{
 		annotations.Add(a);
@@ -1734,6 +1830,12 @@ internal sealed class SceneView
 		SKColor framecolor = color;
 		outlineLines.AddSegment(new DimensionLine(src, dst, framecolor, null, rounded, false, false));
 	}
+
+	public void aiko(Vector32 a, Vector32 b, SKColor color, float rounded) => AddLabel(a, b, color, rounded);
+
+	
+
+	public void DrawLine(Vector32 a, Vector32 b, SKColor color, float rounded) => AddLabel(a, b, color, rounded);
 
 	public void AddSceneNode(ImplicitSurface a)
 	{
@@ -1767,6 +1869,8 @@ internal sealed class SceneView
 	{
 		selectionOutline?.Clear();
 	}
+
+	public void ClearSelection() => ClearSelectionOutline();
 
 	public void ClearSceneNodes()
 	{
@@ -1836,6 +1940,8 @@ internal sealed class SceneView
 		}
 	}
 
+	public void aile() => RegisterViewTypes();
+
 	public void RegisterScreenTypes()
 	{
 		items.Clear();
@@ -1845,6 +1951,16 @@ internal sealed class SceneView
 			PrintSession.ActiveDocument.agvx(typeof(ItemAddAction));
 		}
 	}
+
+	public void ailf() => RegisterScreenTypes();
+
+	
+
+	public void ClearPolygon() => RegisterScreenTypes();
+
+	
+
+	public void ClearPicks() => RegisterScreenTypes();
 
 	public void RegisterLabelTypes()
 	{
@@ -1895,6 +2011,16 @@ internal sealed class SceneView
 			ClearTitleBanner();
 		}
 	}
+
+	public void aili(bool a) => ClearTransient(a);
+
+	
+
+	public void ClearOverlays(bool a) => ClearTransient(a);
+
+	
+
+	public void ClearPreview(bool a) => ClearTransient(a);
 
 	public void ClearTitleBanner()
 	{

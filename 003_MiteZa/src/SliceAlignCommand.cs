@@ -78,7 +78,7 @@ internal sealed class SliceAlignCommand : DocumentBase
 		if( stl.GetMode() != default )
 			return;
 
-		AppBootstrap.GetMainForm()?.Viewport?.ClearMarkers();
+		AppBootstrap.GetMainForm()?.Viewport?.ClearTransient(false);
 		var plane = ComputeOffset( stl.GetChildren().First<FoldableMesh>().BuildFace( data.index, stl.Id ),
 								   fc );
 

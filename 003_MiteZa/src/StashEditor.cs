@@ -106,9 +106,9 @@ internal sealed class StashEditor : ComponentBase
         }
         if (ansFilesToMove.Count > 0)
         {
-            AppBootstrap.GetMainForm().Viewer.SelectTriangles(ansFilesToMove);
+            AppBootstrap.GetMainForm().Viewer.SetSelectionOutline(ansFilesToMove);
         }
-        AppBootstrap.GetMainForm().Viewer.ClearHighlights();
+        AppBootstrap.GetMainForm().Viewer.RegisterViewTypes();
         LoadedList.SetIsReadOnly(false);
         OnActiveChanged(true);
         ItemsModified();
@@ -230,7 +230,7 @@ internal sealed class StashEditor : ComponentBase
     {
         PrintSession.IsLabelVisible = false;
         PrintSession.IsWireframe = false;
-        AppBootstrap.GetMainForm().Viewer.ClearHighlights();
+        AppBootstrap.GetMainForm().Viewer.RegisterViewTypes();
         AppBootstrap.GetMainForm().Viewer.ClearSelection();
 
         base.Dispose();

@@ -79,7 +79,7 @@ sealed class SupportConnectorTool : ToolWindowBase
         StructureModel sp = stl.FindAttachedByKey(AttachmentKind.Support);
         if (sp != null)
         {
-            sp.CreateMembers(start, currConnectGuid, pickStart, ss, AppBootstrap.GetMainForm().Workspace.NewSupports, AppBootstrap.GetMainForm().Workspace.NewLinks, AppBootstrap.GetMainForm().Workspace.NewTips);
+            sp.CreateMembers(start, currConnectGuid, pickStart, ss, AppBootstrap.GetMainForm().Workspace.supportNodes, AppBootstrap.GetMainForm().Workspace.supportBeams, AppBootstrap.GetMainForm().Workspace.supportElements);
         }
     }
 

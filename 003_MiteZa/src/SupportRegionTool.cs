@@ -67,7 +67,7 @@ internal sealed class SupportRegionTool : DocumentBase
 					Triangle2 face = item.GetChildren().First().BuildFace(faceIndex, item.Id);
 					list.Add(face);
 				}
-				AppBootstrap.GetMainForm().View.FaceSelection.AddFaces(list, false);
+				AppBootstrap.GetMainForm().View.SetSelectionOutline(list);
 			}
 			AppBootstrap.GetMainForm().RefreshView();
 		}
@@ -89,7 +89,7 @@ internal sealed class SupportRegionTool : DocumentBase
 		// still gets a command with an empty face list.
 		foreach (StlModel item in PrintSession.Models.Where((StlModel model) => model.GetMode() == ModelMode.Normal && model.IsVisible))
 		{
-			List<Triangle2> list = AppBootstrap.GetMainForm().View.FaceSelection.GetFaces().Where((Triangle2 face) => face.GetGroupId() == item.Id).ToList();
+			List<Triangle2> list = AppBootstrap.GetMainForm().View.GetSelectionOutline().Where((Triangle2 face) => face.GetGroupId() == item.Id).ToList();
 			if (item.supportModel == null)
 			{
 				item.supportModel = new ModelDataSet();

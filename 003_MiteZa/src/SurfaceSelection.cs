@@ -285,7 +285,7 @@ public sealed class SurfaceSelection : Part2, IPersistable
         if (IsSelected())
             color = PrintSession.GetAppSettings().SelectionColor;
         // Shift the color when the surface is under the pointer
-        if (HitTest(AppBootstrap.GetMainForm().Viewport.HoverId))
+        if (HitTest(AppBootstrap.GetMainForm().Viewport.hoveredId))
         {
             // On hover the channels are offset by 30 so that the surface stands out from its
             // normal or selected color.

@@ -120,7 +120,7 @@ internal sealed class ViewCubeController
 
     private void DrawCompass(int size, float scale, bool picking)
     {
-        SceneView.aijv(size, size);
+        SceneView.BeginOverlay(size, size);
 
         if (CubeSprite == null)
         {

@@ -233,7 +233,7 @@ using System.Collections.Generic;
 			// to start.
 			Matrix42 m = Matrix42.Scale(width, width, direction.Length()) * Matrix42.RotateBetween(Vector32.Up2, direction.Normalized(), Vector32.None2) * Matrix42.Translate(start);
 			ServiceLocator.GetSlicerManager().ApplyOptions(m, color, false, false, false);
-			AppBootstrap.GetMainForm().Canvas.LineMesh.RenderFrame();
+			AppBootstrap.GetMainForm().Canvas.cylinder.RenderFrame();
 			ServiceLocator.GetSlicerManager().ResetProgram();
 		}
 
@@ -247,7 +247,7 @@ using System.Collections.Generic;
 			float width = direction.Length() * rate * 0.5f;
 			Matrix42 m = Matrix42.Scale(width, width, direction.Length()) * Matrix42.RotateBetween(Vector32.Up2, direction.Normalized(), Vector32.None2) * Matrix42.Translate(start);
 			ServiceLocator.GetPreviewManager().Bind(m, OverlayMode.Shaded, color, false);
-			AppBootstrap.GetMainForm().Canvas.LineMesh.RenderFrame();
+			AppBootstrap.GetMainForm().Canvas.cylinder.RenderFrame();
 			ServiceLocator.GetPreviewManager().ResetProgram();
 		}
 

@@ -297,7 +297,7 @@ internal sealed class WireframeRenderer : RenderItem
         Matrix42 wtt = Matrix42.CreateScale(v.Length(), 1, 1.0f) * Matrix42.CreateOrientation(Vector32.UnitZ, v.Normalized(), Vector32.None2) * Matrix42.CreateTranslation(start);
         ServiceLocator.GetLayoutManager().ApplyTool(wtt, color, width);
 
-        AppBootstrap.GetMainForm().Primitives.LineShape.DrawWireframe();
+        AppBootstrap.GetMainForm().Primitives.edgeMesh.DrawWireframe();
         ServiceLocator.GetLayoutManager().ResetProgram();
     }
 
@@ -305,7 +305,7 @@ internal sealed class WireframeRenderer : RenderItem
         Matrix42 wtt = Matrix42.CreateScale(size, size, 1.0f) * Matrix42.CreateOrientation(Vector32.Up2, direction, Vector32.None2) * Matrix42.CreateTranslation(position);
         ServiceLocator.GetLayoutManager().ApplyTool(wtt, color, width);
 
-        AppBootstrap.GetMainForm().Primitives.MarkerShape.DrawWireframe();
+        AppBootstrap.GetMainForm().Primitives.quarterArc.DrawWireframe();
         ServiceLocator.GetLayoutManager().ResetProgram();
     }
 
@@ -313,7 +313,7 @@ internal sealed class WireframeRenderer : RenderItem
         Matrix42 wtt = Matrix42.CreateScale(size, size, 1.0f) * Matrix42.CreateOrientation(Vector32.Up2, direction, Vector32.None2) * Matrix42.CreateTranslation(position);
         ServiceLocator.GetLayoutManager().ApplyTool(wtt, color, width);
 
-        AppBootstrap.GetMainForm().Primitives.RingShape.DrawWireframe();
+        AppBootstrap.GetMainForm().Primitives.fullCircle.DrawWireframe();
         ServiceLocator.GetLayoutManager().ResetProgram();
     }
 
@@ -325,7 +325,7 @@ internal sealed class WireframeRenderer : RenderItem
         Matrix42 wtt = Matrix42.CreateScale(v.Length(), 1, 1.0f) * Matrix42.CreateOrientation(Vector32.UnitZ, v.Normalized(), Vector32.None2) * Matrix42.CreateTranslation(start);
         ServiceLocator.GetLayoutManager().ApplyTool(wtt, color);
 
-        AppBootstrap.GetMainForm().Primitives.LineShape.DrawWireframe();
+        AppBootstrap.GetMainForm().Primitives.edgeMesh.DrawWireframe();
         ServiceLocator.GetLayoutManager().ResetProgram();
     }
 
@@ -336,7 +336,7 @@ internal sealed class WireframeRenderer : RenderItem
         Matrix42 wtt = Matrix42.CreateScale(size, size, 1.0f) * Matrix42.CreateOrientation(Vector32.Up2, direction, Vector32.None2) * Matrix42.CreateTranslation(position);
         ServiceLocator.GetLayoutManager().ApplyTool(wtt, color);
 
-        AppBootstrap.GetMainForm().Primitives.RingShape.DrawWireframe();
+        AppBootstrap.GetMainForm().Primitives.fullCircle.DrawWireframe();
         ServiceLocator.GetLayoutManager().ResetProgram();
     }
 
@@ -344,7 +344,7 @@ internal sealed class WireframeRenderer : RenderItem
         Matrix42 w = Matrix42.CreateScale(scale) * Matrix42.CreateTranslation(position);
         ServiceLocator.GetLayoutManager().ApplyTool(w, color, width);
 
-        AppBootstrap.GetMainForm().Primitives.OrientedShape.DrawWireframe();
+        AppBootstrap.GetMainForm().Primitives.cube.DrawWireframe();
         ServiceLocator.GetLayoutManager().ResetProgram();
     }
 
@@ -352,7 +352,7 @@ internal sealed class WireframeRenderer : RenderItem
         Matrix42 w = Matrix42.CreateScale(size.VectorX, size.VectorY, 1.0f) * Matrix42.CreateTranslation(position);
         ServiceLocator.GetLayoutManager().ApplyTool(w, color, width);
 
-        AppBootstrap.GetMainForm().Primitives.RectangleShape.DrawWireframe();
+        AppBootstrap.GetMainForm().Primitives.square.DrawWireframe();
         ServiceLocator.GetLayoutManager().ResetProgram();
     }
 

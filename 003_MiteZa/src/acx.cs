@@ -329,7 +329,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
             if (PrintSession.SetActiveTool(tool, false))
             {
                 this.faceSelectionList.SetIsReadOnly(true);
-                this.previousSelection = System.Linq.Enumerable.ToList(AppBootstrap.GetMainForm().lwf.aikw());
+                this.previousSelection = System.Linq.Enumerable.ToList(AppBootstrap.GetMainForm().lwf.GetSelectionOutline());
                 AppBootstrap.GetMainForm().lwf.aiku();
                 AppBootstrap.GetMainForm().lwf.aigd.aftk(this.previousSelection, true);
                 this.OnActiveChanged(false);
@@ -340,7 +340,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         this.faceSelectionList.__nc67f358c1feaf39d5f88f91e(OnSelectionCancelled);
         this.faceSelectionList.AddClosed((object sender, System.EventArgs e) =>
         {
-            AppBootstrap.GetMainForm().lwf.aiku();
+            AppBootstrap.GetMainForm().lwf.ClearSelectionOutline();
             ActiveFilter = null;
             this.__nb8dcbcb8c8c1afef1327b272();
         });
@@ -450,7 +450,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         // An empty saved selection is not restored, leaving whatever the tool left.
         if (this.previousSelection.Count > 0)
         {
-            AppBootstrap.GetMainForm().lwf.aikt(this.previousSelection);
+            AppBootstrap.GetMainForm().lwf.SetSelectionOutline(this.previousSelection);
         }
         AppBootstrap.GetMainForm().lwf.aile();
         this.faceSelectionList.SetIsReadOnly(false);
@@ -519,7 +519,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         // main thread.
         SelectionHelper.InvokeOnMain(() =>
         {
-            AppBootstrap.GetMainForm().lwf.aiku();
+            AppBootstrap.GetMainForm().lwf.ClearSelectionOutline();
             this.faceSelectionList.Reset();
             PrintSession.GetActiveOverlay()?.__n13c65897946b64d2317d9dcf(message);
             base.FinishWithMessage(null);

@@ -504,10 +504,10 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		// isLoaded stays true for the whole redraw and is set back to false at the end.
 		isLoaded = true;
 		AppBootstrap.GetMainForm().lwf.aili(true);
-		AppBootstrap.GetMainForm().lwf.ailh();
+		AppBootstrap.GetMainForm().lwf.ResetScene();
 		if (baseComponent != -1)
 		{
-			AppBootstrap.GetMainForm().lwf.aikn(baseBounds);
+			AppBootstrap.GetMainForm().lwf.AddAnnotation(baseBounds);
 			baseText.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313611788) + ResourceStrings.LocalizedString0372() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
 			baseLabel.__n8675f6d22d43604343e168a7(true);
 		}
@@ -565,7 +565,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 					StructureModel floor = ActiveFloor;
 					if (floor != null)
 					{
-						floor.CopySelection(ref cell.mode, previewToggle.__ne074c53568eaede92b955960(), AppBootstrap.GetMainForm().lwf.aifv, AppBootstrap.GetMainForm().lwf.aifw, AppBootstrap.GetMainForm().lwf.aifx);
+						floor.CopySelection(ref cell.mode, previewToggle.__ne074c53568eaede92b955960(), AppBootstrap.GetMainForm().lwf.previewVisuals, AppBootstrap.GetMainForm().lwf.previewTexts, AppBootstrap.GetMainForm().lwf.previewElements);
 					}
 				}
 				applyEntry.__n8675f6d22d43604343e168a7(true);

@@ -211,11 +211,11 @@ internal sealed class PatternPanel : ComponentBase
                             {
                                 BoundingBox3 box = new BoundingBox3(model.GetClipBox().GetMin(), model.GetClipBox().GetMax());
                                 box.Translate(offset);
-                                AppBootstrap.GetMainForm().Viewport.AddBoxOverlay(box);
+                                AppBootstrap.GetMainForm().Viewport.AddAnnotation(box);
                             }
                             else
                             {
-                                AppBootstrap.GetMainForm().Viewport.AddMeshOverlay(mesh, Matrix42.CreateTranslation(offset), null, 0.5f);
+                                AppBootstrap.GetMainForm().Viewport.AddBillboard(mesh, Matrix42.CreateTranslation(offset), null, 0.5f);
                             }
                         }
                         placed++;

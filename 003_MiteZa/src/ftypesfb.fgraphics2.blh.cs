@@ -23,10 +23,10 @@ internal sealed class GlHelper
         if (AppBootstrap.Headless) return;
         if (AppBootstrap.GetMainForm() == null) return;
         if (AppBootstrap.GetMainForm().Scene == null) return;
-        if (AppBootstrap.GetMainForm().Scene.PickItems == null) return;
+        if (AppBootstrap.GetMainForm().Scene.disposeQueue == null) return;
         // Adding under SyncLock serialises writers; readers of PickItems must take the same lock
         // to benefit from it.
-        lock (SyncLock) AppBootstrap.GetMainForm().Scene.PickItems.Add(a);
+        lock (SyncLock) AppBootstrap.GetMainForm().Scene.disposeQueue.Add(a);
     }
 
     /// <summary>

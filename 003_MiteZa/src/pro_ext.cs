@@ -100,7 +100,7 @@ internal sealed class ActionCommand : ActionCommandBase
     {
         // The viewer is redrawn after the handler, whether or not a handler is set.
         GetHandler()?.Invoke(data);
-        AppBootstrap.GetMainForm()?.Viewer?.Redraw();
+        AppBootstrap.GetMainForm()?.Viewer?.Invalidate(true);
     }
 
     public override void HandleSegment(PathSegment segment)

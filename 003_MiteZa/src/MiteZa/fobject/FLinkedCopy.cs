@@ -194,7 +194,7 @@ namespace MiteZa.fobject
             }
             else
             {
-                ServiceLocator.GetFileManager().RenderMesh(geoTransform, geoTransform.Inverse(), SkiaHelpers.ToHsla(effectColor), PrintSession.SliceMode, 1f, false, null, AppBootstrap.GetMainForm().Viewport.HoveredId == pickId, default(ColorValue?), default(ImageFilter?));
+                ServiceLocator.GetFileManager().RenderMesh(geoTransform, geoTransform.Inverse(), SkiaHelpers.ToHsla(effectColor), PrintSession.SliceMode, 1f, false, null, AppBootstrap.GetMainForm().Viewport.hoveredId == pickId, default(ColorValue?), default(ImageFilter?));
                 firstVolumeGroup.DrawBuffers();
                 foreach (SceneObject item in source.GetChildren2())
                 {

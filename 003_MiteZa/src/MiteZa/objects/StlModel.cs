@@ -668,7 +668,7 @@ namespace MiteZa.objects
 				return;
 			}
 			CheckGroundCollision();
-			if (PrintSession.GetAppSettings().BoundingBoxDuringRotatePanZoom && AppBootstrap.GetMainForm() != null && AppBootstrap.GetMainForm().Viewport.IsNavigating())
+			if (PrintSession.GetAppSettings().BoundingBoxDuringRotatePanZoom && AppBootstrap.GetMainForm() != null && AppBootstrap.GetMainForm().Viewport.IsAnimating())
 			{
 				ApplyHighlight();
 				return;
