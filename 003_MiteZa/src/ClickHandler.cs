@@ -52,7 +52,7 @@ internal sealed class ClickHandler : DocumentBase
 
         // Panels are tested first, so a pick id owned by a panel never reaches the model, support
         // or marker lookups below.
-        PickablePanel panel = AppBootstrap.GetMainForm().Scene.Panels.FindByPickId(pickId);
+        PickablePanel panel = AppBootstrap.GetMainForm().Scene.Panels.FindById(pickId);
         if (panel != null)
         {
             PrintSession.ActiveDocument.Execute(new ItemAddAction(panel), false);
@@ -206,9 +206,9 @@ internal sealed class ClickHandler : DocumentBase
                     PrintSession.History.Refresh();
                 }
             }
-            else if (AppBootstrap.GetMainForm().Scene.Measurements.GetCount() > 0)
+            else if (AppBootstrap.GetMainForm().Scene.Measurements.GetItemCount() > 0)
             {
-                Triangle2 lin = AppBootstrap.GetMainForm().Scene.Measurements.FindTriangle(pickId, null);
+                Triangle2 lin = AppBootstrap.GetMainForm().Scene.Measurements.ResolveItem(pickId, null);
                 if (lin != null)
                 {
                     MessageBus.GetInstance().Publish(new SlotAssignment(lin, mouseX, mouseY, modifiers));

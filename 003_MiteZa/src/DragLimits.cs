@@ -209,7 +209,7 @@ internal sealed class DragLimits : IDisposable
 	private void Render()
 	{
 		ResetIds();
-		AppBootstrap.GetMainForm().Viewport.PrepareRender();
+		AppBootstrap.GetMainForm().Viewport.FlushEngine();
 		// The current framebuffer and picking flag are saved here and restored at the end of the
 		// method.
 		int num = AppBootstrap.GetDeviceService().GlGetInteger(GlParameter.FramebufferBinding);

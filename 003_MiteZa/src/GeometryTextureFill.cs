@@ -53,7 +53,7 @@ internal sealed class GeometryTextureFill : FoldableMesh, IPersistable
 		if (texture != null)
 		{
 			texture.Bind(true);
-			AppBootstrap.GetMainForm().Viewport.QuadRenderer.Draw(Transform);
+			AppBootstrap.GetMainForm().Viewport.planeRenderer.Draw(Transform);
 			texture.Unbind();
 		}
 	}

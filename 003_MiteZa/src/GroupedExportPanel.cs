@@ -65,7 +65,7 @@ internal sealed class GroupedExportPanel : ComponentBase
     protected override void OnSecondaryChanged(object a, System.EventArgs d)
     {
         SelectionHelper.ShowBusy();
-        using (System.Collections.Generic.IEnumerator<System.Linq.IGrouping<System.Guid, Triangle2>> enumerator = System.Linq.Enumerable.GroupBy<Triangle2, System.Guid>(AppBootstrap.GetMainForm().lwf.aigd.afti(), (Triangle2 b) => b.GetGroupId()).GetEnumerator())
+        using (System.Collections.Generic.IEnumerator<System.Linq.IGrouping<System.Guid, Triangle2>> enumerator = System.Linq.Enumerable.GroupBy<Triangle2, System.Guid>(AppBootstrap.GetMainForm().lwf.aigd.GetItems(), (Triangle2 b) => b.GetGroupId()).GetEnumerator())
         {
             while (enumerator.MoveNext())
             {

@@ -7,12 +7,22 @@ using System.Linq;
 internal sealed class ItemCollection {
     public List<PickablePanel> Items = new List<PickablePanel>();
 
+    public List<PickablePanel> Points => Items;
+
+    public List<PickablePanel> pxz => Items;
+
+    public List<PickablePanel> outSetting => Items;
+
     public ItemCollection() {
     }
 
     public int GetCount() {
         return this.Items.Count;
     }
+
+    public int GetPointCount() => GetCount();
+
+    public int pya() => GetCount();
 
     /// <summary>
     /// Returns null when no panel has the flag; if several do, the earliest added wins.

@@ -22,13 +22,13 @@ internal sealed class ItemSelectionNotifier : Timestamp, IProgressReporter
 
     public void Begin()
     {
-        ItemCollection bnfb = AppBootstrap.GetMainForm().Scene.SelectedItems;
+        ItemCollection bnfb = AppBootstrap.GetMainForm().Scene.items;
         bnfb.Add(GetItem());
     }
 
     public void Advance()
     {
-        ItemCollection bnfb = AppBootstrap.GetMainForm().Scene.SelectedItems;
+        ItemCollection bnfb = AppBootstrap.GetMainForm().Scene.items;
         // Removal and the notice both read GetItem at call time, so a SetItem in between changes
         // which element is affected.
         bnfb.Remove(GetItem());

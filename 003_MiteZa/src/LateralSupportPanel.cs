@@ -315,7 +315,7 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 			foreach (PickablePanel item in polygonList.GetItems())
 			{
 				point = item;
-				AppBootstrap.GetMainForm().Viewport.PolygonSelector.AddPoint(point);
+				AppBootstrap.GetMainForm().Viewport.PolygonSelector.Add(point);
 			}
 			AppBootstrap.GetMainForm().Viewport.ClearOverlays(true);
 			OnActiveChanged(false);

@@ -421,7 +421,7 @@ internal sealed class MeshPanel : ComponentBase
             }
             // Preview run: the triangles are computed but not written to the mesh.
             List<Triangle2> addedTriangles = closeBoundaryLoops(mesh, false);
-            AppBootstrap.GetMainForm().lwf.aigd.aftk(addedTriangles, false);
+            AppBootstrap.GetMainForm().lwf.aigd.AddItems(addedTriangles, false);
             currentInfo.SetTitle(AppBootstrap.GetMainForm().lwf.aigd.afth().ToString() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
             SelectionHelper.HideBusy();
             MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));

@@ -214,7 +214,7 @@ internal sealed class PaintToolController : ActionCommandBase
 
         if (IsMergeEnabled())
         {
-            if (AppBootstrap.GetMainForm().sceneView.selectionLayer.ContainsModel(data.model.Id)) AppBootstrap.GetMainForm().sceneView.RegisterViewTypes();
+            if (AppBootstrap.GetMainForm().sceneView.selectionLayer.HasItemWithId(data.model.Id)) AppBootstrap.GetMainForm().sceneView.RegisterViewTypes();
         }
 
         if (GetMode() == DeviceRole.Brush)
@@ -584,7 +584,7 @@ internal sealed class PaintToolController : ActionCommandBase
                     model = PrintSession.Models.FirstOrDefault(m => m.ContainsLayer(faceId));
                     if (model != null)
                     {
-                        if (IsMergeEnabled() && AppBootstrap.GetMainForm().sceneView.selectionLayer.ContainsModel(model.Id)) AppBootstrap.GetMainForm().sceneView.RegisterViewTypes();
+                        if (IsMergeEnabled() && AppBootstrap.GetMainForm().sceneView.selectionLayer.HasItemWithId(model.Id)) AppBootstrap.GetMainForm().sceneView.RegisterViewTypes();
 
                         var triangle = model.FindSupportTriangle(faceId, true);
                         // Triangles whose normal has a positive dot product with the view ray
@@ -610,7 +610,7 @@ internal sealed class PaintToolController : ActionCommandBase
                 }
                 else
                 {
-                    AppBootstrap.GetMainForm().sceneView.selectionLayer.AddTriangles(list2, true);
+                    AppBootstrap.GetMainForm().sceneView.selectionLayer.AddItems(list2, true);
                     GetSelectedItems().AddRange(list2);
                     if (commit)
                         PrintSession.ActiveDocument.Execute(new DistinctItemSet(list2, true), false);
@@ -661,7 +661,7 @@ internal sealed class PaintToolController : ActionCommandBase
                     var neighbor = face.Neighbors[i];
                     if (neighbor < 0)
                         openEdges++;
-                    else if (AppBootstrap.GetMainForm().sceneView.selectionLayer.IsSelected(neighbor, model.Id)) openEdges++;
+                    else if (AppBootstrap.GetMainForm().sceneView.selectionLayer.ContainsKey(neighbor, model.Id)) openEdges++;
                 }
 
                 if (openEdges > 1)
@@ -673,7 +673,7 @@ internal sealed class PaintToolController : ActionCommandBase
 
         if (list.Count > 0)
         {
-            AppBootstrap.GetMainForm().sceneView.selectionLayer.AddTriangles(list, true);
+            AppBootstrap.GetMainForm().sceneView.selectionLayer.AddItems(list, true);
             GetSelectedItems().AddRange(list);
         }
     }

@@ -107,7 +107,7 @@ internal sealed class PointProbeTool : ActionCommandBase {
 
     // Handlers are registered under this tool's id.
     MessageBus.GetInstance().Subscribe<ItemBinding>((ItemBinding a) => {
-      SetSecondaryHits(AppBootstrap.GetMainForm().lwf.aigd.afti().ToList());
+      SetSecondaryHits(AppBootstrap.GetMainForm().lwf.aigd.GetItems().ToList());
       SetPrimaryHits(new List<Triangle2>());
       hitThrottle.ResetAllEntries();
     }, GetId());

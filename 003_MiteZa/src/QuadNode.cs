@@ -224,10 +224,12 @@ internal sealed class QuadBatch : RenderItem
     {
         return items.Count;
     }
+    public int afth() => GetItemCount();
     public List<Triangle2> GetItems()
     {
         return items;
     }
+    public List<Triangle2> GetTriangles() => GetItems();
     /// <summary>
     /// Slots are reset to None2 because the whole array is uploaded, not just the filled part.
     /// </summary>
@@ -271,6 +273,7 @@ internal sealed class QuadBatch : RenderItem
     {
         return keys.Contains(item.GetKey());
     }
+    public bool IsSelected(Triangle2 item) => ContainsItem(item);
     public bool ContainsKey(int index, Guid id)
     {
         // Looks up a key built as the id, an underscore, and then the index.
@@ -280,6 +283,16 @@ internal sealed class QuadBatch : RenderItem
     {
         if (!keys.Contains(item.GetKey()))
             AddItem(item);
+    }
+    /// <summary>
+    /// Like AddIfMissing, but reports whether the item was newly added.
+    /// </summary>
+    public bool TryAdd(Triangle2 item)
+    {
+        if (keys.Contains(item.GetKey()))
+            return false;
+        AddItem(item);
+        return true;
     }
     /// <summary>
     /// skipExisting filters only against keys already in the batch, so duplicates inside newItems
@@ -362,6 +375,7 @@ internal sealed class QuadBatch : RenderItem
         }
         return result;
     }
+    public List<Triangle2> ResolveTriangles(List<uint> ids, List<Triangle2> source) => ResolveItems(ids, source);
     public Triangle2 ResolveItem(uint id, List<Triangle2> source)
     {
         // The pick id minus this item's flags gives the triangle index. For example, with flags

@@ -65,7 +65,7 @@ sealed class SupportConnectorTool : ToolWindowBase
     /// </summary>
     void fill_nor(StlModel stl, Vector32 pickStart, Vector32 pickEnd, Guid? ss = null)
     {
-        if (AppBootstrap.GetMainForm().Workspace.ConnectState.GetConnectProfileType() != 1)
+        if (AppBootstrap.GetMainForm().Workspace.ConnectState.GetCount() != 1)
         {
             return;
         }
@@ -94,7 +94,7 @@ sealed class SupportConnectorTool : ToolWindowBase
     /// </summary>
     public void JoinSupports()
     {
-        if (AppBootstrap.GetMainForm().Workspace.ConnectState.GetConnectProfileType() != 2)
+        if (AppBootstrap.GetMainForm().Workspace.ConnectState.GetCount() != 2)
         {
             return;
         }
