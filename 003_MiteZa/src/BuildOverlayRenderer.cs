@@ -767,7 +767,7 @@ internal sealed class BuildOverlayRenderer
         }
         AppBootstrap.GetDeviceService().Enable(GlCapability.Blend);
         // Colour is alpha-blended while destination alpha is kept as it is.
-        AppBootstrap.GetDeviceService().BlendFuncSeparate(BlendFactor.SrcAlpha, BlendFactor.OneMinusSrcAlpha, BlendFactor.Zero, BlendFactor.One);
+        AppBootstrap.GetDeviceService().GlBlendFuncSeparate(BlendFactor.SrcAlpha, BlendFactor.OneMinusSrcAlpha, BlendFactor.Zero, BlendFactor.One);
         AppBootstrap.GetMainForm().Canvas.planeRenderer.Draw(width, height, x + width / 2f + padding, y + height / 2f + -offsetY, rotation, SkiaHelpers.ToHsla(color), DrawLayer.Overlay);
         AppBootstrap.GetDeviceService().Disable(GlCapability.Blend);
     }

@@ -290,7 +290,7 @@ internal static class DebugDraw
 	public static void LogCurrentState(string b)
 	{
 		// Only a real device error is logged, and NoError returns silently.
-		ErrorCode reason = AppBootstrap.GetDeviceService().GetError();
+		ErrorCode reason = AppBootstrap.GetDeviceService().GlGetError();
 		if (reason == ErrorCode.NoError)
 			return;
 
@@ -369,20 +369,20 @@ internal static class DebugDraw
 		// This builds a 300×200 framebuffer with an Rgba16f colour buffer and a combined 24-bit
 		// depth, 8-bit stencil buffer. Only the renderbuffer binding is reset at the end, so the
 		// framebuffer stays bound.
-		AppBootstrap.GetDeviceService().GenFramebuffers(1, out fbo_id);
-		AppBootstrap.GetDeviceService().BindFramebuffer(FramebufferTarget.Framebuffer, fbo_id);
+		AppBootstrap.GetDeviceService().GlGenFramebuffers(1, out fbo_id);
+		AppBootstrap.GetDeviceService().GlBindFramebuffer(FramebufferTarget.Framebuffer, fbo_id);
 
-		AppBootstrap.GetDeviceService().GenRenderbuffers(1, out color_rb_id);
+		AppBootstrap.GetDeviceService().GlGenRenderbuffers(1, out color_rb_id);
 		AppBootstrap.GetDeviceService().BindRenderbuffer(RenderbufferTarget.Renderbuffer, color_rb_id);
-		AppBootstrap.GetDeviceService().RenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferFormat.Rgba16f, w, h);
+		AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferFormat.Rgba16f, w, h);
 
-		AppBootstrap.GetDeviceService().FramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.ColorAttachment0, RenderbufferTarget.Renderbuffer, color_rb_id);
+		AppBootstrap.GetDeviceService().GlFramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.ColorAttachment0, RenderbufferTarget.Renderbuffer, color_rb_id);
 
-		AppBootstrap.GetDeviceService().GenRenderbuffers(1, out depth_rb_id);
+		AppBootstrap.GetDeviceService().GlGenRenderbuffers(1, out depth_rb_id);
 		AppBootstrap.GetDeviceService().BindRenderbuffer(RenderbufferTarget.Renderbuffer, depth_rb_id);
-		AppBootstrap.GetDeviceService().RenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferFormat.Depth24Stencil8, w, h);
+		AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferFormat.Depth24Stencil8, w, h);
 
-		AppBootstrap.GetDeviceService().FramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.DepthStencilAttachment, RenderbufferTarget.Renderbuffer, depth_rb_id);
+		AppBootstrap.GetDeviceService().GlFramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.DepthStencilAttachment, RenderbufferTarget.Renderbuffer, depth_rb_id);
 
 		ValidateState(fbo_id);
 		AppBootstrap.GetDeviceService().BindRenderbuffer(RenderbufferTarget.Renderbuffer, 0);
@@ -413,7 +413,7 @@ internal static class DebugDraw
 	public static void SaveFloatDepth(int a, int b, float c, float d, string fn)
 	{
 		float[] data = new float[a * b];
-		AppBootstrap.GetDeviceService().ReadBuffer(ClearBuffer.None);
+		AppBootstrap.GetDeviceService().GlReadBuffer(ClearBuffer.None);
 		AppBootstrap.GetDeviceService().ReadPixels<float>(0, 0, a, b, PixelFormat.DepthComponent, PixelType.Float, data);
 
 		byte[] ssao_data = new byte[a * b];
@@ -446,7 +446,7 @@ internal static class DebugDraw
 	{
 		// Four bytes per pixel, matching the Bgra read format and the Bgra8888 bitmap.
 		byte[] data = new byte[a * b * 4];
-		AppBootstrap.GetDeviceService().ReadBuffer(ClearBuffer.ColorAttachment0);
+		AppBootstrap.GetDeviceService().GlReadBuffer(ClearBuffer.ColorAttachment0);
 		AppBootstrap.GetDeviceService().ReadPixels<byte>(0, 0, a, b, PixelFormat.Bgra, PixelType.UnsignedByte, data);
 
 		using (var img = SkiaHelpers.CreateBitmapFromBytes(data, a, b, SKColorType.Bgra8888))

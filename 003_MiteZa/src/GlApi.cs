@@ -41,6 +41,8 @@ internal interface GlApi
 
     void GlBindBuffer(BufferTarget target, int buffer);
 
+    void GlBindVertexArray(int vertexArray);
+
     void GlBindAttribLocation(int program, int index, string name);
 
     void GlViewport(int x, int y, int width, int height);

@@ -20,7 +20,7 @@ internal abstract class LabelledItem
   /// </summary>
   public void ResolveIndex(int sizeObjectsToRead)
   {
-    this.Index = AppBootstrap.GetDeviceService().RegisterItem(sizeObjectsToRead, this.Name);
+    this.Index = AppBootstrap.GetDeviceService().GlGetUniformLocation(sizeObjectsToRead, this.Name);
   }
 
   public string Describe()

@@ -17,13 +17,13 @@ internal sealed class LineBuffer : RenderItem
             return;
         }
 
-        AppBootstrap.GetDeviceService().__n13738aacbd4e16eb0cf4a346(1, out LayoutHandle);
+        AppBootstrap.GetDeviceService().GlGenVertexArrays(1, out LayoutHandle);
         AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(LayoutHandle);
         BoundsHandle = AppBootstrap.GetDeviceService().__n72bdf62166efe73381eada8f();
         AppBootstrap.GetDeviceService().__nf6e8020621577860b630ba86(BufferTarget.BufferTypeArrayBuffer, BoundsHandle);
         // Byte size is vertex count times Vector32.dje_zVPLQDSMKP2VLHT2_ejd, the same value used
         // as the stride below, so the two must stay in step.
-        AppBootstrap.GetDeviceService().__n56d9811b465656b1676380c7<Vector32>(BufferTarget.BufferTypeArrayBuffer, new System.IntPtr(this.vertices.Length * Vector32.dje_zVPLQDSMKP2VLHT2_ejd), this.vertices, BufferUsage.StaticDraw);
+        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.BufferTypeArrayBuffer, new System.IntPtr(this.vertices.Length * Vector32.dje_zVPLQDSMKP2VLHT2_ejd), this.vertices, BufferUsage.StaticDraw);
         // Slot 0 reads three Float components per vertex, starting at offset 0.
         AppBootstrap.GetDeviceService().__nca3eea2e884ac5286fd5162b(0, 3, AttribType.Float, false, Vector32.dje_zVPLQDSMKP2VLHT2_ejd, 0);
         AppBootstrap.GetDeviceService().__nfc3a61e7b52675a3c921a46e(0);

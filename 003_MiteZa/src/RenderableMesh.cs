@@ -99,7 +99,7 @@ internal abstract class RenderableMesh : IResettable
         VertexBuffer.ResetState();
         NormalBuffer = new VertexBuffer<Vector32>(Normals);
         NormalBuffer.ResetState();
-        AppBootstrap.GetDeviceService().__n13738aacbd4e16eb0cf4a346(1, out BufferId);
+        AppBootstrap.GetDeviceService().GlGenVertexArrays(1, out BufferId);
         AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(BufferId);
         VertexBuffer.Bind();
         AppBootstrap.GetDeviceService().__nca3eea2e884ac5286fd5162b(0, 3, AttribType.Float, false, Vector32.dje_zVPLQDSMKP2VLHT2_ejd, 0);
@@ -126,7 +126,7 @@ internal abstract class RenderableMesh : IResettable
         }
         if (BufferId != -1)
         {
-            AppBootstrap.GetDeviceService().__nf1e2ff1c96fd93fce6381e0c(BufferId);
+            AppBootstrap.GetDeviceService().GlDeleteVertexArray(BufferId);
             BufferId = -1;
         }
         NormalBuffer.Apply();

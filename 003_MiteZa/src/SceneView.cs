@@ -442,7 +442,7 @@ internal sealed class SceneView
 	{
 		isRendering = true;
 		host.Validate();
-		AppBootstrap.GetDeviceService().__naa7f0da42f05bedff6c69620();
+		AppBootstrap.GetDeviceService().ClearLog();
 		// Registers the annotation controller for this view once the GL context exists.
 		AppBootstrap.SetConfigService(new AnnotationController(this));
 		if (System.Diagnostics.Debugger.IsAttached)
@@ -987,7 +987,7 @@ internal sealed class SceneView
 		AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
 		// The cap plane is drawn only where 127 < stencil value, which are the pixels that
 		// received more front than back faces, i.e. inside a cut solid.
-		AppBootstrap.GetDeviceService().__n0bb364ccac29d9d833df7ba2(ckw.Less, 127, uint.MaxValue);
+		AppBootstrap.GetDeviceService().GlStencilFunc(ckw.Less, 127, uint.MaxValue);
 		AppBootstrap.GetDeviceService().GlStencilOp(cmm.Keep, cmm.Keep, cmm.Keep);
 		AppBootstrap.GetDeviceService().GlCullFace(cwn.Back);
 		PrintSession.DisableSliceMarkers();

@@ -292,7 +292,7 @@ internal static class ServiceLocator
 
     public static void ClearCache()
     {
-        AppBootstrap.GetDeviceService().__n2be18c2a66b38e8dfe7d4fca(0);
+        AppBootstrap.GetDeviceService().GlUseProgram(0);
     }
 
     private static void InitializeProfiles()

@@ -33,12 +33,12 @@ internal sealed class ShaderProgram
         this.bufferlocation = AppBootstrap.GetDeviceService().GlCreateShader(this.Owner);
         AppBootstrap.GetDeviceService().GlShaderSource(this.bufferlocation, this.AttributeName);
         AppBootstrap.GetDeviceService().GlCompileShader(this.bufferlocation);
-        AppBootstrap.GetDeviceService().__n9bedde06058b4f244ec1156e(this.bufferlocation, nc.CompileStatus, out this.CompileStatus);
+        AppBootstrap.GetDeviceService().GlGetShader(this.bufferlocation, nc.CompileStatus, out this.CompileStatus);
         // CompileStatus starts at 1, so a shader never compiled reports success.
         if (this.CompileStatus != 1)
         {
             int num = 0;
-            AppBootstrap.GetDeviceService().__n9bedde06058b4f244ec1156e(this.bufferlocation, nc.InfoLogLength, out num);
+            AppBootstrap.GetDeviceService().GlGetShader(this.bufferlocation, nc.InfoLogLength, out num);
             this.InfoLog = AppBootstrap.GetDeviceService().GlGetShaderInfoLog(this.bufferlocation);
             this.InfoLog = this.Owner.ToString() + StringPool.GetString(313618897) + this.InfoLog.Replace(StringPool.GetString(313758690), Environment.NewLine);
         }
@@ -64,7 +64,7 @@ internal sealed class ShaderProgram
 
     public int GetAttributeLocation(string name)
     {
-        return AppBootstrap.GetDeviceService().__n1e32c2f1791afab077171cee(this.GetProgramId(), name);
+        return AppBootstrap.GetDeviceService().GlGetAttribLocation(this.GetProgramId(), name);
     }
 
     private int bufferlocation;

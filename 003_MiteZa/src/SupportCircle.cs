@@ -88,10 +88,10 @@ internal sealed class SupportCircle : FoldableMesh, IPersistable {
     {
         // Blending is enabled only for this draw so the colour's alpha of 150 shows as
         // translucent, then switched back.
-        AppBootstrap.GetDeviceService().__n79cdbb15f3a4c77414d512b0(GlCapability.Blend);
+        AppBootstrap.GetDeviceService().GlEnable(GlCapability.Blend);
         Matrix42 transform = GetCombinedTransform();
         _batch.Draw(transform, SkiaHelpers.ToHsla(new SkiaSharp.SKColor(125, 125, 0, 150)), false);
-        AppBootstrap.GetDeviceService().__n32b485acd6607abf9fdd056e(GlCapability.Blend);
+        AppBootstrap.GetDeviceService().GlDisable(GlCapability.Blend);
     }
 
     public override void Apply()

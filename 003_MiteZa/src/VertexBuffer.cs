@@ -33,7 +33,7 @@ internal sealed class VertexBuffer<T0> : IResettable where T0 : struct
         AppBootstrap.GetDeviceService().__nf6e8020621577860b630ba86(BufferTarget.ArrayBuffer, bufferHandle);
         // Size in bytes is element count times marshalled size, e.g. 300 elements of 12 bytes
         // upload 3600 bytes.
-        AppBootstrap.GetDeviceService().__n56d9811b465656b1676380c7(BufferTarget.ArrayBuffer, new System.IntPtr(data.Length * ElementSize), data, BufferUsage.StaticDraw);
+        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, new System.IntPtr(data.Length * ElementSize), data, BufferUsage.StaticDraw);
         // The target is unbound afterwards so later buffer calls cannot write into this buffer by
         // accident.
         AppBootstrap.GetDeviceService().__nf6e8020621577860b630ba86(BufferTarget.ArrayBuffer, 0);

@@ -51,8 +51,8 @@ internal sealed class ViewCubeController
         int size = (int)(cubeSize * scale);
         // Viewport is a square of cubeSize times scale, 10 pixels from the right and bottom edges;
         // at scale 1 and width 1920 it starts at x 1760.
-        AppBootstrap.GetDeviceService().__n4a74ab836407bcf3374533dc(width - 10 - size, height - 10 - size, size, size);
-        AppBootstrap.GetDeviceService().__n79cdbb15f3a4c77414d512b0(GlCapability.DepthTest);
+        AppBootstrap.GetDeviceService().GlViewport(width - 10 - size, height - 10 - size, size, size);
+        AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
         float distance, orthoScale;
         Matrix42 baseTransform = PrintSession.GetBaseTransform();
         PrintSession.GetAuxTransform();
@@ -115,7 +115,7 @@ internal sealed class ViewCubeController
         DrawCompass(size, scale, picking);
 
         // Restores the full-window viewport for later drawing.
-        AppBootstrap.GetDeviceService().__n4a74ab836407bcf3374533dc(0, 0, width, height);
+        AppBootstrap.GetDeviceService().GlViewport(0, 0, width, height);
     }
 
     private void DrawCompass(int size, float scale, bool picking)

@@ -104,7 +104,7 @@ internal sealed class VolumeTexture : IResettable
             return;
         // Get a texture object id
         if (TextureHandle == -1)
-            TextureHandle = AppBootstrap.GetDeviceService().GenTexture();
+            TextureHandle = AppBootstrap.GetDeviceService().GlGenTexture();
         // Bind the texture object
         AppBootstrap.GetDeviceService().BindTexture(TextureTarget.Texture3D, TextureHandle);
         // Set the texture behaviors
@@ -119,7 +119,7 @@ internal sealed class VolumeTexture : IResettable
         AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture3D, TextureParameter.TextureWrapR,
                 (int)WrapMode);
         // Specify the texture's data
-        AppBootstrap.GetDeviceService().TexImage3D<float>(TextureTarget.Texture3D, 0,
+        AppBootstrap.GetDeviceService().GlTexImage3D<float>(TextureTarget.Texture3D, 0,
                 ExternalFormat.R32f, GetWidth(), GetHeight(), GetDepth(), 0, PixelFormat.Red,
                 PixelType.Float, GetVoxelData());
         // Unbind
@@ -220,7 +220,7 @@ internal sealed class VolumeTexture : IResettable
     {
         if (TextureHandle != -1)
         {
-            AppBootstrap.GetDeviceService().DeleteTexture(TextureHandle);
+            AppBootstrap.GetDeviceService().GlDeleteTexture(TextureHandle);
             TextureHandle = -1;
         }
     }

@@ -80,8 +80,8 @@ using System.Collections.Generic;
 			// The vertex array must be bound before the attribute pointers so they are recorded
 			// into it.
 			AppBootstrap.GetDeviceService().GlBindVertexArray(LayoutHandle);
-			BoundsHandle = AppBootstrap.GetDeviceService().GlGenBuffers();
-			RotationHandle = AppBootstrap.GetDeviceService().GlGenBuffers();
+			BoundsHandle = AppBootstrap.GetDeviceService().GlGenBuffer();
+			RotationHandle = AppBootstrap.GetDeviceService().GlGenBuffer();
 			AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
 			AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(strokeBane.Length * Vector32.sizeInBytes), strokeBane, BufferUsage.StaticDraw);
 			// Attribute 0 holds positions: three floats, tightly packed.

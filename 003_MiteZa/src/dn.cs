@@ -161,7 +161,7 @@ internal abstract class RenderItem : IResettable, IPickable
 
         if (LayoutHandle != -1)
         {
-            AppBootstrap.GetDeviceService().__nf1e2ff1c96fd93fce6381e0c(LayoutHandle);
+            AppBootstrap.GetDeviceService().GlDeleteVertexArray(LayoutHandle);
             LayoutHandle = -1;
         }
     }
@@ -634,7 +634,7 @@ internal sealed class LayerRenderer2
             // switched to Cw for the draw. RestoreState sets it back to Ccw.
             if (CoreExtensions.HasNegativeDeterminant(this.Placement))
             {
-                AppBootstrap.GetDeviceService().__n73931092ad04228363125027(del.Cw);
+                AppBootstrap.GetDeviceService().GlFrontFace(del.Cw);
             }
 
             Target.ApplyTransformState(this.Placement);
@@ -651,7 +651,7 @@ internal sealed class LayerRenderer2
         {
             if (CoreExtensions.HasNegativeDeterminant(this.Placement))
             {
-                AppBootstrap.GetDeviceService().__n73931092ad04228363125027(del.Ccw);
+                AppBootstrap.GetDeviceService().GlFrontFace(del.Ccw);
             }
 
             // Applies the rpx form of the same placement, the one FallbackPlacement holds, so the

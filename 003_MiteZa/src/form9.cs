@@ -100,7 +100,7 @@ public class BaseGlTexture : IResettable
         {
             // The texture object is created lazily on first upload, so a -1 id means "no GPU
             // object yet", not an error.
-            this.textureId = AppBootstrap.GetDeviceService().GenTexture();
+            this.textureId = AppBootstrap.GetDeviceService().GlGenTexture();
         }
         AppBootstrap.GetDeviceService().BindTexture(TextureTarget.Texture2D, this.textureId);
         bool flag2 = this.IsMipmapEnabled();
@@ -132,13 +132,13 @@ public class BaseGlTexture : IResettable
         AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture2D, TextureParameter.TextureWrapT, (int)this.WrapMode);
         // The internal format is always RGBA, while pixelFormat describes how the bytes in the CPU
         // buffer are laid out.
-        AppBootstrap.GetDeviceService().TexImage2D(TextureTarget.Texture2D, 0, ExternalFormat.Rgba, this.GetWidth(), this.GetHeight(), 0, this.pixelFormat, PixelType.UnsignedByte, this.GetPixels());
+        AppBootstrap.GetDeviceService().GlTexImage2D(TextureTarget.Texture2D, 0, ExternalFormat.Rgba, this.GetWidth(), this.GetHeight(), 0, this.pixelFormat, PixelType.UnsignedByte, this.GetPixels());
         bool flag4 = this.IsMipmapEnabled();
         if (flag4)
         {
             // Mipmaps must be generated after TexImage2D, because they are built from level 0 as
             // just uploaded.
-            AppBootstrap.GetDeviceService().GenerateMipmap(MipmapTarget.Texture2D);
+            AppBootstrap.GetDeviceService().GlGenerateMipmap(MipmapTarget.Texture2D);
         }
         AppBootstrap.GetDeviceService().BindTexture(TextureTarget.Texture2D, 0);
         // The CPU copy is dropped after upload. A later ResetState without a new LoadBitmap or
@@ -239,7 +239,7 @@ public class BaseGlTexture : IResettable
             AppBootstrap.GetDeviceService().Enable(GlCapability.Blend);
             // Colour is blended by source alpha, while destination alpha is kept (Zero, One), so
             // the framebuffer's alpha is never changed by this draw.
-            AppBootstrap.GetDeviceService().BlendFuncSeparate(BlendFactor.SrcAlpha, BlendFactor.OneMinusSrcAlpha, BlendFactor.Zero, BlendFactor.One);
+            AppBootstrap.GetDeviceService().GlBlendFuncSeparate(BlendFactor.SrcAlpha, BlendFactor.OneMinusSrcAlpha, BlendFactor.Zero, BlendFactor.One);
         }
         else
         {
@@ -268,7 +268,7 @@ public class BaseGlTexture : IResettable
         bool flag = this.textureId != -1;
         if (flag)
         {
-            AppBootstrap.GetDeviceService().DeleteTexture(this.textureId);
+            AppBootstrap.GetDeviceService().GlDeleteTexture(this.textureId);
             this.textureId = -1;
         }
     }

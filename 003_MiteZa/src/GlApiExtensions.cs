@@ -1,0 +1,52 @@
+/// <summary>
+/// Further names under which callers reach GlApi calls; each hands on to the declared call.
+/// </summary>
+internal static class GlApiExtensions
+{
+    public static void __nbbe8ad0cd5659b36e683aea2(this GlApi gl, int vertexArray) => gl.GlBindVertexArray(vertexArray);
+
+    public static void BindVertexBuffer(this GlApi gl, int vertexArray) => gl.GlBindVertexArray(vertexArray);
+
+    public static void BindBuffer(this GlApi gl, int vertexArray) => gl.GlBindVertexArray(vertexArray);
+
+    public static void TexParameter(this GlApi gl, TextureTarget target, TextureParameter parameter, int value) => gl.GlTexParameter(target, parameter, value);
+
+    public static void Enable(this GlApi gl, GlCapability capability) => gl.GlEnable(capability);
+
+    public static void Disable(this GlApi gl, GlCapability capability) => gl.GlDisable(capability);
+
+    /// <summary>
+    /// Line drawing turns face culling off, because the wide-line triangles face either way.
+    /// </summary>
+    public static void SetCapability(this GlApi gl, GlCapability capability) => gl.GlDisable(capability);
+
+    public static string __n6e2a2bbee685db86b5b37059(this GlApi gl, StringName name) => gl.GlGetString(name);
+
+    public static void BindTexture(this GlApi gl, TextureTarget target, int texture) => gl.GlBindTexture(target, texture);
+
+    public static void SetLineWidth(this GlApi gl, float lineWidth) => gl.GlLineWidth(lineWidth);
+
+    public static void __nb438d3791bb8bafb90d865bc(this GlApi gl, float lineWidth) => gl.GlLineWidth(lineWidth);
+
+    public static void __nf6e8020621577860b630ba86(this GlApi gl, BufferTarget target, int buffer) => gl.GlBindBuffer(target, buffer);
+
+    public static void __nee44a52208df9ee9208d93ea(this GlApi gl, PrimitiveType mode, int first, int count) => gl.GlDrawArrays(mode, first, count);
+
+    public static void DrawArrays(this GlApi gl, PrimitiveType mode, int first, int count) => gl.GlDrawArrays(mode, first, count);
+
+    public static int __n72bdf62166efe73381eada8f(this GlApi gl) => gl.GlGenBuffer();
+
+    public static void __na1783b3cc2364258cfccdce9(this GlApi gl, int buffer) => gl.GlDeleteBuffer(buffer);
+
+    public static void __n4ce5409feee0cca01b665b20(this GlApi gl, FramebufferTarget target, int framebuffer) => gl.GlBindFramebuffer(target, framebuffer);
+
+    public static void __nfc3a61e7b52675a3c921a46e(this GlApi gl, int index) => gl.GlEnableVertexAttribArray(index);
+
+    public static void __nca3eea2e884ac5286fd5162b(this GlApi gl, int index, int size, AttribType type, bool normalized, int stride, int offset) => gl.GlVertexAttribPointer(index, size, type, normalized, stride, offset);
+
+    public static void __n50d548ef607577540e08dead(this GlApi gl, float red, float green, float blue, float alpha) => gl.GlClearColor(red, green, blue, alpha);
+
+    public static void ReadPixels<T>(this GlApi gl, int x, int y, int width, int height, PixelFormat format, PixelType type, T[] pixels) where T : struct => gl.GlReadPixels(x, y, width, height, format, type, pixels);
+
+    public static void BindRenderbuffer(this GlApi gl, RenderbufferTarget target, int renderbuffer) => gl.GlBindRenderbuffer(target, renderbuffer);
+}
