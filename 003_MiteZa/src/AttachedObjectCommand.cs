@@ -27,8 +27,8 @@ internal sealed class AttachedObjectCommand : Timestamp, IProgressReporter
         _print.SetUpUndoRedo(_myThis_action);
         if (_print.SelectedMesh() != null)
         {
-            PrintSession.ActiveDocument.UpdateMeshByMacClicked(_print.SelectedMesh());
-            PrintSession.ActiveDocument.SetCameraTarget(_print.SelectedMesh());
+            PrintSession.ActiveDocument.AddPendingSave(_print.SelectedMesh());
+            PrintSession.ActiveDocument.AddPendingUpdate(_print.SelectedMesh());
         }
     }
 
@@ -37,8 +37,8 @@ internal sealed class AttachedObjectCommand : Timestamp, IProgressReporter
         _print.SetUpUndoRedo(_other_action);
         if (_print.SelectedMesh() != null)
         {
-            PrintSession.ActiveDocument.UpdateMeshByMacClicked(_print.SelectedMesh());
-            PrintSession.ActiveDocument.SetCameraTarget(_print.SelectedMesh());
+            PrintSession.ActiveDocument.AddPendingSave(_print.SelectedMesh());
+            PrintSession.ActiveDocument.AddPendingUpdate(_print.SelectedMesh());
         }
     }
 

@@ -219,7 +219,7 @@ internal static class AutoSaveService
 
 		
 		// A document modified before the last save is skipped; equal times still save.
-		if (PrintSession.ActiveDocument.LastModifiedTime < lastSaveTime)
+		if (PrintSession.ActiveDocument.lastChangeTicks < lastSaveTime)
 		{
 			// Do not autosave
 			DebugDraw.LogDebugOutput("Autosave detected that no new model is present - won't create a new save file (duplicate).");

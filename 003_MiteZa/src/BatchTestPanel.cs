@@ -533,7 +533,7 @@ internal sealed partial class BatchTestPanel : ControlPanelBase
 					model.RemoveUnused();
 					PrintSession.Models.Clear();
 				}
-				PrintSession.ActiveDocument.Refresh();
+				PrintSession.ActiveDocument.InitializeStacks();
 				GC.Collect();
 				MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
 				ResetProgress();

@@ -609,8 +609,8 @@ internal abstract class SetupBase : DocumentBase
         ToolbarCommands.CommandB.SetActive(false);
         ToolbarCommands.CommandC.SetActive(false);
         ToolbarCommands.CommandD.SetActive(false);
-        PrintSession.ActiveDocument.Update(typeof(StlSourceItem));
-        PrintSession.ActiveDocument.Update(typeof(ModelTreeNode));
+        PrintSession.ActiveDocument.RemoveActionsOfType(typeof(StlSourceItem));
+        PrintSession.ActiveDocument.RemoveActionsOfType(typeof(ModelTreeNode));
     }
 }
 #endregion

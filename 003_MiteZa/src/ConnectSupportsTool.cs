@@ -135,7 +135,7 @@ internal sealed class ConnectSupportsTool : DocumentBase {
         //We apply the transaction
         if (transaction.HasChildren()) {
             //Applique la transaction
-            PrintSession.ActiveDocument.ApplyTransaction(transaction, false);
+            PrintSession.ActiveDocument.RecordAction(transaction, false);
         }          
 
         SelectionHelper.HideBusy();

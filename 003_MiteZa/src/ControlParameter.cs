@@ -355,7 +355,7 @@ internal sealed class SliceCurveJoinCommand : DocumentBase
 		// unchanged.
 		if (node.HasChildren())
 		{
-			PrintSession.ActiveDocument.ExecuteNode(node, false);
+			PrintSession.ActiveDocument.RecordAction(node, false);
 		}
 	}
 

@@ -146,7 +146,7 @@ internal sealed class FlipMirrorPanel : ComponentBase
                 clone.supportModel = null;
                 group.Add(new SelectedStlItem(clone));
             }
-            PrintSession.ActiveDocument.AddGroup(group, false);
+            PrintSession.ActiveDocument.RecordAction(group, false);
         }
         else
         {

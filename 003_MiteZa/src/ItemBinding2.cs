@@ -56,9 +56,9 @@ internal sealed class ItemBinding2 : Timestamp, IProgressReporter
 		}
 		// Refreshing runs in model, then layout, then view order after the children change, so
 		// each stage sees the new mesh set.
-		PrintSession.ActiveDocument.RefreshModel(GetSourceObject());
-		PrintSession.ActiveDocument.RefreshLayout(GetSourceObject());
-		PrintSession.ActiveDocument.RefreshView(GetSourceObject());
+		PrintSession.ActiveDocument.AddPendingSave(GetSourceObject());
+		PrintSession.ActiveDocument.AddPendingUpdate(GetSourceObject());
+		PrintSession.ActiveDocument.AddPendingRefresh(GetSourceObject());
 	}
 	public void Advance()
 	{
@@ -69,9 +69,9 @@ internal sealed class ItemBinding2 : Timestamp, IProgressReporter
 		{
 			item.RecomputeBounds();
 		}
-		PrintSession.ActiveDocument.RefreshModel(GetSourceObject());
-		PrintSession.ActiveDocument.RefreshLayout(GetSourceObject());
-		PrintSession.ActiveDocument.RefreshView(GetSourceObject());
+		PrintSession.ActiveDocument.AddPendingSave(GetSourceObject());
+		PrintSession.ActiveDocument.AddPendingUpdate(GetSourceObject());
+		PrintSession.ActiveDocument.AddPendingRefresh(GetSourceObject());
 	}
 	public void Complete()
 	{

@@ -405,7 +405,7 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 			AppBootstrap.GetMainForm().Viewport.ClearPolygon();
 			polygonModel = segment.model;
 		}
-		PrintSession.ActiveDocument.Dispatch(new ItemSelectionNotifier(new PickablePanel(segment.model, segment.startPoint, segment.endPoint)));
+		PrintSession.ActiveDocument.RecordAction(new ItemSelectionNotifier(new PickablePanel(segment.model, segment.startPoint, segment.endPoint)), false);
 		DrawPolygon(AppBootstrap.GetMainForm().Viewport.PolygonSelector.Points.Select((PickablePanel panel) => panel.anchor).ToList(), false);
 		RefreshControls();
 	}

@@ -78,9 +78,9 @@ internal sealed class LayerPrintCommand : Timestamp, IProgressReporter
             {
                 // Without applyToModel the model data is left as it is, and the document only
                 // updates the object from the transformed mesh.
-                PrintSession.ActiveDocument.UpdateObject(stl);
+                PrintSession.ActiveDocument.AddPendingSave(stl);
             }
-            PrintSession.ActiveDocument.RedrawObject(stl);
+            PrintSession.ActiveDocument.AddPendingUpdate(stl);
             return;
         }
         if (target is SceneObject sceneObject)
@@ -89,11 +89,11 @@ internal sealed class LayerPrintCommand : Timestamp, IProgressReporter
             // redrawn, and a null model is skipped.
             if (!applyToModel && sceneObject.GetModel() != null)
             {
-                PrintSession.ActiveDocument.UpdateObject(sceneObject.GetModel());
+                PrintSession.ActiveDocument.AddPendingSave(sceneObject.GetModel());
             }
             if (sceneObject.GetModel() != null)
             {
-                PrintSession.ActiveDocument.RedrawObject(sceneObject.GetModel());
+                PrintSession.ActiveDocument.AddPendingUpdate(sceneObject.GetModel());
             }
         }
     }

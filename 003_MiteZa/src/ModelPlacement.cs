@@ -67,8 +67,8 @@ internal sealed class ModelPlacement : Timestamp, IProgressReporter
         var stl = GetModel();
         stl.SetBaseHeight(GetToHeight());
         stl.ResizeChildren(GetPosition().X, GetPosition().Y, GetPosition().Z);
-        PrintSession.ActiveDocument.UpdateStlPreview(stl);
-        PrintSession.ActiveDocument.UpdatePrintBed(stl);
+        PrintSession.ActiveDocument.AddPendingSave(stl);
+        PrintSession.ActiveDocument.AddPendingUpdate(stl);
     }
 
     /// <summary>
@@ -79,8 +79,8 @@ internal sealed class ModelPlacement : Timestamp, IProgressReporter
         var stl = GetModel();
         stl.SetBaseHeight(GetFromHeight());
         stl.ResizeChildren(-GetPosition().X, -GetPosition().Y, -GetPosition().Z);
-        PrintSession.ActiveDocument.UpdateStlPreview(stl);
-        PrintSession.ActiveDocument.UpdatePrintBed(stl);
+        PrintSession.ActiveDocument.AddPendingSave(stl);
+        PrintSession.ActiveDocument.AddPendingUpdate(stl);
     }
 
     /// <summary>

@@ -34,7 +34,7 @@ internal sealed class NewDocumentCommand : DocumentBase
         base.OnChanged(a);
         // An empty document is reset straight away, with no prompt, because there is nothing to
         // save.
-        if (PrintSession.ActiveDocument.GetObjectCount() == 0)
+        if (PrintSession.ActiveDocument.GetChangeCount() == 0)
         {
             FileImportExport.ResetScene();
         }

@@ -44,6 +44,6 @@ internal sealed class ObjectDiagramPage : ToolWindowBase
         }
         // The preview is replaced with the new root even when no models are visible and it is
         // empty.
-        PrintSession.ActiveDocument.ShowPreview(root, false);
+        PrintSession.ActiveDocument.RecordAction(root, false);
     }
 }

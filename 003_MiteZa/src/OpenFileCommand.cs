@@ -40,7 +40,7 @@ internal sealed class OpenFileCommand : DocumentBase
         base.OnChanged(eventArgs);
 
         // An empty platform has nothing to lose, so the dialog opens straight away without asking.
-        if (PrintSession.ActiveDocument.MeshCount() == 0) ShowOpenDialog(false, false, null);
+        if (PrintSession.ActiveDocument.GetChangeCount() == 0) ShowOpenDialog(false, false, null);
         else
         {
             var r = AppBootstrap.GetLogger().AskYesNoCancel(ResourceStrings.ResourceString313701297(), ResourceStrings.ResourceString313701180());

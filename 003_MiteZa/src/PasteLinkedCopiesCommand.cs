@@ -66,7 +66,7 @@ internal sealed class PasteLinkedCopiesCommand : DocumentBase
         // empty step in the action history.
         if (act.HasChildren())
         {
-            PrintSession.ActiveDocument.AddUserAction(act, false);
+            PrintSession.ActiveDocument.RecordAction(act, false);
         }
 
         // HideBusy pairs with the ShowBusy above; an exception between them would leave the busy

@@ -17,7 +17,7 @@ internal sealed class ProjectFileSaver : FileOperationBase
         }
         BeginProgress();
         WriteProjectFile();
-        PrintSession.ActiveDocument?.agvk();
+        PrintSession.ActiveDocument?.ResetChangeCount();
         StopTiming();
         resultCallback?.Invoke(false, null);
     }

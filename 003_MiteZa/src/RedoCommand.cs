@@ -40,12 +40,12 @@ internal sealed class RedoCommand : DocumentBase
     protected override void OnChanged(System.EventArgs a)
     {
         base.OnChanged(a);
-        PrintSession.ActiveDocument.agvp();
+        PrintSession.ActiveDocument.Redo();
     }
 
     public override CommandResult Execute(params string[] a)
     {
-        PrintSession.ActiveDocument.agvp();
+        PrintSession.ActiveDocument.Redo();
         return CommandResult.Success;
     }
 

@@ -110,7 +110,7 @@ internal sealed class RequestHandler : ActionCommandBase
         // state already restored.
         if (revert)
         {
-            PrintSession.ActiveDocument.Revert();
+            PrintSession.ActiveDocument.UndoAll();
         }
 
         base.Deactivate(revert);

@@ -47,7 +47,7 @@ internal sealed class SelectItemsCommand : ActionCommandBase
     }
     public override void Deactivate(bool fs)
     {
-        if (fs) { PrintSession.ActiveDocument.agvo(); }
+        if (fs) { PrintSession.ActiveDocument.UndoAll(); }
         base.Deactivate(fs);
         GetOnExit()?.Invoke();
     }

@@ -89,7 +89,7 @@ internal sealed class SliceJobPage : ProgressDialogBase
 			if (!result && string.IsNullOrEmpty(message))
 			{
 				CompositeNode node = (CompositeNode)sender;
-				PrintSession.ActiveDocument.Apply(node, false);
+				PrintSession.ActiveDocument.RecordAction(node, false);
 			}
 			FinishWithMessage(null);
 		});

@@ -75,7 +75,7 @@ internal sealed class SnapshotApplier : Timestamp, IProgressReporter
 
         _sGenAftermath = false;
 
-        PrintSession.ActiveDocument.OpenStlFromMemory(_sHist);
+        PrintSession.ActiveDocument.AddPendingSave(_sHist);
 
         // Throws if the model has no child meshes.
         System.Linq.Enumerable.First<FoldableMesh>(_sHist.GetChildren()).anyDirty = true;

@@ -65,7 +65,7 @@ internal sealed class SplitDisjointTool : DocumentBase
 			// so the split applies as a single step.
 			node.Add(new StoreItemCommand(item));
 		}
-		PrintSession.ActiveDocument.Apply(node, false);
+		PrintSession.ActiveDocument.RecordAction(node, false);
 		SelectionHelper.HideBusy();
 	}
 }

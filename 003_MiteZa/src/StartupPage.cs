@@ -124,7 +124,7 @@ internal sealed class StartupPage : ProgressDialogBase
                     // empty results.
                     if (state.GetConfig().HasContent())
                     {
-                        PrintSession.ActiveDocument.LoadConfig(state.GetConfig(), false);
+                        PrintSession.ActiveDocument.RecordAction(state.GetConfig(), false);
                     }
                 }
 

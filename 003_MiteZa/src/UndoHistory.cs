@@ -93,6 +93,32 @@ internal sealed class UndoHistory
 		ApplyPendingChanges();
 	}
 
+	public void agvm(IProgressReporter action, bool merge) => RecordAction(action, merge);
+
+	
+
+	public void Execute(IProgressReporter action, bool merge) => RecordAction(action, merge);
+
+	
+
+	public void Submit(IProgressReporter action, bool merge) => RecordAction(action, merge);
+
+	
+
+	public void ExecuteCommand(IProgressReporter action, bool merge) => RecordAction(action, merge);
+
+	
+
+	public void ApplyChange(IProgressReporter action, bool merge) => RecordAction(action, merge);
+
+	
+
+	public void ApplyChanges(IProgressReporter action, bool merge) => RecordAction(action, merge);
+
+	
+
+	public void AddNode(IProgressReporter action, bool merge) => RecordAction(action, merge);
+
 	public void Undo()
 	{
 		if (undoStack.Count > 0)
@@ -260,6 +286,8 @@ internal sealed class UndoHistory
 		}
 		redoStack = keptRedo;
 	}
+
+	public void agvx(Type actionType) => RemoveActionsOfType(actionType);
 
 	public List<Tuple<string, string>> GetUndoDescriptions()
 	{

@@ -48,7 +48,7 @@ sealed class ExitCommand : DocumentBase
             AppBootstrap.GetLogger().ShowMessage(ResourceStrings.GetString173());
             return true;
         }
-        if (PrintSession.ActiveDocument.GetObjectCount() > 0 || (UiTheme.GetWhiteLabel() == MiteZa.WhiteLabel.DordaNor && ModelCacheLoader.GetIsReady()))
+        if (PrintSession.ActiveDocument.GetChangeCount() > 0 || (UiTheme.GetWhiteLabel() == MiteZa.WhiteLabel.DordaNor && ModelCacheLoader.GetIsReady()))
         {
             // exitMachine records that the confirm prompt has already run. A later call with the
             // flag still set skips the question and goes straight to saving and exiting.

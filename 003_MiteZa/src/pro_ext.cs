@@ -197,7 +197,7 @@ internal sealed class DeleteSupportCommand : DocumentBase
         // A change is executed only when at least one part was collected.
         if (changes.HasChildren())
         {
-            PrintSession.ActiveDocument.ExecuteChange(changes, false);
+            PrintSession.ActiveDocument.RecordAction(changes, false);
         }
         AppBootstrap.GetMainForm().CloseToolOfType<PartsPreviewView>();
         AppBootstrap.GetMainForm().CloseToolOfType<AttachedObjectPanel2>();

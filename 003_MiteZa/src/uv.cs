@@ -382,8 +382,8 @@ public sealed class SceneItemGroup : Timestamp, IProgressReporter
         {
             AddAll();
         }
-        PrintSession.ActiveDocument.MarkModified(Target.GetSceneObject());
-        PrintSession.ActiveDocument.RefreshObject(Target.GetSceneObject());
+        PrintSession.ActiveDocument.AddPendingSave(Target.GetSceneObject());
+        PrintSession.ActiveDocument.AddPendingUpdate(Target.GetSceneObject());
     }
 
     public void Advance()
@@ -396,8 +396,8 @@ public sealed class SceneItemGroup : Timestamp, IProgressReporter
         {
             RemoveAll();
         }
-        PrintSession.ActiveDocument.MarkModified(Target.GetSceneObject());
-        PrintSession.ActiveDocument.RefreshObject(Target.GetSceneObject());
+        PrintSession.ActiveDocument.AddPendingSave(Target.GetSceneObject());
+        PrintSession.ActiveDocument.AddPendingUpdate(Target.GetSceneObject());
     }
 
     /// <summary>
