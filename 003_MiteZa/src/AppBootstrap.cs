@@ -358,7 +358,7 @@ static class AppBootstrap
         SettingsManager.LoadOrCreateSettings();
         ShowLanguageSelectionIfNeeded();
         PrintSession.ActiveDocument = new UndoHistory();
-        AppContext.Initialize();
+        AppContext.CreateMeshes();
         LoadMachineAndProfile();
         PrintSession.RefreshSliceState();
         // Set before queued commands run, so commands see a started app.

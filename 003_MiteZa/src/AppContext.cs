@@ -10,19 +10,41 @@ internal static class AppContext
 
 	public static SphereMesh Current2;
 
+	public static SphereMesh sjb => Current2;
+
 	public static SpiralMeshBuilder Spiral;
 
+	public static SpiralMeshBuilder sjc => Spiral;
+
+	
+
+	public static SpiralMeshBuilder CylinderMesh => Spiral;
+
 	public static PrismMesh Prism;
+
+	public static PrismMesh sjd => Prism;
+
+	
+
+	public static PrismMesh SquareMesh => Prism;
 
 	public static SpiralMeshBuilder SpiralCoarse;
 
 	public static TubeMesh Tube3;
 
+	public static TubeMesh Flange3Mesh => Tube3;
+
 	public static TubeMesh Tube4;
+
+	public static TubeMesh Flange4Mesh => Tube4;
 
 	public static TubeMesh Tube5;
 
+	public static TubeMesh Flange5Mesh => Tube5;
+
 	public static TubeMesh Tube6;
+
+	public static TubeMesh Flange6Mesh => Tube6;
 
 	private static List<RenderableMesh> GetMeshes()
 	{

@@ -52,7 +52,7 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
     /// </summary>
     public new void WriteData(DataWriter writer)
     {
-        if (!TypeRegistry.bulk_serializing) base.WriteData(writer);
+        if (!TypeRegistry.IsValidating) base.WriteData(writer);
 
         TypeRegistry.ApplyDepth(writer, PropertyCount);
 
@@ -63,7 +63,7 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
 
     public new void Render(ISettingsReader reader)
     {
-        if (!TypeRegistry.bulk_serializing) base.Render(reader);
+        if (!TypeRegistry.IsValidating) base.Render(reader);
 
         TypeRegistry.LoadDepth(reader);
 

@@ -264,7 +264,7 @@ internal sealed class SerializableItemList : SettingsData, IPersistable
 	{
 		// When the registry flag is set, base fields are left out and the stream starts at the
 		// depth marker, so a reader has to use the same flag setting.
-		if (!TypeRegistry.SkipBaseSerialization)
+		if (!TypeRegistry.IsValidating)
 		{
 			base.SerializeTo(writer);
 		}

@@ -14,7 +14,7 @@ internal sealed class DrainageHoleObject : SceneObject, IPersistable
     {
         // With DebugOn, base properties are neither written nor read. Both sides must use the same
         // flag or the stream will be misaligned.
-        if (!TypeRegistry.DebugOn)
+        if (!TypeRegistry.IsValidating)
         {
             base.WriteProperties(bw);
         }
@@ -24,7 +24,7 @@ internal sealed class DrainageHoleObject : SceneObject, IPersistable
 
     public void ReadProperties(ISettingsReader br)
     {
-        if (!TypeRegistry.DebugOn)
+        if (!TypeRegistry.IsValidating)
         {
             base.ReadProperties(br);
         }

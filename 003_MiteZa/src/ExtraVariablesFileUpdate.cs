@@ -26,13 +26,13 @@ internal sealed class BasicMeshSupport : SceneObject, IPersistable
 		}
 	}
     public void WriteProperties(DataWriter a) {
-		if (!TypeRegistry.BypassBase) {
+		if (!TypeRegistry.IsValidating) {
 			base.WriteProperties(a);
 		}
 		TypeRegistry.ApplyDepth(a, PropertyCount);
 	}
     public void ReadProperties(ISettingsReader a) {
-		if (!TypeRegistry.BypassBase) {
+		if (!TypeRegistry.IsValidating) {
 			base.ReadProperties(a);
 		}
 		TypeRegistry.LoadDepth(a);

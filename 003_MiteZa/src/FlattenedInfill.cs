@@ -12,13 +12,13 @@ internal sealed class FlattenedInfill : SceneObject, IPersistable
 	{
 		// Base properties are skipped inside an undo block; ReadAttributes must keep this same
 		// order and condition.
-		if (!TypeRegistry.InUndoBlock) base.WriteProperties(writer);
+		if (!TypeRegistry.IsValidating) base.WriteProperties(writer);
 		TypeRegistry.ApplyDepth(writer, PropertyCount);
 	}
 
 	public void ReadAttributes(ISettingsReader reader)
 	{
-		if (!TypeRegistry.InUndoBlock) base.ReadProperties(reader);
+		if (!TypeRegistry.IsValidating) base.ReadProperties(reader);
 		TypeRegistry.LoadDepth(reader);
 	}
 

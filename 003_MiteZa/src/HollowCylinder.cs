@@ -36,7 +36,7 @@ internal sealed class HollowCylinder : ConnectedMesh, IPersistable
 	public short PropertyCount { get { return 0; } }
 	public new void WriteData(DataWriter writer)
 	{
-		if (!TypeRegistry.IsDebug)
+		if (!TypeRegistry.IsValidating)
 		{
 			base.WriteData(writer);
 		}
@@ -47,7 +47,7 @@ internal sealed class HollowCylinder : ConnectedMesh, IPersistable
 	/// </summary>
 	public new void Render(ISettingsReader reader)
 	{
-		if (!TypeRegistry.IsDebug)
+		if (!TypeRegistry.IsValidating)
 		{
 			base.Render(reader);
 		}

@@ -52,7 +52,7 @@ internal sealed class NamedObjectDisplay : StlModel, IPersistable
     {
         // Base properties are skipped in depth-only mode. ReadContent must make the same choice so
         // that reading mirrors writing.
-        if (!TypeRegistry.DepthOnly)
+        if (!TypeRegistry.IsValidating)
         {
             base.WriteProperties(writer);
         }
@@ -61,7 +61,7 @@ internal sealed class NamedObjectDisplay : StlModel, IPersistable
 
     public void ReadContent(ISettingsReader reader)
     {
-        if (!TypeRegistry.DepthOnly)
+        if (!TypeRegistry.IsValidating)
         {
             base.ReadProperties(reader);
         }

@@ -130,7 +130,7 @@ internal sealed class PointScatterNode : Part2, IPersistable
     {
         // Base data is written only when objects are not persisted redundantly. Deserialize
         // mirrors this.
-        if (!TypeRegistry.PersistObjectsRedundantly)
+        if (!TypeRegistry.IsValidating)
         {
             base.Serialize(b);
         }
@@ -148,7 +148,7 @@ internal sealed class PointScatterNode : Part2, IPersistable
 
     public void Deserialize(ISettingsReader b)
     {
-        if (!TypeRegistry.PersistObjectsRedundantly)
+        if (!TypeRegistry.IsValidating)
         {
             base.Deserialize(b);
         }

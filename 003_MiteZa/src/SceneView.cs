@@ -507,7 +507,7 @@ internal sealed class SceneView
 		pointBuffer = new LineBuffer(StringPool.GetString(313614542));
 		// A one-point buffer at the origin.
 		pointBuffer.yri(new Vector32[1] { Vector32.None2 });
-		AppContext.sjk();
+		AppContext.InitializeAll();
 		// Initialized goes true only after every buffer exists. Paint and input are refused before
 		// that via CanInteract.
 		SetInitialized(true);
@@ -2293,7 +2293,7 @@ internal sealed class SceneView
 		pointBuffer.Apply();
 		labelTexture.Apply();
 		BuildOverlayRenderer.ReleaseResources();
-		AppContext.sjn();
+		AppContext.ApplyAll();
 		if (titleBanner != null)
 		{
 			titleBanner.Apply();

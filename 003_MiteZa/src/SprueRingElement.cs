@@ -11,7 +11,7 @@ sealed class SprueRingElement : AttachedLine, IPersistable
     public new void Serialize(DataWriter writer)
     {
         // The base data is written only when suppression is off. The depth data is always written.
-        if (!TypeRegistry.IsSuppressed)
+        if (!TypeRegistry.IsValidating)
             base.Serialize(writer);
         TypeRegistry.ApplyDepth(writer, PropertyCount);
     }
@@ -19,7 +19,7 @@ sealed class SprueRingElement : AttachedLine, IPersistable
     public new void ProcessVisuals(ISettingsReader reader)
     {
         // This mirrors Serialize, so the reading order matches the writing order.
-        if (!TypeRegistry.IsSuppressed)
+        if (!TypeRegistry.IsValidating)
             base.ProcessVisuals(reader);
         TypeRegistry.LoadDepth(reader);
     }

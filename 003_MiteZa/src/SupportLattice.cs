@@ -22,7 +22,7 @@ internal sealed class SupportLattice : AttachedLine, IPersistable {
     /// must follow the same mode.
     /// </summary>
     public void Serialize(DataWriter writer) {
-        if (!TypeRegistry.IsCompactMode)
+        if (!TypeRegistry.IsValidating)
             base.Serialize(writer);
         TypeRegistry.ApplyDepth(writer, PropertyCount);
     }
@@ -30,7 +30,7 @@ internal sealed class SupportLattice : AttachedLine, IPersistable {
     /// Mirrors Serialize: base fields are read only outside compact mode, then the depth record.
     /// </summary>
     public void WriteGeometry(ISettingsReader reader) {
-        if (!TypeRegistry.IsCompactMode)
+        if (!TypeRegistry.IsValidating)
             base.Deserialize(reader);
         TypeRegistry.LoadDepth(reader);
     }

@@ -11,13 +11,13 @@ internal sealed class SupportTreeNode : AttachedLine, IPersistable
 
 	public void Accept(ISettingsReader f)
 	{
-		if(!TypeRegistry.SkipBaseFields) base.Accept(f);
+		if(!TypeRegistry.IsValidating) base.Accept(f);
 		TypeRegistry.LoadDepth(f);
 	}
 
 	public void Serialize(DataWriter bw)
 	{
-		if(!TypeRegistry.SkipBaseFields) base.Serialize(bw);
+		if(!TypeRegistry.IsValidating) base.Serialize(bw);
 		TypeRegistry.ApplyDepth(bw, PropertyCount);
 	}
 

@@ -19,7 +19,7 @@ internal sealed class SvgFileDisplay : StlModel, IPersistable
     {
         // While the type registry is updating state, the base properties are skipped and only the
         // depth record is written.
-        if (!TypeRegistry.UpdatingState)
+        if (!TypeRegistry.IsValidating)
         {
             base.WriteProperties(writer);
         }
@@ -28,7 +28,7 @@ internal sealed class SvgFileDisplay : StlModel, IPersistable
 
     public void DrawDisplay(ISettingsReader reader)
     {
-        if (!TypeRegistry.UpdatingState)
+        if (!TypeRegistry.IsValidating)
         {
             base.DrawDisplay(reader);
         }

@@ -10,9 +10,35 @@ internal static class TypeRegistry
 
     public static bool IsValidating;
 
+    public static bool adse => IsValidating;
+
+    
+
+    public static bool BigChanges => IsValidating;
+
+    
+
+    public static bool SkipBaseData => IsValidating;
+
+    
+
+    public static bool SkipBaseProperties => IsValidating;
+
+    
+
+    public static bool SkipBase => IsValidating;
+
+    
+
+    public static bool SuppressBase => IsValidating;
+
     public static System.Collections.Generic.List<string> FirstPassNames = new System.Collections.Generic.List<string>();
 
+    public static System.Collections.Generic.List<string> Entries => FirstPassNames;
+
     public static System.Collections.Generic.List<string> SecondPassNames = new System.Collections.Generic.List<string>();
+
+    public static System.Collections.Generic.List<string> adsc => SecondPassNames;
 
     private static System.Collections.Generic.Dictionary<int, System.Type> typesById;
 

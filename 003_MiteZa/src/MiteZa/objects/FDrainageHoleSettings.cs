@@ -35,7 +35,7 @@ namespace MiteZa.objects
         /// </summary>
         public new void WriteSettings(DataWriter writer)
         {
-            if (!TypeRegistry.APP_USING_MANAGER_STL_2023_06_07)
+            if (!TypeRegistry.IsValidating)
             {
                 base.WriteSettings(writer);
             }
@@ -53,7 +53,7 @@ namespace MiteZa.objects
         {
             // Must test the same flag as WriteSettings, or the base depth record is read where the
             // diameters are.
-            if (!TypeRegistry.APP_USING_MANAGER_STL_2023_06_07)
+            if (!TypeRegistry.IsValidating)
             {
                 base.ReadSettings(reader);
             }

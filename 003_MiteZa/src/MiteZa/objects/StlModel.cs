@@ -158,7 +158,7 @@ namespace MiteZa.objects
 		/// </summary>
 		public override void WriteProperties(DataWriter writer)
 		{
-			if (!TypeRegistry.IsShallowWrite)
+			if (!TypeRegistry.IsValidating)
 			{
 				base.WriteProperties(writer);
 			}
