@@ -106,9 +106,9 @@ internal sealed class BuildOverlayRenderer
                 }
                 stlDrawn = true;
             }
-            else if (!PrintSession.PendingStlPaths.Contains(stlPath))
+            else if (!PrintSession.CachedKeys.Contains(stlPath))
             {
-                PrintSession.PendingStlPaths.Add(stlPath);
+                PrintSession.CachedKeys.Add(stlPath);
                 BuildPlatformTools.StartStlLoad(PrintSession.GetCurrentBuildPlatform(), PrintSession.GetCurrentMachine());
             }
         }

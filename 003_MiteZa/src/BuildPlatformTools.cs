@@ -228,7 +228,7 @@ internal static class BuildPlatformTools
 
                     // The cache entry is added first, then the key is removed from ajle, then a
                     // bzq message is published. Listeners therefore see the entry in the cache.
-                    PrintSession.ajle.Remove(cacheKey);
+                    PrintSession.CachedKeys.Remove(cacheKey);
                     MessageBus.GetInstance().Publish<bzq>(new bzq());
                     return;
                 }
@@ -299,7 +299,7 @@ internal static class BuildPlatformTools
                     outlines.ComputeOutlines();
                     // TryAdd keeps any entry already added by a concurrent load for the same key.
                     PrintSession.ComponentCache.TryAdd(cacheKey, outlines);
-                    PrintSession.ajle.Remove(cacheKey);
+                    PrintSession.CachedKeys.Remove(cacheKey);
                     MessageBus.GetInstance().Publish<bzq>(new bzq());
                 }
             }

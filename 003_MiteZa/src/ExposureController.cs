@@ -28,7 +28,7 @@ internal sealed class ExposureController : SetupPage
         ColorValue step = new ColorValue(position, scale);
         laserQueue.ApplyTransform(ref step);
 
-        if (PrintSession.IsExposing)
+        if (PrintSession.PickingMode)
         {
             shutterController.SetValue((int)id);
             return;

@@ -232,7 +232,7 @@ internal sealed class SliceSetupPanel : ControlPanelBase
     private void RefreshStatus()
     {
         PrintSession.UpdateModelCounts();
-        float volume = PrintSession.Statistics.TotalVolume;
+        float volume = PrintSession.Geometry.Volume;
         // Fill is total volume over 1.1 × build-plate area. For example, with volume 12100, SizeX
         // 100 and SizeY 100, fill is 12100 / 11000 = 1.1. A machine with a zero size gives
         // infinity or NaN here.

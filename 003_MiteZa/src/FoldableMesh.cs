@@ -1766,7 +1766,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             return;
         }
         AppBootstrap.GetDeviceService().GlLineWidth(2f);
-        if (PrintSession.ajmz && nonManifoldEdges != null)
+        if (PrintSession.ViewFlag1 && nonManifoldEdges != null)
         {
             AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
             foreach (IndexPair edge in nonManifoldEdges)
@@ -1778,7 +1778,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         // loopIndex carries over from the boundary loops into the hole loops, so hole colors
         // continue the same sequence instead of repeating it.
         int loopIndex = 0;
-        if (PrintSession.ajna && boundaryLoops != null)
+        if (PrintSession.ViewFlag2 && boundaryLoops != null)
         {
             AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
             foreach (List<IndexPair> loop in boundaryLoops)
@@ -1792,7 +1792,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             }
             AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
         }
-        if (PrintSession.ajnh && holeLoops != null)
+        if (PrintSession.ViewFlag9 && holeLoops != null)
         {
             AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
             foreach (List<IndexPair> loop in holeLoops)
@@ -1806,7 +1806,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             }
             AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
         }
-        if (PrintSession.ajnb && openEdges != null)
+        if (PrintSession.ViewFlag3 && openEdges != null)
         {
             AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
             foreach (IndexPair edge in openEdges)
@@ -1815,7 +1815,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             }
             AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
         }
-        if (PrintSession.ajnc && intersectingPairs != null)
+        if (PrintSession.ViewFlag4 && intersectingPairs != null)
         {
             foreach (GridCell2 pair in intersectingPairs)
             {
@@ -1833,7 +1833,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 }
             }
         }
-        if (PrintSession.ajnd && highlightedFaces != null)
+        if (PrintSession.ViewFlag5 && highlightedFaces != null)
         {
             AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
             foreach (int face in highlightedFaces)
@@ -1849,7 +1849,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             }
             AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
         }
-        if (PrintSession.ajne && degenerateFaces != null)
+        if (PrintSession.ViewFlag6 && degenerateFaces != null)
         {
             AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
             foreach (int[] face in degenerateFaces)
@@ -1872,7 +1872,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             }
             AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
         }
-        if (PrintSession.ajnf && invertedFaces != null)
+        if (PrintSession.ViewFlag7 && invertedFaces != null)
         {
             AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
             foreach (int face in invertedFaces)

@@ -88,7 +88,7 @@ internal sealed class HeatmapItem : BaseGlTexture, IPickable
     int signX = horizontal ? -1 : 1;
     this.Bind(true);
     Vector32 headstampCenter = new Vector32(0.0f, 0.0f, height);
-    if (PrintSession.PickingPass)
+    if (PrintSession.PickingMode)
     {
       ((IPickable) this).SetPick();
       QuadRenderer.DrawQuadIndexed(headstampCenter, (float) signX * quadWidth, (float) signY * quadHeight, Vector32.Up2, this.GetFlags());
@@ -101,7 +101,7 @@ internal sealed class HeatmapItem : BaseGlTexture, IPickable
     this.bottomRight = new Vector2(quadWidth / 2f, (float) ((double) quadHeight * -1.0 / 2.0));
     this.topRight = new Vector2(quadWidth / 2f, quadHeight / 2f);
     this.topLeft = new Vector2((float) ((double) quadWidth * -1.0 / 2.0), quadHeight / 2f);
-    if (!PrintSession.PickingPass)
+    if (!PrintSession.PickingMode)
     {
       if (PrintSession.SupportMode == ViewMode2.Slices || PrintSession.SupportMode == ViewMode2.Heatmap)
       {

@@ -346,8 +346,8 @@ internal sealed class MeasurementLabelWidget : LayoutElement {
 				owner.tooltips[1] = ResourceStrings.ResourceText044();
 				owner.tooltips[2] = ResourceStrings.ResourceText044();
 			} else {
-				float total = PrintSession.VolumeInfo.TotalVolume;
-				float support = PrintSession.VolumeInfo.SupportVolume;
+				float total = PrintSession.Geometry.Volume;
+				float support = PrintSession.Geometry.VolumeSupport;
 				// Volumes are divided by 1000, e.g. 12500 becomes 12.5; model volume is the total
 				// minus the support volume.
 				float totalMl = total / 1000f;

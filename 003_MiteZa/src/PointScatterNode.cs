@@ -1012,7 +1012,7 @@ internal sealed class PointScatterNode : Part2, IPersistable
         renderMesh.Mode = mesh.GetDisplayedTransform(false);
 
         // While rendering is suspended, GPU state is reset and nothing is drawn.
-        if (PrintSession.IsRenderingSuspended)
+        if (PrintSession.PickingMode)
         {
             renderMesh.Reset();
             return;

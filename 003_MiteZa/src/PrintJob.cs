@@ -477,7 +477,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
         slicejob.Machine = PrintSession.GetCurrentMachine().Name;
         slicejob.SoftwareLicenseId = AppBootstrap.GetAppSession().GetLicenseKey();
         slicejob.SoftwarePlatform = AppBootstrap.Platform.ToString();
-        slicejob.SoftwareVersion = PrintSession.ajos.ToString();
+        slicejob.SoftwareVersion = PrintSession.AppVersion.ToString();
 
         /* Slices */
         slicejob.Slices = new List<MiteZa.slicer.Slice>();

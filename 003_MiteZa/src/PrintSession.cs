@@ -43,14 +43,23 @@ internal static class PrintSession
     public static Vector32 ViewDepth;
     public static float SliceHeight;
     public static bool ViewFlag1;
+    public static bool ShowNonManifoldEdges { get => ViewFlag1; set => ViewFlag1 = value; }
     public static bool ViewFlag2;
+    public static bool ShowPlanarHoles { get => ViewFlag2; set => ViewFlag2 = value; }
     public static bool ViewFlag3;
+    public static bool ShowNakedEdges { get => ViewFlag3; set => ViewFlag3 = value; }
     public static bool ViewFlag4;
+    public static bool ShowIntersectingFaces { get => ViewFlag4; set => ViewFlag4 = value; }
     public static bool ViewFlag5;
+    public static bool ShowDuplicateFaces { get => ViewFlag5; set => ViewFlag5 = value; }
     public static bool ViewFlag6;
+    public static bool ShowDegenerateFaces { get => ViewFlag6; set => ViewFlag6 = value; }
     public static bool ViewFlag7;
+    public static bool ShowInvertedNormals { get => ViewFlag7; set => ViewFlag7 = value; }
     public static bool ViewFlag8;
+    public static bool ShowDisjointParts { get => ViewFlag8; set => ViewFlag8 = value; }
     public static bool ViewFlag9;
+    public static bool ShowNonPlanarHoles { get => ViewFlag9; set => ViewFlag9 = value; }
     private static ILayerBuilder slicer;
     private static Machine currentMachine;
     private static BuildPlatform currentBuildPlatform;
@@ -59,6 +68,7 @@ internal static class PrintSession
     public static TemplateRenderer PrimaryCache;
     public static TemplateRenderer SecondaryCache;
     public static int AppVersion;
+    public static int CurrentVersion => AppVersion;
     public static int LatestVersion;
     public static bool IsVersionListLoaded;
     public static bool HasVersionCheckFailed;
@@ -95,6 +105,8 @@ internal static class PrintSession
     public static RenderPass SliceMode = RenderPass.Shaded;
     public static List<StlModel> SelectedModels = new List<StlModel>();
     public static ActionCommandBase ActiveTool = new EmptyPanel();
+    public static ActionCommandBase ajme => ActiveTool;
+    public static ActionCommandBase ActiveCommand => ActiveTool;
     public static ViewMode ProjectionMode = ViewMode.Perspective;
     public static bool IsModified = false;
     public static List<Color> LegacyColors = new List<Color>();
@@ -146,6 +158,16 @@ internal static class PrintSession
     public static ColorValue PendingMarker = ColorValue.None2;
     public static bool IsSliceActive = false;
     public static bool IsSliceTracking = false;
+    public static bool IsLayerPreview => IsSliceActive;
+    /// <summary>
+    /// Set while the scene is drawn into the pick buffer, where objects draw their pick ids instead of colours.
+    /// </summary>
+    public static bool PickingMode = false;
+    public static bool ajon => PickingMode;
+    /// <summary>
+    /// Set when the licence check asks the application to close; the view exits on its next guard check.
+    /// </summary>
+    public static bool ExitRequested = false;
     private static bool sliceMarkersEnabled = false;
 
     public static FWorkFlow Workflow { get; private set; }

@@ -255,7 +255,7 @@ internal sealed class ResinSliceFile : FileExporter
         ZLiftSpeed = profile.ZLiftSpeed;
         ZLiftRetract = profile.ZLiftSpeedRetract;
         // The session volume is also divided by 1000 before it is stored.
-        Volume = PrintSession.Current.Volume / 1000f;
+        Volume = PrintSession.Geometry.Volume / 1000f;
         // The preview is scaled to the default preview width and height so it matches the
         // dimensions written in the header.
         SkiaSharp.SKBitmap bitmap = SkiaHelpers.ResizeBitmap(previewBitmap, (int)previewWidth, (int)previewHeight);

@@ -866,7 +866,7 @@ internal sealed class SceneView
 		}
 		// When the session's ajog flag is set, both guards request application exit, yet still
 		// return true.
-		if (PrintSession.ajog)
+		if (PrintSession.ExitRequested)
 		{
 			AppBootstrap.ExitApp();
 		}
@@ -892,7 +892,7 @@ internal sealed class SceneView
 		{
 			return false;
 		}
-		if (PrintSession.ajog)
+		if (PrintSession.ExitRequested)
 		{
 			AppBootstrap.ExitApp();
 		}

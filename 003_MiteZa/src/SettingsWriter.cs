@@ -31,7 +31,7 @@ internal sealed class SettingsWriter
             // XY compensation is read from the session's current profile, not from the
             // PrintProfile argument, so the two can differ.
             streamWriter.WriteLine(StringPool.GetString(313560897) + PrintSession.GetCurrentPrintProfile().XYCompensation.ToString(StringPool.GetString(313762683)));
-            streamWriter.WriteLine(StringPool.GetString(313560868) + PrintSession.NrOfEnabledSTL.ToString());
+            streamWriter.WriteLine(StringPool.GetString(313560868) + PrintSession.GetEnabledModels().Count.ToString());
             string text = string.Empty;
             // Only solid and hollow models are listed; each name is followed by a separator,
             // including the last.

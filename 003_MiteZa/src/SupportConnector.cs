@@ -198,7 +198,7 @@ internal sealed class SupportConnector : SceneObject, IPersistable
             {
                 GetChildren().First().SetScale(0.3f);
             }
-            if (PrintSession.IsKeyDown)
+            if (PrintSession.PickingMode)
             {
                 return;
             }

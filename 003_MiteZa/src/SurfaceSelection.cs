@@ -257,7 +257,7 @@ public sealed class SurfaceSelection : Part2, IPersistable
             mesh.SetGeometry(vertices, normals);
         }
         // Render the mesh
-        if (!PrintSession.IsOffscreen)
+        if (!PrintSession.PickingMode)
         {
             // Blending is on while the half-transparent color is drawn and is turned off
             // afterwards so later draws are not affected.

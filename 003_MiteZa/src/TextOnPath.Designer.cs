@@ -212,8 +212,8 @@ internal sealed class PathTool : ComponentBase
     public PathTool(Document document) : base(document, ToolbarCommands.ExtrudeHoles) {
         Initialize();
 
-        PrintSession.ajnh = true;
-        PrintSession.ajna = true;
+        PrintSession.ViewFlag9 = true;
+        PrintSession.ViewFlag2 = true;
 
         nameBox.__nb1373c6852ea7d915392f4ea(String.Empty);
 
@@ -367,8 +367,8 @@ internal sealed class PathTool : ComponentBase
 
         AppBootstrap.GetMainForm().lwf.aili(true);
 
-        PrintSession.ajnh = false;
-        PrintSession.ajna = false;
+        PrintSession.ViewFlag9 = false;
+        PrintSession.ViewFlag2 = false;
 
         MessageBus.GetInstance().Publish(new ToggleOptions());
     }

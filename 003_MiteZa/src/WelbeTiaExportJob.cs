@@ -139,7 +139,7 @@ internal sealed class WelbeTiaExportJob : ExportBase
             Source = new MiteZa.fjobV2.fvectorjob.welbetia3mf.FRSSource
             {
                 Application = UiTheme.GetPreviewText(),
-                Version = PrintSession.ajos.ToString(),
+                Version = PrintSession.AppVersion.ToString(),
                 Date = creadate.ToString(StringPool.GetString(313759889))
             },
             SliceInfo = new MiteZa.fjobV2.fvectorjob.welbetia3mf.FRSSliceinfo

@@ -52,7 +52,7 @@ internal sealed class UpdatePanel : ControlPanelBase
     {
         string text = StringPool.GetString(313570773) + Environment.NewLine + Environment.NewLine;
         text = text + StringPool.GetString(313570718) + Environment.NewLine;
-        text = text + ResourceStrings.GetString146() + StringPool.GetString(313760777) + PrintSession.Version.ToString() + Environment.NewLine + Environment.NewLine;
+        text = text + ResourceStrings.GetString146() + StringPool.GetString(313760777) + PrintSession.AppVersion.ToString() + Environment.NewLine + Environment.NewLine;
         text += StringPool.GetString(313570773);
         releaseNotesBox.SetText(text);
     }

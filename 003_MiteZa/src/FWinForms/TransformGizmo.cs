@@ -887,7 +887,7 @@ namespace FWinForms
         {
             Vector32 direction = arrowEnd - GetPosition();
             Vector32 arrowTip = arrowEnd + direction.Normalized() * 0.41666666f * GumballSize;
-            if (PrintSession.IsPickingPass)
+            if (PrintSession.PickingMode)
             {
                 WireframeRenderer.DrawLineColored(GetPosition(), arrowEnd, id);
                 BufferedMesh.DrawLineRaw(arrowEnd, arrowTip, id, 0.5f);

@@ -922,7 +922,7 @@ The calibration mask wizard guides you through the process of creating your own 
                 // This line bakes the results of UiTheme.GetPreviewText() and PrintSession.Current
                 // into the template text when the machine is built. Later changes to either are
                 // not reflected in this machine's start G-code.
-                this.GCodeStart += StringPool.GetString(313642528) + UiTheme.GetPreviewText() + StringPool.GetString(313760837) + PrintSession.Current.ToString() + Environment.NewLine;
+                this.GCodeStart += StringPool.GetString(313642528) + UiTheme.GetPreviewText() + StringPool.GetString(313760837) + PrintSession.AppVersion.ToString() + Environment.NewLine;
                 this.GCodeStart += StringPool.GetString(313642507) + Environment.NewLine;
                 this.GCodeStart += StringPool.GetString(313642727) + Environment.NewLine;
                 this.GCodeStart += StringPool.GetString(313642711) + Environment.NewLine;
