@@ -54,7 +54,7 @@ internal sealed class ArrangeToolPage : DocumentBase
     // centre is right of X=0, the new parts take the negative side.
     if (PrintSession.CountEnabledModels() == 2)
     {
-      if (PrintSession.Models[0].GetBounds().GetCenter().VectorX > 0f)
+      if (PrintSession.Models[0].GetBoundingBox().GetCenter().VectorX > 0f)
         trotM = cingotrot;
       else
         trotM = rackrot;

@@ -145,7 +145,7 @@ internal sealed class ExposureSettingsPage : ProgressDialogBase
     private List<StlModel> GetModels()
     {
         return PrintSession.Models
-            .Where(model => model.IsSelected())
+            .Where(model => model.GetIsStale())
             .Where(model => model.GetMode() == ObjectKind.Model || model.GetMode() == ObjectKind.Group || model.GetMode() == ObjectKind.Mesh)
             .ToList();
     }

@@ -351,7 +351,7 @@ internal sealed class SliceSetupPanel : ControlPanelBase
 
         // A throwaway job built with no objects, 0 and 0f is used only to run Validate before any
         // UI state changes.
-        if (!PrintJob.Create(this.BuildOutputPath(), PrintSession.GetCurrentMachine(), PrintSession.GetCurrentPrintProfile(), null, 0, 0f).Validate())
+        if (!PrintJob.Create(this.BuildOutputPath(), PrintSession.GetCurrentMachine(), PrintSession.GetCurrentPrintProfile(), null, 0, 0f).InitExport())
         {
             return false;
         }

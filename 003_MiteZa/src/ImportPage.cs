@@ -71,7 +71,7 @@ internal sealed class ImportPage : ControlPanelBase
             }
             // Only a lone ConnectedMesh is checked; other mesh layouts leave the entry's pending
             // flag as it was.
-            if (unit.source.GetMeshes().Count == 1 && unit.source.GetMeshes()[0] is ConnectedMesh sp)
+            if (unit.source.GetChildren().Count == 1 && unit.source.GetChildren()[0] is ConnectedMesh sp)
             {
                 // Creased meshes are hidden and show the warning icon with the crease report as
                 // the note.

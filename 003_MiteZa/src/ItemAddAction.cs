@@ -46,6 +46,6 @@ internal sealed class ItemAddAction : Timestamp, IProgressReporter
     public string GetStatusText()
     {
         // The status text ends with the owner's title, so Owner must not be null.
-        return StringPool.GetString(313783331) + Target().Owner.Title;
+        return StringPool.GetString(313783331) + Target().Owner.Name;
     }
 }

@@ -55,7 +55,7 @@ internal sealed class ObjectGraphPage : ControlPanelBase
 				continue;
 			}
 			int num = 0;
-			foreach (FoldableMesh item2 in item.GetMeshes())
+			foreach (FoldableMesh item2 in item.GetChildren())
 			{
 				FoldableMesh foldableMesh = item2.Clone();
 				foldableMesh.SetColorClamped(PrintSession.GetAppSettings().NodeLineColor);

@@ -81,7 +81,7 @@ internal sealed class OrientToFaceTool : DocumentBase
         // The orthographic flag is set only around each transform and cleared before state is
         // applied, so each step is applied separately.
         PrintSession.IsOrthographic = true;
-        stl.__nbed86618b56a661ae133cbdd(faceNormal, new Vector32(0f, 0f, -1f), stl.GetBoundingBox().Center());
+        stl.Rotate(faceNormal, new Vector32(0f, 0f, -1f), stl.GetBoundingBox().Center());
         PrintSession.IsOrthographic = false;
         PrintSession.ApplyDocumentState(false);
         PrintSession.IsOrthographic = true;

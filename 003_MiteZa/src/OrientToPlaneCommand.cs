@@ -82,7 +82,7 @@ sealed class OrientToPlaneCommand : DocumentBase
                 // ApplyDocumentState; the rotation is applied before the height offset, which then
                 // uses the rotated geometry.
                 PrintSession.IsOrthographic = true;
-                bloco.AlignToNormal(axis, new Vector32(0f, 0f, -1f), bloco.GetBoundingBox().GetCenter());
+                bloco.Rotate(axis, new Vector32(0f, 0f, -1f), bloco.GetBoundingBox().GetCenter());
                 PrintSession.IsOrthographic = false;
                 PrintSession.ApplyDocumentState(false);
                 PrintSession.IsOrthographic = true;

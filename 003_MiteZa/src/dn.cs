@@ -539,7 +539,7 @@ internal sealed class ExportJobPlugin : DocumentBase
         }
 
         // Stops before any session view is created when this call returns false.
-        if (!job.__nefbe2b77a94604104895bc36())
+        if (!job.InitExport())
             return;
 
         using (var view = new SessionView(AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313597622), true), ResourceStrings.ResourceString257()))

@@ -52,7 +52,7 @@ internal sealed class PlanarHoleFillCommand : DocumentBase
 		{
 			// Only the first mesh of each model is filled. Models whose first mesh is not a
 			// ConnectedMesh are skipped without a message.
-			FoldableMesh first = i.GetMeshes().First();
+			FoldableMesh first = i.GetChildren().First();
 			if (first is ConnectedMesh pattachement)
 			{
 				StatusHolder wars = MeshBuilder2.BuildMesh(pattachement);
