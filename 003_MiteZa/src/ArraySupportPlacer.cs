@@ -46,7 +46,7 @@ internal sealed class ArraySupportPlacer : ComponentBase
         supportTypeSelector.SelectionChanged += new EventHandler(OnSupportTypeChanged);
         directionSelector.SelectionChanged += new EventHandler(OnDirectionChanged);
 
-        braceStrategySelector.SelectionChanged += new EventHandler(OnBraceStrategyChanged);
+        braceStrategySelector.AddSelectionListener(new EventHandler(OnBraceStrategyChanged));
     }
 
     private ArrayPlaceSupportDirection GetDirection()
@@ -273,7 +273,8 @@ internal sealed class ArraySupportPlacer : ComponentBase
         return true;
     }
 
-    protected override void RequestUpdate()
+    protected override void __nb8dcbcb8c8c1afef1327b272() => RequestUpdate();
+    private void RequestUpdate()
     {
         SelectionHelper.InvokeOnMain(new Action(UpdateCommand));
     }

@@ -83,7 +83,7 @@ public class AttachedLine : SceneObject, IPersistable
 	/// link's position in the link list, so cross-references survive as plain indices; a missing
 	/// entry is stored as -1.
 	/// </summary>
-	public void Serialize(DataWriter writer)
+	public void WriteProperties(DataWriter writer)
 	{
 		if (!TypeRegistry.SuppressBase)
 		{
@@ -122,6 +122,19 @@ public class AttachedLine : SceneObject, IPersistable
 		writer.Write(GetEnabled());
 		writer.Write<TraceSegment>(GetItems());
 		writer.Write<NodeLinkElement>(GetLinks());
+	}
+
+	public void ReadProperties(ISettingsReader reader)
+	{
+		if (!TypeRegistry.SuppressBase)
+		{
+			base.ReadProperties(reader);
+		}
+		TypeRegistry.LoadDepth(reader);
+		SetClosed(reader.GetBool());
+		SetEnabled(reader.GetBool());
+		SetItems(reader.GetObjectList<TraceSegment>());
+		SetLinks(reader.GetObjectList<NodeLinkElement>());
 	}
 
 	/// <summary>

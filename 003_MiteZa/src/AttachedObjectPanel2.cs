@@ -27,7 +27,7 @@ sealed class AttachedObjectPanel2 : ComponentBase
         secondaryControl = AppBootstrap.ViewRegistry.CreateButton(OnSecondaryChanged, ResourceStrings.ResourceText312(), IconCache.GetIcon(typeof(PolylineIconDrawer), null), null);
         primaryControl = AppBootstrap.ViewRegistry.CreateButton(OnPrimaryClick, ResourceStrings.GetText280(), IconCache.GetIcon(typeof(CrossGuidePainter), null), null);
         caption = AppBootstrap.ViewRegistry.CreateLabel(string.Empty);
-        layout.SetColumnWidths([31, 13, 13, 13, 30]);
+        layout.AddColumns([31, 13, 13, 13, 30]);
         layout.AddControls([primaryControl, profileEditEntry, profileEntry, reloadEntry, secondaryControl]);
         source.AddChildren([settingsPanel, layout]);
     }
@@ -186,7 +186,8 @@ sealed class AttachedObjectPanel2 : ComponentBase
         RefreshView();
     }
 
-    protected override void RefreshView()
+    protected override void __nb8dcbcb8c8c1afef1327b272() => RefreshView();
+    private void RefreshView()
     {
         // applyToAll is read first, since it decides whether the button counts matching objects or
         // reflects the active tool.

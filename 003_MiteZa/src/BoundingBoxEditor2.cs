@@ -44,14 +44,14 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
     private IPreviewItem secondOption;
 
     public BoundingBoxEditor2(Document document)
-        : base(document, ToolbarCommands.BoundingBox)
+        : base(document, ToolbarCommands.Move)
     {
         Initialize();
         // The secondary control starts unlocked.
         secondaryControl.SetIsLocked(false);
         // The panel refreshes whenever the selection changes.
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
-        UpdateControls();
+        __nb8dcbcb8c8c1afef1327b272();
     }
 
     protected override void OnInitialized()
@@ -59,7 +59,7 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
         positionX.SubscribeValueChanged(OnPositionChanged);
         positionY.SubscribeValueChanged(OnPositionChanged);
         positionZ.SubscribeValueChanged(OnPositionChanged);
-        sideLocationSelector.SubscribeSelectionChanged(OnSideLocationChanged);
+        sideLocationSelector.AddSelectionListener(OnSideLocationChanged);
     }
 
     protected override void OnSecondaryChanged(object sender, EventArgs e)
@@ -68,10 +68,10 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
 
     private void OnSelectionChanged(SelectionChangedMessage message)
     {
-        UpdateControls();
+        __nb8dcbcb8c8c1afef1327b272();
     }
 
-    protected override void UpdateControls()
+    protected override void __nb8dcbcb8c8c1afef1327b272()
     {
         // While isLoaded is set, setting the position fields must not raise MoveTo; the flag is
         // cleared at the end.
@@ -204,7 +204,7 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
         operation.MoveX = dtx;
         operation.MoveY = dty;
         operation.MoveZ = dtz;
-        ToolbarCommands.BoundingBox.Execute(operation);
+        ToolbarCommands.Move.ApplyMove(operation);
     }
 
 
@@ -219,7 +219,7 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
         operation.MoveX = dtx;
         operation.MoveY = dty;
         operation.MoveZ = dtz;
-        ToolbarCommands.BoundingBox.Execute(operation);
+        ToolbarCommands.Move.ApplyMove(operation);
     }
 
 
@@ -233,6 +233,6 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
         operation.SizeX = dtx;
         operation.SizeY = dty;
         operation.SizeZ = dtz;
-        ToolbarCommands.BoundingBox.Execute(operation);
+        ToolbarCommands.Move.ApplyMove(operation);
     }
 }

@@ -111,7 +111,7 @@ internal static class FileImportExport
         // entry until the queue finishes. TryAdd keeps the first callback for a path.
         if (onCompleted != null)
         {
-            CompletionCallbacks.TryAdd(path, onCompleted);
+            if (!CompletionCallbacks.ContainsKey(path)) CompletionCallbacks.Add(path, onCompleted);
         }
         if (!File.Exists(path))
         {
@@ -343,7 +343,7 @@ internal static class FileImportExport
                 // skipExisting.
                 if (string.IsNullOrEmpty(message) && importer != null && importer.skipExisting)
                 {
-                    new ImportPage(CombinedImports, AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313769092), true)).Update();
+                    new ImportPage(CombinedImports, AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313769092), true)).Update();
                     CombinedImports.Clear();
                 }
             }
@@ -495,7 +495,7 @@ internal static class FileImportExport
             if (RefreshRequested)
             {
                 RefreshRequested = false;
-                ToolbarCommands.OpenFile.gbt(false, false, null);
+                ToolbarCommands.OpenFile.ShowOpenDialog(false, false, null);
             }
             if (ToolbarCommands.Exit.resetMachine)
             {

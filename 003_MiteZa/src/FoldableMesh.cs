@@ -240,7 +240,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
 
     public void SetPropertyCount(short value) { propertyCount = value; }
 
-    public void WriteData(DataWriter writer)
+    public void WriteProperties(DataWriter writer)
     {
         // The field order below is the saved format, and PropertyCount (13 by default) is written
         // first as the depth. Adding, removing or reordering writes requires matching changes to
@@ -259,6 +259,24 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         writer.Write(transform);
         writer.Write(GetBounds());
         writer.Write<GumballFlags>(gumballFlags);
+    }
+
+    public void ReadProperties(ISettingsReader reader)
+    {
+        TypeRegistry.LoadDepth(reader);
+        SetId(reader.GetGuid());
+        SetParentId(reader.GetGuid());
+        SetColor(reader.GetSkColor());
+        SetScale(reader.GetFloat());
+        SetVertices(reader.GetPointArray());
+        SetTriangles(reader.GetItemArray());
+        SetCreases(reader.GetSegmentArray());
+        creasesHidden = reader.GetBool();
+        SetSurfaceArea(reader.GetFloat());
+        SetVolume(reader.GetFloat());
+        transform = reader.GetTransform();
+        SetBounds(reader.GetVector());
+        gumballFlags = reader.GetObject<GumballFlags>();
     }
 
     private Vector32[] GetPendingVertices() { return pendingVertices; }
@@ -354,7 +372,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         }
     }
 
-    public long EstimateMemorySize()
+    public long GetMemoryUsage()
     {
         // Rough size: 12 bytes per vertex (three floats) plus 24 per triangle. 100 vertices and 50
         // faces give 1200 + 1200 = 2400.
@@ -3155,11 +3173,11 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         Vector32[] normals = GetDisplayVertices();
         for (int face = 0; face < triangles.Length; face++)
         {
-            int side = MathF.Sign(normals[face].Amount);
+            int side = Math.Sign(normals[face].Amount);
             for (int k = 0; k < 3; k++)
             {
                 int neighbor = GetTriangles()[face].Neighbors[k];
-                if (neighbor >= 0 && !done[neighbor] && MathF.Sign(normals[neighbor].Amount) != side)
+                if (neighbor >= 0 && !done[neighbor] && Math.Sign(normals[neighbor].Amount) != side)
                 {
                     Vector32 top1 = world[GetTriangles()[face].Vertices[k]];
                     Vector32 top2 = world[GetTriangles()[face].Vertices[(k + 1) % 3]];

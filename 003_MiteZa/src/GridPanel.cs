@@ -25,7 +25,7 @@ internal sealed class GridPanel : ComponentBase
     /// Seeds height to half the machine bound's Amount and sizes columns and rows so each cell is
     /// about one height wide, plus two. Example: 200 wide, height 100 gives 200/100+2 = 4 columns.
     /// </summary>
-    public GridPanel(Document document) : base(document, ToolbarCommands.GridSupport)
+    public GridPanel(Document document) : base(document, ToolbarCommands.Floor)
     {
         Initialize();
         BoundingBox3 bounds = BuildPlatformTools.GetMachineBounds();
@@ -129,7 +129,8 @@ internal sealed class GridPanel : ComponentBase
         SelectionHelper.HideBusy();
     }
 
-    protected override void RefreshPreview()
+    protected override void __nb8dcbcb8c8c1afef1327b272() => RefreshPreview();
+    private void RefreshPreview()
     {
         // isLoaded is true only while the preview mesh is rebuilt and shown.
         isLoaded = true;

@@ -5,9 +5,9 @@ internal sealed class InkjetSupportLayers : PrintJobBase {
         this.name = name;
         // Casting to byte first truncates out-of-range values, so the clamp itself never changes
         // the result.
-        backgroundColor = (byte)System.Math.Clamp((byte)machine.InkjetBgColor, (byte)0, (byte)255);
-        modelColor = (byte)System.Math.Clamp((byte)machine.InkjetModelColor, (byte)0, (byte)255);
-        supportColor = (byte)System.Math.Clamp((byte)machine.InkjetSupportColor, (byte)0, (byte)255);
+        backgroundColor = (byte)System.Math.Min(System.Math.Max((byte)machine.InkjetBgColor, (byte)0), (byte)255);
+        modelColor = (byte)System.Math.Min(System.Math.Max((byte)machine.InkjetModelColor, (byte)0), (byte)255);
+        supportColor = (byte)System.Math.Min(System.Math.Max((byte)machine.InkjetSupportColor, (byte)0), (byte)255);
     }
 
     /// <summary>
@@ -15,7 +15,7 @@ internal sealed class InkjetSupportLayers : PrintJobBase {
     /// and their files are renamed from last to first so a new name cannot collide with a file that
     /// has not moved yet.
     /// </summary>
-    public override void __n628acde2ff40d33dcb4d6685(SliceRendererBase renderer, System.Func<bool> isCancelled) {
+    public override void RenderAll(SliceRendererBase renderer, System.Func<bool> isCancelled) {
         // With zero or negative count, slices and files are left untouched.
         if (bottomLayerCount < 1) return;
         renderer.SliceCount += bottomLayerCount;

@@ -8,9 +8,9 @@ internal sealed class IntListValidator : PropertyBindingAttribute
     /// Empty pieces are dropped, so "1,,2" yields two values, and blank text yields none and is
     /// rejected.
     /// </summary>
-    public override bool TrySetBoundValue(object target, PropertyInfo property, string text)
+    public override bool SetBoundValue(object target, PropertyInfo property, string text)
     {
-        string[] floors = text.Split(PairSeparator, StringSplitOptions.RemoveEmptyEntries);
+        string[] floors = text.Split(new[] { PairSeparator }, StringSplitOptions.RemoveEmptyEntries);
         if (floors.Length == 0)
         {
             AppBootstrap.WriteHeadlessLine(string.Format(StringPool.GetString(313724497), (SourceName), text, GetFormatHint()));

@@ -87,7 +87,7 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 	protected override void OnInitialized()
 	{
 		base.OnInitialized();
-		selectionTypeSelector.AddValueChanged(OnSelectionTypeChanged);
+		selectionTypeSelector.AddSelectionListener(OnSelectionTypeChanged);
 		faceList.AddEditClicked(delegate
 		{
 			PaintToolController paintTool = new PaintToolController(DeviceRole.FStls, OnFaceToolCanceled, delegate
@@ -143,12 +143,12 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 		polygonList.AddClosed(OnPolygonListClosed);
 		shapeOffsetInput.AddValueChanged(OnShapeOffsetChanged);
 		modelOffsetInput.AddValueChanged(OnModelOffsetChanged);
-		shapeSelector.AddValueChanged(delegate
+		shapeSelector.AddSelectionListener(delegate
 		{
 			RebuildSupports();
 		});
 		subtractBackSideCheck.AddSelectionChanged(OnSubtractBackSideChanged);
-		infillTypeSelector.AddValueChanged(OnInfillTypeChanged);
+		infillTypeSelector.AddSelectionListener(OnInfillTypeChanged);
 		outerWallInput.AddValueChanged(delegate
 		{
 			RebuildSupports();
@@ -571,7 +571,8 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 		MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
 	}
 
-	protected override void RefreshControls()
+	protected override void __nb8dcbcb8c8c1afef1327b272() => RefreshControls();
+	private void RefreshControls()
 	{
 		// isLoaded is true only while the control states below are being set.
 		isLoaded = true;

@@ -278,16 +278,16 @@ internal sealed class MachinePageViewModel : ComponentBase {
             items = null;
         }
 
-        if (fileDialog.ShowOpenDialog(items, true, false, ResourceStrings.ResourceString313706548(), -1))
+        if (fileDialog.Show(items, true, false, ResourceStrings.ResourceString313706548(), -1))
         {
-            localFileTextBox.SetText(fileDialog.GetSelectedFile());
+            localFileTextBox.SetText(fileDialog.GetFileName());
             if (connector != null)
             {
                 // The remote name defaults to the chosen file's name without its folder, and only
                 // on hosts that allow a remote name.
                 if (connector.GetHost().CanSetRemoteFileName())
                 {
-                    remoteFileNameTextBox.SetText(System.IO.Path.GetFileName(fileDialog.GetSelectedFile()));
+                    remoteFileNameTextBox.SetText(System.IO.Path.GetFileName(fileDialog.GetFileName()));
                 }
             }
         }
@@ -523,7 +523,7 @@ internal sealed class MachinePageViewModel : ComponentBase {
         if (connector == null || newMachine.SectionDeviceConnector == false)
         {
             statusLabel.SetText(ResourceStrings.ResourceText244());
-            statusLabel.SetColor(SkiaSharp.SKColors.Gray);
+            statusLabel.TextColor = SkiaSharp.SKColors.Gray;
             connectedPanel.SetVisible(false);
             notConnectedLabel.SetVisible(false);
             return;
@@ -568,7 +568,7 @@ internal sealed class MachinePageViewModel : ComponentBase {
         }
         statusLabel.SetText(connector.GetStatusText());
         statusLabel.SetBold(true);
-        statusLabel.SetColor(connector.GetStatusColor());
+        statusLabel.TextColor = connector.GetStatusColor();
         if (string.IsNullOrEmpty(machine.DeviceConnectorMachineAddress) == false)
         {
             addressTextBox.SetText(machine.DeviceConnectorMachineAddress);
@@ -674,7 +674,7 @@ internal sealed class MachinePageViewModel : ComponentBase {
 
         base.Dispose();
     }
-    protected override void OnReloaded()
+    protected override void __nb8dcbcb8c8c1afef1327b272()
     {
         isLoaded = true;
         isLoaded = false;
@@ -695,7 +695,7 @@ internal sealed class MachinePageViewModel : ComponentBase {
             machineNameLabel.SetText(machine.Name + StringPool.GetString(313611844) + printerType + StringPool.GetString(313757229));
         }
 
-        statusLabel.SetColor(connector.GetStatusColor());
+        statusLabel.TextColor = connector.GetStatusColor();
         statusLabel.SetText(connector.GetStatusText());
 
         ipLabel.SetVisible(connector.IsConnected());

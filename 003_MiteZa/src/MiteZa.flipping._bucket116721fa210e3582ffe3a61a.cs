@@ -10,7 +10,7 @@ internal sealed class BoundingBoxEditor : ComponentBase
     private IntEditor pixelMultipleEditor;
     private EnumSelector<MiteZa.fsettings.BoundingBoxSideLocation> sideLocationSelector;
     private bool isReady;
-    public BoundingBoxEditor(Document document) : base(document, ToolbarCommands.AlignToPixelGrid)
+    public BoundingBoxEditor(Document document) : base(document, ToolbarCommands.PixelAlign)
     {
         Initialize();
         // The flag is set only after Initialize, so value-change events raised while controls are
@@ -20,8 +20,8 @@ internal sealed class BoundingBoxEditor : ComponentBase
     }
     protected override void OnInitialized()
     {
-        sideLocationSelector.AddValueChangedHandler(new EventHandler(OnSideLocationChanged));
-        pixelMultipleEditor.AddValueChangedHandler(new EventHandler(OnPixelMultipleChanged));
+        sideLocationSelector.AddSelectionListener(new EventHandler(OnSideLocationChanged));
+        pixelMultipleEditor.AddChanged(new EventHandler(OnPixelMultipleChanged));
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
     }
 
@@ -49,7 +49,7 @@ internal sealed class BoundingBoxEditor : ComponentBase
         settings.linkedCopies = PrintSession.GetVisibleLinkedCopies();
         settings.AlignToMultipleOfPixels = pixelMultipleEditor.GetValue();
         settings.BoundingBoxPoint = sideLocationSelector.GetSelectedValue();
-        ToolbarCommands.AlignToPixelGrid.Execute(settings);
+        ToolbarCommands.PixelAlign.ApplyAlignment(settings);
         UpdatePreview();
     }
 
@@ -58,7 +58,8 @@ internal sealed class BoundingBoxEditor : ComponentBase
         UpdatePreview();
     }
 
-    protected override void UpdatePreview()
+    protected override void __nb8dcbcb8c8c1afef1327b272() => UpdatePreview();
+    private void UpdatePreview()
     {
         if (!isReady)
         {

@@ -41,7 +41,7 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
     {
         areaMarginInput.AddValueChanged(OnAreaMarginChanged);
         useCustomAnglesCheck.AddSelectionChanged(OnCustomAnglesToggled);
-        algorithmSelector.AddFinished((a, d) => UpdateControls());
+        algorithmSelector.AddSelectionListener((a, d) => UpdateControls());
         areaList.AddProgressChanged((a, d) =>
         {
             if (a == null) return;
@@ -446,7 +446,8 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
         SyncAreas();
     }
 
-    protected override void UpdateControls()
+    protected override void __nb8dcbcb8c8c1afef1327b272() => UpdateControls();
+    private void UpdateControls()
     {
         // Nothing is refreshed while an overlay is shown, which includes the result text shown
         // after a run.

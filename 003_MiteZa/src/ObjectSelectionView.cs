@@ -13,11 +13,11 @@ internal sealed class ObjectSelectionView : ComponentBase
 	private GridLayout grid = AppBootstrap.ViewRegistry.CreateGrid(null);
 
 	public ObjectSelectionView(Document document)
-		: base(document, (DocumentBase)ToolbarCommands.FaceSelection)
+		: base(document, (DocumentBase)ToolbarCommands.Smooth)
 	{
 		Initialize();
 		MessageBus.GetInstance().Subscribe<ItemList>(OnItemsSelected, GetInstanceId());
-		RefreshControls();
+		__nb8dcbcb8c8c1afef1327b272();
 		// Runs after RefreshControls, so the secondary control starts unlocked.
 		secondaryControl.SetIsLocked(false);
 	}
@@ -61,7 +61,7 @@ internal sealed class ObjectSelectionView : ComponentBase
 	{
 	}
 
-	protected override void RefreshControls()
+	protected override void __nb8dcbcb8c8c1afef1327b272()
 	{
 		SelectionHelper.InvokeOnMain(ApplyState);
 	}

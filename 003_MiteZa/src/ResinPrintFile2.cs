@@ -362,7 +362,7 @@ internal sealed class ResinPrintFile2 : FileExporter
                 : StringPool.GetString(313563299);
         }
 
-        string[] parts = modelName.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        string[] parts = modelName.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         if (parts.Length != 0)
         {
             modelName = parts[0];
@@ -488,7 +488,7 @@ internal sealed class ResinPrintFile2 : FileExporter
         binaryWriter.Write(arr);
     }
 
-    protected override void WriteChecksum(Stream stream)
+    protected override void WriteFooter(Stream stream)
     {
         BinaryWriter binaryWriter = new BinaryWriter(stream);
         // The hash covers the whole stream from its start to its current length, so it has to run

@@ -168,9 +168,9 @@ public sealed class SliceLayerCache : IDisposable
     {
       if (!this.cupMesh.HasLayout())
         this.cupMesh.SetContours(this.cupContours);
-      ServiceLocator.GetCameraManager().BeginOverlay(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().CupColor), false);
+      ServiceLocator.GetCameraManager().ApplyOutsideTableStyle(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().CupColor), false);
       this.cupMesh.Draw();
-      ServiceLocator.GetCameraManager().EndOverlay();
+      ServiceLocator.ClearCache();
     }
     if (this.islandContours != null && (PrintSession.GetAppSettings().ShowIslands || this.IsPreview))
     {
@@ -186,26 +186,26 @@ public sealed class SliceLayerCache : IDisposable
       {
         if (!this.islandMesh.HasLayout())
           this.islandMesh.SetContours(this.islandContours);
-        ServiceLocator.GetCameraManager().BeginOverlay(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().IslandColor), false);
+        ServiceLocator.GetCameraManager().ApplyOutsideTableStyle(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().IslandColor), false);
         this.islandMesh.Draw();
-        ServiceLocator.GetCameraManager().EndOverlay();
+        ServiceLocator.ClearCache();
       }
     }
     if (this.intersectingSupportContours != null && (PrintSession.GetAppSettings().CalculateExactPartSupportCollision || this.IsPreview))
     {
       if (!this.intersectingSupportMesh.HasLayout())
         this.intersectingSupportMesh.SetContours(this.intersectingSupportContours);
-      ServiceLocator.GetCameraManager().BeginOverlay(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().IntersectingSupportColor), false);
+      ServiceLocator.GetCameraManager().ApplyOutsideTableStyle(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().IntersectingSupportColor), false);
       this.intersectingSupportMesh.Draw();
-      ServiceLocator.GetCameraManager().EndOverlay();
+      ServiceLocator.ClearCache();
     }
     if (this.largeCrossSectionContours != null && (PrintSession.GetAppSettings().ShowLargeCrossSections || this.IsPreview))
     {
       if (!this.largeCrossSectionMesh.HasLayout())
         this.largeCrossSectionMesh.SetContours(this.largeCrossSectionContours);
-      ServiceLocator.GetCameraManager().BeginOverlay(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().LargeCrossSectionColor), false);
+      ServiceLocator.GetCameraManager().ApplyOutsideTableStyle(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().LargeCrossSectionColor), false);
       this.largeCrossSectionMesh.Draw();
-      ServiceLocator.GetCameraManager().EndOverlay();
+      ServiceLocator.ClearCache();
     }
     if (this.shallowPartQuads != null && PrintSession.GetAppSettings().CalculateShallowParts)
     {
@@ -260,7 +260,7 @@ public sealed class SliceLayerCache : IDisposable
     this.IsSlicing = true;
     // The printability texture is requested only when both the command is available and the
     // setting is on.
-    bool flag = ToolbarCommands.PrintabilityCommand.IsAvailable() && PrintSession.GetAppSettings().DrawPrintibility;
+    bool flag = ToolbarCommands.Printability.IsSupported() && PrintSession.GetAppSettings().DrawPrintibility;
     this.analyzer = new SupportAnalyzer(null, new ExportContext(this.OnSliceFinished), new List<StlModel>()
     {
       this.model
@@ -427,7 +427,7 @@ public sealed class SliceLayerCache : IDisposable
     // The grayscale raster is expanded to four bytes per pixel with alpha 255. For example, a 100
     // by 50 raster of 5,000 bytes becomes 20,000 bytes.
     byte[] pixelBytes = SkiaHelpers.ExpandGrayToBgra(this.rasterData, (byte) 255);
-    this.rasterTexture.LoadRaw(pixelBytes, this.rasterInfo.Width, this.rasterInfo.Height, PixelFormat.Rgba);
+    this.rasterTexture.LoadRaw(pixelBytes, this.rasterInfo.AtlasWidth, this.rasterInfo.AtlasHeight, PixelFormat.Rgba);
   }
 
   public void Dispose()

@@ -138,7 +138,7 @@ internal sealed class SupportEditor : ComponentBase
     /// </summary>
     private float circleRadius = 10f;
 
-    public SupportEditor(Document document) : base(document, (DocumentBase)ToolbarCommands.SupportEditorDocument)
+    public SupportEditor(Document document) : base(document, (DocumentBase)ToolbarCommands.Eyewear)
     {
         Initialize();
         SetAutoUpdate(true);
@@ -266,7 +266,7 @@ internal sealed class SupportEditor : ComponentBase
         columnScaleInput.AddClicked(OnColumnScaleClicked);
         columnWidthInput.AddClicked(OnColumnWidthClicked);
         topCenterSizeInput.AddClicked(OnTopCenterSizeClicked);
-        columnStartSelector.AddSelectedValueChanged(OnColumnStartChanged);
+        columnStartSelector.AddSelectionListener(OnColumnStartChanged);
         tipBelowInput.AddValueCommitted(OnTipBelowCommitted);
         tipAboveInput.AddValueCommitted(OnTipAboveCommitted);
         tipSizeInput.AddValueCommitted(delegate (object sender, EventArgs e)
@@ -287,7 +287,7 @@ internal sealed class SupportEditor : ComponentBase
         slotWidthInput.AddValueCommitted(OnSlotWidthCommitted);
         hollowBottomCheck.AddSelectionChanged(OnHollowBottomChanged);
         autoBranchCheck.AddSelectionChanged(OnAutoBranchChanged);
-        columnShapeSelector.AddSelectedValueChanged(OnColumnShapeChanged);
+        columnShapeSelector.AddSelectionListener(OnColumnShapeChanged);
         previewCheck.AddSelectionChanged(OnPreviewChanged);
         tipsPreviewImage.AddSizeChanged(OnTipsPreviewResized);
         tipsPickButton.AddNameChanged(delegate (object sender, EventArgs e)
@@ -419,7 +419,8 @@ internal sealed class SupportEditor : ComponentBase
         endOffset = Vector32.None2;
     }
 
-    protected override void UpdateDisplay()
+    protected override void __nb8dcbcb8c8c1afef1327b272() => UpdateDisplay();
+    private void UpdateDisplay()
     {
         // While an overlay is active the preview is left untouched.
         if (PrintSession.GetActiveOverlay() != null)
@@ -1131,7 +1132,7 @@ internal sealed class SupportEditor : ComponentBase
     {
         // Preview width follows the layout minus 20 px. Sizes of 0 or less, or 2000 and over, skip
         // drawing, which covers an unlaid-out panel.
-        int width = cheekImageLayout.GetWidth() - 20;
+        int width = cheekImageLayout.GetDepth() - 20;
         if (AppBootstrap.IsCrossPlatform)
         {
             width = 400;
@@ -1236,7 +1237,7 @@ internal sealed class SupportEditor : ComponentBase
     {
         // Undo goes through the global undo command, so it reverts the last document action,
         // whatever it was.
-        ToolbarCommands.UndoCommand.RaiseChanged();
+        ToolbarCommands.Undo.RaiseChanged();
         UpdateDisplay();
         orientApplyButton.SetIsVisible(true);
         orientUndoButton.SetIsVisible(false);

@@ -140,7 +140,7 @@ internal sealed class SupportSettingsPanel3 : IDisposable
             structureTypeChanged?.Invoke(sender, e);
             UpdateEnabledStates();
         });
-        objectControlFootType.AddValueChanged((sender, e) => footTypeChanged?.Invoke(sender, e));
+        objectControlFootType.AddSelectionListener((sender, e) => footTypeChanged?.Invoke(sender, e));
         btnCriticalAngle.AddValueChanged((sender, e) => angleChanged?.Invoke(sender, e));
         btnNonCriticalAngle.AddValueChanged((sender, e) => angleChanged?.Invoke(sender, e));
         List<Type> allowedTypes = new List<Type> { typeof(SupportPoint2) };
@@ -280,7 +280,7 @@ internal sealed class SupportSettingsPanel3 : IDisposable
             {
                 if (sst == MiteZa.fsettings.SupportStructureType.LargeLattice)
                 {
-                    if (!ToolbarCommands.Features.IsAvailable())
+                    if (!ToolbarCommands.LatticeSupport.IsSupported())
                     {
                         continue;
                     }
@@ -340,21 +340,21 @@ internal sealed class SupportSettingsPanel3 : IDisposable
     }
     public void ApplyProfile(MiteZa.fsettings.SupportProfile profile)
     {
-        this.btnDensity.SetValue((int)profile.Density);
+        this.btnDensity.Value = (int)profile.Density;
         SelectStructureType(profile.SupportStructureType);
         this.objectControlFootType.SetValue(profile.SupportFootType);
         this.btnCriticalSurface.SetIsSelected(profile.CriticalSurface);
         this.btnCriticalDensity.SetValue(profile.CriticalSurfaceDensity);
         this.objectControlCriticalSurfacePointSampling.SetValue(profile.PointSampling);
         this.btnCriticalOffset.SetValue(profile.CriticalSurfaceOffset);
-        this.btnCriticalAngle.SetValue((int)profile.CriticalAngle);
+        this.btnCriticalAngle.Value = (int)profile.CriticalAngle;
         this.btnIgnoreSmallSurfaces.SetIsSelected(profile.IgnoreSmallSurfaces);
         this.btnCriticalIgnoreMinSize.SetValue(profile.IgnoreSmallSurfacesAmount);
         this.btnNonCriticalSurface.SetIsSelected(profile.NonCriticalSurface);
         this.btnNonCriticalDensity.SetValue(profile.NonCriticalSurfaceDensity);
         this.objectControlNonCriticalPointSampling.SetValue(profile.NonCriticalSurfacePointSampling);
         this.btnNonCriticalOffset.SetValue(profile.NonCriticalSurfaceOffset);
-        this.btnNonCriticalAngle.SetValue((int)profile.NonCriticalAngle);
+        this.btnNonCriticalAngle.Value = (int)profile.NonCriticalAngle;
         this.btnNonCriticalIgnoreMinSize.SetIsSelected(profile.NonCriticalSurfaceIgnoreSmall);
         this.btnNonCriticalMinSize.SetValue(profile.NonCriticalSurfaceMinSize);
         this.btnCrease.SetIsSelected(profile.Crease);

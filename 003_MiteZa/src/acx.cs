@@ -32,6 +32,8 @@ public sealed class ScrollPanel : NoAutoScrollPanel, IPanelHost, IItemContainer,
         get { return this.items; }
         set { this.items = value; }
     }
+    public System.Collections.Generic.List<INamedObject> GetChildren() => Items;
+    public void SetChildren(System.Collections.Generic.List<INamedObject> children) => Items = children;
 
     public void ResetScroll()
     {
@@ -366,18 +368,18 @@ internal sealed class ImageEditorPage : ProgressDialogBase
 
     private void OnOpenFileClicked(object sender, System.EventArgs e)
     {
-        using (FileDialog dialog = AppBootstrap.ResourceProvider.__n729279bf9e18059b8071180e())
+        using (FileDialog dialog = AppBootstrap.ResourceProvider.GetPathProvider())
         {
-            if (dialog.__n052786cc4e11f40ad12774f3(AppBootstrap.GetHelpMenuItems(), true, false, ResourceStrings.ResourceString313706548(), -1))
+            if (dialog.Show(AppBootstrap.GetHelpMenuItems(), true, false, ResourceStrings.ResourceString313706548(), -1))
             {
-                this.LoadImageFromFile(dialog.__n1e274ca642c2cd069095ad8c());
+                this.LoadImageFromFile(dialog.GetFileName());
             }
         }
     }
 
     private void OnLibraryClicked(object sender, System.EventArgs e)
     {
-        ItemBrowser browser = new ItemBrowser(AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313594145), true), ListState.Images, ResourceStrings.ResourceString140(), false);
+        ItemBrowser browser = new ItemBrowser(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313594145), true), ListState.Images, ResourceStrings.ResourceString140(), false);
         browser.__n052786cc4e11f40ad12774f3();
         if (browser.SelectedItems.Count > 0)
         {

@@ -21,7 +21,7 @@ internal abstract class RenderItem : IResettable, IPickable
     uint _mask;
 
     public abstract void ResetState();
-    protected abstract void UploadBuffers();
+    protected abstract void UpdateBuffers();
 
     protected int LayoutHandle = -1;
     protected int BoundsHandle = -1;
@@ -80,6 +80,7 @@ internal abstract class RenderItem : IResettable, IPickable
     {
         Dirty = true;
     }
+    void IResettable.Invalidate() => RequestUpdate();
 
     public void ClearDirty()
     {
@@ -118,7 +119,7 @@ internal abstract class RenderItem : IResettable, IPickable
             }
             else
             {
-                UploadBuffers();
+                UpdateBuffers();
             }
             // Recording the version here makes the next dirty pass take the cheaper upload path
             // unless CurrentVersion moves again.
@@ -232,7 +233,7 @@ public class Part2 : IPersistable, IDisposable
     /// Field order and count must match Deserialize exactly, and PropertyCount must equal the
     /// number of values written.
     /// </summary>
-    public void Serialize(DataWriter bt)
+    public void WriteProperties(DataWriter bt)
     {
         TypeRegistry.ApplyDepth(bt, PropertyCount);
         bt.Write(GetId());         // 1
@@ -243,7 +244,7 @@ public class Part2 : IPersistable, IDisposable
         bt.Write(GetColor());      // 5
     }
 
-    public void Deserialize(ISettingsReader st)
+    public void ReadProperties(ISettingsReader st)
     {
         TypeRegistry.LoadDepth(st);
         SetId(st.GetGuid());
@@ -392,7 +393,7 @@ internal sealed class NestingPlugin : DocumentBase
         base.OnChanged(e);
         if (AppBootstrap.GetMainForm().lxk<NestingSettingsPanel>())
         {
-            var document = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313593940), false);
+            var document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313593940), false);
             var panel = new NestingSettingsPanel(document, ShouldUseEldera());
             Attach(panel, document);
         }
@@ -501,7 +502,7 @@ internal sealed class ExportJobPlugin : DocumentBase
             if (UiTheme.acyr.Count == 0)
                 return;
 
-            using (var dialog = AppBootstrap.ResourceProvider.__nb55d19ce6a5eee9ff74b3e3b())
+            using (var dialog = AppBootstrap.ResourceProvider.GetLogger())
             {
                 // Offers only the file types whose normalized name equals the exporter's extension
                 // with the separator string removed.
@@ -514,7 +515,7 @@ internal sealed class ExportJobPlugin : DocumentBase
         }
         else if (job.Zipped)
         {
-            using (var dialog = AppBootstrap.ResourceProvider.__nb55d19ce6a5eee9ff74b3e3b())
+            using (var dialog = AppBootstrap.ResourceProvider.GetLogger())
             {
                 dialog.__n3835b360d604027d2f7399c1(UiTheme.acyr.Where(type => type.GetNormalizedName() == job.ZipExtension).ToList(), false);
                 if (!dialog.__n052786cc4e11f40ad12774f3())
@@ -526,7 +527,7 @@ internal sealed class ExportJobPlugin : DocumentBase
         }
         else
         {
-            using (var picker = AppBootstrap.ResourceProvider.__nfb78af9b0a7f20cc17d7e0fe())
+            using (var picker = AppBootstrap.ResourceProvider.GetStorage())
             {
                 if (!picker.ShowPicker())
                     return;
@@ -542,7 +543,7 @@ internal sealed class ExportJobPlugin : DocumentBase
         if (!job.InitExport())
             return;
 
-        using (var view = new SessionView(AppBootstrap.ResourceProvider.__na54a09b08be9f209738565b2(StringPool.GetString(313597622), true), ResourceStrings.ResourceString257()))
+        using (var view = new SessionView(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313597622), true), ResourceStrings.ResourceString257()))
         {
             IReportSession session = new PollingTask(new ExportContext(view.ScheduleRelease), new ProgressCallback(view.ScheduleTrackUpdate), job);
             view.AttachSession(session);

@@ -258,6 +258,7 @@ public class BaseGlTexture : IResettable
     {
         this.SetDirty(true);
     }
+    void IResettable.Invalidate() => MarkDirty();
 
     /// <summary>
     /// Deletes the GPU texture and resets the id, so the next Bind recreates it from whatever
@@ -313,7 +314,7 @@ internal sealed class ThreeMfImporter : ImporterBase
         this.hasPartTransforms = true;
     }
 
-    protected override void Import()
+    protected override void __nc885941863de6cebb31da6e7()
     {
         bool flag = string.IsNullOrEmpty(this.GetSourcePath());
         if (flag)
@@ -448,7 +449,7 @@ internal sealed class ThreeMfImporter : ImporterBase
             // The transform is split on single spaces and each token is parsed with the invariant
             // culture. A malformed or empty token, such as one produced by a double space, throws
             // a FormatException.
-            float[] values = Array.ConvertAll<string, float>(transform.Split(' ', StringSplitOptions.None), s => float.Parse(s, CultureInfo.InvariantCulture));
+            float[] values = Array.ConvertAll<string, float>(transform.Split(new[] { ' ' }, StringSplitOptions.None), s => float.Parse(s, CultureInfo.InvariantCulture));
             bool flag2 = values.Length == 12;
             if (flag2)
             {
@@ -539,7 +540,7 @@ internal sealed class ArrayTool : DocumentBase
         bool flag = AppBootstrap.GetMainForm().CanOpenPanel<PatternPanel>();
         if (flag)
         {
-            Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313643192), false);
+            Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313643192), false);
             PatternPanel panel = new PatternPanel(document);
             this.Attach(panel, document);
         }

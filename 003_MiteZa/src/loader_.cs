@@ -111,12 +111,12 @@ internal sealed class PixelAlignCommand : DocumentBase
 		// Switches the pixel grid on when it is off.
 		if (!PrintSession.GetAppSettings().ShowPixelGrid)
 		{
-			ToolbarCommands.PixelGrid.RaiseChanged();
+			ToolbarCommands.ShowPixelGrid.RaiseChanged();
 		}
 
 		if (AppBootstrap.GetMainForm().IsActiveToolType<BoundingBoxEditor>())
 		{
-			Document wt = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313722389), false);
+			Document wt = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313722389), false);
 			var wtf = new BoundingBoxEditor(wt);
 			Attach(wtf, wt);
 		}
@@ -236,7 +236,7 @@ internal sealed class LayerPreviewBuilder : ItemSequence, ILayerBuilder
 		return d.ExposureTime;
 	}
 
-	public SKBitmap RenderPreview(int width, int height, SKColor background)
+	public SKBitmap RenderLayer(int width, int height, SKColor background)
 	{
 		SKBitmap bitmap = SkiaHelpers.CreateBlankBitmap(width, height);
 		using (var canvas = new SKCanvas(bitmap))
