@@ -63,7 +63,7 @@ internal class SupportVolumeFeature : SceneObject, IPersistable
 		__n114d64f5121f941459eb0df7();
 		// Base elevation of the volume; every band height below is this plus a fraction of the
 		// volume height.
-		float num = tdo().atqi();
+		float num = tdo().GetBaseHeight();
 		List<List<Vector2>> nodesCollection = new List<List<Vector2>>() { features };
 		List<Triangle2> bottomFaces = FaceBuilder.BuildLayerFaces(nodesCollection, num, true, 5000f, null);
 		List<Triangle2> topFaces = FaceBuilder.BuildLayerFaces(nodesCollection, num + GetHeight(), false, 5000f, null);

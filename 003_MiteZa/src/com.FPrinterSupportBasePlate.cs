@@ -148,15 +148,15 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 	/// </summary>
 	private BoundingBox3 getBoundingBox()
 	{
-		BoundingBox3 boundingBox = tdo().atqq();
-		if (tdo().atqm().Any((SceneObject x) => x is BasePlateSupport))
+		BoundingBox3 boundingBox = tdo().GetClipBox();
+		if (tdo().GetChildren2().Any((SceneObject x) => x is BasePlateSupport))
 		{
-			List<SceneObject> children = tdo().atqm();
+			List<SceneObject> children = tdo().GetChildren2();
 			BasePlateSupport basePlate = (BasePlateSupport)children.FirstOrDefault((SceneObject x) => x is BasePlateSupport);
-			tdo().atqm().Remove(basePlate);
-			tdo().__nef0970490d5a0176b8adc4e0();
-			boundingBox = tdo().atqq();
-			tdo().atqm().Add(basePlate);
+			tdo().GetChildren2().Remove(basePlate);
+			tdo().UpdateBounds();
+			boundingBox = tdo().GetClipBox();
+			tdo().GetChildren2().Add(basePlate);
 		}
 		return boundingBox;
 	}
@@ -228,9 +228,9 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 		BoundingBox3 bb = getBoundingBox();
 		Vector32 min = bb.GetMin();
 		Vector32 max = bb.GetMax();
-		float bottomZ = tdo().atqi();
-		float middleZ = tdo().atqi() + setting.Height / 2f;
-		float topZ = tdo().atqi() + setting.Height;
+		float bottomZ = tdo().GetBaseHeight();
+		float middleZ = tdo().GetBaseHeight() + setting.Height / 2f;
+		float topZ = tdo().GetBaseHeight() + setting.Height;
 		float drainageSize = setting.DrainageHoleLength;
 		List<Vector2> outline = customPoints ?? BuildPlateOutline(setting, bb);
 		// The outer contour is grown by twice Offset; middle sits one Offset inside it and is the

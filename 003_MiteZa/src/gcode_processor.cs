@@ -130,7 +130,7 @@ internal sealed class SvgImportJob : ImporterBase {
 			}
 
 			StlModel model = new StlModel(GetSvgModel().awbe + StringPool.GetString(313601335));
-			model.tyu().Add(mesh);
+			model.GetChildren().Add(mesh);
 			importedParts.Add(model);
 			// When meshing, the SVG model is added only on request; otherwise the mesh model is
 			// the only result.

@@ -449,7 +449,7 @@ public sealed class SceneItemGroup : Timestamp, IProgressReporter
 
     public string GetStatusText()
     {
-        var text = StringPool.GetString(313783626) + Target.GetSceneObject().Tag;
+        var text = StringPool.GetString(313783626) + Target.GetSceneObject().Name;
 
         return text;
     }
