@@ -335,7 +335,7 @@ static class AppBootstrap
         ShowLanguageSelectionIfNeeded();
         if (!string.IsNullOrEmpty(SettingsManager.LastError))
         {
-            GetLogger().Log(SettingsManager.LastError);
+            GetLogger().ShowError(SettingsManager.LastError);
         }
         PrintSession.ActiveDocument = new UndoHistory();
         // Starts the update check before the toolbar and status steps, so the check may overlap
@@ -499,9 +499,9 @@ static class AppBootstrap
     public static void ApplyCulture()
     {
         System.Globalization.CultureInfo uiCulture = SettingsHelpers.GetCultureInfo(PrintSession.GetAppSettings());
-        Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(StringPool.GetString(313755143), false);
+        Thread.CurrentThread.CurrentCulture = StringPool.GetCulture(313755143);
         Thread.CurrentThread.CurrentUICulture = uiCulture;
-        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo(StringPool.GetString(313755143), false);
+        System.Globalization.CultureInfo.CurrentCulture = StringPool.GetCulture(313755143);
         System.Globalization.CultureInfo.CurrentUICulture = uiCulture;
         // The defaults copy this thread's values, so threads started later, such as the update
         // check, get the same cultures.
@@ -537,7 +537,7 @@ static class AppBootstrap
             }
             catch (Exception ex)
             {
-                GetLogger().Log(StringPool.GetString(313755494) + ex.Message);
+                GetLogger().ShowError(StringPool.GetString(313755494) + ex.Message);
             }
         }
     }
