@@ -256,7 +256,7 @@ internal sealed class DragLimits : IDisposable
 		{
 			AppBootstrap.GetMainForm().Viewport.HelperTips.ForEach(tip => tip.Reset());
 		}
-		AppBootstrap.GetMainForm().Viewport.SelectionSet().RenderPickingBuffer(Width, Height, AppBootstrap.GetMainForm().Viewport.GetZoom(), true);
+		AppBootstrap.GetMainForm().Viewport.SelectionSet().Render(Width, Height, AppBootstrap.GetMainForm().Viewport.GetZoom(), true);
 		AppBootstrap.GetDeviceService().GlReadBuffer(ClearBuffer.ColorAttachment0);
 		if (UseIntegerIds)
 		{

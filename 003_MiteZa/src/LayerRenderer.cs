@@ -239,6 +239,6 @@ internal sealed class LayerRenderer : SetupPage
 		// Repaints the viewport so the reset settings show at once. This requires the main form to
 		// exist.
 		base.ResetProgram();
-		AppBootstrap.GetMainForm().Viewport.Invalidate();
+		AppBootstrap.GetMainForm().Viewport.Invalidate(true);
 	}
 }

@@ -357,7 +357,7 @@ internal sealed class MainPresenter
             {
                 if (PrintSession.ActiveCommand.GetIsBlocking())
                 {
-                    PrintSession.ActiveCommand.Execute();
+                    PrintSession.ActiveCommand.__n73debcef49708db6003656fa();
                 }
             }
             else if (Get_Tool() != null && guiBridge.IsPanelOpen(PanelSlot.Tool) && Get_Tool().CanConfirm())

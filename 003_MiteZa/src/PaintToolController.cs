@@ -513,7 +513,7 @@ internal sealed class PaintToolController : ActionCommandBase
         SceneView.BeginOverlay(lassoWidth, lassoHeight);
         lassoTexture.Bind(true);
 
-        AppBootstrap.GetMainForm().sceneView.planeRenderer.DrawQuad(lassoWidth, lassoHeight, lassoWidth / 2, lassoHeight / 2, 0.9f);
+        AppBootstrap.GetMainForm().sceneView.planeRenderer.Draw(lassoWidth, lassoHeight, lassoWidth / 2, lassoHeight / 2, 0.9f);
 
         lassoTexture.Unbind();
         SceneView.FinishFrame();

@@ -122,7 +122,7 @@ internal sealed class PixelGridPreview : BaseGlTexture
 		// label's own frame.
 		transform = Matrix42.rqp(0f, num, 0f) * Matrix42.rqo(rotation * MathUtil.DegToRad) * Matrix42.rqp(position.dje_z5XAZZ6P4_ejd, position.dje_zVHWSGFPQ_ejd, position.dje_zHB4QJAM3_ejd);
 		Bind(true);
-		AppBootstrap.GetMainForm().lwf.planeRenderer.afue(left * transform);
+		AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(left * transform);
 		Unbind();
 	}
 }

@@ -93,7 +93,7 @@ internal sealed class UndoHistory
 		ApplyPendingChanges();
 	}
 
-	public void agvm(IProgressReporter action, bool merge) => RecordAction(action, merge);
+	public void agvm(IProgressReporter action, bool accNotify) => RecordAction(action, accNotify);
 
 	
 

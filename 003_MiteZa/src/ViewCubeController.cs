@@ -102,7 +102,7 @@ internal sealed class ViewCubeController
                 - PrintSession.MinPoint.dje_zHB4QJAM3_ejd > 0f)
             {
                 ShadowSprite.Bind(true);
-                AppBootstrap.GetMainForm().lwf.planeRenderer.afue(Matrix42.rqq(1.4f) * Matrix42.rqp(0f, 0f, -0.6f));
+                AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(Matrix42.rqq(1.4f) * Matrix42.rqp(0f, 0f, -0.6f));
                 ShadowSprite.Unbind();
             }
 
@@ -155,13 +155,13 @@ internal sealed class ViewCubeController
         else if (PrintSession.SupportMode == ViewMode2.Normal)
         {
             CubeSprite.Bind(true);
-            AppBootstrap.GetMainForm().lwf.planeRenderer.afue(icon, icon, x, y, z);
+            AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(icon, icon, x, y, z);
             CubeSprite.Unbind();
         }
         else
         {
             CompassSprite.Bind(true);
-            AppBootstrap.GetMainForm().lwf.planeRenderer.afue(icon, icon, x, y, z);
+            AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(icon, icon, x, y, z);
             CompassSprite.Unbind();
         }
 
@@ -256,7 +256,7 @@ internal sealed class ViewCubeController
                 * Matrix42.rqo(angle)
                 * Matrix42.rqp(position.dje_z5XAZZ6P4_ejd, position.dje_zVHWSGFPQ_ejd, position.dje_zHB4QJAM3_ejd);
             sprite.Bind(true);
-            AppBootstrap.GetMainForm().lwf.planeRenderer.afue(transform);
+            AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(transform);
             sprite.Unbind();
         }
     }
