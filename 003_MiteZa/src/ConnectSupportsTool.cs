@@ -135,7 +135,7 @@ internal sealed class ConnectSupportsTool : DocumentBase {
         //We apply the transaction
         if (transaction.HasChildren()) {
             //Applique la transaction
-            PrintSession.ActiveDocument.ApplyTransaction(transaction, false);
+            PrintSession.ActiveDocument.RecordAction(transaction, false);
         }          
 
         SelectionHelper.HideBusy();
@@ -192,7 +192,7 @@ internal sealed class RefreshCommand : DocumentBase {
         // The import panel is opened through the main form, after the base change handling has
         // run.
         AppBootstrap.GetMainForm()
-            .ShowPanel<ModelImportPanel>();
+            .IsActiveToolType<ModelImportPanel>();
     }
 
     #endregion

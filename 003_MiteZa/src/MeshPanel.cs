@@ -405,7 +405,7 @@ internal sealed class MeshPanel : ComponentBase
             SelectionHelper.ShowBusy();
             ConnectedMesh mesh = (ConnectedMesh)target.GetChildren().First();
             DebugDraw.FlushShapes();
-            AppBootstrap.GetMainForm().lwf.ailh();
+            AppBootstrap.GetMainForm().lwf.ResetScene();
             if (changeBackgroundColor.__ne074c53568eaede92b955960())
             {
                 int[] creaseLevels = mesh.ComputeCreaseLevels(minSid.__ne074c53568eaede92b955960());
@@ -415,13 +415,13 @@ internal sealed class MeshPanel : ComponentBase
                     if (creaseLevels[i] == minSid.__ne074c53568eaede92b955960())
                     {
                         Vector32 vertex = mesh.GetWorldVertexAt(i);
-                        AppBootstrap.GetMainForm().lwf.aila(vertex);
+                        AppBootstrap.GetMainForm().lwf.AddTarget(vertex);
                     }
                 }
             }
             // Preview run: the triangles are computed but not written to the mesh.
             List<Triangle2> addedTriangles = closeBoundaryLoops(mesh, false);
-            AppBootstrap.GetMainForm().lwf.aigd.aftk(addedTriangles, false);
+            AppBootstrap.GetMainForm().lwf.aigd.AddItems(addedTriangles, false);
             currentInfo.SetTitle(AppBootstrap.GetMainForm().lwf.aigd.afth().ToString() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
             SelectionHelper.HideBusy();
             MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));

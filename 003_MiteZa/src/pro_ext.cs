@@ -100,7 +100,7 @@ internal sealed class ActionCommand : ActionCommandBase
     {
         // The viewer is redrawn after the handler, whether or not a handler is set.
         GetHandler()?.Invoke(data);
-        AppBootstrap.GetMainForm()?.Viewer?.Redraw();
+        AppBootstrap.GetMainForm()?.Viewer?.Invalidate(true);
     }
 
     public override void HandlePathMessage(PathSegment segment)
@@ -147,7 +147,7 @@ internal sealed class ShowJobPropertiesCommand : DocumentBase
         base.OnChanged(e);
         // The selection panel is created only if it is closed, so repeating the command does not
         // open a second copy.
-        if (AppBootstrap.GetMainForm().IsPanelClosed<ActiveSelectionPanel>())
+        if (AppBootstrap.GetMainForm().IsActiveToolType<ActiveSelectionPanel>())
         {
             Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313728381), true);
             ActiveSelectionPanel panel = new ActiveSelectionPanel(document);
@@ -197,10 +197,10 @@ internal sealed class DeleteSupportCommand : DocumentBase
         // A change is executed only when at least one part was collected.
         if (changes.HasChildren())
         {
-            PrintSession.ActiveDocument.ExecuteChange(changes, false);
+            PrintSession.ActiveDocument.RecordAction(changes, false);
         }
-        AppBootstrap.GetMainForm().RefreshPanel<PartsPreviewView>();
-        AppBootstrap.GetMainForm().RefreshPanel<AttachedObjectPanel2>();
+        AppBootstrap.GetMainForm().CloseToolOfType<PartsPreviewView>();
+        AppBootstrap.GetMainForm().CloseToolOfType<AttachedObjectPanel2>();
     }
 }
 
@@ -274,8 +274,8 @@ internal sealed class LicenseHelpCommand : DetailPage
             // Menus, title and toolbar are refreshed after the dialog because activation can
             // change which commands are available.
             ToolbarCommands.ResetCache();
-            AppBootstrap.GetMainForm()?.RefreshMenus();
-            AppBootstrap.GetMainForm()?.RefreshTitle();
+            AppBootstrap.GetMainForm()?.ApplyCommandVisibility();
+            AppBootstrap.GetMainForm()?.UpdateWindowTitle();
             if (AppBootstrap.GetAppSession().IsActivated())
             {
                 // A trial offers buying a licence, while a full licence offers managing it. When

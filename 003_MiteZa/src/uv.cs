@@ -383,8 +383,8 @@ public sealed class SceneItemGroup : Timestamp, IProgressReporter
         {
             AddAll();
         }
-        PrintSession.ActiveDocument.MarkModified(Target.GetSceneObject());
-        PrintSession.ActiveDocument.RefreshObject(Target.GetSceneObject());
+        PrintSession.ActiveDocument.AddPendingSave(Target.GetSceneObject());
+        PrintSession.ActiveDocument.AddPendingUpdate(Target.GetSceneObject());
     }
 
     public void Advance()
@@ -397,8 +397,8 @@ public sealed class SceneItemGroup : Timestamp, IProgressReporter
         {
             RemoveAll();
         }
-        PrintSession.ActiveDocument.MarkModified(Target.GetSceneObject());
-        PrintSession.ActiveDocument.RefreshObject(Target.GetSceneObject());
+        PrintSession.ActiveDocument.AddPendingSave(Target.GetSceneObject());
+        PrintSession.ActiveDocument.AddPendingUpdate(Target.GetSceneObject());
     }
 
     /// <summary>
@@ -449,7 +449,7 @@ public sealed class SceneItemGroup : Timestamp, IProgressReporter
 
     public string GetStatusText()
     {
-        var text = StringPool.GetString(313783626) + Target.GetSceneObject().Tag;
+        var text = StringPool.GetString(313783626) + Target.GetSceneObject().Name;
 
         return text;
     }

@@ -158,7 +158,7 @@ namespace MiteZa.objects
 		/// </summary>
 		public override void WriteProperties(DataWriter writer)
 		{
-			if (!TypeRegistry.IsShallowWrite)
+			if (!TypeRegistry.IsValidating)
 			{
 				base.WriteProperties(writer);
 			}
@@ -668,7 +668,7 @@ namespace MiteZa.objects
 				return;
 			}
 			CheckGroundCollision();
-			if (PrintSession.GetAppSettings().BoundingBoxDuringRotatePanZoom && AppBootstrap.GetMainForm() != null && AppBootstrap.GetMainForm().Viewport.IsNavigating())
+			if (PrintSession.GetAppSettings().BoundingBoxDuringRotatePanZoom && AppBootstrap.GetMainForm() != null && AppBootstrap.GetMainForm().Viewport.IsAnimating())
 			{
 				ApplyHighlight();
 				return;
