@@ -94,7 +94,7 @@ internal sealed class ResinPrintFile2 : FileExporter
     /// Defaults to whole minutes since the Unix epoch in UTC at construction. The cast to uint
     /// truncates the value.
     /// </summary>
-    private uint TimestampField = (uint)DateTime.UtcNow.Subtract(DateTime.UnixEpoch).TotalMinutes;
+    private uint TimestampField = (uint)DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMinutes;
     private uint Uint13Field = 1u;
     private uint Uint14Field = 17170480u;
     private float Float23Field;
@@ -107,6 +107,51 @@ internal sealed class ResinPrintFile2 : FileExporter
     private uint Uint17Field;
 
     public ResinPrintFile2(string c) : base(c) { }
+
+    /// <summary>
+    /// Fills the header from the machine and profile for writing (CXDLP_V4). The two previews are
+    /// run-length RGB555 at the sizes in Sizes, the form WriteBody expands. The layer table of 40
+    /// bytes per layer starts right after the header fields, where WriteHeader reserves it.
+    /// </summary>
+    public ResinPrintFile2(string fileName, Machine machine, PrintProfile profile, SKBitmap preview, int layerCount, float volumeMm3)
+        : base(machine, profile, fileName)
+    {
+        SetIsPrepared(false);
+        SetFilePath(fileName, machine.SliceFormatId.GetAttribute<UiOptionAttribute>().Description);
+        PrinterModel = TextUtils.PadToBytes(GetPrinterModelName(machine), -1, 0);
+        PrinterModelSize = (uint)PrinterModel.Length;
+        ResolutionX = (ushort)machine.PixelsX;
+        ResolutionY = (ushort)machine.PixelsY;
+        DisplayWidth = machine.SizeX;
+        DisplayHeight = machine.SizeY;
+        DisplayDepth = machine.SizeZ;
+        LayerHeight = profile.GetLayerThicknessMm();
+        PrintHeight = layerCount * LayerHeight;
+        BottomLayerCount = (uint)profile.ExposureNrOfBottomLayers;
+        LayerCount = (uint)layerCount;
+        PrintTime = (uint)profile.CalculatePrintSeconds(machine, layerCount);
+        ProjectorType = 1u;
+        AntiAliasLevel = (uint)PrintProfile.GetSampleCount(profile.AntiAliasing);
+        // Never zero, so the layers are always scrambled as in the CTB writer.
+        EncryptionKey = (uint)RandomUtil.RandomBetween(100, 10000000);
+        using (SKBitmap bitmap = SkiaHelpers.ResizeBitmap(preview, ArraySize[0].Width, ArraySize[0].Height))
+        {
+            Preview1Data = PixelRunCodec.EncodeRgb555Stream(ArraySize[0].Width, ArraySize[0].Height, SkiaHelpers.GetPixelBytes(bitmap, false));
+        }
+        using (SKBitmap bitmap = SkiaHelpers.ResizeBitmap(preview, ArraySize[1].Width, ArraySize[1].Height))
+        {
+            Preview2Data = PixelRunCodec.EncodeRgb555Stream(ArraySize[1].Width, ArraySize[1].Height, SkiaHelpers.GetPixelBytes(bitmap, false));
+        }
+        Preview1Width = (uint)ArraySize[0].Width;
+        Preview1Height = (uint)ArraySize[0].Height;
+        Preview1DataSize = (uint)Preview1Data.Length;
+        Preview2Width = (uint)ArraySize[1].Width;
+        Preview2Height = (uint)ArraySize[1].Height;
+        Preview2DataSize = (uint)Preview2Data.Length;
+        // WriteHeader writes 319 bytes of fixed-size fields besides the printer model and the two
+        // preview data blocks; the layer table follows them.
+        LayerDefinitionAddress = 319u + PrinterModelSize + Preview1DataSize + Preview2DataSize;
+    }
 
     #region File Format Variables
 
@@ -322,7 +367,7 @@ internal sealed class ResinPrintFile2 : FileExporter
     {
         // Timestamp is read here as seconds since the Unix epoch, but its default value is set in
         // minutes since the epoch.
-        return DateTime.UnixEpoch.AddSeconds(Timestamp).ToString(StringPool.GetString(313563285));
+        return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(Timestamp).ToString(StringPool.GetString(313563285));
     }
 
     private uint Uint13 { get => this.Uint13Field; set => this.Uint13Field = value; }

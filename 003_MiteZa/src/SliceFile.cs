@@ -155,6 +155,148 @@ internal sealed class SliceFile : FileExporter
         : base(a)
     {
     }
+
+    /// <summary>
+    /// Fills the header from the machine and profile for writing (Anycubic Photon Workshop,
+    /// "ANYCUBIC" versions 515 to 518). The format's version follows the printer family; every
+    /// section address is computed here from the section sizes WriteHeader writes for that version:
+    /// file mark, header, preview and colour table, layer table, then from 516 the extra and
+    /// machine sections, from 517 the software and model sections, from 518 the second layer table
+    /// and the second preview; the layer images follow. Times are in seconds and speeds in mm/s,
+    /// the units of the format (the profile has milliseconds and mm/min).
+    /// </summary>
+    public SliceFile(string fileName, MiteZa.fsettings.Machine machine, MiteZa.fsettings.PrintProfile profile, SKBitmap preview, int layerCount, float volumeMm3)
+        : base(machine, profile, fileName)
+    {
+        SetIsPrepared(false);
+        SetFilePath(fileName, machine.SliceFormatId.GetAttribute<UiOptionAttribute>().Description);
+        switch (machine.SliceFormatId)
+        {
+            case MiteZa.fsettings.SliceFormat.PM5:
+            case MiteZa.fsettings.SliceFormat.PM5S:
+            case MiteZa.fsettings.SliceFormat.M5SP:
+                Version = 518U;
+                break;
+            case MiteZa.fsettings.SliceFormat.PMX2:
+            case MiteZa.fsettings.SliceFormat.PM3N:
+            case MiteZa.fsettings.SliceFormat.PX6S:
+                Version = 517U;
+                break;
+            case MiteZa.fsettings.SliceFormat.PWMB:
+            case MiteZa.fsettings.SliceFormat.PM3:
+            case MiteZa.fsettings.SliceFormat.PM3M:
+            case MiteZa.fsettings.SliceFormat.PWU:
+            case MiteZa.fsettings.SliceFormat.DL2P:
+            case MiteZa.fsettings.SliceFormat.PM3R:
+                Version = 516U;
+                break;
+            default:
+                Version = 515U;
+                break;
+        }
+        XyPixel = machine.SizeX / machine.PixelsX * 1000f;
+        ZThickness = profile.GetLayerThicknessMm();
+        ExposureTime = profile.ExposureTime / 1000f;
+        OffTime = profile.ExposureOffTimeBetweenLayers / 1000f;
+        BottomExposure = profile.ExposureTimeBottom / 1000f;
+        BottomLayers = profile.ExposureNrOfBottomLayers;
+        ZUpHeight = profile.ZLiftDistance;
+        ZUpSpeed = profile.ZLiftSpeed / 60f;
+        ZDownSpeed = profile.ZLiftSpeedRetract / 60f;
+        // Millilitres, then grams and price from the profile's density and cost per litre.
+        Volume = volumeMm3 / 1000f;
+        Weight = profile.Density * Volume;
+        Price = profile.Cost / 1000f * Volume;
+        AntiAliasingLevel = MiteZa.fsettings.PrintProfile.GetSampleCount(profile.AntiAliasing);
+        ResX = machine.PixelsX;
+        ResY = machine.PixelsY;
+        ResinType = 0;
+        UseIndividualLayerParameters = false;
+        PrintTimeSeconds = (uint)profile.CalculatePrintSeconds(machine, layerCount);
+        reservedFieldA = (uint)profile.TransitionLayers;
+        LayersCount = (uint)layerCount;
+        // 224 x 168 preview, 42 dpi, plain little-endian 16-bit pixels (no runs), the form
+        // WriteBody reads back by size.
+        previewWidth = 224;
+        previewHeight = 42;
+        previewDepth = 168;
+        using (SKBitmap bitmap = SkiaHelpers.ResizeBitmap(preview, previewWidth, previewDepth))
+        {
+            previewData = PixelRunCodec.EncodeRgb555Runs(SkiaHelpers.GetPixelBytes(bitmap, false), false, false);
+        }
+        settingsFieldA = (uint)previewData.Length + 12U;
+        layerTableField = 4U + 32U * LayersCount;
+
+        // File mark: magic, version, table count and the addresses, 48 bytes in version 515.
+        uint markLength = 48U + (Version >= 516U ? 4U : 0U) + (Version >= 517U ? 4U : 0U) + (Version >= 518U ? 8U : 0U);
+        reserved4 = Version >= 518U ? 9U : Version >= 517U ? 7U : Version >= 516U ? 6U : 4U;
+        headerFieldD = 80U + (Version >= 516U ? 4U : 0U) + (Version >= 517U ? 8U : 0U) + (Version >= 518U ? 4U : 0U);
+        headerFlagA = markLength;
+        headerFieldA = headerFlagA + 12U + 4U + headerFieldD;
+        // The preview pixels end 16 bytes (mark and length) plus the section length after its
+        // start; the 28-byte grey level table follows them.
+        headerFieldB = Version >= 516U ? headerFieldA + 16U + settingsFieldA : 0U;
+        settingsOffset = headerFieldA + 16U + settingsFieldA + 4U + 4U + (uint)Unknown6.Length + 4U;
+        uint next = settingsOffset + 12U + 4U + layerTableField;
+        if (Version >= 516U)
+        {
+            // Lift and retract in two stages for the bottom and normal layers; the second stage
+            // is the fast one when the profile lifts in two stages, else it has no height.
+            BottomLiftHeight1 = profile.ZLiftDistanceBottom;
+            BottomLiftSpeed1 = profile.ZLiftSpeedBottom / 60f;
+            BottomRetractSpeed1 = profile.ZLiftSpeedRetractBottom / 60f;
+            BottomLiftHeight2 = profile.TwoStageLifting ? profile.ZLiftDistanceFastBottom : 0f;
+            BottomLiftSpeed2 = (profile.TwoStageLifting ? profile.ZLiftSpeedFastBottom : profile.ZLiftSpeedBottom) / 60f;
+            BottomRetractSpeed2 = (profile.TwoStageLifting ? profile.ZLiftSpeedRetractFastBottom : profile.ZLiftSpeedRetractBottom) / 60f;
+            LiftHeight1 = profile.ZLiftDistance;
+            LiftSpeed1 = profile.ZLiftSpeed / 60f;
+            RetractSpeed1 = profile.ZLiftSpeedRetract / 60f;
+            LiftHeight2 = profile.TwoStageLifting ? profile.ZLiftDistanceFast : 0f;
+            LiftSpeed2 = (profile.TwoStageLifting ? profile.ZLiftSpeedFast : profile.ZLiftSpeed) / 60f;
+            RetractSpeed2 = (profile.TwoStageLifting ? profile.ZLiftSpeedRetractFast : profile.ZLiftSpeedRetract) / 60f;
+            MachineName = TextUtils.PadToBytes(machine.Name ?? string.Empty, 96, 0);
+            if (MachineName.Length == 0)
+            {
+                MachineName = new byte[96];
+            }
+            DisplayWidth = machine.SizeX;
+            DisplayHeight = machine.SizeY;
+            MachineZ = machine.SizeZ;
+            pixelWidthMicron = XyPixel;
+            pixelHeightMicron = machine.SizeY / machine.PixelsY * 1000f;
+            // The machine section's length counts its mark and length; version 518 adds 68 bytes.
+            MachineLength = 156U + (Version >= 518U ? 68U : 0U);
+            // Extra section: mark, length, two lift tables of a count and six floats, 72 bytes.
+            extendedOffset = next;
+            SetExtendedFieldOne(extendedOffset + 72U);
+            next = ExtendedFieldOne() + MachineLength;
+        }
+        if (Version >= 517U)
+        {
+            // Software section (164 bytes), then the model section: mark, length and 32 bytes.
+            SetExtendedFieldTwo(next);
+            next += previewFieldA + 12U + 4U + LayerDataOffset();
+        }
+        if (Version >= 518U)
+        {
+            // Second layer table: mark, length, count and flag, then 44 bytes per layer.
+            SetExtendedFieldThree(next);
+            SetLastOffsetA(8U + 44U * LayersCount);
+            SetLastOffsetB(LayersCount);
+            next += 12U + 4U + 4U + 4U + 44U * LayersCount;
+            // Second preview, 320 x 190, in the same pixel form as the first.
+            SetExtendedFieldFour(next);
+            lastFieldC = previewHeight;
+            using (SKBitmap bitmap = SkiaHelpers.ResizeBitmap(preview, lastWidth, lastHeight))
+            {
+                lastImageData = PixelRunCodec.EncodeRgb555Runs(SkiaHelpers.GetPixelBytes(bitmap, false), false, false);
+            }
+            lastFieldB = (uint)lastImageData.Length + 12U;
+            next += 12U + 4U + lastFieldB;
+        }
+        // The layer images start right after the header sections.
+        headerFieldC = next;
+    }
     [ReadOnly(true)]
     [LocalizedCategory("OtherFileProperties")]
     [LocalizedDescription("Version")]
