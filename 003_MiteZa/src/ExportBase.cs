@@ -22,6 +22,49 @@ internal abstract class ExportBase : PrintJob
     {
     }
 
+    // The jobs reach PrintJob's members under names of their own: the prepared flag (set when
+    // built from a machine), the layer count, the output path, the slices, the output path with
+    // its extension, the preview bitmaps, the file name template, and the steps before and after
+    // writing (PrepareOutputFolder and Finish, as in PrintJob.Run).
+
+    protected void zte(bool value) => SetIsPrepared(value);
+
+    protected void SetHasMachine(bool value) => SetIsPrepared(value);
+
+    protected void Configure(bool value) => SetIsPrepared(value);
+
+    protected int aweg { get => SliceCount; set => SliceCount = value; }
+
+    protected int Level { get => SliceCount; set => SliceCount = value; }
+
+    protected int ExportOption { get => SliceCount; set => SliceCount = value; }
+
+    protected string awed => FilePath;
+
+    protected string OutputPath => FilePath;
+
+    protected string OutputDirectory => FilePath;
+
+    protected List<Layer> awec => Slices;
+
+    protected List<Layer> Layers => Slices;
+
+    protected void ztq(string path, string extension) => SetFilePath(path, extension);
+
+    protected List<SkiaSharp.SKBitmap> zsz() => GetBitmaps();
+
+    protected string GetFileNameTemplate() => GetSliceFileName();
+
+    protected string GetFileNamePattern() => GetSliceFileName();
+
+    protected void __nf89221d8e82b65bf890151f8() => PrepareOutputFolder();
+
+    protected void BeginExport() => PrepareOutputFolder();
+
+    protected void __n7b1e085047f8c4acf6f3c8a2() => Finish();
+
+    protected void EndExport() => Finish();
+
     // Output name: GetFormatName, GetOutputName, GetOutputPath, GetOutputFolder.
 
     public override string GetFormatName()

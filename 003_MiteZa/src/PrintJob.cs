@@ -535,7 +535,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
             Logger.Write(totalNrOfFiles, PrintSession.GetCurrentMachine().exportfiles.Count,
                 ResourceStrings.GetString204() + StringPool.GetString(313760844) + file.FFileName + StringPool.GetString(313757229));
 
-            if (file.FTypeId == MachineExportFileType.SlicedJson)
+            if (file.FTypeId == MachineExportFileType.JobXml)
             {
                 slicejob.atve(path);
             }
@@ -580,7 +580,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
             else if (file.FTypeId == MachineExportFileType.PreviewPng)
             {
                 SKColor col = SkiaHelpers.ParseColor(file.FPreviewBgColor);
-                using (SKBitmap unsizedSkBitmap = ToolbarCommands.TopViewExport.mcm(file.FPreviewWidth, file.FPreviewHeight,
+                using (SKBitmap unsizedSkBitmap = ToolbarCommands.TopViewExport.RenderSelection(file.FPreviewWidth, file.FPreviewHeight,
                            file.FPreviewTransparentBg, col, file.FPreviewWatermark, null))
                 using (FileStream fs = new FileStream(path, FileMode.Create))
                 {
@@ -589,7 +589,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
             }
             else if (file.FTypeId == MachineExportFileType.TopViewWithNames)
             {
-                using (SKBitmap skBitmap = ToolbarCommands.TopViewExport.mck())
+                using (SKBitmap skBitmap = ToolbarCommands.TopViewExport.RenderTopViewImage())
                 using (FileStream fs = new FileStream(path, FileMode.Create))
                 {
                     skBitmap.Encode(SKEncodedImageFormat.Png, 100).SaveTo(fs);
@@ -625,7 +625,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
                     panelType = ViewMode2.Back;
                 }
 
-                using (SKBitmap skBitmap = ToolbarCommands.TopViewExport.mcl(file.FPreviewWidth, file.FPreviewHeight,
+                using (SKBitmap skBitmap = ToolbarCommands.TopViewExport.RenderView(file.FPreviewWidth, file.FPreviewHeight,
                            panelType, file.FPreviewTransparentBg, col, file.FPreviewWatermark, file.FPreviewUseMachineBoundingBox))
                 using (FileStream fs = new FileStream(path, FileMode.Create))
                 {
@@ -1200,6 +1200,29 @@ public abstract class PrintJob : IDisposable, IVariableProvider
         var final = path + filename;
         FilePath = final;
     }
+
+    /// <summary>
+    /// Container formats write one file of their own type, the formats whose UiOption is hidden
+    /// (the vendor print files); the others write image folders or a zip with the machine's zip
+    /// extension.
+    /// </summary>
+    public static bool IsContainerFormat(SliceFormat format)
+    {
+        return format.GetAttribute<UiOptionAttribute>()?.IsHidden ?? false;
+    }
+
+    /// <summary>
+    /// Extension (without the dot) of the output: the format's own for a container format, else the
+    /// zip extension given.
+    /// </summary>
+    public static string GetContainerExtension(SliceFormat format, string zipExtension)
+    {
+        return IsContainerFormat(format) ? format.GetAttribute<UiOptionAttribute>().Description : zipExtension;
+    }
+
+    public static string ztp(SliceFormat format, string zipExtension) => GetContainerExtension(format, zipExtension);
+
+    public static string GetOutputFileName(SliceFormat format, string zipExtension) => GetContainerExtension(format, zipExtension);
 
     /// <summary>
     /// Guesses the job format from a file or folder. Zips (other than the listed extensions) and

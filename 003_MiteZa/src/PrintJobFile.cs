@@ -617,7 +617,7 @@ internal sealed class PrintJobFile : FileExporter
     {
         // Rejects sizes whose 4-byte-per-pixel buffer could not be allocated; the product is
         // computed in long to avoid int overflow.
-        if (width <= 0 || height <= 0 || (long)width * height * 4L > Array.MaxLength)
+        if (width <= 0 || height <= 0 || (long)width * height * 4L > 0x7FFFFFC7)
         {
             throw new InvalidDataException();
         }

@@ -1413,7 +1413,7 @@ internal sealed class ResinPrintFile : FileExporter
 
     private static void CheckPreviewSize(int width, int height)
     {
-        if (width < 0 || height < 0 || (long)width * height * 4 > Array.MaxLength)
+        if (width < 0 || height < 0 || (long)width * height * 4 > 0x7FFFFFC7)
         {
             throw new InvalidDataException();
         }

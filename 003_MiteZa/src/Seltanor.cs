@@ -268,7 +268,7 @@ internal sealed class GcodeExportJob : ExportBase
         // The output file is always placed inside the output folder, using the name taken from the
         // machine settings.
         string d = this.awed + FileSystemUtils.GetDirectorySeparator() + this.GetGcodeFilename();
-        new GcodeExporter(null, null, d, this.awec).SetActive(true);
+        new GCodeExporter(null, null, d, this.awec).SetActive(true);
         this.__n7b1e085047f8c4acf6f3c8a2();
     }
 

@@ -16,10 +16,10 @@ internal class SliceExporter : SliceRendererBase
 	public SliceExporter(string path, MiteZa.fsettings.Machine machine, MiteZa.fsettings.PrintProfile profile, SKBitmap bitmap, int antiAlias, float scale)
 		: base(machine, profile, path)
 	{
-		SetInitialized(true);
-		antiAliasLevel = antiAlias;
+		SetIsPrepared(true);
+		SliceCount = antiAlias;
 		SetMonoScreenXDir(false);
-		if (machine.SliceFormatId == MiteZa.fsettings.SliceFormat.FWS8)
+		if (machine.SliceFormatId == MiteZa.fsettings.SliceFormat.Png8)
 		{
 			SetSliceFormat(8);
 		}
@@ -44,7 +44,7 @@ internal class SliceExporter : SliceRendererBase
 	public SliceExporter(string path)
 		: base(path)
 	{
-		SetInitialized(true);
+		SetIsPrepared(true);
 	}
 
 	public int GetSliceFormat()
@@ -69,7 +69,7 @@ internal class SliceExporter : SliceRendererBase
 
 	public override string GetFormatName()
 	{
-		return outputPath;
+		return FilePath;
 	}
 
 	public override void LoadSlices(List<Layer> layers)
@@ -78,9 +78,9 @@ internal class SliceExporter : SliceRendererBase
 		{
 			// slices.Count becomes the new index, so a second load continues numbering after the
 			// existing slices.
-			PngImageHandler handler = new PngImageHandler(slices.Count, item.ZMm, item.TMm, null);
+			PngImageHandler handler = new PngImageHandler(Slices.Count, item.ZMm, item.TMm, null);
 			handler.AssignParts(item.GetParts());
-			slices.Add(handler);
+			Slices.Add(handler);
 		}
 	}
 
@@ -88,15 +88,15 @@ internal class SliceExporter : SliceRendererBase
 	{
 		// A layer number with no slice is skipped silently. The filename is expanded once and
 		// reused, and FileMode.Create overwrites any existing file.
-		Layer layer = slices.Where((Layer c) => c.LayerNrZeroBased == layerIndex).FirstOrDefault();
+		Layer layer = Slices.Where((Layer c) => c.LayerNrZeroBased == layerIndex).FirstOrDefault();
 		if (layer != null)
 		{
 			PngImageHandler handler = (PngImageHandler)layer;
 			if (handler.Filename == null)
 			{
-				handler.Filename = handler.ExpandPlaceholders(GetFilenameTemplate(), this);
+				handler.Filename = handler.ExpandPlaceholders(GetSliceFileName(), this);
 			}
-			using FileStream stream = new FileStream(outputPath + FileSystemUtils.GetDirectorySeparator() + handler.Filename, FileMode.Create);
+			using FileStream stream = new FileStream(FilePath + FileSystemUtils.GetDirectorySeparator() + handler.Filename, FileMode.Create);
 			handler.ReadFrom(stream, this);
 		}
 	}
@@ -109,7 +109,7 @@ internal class SliceExporter : SliceRendererBase
 		{
 			PngImageHandler handler = new PngImageHandler(0, 0f, 0f, fileName);
 			handler.WriteTo(stream, this);
-			slices.Add(handler);
+			Slices.Add(handler);
 			return true;
 		}
 		return false;

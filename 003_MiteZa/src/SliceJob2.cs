@@ -89,7 +89,7 @@ internal sealed class SliceJob2 : StyledControl, IReportSession, IDisposable {
 	/// </summary>
 	public SKBitmap GetPreviewBitmap() {
 		if (previewBitmap == null) {
-			previewBitmap = ToolbarCommands.TopViewExport.mcm(1024, 768, false, previewBackground, previewWatermark, null);
+			previewBitmap = ToolbarCommands.TopViewExport.RenderSelection(1024, 768, false, previewBackground, previewWatermark, null);
 		}
 		return previewBitmap;
 	}

@@ -64,7 +64,7 @@ sealed class TiffBitmapWriter : ByteSink
         tiff.SetField(TiffTag.SUBFILETYPE, 0);
         tiff.SetField(TiffTag.BITSPERSAMPLE, pixelByteDepth);
         tiff.SetField(TiffTag.FILLORDER, FillOrder.MSB2LSB);
-        tiff.SetField(TiffTag.ORIENTATION, Orientation.TOPLEFT);
+        tiff.SetField(TiffTag.ORIENTATION, BitMiracle.LibTiff.Classic.Orientation.TOPLEFT);
         tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
         tiff.SetField(TiffTag.GROUP4OPTIONS, 0);
         tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
@@ -151,9 +151,9 @@ sealed class TiffBitmapWriter : ByteSink
     {
         // Clears before filling gaps so stale pixels never reach the skipped rows, and again after
         // so the target row starts empty.
-        Array.Clear(rowPixelsVirtual);
+        Array.Clear(rowPixelsVirtual, 0, rowPixelsVirtual.Length);
         FillEmptyLines(rowIndex);
-        Array.Clear(rowPixelsVirtual);
+        Array.Clear(rowPixelsVirtual, 0, rowPixelsVirtual.Length);
     }
 
     public void WriteRow(int rowIndex)
@@ -230,7 +230,7 @@ sealed class TiffBitmapWriter : ByteSink
             ResetRowBits();
             while (currentTIFFLine < rowIndex)
             {
-                Array.Clear(rowPixelsVirtual);
+                Array.Clear(rowPixelsVirtual, 0, rowPixelsVirtual.Length);
                 // WriteRow moves the counter forward, which ends this loop.
                 WriteRow(currentTIFFLine);
             }
