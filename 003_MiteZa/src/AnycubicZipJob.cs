@@ -156,7 +156,7 @@ internal sealed class AnycubicZipJob : FileExporter
             // Replaces the platform newline so the output does not vary with the OS.
             text = text.Replace(Environment.NewLine, StringPool.GetString(313758690));
             byte[] bytes = Encoding.UTF8.GetBytes(text);
-            stream.Write(bytes);
+            stream.Write(bytes, 0, bytes.Length);
             written = true;
         }
         catch (Exception)

@@ -25,6 +25,14 @@ internal sealed class DitheredOvalMask : ByteWriterBase
 
 	private byte[] oddPattern;
 
+	/// <summary>
+	/// The print profile's pixel dimming on the machine's panel.
+	/// </summary>
+	public DitheredOvalMask(MiteZa.fsettings.PrintProfile profile, MiteZa.fsettings.Machine machine)
+		: this(machine.PixelsX, machine.PixelsY, machine.SizeX, profile.PixelDimmingPct, profile.PixelDimmingWallThickness, profile.PixelDimmingSkipBottomLayers, profile.PixelDimmingUseGrid)
+	{
+	}
+
 	public DitheredOvalMask(int imageWidth, int imageHeight, float displayWidth, float dimPercent, float edgeWidth, int layersToSkip, bool dither)
 		: base(ResourceStrings.ResourceString313697124(), false)
 	{

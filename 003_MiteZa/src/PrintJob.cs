@@ -387,7 +387,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
         List<ConfigEntry> lbExtraVariablesForType = new List<ConfigEntry>
         {
             stringExtension,
-            new ScalarParameter2(StringPool.GetString(313780328), PrintSession.ajop.avws)
+            new ScalarParameter2(StringPool.GetString(313780328), PrintSession.Geometry.Volume)
         };
         return lbExtraVariablesForType;
     }
@@ -727,7 +727,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
                 // written; the name uses the slicer's own count, not Slices.Count.
                 if (UiTheme.GetWhiteLabel() == WhiteLabel.Axtra3d)
                 {
-                    string str = BuildJobName(PrintSession.GetCurrentPrintProfile(), PrintSession.GetCurrentMachine(), PrintSession.GetSlicer().__n4095551d4863818567146dcb());
+                    string str = BuildJobName(PrintSession.GetCurrentPrintProfile(), PrintSession.GetCurrentMachine(), PrintSession.GetSlicer().ItemCount());
                     AppBridge.BuildJob(FilePath, str);
                 }
             }

@@ -70,7 +70,7 @@ internal sealed class SliceJob2 : StyledControl, IReportSession, IDisposable {
 			previewBackground = SkiaHelpers.ParseColor(machineExportFile.FPreviewBgColor);
 		}
 		// These I/O exception types all map to the same user message.
-		exportFactor = PrintSession.ajop.avws;
+		exportFactor = PrintSession.Geometry.Volume;
 		GetExceptionMessages().Add(typeof(IOException), ResourceStrings.ResourceString228());
 		GetExceptionMessages().Add(typeof(UnauthorizedAccessException), ResourceStrings.ResourceString228());
 		GetExceptionMessages().Add(typeof(DirectoryNotFoundException), ResourceStrings.ResourceString228());
@@ -108,7 +108,7 @@ internal sealed class SliceJob2 : StyledControl, IReportSession, IDisposable {
 			}
 		}
 		Logger.Write(1, 100, ResourceStrings.GetText227());
-		PrintSession.GetSlicer().__nf35c88799374789ca606d16e(PrintSession.GetSliceableModels(true), PrintSession.GetCurrentPrintProfile());
+		PrintSession.GetSlicer().BuildLayers(PrintSession.GetSliceableModels(true), PrintSession.GetCurrentPrintProfile());
 		sliceOperations = CreateSupportOperations();
 		supportSteps = CreateSupportModifiers();
 		foreach (SliceStepBase step in supportSteps) {
@@ -116,10 +116,10 @@ internal sealed class SliceJob2 : StyledControl, IReportSession, IDisposable {
 		}
 		// Layer thickness is multiplied by 0.001 to get the slice height, e.g. 50 gives 0.05.
 		trackBuilder = CreateSlicer(PrintSession.GetSliceableModels(false), PrintSession.GetSliceableLinkedCopies(), sliceOperations, supportSteps, IsBusy, layerThickness * 0.001f, sliceWatch);
-		layers = trackBuilder.acag;
+		layers = trackBuilder.Layers;
 		// An empty or missing layer list stops the job, but the IsBusy checks below are what keep
 		// the export from running on it.
-		if (trackBuilder.acag == null || trackBuilder.acag.Count == 0) {
+		if (trackBuilder.Layers == null || trackBuilder.Layers.Count == 0) {
 			stopped = true;
 			WriteWarning(StringPool.GetString(313763175));
 		}
@@ -179,8 +179,8 @@ internal sealed class SliceJob2 : StyledControl, IReportSession, IDisposable {
 
 	public static TrackBuilder CreateSlicer(List<MiteZa.objects.StlModel> models, List<FLinkedCopy> linkedCopies, List<BaseStep> operations, List<SliceStepBase> passes, Func<bool> isCancelled, float sliceHeight, Stopwatch watch) {
 		watch.Start();
-		TrackBuilder builder = new TrackBuilder(PrintSession.GetSlicer().__nca5453d91b159e74bfc12576(), PrintSession.GetAppSettings().CPUSlicingMultiThreaded);
-		builder.acad = isCancelled;
+		TrackBuilder builder = new TrackBuilder(PrintSession.GetSlicer().Items(), PrintSession.GetAppSettings().CPUSlicingMultiThreaded);
+		builder.IsCancelled = isCancelled;
 		builder.Operations = operations;
 		builder.Passes = passes;
 		foreach (MiteZa.objects.StlModel model in models) {
@@ -203,13 +203,13 @@ internal sealed class SliceJob2 : StyledControl, IReportSession, IDisposable {
 		for (int i = 0; i < layers.Count; i++) {
 			// Exposure time is set on the sliced layers first, then again on the exporter's copies
 			// after LoadSlices, so both sets carry the same value per index.
-			layers[i].ExposureTimeMs = PrintSession.GetSlicer().__n26505348ffc07229f6c7b6b1(i, printProfile, machine);
+			layers[i].ExposureTimeMs = PrintSession.GetSlicer().GetExposureTime(i, printProfile, machine);
 		}
 		GetExporter().LoadSlices(layers);
 		for (int j = 0; j < layers.Count; j++) {
-			GetExporter().Slices[j].ExposureTimeMs = PrintSession.GetSlicer().__n26505348ffc07229f6c7b6b1(j, printProfile, machine);
-			GetExporter().Slices[j].SetTags(PrintSession.GetSlicer().__nbd8ff733e0fc62f0e697ca56(j));
-			GetExporter().Slices[j].SetLevels(PrintSession.GetSlicer().__nf10541d209202c87cf768f8a(j));
+			GetExporter().Slices[j].ExposureTimeMs = PrintSession.GetSlicer().GetExposureTime(j, printProfile, machine);
+			GetExporter().Slices[j].SetTags(PrintSession.GetSlicer().GetLabels(j));
+			GetExporter().Slices[j].SetLevels(PrintSession.GetSlicer().GetValues(j));
 		}
 		// SliceCount follows the loaded slice list, not the layer count given to Create.
 		GetExporter().SliceCount = GetExporter().Slices.Count;
@@ -354,40 +354,40 @@ internal sealed class SliceJob2 : StyledControl, IReportSession, IDisposable {
 		list.Add(string.Empty);
 		list.Add(StringPool.GetString(313763233) + sliceWatch.ElapsedMilliseconds + StringPool.GetString(313764723));
 		list.Add(StringPool.GetString(313763200) + trackBuilder.TotalWatch.ElapsedMilliseconds);
-		long operationTotal = sliceOperations.Sum((BaseStep operation) => operation.anul);
+		long operationTotal = sliceOperations.Sum((BaseStep operation) => operation.TotalMilliseconds);
 		// The ratio is summed step time over wall time; above 1 means the steps overlapped across
 		// threads. A sum of 3000 ms in 1000 ms gives 3.
-		list.Add(StringPool.GetString(313763429) + trackBuilder.acab.ElapsedMilliseconds + StringPool.GetString(313763394) + ((float)operationTotal / (float)trackBuilder.acab.ElapsedMilliseconds).ToString(StringPool.GetString(313763359)));
+		list.Add(StringPool.GetString(313763429) + trackBuilder.OperationsWatch.ElapsedMilliseconds + StringPool.GetString(313763394) + ((float)operationTotal / (float)trackBuilder.OperationsWatch.ElapsedMilliseconds).ToString(StringPool.GetString(313763359)));
 		foreach (BaseStep operation in sliceOperations) {
 			// Each step's share spreads wall time by its part of the summed time, e.g. 600 of 3000
 			// ms over 1000 ms wall gives 200 ms and 0.2. A zero total or zero wall time gives NaN
 			// or infinity rather than an exception.
-			float operationShare = (float)operation.anul / (float)operationTotal * (float)trackBuilder.acab.ElapsedMilliseconds;
-			float operationFraction = operationShare / (float)trackBuilder.acab.ElapsedMilliseconds;
+			float operationShare = (float)operation.TotalMilliseconds / (float)operationTotal * (float)trackBuilder.OperationsWatch.ElapsedMilliseconds;
+			float operationFraction = operationShare / (float)trackBuilder.OperationsWatch.ElapsedMilliseconds;
 			list.Add(StringPool.GetString(313763348) + operation.GetLabel() + StringPool.GetString(313760777) + operationShare.ToString(StringPool.GetString(313763240)) + StringPool.GetString(313763336) + operationFraction.ToString(StringPool.GetString(313763582)));
 		}
 		list.Add(string.Empty);
 		list.Add(StringPool.GetString(313763575));
 		foreach (SliceStepBase step in supportSteps) {
-			list.Add(StringPool.GetString(313763348) + step.GetLabel() + StringPool.GetString(313760777) + step.anul.ToString(StringPool.GetString(313763240)) + StringPool.GetString(313764723));
+			list.Add(StringPool.GetString(313763348) + step.GetLabel() + StringPool.GetString(313760777) + step.TotalMilliseconds.ToString(StringPool.GetString(313763240)) + StringPool.GetString(313764723));
 		}
 		list.Add(string.Empty);
 		list.Add(StringPool.GetString(313763541));
 		foreach (PrintJobBase processor in GetExporter().browsableSlices) {
-			list.Add(StringPool.GetString(313763348) + processor.GetLabel() + StringPool.GetString(313760777) + processor.anul.ToString(StringPool.GetString(313763240)) + StringPool.GetString(313764723));
+			list.Add(StringPool.GetString(313763348) + processor.GetLabel() + StringPool.GetString(313760777) + processor.TotalMilliseconds.ToString(StringPool.GetString(313763240)) + StringPool.GetString(313764723));
 		}
 		list.Add(string.Empty);
 		if (GetExporter() is SliceRendererBase) {
 			SliceRendererBase renderer = (SliceRendererBase)GetExporter();
 			// Render total adds filter, encode, render and dispose times; the shares below split
 			// renderWatch time in the same proportions.
-			long renderTotal = pixelFilters.Sum((TimedTask filter) => filter.anul) + renderer.EncodeMilliseconds + renderer.RenderMilliseconds + renderer.DisposeMilliseconds;
+			long renderTotal = pixelFilters.Sum((TimedTask filter) => filter.TotalMilliseconds) + renderer.EncodeMilliseconds + renderer.RenderMilliseconds + renderer.DisposeMilliseconds;
 			list.Add(StringPool.GetString(313763503) + renderWatch.ElapsedMilliseconds + StringPool.GetString(313763394) + ((float)renderTotal / (float)renderWatch.ElapsedMilliseconds).ToString(StringPool.GetString(313763359)));
 			float renderShare = (float)renderer.RenderMilliseconds / (float)renderTotal * (float)renderWatch.ElapsedMilliseconds;
 			float renderFraction = renderShare / (float)renderWatch.ElapsedMilliseconds;
 			list.Add(StringPool.GetString(313763465) + renderShare.ToString(StringPool.GetString(313763240)) + StringPool.GetString(313763336) + renderFraction.ToString(StringPool.GetString(313763582)));
 			foreach (TimedTask filter in pixelFilters) {
-				float filterShare = (float)filter.anul / (float)renderTotal * (float)renderWatch.ElapsedMilliseconds;
+				float filterShare = (float)filter.TotalMilliseconds / (float)renderTotal * (float)renderWatch.ElapsedMilliseconds;
 				float filterFraction = filterShare / (float)renderWatch.ElapsedMilliseconds;
 				list.Add(StringPool.GetString(313763348) + filter.Describe() + StringPool.GetString(313763644) + filterShare.ToString(StringPool.GetString(313763240)) + StringPool.GetString(313763622) + filterFraction.ToString(StringPool.GetString(313763582)));
 			}

@@ -67,7 +67,7 @@ internal sealed class TextOverlayLayer : LayoutElement
         // The print profile and the part geometry are the two template sources.
         templateRenderer.ClearOutput();
         templateRenderer.AddSource(PrintSession.GetCurrentPrintProfile());
-        templateRenderer.AddSource(PrintSession.ajop);
+        templateRenderer.AddSource(PrintSession.Geometry);
         templateRenderer.RenderTemplate(template);
         text = templateRenderer.GetOutput();
         __nceda31838964c005168a7fb1();
