@@ -123,7 +123,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
             for (int face = 0; face < solid.GetTriangles().Length; ++face)
             {
               Vector32 normal;
-              Vector32.avba(ref solid.GetTriangles()[face].oke, ref inverse, out normal);
+              Vector32.avba(ref solid.GetTriangles()[face].Normal, ref inverse, out normal);
               // A face counts as overhang when the angle between its normal and straight down is
               // within overhangAngle; a normal of (0,0,-1) gives 0°.
               if (MathUtil.AcosRad(-normal.dje_zHB4QJAM3_ejd) * degreesPerRadian <= this.overhangAngle)
@@ -134,7 +134,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
           {
             Vector32[] normals = new Vector32[solid.CountTriangles()];
             for (int face = 0; face < normals.Length; ++face)
-              Vector32.avba(ref solid.GetTriangles()[face].oke, ref inverse, out normals[face]);
+              Vector32.avba(ref solid.GetTriangles()[face].Normal, ref inverse, out normals[face]);
             this.AnalyseIslands(solid, vertices, normals, state);
           }
           else if (this.optimization == AutoOrientateOptimization.MinimizeUnsupportedVolume)
@@ -142,7 +142,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
             for (int face = 0; face < solid.GetTriangles().Length; ++face)
             {
               Vector32 normal;
-              Vector32.avba(ref solid.GetTriangles()[face].oke, ref inverse, out normal);
+              Vector32.avba(ref solid.GetTriangles()[face].Normal, ref inverse, out normal);
               // Only faces whose normal points downward contribute; the !(>= 0) form also lets a
               // NaN Z component through.
               if (!(normal.dje_zHB4QJAM3_ejd >= 0f))
@@ -153,7 +153,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
                 // The centroid height above the lowest point weights each face's area, so downward
                 // faces high above the plate cost more.
                 float height = 0.3333333f * (first.dje_zHB4QJAM3_ejd + second.dje_zHB4QJAM3_ejd + third.dje_zHB4QJAM3_ejd) - state.minCorner.dje_zHB4QJAM3_ejd;
-                state.aash += height * solid.GetTriangles()[face].oky(ref first, ref second, ref third);
+                state.aash += height * solid.GetTriangles()[face].ComputeArea(ref first, ref second, ref third);
               }
             }
           }
@@ -240,7 +240,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     stopwatch.Start();
     float[] areas = new float[triangleCount];
     for (int index = 0; index < triangleCount; ++index)
-      areas[index] = mesh.GetTriangles()[index].okz(mesh.GetVertices());
+      areas[index] = mesh.GetTriangles()[index].ComputeAreaMagnitude(mesh.GetVertices());
     stopwatch.Stop();
     DebugDraw.LogDebugOutput(StringPool.GetString(313769119) + stopwatch.Elapsed.ToString());
     while (visitedCount < visited.Length)
@@ -326,7 +326,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     int progress = 0;
     float[] areas = new float[count];
     for (int index = 0; index < count; ++index)
-      areas[index] = mesh.GetTriangles()[index].okz(mesh.GetVertices());
+      areas[index] = mesh.GetTriangles()[index].ComputeAreaMagnitude(mesh.GetVertices());
     int bins = 10;
     // Normal components lie in [-1, 1], so ten bins across a span of 2 give a bin width of 0.2.
     float binSize = 2f / (float) bins;

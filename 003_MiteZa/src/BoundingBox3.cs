@@ -15,6 +15,14 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
     /// Stores a as the min and b as the max as given, without ordering them per component, so a
     /// caller that swaps them gets a box with negative size.
     /// </summary>
+    /// <summary>
+    /// Starts as the empty sentinel (see Reset), so the first Union sets the box.
+    /// </summary>
+    public BoundingBox3()
+    {
+        Reset();
+    }
+
     public BoundingBox3(Vector32 a, Vector32 b)
     {
         SetMin(a);
@@ -214,6 +222,13 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
         SetMax(new Vector32(float.MinValue));
         SetMin(new Vector32(float.MaxValue));
     }
+
+    public Vector32 GetCenter() => Center();
+    public Vector32 aefc() => Center();
+    public Vector32 GetSize() => Size();
+    public Vector32 aefd() => Size();
+    public Vector32 aeez() => GetMin();
+    public Vector32 aeex() => GetMax();
 
     public Vector32 Center()
     {

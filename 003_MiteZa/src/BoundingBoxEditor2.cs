@@ -100,9 +100,9 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
         if (PrintSession.GetModelCountCategory() == 1)
         {
             var stl = PrintSession.GetModelsForView().First();
-            positionX.SetValue(stl.GetBoundingBox().GetPosition().VectorX);
-            positionY.SetValue(stl.GetBoundingBox().GetPosition().VectorY);
-            positionZ.SetValue(stl.GetBoundingBox().GetPosition().Amount);
+            positionX.SetValue(stl.GetBoundingBox().GetMin().VectorX);
+            positionY.SetValue(stl.GetBoundingBox().GetMin().VectorY);
+            positionZ.SetValue(stl.GetBoundingBox().GetMin().Amount);
         }
         else
         {

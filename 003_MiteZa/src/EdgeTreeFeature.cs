@@ -285,7 +285,7 @@ internal sealed class EdgeTreeFeature : IPersistable
             // the distance.
             while (steps < 20)
             {
-                hit = mesh.GetTriangles()[currentTriangle].TraceAcross(current, edgeIndex, across.ToXY(), cornerA, cornerB, cornerC, mesh.GetNeighborData());
+                hit = mesh.GetTriangles()[currentTriangle].ComputeIntersection(current, edgeIndex, across.ToXY(), cornerA, cornerB, cornerC, mesh.GetVertexTriangles());
                 if (!hit.IsValid)
                 {
                     break;

@@ -117,7 +117,7 @@ internal sealed class SupportGeneratorPanel : ComponentBase
                 QuadNode bounds = GeometryHelpers.ComputeInflatedBounds(points, 0f);
                 foreach (StlModel model in PrintSession.GetEnabledModels())
                 {
-                    QuadNode box = model.GetClipBox().aegb();
+                    QuadNode box = model.GetClipBox().ToRect();
                     if (bounds.IntersectsWithMargin(box, 0.001f))
                     {
                         touching = true;

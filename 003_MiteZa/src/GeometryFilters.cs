@@ -24,7 +24,7 @@ foreach (var point in ponits)
 if (point.IsMirrored)
 continue;
 
-foreach (var p in point.Neighbors)
+foreach (var p in point.CloneChildren)
 {
 if (p.IsMirrored)
 continue;

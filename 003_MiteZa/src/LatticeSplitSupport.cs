@@ -141,8 +141,8 @@ internal sealed class LatticeSplitSupport : AttachedLine, IPersistable
                 // The brace leaves the lower post end half a diameter down plus half the contact
                 // distance up, e.g. base Z 10, Diameter 1 gives 10 - 0.5 + 0.75 = 10.25.
                 float lengthLower = mesh.GetLowerNode().Position.Z - (0.5f * settings.Diameter) + (0.5f * BarrelBranchContactPointDistance);
-                xCustomLatticeBranchesList.Add(new BeamElement(mesh, mesh.GetRatioAt(lengthLower), connection1, connection1.GetRatioAt(treeBranchChild.FirstAnchor.Z), BarrelBranchContactPointDistance, ReducedLengthLowerBound, ConnectionRole.Brace));
-                xCustomLatticeBranchesList.Add(new BeamElement(mesh, mesh.GetRatioAt(lengthLower), connection2, connection2.GetRatioAt(treeBranchChild.SecondAnchor.Z), BarrelBranchContactPointDistance, ReducedLengthLowerBound, ConnectionRole.Brace));
+                xCustomLatticeBranchesList.Add(new BeamElement(mesh, mesh.GetRatioAt(lengthLower), connection1, connection1.GetRatioAt(treeBranchChild.BendPoint.Z), BarrelBranchContactPointDistance, ReducedLengthLowerBound, ConnectionRole.Brace));
+                xCustomLatticeBranchesList.Add(new BeamElement(mesh, mesh.GetRatioAt(lengthLower), connection2, connection2.GetRatioAt(treeBranchChild.TargetTip.Z), BarrelBranchContactPointDistance, ReducedLengthLowerBound, ConnectionRole.Brace));
             }
         }
         List<Beam> GeneratedMeshes = new List<Beam>();
@@ -225,8 +225,8 @@ internal sealed class LatticeSplitSupport : AttachedLine, IPersistable
                 if (current.Second.Support.ShaftSource.Z > current.Second.Point.Z) {
                     current.Second.Support.ShaftSource.Z = current.Second.Point.Z;
                 }
-                treeBranch.FirstAnchor = current.First.Point;
-                treeBranch.SecondAnchor = current.Second.Point;
+                treeBranch.BendPoint = current.First.Point;
+                treeBranch.TargetTip = current.Second.Point;
                 treeBranch.Parent = current.First.Support;
                 treeBranch.Neighbor = current.Second.Support;
                 treeBranch.HasChildren = true;
@@ -249,7 +249,7 @@ internal sealed class LatticeSplitSupport : AttachedLine, IPersistable
         float minimumZDistance = 5f;
         float maximumAngleToEachOtherDeg = 45f;
         treeBranch.Segments = new List<BoundaryPointInfo>();
-        foreach (SupportPoint neighbour in treeBranch.Neighbours) {
+        foreach (SupportPoint neighbour in treeBranch.CloneChildren) {
             // The X and Y checks are signed, so they only reject neighbours lying far in the
             // positive direction; the squared-distance check below covers every direction.
             if (neighbour.HasChildren || neighbour.IsLocked || !neighbour.IsEnabled || neighbour.IsMirrored || treeBranch == neighbour || neighbour.ShaftEnd.X - treeBranch.ShaftEnd.X > neighbourMeshMaximumDisplacementOriginalLimit || neighbour.ShaftEnd.Y - treeBranch.ShaftEnd.Y > neighbourMeshMaximumDisplacementOriginalLimit) {

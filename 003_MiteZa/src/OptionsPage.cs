@@ -54,7 +54,7 @@ internal sealed class OptionsPage : SetupPage
             // Without an active filter, ExtraTheme keeps its last value.
             if (ImageEditorPage.ActiveFilter != null)
             {
-                var offset = ImageEditorPage.ActiveFilter.GetOffset();
+                var offset = ImageEditorPage.ActiveFilter.GetMin();
                 ExtraTheme.ApplyPosition(ref offset);
             }
         }

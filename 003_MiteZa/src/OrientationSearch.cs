@@ -43,7 +43,7 @@ internal sealed class OrientationSearch : StyledControl, IReportSession, IDispos
         {
             // One area per triangle, indexed like groupIndices, so both arrays must have the same
             // triangle count.
-            areas[i] = mesh.GetTriangles()[i].okx(sourceVertices, displayVertices[i]);
+            areas[i] = mesh.GetTriangles()[i].ComputeWeight(sourceVertices, displayVertices[i]);
         }
 
         if (IsBusy())

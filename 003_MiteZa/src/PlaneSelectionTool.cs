@@ -58,7 +58,7 @@ sealed class PlaneSelectionTool : ActionCommandBase
         {
             NORMAL = NORMAL_FACE_SELECIONADA.Value;
         }
-        float angle = referencia.GetBoundingBox().GetRadius();
+        float angle = referencia.GetBoundingBox().Size().Length() / 2f;
         if (GetKeepActive())
         {
             NORMAL = referencia.GetBoundingBox().GetCenter();

@@ -658,7 +658,7 @@ public sealed class Polygon
                     int next = -1;
                     for (int side = 0; side < 3; side++)
                     {
-                        index = mesh.GetTriangles()[current].NeighborIndices[side];
+                        index = mesh.GetTriangles()[current].Neighbors[side];
                         if (index >= 0)
                         {
                             Point3D[] neighbor = new Point3D[]

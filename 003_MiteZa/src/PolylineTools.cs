@@ -210,7 +210,7 @@ internal sealed class PolylineTools
             {
                 Vector32 first = mesh.GetTransformedVertex(edge.FirstSourceIndex);
                 Vector32 second = mesh.GetTransformedVertex(edge.SecondSourceIndex);
-                thirdIndex = mesh.GetTriangles()[edge.SecondSourceIndex].Indices.GetThirdIndex(edge.FirstIndex, edge.SecondIndex);
+                thirdIndex = mesh.GetTriangles()[edge.SecondSourceIndex].Indices.SelectOther(edge.FirstIndex, edge.SecondIndex);
                 Vector32 third = mesh.GetWorldVertexAt(thirdIndex);
                 bool isBelow, isWithin;
                 bool isBehind = GeometryHelpers2.IsBehindPlane(ref first, ref start, ref third);

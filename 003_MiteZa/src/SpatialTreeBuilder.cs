@@ -49,9 +49,9 @@ internal sealed partial class SpatialTreeBuilder
         for (int i = 0; i < count; i++)
         {
             Triangle tri = tris[i];
-            int i1 = tri.Vertices.Index1;
-            int i2 = tri.Vertices.Index2;
-            int i3 = tri.Vertices.Index3;
+            int i1 = tri.Vertices.First;
+            int i2 = tri.Vertices.Second;
+            int i3 = tri.Vertices.Third;
 
             ref Vector32 v1 = ref vertices[i1];
             ref Vector32 v2 = ref vertices[i2];

@@ -30,11 +30,11 @@ internal sealed class StepResolver {
         }
 
         if (resultKind == ActionKind.randomnoise) {
-            cmd.Range = primaryRange;
+            cmd.TouchPoint = primaryRange;
             cmd.IsCollapsed = true;
             cmd.StartPosition = originRange;
             // The end position is collapsed onto the start so the point has zero length.
-            cmd.EndPosition = cmd.StartPosition;
+            cmd.BasePosition = cmd.StartPosition;
             cmd.IsCollapsed = true;
 
             if (alternateRanges is not null) {
@@ -48,10 +48,10 @@ internal sealed class StepResolver {
 
         if (resultKind == ActionKind.meshgrid) {
             cmd.StartPosition = originRange;
-            cmd.EndPosition = cmd.StartPosition;
+            cmd.BasePosition = cmd.StartPosition;
             // Keeps the X of the origin range and replaces the second component with the model's
             // base height.
-            cmd.Range = new Vector32(originRange.GetX(), stl.GetBaseHeight());
+            cmd.TouchPoint = new Vector32(originRange.GetX(), stl.GetBaseHeight());
             return;
         }
 

@@ -1218,7 +1218,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                             {
                                 if (item3 != item2 && (item3.WorldPosition.avbg() - item2.WorldPosition.avbg()).avch() < aDistanceForPostRaySmoothingSqrd)
                                 {
-                                    item2.aiag.Add(item3);
+                                    item2.CloneChildren.Add(item3);
                                 }
                             }
                         }

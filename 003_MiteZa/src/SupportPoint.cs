@@ -40,6 +40,13 @@ public sealed class SupportPoint : IPersistable, IPickable {
     public List<SupportPoint> CloneChildren = new List<SupportPoint>();
     public List<SupportPoint> Ancestors = new List<SupportPoint>();
     public float Scale = 0.7f;
+    public ref Vector32 aiab => ref ReflectedTip;
+    public ref Vector32 ShaftEnd => ref ReflectedTip;
+    public ref Vector32 StartPosition => ref ReflectedTip;
+    public ref Vector32 ShaftSource => ref BasePosition;
+    public ref Vector32 ShaftBase => ref TouchPoint;
+    public Vector32 Position => WorldPosition;
+    public Beam MainBeam { get => BeamInfo; set => BeamInfo = value; }
 
     /// <summary>
     /// World position and direction start as None2 until UpdateWorldPosition runs; Scale is taken

@@ -131,13 +131,13 @@ internal sealed class PixelAlignCommand : DocumentBase
 		{
 			// Models snap by the chosen corner of their bounding box; linked copies use the same
 			// corner of their outline.
-			Vector32 offset = AlignFacesToPixelGrid.GetSnapOffset(model.GetBoundingBox().GetCorner(settings.BoundingBoxPoint), settings.AlignToMultipleOfPixels);
+			Vector32 offset = AlignFacesToPixelGrid.GetSnapOffset(model.GetBoundingBox().PointAt(settings.BoundingBoxPoint), settings.AlignToMultipleOfPixels);
 			AlignFacesToPixelGrid.MoveObject(model, offset, false);
 		}
 
 		foreach (FLinkedCopy copy in settings.LinkedCopies)
 		{
-			Vector32 offset = AlignFacesToPixelGrid.GetSnapOffset(copy.CreateOutline(false).GetCorner(settings.BoundingBoxPoint), settings.AlignToMultipleOfPixels);
+			Vector32 offset = AlignFacesToPixelGrid.GetSnapOffset(copy.CreateOutline(false).PointAt(settings.BoundingBoxPoint), settings.AlignToMultipleOfPixels);
 			AlignFacesToPixelGrid.MoveObject(copy, offset, false);
 		}
 

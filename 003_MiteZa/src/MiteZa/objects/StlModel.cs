@@ -1381,9 +1381,9 @@ namespace MiteZa.objects
 							face
 						)
 						{
-							NeighborA = mesh.GetTriangles()[face].AdjacentFaces[0],
-							NeighborB = mesh.GetTriangles()[face].AdjacentFaces[1],
-							NeighborC = mesh.GetTriangles()[face].AdjacentFaces[2],
+							NeighborA = mesh.GetTriangles()[face].Neighbors[0],
+							NeighborB = mesh.GetTriangles()[face].Neighbors[1],
+							NeighborC = mesh.GetTriangles()[face].Neighbors[2],
 							NeighborD = mesh.GetTriangles()[face].VertexIndices[0],
 							NeighborE = mesh.GetTriangles()[face].VertexIndices[1],
 							NeighborF = mesh.GetTriangles()[face].VertexIndices[2]
