@@ -40,6 +40,16 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     this.Height = height;
   }
 
+  /// <summary>
+  /// A sphere node: width, depth and height all take the diameter.
+  /// </summary>
+  public BeamNode(NodeKind alignment, ref Vector32 position, float diameter)
+    : this(ShapeKind.Sphere, alignment, ref position, diameter, diameter, diameter)
+  {
+  }
+
+  public Vector32 xjv => this.Position;
+
   public List<int> GetPointIndices() => this.pointIndices;
 
   public void SetPointIndices(List<int> indices) => this.pointIndices = indices;
