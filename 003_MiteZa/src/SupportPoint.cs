@@ -98,7 +98,7 @@ public sealed class SupportPoint : IPersistable, IPickable {
     /// </summary>
     public short PropertyCount => 10;
 
-    public void Serialize(DataWriter a)
+    public void WriteProperties(DataWriter a)
     {
         // Field order here must match Deserialize exactly; the constant 0 keeps a slot that
         // Deserialize reads and discards.
@@ -115,7 +115,7 @@ public sealed class SupportPoint : IPersistable, IPickable {
         a.Write(Indices);
     }
 
-    public void Deserialize(ISettingsReader a)
+    public void ReadProperties(ISettingsReader a)
     {
         TypeRegistry.LoadDepth(a);
         Origin = a.GetPoint();

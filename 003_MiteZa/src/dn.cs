@@ -21,7 +21,7 @@ internal abstract class RenderItem : IResettable, IPickable
     uint _mask;
 
     public abstract void ResetState();
-    protected abstract void UploadBuffers();
+    protected abstract void UpdateBuffers();
 
     protected int LayoutHandle = -1;
     protected int BoundsHandle = -1;
@@ -80,6 +80,7 @@ internal abstract class RenderItem : IResettable, IPickable
     {
         Dirty = true;
     }
+    void IResettable.Invalidate() => RequestUpdate();
 
     public void ClearDirty()
     {
@@ -118,7 +119,7 @@ internal abstract class RenderItem : IResettable, IPickable
             }
             else
             {
-                UploadBuffers();
+                UpdateBuffers();
             }
             // Recording the version here makes the next dirty pass take the cheaper upload path
             // unless CurrentVersion moves again.
@@ -232,7 +233,7 @@ public class Part2 : IPersistable, IDisposable
     /// Field order and count must match Deserialize exactly, and PropertyCount must equal the
     /// number of values written.
     /// </summary>
-    public void Serialize(DataWriter bt)
+    public void WriteProperties(DataWriter bt)
     {
         TypeRegistry.ApplyDepth(bt, PropertyCount);
         bt.Write(GetId());         // 1
@@ -243,7 +244,7 @@ public class Part2 : IPersistable, IDisposable
         bt.Write(GetColor());      // 5
     }
 
-    public void Deserialize(ISettingsReader st)
+    public void ReadProperties(ISettingsReader st)
     {
         TypeRegistry.LoadDepth(st);
         SetId(st.GetGuid());
