@@ -37,7 +37,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     foreach (StlModel model in this.models)
     {
       FoldableMesh solid = model.GetChildren().First<FoldableMesh>();
-      solid.agos();
+      solid.ConnectNeighbors();
       float[] faceAreas = new float[solid.GetTriangles().Length];
       if (this.optimization == AutoOrientateOptimization.MinimizeSupportArea)
       {
@@ -430,7 +430,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     List<VertexRecord> segments = mesh.FindFoldCandidates(vertices, normals, null, false);
     List<float> islandAreas = new List<float>();
     List<int> floatingVertices = new List<int>();
-    List<int>[] vertexFaces = mesh.agot();
+    List<int>[] vertexFaces = mesh.GetVertexTriangles();
     // Mark values are 0 for unvisited, 1 for a face in a supported overhang region and 2 for a
     // face that does not overhang.
     byte[] marks = new byte[mesh.CountTriangles()];

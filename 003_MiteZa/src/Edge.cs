@@ -53,7 +53,7 @@ public struct Edge : IEquatable<Edge>
         }
 
         Offset = coplanarNormal;
-        TransformedOffset = data.TransformPoint(Offset);
+        TransformedOffset = data.TransformNormal(Offset);
         FirstValue = points[FirstIndex];
         SecondValue = points[SecondIndex];
         return this;

@@ -73,6 +73,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     public bool translationDirty = true;
     public bool anyDirty = true;
 
+    public ref GumballFlags agma => ref gumballFlags;
+    public ref GumballFlags Gumball => ref gumballFlags;
+
     private static object syncRoot = new object();
 
     public FoldableMesh()

@@ -608,7 +608,7 @@ internal sealed class AdditiveManufacturingExporter : FileOperationBase
     {
         for (int i = 0; i < mesh.GetVertices().Length; i++)
         {
-            Vector32 vertex = mesh.agpz(mesh.GetVertices()[i]);
+            Vector32 vertex = mesh.TransformToWorld(mesh.GetVertices()[i]);
 
             target.dje_zPNACEGZ4AEDX7U27H3HYQ_ejd.dje_zXZAKK5V5_ejd.Add(new dje_zXH45VA8U63GYEZ7TSC497XS7QRUQGJG684JVSAE2_ejd
             {

@@ -114,13 +114,13 @@ internal abstract class ImporterBase : StyledControl
 					continue;
 				}
 				FoldableMesh first = importedParts[i].GetChildren().First();
-				first.agmn = false;
-				first.agmo = false;
+				first.volumeDirty = false;
+				first.areaDirty = false;
 				// Min starts at float.MaxValue and max at float.MinValue so the first vertex
 				// replaces both.
 				Vector32 min = new Vector32(float.MaxValue);
 				Vector32 max = new Vector32(float.MinValue);
-				Triangle[] triangles = first.aglt;
+				Triangle[] triangles = first.triangles;
 				// Vertices are stored three per triangle, so a set of 36 vertices gives 12
 				// triangles; leftover vertices are ignored.
 				int triangleCount = triangleVertexSets[i].Length / 3;
@@ -169,7 +169,7 @@ internal abstract class ImporterBase : StyledControl
 				importedParts[i].SetBoundingBox(new BoundingBox3(min, max));
 				importedParts[i].SetClipBox(new BoundingBox3(min, max));
 				// Vertex data is handed over only after volume, area and bounds are set.
-				first.agok(triangleVertexSets[i]);
+				first.BeginVertexUpdate(triangleVertexSets[i]);
 			}
 		}
 		this.Style?.Invoke(false, this, errorMessage);

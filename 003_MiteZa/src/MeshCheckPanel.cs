@@ -218,19 +218,19 @@ internal sealed class MeshCheckPanel : ProgressDialogBase
         foreach (FoldableMesh item in list)
         {
             // A null list means that defect was not computed, and it adds zero.
-            if (item.nakedEdges != null)
+            if (item.openEdges != null)
             {
-                num4 += item.nakedEdges.Count;
+                num4 += item.openEdges.Count;
             }
 
-            if (item.planarHoles != null)
+            if (item.boundaryLoops != null)
             {
-                num5 += item.planarHoles.Count;
+                num5 += item.boundaryLoops.Count;
             }
 
-            if (item.nonPlanarHoles != null)
+            if (item.holeLoops != null)
             {
-                num6 += item.nonPlanarHoles.Count;
+                num6 += item.holeLoops.Count;
             }
 
             if (item.nonManifoldEdges != null)
@@ -238,14 +238,14 @@ internal sealed class MeshCheckPanel : ProgressDialogBase
                 num7 += item.nonManifoldEdges.Count;
             }
 
-            if (item.intersectingFaces != null)
+            if (item.intersectingPairs != null)
             {
-                num8 += item.intersectingFaces.Count;
+                num8 += item.intersectingPairs.Count;
             }
 
-            if (item.invertedNormals != null)
+            if (item.invertedFaces != null)
             {
-                num9 += item.invertedNormals.Count;
+                num9 += item.invertedFaces.Count;
             }
 
             if (item.degenerateFaces != null)
@@ -253,9 +253,9 @@ internal sealed class MeshCheckPanel : ProgressDialogBase
                 num10 += item.degenerateFaces.Count;
             }
 
-            if (item.duplicateFaces != null)
+            if (item.highlightedFaces != null)
             {
-                num11 += item.duplicateFaces.Count;
+                num11 += item.highlightedFaces.Count;
             }
 
             // Disjoint parts are summed from pickedFace values, not from a list count.

@@ -80,7 +80,7 @@ internal sealed class MeshOptimizer : StyledControl, IReportSession, IDisposable
     /// </summary>
     public FoldableMesh OptimizeMesh(FoldableMesh a, float percent, bool countTriangles, Func<bool> isCancelled)
     {
-        FoldableMesh mesh = a.CreateCopy();
+        FoldableMesh mesh = a.Clone();
         if (mesh == null)
         {
             return a;
@@ -89,7 +89,7 @@ internal sealed class MeshOptimizer : StyledControl, IReportSession, IDisposable
         {
             return mesh;
         }
-        mesh.PrepareTopology();
+        mesh.ConnectNeighbors();
         // Integer math truncates: 1,001 vertices at 25 percent gives 25,025 / 100 = 250 vertices
         // to remove.
         targetCount = ((!countTriangles) ? (mesh.GetVertices().Length * (int)percent / 100) : (mesh.GetTriangles().Length * (int)percent / 100));
@@ -101,8 +101,8 @@ internal sealed class MeshOptimizer : StyledControl, IReportSession, IDisposable
         // triangle.
         invalidCorners = new bool[mesh.GetTriangles().Length * 3];
         edgeHeap = new IndexedMinHeap(mesh.GetTriangles().Length * 3);
-        List<int>[] vertexNeighbors = mesh.BuildVertexNeighbors();
-        List<int>[] vertexTriangles = mesh.BuildVertexTriangles();
+        List<int>[] vertexNeighbors = mesh.GetVertexNeighbors();
+        List<int>[] vertexTriangles = mesh.GetVertexTriangles();
         ComputeVertexQuadrics(mesh);
         BuildEdgeHeap(mesh);
         while (edgeHeap.GetCount() > 0)
@@ -152,7 +152,7 @@ internal sealed class MeshOptimizer : StyledControl, IReportSession, IDisposable
     private void ComputeVertexQuadrics(FoldableMesh a)
     {
         int triangleCount = a.GetTriangles().Length;
-        List<int>[] vertexTriangles = a.BuildVertexTriangles();
+        List<int>[] vertexTriangles = a.GetVertexTriangles();
         Quadric[] triangleQuadrics = new Quadric[triangleCount];
         float[] triangleAreas = new float[triangleCount];
         for (int i = 0; i < a.GetTriangles().Length; i++)

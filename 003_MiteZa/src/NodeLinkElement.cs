@@ -238,7 +238,7 @@ public sealed class NodeLinkElement : IPersistable
         }
 
         // Tags the graphic with its owner kind so it can be traced back from the scene.
-        GetGraphic().Metadata.SetLinkKind(owner);
+        GetGraphic().gumballFlags.ApplyTransformMode(owner);
     }
 
     /// <summary>

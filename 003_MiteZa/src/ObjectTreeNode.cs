@@ -187,12 +187,12 @@ internal sealed class ObjectTreeNode : FTreeNode
 			{
 				this.materialsNode.Add(new ObjectTreeNode2(o, a.Id));
 			}
-			if (o.Issues != null)
+			if (o.openEdges != null)
 			{
-				// Issues2 and Issues3 are read only after Issues is non-null. FHasErrors is only
+				// The other lists are read only after openEdges is non-null. FHasErrors is only
 				// ever set here, never cleared, so a repaired mesh keeps the flag on a reused
 				// node.
-				if (o.Issues.Count > 0 || o.Issues2.Count > 0 || o.Issues3.Count > 0)
+				if (o.openEdges.Count > 0 || o.degenerateFaces.Count > 0 || o.invertedFaces.Count > 0)
 				{
 					FHasErrors = true;
 				}

@@ -370,7 +370,7 @@ internal sealed class OcclusionRenderer : IDisposable
         {
             Matrix42 transform = stl.GetChildren().First().GetDisplayedTransform(false);
             ServiceLocator.GetNetworkManager().PushTransform(ref transform, immediate);
-            stl.GetChildren().First().RenderGeometry();
+            stl.GetChildren().First().RenderBuffers();
             ServiceLocator.GetNetworkManager().PopTransform();
             if (!withChildren)
                 continue;
@@ -395,7 +395,7 @@ internal sealed class OcclusionRenderer : IDisposable
                 }
                 transform = proxyItem.GetChildren().First().GetDisplayedTransform(false);
                 ServiceLocator.GetNetworkManager().PushTransform(ref transform, immediate);
-                proxyItem.GetChildren().First().RenderGeometry();
+                proxyItem.GetChildren().First().RenderBuffers();
             }
         }
     }

@@ -448,7 +448,7 @@ public class Part : IPersistable, IVariableProvider
             {
                 // The face normal is passed through TransformPoint here, while FindLocation uses
                 // TransformToWorld for the centroid.
-                return element.TransformPoint(element.GetTriangleNormal(index));
+                return element.TransformNormal(element.GetTriangleNormal(index));
             }
             return element.GetTriangleNormal(index);
         }
@@ -465,7 +465,7 @@ public class Part : IPersistable, IVariableProvider
             }
             int index = element.ToLocalIndex(layer);
             Vector32 location = element.TransformToWorld(element.GetFaceCentroid(index));
-            Vector32 anchor = element.TransformPoint(element.GetTriangleNormal(index));
+            Vector32 anchor = element.TransformNormal(element.GetTriangleNormal(index));
             // Intersects the range with a line built from the world-space anchor and face centroid
             // of the first matching child.
             return GeometryMath.RayLineIntersection(range, anchor, location);

@@ -88,10 +88,10 @@ sealed class SphereBounds : VisitableNode
 
     public override bool Dispatch(RayTriangle triangle)
     {
-        Vector32 normal = triangle.Mesh.GetNormal(triangle.VertexIndex);
-        Vector32 p0 = triangle.Mesh.GetVertex(triangle.VertexIndex, 0) - Center;
-        Vector32 p1 = triangle.Mesh.GetVertex(triangle.VertexIndex, 1) - Center;
-        Vector32 p2 = triangle.Mesh.GetVertex(triangle.VertexIndex, 2) - Center;
+        Vector32 normal = triangle.Mesh.GetTriangleNormal(triangle.VertexIndex);
+        Vector32 p0 = triangle.Mesh.GetFaceVertex(triangle.VertexIndex, 0) - Center;
+        Vector32 p1 = triangle.Mesh.GetFaceVertex(triangle.VertexIndex, 1) - Center;
+        Vector32 p2 = triangle.Mesh.GetFaceVertex(triangle.VertexIndex, 2) - Center;
         return IsSeparatedFromTriangle(normal, p0, p1, p2);
     }
 

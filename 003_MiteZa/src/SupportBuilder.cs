@@ -1313,7 +1313,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         {
             return;
         }
-        List<int>[] array = GetMeshModel().agot();
+        List<int>[] array = GetMeshModel().GetVertexTriangles();
         foreach (int item in GetCurrentObject().supportModel.GetGroupIds())
         {
             if (stopped)

@@ -52,9 +52,9 @@ internal sealed class SupportConnector : SceneObject, IPersistable
     {
         foreach (FoldableMesh item in GetChildren())
         {
-            item.Flags.SetAll(false);
-            item.Flags.Enabled = true;
-            item.Flags.TranslateEnabled = true;
+            item.gumballFlags.SetAll(false);
+            item.gumballFlags.Enabled = true;
+            item.gumballFlags.TranslateEnabled = true;
         }
     }
 

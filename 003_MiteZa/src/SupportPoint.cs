@@ -210,8 +210,8 @@ public sealed class SupportPoint : IPersistable, IPickable {
 
     public void UpdateWorldPosition(FoldableMesh a)
     {
-        WorldPosition = a.agpz(Origin);
-        WorldDirection = a.agpo(Direction);
+        WorldPosition = a.TransformToWorld(Origin);
+        WorldDirection = a.TransformNormal(Direction);
     }
 
     public void DrawTip()

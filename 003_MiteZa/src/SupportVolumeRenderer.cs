@@ -68,7 +68,7 @@ internal sealed class SupportVolumeRenderer : IDisposable
         {
             while (enumerator.MoveNext())
             {
-                enumerator.Current.GetChildren().First().agmp = true;
+                enumerator.Current.GetChildren().First().supportDirty = true;
             }
         }
     }
@@ -104,7 +104,7 @@ internal sealed class SupportVolumeRenderer : IDisposable
                 StlModel model = enumerator.Current;
                 // Models whose flag is clear keep their stored volume; only flagged ones are
                 // rendered again.
-                if (model.GetChildren().First().agmp)
+                if (model.GetChildren().First().supportDirty)
                 {
                     if (renderer.ComputeVolume(model))
                     {
@@ -177,7 +177,7 @@ internal sealed class SupportVolumeRenderer : IDisposable
     }
     public bool ComputeVolume(StlModel model)
     {
-        if (!model.GetChildren().First().agmp)
+        if (!model.GetChildren().First().supportDirty)
         {
             return false;
         }
@@ -220,14 +220,14 @@ internal sealed class SupportVolumeRenderer : IDisposable
         Matrix42 displayedTransform = model.GetChildren().First().GetDisplayedTransform(true);
         // First pass draws with depth testing, before blending is enabled.
         ServiceLocator.GetDialogManager().mcu(transform, displayedTransform, false);
-        model.GetChildren().First().__n4affa6442dcb23a4d3c9e7e3();
+        model.GetChildren().First().RenderBuffers();
         AppBootstrap.GetDeviceService().GlEnable(GlCapability.Blend);
         // The second pass adds each fragment's output with blend One, One and no depth test, so
         // overlapping surfaces accumulate per pixel.
         AppBootstrap.GetDeviceService().GlBlendFunc(BlendFactor.One, BlendFactor.One);
         AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
         ServiceLocator.GetDialogManager().mcu(transform, displayedTransform, true);
-        model.GetChildren().First().__n4affa6442dcb23a4d3c9e7e3();
+        model.GetChildren().First().RenderBuffers();
         AppBootstrap.GetDeviceService().GlReadBuffer(ClearBuffer.ColorAttachment0);
         AppBootstrap.GetDeviceService().GlReadPixels<float>(0, 0, Width, Height, PixelFormat.Rgba, PixelType.Float, pixelBuffer);
         float volume = 0f;

@@ -75,7 +75,7 @@ public sealed class TraceSegment : IPersistable
         }
 
         // A kind outside the handled branches leaves the drawable null, so this line would throw.
-        GetDrawable().Appearance.SetKind(NodeType);
+        GetDrawable().gumballFlags.ApplyPlaneMode(NodeType);
     }
 
     public Guid GetId()

@@ -350,7 +350,7 @@ namespace FWinForms
                     SetPosition(GetPosition() + stl.GetBoundingBox().Center());
                     if (stl.GetChildren().Count > 0)
                     {
-                        Handles.IntersectWith(stl.GetChildren().First().HandleFlags);
+                        Handles.IntersectWith(stl.GetChildren().First().gumballFlags);
                     }
                     // A model with any structure child cannot be scaled or rotated through the
                     // gumball. Those flags are switched off whatever the children allow.
@@ -380,7 +380,7 @@ namespace FWinForms
                             {
                                 if (mesh.IsSelected())
                                 {
-                                    Handles.IntersectWith(mesh.HandleFlags);
+                                    Handles.IntersectWith(mesh.gumballFlags);
                                 }
                             }
                         }

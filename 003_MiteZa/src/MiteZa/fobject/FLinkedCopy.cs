@@ -195,7 +195,7 @@ namespace MiteZa.fobject
             else
             {
                 ServiceLocator.GetFileManager().RenderMesh(geoTransform, geoTransform.Inverse(), SkiaHelpers.ToHsla(effectColor), PrintSession.SliceMode, 1f, false, null, AppBootstrap.GetMainForm().Viewport.HoveredId == pickId, default(ColorValue?), default(ImageFilter?));
-                firstVolumeGroup.DrawBuffers();
+                firstVolumeGroup.RenderBuffers();
                 foreach (SceneObject item in source.GetChildren2())
                 {
                     foreach (FoldableMesh geometry in item.GetChildren())
@@ -216,7 +216,7 @@ namespace MiteZa.fobject
                         }
 
                         ServiceLocator.GetFileManager().RenderMesh(geoTransform, geoTransform.Inverse(), SkiaHelpers.ToHsla(effectColor), PrintSession.SliceMode, 1f, false, null, false, default(ColorValue?), default(ImageFilter?));
-                        geometry.DrawBuffers();
+                        geometry.RenderBuffers();
                     }
                 }
 
@@ -308,7 +308,7 @@ namespace MiteZa.fobject
 
             ServiceLocator.GetPreviewManager().RegisterPick(matF3DTransform, OverlayMode.BoundingBox, this);
 
-            firstVolumeGroup.DrawBuffers();
+            firstVolumeGroup.RenderBuffers();
             ServiceLocator.GetPreviewManager().Flush();
         }
 

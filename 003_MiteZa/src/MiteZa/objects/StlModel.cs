@@ -1199,8 +1199,8 @@ namespace MiteZa.objects
 			float bottom = GetBoundingBox().GetMin().Amount;
 			float lowest = float.MaxValue;
 			FoldableMesh mesh = GetChildren().First();
-			mesh.RebuildVertexIndex();
-			List<int>[] vertexFaces = mesh.GetVertexFaceMap();
+			mesh.BuildAdjacency();
+			List<int>[] vertexFaces = mesh.GetVertexTriangles();
 			Vector32[] worldVertices = mesh.GetTransformedVertices();
 			Vector32[] displayVertices = mesh.GetDisplayVertices();
 			// With no face selection, faces come from regions whose downward slope passes the
@@ -1300,7 +1300,7 @@ namespace MiteZa.objects
 				}
 			}
 			mesh.RecomputeNormals();
-			mesh.UploadBuffers();
+			mesh.Invalidate();
 			UpdateBounds();
 			return cache;
 		}
@@ -1327,9 +1327,9 @@ namespace MiteZa.objects
 				mesh.GetVertices()[point.Index].VectorY = point.Y;
 				mesh.GetVertices()[point.Index].Amount = point.Z;
 			}
-			mesh.RebuildVertexIndex();
+			mesh.BuildAdjacency();
 			mesh.RecomputeNormals();
-			mesh.UploadBuffers();
+			mesh.Invalidate();
 			UpdateBounds();
 		}
 
