@@ -63,8 +63,8 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
                 best = Vector2.ComponentMin(CoreExtensions.ToFloat(val6.MinBounds), best);
                 val5 = Vector2.ComponentMax(CoreExtensions.ToFloat(val6.MaxBounds), val5);
                 // ZLevel is cast to float, so a very large integer level can lose precision.
-                val2 = System.Math.Min(val2, (float)val6.ZLevel);
-                val = System.Math.Max(val, (float)val6.ZLevel);
+                val2 = System.Math.Min(val2, (float)val6.Elevation);
+                val = System.Math.Max(val, (float)val6.Elevation);
             }
         }
         SetMin(new Vector32(best.VectorX, best.VectorY, val2));

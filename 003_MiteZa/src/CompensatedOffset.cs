@@ -138,7 +138,7 @@ internal sealed class CompensatedOffset : BaseStep
         {
             // Support parts are left alone only on normal layers; bottom and transition supports
             // still get offset.
-            if (skipSupports && polygon.IsSupport)
+            if (skipSupports && polygon.IsHole)
             {
                 if (!isBottom)
                 {

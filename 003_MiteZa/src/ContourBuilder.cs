@@ -527,7 +527,7 @@ internal sealed class ContourBuilder
         {
             foreach (var polygon in layer)
             {
-                polygon.Level = level;
+                polygon.WalkIndex = level;
             }
         }
     }

@@ -171,7 +171,7 @@ internal sealed class ContourMerger : SliceStepBase
                 var unifiedContour = new Polygon(
                     PolylineTools.SimplifyPolyline(GeometryHelpers.FromClipperPath(unifiedPoints[polyIndex]), simplifyTolerance),
                     parentTemplate.anvp,
-                    templateContour.anvm,
+                    templateContour.WalkIndex,
                     false,
                     parentTemplate.Priority,
                     true, 

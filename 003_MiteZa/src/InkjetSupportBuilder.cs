@@ -147,7 +147,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
             min = new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(double.MinValue, double.MinValue);
             max = new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(double.MaxValue, double.MaxValue);
             foreach (Polygon w in t.Value) {
-                min = dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.aupv(w.anvg, min);
+                min = dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.aupv(w.MaxBounds, min);
                 max = dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.aupu(w.MinBounds, max);
             }
             o = new SupportLine(t.Value[0].anvl, max, min, horizontalInterval, verticalInterval, halfVerticalInterval, d);
@@ -406,7 +406,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                         // The dot is offset to (gtr, gts[j]). It takes its Z value and its
                         // remaining properties from the first matching polygon of the same object
                         // on this layer.
-                        Polygon polygon = new Polygon(list2, num, whatever[0].anvm, false,
+                        Polygon polygon = new Polygon(list2, num, whatever[0].WalkIndex, false,
                             d, true, supportLayerContainer.Id, fromexternal, num2);
                         list.Add(polygon);
                     }

@@ -41,7 +41,7 @@ internal sealed class MeshBatch
     public void AddItem(Polygon polygon)
     {
         minBounds = dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.aupu(minBounds, polygon.MinBounds);
-        maxBounds = dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.aupv(maxBounds, polygon.anvg);
+        maxBounds = dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.aupv(maxBounds, polygon.MaxBounds);
         items.Add(polygon);
     }
 

@@ -35,6 +35,12 @@ public sealed class Polygon
     public int Priority;
     public bool ForceClockwise;
     public bool IsHole;
+    public double anvp { get => Elevation; set => Elevation = value; }
+    public double Z => Elevation;
+    public System.Guid anvl => Id;
+    public bool anvs => IsHole;
+    public bool IsClosed => IsHole;
+    public bool IsCurve => ForceClockwise;
     private System.Collections.Generic.HashSet<int> connectedIndices;
     private System.Collections.Generic.List<Polygon> containedPolygons;
     private System.Collections.Generic.List<Polygon> containingPolygons;

@@ -58,7 +58,7 @@ internal sealed class ShellOffsetStep : SliceStepBase {
                         // check above guarantees one exists, so First cannot throw.
                         Polygon ii = vvv.Value.Where(a => a.IsNotHole()).First();
                         for (int l = 0; l < solution.Count; l++) {
-                            Polygon ux = new Polygon(GeometryHelpers.FromClipperPath(solution[l]), ii.anvp, ii.anvm, false, ii.Priority, true, ii.anvl, ii.GetParentId(), ii.GetPadding());
+                            Polygon ux = new Polygon(GeometryHelpers.FromClipperPath(solution[l]), ii.anvp, ii.WalkIndex, false, ii.Priority, true, ii.anvl, ii.GetParentId(), ii.GetPadding());
                             mesh.Add(ux);
                         }
                         // Removal happens after the adds so that flist still refers to the

@@ -106,12 +106,12 @@ class SliceClipper : BaseStep
         {
           var one_solution = new Polygon(
             GeometryHelpers.FromClipperPath(solution[i]),
-            p1.Center,
-            p1.Name,
+            p1.Elevation,
+            p1.WalkIndex,
             false,
             p1.Priority,
-            p1.Rotation,
-            p1.ModelId,
+            p1.IsHole,
+            p1.Id,
             p1.GetParentId(),
             p1.GetPadding()
           );

@@ -78,7 +78,7 @@ public abstract class SliceDataBase : Layer
 			// into a separate support raster further down.
 			if (PrintSession.GetCurrentMachine().Type == MachineType.Inkjet)
 			{
-				if (item.IsSupport)
+				if (item.IsHole)
 				{
 					continue;
 				}
@@ -102,7 +102,7 @@ public abstract class SliceDataBase : Layer
 			supportBuffer = new LzEncodeBuffer();
 			foreach (Polygon item2 in list)
 			{
-				if (item2.IsSupport)
+				if (item2.IsHole)
 				{
 					supportRasterizer.StrokePolyline(item2.Vertices, renderer.GetImageSize(), renderer.GetSliceSize());
 				}

@@ -466,7 +466,7 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 		{
 			foreach (Polygon current in layers[i].Where(p => p.IsNotHole()))
 			{
-				foreach (Polygon inner in layers[i].Where(p => p.IsInner))
+				foreach (Polygon inner in layers[i].Where(p => p.IsHole))
 				{
 					ContactKind relation = GeometryHelpers.ClassifyShapeRelation(inner, current, false);
 					if (relation == ContactKind.equalInterior || relation == ContactKind.containingInterior || relation == ContactKind.containingExterior || relation == ContactKind.containedInteriorCongruent)
@@ -570,7 +570,7 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 	{
 		for (int i = 1; i < layers.Length; i++)
 		{
-			foreach (Polygon outer in layers[i].Where(p => p.IsOuter))
+			foreach (Polygon outer in layers[i].Where(p => p.IsHole))
 			{
 				foreach (Polygon other in layers[i].Where(p => p.IsNotHole()))
 				{
@@ -586,7 +586,7 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 		{
 			foreach (Polygon polygon in layers[i])
 			{
-				if (polygon.IsSimple() || !polygon.IsNotHole() || polygon.IsOuter)
+				if (polygon.IsSimple() || !polygon.IsNotHole() || polygon.IsHole)
 				{
 					continue;
 				}
@@ -664,7 +664,7 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 		{
 			foreach (Polygon current in layers[i].Where(p => p.IsNotHole()))
 			{
-				foreach (Polygon inner in layers[i].Where(p => p.IsInner))
+				foreach (Polygon inner in layers[i].Where(p => p.IsHole))
 				{
 					if (!inner.IsInside(current))
 					{
@@ -732,7 +732,7 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 		List<ItemGroup> value = new List<ItemGroup>();
 		value.Add(group);
 		// Results are keyed by the owner id of the first candidate rather than the model id.
-		OverhangParts.Add(candidates.First().OwnerId, value);
+		OverhangParts.Add(candidates.First().Id, value);
 	}
 
 	/// <summary>
@@ -751,7 +751,7 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 		{
 			foreach (Polygon polygon in layers[i])
 			{
-				if (polygon.IsInner || polygon.GetMeshPoints() == null || polygon.Vertices.Count != polygon.GetMeshPoints().Count)
+				if (polygon.IsHole || polygon.GetMeshPoints() == null || polygon.Vertices.Count != polygon.GetMeshPoints().Count)
 				{
 					continue;
 				}

@@ -149,7 +149,7 @@ internal sealed class SupportUnionOperation : BaseStep
                         // Results are always created with IsCurve false, so a merged group of
                         // curves no longer counts as a curve afterwards.
                         var fConnPolygons_ = new Polygon(ps,
-                            first.p_Angle, first.p_Direction, false, first.Priority, closed, first.DNA, first.GetParentId(), first.GetPadding());
+                            first.Elevation, first.WalkIndex, false, first.Priority, closed, first.Id, first.GetParentId(), first.GetPadding());
                         planeVectors.Add(fConnPolygons_);
                     }
                 }
@@ -218,7 +218,7 @@ internal sealed class SupportUnionOperation : BaseStep
                 var ps = GeometryHelpers.FromPath64Orientation(solution[i], ref closed);
                 // Output is always marked closed, regardless of what the conversion reports.
                 var curve = new Polygon(ps,
-                    first.p_Angle, first.p_Direction, first.IsCurve, first.Priority, true, first.DNA, first.GetParentId(), first.GetPadding());
+                    first.Elevation, first.WalkIndex, first.IsCurve, first.Priority, true, first.Id, first.GetParentId(), first.GetPadding());
                 polygons.Add(curve);
             }
         }

@@ -84,8 +84,8 @@ public abstract class TimedTask {
     protected System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<Polygon>> GroupByGuid(System.Collections.Generic.List<Polygon> polygons) {
         System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<Polygon>> groups = new System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<Polygon>>();
 
-        foreach (System.Guid id in System.Linq.Enumerable.ToList(System.Linq.Enumerable.Distinct(System.Linq.Enumerable.Select(polygons, p => p.SourceId)))) {
-            System.Collections.Generic.List<Polygon> group = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(polygons, p => p.SourceId == id));
+        foreach (System.Guid id in System.Linq.Enumerable.ToList(System.Linq.Enumerable.Distinct(System.Linq.Enumerable.Select(polygons, p => p.Id)))) {
+            System.Collections.Generic.List<Polygon> group = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(polygons, p => p.Id == id));
             groups.Add(groups.Count, group);
         }
 

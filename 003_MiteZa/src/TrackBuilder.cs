@@ -124,14 +124,14 @@ internal sealed class TrackBuilder
             layer.SetParts(layers[index].GetParts().Where(delegate (Polygon pathSegment)
             {
                 Polygon polygon = pathSegment;
-                return polygon.ObjectId.Equals(objectId);
+                return polygon.Id.Equals(objectId);
             }).ToList<Polygon>());
             if (primaryOnly)
             {
                 layer.SetParts(layer.GetParts().Where(delegate (Polygon candidate)
                 {
                     Polygon polygon = candidate;
-                    return polygon.IsPrimary;
+                    return polygon.IsNotHole();
                 }).ToList<Polygon>());
             }
             if (solidOnly)
@@ -697,7 +697,7 @@ internal sealed class TrackBuilder
             item.SetParts(item.GetParts().OrderBy((Polygon pathSegment) =>
             {
                 Polygon segment = pathSegment;
-                return segment.ObjectId;
+                return segment.Id;
             }).ToList<Polygon>());
         }
     }
