@@ -6,10 +6,9 @@ using System.IO;
 using System.Numerics;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using System.Runtime.InteropServices.Marshalling;
 using System.Threading;
 using MiteZa;
-using static MiteZa.fsettings;
+using MiteZa.fsettings;
 
 internal sealed partial class InkjetSupportGenerator : PrintJobBase {
     /// <summary>
@@ -19,14 +18,14 @@ internal sealed partial class InkjetSupportGenerator : PrintJobBase {
     public InkjetSupportGenerator(MiteZa.fsettings.Machine machineSettings, string sliceDir) : base(machineSettings, ResourceStrings.GetText110()) {
         this.IsExporting = true;
         this.SetEnabled(false);
-        this.UsesOwnPipeline = true;
+        this.IsSequential = true;
         this._sliceDirectory = sliceDir;
         // Each colour is narrowed to a byte. Layers are matched against these exact values, so the
         // model, support and background colours must differ from each other and from the hole
         // colour.
-        this._backgroundColor = (byte)Math.Clamp((byte)machineSettings.InkjetBgColor, (byte)0, (byte)255);
-        this._modelColor = (byte)Math.Clamp((byte)machineSettings.InkjetModelColor, (byte)0, (byte)255);
-        this._supportColor = (byte)Math.Clamp((byte)machineSettings.InkjetSupportColor, (byte)0, (byte)255);
+        this._backgroundColor = (byte)MathUtil.Clamp((byte)machineSettings.InkjetBgColor, (byte)0, (byte)255);
+        this._modelColor = (byte)MathUtil.Clamp((byte)machineSettings.InkjetModelColor, (byte)0, (byte)255);
+        this._supportColor = (byte)MathUtil.Clamp((byte)machineSettings.InkjetSupportColor, (byte)0, (byte)255);
         // Pixel pitch in mm per pixel. Every mm setting below is divided by it, and the result is
         // truncated to whole pixels.
         this._pixelSizeX = machineSettings.SizeX / machineSettings.PixelsX;
@@ -56,7 +55,7 @@ internal sealed partial class InkjetSupportGenerator : PrintJobBase {
         this._supportOffsetPixels = (int)(machineSettings.InkjetSupportOffset / this._pixelSizeX);
         // Limited to 0 or 1 because ErodeSupport strips at most one pixel ring per call. 0
         // disables erosion.
-        this._supportOffsetPixels = Math.Clamp(this._supportOffsetPixels, 0, 1);
+        this._supportOffsetPixels = MathUtil.Clamp(this._supportOffsetPixels, 0, 1);
         this._bucketEnabled = machineSettings.InkjetBucketEnabled;
         this._bucketCount = machineSettings.InkjetBucketCount;
         this._bucketOnRight = machineSettings.InkjetBucketOnRight;
@@ -381,8 +380,8 @@ internal sealed partial class InkjetSupportGenerator : PrintJobBase {
         
         // The layer and depth buffers are reinterpreted as vectors without copying. Both must be
         // ImageWidth × ImageHeight bytes so their vector counts match.
-        var layerVectors = MemoryMarshal.Cast<byte, Vector<byte>>(layer);
-        var supportVectors = MemoryMarshal.Cast<byte, Vector<byte>>(this._supportDepth);
+        var layerVectors = MemoryMarshal.Cast<byte, Vector<byte>>(layer.AsSpan());
+        var supportVectors = MemoryMarshal.Cast<byte, Vector<byte>>(this._supportDepth.AsSpan());
         var zeroVector = Vector<byte>.Zero;
         var greyVector = new Vector<byte>(this._backgroundColor);
         var whiteVector = new Vector<byte>(this._supportColor);
@@ -404,6 +403,34 @@ internal sealed partial class InkjetSupportGenerator : PrintJobBase {
     }
 
     /// <summary>
+    /// Tiles the support pattern over the support pixels, anchored at the image origin so the holes
+    /// line up from layer to layer. Where the depth count from the layers above is 1 to
+    /// _transitionSteps (just under the model), the matching transition pattern is used instead.
+    /// </summary>
+    private void ApplySupportPattern(byte[] layer) {
+        if (this._supportPattern == null || this._patternWidth <= 0 || this._patternHeight <= 0) {
+            return;
+        }
+        for (int y = 0; y < this.ImageHeight; y++) {
+            int rowStart = y * this.ImageWidth;
+            int patternRow = (y % this._patternHeight) * this._patternWidth;
+            for (int x = 0; x < this.ImageWidth; x++) {
+                int i = rowStart + x;
+                if (layer[i] != this._supportColor) continue;
+                byte[] pattern = this._supportPattern;
+                int depth = this._supportDepth[i];
+                if (depth > 0 && depth <= this._transitionSteps && depth <= this._supportTransitionPatterns.Count) {
+                    pattern = this._supportTransitionPatterns[depth - 1];
+                }
+                int index = patternRow + x % this._patternWidth;
+                if (index < pattern.Length) {
+                    layer[i] = pattern[index];
+                }
+            }
+        }
+    }
+
+    /// <summary>
     /// Keeps a per-pixel count of how many layers above have had support or holes at that position.
     /// </summary>
     private void UpdateSupportDepth(byte[] layer) {
@@ -414,8 +441,8 @@ internal sealed partial class InkjetSupportGenerator : PrintJobBase {
         int vectorCount = layer.Length / vectorSize;
         int vectorBound = vectorCount * vectorSize;
         
-        var layerVectors = MemoryMarshal.Cast<byte, Vector<byte>>(layer);
-        var supportVectors = MemoryMarshal.Cast<byte, Vector<byte>>(this._supportDepth);
+        var layerVectors = MemoryMarshal.Cast<byte, Vector<byte>>(layer.AsSpan());
+        var supportVectors = MemoryMarshal.Cast<byte, Vector<byte>>(this._supportDepth.AsSpan());
         var maxByteVector = new Vector<byte>(255);
         var incrementVector = new Vector<byte>(1);
         var zeroVector = new Vector<byte>(0);
@@ -468,7 +495,7 @@ internal sealed partial class InkjetSupportGenerator : PrintJobBase {
         if (this._circleMask == null) { return; }
         if (this._circleMask.Length == 0) { return; }
 
-        Array.Clear(this._distanceMap);
+        Array.Clear(this._distanceMap, 0, this._distanceMap.Length);
         int pass = 0;
         // Distances start at 190 so that the distance values form their own range in _distanceMap,
         // which is cleared to zero for every layer.
@@ -489,8 +516,8 @@ internal sealed partial class InkjetSupportGenerator : PrintJobBase {
         int vectorCount = layer.Length / vectorSize;
         int vectorBound = vectorCount * vectorSize;
         
-        var layerVectors = MemoryMarshal.Cast<byte, Vector<byte>>(layer);
-        var distanceMatVectors = MemoryMarshal.Cast<byte, Vector<byte>>(this._distanceMap);
+        var layerVectors = MemoryMarshal.Cast<byte, Vector<byte>>(layer.AsSpan());
+        var distanceMatVectors = MemoryMarshal.Cast<byte, Vector<byte>>(this._distanceMap.AsSpan());
         var zeroVector = Vector<byte>.Zero;
         var bgColorVector = new Vector<byte>(this._backgroundColor);
         var supportColorVector = new Vector<byte>(this._supportColor);
@@ -867,6 +894,8 @@ internal sealed partial class InkjetSupportGenerator : PrintJobBase {
     private byte[] _circleMask;
     private int _circleDiameter;
     private int _wallThicknessPixels;
+    private int ImageWidth => this.pixelsX;
+    private int ImageHeight => this.pixelsY;
     private byte[] _supportPattern;
     private List<byte[]> _supportTransitionPatterns;
     private int _patternWidth;

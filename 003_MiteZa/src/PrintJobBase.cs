@@ -14,6 +14,12 @@ public class PrintJobBase : TimedTask
 
     public bool IsAborted;
 
+    /// <summary>
+    /// Set by jobs that run all layers themselves through RenderAll instead of one RenderLayer per
+    /// slice.
+    /// </summary>
+    public bool IsSequential;
+
     public PrintJobBase(MiteZa.fsettings.Machine machine, string name) : base(name)
     {
         pixelsX = machine.PixelsX;
