@@ -123,7 +123,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
                         for ( int iii = minID; iii <= maxID; iii++ )
                         {
                             /// keep the largest normal z found for each sublayer.
-                            sublayers[iii].ozg = MathF.Max( sublayers[iii].ozg, integrationZ );
+                            sublayers[iii].Offset = MathF.Max( sublayers[iii].Offset, integrationZ );
                         }
                     }
                 }
@@ -135,25 +135,25 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
             {
                 // Near-horizontal surfaces force the minimum thickness, because the tangent below
                 // approaches zero there.
-                if ( l1.ozg > 0.9999f )
+                if ( l1.Offset > 0.9999f )
                 {
-                    l1.ozh = MinLayerThickness;
+                    l1.MinValue = MinLayerThickness;
                     continue;
                 }
 
                 // Thickness is tan(acos(nz)) times the pitch factor; nz of 0.707 (a 45° slope)
                 // gives tan 1, so the thickness equals the factor itself.
-                float calcThickness = ( float ) Math.Tan( Math.Acos( l1.ozg ) ) * tan_form;
+                float calcThickness = ( float ) Math.Tan( Math.Acos( l1.Offset ) ) * tan_form;
 
                 if ( calcThickness > MaxLayerThickness )
                 {
-                    l1.ozh = MaxLayerThickness;
+                    l1.MinValue = MaxLayerThickness;
                     continue;
                 }
 
                 // Truncated down to a whole number of slice steps before clamping, so 0.0457 with
                 // a 0.001 step becomes 0.045.
-                l1.ozh = MathUtil.Clamp(
+                l1.MinValue = MathUtil.Clamp(
                     ( int ) (calcThickness / _sliceResolution) *
                     _sliceResolution, MinLayerThickness, MaxLayerThickness );
             }
@@ -203,19 +203,19 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
 
                 // The small subtraction keeps float rounding from rejecting a merge that lands
                 // exactly on a limit.
-                float mergedThickness = lastCluster.ozd + sublayer.ozd - 1e-05f;
+                float mergedThickness = lastCluster.Length + sublayer.Length - 1e-05f;
 
                 /// merge while the combined thickness fits every limit.
                 if ( mergedThickness <= MaxLayerThickness &&
-                     mergedThickness <= sublayer.ozh &&
-                     mergedThickness <= lastCluster.ozh )
+                     mergedThickness <= sublayer.MinValue &&
+                     mergedThickness <= lastCluster.MinValue )
                 {
                     lastCluster.ozn( sublayer );
                 }
                 else
                 {
                     // A new cluster's id is its index in the merged list.
-                    sublayer.ozf = cont.Count;
+                    sublayer.Index = cont.Count;
                     cont.Add( sublayer );
                 }
             }
@@ -275,7 +275,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
              MiteZa.fsettings.AdaptiveLayerExposureType.Linear )
         {
             float minThickness;
-            float layerHeight = GetItems()[layer].ozd;
+            float layerHeight = GetItems()[layer].Length;
             minThickness = printProfile.AdaptiveLayerThicknessMin / 1000f;
 
             float maxThickness = printProfile.AdaptiveLayerThicknessMax / 1000f;
@@ -292,7 +292,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
         if ( printProfile.AdaptiveLayerExposureType ==
              MiteZa.fsettings.AdaptiveLayerExposureType.Exponential )
         {
-            double thickness = GetItems()[layer].ozd,
+            double thickness = GetItems()[layer].Length,
                    machineEnergy = printProfile.ExposureEnergyMachine,
                    criticalDose = printProfile.ExposureCriticalDose,
                    penetrationDepth = printProfile.ExposurePenetrationDepth
@@ -346,7 +346,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
                     Math.Max(
                         0.01f,
                         Math.Min( 0.99f,
-                            (MaxLayerThickness - GetItems()[i].ozd) / (MaxLayerThickness - MinLayerThickness) ) );
+                            (MaxLayerThickness - GetItems()[i].Length) / (MaxLayerThickness - MinLayerThickness) ) );
 
                 // Layers are drawn bottom-up, layer 0 sitting just above the lower margin.
                 float posY = height - rectangleHeight * (i + 1) - stripHeight;

@@ -1,8 +1,8 @@
 /// <summary>
-/// Holds a pair of touch coordinates.
+/// A closed range [Min, Max], e.g. the projection of a shape onto an axis.
 /// </summary>
 internal struct Interval
 {
-    public float TouchX;
-    public float TouchY;
+    public float Min;
+    public float Max;
 }

@@ -11,6 +11,8 @@ public sealed class LayerInfo
     public float Offset;
     public float MinValue;
     public float Extra;
+    public float Thickness => Length;
+    public float Height => Center;
 
     public LayerInfo(float length, float center, int index)
     {

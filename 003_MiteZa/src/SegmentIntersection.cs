@@ -1,18 +1,19 @@
 /// <summary>
-/// Camera and view state, with angles and positions held as doubles.
+/// Result of a 2-D segment/segment test: the meeting point, the fractions along both segments and
+/// which endpoints it falls on.
 /// </summary>
 internal struct SegmentIntersection
 {
-    public Vector2 ModelCenterPosition;
-    public bool NoWatch;
-    public double CurrentCameraAngle;
-    public double CameraAngleX;
+    public Vector2 Point;
+    public bool Intersects;
+    public double ParamA;
+    public double ParamB;
     public double CameraAngleY;
     public double CameraPositionX;
     public double CameraPositionY;
-    public bool MoveToCenter;
-    public bool EditRectangleSizeVisible;
-    public bool ResetSmartPositionUseProperties;
-    public bool ResetSmartRotationUseCenter;
-    public bool ResetSmartRotationUseZAxis;
+    public bool Overlapping;
+    public bool AtStartA;
+    public bool AtEndA;
+    public bool AtStartB;
+    public bool AtEndB;
 }
