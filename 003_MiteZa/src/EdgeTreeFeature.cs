@@ -286,23 +286,23 @@ internal sealed class EdgeTreeFeature : IPersistable
             while (steps < 20)
             {
                 hit = mesh.GetTriangles()[currentTriangle].ComputeIntersection(current, edgeIndex, across.ToXY(), cornerA, cornerB, cornerC, mesh.GetVertexTriangles());
-                if (!hit.IsValid)
+                if (!hit.Hit)
                 {
                     break;
                 }
 
-                travelled += (hit.StartPoint - hit.EndPoint).Length();
-                lateral += (hit.StartPoint - hit.EndPoint).ToXY().Length();
+                travelled += (hit.Start - hit.Point).Length();
+                lateral += (hit.Start - hit.Point).ToXY().Length();
                 steps++;
                 if (travelled >= distance)
                 {
                     float overshoot = travelled - distance;
-                    Vector32 landing = hit.EndPoint;
+                    Vector32 landing = hit.Point;
                     // Moves back along the last segment by the overshoot so the landing sits at
                     // the exact distance.
                     if (overshoot > 0.001f)
                     {
-                        Vector32 temp = (hit.StartPoint - hit.EndPoint).Normalized();
+                        Vector32 temp = (hit.Start - hit.Point).Normalized();
                         landing += overshoot * temp;
                     }
 
@@ -320,14 +320,14 @@ internal sealed class EdgeTreeFeature : IPersistable
                 }
 
                 // Stops at open borders or where more than one neighbour could continue the walk.
-                if (hit.NextTriangles.Length != 1 || hit.NextTriangles[0] < 0)
+                if (hit.Triangles.Length != 1 || hit.Triangles[0] < 0)
                 {
                     break;
                 }
 
-                current = hit.EndPoint;
+                current = hit.Point;
                 int previousTriangle = currentTriangle;
-                currentTriangle = hit.NextTriangles[0];
+                currentTriangle = hit.Triangles[0];
                 edgeIndex = mesh.GetTriangles()[currentTriangle].GetEdgeIndex(previousTriangle);
                 Vector32 currentFace = mesh.GetTransformedVertex(currentTriangle);
                 Vector32 previousFace = mesh.GetTransformedVertex(previousTriangle);

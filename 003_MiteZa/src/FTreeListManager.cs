@@ -308,16 +308,16 @@ internal interface EdgeCursor {
 }
 
 /// <summary>
-/// default(Intersection) has IsValid false and Indices null, so a zero-initialized entry, such as
+/// default(Intersection) has Hit false and Triangles null, so a zero-initialized entry, such as
 /// one in a new array, reads as invalid.
 /// </summary>
 public struct Intersection {
     public Vector32 Start;
-    public Vector32 End;
-    public int StartIndex;
-    public int EndIndex;
-    public int[] Indices;
-    public bool IsValid;
+    public Vector32 Point;
+    public int FromEdge;
+    public int Edge;
+    public int[] Triangles;
+    public bool Hit;
 }
 
 public interface ExportSink : IVisualItem, INamedObject {
@@ -632,10 +632,10 @@ public sealed class CachedItem {
 }
 
 internal struct LineIntersection {
-    public Vector32 Position;
-    public bool IsAnchored;
-    public float Radius;
-    public float Length;
+    public Vector32 Point;
+    public bool Intersects;
+    public float SegmentParameter;
+    public float RayParameter;
 }
 
 /// <summary>

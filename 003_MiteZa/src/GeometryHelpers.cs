@@ -502,8 +502,8 @@ internal sealed class GeometryHelpers
             float li = segmentStart.VectorZ + ratio * (segmentEnd.VectorZ - segmentStart.VectorZ);    // position on the segment
             Vector2 sectV2 = origin + num * direction;        // intersection point
             w.Point = new Vector32(sectV2.VectorX, sectV2.VectorY, li);
-            w.SegmentRatio = ratio;
-            w.RayDistance = num;
+            w.SegmentParameter = ratio;
+            w.RayParameter = num;
         }
         else
         {

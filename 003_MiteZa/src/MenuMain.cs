@@ -60,7 +60,7 @@ internal sealed class DeleteSelectionCommand : DocumentBase
 				CompositeNode composite = new CompositeNode();
 				// The parts are copied with ToList so the list is not enumerated while the
 				// composite works on it.
-				foreach (Part2 part in model.supportModel.GetParts().ToList())
+				foreach (Part2 part in model.supportModel.GetChildren().ToList())
 				{
 					if (!part.IsSelected()) continue;
 

@@ -42,7 +42,7 @@ internal sealed class SelectAllAction : DocumentBase
                 {
                     if (stl.supportModel != null)
                     {
-                        foreach (Part2 wu in stl.supportModel.GetParts())
+                        foreach (Part2 wu in stl.supportModel.GetChildren())
                         {
                             wu.SetSelected(true);
                             counter++;
