@@ -321,7 +321,7 @@ sealed class MeshBuilder2
         // Loops are built before anything else; with none there is nothing to fill, so the result
         // carries only a message and no Secondary mesh.
         connectedMesh.BuildBoundaryLoopsIndexed();
-        if (connectedMesh.BoundaryLoops.Count == 0)
+        if (connectedMesh.boundaryLoops.Count == 0)
         {
             oSymmetryAxisData.SetMessage(ResourceStrings.ResourceText264());
             return oSymmetryAxisData;
@@ -331,7 +331,7 @@ sealed class MeshBuilder2
         var dictionary_0 = new Dictionary<float, List<List<Vector32>>>();
         var dictionary_1 = new Dictionary<float, Matrix42>();
         var dictionary_2 = new Dictionary<float, List<List<IndexPair>>>();
-        foreach (var list in connectedMesh.BoundaryLoops)
+        foreach (var list in connectedMesh.boundaryLoops)
         {
             var listPrim = new List<Vector32>();
             for (var i = 0; i < list.Count; i++)
@@ -422,8 +422,8 @@ sealed class MeshBuilder2
                 // The first edge of the first boundary loop is used as the reference for every
                 // group. If a new face holds that edge in the same winding order (A→B, B→C or
                 // C→A), all faces of the group are flipped.
-                var p1 = mesh[connectedMesh.BoundaryLoops.First().First().FirstIndex];
-                var p2 = mesh[connectedMesh.BoundaryLoops.First().First().SecondIndex];
+                var p1 = mesh[connectedMesh.boundaryLoops.First().First().FirstIndex];
+                var p2 = mesh[connectedMesh.boundaryLoops.First().First().SecondIndex];
                 bool crossed = false;
                 foreach (var clip in list2)
                 {

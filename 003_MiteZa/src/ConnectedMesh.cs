@@ -58,7 +58,7 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 		int interval = opCount;
 		int step = FBaseMeshFaces.Length / opInterval;
 
-		PrepareTriangles();
+		ResetTriangleIndices();
 
 		for (int theIndex = 0; theIndex < FBaseMeshFaces.Length; theIndex++)
 		{
@@ -88,6 +88,18 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 		degenerateFaces = new List<int[]>();
 	}
 
+	// The analysis below reads and fills the base mesh's arrays and defect lists under these names.
+	private Triangle[] FBaseMeshFaces => triangles;
+	private Vector32[] FBaseMeshVertices { get => vertices; set => vertices = value; }
+	private HashSet<IndexPair> FNonManifoldEdges { get => nonManifoldEdges; set => nonManifoldEdges = value; }
+	private HashSet<IndexPair> FBorderEdges { get => openEdges; set => openEdges = value; }
+	private List<List<IndexPair>> FCreasedLines1 { get => boundaryLoops; set => boundaryLoops = value; }
+	private List<List<IndexPair>> FCreasedLines2 { get => holeLoops; set => holeLoops = value; }
+	private List<int> FBorderVerticesStraight { get => invertedFaces; set => invertedFaces = value; }
+	private List<GridCell2> FIntersectingFaces { get => intersectingPairs; set => intersectingPairs = value; }
+	private List<DimensionLine> FIntersectionLines { get => dimensionLines; set => dimensionLines = value; }
+	private HashSet<int> FFlippedFaces { get => highlightedFaces; set => highlightedFaces = value; }
+
 	public static Vector32[] WeldUniqueVertices(Triangle[] theFaces, Vector32[] theVertices, float theAccuracy)
 	{
 		var indexMap = new Dictionary<Vector32, int>(theVertices.Length, new PointComparer(theAccuracy));
@@ -116,7 +128,7 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 	{
 		BuildAdjacency();
 
-		List<int>[] vertexFaces = GetVertexFaces();
+		List<int>[] vertexFaces = GetVertexTriangles();
 		float creaseLimit = (float)Math.Cos(PrintSession.GetAppSettings().CreaseAngle * Math.PI / 180d);
 
 		int interval = maxOpCount;
@@ -429,10 +441,10 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 			}
 
 			tMesh.SetTriangles(new Triangle[h2]);
-			tMesh.PrepareTriangles();
+			tMesh.ResetTriangleIndices();
 			for (nFAs = 0; nFAs < pI.Count; nFAs++)
 			{
-				tMesh.GetTriangles()[nFAs].Normal = TransformPoint(GetTriangles()[pI[nFAs]].Normal);
+				tMesh.GetTriangles()[nFAs].Normal = TransformNormal(GetTriangles()[pI[nFAs]].Normal);
 			}
 
 			Vector32[] tVs = new Vector32[pI.Count * 3];
@@ -514,7 +526,7 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 		ConnectedMesh finalMesh = new ConnectedMesh(customColor.Value);
 
 		finalMesh.SetTriangles(new Triangle[sF]);
-		finalMesh.PrepareTriangles();
+		finalMesh.ResetTriangleIndices();
 
 		Vector32[] sVs = new Vector32[sF * 3];
 		int meshIndex = 0;
@@ -555,7 +567,7 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 		finalMesh.SetVertices(new Vector32[meshes.Sum(m => m.GetVertices().Length)]);
 		finalMesh.SetTriangles(new Triangle[meshes.Sum(m => m.GetTriangles().Length)]);
 
-		finalMesh.PrepareTriangles();
+		finalMesh.ResetTriangleIndices();
 
 		int face;
 

@@ -823,7 +823,7 @@ internal sealed class ContourMesher
             mesh.GetVertices()[vertex.Value].Z = (float)vertex.Key.Z;
         }
         mesh.SetTriangles(new Triangle[this.triangles.Count]);
-        mesh.agpa();
+        mesh.ResetTriangleIndices();
         int index = 0;
         foreach (IntVector32 triangle in this.triangles)
         {

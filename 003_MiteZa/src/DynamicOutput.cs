@@ -449,7 +449,7 @@ internal sealed class TextCommand : DocumentBase
 		float offset;
 		int glyphIndex;
 		int vertexIndex;
-		List<LongPoint> vertices;
+		List<Point2D> vertices;
 		Vector32 direction;
 		List<RangeBounds> placements = new List<RangeBounds>();
 		mesh.GetTransformedVertices();

@@ -9,9 +9,9 @@ internal static class FastMath
   public static float FastInverseSqrt(float number)
   {
     float num1 = 0.5f * number;
-    int num2 = BitConverter.SingleToInt32Bits(number);
+    int num2 = BitConverter.ToInt32(BitConverter.GetBytes(number), 0);
     int integer = 1597463174 - (num2 >> 1);
-    float single = BitConverter.Int32BitsToSingle(integer);
+    float single = BitConverter.ToSingle(BitConverter.GetBytes(integer), 0);
     // A single Newton–Raphson iteration refines the bit-level estimate.
     float num3 = single * (1.5f - num1 * single * single);
     return num3;

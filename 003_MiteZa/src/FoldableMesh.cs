@@ -920,6 +920,8 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         return TransformToWorld(GetVertices()[index]);
     }
 
+    public Vector32 GetWorldVertexAt(Vector32 point) => TransformToWorld(point);
+
     public Vector32[] GetFaceVertices(int face)
     {
         Vector32 first = TransformToWorld(GetVertices()[GetTriangles()[face].Vertices[0]]);

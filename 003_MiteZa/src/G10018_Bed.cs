@@ -119,7 +119,7 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
             GetVertices()[i * 8 + 1] = GetVertices()[i * 8 + 0] + fact * (GetVertices()[i * 8 + 1] - GetVertices()[i * 8 + 0]);
             GetVertices()[i * 8 + 2] = GetVertices()[i * 8 + 3] + fact * (GetVertices()[i * 8 + 2] - GetVertices()[i * 8 + 3]);
         }
-        __nceda31838964c005168a7fb1();
+        Invalidate();
     }
 
     public void StretchY(float width)
@@ -130,7 +130,7 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
             GetVertices()[i * 8 + 5] = GetVertices()[i * 8 + 4] + fact * (GetVertices()[i * 8 + 5] - GetVertices()[i * 8 + 4]);
             GetVertices()[i * 8 + 6] = GetVertices()[i * 8 + 7] + fact * (GetVertices()[i * 8 + 6] - GetVertices()[i * 8 + 7]);
         }
-        __nceda31838964c005168a7fb1();
+        Invalidate();
     }
 
     public float GetBaseLength()

@@ -87,7 +87,7 @@ internal sealed class GroupedExportPanel : ComponentBase
                         // Indices refer to triangles in the model's first child mesh; only that
                         // child is edited, so other children are ignored.
                         System.Collections.Generic.List<int> list = System.Linq.Enumerable.ToList<int>(System.Linq.Enumerable.Select<Triangle2, int>(group, (Triangle2 obj) => obj.GetIndex()));
-                        ConnectedMesh meshCopy = (ConnectedMesh)mesh.agoy();
+                        ConnectedMesh meshCopy = (ConnectedMesh)mesh.Clone();
                         // The removal is done on a copy so the original mesh stays intact for the
                         // store command that follows.
                         meshCopy.RemoveTriangleList(list);

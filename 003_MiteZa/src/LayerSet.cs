@@ -1,13 +1,17 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Line sets for one layer: outline, fill and support lines, contours and segments.
+/// Stages of a volume support outline: the base outline, the outline grown by the margin, the
+/// grown outline shrunk by the whole and by half the wall thickness, and the infill segments.
 /// </summary>
 internal sealed class LayerSet
 {
-    public List<PolygonNode> remainingOutlineLines;
-    public List<PolygonNode> fillLines;
-    public List<PolygonNode> supportLines;
-    public List<PolygonNode> Contours;
-    public List<PointPair3> Segments;
+    public List<PolygonNode> polydata;
+    public List<PolygonNode> margin_expanded;
+    public List<PolygonNode> margin_expanded_for_render;
+    public List<PolygonNode> margin_expanded_for_render_base;
+    public List<PointPair3> polydata_infill;
+    public List<PolygonNode> abct => margin_expanded;
+    public List<PolygonNode> abcv => margin_expanded_for_render_base;
+    public List<PointPair3> abcw => polydata_infill;
 }

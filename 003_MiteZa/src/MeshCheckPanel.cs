@@ -243,9 +243,9 @@ internal sealed class MeshCheckPanel : ProgressDialogBase
                 num8 += item.intersectingPairs.Count;
             }
 
-            if (item.invertedFaces != null)
+            if (item.highlightedFaces != null)
             {
-                num9 += item.invertedFaces.Count;
+                num9 += item.highlightedFaces.Count;
             }
 
             if (item.degenerateFaces != null)
@@ -253,9 +253,9 @@ internal sealed class MeshCheckPanel : ProgressDialogBase
                 num10 += item.degenerateFaces.Count;
             }
 
-            if (item.highlightedFaces != null)
+            if (item.invertedFaces != null)
             {
-                num11 += item.highlightedFaces.Count;
+                num11 += item.invertedFaces.Count;
             }
 
             // Disjoint parts are summed from pickedFace values, not from a list count.

@@ -154,7 +154,7 @@ internal sealed class MeshPanel : ComponentBase
     {
         List<List<IndexPair>> loops = item.CollectLoops();
         List<Triangle2> resultList = new List<Triangle2>();
-        Triangle[] triangles = item.agoz();
+        Triangle[] triangles = item.CopyTriangles();
         float angleTolerance = angleFlatTolerance.__ne074c53568eaede92b955960();
         foreach (var tmpLine in loops)
         {
@@ -335,7 +335,7 @@ internal sealed class MeshPanel : ComponentBase
         CompositeNode composite = new CompositeNode();
         // Works on the mesh returned by agoy, and the result is bound to the target as one change
         // below.
-        var mesh = (ConnectedMesh)((ConnectedMesh)target.GetChildren().First()).agoy();
+        var mesh = (ConnectedMesh)((ConnectedMesh)target.GetChildren().First()).Clone();
         closeBoundaryLoops(mesh, true);
         mesh.BuildCreaseEdges(0, 100, false);
 
@@ -356,7 +356,7 @@ internal sealed class MeshPanel : ComponentBase
             // The second setting is used as the number of smoothing passes.
             for (int i = 0; i < configuredMaxSid; i++)
                 mesh.SmoothVerticesAt(smoothIndices);
-            mesh.__nceda31838964c005168a7fb1();
+            mesh.Invalidate();
         }
 
         composite.Add(new ItemBinding2(target, mesh));

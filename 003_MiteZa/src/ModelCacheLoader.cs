@@ -339,7 +339,7 @@ internal sealed class ModelCacheLoader : ImporterBase
                 ConnectedMesh mesh = new ConnectedMesh(PrintSession.NextObjectColor());
                 mesh.SetTriangles(new Triangle[triangleCount]);
                 mesh.SetVertices(new Vector32[vertexCount]);
-                mesh.agpa();
+                mesh.ResetTriangleIndices();
                 {
                     int i = 0;
                     while (i < vertexCount)

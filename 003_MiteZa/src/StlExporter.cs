@@ -342,7 +342,7 @@ internal sealed class StlExporter : FileOperationBase
         Vector32 machineOffset = offset.Value + new Vector32(-PrintSession.GetCurrentMachine().OriginX, -PrintSession.GetCurrentMachine().OriginY, 0f);
         for (int triangle = 0; triangle < mesh.GetTriangles().Length; triangle++)
         {
-            Vector32 normal = mesh.GetTransformedVertex(mesh.GetTriangleNormal(triangle));
+            Vector32 normal = mesh.GetTransformedVertex(triangle);
             writer.Write(normal.X);
             writer.Write(normal.Y);
             writer.Write(normal.Z);
@@ -379,7 +379,7 @@ internal sealed class StlExporter : FileOperationBase
         string separator = StringPool.GetString(313760837);
         for (int triangle = 0; triangle < mesh.GetTriangles().Length; triangle++)
         {
-            Vector32 normal = mesh.GetTransformedVertex(mesh.GetTriangleNormal(triangle));
+            Vector32 normal = mesh.GetTransformedVertex(triangle);
             // Numbers are formatted with the current culture unless the pooled format specifies
             // otherwise.
             writer.WriteLine(StringPool.GetString(313566062) + normal.X.ToString(format) + separator + normal.Y.ToString(format) + separator + normal.Z.ToString(format));

@@ -82,7 +82,7 @@ internal sealed class StlcImporter : ImporterBase
                         this.SetMesh(new ConnectedMesh(PrintSession.NextObjectColor()));
                         this.GetMesh().SetTriangles(new Triangle[num2]);
                         this.GetMesh().SetVertices(new Vector32[num]);
-                        this.GetMesh().agpa();
+                        this.GetMesh().ResetTriangleIndices();
                         for (int i = 0; i < num; i++)
                         {
                             Vector32 vertex = new Vector32(binaryReader.ReadSingle(), binaryReader.ReadSingle(), binaryReader.ReadSingle());

@@ -314,8 +314,8 @@ internal sealed class PathTool : ComponentBase
     private ConnectedMesh BuildWall(ConnectedMesh mesh, bool closeBottom) {
         List<List<IndexPair>> loops = new List<List<IndexPair>>();
 
-        if (mesh.agnd != null) { loops.AddRange(mesh.agnd); }
-        if (mesh.agnc != null) { loops.AddRange(mesh.agnc); }
+        if (mesh.holeLoops != null) { loops.AddRange(mesh.holeLoops); }
+        if (mesh.boundaryLoops != null) { loops.AddRange(mesh.boundaryLoops); }
 
         List<Triangle2> triangles = new List<Triangle2>();
         List<List<Vector2>> outlines = new List<List<Vector2>>();
