@@ -99,9 +99,9 @@ internal sealed class BinPairMerger
             w = FRecSize.X - FDonSize.X;
         // The rectangle is anchored so that Second's first vertex, not its check point, traces the
         // free positions.
-        LongPoint mid = Second.FirstPolyPoints[0] - Second.BinCheckPoint;
+        LongPoint mid = Second.FirstPolyPoints[0] - Second.MinCorner;
         LongPoint[] poly = new LongPoint[4];
-        poly[0] = First.BinCheckPoint + mid;
+        poly[0] = First.MinCorner + mid;
         poly[1] = poly[0] + new LongPoint(w, 0L);
         poly[2] = poly[1] + new LongPoint(0L, d);
         poly[3] = poly[2] + new LongPoint(-w, 0L);

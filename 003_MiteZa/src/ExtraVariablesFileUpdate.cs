@@ -16,6 +16,15 @@ internal interface IVariableProvider
 internal sealed class BasicMeshSupport : SceneObject, IPersistable
 {
     public List<int> touchedIndices;
+
+    public BasicMeshSupport() {
+	}
+    /// <summary>
+    /// A support that is one ready mesh, attached to the model under the given name.
+    /// </summary>
+    public BasicMeshSupport(MiteZa.objects.StlModel parent, FoldableMesh mesh, string name) : base(parent, null, name) {
+		GetChildren().Add(mesh);
+	}
     /// <summary>
     /// No own properties. Write and Read must stay symmetric, since LoadDepth reads the depth
     /// written by ApplyDepth.

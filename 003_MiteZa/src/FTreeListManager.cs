@@ -492,8 +492,8 @@ internal interface LicenseBase {
 /// unset, so check IsValid.
 /// </summary>
 public struct VertexBounds {
-    public Vector32 Start;
-    public Vector32 End;
+    public Vector32 Min;
+    public Vector32 Max;
     public int Index;
     public bool IsValid;
 }

@@ -1304,21 +1304,21 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         {
             if (GetTriangles()[i].IsDegenerate())
             {
-                boxes[i].reg = false;
+                boxes[i].IsValid = false;
                 continue;
             }
-            boxes[i].red.VectorX = float.MinValue;
-            boxes[i].red.VectorY = float.MinValue;
-            boxes[i].red.Amount = float.MinValue;
-            boxes[i].rec.VectorX = float.MaxValue;
-            boxes[i].rec.VectorY = float.MaxValue;
-            boxes[i].rec.Amount = float.MaxValue;
-            boxes[i].ree = i;
-            boxes[i].reg = true;
+            boxes[i].Max.VectorX = float.MinValue;
+            boxes[i].Max.VectorY = float.MinValue;
+            boxes[i].Max.Amount = float.MinValue;
+            boxes[i].Min.VectorX = float.MaxValue;
+            boxes[i].Min.VectorY = float.MaxValue;
+            boxes[i].Min.Amount = float.MaxValue;
+            boxes[i].Index = i;
+            boxes[i].IsValid = true;
             for (int k = 0; k < 3; k++)
             {
-                Vector32.avam(ref boxes[i].rec, ref GetVertices()[tris[i].Vertices[k]], out boxes[i].rec);
-                Vector32.avan(ref boxes[i].red, ref GetVertices()[tris[i].Vertices[k]], out boxes[i].red);
+                Vector32.avam(ref boxes[i].Min, ref GetVertices()[tris[i].Vertices[k]], out boxes[i].Min);
+                Vector32.avan(ref boxes[i].Max, ref GetVertices()[tris[i].Vertices[k]], out boxes[i].Max);
             }
         }
         return boxes;

@@ -19,7 +19,7 @@ internal sealed class LayerIntersection
         this.Distance = distance;
         this.Position = position;
         this.Polygon = polygon;
-        LongPoint offset = position - reference.Points[0];
+        LongPoint offset = position - reference.WorkVertices[0];
         LongPoint.SumTo(ref reference.MinCorner, ref offset, out this.NearIntersection);
         LongPoint.SumTo(ref reference.MaxCorner, ref offset, out this.FarIntersection);
     }

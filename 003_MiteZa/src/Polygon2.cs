@@ -34,6 +34,7 @@ sealed class Polygon2
     public LongPoint[] EdgeMax;
     public LongPoint[] EdgeMin;
     public LongPoint[] BasePoints;
+    public LongPoint[] FirstPolyPoints => WorkVertices;
 
     public long SignedArea;
     public long BoundingArea;

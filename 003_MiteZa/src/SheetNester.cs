@@ -221,7 +221,7 @@ internal sealed class SheetNester
 			current.Rotate(best.Angle);
 			current.Rotation = best.Angle;
 			// Moves the first reference point onto the chosen position.
-			current.Translation = best.Position - current.ReferencePoints[0];
+			current.Translation = best.Position - current.WorkVertices[0];
 			current.ApplyOffset(ref current.Translation);
 			Placed.Add(current);
 		}
