@@ -42,6 +42,13 @@ public struct DimensionLine
     public Vector32 ArrowLeft, ArrowRight, ArrowDirection;
 
     /// <summary>
+    /// A plain segment in black, without dimension arrows.
+    /// </summary>
+    public DimensionLine(Vector32 start, Vector32 end) : this(start, end, SKColors.Black)
+    {
+    }
+
+    /// <summary>
     /// text and textAtStart are accepted but not stored.
     /// </summary>
     public DimensionLine(Vector32 start, Vector32 end, SKColor color, string text = null, float thickness = 1f, bool showDimension = false, bool textAtStart = false)

@@ -747,6 +747,8 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         return TransformNormal(GetTriangleNormal(face));
     }
 
+    public Vector32 GetTransformedVertex(Vector32 normal) => TransformNormal(normal);
+
     /// <summary>
     /// Without cached vertex normals this returns the negation of Up2 rather than building the
     /// adjacency.
@@ -1881,7 +1883,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 // marker is drawn at the point instead.
                 if (face[0] == face[1] && face[2] == face[1])
                 {
-                    LineBuffer.yrj(TransformToWorld(GetVertices()[face[0]]), SkiaHelpers.ToHsla(SKColors.HotPink), 10f);
+                    LineBuffer.ApplyScaledToShared(TransformToWorld(GetVertices()[face[0]]), SkiaHelpers.ToHsla(SKColors.HotPink), 10f);
                     continue;
                 }
                 for (int i = 0, j = 1; i < 3; i++, j++)
@@ -1903,7 +1905,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 IntTriple corners = GetTriangles()[face].Vertices;
                 if (corners[0] == corners[1] && corners[2] == corners[1])
                 {
-                    LineBuffer.yrj(TransformToWorld(GetVertices()[corners[0]]), SkiaHelpers.ToHsla(SKColors.Magenta), 10f);
+                    LineBuffer.ApplyScaledToShared(TransformToWorld(GetVertices()[corners[0]]), SkiaHelpers.ToHsla(SKColors.Magenta), 10f);
                     continue;
                 }
                 for (int i = 0, j = 1; i < 3; i++, j++)

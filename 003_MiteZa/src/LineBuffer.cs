@@ -8,6 +8,13 @@ internal sealed class LineBuffer : RenderItem
 {
     private Vector32[] vertices;
 
+    /// <summary>
+    /// One vertex per drawn point.
+    /// </summary>
+    public LineBuffer(string name) : base(name, 1)
+    {
+    }
+
     public override void ResetState()
     {
         // With no vertices set there is nothing to upload, so nothing is created; SetVertices must
@@ -68,6 +75,10 @@ internal sealed class LineBuffer : RenderItem
         AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(0);
         ServiceLocator.GetPreviewManager().ResetProgram();
     }
+
+    public void SetPoints(Vector32[] points) => SetVertices(points);
+
+    public void Draw(Matrix42 matrix, ColorValue color, float scale) => ApplyScaled(matrix, color, scale);
 
     public void SetVertices(Vector32[] points)
     {

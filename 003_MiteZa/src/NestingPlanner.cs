@@ -142,7 +142,7 @@ internal sealed class NestingPlanner : BackgroundJobBase
         // that the footprint can serve as an obstacle.
         TrackBuilder builder = new TrackBuilder(new List<LayerInfo>() { new LayerInfo(1f, 0.5f, 0) }, PrintSession.GetAppSettings().CPUSlicingMultiThreaded)
         {
-            CancelRequested = () =>
+            IsCancelled = () =>
             {
                 return false;
             },

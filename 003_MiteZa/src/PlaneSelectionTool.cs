@@ -82,7 +82,7 @@ sealed class PlaneSelectionTool : ActionCommandBase
         {
             return;
         }
-        Vector32 NORMAL = grid.Origin;
+        Vector32 NORMAL = grid.Center;
         if (NORMAL_FACE_SELECIONADA.HasValue)
         {
             NORMAL = NORMAL_FACE_SELECIONADA.Value;
@@ -142,7 +142,7 @@ sealed class PlaneSelectionTool : ActionCommandBase
             if (pending != Matrix42.Identity)
             {
                 circle.ApplyTransformState(pending);
-                PrintSession.History.SetPosition(circle.TransformToWorld(circle.Origin));
+                PrintSession.History.SetPosition(circle.TransformToWorld(circle.Center));
             }
         }
         GetFinishAction()?.Invoke();

@@ -93,7 +93,7 @@ internal sealed class PlaneSettingsView : ComponentBase
 		}
 		ConnectedMesh mesh = (ConnectedMesh)model.GetChildren().First();
 		SelectionHelper.ShowBusy();
-		LayerPreviewBuilder2 result = PlaneSplitter.SplitByPlane(model, hovered.GetWorldVertexAt(hovered.PointIndex), hovered.GetTransformedVertex(hovered.NormalIndex), mesh, rebuildOption.GetValue());
+		LayerPreviewBuilder2 result = PlaneSplitter.SplitByPlane(model, hovered.GetWorldVertexAt(hovered.Center), hovered.GetTransformedVertex(hovered.Normal), mesh, rebuildOption.GetValue());
 		// IsRendered marks a failed split here, and its Label carries the error text.
 		if (result.IsRendered)
 		{

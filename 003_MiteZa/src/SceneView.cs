@@ -420,7 +420,7 @@ internal sealed class SceneView
 		square.BuildSquare();
 		pointBuffer = new LineBuffer(StringPool.GetString(313614542));
 		// A one-point buffer at the origin.
-		pointBuffer.yri(new Vector32[1] { Vector32.None2 });
+		pointBuffer.SetVertices(new Vector32[1] { Vector32.None2 });
 		AppContext.sjk();
 		// Initialized goes true only after every buffer exists. Paint and input are refused before
 		// that via CanInteract.

@@ -61,7 +61,7 @@ internal sealed class SlcExportJob: FileOperationBase{
                 cs.AddLinkedCopy(val);
             }
             cs.Build(allowedError);
-            Slicedta = cs.Arrangers;
+            Slicedta = cs.Layers;
         }
 
         // In per-file mode the target path is used as a folder, so a file already at that path is

@@ -299,7 +299,7 @@ internal sealed class SliceCache : Layer
     {
         // Buffers are built once and reused. Later changes to layers show only after renderOpenGL
         // becomes invalid.
-        if (renderOpenGL == null || !renderOpenGL.IsValid())
+        if (renderOpenGL == null || !renderOpenGL.HasLayout())
         {
             renderOpenGL = new LineBuffer(StringPool.GetString(313736564));
             renderCloseGL = new LineBuffer(StringPool.GetString(313736538));
@@ -386,15 +386,15 @@ internal sealed class SliceCache : Layer
     {
         if (renderOpenGL != null)
         {
-            if (renderOpenGL.IsValid())
+            if (renderOpenGL.HasLayout())
             {
-                renderOpenGL.Release();
+                renderOpenGL.Apply();
             }
         }
 
-        if (renderCloseGL != null && renderCloseGL.IsValid())
+        if (renderCloseGL != null && renderCloseGL.HasLayout())
         {
-            renderCloseGL.Release();
+            renderCloseGL.Apply();
         }
 
         if (renderConGL != null && renderConGL.IsValid())

@@ -116,10 +116,10 @@ internal sealed class SliceJob2 : StyledControl, IReportSession, IDisposable {
 		}
 		// Layer thickness is multiplied by 0.001 to get the slice height, e.g. 50 gives 0.05.
 		trackBuilder = CreateSlicer(PrintSession.GetSliceableModels(false), PrintSession.GetSliceableLinkedCopies(), sliceOperations, supportSteps, IsBusy, layerThickness * 0.001f, sliceWatch);
-		layers = trackBuilder.acag;
+		layers = trackBuilder.Layers;
 		// An empty or missing layer list stops the job, but the IsBusy checks below are what keep
 		// the export from running on it.
-		if (trackBuilder.acag == null || trackBuilder.acag.Count == 0) {
+		if (trackBuilder.Layers == null || trackBuilder.Layers.Count == 0) {
 			stopped = true;
 			WriteWarning(StringPool.GetString(313763175));
 		}
@@ -180,7 +180,7 @@ internal sealed class SliceJob2 : StyledControl, IReportSession, IDisposable {
 	public static TrackBuilder CreateSlicer(List<MiteZa.objects.StlModel> models, List<FLinkedCopy> linkedCopies, List<BaseStep> operations, List<SliceStepBase> passes, Func<bool> isCancelled, float sliceHeight, Stopwatch watch) {
 		watch.Start();
 		TrackBuilder builder = new TrackBuilder(PrintSession.GetSlicer().__nca5453d91b159e74bfc12576(), PrintSession.GetAppSettings().CPUSlicingMultiThreaded);
-		builder.acad = isCancelled;
+		builder.IsCancelled = isCancelled;
 		builder.Operations = operations;
 		builder.Passes = passes;
 		foreach (MiteZa.objects.StlModel model in models) {
@@ -357,13 +357,13 @@ internal sealed class SliceJob2 : StyledControl, IReportSession, IDisposable {
 		long operationTotal = sliceOperations.Sum((BaseStep operation) => operation.anul);
 		// The ratio is summed step time over wall time; above 1 means the steps overlapped across
 		// threads. A sum of 3000 ms in 1000 ms gives 3.
-		list.Add(StringPool.GetString(313763429) + trackBuilder.acab.ElapsedMilliseconds + StringPool.GetString(313763394) + ((float)operationTotal / (float)trackBuilder.acab.ElapsedMilliseconds).ToString(StringPool.GetString(313763359)));
+		list.Add(StringPool.GetString(313763429) + trackBuilder.TotalWatch.ElapsedMilliseconds + StringPool.GetString(313763394) + ((float)operationTotal / (float)trackBuilder.TotalWatch.ElapsedMilliseconds).ToString(StringPool.GetString(313763359)));
 		foreach (BaseStep operation in sliceOperations) {
 			// Each step's share spreads wall time by its part of the summed time, e.g. 600 of 3000
 			// ms over 1000 ms wall gives 200 ms and 0.2. A zero total or zero wall time gives NaN
 			// or infinity rather than an exception.
-			float operationShare = (float)operation.anul / (float)operationTotal * (float)trackBuilder.acab.ElapsedMilliseconds;
-			float operationFraction = operationShare / (float)trackBuilder.acab.ElapsedMilliseconds;
+			float operationShare = (float)operation.anul / (float)operationTotal * (float)trackBuilder.TotalWatch.ElapsedMilliseconds;
+			float operationFraction = operationShare / (float)trackBuilder.TotalWatch.ElapsedMilliseconds;
 			list.Add(StringPool.GetString(313763348) + operation.GetLabel() + StringPool.GetString(313760777) + operationShare.ToString(StringPool.GetString(313763240)) + StringPool.GetString(313763336) + operationFraction.ToString(StringPool.GetString(313763582)));
 		}
 		list.Add(string.Empty);

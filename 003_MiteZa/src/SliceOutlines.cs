@@ -111,7 +111,7 @@ internal sealed class SliceOutlines : StlModel, IPersistable
             new LayerInfo(bounds.Size().Amount, 0.5f * bounds.Size().Amount, 0)
         }, PrintSession.GetAppSettings().CPUSlicingMultiThreaded);
         // The cancel check always answers no, so the build runs to the end.
-        supportGenerator.acad = () => false;
+        supportGenerator.IsCancelled = () => false;
         supportGenerator.Operations = new List<BaseStep>
         {
             new SupportUnionOperation(FUnionSupportCurveOperation.Union)
@@ -119,7 +119,7 @@ internal sealed class SliceOutlines : StlModel, IPersistable
         supportGenerator.BaseIndex = 1;
         supportGenerator.AddItemsFrom(this);
         supportGenerator.Build(PrintSession.GetCurrentPrintProfile().CurveReductionEpsilon);
-        List<Polygon> polylist = supportGenerator.acag[0].jqy();
+        List<Polygon> polylist = supportGenerator.Layers[0].jqy();
         pplane.TranslateBy(0f, 0f, bounds.GetMin().Amount);
         // Both lists are replaced, so earlier outlines are dropped.
         this.SetOutsideOutlines(new List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>>());

@@ -98,7 +98,7 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 					UseFastPath = true,
 					UseCoarsePath = true,
 					EnableOverlayPass = true,
-					CancelRequested = IsBusy,
+					IsCancelled = IsBusy,
 					Operations = new List<BaseStep>(),
 					ReportProgress = false
 				};
@@ -922,7 +922,7 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 		}
 		TrackBuilder builder = new TrackBuilder(TickHelper.CreateTicks(TickHelper.GetExtent(model), layerHeight), true)
 		{
-			CancelRequested = IsBusy,
+			IsCancelled = IsBusy,
 			Operations = new List<BaseStep>(),
 			ReportProgress = false
 		};

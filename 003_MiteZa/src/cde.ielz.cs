@@ -86,13 +86,13 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
                 TrackBuilder builder = new TrackBuilder(new System.Collections.Generic.List<LayerInfo>()
                 {   new LayerInfo(2f*height, height, 0)
                 }, PrintSession.GetAppSettings().CPUSlicingMultiThreaded);
-                builder.acad = () =>false;
+                builder.IsCancelled = () =>false;
                 builder.Operations = new System.Collections.Generic.List<BaseStep>()
                 {   new SupportUnionOperation(MiteZa.fsettings.FUnionSupportCurveOperation.Union)
                 };
                 builder.AddItemsFrom(model);
                 builder.Build(PrintSession.GetCurrentPrintProfile().CurveReductionEpsilon);
-                System.Collections.Generic.List<Polygon> polygons = builder.acag[0].jqy();
+                System.Collections.Generic.List<Polygon> polygons = builder.Layers[0].jqy();
                 foreach (Polygon polygon in polygons)
                 {
                     points.Add(CoreExtensions.ToFloat(polygon.GetCentroid3D()));
