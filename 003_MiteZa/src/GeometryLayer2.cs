@@ -223,8 +223,8 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
         // on every reset.
         if (lineMesh == null)
             lineMesh = new LineMesh(StringPool.GetString(313723803));
-        lineMesh.fwy(GetLayers(), GetOffset());
-        lineMesh.__nceda31838964c005168a7fb1();
+        lineMesh.SetPoints(GetLayers(), GetOffset());
+        lineMesh.RequestUpdate();
 
         // Half the layer thickness is changed only when the first layer sits at zero or at one
         // layer thickness. The profile value is divided by 1000, so 50 gives a thickness of 0.05

@@ -7,6 +7,8 @@ public struct IntRange : IEquatable<IntRange>
 {
     public int Start;
     public int End;
+    public int Width => Start;
+    public int Height => End;
     public IntRange(int n)
     {
         Start = n;

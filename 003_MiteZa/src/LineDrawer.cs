@@ -83,7 +83,7 @@ internal sealed class LineDrawer
 		code2 &= 10;
 		if ((code1 | code2) == 0)
 		{
-			table.xyw(x1, y1, x2, y2);
+			table.AddSegment(x1, y1, x2, y2);
 		}
 		else
 		{
@@ -116,7 +116,7 @@ internal sealed class LineDrawer
 				endX = x1 + Interpolate(Viewport.MaxY - y1, x2 - x1, y2 - y1);
 				endY = Viewport.MaxY;
 			}
-			table.xyw(startX, startY, endX, endY);
+			table.AddSegment(startX, startY, endX, endY);
 		}
 	}
 
@@ -222,7 +222,7 @@ internal sealed class LineDrawer
 		else
 		{
 			// No clipping: draw the raw segment.
-			table.xyw(lastX, lastY, x, y);
+			table.AddSegment(lastX, lastY, x, y);
 		}
 		lastX = x;
 		lastY = y;

@@ -25,7 +25,7 @@ internal sealed partial class ScanlineRasterizer : MeshEdgeSet
 
     public void Reset()
     {
-        spans.Clear();
+        spans.Reset();
         penState = PenState.Initial;
     }
 
@@ -39,7 +39,7 @@ internal sealed partial class ScanlineRasterizer : MeshEdgeSet
     {
         // Same rule as in StrokePolyline: adding to an already sorted table starts a new outline
         // set.
-        if (spans.IsSorted())
+        if (spans.IsBuilt())
         {
             Reset();
         }
@@ -93,7 +93,7 @@ internal sealed partial class ScanlineRasterizer : MeshEdgeSet
         double scaleY = (double)range.End / (double)size.VectorY;
         // A sorted table holds cells from a finished render pass, so it is cleared before new
         // edges are added.
-        if (spans.IsSorted())
+        if (spans.IsBuilt())
         {
             Reset();
         }
@@ -145,8 +145,8 @@ internal sealed partial class ScanlineRasterizer : MeshEdgeSet
         }
 
         // Cells must be sorted by row and X before RenderSpans walks them row by row.
-        spans.SortCells();
-        if (spans.GetTotalCells() == 0)
+        spans.Build();
+        if (spans.GetCellCount() == 0)
         {
             return false;
         }
@@ -165,8 +165,8 @@ internal sealed partial class ScanlineRasterizer : MeshEdgeSet
             }
 
             cursor.ResetSpans();
-            int cellCount = spans.GetRowCellCount(currentRow);
-            spans.GetRowCells(currentRow, out var cells, out var cellIndex);
+            int cellCount = spans.GetColumnSize(currentRow);
+            spans.GetColumn(currentRow, out var cells, out var cellIndex);
             // Cover accumulates across the row, because each cell's cover affects every pixel to
             // its right.
             int cover = 0;

@@ -397,9 +397,9 @@ internal sealed class SliceCache : Layer
             renderCloseGL.Apply();
         }
 
-        if (renderConGL != null && renderConGL.IsValid())
+        if (renderConGL != null && renderConGL.HasLayout())
         {
-            renderConGL.Release();
+            renderConGL.Apply();
         }
     }
 }

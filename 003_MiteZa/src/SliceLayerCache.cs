@@ -167,7 +167,7 @@ public sealed class SliceLayerCache : IDisposable
     if (this.cupContours != null && (PrintSession.GetAppSettings().ShowCups || this.IsPreview))
     {
       if (!this.cupMesh.HasLayout())
-        this.cupMesh.SetContours(this.cupContours);
+        this.cupMesh.SetPoints(this.cupContours);
       ServiceLocator.GetCameraManager().BeginOverlay(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().CupColor), false);
       this.cupMesh.Draw();
       ServiceLocator.GetCameraManager().EndOverlay();
@@ -185,7 +185,7 @@ public sealed class SliceLayerCache : IDisposable
       else
       {
         if (!this.islandMesh.HasLayout())
-          this.islandMesh.SetContours(this.islandContours);
+          this.islandMesh.SetPoints(this.islandContours);
         ServiceLocator.GetCameraManager().BeginOverlay(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().IslandColor), false);
         this.islandMesh.Draw();
         ServiceLocator.GetCameraManager().EndOverlay();
@@ -194,7 +194,7 @@ public sealed class SliceLayerCache : IDisposable
     if (this.intersectingSupportContours != null && (PrintSession.GetAppSettings().CalculateExactPartSupportCollision || this.IsPreview))
     {
       if (!this.intersectingSupportMesh.HasLayout())
-        this.intersectingSupportMesh.SetContours(this.intersectingSupportContours);
+        this.intersectingSupportMesh.SetPoints(this.intersectingSupportContours);
       ServiceLocator.GetCameraManager().BeginOverlay(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().IntersectingSupportColor), false);
       this.intersectingSupportMesh.Draw();
       ServiceLocator.GetCameraManager().EndOverlay();
@@ -202,7 +202,7 @@ public sealed class SliceLayerCache : IDisposable
     if (this.largeCrossSectionContours != null && (PrintSession.GetAppSettings().ShowLargeCrossSections || this.IsPreview))
     {
       if (!this.largeCrossSectionMesh.HasLayout())
-        this.largeCrossSectionMesh.SetContours(this.largeCrossSectionContours);
+        this.largeCrossSectionMesh.SetPoints(this.largeCrossSectionContours);
       ServiceLocator.GetCameraManager().BeginOverlay(transform, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().LargeCrossSectionColor), false);
       this.largeCrossSectionMesh.Draw();
       ServiceLocator.GetCameraManager().EndOverlay();
@@ -311,10 +311,10 @@ public sealed class SliceLayerCache : IDisposable
     // stays usable afterwards. It also resets the three counts, which the branches below rebuild
     // only when their key is present.
     this.Dispose();
-    if (result.IslandOverrides != null && result.IslandOverrides.ContainsKey(this.model.Id))
-      this.ShowIslandsOverride = result.IslandOverrides[this.model.Id];
-    if (result.ZMinimaByObject != null && result.ZMinimaByObject.ContainsKey(this.model.Id))
-      this.zMinimaPoints = result.ZMinimaByObject[this.model.Id].Where<VertexRecord>(record => !record.IsFlipped && record.Origin.Z > 0.001f).Select<VertexRecord, Vector32>(record => record.Target).ToList<Vector32>();
+    if (result.LayerAdhesionFlags != null && result.LayerAdhesionFlags.ContainsKey(this.model.Id))
+      this.ShowIslandsOverride = result.LayerAdhesionFlags[this.model.Id];
+    if (result.FoldCandidates != null && result.FoldCandidates.ContainsKey(this.model.Id))
+      this.zMinimaPoints = result.FoldCandidates[this.model.Id].Where<VertexRecord>(record => !record.IsFlipped && record.Origin.Z > 0.001f).Select<VertexRecord, Vector32>(record => record.Target).ToList<Vector32>();
     FoldableMesh mesh = this.model.GetChildren().First<FoldableMesh>();
     if (result.BlockGroups != null && result.BlockGroups.ContainsKey(this.model.Id))
     {
@@ -408,10 +408,10 @@ public sealed class SliceLayerCache : IDisposable
         }
       }
     }
-    if (result.ShallowPartsByObject != null && result.ShallowPartsByObject.ContainsKey(this.model.Id))
+    if (result.ShallowQuads != null && result.ShallowQuads.ContainsKey(this.model.Id))
     {
       this.shallowPartQuads = new List<Quad>();
-      foreach (Quad quad in result.ShallowPartsByObject[this.model.Id])
+      foreach (Quad quad in result.ShallowQuads[this.model.Id])
       {
         Quad source = quad;
         this.shallowPartQuads.Add(new Quad(mesh.TransformVertex(ref source.TopLeft), mesh.TransformVertex(ref source.TopRight), mesh.TransformVertex(ref source.BottomLeft), mesh.TransformVertex(ref source.BottomRight)));
@@ -420,9 +420,9 @@ public sealed class SliceLayerCache : IDisposable
     if (result.RasterByObject == null || !result.RasterByObject.ContainsKey(this.model.Id))
       return;
     this.rasterData = result.RasterByObject[this.model.Id];
-    // RasterInfoByObject is expected to have a key for every model that has raster data. Otherwise
+    // RasterFilters is expected to have a key for every model that has raster data. Otherwise
     // this indexer throws.
-    this.rasterInfo = result.RasterInfoByObject[this.model.Id];
+    this.rasterInfo = result.RasterFilters[this.model.Id];
     this.rasterTexture = new BaseGlTexture("llat" + this.model.Id.ToString());
     // The grayscale raster is expanded to four bytes per pixel with alpha 255. For example, a 100
     // by 50 raster of 5,000 bytes becomes 20,000 bytes.

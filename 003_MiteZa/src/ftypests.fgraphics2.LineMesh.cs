@@ -9,6 +9,13 @@ internal sealed class LineMesh : RenderItem
     private Vector32[] points;
 
     /// <summary>
+    /// Two vertices per line.
+    /// </summary>
+    public LineMesh(string name) : base(name, 2)
+    {
+    }
+
+    /// <summary>
     /// line count
     /// </summary>
     public int LineCount()
