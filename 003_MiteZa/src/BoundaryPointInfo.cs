@@ -4,7 +4,7 @@
 public sealed class BoundaryPointInfo {
 	public SupportPoint Support;
 	public float Distance;
-	public float Parameter;
+	public float Angle;
 	public Vector32 Point;
 	public float HeightAboveBase;
 
@@ -12,7 +12,7 @@ public sealed class BoundaryPointInfo {
 		Distance = distance;
 		Support = support;
 		Point = point;
-		Parameter = parameter;
+		Angle = parameter;
 		// HeightAboveBase stays 0 when the point is at or below the support position, so it never
 		// goes negative.
 		if (point.Z > support.Position.Z) {

@@ -6,8 +6,8 @@ internal struct BoundsNode
 {
     public Vector32 Min;
     public Vector32 Max;
-    public int FirstChild;
-    public int SecondChild;
-    public byte Axis;
-    public int Depth;
+    public int Start;
+    public int Count;
+    public byte ChildMask;
+    public int Parent;
 }

@@ -1,14 +1,14 @@
 /// <summary>
-/// A default instance has enable false. Copies are independent, so edits need reassignment.
+/// A default instance has IsEntering false. Copies are independent, so edits need reassignment.
 /// </summary>
 internal struct CrossingPoint
 {
     public CrossingPoint(DoublePair value, bool enable)
     {
-        this.enable = enable;
-        this.Element = value;
+        this.IsEntering = enable;
+        this.Polar = value;
 
     }
-    public DoublePair Element;
-    public bool enable;
+    public DoublePair Polar;
+    public bool IsEntering;
 }

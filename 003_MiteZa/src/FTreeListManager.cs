@@ -108,11 +108,11 @@ internal enum LicenseMode : int {
 /// Width is 0.
 /// </summary>
 internal struct ShadedTriangle {
-    public Vector32 Point1;
-    public Vector32 Point2;
-    public Vector32 Point3;
+    public Vector32 A;
+    public Vector32 B;
+    public Vector32 C;
     public SKColor Color;
-    public float Width;
+    public float Depth;
 }
 
 /// <summary>

@@ -3293,15 +3293,15 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             }
             foreach (int face in group.GetIndices())
             {
-                group.abrt += GetTriangles()[face].ComputeWeight(points, faceNormals[face]);
-                group.abrs += faceNormals[face];
+                group.Extent += GetTriangles()[face].ComputeWeight(points, faceNormals[face]);
+                group.Anchor += faceNormals[face];
                 for (int k = 0; k < 3; k++)
                 {
-                    group.abrv = points[GetTriangles()[start].Vertices[k]];
+                    group.Min = points[GetTriangles()[start].Vertices[k]];
                 }
             }
-            group.abrs.avai();
-            if (group.abrt > minArea)
+            group.Anchor.avai();
+            if (group.Extent > minArea)
             {
                 groups.Add(group);
             }

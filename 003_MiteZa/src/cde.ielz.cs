@@ -30,6 +30,16 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
 		}
 		TypeRegistry.LoadDepth(reader);
 	}
+    public SupportFeetConnector()
+    {
+    }
+    /// <summary>
+    /// Named like the tool that creates it; the mesh is built right away from the settings.
+    /// </summary>
+    public SupportFeetConnector(MiteZa.objects.StlModel model, MiteZa.objects.FSupportFeetConnectorSettings settings) : base(model, settings, ResourceStrings.ResourceString315())
+    {
+        this.ApplySettings(settings);
+    }
     public SupportFeetConnector Clone()
     {
         return (SupportFeetConnector)this.__ne5786031783a3837976abec7();

@@ -523,6 +523,10 @@ sealed class NestedArcSketch : GlyphRenderer
 
 sealed class EmptyStream : Layer
 {
+    public EmptyStream(int sliceNr, float zMm, float tMm) : base(sliceNr, zMm, tMm)
+    {
+    }
+
     public override long GetEstimatedSize()
     {
         return 0;
