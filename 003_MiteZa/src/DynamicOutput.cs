@@ -426,7 +426,7 @@ internal sealed class TextCommand : DocumentBase
 				// 0.25·Normal1 + 0.75·Normal2. This weights toward the far normal near the start.
 				delta = fraction * settings.Normal1 + (1f - fraction) * settings.Normal2;
 				normal = delta.Normalize();
-				hits = model.GetLayoutResult().Raycast(ray, model.GetChildren().First());
+				hits = model.GetLayoutResult().CastRayFiltered(ray, model.GetChildren().First());
 				if (hits.Count > 0)
 				{
 					RayTriangle nearest = hits.OrderBy((RayTriangle hit) => hit.GetHitDistance()).First();

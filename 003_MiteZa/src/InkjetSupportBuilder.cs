@@ -216,7 +216,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
 
                         Vector32 @return = -Vector32.Up2;
                         ValueRange rayQuery = new ValueRange(new Vector32((float)x, (float)Y, PrintSession.GetCurrentMachine().SizeZ * 2), @return);
-                        var list_ = stl.GetLayoutResult().ajhs(rayQuery, stl.GetChildren().First());
+                        var list_ = stl.GetLayoutResult().CastRayFiltered(rayQuery, stl.GetChildren().First());
                         var list = list_.OrderBy(on => on.GetHitDistance()).ToList();
                         if (list.Count == 0) { continue; }
                         var selist = new List<RayTriangle>();

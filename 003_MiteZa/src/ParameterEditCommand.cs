@@ -29,22 +29,22 @@ internal sealed class ParameterEditCommand : DrawItem
         EditedUdr = beam.StartWidth;
         EditedUds = beam.EndWidth;
         OriginalUds = beam.EndWidth;
-        OriginalUdp = beam.Kind;
-        EditedUdp = beam.Kind;
+        OriginalUdp = beam.Shape;
+        EditedUdp = beam.Shape;
     }
 
     public override void Redo()
     {
         Target.StartWidth = EditedUdr;
         Target.EndWidth = EditedUds;
-        Target.Kind = EditedUdp;
+        Target.Shape = EditedUdp;
     }
 
     public override void Undo()
     {
         Target.StartWidth = OriginalUdr;
         Target.EndWidth = OriginalUds;
-        Target.Kind = OriginalUdp;
+        Target.Shape = OriginalUdp;
     }
 
     /// <summary>

@@ -1116,7 +1116,7 @@ internal sealed class SupportEditor : ComponentBase
             return hitCache[origin];
         }
         // Casts only against the model's first mesh and keeps the nearest hit.
-        List<RayTriangle> hits = model.GetLayoutResult().RayCastAll(new ValueRange(origin, target - origin), model.GetChildren().First<FoldableMesh>());
+        List<RayTriangle> hits = model.GetLayoutResult().CastRayAll(new ValueRange(origin, target - origin), model.GetChildren().First<FoldableMesh>());
         if (hits == null || hits.Count == 0)
         {
             return null;

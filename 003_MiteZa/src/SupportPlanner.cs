@@ -531,7 +531,7 @@ internal sealed class SupportPlanner
         // A model without a child mesh cannot be tested and counts as outside.
         if (mesh == null) return false;
 
-        List<RayTriangle> hits = model.GetLayoutResult().CastRay(ray, mesh);
+        List<RayTriangle> hits = model.GetLayoutResult().CastRayFiltered(ray, mesh);
 
         if (hits.Count > 0)
         {
