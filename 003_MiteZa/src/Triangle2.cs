@@ -37,6 +37,13 @@ public sealed class Triangle2
         SetColor(SKColors.Gray);
     }
 
+    /// <summary>
+    /// A gray face in no group, with index 0.
+    /// </summary>
+    public Triangle2(Vector32 av1, Vector32 av2, Vector32 av3) : this(av1, av2, av3, SKColors.Gray, Guid.Empty, 0)
+    {
+    }
+
     public Triangle2(Vector32 av1, Vector32 av2, Vector32 av3, SKColor colour, Guid grp, int mod)
     {
         VertexA = av1;

@@ -349,9 +349,9 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
                 }
                 else
                 {
-                    triangles.Add(new Triangle2(cornerA, cornerB, cornerC, settings.Height));
+                    triangles.Add(new Triangle2(new Vector32(cornerA, settings.Height), new Vector32(cornerB, settings.Height), new Vector32(cornerC, settings.Height)));
                     // B and A are swapped so the bottom face points downward.
-                    triangles.Add(new Triangle2(cornerB, cornerA, cornerC, 0f));
+                    triangles.Add(new Triangle2(new Vector32(cornerB, 0f), new Vector32(cornerA, 0f), new Vector32(cornerC, 0f)));
                 }
                 if (openAB)
                 {
