@@ -169,6 +169,14 @@ public sealed class NodeLinkElement : IPersistable
     /// dimensions come from the app settings. If no branch matches, the graphic stays null and the
     /// last line throws.
     /// </summary>
+    /// <summary>
+    /// A link between two nodes.
+    /// </summary>
+    public NodeLinkElement(LinkKind owner, TraceSegment start, TraceSegment end, float size = -1f, LineKind lineKind = LineKind.FeedGateGeometry)
+        : this(owner, new List<TraceSegment> { start, end }, size, lineKind)
+    {
+    }
+
     public NodeLinkElement(LinkKind owner, List<TraceSegment> nodes, float size = -1f, LineKind lineKind = LineKind.FeedGateGeometry, Vector32 center = default(Vector32))
     {
         SetOwner(owner);
