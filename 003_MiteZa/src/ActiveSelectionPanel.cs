@@ -9,7 +9,7 @@ using System.Linq;
 internal sealed class ActiveSelectionPanel : ComponentBase
 {
     private ITagged selectionButton;
-    public ActiveSelectionPanel(Document mainForm) : base(mainForm, ToolbarCommands.ActiveSelection)
+    public ActiveSelectionPanel(Document mainForm) : base(mainForm, ToolbarCommands.ShowJobProperties)
     {
         Initialize();
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(new Action<SelectionChangedMessage>(OnSelectionChanged), GetInstanceId());
@@ -17,7 +17,7 @@ internal sealed class ActiveSelectionPanel : ComponentBase
     }
     protected override void CreateControls()
     {
-        selectionButton = AppBootstrap.ViewRegistry.SetItemButton();
+        selectionButton = AppBootstrap.ViewRegistry.CreateTagItem();
         BuildTwoColumnLayout();
         this.source.AddItems(new INamedObject[]
         {

@@ -330,12 +330,12 @@ static class AppBootstrap
             // Runs the delayed refresh only when a host was set beforehand.
             AppHost.RunDelayed();
         }
-        ToolbarCommands.Instance.Initialize();
+        ToolbarCommands.GetAllCommands();
         SettingsManager.LoadOrCreateSettings();
         ShowLanguageSelectionIfNeeded();
         if (!string.IsNullOrEmpty(SettingsManager.LastError))
         {
-            GetLogger().Log(SettingsManager.LastError);
+            GetLogger().ShowError(SettingsManager.LastError);
         }
         PrintSession.ActiveDocument = new UndoHistory();
         // Starts the update check before the toolbar and status steps, so the check may overlap
@@ -354,7 +354,7 @@ static class AppBootstrap
     /// </summary>
     public static void StartFromCommandLine(string[] args)
     {
-        ToolbarCommands.Instance.Initialize();
+        ToolbarCommands.GetAllCommands();
         SettingsManager.LoadOrCreateSettings();
         ShowLanguageSelectionIfNeeded();
         PrintSession.ActiveDocument = new UndoHistory();
@@ -537,7 +537,7 @@ static class AppBootstrap
             }
             catch (Exception ex)
             {
-                GetLogger().Log(StringPool.GetString(313755494) + ex.Message);
+                GetLogger().ShowError(StringPool.GetString(313755494) + ex.Message);
             }
         }
     }

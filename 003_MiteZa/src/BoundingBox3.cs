@@ -11,18 +11,14 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
     private Vector32 max;
     private Vector32 min;
 
+    public BoundingBox3() : this(new Vector32(float.MaxValue), new Vector32(float.MinValue))
+    {
+    }
+
     /// <summary>
     /// Stores a as the min and b as the max as given, without ordering them per component, so a
     /// caller that swaps them gets a box with negative size.
     /// </summary>
-    /// <summary>
-    /// Starts as the empty sentinel (see Reset), so the first Union sets the box.
-    /// </summary>
-    public BoundingBox3()
-    {
-        Reset();
-    }
-
     public BoundingBox3(Vector32 a, Vector32 b)
     {
         SetMin(a);

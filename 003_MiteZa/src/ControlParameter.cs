@@ -348,7 +348,7 @@ internal sealed class SliceCurveJoinCommand : DocumentBase
 		// curve came from.
 		foreach (ChildItem item in selectionTool.SelectedItems)
 		{
-			ElementSelector selector = new ElementSelector(item.Owner, item.Layer, item.Curve);
+			ElementSelector selector = new ElementSelector(item.Owner, item.Level, item.Points);
 			node.Add(selector);
 		}
 		// With nothing selected, nothing is executed, so an empty selection leaves the document
@@ -426,7 +426,7 @@ internal sealed class ZBleedCorrectionCommand : DocumentBase
 		{
 			// A fresh document is made each time, so the editor does not work on the active print
 			// document itself.
-			Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313717843), false);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313717843), false);
 			StashEditor editor = new StashEditor(document);
 			Attach(editor, document);
 		}

@@ -4,11 +4,15 @@ using System.Reflection;
 
 internal sealed class ListPropertyEditor : PropertyBindingAttribute
 {
+    public ListPropertyEditor(string sourceName, string targetName) : base(sourceName, targetName)
+    {
+    }
+
     public override bool SetBoundValue(object a, PropertyInfo d, string o)
     {
         // Splits on PairSeparator and drops empty entries, so doubled or trailing separators are
         // ignored.
-        string[] array = o.Split(PropertyBindingAttribute.PairSeparator, StringSplitOptions.RemoveEmptyEntries);
+        string[] array = o.Split(new[] { PropertyBindingAttribute.PairSeparator }, StringSplitOptions.RemoveEmptyEntries);
 
         // Empty input or separators alone are rejected instead of producing an empty list.
         if (array.Length == 0)

@@ -42,13 +42,6 @@ public struct DimensionLine
     public Vector32 ArrowLeft, ArrowRight, ArrowDirection;
 
     /// <summary>
-    /// A plain segment in black, without dimension arrows.
-    /// </summary>
-    public DimensionLine(Vector32 start, Vector32 end) : this(start, end, SKColors.Black)
-    {
-    }
-
-    /// <summary>
     /// text and textAtStart are accepted but not stored.
     /// </summary>
     public DimensionLine(Vector32 start, Vector32 end, SKColor color, string text = null, float thickness = 1f, bool showDimension = false, bool textAtStart = false)
@@ -86,6 +79,10 @@ public struct DimensionLine
             ArrowDirection = Vector32.None2;
             ShowDimension = false;
         }
+    }
+
+    public DimensionLine(Vector32 start, Vector32 end) : this(start, end, SKColors.Blue)
+    {
     }
 
     /// <summary>

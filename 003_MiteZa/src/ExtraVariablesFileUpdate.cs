@@ -15,16 +15,16 @@ internal interface IVariableProvider
 [FileType(MiteZa.io.FTypes.FSupportBasicMesh)]
 internal sealed class BasicMeshSupport : SceneObject, IPersistable
 {
-    public List<int> touchedIndices;
+    public BasicMeshSupport()
+    {
+    }
 
-    public BasicMeshSupport() {
-	}
-    /// <summary>
-    /// A support that is one ready mesh, attached to the model under the given name.
-    /// </summary>
-    public BasicMeshSupport(MiteZa.objects.StlModel parent, FoldableMesh mesh, string name) : base(parent, null, name) {
-		GetChildren().Add(mesh);
-	}
+    public BasicMeshSupport(StlModel parent, FoldableMesh mesh, string name) : base(parent, null, name)
+    {
+        GetChildren().Add(mesh);
+    }
+
+    public List<int> touchedIndices;
     /// <summary>
     /// No own properties. Write and Read must stay symmetric, since LoadDepth reads the depth
     /// written by ApplyDepth.

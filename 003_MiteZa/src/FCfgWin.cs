@@ -112,12 +112,12 @@ internal sealed class ConfigurationPage : DocumentBase
 		// This is the same list instance, so the conditional adds below change the list that is
 		// handed to the flagging group.
 		List<SettingsFormat> flagging = flaggingItems;
-		if (ToolbarCommands.CollisionCheck.IsSupported())
+		if (ToolbarCommands.CollisionDetection.IsSupported())
 		{
 			flagging.Add(SettingsFormat.Collisions);
 		}
 
-		if (ToolbarCommands.PrintabilityCheck.IsSupported())
+		if (ToolbarCommands.Printability.IsSupported())
 		{
 			flagging.Add(SettingsFormat.Printability);
 		}
@@ -218,7 +218,7 @@ internal sealed class ConfigurationPage : DocumentBase
 		pages.Add(root);
 		MachineListView item = new MachineListView();
 		pages.Add(item);
-		using CacheSyncController controller = new CacheSyncController(AppBootstrap.ResourceProvider.GetValue("primary_settings/user/misc/settingsmanagerpasswords/filter_language", true), pages, object_ID, part_ID);
+		using CacheSyncController controller = new CacheSyncController(AppBootstrap.ResourceProvider.CreateEntry("primary_settings/user/misc/settingsmanagerpasswords/filter_language", true), pages, object_ID, part_ID);
 		controller.Update();
 	}
 }

@@ -115,24 +115,13 @@ internal struct ShadedTriangle {
     public float Depth;
 }
 
-/// <summary>
-/// Accessors are declared as get_/set_ methods rather than properties. C# reserves these names for
-/// property accessors, so an implementing type cannot also declare a Value, Minimum, Maximum, Step,
-/// Label or SpinnerShown property with matching accessor signatures.
-/// </summary>
 public interface IValueControl : IVisualItem, INamedObject {
-    int get_Value();
-    void set_Value(int value);
-    int get_Minimum();
-    void set_Minimum(int value);
-    int get_Maximum();
-    void set_Maximum(int value);
-    int get_Step();
-    void set_Step(int value);
-    string get_Label();
-    void set_Label(string value);
-    bool get_SpinnerShown();
-    void set_SpinnerShown(bool value);
+    int Value { get; set; }
+    int Minimum { get; set; }
+    int Maximum { get; set; }
+    int Step { get; set; }
+    string Unit { get; set; }
+    bool SpinnerShown { get; set; }
     void AddValueChanged(EventHandler handler);
     void RemoveValueChanged(EventHandler handler);
     void ShowIcon(int icon);
@@ -261,6 +250,8 @@ internal enum ErrorCode2 : int {
 }
 
 public interface IntEditor : IVisualItem, INamedObject {
+    int GetValue();
+    void SetValue(int value);
     int GetWidth();
     void SetWidth(int value);
     int GetHeight();
@@ -280,13 +271,14 @@ public interface IntEditor : IVisualItem, INamedObject {
     void AddSaved(EventHandler handler);
     void RemoveSaved(EventHandler handler);
     void Commit();
+    void Refresh();
 }
 
 public interface FileDialog : IDisposable {
     string GetFileName();
     string[] GetFileNames();
-    int GetVersion();
-    bool WriteFile(List<TypeKey> keys, bool append, bool overwrite, string layerFormat, int type);
+    int SelectedFilterIndex();
+    bool Show(List<TypeKey> fileTypes, bool onlyFilter, bool multiSelect, string title, int defaultIndex = -1);
 }
 
 internal sealed class MatchResult {
@@ -404,13 +396,11 @@ public sealed class ImageItem {
 }
 
 public interface StatusLabel : INamedObject {
-    string GetName2();
-    void SetName2(string name);
-    bool IsVisible();
-    void SetVisible(bool value);
-    SKColor GetColor();
-    void SetColor(SKColor color);
-    void ApplyMaterial(AlertLevel level);
+    string Caption { get; set; }
+    bool Bold { get; set; }
+    bool AutoSize { get; set; }
+    SKColor TextColor { get; set; }
+    void ApplyStyle(AlertLevel level);
 }
 
 public interface ImageView : INamedObject {
@@ -530,18 +520,17 @@ public interface TextBox2 : IVisualItem, INamedObject {
 
 /// <summary>
 /// The Enum constraint also admits System.Enum itself, which is not a concrete enum type.
-/// SetValueType takes a plain Type, which gets no compile-time check at all.
+/// LoadEnumItems takes a plain Type, which gets no compile-time check at all.
 /// </summary>
 internal interface EnumSelector<T0> : IVisualItem, INamedObject where T0 : Enum {
     T0 GetValue();
     void SetValue(T0 value);
-    void SetValueType(Type type);
-    void AddChanged(EventHandler handler);
-    void RemoveChanged(EventHandler handler);
-    void SetMinimum(int value);
-    void SetMaximum(int value);
-    string GetLabel();
-    void SetLabel(string label);
+    void LoadEnumItems(Type type);
+    void AddSelectionListener(EventHandler handler);
+    void RemoveSelectionListener(EventHandler handler);
+    void MarkDisabledIndex(int index);
+    void UnmarkDisabledIndex(int index);
+    string UnitSuffix { get; set; }
 }
 
 internal sealed class TimingEntry {
@@ -564,16 +553,16 @@ internal enum FeatureKind : int {
 }
 
 public struct ImageFilter {
-    public int FirstIndex;
-    public int LastIndex;
-    public int Width;
-    public int Height;
-    public int Depth;
-    public int Priority;
-    public int Flags;
-    public Vector32 Minimum;
-    public Vector32 Maximum;
-    public Vector32 Center;
+    public int Columns;
+    public int Rows;
+    public int LayerCount;
+    public int TilesPerRow;
+    public int TilesPerColumn;
+    public int AtlasWidth;
+    public int AtlasHeight;
+    public Vector32 Min;
+    public Vector32 Max;
+    public Vector32 CellSize;
 }
 
 public interface CommandItemBase {
@@ -697,9 +686,9 @@ internal enum CommandCategory : int {
 }
 
 internal sealed class ChildItem {
-    public MiteZa.objects.StlModel Model;
-    public float Scale;
-    public Vector2[] Parts;
+    public MiteZa.objects.StlModel Owner;
+    public float Level;
+    public Vector2[] Points;
     public WireframeRenderer Material;
 }
 

@@ -87,7 +87,7 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 	protected override void OnInitialized()
 	{
 		base.OnInitialized();
-		selectionTypeSelector.AddValueChanged(OnSelectionTypeChanged);
+		selectionTypeSelector.AddSelectionListener(OnSelectionTypeChanged);
 		faceList.AddEditClicked(delegate
 		{
 			PaintToolController paintTool = new PaintToolController(DeviceRole.FStls, OnFaceToolCanceled, delegate
@@ -143,12 +143,12 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 		polygonList.AddClosed(OnPolygonListClosed);
 		shapeOffsetInput.AddValueChanged(OnShapeOffsetChanged);
 		modelOffsetInput.AddValueChanged(OnModelOffsetChanged);
-		shapeSelector.AddValueChanged(delegate
+		shapeSelector.AddSelectionListener(delegate
 		{
 			RebuildSupports();
 		});
 		subtractBackSideCheck.AddSelectionChanged(OnSubtractBackSideChanged);
-		infillTypeSelector.AddValueChanged(OnInfillTypeChanged);
+		infillTypeSelector.AddSelectionListener(OnInfillTypeChanged);
 		outerWallInput.AddValueChanged(delegate
 		{
 			RebuildSupports();
@@ -462,7 +462,7 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 			ShowRunningState();
 			// Any result other than BackgroundWorkStarted means no completion callback will come,
 			// so the panel goes back to idle here.
-			if (ToolbarCommands.LateralSupports.Run(new ProgressCallback(ReportProgress), new CompletionCallback(OnSupportsCompleted), settings) != CommandResult.BackgroundWorkStarted)
+			if (ToolbarCommands.LateralSupport.Run(new ProgressCallback(ReportProgress), new CompletionCallback(OnSupportsCompleted), settings) != CommandResult.BackgroundWorkStarted)
 			{
 				ShowIdleState(null);
 				return;

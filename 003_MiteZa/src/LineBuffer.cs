@@ -6,14 +6,11 @@ using System.Windows.Forms;
 /// </summary>
 internal sealed class LineBuffer : RenderItem
 {
-    private Vector32[] vertices;
-
-    /// <summary>
-    /// One vertex per drawn point.
-    /// </summary>
     public LineBuffer(string name) : base(name, 1)
     {
     }
+
+    private Vector32[] vertices;
 
     public override void ResetState()
     {

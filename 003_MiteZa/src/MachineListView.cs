@@ -36,15 +36,15 @@ internal sealed class MachineListView : TreeItemBase
 
     private IFileEntry editButton;
 
-    private GridLayout layout = AppBootstrap.ViewRegistry.CreateGridLayout(null);
+    private GridLayout layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
     private static readonly int ThumbnailSize = 100;
 
     private IMessageBox machineList = AppBootstrap.ViewRegistry.CreateMessageBox(ThumbnailSize);
 
-    private ProgressBar progressBar = AppBootstrap.ViewRegistry.CreateProgressBar();
+    private ProgressBar progressBar = AppBootstrap.ViewRegistry.CreateSeparatorItem();
 
-    private StatusLabel statusLabel = AppBootstrap.ViewRegistry.CreateStatusLabel(string.Empty);
+    private StatusLabel statusLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
 
     MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions printProfileOption;
     MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions supportProfileOption;
@@ -218,7 +218,7 @@ internal sealed class MachineListView : TreeItemBase
         if (this.GetSelectedMachines().Count == 1)
         {
             MiteZa.fsettings.Machine mach = this.GetSelectedMachines().First();
-            DialogBase saveDialog = AppBootstrap.ResourceProvider.CreateSaveDialog();
+            DialogBase saveDialog = AppBootstrap.ResourceProvider.GetLogger();
             try
             {
                 saveDialog.SetFilters(new List<TypeKey>()
@@ -255,7 +255,7 @@ internal sealed class MachineListView : TreeItemBase
         }
         else if (this.GetSelectedMachines().Count > 1)
         {
-            ConfirmDialog folderDialog = AppBootstrap.ResourceProvider.CreateFolderDialog();
+            ConfirmDialog folderDialog = AppBootstrap.ResourceProvider.GetStorage();
             try
             {
                 if ((bool)folderDialog.ShowPicker())
@@ -293,16 +293,16 @@ internal sealed class MachineListView : TreeItemBase
 
     private void OnImport(object sender, EventArgs e)
     {
-        using (FileDialog openDialog = AppBootstrap.ResourceProvider.CreateOpenDialog())
+        using (FileDialog openDialog = AppBootstrap.ResourceProvider.GetPathProvider())
         {
-            if ((bool)openDialog.ShowDialog(UiTheme.MachineFileFilter, true, true, ResourceStrings.LocalizedString170(), -1))
+            if ((bool)openDialog.Show(UiTheme.MachineFileFilter, true, true, ResourceStrings.LocalizedString170(), -1))
             {
                 // Each file reports its own result, so one bad file does not stop the rest from
                 // importing.
                 foreach (string fileName in openDialog.GetFileNames())
                 {
                     MachineHelpers.ImportMachineFile(fileName, out bool success, out String message);
-                    AppBootstrap.GetLogger().ShowResult(message, !success);
+                    AppBootstrap.GetLogger().ShowReport(message, !success);
                 }
                 this.LoadMachines();
             }
@@ -373,7 +373,7 @@ internal sealed class MachineListView : TreeItemBase
 
     private void OnAdd(object sender, EventArgs e)
     {
-        new MachineSelectionViewModel(AppBootstrap.ResourceProvider.CreateDialog(StringPool.GetString(313594145), true)).Update();
+        new MachineSelectionViewModel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313594145), true)).Update();
         MessageBus.GetInstance().Publish(new MachinesChangedMessage());
         this.LoadMachines();
     }
@@ -463,7 +463,7 @@ internal sealed class MachineListView : TreeItemBase
         if (this.updateQueue.Count > 0)
         {
             // Optionen abfragen
-            MergeOptionsDialog mergeDialog = new MergeOptionsDialog(AppBootstrap.ResourceProvider.CreateDialog(StringPool.GetString(313609751), true));
+            MergeOptionsDialog mergeDialog = new MergeOptionsDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313609751), true));
             mergeDialog.Update();
             if ((bool)mergeDialog.Cancelled)
             {

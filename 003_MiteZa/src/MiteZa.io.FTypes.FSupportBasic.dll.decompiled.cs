@@ -232,10 +232,10 @@ internal sealed class PatchTessellator
 		Vector32 edgeB = p3 - p2;
 		// The longer of the two opposite edges sets the count. For example, with length 2.5 and
 		// maxSegmentLength 1 the count is 3.
-		int uSegments = (int)(MathF.Sqrt(Math.Max(edgeA.LengthSquared(), edgeB.LengthSquared())) / maxSegmentLength) + 1;
+		int uSegments = (int)((float)Math.Sqrt(Math.Max(edgeA.LengthSquared(), edgeB.LengthSquared())) / maxSegmentLength) + 1;
 		Vector32 edgeC = p2 - p1;
 		Vector32 edgeD = p0 - p3;
-		int vSegments = (int)(MathF.Sqrt(Math.Max(edgeC.LengthSquared(), edgeD.LengthSquared())) / maxSegmentLength) + 1;
+		int vSegments = (int)((float)Math.Sqrt(Math.Max(edgeC.LengthSquared(), edgeD.LengthSquared())) / maxSegmentLength) + 1;
 		float uStep = 1f / uSegments;
 		float vStep = 1f / vSegments;
 		// The 0.9999 bound absorbs float drift from the repeated additions, so no extra row past 1
@@ -341,7 +341,7 @@ internal sealed class ExtrudeHolesCommand : DocumentBase
 		// The path tool opens only when the main form permits the panel.
 		if (AppBootstrap.GetMainForm().CanOpenPanel<PathTool>())
 		{
-			Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313721482), isQuickExp: false);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313721482), isQuickExp: false);
 			PathTool tool = new PathTool(document);
 			Attach(tool, document);
 		}
@@ -376,7 +376,7 @@ internal sealed class ShadedViewCommand : SettingsPageBase
 		// Shaded mode shows solid shading only, with wireframe and borders switched off.
 		PrintSession.SliceMode = RenderPass.Hand;
 		SetActive(true);
-		MessageBus.GetInstance().Publish(new ToggleOptions(selection: true, solid: false, wireframe: false, deltaellipse: false, solidRing: false, solidShaded: true));
+		MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, false, false, true));
 	}
 }
 [MenuItem(CommandCategory.Supports, "The cross shaped support allows you to create a wall type support with multiple contact points. 2 by default. ", 0)]
@@ -412,7 +412,7 @@ internal sealed partial class CrossSupportCommand : DocumentBase
 		{
 			SetHighlighted(true);
 			SetActive(true);
-			Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313748856), isQuickExp: true);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), isQuickExp: true);
 			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetCurrentSupportProfile().SupportCrossSettings);
 			AppBootstrap.GetMainForm().ShowPanel(panel, document, focus: true);
 		}

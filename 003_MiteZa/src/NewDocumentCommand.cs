@@ -40,7 +40,7 @@ internal sealed class NewDocumentCommand : DocumentBase
         }
         else
         {
-            bool? answer = AppBootstrap.GetLogger().AskYesNoCancel(ResourceStrings.ResourceString313701297(), ResourceStrings.ResourceString313701180());
+            bool? answer = AppBootstrap.GetLogger().AskYesNo(ResourceStrings.ResourceString313701297(), ResourceStrings.ResourceString313701180());
 
             // A null answer means the dialog was cancelled. Returning here also skips ViewFit, so
             // the view is not refitted.
@@ -52,7 +52,7 @@ internal sealed class NewDocumentCommand : DocumentBase
             // Yes runs the Save command. No discards the objects by resetting the scene.
             if (answer.Value)
             {
-                ToolbarCommands.Save.Run(true, false);
+                ToolbarCommands.Save.NotifyChanged(true, false);
             }
             else
             {
@@ -61,6 +61,6 @@ internal sealed class NewDocumentCommand : DocumentBase
         }
 
         // This runs on every path except cancel.
-        ToolbarCommands.ViewFit.Apply(default(Vector32?), default(Vector32?));
+        ToolbarCommands.DefaultView.ResetCamera(default(Vector32?), default(Vector32?));
     }
 }

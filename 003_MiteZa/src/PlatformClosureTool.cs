@@ -37,14 +37,14 @@ internal sealed class PlatformClosureTool : ToolWindowBase
         // An empty name and a name not yet cached both end here with only a log entry.
         if (string.IsNullOrEmpty(filename) || !PrintSession.ComponentCache.ContainsKey(filename))
         {
-            AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.ResourceText243());
+            AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceText243());
             return;
         }
 
         // The panel is only created when the main form check passes.
         if (AppBootstrap.GetMainForm().lxk<SupportGeneratorPanel>())
         {
-            Document line = AppBootstrap.ResourceProvider.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313727834), false);
+            Document line = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313727834), false);
 
             SupportGeneratorPanel alert = new SupportGeneratorPanel(line);
 

@@ -377,7 +377,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
         {
             // Empty entries are dropped, so a trailing separator still yields the final folder
             // name rather than an empty string.
-            string[] filenameparts = this.FilePath.Split(FileSystemUtils.GetDirectorySeparator(), StringSplitOptions.RemoveEmptyEntries);
+            string[] filenameparts = this.FilePath.Split(new[] { FileSystemUtils.GetDirectorySeparator() }, StringSplitOptions.RemoveEmptyEntries);
             if (filenameparts.Length > 0)
             {
                 stringExtension.SetValue(filenameparts[filenameparts.Length - 1]);
@@ -426,7 +426,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
         }
         catch (Exception ex)
         {
-            AppBootstrap.GetLogger().__nb47d80861d96686e7d3dcb4f(ex, ResourceStrings.GetText325() + StringPool.GetString(313761014), FilePath);
+            AppBootstrap.GetLogger().ShowException(ex, ResourceStrings.GetText325() + StringPool.GetString(313761014), FilePath);
             return false;
         }
         return true;

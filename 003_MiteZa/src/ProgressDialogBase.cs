@@ -6,6 +6,10 @@ using FwNT.utils;
 
 abstract class ProgressDialogBase : ComponentBase
 {
+    public ProgressDialogBase(Document source, string name, Type targetType) : base(source, name, targetType)
+    {
+    }
+
     #region Variables
 
     protected ProgressBar progressIndicator;
@@ -34,7 +38,7 @@ abstract class ProgressDialogBase : ComponentBase
 
         if (addToLayout)
         {
-            layout.__ncf3ca1318742aa2e3696a8de(new float[] { 30f, 40f, 30f });
+            layout.AddColumns(new float[] { 30f, 40f, 30f });
             layout.__n0df8ebce75f2e9fae65329bb(new object[] { primaryControl, progressIndicator, secondaryControl });
             layout.__n0df8ebce75f2e9fae65329bb(new object[] { caption });
         }

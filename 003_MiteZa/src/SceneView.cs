@@ -457,7 +457,7 @@ internal sealed class SceneView
 		if (major < 3)
 		{
 			string format = major + StringPool.GetString(313757245) + minor;
-			AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(string.Format(ResourceStrings.ResourceText315(), (object)format));
+			AppBootstrap.GetLogger().ShowError(string.Format(ResourceStrings.ResourceText315(), (object)format));
 		}
 		StringBuilder obj = new StringBuilder();
 		obj.Append(StringPool.GetString(313614496)).Append(AppBootstrap.GetDeviceService().__n6e2a2bbee685db86b5b37059(cih.Vendor))
@@ -571,7 +571,7 @@ internal sealed class SceneView
 				farPlane = 50000f;
 				// The perspective field of view is π/5 (36°). The near plane at 1 keeps depth
 				// precision usable up to the 50000 far plane.
-				PrintSession.SetAuxTransform(Matrix42.rqv(MathF.PI / 5f, num, nearPlane, farPlane));
+				PrintSession.SetAuxTransform(Matrix42.rqv((float)Math.PI / 5f, num, nearPlane, farPlane));
 			}
 			else
 			{

@@ -231,7 +231,7 @@ internal sealed class SettingsManager
         SaveSettings(fSettings, string.Empty);
         PrintSession.SetAppSettings(fSettings);
         // Runs after the defaults are set as app settings and before the reload from disk.
-        new LanguageDialog(AppBootstrap.ResourceProvider.GetResource(StringPool.GetString(313755289), true)).Update();
+        new LanguageDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313755289), true)).Update();
         PrintSession.SetAppSettings(LoadSettings(SettingsPath()));
         if (keepMachines)
         {
@@ -338,7 +338,7 @@ internal sealed class SettingsManager
                 {
                     // The ISO week is compared only within the same calendar year, so around New
                     // Year a week split across two years can produce a second backup.
-                    if (result.Year == DateTime.Now.Year && ISOWeek.GetWeekOfYear(result) == ISOWeek.GetWeekOfYear(DateTime.Now))
+                    if (result.Year == DateTime.Now.Year && CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(result, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday) == CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(DateTime.Now, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday))
                     {
                         flag = true;
                     }

@@ -45,14 +45,14 @@ internal sealed class UdpUploadTool : DocumentBase
 		// sent.
 		if (!PrintSession.GetCurrentMachine().SectionUdpUpload)
 		{
-			AppBootstrap.GetLogger().Show(ResourceStrings.LocalizedString040());
+			AppBootstrap.GetLogger().ShowNotice(ResourceStrings.LocalizedString040());
 			return;
 		}
 		UdpTransferClient client = new UdpTransferClient(PrintSession.GetCurrentMachine().UdpServerPort, PrintSession.GetCurrentMachine().UdpClientPort);
 		// The client is disposed after the panel's Update returns, even when it throws.
 		try
 		{
-			new ExportPanel(AppBootstrap.ResourceProvider.GetParentWindow(), AppBootstrap.ResourceProvider.GetSetting(StringPool.GetString(313600487), true), client, inputPath).Update();
+			new ExportPanel(AppBootstrap.ResourceProvider.GetParentWindow(), AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313600487), true), client, inputPath).Update();
 		}
 		finally
 		{

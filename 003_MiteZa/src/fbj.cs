@@ -41,7 +41,7 @@ internal sealed class PatternPanel : ComponentBase
     private NumericInput spacingZ;
 
     public PatternPanel(Document document)
-        : base(document, ToolbarCommands.Pattern)
+        : base(document, ToolbarCommands.ArrayCopies)
     {
         Initialize();
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
@@ -51,36 +51,36 @@ internal sealed class PatternPanel : ComponentBase
     protected override void CreateControls()
     {
         BuildThreeColumnLayout();
-        copiesGroup = AppBootstrap.ViewRegistry.CreateGroup(ResourceStrings.GetText316(), null);
-        copiesGrid = AppBootstrap.ViewRegistry.CreateGrid(null);
-        copiesLabel = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.GetString068());
-        copiesInput = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313607641), 2f, 1f, 1000f, 1f, StringPool.GetString(313760863), string.Empty);
-        arrangeModeCombo = AppBootstrap.ViewRegistry.CreateCombo(StringPool.GetString(313607629), new List<string> { ResourceStrings.GetText146(), ResourceStrings.ResourceText077() }, null);
-        linkedCopiesCheck = AppBootstrap.ViewRegistry.CreateCheckBox(StringPool.GetString(313607609), ResourceStrings.ResourceText038(), false, string.Empty);
+        copiesGroup = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.GetText316(), null);
+        copiesGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        copiesLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.GetString068());
+        copiesInput = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313607641), 2f, 1f, 1000f, 1f, StringPool.GetString(313760863), string.Empty);
+        arrangeModeCombo = AppBootstrap.ViewRegistry.CreateComboItem(StringPool.GetString(313607629), new List<string> { ResourceStrings.GetText146(), ResourceStrings.ResourceText077() }, null);
+        linkedCopiesCheck = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313607609), ResourceStrings.ResourceText038(), false, string.Empty);
         linkedCopiesCheck.SetNote(ResourceStrings.ResourceText041());
         copiesGrid.AddColumns(new float[] { 70f, 30f });
         copiesGrid.AddRow(new object[] { copiesLabel, copiesInput });
         copiesGrid.AddRow(new object[] { arrangeModeCombo });
         copiesGrid.AddRow(new object[] { linkedCopiesCheck });
-        arrayGroup = AppBootstrap.ViewRegistry.CreateGroup(ResourceStrings.ResourceText077(), null);
-        arrayGrid = AppBootstrap.ViewRegistry.CreateGrid(null);
-        countHeader = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.ResourceText279());
-        spacingHeader = AppBootstrap.ViewRegistry.CreateLabel(ResourceStrings.LocalizedString1812());
-        countX = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313607590), 2f, 1f, 1000f, 1f, StringPool.GetString(313602106), string.Empty);
-        countY = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313607579), 1f, 1f, 1000f, 1f, StringPool.GetString(313602098), string.Empty);
-        countZ = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313607564), 1f, 1f, 1000f, 1f, StringPool.GetString(313602090), string.Empty);
+        arrayGroup = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.ResourceText077(), null);
+        arrayGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        countHeader = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.ResourceText279());
+        spacingHeader = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.LocalizedString1812());
+        countX = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313607590), 2f, 1f, 1000f, 1f, StringPool.GetString(313602106), string.Empty);
+        countY = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313607579), 1f, 1f, 1000f, 1f, StringPool.GetString(313602098), string.Empty);
+        countZ = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313607564), 1f, 1f, 1000f, 1f, StringPool.GetString(313602090), string.Empty);
         countX.SetDecimals(0);
         countY.SetDecimals(0);
         countZ.SetDecimals(0);
         copiesInput.SetDecimals(0);
-        spacingX = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313607553), 3f, -1000f, 1000f, 0.1f, StringPool.GetString(313765065), string.Empty);
-        spacingY = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313607794), 3f, -1000f, 1000f, 0.1f, StringPool.GetString(313765065), string.Empty);
-        spacingZ = AppBootstrap.ViewRegistry.CreateNumericInput(StringPool.GetString(313607783), 3f, -1000f, 1000f, 0.1f, StringPool.GetString(313765065), string.Empty);
+        spacingX = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313607553), 3f, -1000f, 1000f, 0.1f, StringPool.GetString(313765065), string.Empty);
+        spacingY = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313607794), 3f, -1000f, 1000f, 0.1f, StringPool.GetString(313765065), string.Empty);
+        spacingZ = AppBootstrap.ViewRegistry.CreateBoxItem(StringPool.GetString(313607783), 3f, -1000f, 1000f, 0.1f, StringPool.GetString(313765065), string.Empty);
         arrayGrid.AddColumns(new float[] { 35f, 35f, 30f });
-        arrayGrid.AddRow(new object[] { AppBootstrap.ViewRegistry.CreateLabel(string.Empty), countHeader, spacingHeader });
-        arrayGrid.AddRow(new object[] { AppBootstrap.ViewRegistry.CreateLabel(string.Empty), countX, spacingX });
-        arrayGrid.AddRow(new object[] { AppBootstrap.ViewRegistry.CreateLabel(string.Empty), countY, spacingY });
-        arrayGrid.AddRow(new object[] { AppBootstrap.ViewRegistry.CreateLabel(string.Empty), countZ, spacingZ });
+        arrayGrid.AddRow(new object[] { AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty), countHeader, spacingHeader });
+        arrayGrid.AddRow(new object[] { AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty), countX, spacingX });
+        arrayGrid.AddRow(new object[] { AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty), countY, spacingY });
+        arrayGrid.AddRow(new object[] { AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty), countZ, spacingZ });
         copiesGroup.AddChild(copiesGrid);
         arrayGroup.AddChild(arrayGrid);
         source.AddItems(new INamedObject[] { copiesGroup, arrayGroup, layout });
@@ -311,6 +311,10 @@ internal sealed class PatternPanel : ComponentBase
 /// </summary>
 internal sealed class VertexBufferMesh : RenderItem
 {
+    public VertexBufferMesh(string name) : base(name, 2)
+    {
+    }
+
     private Vector32[] vertices = null;
 
     private Vector32[] normals = null;

@@ -449,7 +449,7 @@ internal sealed class ThreeMfImporter : ImporterBase
             // The transform is split on single spaces and each token is parsed with the invariant
             // culture. A malformed or empty token, such as one produced by a double space, throws
             // a FormatException.
-            float[] values = Array.ConvertAll<string, float>(transform.Split(' ', StringSplitOptions.None), s => float.Parse(s, CultureInfo.InvariantCulture));
+            float[] values = Array.ConvertAll<string, float>(transform.Split(new[] { ' ' }, StringSplitOptions.None), s => float.Parse(s, CultureInfo.InvariantCulture));
             bool flag2 = values.Length == 12;
             if (flag2)
             {
@@ -540,7 +540,7 @@ internal sealed class ArrayTool : DocumentBase
         bool flag = AppBootstrap.GetMainForm().CanOpenPanel<PatternPanel>();
         if (flag)
         {
-            Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313643192), false);
+            Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313643192), false);
             PatternPanel panel = new PatternPanel(document);
             this.Attach(panel, document);
         }

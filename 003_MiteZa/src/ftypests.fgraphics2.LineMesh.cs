@@ -6,14 +6,11 @@ using System.Linq;
 
 internal sealed class LineMesh : RenderItem
 {
-    private Vector32[] points;
-
-    /// <summary>
-    /// Two vertices per line.
-    /// </summary>
     public LineMesh(string name) : base(name, 2)
     {
     }
+
+    private Vector32[] points;
 
     /// <summary>
     /// line count

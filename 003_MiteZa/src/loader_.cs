@@ -111,12 +111,12 @@ internal sealed class PixelAlignCommand : DocumentBase
 		// Switches the pixel grid on when it is off.
 		if (!PrintSession.GetAppSettings().ShowPixelGrid)
 		{
-			ToolbarCommands.PixelGrid.RaiseChanged();
+			ToolbarCommands.ShowPixelGrid.RaiseChanged();
 		}
 
 		if (AppBootstrap.GetMainForm().CanOpenDialog<BoundingBoxEditor>())
 		{
-			Document wt = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313722389), false);
+			Document wt = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313722389), false);
 			var wtf = new BoundingBoxEditor(wt);
 			Attach(wtf, wt);
 		}
@@ -161,6 +161,10 @@ internal sealed class PixelAlignCommand : DocumentBase
 
 internal sealed class LayerPreviewBuilder : ItemSequence, ILayerBuilder
 {
+	public LayerPreviewBuilder() : base(true, false, false)
+	{
+	}
+
 	public void BuildLayers(List<StlModel> a, PrintProfile d)
 	{
 		float maxHeight = TickHelper.GetMaxExtent(a);

@@ -149,7 +149,7 @@ internal sealed class ShowJobPropertiesCommand : DocumentBase
         // open a second copy.
         if (AppBootstrap.GetMainForm().IsPanelClosed<ActiveSelectionPanel>())
         {
-            Document document = AppBootstrap.ResourceProvider.CreateDocument(StringPool.GetString(313728381), true);
+            Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313728381), true);
             ActiveSelectionPanel panel = new ActiveSelectionPanel(document);
             Attach(panel, document);
         }
@@ -264,11 +264,11 @@ internal sealed class LicenseHelpCommand : DetailPage
                 // LicenseManager, so it throws if the session is neither type.
                 if (AppBootstrap.GetAppSession() is LicenseManager2 manager)
                 {
-                    new ViewHost(AppBootstrap.ResourceProvider.CreateDialog(StringPool.GetString(313644634), true), manager).Update();
+                    new ViewHost(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313644634), true), manager).Update();
                 }
                 else
                 {
-                    new EditorController(AppBootstrap.ResourceProvider.CreateDialog(StringPool.GetString(313644634), true), (LicenseManager)AppBootstrap.GetAppSession()).Update();
+                    new EditorController(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313644634), true), (LicenseManager)AppBootstrap.GetAppSession()).Update();
                 }
             }
             // Menus, title and toolbar are refreshed after the dialog because activation can
@@ -282,13 +282,13 @@ internal sealed class LicenseHelpCommand : DetailPage
                 // the licence is not valid, neither setting is touched.
                 if (AppBootstrap.GetAppSession().IsTrial())
                 {
-                    ToolbarCommands.BuyLicense.SetPrintable(true);
-                    ToolbarCommands.ManageLicense.SetPrintable(false);
+                    ToolbarCommands.LicenseHelp.SetPrintable(true);
+                    ToolbarCommands.LicenseActivation.SetPrintable(false);
                 }
                 else
                 {
-                    ToolbarCommands.BuyLicense.SetPrintable(false);
-                    ToolbarCommands.ManageLicense.SetPrintable(true);
+                    ToolbarCommands.LicenseHelp.SetPrintable(false);
+                    ToolbarCommands.LicenseActivation.SetPrintable(true);
                 }
             }
             BuildOverlayRenderer.BitmapDirty = true;
@@ -473,12 +473,12 @@ internal sealed class ChoiceEditorDialog : ControlPanelBase
     private TextGrid sourceItems;
     private TextGrid selectedItems;
     private bool isDirty;
-    private TextBox2 titleBox = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313768725), string.Empty);
-    private GridLayout grid = AppBootstrap.ViewRegistry.CreateGrid(null);
+    private TextBox2 titleBox = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313768725), string.Empty);
+    private GridLayout grid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
     private List<TextBox2> textBoxes = new List<TextBox2>();
 
     public ChoiceEditorDialog(TextGrid source, TextGrid selected)
-        : base(AppBootstrap.ResourceProvider.CreateDialog(StringPool.GetString(313635042), true), ResourceStrings.ResourceString185(), true, true, false)
+        : base(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313635042), true), ResourceStrings.ResourceString185(), true, true, false)
     {
         SetSourceItems(source);
         SetSelectedItems(selected);
@@ -522,7 +522,7 @@ internal sealed class ChoiceEditorDialog : ControlPanelBase
         grid.AddColumns(new float[] { 50f, 50f });
         for (int i = 0; i < GetSourceItems().GetRows().Count; i++)
         {
-            TextBox2 textBox = AppBootstrap.ViewRegistry.CreateTextBox(StringPool.GetString(313635020) + i.ToString(), string.Empty);
+            TextBox2 textBox = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313635020) + i.ToString(), string.Empty);
             textBoxes.Add(textBox);
             // There may be fewer selected rows than source rows, so rows without a match start
             // empty.

@@ -336,7 +336,7 @@ class StlImporter : ImporterBase
             {
                 inter = true;
                 n = v1 = v2 = v3 = false;
-                onesplit = inputLine.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                onesplit = inputLine.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 // A normal line must split into exactly five tokens, or the normal is recomputed
                 // from the vertices at endloop.
                 if (onesplit.Length == 5 && float.TryParse(onesplit[2], out normal.VectorX) &&
@@ -348,7 +348,7 @@ class StlImporter : ImporterBase
             }
             else if (inputLine.Contains("vertex"))
             {
-                onesplit = inputLine.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                onesplit = inputLine.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 if (onesplit.Length == 4)
                 {
                     // Each vertex line fills the first unfilled slot, so vertices keep their file
@@ -486,7 +486,7 @@ sealed class ResetConfigurationCommand : DocumentBase
             SettingsManager.ResetSettings(AppBootstrap.GetLogger().Confirm(ResourceStrings.LocalizedString283(), ResourceStrings.LocalizedString282()));
             if (PrintSession.GetAppSettings().Machines2.Count == 0)
             {
-                new MachineSelectionViewModel(AppBootstrap.ResourceProvider.GetDialog(StringPool.GetString(313594145), true)).Update();
+                new MachineSelectionViewModel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313594145), true)).Update();
             }
             MessageBus.GetInstance().Publish<RefreshEvent>(new RefreshEvent());
             AppBootstrap.GetMainForm().RefreshAll();
@@ -523,7 +523,7 @@ sealed class NestedArcSketch : GlyphRenderer
 
 sealed class EmptyStream : Layer
 {
-    public EmptyStream(int sliceNr, float zMm, float tMm) : base(sliceNr, zMm, tMm)
+    public EmptyStream(int layerNr, float zMm, float tMm, string name = null) : base(layerNr, zMm, tMm, name)
     {
     }
 

@@ -29,7 +29,7 @@ internal sealed class ShowSlicePropertiesCommand : DocumentBase
         // selection-changed message is published either way.
         if (AppBootstrap.GetMainForm().CanOpenEditor<SliceViewerEditor>())
         {
-            Document document=AppBootstrap.ResourceProvider.GetDocument(StringPool.GetString(313728362),true);
+            Document document=AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313728362),true);
             var editor=new SliceViewerEditor(document);
             Attach(editor,document);
         }
@@ -160,6 +160,8 @@ public sealed class EnumComboBox<T0>:ComboBox, EnumSelector<T0>,IVisualItem,INam
     {
         SelectedIndexChanged-=handler;
     }
+    public T0 GetValue() => SelectedValue;
+    public void SetValue(T0 value) => SelectedValue = value;
     public new T0 SelectedValue
     {
         get
@@ -422,7 +424,7 @@ internal class PropertyAttributeBase
                         }
                         // Empty parts are dropped, so "key=" and "=value" both fail the two-part
                         // check, as does a value that contains another '='.
-                        var parts=filter.Split('=', StringSplitOptions.RemoveEmptyEntries );
+                        var parts=filter.Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries );
                         if(parts.Length!=2)
                         {
                             AppBootstrap.WriteHeadlessLine(StringPool.GetString(313782660)+filter);
