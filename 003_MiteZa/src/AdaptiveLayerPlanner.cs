@@ -210,7 +210,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
                      mergedThickness <= sublayer.MinValue &&
                      mergedThickness <= lastCluster.MinValue )
                 {
-                    lastCluster.ozn( sublayer );
+                    lastCluster.Extend( sublayer );
                 }
                 else
                 {

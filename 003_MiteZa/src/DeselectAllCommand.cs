@@ -46,7 +46,7 @@ internal sealed class DeselectAllCommand : DocumentBase
       {
         if (model.supportModel != null)
         {
-          foreach (Part2 part in model.supportModel.GetParts())
+          foreach (Part2 part in model.supportModel.GetChildren())
           {
             part.SetSelected(false);
             ++num;

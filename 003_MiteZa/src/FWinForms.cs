@@ -274,7 +274,7 @@ internal sealed class FaceMeshBuilder : StyledControl, IReportSession, IDisposab
         Vector32 center2;
         Beam finalCylinder;
         var plane_UNI = new ValueRange(start, normalAxis);
-        List<RayTriangle> v0 = stl.GetLayoutResult().CastRay(plane_UNI, Enumerable.First<FoldableMesh>(stl.GetChildren()));
+        List<RayTriangle> v0 = stl.GetLayoutResult().CastRayFiltered(plane_UNI, Enumerable.First<FoldableMesh>(stl.GetChildren()));
         // Hits are sorted by distance so that neighbouring entries are consecutive surface
         // crossings along the ray.
         var points = v0.OrderBy(x => x.GetHitDistance()).ToList();

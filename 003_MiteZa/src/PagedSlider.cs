@@ -929,8 +929,8 @@ internal sealed class PagedSlider : LayoutElement
             LayerInfo startLayer = PrintSession.GetSlicer().GetItem(this.GetStartIndex());
             if (startLayer != null)
             {
-                heightText = startLayer.ozl().ToString(StringPool.GetString(313762683)) + StringPool.GetString(313639793);
-                angleText = startLayer.ozj().ToString() + StringPool.GetString(313575472);
+                heightText = startLayer.GetEnd().ToString(StringPool.GetString(313762683)) + StringPool.GetString(313639793);
+                angleText = startLayer.GetMicrometers().ToString() + StringPool.GetString(313575472);
             }
         }
         if (end && this.GetEndIndex() != int.MaxValue && this.IsValidIndex(this.GetEndIndex()))
@@ -938,8 +938,8 @@ internal sealed class PagedSlider : LayoutElement
             LayerInfo endLayer = PrintSession.GetSlicer().GetItem(this.GetEndIndex());
             if (endLayer != null)
             {
-                heightText = endLayer.ozl().ToString(StringPool.GetString(313762683)) + StringPool.GetString(313639793);
-                angleText = endLayer.ozj().ToString() + StringPool.GetString(313575472);
+                heightText = endLayer.GetEnd().ToString(StringPool.GetString(313762683)) + StringPool.GetString(313639793);
+                angleText = endLayer.GetMicrometers().ToString() + StringPool.GetString(313575472);
             }
         }
         sKCanvas.DrawText(text, centerX, 2f + num2 / 2f - sKRect.MidY, sKPaint2);
