@@ -108,11 +108,11 @@ internal enum LicenseMode : int {
 /// Width is 0.
 /// </summary>
 internal struct ShadedTriangle {
-    public Vector32 Point1;
-    public Vector32 Point2;
-    public Vector32 Point3;
+    public Vector32 A;
+    public Vector32 B;
+    public Vector32 C;
     public SKColor Color;
-    public float Width;
+    public float Depth;
 }
 
 public interface IValueControl : IVisualItem, INamedObject {
@@ -300,16 +300,16 @@ internal interface EdgeCursor {
 }
 
 /// <summary>
-/// default(Intersection) has IsValid false and Indices null, so a zero-initialized entry, such as
+/// default(Intersection) has Hit false and Triangles null, so a zero-initialized entry, such as
 /// one in a new array, reads as invalid.
 /// </summary>
 public struct Intersection {
     public Vector32 Start;
-    public Vector32 End;
-    public int StartIndex;
-    public int EndIndex;
-    public int[] Indices;
-    public bool IsValid;
+    public Vector32 Point;
+    public int FromEdge;
+    public int Edge;
+    public int[] Triangles;
+    public bool Hit;
 }
 
 public interface ExportSink : IVisualItem, INamedObject {
@@ -482,8 +482,8 @@ internal interface LicenseBase {
 /// unset, so check IsValid.
 /// </summary>
 public struct VertexBounds {
-    public Vector32 Start;
-    public Vector32 End;
+    public Vector32 Min;
+    public Vector32 Max;
     public int Index;
     public bool IsValid;
 }
@@ -621,10 +621,10 @@ public sealed class CachedItem {
 }
 
 internal struct LineIntersection {
-    public Vector32 Position;
-    public bool IsAnchored;
-    public float Radius;
-    public float Length;
+    public Vector32 Point;
+    public bool Intersects;
+    public float SegmentParameter;
+    public float RayParameter;
 }
 
 /// <summary>

@@ -73,6 +73,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     public bool translationDirty = true;
     public bool anyDirty = true;
 
+    public ref GumballFlags agma => ref gumballFlags;
+    public ref GumballFlags Gumball => ref gumballFlags;
+
     private static object syncRoot = new object();
 
     public FoldableMesh()
@@ -744,6 +747,8 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         return TransformNormal(GetTriangleNormal(face));
     }
 
+    public Vector32 GetTransformedVertex(Vector32 normal) => TransformNormal(normal);
+
     /// <summary>
     /// Without cached vertex normals this returns the negation of Up2 rather than building the
     /// adjacency.
@@ -916,6 +921,8 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     {
         return TransformToWorld(GetVertices()[index]);
     }
+
+    public Vector32 GetWorldVertexAt(Vector32 point) => TransformToWorld(point);
 
     public Vector32[] GetFaceVertices(int face)
     {
@@ -1299,21 +1306,21 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         {
             if (GetTriangles()[i].IsDegenerate())
             {
-                boxes[i].reg = false;
+                boxes[i].IsValid = false;
                 continue;
             }
-            boxes[i].red.VectorX = float.MinValue;
-            boxes[i].red.VectorY = float.MinValue;
-            boxes[i].red.Amount = float.MinValue;
-            boxes[i].rec.VectorX = float.MaxValue;
-            boxes[i].rec.VectorY = float.MaxValue;
-            boxes[i].rec.Amount = float.MaxValue;
-            boxes[i].ree = i;
-            boxes[i].reg = true;
+            boxes[i].Max.VectorX = float.MinValue;
+            boxes[i].Max.VectorY = float.MinValue;
+            boxes[i].Max.Amount = float.MinValue;
+            boxes[i].Min.VectorX = float.MaxValue;
+            boxes[i].Min.VectorY = float.MaxValue;
+            boxes[i].Min.Amount = float.MaxValue;
+            boxes[i].Index = i;
+            boxes[i].IsValid = true;
             for (int k = 0; k < 3; k++)
             {
-                Vector32.avam(ref boxes[i].rec, ref GetVertices()[tris[i].Vertices[k]], out boxes[i].rec);
-                Vector32.avan(ref boxes[i].red, ref GetVertices()[tris[i].Vertices[k]], out boxes[i].red);
+                Vector32.avam(ref boxes[i].Min, ref GetVertices()[tris[i].Vertices[k]], out boxes[i].Min);
+                Vector32.avan(ref boxes[i].Max, ref GetVertices()[tris[i].Vertices[k]], out boxes[i].Max);
             }
         }
         return boxes;
@@ -1876,7 +1883,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 // marker is drawn at the point instead.
                 if (face[0] == face[1] && face[2] == face[1])
                 {
-                    LineBuffer.yrj(TransformToWorld(GetVertices()[face[0]]), SkiaHelpers.ToHsla(SKColors.HotPink), 10f);
+                    LineBuffer.ApplyScaledToShared(TransformToWorld(GetVertices()[face[0]]), SkiaHelpers.ToHsla(SKColors.HotPink), 10f);
                     continue;
                 }
                 for (int i = 0, j = 1; i < 3; i++, j++)
@@ -1898,7 +1905,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 IntTriple corners = GetTriangles()[face].Vertices;
                 if (corners[0] == corners[1] && corners[2] == corners[1])
                 {
-                    LineBuffer.yrj(TransformToWorld(GetVertices()[corners[0]]), SkiaHelpers.ToHsla(SKColors.Magenta), 10f);
+                    LineBuffer.ApplyScaledToShared(TransformToWorld(GetVertices()[corners[0]]), SkiaHelpers.ToHsla(SKColors.Magenta), 10f);
                     continue;
                 }
                 for (int i = 0, j = 1; i < 3; i++, j++)
@@ -3060,7 +3067,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         LayerInfo firstLayer = PrintSession.GetSlicer().__n5fb4edb9e3bef436c233b2bb(0);
         if (firstLayer != null)
         {
-            minHeight = firstLayer.oze;
+            minHeight = firstLayer.Center;
         }
         Vector32 normal = Vector32.None2;
         int count = GetVertices().Length;
@@ -3286,15 +3293,15 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             }
             foreach (int face in group.GetIndices())
             {
-                group.abrt += GetTriangles()[face].ComputeWeight(points, faceNormals[face]);
-                group.abrs += faceNormals[face];
+                group.Extent += GetTriangles()[face].ComputeWeight(points, faceNormals[face]);
+                group.Anchor += faceNormals[face];
                 for (int k = 0; k < 3; k++)
                 {
-                    group.abrv = points[GetTriangles()[start].Vertices[k]];
+                    group.Min = points[GetTriangles()[start].Vertices[k]];
                 }
             }
-            group.abrs.avai();
-            if (group.abrt > minArea)
+            group.Anchor.avai();
+            if (group.Extent > minArea)
             {
                 groups.Add(group);
             }
