@@ -326,7 +326,7 @@ public sealed class SliceLayerCache : IDisposable
         foreach (Polygon polygon in block.Entries)
         {
           List<Vector32> list = new List<Vector32>(polygon.Vertices.Count);
-          foreach (ContourPoint point in polygon.Vertices)
+          foreach (Point2D point in polygon.Vertices)
           {
             Vector32 vertex = new Vector32((float) point.X, (float) point.Y, (float) polygon.Z);
             list.Add(mesh.TransformVertex(ref vertex));
@@ -356,12 +356,12 @@ public sealed class SliceLayerCache : IDisposable
             // Polygons with no vertices are skipped, which avoids indexing an empty list.
             if (polygon.Z == num && polygon.Vertices.Count > 0)
             {
-              ContourPoint first = polygon.Vertices[0];
+              Point2D first = polygon.Vertices[0];
               Vector32 firstVertex = new Vector32((float) first.X, (float) first.Y, (float) polygon.Z);
               this.firstLayerIslandPoints.Add(mesh.TransformVertex(ref firstVertex));
             }
             List<Vector32> list2 = new List<Vector32>(polygon.Vertices.Count);
-            foreach (ContourPoint point in polygon.Vertices)
+            foreach (Point2D point in polygon.Vertices)
             {
               Vector32 vertex = new Vector32((float) point.X, (float) point.Y, (float) polygon.Z);
               list2.Add(mesh.TransformVertex(ref vertex));
@@ -379,7 +379,7 @@ public sealed class SliceLayerCache : IDisposable
         foreach (Polygon polygon in group.Items)
         {
           List<Vector32> list = new List<Vector32>(polygon.Vertices.Count);
-          foreach (ContourPoint point in polygon.Vertices)
+          foreach (Point2D point in polygon.Vertices)
           {
             Vector32 vertex = new Vector32((float) point.X, (float) point.Y, (float) polygon.Z);
             list.Add(mesh.TransformVertex(ref vertex));
@@ -399,7 +399,7 @@ public sealed class SliceLayerCache : IDisposable
         foreach (Polygon polygon in selection.Items)
         {
           List<Vector32> list = new List<Vector32>(polygon.Vertices.Count);
-          foreach (ContourPoint point in polygon.Vertices)
+          foreach (Point2D point in polygon.Vertices)
           {
             Vector32 vertex = new Vector32((float) point.X, (float) point.Y, (float) polygon.Z);
             list.Add(mesh.TransformVertex(ref vertex));
