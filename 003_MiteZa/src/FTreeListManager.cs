@@ -55,7 +55,7 @@ internal abstract class SettingsLoader {
     /// Both out parameters are assigned on every normal return, so success and message hold values
     /// even when no Machine is resolved.
     /// </summary>
-    public abstract MiteZa.fsettings.Machine ResolveMachine(string path, out bool success, out string message);
+    public abstract MiteZa.fsettings.Machine LoadMachine(string path, out bool success, out string message);
 }
 
 public interface ITreeNodeHost : INamedObject {
@@ -328,16 +328,16 @@ public interface ExportSink : IVisualItem, INamedObject {
 }
 
 public interface ToolBase : IDisposable {
-    string GetTitle();
-    void SetTitle(string title);
-    SKBitmap GetImage();
-    void SetImage(SKBitmap image);
-    Type GetSourceType();
-    void SetSourceType(Type type);
-    bool IsLoaded();
-    void SetLoaded(bool value);
-    void Load();
-    void Unload();
+    string GetName();
+    void SetName(string value);
+    SKBitmap GetIcon();
+    void SetIcon(SKBitmap value);
+    Type GetTargetType();
+    void SetTargetType(Type value);
+    bool IsEnabled();
+    void SetEnabled(bool value);
+    void Refresh();
+    void RaiseSecondaryClick();
 }
 
 /// <summary>
@@ -358,12 +358,12 @@ internal interface IGizmoHandle {
 }
 
 internal abstract class DrawItem {
-    public abstract void Bind();
-    public abstract void Unbind();
+    public abstract void Undo();
+    public abstract void Redo();
     /// <summary>
     /// handle is ref, so it must hold a value before the call and may be changed by it.
     /// </summary>
-    public abstract void Link(ref int handle);
+    public abstract void AccumulateHash(ref int handle);
 }
 
 /// <summary>

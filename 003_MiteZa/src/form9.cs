@@ -258,6 +258,7 @@ public class BaseGlTexture : IResettable
     {
         this.SetDirty(true);
     }
+    void IResettable.Invalidate() => MarkDirty();
 
     /// <summary>
     /// Deletes the GPU texture and resets the id, so the next Bind recreates it from whatever
@@ -313,7 +314,7 @@ internal sealed class ThreeMfImporter : ImporterBase
         this.hasPartTransforms = true;
     }
 
-    protected override void Import()
+    protected override void __nc885941863de6cebb31da6e7()
     {
         bool flag = string.IsNullOrEmpty(this.GetSourcePath());
         if (flag)
