@@ -1,0 +1,24 @@
+/// <summary>
+/// One hatch move of a sliced layer: from start to end, exposed (drawn) or a travel link, with the
+/// row spacing it was generated at (used as the arc radius when smoothing row turns).
+/// </summary>
+internal sealed class HatchSegment
+{
+    private bool draw;
+    private Vector64 start;
+    private Vector64 end;
+    private double spacing;
+
+    /// <summary>Whether the segment is exposed; false for travel links.</summary>
+    public bool mbn() { return draw; }
+    public void mbo(bool value) { draw = value; }
+    /// <summary>Start point.</summary>
+    public Vector64 mbp() { return start; }
+    public void mbq(Vector64 value) { start = value; }
+    /// <summary>End point.</summary>
+    public Vector64 mbr() { return end; }
+    public void mbs(Vector64 value) { end = value; }
+    /// <summary>Row spacing.</summary>
+    public double mbt() { return spacing; }
+    public void mbu(double value) { spacing = value; }
+}
