@@ -2,3 +2,5 @@
 global using FStl = MiteZa.objects.StlModel;
 global using MeshIssue = DefectType;
 global using NanoDLPProfile = MiteZa.fprinterconnect.nanodlp.FNanoDLPProfile;
+global using PersistentRecord = RecordBase;
+global using PropertyList = RecordBase;
