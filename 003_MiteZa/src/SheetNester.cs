@@ -149,7 +149,7 @@ internal sealed class SheetNester
 		// before true. Any other order keeps insertion order.
 		if (!sorted)
 		{
-			if (partOrder == NestingPartOrder.Area)
+			if (partOrder == NestingPartOrder.XY_Area)
 			{
 				Pending = (from part in Pending
 				orderby part.BoundingArea descending
