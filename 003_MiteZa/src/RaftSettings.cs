@@ -28,7 +28,7 @@ sealed class RaftSettings
     /// <summary>
     /// 筏板高度参数
     /// </summary>
-    private Height _raftheight;
+    private DoubleValueSettings _raftheight;
     /// <summary>
     /// 筏板倾角参数
     /// </summary>
@@ -101,7 +101,7 @@ sealed class RaftSettings
     /// <summary>
     /// 筏板高度参数属性
     /// </summary>
-    public Height raftheight
+    public DoubleValueSettings raftheight
     {
         get
         {
