@@ -10,3 +10,7 @@ global using MachineIdentity = MachineIdSetting;
 global using MachineIdentity2 = MachineIdSetting;
 global using ckz = ExposureSettings;
 global using bfe = LocalizedDescriptionAttribute;
+global using bud = ViewStateSnapshot;
+global using ajm = OpenTK.Graphics.OpenGL.ShaderType;
+global using ShaderKind = OpenTK.Graphics.OpenGL.ShaderType;
+global using nc = OpenTK.Graphics.OpenGL.ShaderParameter;

@@ -147,6 +147,6 @@ internal sealed class SphereMesh : RenderableMesh
 
     public override void Render(Matrix42 transform, ColorValue color, uint flags, RenderPass pass)
     {
-        ServiceLocator.GetSelectionManager().zfw(transform, color, flags, GetVertexCount(), pass);
+        ServiceLocator.GetSelectionManager().ApplyViewState(transform, color, flags, GetVertexCount(), pass);
     }
 }

@@ -19,13 +19,13 @@ internal sealed class ViewStateSnapshot : SetupPage
     public ViewStateSnapshot() : base("OBJECTPORPETPANEL")
     {
         string layoutKey = "eficigododuCTBOJBEPBUSOBJ";
-        vam("CONTROLOBJECTPORPETPAN", new string[3]
+        AddVertexShader("CONTROLOBJECTPORPETPAN", new string[3]
         {
             "no",
             "yes",
             "button"
         });
-        vao(layoutKey);
+        AddFragmentShader(layoutKey);
     }
 
     public void ApplyViewState(Matrix42 op, ColorValue p, uint flag, int test, RenderPass shape)
