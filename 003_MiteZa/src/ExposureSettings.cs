@@ -18,9 +18,9 @@ internal sealed class ExposureSettings
     /// </summary>
     private ParameterDescriptor9 _bottomLightIntensityPwm;
 
-    private ShowModeSetting _bottomLightIntensityPwmShowMode;
+    private NumericRange _bottomLightIntensityPwmShowMode;
 
-    private ParameterDescriptor13 _normalLightIntensityPwm;
+    private ParameterDescriptor9 _normalLightIntensityPwm;
 
     private NumericRange _normalLightIntensityPwmShowMode;
 
@@ -55,7 +55,7 @@ internal sealed class ExposureSettings
 
     private ItemOptions _printTimeCompensationEnabled;
 
-    private OffsetSetting _innerCircleOffset;
+    private ValueConfig _innerCircleOffset;
 
     private ValueConfig _outerCircleOffset;
 
@@ -75,7 +75,7 @@ internal sealed class ExposureSettings
 
     private IntegerRangeSpec _surfaceRoughLevel;
 
-    private ValueParameter3 _maskGrayscaleUnit;
+    private ValueParameter2 _maskGrayscaleUnit;
 
     private ScaledAnalogSetting _modelSupportTimeSub;
 
@@ -86,9 +86,9 @@ internal sealed class ExposureSettings
     /// </summary>
     private NumericItemDescriptor _softwarePrintingTimeHour;
 
-    private MinuteSetting _softwarePrintingTimeMinute;
+    private ParameterDescriptor16 _softwarePrintingTimeMinute;
 
-    private SecondSetting _softwarePrintingTimeSecond;
+    private IntParameter _softwarePrintingTimeSecond;
 
     private ParameterDescriptor6 _actualPrintingTimeHour;
 
@@ -100,7 +100,7 @@ internal sealed class ExposureSettings
 
     private ValueParameter _layerPrintTime;
 
-    private ObscureSetting _enableObscure;
+    private FlagParameter _enableObscure;
 
     private ControlItem _obscureLevel;
 
@@ -120,11 +120,11 @@ internal sealed class ExposureSettings
     /// The center offsets, count and radius, and the matrix X and Y counts, are stored without any
     /// bounds. Zero or negative counts are accepted.
     /// </summary>
-    private CenterOffsetSetting _centerOffsetX;
+    private NumericParameter10 _centerOffsetX;
 
     private NumericParameter10 _centerOffsetY;
 
-    private CountSetting _centerCount;
+    private IntSetting _centerCount;
 
     private ValueParameter2 _centerRadius;
 
@@ -150,14 +150,14 @@ internal sealed class ExposureSettings
         set => _bottomLightIntensityPwm = value;
     }
 
-    public ShowModeSetting bottomlightintensitypwmshowmode
+    public NumericRange bottomlightintensitypwmshowmode
     {
         get => _bottomLightIntensityPwmShowMode;
 
         set => _bottomLightIntensityPwmShowMode = value;
     }
 
-    public ParameterDescriptor13 normallightintensitypwm
+    public ParameterDescriptor9 normallightintensitypwm
     {
         get => _normalLightIntensityPwm;
 
@@ -241,7 +241,7 @@ internal sealed class ExposureSettings
         set => _printTimeCompensationEnabled = value;
     }
 
-    public OffsetSetting innercircleoffset
+    public ValueConfig innercircleoffset
     {
         get => _innerCircleOffset;
 
@@ -311,7 +311,7 @@ internal sealed class ExposureSettings
         set => _surfaceRoughLevel = value;
     }
 
-    public ValueParameter3 maskgrayscaleunit
+    public ValueParameter2 maskgrayscaleunit
     {
         get => _maskGrayscaleUnit;
 
@@ -332,14 +332,14 @@ internal sealed class ExposureSettings
         set => _softwarePrintingTimeHour = value;
     }
 
-    public MinuteSetting softwareprintingtimeminute
+    public ParameterDescriptor16 softwareprintingtimeminute
     {
         get => _softwarePrintingTimeMinute;
 
         set => _softwarePrintingTimeMinute = value;
     }
 
-    public SecondSetting softwareprintingtimesecond
+    public IntParameter softwareprintingtimesecond
     {
         get => _softwarePrintingTimeSecond;
 
@@ -381,7 +381,7 @@ internal sealed class ExposureSettings
         set => _layerPrintTime = value;
     }
 
-    public ObscureSetting enable_obscure
+    public FlagParameter enable_obscure
     {
         get => _enableObscure;
 
@@ -423,7 +423,7 @@ internal sealed class ExposureSettings
         set => _compensationZ = value;
     }
 
-    public CenterOffsetSetting centerOffsetX
+    public NumericParameter10 centerOffsetX
     {
         get => _centerOffsetX;
 
@@ -437,7 +437,7 @@ internal sealed class ExposureSettings
         set => _centerOffsetY = value;
     }
 
-    public CountSetting centerCount
+    public IntSetting centerCount
     {
         get => _centerCount;
 

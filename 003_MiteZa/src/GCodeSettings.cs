@@ -11,7 +11,7 @@ internal sealed class GCodeSettings
     private BoolSetting2 _bgCode;
     private ControlSetting _startGCode;
     private SettingDefinition _layerGCode;
-    private aao _endGCode;
+    private SettingDefinition _endGCode;
 
 
     public bool visible
@@ -38,7 +38,7 @@ internal sealed class GCodeSettings
         set => _layerGCode = value;
     }
 
-    public aao endgcode
+    public SettingDefinition endgcode
     {
         get => _endGCode;
         set => _endGCode = value;

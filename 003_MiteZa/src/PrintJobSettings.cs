@@ -16,5 +16,5 @@ internal sealed class PrintJobSettings
 
     public GCodeSettings gcode { get; set; }
 
-    public ckz advanced { get; set; }
+    public ExposureSettings advanced { get; set; }
 }

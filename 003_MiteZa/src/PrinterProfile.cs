@@ -54,11 +54,11 @@ sealed class PrinterProfile
 
 
 	public
-	ResolutionY resolutiony { get; set; }
+	IntValueParameter resolutiony { get; set; }
 
 
 	public
-	MachineWidth machinewidth { get; set; }
+	ParameterDescriptor15 machinewidth { get; set; }
 
 
 	public
@@ -106,19 +106,19 @@ sealed class PrinterProfile
 
 
 	public
-	DisplayCorrectLeftBottomX displaycorrectleftbottomx { get; set; }
+	DoubleParameter displaycorrectleftbottomx { get; set; }
 
 
 	public
-	DisplayCorrectLeftBottomY displaycorrectleftbottomy { get; set; }
+	DisplayCorrectLeftTopY displaycorrectleftbottomy { get; set; }
 
 
 	public
-	DisplayCorrectRightBottomX displaycorrectrightbottomx { get; set; }
+	DisplayCorrectRightTopX displaycorrectrightbottomx { get; set; }
 
 
 	public
-	SpinnerParameter displaycorrectrightbottomy { get; set; }
+	SliderSetting displaycorrectrightbottomy { get; set; }
 
 
 	/// <summary>

@@ -1,3 +1,7 @@
+// CountedRecord derives from it as PersistentRecord; SerializableItemList writes it as PropertyList.
+global using PersistentRecord = RecordBase;
+global using PropertyList = RecordBase;
+
 /// <summary>
 /// Test record for the binary settings format (type tag IfTestObj3), written in lists and as a
 /// single item by the other test objects; CountedRecord extends it with two more values.

@@ -10,7 +10,7 @@ internal sealed class ResinMaterial
 
 	private NumericParameter6 resinDensity;
 
-	private CostSetting resinCost;
+	private NumericParameter6 resinCost;
 
 	private SettingItem2 resinUnit;
 
@@ -60,7 +60,7 @@ internal sealed class ResinMaterial
 		}
 	}
 
-	public CostSetting resincost
+	public NumericParameter6 resincost
 	{
 		get
 		{

@@ -26,8 +26,8 @@ internal sealed class ResinPrintSettings
     /// member of a pair is its own type, so a value can't be assigned to the wrong side of the
     /// pair.
     /// </summary>
-    private BottomLayerCount _bottomLayerCount;
-    private NormalExposureTime _normalExposureTime;
+    private ParameterInfo _bottomLayerCount;
+    private ParameterDescriptor12 _normalExposureTime;
     private ParameterDescriptor12 _bottomLayerExposureTime;
     private ParameterInfo _transitionLayerCount;
     private ParameterMetadata _transitionLayerType;
@@ -35,11 +35,11 @@ internal sealed class ResinPrintSettings
     private DisplayParameter _normalRestTimeBeforeLift;
     private BottomRestTimeBeforeLift _bottomRestTimeBeforeLift;
     private NumericSetting9 _normalRestTimeAfterRetract;
-    private BottomRestTimeAfterRetract _bottomRestTimeAfterRetract;
+    private NumericSetting9 _bottomRestTimeAfterRetract;
     private ValueRangeDescriptor _normalRestTimeAfterLift;
     private ParameterSetting2 _bottomRestTimeAfterLift;
     private ParameterDescriptor11 _lightOffTime;
-    private BottomLightOffTime _bottomLightOffTime;
+    private ParameterDescriptor11 _bottomLightOffTime;
     /// <summary>
     /// Lift height, lift speed and drop speed each appear twice, once with a "2" suffix. The two
     /// are separate fields of different types and are never synchronised.
@@ -48,10 +48,10 @@ internal sealed class ResinPrintSettings
     private NumericParameter9 _normalLayerLiftHeight;
     private ParameterDescriptor14 _bottomLayerLiftHeight2;
     private ParameterSettings3 _normalLayerLiftHeight2;
-    private BottomLayerLiftSpeed _bottomLayerLiftSpeed;
+    private NormalLayerLiftSpeed _bottomLayerLiftSpeed;
     private NormalLayerLiftSpeed _normalLayerLiftSpeed;
-    private BottomLayerLiftSpeed2 _bottomLayerLiftSpeed2;
-    private NormalLayerLiftSpeed2 _normalLayerLiftSpeed2;
+    private NormalLayerLiftSpeed _bottomLayerLiftSpeed2;
+    private NormalLayerLiftSpeed _normalLayerLiftSpeed2;
     private DoubleRangeSpec _bottomLayerDropSpeed;
     private NormalLayerDropSpeed _normalLayerDropSpeed;
     private ParameterSetting _bottomLayerDropSpeed2;
@@ -60,13 +60,13 @@ internal sealed class ResinPrintSettings
     /// Only the "2" variants of drop height are stored here. The visibility flags above cover drop
     /// height for both layer groups.
     /// </summary>
-    private NormalLayerDropHeight2 _normalLayerDropHeight2;
+    private ParameterDescription _normalLayerDropHeight2;
     private ParameterDescription _bottomLayerDropHeight2;
     /// <summary>
     /// Edge exposure is given in millimetres, plus a count of times, for both normal and bottom
     /// layers.
     /// </summary>
-    private EdgeExposureMm _edgeExposureMm;
+    private NumericParameter12 _edgeExposureMm;
     private NumericParameter12 _bottomEdgeExposureMm;
     private NumericSetting4 _edgeExposureTimes;
     private SliderDefinition _bottomEdgeExposureTimes;
@@ -146,7 +146,7 @@ internal sealed class ResinPrintSettings
             _layerHeight = value;
         }
     }
-    public BottomLayerCount bottomlayercount
+    public ParameterInfo bottomlayercount
     {
         get
         {
@@ -157,7 +157,7 @@ internal sealed class ResinPrintSettings
             _bottomLayerCount = value;
         }
     }
-    public NormalExposureTime normalexposuretime
+    public ParameterDescriptor12 normalexposuretime
     {
         get
         {
@@ -249,7 +249,7 @@ internal sealed class ResinPrintSettings
             _normalRestTimeAfterRetract = value;
         }
     }
-    public BottomRestTimeAfterRetract bottomresttimeafterretract
+    public NumericSetting9 bottomresttimeafterretract
     {
         get
         {
@@ -293,7 +293,7 @@ internal sealed class ResinPrintSettings
             _lightOffTime = value;
         }
     }
-    public BottomLightOffTime bottomlightofftime
+    public ParameterDescriptor11 bottomlightofftime
     {
         get
         {
@@ -348,7 +348,7 @@ internal sealed class ResinPrintSettings
             _normalLayerLiftHeight2 = value;
         }
     }
-    public BottomLayerLiftSpeed bottomlayerliftspeed
+    public NormalLayerLiftSpeed bottomlayerliftspeed
     {
         get
         {
@@ -370,7 +370,7 @@ internal sealed class ResinPrintSettings
             _normalLayerLiftSpeed = value;
         }
     }
-    public BottomLayerLiftSpeed2 bottomlayerliftspeed2
+    public NormalLayerLiftSpeed bottomlayerliftspeed2
     {
         get
         {
@@ -381,7 +381,7 @@ internal sealed class ResinPrintSettings
             _bottomLayerLiftSpeed2 = value;
         }
     }
-    public NormalLayerLiftSpeed2 normallayerliftspeed2
+    public NormalLayerLiftSpeed normallayerliftspeed2
     {
         get
         {
@@ -440,7 +440,7 @@ internal sealed class ResinPrintSettings
     /// The normal drop height is listed before the bottom one here, the reverse of the order the
     /// other pairs use.
     /// </summary>
-    public NormalLayerDropHeight2 normallayerdropheight2
+    public ParameterDescription normallayerdropheight2
     {
         get
         {
@@ -462,7 +462,7 @@ internal sealed class ResinPrintSettings
             _bottomLayerDropHeight2 = value;
         }
     }
-    public EdgeExposureMm edgeexposuremm
+    public NumericParameter12 edgeexposuremm
     {
         get
         {

@@ -21,7 +21,7 @@ internal static class ServiceLocator
     private static OrientationTool2 _materialManager;
     private static TransformPanel _sceneManager;
     private static ExposureController _undoManager;
-    private static bud _selectionManager;
+    private static ViewStateSnapshot _selectionManager;
     private static PointPairRecorder _inputManager;
     private static ViewportUniformPass _renderManager;
     private static LinePlacementTool _viewManager;
@@ -152,12 +152,12 @@ internal static class ServiceLocator
         _undoManager = value;
     }
 
-    public static bud GetSelectionManager()
+    public static ViewStateSnapshot GetSelectionManager()
     {
         return _selectionManager;
     }
 
-    public static void SetSelectionManager(bud value)
+    public static void SetSelectionManager(ViewStateSnapshot value)
     {
         _selectionManager = value;
     }
@@ -345,7 +345,7 @@ internal static class ServiceLocator
         Components.Add(GetSceneManager());
         SetLayoutManager(new ToolPanel());
         Components.Add(GetLayoutManager());
-        SetSelectionManager(new bud());
+        SetSelectionManager(new ViewStateSnapshot());
         Components.Add(GetSelectionManager());
         SetRenderManager(new ViewportUniformPass());
         Components.Add(GetRenderManager());

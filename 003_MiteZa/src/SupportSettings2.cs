@@ -7,11 +7,11 @@ internal sealed class SupportSettings2
 {
   private bool isVisible;
   private ChoiceParameter2 bottomShape;
-  private SupportDiameter bottomDiameter;
+  private SupportThickness bottomDiameter;
   private SupportThickness bottomThickness;
-  private TouchTailShape touchTailShape;
-  private TouchTailPoint touchTailPoint;
-  private TouchTailDiameter touchTailDiameter;
+  private SettingDescriptor4 touchTailShape;
+  private NumericSetting touchTailPoint;
+  private NumericSetting touchTailDiameter;
   private ParameterSettings4 tailTouchDepth;
 
   public bool visible
@@ -26,7 +26,7 @@ internal sealed class SupportSettings2
     set => this.bottomShape = value;
   }
 
-  public SupportDiameter supportbottomdiameter
+  public SupportThickness supportbottomdiameter
   {
     get => this.bottomDiameter;
     set => this.bottomDiameter = value;
@@ -38,19 +38,19 @@ internal sealed class SupportSettings2
     set => this.bottomThickness = value;
   }
 
-  public TouchTailShape supporttouchtailshape
+  public SettingDescriptor4 supporttouchtailshape
   {
     get => this.touchTailShape;
     set => this.touchTailShape = value;
   }
 
-  public TouchTailPoint supporttouchtailpoint
+  public NumericSetting supporttouchtailpoint
   {
     get => this.touchTailPoint;
     set => this.touchTailPoint = value;
   }
 
-  public TouchTailDiameter supporttouchtaildiameter
+  public NumericSetting supporttouchtaildiameter
   {
     get => this.touchTailDiameter;
     set => this.touchTailDiameter = value;

@@ -34,9 +34,9 @@ internal sealed class SupportSettings3
 	
 	private BooleanSettingInfo _showSupportGuideline;
 	
-	private RealtimeAddSupportSwitch _realtimeAddSupport;
+	private BoolSetting _realtimeAddSupport;
 	
-	private CrossEnableSwitch _supportCrossEnable;
+	private BoolSetting _supportCrossEnable;
 	
 	private FlagSetting2 _supportInShellEnable;
 	
@@ -52,13 +52,13 @@ internal sealed class SupportSettings3
 	
 	private ValueSetting _supportSpacingFromModel;
 	
-	private MaxSmallPillarLengthValue _supportMaxSmallPillarLength;
+	private ValueSetting _supportMaxSmallPillarLength;
 	
 	private ParameterDescriptor3 _supportMaxOffsetFromContact;
 	
 	private NumericSetting6 _supportCrossDiameter;
 	
-	private BossHeightValue _heightOfBoss;
+	private ParameterSettings2 _heightOfBoss;
 	
 	private AlarmRangeSettings _distForkToHornEnd;
 	
@@ -66,11 +66,11 @@ internal sealed class SupportSettings3
 	
 	private ParameterInfo2 _radiusOfAdsorption;
 	
-	private LabelParameter _modelBottomSupportDensity;
+	private ParameterDescriptor _modelBottomSupportDensity;
 	
 	private ParameterSettings2 _diameterOfBossBottom;
 	
-	private MiddleSupportDistanceValue _middleSupportDistance;
+	private ValueSetting _middleSupportDistance;
 	
 	private BooleanSetting _autoSupportAvoidHoles;
 	
@@ -80,7 +80,7 @@ internal sealed class SupportSettings3
 	
 	private BoolOption _autoSnapping;
 	
-	private SnappingAngleValue _maxSnappingAngle;
+	private ControlParameter3 _maxSnappingAngle;
 	
 	private ChoiceSetting2 _boundarySupportAdditionMode;
 
@@ -224,7 +224,7 @@ internal sealed class SupportSettings3
         }
     }
 
-    public RealtimeAddSupportSwitch mbrealtimeaddsup
+    public BoolSetting mbrealtimeaddsup
     {
         get
         {
@@ -236,7 +236,7 @@ internal sealed class SupportSettings3
         }
     }
 
-    public CrossEnableSwitch supportcrossenable
+    public BoolSetting supportcrossenable
     {
         get
         {
@@ -332,7 +332,7 @@ internal sealed class SupportSettings3
         }
     }
 
-    public MaxSmallPillarLengthValue supportmaxsmallpillarlength
+    public ValueSetting supportmaxsmallpillarlength
     {
         get
         {
@@ -368,7 +368,7 @@ internal sealed class SupportSettings3
         }
     }
 
-    public BossHeightValue heightofboss
+    public ParameterSettings2 heightofboss
     {
         get
         {
@@ -420,7 +420,7 @@ internal sealed class SupportSettings3
         }
     }
 
-    public LabelParameter modelbottomsupportdensity
+    public ParameterDescriptor modelbottomsupportdensity
     {
         get
         {
@@ -444,7 +444,7 @@ internal sealed class SupportSettings3
         }
     }
 
-    public MiddleSupportDistanceValue middlesupportdistance
+    public ValueSetting middlesupportdistance
     {
         get
         {
@@ -508,7 +508,7 @@ internal sealed class SupportSettings3
         }
     }
 
-    public SnappingAngleValue maxSnappingAngle
+    public ControlParameter3 maxSnappingAngle
     {
         get
         {

@@ -9,10 +9,10 @@ namespace MiteZa.code
     [Serializable]
     public enum UIStyle
     {
-        [bfe("BasicInterface", null, null)]
+        [LocalizedDescriptionAttribute("BasicInterface", null, null)]
         Basic,
 
-        [bfe("AdvancedInterface", null, null)]
+        [LocalizedDescriptionAttribute("AdvancedInterface", null, null)]
         Advanced
     }
 }

@@ -1,0 +1,2 @@
+// MeshCheckPanel names the mesh defect kinds MeshIssue.
+global using MeshIssue = DefectType;
