@@ -16,9 +16,9 @@ internal sealed class ByteColorFilter : ByteWriterBase
 	{
 		// The setting is cast to byte before clamping, so an out-of-range value wraps rather than
 		// saturating.
-		backgroundColor = (byte)Math.Min(Math.Max((byte)machine.InkjetBgColor, 0), 255);
-		modelColor = (byte)Math.Min(Math.Max((byte)machine.InkjetModelColor, 0), 255);
-		supportColor = (byte)Math.Min(Math.Max((byte)machine.InkjetSupportColor, 0), 255);
+		backgroundColor = (byte)Math.Min(Math.Max((int)(byte)machine.InkjetBgColor, 0), 255);
+		modelColor = (byte)Math.Min(Math.Max((int)(byte)machine.InkjetModelColor, 0), 255);
+		supportColor = (byte)Math.Min(Math.Max((int)(byte)machine.InkjetSupportColor, 0), 255);
 		// 0, 127 and 255 are the grey levels the slice images already use, so remapping is only
 		// switched on when at least one machine colour differs.
 		HasColorOverride = (backgroundColor != 0 || supportColor != 127 || modelColor != 255);
