@@ -25,6 +25,46 @@ internal sealed class ProfileSelectionPanel : ComponentBase
     private StatusLabel buildPlatformLabel;
     private ISelectableList<BuildPlatform> buildPlatformSelector;
     private StatusLabel supportLabel;
+    public ProfileSelectionPanel(Document document) : base(document, ToolbarCommands.Configuration)
+    {
+        Initialize();
+        MessageBus.GetInstance().Subscribe<AreasChangedArgs>(new Action<AreasChangedArgs>(OnAreasChanged), GetInstanceId());
+        MessageBus.GetInstance().Subscribe<SettingsChangedMessage>(new Action<SettingsChangedMessage>(OnSettingsChanged), GetInstanceId());
+        MessageBus.GetInstance().Subscribe<alz>(new Action<alz>(OnDataChanged), GetInstanceId());
+        MessageBus.GetInstance().Subscribe<RefreshEvent>(new Action<RefreshEvent>(OnRefresh), GetInstanceId());
+        MessageBus.GetInstance().Subscribe<bsl>(new Action<bsl>(OnStateChanged), GetInstanceId());
+    }
+    /// <summary>
+    /// Captions come from the machine list, the machine editor's tabs and the white-label profile
+    /// names; the settings and device entries show their commands' icons. Handlers are hooked in
+    /// OnInitialized.
+    /// </summary>
+    protected override void CreateControls()
+    {
+        layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        machineSelector = AppBootstrap.ViewRegistry.CreateObjectItem<Machine>(string.Empty, ResourceStrings.ResourceText064());
+        buildPlatformSelector = AppBootstrap.ViewRegistry.CreateObjectItem<BuildPlatform>(string.Empty, ResourceStrings.GetText208());
+        printProfileSelector = AppBootstrap.ViewRegistry.CreateObjectItem<PrintProfile>(string.Empty, UiTheme.GetTitleOrDefault());
+        materialProfileSelector = AppBootstrap.ViewRegistry.CreateObjectItem<PrintProfile>(string.Empty, UiTheme.GetSubtitleOrDefault());
+        supportProfileSelector = AppBootstrap.ViewRegistry.CreateObjectItem<SupportProfile>(string.Empty, ResourceStrings.LocalizedString2842());
+        buildPlatformLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.GetText208());
+        materialLabel = AppBootstrap.ViewRegistry.CreateFolderItem(UiTheme.GetSubtitleOrDefault());
+        supportLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.LocalizedString2842());
+        machineSettingsEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, ToolbarCommands.Configuration.CreateThumbnail(null), ToolbarCommands.Configuration.GetToolName());
+        printSettingsEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, ToolbarCommands.Configuration.CreateThumbnail(null), ToolbarCommands.Configuration.GetToolName());
+        supportSettingsEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, ToolbarCommands.Configuration.CreateThumbnail(null), ToolbarCommands.Configuration.GetToolName());
+        deviceEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, ToolbarCommands.PrintChecks.CreateThumbnail(null), ToolbarCommands.PrintChecks.GetToolName());
+        layout.AddColumns(70f, 15f, 15f);
+        layout.AddRow(machineSelector, machineSettingsEntry, deviceEntry);
+        layout.AddRow(buildPlatformLabel);
+        layout.AddRow(buildPlatformSelector);
+        layout.AddRow(printProfileSelector, printSettingsEntry);
+        layout.AddRow(materialLabel);
+        layout.AddRow(materialProfileSelector);
+        layout.AddRow(supportLabel);
+        layout.AddRow(supportProfileSelector, supportSettingsEntry);
+        source.AddItems(new INamedObject[] { layout });
+    }
     protected override void OnInitialized()
     {
         machineSelector.AddFinished(new EventHandler(OnMachineSelected));

@@ -4,14 +4,9 @@ namespace MiteZa.fsettings
 {
     /// <summary>
     /// An entry of a profile list (machines, build platforms): its id and name as text and its icon
-    /// at the given size, which may be null.
+    /// at the given size, which may be null: the entries the selectable lists show (PlatformBase).
     /// </summary>
-    public interface IProfile
+    public interface IProfile : PlatformBase
     {
-        SKBitmap GetIcon(int size);
-
-        string GetId();
-
-        string GetName();
     }
 }

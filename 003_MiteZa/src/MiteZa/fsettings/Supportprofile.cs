@@ -113,7 +113,7 @@ namespace MiteZa.fsettings
             tintbm.Encode(SKEncodedImageFormat.Png, 100).SaveTo(ms);
             SImage = ms.ToArray();
 
-            ProfileId = Guid.NewGuid();
+            SId = Guid.NewGuid();
             SMachineId = mid;
             SName = "New Support Profile";
             // These values replace several field defaults; for example, sampling becomes Random
@@ -155,7 +155,7 @@ namespace MiteZa.fsettings
             get { return idefault; }
             set { idefault = value; }
         }
-        public Guid ProfileId
+        public Guid SId
         {
             get { return iid; }
             set { iid = value; }
@@ -466,7 +466,7 @@ namespace MiteZa.fsettings
             // MemberwiseClone copies references, so each nested settings object is cloned again
             // below. Without that, editing the copy would change the source profile.
             SupportProfile sp = (SupportProfile)this.MemberwiseClone();
-            sp.ProfileId = Guid.NewGuid();
+            sp.SId = Guid.NewGuid();
             // Appending to a null SName yields just the suffix, and a null suffix leaves the name
             // unchanged.
             sp.SName += namesuffix;
@@ -513,7 +513,7 @@ namespace MiteZa.fsettings
         public string GetId()
         {
             // Guid.ToString() gives the 36-character hyphenated form.
-            return ProfileId.ToString();
+            return SId.ToString();
         }
 
         // called to mitigate versions
