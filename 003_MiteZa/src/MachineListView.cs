@@ -50,6 +50,36 @@ internal sealed class MachineListView : TreeItemBase
     MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions supportProfileOption;
 
     /// <summary>
+    /// Creates the buttons as icons of the toolbar commands that do the same thing, with the
+    /// command's name as tooltip, hooks their handlers and lays out buttons, list, progress bar
+    /// and status. The list handlers and its contents follow in Deactivate.
+    /// </summary>
+    public override void Activate()
+    {
+        addButton = CreateCommandButton(ToolbarCommands.NewFile, OnAdd);
+        importButton = CreateCommandButton(ToolbarCommands.Import, OnImport);
+        exportButton = CreateCommandButton(ToolbarCommands.ExportSelected, OnExport);
+        copyButton = CreateCommandButton(ToolbarCommands.Copy, OnCopy);
+        deleteButton = CreateCommandButton(ToolbarCommands.DeleteSelection, OnDelete);
+        editButton = CreateCommandButton(ToolbarCommands.Configuration, OnEdit);
+        defaultButton = CreateCommandButton(ToolbarCommands.MachineSwitch, OnSetDefault);
+        checkUpdatesButton = CreateCommandButton(ToolbarCommands.MachineUpdate, OnCheckForUpdates);
+        updateButton = AppBootstrap.ViewRegistry.CreateFileEntry(OnUpdateMachines, ToolbarCommands.MachineUpdate.GetToolName(), ToolbarCommands.MachineUpdate.CreateThumbnail(null), null);
+        layout.AddColumns(new float[] { 100f });
+        layout.AddRow(new object[] { addButton, importButton, exportButton, copyButton, deleteButton, editButton, defaultButton });
+        layout.AddRow(new object[] { machineList });
+        layout.AddRow(new object[] { checkUpdatesButton, updateButton });
+        layout.AddRow(new object[] { progressBar });
+        layout.AddRow(new object[] { statusLabel });
+        GetHandle().AddItems(new INamedObject[] { layout });
+    }
+
+    private static IFileEntry CreateCommandButton(DocumentBase command, EventHandler onClick)
+    {
+        return AppBootstrap.ViewRegistry.CreateFileEntry(onClick, string.Empty, command.CreateThumbnail(null), command.GetToolName());
+    }
+
+    /// <summary>
     /// Handlers are attached and the list reloaded here, so each call adds another subscription to
     /// the same list events.
     /// </summary>
