@@ -22,6 +22,25 @@ sealed class LanguageDialog : ControlPanelBase
     private GridLayout packageLayout;
     private StatusLabel packageLabel;
 
+    public LanguageDialog(IPanelView view) : base(view, ResourceStrings.LocalizedString0302(), true, true, false)
+    {
+        cultureGroup = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.LocalizedString230(), null);
+        cultureSelector = AppBootstrap.ViewRegistry.CreateEnumItem<MiteZa.fsettings.FCulture>(string.Empty, string.Empty);
+        cultureLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        packageGroup = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.LocalizedString064(), null);
+        packageList = AppBootstrap.ViewRegistry.CreateObjectItem<ImageListItem>(string.Empty, string.Empty);
+        statusLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        packageLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        packageLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.LocalizedString0272());
+        BuildLayout();
+        cultureSelector.SetValue(PrintSession.GetAppSettings().fculture);
+        cultureSelector.AddSelectionListener(OnCultureChanged);
+        view.SetCanExecute(ValidateSelection);
+        ApplyTexts();
+        // The package list arrives in the background; PostStatus and ApplyLoadResult report back.
+        new SettingsManager().DownloadSupportList(PostStatus, ApplyLoadResult, 300);
+    }
+
     private void ApplyTexts()
     {
         cultureGroup.SetTitle(ResourceStrings.LocalizedString230());

@@ -25,6 +25,49 @@ internal sealed class MachineSelectionViewModel
   private IPreviewItem previewItem;
   private static readonly int MaxEntries = 100;
 
+  public MachineSelectionViewModel(IPanelView view) : base(view, ResourceStrings.ResourceText064(), true, true, false)
+  {
+    this.machines = new List<FMachineListDto>();
+    this.pendingMachines = new Queue<FMachineListDto>();
+    this.settingsManager = new SettingsManager();
+    this.layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+    this.searchBox = AppBootstrap.ViewRegistry.CreateTextItem(string.Empty, string.Empty);
+    this.typeSelector = AppBootstrap.ViewRegistry.CreateObjectItem<ImageListItem>(string.Empty, string.Empty);
+    this.machineList = AppBootstrap.ViewRegistry.CreateMessageBox(MaxEntries);
+    this.countLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+    this.fileEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.LocalizedString0162(), null, null);
+    this.progressBar = AppBootstrap.ViewRegistry.CreateSeparatorItem();
+    this.previewItem = AppBootstrap.ViewRegistry.CreatePreviewItem(string.Empty, string.Empty, false, string.Empty);
+    // RefreshList reads index 0 as all types for this white label (index n is MachineType n-1),
+    // and otherwise index 0 as the downloaded profiles and any other index as the built-in ones.
+    List<ImageListItem> options = new List<ImageListItem> { new ImageListItem(string.Empty, string.Empty) };
+    if (WhiteLabel.Axtra3d == UiTheme.GetWhiteLabel())
+      options.AddRange(ReflectionMapper.GetEnumOptions(typeof(MachineType)));
+    else
+      options.Add(new ImageListItem(string.Empty, string.Empty));
+    this.typeSelector.FObjects = options;
+    this.typeSelector.SetSelectedIndex(0);
+    this.InitializeCharts(true);
+    this.layout.AddColumns(new float[] { 100f });
+    this.layout.AddRow(new object[] { this.typeSelector });
+    this.layout.AddRow(new object[] { this.searchBox });
+    this.layout.AddRow(new object[] { this.machineList });
+    this.layout.AddRow(new object[] { this.countLabel });
+    this.layout.AddRow(new object[] { this.previewItem });
+    this.layout.AddRow(new object[] { this.fileEntry });
+    this.layout.AddRow(new object[] { this.progressBar });
+    ((Document) this.baseControl).AddItems(new INamedObject[] { this.layout, this.chart });
+    this.searchBox.AddChanged(new EventHandler(this.OnSearchChanged));
+    this.typeSelector.AddFinished(new EventHandler(this.OnTypeChanged));
+    this.machineList.AddFinished(new EventHandler(this.OnSelectionChanged));
+    this.machineList.AddProgressChanged(new EventHandler(this.OnMachineActivated));
+    this.fileEntry.AddNameChanged(new EventHandler(this.OnRetryClick));
+    // Adding runs asynchronously, so the accept check always refuses and the last completion
+    // closes the view itself.
+    view.SetCanExecute(new Func<bool>(this.TryLoadMachines));
+    this.LoadMachineList();
+  }
+
   /// <summary>
   /// This always returns false. Profiles are added asynchronously: the first is started here, and
   /// each completion dequeues the next.

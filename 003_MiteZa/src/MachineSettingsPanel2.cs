@@ -28,6 +28,32 @@ internal sealed class MachineSettingsPanel2 : ControlPanelBase
 
 	private ImageView machineImage;
 
+	public MachineSettingsPanel2(IPanelView view) : base(view, ResourceStrings.ResourceText064(), true, true, false)
+	{
+		layoutGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		settingsGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		machineList = AppBootstrap.ViewRegistry.CreateObjectItem<Machine>(string.Empty, string.Empty);
+		printProfileList = AppBootstrap.ViewRegistry.CreateObjectItem<PrintProfile>(string.Empty, string.Empty);
+		materialProfileList = AppBootstrap.ViewRegistry.CreateObjectItem<PrintProfile>(string.Empty, string.Empty);
+		supportProfileList = AppBootstrap.ViewRegistry.CreateObjectItem<SupportProfile>(string.Empty, string.Empty);
+		infoLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+		machineLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.ResourceText064());
+		profileLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+		materialLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+		supportLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+		machineImage = AppBootstrap.ViewRegistry.CreateImageItem(150, 150, null, null, null);
+		InitializeLayout();
+		machineList.AddFinished(new EventHandler(OnMachineSelected));
+		// Selecting the current machine raises OnMachineSelected, which fills the profile lists
+		// that the current profiles are then selected in.
+		machineList.FObjects = PrintSession.GetAppSettings().Machines2.OrderBy((Machine m) => m.Name).ToList();
+		machineList.FSelectedObject = PrintSession.GetCurrentMachine();
+		printProfileList.FSelectedObject = PrintSession.GetCurrentPrintProfile();
+		supportProfileList.FSelectedObject = PrintSession.GetCurrentSupportProfile();
+		if (PrintSession.MaterialPrintProfile != null)
+			materialProfileList.FSelectedObject = PrintSession.MaterialPrintProfile;
+	}
+
 	/// <summary>
 	/// The chart is created first because it is added to the document together with the grid.
 	/// </summary>
