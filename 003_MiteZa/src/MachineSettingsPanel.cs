@@ -1119,7 +1119,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 		}
 
 		ProfileSettingsPage page = new ProfileSettingsPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602801), true), profile, machine);
-		page.Show();
+		page.Update();
 		// A new profile is added only when page.IsLoaded is true.
 		if (isNew && page.IsLoaded)
 		{

@@ -784,7 +784,7 @@ internal sealed partial class ProfileSettingsPage
         {
             // The names are split on spaces. There must be at least two, the first two must be the
             // required names, and any failure shows an error and changes nothing.
-            var columns = dialog.GetLabel().Split(' ', System.StringSplitOptions.RemoveEmptyEntries);
+            var columns = dialog.GetLabel().Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
             if (columns.Length < 2)
             {
                 AppBootstrap.GetLogger().

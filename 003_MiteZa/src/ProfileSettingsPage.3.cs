@@ -36,7 +36,7 @@ internal sealed partial class ProfileSettingsPage
 
         internal void OpenHelpLink(object sender, System.EventArgs e)
         {
-            PartTreeDialog.Show(this.Owner.customExportSink, ResourceStrings.ResourceString313702585(), TemplateRenderer.SupportedTypes, null);
+            PartTreeDialog.Show(this.Owner.customExportSink, ResourceStrings.ResourceString313702585(), TemplateRenderer.poleTypyPolozekInstance, null);
         }
 
         internal void OnSettingChanged02(object sender, System.EventArgs e)
