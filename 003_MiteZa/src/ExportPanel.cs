@@ -19,6 +19,40 @@ internal sealed class ExportPanel : ControlPanelBase
   private IFileEntry browseEntry;
   private ProgressBar progressBar;
 
+  public ExportPanel(FileDialog dialog, IPanelView view, ExportService service, string inputPath) : base(view, ResourceStrings.ResourceString216(), true, true, false)
+  {
+    this.fileDialog = dialog;
+    this.exportService = service;
+    this.exportTargets = new List<ExportTarget>();
+    this.targetLabel = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+    this.targetLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+    this.targetList = AppBootstrap.ViewRegistry.CreateObjectItem<ExportTarget>(string.Empty, string.Empty);
+    this.refreshEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, null, null);
+    this.outputLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.ResourceString313706548(), null);
+    this.outputLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+    // The file to send is given as a path; the name box starts with its file name.
+    this.outputPathBox = AppBootstrap.ViewRegistry.CreateTextItem(string.Empty, inputPath ?? string.Empty);
+    this.outputNameBox = AppBootstrap.ViewRegistry.CreateTextItem(string.Empty, string.IsNullOrEmpty(inputPath) ? string.Empty : Path.GetFileName(inputPath));
+    this.browseEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, null, null);
+    this.progressBar = AppBootstrap.ViewRegistry.CreateSeparatorItem();
+    this.InitializeCharts(true);
+    this.targetLayout.AddColumns(new float[] { 100f });
+    this.targetLayout.AddRow(new object[] { this.targetList });
+    this.targetLayout.AddRow(new object[] { this.refreshEntry });
+    this.targetLabel.AddChild(this.targetLayout);
+    this.outputLayout.AddColumns(new float[] { 100f });
+    this.outputLayout.AddRow(new object[] { this.outputPathBox });
+    this.outputLayout.AddRow(new object[] { this.browseEntry });
+    this.outputLayout.AddRow(new object[] { this.outputNameBox });
+    this.outputLayout.AddRow(new object[] { this.progressBar });
+    this.outputLabel.AddChild(this.outputLayout);
+    ((Document) this.baseControl).AddItems(new INamedObject[] { this.targetLabel, this.outputLabel, this.chart });
+    this.refreshEntry.AddNameChanged(new EventHandler(this.OnRefreshTargetsClick));
+    this.browseEntry.AddNameChanged(new EventHandler(this.OnBrowseClick));
+    this.SetEditable(true);
+    this.OnRefreshTargetsClick(this, EventArgs.Empty);
+  }
+
   /// <summary>
   /// Reloads the targets; on failure the old list and ready state are left as they were.
   /// </summary>

@@ -501,7 +501,7 @@ internal sealed class ObjectTreeNode : FTreeNode
 			}
 
 			var a3 = new PrintProfilePicker(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313607415), true), list, AlnoTorProfileId);
-			a3.ShowPicker();
+			a3.Update();
 			if (a3.SelectedProfile != null)
 			{
 				// Model id, template key and node id are all set together, keeping the model and

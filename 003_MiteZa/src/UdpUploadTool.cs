@@ -52,7 +52,7 @@ internal sealed class UdpUploadTool : DocumentBase
 		// The client is disposed after the panel's Update returns, even when it throws.
 		try
 		{
-			new ExportPanel(AppBootstrap.ResourceProvider.GetParentWindow(), AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313600487), true), client, inputPath).Update();
+			new ExportPanel(AppBootstrap.ResourceProvider.GetPathProvider(), AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313600487), true), client, inputPath).Update();
 		}
 		finally
 		{
