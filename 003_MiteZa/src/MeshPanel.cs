@@ -154,7 +154,7 @@ internal sealed class MeshPanel : ComponentBase
     {
         List<List<IndexPair>> loops = item.CollectLoops();
         List<Triangle2> resultList = new List<Triangle2>();
-        Triangle[] triangles = item.agoz();
+        Triangle[] triangles = item.CopyTriangles();
         float angleTolerance = angleFlatTolerance.__ne074c53568eaede92b955960();
         foreach (var tmpLine in loops)
         {
@@ -335,7 +335,7 @@ internal sealed class MeshPanel : ComponentBase
         CompositeNode composite = new CompositeNode();
         // Works on the mesh returned by agoy, and the result is bound to the target as one change
         // below.
-        var mesh = (ConnectedMesh)((ConnectedMesh)target.GetChildren().First()).agoy();
+        var mesh = (ConnectedMesh)((ConnectedMesh)target.GetChildren().First()).Clone();
         closeBoundaryLoops(mesh, true);
         mesh.BuildCreaseEdges(0, 100, false);
 
@@ -356,7 +356,7 @@ internal sealed class MeshPanel : ComponentBase
             // The second setting is used as the number of smoothing passes.
             for (int i = 0; i < configuredMaxSid; i++)
                 mesh.SmoothVerticesAt(smoothIndices);
-            mesh.__nceda31838964c005168a7fb1();
+            mesh.Invalidate();
         }
 
         composite.Add(new ItemBinding2(target, mesh));
@@ -405,7 +405,7 @@ internal sealed class MeshPanel : ComponentBase
             SelectionHelper.ShowBusy();
             ConnectedMesh mesh = (ConnectedMesh)target.GetChildren().First();
             DebugDraw.FlushShapes();
-            AppBootstrap.GetMainForm().lwf.ailh();
+            AppBootstrap.GetMainForm().lwf.ResetScene();
             if (changeBackgroundColor.__ne074c53568eaede92b955960())
             {
                 int[] creaseLevels = mesh.ComputeCreaseLevels(minSid.__ne074c53568eaede92b955960());
@@ -415,13 +415,13 @@ internal sealed class MeshPanel : ComponentBase
                     if (creaseLevels[i] == minSid.__ne074c53568eaede92b955960())
                     {
                         Vector32 vertex = mesh.GetWorldVertexAt(i);
-                        AppBootstrap.GetMainForm().lwf.aila(vertex);
+                        AppBootstrap.GetMainForm().lwf.AddTarget(vertex);
                     }
                 }
             }
             // Preview run: the triangles are computed but not written to the mesh.
             List<Triangle2> addedTriangles = closeBoundaryLoops(mesh, false);
-            AppBootstrap.GetMainForm().lwf.aigd.aftk(addedTriangles, false);
+            AppBootstrap.GetMainForm().lwf.aigd.AddItems(addedTriangles, false);
             currentInfo.SetTitle(AppBootstrap.GetMainForm().lwf.aigd.afth().ToString() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
             SelectionHelper.HideBusy();
             MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));

@@ -345,7 +345,7 @@ internal sealed class OcclusionRenderer : IDisposable
         AppBootstrap.GetDeviceService().GlStencilFunc(StencilFunction.Notequal, 0, uint.MaxValue);
         AppBootstrap.GetDeviceService().GlStencilOp(StencilOperation.Keep, StencilOperation.Keep, StencilOperation.Keep);
 
-        AppBootstrap.GetMainForm().Viewport.Renderer.DrawQuad(viewSize, viewSize, centerX, centerY, planeZ, SkiaHelpers.ToHsla(SKColors.White), DrawLayer.Overlay);
+        AppBootstrap.GetMainForm().Viewport.planeRenderer.Draw(viewSize, viewSize, centerX, centerY, planeZ, SkiaHelpers.ToHsla(SKColors.White), DrawLayer.Overlay);
         AppBootstrap.GetDeviceService().GlReadBuffer(ClearBuffer.ColorAttachment0);
         AppBootstrap.GetDeviceService().GlReadPixels(0, 0, width, height, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
         bool wasInterferenced = false;
@@ -370,7 +370,7 @@ internal sealed class OcclusionRenderer : IDisposable
         {
             Matrix42 transform = stl.GetChildren().First().GetDisplayedTransform(false);
             ServiceLocator.GetNetworkManager().PushTransform(ref transform, immediate);
-            stl.GetChildren().First().RenderGeometry();
+            stl.GetChildren().First().RenderBuffers();
             ServiceLocator.GetNetworkManager().PopTransform();
             if (!withChildren)
                 continue;
@@ -395,7 +395,7 @@ internal sealed class OcclusionRenderer : IDisposable
                 }
                 transform = proxyItem.GetChildren().First().GetDisplayedTransform(false);
                 ServiceLocator.GetNetworkManager().PushTransform(ref transform, immediate);
-                proxyItem.GetChildren().First().RenderGeometry();
+                proxyItem.GetChildren().First().RenderBuffers();
             }
         }
     }

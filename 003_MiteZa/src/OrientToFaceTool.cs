@@ -52,8 +52,8 @@ internal sealed class OrientToFaceTool : DocumentBase
         Vector32 position = mesh.Start;
         // For the picked segment, End holds the face normal, not an end point.
         Vector32 normal = mesh.End;
-        AppBootstrap.GetMainForm().lwf.aikr(position, position + normal * num, PrintSession.GetAppSettings().NodeColor, 2f);
-        AppBootstrap.GetMainForm().lwf.aikx(BuildOverlayRenderer.BuildArrow(position, position + normal * num, PrintSession.GetAppSettings().NodeColor));
+        AppBootstrap.GetMainForm().lwf.AddLabelAt(position, position + normal * num, PrintSession.GetAppSettings().NodeColor, 2f);
+        AppBootstrap.GetMainForm().lwf.SetGridOverlay(BuildOverlayRenderer.BuildArrow(position, position + normal * num, PrintSession.GetAppSettings().NodeColor));
     }
 
     public void OnDeactivated()
@@ -81,7 +81,7 @@ internal sealed class OrientToFaceTool : DocumentBase
         // The orthographic flag is set only around each transform and cleared before state is
         // applied, so each step is applied separately.
         PrintSession.IsOrthographic = true;
-        stl.__nbed86618b56a661ae133cbdd(faceNormal, new Vector32(0f, 0f, -1f), stl.GetBoundingBox().Center());
+        stl.Rotate(faceNormal, new Vector32(0f, 0f, -1f), stl.GetBoundingBox().Center());
         PrintSession.IsOrthographic = false;
         PrintSession.ApplyDocumentState(false);
         PrintSession.IsOrthographic = true;

@@ -58,7 +58,7 @@ sealed class PlaneSelectionTool : ActionCommandBase
         {
             NORMAL = NORMAL_FACE_SELECIONADA.Value;
         }
-        float angle = referencia.GetBoundingBox().GetRadius();
+        float angle = referencia.GetBoundingBox().Size().Length() / 2f;
         if (GetKeepActive())
         {
             NORMAL = referencia.GetBoundingBox().GetCenter();
@@ -82,7 +82,7 @@ sealed class PlaneSelectionTool : ActionCommandBase
         {
             return;
         }
-        Vector32 NORMAL = grid.Origin;
+        Vector32 NORMAL = grid.Center;
         if (NORMAL_FACE_SELECIONADA.HasValue)
         {
             NORMAL = NORMAL_FACE_SELECIONADA.Value;
@@ -98,13 +98,13 @@ sealed class PlaneSelectionTool : ActionCommandBase
     }
     public void ResetSelectionState()
     {
-        AppBootstrap.GetMainForm().Workspace.ClearCircle(true);
+        AppBootstrap.GetMainForm().Workspace.ClearTransient(true);
         PrintSession.History.SetGizmoMode(0);
         PrintSession.History.Gizmo.SetVisible(false);
     }
     public override void HandleLoadMessage(SupportSegmentData hit)
     {
-        AppBootstrap.GetMainForm()?.Workspace?.StopCircle();
+        AppBootstrap.GetMainForm()?.Workspace?.ClearTitleBanner();
         if (hit.model != null)
         {
             BeginSelection(hit.model, new Vector32?(hit.startPoint), (Vector32?)null);
@@ -142,7 +142,7 @@ sealed class PlaneSelectionTool : ActionCommandBase
             if (pending != Matrix42.Identity)
             {
                 circle.ApplyTransformState(pending);
-                PrintSession.History.SetPosition(circle.TransformToWorld(circle.Origin));
+                PrintSession.History.SetPosition(circle.TransformToWorld(circle.Center));
             }
         }
         GetFinishAction()?.Invoke();
