@@ -56,9 +56,9 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
 
     protected override void OnInitialized()
     {
-        positionX.SubscribeValueChanged(OnPositionChanged);
-        positionY.SubscribeValueChanged(OnPositionChanged);
-        positionZ.SubscribeValueChanged(OnPositionChanged);
+        positionX.AddValueChanged(OnPositionChanged);
+        positionY.AddValueChanged(OnPositionChanged);
+        positionZ.AddValueChanged(OnPositionChanged);
         sideLocationSelector.SubscribeSelectionChanged(OnSideLocationChanged);
     }
 

@@ -85,7 +85,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     /// <summary>
     /// Dispose of the helper via an external method
     /// </summary>
-    public void DisposeNow()
+    public new void Refresh()
     {
         this.Dispose(true);
     }
@@ -117,7 +117,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
         }
     }
 
-    public void SetBackColor(SKColor color)
+    public void SetColor(SKColor color)
     {
         // The field shows a lighter shade of the given colour, not the colour itself.
         this._numericUpDown.BackColor = BitmapExtensions.ToColor(SkiaHelpers.Lighten(color, 0.8f));
@@ -224,7 +224,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     /// retries if another thread swapped the delegate between the read and the write, so no handler
     /// is lost.
     /// </summary>
-    public void AddFocusLost(EventHandler value)
+    public void AddValueCommitted(EventHandler value)
     {
         EventHandler handler = _valueChanged;
         EventHandler handler2;
@@ -250,7 +250,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     }
   
 
-    public void AddFocusGained(EventHandler value)
+    public void AddClicked(EventHandler value)
     {
         EventHandler EnterEvent = _focusGained;
         EventHandler handler;
@@ -276,7 +276,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
         while ((object)EnterEvent != handler);
     }
 
-    public bool get_HasFocus()
+    public bool HasChanges()
     {
         return _hasFocus;
     }
@@ -302,7 +302,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     }
 
  
-    public float get_Minimum()
+    public float GetMinimum()
     {
         return (float)_numericUpDown.Minimum;
     }
@@ -313,7 +313,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     }
 
   
-    public float get_Maximum()
+    public float GetMaximum()
     {
         return (float)_numericUpDown.Maximum;
     }
@@ -327,7 +327,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
    
     
     
-    public float get_Increment()
+    public float GetIncrement()
     {
         return (float)_numericUpDown.Increment;
     }
@@ -338,7 +338,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     }
 
     
-    public int get_DecimalPlaces()
+    public int GetDecimals()
     {
         return _numericUpDown.DecimalPlaces;
     }
@@ -348,7 +348,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
         this._numericUpDown.DecimalPlaces = __v;
     }
 
-    public string get_LabelText()
+    public string GetUnit()
     {
         return _label.Text;
     }
@@ -364,7 +364,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     /// Such As OnClick Events or OnValueChanged Events
     /// </summary>
     /// <param name="__v"></param>
-    public void SubscribeInnerValueChanged(EventHandler __v)
+    public void AddValueChangedHandler(EventHandler __v)
     {
         // These handlers attach to the inner NumericUpDown, so the sender is that control, not
         // this one. They fire on every change, including clamping in set_Value.
@@ -518,7 +518,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     /// Gets the Width of this Control
     /// </summary>
     /// <returns>Value</returns>
-    public int GetWidth()
+    public int GetDepth()
     {
         return this.Width;
     }
@@ -573,7 +573,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     /// Gets the Location X of this CtrlBase
     /// </summary>
     /// <returns>Value</returns>
-    public int GetX()
+    public int GetGroupId()
     {
         return this.Location.X;
     }
@@ -641,4 +641,23 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     {
         this._kind = __v;
     }
+
+    public float GetValue() => get_Value();
+    public float __ne074c53568eaede92b955960() => get_Value();
+    public float FloatValue { get => get_Value(); set => set_Value(value); }
+    public void SetValue(float value) => set_Value(value);
+    public void __nc542bba40667ccb1447020c0(float value) => set_Value(value);
+    public void SetMinimum(float value) => set_Minimum(value);
+    public void SetMaximum(float value) => set_Maximum(value);
+    public void SetIncrement(float value) => set_Increment(value);
+    public void SetDecimals(int value) => set_DecimalPlaces(value);
+    public void SetUnit(string value) => set_LabelText(value);
+    public void AddValueChanged(EventHandler eventHandler) => AddValueChangedHandler(eventHandler);
+    public void __nf3fe9a5798972a7872503a0e(EventHandler eventHandler) => AddValueChangedHandler(eventHandler);
+    public event EventHandler ValueChanged { add => AddValueChangedHandler(value); remove => UnsubscribeInnerValueChanged(value); }
+    public void AddChanged(EventHandler eventHandler) => Leave += eventHandler;
+    public void AddKeyDownHandler(EventHandler eventHandler) => _numericUpDown.KeyDown += (s, e) => eventHandler(s, e);
+    public void AddKeyUpHandler(EventHandler eventHandler) => _numericUpDown.KeyUp += (s, e) => eventHandler(s, e);
+    public void SetFontSize(int size) => Font = new System.Drawing.Font(Font.FontFamily, size);
+    public void SetEnabled(bool enabled) => SetIsVisible(enabled);
 }

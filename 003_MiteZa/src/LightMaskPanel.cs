@@ -205,7 +205,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
             for (int ii = 0; ii < value_per_row; ii++)
             {
                 NumericInput temp = AppBootstrap.ViewRegistry.__na616362cbc01325b4be4c028(i.ToString() + StringPool.GetString(313769127) + ii.ToString(), 6f, 0f, 100f, 1f, StringPool.GetString(313760863), string.Empty);
-                temp.__n99580c3a6764e26ffdffeb7b(2);
+                temp.SetDecimals(2);
                 temp.__nc542bba40667ccb1447020c0(6f);
                 inputs.Add(temp);
             }

@@ -91,8 +91,8 @@ sealed class NestPatternPreviewPanel : ControlPanelBase
       distanceYInput
     });
     // The counts are whole numbers, so they are shown without decimals.
-    countXInput.SetDecimalPlaces(0);
-    countYInput.SetDecimalPlaces(0);
+    countXInput.SetDecimals(0);
+    countYInput.SetDecimals(0);
     settingsLabel.AddChild(settingsGrid);
     mainGrid.AddColumns(new float[]
     {

@@ -8,7 +8,10 @@ using SkiaSharp;
 public interface NumericInput : IVisualItem, INamedObject
 {
     float GetValue();
+    float __ne074c53568eaede92b955960();
+    float FloatValue { get; set; }
     void SetValue(float value);
+    void __nc542bba40667ccb1447020c0(float value);
 
     float GetMinimum();
     void SetMinimum(float value);
@@ -30,22 +33,27 @@ public interface NumericInput : IVisualItem, INamedObject
     /// only to a committed value.
     /// </summary>
     void AddValueChangedHandler(EventHandler eventHandler);
+    void AddValueChanged(EventHandler eventHandler);
+    void __nf3fe9a5798972a7872503a0e(EventHandler eventHandler);
+    event EventHandler ValueChanged;
 
-    void AddValueCommittedHandler(EventHandler eventHandler);
+    void AddValueCommitted(EventHandler eventHandler);
 
     void SetFontSize(int size);
 
-    void SetBackColor(SKColor color);
+    void SetColor(SKColor color);
 
-    bool GetIsActive();
+    bool HasChanges();
 
-    void AddActivatedHandler(EventHandler eventHandler);
+    void SetEnabled(bool enabled);
 
-    void AddDeactivatedHandler(EventHandler eventHandler);
+    void AddClicked(EventHandler eventHandler);
+
+    void AddChanged(EventHandler eventHandler);
 
     void AddKeyDownHandler(EventHandler eventHandler);
 
     void AddKeyUpHandler(EventHandler eventHandler);
 
-    void Release();
+    void Refresh();
 }

@@ -64,7 +64,7 @@ internal sealed class SurfaceSettingsPanel : ProgressDialogBase
     {
         sizeInput.AddChangedHandler(new EventHandler(OnSizeChanged));
 
-        stepInput.AddChangedHandler(new EventHandler(OnStepChanged));
+        stepInput.AddValueChanged(new EventHandler(OnStepChanged));
     }
 
     protected override void OnSecondaryChanged(object sender, EventArgs e)
