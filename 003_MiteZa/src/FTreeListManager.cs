@@ -512,20 +512,27 @@ public interface IPersistable {
 public interface TextBox2 : IVisualItem, INamedObject {
     bool IsEnabled();
     void SetEnabled(bool value);
-    bool IsExpanded();
-    void SetExpanded(bool value);
-    string GetName3();
-    void SetName3(string name);
-    SKColor GetColor();
-    void SetColor(SKColor color);
-    bool IsSelected();
-    void SetSelected(bool value);
-    void Save();
+    bool IsMultiline();
+    void SetMultiline(bool value);
+    string GetText();
+    void SetText(string name);
+    SKColor SkBackColor { get; set; }
+    bool ScrollEnabled { get; set; }
+    bool Locked { get; set; }
+    void SetReadOnly(bool value);
+    void SetVisible(bool value);
+    void MakeReadOnly();
+    void __n892a811dec57bf0b70236300();
     void AddChanged(EventHandler handler);
     void RemoveChanged(EventHandler handler);
-    void AddSaved(EventHandler handler);
-    void RemoveSaved(EventHandler handler);
+    void AddKeyCaptured(EventHandler handler);
+    void RemoveKeyCaptured(EventHandler handler);
     void SetTitle(string title);
+    string GetTitle();
+    string GetFileName();
+    void SetFileName(string text);
+    string __n1664f8e7f9cdd2306dbd39dc();
+    void __nb1373c6852ea7d915392f4ea(string text);
 }
 
 /// <summary>

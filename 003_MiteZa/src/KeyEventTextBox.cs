@@ -45,7 +45,7 @@ public sealed class KeyEventTextBox : System.Windows.Forms.TextBox, TextBox2, IV
     /// <summary>
     /// Locked only sets the flag. Disabling the control is what actually stops input.
     /// </summary>
-    public void disableEditable()
+    public void MakeReadOnly()
     {
         base.Enabled = false;
         BackColor = System.Drawing.Color.LightYellow;
@@ -64,7 +64,7 @@ public sealed class KeyEventTextBox : System.Windows.Forms.TextBox, TextBox2, IV
         }
     }
 
-    public SKColor BackColorSk
+    public SKColor SkBackColor
     {
         get
         {
@@ -112,6 +112,24 @@ public sealed class KeyEventTextBox : System.Windows.Forms.TextBox, TextBox2, IV
     /// Setting Wrapping in either direction resets the height to 100, overwriting any value stored
     /// through SetOrder.
     /// </summary>
+    public bool IsMultiline() => Wrapping;
+    public void SetMultiline(bool value) => Wrapping = value;
+    public string GetText() => Text;
+    public void SetText(string text) => Text = text;
+    public string GetTitle() => Text;
+    public void SetTitle(string text) => Text = text;
+    public string GetFileName() => Text;
+    public void SetFileName(string text) => Text = text;
+    public string __n1664f8e7f9cdd2306dbd39dc() => Text;
+    public void __nb1373c6852ea7d915392f4ea(string text) => Text = text;
+    public bool IsEnabled() => Enabled;
+    public void SetEnabled(bool value) => Enabled = value;
+    public void SetReadOnly(bool value) => ReadOnly = value;
+    public void SetVisible(bool value) => Visible = value;
+    public void __n892a811dec57bf0b70236300() => MakeReadOnly();
+    bool IVisualItem.get_Locked() => Locked;
+    void IVisualItem.set_Locked(bool value) => Locked = value;
+
     public bool Wrapping
     {
         get
@@ -125,7 +143,7 @@ public sealed class KeyEventTextBox : System.Windows.Forms.TextBox, TextBox2, IV
         }
     }
 
-    public bool ShowScrollbar
+    public bool ScrollEnabled
     {
         get
         {
@@ -194,22 +212,22 @@ public sealed class KeyEventTextBox : System.Windows.Forms.TextBox, TextBox2, IV
         base.OnKeyUp(e);
     }
 
-    public void AddKeyPressed(EventHandler keybind)
+    public void AddKeyCaptured(EventHandler keybind)
     {
         this._keyup = (EventHandler)Delegate.Combine(this._keyup, keybind);
     }
 
-    public void RemoveKeyPressed(EventHandler keybind)
+    public void RemoveKeyCaptured(EventHandler keybind)
     {
         this._keyup = (EventHandler)Delegate.Remove(this._keyup, keybind);
     }
 
-    public void SubscribeContentChanged(EventHandler OnTextChanged)
+    public void AddChanged(EventHandler OnTextChanged)
     {
         base.TextChanged += OnTextChanged;
     }
 
-    public void UnsubscribeContentChanged(EventHandler dele)
+    public void RemoveChanged(EventHandler dele)
     {
         base.TextChanged -= dele;
     }

@@ -185,7 +185,7 @@ internal sealed class TextFieldPanel : ControlPanelBase
         InitializeCharts(true);
         grid.AddColumns(new float[] { 100f });
         grid.AddRow(new object[] { label });
-        textBox.SetStretch(true);
+        textBox.SetMultiline(true);
         grid.AddRow(new object[] { textBox });
         ((Document)baseControl).AddItems(new INamedObject[] { grid, chart });
     }

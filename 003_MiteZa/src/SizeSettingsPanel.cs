@@ -56,7 +56,7 @@ internal sealed partial class SizeSettingsPanel : ProgressDialogBase
             firstStatus.SetName2(string.Empty);
             secondImage.SetImage(null);
             firstImage.SetImage(null);
-            nameBox.SetName3(string.Empty);
+            nameBox.SetText(string.Empty);
 
             ProgressCallback progress = new ProgressCallback(ReportProgress);
             CompletionCallback completion = new CompletionCallback(OnCompleted);

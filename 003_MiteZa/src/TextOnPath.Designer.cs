@@ -50,7 +50,7 @@ internal sealed class SelectionTool2 : ComponentBase
     protected override void OnInitialized() {
         base.OnInitialized();
 
-        textBox.__n7d0a683ad6a824dbb6d06294(TextChangedEvent);
+        textBox.AddChanged(TextChangedEvent);
         spacingInput.__nf3fe9a5798972a7872503a0e(SpacingChangedEvent);
         heightInput.__nf3fe9a5798972a7872503a0e(delegate(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); });
         depthInput.__nf3fe9a5798972a7872503a0e(delegate(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); });

@@ -53,8 +53,8 @@ internal sealed class MachineSetupPanel : ControlPanelBase
 		fileGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { fileNameField });
 		fileGroup.AddChild(fileGrid);
 		filterGrid.AddColumns(new float[2] { 80f, 20f });
-		filterTextBox.__n920523786c772c986b54073e(true);
-		filterTextBox.__n43b41cd3a9902b1bb3877171(150);
+		filterTextBox.SetMultiline(true);
+		filterTextBox.SetOrder(150);
 		filterGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { filterTextBox });
 		// The empty first cell places the file entry under the text box's row.
 		filterGrid.__n0df8ebce75f2e9fae65329bb(new object[2] { string.Empty, fileEntry });
