@@ -325,7 +325,7 @@ internal sealed class BitmapViewer : ControlPanelBase
         if (photoHeight > 800)
             photoHeight = 800;
         onlyImage = AppBootstrap.ViewRegistry.CreateImageView(photoWidth, photoHeight, image, null, null);
-        onlyImage.SetAutoScale(true);
+        onlyImage.SetStretched(true);
         InitializeCharts(true);
         ((Document)ap).AddItems(new INamedObject[] { onlyImage });
     }

@@ -416,20 +416,24 @@ public interface StatusLabel : INamedObject {
 public interface ImageView : INamedObject {
     SKBitmap GetImage();
     void SetImage(SKBitmap image);
+    void SetThumbnail(SKBitmap image);
+    void __n1ad43d016742898ccf18805c(SKBitmap image);
+    int GetWidth();
+    int GetHeight();
     bool IsSelected();
     void SetSelected(bool value);
-    bool IsHidden();
-    void SetHidden(bool value);
-    SKColor GetColor();
-    void SetColor(SKColor color);
-    void AddClicked(EventHandler handler);
-    void RemoveClicked(EventHandler handler);
-    void AddHovered(EventHandler handler);
-    void RemoveHovered(EventHandler handler);
-    void AddPressed(EventHandler handler);
-    void RemovePressed(EventHandler handler);
-    void AddReleased(EventHandler handler);
-    void RemoveReleased(EventHandler handler);
+    bool IsStretched();
+    void SetStretched(bool value);
+    SKColor BackgroundColor();
+    void SetBackgroundColor(SKColor color);
+    void AddNameChanged(EventHandler handler);
+    void RemoveNameChanged(EventHandler handler);
+    void AddMouseEnter(EventHandler handler);
+    void RemoveMouseEnter(EventHandler handler);
+    void AddMouseLeave(EventHandler handler);
+    void RemoveMouseLeave(EventHandler handler);
+    void AddSizeChanged(EventHandler handler);
+    void RemoveSizeChanged(EventHandler handler);
 }
 
 public interface ChartSeries : IItemContainer, INamedObject {

@@ -178,12 +178,12 @@ internal sealed class SliceSetupPanel : ControlPanelBase
     {
         if (this.machineList.FSelectedObject != null)
         {
-            this.machineImage.SetImage(MachineHelpers.RenderMachineThumbnail(this.machineList.FSelectedObject, this.machineImage.GetPreviewSize(), false, false));
+            this.machineImage.SetImage(MachineHelpers.RenderMachineThumbnail(this.machineList.FSelectedObject, this.machineImage.GetWidth(), false, false));
         }
 
         if (this.profileList.FSelectedObject != null)
         {
-            this.profileImage.SetImage(this.profileList.FSelectedObject.RenderPreview(this.profileImage.GetPreviewSize()));
+            this.profileImage.SetImage(this.profileList.FSelectedObject.RenderPreview(this.profileImage.GetWidth()));
         }
     }
 

@@ -47,7 +47,7 @@ internal sealed class ImagePreviewDialog : ComponentBase
                 SKBitmap sKBitmap2 = SkiaHelpers.Resize(sKBitmap, width, height);
                 // Clicking the image opens the same Url as the link.
                 imageView = AppBootstrap.ControlFactory.CreateImageView(sKBitmap2.Width, sKBitmap2.Height, sKBitmap2, OnOpenClicked, null);
-                imageView.SetClickable(true);
+                imageView.SetSelected(true);
                 grid.SetPadding(5);
                 grid.AddRow(new object[1] { imageView });
             }

@@ -25,7 +25,7 @@ internal sealed class MachineSelectionPanel : ControlPanelBase
 		InitializeCharts(true);
 		statusLabel.SetAutoSize(true);
 		previewImage.SetBackgroundColor(SkiaSharp.SKColors.White);
-		previewImage.SetZoomToFit(true);
+		previewImage.SetStretched(true);
 		mainLayout.AddColumn(2, false, 100f);
 		mainLayout.AddColumn(2, true, 110f);
 		sideLayout.AddColumns(new float[1] { 100f });

@@ -41,7 +41,7 @@ internal sealed class MachineSettingsPanel2 : ControlPanelBase
 		printProfileList.SetDepth(listWidth);
 		materialProfileList.SetDepth(listWidth);
 		supportProfileList.SetDepth(listWidth);
-		machineImage.SetAutoSize(true);
+		machineImage.SetStretched(true);
 		machineLabel.SetBold(true);
 		profileLabel.SetBold(true);
 		materialLabel.SetBold(true);

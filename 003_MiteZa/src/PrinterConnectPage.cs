@@ -318,7 +318,7 @@ internal sealed class PrinterConnectPage : ControlPanelBase
         // The caption shows the working text until UpdateControlStates resets it on re-enable.
         moveButton.SetFileName(ResourceStrings.GetText301());
         SetControlsEnabled(false);
-        ValueHolder<bool> result = await connector.MoveToPositionAsync(positionView.GetPositionX(), positionView.GetOrder());
+        ValueHolder<bool> result = await connector.MoveToPositionAsync(positionView.GetWidth(), positionView.GetOrder());
         SetControlsEnabled(true);
         result.LogTextIfPresent();
     }

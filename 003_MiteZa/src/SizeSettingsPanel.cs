@@ -32,8 +32,8 @@ internal sealed partial class SizeSettingsPanel : ProgressDialogBase
         grid.AddRow(new object[] { firstImage, secondImage });
         grid.AddRow(new object[] { firstStatus, secondStatus });
         // Both images start hidden, with the images cleared on each run.
-        firstImage.SetHidden(true);
-        secondImage.SetHidden(true);
+        firstImage.SetStretched(true);
+        secondImage.SetStretched(true);
         firstImage.SetSelected(true);
         secondImage.SetSelected(true);
         groupLabel.AddChild(grid);

@@ -101,7 +101,7 @@ public sealed class SkiaPictureBox : PictureBox, ImageView, INamedObject
     /// <summary>
     /// Gets the image displayed in the picturebox.
     /// </summary>
-    public SKBitmap Picture()
+    public SKBitmap GetImage()
     {
         Image image = this.Image;
         if (image != null)
@@ -122,6 +122,14 @@ public sealed class SkiaPictureBox : PictureBox, ImageView, INamedObject
         // Passing null clears the image; any other value is converted to a Windows Forms bitmap.
         this.Image = value != null ? BitmapExtensions.SkBitmapToBitmap(value) : null;
     }
+
+    public void SetImage(SKBitmap value) => SetPicture(value);
+    public void SetThumbnail(SKBitmap value) => SetPicture(value);
+    public void __n1ad43d016742898ccf18805c(SKBitmap value) => SetPicture(value);
+    public int GetWidth() => Width;
+    public int GetHeight() => Height;
+    public bool IsSelected() => HasBorder();
+    public void SetSelected(bool value) => SetBorderFlag(value);
 
     /// <summary>
     /// Gets whether sizing should stretch.
@@ -147,7 +155,7 @@ public sealed class SkiaPictureBox : PictureBox, ImageView, INamedObject
     /// <summary>
     /// Adds a click handler and shows the hand cursor.
     /// </summary>
-    public void AddClickHandler(EventHandler handler)
+    public void AddNameChanged(EventHandler handler)
     {
         // Adding a handler always switches to the hand cursor, and removing one never switches it
         // back.
@@ -158,7 +166,7 @@ public sealed class SkiaPictureBox : PictureBox, ImageView, INamedObject
     /// <summary>
     /// Removes a click handler.
     /// </summary>
-    public void RemoveClickHandler(EventHandler handler)
+    public void RemoveNameChanged(EventHandler handler)
     {
         this.Click -= handler;
     }
@@ -166,7 +174,7 @@ public sealed class SkiaPictureBox : PictureBox, ImageView, INamedObject
     /// <summary>
     /// Adds a mouse enter handler.
     /// </summary>
-    public void AddMouseEnterHandler(EventHandler handler)
+    public void AddMouseEnter(EventHandler handler)
     {
         this.MouseEnter += handler;
     }
@@ -174,7 +182,7 @@ public sealed class SkiaPictureBox : PictureBox, ImageView, INamedObject
     /// <summary>
     /// Removes a mouse enter handler.
     /// </summary>
-    public void RemoveMouseEnterHandler(EventHandler handler)
+    public void RemoveMouseEnter(EventHandler handler)
     {
         this.MouseEnter -= handler;
     }
@@ -182,7 +190,7 @@ public sealed class SkiaPictureBox : PictureBox, ImageView, INamedObject
     /// <summary>
     /// Adds a mouse leave handler.
     /// </summary>
-    public void AddMouseLeaveHandler(EventHandler handler)
+    public void AddMouseLeave(EventHandler handler)
     {
         this.MouseLeave += handler;
     }
@@ -190,7 +198,7 @@ public sealed class SkiaPictureBox : PictureBox, ImageView, INamedObject
     /// <summary>
     /// Removes a mouse leave handler.
     /// </summary>
-    public void RemoveMouseLeaveHandler(EventHandler handler)
+    public void RemoveMouseLeave(EventHandler handler)
     {
         this.MouseLeave -= handler;
     }
@@ -198,7 +206,7 @@ public sealed class SkiaPictureBox : PictureBox, ImageView, INamedObject
     /// <summary>
     /// Adds a resize handler.
     /// </summary>
-    public void AddResizeHandler(EventHandler handler)
+    public void AddSizeChanged(EventHandler handler)
     {
         this.Resize += handler;
     }
@@ -206,7 +214,7 @@ public sealed class SkiaPictureBox : PictureBox, ImageView, INamedObject
     /// <summary>
     /// Removes a resize handler.
     /// </summary>
-    public void RemoveResizeHandler(EventHandler handler)
+    public void RemoveSizeChanged(EventHandler handler)
     {
         this.Resize -= handler;
     }

@@ -30,7 +30,7 @@ sealed class SupportSettingsPage : ControlPanelBase
     {
         InitializeCharts(true);
         tabView.SetDepth(600);
-        previewImage.SetStretch(true);
+        previewImage.SetStretched(true);
         previewImage.SetBackgroundColor(SKColors.White);
         tabView.AddImage(StringPool.GetString(313599312), ResourceStrings.LocalizedString2542(), null);
         tabView.AddImage(StringPool.GetString(313599303), ResourceStrings.LocalizedString2352(), null);

@@ -100,14 +100,14 @@ internal sealed class MachineSetupPanel : ControlPanelBase
 		if (calibration.TryParseFilter(filterTextBox.__n1664f8e7f9cdd2306dbd39dc()))
 		{
 			calibration.filterActive = true;
-			stripsView.__n1ad43d016742898ccf18805c(calibration.RenderGrayscaleStrips(stripsView.__nc1fa23d0efdeba8126162261(), stripsView.__nf6b3e40196ee1711ec7d5fc8()));
-			filteredView.__n1ad43d016742898ccf18805c(calibration.CreateFilteredBitmap(filteredView.__nc1fa23d0efdeba8126162261(), filteredView.__nf6b3e40196ee1711ec7d5fc8()));
+			stripsView.__n1ad43d016742898ccf18805c(calibration.RenderGrayscaleStrips(stripsView.GetWidth(), stripsView.GetHeight()));
+			filteredView.__n1ad43d016742898ccf18805c(calibration.CreateFilteredBitmap(filteredView.GetWidth(), filteredView.GetHeight()));
 			// The chart plots all 256 lookup entries, one per gray input level from 0 to 255.
 			for (int i = 0; i < 256; i++)
 			{
 				lookupChart.YValues[i] = calibration.filterTable[i];
 			}
-			chartView.__n1ad43d016742898ccf18805c(lookupChart.RenderChart(chartView.__nc1fa23d0efdeba8126162261(), chartView.__nf6b3e40196ee1711ec7d5fc8()));
+			chartView.__n1ad43d016742898ccf18805c(lookupChart.RenderChart(chartView.GetWidth(), chartView.GetHeight()));
 			// Set only after a successful parse. A later failure does not clear it.
 			SetLoaded(true);
 		}
