@@ -59,7 +59,7 @@ sealed class AttachedObjectPanel2 : ComponentBase
             SetIcon(idLogo);
         }
         AppBootstrap.ViewRegistry.CreateLayout(null);
-        settingsPanel.ClearItems();
+        settingsPanel.ClearAllControls();
         settingsPanel.AddItem(renderer.ViewHost);
         isLoading = false;
     }

@@ -292,7 +292,7 @@ internal sealed class CacheSyncController : ControlPanelBase
         }
 
         statusLabel.SetText(item.GetText());
-        detailSeries.ClearChildren();
+        detailSeries.ClearAllControls();
         panelHost.Clear();
         // An item's first display runs Activate then Deactivate before marking it checked; from
         // then on it is part of what ApplySettings applies.
@@ -303,7 +303,7 @@ internal sealed class CacheSyncController : ControlPanelBase
             item.SetChecked(true);
         }
 
-        detailSeries.AddChild(item.GetHandle());
+        detailSeries.AddItem(item.GetHandle());
         item.OnTextChanged(text);
         item.OnSelected();
     }

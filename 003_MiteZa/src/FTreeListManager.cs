@@ -437,18 +437,14 @@ public interface ImageView : INamedObject {
 }
 
 public interface ChartSeries : IItemContainer, INamedObject {
-    void AddChild(INamedObject child);
-    void AddChild(Document child);
-    SKBitmap GetImage();
-    void SetImage(SKBitmap image);
-    SKColor GetColor();
-    void SetColor(SKColor color);
-    void AddClicked(EventHandler handler);
-    void RemoveClicked(EventHandler handler);
-    void Expand();
-    bool IsExpanded();
-    void SetExpanded(bool value);
-    SKSizeI GetImageSize();
+    void AddItem(INamedObject child);
+    void AddControl(Document child);
+    SKBitmap BackgroundBitmap { get; set; }
+    SKColor SkiaBackColor { get; set; }
+    event EventHandler Activated;
+    void ClearAllControls();
+    bool ScrollingEnabled { get; set; }
+    SKSizeI GetSize();
 }
 
 internal interface IProcessRunner : IDisposable {

@@ -187,7 +187,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
         // A new layout is created every time, so the old editors and their values are thrown away.
         line_input_list = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
 
-        line_mask_view.__ncae75aacc98dcde1dc3d6e54();
+        line_mask_view.ClearAllControls();
 
         int value_per_row = line_mask_x_num.__ne074c53568eaede92b955960();
         int num = line_mask_y_num.__ne074c53568eaede92b955960();
@@ -225,7 +225,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
             }
         }
 
-        line_mask_view.AddObject(line_input_list);
+        line_mask_view.AddItem(line_input_list);
     }
     //pixel
     public string GetByteValuesText()
@@ -246,7 +246,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
     {
         pixel_input_list = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
 
-        pixel_mask_view.__ncae75aacc98dcde1dc3d6e54();
+        pixel_mask_view.ClearAllControls();
 
         int value_per_row = line_mask_x_num.__ne074c53568eaede92b955960();
         int num = line_mask_y_num.__ne074c53568eaede92b955960();
@@ -278,7 +278,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
             }
         }
 
-        pixel_mask_view.AddObject(pixel_input_list);
+        pixel_mask_view.AddItem(pixel_input_list);
     }
 
     /// <summary>
