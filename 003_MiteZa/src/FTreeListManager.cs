@@ -220,17 +220,23 @@ internal struct LookupEntry {
 }
 
 public interface DialogBase : IDisposable {
-    string GetFilePath();
-    void SetFilePath(string path);
-    int GetVersion();
-    void SetVersion(int version);
-    bool IsModified();
+    string GetFileName();
+    string GetSelectedPath();
+    string __n1e274ca642c2cd069095ad8c();
+    void SetFileName(string path);
+    void SetDefaultFileName(string path);
+    int GetFilterIndex();
+    void SetFilterIndex(int index);
+    bool ShowDialog();
+    bool __n052786cc4e11f40ad12774f3();
     string GetTitle();
     void SetTitle(string title);
-    void Load(List<TypeKey> keys, bool append);
-    void Save(string path, string name);
-    bool IsReadOnly();
-    string GetOwner();
+    void SetFilter(List<TypeKey> keys, bool showAll);
+    void SetFileTypes(List<TypeKey> keys, bool showAll);
+    void __n3835b360d604027d2f7399c1(List<TypeKey> keys, bool showAll);
+    void SetFilter(string path, string name);
+    bool HasKnownExtension();
+    string GetFileExtension();
 }
 
 /// <summary>

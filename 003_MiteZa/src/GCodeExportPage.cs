@@ -158,7 +158,7 @@ internal sealed class GCodeExportPage : ControlPanelBase {
         DialogBase saveDialog = AppBootstrap.Dialogs2.CreateSaveDialog();
         saveDialog.SetFilter(StringPool.GetString(313753981), StringPool.GetString(313599011));
         saveDialog.SetFileName(GetGcodeFilename());
-        if (!saveDialog.Update()) {
+        if (!saveDialog.ShowDialog()) {
             return;
         }
         GCodeExporter2 exporter = new GCodeExporter2(false);

@@ -221,7 +221,7 @@ internal sealed class MachineListView : TreeItemBase
             DialogBase saveDialog = AppBootstrap.ResourceProvider.GetLogger();
             try
             {
-                saveDialog.SetFilters(new List<TypeKey>()
+                saveDialog.SetFilter(new List<TypeKey>()
                 {
                     new TypeKey(UiTheme.GetDisplayLabel(), UiTheme.GetDisplayLabel())
                 }, false);

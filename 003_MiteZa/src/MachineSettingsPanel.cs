@@ -1554,7 +1554,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 				new TypeKey(StringPool.GetString(313759533), StringPool.GetString(313653676))
 			}, false);
 			saveDialog.SetDefaultFileName(first.GetSafeFileName() + StringPool.GetString(313758631));
-			if (saveDialog.Show())
+			if (saveDialog.ShowDialog())
 			{
 				first.SaveToFile(saveDialog.GetFileName());
 			}
@@ -1727,7 +1727,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 				new TypeKey(StringPool.GetString(313759533), ResourceStrings.ResourceString313702958())
 			}, false);
 			saveDialog.SetDefaultFileName(first.GetSafeFileName() + StringPool.GetString(313758631));
-			if (saveDialog.Show())
+			if (saveDialog.ShowDialog())
 			{
 				first.SaveToFile(saveDialog.GetFileName());
 			}

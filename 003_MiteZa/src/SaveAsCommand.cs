@@ -39,11 +39,11 @@ sealed class SaveAsCommand : DocumentBase
     using (DialogBase saveFileDialog = AppBootstrap.ResourceProvider.GetLogger())
     {
       saveFileDialog.SetTitle(ResourceStrings.ResourceString313726455());
-      saveFileDialog.ApplyDefaultFileName(AppBootstrap.GetLanguageItems(), false);
+      saveFileDialog.SetFilter(AppBootstrap.GetLanguageItems(), false);
       // The filter chosen last time is restored, and line 46 stores the new choice only when the
       // dialog is accepted.
       saveFileDialog.SetFilterIndex(PrintSession.GetAppSettings().SaveDialogFilterIndex);
-      if (saveFileDialog.ShowDialogAccepted())
+      if (saveFileDialog.ShowDialog())
       {
         PrintSession.GetAppSettings().SaveDialogFilterIndex = saveFileDialog.GetFilterIndex();
         string fileName = saveFileDialog.GetFileName();

@@ -77,6 +77,19 @@ internal sealed class SaveFileDialogHost : DialogBase, IDisposable
         }
     }
 
+    public string GetFileName() => FileName;
+    public string GetSelectedPath() => FileName;
+    public string __n1e274ca642c2cd069095ad8c() => FileName;
+    public void SetFileName(string path) => FileName = path;
+    public void SetDefaultFileName(string path) => FileName = path;
+    public int GetFilterIndex() => FilterIndex;
+    public void SetFilterIndex(int index) => FilterIndex = index;
+    public bool __n052786cc4e11f40ad12774f3() => ShowDialog();
+    public string GetTitle() => Title;
+    public void SetTitle(string title) => Title = title;
+    public void SetFileTypes(List<TypeKey> keys, bool showAll) => SetFilter(keys, showAll);
+    public void __n3835b360d604027d2f7399c1(List<TypeKey> keys, bool showAll) => SetFilter(keys, showAll);
+
     public string GetSuggestedName()
     {
         return this.selectedfile;
@@ -92,7 +105,7 @@ internal sealed class SaveFileDialogHost : DialogBase, IDisposable
     /// extensions passed to the last ApplyFilters call; otherwise a warning is logged and false is
     /// returned.
     /// </summary>
-    public bool ShowSaveDialog()
+    public bool ShowDialog()
     {
         if (this.SaveDialog.ShowDialog() != DialogResult.OK)
         {
@@ -116,7 +129,7 @@ internal sealed class SaveFileDialogHost : DialogBase, IDisposable
     /// showall set, a combined entry from TypeKey.JoinKeys goes first, which shifts every later
     /// entry's FilterIndex by one.
     /// </summary>
-    public void ApplyFilters(List<TypeKey> viso, bool showall)
+    public void SetFilter(List<TypeKey> viso, bool showall)
     {
         this.SaveDialog.Filter = string.Empty;
         this.Exportables = viso;
@@ -137,11 +150,11 @@ internal sealed class SaveFileDialogHost : DialogBase, IDisposable
         }
     }
 
-    public void ApplyFilter(string formatDesc, string formatExtension)
+    public void SetFilter(string formatDesc, string formatExtension)
     {
         List<TypeKey> list = new List<TypeKey>();
         list.Add(new TypeKey(formatDesc, formatExtension));
-        this.ApplyFilters(list, false);
+        this.SetFilter(list, false);
     }
 
     /// <summary>

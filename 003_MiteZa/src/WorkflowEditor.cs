@@ -121,7 +121,7 @@ internal sealed class WorkflowEditor : TreeItemBase
             FWorkFlow workFlow = wfs[selectedIndex];
             using (DialogBase dialog = AppBootstrap.ResourceProvider.GetLogger())
             {
-                dialog.SetFileType(UiTheme.WorkflowFile, false);
+                dialog.SetFilter(UiTheme.WorkflowFile, false);
                 dialog.SetFileName(workFlow.Name + StringPool.GetString(313758631));
                 if (dialog.ShowDialog())
                 {

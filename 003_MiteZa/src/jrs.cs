@@ -79,8 +79,8 @@ internal sealed class UpdatePanel : ControlPanelBase
             }
             using (DialogBase dialog = AppBootstrap.ResourceProvider.GetLogger())
             {
-                dialog.SetInitialPath(desktop + FileSystemUtils.GetDirectorySeparator() + fileName);
-                dialog.AddFilter(StringPool.GetString(313570900), StringPool.GetString(313570890));
+                dialog.SetFileName(desktop + FileSystemUtils.GetDirectorySeparator() + fileName);
+                dialog.SetFilter(StringPool.GetString(313570900), StringPool.GetString(313570890));
                 if (dialog.ShowDialog())
                 {
                     instalationExe = dialog.GetFileName();
