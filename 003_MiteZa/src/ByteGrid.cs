@@ -38,6 +38,10 @@ internal sealed class ByteGrid : ByteSink
         columns = value;
     }
 
+    public int GetRowCount() => Rows();
+    public bool IsAntialiased() => IsFrozen();
+    public byte[] GetData() => Buffer();
+
     public new int Rows()
     {
         return rows;
@@ -95,7 +99,7 @@ internal sealed class ByteGrid : ByteSink
     /// is less than startX the count goes negative and the loop runs past the row. Counters are
     /// incremented, never reset.
     /// </summary>
-    public void FillRunLength(int startX, int y, int endX, byte value, bool blend, ref long nonZeroCount, ref long sum)
+    public void WriteFill(int startX, int y, int endX, byte value, bool blend, ref long nonZeroCount, ref long sum)
     {
         int count = endX - startX + 1;
         int index;
@@ -122,7 +126,7 @@ internal sealed class ByteGrid : ByteSink
     /// count must be at least 1, since zero makes the do-while wrap around. The source is read from
     /// sourceIndex onward without a bounds check.
     /// </summary>
-    public void FillFromBuffer(int x, int y, int count, byte[] source, int sourceIndex, bool blend, ref long nonZeroCount, ref long sum)
+    public void WriteSpan(int x, int y, int count, byte[] source, int sourceIndex, bool blend, ref long nonZeroCount, ref long sum)
     {
         int index = 0;
         byte[] array = LocateCell(x, y, out index);
@@ -142,7 +146,7 @@ internal sealed class ByteGrid : ByteSink
         while (--count != 0);
     }
 
-    public new void ResetState(int value)
+    public void BeginRow(int value)
     {
     }
 
@@ -158,17 +162,17 @@ internal sealed class ByteGrid : ByteSink
     /// The buffer reference is dropped before the slot goes back to the pool, so this grid no
     /// longer reaches the returned data.
     /// </summary>
-    public new void Attach(SlotPool pool, int slotIndex)
+    public void Release(SlotPool pool, int slotIndex)
     {
         buffer = null;
         pool?.Release(slotIndex);
     }
 
-    public new void Reserve(int size)
+    public void EndRow(int size)
     {
     }
 
-    public new void Finish()
+    public void Finish()
     {
     }
 }

@@ -134,6 +134,17 @@ sealed class LzEncodeBuffer : EdgeCursor
     /// The returned array can be longer than the data written. Only the first indexSettings bytes
     /// belong to the current run.
     /// </summary>
+    public void FinalizeRow(int row) => SetWindowSize(row);
+    public void Reset(int start, int end) => Prepare(start, end);
+    public void ResetSpans() => Reset();
+    public int GetSpanCount() => GetEntryCount();
+    public int GetRunCount() => GetEntryCount();
+    public MatchEntry GetCurrent() => FirstEntry();
+    public MatchEntry MoveNext() => NextEntry();
+    public int GetRow() => GetWindowSize();
+    public byte[] GetData() => GetOutBuffer();
+    public void AddCell(int x, int alpha) => AddLiteral(x, alpha);
+    public void AddSpan(int x, int length, int alpha) => AddMatch(x, length, alpha);
     public byte[] GetOutBuffer()
     {
         return settings;

@@ -67,29 +67,29 @@ public interface ITreeNodeHost : INamedObject {
 }
 
 public interface ByteSink {
-    List<ByteWriterBase> GetItems();
-    void SetItems(List<ByteWriterBase> items);
-    bool IsRunning();
-    int GetLayerCount();
-    int GetCurrentLayer();
-    int GetTotalLayers();
-    void SetCurrentLayer(int layer);
-    byte[] GetLayerData();
+    List<ByteWriterBase> Entries();
+    void Entries(List<ByteWriterBase> items);
+    bool IsAntialiased();
+    int Columns();
+    int Cursor();
+    int GetRowCount();
+    void Cursor(int layer);
+    byte[] GetData();
     /// <summary>
     /// pixels and rle_counter are ref, so they must be assigned before the call. Any update the
     /// implementation makes is left in the caller's variables, and passing the same variables to
     /// each call lets the counts carry over between layers.
     /// </summary>
-    void ExportLayer(int index, int size, int totalPixels, byte value, bool skip, ref long pixels, ref long rle_counter);
+    void WriteFill(int index, int size, int totalPixels, byte value, bool skip, ref long pixels, ref long rle_counter);
     /// <summary>
     /// Works like the overload above, but the value is read from an array starting at offset
     /// instead of being a single byte.
     /// </summary>
-    void ExportLayer(int index, int size, int totalPixels, byte[] value, int offset, bool skip, ref long pixels, ref long rle_counter);
-    void SkipLayers(int count);
-    void SetDelay(int value);
-    void Reset();
-    void Attach(SlotPool pool, int index);
+    void WriteSpan(int index, int size, int totalPixels, byte[] value, int offset, bool skip, ref long pixels, ref long rle_counter);
+    void BeginRow(int count);
+    void EndRow(int value);
+    void Finish();
+    void Release(SlotPool pool, int index);
 }
 
 /// <summary>
@@ -301,16 +301,17 @@ internal sealed class MatchResult {
 }
 
 internal interface EdgeCursor {
-    void SetLayer(int layer);
-    void SetRange(int start, int end);
-    void Clear();
-    int GetCount();
-    MatchEntry GetFirst();
-    MatchEntry GetLast();
-    int GetCapacity();
+    void FinalizeRow(int layer);
+    void Reset(int start, int end);
+    void ResetSpans();
+    int GetSpanCount();
+    int GetRunCount();
+    MatchEntry GetCurrent();
+    MatchEntry MoveNext();
+    int GetRow();
     byte[] GetData();
-    void Fill(int start, int count);
-    void Copy(int source, int target, int count);
+    void AddCell(int start, int count);
+    void AddSpan(int source, int target, int count);
 }
 
 /// <summary>
@@ -717,14 +718,14 @@ internal sealed class ChildItem {
 }
 
 internal interface MeshEdgeSet {
-    int GetLayerCount();
-    int GetWidthPixels();
-    int GetHeightPixels();
-    int GetCurrentLayer();
-    bool SliceLayer(EdgeCursor cursor);
-    void Flush();
-    void Process(List<Contour> contours, Vector2 offset, IntRange range);
-    bool IsComplete();
+    int GetOrigin();
+    int GetMinY();
+    int GetData();
+    int GetMaxY();
+    bool MoveNext(EdgeCursor cursor);
+    void FlushPending();
+    void StrokePolyline(List<PointD> contours, Vector2 offset, IntRange range);
+    bool HasEdges();
 }
 
 /// <summary>

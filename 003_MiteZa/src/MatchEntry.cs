@@ -3,7 +3,7 @@
 /// </summary>
 internal struct MatchEntry
 {
-    public int Index;
-    public int Offset;
-    public int Length;
+    public int start;
+    public int startCount;
+    public int setCount;
 }

@@ -57,7 +57,15 @@ internal sealed class PngEncoder : ByteSink
 		height = value;
 	}
 
-	public bool CanWrite()
+	public List<ByteWriterBase> Entries() => FilterList();
+	public void Entries(List<ByteWriterBase> value) => FilterList(value);
+	public int Columns() => Width();
+	public int GetRowCount() => Height();
+	public int Cursor() => FilterStep();
+	public void Cursor(int value) => FilterStep(value);
+	public void EndRow(int row) => FilterRow(row);
+
+	public bool IsAntialiased()
 	{
 		return true;
 	}
@@ -82,7 +90,7 @@ internal sealed class PngEncoder : ByteSink
 		filterStep = value;
 	}
 
-	public void FlushRows(int row)
+	public void BeginRow(int row)
 	{
 		// The row buffer is cleared on both sides so that no partly filled samples leak into the
 		// skipped rows or into the next row.
@@ -137,7 +145,7 @@ internal sealed class PngEncoder : ByteSink
 		pngWriter.End();
 	}
 
-	public void ReportProgress(SlotPool pool, int progress)
+	public void Release(SlotPool pool, int progress)
 	{
 	}
 
@@ -211,7 +219,7 @@ internal sealed class PngEncoder : ByteSink
 		}
 	}
 
-	public byte[] CloseToBytes()
+	public byte[] GetData()
 	{
 		// ToArray still works after End() closes the PNG data. The stream is closed only after the
 		// bytes are copied.
@@ -224,7 +232,7 @@ internal sealed class PngEncoder : ByteSink
 	/// endX is inclusive, so startX 10 and endX 12 fill three samples. The do/while loop writes at
 	/// least once, so endX must not be below startX.
 	/// </summary>
-	public void FillRowSamples(int startX, int row, int endX, byte value, bool overlay, ref long pixelCount, ref long intensitySum)
+	public void WriteFill(int startX, int row, int endX, byte value, bool overlay, ref long pixelCount, ref long intensitySum)
 	{
 		int remaining = endX - startX + 1;
 		int x = startX;
@@ -272,7 +280,7 @@ internal sealed class PngEncoder : ByteSink
 	/// count must be at least 1 because of the do/while loop. In overlay mode the counters use the
 	/// scaled source value before it is clamped to 127.
 	/// </summary>
-	public void CopyRowSamples(int startX, int row, int count, byte[] source, int sourceOffset, bool overlay, ref long pixelCount, ref long intensitySum)
+	public void WriteSpan(int startX, int row, int count, byte[] source, int sourceOffset, bool overlay, ref long pixelCount, ref long intensitySum)
 	{
 		int x = startX;
 		if (overlay)

@@ -22,30 +22,30 @@ internal sealed class RleLayer : ByteSink
         SetPixels(new List<PackedHeader>[coaCount]);
     }
 
-    public int GetLayerIndex() { return layerIndex; }
+    public int Columns() { return layerIndex; }
     private void SetLayerIndex(int value) { layerIndex = value; }
 
-    public int GetRegionCount() { return regionCount; }
+    public int GetRowCount() { return regionCount; }
     private void SetRegionCount(int value) { regionCount = value; }
 
-    public List<ByteWriterBase> GetParts() { return parts; }
-    public void SetParts(List<ByteWriterBase> value) { parts = value; }
+    public List<ByteWriterBase> Entries() { return parts; }
+    public void Entries(List<ByteWriterBase> value) { parts = value; }
     
-    public bool IsValid() { return true; }
+    public bool IsAntialiased() { return true; }
 
-    public int GetPadding() { return padding; }
-    public void SetPadding(int value) { padding = value; }
+    public int Cursor() { return padding; }
+    public void Cursor(int value) { padding = value; }
 
     public List<RecordHeader>[] GetRuns() { return runs; }
     public void SetRuns(List<RecordHeader>[] value) { runs = value; }
     public List<PackedHeader>[] GetPixels() { return pixels; }
     public void SetPixels(List<PackedHeader>[] value) { pixels = value; }
-    public byte[] EmptyBytes()
+    public byte[] GetData()
     {
         return new Byte[0];
     }
 
-    public void AddRun(int v1, int v2, int v3, byte v4, bool v5, ref long w, ref long x)
+    public void WriteFill(int v1, int v2, int v3, byte v4, bool v5, ref long w, ref long x)
     {
         // Fully on and fully off values are not stored; only partial values are kept.
         byte actualValue = PixelPacking.ScaleByte(v4);
@@ -85,7 +85,7 @@ internal sealed class RleLayer : ByteSink
     /// Copies the given count of values from the byte array starting at the offset, keeping only
     /// values strictly between 0 and 255.
     /// </summary>
-    public void AddPixels(int v1, int v2, int v3, byte[] v4, int v5, bool v6, ref long w, ref long x)
+    public void WriteSpan(int v1, int v2, int v3, byte[] v4, int v5, bool v6, ref long w, ref long x)
     {
         if (GetPixels()[v2] == null) GetPixels()[v2] = new List<PackedHeader>();
 
@@ -106,7 +106,7 @@ internal sealed class RleLayer : ByteSink
     /// <summary>
     /// Shrinks the lists of a finished row to their size.
     /// </summary>
-    public void TrimLists(int v)
+    public void EndRow(int v)
     {
         if (GetRuns()[v] != null)
             GetRuns()[v].TrimExcess();
@@ -114,7 +114,7 @@ internal sealed class RleLayer : ByteSink
             GetPixels()[v].TrimExcess();
     }
 
-    public void StartLayer(int v) { }
-    public void FinishLayer() { }
-    public void AddPoint(SlotPool v1, int v2) { }
+    public void BeginRow(int v) { }
+    public void Finish() { }
+    public void Release(SlotPool v1, int v2) { }
 }

@@ -230,6 +230,11 @@ internal sealed partial class ScanlineRasterizer : MeshEdgeSet
         return true;
     }
 
+    public int GetOrigin() => GetMinX();
+    public int GetData() => GetMaxX();
+    public bool MoveNext(EdgeCursor cursor) => RenderSpans(cursor);
+    public bool HasEdges() => MoveNextSpan();
+
     public int ComputeCoverage(int area)
     {
         // The shift converts the accumulated area back to a coverage level, and the sign is

@@ -198,7 +198,7 @@ internal sealed class SliceExportJob : SliceRendererBase
                 cut.Stop();
                 Interlocked.Add(ref this.RenderMilliseconds, cut.ElapsedMilliseconds);
 
-                work.SetSliceData(stackworkAreaParams.GetBytes());
+                work.SetSliceData(stackworkAreaParams.GetData());
                 this.ProcessSlice(work);
                 work.SetPrimaryBytes(work.GetSliceData());
 
@@ -208,7 +208,7 @@ internal sealed class SliceExportJob : SliceRendererBase
                 cut.Stop();
                 Interlocked.Add(ref this.RenderMilliseconds, cut.ElapsedMilliseconds);
 
-                work.SetSliceData(stackworkAreaParams.GetBytes());
+                work.SetSliceData(stackworkAreaParams.GetData());
                 this.ProcessSlice(work);
                 work.SetSecondaryBytes(work.GetSliceData());
 
@@ -218,7 +218,7 @@ internal sealed class SliceExportJob : SliceRendererBase
                 cut.Stop();
                 Interlocked.Add(ref this.RenderMilliseconds, cut.ElapsedMilliseconds);
 
-                work.SetSliceData(stackworkAreaParams.GetBytes());
+                work.SetSliceData(stackworkAreaParams.GetData());
                 this.ProcessSlice(work);
                 work.SetTertiaryBytes(work.GetSliceData());
                 work.SetSliceData(null);  // lets throw the slice memory away;
@@ -235,7 +235,7 @@ internal sealed class SliceExportJob : SliceRendererBase
                 }
 
 
-                stackworkAreaParams.ReturnTo(slotPool, a);
+                stackworkAreaParams.Release(slotPool, a);
 
                 this.CleanupMemory(a);
             }

@@ -90,17 +90,17 @@ internal sealed class SurfaceStitcher
         var data = cursor.GetData();
         while (true)
         {
-            var start = entry.Position;
-            if (entry.Length > 0)
+            var start = entry.startCount;
+            if (entry.setCount > 0)
             {
-                sink.WriteSpan(start, row, entry.Length, data, entry.DataIndex, secondary, ref pixelCount, ref intensitySum);
+                sink.WriteSpan(start, row, entry.setCount, data, entry.start, secondary, ref pixelCount, ref intensitySum);
             }
             else
             {
                 // A non-positive length encodes a fill: length -k gives end = start + k - 1, e.g.
                 // start 10, length -3 spans 10..12 with one data byte.
-                var end = start - entry.Length - 1;
-                sink.WriteFill(start, row, end, data[entry.DataIndex], secondary, ref pixelCount, ref intensitySum);
+                var end = start - entry.setCount - 1;
+                sink.WriteFill(start, row, end, data[entry.start], secondary, ref pixelCount, ref intensitySum);
             }
 
             // The cursor must hold at least one run; a run count of zero would loop past the end.

@@ -64,7 +64,7 @@ sealed class TiffBitmapWriter : ByteSink
         tiff.SetField(TiffTag.SUBFILETYPE, 0);
         tiff.SetField(TiffTag.BITSPERSAMPLE, pixelByteDepth);
         tiff.SetField(TiffTag.FILLORDER, FillOrder.MSB2LSB);
-        tiff.SetField(TiffTag.ORIENTATION, Orientation.TOPLEFT);
+        tiff.SetField(TiffTag.ORIENTATION, BitMiracle.LibTiff.Classic.Orientation.TOPLEFT);
         tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
         tiff.SetField(TiffTag.GROUP4OPTIONS, 0);
         tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
@@ -115,6 +115,15 @@ sealed class TiffBitmapWriter : ByteSink
         height = height_;
     }
 
+    public List<ByteWriterBase> Entries() => ScanRuns;
+    public void Entries(List<ByteWriterBase> value) => ScanRuns = value;
+    public bool IsAntialiased() => CanWrite;
+    public int Columns() => ImageWidth;
+    public int GetRowCount() => ImageHeight;
+    public int Cursor() => RowIndex;
+    public void Cursor(int value) => RowIndex = value;
+    public void EndRow(int rowIndex) => WriteRow(rowIndex);
+
     public bool CanWrite
     {
         get
@@ -147,13 +156,13 @@ sealed class TiffBitmapWriter : ByteSink
         }
     }
 
-    public void SeekRow(int rowIndex)
+    public void BeginRow(int rowIndex)
     {
         // Clears before filling gaps so stale pixels never reach the skipped rows, and again after
         // so the target row starts empty.
-        Array.Clear(rowPixelsVirtual);
+        Array.Clear(rowPixelsVirtual, 0, rowPixelsVirtual.Length);
         FillEmptyLines(rowIndex);
-        Array.Clear(rowPixelsVirtual);
+        Array.Clear(rowPixelsVirtual, 0, rowPixelsVirtual.Length);
     }
 
     public void WriteRow(int rowIndex)
@@ -230,7 +239,7 @@ sealed class TiffBitmapWriter : ByteSink
             ResetRowBits();
             while (currentTIFFLine < rowIndex)
             {
-                Array.Clear(rowPixelsVirtual);
+                Array.Clear(rowPixelsVirtual, 0, rowPixelsVirtual.Length);
                 // WriteRow moves the counter forward, which ends this loop.
                 WriteRow(currentTIFFLine);
             }
@@ -246,7 +255,7 @@ sealed class TiffBitmapWriter : ByteSink
         }
     }
 
-    public byte[] ToBytes()
+    public byte[] GetData()
     {
         // The stream is closed after copying, so this can only be called once.
         byte[] result = memStream.ToArray();
@@ -254,7 +263,7 @@ sealed class TiffBitmapWriter : ByteSink
         return result;
     }
 
-    public void FillRange(int leftTiffX, int rowIndex, int rightTiffX, byte oreness, bool sampleMyOwnPixels, ref long totalOreness, ref long totalPixels)
+    public void WriteFill(int leftTiffX, int rowIndex, int rightTiffX, byte oreness, bool sampleMyOwnPixels, ref long totalOreness, ref long totalPixels)
     {
         // Both ends are inclusive, and do/while writes at least one pixel even if right < left.
         int num = rightTiffX - leftTiffX + 1;
@@ -299,7 +308,7 @@ sealed class TiffBitmapWriter : ByteSink
         }
     }
 
-    public void CreateLineFromRow(int leftTiffX, int rowIndex, int count, byte[] row, int start, bool sampleMyOwnPixels, ref long totalOreness, ref long totalPixels)
+    public void WriteSpan(int leftTiffX, int rowIndex, int count, byte[] row, int start, bool sampleMyOwnPixels, ref long totalOreness, ref long totalPixels)
     {
         // count must be at least 1, because do/while runs once before testing.
         int num = count;
@@ -343,7 +352,7 @@ sealed class TiffBitmapWriter : ByteSink
         while (--num != 0);
     }
 
-    public void ApplyDefaults(SlotPool slotPool, int index)
+    public void Release(SlotPool slotPool, int index)
     {
     }
 }
