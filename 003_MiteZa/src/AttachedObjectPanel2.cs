@@ -16,6 +16,34 @@ sealed class AttachedObjectPanel2 : ComponentBase
     private string titleSuffix;
     private static bool isImportingProfile;
 
+    /// <summary>
+    /// mInitialRun is set by the tools that place new objects: the secondary button then applies
+    /// the active tool. The edit tool passes false, and the panel follows the selection and
+    /// writes the settings to every matching object.
+    /// </summary>
+    public AttachedObjectPanel2(Document document, bool mInitialRun, FAttachedObjectSettings settings)
+        : base(document, settings.GetLabel(), settings.GetType())
+    {
+        applyToAll = !mInitialRun;
+        settingsPanel = AppBootstrap.ViewRegistry.CreateChartSeries();
+        profileEditEntry = AppBootstrap.ViewRegistry.CreateButton((sender, e) =>
+        {
+            SaveProfile();
+            PrintSession.OnEditSupportProfile(sender, e);
+        }, string.Empty, null, null);
+        profileEntry = AppBootstrap.ViewRegistry.CreateButton(OnGlobalChange, string.Empty, null, null);
+        reloadEntry = AppBootstrap.ViewRegistry.CreateButton(null, string.Empty, null, null);
+        Initialize();
+        LoadSettings(settings);
+        MessageBus.GetInstance().Subscribe<ProfileChangedMessage>(OnProfileChanged, GetInstanceId());
+        MessageBus.GetInstance().Subscribe<ModelsChangedMessage>(OnModelsChanged, GetInstanceId());
+        if (applyToAll)
+        {
+            MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
+        }
+        RefreshView();
+    }
+
     protected override void CreateControls()
     {
         profileEditEntry.SetNote(ResourceStrings.ResourceString313701326());
@@ -23,11 +51,11 @@ sealed class AttachedObjectPanel2 : ComponentBase
         profileEditEntry.SetIsVisible(PrintSession.CanEditSupportProfile());
         profileEntry.SetIsVisible(true);
         reloadEntry.SetNote(ResourceStrings.ResourceString313702072());
-        layout = AppBootstrap.ViewRegistry.CreateLayout(null);
-        secondaryControl = AppBootstrap.ViewRegistry.CreateButton(OnSecondaryChanged, ResourceStrings.ResourceText312(), IconCache.GetIcon(typeof(PolylineIconDrawer), null), null);
-        primaryControl = AppBootstrap.ViewRegistry.CreateButton(OnPrimaryClick, ResourceStrings.GetText280(), IconCache.GetIcon(typeof(CrossGuidePainter), null), null);
-        caption = AppBootstrap.ViewRegistry.CreateLabel(string.Empty);
-        layout.SetColumnWidths([31, 13, 13, 13, 30]);
+        layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        secondaryControl = AppBootstrap.ViewRegistry.CreateFileEntry(OnSecondaryChanged, ResourceStrings.ResourceText312(), IconCache.GetIcon(typeof(PolylineIconDrawer), null), null);
+        primaryControl = AppBootstrap.ViewRegistry.CreateFileEntry(OnPrimaryClick, ResourceStrings.GetText280(), IconCache.GetIcon(typeof(CrossGuidePainter), null), null);
+        caption = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        layout.AddColumns([31, 13, 13, 13, 30]);
         layout.AddControls([primaryControl, profileEditEntry, profileEntry, reloadEntry, secondaryControl]);
         source.AddChildren([settingsPanel, layout]);
     }
@@ -58,7 +86,7 @@ sealed class AttachedObjectPanel2 : ComponentBase
         {
             SetIcon(idLogo);
         }
-        AppBootstrap.ViewRegistry.CreateLayout(null);
+        AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
         settingsPanel.ClearAllControls();
         settingsPanel.AddItem(renderer.ViewHost);
         isLoading = false;

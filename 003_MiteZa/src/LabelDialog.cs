@@ -13,9 +13,9 @@ internal sealed class LabelDialog : ControlPanelBase
   /// Field initializers run before the constructor, so the text box exists when BuildLayout adds
   /// it.
   /// </summary>
-  private TextBox2 textBox = AppBootstrap.ViewRegistry.__na322ace49fba005a7c218518(StringPool.GetString(313768725), string.Empty);
+  private TextBox2 textBox = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313768725), string.Empty);
 
-  private GridLayout grid = AppBootstrap.ViewRegistry.__n2d6df8083f91be2f9a9d2874(null);
+  private GridLayout grid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
   public LabelDialog(string caption, string text) : base(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313635013), true), string.Empty, true, true, false)
   {
@@ -55,7 +55,7 @@ internal sealed class LabelDialog : ControlPanelBase
   private void BuildLayout(string caption)
   {
     this.InitializeCharts(true);
-    this.baseControl.__n8034cc49db9f2e6dde7e932e(400);
+    this.baseControl.SetWidth(400);
     this.grid.AddColumns(new float[]
     {
       100f

@@ -36,15 +36,15 @@ internal sealed class MachineListView : TreeItemBase
 
     private IFileEntry editButton;
 
-    private GridLayout layout = AppBootstrap.ViewRegistry.CreateGridLayout(null);
+    private GridLayout layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
     private static readonly int ThumbnailSize = 100;
 
     private IMessageBox machineList = AppBootstrap.ViewRegistry.CreateMessageBox(ThumbnailSize);
 
-    private ProgressBar progressBar = AppBootstrap.ViewRegistry.CreateProgressBar();
+    private ProgressBar progressBar = AppBootstrap.ViewRegistry.CreateSeparatorItem();
 
-    private StatusLabel statusLabel = AppBootstrap.ViewRegistry.CreateStatusLabel(string.Empty);
+    private StatusLabel statusLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
 
     MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions printProfileOption;
     MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions supportProfileOption;
@@ -295,14 +295,14 @@ internal sealed class MachineListView : TreeItemBase
     {
         using (FileDialog openDialog = AppBootstrap.ResourceProvider.GetPathProvider())
         {
-            if ((bool)openDialog.ShowDialog(UiTheme.MachineFileFilter, true, true, ResourceStrings.LocalizedString170(), -1))
+            if ((bool)openDialog.Show(UiTheme.MachineFileFilter, true, true, ResourceStrings.LocalizedString170(), -1))
             {
                 // Each file reports its own result, so one bad file does not stop the rest from
                 // importing.
                 foreach (string fileName in openDialog.GetFileNames())
                 {
                     MachineHelpers.ImportMachineFile(fileName, out bool success, out String message);
-                    AppBootstrap.GetLogger().ShowResult(message, !success);
+                    AppBootstrap.GetLogger().ShowReport(message, !success);
                 }
                 this.LoadMachines();
             }

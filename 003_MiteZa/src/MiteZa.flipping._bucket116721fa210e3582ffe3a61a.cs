@@ -20,8 +20,8 @@ internal sealed class BoundingBoxEditor : ComponentBase
     }
     protected override void OnInitialized()
     {
-        sideLocationSelector.AddValueChangedHandler(new EventHandler(OnSideLocationChanged));
-        pixelMultipleEditor.AddValueChangedHandler(new EventHandler(OnPixelMultipleChanged));
+        sideLocationSelector.AddSelectionListener(new EventHandler(OnSideLocationChanged));
+        pixelMultipleEditor.AddChanged(new EventHandler(OnPixelMultipleChanged));
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
     }
 

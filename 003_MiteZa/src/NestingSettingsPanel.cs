@@ -41,7 +41,7 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
     {
         areaMarginInput.AddValueChanged(OnAreaMarginChanged);
         useCustomAnglesCheck.AddSelectionChanged(OnCustomAnglesToggled);
-        algorithmSelector.AddFinished((a, d) => UpdateControls());
+        algorithmSelector.AddSelectionListener((a, d) => UpdateControls());
         areaList.AddProgressChanged((a, d) =>
         {
             if (a == null) return;
@@ -141,7 +141,7 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
             // The panel switches to its running state before the command starts, and
             // CompleteRun(null) undoes that when no background work was started.
             ShowRunningState();
-            if (ToolbarCommands.NestCommand.Run(ReportProgress, OnNestingFinished, settings, false) !=
+            if (ToolbarCommands.Nesting.Run(ReportProgress, OnNestingFinished, settings, false) !=
                 CommandResult.BackgroundWorkStarted)
                 CompleteRun(null);
         }

@@ -266,7 +266,7 @@ internal sealed class SupportEditor : ComponentBase
         columnScaleInput.AddClicked(OnColumnScaleClicked);
         columnWidthInput.AddClicked(OnColumnWidthClicked);
         topCenterSizeInput.AddClicked(OnTopCenterSizeClicked);
-        columnStartSelector.AddSelectedValueChanged(OnColumnStartChanged);
+        columnStartSelector.AddSelectionListener(OnColumnStartChanged);
         tipBelowInput.AddValueCommitted(OnTipBelowCommitted);
         tipAboveInput.AddValueCommitted(OnTipAboveCommitted);
         tipSizeInput.AddValueCommitted(delegate (object sender, EventArgs e)
@@ -287,7 +287,7 @@ internal sealed class SupportEditor : ComponentBase
         slotWidthInput.AddValueCommitted(OnSlotWidthCommitted);
         hollowBottomCheck.AddSelectionChanged(OnHollowBottomChanged);
         autoBranchCheck.AddSelectionChanged(OnAutoBranchChanged);
-        columnShapeSelector.AddSelectedValueChanged(OnColumnShapeChanged);
+        columnShapeSelector.AddSelectionListener(OnColumnShapeChanged);
         previewCheck.AddSelectionChanged(OnPreviewChanged);
         tipsPreviewImage.AddSizeChanged(OnTipsPreviewResized);
         tipsPickButton.AddNameChanged(delegate (object sender, EventArgs e)
@@ -1132,7 +1132,7 @@ internal sealed class SupportEditor : ComponentBase
     {
         // Preview width follows the layout minus 20 px. Sizes of 0 or less, or 2000 and over, skip
         // drawing, which covers an unlaid-out panel.
-        int width = cheekImageLayout.GetWidth() - 20;
+        int width = cheekImageLayout.GetDepth() - 20;
         if (AppBootstrap.IsCrossPlatform)
         {
             width = 400;
@@ -2502,7 +2502,7 @@ internal sealed class SupportEditor : ComponentBase
         {
             child.ShowForLayer(0U);
         }
-        ToolbarCommands.RefreshCommand.Invoke();
+        ToolbarCommands.Refresh.Invoke();
         UpdateDisplay();
     }
 

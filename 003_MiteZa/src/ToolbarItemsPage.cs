@@ -13,8 +13,8 @@ internal sealed class ToolbarItemsPage : ControlPanelBase
 {
     private FSettings settings;
     private List<CommandItemBase> items;
-    private GridLayout grid = AppBootstrap.ViewRegistry.CreateGridLayout(null);
-    private StatusLabel headerLabel = AppBootstrap.ViewRegistry.CreateStatusLabel(ResourceStrings.ResourceText234());
+    private GridLayout grid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+    private StatusLabel headerLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.ResourceText234());
     private IFileEntry selectAllEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.ResourceString313726380(), null, null);
     private List<IPreviewItem> previews = new List<IPreviewItem>();
 
@@ -25,7 +25,7 @@ internal sealed class ToolbarItemsPage : ControlPanelBase
 
         BuildControls();
         // Settings are assigned after BuildControls, which does not read them.
-        panel.SetTitle(panel.GetName() + StringPool.GetString(313760844) + PrintSession.ItemCount.ToString() + StringPool.GetString(313757229));
+        panel.SetName(panel.GetName() + StringPool.GetString(313760844) + PrintSession.ItemCount.ToString() + StringPool.GetString(313757229));
         settings = toolbarSettings;
         selectAllEntry.AddNameChanged(new EventHandler(OnSelectAllChanged));
     }

@@ -370,9 +370,9 @@ internal sealed class ImageEditorPage : ProgressDialogBase
     {
         using (FileDialog dialog = AppBootstrap.ResourceProvider.GetPathProvider())
         {
-            if (dialog.__n052786cc4e11f40ad12774f3(AppBootstrap.GetHelpMenuItems(), true, false, ResourceStrings.ResourceString313706548(), -1))
+            if (dialog.Show(AppBootstrap.GetHelpMenuItems(), true, false, ResourceStrings.ResourceString313706548(), -1))
             {
-                this.LoadImageFromFile(dialog.__n1e274ca642c2cd069095ad8c());
+                this.LoadImageFromFile(dialog.GetFileName());
             }
         }
     }
@@ -425,7 +425,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         }
         catch (System.Exception ex)
         {
-            AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.ResourceString216() + System.Environment.NewLine + ex.Message);
+            AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString216() + System.Environment.NewLine + ex.Message);
         }
     }
 
@@ -476,7 +476,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         // starts.
         if (string.IsNullOrEmpty(imagePath))
         {
-            AppBootstrap.GetLogger().__n6c4caac93812bbe4e0453351(ResourceStrings.ResourceString313703934() + StringPool.GetString(313616719));
+            AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString313703934() + StringPool.GetString(313616719));
             return;
         }
         DebugDraw.LogDebugOutput(StringPool.GetString(313610717) + aeny.ToString());

@@ -178,6 +178,13 @@ public class Part2 : IPersistable, IDisposable
     bool _selected;
     public StlModel Style;
 
+    /// <summary>
+    /// For reading back: Deserialize sets the id, name, visibility and colour.
+    /// </summary>
+    public Part2()
+    {
+    }
+
     public Part2(string title, SKColor colors, StlModel stl)
     {
         this.Style = stl;
@@ -493,7 +500,7 @@ internal sealed class ExportJobPlugin : DocumentBase
         var job = PrintSession.Markers.FirstOrDefault(item => item.GetIsBusy());
         if (job == null)
         {
-            AppBootstrap.GetLogger().__n407a7e358e387fed6fe8cd17(ResourceStrings.ResourceText247(), ResourceStrings.ResourceString313706644());
+            AppBootstrap.GetLogger().ShowInfoWithTitle(ResourceStrings.ResourceText247(), ResourceStrings.ResourceString313706644());
             return;
         }
 

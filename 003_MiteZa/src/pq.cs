@@ -127,11 +127,11 @@ internal abstract class LayoutElement : IResettable
         return 24 * GetScale();
     }
 
-    public int ResolveFlagSize(bool hmiFontSize)
+    public int ResolveFlagSize(bool colWhenOdd)
     {
         // The HMI font size keeps icons at their cached pixel size whatever the zoom; otherwise
         // they follow it.
-        if (hmiFontSize) return IconCache.GetIconSize();
+        if (colWhenOdd) return IconCache.GetIconSize();
         return (int)(IconCache.GetIconSize() * GetScale());
     }
 
@@ -527,12 +527,12 @@ internal sealed class JoinSliceCurvesCommand : DocumentBase
         // Joining needs at least two parts; zero or one only shows a message and changes nothing.
         if (project.Count == 0)
         {
-            AppBootstrap.GetLogger().ShowInformationMessage(ResourceStrings.ResourceText241());
+            AppBootstrap.GetLogger().ShowInfo(ResourceStrings.ResourceText241());
             return;
         }
         else if (project.Count == 1)
         {
-            AppBootstrap.GetLogger().ShowInformationMessage(ResourceStrings.LocalizedString0122());
+            AppBootstrap.GetLogger().ShowInfo(ResourceStrings.LocalizedString0122());
             return;
         }
         // Every path from here on reaches HideBusy, but only if nothing throws on the way.
