@@ -515,7 +515,6 @@ public interface TextBox2 : IVisualItem, INamedObject {
     void SetText(string name);
     SKColor SkBackColor { get; set; }
     bool ScrollEnabled { get; set; }
-    bool Locked { get; set; }
     void SetReadOnly(bool value);
     void SetVisible(bool value);
     void MakeReadOnly();

@@ -127,8 +127,6 @@ public sealed class KeyEventTextBox : System.Windows.Forms.TextBox, TextBox2, IV
     public void SetReadOnly(bool value) => ReadOnly = value;
     public void SetVisible(bool value) => Visible = value;
     public void __n892a811dec57bf0b70236300() => MakeReadOnly();
-    bool IVisualItem.get_Locked() => Locked;
-    void IVisualItem.set_Locked(bool value) => Locked = value;
 
     public bool Wrapping
     {

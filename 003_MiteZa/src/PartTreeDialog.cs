@@ -140,7 +140,7 @@ internal sealed class PartTreeDialog : ControlPanelBase
             // the value box.
             INamedObject formItemButton = AppBootstrap.ViewRegistry.CreateFileEntry(delegate(object sender, EventArgs e)
             {
-                valueTextBox.SetValue(text);
+                valueTextBox.SetText(text);
             }, text, null, null);
             list.Add(formItemButton);
             if (list.Count == num)
@@ -241,7 +241,7 @@ internal sealed class PartTreeDialog : ControlPanelBase
         {
             if (tree.SelectedItem != null && tree.SelectedItem.FTag != null)
             {
-                valueTextBox.SetValue(CoreExtensions.ToStringOrEmpty(tree.SelectedItem.FTag));
+                valueTextBox.SetText(CoreExtensions.ToStringOrEmpty(tree.SelectedItem.FTag));
             }
         };
         secondarySeries.SetIsLocked(false);
