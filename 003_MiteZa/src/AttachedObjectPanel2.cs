@@ -57,7 +57,7 @@ sealed class AttachedObjectPanel2 : ComponentBase
         caption = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
         layout.AddColumns([31, 13, 13, 13, 30]);
         layout.AddControls([primaryControl, profileEditEntry, profileEntry, reloadEntry, secondaryControl]);
-        source.AddChildren([settingsPanel, layout]);
+        source.AddItems([settingsPanel, layout]);
     }
 
     protected override void OnInitialized()

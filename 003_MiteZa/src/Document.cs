@@ -17,7 +17,8 @@ public interface Document
     void AddItems(List<INamedObject> items);
     void AddItems(INamedObject[] items);
     void SetParent(Document parent);
-    List<IVisualItem> GetChildren();
+    List<IVisualItem> GetItems();
+    void Refresh();
     void ProcessPendingEvents();
     void ReleaseResources();
 }

@@ -61,7 +61,7 @@ internal sealed class ItemGroupNode : TreeItemBase
             items.Add((INamedObject)layout);
         }
 
-        GetHandle().__n0144d55b8e779f0253e05f50(items);
+        GetHandle().AddItems(items);
     }
 
     public override void Deactivate()
@@ -92,6 +92,6 @@ internal sealed class ItemGroupNode : TreeItemBase
 
     public override void Reset()
     {
-        GetHandle().__n16410ed06e0332e3918e4580();
+        GetHandle().Refresh();
     }
 }

@@ -623,7 +623,7 @@ internal sealed class MachineListView : TreeItemBase
 
     public override void Reset()
     {
-        GetHandle().Invalidate();
+        GetHandle().Refresh();
     }
 
     public override bool CanActivate()

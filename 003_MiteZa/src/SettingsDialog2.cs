@@ -435,6 +435,12 @@ public sealed class SettingsDialog2 : Form, IPanelView, Document
 	{
 	}
 
+	string Document.Caption() => Caption;
+	void Document.Caption(string value) => Caption = value;
+	bool Document.IsCompact() => IsCompact;
+	void Document.IsCompact(bool value) => IsCompact = value;
+	public List<IVisualItem> GetItems() => GetVisualItems();
+
 	/// <summary>
 	/// An empty list does nothing. Items are cast to Control, so each one must derive from Control
 	/// or the loop throws InvalidCastException.

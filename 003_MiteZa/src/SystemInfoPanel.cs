@@ -42,7 +42,7 @@ internal sealed class SystemInfoPanel : TreeItemBase
         _layout.AddRow(new object[] {ResourceStrings.ResourceText321()});
         _layout.AddRow(new object[] {_rtxtLoadedAssemblies});
 
-        GetHandle().SetContent(new INamedObject[] {_layout});
+        GetHandle().AddItems(new INamedObject[] {_layout});
     }
 
     private void OpenGLEntry_NameChanged(object sender, EventArgs e)
@@ -127,6 +127,6 @@ internal sealed class SystemInfoPanel : TreeItemBase
 
     public override void Reset()
     {
-        GetHandle().Reload();
+        GetHandle().Refresh();
     }
 }

@@ -207,6 +207,12 @@ public sealed class ToolTipLayoutPanel : TableLayoutPanel, Document
         }
     }
 
+    string Document.Caption() => Caption;
+    void Document.Caption(string value) => Caption = value;
+    bool Document.IsCompact() => IsCompact;
+    void Document.IsCompact(bool value) => IsCompact = value;
+    public List<IVisualItem> GetItems() => GetOperationsItemRange();
+
     public void DoNothing()
     {
 
