@@ -350,6 +350,9 @@ sealed class GizmoHandle : ImplicitSurface, IGizmoHandle
     public void ApplyPoints(List<Vector32> points)
     {
     }
+
+    public List<Vector32> GetPoints() => BuildHandlePoints();
+    public void MovePoint(Vector32 point, int vertexId) => MoveHandle(point, vertexId);
 }
 
 sealed class RectanglesScene : GlyphRenderer

@@ -351,9 +351,9 @@ public interface IItemContainer : INamedObject {
 }
 
 internal interface IGizmoHandle {
-    List<Vector32> GetModels();
-    void SetModels(List<Vector32> models);
-    void InsertModel(Vector32 model, int index);
+    List<Vector32> GetPoints();
+    void ApplyPoints(List<Vector32> models);
+    void MovePoint(Vector32 model, int index);
 }
 
 internal abstract class DrawItem {
@@ -618,14 +618,14 @@ public interface CommandItemBase {
 }
 
 internal interface IRequestHandler {
-    string GetText();
-    void SetText(string text);
-    string GetFolder();
-    void SetFolder(string folder);
-    string GetFileName();
-    void SetFileName(string fileName);
-    bool IsValid();
-    string Format(string first, string second, string third);
+    string GetUrl();
+    void SetUrl(string text);
+    string GetFilePath();
+    void SetFilePath(string folder);
+    string GetFileNameOverride();
+    void SetFileNameOverride(string fileName);
+    bool HasFileNameField();
+    string PrepareUpload(string first, string second, string third);
 }
 
 public sealed class CachedItem {
