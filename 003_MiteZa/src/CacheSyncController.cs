@@ -293,7 +293,7 @@ internal sealed class CacheSyncController : ControlPanelBase
 
         statusLabel.SetText(item.GetText());
         detailSeries.ClearAllControls();
-        panelHost.Clear();
+        panelHost.ClearItems();
         // An item's first display runs Activate then Deactivate before marking it checked; from
         // then on it is part of what ApplySettings applies.
         if (!item.GetChecked())

@@ -163,6 +163,9 @@ public sealed class DataListView<T> : ListView, IRenderJob<T>, INamedObject
         MultiSelect = value;
     }
 
+    public void Clear() => ClearItems();
+    public void Add(T item, SKBitmap icon, string text, params string[] snapInfo) => AddItem(item, icon, text, snapInfo);
+
     public void ClearItems()
     {
         base.Items.Clear();

@@ -157,10 +157,10 @@ public interface ILayerBuilder {
 }
 
 public interface IPanelHost : IItemContainer, INamedObject {
-    void AddChild(INamedObject child);
-    void AddChild(Document child);
-    void Expand();
-    void Collapse();
+    void AddItem(INamedObject child);
+    void AddItem(Document child);
+    void ResetScroll();
+    void ClearItems();
 }
 
 internal interface AssetLoaderBase {

@@ -135,8 +135,8 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
 
         TypeRegistry.LoadDepth(reader);
         SetOffset(reader.GetInt());
-        SetPrimaryGroups(reader.__n27532da5eafa8e9d5b046a88());
-        SetSecondaryGroups(reader.__n27532da5eafa8e9d5b046a88());
+        SetPrimaryGroups(reader.GetPointPairLayers());
+        SetSecondaryGroups(reader.GetPointPairLayers());
 
         // Layers are read only when the nesting depth is nonzero; otherwise the layers from the
         // constructor or an earlier SetLayers call are kept.

@@ -67,7 +67,7 @@ sealed class SupportSettingsPage : ControlPanelBase
         {
             tabView.SetOrder(800);
             panelHost = AppBootstrap.ViewRegistry.CreateListBoxItem(400);
-            panelHost.SetContent((INamedObject)tabView);
+            panelHost.AddItem((INamedObject)tabView);
             ((Document)baseControl).AddItems(new INamedObject[] { mainLayout, panelHost, chart });
         }
         else

@@ -110,9 +110,13 @@ public interface IItemList<T0> : INamedObject {
 public interface IRenderJob<T0> : INamedObject {
 	void ShowMessage(int code, string message, bool isError);
 
-	void AddResult(T0 result, SkiaSharp.SKBitmap image, string title, string[] details);
+	void AddItem(T0 result, SkiaSharp.SKBitmap image, string title, params string[] details);
 
-	void Start();
+	void Add(T0 result, SkiaSharp.SKBitmap image, string title, params string[] details);
+
+	void Clear();
+
+	void ClearItems();
 
 	void Stop();
 
@@ -201,7 +205,7 @@ internal enum ProtocolCommandCode {
 /// Typed reads for persisted settings. Go by each getter's declared return type, not by its name.
 /// </summary>
 public interface ISettingsReader {
-	bool IsNull();
+	bool IsDefaultProvider();
 
 	short GetShortValue();
 
@@ -218,7 +222,7 @@ public interface ISettingsReader {
 
 	System.Collections.Generic.List<System.Collections.Generic.List<Edge>> GetLayerGroups();
 
-	System.Collections.Generic.Dictionary<float, System.Collections.Generic.List<System.Collections.Generic.List<PointPair3>>> GetHeightMap();
+	System.Collections.Generic.Dictionary<float, System.Collections.Generic.List<System.Collections.Generic.List<PointPair3>>> GetPointPairLayers();
 
 	System.Collections.Generic.SortedDictionary<float, System.Collections.Generic.List<Vector2[]>> GetSortedHeightMap();
 
