@@ -160,6 +160,10 @@ public sealed class DockedTabControl : TabControl, IScene , IItemContainer , INa
         }
     }
 
+    public void AddSection( string key, string name, SKBitmap image ) => UpdateTabPage( key, name, image );
+
+    public int GetWidth() => Width;
+
     #region ///////implementing acx
 
     public string GetName() => Name;

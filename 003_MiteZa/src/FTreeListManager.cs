@@ -63,7 +63,7 @@ public interface ITreeNodeHost : INamedObject {
     void SetNodes(ObservableCollection<FTreeListObjects.FTreeNode> nodes);
     void AddNode(FTreeListObjects.FTreeNode node);
     void RemoveNode(FTreeListObjects.FTreeNode node);
-    void ClearNodes();
+    void RefreshRows();
 }
 
 public interface ByteSink {

@@ -111,7 +111,7 @@ internal sealed class MachineSelectionViewModel
       list = list.Where<FMachineListDto>(new Func<FMachineListDto, bool>(PredicateCache.Instance.IsDefaultMachine)).ToList<FMachineListDto>();
     else
       list = list.Where<FMachineListDto>(new Func<FMachineListDto, bool>(PredicateCache.Instance.IsCustomMachine)).ToList<FMachineListDto>();
-    this.machineList.__ncae75aacc98dcde1dc3d6e54();
+    this.machineList.ClearItems();
     foreach (FMachineListDto machineListDto in list)
       this.machineList.ShowMessage(machineListDto.Name, machineListDto.Image, machineListDto.GetUpdateDetails(), (object) machineListDto.MachineId);
     // The count label shows the singular text for one entry, the number plus the plural text for

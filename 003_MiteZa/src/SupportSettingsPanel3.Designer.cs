@@ -117,7 +117,7 @@ internal sealed class SupportSettingsPanel3 : IDisposable
         GeneralGroup.AddRow(tabDesignSurface);
         if (!AppBootstrap.IsCrossPlatform)
         {
-            tabDesignSurface.SetSelectedIndex(260);
+            tabDesignSurface.SetOrder(260);
         }
         InitializeSupportStructureTypeButton();
     }

@@ -491,7 +491,7 @@ internal sealed class PartListPanel : ComponentBase
             var node = treeHost.GetNodes().FirstOrDefault(a => a.FObjectId.Equals(r.Id));
             if (node == null)
             {
-                treeHost.__n86d0eb7d59f0aadcce0b97bf(new ObjectTreeNode(r));
+                treeHost.AddNode(new ObjectTreeNode(r));
                 continue;
             }
 
@@ -505,7 +505,7 @@ internal sealed class PartListPanel : ComponentBase
             var r = treeHost.GetNodes().FirstOrDefault(a => a.FObjectId.Equals(l.Id));
             if (r == null)
             {
-                treeHost.__n86d0eb7d59f0aadcce0b97bf(new LinkedCopyNode(l));
+                treeHost.AddNode(new LinkedCopyNode(l));
                 continue;
             }
 
@@ -521,7 +521,7 @@ internal sealed class PartListPanel : ComponentBase
             var r = treeHost.GetNodes().FirstOrDefault(a => a.FObjectId.Equals(q.GetJobId()));
             if (r == null)
             {
-                treeHost.__n86d0eb7d59f0aadcce0b97bf(new SceneObjectNode(q));
+                treeHost.AddNode(new SceneObjectNode(q));
                 continue;
             }
 
@@ -538,6 +538,6 @@ internal sealed class PartListPanel : ComponentBase
                 treeHost.RemoveNode(r);
             }
         }
-        treeHost.ClearNodes();
+        treeHost.RefreshRows();
     }
 }

@@ -427,7 +427,7 @@ public interface IColorMapper : System.IDisposable {
 public interface IMessageBox : INamedObject {
 	void ShowMessage(string message, SkiaSharp.SKBitmap icon, string title, object tag);
 
-	void Start();
+	void ClearItems();
 
 	void AddProgressChanged(System.EventHandler handler);
 
@@ -531,7 +531,9 @@ public interface IScene : IItemContainer, INamedObject {
 
 	void ClearObjects(string name);
 
-	void UpdateImage(string name, string title, SkiaSharp.SKBitmap image);
+	void AddSection(string name, string title, SkiaSharp.SKBitmap image);
+
+	int GetWidth();
 
 	string GetSceneName();
 
