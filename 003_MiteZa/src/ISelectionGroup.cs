@@ -20,7 +20,5 @@ internal interface ISelectionGroup<T0> : IVisualItem, INamedObject where T0 : En
     */
     void Rebuild(Type enumType);
 
-    void add_SelectionChanged(EventHandler eventListener);
-
-    void remove_SelectionChanged(EventHandler eventListener);
+    event EventHandler SelectionChanged;
 }

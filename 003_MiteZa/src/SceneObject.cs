@@ -163,7 +163,7 @@ public class SceneObject : Part, IPersistable
     /// makes the Part copy (new id, cloned meshes). Parent and settings are shared with the
     /// source; subclasses that need their own settings clone them in their override.
     /// </summary>
-    protected override Part CloneCore()
+    protected virtual Part CloneCore()
     {
         return CloneInternal();
     }
@@ -183,9 +183,9 @@ public class SceneObject : Part, IPersistable
         return __ne5786031783a3837976abec7();
     }
 
-    protected virtual Part __ne5786031783a3837976abec7()
+    protected override Part __ne5786031783a3837976abec7()
     {
-        return base.CloneCore();
+        return base.__ne5786031783a3837976abec7();
     }
 
     public SceneObject Duplicate()

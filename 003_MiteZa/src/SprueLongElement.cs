@@ -88,7 +88,7 @@ internal sealed class SprueLongElement : AttachedLine, IPersistable
         }
     }
 
-    public override void ApplyDiameters(FAttachedObjectSettings setting_object)
+    public override void ApplySettings(FAttachedObjectSettings setting_object)
     {
         FSprueLongSettings setting = (FSprueLongSettings)setting_object;
 

@@ -65,7 +65,7 @@ internal sealed class SprueStarBuilder : AttachedLine, IPersistable
         }
     }
 
-    public override void ApplyDiameters(FAttachedObjectSettings settings)
+    public override void ApplySettings(FAttachedObjectSettings settings)
     {
         var setting = (FSprueStarInternalSettings)settings;
         this.tdn(setting);

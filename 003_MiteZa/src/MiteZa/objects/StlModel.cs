@@ -1017,7 +1017,7 @@ namespace MiteZa.objects
 			pendingMove = null;
 		}
 
-		public override void Rotate(float x, float y, float z, Vector32 center)
+		public virtual void Rotate(float x, float y, float z, Vector32 center)
 		{
 			foreach (FoldableMesh mesh in GetChildren())
 			{
@@ -1046,7 +1046,7 @@ namespace MiteZa.objects
 			pendingMove = null;
 		}
 
-		public override void Rotate(Vector32 first, Vector32 second, Vector32 third)
+		public virtual void Rotate(Vector32 first, Vector32 second, Vector32 third)
 		{
 			foreach (FoldableMesh mesh in GetChildren())
 			{
