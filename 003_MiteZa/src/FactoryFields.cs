@@ -30,8 +30,7 @@ public abstract class FactoryField : UserControl, IVisualItem, INamedObject
     public abstract void SetCaption(string caption);
     public void SetTag2(object tag) => SetCaption(tag?.ToString());
     public object GetTag2() => GetCaption();
-    public bool get_Locked() => locked;
-    public void set_Locked(bool value) => locked = value;
+    public bool Locked { get => locked; set => locked = value; }
 
     public string GetName() => Name;
     public void SetName(string name) => Name = name;
