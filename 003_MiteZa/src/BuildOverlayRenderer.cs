@@ -106,9 +106,9 @@ internal sealed class BuildOverlayRenderer
                 }
                 stlDrawn = true;
             }
-            else if (!PrintSession.PendingStlPaths.Contains(stlPath))
+            else if (!PrintSession.CachedKeys.Contains(stlPath))
             {
-                PrintSession.PendingStlPaths.Add(stlPath);
+                PrintSession.CachedKeys.Add(stlPath);
                 BuildPlatformTools.StartStlLoad(PrintSession.GetCurrentBuildPlatform(), PrintSession.GetCurrentMachine());
             }
         }
@@ -445,7 +445,7 @@ internal sealed class BuildOverlayRenderer
                 * Matrix42.CreateRotationZ(heading)
                 * Matrix42.CreateTranslation(position.X, position.Y, position.Z);
             label.Bind(true);
-            AppBootstrap.GetMainForm().GlView.TextureQuad.Draw(transform);
+            AppBootstrap.GetMainForm().Canvas.planeRenderer.Draw(transform);
             label.Unbind();
         }
     }
@@ -767,8 +767,8 @@ internal sealed class BuildOverlayRenderer
         }
         AppBootstrap.GetDeviceService().Enable(GlCapability.Blend);
         // Colour is alpha-blended while destination alpha is kept as it is.
-        AppBootstrap.GetDeviceService().BlendFuncSeparate(BlendFactor.SrcAlpha, BlendFactor.OneMinusSrcAlpha, BlendFactor.Zero, BlendFactor.One);
-        AppBootstrap.GetMainForm().GlView.TextureQuad.Draw(width, height, x + width / 2f + padding, y + height / 2f + -offsetY, rotation, SkiaHelpers.ToHsla(color), DrawLayer.Overlay);
+        AppBootstrap.GetDeviceService().GlBlendFuncSeparate(BlendFactor.SrcAlpha, BlendFactor.OneMinusSrcAlpha, BlendFactor.Zero, BlendFactor.One);
+        AppBootstrap.GetMainForm().Canvas.planeRenderer.Draw(width, height, x + width / 2f + padding, y + height / 2f + -offsetY, rotation, SkiaHelpers.ToHsla(color), DrawLayer.Overlay);
         AppBootstrap.GetDeviceService().Disable(GlCapability.Blend);
     }
 

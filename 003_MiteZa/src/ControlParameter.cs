@@ -264,7 +264,7 @@ internal sealed class SerializableItemList : SettingsData, IPersistable
 	{
 		// When the registry flag is set, base fields are left out and the stream starts at the
 		// depth marker, so a reader has to use the same flag setting.
-		if (!TypeRegistry.SkipBaseSerialization)
+		if (!TypeRegistry.IsValidating)
 		{
 			base.WriteProperties(writer);
 		}
@@ -355,7 +355,7 @@ internal sealed class SliceCurveJoinCommand : DocumentBase
 		// unchanged.
 		if (node.HasChildren())
 		{
-			PrintSession.ActiveDocument.ExecuteNode(node, false);
+			PrintSession.ActiveDocument.RecordAction(node, false);
 		}
 	}
 
@@ -422,7 +422,7 @@ internal sealed class ZBleedCorrectionCommand : DocumentBase
 	{
 		base.OnChanged(e);
 		// No new editor or document is made when the main form says this editor cannot be shown.
-		if (AppBootstrap.GetMainForm().CanShowEditor<StashEditor>())
+		if (AppBootstrap.GetMainForm().IsActiveToolType<StashEditor>())
 		{
 			// A fresh document is made each time, so the editor does not work on the active print
 			// document itself.

@@ -103,7 +103,7 @@ internal sealed class ItemBatchSync : ControlPanelBase
 		}
 		// The selector index is offset by the leading entry, so the selector and models must stay
 		// in the same order.
-		return models[selector.GetSelectedIndex() - 1].GetBoundingBox().GetExtent().Amount;
+		return models[selector.GetSelectedIndex() - 1].GetBoundingBox().Size().Amount;
 	}
 
 	protected override void OnSecondaryChanged(object sender, EventArgs e)
@@ -177,7 +177,7 @@ internal sealed class TextCommand : DocumentBase
 		{
 			SetHighlighted(true);
 			SetActive(true);
-			if (AppBootstrap.GetMainForm().HasTool<SelectionTool2>())
+			if (AppBootstrap.GetMainForm().IsActiveToolType<SelectionTool2>())
 			{
 				Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313643056), false);
 				SelectionTool2 tool = new SelectionTool2(document);
@@ -189,9 +189,9 @@ internal sealed class TextCommand : DocumentBase
 
 	public void OnPointPicked(PathSegment segment)
 	{
-		if (AppBootstrap.GetMainForm().Viewport.Picker.Picks.Count == 1)
+		if (AppBootstrap.GetMainForm().Viewport.items.Items.Count == 1)
 		{
-			PickablePanel pick = AppBootstrap.GetMainForm().Viewport.Picker.Picks[0];
+			PickablePanel pick = AppBootstrap.GetMainForm().Viewport.items.Items[0];
 			if (pick.Owner == segment.Source)
 			{
 				AppBootstrap.GetMainForm().Viewport.DrawLine(segment.Start + segment.End * 0.1f, pick.anchor + pick.alignment * 0.1f, SkiaSharp.SKColors.Blue, 2f);
@@ -426,7 +426,7 @@ internal sealed class TextCommand : DocumentBase
 				// 0.25·Normal1 + 0.75·Normal2. This weights toward the far normal near the start.
 				delta = fraction * settings.Normal1 + (1f - fraction) * settings.Normal2;
 				normal = delta.Normalize();
-				hits = model.GetLayoutResult().Raycast(ray, model.GetChildren().First());
+				hits = model.GetLayoutResult().CastRayFiltered(ray, model.GetChildren().First());
 				if (hits.Count > 0)
 				{
 					RayTriangle nearest = hits.OrderBy((RayTriangle hit) => hit.GetHitDistance()).First();
@@ -449,7 +449,7 @@ internal sealed class TextCommand : DocumentBase
 		float offset;
 		int glyphIndex;
 		int vertexIndex;
-		List<LongPoint> vertices;
+		List<Point2D> vertices;
 		Vector32 direction;
 		List<RangeBounds> placements = new List<RangeBounds>();
 		mesh.GetTransformedVertices();

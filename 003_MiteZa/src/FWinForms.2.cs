@@ -164,7 +164,7 @@ internal abstract class ComponentBase : ToolBase, IDisposable
     }
     protected virtual void OnPrimaryClick(object sender, EventArgs e)
     {
-        AppBootstrap.GetMainForm().ShowConfiguration();
+        AppBootstrap.GetMainForm().CloseActiveTool();
     }
     protected abstract void __nb8dcbcb8c8c1afef1327b272();
     protected abstract void OnSecondaryChanged(object sender, EventArgs e);

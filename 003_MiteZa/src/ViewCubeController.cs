@@ -51,8 +51,8 @@ internal sealed class ViewCubeController
         int size = (int)(cubeSize * scale);
         // Viewport is a square of cubeSize times scale, 10 pixels from the right and bottom edges;
         // at scale 1 and width 1920 it starts at x 1760.
-        AppBootstrap.GetDeviceService().__n4a74ab836407bcf3374533dc(width - 10 - size, height - 10 - size, size, size);
-        AppBootstrap.GetDeviceService().__n79cdbb15f3a4c77414d512b0(GlCapability.DepthTest);
+        AppBootstrap.GetDeviceService().GlViewport(width - 10 - size, height - 10 - size, size, size);
+        AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
         float distance, orthoScale;
         Matrix42 baseTransform = PrintSession.GetBaseTransform();
         PrintSession.GetAuxTransform();
@@ -102,7 +102,7 @@ internal sealed class ViewCubeController
                 - PrintSession.MinPoint.dje_zHB4QJAM3_ejd > 0f)
             {
                 ShadowSprite.Bind(true);
-                AppBootstrap.GetMainForm().lwf.planeRenderer.afue(Matrix42.rqq(1.4f) * Matrix42.rqp(0f, 0f, -0.6f));
+                AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(Matrix42.rqq(1.4f) * Matrix42.rqp(0f, 0f, -0.6f));
                 ShadowSprite.Unbind();
             }
 
@@ -115,12 +115,12 @@ internal sealed class ViewCubeController
         DrawCompass(size, scale, picking);
 
         // Restores the full-window viewport for later drawing.
-        AppBootstrap.GetDeviceService().__n4a74ab836407bcf3374533dc(0, 0, width, height);
+        AppBootstrap.GetDeviceService().GlViewport(0, 0, width, height);
     }
 
     private void DrawCompass(int size, float scale, bool picking)
     {
-        SceneView.aijv(size, size);
+        SceneView.BeginOverlay(size, size);
 
         if (CubeSprite == null)
         {
@@ -155,13 +155,13 @@ internal sealed class ViewCubeController
         else if (PrintSession.SupportMode == ViewMode2.Normal)
         {
             CubeSprite.Bind(true);
-            AppBootstrap.GetMainForm().lwf.planeRenderer.afue(icon, icon, x, y, z);
+            AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(icon, icon, x, y, z);
             CubeSprite.Unbind();
         }
         else
         {
             CompassSprite.Bind(true);
-            AppBootstrap.GetMainForm().lwf.planeRenderer.afue(icon, icon, x, y, z);
+            AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(icon, icon, x, y, z);
             CompassSprite.Unbind();
         }
 
@@ -256,7 +256,7 @@ internal sealed class ViewCubeController
                 * Matrix42.rqo(angle)
                 * Matrix42.rqp(position.dje_z5XAZZ6P4_ejd, position.dje_zVHWSGFPQ_ejd, position.dje_zHB4QJAM3_ejd);
             sprite.Bind(true);
-            AppBootstrap.GetMainForm().lwf.planeRenderer.afue(transform);
+            AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(transform);
             sprite.Unbind();
         }
     }

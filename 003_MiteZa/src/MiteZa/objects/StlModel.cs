@@ -158,7 +158,7 @@ namespace MiteZa.objects
 		/// </summary>
 		public override void WriteProperties(DataWriter writer)
 		{
-			if (!TypeRegistry.IsShallowWrite)
+			if (!TypeRegistry.IsValidating)
 			{
 				base.WriteProperties(writer);
 			}
@@ -668,7 +668,7 @@ namespace MiteZa.objects
 				return;
 			}
 			CheckGroundCollision();
-			if (PrintSession.GetAppSettings().BoundingBoxDuringRotatePanZoom && AppBootstrap.GetMainForm() != null && AppBootstrap.GetMainForm().Viewport.IsNavigating())
+			if (PrintSession.GetAppSettings().BoundingBoxDuringRotatePanZoom && AppBootstrap.GetMainForm() != null && AppBootstrap.GetMainForm().Viewport.IsAnimating())
 			{
 				ApplyHighlight();
 				return;
@@ -1199,8 +1199,8 @@ namespace MiteZa.objects
 			float bottom = GetBoundingBox().GetMin().Amount;
 			float lowest = float.MaxValue;
 			FoldableMesh mesh = GetChildren().First();
-			mesh.RebuildVertexIndex();
-			List<int>[] vertexFaces = mesh.GetVertexFaceMap();
+			mesh.BuildAdjacency();
+			List<int>[] vertexFaces = mesh.GetVertexTriangles();
 			Vector32[] worldVertices = mesh.GetTransformedVertices();
 			Vector32[] displayVertices = mesh.GetDisplayVertices();
 			// With no face selection, faces come from regions whose downward slope passes the
@@ -1300,7 +1300,7 @@ namespace MiteZa.objects
 				}
 			}
 			mesh.RecomputeNormals();
-			mesh.UploadBuffers();
+			mesh.Invalidate();
 			UpdateBounds();
 			return cache;
 		}
@@ -1327,9 +1327,9 @@ namespace MiteZa.objects
 				mesh.GetVertices()[point.Index].VectorY = point.Y;
 				mesh.GetVertices()[point.Index].Amount = point.Z;
 			}
-			mesh.RebuildVertexIndex();
+			mesh.BuildAdjacency();
 			mesh.RecomputeNormals();
-			mesh.UploadBuffers();
+			mesh.Invalidate();
 			UpdateBounds();
 		}
 
@@ -1381,9 +1381,9 @@ namespace MiteZa.objects
 							face
 						)
 						{
-							NeighborA = mesh.GetTriangles()[face].AdjacentFaces[0],
-							NeighborB = mesh.GetTriangles()[face].AdjacentFaces[1],
-							NeighborC = mesh.GetTriangles()[face].AdjacentFaces[2],
+							NeighborA = mesh.GetTriangles()[face].Neighbors[0],
+							NeighborB = mesh.GetTriangles()[face].Neighbors[1],
+							NeighborC = mesh.GetTriangles()[face].Neighbors[2],
 							NeighborD = mesh.GetTriangles()[face].VertexIndices[0],
 							NeighborE = mesh.GetTriangles()[face].VertexIndices[1],
 							NeighborF = mesh.GetTriangles()[face].VertexIndices[2]
