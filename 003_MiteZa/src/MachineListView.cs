@@ -251,7 +251,7 @@ internal sealed class MachineListView : TreeItemBase
             DialogBase saveDialog = AppBootstrap.ResourceProvider.GetLogger();
             try
             {
-                saveDialog.SetFilters(new List<TypeKey>()
+                saveDialog.SetFilter(new List<TypeKey>()
                 {
                     new TypeKey(UiTheme.GetDisplayLabel(), UiTheme.GetDisplayLabel())
                 }, false);
@@ -653,7 +653,7 @@ internal sealed class MachineListView : TreeItemBase
 
     public override void Reset()
     {
-        GetHandle().Invalidate();
+        GetHandle().Refresh();
     }
 
     public override bool CanActivate()

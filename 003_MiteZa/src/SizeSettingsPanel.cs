@@ -32,8 +32,8 @@ internal sealed partial class SizeSettingsPanel : ProgressDialogBase
         grid.AddRow(new object[] { firstImage, secondImage });
         grid.AddRow(new object[] { firstStatus, secondStatus });
         // Both images start hidden, with the images cleared on each run.
-        firstImage.SetHidden(true);
-        secondImage.SetHidden(true);
+        firstImage.SetStretched(true);
+        secondImage.SetStretched(true);
         firstImage.SetSelected(true);
         secondImage.SetSelected(true);
         groupLabel.AddChild(grid);
@@ -56,7 +56,7 @@ internal sealed partial class SizeSettingsPanel : ProgressDialogBase
             firstStatus.SetText(string.Empty);
             secondImage.SetImage(null);
             firstImage.SetImage(null);
-            nameBox.SetName3(string.Empty);
+            nameBox.SetText(string.Empty);
 
             ProgressCallback progress = new ProgressCallback(ReportProgress);
             CompletionCallback completion = new CompletionCallback(OnCompleted);
