@@ -1,5 +1,3 @@
-using MiteZa.common_functions;
-using FWinForms.values;
 using SkiaSharp;
 
 /// <summary>

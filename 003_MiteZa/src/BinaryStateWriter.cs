@@ -1,6 +1,3 @@
-using MiteZa.context;
-using MiteZa.enums;
-using MiteZa.interfaces;
 using MiteZa.objects;
 using FPng;
 using FTreeListObjects;
@@ -15,7 +12,6 @@ using System.Linq;
 using System.Numerics;
 using System.Windows.Forms;
 using FClipper2DotNet;
-using static FWinForms.parameters.ParameterExtra;
 using System.Text;
 using System.Runtime.InteropServices;
 using static System.Net.Mime.MediaTypeNames;

@@ -14,27 +14,17 @@ using FClipper2.ClipperClasses;
 
 using MiteZa;
 
-using MiteZa.AddFactory.Slice;
 
-using MiteZa.FGeoMethods.Slicing;
 
-using MiteZa.FRecipes;
 
-using MiteZa.HardwarePlugin.CTBEncoder;
 
-using MiteZa.VolumetricFunctions;
 
-using MiteZa.fasks.asks;
 
 using MiteZa.objects;
 
-using MiteZa.objects.FModels;
 
-using MiteZa.objects.ProductionForm;
 
-using MiteZa.time;
 
-using MiteZa.workmanager;
 
 using FInteropSDK;
 

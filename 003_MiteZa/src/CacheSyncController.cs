@@ -1,12 +1,4 @@
 using MiteZa.fsettings;
-using MiteZa.fui.toRM3D8;
-using MiteZa.fui.Project.ProjectManager.ProjectManagerTree;
-using MiteZa.fui.UiControls;
-using MiteZa.Licensing;
-using MiteZa.Database;
-using MiteZa.fgui;
-using MiteZa.fwininterop;
-using MiteZa.miteza;
 using FTreeListObjects;
 using System;
 using System.Collections.Generic;
@@ -14,7 +6,6 @@ using System.Drawing;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using MiteZa.fui.toRM3D8.Dialogs;
 using Image = System.Drawing.Image;
 
 #pragma warning disable IDE1006

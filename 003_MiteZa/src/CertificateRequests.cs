@@ -1,4 +1,3 @@
-using MiteZa.interfaces;
 using MiteZa.objects;
 using LogicNP.CryptoLicensing;
 using Microsoft.Win32;

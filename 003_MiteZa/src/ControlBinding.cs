@@ -1,6 +1,4 @@
-using MiteZa.debug;
 using MiteZa.objects;
-using MiteZa.simulation;
 using System.Windows.Forms;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using FWinForms.values;
 using SkiaSharp;
 
 /// <summary>

@@ -1,8 +1,5 @@
-using MiteZa.afields;
 using System.Runtime.CompilerServices;
 using MiteZa.fservices.KeyService;
-using MiteZa.ahelpers;
-using MiteZa.fexceptions;
 using Axtra3D.Bridge.SDK;
 
 internal sealed class CrossWidthValue

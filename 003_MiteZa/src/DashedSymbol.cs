@@ -1,4 +1,3 @@
-using MiteZa.interfaces;
 using MiteZa.objects;
 using Microsoft.Win32;
 using OpenTK.Graphics.OpenGL;

@@ -1,4 +1,3 @@
-using MiteZa.fcommon;
 using MiteZa.fprinterconnect;
 using MiteZa.fsettings;
 using FSlicer.core;

@@ -1,5 +1,3 @@
-using MiteZa.common_functions;
-using MiteZa.FunctionAttributes;
 
 /// <summary>
 /// Plain holder for a floating-point parameter: value, default, hard limits, alarm limits, step and

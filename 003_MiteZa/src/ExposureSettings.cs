@@ -1,8 +1,5 @@
-using MiteZa.afields;
 using System.Runtime.CompilerServices;    
 using MiteZa.fservices.KeyService;
-using MiteZa.ahelpers;
-using MiteZa.fexceptions;
 
 /// <summary>
 /// Plain holder for exposure and light settings. No setter validates, clamps or checks for null.

@@ -6,15 +6,9 @@ using System.Linq;
 using BridgeTypes;
 using MiteZa;
 using MiteZa.code;
-using MiteZa.binaries.i3mf;
 using MiteZa.fobject;
 using MiteZa.objects;
 using FTools;
-using FWinForms.binaries.i3mf;
-using FWinForms.forms;
-using FWinForms.ralbevel;
-using FWinForms.objects;
-using FWinForms.objects.winforms;
 
 internal abstract class ImporterBase : StyledControl
 {

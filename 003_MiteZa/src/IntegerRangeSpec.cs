@@ -1,6 +1,4 @@
 using System;
-using MiteZa.common_functions;
-using MiteZa.FunctionAttributes;
 
 /// <summary>
 /// Whole-number counterpart of DoubleRangeSpec without a decimals setting. Nothing checks that min

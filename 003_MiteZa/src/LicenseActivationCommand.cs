@@ -1,20 +1,6 @@
 using System;
 using System.Threading;
 using MiteZa.fui.Configuration;
-using MiteZa.fui.UiControls;
-using MiteZa.fui.DataManagement.ModelExporting;
-using MiteZa.fui.DataManagement.ModelExporting.Presets;
-using MiteZa.fui.Visualization.GalleryManagement;
-using MiteZa.fui.Project.MasterData;
-using MiteZa.fui.Dialogs;
-using MiteZa.fui.tb2c7de03;
-using MiteZa.fui.rfe18bb47;
-using MiteZa.fgui;
-using MiteZa.fgl.Help;
-using MiteZa.Licensing;
-using MiteZa.Database;
-using MiteZa.miteza;
-using MiteZa.Net;
 
 #pragma warning disable IDE1006
 

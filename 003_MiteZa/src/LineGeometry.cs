@@ -1,4 +1,3 @@
-using MiteZa.interfaces;
 using OpenTK.Graphics.OpenGL;
 using SkiaSharp;
 using System;

@@ -64,7 +64,7 @@ internal sealed class LinkedCopyNestingTask : BackgroundJobBase, IReportSession,
                 awdv = criticalAngle,
                 awdu = 0f,
                 awds = item.Optimization,
-                selectedObjects = new List<MiteZa.objects.FStl>
+                selectedObjects = new List<MiteZa.objects.StlModel>
                 {
                     item.Part
                 }
@@ -92,7 +92,7 @@ internal sealed class LinkedCopyNestingTask : BackgroundJobBase, IReportSession,
             MiteZa.fsettings.SupportProfile supportProfile = PrintSession.GetCurrentMachine().supportprofiles.FirstOrDefault(new Func<MiteZa.fsettings.SupportProfile, bool>(a => a.SName.Equals(item.SupportProfileName)));
             if (supportProfile != null)
             {
-                using (SupportBuilder builder = new(GetWriter(), null, new List<MiteZa.objects.FStl> { item.Part }, supportProfile))
+                using (SupportBuilder builder = new(GetWriter(), null, new List<MiteZa.objects.StlModel> { item.Part }, supportProfile))
                 {
                     builder.StartBuildRefresh(true, true, true);
                 }
@@ -145,7 +145,7 @@ internal sealed class LinkedCopyNestingTask : BackgroundJobBase, IReportSession,
                         // Each clone is shown on layer 0 while its node is created, then hidden
                         // again. Its Id is added to partIds so the clone gets nested with the
                         // originals.
-                        MiteZa.objects.FStl fStl = item2.Part.Clone3();
+                        MiteZa.objects.StlModel fStl = item2.Part.Clone3();
                         fStl.ShowForLayer(0u);
                         nodes.Add(new SelectedStlItem(fStl));
                         fStl.HideForLayer(0u);
@@ -187,7 +187,7 @@ internal sealed class LinkedCopyNestingTask : BackgroundJobBase, IReportSession,
             // in Models is left out of nesting.
             foreach (Guid id in partIds)
             {
-                MiteZa.objects.FStl fStl2 = PrintSession.Models.FirstOrDefault(new Func<MiteZa.objects.FStl, bool>(a => a.Id.Equals(id)));
+                MiteZa.objects.StlModel fStl2 = PrintSession.Models.FirstOrDefault(new Func<MiteZa.objects.StlModel, bool>(a => a.Id.Equals(id)));
                 if (fStl2 != null)
                 {
                     nesting.selectedObjects.Add(fStl2);

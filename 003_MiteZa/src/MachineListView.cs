@@ -1,7 +1,3 @@
-using MiteZa.fcde;
-using MiteZa.fgeo;
-using MiteZa.fgl;
-using MiteZa.fsys;
 using MiteZa.fui;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MiteZa.services;
-using MiteZa.utils;
 using SkiaSharp;
 
 internal static class MeshTriangulation

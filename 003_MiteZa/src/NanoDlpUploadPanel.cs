@@ -8,7 +8,6 @@ using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using MiteZa.fsettings;
-using MiteZa.ui;
 
 /// <summary>
 /// Panel that uploads a job to the controller. The source combo picks the payload: 0 exports a

@@ -3,7 +3,6 @@ using System.Text.Json;
 using System.Windows.Forms;
 using MiteZa.fsettings;
 using BrightIdeasSoftware;
-using MiteZa.ui;
 using MiteZa;
 
 /// <summary>

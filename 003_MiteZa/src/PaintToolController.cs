@@ -2,20 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Axtra3D.Bridge.SDK.AXModules;
-using MiteZa.component;
-using MiteZa.component.tool;
-using MiteZa.data;
-using MiteZa.editing;
-using MiteZa.events.CTB;
-using MiteZa.events.frm;
-using MiteZa.events.project;
-using MiteZa.events.saveaction;
-using MiteZa.events.server;
-using MiteZa.events.slicetask;
 using MiteZa.objects;
-using MiteZa.objects3d;
-using MiteZa.tasks;
-using FWinForms.GUI.objects;
 using SkiaSharp;
 
 internal sealed class PaintToolController : ActionCommandBase

@@ -1,4 +1,3 @@
-using MiteZa.alnoTor.pPituba.PiCore;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 

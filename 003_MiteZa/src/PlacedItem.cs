@@ -1,4 +1,3 @@
-using MiteZa.FRecipes;
 
 /// <summary>
 /// Holds a target range and three counters as handed over by the caller.

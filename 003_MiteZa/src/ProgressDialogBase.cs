@@ -1,6 +1,4 @@
 using System;
-using MiteZa.fk;
-using MiteZa.services;
 using FwNT;
 using FwNT.utils;
 

@@ -5,22 +5,10 @@ using System.Linq;
 using BridgeTypes;
 using SyleLia;
 using MiteZa;
-using MiteZa.binaries.atl;
 using MiteZa.code;
-using MiteZa.certificate;
-using MiteZa.extractor;
 using MiteZa.fobject;
-using MiteZa.fop;
 using MiteZa.objects;
 using FTools;
-using FWinForms.binaries.i3mf;
-using FWinForms.code;
-using FWinForms.forms;
-using FWinForms.ralbevel;
-using FWinForms.objects;
-using FWinForms.objects.winforms;
-using FWinForms.objects.winforms.attr;
-using FWinForms.tools;
 using FileInfo = System.IO.FileInfo;
 
 [MenuItemAttribute(CommandCategory.Mesh, "\r\nThe remove faces command allows you to remove faces from a mesh. Optionally you can split the mesh into it's disjoint pieces. \r\nThis allows you to split meshes on a line drawn over the faces.\r\n")]

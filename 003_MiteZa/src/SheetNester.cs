@@ -1,6 +1,5 @@
-extern alias MiteZa;
-using MiteZa::MiteZa;
-using MiteZa::MiteZa.fsettings;
+using MiteZa;
+using MiteZa.fsettings;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

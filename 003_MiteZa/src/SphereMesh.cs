@@ -1,4 +1,3 @@
-using MiteZa.ffilesystem;
 
 /// <summary>
 /// Unit-diameter UV sphere: radius 0.5, Slices columns around and Slices rings from pole to pole,

@@ -3,12 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using MiteZa.common_functions;
-using MiteZa.debug;
-using MiteZa.diagnostics;
 using MiteZa.objects;
-using FWinForms.common_functions;
-using FWinForms.operative_file;
 using IOPath = System.IO.Path;
 
 [MenuItem(".stlc", CommandCategory.Save, "\n   A custom binary format that is the most efficient way of storing geometry in terms of storage space. Can be used when transfering files that are very large to other pc's.\n    ", 0)]

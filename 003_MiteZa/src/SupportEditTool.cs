@@ -1,5 +1,4 @@
 using System;
-using MiteZa.utils;
 
 /// <summary>
 /// Tool that opens an editor for the selected supports

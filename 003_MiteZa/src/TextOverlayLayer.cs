@@ -1,5 +1,3 @@
-using MiteZa.services;
-using MiteZa.utils;
 using SkiaSharp;
 
 internal sealed class TextOverlayLayer : LayoutElement

@@ -1,20 +1,4 @@
 using MiteZa.fui.Configuration;
-using MiteZa.fui.Configuration.Shortcuts;
-using MiteZa.fui.UiControls;
-using MiteZa.fui.DataManagement.ModelExporting;
-using MiteZa.fui.DataManagement.ModelExporting.Presets;
-using MiteZa.fui.DataManagement.ModelImporting;
-using MiteZa.fui.Visualization.GalleryManagement;
-using MiteZa.fui.Project.MasterData;
-using MiteZa.fui.Printing;
-using MiteZa.fui.Printing.TexturesPrint;
-using MiteZa.fui.Dialogs;
-using MiteZa.fui.rfe18bb47;
-using MiteZa.fgui;
-using MiteZa.fgl.Help;
-using MiteZa.Licensing;
-using MiteZa.fpath;
-using MiteZa.Database;
 using SkiaSharp;
 
 #pragma warning disable IDE1006

@@ -1,4 +1,3 @@
-using MiteZa.ffilesystem;
 
 /// <summary>
 /// Base for visitor dispatch; every overload returns false, so a subclass handles only the cases it

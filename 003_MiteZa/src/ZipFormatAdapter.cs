@@ -1,4 +1,3 @@
-using MiteZa.ffilesystem;
 using SkiaSharp;
 
 internal sealed class ZipFormatAdapter : PngImageHandler

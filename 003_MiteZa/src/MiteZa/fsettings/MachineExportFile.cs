@@ -1,7 +1,5 @@
 using System;
-using MiteZa.fbase;
 using MiteZa.fsettings;
-using FWinForms.futil;
 
 namespace MiteZa.fsettings
 {

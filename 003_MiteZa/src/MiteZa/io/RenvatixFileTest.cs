@@ -1,7 +1,5 @@
 using System;
-using MiteZa.gllibrary;
 using MiteZa.objects;
-using MiteZa.utils;
 
 namespace MiteZa.io
 {

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using MiteZa.fobject;
-using MiteZa.gllibrary;
 using MiteZa.objects;
-using MiteZa.utils;
 
 namespace MiteZa.io
 {

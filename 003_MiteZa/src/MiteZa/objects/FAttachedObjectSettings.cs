@@ -1,6 +1,5 @@
 using System;
 using MiteZa.fsettings;
-using MiteZa.gllibrary;
 using MiteZa.io;
 
 namespace MiteZa.objects

@@ -1,8 +1,6 @@
 using System;
 using MiteZa.fsettings;
-using MiteZa.gllibrary;
 using MiteZa.io;
-using MiteZa.utils;
 
 namespace MiteZa.objects
 {
