@@ -50,7 +50,7 @@ internal sealed partial class BasicSupport2 : DocumentBase
     private void ApplyRecord(ObjectRecord record)
     {
         // Records carry an existing Guid, unlike segments and connections, which pass null.
-        hru(record.ants, record.antu, record.antv, new Guid?(record.antw));
+        hru(record.Model, record.PointA, record.PointB, new Guid?(record.Id));
     }
 
     public void ApplyState(PathSegment segment)

@@ -58,7 +58,7 @@ internal sealed partial class InternalSupportFeature : ToolWindowBase
 	/// </summary>
 	private void ApplyRecord(ObjectRecord record)
 	{
-		abnj(record.ants, record.antu, record.antv);
+		abnj(record.Model, record.PointA, record.PointB);
 	}
 
 	public void ApplyPointSet(PathSegment segment)

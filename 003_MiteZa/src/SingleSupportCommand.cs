@@ -55,7 +55,7 @@ internal sealed partial class SingleSupportCommand : DocumentBase
 
 	private void ApplyFromRecord(ObjectRecord createSupportStruct)
 	{
-		aran(createSupportStruct.ants, createSupportStruct.antu, createSupportStruct.antv, createSupportStruct.antw);
+		aran(createSupportStruct.Model, createSupportStruct.PointA, createSupportStruct.PointB, createSupportStruct.Id);
 	}
 
 	public void ApplyFromSelection(PathSegment routableObject)

@@ -36,7 +36,7 @@ internal sealed partial class SupportBeamTool : DocumentBase {
             AppBootstrap.GetMainForm().lxj(panel, document, true);
         }
     }
-    private void ApplyRecord(ObjectRecord record) => CreateBeam(record.ants, record.antu, record.antv);
+    private void ApplyRecord(ObjectRecord record) => CreateBeam(record.Model, record.PointA, record.PointB);
     public void ApplySelection(PathSegment segment) => CreateBeam(segment.Source, segment.Start, segment.End);
     public void DeactivateTool() => SetActive(false);
 }

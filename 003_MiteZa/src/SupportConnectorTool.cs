@@ -50,7 +50,7 @@ sealed class SupportConnectorTool : ToolWindowBase
 
     private void nm2_NegativeFillCommand(ObjectRecord obj)
     {
-        fill_nor(obj.flLayerPick, obj.flLayerStlpick, obj.flLayerStlpick2, obj.guid);
+        fill_nor(obj.Model, obj.PointA, obj.PointB, obj.Id);
     }
 
     public void OnPointPicked(PathSegment obj)

@@ -170,7 +170,7 @@ internal sealed partial class InternalTreeSupport : ToolWindowBase
 
     private void ApplyObjectRecord(ObjectRecord record)
     {
-        ApplySelection(record.Source, record.Start, record.End);
+        ApplySelection(record.Model, record.PointA, record.PointB);
     }
 
     public void ApplySelection(PathSegment segment)
