@@ -430,11 +430,11 @@ internal sealed partial class BatchTestPanel : ControlPanelBase
 				AppendLog(StringPool.GetString(313576778));
 				ResetProgress();
 				OrientOptions orientOptions = new OrientOptions();
-				orientOptions.Iterations = 8;
-				orientOptions.MaxAngle = 30f;
-				orientOptions.MinAngle = 0f;
-				orientOptions.Optimization = AutoOrientateOptimization.Surface;
-				orientOptions.Models.Add(model);
+				orientOptions.AmountOfCalculations = 8;
+				orientOptions.CriticalBuildAngle = 30f;
+				orientOptions.MoveToHeightAbovePlatform = 0f;
+				orientOptions.OptimizeOrientationFor = AutoOrientateOptimization.Surface;
+				orientOptions.selectedObjects.Add(model);
 				PrintSession.SetActiveOverlay(new AutoOrientator(delegate(string text, int current, int total, string status)
 				{
 					OnStepProgress(text, current, total, status);

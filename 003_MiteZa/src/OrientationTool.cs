@@ -52,7 +52,7 @@ using System.Runtime.CompilerServices;
         /// </summary>
         public CommandResult StartOrientation(ProgressCallback progressCallback, ExportContext exportContext, OrientOptions options)
         {
-            var e = SelectionHelper.ReportInvalidItems(options.Items, true);
+            var e = SelectionHelper.ReportInvalidItems(options.selectedObjects, true);
             // Cancels when the selection check reports the items as unusable.
             if (!e)
             {
@@ -78,7 +78,7 @@ using System.Runtime.CompilerServices;
         public override CommandResult Execute(params string[] args)
         {
             var e = new OrientOptions();
-            var decoded = e.TryParse(args);
+            var decoded = e.ValidateFilters(args);
             if (!decoded)
             {
                 return CommandResult.InvalidArguments;
@@ -92,6 +92,6 @@ using System.Runtime.CompilerServices;
             var oriParams = new OrientOptions();
             // Writes a headless command line with the "(GUI)" marker removed from the title and
             // default options as arguments.
-            AppBootstrap.WriteHeadlessLine(this.Title().Replace("(GUI)", string.Empty) + " -execute " + oriParams.ToArgumentString());
+            AppBootstrap.WriteHeadlessLine(this.Title().Replace("(GUI)", string.Empty) + " -execute " + oriParams.DescribeProperties());
         }
     }
