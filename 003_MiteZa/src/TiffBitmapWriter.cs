@@ -64,7 +64,7 @@ sealed class TiffBitmapWriter : ByteSink
         tiff.SetField(TiffTag.SUBFILETYPE, 0);
         tiff.SetField(TiffTag.BITSPERSAMPLE, pixelByteDepth);
         tiff.SetField(TiffTag.FILLORDER, FillOrder.MSB2LSB);
-        tiff.SetField(TiffTag.ORIENTATION, Orientation.TOPLEFT);
+        tiff.SetField(TiffTag.ORIENTATION, BitMiracle.LibTiff.Classic.Orientation.TOPLEFT);
         tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
         tiff.SetField(TiffTag.GROUP4OPTIONS, 0);
         tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);

@@ -183,15 +183,15 @@ internal interface IMachineConnection {
 /// The numbers are set explicitly and run 0 to 11 without gaps.
 /// </summary>
 internal enum ProtocolCommandCode {
-	Code00 = 0, 
-	Code01 = 1, 
-	Code02 = 2, 
-	Code03 = 3, 
-	Code04 = 4, 
-	Code05 = 5, 
-	Code06 = 6, 
-	Code07 = 7, 
-	Code08 = 8, 
+	Prepare = 0, 
+	Contour = 1, 
+	PairMerge = 2, 
+	NeighbourMerge = 3, 
+	Intersect = 4, 
+	Union = 5, 
+	ConvexMerge = 6, 
+	TriangleMerge = 7, 
+	PathIntersection = 8, 
 	Code09 = 9, 
 	Code10 = 10, 
 	Code11 = 11

@@ -91,7 +91,7 @@ internal sealed class TiffImageCodec : SliceDataBase {
                 tiff.SetField(TiffTag.SUBFILETYPE, 0);
                 tiff.SetField(TiffTag.BITSPERSAMPLE, document.GetBitDepth());
                 tiff.SetField(TiffTag.FILLORDER, FillOrder.MSB2LSB);
-                tiff.SetField(TiffTag.ORIENTATION, Orientation.TOPLEFT);
+                tiff.SetField(TiffTag.ORIENTATION, BitMiracle.LibTiff.Classic.Orientation.TOPLEFT);
                 tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
                 tiff.SetField(TiffTag.GROUP4OPTIONS, 0);
                 tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
