@@ -7,7 +7,9 @@ public sealed class CacheSlot
 {
 	public byte[] Data;
 
-	public bool InUse;
+	public byte[] Buffer => Data;
+
+	public bool ackx;
 
 	public CacheSlot(int size)
 	{

@@ -203,9 +203,12 @@ internal interface IEnumeratorSource {
 }
 
 internal struct LookupEntry {
-    public int X;
-    public int Y;
-    public int Z;
+    public int Index;
+    public int Previous;
+    public int Next;
+    public int LayerIndex => Index;
+    public int PreviousLayerIndex => Previous;
+    public int NextLayerIndex => Next;
 }
 
 public interface DialogBase : IDisposable {
@@ -282,8 +285,10 @@ public interface FileDialog : IDisposable {
 }
 
 internal sealed class MatchResult {
-    public LongPoint[] Layers;
-    public List<IntVector3> Items;
+    public LongPoint[] Vertices;
+    public List<IntVector3> Triangles;
+    public LongPoint[] Points => Vertices;
+    public List<IntVector3> Segments => Triangles;
 }
 
 internal interface EdgeCursor {
