@@ -33,7 +33,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
         if ( SelectionHelper.IsOnMainThread() )
         {
             AppBootstrap.GetMainForm().lya( HoverState.Busy );
-            AppBootstrap.GetConfigService().__n53c9b150348ef38ef787a8a9( ResourceStrings.GetText227(), AlertLevel.Info, LogLevel.ann );
+            AppBootstrap.GetConfigService().SendFile( ResourceStrings.GetText227(), AlertLevel.Info, LogLevel.ann );
             MessageBus.GetInstance().Publish< ToggleOptions >( new ToggleOptions() );
         }
 
@@ -229,7 +229,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
 
             if ( SelectionHelper.IsOnMainThread() )
             {
-                AppBootstrap.GetConfigService().__n80cd6ee9510ef8ec607ede95( LogLevel.ann );
+                AppBootstrap.GetConfigService().StartJob( LogLevel.ann );
                 AppBootstrap.GetMainForm().lya( HoverState.Normal );
             }
 

@@ -125,7 +125,7 @@ internal sealed class AnalysisSettingsView : ProgressDialogBase {
     /// </summary>
     private void OnHollowingCompleted(bool cancelled, object result, string message) {
         SelectionHelper.InvokeOnMain(delegate {
-            PrintSession.GetActiveOverlay().ShowMessage(message);
+            PrintSession.GetActiveOverlay().WriteLine(message);
             // The result is added only when not cancelled and no message came back.
             if(!cancelled && string.IsNullOrEmpty(message)) {
                 var job = (CompositeNode) result;

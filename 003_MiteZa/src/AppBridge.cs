@@ -437,7 +437,7 @@ internal sealed class AppBridge
             {
                 if (!e.Completed)
                 {
-                    PrintSession.GetActiveOverlay()?.__na4b7f8899c3ae73b49c82466(StringPool.GetString(313786052));
+                    PrintSession.GetActiveOverlay()?.WriteError(StringPool.GetString(313786052));
                 }
                 waitForBuild = false;
             };
@@ -454,7 +454,7 @@ internal sealed class AppBridge
         }
         catch (Exception e)
         {
-            PrintSession.GetActiveOverlay()?.__na4b7f8899c3ae73b49c82466(StringPool.GetString(313785137) + e.Message);
+            PrintSession.GetActiveOverlay()?.WriteError(StringPool.GetString(313785137) + e.Message);
         }
     }
 }

@@ -489,9 +489,9 @@ internal static class Logger
         {
             Console.WriteLine(text);
         }
-        else if (PrintSession.GetActiveOverlay() != null && PrintSession.GetActiveOverlay().GetProgressHandler() != null)
+        else if (PrintSession.GetActiveOverlay() != null && PrintSession.GetActiveOverlay().GetWriter() != null)
         {
-            PrintSession.GetActiveOverlay().GetProgressHandler().Invoke(text, current, total, string.Empty);
+            PrintSession.GetActiveOverlay().GetWriter().Invoke(text, current, total, string.Empty);
         }
     }
 }

@@ -125,7 +125,7 @@ internal sealed class ExposureSettingsPage : ProgressDialogBase
     {
         SelectionHelper.InvokeOnMain(new Action(() =>
         {
-            PrintSession.GetActiveOverlay().ShowResult(message);
+            PrintSession.GetActiveOverlay().WriteLine(message);
             base.FinishWithMessage(null);
         }));
     }

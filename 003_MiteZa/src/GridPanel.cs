@@ -158,7 +158,7 @@ internal sealed class GridPanel : ComponentBase
 
     private void ClearMessages()
     {
-        AppBootstrap.GetConfigService().ClearMessages(LogLevel.Grid);
+        AppBootstrap.GetConfigService().StartJob(LogLevel.Grid);
     }
 
     protected override void OnActiveChanged(bool active)
@@ -264,7 +264,7 @@ internal sealed class GridPanel : ComponentBase
             // One warning is enough; the loop stops at the first vertex outside.
             if (!machineBounds.IntersectsRay(ref result.GetVertices()[i]))
             {
-                AppBootstrap.GetConfigService().ShowMessage(ResourceStrings.LocalizedString021(), AlertLevel.Warning, LogLevel.Grid);
+                AppBootstrap.GetConfigService().SendFile(ResourceStrings.LocalizedString021(), AlertLevel.Warning, LogLevel.Grid);
                 break;
             }
         }

@@ -491,7 +491,7 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 			// act on a stale result.
 			LateralSupportCommand.ClearCache();
 			RefreshControls();
-			PrintSession.GetActiveOverlay()?.ShowMessage(data);
+			PrintSession.GetActiveOverlay()?.WriteLine(data);
 			base.FinishWithMessage(null);
 		});
 	}

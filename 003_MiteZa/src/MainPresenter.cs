@@ -394,8 +394,8 @@ internal sealed class MainPresenter
         {
             // Cancel runs before Close so the overlay discards its pending state before it goes
             // away.
-            PrintSession.GetActiveOverlay().Cancel();
-            PrintSession.GetActiveOverlay().Close();
+            PrintSession.GetActiveOverlay().Open2();
+            PrintSession.GetActiveOverlay().Dispose();
 
             MessageBus.GetInstance().Publish(new NavigationRequest());
             return;

@@ -158,7 +158,7 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
         // are marshalled onto the main thread.
         SelectionHelper.InvokeOnMain(delegate
         {
-            PrintSession.GetActiveOverlay().ShowText(d);
+            PrintSession.GetActiveOverlay().WriteLine(d);
             NestAreaFactory.ClearNestAreas();
             base.FinishWithMessage(null);
         });

@@ -68,7 +68,7 @@ internal sealed partial class SizeSettingsPanel : ProgressDialogBase
             ShowRunningState();
             // The completed flag is reset only after the overlay is active and the running state
             // is shown.
-            PrintSession.GetActiveOverlay().SetCompleted(false);
+            PrintSession.GetActiveOverlay().SetActive(false);
             return;
         }
         CancelCurrentTask();

@@ -300,7 +300,7 @@ public sealed class SliceLayerCache : IDisposable
           flag = true;
       }
       if (!flag)
-        AppBootstrap.GetConfigService().UpdateStatus(LogLevel.Warning);
+        AppBootstrap.GetConfigService().StartJob(LogLevel.Warning);
       MessageBus.GetInstance().Publish<ToggleOptions>(new ToggleOptions(true, true, false, false, false, true));
     }
   }

@@ -61,7 +61,7 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 
 	protected override void __nc885941863de6cebb31da6e7()
 	{
-		AppBootstrap.GetConfigService().BeginProfiling(ResourceStrings.GetText228(), AlertLevel.Trace, LogLevel.Diagnostics);
+		AppBootstrap.GetConfigService().SendFile(ResourceStrings.GetText228(), AlertLevel.Trace, LogLevel.Diagnostics);
 		foreach (StlModel item in models)
 		{
 			if (IsBusy())
@@ -152,7 +152,7 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 				LayerAdhesionFlags.Add(item.Id, hasAdhesionIssue);
 			}
 		}
-		AppBootstrap.GetConfigService().EndProfiling(LogLevel.Diagnostics);
+		AppBootstrap.GetConfigService().StartJob(LogLevel.Diagnostics);
 		running = false;
 		resultCallback.Invoke(stopped, null);
 	}

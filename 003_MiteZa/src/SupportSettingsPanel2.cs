@@ -124,7 +124,7 @@ internal sealed class SupportSettingsPanel2 : ProgressDialogBase {
         SelectionHelper.InvokeOnMain(() => {
             SupportAnalyzer analyzer = (SupportAnalyzer)PrintSession.GetActiveOverlay();
             PrintSession.GetActiveOverlay().WriteLine(message);
-            AppBootstrap.GetConfigService().SetLogLevel(LogLevel.Info);
+            AppBootstrap.GetConfigService().StartJob(LogLevel.Info);
 
             int islandModels = 0;
             int islandCount = 0;

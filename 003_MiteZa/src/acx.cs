@@ -523,7 +523,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         {
             AppBootstrap.GetMainForm().lwf.aiku();
             this.faceSelectionList.Reset();
-            PrintSession.GetActiveOverlay()?.__n13c65897946b64d2317d9dcf(message);
+            PrintSession.GetActiveOverlay()?.WriteLine(message);
             base.FinishWithMessage(null);
         });
     }

@@ -221,7 +221,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 			}
 			else if (PrintSession.GetActiveOverlay() == null)
 			{
-				AppBootstrap.GetConfigService().__n53c9b150348ef38ef787a8a9(ResourceStrings.ResourceString112(), AlertLevel.Info, LogLevel.Status);
+				AppBootstrap.GetConfigService().SendFile(ResourceStrings.ResourceString112(), AlertLevel.Info, LogLevel.Status);
 				// The clicked component is passed as the final argument. The secondary action
 				// passes -1 there instead.
 				PrintSession.SetActiveOverlay(new OrientationSearch(new ProgressCallback(ReportProgress), new CompletionCallback(OnSearchFinished), (SearchMode)searchModeInput.Value, model, vertices, spacingInput.__ne074c53568eaede92b955960(), baseComponent, componentIds, componentCount, component));
@@ -352,7 +352,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 			{
 				return;
 			}
-			AppBootstrap.GetConfigService().__n53c9b150348ef38ef787a8a9(ResourceStrings.ResourceString112(), AlertLevel.Info, LogLevel.Status);
+			AppBootstrap.GetConfigService().SendFile(ResourceStrings.ResourceString112(), AlertLevel.Info, LogLevel.Status);
 			PrintSession.SetActiveOverlay(new OrientationSearch(new ProgressCallback(ReportProgress), new CompletionCallback(OnSearchFinished), (SearchMode)searchModeInput.Value, model, vertices, spacingInput.__ne074c53568eaede92b955960(), baseComponent, componentIds, componentCount, -1));
 			baseLabel.__n8675f6d22d43604343e168a7(false);
 			resultEntry.__n8675f6d22d43604343e168a7(false);
@@ -397,9 +397,9 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 						}
 					}
 				}
-				AppBootstrap.GetConfigService().__n80cd6ee9510ef8ec607ede95(LogLevel.Status);
+				AppBootstrap.GetConfigService().StartJob(LogLevel.Status);
 			}
-			AppBootstrap.GetConfigService().__n80cd6ee9510ef8ec607ede95(LogLevel.Status);
+			AppBootstrap.GetConfigService().StartJob(LogLevel.Status);
 			MessageBus.GetInstance().Publish(new ToggleOptions());
 			FinishWithMessage(ResourceStrings.LocalizedString007());
 			AppBootstrap.GetMainForm()?.lyh(false);
