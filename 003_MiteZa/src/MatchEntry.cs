@@ -3,11 +3,7 @@
 /// </summary>
 internal struct MatchEntry
 {
-    public int Position;
-    public int DataIndex;
+    public int Index;
+    public int Offset;
     public int Length;
-    // Names LzEncodeBuffer (FCodePreview.cs) fills the entries under.
-    public int startCount { get => Position; set => Position = value; }
-    public int start { get => DataIndex; set => DataIndex = value; }
-    public int setCount { get => Length; set => Length = value; }
 }
