@@ -114,11 +114,11 @@ internal sealed class AnycubicZipJob : FileExporter
             }
             // Bottom Z is the layer centre minus half its thickness; for Z 1.0 and thickness 0.05
             // it is 0.975.
-            ShapeRecord item = new ShapeRecord(text, Slices.Count, layer.ExposureTimeSeconds, layer.ZMm - 0.5f * layer.TMm, layer.TMm, GetLayersControllerManifest().awqz[count].avum, GetLayersControllerManifest().awqz[count].avun);
-            GetLayersControllerManifest().awqz[count].avuk = item.ZMmBottom;
-            GetLayersControllerManifest().awqz[count].avul = item.TMm;
-            GetLayersControllerManifest().awqz[count].avuj = (uint)count;
-            GetLayersControllerManifest().awqz[count].avui = layer.ExposureTimeSeconds;
+            ShapeRecord item = new ShapeRecord(text, Slices.Count, layer.ExposureTimeSeconds, layer.ZMm - 0.5f * layer.TMm, layer.TMm, GetLayersControllerManifest().Layers[count].avum, GetLayersControllerManifest().Layers[count].avun);
+            GetLayersControllerManifest().Layers[count].avuk = item.ZMmBottom;
+            GetLayersControllerManifest().Layers[count].avul = item.TMm;
+            GetLayersControllerManifest().Layers[count].avuj = (uint)count;
+            GetLayersControllerManifest().Layers[count].avui = layer.ExposureTimeSeconds;
             item.AssignParts(layer.GetParts());
             Slices.Add(item);
             GetLayerData().aera(item);
@@ -274,7 +274,7 @@ internal sealed class AnycubicZipJob : FileExporter
         {
             throw new System.IO.FileLoadException(StringPool.GetString(313564367) + name + StringPool.GetString(313564345), FilePath);
         }
-        ShapeRecord item = new ShapeRecord(name, layerIndex, GetLayersControllerManifest().awqz[layerIndex].avui, GetLayersControllerManifest().awqz[layerIndex].avuk, GetLayersControllerManifest().awqz[layerIndex].avul, GetLayersControllerManifest().awqz[layerIndex].avum, GetLayersControllerManifest().awqz[layerIndex].avun);
+        ShapeRecord item = new ShapeRecord(name, layerIndex, GetLayersControllerManifest().Layers[layerIndex].avui, GetLayersControllerManifest().Layers[layerIndex].avuk, GetLayersControllerManifest().Layers[layerIndex].avul, GetLayersControllerManifest().Layers[layerIndex].avum, GetLayersControllerManifest().Layers[layerIndex].avun);
         using (Stream entryStream = entry.Open())
         {
             item.WriteTo(entryStream, this);

@@ -245,13 +245,13 @@ internal sealed class ArraySupportPlacer : ComponentBase
         if (GetSupportType() != ArrayPlaceSupportType.SelectedSupport)
             return;
 
-        if (request.Part.IsAnySelected(request.LayerMask))
+        if (request.Part.IsAnySelected(request.Index))
         {
-            request.Part.HideForLayer(request.LayerMask);
+            request.Part.HideForLayer(request.Index);
         }
         else
         {
-            request.Part.ShowForLayer(request.LayerMask);
+            request.Part.ShowForLayer(request.Index);
         }
 
         SelectedElement = request.Part;

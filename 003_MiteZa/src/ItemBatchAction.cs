@@ -70,7 +70,7 @@ internal sealed class ItemBatchAction : ActionCommandBase
     private void OnGroupChanged(GroupChangedEventArgs e)
     {
         if (AppBootstrap.GetMainForm().lwf.aige.pya() > 0
-            && !ReferenceEquals(AppBootstrap.GetMainForm().lwf.aige.pxz.First().Owner, e.yup))
+            && !ReferenceEquals(AppBootstrap.GetMainForm().lwf.aige.pxz.First().Owner, e.model))
         {
             AppBootstrap.GetMainForm().lwf.RegisterScreenTypes();
         }
@@ -78,11 +78,11 @@ internal sealed class ItemBatchAction : ActionCommandBase
         PrintSession.ActiveDocument.RecordAction(
             new ItemSelectionNotifier(
                 new PickablePanel(
-                    e.yup,
-                    e.yus,
-                    e.yut,
+                    e.model,
+                    e.minBound,
+                    e.maxBound,
                     string.Empty,
-                    e.yur.agnn(),
+                    e.scene.Id,
                     0.5f)),
             false);
 
@@ -102,7 +102,7 @@ internal sealed class ItemBatchAction : ActionCommandBase
 
         PrintSession.ActiveDocument.RecordAction(
             new ItemSelectionNotifier(
-                new PickablePanel(e.Model, e.aeal, e.EndPoint, e.Key)),
+                new PickablePanel(e.Model, e.StartPoint, e.EndPoint, e.Key)),
             false);
 
         CheckBatchComplete();

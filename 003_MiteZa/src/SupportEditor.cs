@@ -687,16 +687,16 @@ internal sealed class SupportEditor : ComponentBase
         {
             if (model == null)
             {
-                SetModel(args.Model);
+                SetModel(args.model);
             }
-            if (model != args.Model)
+            if (model != args.model)
             {
-                SetModel(args.Model);
+                SetModel(args.model);
             }
-            string pointName = StringPool.GetString(313613052) + args.Group.Id.ToString();
+            string pointName = StringPool.GetString(313613052) + args.scene.Id.ToString();
             // Branch points are labelled with the prefix plus the group id, so each support
             // collects its own pair.
-            PickablePanel panel = new PickablePanel(args.Model, args.Position, Vector32.None2, pointName, null, 0.5f);
+            PickablePanel panel = new PickablePanel(args.model, args.minBound, Vector32.None2, pointName, null, 0.5f);
             CompositeNode node = new CompositeNode();
             node.Add(new ItemSelectionNotifier(panel));
             // When the support already has two points, the one nearer the new pick is removed in
