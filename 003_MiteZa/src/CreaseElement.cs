@@ -102,7 +102,7 @@ internal sealed class CreaseElement : Part2, IPersistable
     // The base part data is written only when adse is off.
     if (!TypeRegistry.adse)
     {
-      base.Serialize(writer);
+      base.WriteProperties(writer);
     }
 
     // The depth goes out before the fields, and the field order here is the order a reader has to

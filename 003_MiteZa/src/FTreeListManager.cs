@@ -552,9 +552,9 @@ internal interface EnumSelector<T0> : IVisualItem, INamedObject where T0 : Enum 
 }
 
 internal sealed class TimingEntry {
-    public long Size;
-    public string Path;
-    public bool IsCompressed;
+    public long ruf;
+    public string rug;
+    public bool ruh;
 }
 
 /// <summary>

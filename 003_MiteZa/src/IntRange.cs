@@ -7,6 +7,9 @@ public struct IntRange : IEquatable<IntRange>
 {
     public int Start;
     public int End;
+    // A slice size keeps the width in Start and the height in End.
+    public int Width => Start;
+    public int Height => End;
     public IntRange(int n)
     {
         Start = n;

@@ -31,7 +31,7 @@ internal sealed class LegendBuilder
 
 	private long timestamp;
 
-	public static bool isEnabled;
+	public static bool DebugEnabled;
 
 	public LegendBuilder(int width, SKColor color, float borderWidth = 1f, float margin = 10f)
 	{

@@ -78,16 +78,16 @@ internal sealed class MeshFile : SliceDataBase
     public override byte[] EncodeLayer(SliceRendererBase renderer, byte[] buffer = null)
     {
         ModelDocument document = (ModelDocument)renderer;
-        int sma = document.GetSliceSize().sma;
-        int smb = document.GetSliceSize().smb;
+        int sma = document.GetSliceSize().Width;
+        int smb = document.GetSliceSize().Height;
         return PixelRunCodec.DecodeParityRuns(sma, smb, GetSliceData());
     }
 
     public override void DecodeLayer(byte[] data, SliceRendererBase renderer)
     {
         ModelDocument document = (ModelDocument)renderer;
-        int width = document.GetSliceSize().sma;
-        int height = document.GetSliceSize().smb;
+        int width = document.GetSliceSize().Width;
+        int height = document.GetSliceSize().Height;
         SetSliceData(PixelRunCodec.EncodeFlaggedRuns(data, width, height, LayerNrZeroBased));
         Reserved = 0;
         // DataLength is set from peakUsage here, not from the encoded array length.

@@ -132,7 +132,7 @@ internal sealed class PointScatterNode : Part2, IPersistable
         // mirrors this.
         if (!TypeRegistry.PersistObjectsRedundantly)
         {
-            base.Serialize(b);
+            base.WriteProperties(b);
         }
 
         TypeRegistry.ApplyDepth(b, PropertyCount);
@@ -150,7 +150,7 @@ internal sealed class PointScatterNode : Part2, IPersistable
     {
         if (!TypeRegistry.PersistObjectsRedundantly)
         {
-            base.Deserialize(b);
+            base.ReadProperties(b);
         }
 
         TypeRegistry.LoadDepth(b);

@@ -61,7 +61,7 @@ internal sealed class SurfaceObject : Part2, IPersistable {
 
   public void Serialize(DataWriter pOutput) {
     if (TypeRegistry.adse == false) {
-      base.Serialize(pOutput);
+      base.WriteProperties(pOutput);
     }
     // Field order here must match Deserialize exactly, since the values are read back by position.
     TypeRegistry.ApplyDepth(pOutput, PropertyCount);
@@ -77,7 +77,7 @@ internal sealed class SurfaceObject : Part2, IPersistable {
 
   public void Deserialize(ISettingsReader pInput) {
     if (TypeRegistry.adse == false) {
-      base.Deserialize(pInput);
+      base.ReadProperties(pInput);
     }
     TypeRegistry.LoadDepth(pInput);
 

@@ -118,7 +118,7 @@ public sealed class SurfaceSelection : Part2, IPersistable
         // The base part is written first unless SuppressBase is set, and Deserialize reads in the
         // same order.
         if (!TypeRegistry.SuppressBase)
-            base.Serialize(serializer);
+            base.WriteProperties(serializer);
         // Writes the property count, 2, so the reader knows how many values follow.
         TypeRegistry.ApplyDepth(serializer, PropertyCount);
         // The face list comes before the support flag, matching the read order.
@@ -133,7 +133,7 @@ public sealed class SurfaceSelection : Part2, IPersistable
     public void Deserialize(ISettingsReader deserializer)
     {
         if (!TypeRegistry.SuppressBase)
-            base.Deserialize(deserializer);
+            base.ReadProperties(deserializer);
         // This restores the depth that decides below whether the support flag is present.
         TypeRegistry.LoadDepth(deserializer);
         // Retrieve the face indexes

@@ -58,6 +58,10 @@ internal sealed class TemplateRenderer
 
     public static List<Type> poleTypyPolozekInstance = new List<Type>() { typeof(PartGeometry), typeof(MiteZa.fsettings.PrintProfile) };
 
+    // The names the template caches and the help dialogs use for this list.
+    public static List<Type> DefaultTemplates => poleTypyPolozekInstance;
+    public static List<Type> SupportedTypes => poleTypyPolozekInstance;
+
     /// <summary>
     /// Maps each property that has LocalizedKeyAttribute to an entry of the matching kind, using
     /// the attribute key or else the property name. With a null instance, fixed sample values stand
