@@ -210,12 +210,12 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
                      mergedThickness <= sublayer.ozh &&
                      mergedThickness <= lastCluster.ozh )
                 {
-                    lastCluster.ozn( sublayer );
+                    lastCluster.Extend( sublayer );
                 }
                 else
                 {
                     // A new cluster's id is its index in the merged list.
-                    sublayer.ozf = cont.Count;
+                    sublayer.Index = cont.Count;
                     cont.Add( sublayer );
                 }
             }

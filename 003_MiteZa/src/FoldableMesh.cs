@@ -3060,7 +3060,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         LayerInfo firstLayer = PrintSession.GetSlicer().__n5fb4edb9e3bef436c233b2bb(0);
         if (firstLayer != null)
         {
-            minHeight = firstLayer.oze;
+            minHeight = firstLayer.Length;
         }
         Vector32 normal = Vector32.None2;
         int count = GetVertices().Length;

@@ -28,7 +28,7 @@ internal sealed class LayerBuilder : ItemSequence, ILayerBuilder {
         // Skips the rebuild and the LayersChangedEvent when count and first-layer height already
         // match within 1e-05 mm.
         if (GetItems() is not null && GetItems().Count == _fTotalLayerCounts && GetItems().Count > 0
-            && CoreExtensions.IsApproximately(GetItems()[0].LayerHeight, _fLayerH, 1e-05f)) {
+            && CoreExtensions.IsApproximately(GetItems()[0].Length, _fLayerH, 1e-05f)) {
             return;
         }
 

@@ -103,7 +103,7 @@ internal sealed class TrackBuilder
         layerInfos = new List<LayerInfo>();
         foreach (LayerInfo manifoldBoundaryCycle in samples)
         {
-            layerInfos.Add(manifoldBoundaryCycle.Copy());
+            layerInfos.Add(manifoldBoundaryCycle.Clone());
         }
     }
     #endregion
@@ -371,8 +371,8 @@ internal sealed class TrackBuilder
         // The lookup table is indexed by Z times 1000, so each slot is one thousandth of a Z unit.
         // It spans the whole stack plus the thickest layer. For example, min Z 0, max Z 0.4 and
         // max thickness 0.2 give a range of 600 and 601 slots.
-        float num = layerInfos[0].GetMinZ();
-        float num2 = layerInfos.Last().GetMaxZ();
+        float num = layerInfos[0].GetStart();
+        float num2 = layerInfos.Last().GetEnd();
         float maxThickness = layerInfos.Max((LayerInfo layerInfo) =>
         {
             LayerInfo info = layerInfo;

@@ -228,7 +228,7 @@ internal sealed class LayerPreviewBuilder : ItemSequence, ILayerBuilder
 		var renderer = new TemplateRenderer(new Type[] { typeof(Machine), typeof(PrintProfile), typeof(LayerParameters), typeof(PrintJobOptions) });
 		renderer.AddSource(PrintSession.GetCurrentMachine());
 		renderer.AddSource(PrintSession.GetCurrentPrintProfile());
-		renderer.AddSource(new LayerParameters(a, layer.GetZ()));
+		renderer.AddSource(new LayerParameters(a, layer.Center));
 		renderer.AddSource(new PrintJobOptions(PrintSession.GetSlicer().ItemCount(), minHeight, maxHeight));
 		float value = 0f;
 		if (renderer.EvaluateFormula(formula, out value).Equals(string.Empty))
