@@ -160,7 +160,7 @@ internal sealed class ClickHandler : DocumentBase
                     // Counts hits, not state changes, so a hit segment that stays selected still
                     // triggers the ObjectsChangedMessage.
                     int changed = 0;
-                    foreach (Part2 segment in objclicked.supportModel.GetSegments())
+                    foreach (Part2 segment in objclicked.supportModel.GetChildren())
                     {
                         if (segment.HitTest(pickId))
                         {

@@ -40,13 +40,13 @@ internal sealed class GroupItemEntry : Timestamp, IProgressReporter
     {
         // Models without a support model are left untouched.
         if (GetObject().supportModel != null)
-            GetObject().supportModel.GetGroups().Add(GetGroup());
+            GetObject().supportModel.GetChildren().Add(GetGroup());
     }
 
     public void Advance()
     {
         if (GetObject().supportModel != null)
-            GetObject().supportModel.GetGroups().Remove(GetGroup());
+            GetObject().supportModel.GetChildren().Remove(GetGroup());
     }
 
     public void Complete()

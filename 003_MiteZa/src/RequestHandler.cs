@@ -34,7 +34,7 @@ internal sealed class RequestHandler : ActionCommandBase
 
         // A null filter allows every triangle; a non-null filter limits clicks to the listed
         // triangle indices.
-        if (model.supportModel.GetIndexFilter() != null && !model.supportModel.GetIndexFilter().Contains(data.index))
+        if (model.supportModel.GetElementIds() != null && !model.supportModel.GetElementIds().Contains(data.index))
         {
             return;
         }

@@ -187,7 +187,7 @@ internal sealed class SupportController : ComponentBase
             {
                 continue;
             }
-            foreach (Part2 item in model.supportModel.GetItems().Where(part => part.IsSelected()))
+            foreach (Part2 item in model.supportModel.GetChildren().Where(part => part.IsSelected()))
             {
                 if (item is PointScatterNode scatter)
                 {
@@ -418,7 +418,7 @@ internal sealed class SupportController : ComponentBase
             Vector32[] displayVertices = null;
             // ToList snapshots the items before the loop, so Draw calls made inside it do not
             // change the sequence being enumerated.
-            foreach (Part2 item in model.supportModel.GetItems().ToList())
+            foreach (Part2 item in model.supportModel.GetChildren().ToList())
             {
                 if (!item.IsSelected())
                 {
@@ -431,7 +431,7 @@ internal sealed class SupportController : ComponentBase
                     transformedVertices = model.GetChildren().First().GetTransformedVertices();
                     displayVertices = model.GetChildren().First().GetDisplayVertices();
                 }
-                List<SupportPoint> points = model.supportModel.GetPoints();
+                List<SupportPoint> points = model.supportModel.GetShapes();
                 foreach (SupportPoint point in points.Where(point => point.Id == item.GetId()))
                 {
                     changes.Add(new ModelTreeNode(model, point));

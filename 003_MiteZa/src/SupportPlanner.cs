@@ -521,7 +521,7 @@ internal sealed class SupportPlanner
     /// </summary>
     static bool IsInSelection(ValueRange ray, MiteZa.objects.StlModel model)
     {
-        SurfaceSelection selection = model.supportModel.GetSelection();
+        SurfaceSelection selection = model.supportModel.GetMetadata();
 
         if (selection == null) return true;
         if (!selection.HasFaces()) return true;
