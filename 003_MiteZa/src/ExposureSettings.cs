@@ -15,9 +15,9 @@ internal sealed class ExposureSettings
     /// </summary>
     private ParameterDescriptor9 _bottomLightIntensityPwm;
 
-    private ShowModeSetting _bottomLightIntensityPwmShowMode;
+    private NumericRange _bottomLightIntensityPwmShowMode;
 
-    private ParameterDescriptor13 _normalLightIntensityPwm;
+    private ParameterDescriptor9 _normalLightIntensityPwm;
 
     private NumericRange _normalLightIntensityPwmShowMode;
 
@@ -52,7 +52,7 @@ internal sealed class ExposureSettings
 
     private ItemOptions _printTimeCompensationEnabled;
 
-    private OffsetSetting _innerCircleOffset;
+    private ValueConfig _innerCircleOffset;
 
     private ValueConfig _outerCircleOffset;
 
@@ -72,7 +72,7 @@ internal sealed class ExposureSettings
 
     private IntegerRangeSpec _surfaceRoughLevel;
 
-    private ValueParameter3 _maskGrayscaleUnit;
+    private ValueParameter2 _maskGrayscaleUnit;
 
     private ScaledAnalogSetting _modelSupportTimeSub;
 
@@ -83,9 +83,9 @@ internal sealed class ExposureSettings
     /// </summary>
     private NumericItemDescriptor _softwarePrintingTimeHour;
 
-    private MinuteSetting _softwarePrintingTimeMinute;
+    private ParameterDescriptor16 _softwarePrintingTimeMinute;
 
-    private SecondSetting _softwarePrintingTimeSecond;
+    private IntParameter _softwarePrintingTimeSecond;
 
     private ParameterDescriptor6 _actualPrintingTimeHour;
 
@@ -97,7 +97,7 @@ internal sealed class ExposureSettings
 
     private ValueParameter _layerPrintTime;
 
-    private ObscureSetting _enableObscure;
+    private FlagParameter _enableObscure;
 
     private ControlItem _obscureLevel;
 
@@ -117,11 +117,11 @@ internal sealed class ExposureSettings
     /// The center offsets, count and radius, and the matrix X and Y counts, are stored without any
     /// bounds. Zero or negative counts are accepted.
     /// </summary>
-    private CenterOffsetSetting _centerOffsetX;
+    private NumericParameter10 _centerOffsetX;
 
     private NumericParameter10 _centerOffsetY;
 
-    private CountSetting _centerCount;
+    private IntSetting _centerCount;
 
     private ValueParameter2 _centerRadius;
 
@@ -147,14 +147,14 @@ internal sealed class ExposureSettings
         set => _bottomLightIntensityPwm = value;
     }
 
-    public ShowModeSetting bottomlightintensitypwmshowmode
+    public NumericRange bottomlightintensitypwmshowmode
     {
         get => _bottomLightIntensityPwmShowMode;
 
         set => _bottomLightIntensityPwmShowMode = value;
     }
 
-    public ParameterDescriptor13 normallightintensitypwm
+    public ParameterDescriptor9 normallightintensitypwm
     {
         get => _normalLightIntensityPwm;
 
@@ -238,7 +238,7 @@ internal sealed class ExposureSettings
         set => _printTimeCompensationEnabled = value;
     }
 
-    public OffsetSetting innercircleoffset
+    public ValueConfig innercircleoffset
     {
         get => _innerCircleOffset;
 
@@ -308,7 +308,7 @@ internal sealed class ExposureSettings
         set => _surfaceRoughLevel = value;
     }
 
-    public ValueParameter3 maskgrayscaleunit
+    public ValueParameter2 maskgrayscaleunit
     {
         get => _maskGrayscaleUnit;
 
@@ -329,14 +329,14 @@ internal sealed class ExposureSettings
         set => _softwarePrintingTimeHour = value;
     }
 
-    public MinuteSetting softwareprintingtimeminute
+    public ParameterDescriptor16 softwareprintingtimeminute
     {
         get => _softwarePrintingTimeMinute;
 
         set => _softwarePrintingTimeMinute = value;
     }
 
-    public SecondSetting softwareprintingtimesecond
+    public IntParameter softwareprintingtimesecond
     {
         get => _softwarePrintingTimeSecond;
 
@@ -378,7 +378,7 @@ internal sealed class ExposureSettings
         set => _layerPrintTime = value;
     }
 
-    public ObscureSetting enable_obscure
+    public FlagParameter enable_obscure
     {
         get => _enableObscure;
 
@@ -420,7 +420,7 @@ internal sealed class ExposureSettings
         set => _compensationZ = value;
     }
 
-    public CenterOffsetSetting centerOffsetX
+    public NumericParameter10 centerOffsetX
     {
         get => _centerOffsetX;
 
@@ -434,7 +434,7 @@ internal sealed class ExposureSettings
         set => _centerOffsetY = value;
     }
 
-    public CountSetting centerCount
+    public IntSetting centerCount
     {
         get => _centerCount;
 

@@ -65,7 +65,7 @@ internal sealed class GroupedExportPanel : ComponentBase
     protected override void OnSecondaryChanged(object a, System.EventArgs d)
     {
         SelectionHelper.ShowBusy();
-        using (System.Collections.Generic.IEnumerator<System.Linq.IGrouping<System.Guid, Triangle2>> enumerator = System.Linq.Enumerable.GroupBy<Triangle2, System.Guid>(AppBootstrap.GetMainForm().lwf.aigd.afti(), (Triangle2 b) => b.GetGroupId()).GetEnumerator())
+        using (System.Collections.Generic.IEnumerator<System.Linq.IGrouping<System.Guid, Triangle2>> enumerator = System.Linq.Enumerable.GroupBy<Triangle2, System.Guid>(AppBootstrap.GetMainForm().lwf.aigd.GetItems(), (Triangle2 b) => b.GetGroupId()).GetEnumerator())
         {
             while (enumerator.MoveNext())
             {
@@ -87,7 +87,7 @@ internal sealed class GroupedExportPanel : ComponentBase
                         // Indices refer to triangles in the model's first child mesh; only that
                         // child is edited, so other children are ignored.
                         System.Collections.Generic.List<int> list = System.Linq.Enumerable.ToList<int>(System.Linq.Enumerable.Select<Triangle2, int>(group, (Triangle2 obj) => obj.GetIndex()));
-                        ConnectedMesh meshCopy = (ConnectedMesh)mesh.agoy();
+                        ConnectedMesh meshCopy = (ConnectedMesh)mesh.Clone();
                         // The removal is done on a copy so the original mesh stays intact for the
                         // store command that follows.
                         meshCopy.RemoveTriangleList(list);

@@ -11,6 +11,8 @@ public sealed class LayerInfo
     public float Offset;
     public float MinValue;
     public float Extra;
+    public float Thickness => Length;
+    public float Height => Center;
 
     // Names the slicer, the layer planners and the slider read these values by: thickness,
     // slice height (centre), the planner's thickness limit (MinValue) and largest |normal z|

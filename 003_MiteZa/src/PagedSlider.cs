@@ -226,7 +226,7 @@ internal sealed class PagedSlider : LayoutElement
     {
         // The height is two thirds of what the container reports. All other sizes follow from the
         // width: the labels are 5 by 3 handle widths, for example 80 by 48 at a width of 16.
-        Height = Container.aiib() * 2 / 3;
+        Height = Container.GetHeight() * 2 / 3;
         Width = 16f * GetScale();
         labelWidth = (int)(Width * 5f);
         labelHeight = (int)(Width * 3f);
@@ -929,8 +929,8 @@ internal sealed class PagedSlider : LayoutElement
             LayerInfo startLayer = PrintSession.GetSlicer().GetItem(this.GetStartIndex());
             if (startLayer != null)
             {
-                heightText = startLayer.ozl().ToString(StringPool.GetString(313762683)) + StringPool.GetString(313639793);
-                angleText = startLayer.ozj().ToString() + StringPool.GetString(313575472);
+                heightText = startLayer.GetEnd().ToString(StringPool.GetString(313762683)) + StringPool.GetString(313639793);
+                angleText = startLayer.GetMicrometers().ToString() + StringPool.GetString(313575472);
             }
         }
         if (end && this.GetEndIndex() != int.MaxValue && this.IsValidIndex(this.GetEndIndex()))
@@ -938,8 +938,8 @@ internal sealed class PagedSlider : LayoutElement
             LayerInfo endLayer = PrintSession.GetSlicer().GetItem(this.GetEndIndex());
             if (endLayer != null)
             {
-                heightText = endLayer.ozl().ToString(StringPool.GetString(313762683)) + StringPool.GetString(313639793);
-                angleText = endLayer.ozj().ToString() + StringPool.GetString(313575472);
+                heightText = endLayer.GetEnd().ToString(StringPool.GetString(313762683)) + StringPool.GetString(313639793);
+                angleText = endLayer.GetMicrometers().ToString() + StringPool.GetString(313575472);
             }
         }
         sKCanvas.DrawText(text, centerX, 2f + num2 / 2f - sKRect.MidY, sKPaint2);

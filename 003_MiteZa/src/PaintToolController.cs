@@ -201,7 +201,7 @@ internal sealed class PaintToolController : ActionCommandBase
 
         if (IsMergeEnabled())
         {
-            if (AppBootstrap.GetMainForm().sceneView.selectionLayer.ContainsModel(data.model.Id)) AppBootstrap.GetMainForm().sceneView.RegisterViewTypes();
+            if (AppBootstrap.GetMainForm().sceneView.selectionLayer.HasItemWithId(data.model.Id)) AppBootstrap.GetMainForm().sceneView.RegisterViewTypes();
         }
 
         if (GetMode() == DeviceRole.Brush)
@@ -497,10 +497,10 @@ internal sealed class PaintToolController : ActionCommandBase
     {
         if (GetMode() != DeviceRole.Lasso || lassoTexture == null || lassoPixels == null || lassoHeight <= 0 || lassoWidth <= 0) return;
 
-        SceneView.BeginFrame(lassoWidth, lassoHeight);
+        SceneView.BeginOverlay(lassoWidth, lassoHeight);
         lassoTexture.Bind(true);
 
-        AppBootstrap.GetMainForm().sceneView.planeRenderer.DrawQuad(lassoWidth, lassoHeight, lassoWidth / 2, lassoHeight / 2, 0.9f);
+        AppBootstrap.GetMainForm().sceneView.planeRenderer.Draw(lassoWidth, lassoHeight, lassoWidth / 2, lassoHeight / 2, 0.9f);
 
         lassoTexture.Unbind();
         SceneView.FinishFrame();
@@ -571,7 +571,7 @@ internal sealed class PaintToolController : ActionCommandBase
                     model = PrintSession.Models.FirstOrDefault(m => m.ContainsLayer(faceId));
                     if (model != null)
                     {
-                        if (IsMergeEnabled() && AppBootstrap.GetMainForm().sceneView.selectionLayer.ContainsModel(model.Id)) AppBootstrap.GetMainForm().sceneView.RegisterViewTypes();
+                        if (IsMergeEnabled() && AppBootstrap.GetMainForm().sceneView.selectionLayer.HasItemWithId(model.Id)) AppBootstrap.GetMainForm().sceneView.RegisterViewTypes();
 
                         var triangle = model.FindSupportTriangle(faceId, true);
                         // Triangles whose normal has a positive dot product with the view ray
@@ -597,7 +597,7 @@ internal sealed class PaintToolController : ActionCommandBase
                 }
                 else
                 {
-                    AppBootstrap.GetMainForm().sceneView.selectionLayer.AddTriangles(list2, true);
+                    AppBootstrap.GetMainForm().sceneView.selectionLayer.AddItems(list2, true);
                     GetSelectedItems().AddRange(list2);
                     if (commit)
                         PrintSession.ActiveDocument.Execute(new DistinctItemSet(list2, true), false);
@@ -648,7 +648,7 @@ internal sealed class PaintToolController : ActionCommandBase
                     var neighbor = face.Neighbors[i];
                     if (neighbor < 0)
                         openEdges++;
-                    else if (AppBootstrap.GetMainForm().sceneView.selectionLayer.IsSelected(neighbor, model.Id)) openEdges++;
+                    else if (AppBootstrap.GetMainForm().sceneView.selectionLayer.ContainsKey(neighbor, model.Id)) openEdges++;
                 }
 
                 if (openEdges > 1)
@@ -660,7 +660,7 @@ internal sealed class PaintToolController : ActionCommandBase
 
         if (list.Count > 0)
         {
-            AppBootstrap.GetMainForm().sceneView.selectionLayer.AddTriangles(list, true);
+            AppBootstrap.GetMainForm().sceneView.selectionLayer.AddItems(list, true);
             GetSelectedItems().AddRange(list);
         }
     }
@@ -957,8 +957,8 @@ internal sealed class PaintToolController : ActionCommandBase
             }
             else if (GetMode() == DeviceRole.Lasso)
             {
-                lassoHeight = AppBootstrap.GetMainForm().sceneView.GetViewportHeight();
-                lassoWidth = AppBootstrap.GetMainForm().sceneView.GetViewportWidth();
+                lassoHeight = AppBootstrap.GetMainForm().sceneView.GetHeight();
+                lassoWidth = AppBootstrap.GetMainForm().sceneView.GetWidth();
                 // The buffer holds 4 bytes per viewport pixel and starts all zero, so every pixel
                 // is transparent and unfilled. For example, an 800 by 600 view gives 1,920,000
                 // bytes.

@@ -76,7 +76,7 @@ internal sealed class PlaneSettingsView : ComponentBase
 
 	protected override void OnSecondaryChanged(object sender, EventArgs e)
 	{
-		SupportCircle hovered = AppBootstrap.GetMainForm().Viewport.HoveredItem;
+		SupportCircle hovered = AppBootstrap.GetMainForm().Viewport.titleBanner;
 		if (hovered == null || hovered.Model == null)
 		{
 			return;
@@ -93,7 +93,7 @@ internal sealed class PlaneSettingsView : ComponentBase
 		}
 		ConnectedMesh mesh = (ConnectedMesh)model.GetChildren().First();
 		SelectionHelper.ShowBusy();
-		LayerPreviewBuilder2 result = PlaneSplitter.SplitByPlane(model, hovered.GetWorldVertexAt(hovered.PointIndex), hovered.GetTransformedVertex(hovered.NormalIndex), mesh, rebuildOption.GetValue());
+		LayerPreviewBuilder2 result = PlaneSplitter.SplitByPlane(model, hovered.GetWorldVertexAt(hovered.Center), hovered.GetTransformedVertex(hovered.Normal), mesh, rebuildOption.GetValue());
 		// IsRendered marks a failed split here, and its Label carries the error text.
 		if (result.IsRendered)
 		{
@@ -200,7 +200,7 @@ internal sealed class PlaneSettingsView : ComponentBase
 		normalYInput.SetIsVisible(directionSelector.GetSelectedEnum() == PlaneDirection.Custom);
 		normalZInput.SetIsVisible(directionSelector.GetSelectedEnum() == PlaneDirection.Custom);
 		// The panel group is visible only while a model is hovered.
-		if (AppBootstrap.GetMainForm().Viewport.HoveredItem != null)
+		if (AppBootstrap.GetMainForm().Viewport.titleBanner != null)
 		{
 			OnActiveChanged(true);
 		}

@@ -130,7 +130,7 @@ internal sealed class PointScatterNode : Part2, IPersistable
     {
         // Base data is written only when objects are not persisted redundantly. Deserialize
         // mirrors this.
-        if (!TypeRegistry.PersistObjectsRedundantly)
+        if (!TypeRegistry.IsValidating)
         {
             base.WriteProperties(b);
         }
@@ -148,7 +148,7 @@ internal sealed class PointScatterNode : Part2, IPersistable
 
     public void Deserialize(ISettingsReader b)
     {
-        if (!TypeRegistry.PersistObjectsRedundantly)
+        if (!TypeRegistry.IsValidating)
         {
             base.ReadProperties(b);
         }
@@ -1012,7 +1012,7 @@ internal sealed class PointScatterNode : Part2, IPersistable
         renderMesh.Mode = mesh.GetDisplayedTransform(false);
 
         // While rendering is suspended, GPU state is reset and nothing is drawn.
-        if (PrintSession.IsRenderingSuspended)
+        if (PrintSession.PickingMode)
         {
             renderMesh.Reset();
             return;
@@ -1044,7 +1044,7 @@ internal sealed class PointScatterNode : Part2, IPersistable
             color = PrintSession.GetAppSettings().SelectionColor;
         }
 
-        if (HitTest(AppBootstrap.GetMainForm().Viewport.HoveredPickId))
+        if (HitTest(AppBootstrap.GetMainForm().Viewport.hoveredId))
         {
             color = SkiaHelpers.OffsetChannels(color, 30);
         }

@@ -28,6 +28,8 @@ internal sealed class SceneView
 
 	public uint hoveredId;
 
+	public uint aifg => hoveredId;
+
 	private long lastMoveTime;
 
 	private long moveElapsed = 41L;
@@ -50,6 +52,8 @@ internal sealed class SceneView
 
 	public List<HelperTip> labels = new List<HelperTip>();
 
+	public List<HelperTip> HelperTips => labels;
+
 	public List<BeamNode> supportNodes = new List<BeamNode>();
 
 	public List<Beam> supportBeams = new List<Beam>();
@@ -58,15 +62,23 @@ internal sealed class SceneView
 
 	public List<BeamNode> previewVisuals = new List<BeamNode>();
 
+	public List<BeamNode> PreviewSolids => previewVisuals;
+
 	public List<Beam> previewTexts = new List<Beam>();
 
+	public List<Beam> PreviewEdges => previewTexts;
+
 	public List<BeamElement> previewElements = new List<BeamElement>();
+
+	public List<BeamElement> PreviewNotes => previewElements;
 
 	public List<ImplicitSurface> sceneNodes = new List<ImplicitSurface>();
 
 	public List<IResettable> disposeQueue = new List<IResettable>();
 
 	private QuadBatch markerTriangles;
+
+	public QuadBatch Measurements => markerTriangles;
 
 	private QuadBatch gridTriangles;
 
@@ -76,9 +88,51 @@ internal sealed class SceneView
 
 	public QuadBatch selectionTriangles;
 
+	public QuadBatch aigd => selectionTriangles;
+
+	
+
+	public QuadBatch selectionLayer => selectionTriangles;
+
+	
+
+	public QuadBatch SelectedTriangles => selectionTriangles;
+
+	
+
+	public QuadBatch Selection => selectionTriangles;
+
 	public ItemCollection items;
 
+	public ItemCollection aige => items;
+
+	
+
+	public ItemCollection PickedPoints => items;
+
+	
+
+	public ItemCollection PointPicker => items;
+
+	
+
+	public ItemCollection PolygonSelector => items;
+
+	
+
+	public ItemCollection PointSelection => items;
+
+	
+
+	public ItemCollection ConnectState => items;
+
+	
+
+	public ItemCollection Panels => items;
+
 	public QuadRenderer planeRenderer;
+
+	public QuadRenderer SupportQuad => planeRenderer;
 
 	public LineMesh axisLine;
 
@@ -103,6 +157,16 @@ internal sealed class SceneView
 	private List<BoundingBox3> annotations = new List<BoundingBox3>();
 
 	public SupportCircle titleBanner;
+
+	public SupportCircle aigr => titleBanner;
+
+	
+
+	public SupportCircle ActiveCircle { get => titleBanner; set => titleBanner = value; }
+
+	
+
+	public SupportCircle ActiveSupportCircle { get => titleBanner; set => titleBanner = value; }
 
 	public SupportVolumeRenderer supportRenderer = new SupportVolumeRenderer();
 
@@ -194,6 +258,20 @@ internal sealed class SceneView
 		return host.GetPriority();
 	}
 
+	public int aihz() => GetWidth();
+
+	
+
+	public int GetViewWidth() => GetWidth();
+
+	
+
+	public int GetScaleX() => GetWidth();
+
+	
+
+	public int GetScrollX() => GetWidth();
+
 	public void SetWidth(int width)
 	{
 		host.SetPriority(width);
@@ -204,6 +282,12 @@ internal sealed class SceneView
 		return host.GetOrder();
 	}
 
+	public int GetViewHeight() => GetHeight();
+
+	
+
+	public int GetScaleY() => GetHeight();
+
 	public void SetHeight(int height)
 	{
 		host.SetOrder(height);
@@ -213,6 +297,8 @@ internal sealed class SceneView
 	{
 		host.SetHoverState(state);
 	}
+
+	public void aiid(HoverState state) => SetHoverState(state);
 
 	public DragTracker SceneLayout()
 	{
@@ -356,7 +442,7 @@ internal sealed class SceneView
 	{
 		isRendering = true;
 		host.Validate();
-		AppBootstrap.GetDeviceService().__naa7f0da42f05bedff6c69620();
+		AppBootstrap.GetDeviceService().ClearLog();
 		// Registers the annotation controller for this view once the GL context exists.
 		AppBootstrap.SetConfigService(new AnnotationController(this));
 		if (System.Diagnostics.Debugger.IsAttached)
@@ -420,8 +506,8 @@ internal sealed class SceneView
 		square.BuildSquare();
 		pointBuffer = new LineBuffer(StringPool.GetString(313614542));
 		// A one-point buffer at the origin.
-		pointBuffer.yri(new Vector32[1] { Vector32.None2 });
-		AppContext.sjk();
+		pointBuffer.SetVertices(new Vector32[1] { Vector32.None2 });
+		AppContext.InitializeAll();
 		// Initialized goes true only after every buffer exists. Paint and input are refused before
 		// that via CanInteract.
 		SetInitialized(true);
@@ -512,6 +598,8 @@ internal sealed class SceneView
 		MessageBus.GetInstance().Publish(new ToggleOptions(true, false, true, true, false, true));
 	}
 
+	public void SetViewDirection(Vector32 a) => RotateToAxis(a);
+
 	private void ResetZoom()
 	{
 		PrintSession.ScaleX = 1f;
@@ -599,6 +687,12 @@ internal sealed class SceneView
 	{
 		return (float)GetWidth() / (float)GetHeight();
 	}
+
+	public float GetMinBound() => nearPlane;
+
+	
+
+	public float GetMaxBound() => farPlane;
 
 	public void Invalidate(bool a)
 	{
@@ -772,7 +866,7 @@ internal sealed class SceneView
 		}
 		// When the session's ajog flag is set, both guards request application exit, yet still
 		// return true.
-		if (PrintSession.ajog)
+		if (PrintSession.ExitRequested)
 		{
 			AppBootstrap.ExitApp();
 		}
@@ -798,7 +892,7 @@ internal sealed class SceneView
 		{
 			return false;
 		}
-		if (PrintSession.ajog)
+		if (PrintSession.ExitRequested)
 		{
 			AppBootstrap.ExitApp();
 		}
@@ -893,7 +987,7 @@ internal sealed class SceneView
 		AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
 		// The cap plane is drawn only where 127 < stencil value, which are the pixels that
 		// received more front than back faces, i.e. inside a cut solid.
-		AppBootstrap.GetDeviceService().__n0bb364ccac29d9d833df7ba2(ckw.Less, 127, uint.MaxValue);
+		AppBootstrap.GetDeviceService().GlStencilFunc(ckw.Less, 127, uint.MaxValue);
 		AppBootstrap.GetDeviceService().GlStencilOp(cmm.Keep, cmm.Keep, cmm.Keep);
 		AppBootstrap.GetDeviceService().GlCullFace(cwn.Back);
 		PrintSession.DisableSliceMarkers();
@@ -1722,6 +1816,8 @@ internal sealed class SceneView
 		billboards.Add(obj);
 	}
 
+	public void aikm(FoldableMesh a, Matrix42? b, SKColor? color, float valuefordouble) => AddBillboard(a, b, color, valuefordouble);
+
 	public void AddAnnotation(BoundingBox3 a)
 	{
 		annotations.Add(a);
@@ -1734,6 +1830,12 @@ internal sealed class SceneView
 		SKColor framecolor = color;
 		outlineLines.AddSegment(new DimensionLine(src, dst, framecolor, null, rounded, false, false));
 	}
+
+	public void aiko(Vector32 a, Vector32 b, SKColor color, float rounded) => AddLabel(a, b, color, rounded);
+
+	
+
+	public void DrawLine(Vector32 a, Vector32 b, SKColor color, float rounded) => AddLabel(a, b, color, rounded);
 
 	public void AddSceneNode(ImplicitSurface a)
 	{
@@ -1767,6 +1869,8 @@ internal sealed class SceneView
 	{
 		selectionOutline?.Clear();
 	}
+
+	public void ClearSelection() => ClearSelectionOutline();
 
 	public void ClearSceneNodes()
 	{
@@ -1836,6 +1940,8 @@ internal sealed class SceneView
 		}
 	}
 
+	public void aile() => RegisterViewTypes();
+
 	public void RegisterScreenTypes()
 	{
 		items.Clear();
@@ -1845,6 +1951,16 @@ internal sealed class SceneView
 			PrintSession.ActiveDocument.agvx(typeof(ItemAddAction));
 		}
 	}
+
+	public void ailf() => RegisterScreenTypes();
+
+	
+
+	public void ClearPolygon() => RegisterScreenTypes();
+
+	
+
+	public void ClearPicks() => RegisterScreenTypes();
 
 	public void RegisterLabelTypes()
 	{
@@ -1895,6 +2011,16 @@ internal sealed class SceneView
 			ClearTitleBanner();
 		}
 	}
+
+	public void aili(bool a) => ClearTransient(a);
+
+	
+
+	public void ClearOverlays(bool a) => ClearTransient(a);
+
+	
+
+	public void ClearPreview(bool a) => ClearTransient(a);
 
 	public void ClearTitleBanner()
 	{
@@ -2167,7 +2293,7 @@ internal sealed class SceneView
 		pointBuffer.Apply();
 		labelTexture.Apply();
 		BuildOverlayRenderer.ReleaseResources();
-		AppContext.sjn();
+		AppContext.ApplyAll();
 		if (titleBanner != null)
 		{
 			titleBanner.Apply();
@@ -2439,7 +2565,7 @@ internal sealed class SceneView
 		{
 			SizeEventArgs obj = (SizeEventArgs)(object)d;
 			resizeStartX = obj.GetWidth();
-			resizeStartWidth = AppBootstrap.GetMainForm().lxw();
+			resizeStartWidth = AppBootstrap.GetMainForm().GetHostIndex();
 		});
 		toggle.AddReleasedHandler(OnPanelResize);
 		Overlays().Add(toggle);
@@ -2532,12 +2658,12 @@ internal sealed class SceneView
 			num *= -1;
 		}
 		int newWidth = resizeStartWidth - num;
-		AppBootstrap.GetMainForm().lxx(newWidth);
+		AppBootstrap.GetMainForm().SetZoomLevel(newWidth);
 	}
 
 	private void OnTogglePanel(object a, EventArgs d)
 	{
-		AppBootstrap.GetMainForm().lxv();
+		AppBootstrap.GetMainForm().ResetHostLayout();
 	}
 
 	private void BuildSliceSlider()

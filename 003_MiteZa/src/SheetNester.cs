@@ -148,7 +148,7 @@ internal sealed class SheetNester
 		// before true. Any other order keeps insertion order.
 		if (!sorted)
 		{
-			if (partOrder == NestingPartOrder.Area)
+			if (partOrder == NestingPartOrder.XY_Area)
 			{
 				Pending = (from part in Pending
 				orderby part.BoundingArea descending
@@ -220,7 +220,7 @@ internal sealed class SheetNester
 			current.Rotate(best.Angle);
 			current.Rotation = best.Angle;
 			// Moves the first reference point onto the chosen position.
-			current.Translation = best.Position - current.ReferencePoints[0];
+			current.Translation = best.Position - current.WorkVertices[0];
 			current.ApplyOffset(ref current.Translation);
 			Placed.Add(current);
 		}

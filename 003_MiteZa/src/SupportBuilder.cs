@@ -1205,7 +1205,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                             {
                                 if (item3 != item2 && (item3.WorldPosition.avbg() - item2.WorldPosition.avbg()).avch() < aDistanceForPostRaySmoothingSqrd)
                                 {
-                                    item2.aiag.Add(item3);
+                                    item2.CloneChildren.Add(item3);
                                 }
                             }
                         }
@@ -1300,7 +1300,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         {
             return;
         }
-        List<int>[] array = GetMeshModel().agot();
+        List<int>[] array = GetMeshModel().GetVertexTriangles();
         foreach (int item in GetCurrentObject().supportModel.GetGroupIds())
         {
             if (stopped)

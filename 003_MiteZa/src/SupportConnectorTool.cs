@@ -65,7 +65,7 @@ sealed class SupportConnectorTool : ToolWindowBase
     /// </summary>
     void fill_nor(StlModel stl, Vector32 pickStart, Vector32 pickEnd, Guid? ss = null)
     {
-        if (AppBootstrap.GetMainForm().Workspace.ConnectState.GetConnectProfileType() != 1)
+        if (AppBootstrap.GetMainForm().Workspace.ConnectState.GetCount() != 1)
         {
             return;
         }
@@ -79,7 +79,7 @@ sealed class SupportConnectorTool : ToolWindowBase
         StructureModel sp = stl.FindAttachedByKey(AttachmentKind.Support);
         if (sp != null)
         {
-            sp.CreateMembers(start, currConnectGuid, pickStart, ss, AppBootstrap.GetMainForm().Workspace.NewSupports, AppBootstrap.GetMainForm().Workspace.NewLinks, AppBootstrap.GetMainForm().Workspace.NewTips);
+            sp.CreateMembers(start, currConnectGuid, pickStart, ss, AppBootstrap.GetMainForm().Workspace.supportNodes, AppBootstrap.GetMainForm().Workspace.supportBeams, AppBootstrap.GetMainForm().Workspace.supportElements);
         }
     }
 
@@ -94,7 +94,7 @@ sealed class SupportConnectorTool : ToolWindowBase
     /// </summary>
     public void JoinSupports()
     {
-        if (AppBootstrap.GetMainForm().Workspace.ConnectState.GetConnectProfileType() != 2)
+        if (AppBootstrap.GetMainForm().Workspace.ConnectState.GetCount() != 2)
         {
             return;
         }

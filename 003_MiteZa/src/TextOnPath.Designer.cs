@@ -212,8 +212,8 @@ internal sealed class PathTool : ComponentBase
     public PathTool(Document document) : base(document, ToolbarCommands.ExtrudeHoles) {
         Initialize();
 
-        PrintSession.ajnh = true;
-        PrintSession.ajna = true;
+        PrintSession.ViewFlag9 = true;
+        PrintSession.ViewFlag2 = true;
 
         nameBox.__nb1373c6852ea7d915392f4ea(String.Empty);
 
@@ -314,8 +314,8 @@ internal sealed class PathTool : ComponentBase
     private ConnectedMesh BuildWall(ConnectedMesh mesh, bool closeBottom) {
         List<List<IndexPair>> loops = new List<List<IndexPair>>();
 
-        if (mesh.agnd != null) { loops.AddRange(mesh.agnd); }
-        if (mesh.agnc != null) { loops.AddRange(mesh.agnc); }
+        if (mesh.holeLoops != null) { loops.AddRange(mesh.holeLoops); }
+        if (mesh.boundaryLoops != null) { loops.AddRange(mesh.boundaryLoops); }
 
         List<Triangle2> triangles = new List<Triangle2>();
         List<List<Vector2>> outlines = new List<List<Vector2>>();
@@ -367,8 +367,8 @@ internal sealed class PathTool : ComponentBase
 
         AppBootstrap.GetMainForm().lwf.aili(true);
 
-        PrintSession.ajnh = false;
-        PrintSession.ajna = false;
+        PrintSession.ViewFlag9 = false;
+        PrintSession.ViewFlag2 = false;
 
         MessageBus.GetInstance().Publish(new ToggleOptions());
     }

@@ -124,14 +124,14 @@ internal sealed class TrackBuilder
             layer.SetParts(layers[index].GetParts().Where(delegate (Polygon pathSegment)
             {
                 Polygon polygon = pathSegment;
-                return polygon.ObjectId.Equals(objectId);
+                return polygon.Id.Equals(objectId);
             }).ToList<Polygon>());
             if (primaryOnly)
             {
                 layer.SetParts(layer.GetParts().Where(delegate (Polygon candidate)
                 {
                     Polygon polygon = candidate;
-                    return polygon.IsPrimary;
+                    return polygon.IsNotHole();
                 }).ToList<Polygon>());
             }
             if (solidOnly)
@@ -392,7 +392,7 @@ internal sealed class TrackBuilder
         {
             // The slot comes from the absolute Z, truncated toward zero. Two layers that truncate
             // to the same slot leave only the later one's index.
-            int num3 = (int)(layerInfos[i].Z * 1000f);
+            int num3 = (int)(layerInfos[i].Center * 1000f);
             lookup[num3].Index = i;
         }
         int num4 = -1;
@@ -638,7 +638,7 @@ internal sealed class TrackBuilder
             {
                 continue;
             }
-            EmptyStream emptyLayer = new EmptyStream(i, layerInfos[i].Z, layerInfos[i].Thickness);
+            EmptyStream emptyLayer = new EmptyStream(i, layerInfos[i].Center, layerInfos[i].Thickness);
             emptyLayer.SetParts(new List<Polygon>());
             Layers.Add(emptyLayer);
         }
@@ -697,7 +697,7 @@ internal sealed class TrackBuilder
             item.SetParts(item.GetParts().OrderBy((Polygon pathSegment) =>
             {
                 Polygon segment = pathSegment;
-                return segment.ObjectId;
+                return segment.Id;
             }).ToList<Polygon>());
         }
     }

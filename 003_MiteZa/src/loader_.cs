@@ -52,7 +52,7 @@ internal sealed class PlanarHoleFillCommand : DocumentBase
 		{
 			// Only the first mesh of each model is filled. Models whose first mesh is not a
 			// ConnectedMesh are skipped without a message.
-			FoldableMesh first = i.GetMeshes().First();
+			FoldableMesh first = i.GetChildren().First();
 			if (first is ConnectedMesh pattachement)
 			{
 				StatusHolder wars = MeshBuilder2.BuildMesh(pattachement);
@@ -114,7 +114,7 @@ internal sealed class PixelAlignCommand : DocumentBase
 			ToolbarCommands.ShowPixelGrid.RaiseChanged();
 		}
 
-		if (AppBootstrap.GetMainForm().CanOpenDialog<BoundingBoxEditor>())
+		if (AppBootstrap.GetMainForm().IsActiveToolType<BoundingBoxEditor>())
 		{
 			Document wt = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313722389), false);
 			var wtf = new BoundingBoxEditor(wt);
@@ -131,13 +131,13 @@ internal sealed class PixelAlignCommand : DocumentBase
 		{
 			// Models snap by the chosen corner of their bounding box; linked copies use the same
 			// corner of their outline.
-			Vector32 offset = AlignFacesToPixelGrid.GetSnapOffset(model.GetBoundingBox().GetCorner(settings.BoundingBoxPoint), settings.AlignToMultipleOfPixels);
+			Vector32 offset = AlignFacesToPixelGrid.GetSnapOffset(model.GetBoundingBox().PointAt(settings.BoundingBoxPoint), settings.AlignToMultipleOfPixels);
 			AlignFacesToPixelGrid.MoveObject(model, offset, false);
 		}
 
 		foreach (FLinkedCopy copy in settings.LinkedCopies)
 		{
-			Vector32 offset = AlignFacesToPixelGrid.GetSnapOffset(copy.CreateOutline(false).GetCorner(settings.BoundingBoxPoint), settings.AlignToMultipleOfPixels);
+			Vector32 offset = AlignFacesToPixelGrid.GetSnapOffset(copy.CreateOutline(false).PointAt(settings.BoundingBoxPoint), settings.AlignToMultipleOfPixels);
 			AlignFacesToPixelGrid.MoveObject(copy, offset, false);
 		}
 
