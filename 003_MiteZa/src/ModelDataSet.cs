@@ -39,14 +39,6 @@ public sealed class ModelDataSet : IPersistable, IDisposable
     public List<Part2> qqc() => _children;
     public SurfaceSelection qqg() => _metadata;
 
-    // Names the scene, selection and support code use for the points, the parts and the
-    // surface selection.
-    public List<SupportPoint> GetSupportPoints() => _shapes;
-    public List<SupportPoint> qpw() => _shapes;
-    public List<Part2> GetParts() => _children;
-    public List<Part2> qqc() => _children;
-    public SurfaceSelection qqg() => _metadata;
-
     /// <summary>
     /// This must equal the number of Write calls in WriteProperties.
     /// </summary>
