@@ -25,6 +25,11 @@ static class AppBootstrap
 
     public static IServiceFactory ViewRegistry = null!;
 
+    // Other names callers use for the two factories above.
+    public static IServiceFactory ControlFactory => ViewRegistry;
+
+    public static IAppServices Dialogs2 => ResourceProvider;
+
     private static ActionLog logger = null!;
 
     private static IMachineConnection configService = null!;

@@ -432,7 +432,7 @@ internal sealed class CachedMedia : IPersistable
     /// </summary>
     public static System.Tuple<SKBitmap, Int32> PickRandomSplash()
     {
-        SKBitmap cachedBitmap = UiTheme.SplashImage;
+        SKBitmap cachedBitmap = UiTheme.largeSplashBitmap;
         if (cachedBitmap == null)
         {
             return null;

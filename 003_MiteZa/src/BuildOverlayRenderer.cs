@@ -757,7 +757,7 @@ internal sealed class BuildOverlayRenderer
         SKColor color;
         float offsetY = 7f;
         float padding = 3f;
-        if (UiTheme.IsDarkTheme)
+        if (UiTheme.darkTheme)
         {
             color = new SKColor(90, 90, 90);
         }
@@ -782,7 +782,7 @@ internal sealed class BuildOverlayRenderer
         {
             return;
         }
-        if (!UiTheme.ShowLogoOverlay)
+        if (!UiTheme.useDefaults)
         {
             return;
         }
@@ -815,7 +815,7 @@ internal sealed class BuildOverlayRenderer
             float maxWidth = 130f * overlayScale;
             // Target width is 130 × scale × DPI × 10 pixels, capped at the source width so the
             // image is never enlarged.
-            int imageWidth = (int)(UiTheme.DpiScale * maxWidth * 10f);
+            int imageWidth = (int)(UiTheme.transparencyFactor * maxWidth * 10f);
             if (source.Width < imageWidth)
             {
                 imageWidth = source.Width;

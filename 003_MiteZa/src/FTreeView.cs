@@ -133,7 +133,7 @@ public sealed class FTreeView : TreeView, TreeControl, INamedObject
     TreeNode AddNode(FTreeItem item, TreeNode parent)
     {
         // Keys in this set are never given a node; callers must expect null.
-        if (UiTheme.acyo.Contains(item.FKey))
+        if (UiTheme.extraItems.Contains(item.FKey))
         {
             return null;
         }

@@ -162,7 +162,7 @@ public sealed class FolderTreeView : TreeView, TreeControl, INamedObject
     /// </summary>
     private TreeNode AddNode(FTreeItem item, TreeNode parent)
     {
-        if (UiTheme.HiddenItemKeys.Contains(item.FKey))
+        if (UiTheme.extraItems.Contains(item.FKey))
         {
             return null;
         }

@@ -27,9 +27,9 @@ internal sealed class Localizer {
             }
         }
 
-        if (UiTheme.acyn.Count > 0)
+        if (UiTheme.linkEntries.Count > 0)
         {
-            foreach (KeyValuePair<string, string> pair in UiTheme.acyn)
+            foreach (KeyValuePair<string, string> pair in UiTheme.linkEntries)
             {
                 // Replacements run in dictionary order, so a later pair can act on text produced
                 // by an earlier one.

@@ -86,7 +86,7 @@ internal static class MachineHelpers {
         if (!Enum.IsDefined(typeof(MachineType), printer.Type)) return ResourceStrings.ResourceString313704049();
         if (!Enum.IsDefined(typeof(SliceFormat), printer.SliceFormatId)) return ResourceStrings.ResourceString313704049();
         if (!Enum.IsDefined(typeof(GCodeEndOfLineChar), printer.GCodeLineEnding)) return ResourceStrings.ResourceString313704049();
-        if (!UiTheme.SupportedSliceFormats.Contains(printer.SliceFormatId)) return ResourceStrings.LocalizedString1782();
+        if (!UiTheme.sliceFormats.Contains(printer.SliceFormatId)) return ResourceStrings.LocalizedString1782();
         foreach (SupportProfile sp in printer.supportprofiles) {
             if (!Enum.IsDefined(typeof(PointSampling), sp.PointSampling)) return ResourceStrings.ResourceString313704049();
             if (!Enum.IsDefined(typeof(SupportStructureType), sp.SupportStructureType)) return ResourceStrings.ResourceString313704049();

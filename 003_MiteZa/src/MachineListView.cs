@@ -295,7 +295,7 @@ internal sealed class MachineListView : TreeItemBase
     {
         using (FileDialog openDialog = AppBootstrap.ResourceProvider.GetPathProvider())
         {
-            if ((bool)openDialog.Show(UiTheme.MachineFileFilter, true, true, ResourceStrings.LocalizedString170(), -1))
+            if ((bool)openDialog.Show(UiTheme.layerOptions, true, true, ResourceStrings.LocalizedString170(), -1))
             {
                 // Each file reports its own result, so one bad file does not stop the rest from
                 // importing.

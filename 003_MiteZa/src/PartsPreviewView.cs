@@ -89,7 +89,7 @@ internal sealed class PartsPreviewView : ComponentBase
             // the panel is opened again.
             SetText(chosenProfileName.GetFileName());
             PrintSession.GetCurrentMachine().SelectedPartsTemplate = chosenProfileName.GetFileName();
-            if (!UiTheme.IsMadMax)
+            if (!UiTheme.darkTheme)
             {
                 chosenProfileName.SkBackColor = SKColors.White;
             }
@@ -103,7 +103,7 @@ internal sealed class PartsPreviewView : ComponentBase
 
         _firstPrintProfileDisplay = true;
         chosenProfileName.SetFileName(GetSelectedPrintProfileName());
-        if (!UiTheme.IsMadMax)
+        if (!UiTheme.darkTheme)
         {
             chosenProfileName.SkBackColor = SKColors.LightYellow;
         }

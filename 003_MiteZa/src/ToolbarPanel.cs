@@ -69,7 +69,7 @@ public sealed class ToolbarPanel : TableLayoutPanel
             this.toggleButton.ToolTipText = ResourceStrings.GetText271();
         }
 
-        this.toggleButton.Image = BitmapExtensions.SkBitmapToBitmap(new TriangleMarker(UiTheme.IconColor).Bitmap);
+        this.toggleButton.Image = BitmapExtensions.SkBitmapToBitmap(new TriangleMarker(UiTheme.iconSize).Bitmap);
         // canToggle is still its initial true here, so the toggle button starts visible; it is
         // only hidden further down when verbose buttons are off.
         this.toggleButton.Visible = canToggle;

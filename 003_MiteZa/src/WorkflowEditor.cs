@@ -78,7 +78,7 @@ internal sealed class WorkflowEditor : TreeItemBase
         {
             using (FileDialog dialog = AppBootstrap.ResourceProvider.GetPathProvider())
             {
-                if (dialog.Show(UiTheme.WorkflowFile, true, true, ResourceStrings.LocalizedString156(), -1))
+                if (dialog.Show(UiTheme.uploadMethods, true, true, ResourceStrings.LocalizedString156(), -1))
                 {
                     string[] selectedPaths = dialog.GetFileNames();
                     foreach (var path in selectedPaths)
@@ -121,7 +121,7 @@ internal sealed class WorkflowEditor : TreeItemBase
             FWorkFlow workFlow = wfs[selectedIndex];
             using (DialogBase dialog = AppBootstrap.ResourceProvider.GetLogger())
             {
-                dialog.SetFileType(UiTheme.WorkflowFile, false);
+                dialog.SetFileType(UiTheme.uploadMethods, false);
                 dialog.SetFileName(workFlow.Name + StringPool.GetString(313758631));
                 if (dialog.ShowDialog())
                 {

@@ -266,6 +266,30 @@ internal static class UiTheme
 
 	private static bool debugMode = false;
 
+	// Other names callers use for the fields above: the brand setup and the readers name the same
+	// state differently.
+	public static float logoScale { get => transparencyFactor; set => transparencyFactor = value; }
+
+	public static bool compactMode { get => useDefaults; set => useDefaults = value; }
+
+	public static bool flatButtons { get => darkTheme; set => darkTheme = value; }
+
+	public static bool customLayout { get => auxiliaryFlag2; set => auxiliaryFlag2 = value; }
+
+	public static List<TypeKey> typeKeys => fontFamilies;
+
+	public static List<TypeKey> acyr => fontFamilies;
+
+	public static List<KeyValuePair<string, string>> extraLinks => linkEntries;
+
+	public static List<string> hiddenFeatures => extraItems;
+
+	public static List<string> acwe => pendingMessages;
+
+	public static bool acyb => darkTheme;
+
+	public static bool acyd => auxiliaryFlag2;
+
 	public static WhiteLabel GetWhiteLabel()
 	{
 		return UiTheme.whiteLabel;

@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using SkiaSharp;
+
+/// <summary>
+/// Callers reach the editor-control factory (AppBootstrap.ControlFactory) under other method
+/// names than IServiceFactory declares; each name hands on to the factory method that builds the
+/// same control with the same arguments.
+/// </summary>
+internal static class ServiceFactoryNames
+{
+    public static ImageView CreateImageView(this IServiceFactory factory, int width, int height, SKBitmap image, EventHandler onClick, object tag) => factory.CreateImageItem(width, height, image, onClick, tag);
+
+    public static NumericInput CreateNumericInput(this IServiceFactory factory, string label, float value, float minimum, float maximum, float increment, string unit, string toolTip) => factory.CreateBoxItem(label, value, minimum, maximum, increment, unit, toolTip);
+
+    public static NumericInput CreateFloatInput(this IServiceFactory factory, string label, float value, float minimum, float maximum, float increment, string unit, string toolTip) => factory.CreateBoxItem(label, value, minimum, maximum, increment, unit, toolTip);
+
+    public static NumericInput __na616362cbc01325b4be4c028(this IServiceFactory factory, string label, float value, float minimum, float maximum, float increment, string unit, string toolTip) => factory.CreateBoxItem(label, value, minimum, maximum, increment, unit, toolTip);
+
+    public static IValueControl CreateIntInput(this IServiceFactory factory, string label, int value, int minimum, int maximum, int increment, string unit, bool isEnabled, string toolTip) => factory.CreateRangeToggleItem(label, value, minimum, maximum, increment, unit, isEnabled, toolTip);
+
+    public static GridLayout CreateGridLayout(this IServiceFactory factory, List<INamedObject> children) => factory.CreateMultiGroupItem(children);
+
+    public static GridLayout CreateGrid(this IServiceFactory factory, List<INamedObject> children) => factory.CreateMultiGroupItem(children);
+
+    public static GridLayout __n2d6df8083f91be2f9a9d2874(this IServiceFactory factory, List<INamedObject> children) => factory.CreateMultiGroupItem(children);
+
+    public static Label2 CreateLabel(this IServiceFactory factory, string title, List<INamedObject> children) => factory.CreateGroupItem(title, children);
+
+    public static StatusLabel CreateLabel(this IServiceFactory factory, string text) => factory.CreateFolderItem(text);
+
+    public static Label2 CreateGroup(this IServiceFactory factory, string title, List<INamedObject> children) => factory.CreateGroupItem(title, children);
+
+    public static Label2 CreateSection(this IServiceFactory factory, string title, List<INamedObject> children) => factory.CreateGroupItem(title, children);
+
+    public static Label2 __n80a3855caf47d6c55e55fef3(this IServiceFactory factory, string title, List<INamedObject> children) => factory.CreateGroupItem(title, children);
+
+    public static TextBox2 CreateTextBox(this IServiceFactory factory, string label, string text) => factory.CreateTextItem(label, text);
+
+    public static TextBox2 __na322ace49fba005a7c218518(this IServiceFactory factory, string label, string text) => factory.CreateTextItem(label, text);
+
+    public static IPreviewItem CreateCheckBox(this IServiceFactory factory, string name, string text, bool isSelected, string toolTip) => factory.CreatePreviewItem(name, text, isSelected, toolTip);
+
+    public static IPreviewItem __n8271098fc9a1388f2d77ffeb(this IServiceFactory factory, string name, string text, bool isSelected, string toolTip) => factory.CreatePreviewItem(name, text, isSelected, toolTip);
+
+    public static IFileEntry CreateEntry(this IServiceFactory factory, EventHandler onClick, string fileName, SKBitmap preview, string toolTip) => factory.CreateFileEntry(onClick, fileName, preview, toolTip);
+
+    public static IFileEntry CreateLinkButton(this IServiceFactory factory, EventHandler onClick, string fileName, SKBitmap preview, string toolTip) => factory.CreateFileEntry(onClick, fileName, preview, toolTip);
+
+    public static IFileEntry __nced76373a806d71928f80af4(this IServiceFactory factory, EventHandler onClick, string fileName, SKBitmap preview, string toolTip) => factory.CreateFileEntry(onClick, fileName, preview, toolTip);
+
+    public static StatusLabel CreateStatusLabel(this IServiceFactory factory, string text) => factory.CreateFolderItem(text);
+
+    public static StatusLabel __n3b17be18f7e9d9b78f3e5454(this IServiceFactory factory, string text) => factory.CreateFolderItem(text);
+
+    public static ProgressBar __n7107e1c53fcc39b67a328c1b(this IServiceFactory factory) => factory.CreateSeparatorItem();
+
+    public static IEditorView CreateEditor(this IServiceFactory factory, string[] lines) => factory.CreateEditorView(lines);
+
+    public static ComboControl CreateComboBox(this IServiceFactory factory, string label, List<string> items, List<SKBitmap> images) => factory.CreateComboItem(label, items, images);
+}
+
+/// <summary>
+/// Callers reach the application services (AppBootstrap.Dialogs2) under other method names than
+/// IAppServices declares; each name hands on to the service that does that job.
+/// </summary>
+internal static class AppServicesNames
+{
+    public static Document CreateDocument(this IAppServices services, string path, bool readOnly) => services.OpenFile(path, readOnly);
+
+    public static Document __n7a85e4c549ab9c28a2d1753b(this IAppServices services, string path, bool readOnly) => services.OpenFile(path, readOnly);
+
+    public static IPanelView CreateDialogHost(this IAppServices services, string name, bool show) => services.CreateEntry(name, show);
+
+    public static IPanelView GetIcon(this IAppServices services, string name, bool show) => services.CreateEntry(name, show);
+
+    public static IPanelView __na54a09b08be9f209738565b2(this IAppServices services, string name, bool show) => services.CreateEntry(name, show);
+
+    public static DialogBase CreateSaveDialog(this IAppServices services) => services.GetLogger();
+
+    public static DialogBase __nb55d19ce6a5eee9ff74b3e3b(this IAppServices services) => services.GetLogger();
+
+    public static IColorMapper CreateColorDialog(this IAppServices services) => services.GetColorMapper();
+
+    public static IColorMapper __nbfb37f30af8665aa99804da7(this IAppServices services) => services.GetColorMapper();
+}
