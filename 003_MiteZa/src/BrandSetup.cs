@@ -108,7 +108,7 @@ internal static class BrandSetup
             return;
         }
 
-        if (UiTheme.GetWhiteLabel() == WhiteLabel.PRIVEVIK)
+        if (UiTheme.GetWhiteLabel() == WhiteLabel.G3D)
         {
             ConfigurePRIVEVIK();
             return;
@@ -192,7 +192,7 @@ internal static class BrandSetup
             return;
         }
 
-        if (UiTheme.GetWhiteLabel() == WhiteLabel.Formosa)
+        if (UiTheme.GetWhiteLabel() == WhiteLabel.Brinolia)
         {
             ConfigureFormosa();
             return;
@@ -397,7 +397,7 @@ internal static class BrandSetup
     /// </summary>
     private static void ConfigurePRIVEVIK()
     {
-        UiTheme.SetWhiteLabel(WhiteLabel.PRIVEVIK);
+        UiTheme.SetWhiteLabel(WhiteLabel.G3D);
         UiTheme.SetPreviewText(StringPool.GetString(313767082));
         UiTheme.SetWatermarkPath(StringPool.GetString(313767067));
         UiTheme.SetFooterText(StringPool.GetString(313767056));
@@ -969,7 +969,7 @@ internal static class BrandSetup
     /// </summary>
     private static void ConfigureFormosa()
     {
-        UiTheme.SetWhiteLabel(WhiteLabel.Formosa);
+        UiTheme.SetWhiteLabel(WhiteLabel.Brinolia);
         UiTheme.SetWatermarkPath(StringPool.GetString(313777561));
         UiTheme.SetPreviewText(StringPool.GetString(313777550));
         UiTheme.SetFooterText(StringPool.GetString(313777780));

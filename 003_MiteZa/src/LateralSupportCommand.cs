@@ -39,7 +39,7 @@ internal sealed class LateralSupportCommand : DocumentBase
 
 	public override bool IsSupported()
 	{
-		if (UiTheme.GetWhiteLabel() == WhiteLabel.PulseSlicer)
+		if (UiTheme.GetWhiteLabel() == WhiteLabel.TorreTro)
 		{
 			return true;
 		}

@@ -240,24 +240,24 @@ internal sealed class LicenseManager2 : LicenseBase
     /// </summary>
     private string GetWhiteLabelName(WhiteLabel label)
     {
-        if (label == WhiteLabel.MiteZa) return StringPool.GetString(313575004);
+        if (label == WhiteLabel.Renvatix3D) return StringPool.GetString(313575004);
         if (label == WhiteLabel.BribeTo) return StringPool.GetString(313575407);
         if (label == WhiteLabel.Bratelor) return StringPool.GetString(313573758);
-        if (label == WhiteLabel.PRIVEVIK) return StringPool.GetString(313573905);
-        if (label == WhiteLabel.BrareVo) return StringPool.GetString(313574304);
+        if (label == WhiteLabel.G3D) return StringPool.GetString(313573905);
+        if (label == WhiteLabel.BrileLor3D) return StringPool.GetString(313574304);
         if (label == WhiteLabel.CyriBex) return StringPool.GetString(313580851);
-        if (label == WhiteLabel.PriraLin) return StringPool.GetString(313581250);
+        if (label == WhiteLabel.Garneria3D) return StringPool.GetString(313581250);
         if (label == WhiteLabel.MiraTix) return StringPool.GetString(313579605);
         if (label == WhiteLabel.MicroForm) return StringPool.GetString(313580004);
         if (label == WhiteLabel.TalnoNex) return StringPool.GetString(313580407);
         if (label == WhiteLabel.Rensalix) return StringPool.GetString(313578502);
-        if (label == WhiteLabel.BribeDor) return StringPool.GetString(313578905);
+        if (label == WhiteLabel.MivimexDental) return StringPool.GetString(313578905);
         if (label == WhiteLabel.FENVATO) return StringPool.GetString(313579304);
         if (label == WhiteLabel.CalveDor) return StringPool.GetString(313577659);
         if (label == WhiteLabel.Telvetix) return StringPool.GetString(313578058);
         if (label == WhiteLabel.Ixvetix) return StringPool.GetString(313578461);
         if (label == WhiteLabel.Brinolia) return StringPool.GetString(313585004);
-        if (label == WhiteLabel.GarleRio) return StringPool.GetString(313585407);
+        if (label == WhiteLabel.Qualavik3D) return StringPool.GetString(313585407);
         if (label == WhiteLabel.DordaNor) return StringPool.GetString(313585550);
         if (label == WhiteLabel.CytaRel) return StringPool.GetString(313583905);
         if (label == WhiteLabel.Intrepid) return StringPool.GetString(313584304);
@@ -265,7 +265,7 @@ internal sealed class LicenseManager2 : LicenseBase
         if (label == WhiteLabel.Sybelix) return StringPool.GetString(313583058);
         if (label == WhiteLabel.AlbeRio) return StringPool.GetString(313583461);
         if (label == WhiteLabel.CylaTec) return StringPool.GetString(313581812);
-        if (label == WhiteLabel.ZendeTix) return StringPool.GetString(313581959);
+        if (label == WhiteLabel.Cyronor3D) return StringPool.GetString(313581959);
         if (label == WhiteLabel.TalroLia) return StringPool.GetString(313582358);
         if (label == WhiteLabel.ElderaLTE) return StringPool.GetString(313588905);
         if (label == WhiteLabel.Demo) return StringPool.GetString(313589304);
@@ -273,11 +273,11 @@ internal sealed class LicenseManager2 : LicenseBase
         if (label == WhiteLabel.Jaltarix) return StringPool.GetString(313588058);
         if (label == WhiteLabel.Lorviro) return StringPool.GetString(313588461);
         if (label == WhiteLabel.PelvaVio) return StringPool.GetString(313586812);
-        if (label == WhiteLabel.GaltaVio) return StringPool.GetString(313586959);
+        if (label == WhiteLabel.ValbeNoCamMC) return StringPool.GetString(313586959);
         if (label == WhiteLabel.ObleTo) return StringPool.GetString(313587358);
         if (label == WhiteLabel.Melvivio) return StringPool.GetString(313585713);
         if (label == WhiteLabel.TorreTro) return StringPool.GetString(313586112);
-        if (label == WhiteLabel.FenvaNo) return StringPool.GetString(313586515);
+        if (label == WhiteLabel.VelvivikCam) return StringPool.GetString(313586515);
         if (label == WhiteLabel.RenbeVik) return StringPool.GetString(313527522);
         if (label == WhiteLabel.Ralsarex) return StringPool.GetString(313527925);
         if (label == WhiteLabel.RenneNex) return string.Empty;

@@ -798,7 +798,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
             sw.Stop();
             exportTimes.Add(dmpfilename + StringPool.GetString(313760777) + sw.ElapsedMilliseconds);
         }
-        else if (UiTheme.GetWhiteLabel() == WhiteLabel.GaltaVio || UiTheme.GetWhiteLabel() == WhiteLabel.Default)
+        else if (UiTheme.GetWhiteLabel() == WhiteLabel.ValbeNoCamMC || UiTheme.GetWhiteLabel() == WhiteLabel.Renvatix3D)
         {
             sw.Restart();
             string bmpstr = StringPool.GetString(313730793);
