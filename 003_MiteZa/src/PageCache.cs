@@ -225,7 +225,7 @@ internal sealed class SupportTipBuilder : AttachedLine, IPersistable
         SupportTipBuilder fStl = (SupportTipBuilder)base.__ne5786031783a3837976abec7();
         // The tdm data is copied separately after the base clone, so the clone does not share it
         // with the source.
-        fStl.tdn(tdm().__n0cd1bd279dc9192d0c89a381());
+        fStl.tdn(tdm().Clone());
 
         return fStl;
     }

@@ -134,7 +134,7 @@ sealed class SupportSettingsPage : ControlPanelBase
         settingsList.Clear();
         foreach (var setting in settings)
         {
-            settingsList.AddItem(setting, setting.GetIcon(), setting.GetLabel(), new string[] { setting.GetSummary(), setting.GetHint(), setting.GetTooltip() });
+            settingsList.AddItem(setting, setting.GetIcon(), setting.GetLabel(), new string[] { setting.GetPropertyValuesString(), setting.GetHint(), setting.GetTooltip() });
         }
     }
 

@@ -45,7 +45,7 @@ internal sealed class TipBeamBuilder : AttachedLine, IPersistable
     protected override Part __ne5786031783a3837976abec7()
     {
         var obj = (TipBeamBuilder)base.__ne5786031783a3837976abec7();
-        obj.tdn(tdm().__n0cd1bd279dc9192d0c89a381());
+        obj.tdn(tdm().Clone());
         return obj;
     }
 

@@ -44,11 +44,11 @@ namespace MiteZa.objects
         /// <summary>
         /// The write order is the file format; ReadSettings reads the same values in the same order.
         /// </summary>
-        public void WriteSettings(DataWriter bw)
+        public new void WriteProperties(DataWriter bw)
         {
             if (!TypeRegistry.BigChanges)
             {
-                base.WriteSettings(bw);
+                base.WriteProperties(bw);
             }
             TypeRegistry.ApplyDepth(bw, PropertyCount);
             bw.Write((int)Type);
@@ -57,11 +57,11 @@ namespace MiteZa.objects
             bw.Write(Taper);
         }
 
-        public void ReadSettings(ISettingsReader br)
+        public new void ReadProperties(ISettingsReader br)
         {
             if (!TypeRegistry.BigChanges)
             {
-                base.ReadSettings(br);
+                base.ReadProperties(br);
             }
             TypeRegistry.LoadDepth(br);
             Type = (FeetConnectorType)br.GetInt();

@@ -71,11 +71,11 @@ namespace MiteZa.objects
         /// <summary>
         /// The write order is the file format; ReadSettings reads the same values in the same order.
         /// </summary>
-        public void WriteSettings(DataWriter bw)
+        public new void WriteProperties(DataWriter bw)
         {
             if (!TypeRegistry.BigChanges)
             {
-                base.WriteSettings(bw);
+                base.WriteProperties(bw);
             }
             TypeRegistry.ApplyDepth(bw, PropertyCount);
             bw.Write(Type);
@@ -93,11 +93,11 @@ namespace MiteZa.objects
             bw.Write(CustomAngle);
         }
 
-        public void ReadSettings(ISettingsReader br)
+        public new void ReadProperties(ISettingsReader br)
         {
             if (!TypeRegistry.BigChanges)
             {
-                base.ReadSettings(br);
+                base.ReadProperties(br);
             }
             TypeRegistry.LoadDepth(br);
             Type = br.GetGeometryType();
