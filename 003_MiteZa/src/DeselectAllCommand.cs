@@ -75,7 +75,7 @@ internal sealed class DeselectAllCommand : DocumentBase
           helperTip.SetActive(false);
       }
       // Deselecting outside the select tool also wipes undo history.
-      PrintSession.History.Clear();
+      PrintSession.History.ClearSelection();
       // EnqueueUnique collapses repeated deselects into one selection-changed message.
       MessageBus.GetInstance().EnqueueUnique<SelectionChangedMessage>(new SelectionChangedMessage());
     }

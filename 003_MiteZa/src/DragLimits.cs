@@ -240,9 +240,9 @@ internal sealed class DragLimits : IDisposable
 		PrintSession.ResetMarkers();
 		// Selection, history and highlight state are cleared before drawing. These clears are part
 		// of every picking pass.
-		if (PrintSession.History.GetCount() > 0)
+		if (PrintSession.History.GetSelectedCount() > 0)
 		{
-			PrintSession.History.Clear(true);
+			PrintSession.History.ClearSelection();
 		}
 		if (AppBootstrap.GetMainForm().Viewport.SelectedTriangles.GetItemCount() > 0)
 		{

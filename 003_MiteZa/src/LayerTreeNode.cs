@@ -51,7 +51,7 @@ internal sealed class LayerTreeNode : FTreeNode
         // new state.
         FVisible = !FVisible;
         job.SetLayerCount(ZeroBasedLayerNr);
-        PrintSession.History.kdl();
+        PrintSession.History.RecalculateCenter();
         PrintSession.RefreshSliceState();
         MessageBus.GetInstance().Publish(new ToggleOptions());
     }

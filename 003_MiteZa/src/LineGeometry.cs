@@ -155,7 +155,7 @@ internal sealed class LineGeometry : FoldableMesh, IPersistable
 
         // While a transform is pending in history, the lines are drawn twice: at the combined
         // transform in the normal or selection colour, then at the displayed transform in gray.
-        if (PrintSession.History.IsActive && pendingTransform != Matrix42.Identity && !PrintSession.IsSliceTracking)
+        if (PrintSession.History.IsInteracting && pendingTransform != Matrix42.Identity && !PrintSession.IsSliceTracking)
         {
             ServiceLocator.GetCameraManager().ApplyOutsideTableStyle(GetCombinedTransform(), IsSelected() ? SkiaHelpers.ToHsla(PrintSession.GetAppSettings().SelectionColor) : SkiaHelpers.ToHsla(GetColor()), false);
             lineMesh.Draw();

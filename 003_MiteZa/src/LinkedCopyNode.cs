@@ -168,7 +168,7 @@ sealed class LinkedCopyNode : FTreeNode
         }
 
         // History is saved even when no copy matched, adding a state with no change.
-        PrintSession.History.SaveState();
+        PrintSession.History.RecalculateCenter();
 
         // Model counts and slice state depend on which copies are visible, so they are refreshed
         // after the change.

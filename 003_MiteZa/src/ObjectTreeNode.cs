@@ -440,7 +440,7 @@ internal sealed class ObjectTreeNode : FTreeNode
 			FVisible = !FVisible;
 		}
 		// Render history, model counts and slice state are refreshed even when no model matched.
-		PrintSession.History.NewRender();
+		PrintSession.History.RecalculateCenter();
 		PrintSession.UpdateModelCounts();
 		PrintSession.RefreshSliceState();
 		MessageBus.GetInstance().Publish<ToggleOptions>(new ToggleOptions(true, false, false, true, false, true));

@@ -82,7 +82,7 @@ internal sealed class OcclusionRenderer : IDisposable
         //skip if there is only one object
         if (PrintSession.Models.Count < 2)
             return;
-        if (PrintSession.History.IsRestoring)
+        if (PrintSession.History.IsInteracting)
             return;
 
         if (!renderer.isInitialized)

@@ -52,7 +52,7 @@ sealed class PanelTool : ActionCommandBase
         if (o != null)
         {
             PrintSession.History.SetPosition(o.position);
-            PrintSession.ActiveDocument.Execute(new SourceHandlerBinding(o, PrintSession.History.Transform.Clone()), false);
+            PrintSession.ActiveDocument.Execute(new SourceHandlerBinding(o, PrintSession.History.Orientation.Clone()), false);
         }
     }
     public void OnPanelClosed(SelectionRefreshMessage a)

@@ -129,7 +129,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
         ActiveView?.HideForLayer(0u);
         selectionTool.ResetSelectionState();
         ClearActiveView();
-        PrintSession.History.kdl();
+        PrintSession.History.RecalculateCenter();
         SelectionHelper.HideBusy();
         MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
     }

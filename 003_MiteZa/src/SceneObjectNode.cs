@@ -170,7 +170,7 @@ sealed class SceneObjectNode : FTreeNode
 
         // The change is recorded in history before slice state is refreshed and listeners are
         // told.
-        PrintSession.History.Record();
+        PrintSession.History.RecalculateCenter();
         PrintSession.RefreshSliceState();
 
         MessageBus.GetInstance().Publish(new ToggleOptions());
@@ -185,7 +185,7 @@ sealed class SceneObjectNode : FTreeNode
         job.SetIsDirty(!job.GetIsDirty());
         FTransparent = !FTransparent;
 
-        PrintSession.History.Record();
+        PrintSession.History.RecalculateCenter();
         PrintSession.RefreshSliceState();
 
         MessageBus.GetInstance().Publish(new ToggleOptions());

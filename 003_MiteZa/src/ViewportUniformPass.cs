@@ -44,10 +44,10 @@ internal sealed class ViewportUniformPass : SetupPage
     // The slice range is sent through the model-position setter, not as a matrix.
     Vector32 sliceRange = PrintSession.GetSliceRange();
     this.ModelUniform.ApplyPosition(ref sliceRange);
-    this.AdjacentFlag.SetValue(PrintSession.History.IsSupportEditing);
+    this.AdjacentFlag.SetValue(PrintSession.History.IsInteracting);
     // Support rendering is on while editing supports and also while a mesh is being rendered,
     // while the adjacent flag needs editing mode.
-    this.SupportFlag.SetValue(PrintSession.History.IsSupportEditing || RenderableMesh.IsRendering);
+    this.SupportFlag.SetValue(PrintSession.History.IsInteracting || RenderableMesh.IsRendering);
     // Outside layer preview the index is forced to 0, so a stale layer never clips the normal
     // view.
     if (!PrintSession.IsLayerPreview)

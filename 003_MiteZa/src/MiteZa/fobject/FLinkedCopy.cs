@@ -182,11 +182,11 @@ namespace MiteZa.fobject
                 // position. The inverse transform then restores the box.
                 if (PrintSession.History.IsDragging)
                 {
-                    if (GetIsStale() && PrintSession.History.HasDragTransform())
+                    if (GetIsStale() && PrintSession.History.IsMoving())
                     {
-                        bBox.Transform(PrintSession.History.DragTransform);
+                        bBox.Transform(PrintSession.History.Orientation);
                         bBox.Draw(SKColors.Black);
-                        bBox.Transform(PrintSession.History.DragTransform.Inverse());
+                        bBox.Transform(PrintSession.History.Orientation.Inverse());
                     }
                 }
 
