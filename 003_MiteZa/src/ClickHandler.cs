@@ -52,7 +52,7 @@ internal sealed class ClickHandler : DocumentBase
 
         // Panels are tested first, so a pick id owned by a panel never reaches the model, support
         // or marker lookups below.
-        PickablePanel panel = AppBootstrap.GetMainForm().Scene.Panels.FindByPickId(pickId);
+        PickablePanel panel = AppBootstrap.GetMainForm().Scene.Panels.FindById(pickId);
         if (panel != null)
         {
             PrintSession.ActiveDocument.Execute(new ItemAddAction(panel), false);
@@ -160,7 +160,7 @@ internal sealed class ClickHandler : DocumentBase
                     // Counts hits, not state changes, so a hit segment that stays selected still
                     // triggers the ObjectsChangedMessage.
                     int changed = 0;
-                    foreach (Part2 segment in objclicked.supportModel.GetSegments())
+                    foreach (Part2 segment in objclicked.supportModel.GetChildren())
                     {
                         if (segment.HitTest(pickId))
                         {
@@ -206,9 +206,9 @@ internal sealed class ClickHandler : DocumentBase
                     PrintSession.History.Refresh();
                 }
             }
-            else if (AppBootstrap.GetMainForm().Scene.Measurements.GetCount() > 0)
+            else if (AppBootstrap.GetMainForm().Scene.Measurements.GetItemCount() > 0)
             {
-                Triangle2 lin = AppBootstrap.GetMainForm().Scene.Measurements.FindTriangle(pickId, null);
+                Triangle2 lin = AppBootstrap.GetMainForm().Scene.Measurements.ResolveItem(pickId, null);
                 if (lin != null)
                 {
                     MessageBus.GetInstance().Publish(new SlotAssignment(lin, mouseX, mouseY, modifiers));
@@ -245,11 +245,11 @@ internal sealed class ClickHandler : DocumentBase
                         // right drag from opening the menu.
                         if ((tt.Ticks - clickTicks) < PrintSession.GetAppSettings().ContextMenuRightClickSpeedMs*10000)
                         {
-                            AppBootstrap.GetMainForm().ShowModelContextMenu(mouseX, mouseY);
+                            AppBootstrap.GetMainForm().SetScrollPosition(mouseX, mouseY);
                         }
                     }
 
-                    if (source == EntrySource.Left && AppBootstrap.GetMainForm().IsPropertiesAutoOpen())
+                    if (source == EntrySource.Left && AppBootstrap.GetMainForm().HasNoActiveTool())
                     {
                         ToolbarCommands.ModelPropertiesTool.RaiseChanged(new EventArgs());
                     }
@@ -278,11 +278,11 @@ internal sealed class ClickHandler : DocumentBase
                         DateTime tt = DateTime.Now;
                         if ((tt.Ticks - clickTicks) < PrintSession.GetAppSettings().ContextMenuRightClickSpeedMs*10000)
                         {
-                            AppBootstrap.GetMainForm().ShowPointContextMenu(mouseX, mouseY);
+                            AppBootstrap.GetMainForm().SetZoomOffset(mouseX, mouseY);
                         }
                     }
 
-                    if (source == EntrySource.Left && AppBootstrap.GetMainForm().IsPropertiesAutoOpen())
+                    if (source == EntrySource.Left && AppBootstrap.GetMainForm().HasNoActiveTool())
                     {
                         ToolbarCommands.PointPropertiesTool.RaiseChanged(new EventArgs());
                     }
@@ -303,7 +303,7 @@ internal sealed class ClickHandler : DocumentBase
                         DateTime tt = DateTime.Now;
                         if ((tt.Ticks - clickTicks) < PrintSession.GetAppSettings().ContextMenuRightClickSpeedMs*10000)
                         {
-                            AppBootstrap.GetMainForm().ShowMarkerContextMenu(mouseX, mouseY);
+                            AppBootstrap.GetMainForm().SetCursorPosition(mouseX, mouseY);
                         }
                     }
 

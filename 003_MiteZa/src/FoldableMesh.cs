@@ -73,6 +73,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     public bool translationDirty = true;
     public bool anyDirty = true;
 
+    public ref GumballFlags agma => ref gumballFlags;
+    public ref GumballFlags Gumball => ref gumballFlags;
+
     private static object syncRoot = new object();
 
     public FoldableMesh()
@@ -744,6 +747,8 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         return TransformNormal(GetTriangleNormal(face));
     }
 
+    public Vector32 GetTransformedVertex(Vector32 normal) => TransformNormal(normal);
+
     /// <summary>
     /// Without cached vertex normals this returns the negation of Up2 rather than building the
     /// adjacency.
@@ -916,6 +921,8 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     {
         return TransformToWorld(GetVertices()[index]);
     }
+
+    public Vector32 GetWorldVertexAt(Vector32 point) => TransformToWorld(point);
 
     public Vector32[] GetFaceVertices(int face)
     {
@@ -1299,21 +1306,21 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         {
             if (GetTriangles()[i].IsDegenerate())
             {
-                boxes[i].reg = false;
+                boxes[i].IsValid = false;
                 continue;
             }
-            boxes[i].red.VectorX = float.MinValue;
-            boxes[i].red.VectorY = float.MinValue;
-            boxes[i].red.Amount = float.MinValue;
-            boxes[i].rec.VectorX = float.MaxValue;
-            boxes[i].rec.VectorY = float.MaxValue;
-            boxes[i].rec.Amount = float.MaxValue;
-            boxes[i].ree = i;
-            boxes[i].reg = true;
+            boxes[i].Max.VectorX = float.MinValue;
+            boxes[i].Max.VectorY = float.MinValue;
+            boxes[i].Max.Amount = float.MinValue;
+            boxes[i].Min.VectorX = float.MaxValue;
+            boxes[i].Min.VectorY = float.MaxValue;
+            boxes[i].Min.Amount = float.MaxValue;
+            boxes[i].Index = i;
+            boxes[i].IsValid = true;
             for (int k = 0; k < 3; k++)
             {
-                Vector32.avam(ref boxes[i].rec, ref GetVertices()[tris[i].Vertices[k]], out boxes[i].rec);
-                Vector32.avan(ref boxes[i].red, ref GetVertices()[tris[i].Vertices[k]], out boxes[i].red);
+                Vector32.avam(ref boxes[i].Min, ref GetVertices()[tris[i].Vertices[k]], out boxes[i].Min);
+                Vector32.avan(ref boxes[i].Max, ref GetVertices()[tris[i].Vertices[k]], out boxes[i].Max);
             }
         }
         return boxes;
@@ -1784,7 +1791,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             return;
         }
         AppBootstrap.GetDeviceService().GlLineWidth(2f);
-        if (PrintSession.ajmz && nonManifoldEdges != null)
+        if (PrintSession.ViewFlag1 && nonManifoldEdges != null)
         {
             AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
             foreach (IndexPair edge in nonManifoldEdges)
@@ -1796,7 +1803,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         // loopIndex carries over from the boundary loops into the hole loops, so hole colors
         // continue the same sequence instead of repeating it.
         int loopIndex = 0;
-        if (PrintSession.ajna && boundaryLoops != null)
+        if (PrintSession.ViewFlag2 && boundaryLoops != null)
         {
             AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
             foreach (List<IndexPair> loop in boundaryLoops)
@@ -1810,7 +1817,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             }
             AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
         }
-        if (PrintSession.ajnh && holeLoops != null)
+        if (PrintSession.ViewFlag9 && holeLoops != null)
         {
             AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
             foreach (List<IndexPair> loop in holeLoops)
@@ -1824,7 +1831,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             }
             AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
         }
-        if (PrintSession.ajnb && openEdges != null)
+        if (PrintSession.ViewFlag3 && openEdges != null)
         {
             AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
             foreach (IndexPair edge in openEdges)
@@ -1833,7 +1840,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             }
             AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
         }
-        if (PrintSession.ajnc && intersectingPairs != null)
+        if (PrintSession.ViewFlag4 && intersectingPairs != null)
         {
             foreach (GridCell2 pair in intersectingPairs)
             {
@@ -1851,7 +1858,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 }
             }
         }
-        if (PrintSession.ajnd && highlightedFaces != null)
+        if (PrintSession.ViewFlag5 && highlightedFaces != null)
         {
             AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
             foreach (int face in highlightedFaces)
@@ -1867,7 +1874,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             }
             AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
         }
-        if (PrintSession.ajne && degenerateFaces != null)
+        if (PrintSession.ViewFlag6 && degenerateFaces != null)
         {
             AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
             foreach (int[] face in degenerateFaces)
@@ -1876,7 +1883,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 // marker is drawn at the point instead.
                 if (face[0] == face[1] && face[2] == face[1])
                 {
-                    LineBuffer.yrj(TransformToWorld(GetVertices()[face[0]]), SkiaHelpers.ToHsla(SKColors.HotPink), 10f);
+                    LineBuffer.ApplyScaledToShared(TransformToWorld(GetVertices()[face[0]]), SkiaHelpers.ToHsla(SKColors.HotPink), 10f);
                     continue;
                 }
                 for (int i = 0, j = 1; i < 3; i++, j++)
@@ -1890,7 +1897,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             }
             AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
         }
-        if (PrintSession.ajnf && invertedFaces != null)
+        if (PrintSession.ViewFlag7 && invertedFaces != null)
         {
             AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
             foreach (int face in invertedFaces)
@@ -1898,7 +1905,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 IntTriple corners = GetTriangles()[face].Vertices;
                 if (corners[0] == corners[1] && corners[2] == corners[1])
                 {
-                    LineBuffer.yrj(TransformToWorld(GetVertices()[corners[0]]), SkiaHelpers.ToHsla(SKColors.Magenta), 10f);
+                    LineBuffer.ApplyScaledToShared(TransformToWorld(GetVertices()[corners[0]]), SkiaHelpers.ToHsla(SKColors.Magenta), 10f);
                     continue;
                 }
                 for (int i = 0, j = 1; i < 3; i++, j++)
@@ -1940,7 +1947,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             IEnumerable<SupportPoint> enabled = points.Where(p => p.IsEnabled);
             // More than 500 enabled tips, when that option holds, are skipped entirely to keep
             // drawing responsive.
-            if (enabled.Count() > 500 && AppBootstrap.GetMainForm().lwf.aikl())
+            if (enabled.Count() > 500 && AppBootstrap.GetMainForm().lwf.IsAnimating())
             {
                 return;
             }
@@ -3060,7 +3067,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         LayerInfo firstLayer = PrintSession.GetSlicer().__n5fb4edb9e3bef436c233b2bb(0);
         if (firstLayer != null)
         {
-            minHeight = firstLayer.oze;
+            minHeight = firstLayer.Center;
         }
         Vector32 normal = Vector32.None2;
         int count = GetVertices().Length;
@@ -3286,15 +3293,15 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             }
             foreach (int face in group.GetIndices())
             {
-                group.abrt += GetTriangles()[face].ComputeWeight(points, faceNormals[face]);
-                group.abrs += faceNormals[face];
+                group.Extent += GetTriangles()[face].ComputeWeight(points, faceNormals[face]);
+                group.Anchor += faceNormals[face];
                 for (int k = 0; k < 3; k++)
                 {
-                    group.abrv = points[GetTriangles()[start].Vertices[k]];
+                    group.Min = points[GetTriangles()[start].Vertices[k]];
                 }
             }
-            group.abrs.avai();
-            if (group.abrt > minArea)
+            group.Anchor.avai();
+            if (group.Extent > minArea)
             {
                 groups.Add(group);
             }

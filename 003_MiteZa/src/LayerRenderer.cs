@@ -214,7 +214,7 @@ internal sealed class LayerRenderer : SetupPage
 				bool canEdit = false;
 				// The boundary is editable only with no viewport selection, no pending items and
 				// no custom tool active. If the main form is missing, it stays false.
-				if (AppBootstrap.GetMainForm() != null && AppBootstrap.GetMainForm().Viewport.Selection.GetCount() == 0 && AppBootstrap.GetMainForm().Viewport.GetPendingItems().Count == 0 && !PrintSession.IsCustomToolActive())
+				if (AppBootstrap.GetMainForm() != null && AppBootstrap.GetMainForm().Viewport.Selection.GetItemCount() == 0 && AppBootstrap.GetMainForm().Viewport.GetSelectionOutline().Count == 0 && !PrintSession.IsCustomToolActive())
 				{
 					canEdit = true;
 				}
@@ -239,6 +239,6 @@ internal sealed class LayerRenderer : SetupPage
 		// Repaints the viewport so the reset settings show at once. This requires the main form to
 		// exist.
 		base.ResetProgram();
-		AppBootstrap.GetMainForm().Viewport.Invalidate();
+		AppBootstrap.GetMainForm().Viewport.Invalidate(true);
 	}
 }

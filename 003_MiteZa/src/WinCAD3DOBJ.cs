@@ -80,8 +80,8 @@ using System.Collections.Generic;
 			// The vertex array must be bound before the attribute pointers so they are recorded
 			// into it.
 			AppBootstrap.GetDeviceService().GlBindVertexArray(LayoutHandle);
-			BoundsHandle = AppBootstrap.GetDeviceService().GlGenBuffers();
-			RotationHandle = AppBootstrap.GetDeviceService().GlGenBuffers();
+			BoundsHandle = AppBootstrap.GetDeviceService().GlGenBuffer();
+			RotationHandle = AppBootstrap.GetDeviceService().GlGenBuffer();
 			AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
 			AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(strokeBane.Length * Vector32.sizeInBytes), strokeBane, BufferUsage.StaticDraw);
 			// Attribute 0 holds positions: three floats, tightly packed.
@@ -233,7 +233,7 @@ using System.Collections.Generic;
 			// to start.
 			Matrix42 m = Matrix42.Scale(width, width, direction.Length()) * Matrix42.RotateBetween(Vector32.Up2, direction.Normalized(), Vector32.None2) * Matrix42.Translate(start);
 			ServiceLocator.GetSlicerManager().ApplyOptions(m, color, false, false, false);
-			AppBootstrap.GetMainForm().Renderer.LineMesh.RenderFrame();
+			AppBootstrap.GetMainForm().Canvas.cylinder.RenderFrame();
 			ServiceLocator.GetSlicerManager().ResetProgram();
 		}
 
@@ -247,7 +247,7 @@ using System.Collections.Generic;
 			float width = direction.Length() * rate * 0.5f;
 			Matrix42 m = Matrix42.Scale(width, width, direction.Length()) * Matrix42.RotateBetween(Vector32.Up2, direction.Normalized(), Vector32.None2) * Matrix42.Translate(start);
 			ServiceLocator.GetPreviewManager().Bind(m, OverlayMode.Shaded, color, false);
-			AppBootstrap.GetMainForm().Renderer.LineMesh.RenderFrame();
+			AppBootstrap.GetMainForm().Canvas.cylinder.RenderFrame();
 			ServiceLocator.GetPreviewManager().ResetProgram();
 		}
 
