@@ -302,7 +302,7 @@ internal sealed class AppBridge
         try
         {
             using MemoryStream profileStream = new();
-            supportProfile.atmy(profileStream);
+            supportProfile.WriteXml(profileStream);
 
             profileStream.Position = 0;
             Axtra3D.Bridge.SDK.System.Profiles.StoreSupportProfile(profileStream);
@@ -395,7 +395,7 @@ internal sealed class AppBridge
             foreach (var supportProfile in machine.supportprofiles)
             {
                 using MemoryStream profileStream = new();
-                supportProfile.atmy(profileStream);
+                supportProfile.WriteXml(profileStream);
 
 
                 profileStream.Position = 0;

@@ -858,9 +858,9 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 			}
 			SKBitmap icon = item.RenderPreview(ListIconSize, false);
 			string[] details = new string[3];
-			details[0] = ResourceStrings.ResourceString101() + StringPool.GetString(313760777) + item.Density.ToString(StringPool.GetString(313763240)) + Environment.NewLine + ResourceStrings.GetString025() + StringPool.GetString(313760777) + item.GetContactSize().ToString(StringPool.GetString(313765072)) + StringPool.GetString(313765065) + Environment.NewLine + ResourceStrings.ResourceString024() + StringPool.GetString(313760777) + item.CriticalAngle.ToString(StringPool.GetString(313763359));
-			details[1] = item.DescribeContact() + Environment.NewLine + ResourceStrings.ResourceString116() + StringPool.GetString(313760777) + item.GetBaseSize().ToString(StringPool.GetString(313765072)) + StringPool.GetString(313765065);
-			details[2] = ResourceStrings.LocalizedString099() + StringPool.GetString(313760777) + item.GetLayerValue().ToString(StringPool.GetString(313765072)) + StringPool.GetString(313765065) + Environment.NewLine + item.DescribeStructure() + Environment.NewLine + item.DescribeBase();
+			details[0] = ResourceStrings.ResourceString101() + StringPool.GetString(313760777) + item.Density.ToString(StringPool.GetString(313763240)) + Environment.NewLine + ResourceStrings.GetString025() + StringPool.GetString(313760777) + item.GetTopDiameter().ToString(StringPool.GetString(313765072)) + StringPool.GetString(313765065) + Environment.NewLine + ResourceStrings.ResourceString024() + StringPool.GetString(313760777) + item.CriticalAngle.ToString(StringPool.GetString(313763359));
+			details[1] = item.GetPlacementLabel() + Environment.NewLine + ResourceStrings.ResourceString116() + StringPool.GetString(313760777) + item.GetFootHeight().ToString(StringPool.GetString(313765072)) + StringPool.GetString(313765065);
+			details[2] = ResourceStrings.LocalizedString099() + StringPool.GetString(313760777) + item.GetMiddleDiameter().ToString(StringPool.GetString(313765072)) + StringPool.GetString(313765065) + Environment.NewLine + item.GetStructureLabel() + Environment.NewLine + item.GetFootLabel();
 			supportProfileList.Add(item, icon, item.SName, details);
 		}
 		UpdateSupportProfileButtons();

@@ -93,7 +93,7 @@ internal sealed class MachineUpdateCommand : DocumentBase {
 							MiteZa.fsettings.SupportProfile sp = current2;
 							if (mergeSupportOption != MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions.Merge||!updatedMachine.supportprofiles.Any((MiteZa.fsettings.SupportProfile a) => a.SName.Equals(sp.SName)))
 							{
-								updatedMachine.supportprofiles.Add(sp.atmf(updatedMachine.Id, false, string.Empty));
+								updatedMachine.supportprofiles.Add(sp.CloneProfile(updatedMachine.Id, false, string.Empty));
 							}
 						}
 					}

@@ -324,7 +324,7 @@ internal sealed class MeasurementLabelWidget : LayoutElement {
 		int tooltipLayerCount = PrintSession.GetSlicer().GetLayerCount();
 		tooltips[0] = tooltipLayerCount.ToString() + StringPool.GetString(313760837) + ResourceStrings.ResourceText006();
 		labels[2] = PrintSession.GetCurrentPrintProfile().FormatPrintTime(PrintSession.GetCurrentMachine(), PrintSession.GetSlicer().GetLayerCount());
-		tooltips[2] = PrintSession.GetCurrentPrintProfile().FormatPrintTimeDetails(PrintSession.GetCurrentMachine(), PrintSession.GetSlicer().GetLayerCount());
+		tooltips[2] = PrintSession.GetCurrentPrintProfile().FormatTimeMinutes(PrintSession.GetCurrentMachine(), PrintSession.GetSlicer().GetLayerCount());
 		Invalidate();
 	}
 

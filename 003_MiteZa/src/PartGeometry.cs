@@ -475,7 +475,7 @@ internal sealed class PartGeometry : IVariableProvider
             // With no slicer, the count becomes 0 and the time becomes empty, so stale values are
             // never shown.
             SliceCount = PrintSession.GetSlicer().GetPrintQueueSlicesCount();
-            PrintTime = PrintSession.GetCurrentPrintProfile().GetSliceTimeFromCacheMachineSlices(PrintSession.GetCurrentMachine(), SliceCount);
+            PrintTime = PrintSession.GetCurrentPrintProfile().FormatTimeMinutes(PrintSession.GetCurrentMachine(), SliceCount);
         }
         else
         {
@@ -494,7 +494,7 @@ internal sealed class PartGeometry : IVariableProvider
         {
             // Same logic as UpdatePricesAndSlices, but prices are left untouched.
             SliceCount = PrintSession.GetSlicer().GetPrintQueueSlicesCount();
-            PrintTime = PrintSession.GetCurrentPrintProfile().GetSliceTimeFromCacheMachineSlices(PrintSession.GetCurrentMachine(), SliceCount);
+            PrintTime = PrintSession.GetCurrentPrintProfile().FormatTimeMinutes(PrintSession.GetCurrentMachine(), SliceCount);
         }
         else
         {

@@ -541,7 +541,7 @@ internal sealed class SupportController : ComponentBase
         }
         // By default the build works on a copy of the current profile, so panel values are written
         // into the copy and the stored profile is left untouched.
-        SupportProfile profile = PrintSession.GetCurrentSupportProfile().CreateCopy(PrintSession.GetCurrentMachine().Id, false, string.Empty);
+        SupportProfile profile = PrintSession.GetCurrentSupportProfile().CloneProfile(PrintSession.GetCurrentMachine().Id, false, string.Empty);
         // Only when saving on run is enabled and the profile is editable are panel values written
         // into the live profile and the app settings persisted.
         if (PrintSession.GetAppSettings().SupportingSaveSettingsOnRun && PrintSession.CanEditSupportProfile())

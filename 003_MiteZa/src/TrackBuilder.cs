@@ -511,7 +511,7 @@ internal sealed class TrackBuilder
             }
             int num3 = 0;
             int num4 = 0;
-            float num5 = PrintSession.GetCurrentPrintProfile().GetLayerHeight();
+            float num5 = PrintSession.GetCurrentPrintProfile().GetLayerThicknessMm();
             // Thickness is the gap between the first two keys. With a single key it falls back to
             // the print profile's layer height.
             if (list2.Count > 1)

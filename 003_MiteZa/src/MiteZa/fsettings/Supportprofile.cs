@@ -500,6 +500,15 @@ namespace MiteZa.fsettings
             return sp;
         }
 
+        // Other names callers use for CloneProfile, RenderIcon and UpgradeToVersion2.
+        public SupportProfile CloneForMachine(Guid mid, bool takeover, string namesuffix) => CloneProfile(mid, takeover, namesuffix);
+
+        public SupportProfile Duplicate(Guid mid, bool takeover, string namesuffix) => CloneProfile(mid, takeover, namesuffix);
+
+        public SKBitmap RenderPreview(int size, bool numbering) => RenderIcon(size, numbering);
+
+        public void Upgrade() => UpgradeToVersion2();
+
         public string GetName()
         {
             if (Default)
