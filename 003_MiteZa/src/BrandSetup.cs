@@ -877,14 +877,14 @@ internal static class BrandSetup
         UiTheme.sliceFormats.Remove(fsettings.SliceFormat.Bmp1);
         UiTheme.sliceFormats.Remove(fsettings.SliceFormat.Bmp1_Reversed);
         // These formats are excluded here but added explicitly by other brands (Welbetia_3MF by
-        // ValbeNoCamMC, TorreTro_RAV by TorreTro).
+        // ValbeNoCamMC, PulseSlicer_RAV by TorreTro).
         UiTheme.sliceFormats.Remove(fsettings.SliceFormat.Welbetia_3MF);
-        UiTheme.sliceFormats.Remove(fsettings.SliceFormat.TorreTro_RAV);
+        UiTheme.sliceFormats.Remove(fsettings.SliceFormat.PulseSlicer_RAV);
         UiTheme.connectorTypes = Enum.GetValues(typeof(fsettings.FDeviceConnectorType)).Cast<fsettings.FDeviceConnectorType>().ToList();
         // These connectors are removed here, while ValbeNoCamMC, ObleTo and TalroZo add them
         // explicitly.
         UiTheme.connectorTypes.Remove(fsettings.FDeviceConnectorType.EvreVia);
-        UiTheme.connectorTypes.Remove(fsettings.FDeviceConnectorType.ValbeNoDeskMC5_Connector);
+        UiTheme.connectorTypes.Remove(fsettings.FDeviceConnectorType.DentaMileDeskMC5_Connector);
         // The largest type-key set of any brand. Pairs are appended to the default list in this
         // order, and several of them are shared with other brands.
         UiTheme.typeKeys.Add(new TypeKey(StringPool.GetString(313771818), StringPool.GetString(313771808)));
@@ -1533,7 +1533,7 @@ internal static class BrandSetup
     private static void ConfigureValbeNoCamMC()
     {
         UiTheme.connectorTypes.Clear();
-        UiTheme.connectorTypes.Add(fsettings.FDeviceConnectorType.ValbeNoDeskMC5_Connector);
+        UiTheme.connectorTypes.Add(fsettings.FDeviceConnectorType.DentaMileDeskMC5_Connector);
         UiTheme.SetWhiteLabel(WhiteLabel.ValbeNoCamMC);
         UiTheme.SetIsEnabled(false);
         UiTheme.SetWatermarkPath(StringPool.GetString(313779403));
@@ -1761,7 +1761,7 @@ internal static class BrandSetup
         UiTheme.flatButtons = true;
         UiTheme.SetIsReadOnly(true);
         // Appended. Renvatix3D removes this format from its own list.
-        UiTheme.sliceFormats.Add(fsettings.SliceFormat.TorreTro_RAV);
+        UiTheme.sliceFormats.Add(fsettings.SliceFormat.PulseSlicer_RAV);
         UiTheme.SetCustomTitle(StringPool.GetString(313778789));
         UiTheme.SetCustomSubtitle(StringPool.GetString(313778773));
         // The only brand that adds support-structure types; both are appended to the default list.

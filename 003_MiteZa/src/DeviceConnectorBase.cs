@@ -319,7 +319,7 @@ internal abstract class DeviceConnectorBase
     public static DeviceConnectorBase CreateConnector(
       FDeviceConnectorType connectorType)
     {
-        if (connectorType == FDeviceConnectorType.D2P3Dev)
+        if (connectorType == FDeviceConnectorType.HTTP_Post)
             return new FileUploader();
         if (connectorType == FDeviceConnectorType.YoungOptics_Miicraft || connectorType == FDeviceConnectorType.DentaMileDeskMC5_Connector)
             return new PrinterClient();

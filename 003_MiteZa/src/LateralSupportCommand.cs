@@ -188,7 +188,7 @@ internal sealed class LateralSupportCommand : DocumentBase
 		if (settings.Shape == LateralSupportShape.Cylinder)
 		{
 			BoundingBox3 box;
-			if (settings.SelectionType == LateralSupportSelectionType.Faces)
+			if (settings.SelectionType == LateralSupportSelectionType.ManualFaceSelection)
 			{
 				box = new BoundingBox3(settings.SelectedFaces, model.GetChildren().First());
 				direction = model.GetChildren().First().SumPoints(settings.SelectedFaces);
@@ -211,7 +211,7 @@ internal sealed class LateralSupportCommand : DocumentBase
 		}
 		else if (settings.Shape == LateralSupportShape.Extrusion)
 		{
-			if (settings.SelectionType == LateralSupportSelectionType.Faces)
+			if (settings.SelectionType == LateralSupportSelectionType.ManualFaceSelection)
 			{
 				FoldableMesh mesh = model.GetChildren().First();
 				List<Vector32> outline = mesh.GetOuterLoop(settings.SelectedFaces);

@@ -126,7 +126,7 @@ internal sealed class LateralSupportSettings : PartSelector {
     /// and point checks come before the object check.
     /// </summary>
     public string GetValidationError() {
-        if (SelectionType == MiteZa.fsettings.LateralSupportSelectionType.AutomaticSelection) {
+        if (SelectionType == MiteZa.fsettings.LateralSupportSelectionType.ManualFaceSelection) {
             if (SelectedFaces == null || SelectedFaces.Count == 0)
                 return StringPool.GetString(313784133);
         }

@@ -355,7 +355,7 @@ internal sealed class MeshRepairJob : StyledControl, IReportSession, IDisposable
 	{
 		try
 		{
-			RepairStatus repairStatus = RepairStatus.NONE;
+			RepairStatus repairStatus = RepairStatus.Inserted;
 			Uri requestUri = new Uri(serviceUrl + StringPool.GetString(313764207) + jobId.ToString());
 			using WebClient webClient = new WebClient();
 			while (repairStatus <= RepairStatus.Repair_Success)
@@ -371,7 +371,7 @@ internal sealed class MeshRepairJob : StyledControl, IReportSession, IDisposable
 				switch (checkResponse.JobStatus)
 				{
 				case RepairStatus.In_Queue:
-				case RepairStatus.NONE:
+				case RepairStatus.Inserted:
 				{
 					string str2 = StringPool.GetString(313764180) + checkResponse.queueCount.ToString() + StringPool.GetString(313764153);
 					GetWriter().Invoke(str2, 0, 100, string.Empty);
@@ -466,7 +466,7 @@ internal sealed class MeshRepairJob : StyledControl, IReportSession, IDisposable
 				switch (checkResponse.JobStatus)
 				{
 				case RepairStatus.In_Queue:
-				case RepairStatus.NONE:
+				case RepairStatus.Inserted:
 				{
 					string str2 = displayStatus + StringPool.GetString(313764180) + checkResponse.queueCount.ToString() + StringPool.GetString(313764153);
 					GetWriter().Invoke(str2, 0, 100, string.Empty);

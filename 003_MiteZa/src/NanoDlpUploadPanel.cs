@@ -213,7 +213,7 @@ internal sealed class NanoDlpUploadPanel : ControlPanelBase
         var machine = PrintSession.GetCurrentMachine();
         // With these machine slice settings, a user-supplied file is refused, and the message
         // lists the settings the file path requires.
-        if (machine.SliceFileName != StringPool.GetString(313730343) || machine.SliceFormatId == SliceFormat.Png || machine.SliceFormatId == SliceFormat.Png24 || machine.exportfiles.Count > 0 || !machine.Zip)
+        if (machine.SliceFileName != StringPool.GetString(313730343) || machine.SliceFormatId == SliceFormat.Png8 || machine.SliceFormatId == SliceFormat.Png24 || machine.exportfiles.Count > 0 || !machine.Zip)
         {
             if (!string.IsNullOrEmpty(GetFilePath()))
             {

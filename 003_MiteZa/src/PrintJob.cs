@@ -535,7 +535,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
             Logger.Write(totalNrOfFiles, PrintSession.GetCurrentMachine().exportfiles.Count,
                 ResourceStrings.GetString204() + StringPool.GetString(313760844) + file.FFileName + StringPool.GetString(313757229));
 
-            if (file.FTypeId == MachineExportFileType.SlicedJson)
+            if (file.FTypeId == MachineExportFileType.JobXml)
             {
                 slicejob.atve(path);
             }

@@ -19,7 +19,7 @@ internal class SliceExporter : SliceRendererBase
 		SetInitialized(true);
 		antiAliasLevel = antiAlias;
 		SetMonoScreenXDir(false);
-		if (machine.SliceFormatId == MiteZa.fsettings.SliceFormat.FWS8)
+		if (machine.SliceFormatId == MiteZa.fsettings.SliceFormat.Png8)
 		{
 			SetSliceFormat(8);
 		}

@@ -104,7 +104,7 @@ internal sealed class VolumeSupportSettings : PartSelector
     /// </summary>
     public string GetValidationError()
     {
-        if (this.PlacementType == MiteZa.fsettings.VolumeSupportPlacement.FromDetectedPoints)
+        if (this.PlacementType == MiteZa.fsettings.VolumeSupportPlacement.ManualFaceSelection)
         {
             if (((this.SelectedFaces == null) 
                         || (this.SelectedFaces.Count == 0)))

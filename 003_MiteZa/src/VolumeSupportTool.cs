@@ -146,7 +146,7 @@ internal sealed class VolumeSupportTool : DocumentBase
             PolygonNode apoly = new PolygonNode(aprofilelite.SelectedPoints.Select(q => q.ToVector2()).ToArray());// we are using the polygon that user made interactively
             resultpoly.Add(apoly);
         }
-        else if (aprofilelite.PlacementType == MiteZa.fsettings.VolumeSupportPlacement.AutomaticInfillOnOutsideContour)
+        else if (aprofilelite.PlacementType == MiteZa.fsettings.VolumeSupportPlacement.ManualFaceSelection)
         {
             List<Triangle2> alof = new List<Triangle2>();
             foreach (int n in aprofilelite.SelectedFaces)

@@ -173,7 +173,7 @@ namespace MiteZa.fsettings
         /// </summary>
         public string GetPreviewText()
         {
-            if (fTypeId == MachineExportFileType.Empty)
+            if (fTypeId == MachineExportFileType.JobXml)
             {
                 return string.Empty;
             }
@@ -223,7 +223,7 @@ namespace MiteZa.fsettings
         /// </summary>
         public static string GetTypeDescription(MachineExportFileType type)
         {
-            if (type == MachineExportFileType.Empty)
+            if (type == MachineExportFileType.JobXml)
             {
                 return "Leer";
             }
