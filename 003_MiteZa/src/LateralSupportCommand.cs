@@ -185,7 +185,7 @@ internal sealed class LateralSupportCommand : DocumentBase
 		Vector32 anchor = Vector32.None2;
 		ScaleRange range = new ScaleRange(EntryCache[model.Id], settings.ModelOffset);
 		ImplicitSurface shape = null;
-		if (settings.Shape == LateralSupportShape.Cylinder)
+		if (settings.Shape == LateralSupportShape.BoundingBox)
 		{
 			BoundingBox3 box;
 			if (settings.SelectionType == LateralSupportSelectionType.ManualFaceSelection)

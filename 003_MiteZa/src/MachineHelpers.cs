@@ -296,9 +296,9 @@ internal static class MachineHelpers {
     /// Fallback profiles appear in both the primary and secondary lists. Default profiles sort
     /// first, then by name.
     /// </summary>
-    public static List<PrintProfile> GetPrimaryProfilesSorted(Machine m) => m.printprofiles.Where(item => item.PType == AlnoTorProfileType.Primary || item.PType == AlnoTorProfileType.Fallback).OrderByDescending(item => item.Default).ThenBy(item => item.PName).ToList();
+    public static List<PrintProfile> GetPrimaryProfilesSorted(Machine m) => m.printprofiles.Where(item => item.PType == AlnoTorProfileType.Primary || item.PType == AlnoTorProfileType.Global).OrderByDescending(item => item.Default).ThenBy(item => item.PName).ToList();
 
-    public static List<PrintProfile> GetSecondaryProfilesSorted(Machine m) => m.printprofiles.Where(item => item.PType == AlnoTorProfileType.Secondary || item.PType == AlnoTorProfileType.Fallback).OrderByDescending(item => item.Default).ThenBy(item => item.PName).ToList();
+    public static List<PrintProfile> GetSecondaryProfilesSorted(Machine m) => m.printprofiles.Where(item => item.PType == AlnoTorProfileType.Secondary || item.PType == AlnoTorProfileType.Global).OrderByDescending(item => item.Default).ThenBy(item => item.PName).ToList();
 
     public static BuildPlatform CreateDefaultBuildPlatform(Machine m) => new BuildPlatform() {
         BpPlatformAutoCenter = m.PlatformAutoCenter,
@@ -435,7 +435,7 @@ internal static class MachineHelpers {
     public static SKBitmap GetDefaultMachineImage(MachineType t, int height) {
         SKBitmap returnBmp = null;
 
-        if (t == MachineType.Wax) returnBmp = IconCache.GetIcon(typeof(SupportIcon), height);
+        if (t == MachineType.Inkjet) returnBmp = IconCache.GetIcon(typeof(SupportIcon), height);
         else if (t == MachineType.SLA) returnBmp = IconCache.GetIcon(typeof(NestingPreviewIcon), height);
         else if (t == MachineType.DLPSLA) returnBmp = IconCache.GetIcon(typeof(NestingPreviewIcon), height);
         else returnBmp = IconCache.GetIcon(typeof(MeshIconDrawing), height);

@@ -369,7 +369,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 		SelectConnectorType(machine.DeviceConnectorType);
 		// Each machine type drops the tab it has no use for: the inkjet tab for LCD, SLA and
 		// DLPSLA, and the calibration tab for Inkjet. A type not listed here keeps both tabs.
-		if (machine.Type == MiteZa.fsettings.MachineType.LCD)
+		if (machine.Type == MiteZa.fsettings.MachineType.DLP)
 		{
 			lightMaskSection.SetIsLocked(machine.SectionLightMask);
 			coordinateCorrectionSection.SetIsLocked(false);

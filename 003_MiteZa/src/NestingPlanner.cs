@@ -49,7 +49,7 @@ internal sealed class NestingPlanner : BackgroundJobBase
         }
         nestAroundHoles = settings.NestAroundHolesInPlatform;
 
-        if (settings.Origin == MiteZa.fsettings.NestOrigin.None)
+        if (settings.Origin == MiteZa.fsettings.NestOrigin.Center)
         {
             fitMode = FitMode.Center;
         }

@@ -576,7 +576,7 @@ internal sealed class SliceFile2 : FileExporter
         _AntialiasingLevel = 1;
         // With version 1, or with anti-aliasing off, the level stays 1, so HasAntiAliasing is
         // false and the header writes only one layer-table copy.
-        if (_Version == 2 && printProfile.AntiAliasing != MiteZa.fsettings.AntiAliasing.Off)
+        if (_Version == 2 && printProfile.AntiAliasing != MiteZa.fsettings.AntiAliasing.off)
             _AntialiasingLevel = MiteZa.fsettings.PrintProfile.GetSampleCount(printProfile.AntiAliasing);
 
         // Size of the extended block: 10 floats plus 5 ints, 60 bytes. It must match the 60 added

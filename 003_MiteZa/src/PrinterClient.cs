@@ -368,7 +368,7 @@ internal sealed class PrinterClient : DeviceConnectorBase
 			{
 				return result;
 			}
-			if (printerState == FMiiCraftState.Idle)
+			if (printerState == FMiiCraftState.Standby)
 			{
 				return new ValueHolder<bool>(StringPool.GetString(313630566));
 			}
@@ -395,7 +395,7 @@ internal sealed class PrinterClient : DeviceConnectorBase
 		int timeout = 180;
 		// Waits for Idle using the same 4 second interval and 180 second limit. Hitting the limit
 		// still clears ready and returns success.
-		while (elapsed < timeout && printerState != FMiiCraftState.Idle)
+		while (elapsed < timeout && printerState != FMiiCraftState.Standby)
 		{
 			base.MessageCallback?.Invoke(StringPool.GetString(313624458) + printerState + StringPool.GetString(313757252) + elapsed + StringPool.GetString(313761022) + timeout);
 			result = await RefreshStatusAsync();

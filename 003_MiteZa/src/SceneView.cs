@@ -2556,11 +2556,11 @@ internal sealed class SceneView
 			Overlays().ForEach(overlay => overlay.Apply());
 		}
 		SetOverlays(new List<LayoutElement>());
-		Overlays().Add(new ArrowButton(OnTogglePanel, this, UiTheme.GetEmptyColor(), UiTheme.PickContrastColor(0.3f), PrintSession.GetAppSettings().ToolPanelsOnLeft ? Anchor.MidRight : Anchor.MidLeft));
+		Overlays().Add(new ArrowButton(OnTogglePanel, this, UiTheme.GetEmptyColor(), UiTheme.PickContrastColor(0.3f), PrintSession.GetAppSettings().ToolPanelsOnLeft ? Anchor.RightMid : Anchor.LeftMid));
 		BuildSliceSlider();
 		statusBadge = new ProgressBadge(null, this, UiTheme.GetEmptyColor(), UiTheme.PickContrastColor(0.3f), Anchor.TopMid);
 		Overlays().Add(statusBadge);
-		ToggleSwitchControl toggle = new ToggleSwitchControl(OnTogglePanel, this, UiTheme.GetEmptyColor(), UiTheme.PickContrastColor(0.3f), PrintSession.GetAppSettings().ToolPanelsOnLeft ? Anchor.MidRight : Anchor.MidLeft);
+		ToggleSwitchControl toggle = new ToggleSwitchControl(OnTogglePanel, this, UiTheme.GetEmptyColor(), UiTheme.PickContrastColor(0.3f), PrintSession.GetAppSettings().ToolPanelsOnLeft ? Anchor.RightMid : Anchor.LeftMid);
 		toggle.AddChangedHandler(delegate(object a, EventArgs d)
 		{
 			SizeEventArgs obj = (SizeEventArgs)(object)d;

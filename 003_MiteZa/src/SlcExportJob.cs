@@ -45,8 +45,8 @@ internal sealed class SlcExportJob: FileOperationBase{
 
             if (s.RemoveIntersections){
                 cs.AddOperation(new SupportUnionOperation(
-                    s.SeperateSupportFiles ? FUnionSupportCurveOperation.SeperateEntities :
-                    FUnionSupportCurveOperation.AllIntoOneEntity));
+                    s.SeperateSupportFiles ? FUnionSupportCurveOperation.KeepSeperate :
+                    FUnionSupportCurveOperation.Union));
             }
             // A zero error is passed when curve reduction is turned off.
             float allowedError = s.ReduceCurves ? s.ReduceCurvesAllowedError : 0;
@@ -147,7 +147,7 @@ internal sealed class SlcExportJob: FileOperationBase{
             FileSystemUtils.WriteEndOfLine(writer, s.EndOfLineChar);
         }
         // With any ending other than a bare line feed, a CR LF pair closes the header block.
-        if (s.EndOfLineChar != FEndOfLineChar.ASCII_LF)
+        if (s.EndOfLineChar != FEndOfLineChar.LF)
         {
             writer.Write((byte)13);
             writer.Write((byte)10);

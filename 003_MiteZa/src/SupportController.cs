@@ -141,7 +141,7 @@ internal sealed class SupportController : ComponentBase
             settingsScene.AddSection(StringPool.GetString(313618050), ResourceStrings.ResourceString036(), IconCache.GetIcon(typeof(TrapezoidSample), null));
             settings = PrintSession.GetCurrentSupportProfile().SupportCrossSettings;
         }
-        else if (structureType == SupportStructureType.LatticeSplit)
+        else if (structureType == SupportStructureType.SplitScaffolding)
         {
             settingsScene.AddSection(StringPool.GetString(313618050), ResourceStrings.LocalizedString1862(), IconCache.GetIcon(typeof(RectanglesScene), null));
             settings = PrintSession.GetCurrentSupportProfile().SupportLatticeSplitSetting;

@@ -260,7 +260,7 @@ internal sealed class SupportSettingsPanel3 : IDisposable
         this.btnSegmentsY.SetEnabled(this.btnSegments.GetIsSelected());
         this.btnPlaceAboveBaseSurfaceAmount.SetEnabled(this.btnPlaceAboveBaseSurface.GetIsSelected());
         var ss = GetStructureType();
-        bool visible = ss == MiteZa.fsettings.SupportStructureType.Scaffolding || ss == MiteZa.fsettings.SupportStructureType.SinglePoles;
+        bool visible = ss == MiteZa.fsettings.SupportStructureType.SplitScaffolding || ss == MiteZa.fsettings.SupportStructureType.SinglePoles;
         this.btnInternalSupports.SetEnabled(visible);
         this.objectControlInternalSupportCount.SetEnabled(visible && this.btnInternalSupports.GetIsSelected());
         this.btnSupportsLowerBorder.SetEnabled(visible && this.btnInternalSupports.GetIsSelected());

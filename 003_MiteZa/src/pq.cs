@@ -143,7 +143,7 @@ internal abstract class LayoutElement : IResettable
         // With no size or no view there is nothing to place; X and Y keep their last values.
         if (this.Width == 0 || this.Height == 0 || this.Container == null) return;
         // Absolute items keep the X and Y set by the caller.
-        if (GetAnchor() == Anchor.Absolute) { return; }
+        if (GetAnchor() == Anchor.Manual) { return; }
         if (GetAnchor() == Anchor.BottomLeft)
         {
             this.X = ScaledMargin();
