@@ -187,7 +187,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
         // A new layout is created every time, so the old editors and their values are thrown away.
         line_input_list = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
-        line_mask_view.__ncae75aacc98dcde1dc3d6e54();
+        line_mask_view.ClearAllControls();
 
         int value_per_row = line_mask_x_num.__ne074c53568eaede92b955960();
         int num = line_mask_y_num.__ne074c53568eaede92b955960();
@@ -205,7 +205,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
             for (int ii = 0; ii < value_per_row; ii++)
             {
                 NumericInput temp = AppBootstrap.ViewRegistry.CreateBoxItem(i.ToString() + StringPool.GetString(313769127) + ii.ToString(), 6f, 0f, 100f, 1f, StringPool.GetString(313760863), string.Empty);
-                temp.__n99580c3a6764e26ffdffeb7b(2);
+                temp.SetDecimals(2);
                 temp.__nc542bba40667ccb1447020c0(6f);
                 inputs.Add(temp);
             }
@@ -225,7 +225,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
             }
         }
 
-        line_mask_view.AddObject(line_input_list);
+        line_mask_view.AddItem(line_input_list);
     }
     //pixel
     public string GetByteValuesText()
@@ -246,7 +246,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
     {
         pixel_input_list = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
-        pixel_mask_view.__ncae75aacc98dcde1dc3d6e54();
+        pixel_mask_view.ClearAllControls();
 
         int value_per_row = line_mask_x_num.__ne074c53568eaede92b955960();
         int num = line_mask_y_num.__ne074c53568eaede92b955960();
@@ -278,7 +278,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
             }
         }
 
-        pixel_mask_view.AddObject(pixel_input_list);
+        pixel_mask_view.AddItem(pixel_input_list);
     }
 
     /// <summary>

@@ -1,7 +1,3 @@
-using MiteZa.fcde;
-using MiteZa.fgeo;
-using MiteZa.fgl;
-using MiteZa.fsys;
 using MiteZa.fui;
 using System;
 using System.Collections.Generic;
@@ -251,7 +247,7 @@ internal sealed class MachineListView : TreeItemBase
             DialogBase saveDialog = AppBootstrap.ResourceProvider.GetLogger();
             try
             {
-                saveDialog.SetFilters(new List<TypeKey>()
+                saveDialog.SetFilter(new List<TypeKey>()
                 {
                     new TypeKey(UiTheme.GetDisplayLabel(), UiTheme.GetDisplayLabel())
                 }, false);
@@ -653,7 +649,7 @@ internal sealed class MachineListView : TreeItemBase
 
     public override void Reset()
     {
-        GetHandle().Invalidate();
+        GetHandle().Refresh();
     }
 
     public override bool CanActivate()

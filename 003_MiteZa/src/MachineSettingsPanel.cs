@@ -1119,7 +1119,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 		}
 
 		ProfileSettingsPage page = new ProfileSettingsPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602801), true), profile, machine);
-		page.Show();
+		page.Update();
 		// A new profile is added only when page.IsLoaded is true.
 		if (isNew && page.IsLoaded)
 		{
@@ -1554,7 +1554,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 				new TypeKey(StringPool.GetString(313759533), StringPool.GetString(313653676))
 			}, false);
 			saveDialog.SetDefaultFileName(first.GetSafeFileName() + StringPool.GetString(313758631));
-			if (saveDialog.Show())
+			if (saveDialog.ShowDialog())
 			{
 				first.SaveToFile(saveDialog.GetFileName());
 			}
@@ -1727,7 +1727,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 				new TypeKey(StringPool.GetString(313759533), ResourceStrings.ResourceString313702958())
 			}, false);
 			saveDialog.SetDefaultFileName(first.GetSafeFileName() + StringPool.GetString(313758631));
-			if (saveDialog.Show())
+			if (saveDialog.ShowDialog())
 			{
 				first.SaveToFile(saveDialog.GetFileName());
 			}
