@@ -39,7 +39,7 @@ internal sealed class LateralSupportCommand : DocumentBase
 
 	public override bool IsSupported()
 	{
-		if (UiTheme.GetWhiteLabel() == WhiteLabel.PulseSlicer)
+		if (UiTheme.GetWhiteLabel() == WhiteLabel.TorreTro)
 		{
 			return true;
 		}
@@ -185,10 +185,10 @@ internal sealed class LateralSupportCommand : DocumentBase
 		Vector32 anchor = Vector32.None2;
 		ScaleRange range = new ScaleRange(EntryCache[model.Id], settings.ModelOffset);
 		ImplicitSurface shape = null;
-		if (settings.Shape == LateralSupportShape.Cylinder)
+		if (settings.Shape == LateralSupportShape.BoundingBox)
 		{
 			BoundingBox3 box;
-			if (settings.SelectionType == LateralSupportSelectionType.Faces)
+			if (settings.SelectionType == LateralSupportSelectionType.ManualFaceSelection)
 			{
 				box = new BoundingBox3(settings.SelectedFaces, model.GetChildren().First());
 				direction = model.GetChildren().First().SumPoints(settings.SelectedFaces);
@@ -211,7 +211,7 @@ internal sealed class LateralSupportCommand : DocumentBase
 		}
 		else if (settings.Shape == LateralSupportShape.Extrusion)
 		{
-			if (settings.SelectionType == LateralSupportSelectionType.Faces)
+			if (settings.SelectionType == LateralSupportSelectionType.ManualFaceSelection)
 			{
 				FoldableMesh mesh = model.GetChildren().First();
 				List<Vector32> outline = mesh.GetOuterLoop(settings.SelectedFaces);
