@@ -59,8 +59,8 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
                 best = Vector2.ComponentMin(CoreExtensions.ToFloat(val6.MinBounds), best);
                 val5 = Vector2.ComponentMax(CoreExtensions.ToFloat(val6.MaxBounds), val5);
                 // ZLevel is cast to float, so a very large integer level can lose precision.
-                val2 = System.Math.Min(val2, (float)val6.ZLevel);
-                val = System.Math.Max(val, (float)val6.ZLevel);
+                val2 = System.Math.Min(val2, (float)val6.Elevation);
+                val = System.Math.Max(val, (float)val6.Elevation);
             }
         }
         SetMin(new Vector32(best.VectorX, best.VectorY, val2));
@@ -218,6 +218,13 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
         SetMax(new Vector32(float.MinValue));
         SetMin(new Vector32(float.MaxValue));
     }
+
+    public Vector32 GetCenter() => Center();
+    public Vector32 aefc() => Center();
+    public Vector32 GetSize() => Size();
+    public Vector32 aefd() => Size();
+    public Vector32 aeez() => GetMin();
+    public Vector32 aeex() => GetMax();
 
     public Vector32 Center()
     {

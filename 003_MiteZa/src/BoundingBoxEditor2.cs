@@ -56,9 +56,9 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
 
     protected override void OnInitialized()
     {
-        positionX.SubscribeValueChanged(OnPositionChanged);
-        positionY.SubscribeValueChanged(OnPositionChanged);
-        positionZ.SubscribeValueChanged(OnPositionChanged);
+        positionX.AddValueChanged(OnPositionChanged);
+        positionY.AddValueChanged(OnPositionChanged);
+        positionZ.AddValueChanged(OnPositionChanged);
         sideLocationSelector.AddSelectionListener(OnSideLocationChanged);
     }
 
@@ -100,9 +100,9 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
         if (PrintSession.GetModelCountCategory() == 1)
         {
             var stl = PrintSession.GetModelsForView().First();
-            positionX.SetValue(stl.GetBoundingBox().GetPosition().VectorX);
-            positionY.SetValue(stl.GetBoundingBox().GetPosition().VectorY);
-            positionZ.SetValue(stl.GetBoundingBox().GetPosition().Amount);
+            positionX.SetValue(stl.GetBoundingBox().GetMin().VectorX);
+            positionY.SetValue(stl.GetBoundingBox().GetMin().VectorY);
+            positionZ.SetValue(stl.GetBoundingBox().GetMin().Amount);
         }
         else
         {

@@ -103,7 +103,7 @@ internal sealed class ItemBatchSync : ControlPanelBase
 		}
 		// The selector index is offset by the leading entry, so the selector and models must stay
 		// in the same order.
-		return models[selector.GetSelectedIndex() - 1].GetBoundingBox().GetExtent().Amount;
+		return models[selector.GetSelectedIndex() - 1].GetBoundingBox().Size().Amount;
 	}
 
 	protected override void OnSecondaryChanged(object sender, EventArgs e)
@@ -426,7 +426,7 @@ internal sealed class TextCommand : DocumentBase
 				// 0.25·Normal1 + 0.75·Normal2. This weights toward the far normal near the start.
 				delta = fraction * settings.Normal1 + (1f - fraction) * settings.Normal2;
 				normal = delta.Normalize();
-				hits = model.GetLayoutResult().Raycast(ray, model.GetChildren().First());
+				hits = model.GetLayoutResult().CastRayFiltered(ray, model.GetChildren().First());
 				if (hits.Count > 0)
 				{
 					RayTriangle nearest = hits.OrderBy((RayTriangle hit) => hit.GetHitDistance()).First();
@@ -449,7 +449,7 @@ internal sealed class TextCommand : DocumentBase
 		float offset;
 		int glyphIndex;
 		int vertexIndex;
-		List<LongPoint> vertices;
+		List<Point2D> vertices;
 		Vector32 direction;
 		List<RangeBounds> placements = new List<RangeBounds>();
 		mesh.GetTransformedVertices();

@@ -73,6 +73,10 @@ internal sealed class LineBuffer : RenderItem
         ServiceLocator.GetPreviewManager().ResetProgram();
     }
 
+    public void SetPoints(Vector32[] points) => SetVertices(points);
+
+    public void Draw(Matrix42 matrix, ColorValue color, float scale) => ApplyScaled(matrix, color, scale);
+
     public void SetVertices(Vector32[] points)
     {
         this.vertices = points;

@@ -1,7 +1,3 @@
-using MiteZa.fcde;
-using MiteZa.fgeo;
-using MiteZa.fgl;
-using MiteZa.fsys;
 using MiteZa.fui;
 using System;
 using System.Collections.Generic;
@@ -48,6 +44,36 @@ internal sealed class MachineListView : TreeItemBase
 
     MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions printProfileOption;
     MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions supportProfileOption;
+
+    /// <summary>
+    /// Creates the buttons as icons of the toolbar commands that do the same thing, with the
+    /// command's name as tooltip, hooks their handlers and lays out buttons, list, progress bar
+    /// and status. The list handlers and its contents follow in Deactivate.
+    /// </summary>
+    public override void Activate()
+    {
+        addButton = CreateCommandButton(ToolbarCommands.NewFile, OnAdd);
+        importButton = CreateCommandButton(ToolbarCommands.Import, OnImport);
+        exportButton = CreateCommandButton(ToolbarCommands.ExportSelected, OnExport);
+        copyButton = CreateCommandButton(ToolbarCommands.Copy, OnCopy);
+        deleteButton = CreateCommandButton(ToolbarCommands.DeleteSelection, OnDelete);
+        editButton = CreateCommandButton(ToolbarCommands.Configuration, OnEdit);
+        defaultButton = CreateCommandButton(ToolbarCommands.MachineSwitch, OnSetDefault);
+        checkUpdatesButton = CreateCommandButton(ToolbarCommands.MachineUpdate, OnCheckForUpdates);
+        updateButton = AppBootstrap.ViewRegistry.CreateFileEntry(OnUpdateMachines, ToolbarCommands.MachineUpdate.GetToolName(), ToolbarCommands.MachineUpdate.CreateThumbnail(null), null);
+        layout.AddColumns(new float[] { 100f });
+        layout.AddRow(new object[] { addButton, importButton, exportButton, copyButton, deleteButton, editButton, defaultButton });
+        layout.AddRow(new object[] { machineList });
+        layout.AddRow(new object[] { checkUpdatesButton, updateButton });
+        layout.AddRow(new object[] { progressBar });
+        layout.AddRow(new object[] { statusLabel });
+        GetHandle().AddItems(new INamedObject[] { layout });
+    }
+
+    private static IFileEntry CreateCommandButton(DocumentBase command, EventHandler onClick)
+    {
+        return AppBootstrap.ViewRegistry.CreateFileEntry(onClick, string.Empty, command.CreateThumbnail(null), command.GetToolName());
+    }
 
     /// <summary>
     /// Handlers are attached and the list reloaded here, so each call adds another subscription to
@@ -221,7 +247,7 @@ internal sealed class MachineListView : TreeItemBase
             DialogBase saveDialog = AppBootstrap.ResourceProvider.GetLogger();
             try
             {
-                saveDialog.SetFilters(new List<TypeKey>()
+                saveDialog.SetFilter(new List<TypeKey>()
                 {
                     new TypeKey(UiTheme.GetDisplayLabel(), UiTheme.GetDisplayLabel())
                 }, false);
@@ -295,7 +321,7 @@ internal sealed class MachineListView : TreeItemBase
     {
         using (FileDialog openDialog = AppBootstrap.ResourceProvider.GetPathProvider())
         {
-            if ((bool)openDialog.Show(UiTheme.MachineFileFilter, true, true, ResourceStrings.LocalizedString170(), -1))
+            if ((bool)openDialog.Show(UiTheme.layerOptions, true, true, ResourceStrings.LocalizedString170(), -1))
             {
                 // Each file reports its own result, so one bad file does not stop the rest from
                 // importing.
@@ -623,7 +649,7 @@ internal sealed class MachineListView : TreeItemBase
 
     public override void Reset()
     {
-        GetHandle().Invalidate();
+        GetHandle().Refresh();
     }
 
     public override bool CanActivate()

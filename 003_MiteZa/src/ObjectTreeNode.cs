@@ -187,12 +187,12 @@ internal sealed class ObjectTreeNode : FTreeNode
 			{
 				this.materialsNode.Add(new ObjectTreeNode2(o, a.Id));
 			}
-			if (o.Issues != null)
+			if (o.openEdges != null)
 			{
-				// Issues2 and Issues3 are read only after Issues is non-null. FHasErrors is only
+				// The other lists are read only after openEdges is non-null. FHasErrors is only
 				// ever set here, never cleared, so a repaired mesh keeps the flag on a reused
 				// node.
-				if (o.Issues.Count > 0 || o.Issues2.Count > 0 || o.Issues3.Count > 0)
+				if (o.openEdges.Count > 0 || o.degenerateFaces.Count > 0 || o.invertedFaces.Count > 0)
 				{
 					FHasErrors = true;
 				}
@@ -440,7 +440,7 @@ internal sealed class ObjectTreeNode : FTreeNode
 			FVisible = !FVisible;
 		}
 		// Render history, model counts and slice state are refreshed even when no model matched.
-		PrintSession.History.NewRender();
+		PrintSession.History.RecalculateCenter();
 		PrintSession.UpdateModelCounts();
 		PrintSession.RefreshSliceState();
 		MessageBus.GetInstance().Publish<ToggleOptions>(new ToggleOptions(true, false, false, true, false, true));
@@ -501,7 +501,7 @@ internal sealed class ObjectTreeNode : FTreeNode
 			}
 
 			var a3 = new PrintProfilePicker(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313607415), true), list, AlnoTorProfileId);
-			a3.ShowPicker();
+			a3.Update();
 			if (a3.SelectedProfile != null)
 			{
 				// Model id, template key and node id are all set together, keeping the model and

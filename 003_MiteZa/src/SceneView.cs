@@ -506,7 +506,7 @@ internal sealed class SceneView
 		square.BuildSquare();
 		pointBuffer = new LineBuffer(StringPool.GetString(313614542));
 		// A one-point buffer at the origin.
-		pointBuffer.yri(new Vector32[1] { Vector32.None2 });
+		pointBuffer.SetVertices(new Vector32[1] { Vector32.None2 });
 		AppContext.InitializeAll();
 		// Initialized goes true only after every buffer exists. Paint and input are refused before
 		// that via CanInteract.
@@ -2556,11 +2556,11 @@ internal sealed class SceneView
 			Overlays().ForEach(overlay => overlay.Apply());
 		}
 		SetOverlays(new List<LayoutElement>());
-		Overlays().Add(new ArrowButton(OnTogglePanel, this, UiTheme.GetEmptyColor(), UiTheme.PickContrastColor(0.3f), PrintSession.GetAppSettings().ToolPanelsOnLeft ? Anchor.MidRight : Anchor.MidLeft));
+		Overlays().Add(new ArrowButton(OnTogglePanel, this, UiTheme.GetEmptyColor(), UiTheme.PickContrastColor(0.3f), PrintSession.GetAppSettings().ToolPanelsOnLeft ? Anchor.RightMid : Anchor.LeftMid));
 		BuildSliceSlider();
 		statusBadge = new ProgressBadge(null, this, UiTheme.GetEmptyColor(), UiTheme.PickContrastColor(0.3f), Anchor.TopMid);
 		Overlays().Add(statusBadge);
-		ToggleSwitchControl toggle = new ToggleSwitchControl(OnTogglePanel, this, UiTheme.GetEmptyColor(), UiTheme.PickContrastColor(0.3f), PrintSession.GetAppSettings().ToolPanelsOnLeft ? Anchor.MidRight : Anchor.MidLeft);
+		ToggleSwitchControl toggle = new ToggleSwitchControl(OnTogglePanel, this, UiTheme.GetEmptyColor(), UiTheme.PickContrastColor(0.3f), PrintSession.GetAppSettings().ToolPanelsOnLeft ? Anchor.RightMid : Anchor.LeftMid);
 		toggle.AddChangedHandler(delegate(object a, EventArgs d)
 		{
 			SizeEventArgs obj = (SizeEventArgs)(object)d;

@@ -1,4 +1,3 @@
-using MiteZa.ffilesystem;
 
 /// <summary>
 /// Unit-diameter UV sphere: radius 0.5, Slices columns around and Slices rings from pole to pole,
@@ -147,6 +146,6 @@ internal sealed class SphereMesh : RenderableMesh
 
     public override void Render(Matrix42 transform, ColorValue color, uint flags, RenderPass pass)
     {
-        ServiceLocator.GetSelectionManager().zfw(transform, color, flags, GetVertexCount(), pass);
+        ServiceLocator.GetSelectionManager().ApplyViewState(transform, color, flags, GetVertexCount(), pass);
     }
 }

@@ -6,23 +6,10 @@ using System.Linq;
 using System.Resources;
 using System.Threading;
 using System.Threading.Tasks;
-using MiteZa.avalonnui;
-using MiteZa.filament;
 using MiteZa.fsettings;
 using MiteZa.objects;
-using MiteZa.utility;
-using MiteZa.utility.Support.ExternalSupports;
 using FTreeListObjects;
-using MiteZa.utility.ComputationalGeometry;
 using System.Text;
-using MiteZa.utility.Support.CrossSupportStructure;
-using MiteZa.utility.Support.ExternalCrossSupports;
-using MiteZa.utility.Support.ExternalSinglePoleSupports;
-using MiteZa.utility.Support.ExternalTreeSupports;
-using MiteZa.utility.Support.ExternalTwistedCrossSupports;
-using MiteZa.utility.Support.LargeLatticeSupportsStructure;
-using MiteZa.utility.Support.LatticeSupportStructure;
-using MiteZa.utility.Support.SingleSupports;
 using static System.Guid;
 using static System.Math;
 
@@ -1218,7 +1205,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                             {
                                 if (item3 != item2 && (item3.WorldPosition.avbg() - item2.WorldPosition.avbg()).avch() < aDistanceForPostRaySmoothingSqrd)
                                 {
-                                    item2.aiag.Add(item3);
+                                    item2.CloneChildren.Add(item3);
                                 }
                             }
                         }
@@ -1313,7 +1300,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         {
             return;
         }
-        List<int>[] array = GetMeshModel().agot();
+        List<int>[] array = GetMeshModel().GetVertexTriangles();
         foreach (int item in GetCurrentObject().supportModel.GetGroupIds())
         {
             if (stopped)

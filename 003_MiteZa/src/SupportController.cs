@@ -141,7 +141,7 @@ internal sealed class SupportController : ComponentBase
             settingsScene.AddSection(StringPool.GetString(313618050), ResourceStrings.ResourceString036(), IconCache.GetIcon(typeof(TrapezoidSample), null));
             settings = PrintSession.GetCurrentSupportProfile().SupportCrossSettings;
         }
-        else if (structureType == SupportStructureType.LatticeSplit)
+        else if (structureType == SupportStructureType.SplitScaffolding)
         {
             settingsScene.AddSection(StringPool.GetString(313618050), ResourceStrings.LocalizedString1862(), IconCache.GetIcon(typeof(RectanglesScene), null));
             settings = PrintSession.GetCurrentSupportProfile().SupportLatticeSplitSetting;
@@ -187,7 +187,7 @@ internal sealed class SupportController : ComponentBase
             {
                 continue;
             }
-            foreach (Part2 item in model.supportModel.GetItems().Where(part => part.IsSelected()))
+            foreach (Part2 item in model.supportModel.GetChildren().Where(part => part.IsSelected()))
             {
                 if (item is PointScatterNode scatter)
                 {
@@ -418,7 +418,7 @@ internal sealed class SupportController : ComponentBase
             Vector32[] displayVertices = null;
             // ToList snapshots the items before the loop, so Draw calls made inside it do not
             // change the sequence being enumerated.
-            foreach (Part2 item in model.supportModel.GetItems().ToList())
+            foreach (Part2 item in model.supportModel.GetChildren().ToList())
             {
                 if (!item.IsSelected())
                 {
@@ -431,7 +431,7 @@ internal sealed class SupportController : ComponentBase
                     transformedVertices = model.GetChildren().First().GetTransformedVertices();
                     displayVertices = model.GetChildren().First().GetDisplayVertices();
                 }
-                List<SupportPoint> points = model.supportModel.GetPoints();
+                List<SupportPoint> points = model.supportModel.GetShapes();
                 foreach (SupportPoint point in points.Where(point => point.Id == item.GetId()))
                 {
                     changes.Add(new ModelTreeNode(model, point));
@@ -541,7 +541,7 @@ internal sealed class SupportController : ComponentBase
         }
         // By default the build works on a copy of the current profile, so panel values are written
         // into the copy and the stored profile is left untouched.
-        SupportProfile profile = PrintSession.GetCurrentSupportProfile().CreateCopy(PrintSession.GetCurrentMachine().Id, false, string.Empty);
+        SupportProfile profile = PrintSession.GetCurrentSupportProfile().CloneProfile(PrintSession.GetCurrentMachine().Id, false, string.Empty);
         // Only when saving on run is enabled and the profile is editable are panel values written
         // into the live profile and the app settings persisted.
         if (PrintSession.GetAppSettings().SupportingSaveSettingsOnRun && PrintSession.CanEditSupportProfile())

@@ -50,7 +50,7 @@ internal sealed class SelectionTool2 : ComponentBase
     protected override void OnInitialized() {
         base.OnInitialized();
 
-        textBox.__n7d0a683ad6a824dbb6d06294(TextChangedEvent);
+        textBox.AddChanged(TextChangedEvent);
         spacingInput.__nf3fe9a5798972a7872503a0e(SpacingChangedEvent);
         heightInput.__nf3fe9a5798972a7872503a0e(delegate(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); });
         depthInput.__nf3fe9a5798972a7872503a0e(delegate(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); });
@@ -314,8 +314,8 @@ internal sealed class PathTool : ComponentBase
     private ConnectedMesh BuildWall(ConnectedMesh mesh, bool closeBottom) {
         List<List<IndexPair>> loops = new List<List<IndexPair>>();
 
-        if (mesh.agnd != null) { loops.AddRange(mesh.agnd); }
-        if (mesh.agnc != null) { loops.AddRange(mesh.agnc); }
+        if (mesh.holeLoops != null) { loops.AddRange(mesh.holeLoops); }
+        if (mesh.boundaryLoops != null) { loops.AddRange(mesh.boundaryLoops); }
 
         List<Triangle2> triangles = new List<Triangle2>();
         List<List<Vector2>> outlines = new List<List<Vector2>>();

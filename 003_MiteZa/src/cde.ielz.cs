@@ -99,13 +99,13 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
                 TrackBuilder builder = new TrackBuilder(new System.Collections.Generic.List<LayerInfo>()
                 {   new LayerInfo(2f*height, height, 0)
                 }, PrintSession.GetAppSettings().CPUSlicingMultiThreaded);
-                builder.acad = () =>false;
+                builder.IsCancelled = () =>false;
                 builder.Operations = new System.Collections.Generic.List<BaseStep>()
                 {   new SupportUnionOperation(MiteZa.fsettings.FUnionSupportCurveOperation.Union)
                 };
                 builder.AddItemsFrom(model);
                 builder.Build(PrintSession.GetCurrentPrintProfile().CurveReductionEpsilon);
-                System.Collections.Generic.List<Polygon> polygons = builder.acag[0].jqy();
+                System.Collections.Generic.List<Polygon> polygons = builder.Layers[0].jqy();
                 foreach (Polygon polygon in polygons)
                 {
                     points.Add(CoreExtensions.ToFloat(polygon.GetCentroid3D()));
@@ -352,9 +352,9 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
                 }
                 else
                 {
-                    triangles.Add(new Triangle2(cornerA, cornerB, cornerC, settings.Height));
+                    triangles.Add(new Triangle2(new Vector32(cornerA, settings.Height), new Vector32(cornerB, settings.Height), new Vector32(cornerC, settings.Height)));
                     // B and A are swapped so the bottom face points downward.
-                    triangles.Add(new Triangle2(cornerB, cornerA, cornerC, 0f));
+                    triangles.Add(new Triangle2(new Vector32(cornerB, 0f), new Vector32(cornerA, 0f), new Vector32(cornerC, 0f)));
                 }
                 if (openAB)
                 {

@@ -110,9 +110,13 @@ public interface IItemList<T0> : INamedObject {
 public interface IRenderJob<T0> : INamedObject {
 	void ShowMessage(int code, string message, bool isError);
 
-	void AddResult(T0 result, SkiaSharp.SKBitmap image, string title, string[] details);
+	void AddItem(T0 result, SkiaSharp.SKBitmap image, string title, params string[] details);
 
-	void Start();
+	void Add(T0 result, SkiaSharp.SKBitmap image, string title, params string[] details);
+
+	void Clear();
+
+	void ClearItems();
 
 	void Stop();
 
@@ -183,15 +187,15 @@ internal interface IMachineConnection {
 /// The numbers are set explicitly and run 0 to 11 without gaps.
 /// </summary>
 internal enum ProtocolCommandCode {
-	Code00 = 0, 
-	Code01 = 1, 
-	Code02 = 2, 
-	Code03 = 3, 
-	Code04 = 4, 
-	Code05 = 5, 
-	Code06 = 6, 
-	Code07 = 7, 
-	Code08 = 8, 
+	Prepare = 0, 
+	Contour = 1, 
+	PairMerge = 2, 
+	NeighbourMerge = 3, 
+	Intersect = 4, 
+	Union = 5, 
+	ConvexMerge = 6, 
+	TriangleMerge = 7, 
+	PathIntersection = 8, 
 	Code09 = 9, 
 	Code10 = 10, 
 	Code11 = 11
@@ -201,7 +205,7 @@ internal enum ProtocolCommandCode {
 /// Typed reads for persisted settings. Go by each getter's declared return type, not by its name.
 /// </summary>
 public interface ISettingsReader {
-	bool IsNull();
+	bool IsDefaultProvider();
 
 	short GetShortValue();
 
@@ -218,7 +222,7 @@ public interface ISettingsReader {
 
 	System.Collections.Generic.List<System.Collections.Generic.List<Edge>> GetLayerGroups();
 
-	System.Collections.Generic.Dictionary<float, System.Collections.Generic.List<System.Collections.Generic.List<PointPair3>>> GetHeightMap();
+	System.Collections.Generic.Dictionary<float, System.Collections.Generic.List<System.Collections.Generic.List<PointPair3>>> GetPointPairLayers();
 
 	System.Collections.Generic.SortedDictionary<float, System.Collections.Generic.List<Vector2[]>> GetSortedHeightMap();
 
@@ -423,7 +427,7 @@ public interface IColorMapper : System.IDisposable {
 public interface IMessageBox : INamedObject {
 	void ShowMessage(string message, SkiaSharp.SKBitmap icon, string title, object tag);
 
-	void Start();
+	void ClearItems();
 
 	void AddProgressChanged(System.EventHandler handler);
 
@@ -527,7 +531,9 @@ public interface IScene : IItemContainer, INamedObject {
 
 	void ClearObjects(string name);
 
-	void UpdateImage(string name, string title, SkiaSharp.SKBitmap image);
+	void AddSection(string name, string title, SkiaSharp.SKBitmap image);
+
+	int GetWidth();
 
 	string GetSceneName();
 

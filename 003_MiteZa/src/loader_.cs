@@ -131,13 +131,13 @@ internal sealed class PixelAlignCommand : DocumentBase
 		{
 			// Models snap by the chosen corner of their bounding box; linked copies use the same
 			// corner of their outline.
-			Vector32 offset = AlignFacesToPixelGrid.GetSnapOffset(model.GetBoundingBox().GetCorner(settings.BoundingBoxPoint), settings.AlignToMultipleOfPixels);
+			Vector32 offset = AlignFacesToPixelGrid.GetSnapOffset(model.GetBoundingBox().PointAt(settings.BoundingBoxPoint), settings.AlignToMultipleOfPixels);
 			AlignFacesToPixelGrid.MoveObject(model, offset, false);
 		}
 
 		foreach (FLinkedCopy copy in settings.LinkedCopies)
 		{
-			Vector32 offset = AlignFacesToPixelGrid.GetSnapOffset(copy.CreateOutline(false).GetCorner(settings.BoundingBoxPoint), settings.AlignToMultipleOfPixels);
+			Vector32 offset = AlignFacesToPixelGrid.GetSnapOffset(copy.CreateOutline(false).PointAt(settings.BoundingBoxPoint), settings.AlignToMultipleOfPixels);
 			AlignFacesToPixelGrid.MoveObject(copy, offset, false);
 		}
 
@@ -228,7 +228,7 @@ internal sealed class LayerPreviewBuilder : ItemSequence, ILayerBuilder
 		var renderer = new TemplateRenderer(new Type[] { typeof(Machine), typeof(PrintProfile), typeof(LayerParameters), typeof(PrintJobOptions) });
 		renderer.AddSource(PrintSession.GetCurrentMachine());
 		renderer.AddSource(PrintSession.GetCurrentPrintProfile());
-		renderer.AddSource(new LayerParameters(a, layer.GetZ()));
+		renderer.AddSource(new LayerParameters(a, layer.Center));
 		renderer.AddSource(new PrintJobOptions(PrintSession.GetSlicer().ItemCount(), minHeight, maxHeight));
 		float value = 0f;
 		if (renderer.EvaluateFormula(formula, out value).Equals(string.Empty))

@@ -53,8 +53,8 @@ internal sealed class MachineSetupPanel : ControlPanelBase
 		fileGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { fileNameField });
 		fileGroup.AddChild(fileGrid);
 		filterGrid.AddColumns(new float[2] { 80f, 20f });
-		filterTextBox.__n920523786c772c986b54073e(true);
-		filterTextBox.__n43b41cd3a9902b1bb3877171(150);
+		filterTextBox.SetMultiline(true);
+		filterTextBox.SetOrder(150);
 		filterGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { filterTextBox });
 		// The empty first cell places the file entry under the text box's row.
 		filterGrid.__n0df8ebce75f2e9fae65329bb(new object[2] { string.Empty, fileEntry });
@@ -100,14 +100,14 @@ internal sealed class MachineSetupPanel : ControlPanelBase
 		if (calibration.TryParseFilter(filterTextBox.__n1664f8e7f9cdd2306dbd39dc()))
 		{
 			calibration.filterActive = true;
-			stripsView.__n1ad43d016742898ccf18805c(calibration.RenderGrayscaleStrips(stripsView.__nc1fa23d0efdeba8126162261(), stripsView.__nf6b3e40196ee1711ec7d5fc8()));
-			filteredView.__n1ad43d016742898ccf18805c(calibration.CreateFilteredBitmap(filteredView.__nc1fa23d0efdeba8126162261(), filteredView.__nf6b3e40196ee1711ec7d5fc8()));
+			stripsView.__n1ad43d016742898ccf18805c(calibration.RenderGrayscaleStrips(stripsView.GetWidth(), stripsView.GetHeight()));
+			filteredView.__n1ad43d016742898ccf18805c(calibration.CreateFilteredBitmap(filteredView.GetWidth(), filteredView.GetHeight()));
 			// The chart plots all 256 lookup entries, one per gray input level from 0 to 255.
 			for (int i = 0; i < 256; i++)
 			{
 				lookupChart.YValues[i] = calibration.filterTable[i];
 			}
-			chartView.__n1ad43d016742898ccf18805c(lookupChart.RenderChart(chartView.__nc1fa23d0efdeba8126162261(), chartView.__nf6b3e40196ee1711ec7d5fc8()));
+			chartView.__n1ad43d016742898ccf18805c(lookupChart.RenderChart(chartView.GetWidth(), chartView.GetHeight()));
 			// Set only after a successful parse. A later failure does not clear it.
 			SetLoaded(true);
 		}

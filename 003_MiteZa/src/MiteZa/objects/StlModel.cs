@@ -1017,7 +1017,7 @@ namespace MiteZa.objects
 			pendingMove = null;
 		}
 
-		public override void Rotate(float x, float y, float z, Vector32 center)
+		public virtual void Rotate(float x, float y, float z, Vector32 center)
 		{
 			foreach (FoldableMesh mesh in GetChildren())
 			{
@@ -1046,7 +1046,7 @@ namespace MiteZa.objects
 			pendingMove = null;
 		}
 
-		public override void Rotate(Vector32 first, Vector32 second, Vector32 third)
+		public virtual void Rotate(Vector32 first, Vector32 second, Vector32 third)
 		{
 			foreach (FoldableMesh mesh in GetChildren())
 			{
@@ -1199,8 +1199,8 @@ namespace MiteZa.objects
 			float bottom = GetBoundingBox().GetMin().Amount;
 			float lowest = float.MaxValue;
 			FoldableMesh mesh = GetChildren().First();
-			mesh.RebuildVertexIndex();
-			List<int>[] vertexFaces = mesh.GetVertexFaceMap();
+			mesh.BuildAdjacency();
+			List<int>[] vertexFaces = mesh.GetVertexTriangles();
 			Vector32[] worldVertices = mesh.GetTransformedVertices();
 			Vector32[] displayVertices = mesh.GetDisplayVertices();
 			// With no face selection, faces come from regions whose downward slope passes the
@@ -1300,7 +1300,7 @@ namespace MiteZa.objects
 				}
 			}
 			mesh.RecomputeNormals();
-			mesh.UploadBuffers();
+			mesh.Invalidate();
 			UpdateBounds();
 			return cache;
 		}
@@ -1327,9 +1327,9 @@ namespace MiteZa.objects
 				mesh.GetVertices()[point.Index].VectorY = point.Y;
 				mesh.GetVertices()[point.Index].Amount = point.Z;
 			}
-			mesh.RebuildVertexIndex();
+			mesh.BuildAdjacency();
 			mesh.RecomputeNormals();
-			mesh.UploadBuffers();
+			mesh.Invalidate();
 			UpdateBounds();
 		}
 
@@ -1381,9 +1381,9 @@ namespace MiteZa.objects
 							face
 						)
 						{
-							NeighborA = mesh.GetTriangles()[face].AdjacentFaces[0],
-							NeighborB = mesh.GetTriangles()[face].AdjacentFaces[1],
-							NeighborC = mesh.GetTriangles()[face].AdjacentFaces[2],
+							NeighborA = mesh.GetTriangles()[face].Neighbors[0],
+							NeighborB = mesh.GetTriangles()[face].Neighbors[1],
+							NeighborC = mesh.GetTriangles()[face].Neighbors[2],
 							NeighborD = mesh.GetTriangles()[face].VertexIndices[0],
 							NeighborE = mesh.GetTriangles()[face].VertexIndices[1],
 							NeighborF = mesh.GetTriangles()[face].VertexIndices[2]
