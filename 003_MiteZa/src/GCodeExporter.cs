@@ -219,7 +219,7 @@ internal sealed class GCodeExporter : FileOperationBase
         // footer tokens read the totals at the end.
         PrintSession.TotalWeight = 0.0M;
         PrintSession.TotalTime = 0.0;
-        PrintSession.AlignmentX = AlignmentMode.None;
+        PrintSession.AlignmentX = PlanarVector.None2;
         PrintSession.EstimatedFilament = 0.0f;
 
         sw2.Restart();
@@ -388,7 +388,7 @@ internal sealed class GCodeExporter : FileOperationBase
                 }
                 else
                 {
-                    if (PrintSession.GetSlicer().UsesFixedSpeed())
+                    if (PrintSession.GetSlicer().GetShowOutline())
                     {
                         PrintSession.EstimatedMass = this.GetNormalSpeed();
                     }

@@ -27,7 +27,7 @@ internal sealed class StreamDataReader : ISettingsReader, IDisposable
     /// <summary>
     /// A stream reader reads stored data; only the stand-in reader answers true.
     /// </summary>
-    public bool IsNull()
+    public bool IsDefaultProvider()
     {
         return false;
     }//end function
@@ -136,7 +136,7 @@ internal sealed class StreamDataReader : ISettingsReader, IDisposable
     /// <summary>
     /// Per bucket the float key and its lists; per list its pair count and six floats per pair.
     /// </summary>
-    public Dictionary<float, List<List<PointPair3>>> GetHeightMap()
+    public Dictionary<float, List<List<PointPair3>>> GetPointPairLayers()
     {
         int count = reader.ReadInt32();
         if (count < 0)

@@ -166,21 +166,21 @@ internal sealed class WelbeTiaExportJob : ExportBase
             {
                 Rasterize = new MiteZa.fjobV2.fvectorjob.welbetia3mf.FRSRasterize
                 {
-                    dje_zSD9BKCU2R5SEVA4LEPQT6K4EU5CA_ejd = new MiteZa.fjobV2.fvectorjob.welbetia3mf.FRSTargetmachine
+                    TargetMachine = new MiteZa.fjobV2.fvectorjob.welbetia3mf.FRSTargetmachine
                     {
                         Identifier = geoinfo
                     },
-                    dje_zY6V2MKW3LSPLLU52JFNPQS3WQWEQ_ejd = new MiteZa.fjobV2.fvectorjob.welbetia3mf.FRSTargetmaterial
+                    TargetMaterial = new MiteZa.fjobV2.fvectorjob.welbetia3mf.FRSTargetmaterial
                     {
                         Identifier = materialidentifier,
                         ParameterSet = chambertemp,
-                        dje_z32HELPAP8UMEJ2D3K29LA_ejd = picktemp
+                        CuringType = picktemp
                     },
                     SubSamplingX = maketimeinminutes,
                     SubSamplingY = Lpressure,
                 },
                 PostProcess = new System.Object(),
-                dje_zVARPS56M_ejd = new MiteZa.fjobV2.fvectorjob.welbetia3mf.FRSPrint
+                Print = new MiteZa.fjobV2.fvectorjob.welbetia3mf.FRSPrint
                 {
                     AdditionalConfigString = System.String.Empty,
                 },
