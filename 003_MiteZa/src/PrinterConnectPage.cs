@@ -70,6 +70,157 @@ internal sealed class PrinterConnectPage : ControlPanelBase
     private ImageView positionView;
 
     /// <summary>
+    /// The caller has already turned a directory path into the file to send. Buttons whose text
+    /// UpdateControlStates sets start with that text; the connector's log, preview and events are
+    /// routed here, then the page connects or searches on its own when the host asks for it.
+    /// </summary>
+    public PrinterConnectPage(FileDialog dialog, IPanelView view, DeviceConnectorBase connector, string filePath) : base(view, StringPool.GetString(313651143), true, true, false)
+    {
+        this.fileDialog = dialog;
+        this.connector = connector;
+        IServiceFactory f = AppBootstrap.ViewRegistry;
+        mainLayout = f.CreateMultiGroupItem(null);
+        leftLayout = f.CreateMultiGroupItem(null);
+        rightLayout = f.CreateMultiGroupItem(null);
+        logLayout = f.CreateMultiGroupItem(null);
+        optionsLayout = f.CreateMultiGroupItem(null);
+        showLogToggle = f.CreatePreviewItem(string.Empty, string.Empty, false, string.Empty);
+        fileLoggingToggle = f.CreatePreviewItem(string.Empty, string.Empty, connector.GetFileLoggingEnabled(), string.Empty);
+        logTextBox = f.CreateTextItem(string.Empty, string.Empty);
+        clearLogButton = f.CreateFileEntry(null, string.Empty, null, null);
+        connectionTitle = f.CreateGroupItem(string.Empty, null);
+        connectionLayout = f.CreateMultiGroupItem(null);
+        deviceList = f.CreateObjectItem<FDevice>(string.Empty, string.Empty);
+        searchDevicesButton = f.CreateFileEntry(null, string.Empty, null, null);
+        addressTextBox = f.CreateTextItem(string.Empty, string.Empty);
+        connectButton = f.CreateFileEntry(null, ResourceStrings.GetText300(), IconCache.GetIcon(typeof(BracketIconPainter), null), null);
+        rememberAddressToggle = f.CreatePreviewItem(string.Empty, string.Empty, true, string.Empty);
+        profileLabel = f.CreateFolderItem(string.Empty);
+        profileList = f.CreateObjectItem<FDevicePrintProfile>(string.Empty, string.Empty);
+        refreshProfilesButton = f.CreateFileEntry(null, string.Empty, null, null);
+        uploadTitle = f.CreateGroupItem(ResourceStrings.ResourceString216(), null);
+        uploadLayout = f.CreateMultiGroupItem(null);
+        uploadPathTextBox = f.CreateTextItem(string.Empty, filePath ?? string.Empty);
+        remoteFileNameTextBox = f.CreateTextItem(string.Empty, string.Empty);
+        remoteFileNameLabel = f.CreateFolderItem(string.Empty);
+        browseButton = f.CreateFileEntry(null, string.Empty, null, ResourceStrings.ResourceString313706548());
+        uploadButton = f.CreateFileEntry(null, ResourceStrings.GetString107(), null, null);
+        uploadProgressBar = f.CreateSeparatorItem();
+        uploadStatusLabel = f.CreateFolderItem(StringPool.GetString(313760837));
+        printLayout = f.CreateMultiGroupItem(null);
+        printTitle = f.CreateGroupItem(string.Empty, null);
+        statusLayout = f.CreateMultiGroupItem(null);
+        maintenanceTitle = f.CreateGroupItem(string.Empty, null);
+        stateLayout = f.CreateMultiGroupItem(null);
+        statusTextBox = f.CreateTextItem(string.Empty, string.Empty);
+        restartButton = f.CreateFileEntry(null, string.Empty, null, null);
+        exposureTitle = f.CreateGroupItem(string.Empty, null);
+        exposureLayout = f.CreateMultiGroupItem(null);
+        exposeOnButton = f.CreateFileEntry(null, string.Empty, null, null);
+        exposeOffButton = f.CreateFileEntry(null, string.Empty, null, null);
+        exposeTestButton = f.CreateFileEntry(null, string.Empty, null, null);
+        filesLayout = f.CreateMultiGroupItem(null);
+        fileButtonsLayout = f.CreateMultiGroupItem(null);
+        filesTitle = f.CreateGroupItem(string.Empty, null);
+        fileListLayout = f.CreateMultiGroupItem(null);
+        // OnPrintFinished adds its entries with 20-pixel icons.
+        fileList = f.CreateRenderJob<string>(20);
+        firmwareButton = f.CreateFileEntry(null, string.Empty, null, null);
+        deleteFileButton = f.CreateFileEntry(null, string.Empty, null, ResourceStrings.GetText121());
+        readFileButton = f.CreateFileEntry(null, string.Empty, null, null);
+        powerOffButton = f.CreateFileEntry(null, string.Empty, null, ResourceStrings.GetText120());
+        printButton = f.CreateFileEntry(null, ResourceStrings.LocalizedString2052(), IconCache.GetIcon(typeof(CurveDefaults), null), null);
+        stopButton = f.CreateFileEntry(null, ResourceStrings.ResourceString313696770(), IconCache.GetIcon(typeof(TwoBarSketch), null), null);
+        positionLayout = f.CreateMultiGroupItem(null);
+        moveButton = f.CreateFileEntry(null, ResourceStrings.GetText232(), IconCache.GetIcon(typeof(ShapeSample), null), null);
+        positionView = f.CreateImageItem(150, 150, null, null, null);
+        InitializeCharts(true);
+
+        connectionLayout.AddColumns(new float[] { 70f, 30f });
+        connectionLayout.AddRow(new object[] { deviceList, searchDevicesButton });
+        connectionLayout.AddRow(new object[] { addressTextBox, connectButton });
+        connectionLayout.AddRow(new object[] { rememberAddressToggle });
+        connectionLayout.AddRow(new object[] { profileLabel });
+        connectionLayout.AddRow(new object[] { profileList, refreshProfilesButton });
+        connectionTitle.AddChild(connectionLayout);
+        uploadLayout.AddColumns(new float[] { 70f, 30f });
+        uploadLayout.AddRow(new object[] { uploadPathTextBox, browseButton });
+        uploadLayout.AddRow(new object[] { remoteFileNameLabel, remoteFileNameTextBox });
+        uploadLayout.AddRow(new object[] { uploadProgressBar, uploadButton });
+        uploadLayout.AddRow(new object[] { uploadStatusLabel });
+        uploadTitle.AddChild(uploadLayout);
+        printLayout.AddColumns(new float[] { 50f, 50f });
+        printLayout.AddRow(new object[] { printButton, stopButton });
+        printTitle.AddChild(printLayout);
+        exposureLayout.AddColumns(new float[] { 33f, 34f, 33f });
+        exposureLayout.AddRow(new object[] { exposeOnButton, exposeOffButton, exposeTestButton });
+        exposureTitle.AddChild(exposureLayout);
+        positionLayout.AddColumns(new float[] { 30f, 70f });
+        positionLayout.AddRow(new object[] { moveButton, positionView });
+        stateLayout.AddColumns(new float[] { 100f });
+        stateLayout.AddRow(new object[] { statusTextBox });
+        stateLayout.AddRow(new object[] { restartButton });
+        stateLayout.AddRow(new object[] { positionLayout });
+        maintenanceTitle.AddChild(stateLayout);
+        fileListLayout.AddColumns(new float[] { 100f });
+        fileListLayout.AddRow(new object[] { fileList });
+        fileButtonsLayout.AddColumns(new float[] { 25f, 25f, 25f, 25f });
+        fileButtonsLayout.AddRow(new object[] { firmwareButton, readFileButton, deleteFileButton, powerOffButton });
+        filesLayout.AddColumns(new float[] { 100f });
+        filesLayout.AddRow(new object[] { fileListLayout });
+        filesLayout.AddRow(new object[] { fileButtonsLayout });
+        filesTitle.AddChild(filesLayout);
+        statusLayout.AddColumns(new float[] { 100f });
+        statusLayout.AddRow(new object[] { printTitle });
+        statusLayout.AddRow(new object[] { exposureTitle });
+        statusLayout.AddRow(new object[] { maintenanceTitle });
+        leftLayout.AddColumns(new float[] { 100f });
+        leftLayout.AddRow(new object[] { connectionTitle });
+        leftLayout.AddRow(new object[] { uploadTitle });
+        rightLayout.AddColumns(new float[] { 100f });
+        rightLayout.AddRow(new object[] { statusLayout });
+        rightLayout.AddRow(new object[] { filesTitle });
+        optionsLayout.AddColumns(new float[] { 40f, 40f, 20f });
+        optionsLayout.AddRow(new object[] { showLogToggle, fileLoggingToggle, clearLogButton });
+        logLayout.AddColumns(new float[] { 100f });
+        logLayout.AddRow(new object[] { optionsLayout });
+        logLayout.AddRow(new object[] { logTextBox });
+        mainLayout.AddColumns(new float[] { 50f, 50f });
+        mainLayout.AddRow(new object[] { leftLayout, rightLayout });
+        mainLayout.AddRow(new object[] { logLayout });
+        ((Document)baseControl).AddItems(new INamedObject[] { mainLayout, chart });
+
+        if (connector.GetHost().SupportsRemoteFileName() && !string.IsNullOrEmpty(filePath))
+        {
+            remoteFileNameTextBox.SetText(System.IO.Path.GetFileName(filePath));
+        }
+
+        // The connector reports from background tasks as well, so log lines go through the main
+        // thread; preview frames already do in SetPositionImage.
+        connector.MessageCallback = message => SelectionHelper.InvokeOnMain(() => AppendLog(message));
+        connector.PreviewCallback = SetPositionImage;
+        HookEvents();
+        LoadSavedAddress();
+        OnShowLogChanged(this, EventArgs.Empty);
+        UpdateControlStates();
+        ApplyCapabilities();
+
+        // A saved address is connected to when the host asks for it; without one the host may ask
+        // for a device search instead.
+        if (!string.IsNullOrEmpty(addressTextBox.GetText()))
+        {
+            if (connector.GetHost().AutoConnectOnStart())
+            {
+                ToggleConnection();
+            }
+        }
+        else if (connector.GetHost().AutoSearchOnStart())
+        {
+            InitializeConnector();
+        }
+    }
+
+    /// <summary>
     /// Each control's locked state follows one host capability. When there is no connector, only a
     /// log line is written and every control keeps its state.
     /// </summary>
@@ -608,7 +759,7 @@ internal sealed class PrinterConnectPage : ControlPanelBase
     private async void OnExposeTestClick(object sender, EventArgs e)
     {
         SetControlsEnabled(false);
-        ValueHolder<bool> result = await connector.ExposeTestAsync();
+        ValueHolder<bool> result = await connector.ValidateAsync();
         SetControlsEnabled(true);
         result.LogTextIfPresent();
     }

@@ -173,7 +173,7 @@ sealed class GenericDeviceConnectorCommand : DocumentBase
             }
         }
 
-        new PrinterConnectPage(AppBootstrap.ResourceProvider.GetOwnerForm(), AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313651143), true), connector, filePath).Update();
+        new PrinterConnectPage(AppBootstrap.ResourceProvider.GetPathProvider(), AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313651143), true), connector, filePath).Update();
     }
 }
 sealed class IndexHolder : ConnectionBase
