@@ -74,7 +74,7 @@ internal sealed class PrinterConnectPage : ControlPanelBase
     /// UpdateControlStates sets start with that text; the connector's log, preview and events are
     /// routed here, then the page connects or searches on its own when the host asks for it.
     /// </summary>
-    public PrinterConnectPage(FileDialog dialog, IPanelView view, DeviceConnectorBase connector, string filePath) : base(view, StringPool.GetString(313651143), true, true, false)
+    public PrinterConnectPage(FileDialog dialog, IPanelView view, DeviceConnectorBase connector, string filePath) : base(view, ResourceStrings.GetString116(), true, true, false)
     {
         this.fileDialog = dialog;
         this.connector = connector;

@@ -26,6 +26,62 @@ internal sealed class UpdatePanel : ControlPanelBase
     private GridLayout mainLayout;
     private GridLayout buttonLayout;
 
+    /// <summary>
+    /// The title names the running version as ShowNoUpdates does. stableOnly is the initial state
+    /// of the stable filter. Versions fetched at start-up are shown at once; without them the check
+    /// starts here.
+    /// </summary>
+    public UpdatePanel(IPanelView view, int currentVersion, bool stableOnly, System.Collections.Generic.List<MiteZa.fcode.versioncheck.PublishesDto> published) : base(view, ResourceStrings.GetText253(), true, true, false)
+    {
+        SkiaSharp.SKBitmap icon = ToolbarCommands.Help2.CreateThumbnail(null);
+        imageView = AppBootstrap.ViewRegistry.CreateImageItem(icon.Width, icon.Height, icon, null, null);
+        titleLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.GetString146() + StringPool.GetString(313760777) + currentVersion.ToString(), null);
+        versionList = AppBootstrap.ViewRegistry.CreateObjectItem<MiteZa.fcode.versioncheck.PublishesDto>(string.Empty, string.Empty);
+        checkEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, icon, ToolbarCommands.Help2.GetToolName());
+        stableOnlyCheck = AppBootstrap.ViewRegistry.CreatePreviewItem(string.Empty, string.Empty, stableOnly, string.Empty);
+        releaseNotesBox = AppBootstrap.ViewRegistry.CreateTextItem(string.Empty, string.Empty);
+        releaseNotesBox.SetMultiline(true);
+        releaseNotesBox.ScrollEnabled = true;
+        progressBar = AppBootstrap.ViewRegistry.CreateSeparatorItem();
+        statusLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        cancelEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.GetText234(), null, null);
+        downloadLink = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.ResourceString157(), null, null);
+        mainLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        buttonLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        InitializeCharts(true);
+        buttonLayout.AddColumns(new float[] { 50f, 50f });
+        buttonLayout.AddRow(new object[] { checkEntry, cancelEntry });
+        mainLayout.AddColumns(new float[] { 100f });
+        mainLayout.AddRow(new object[] { imageView });
+        mainLayout.AddRow(new object[] { stableOnlyCheck });
+        mainLayout.AddRow(new object[] { versionList });
+        mainLayout.AddRow(new object[] { releaseNotesBox });
+        mainLayout.AddRow(new object[] { downloadLink });
+        mainLayout.AddRow(new object[] { buttonLayout });
+        mainLayout.AddRow(new object[] { progressBar });
+        mainLayout.AddRow(new object[] { statusLabel });
+        titleLabel.AddChild(mainLayout);
+        ((Document)baseControl).AddItems(new INamedObject[] { titleLabel, chart });
+        versionList.AddFinished(new EventHandler(OnVersionSelectionChanged));
+        stableOnlyCheck.AddSelectionChanged(new EventHandler(OnStableOnlyChanged));
+        checkEntry.AddNameChanged(new EventHandler(OnCheckClick));
+        cancelEntry.AddNameChanged(new EventHandler(OnCancelClick));
+        downloadLink.AddNameChanged(new EventHandler(OnDownloadClick));
+        SetIdle(true);
+        downloadLink.SetIsVisible(false);
+        if (published == null)
+        {
+            OnCheckClick(this, EventArgs.Empty);
+            return;
+        }
+        // Filling the list selects its first entry, which shows that version's notes.
+        SetVersions(published);
+        if (versionsToUpdate.Count == 0)
+        {
+            ShowNoUpdates();
+        }
+    }
+
     private void OnVersionSelectionChanged(object sender, EventArgs e)
     {
         ShowSelectedVersion();

@@ -7,9 +7,16 @@ namespace MiteZa.fcode.versioncheck;
 /// number, compared with PrintSession.AppVersion, whether it is a stable release, the download
 /// url and the release notes.
 /// </summary>
-internal sealed class PublishesDto
+internal sealed class PublishesDto : PlatformBase
 {
     public int Version { get; set; }
+
+    // UpdatePanel's version list shows each entry by its version number.
+    public string GetId() => Version.ToString();
+
+    public string GetName() => Version.ToString();
+
+    public SkiaSharp.SKBitmap GetIcon(int iconSize) => null;
 
     public bool Stable { get; set; }
 
