@@ -8,7 +8,6 @@ using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using MiteZa.fsettings;
-using MiteZa.ui;
 
 /// <summary>
 /// Panel that uploads a job to the controller. The source combo picks the payload: 0 exports a
@@ -32,6 +31,56 @@ internal sealed class NanoDlpUploadPanel : ControlPanelBase
     private TextBox2 fileTextBox;
     private IPreviewItem selectedOnlyCheck;
     private ProgressBar progressBar;
+
+    /// <summary>
+    /// path is the slice result handed on after slicing, or null from the menu; with a path the
+    /// ready-file source is chosen. The address starts as the machine's NanoDLP address. The
+    /// sources are named and drawn as the commands that make their payload.
+    /// </summary>
+    public NanoDlpUploadPanel(IPanelView view, string path) : base(view, ResourceStrings.ResourceText208(), true, true, false)
+    {
+        SetFilePath(path);
+        profiles = new List<NanoDLPProfile>();
+        List<DocumentBase> sources = new List<DocumentBase> { ToolbarCommands.ExportSelected, ToolbarCommands.Slice, ToolbarCommands.OpenFile };
+        sourceCombo = AppBootstrap.ViewRegistry.CreateComboItem(string.Empty, sources.Select(c => c.GetToolName()).ToList(), sources.Select(c => c.CreateThumbnail(null)).ToList());
+        urlLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ToolbarCommands.NanoDlp.GetToolName(), null);
+        urlLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        urlTextBox = AppBootstrap.ViewRegistry.CreateTextItem(string.Empty, string.Empty);
+        urlTextBox.SetTitle(PrintSession.GetCurrentMachine().NanoDLPIPAddress ?? string.Empty);
+        profileList = AppBootstrap.ViewRegistry.CreateObjectItem<NanoDLPProfile>(string.Empty, string.Empty);
+        loadProfilesButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.ResourceString313701727(), null, null);
+        profileInfoLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        profileLabel = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+        profileLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        jobNameTextBox = AppBootstrap.ViewRegistry.CreateTextItem(string.Empty, string.Empty);
+        jobNameTextBox.SetTitle(string.IsNullOrEmpty(path) ? string.Empty : Path.GetFileNameWithoutExtension(path));
+        fileTextBox = AppBootstrap.ViewRegistry.CreateTextItem(string.Empty, string.Empty);
+        fileTextBox.SetTitle(path ?? string.Empty);
+        selectedOnlyCheck = AppBootstrap.ViewRegistry.CreatePreviewItem(string.Empty, string.Empty, false, string.Empty);
+        progressBar = AppBootstrap.ViewRegistry.CreateSeparatorItem();
+        InitializeCharts(true);
+        urlLayout.AddColumns(new float[] { 70f, 30f });
+        urlLayout.AddRow(new object[] { urlTextBox, loadProfilesButton });
+        urlLabel.AddChild(urlLayout);
+        profileLayout.AddColumns(new float[] { 100f });
+        profileLayout.AddRow(new object[] { profileList });
+        profileLayout.AddRow(new object[] { profileInfoLabel });
+        profileLayout.AddRow(new object[] { jobNameTextBox });
+        profileLayout.AddRow(new object[] { sourceCombo });
+        profileLayout.AddRow(new object[] { selectedOnlyCheck });
+        profileLayout.AddRow(new object[] { fileTextBox });
+        profileLayout.AddRow(new object[] { progressBar });
+        profileLabel.AddChild(profileLayout);
+        ((Document)baseControl).AddItems(new INamedObject[] { urlLabel, profileLabel, chart });
+        if (!string.IsNullOrEmpty(path))
+        {
+            sourceCombo.SetSelectedIndex(2);
+        }
+        sourceCombo.AddSelectedIndexChangedHandler(new EventHandler(OnSourceChanged));
+        loadProfilesButton.AddNameChanged(new EventHandler(OnLoadProfilesClick));
+        profileList.AddFinished(new EventHandler(OnProfileSelected));
+        UpdateProfileControls();
+    }
 
     public string GetFilePath()
     {
@@ -213,7 +262,7 @@ internal sealed class NanoDlpUploadPanel : ControlPanelBase
         var machine = PrintSession.GetCurrentMachine();
         // With these machine slice settings, a user-supplied file is refused, and the message
         // lists the settings the file path requires.
-        if (machine.SliceFileName != StringPool.GetString(313730343) || machine.SliceFormatId == SliceFormat.Png || machine.SliceFormatId == SliceFormat.Png24 || machine.exportfiles.Count > 0 || !machine.Zip)
+        if (machine.SliceFileName != StringPool.GetString(313730343) || machine.SliceFormatId == SliceFormat.Png8 || machine.SliceFormatId == SliceFormat.Png24 || machine.exportfiles.Count > 0 || !machine.Zip)
         {
             if (!string.IsNullOrEmpty(GetFilePath()))
             {

@@ -386,7 +386,7 @@ internal sealed class SliceCommand : DocumentBase
                 // connector, HTTP upload, UDP upload, external program.
                 if (PrintSession.GetCurrentMachine().NanoDLP)
                 {
-                    ToolbarCommands.NanoDlp.hsd(this.outputPath);
+                    ToolbarCommands.NanoDlp.OpenConnection(this.outputPath);
                     return;
                 }
                 if (PrintSession.GetCurrentMachine().DeviceConnectorStartAfterSlicing)
@@ -399,19 +399,19 @@ internal sealed class SliceCommand : DocumentBase
                         ToolbarCommands.PrintChecks.RaiseChanged();
                         return;
                     }
-                    ToolbarCommands.GenericDeviceConnector.anzg(this.outputPath);
+                    ToolbarCommands.GenericDeviceConnector.SendPrintJob(this.outputPath);
                     return;
                 }
                 else
                 {
                     if (PrintSession.GetCurrentMachine().HttpUploadStartAfterSlicing)
                     {
-                        ToolbarCommands.HttpUpload.rig(this.outputPath);
+                        ToolbarCommands.HttpUpload.UploadSlice(this.outputPath);
                         return;
                     }
                     if (PrintSession.GetCurrentMachine().UdpUploadStartAfterSlicing)
                     {
-                        ToolbarCommands.UdpUpload.kbb(this.outputPath);
+                        ToolbarCommands.UdpUpload.UploadSlice(this.outputPath);
                         return;
                     }
                     if (PrintSession.GetCurrentMachine().ExternalProgram)

@@ -2,8 +2,13 @@ using System.Text;
 
 namespace MiteZa.fprinterconnect.nanodlp
 {
-    internal class FNanoDLPProfile
+    internal class FNanoDLPProfile : PlatformBase
     {
+        // The upload panel's profile list shows each profile by its title.
+        public string GetId() => ProfileID.ToString();
+        public string GetName() => Title;
+        public SkiaSharp.SKBitmap GetIcon(int iconSize) => null;
+
         public int ProfileID { get; set; }
         public string Title { get; set; }
         public string Desc { get; set; }
