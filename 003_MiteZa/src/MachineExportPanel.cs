@@ -28,6 +28,60 @@ internal sealed class MachineExportPanel : ControlPanelBase {
     private GridLayout contentGrid;
     private TextBox2 txtFileContent;
 
+    /// <summary>
+    /// The controls start from the export file; OnPrimaryChanged copies them back. The name is
+    /// checked against the machine's other files before the dialog accepts.
+    /// </summary>
+    public MachineExportPanel(IPanelView view, Machine machine, MachineExportFile exportFile) : base(view, StringPool.GetString(313602776), true, true, false) {
+        this.machine = machine;
+        this.exportFile = exportFile;
+        generalSection = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+        generalGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        rgFormats = AppBootstrap.ViewRegistry.CreateEnumItem<MachineExportFileType>(string.Empty, string.Empty);
+        txtFileName = AppBootstrap.ViewRegistry.CreateTextItem(string.Empty, string.Empty);
+        contentFileEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.GetString014(), null, null);
+        cbLineEnding = AppBootstrap.ViewRegistry.CreateEnumItem<FEndOfLineChar>(string.Empty, string.Empty);
+        contentLabel = AppBootstrap.ViewRegistry.CreateFolderItem(ResourceStrings.GetString013());
+        previewSection = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+        previewGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        previewWidthInput = AppBootstrap.ViewRegistry.CreateBoxItem(string.Empty, exportFile.FPreviewWidth, 1f, 10000f, 1f, string.Empty, string.Empty);
+        previewHeightInput = AppBootstrap.ViewRegistry.CreateBoxItem(string.Empty, exportFile.FPreviewHeight, 1f, 10000f, 1f, string.Empty, string.Empty);
+        previewBgColorField = AppBootstrap.ViewRegistry.CreateColorItem(string.Empty, SkiaHelpers.ParseColor(exportFile.FPreviewBgColor), false);
+        previewTransparentToggle = AppBootstrap.ViewRegistry.CreatePreviewItem(string.Empty, string.Empty, exportFile.FPreviewTransparentBg, string.Empty);
+        previewWatermarkToggle = AppBootstrap.ViewRegistry.CreatePreviewItem(string.Empty, string.Empty, exportFile.FPreviewWatermark, string.Empty);
+        previewMachineBoxToggle = AppBootstrap.ViewRegistry.CreatePreviewItem(string.Empty, string.Empty, exportFile.FPreviewUseMachineBoundingBox, string.Empty);
+        contentSection = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+        contentGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        txtFileContent = AppBootstrap.ViewRegistry.CreateTextItem(string.Empty, string.Empty);
+        txtFileContent.SetMultiline(true);
+        txtFileContent.ScrollEnabled = true;
+        InitializeCharts(true);
+        generalGrid.AddColumns(new float[] { 100f });
+        generalGrid.AddRow(new object[] { rgFormats });
+        generalGrid.AddRow(new object[] { txtFileName });
+        generalSection.AddChild(generalGrid);
+        previewGrid.AddColumns(new float[] { 50f, 50f });
+        previewGrid.AddRow(new object[] { previewWidthInput, previewHeightInput });
+        previewGrid.AddRow(new object[] { previewBgColorField, previewTransparentToggle });
+        previewGrid.AddRow(new object[] { previewWatermarkToggle, previewMachineBoxToggle });
+        previewSection.AddChild(previewGrid);
+        contentGrid.AddColumns(new float[] { 50f, 50f });
+        contentGrid.AddRow(new object[] { cbLineEnding, contentFileEntry });
+        contentGrid.AddRow(new object[] { contentLabel });
+        contentGrid.AddRow(new object[] { txtFileContent });
+        contentSection.AddChild(contentGrid);
+        ((Document)baseControl).AddItems(new INamedObject[] { generalSection, previewSection, contentSection, chart });
+        // The values are set before the type listener is added, so the file's own name is kept.
+        rgFormats.SetValue(exportFile.FTypeId);
+        cbLineEnding.SetValue(exportFile.FLineEnding);
+        txtFileName.SetText(exportFile.FFileName);
+        txtFileContent.SetText(exportFile.FFileContent ?? string.Empty);
+        rgFormats.AddSelectionListener(new EventHandler(rgFormats_OnChanged));
+        contentFileEntry.AddNameChanged(new EventHandler(EditMachineExportFile));
+        view.SetCanExecute(new Func<bool>(CheckIfFileNameExistsOnMachine));
+        AdjustUIByType();
+    }
+
     private void EditMachineExportFile(object sender, EventArgs e) {
         // The result is discarded, so this only throws when the machine has no print profiles,
         // which stops the dialog from opening.
@@ -77,7 +131,7 @@ internal sealed class MachineExportPanel : ControlPanelBase {
     /// </summary>
     bool CheckIfFileNameExistsOnMachine() {
         var fname = txtFileName.GetText();
-        if(machine.exportfiles.Count(x => x.FFileName.ToLower().Equals(fname.ToLower()) && x.FId != exportFile.FId) > 0) {
+        if(machine.exportfiles.Count(x => x.FFileName.ToLower().Equals(fname.ToLower()) && x.Id != exportFile.Id) > 0) {
             AppBootstrap.GetLogger().ShowWarning(ResourceStrings.ResourceString318());
             return false;
         }

@@ -1230,7 +1230,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 	{
 		if (!exportFile.FLocked)
 		{
-			new MachineExportPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602776), true), machine, exportFile).Show();
+			new MachineExportPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602776), true), machine, exportFile).Update();
 			this.RefreshExportFiles();
 		}
 	}

@@ -218,6 +218,24 @@ namespace MiteZa.fsettings
             return false;
         }
         /// <summary>
+        /// The file name a newly chosen type starts with: the type's member name with the extension
+        /// of what the job writes for it. Part STLs go into a folder of that name, and the light
+        /// mask and text file keep whatever the user's file is, so those get no extension.
+        /// </summary>
+        public static string ComposeFileName(MachineExportFileType type)
+        {
+            string name = type.ToString();
+            if (IsPreviewType(type) || type == MachineExportFileType.TopViewWithNames)
+                return name + ".png";
+            if (type == MachineExportFileType.JobXml || type == MachineExportFileType.MachineAndPrintProfileXml || type == MachineExportFileType.MachineXml || type == MachineExportFileType.SupportProfileXml)
+                return name + ".xml";
+            if (type == MachineExportFileType.JobJson || type == MachineExportFileType.MachineJson || type == MachineExportFileType.PrintProfileJson || type == MachineExportFileType.SupportProfileJson)
+                return name + ".json";
+            if (type == MachineExportFileType.SliceLog || type == MachineExportFileType.SlicePartsLog)
+                return name + ".log";
+            return name;
+        }
+        /// <summary>
         /// Most texts are fixed German strings; only the three JSON types come from the Strings
         /// resources. Types not listed give "Unbekannt".
         /// </summary>
