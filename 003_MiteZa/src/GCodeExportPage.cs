@@ -27,6 +27,38 @@ internal sealed class GCodeExportPage : ControlPanelBase {
     private TextBox2 lineFormatTextBox;
     private TextBox2 extraTextBox;
 
+    /// <summary>
+    /// The page shows the machine's templates, file name, line ending and line format; the three
+    /// actions open the help page, check the templates and write a test file.
+    /// </summary>
+    public GCodeExportPage(IPanelView view, Machine machine) : base(view, StringPool.GetString(313602874), true, true, false) {
+        this.machine = machine;
+        // The editors are offered the template variables only; the page adds no names of its own.
+        extraVariables = new List<string>();
+        mainLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        settingsLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        actionLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        displayGroup = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+        filenameTextBox = AppBootstrap.ViewRegistry.CreateTextItem(string.Empty, string.Empty);
+        lineEndingSelector = AppBootstrap.ViewRegistry.CreateEnumItem<GCodeEndOfLineChar>(string.Empty, string.Empty);
+        firstAction = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, ToolbarCommands.HelpContents.CreateThumbnail(null), ToolbarCommands.HelpContents.GetToolName());
+        secondAction = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.ResourceString313698237(), null, null);
+        thirdAction = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.LocalizedString137(), null, null);
+        gcodeLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        lineFormatTextBox = AppBootstrap.ViewRegistry.CreateTextItem(string.Empty, string.Empty);
+        extraTextBox = AppBootstrap.ViewRegistry.CreateTextItem(string.Empty, string.Empty);
+        InitializeLayout();
+        startGCodeEditor.SetText(machine.GCodeStart ?? string.Empty);
+        layerGCodeEditor.SetText(machine.GCodeLayer ?? string.Empty);
+        endGCodeEditor.SetText(machine.GCodeEnd ?? string.Empty);
+        filenameTextBox.SetText(machine.GcodeFilename ?? string.Empty);
+        lineEndingSelector.SetValue(machine.GCodeLineEnding);
+        lineFormatTextBox.SetText(machine.GCodeLineFormat ?? string.Empty);
+        firstAction.AddNameChanged(new EventHandler(OnHelpClicked));
+        secondAction.AddNameChanged(new EventHandler(OnCheckClicked));
+        thirdAction.AddNameChanged(new EventHandler(OnExportClicked));
+    }
+
     private void InitializeLayout() {
         InitializeCharts(true);
         baseControl.SetHeight(1000);
@@ -34,9 +66,9 @@ internal sealed class GCodeExportPage : ControlPanelBase {
         // own copy of the array.
         List<string> variables = ScriptTemplate.VariableNames.ToList();
         variables.AddRange(extraVariables);
-        startGCodeEditor = AppBootstrap.ControlFactory.CreateEditor(variables.ToArray());
-        layerGCodeEditor = AppBootstrap.ControlFactory.CreateEditor(variables.ToArray());
-        endGCodeEditor = AppBootstrap.ControlFactory.CreateEditor(variables.ToArray());
+        startGCodeEditor = AppBootstrap.ViewRegistry.CreateEditorView(variables.ToArray());
+        layerGCodeEditor = AppBootstrap.ViewRegistry.CreateEditorView(variables.ToArray());
+        endGCodeEditor = AppBootstrap.ViewRegistry.CreateEditorView(variables.ToArray());
         mainLayout.AddColumns(new float[] { 80.0f, 20.0f });
         settingsLayout.AddColumns(new float[] { 30.0f, 70.0f });
         settingsLayout.AddRow(new object[] { ResourceStrings.LocalizedString047(), filenameTextBox });
@@ -60,7 +92,7 @@ internal sealed class GCodeExportPage : ControlPanelBase {
         ((Document)baseControl).AddItems(new INamedObject[] { mainLayout, gcodeLayout, chart });
     }
     private void OnHelpClicked(object sender, EventArgs e) {
-        ToolbarCommands.Current.Run(StringPool.GetString(313599086));
+        ToolbarCommands.HelpContents.OpenPage(StringPool.GetString(313599086));
     }
     /// <summary>
     /// Any primary change writes the whole page back, so the machine always reflects the current
@@ -155,7 +187,7 @@ internal sealed class GCodeExportPage : ControlPanelBase {
             AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString224());
             return;
         }
-        DialogBase saveDialog = AppBootstrap.Dialogs2.CreateSaveDialog();
+        DialogBase saveDialog = AppBootstrap.ResourceProvider.GetLogger();
         saveDialog.SetFilter(StringPool.GetString(313753981), StringPool.GetString(313599011));
         saveDialog.SetFileName(GetGcodeFilename());
         if (!saveDialog.ShowDialog()) {

@@ -1876,7 +1876,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 
 	private void OnEditGCodeClick(object sender, EventArgs e)
 	{
-		new GCodeExportPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602874), true), machine).Show();
+		new GCodeExportPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602874), true), machine).Update();
 		OnTextChanged();
 	}
 
