@@ -906,7 +906,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 			}
 		}
 		SupportSettingsPage page = new SupportSettingsPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602568), true), profile);
-		page.Show();
+		page.Update();
 		// A new profile is added only if the page reports it as modified, so a cancelled create
 		// adds nothing.
 		if (isNew && page.IsModified)

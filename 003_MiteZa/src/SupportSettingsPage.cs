@@ -26,6 +26,40 @@ sealed class SupportSettingsPage : ControlPanelBase
 
     static readonly int PreviewSize = 100;
 
+    /// <summary>
+    /// Shows the profile's name, picture and general values, and lists its support types. The
+    /// preview shows its numbering while the pointer is over it; a type is edited by double-click
+    /// or the edit button, which shows only for a single selection.
+    /// </summary>
+    public SupportSettingsPage(IPanelView view, SupportProfile profile) : base(view, StringPool.GetString(313602568), true, true, false)
+    {
+        Profile = profile;
+        tabView = AppBootstrap.ViewRegistry.CreateScene();
+        headerLabel = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+        nameBox = AppBootstrap.ViewRegistry.CreateTextItem(string.Empty, string.Empty);
+        imageEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.ResourceString313708192(), null, null);
+        previewImage = AppBootstrap.ViewRegistry.CreateImageItem(PreviewSize, PreviewSize, null, null, null);
+        mainLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        headerLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        // The list's icon column is 30 wide (BuildLayout), so the icons are drawn at 30.
+        settingsList = AppBootstrap.ViewRegistry.CreateRenderJob<FAttachedObjectSettings>(30);
+        editEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, ToolbarCommands.Configuration.CreateThumbnail(null), ToolbarCommands.Configuration.GetToolName());
+        settingsLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        BuildLayout();
+        nameBox.SetText(profile.SName ?? string.Empty);
+        settingsPanel.ApplyProfile(profile);
+        PageEventHandlers handlers = new PageEventHandlers { Owner = this, Profile = profile };
+        previewImage.AddMouseEnter(new EventHandler(handlers.ShowPreview));
+        previewImage.AddMouseLeave(new EventHandler(handlers.HidePreview));
+        imageEntry.AddNameChanged(new EventHandler(OnLoadImageClicked));
+        settingsList.AddFinished(new EventHandler(handlers.UpdateConfirmEnabled));
+        settingsList.AddProgressChanged(new EventHandler(handlers.OnItemAdded));
+        editEntry.AddNameChanged(new EventHandler(handlers.OnItemRemoved));
+        UpdatePreview();
+        RefreshSettingsList();
+        handlers.UpdateConfirmEnabled(this, EventArgs.Empty);
+    }
+
     void BuildLayout()
     {
         InitializeCharts(true);
@@ -107,7 +141,7 @@ sealed class SupportSettingsPage : ControlPanelBase
     {
         // The preview is drawn at PreviewSize, 100 pixels, while the stored picture is 150 by 150,
         // so it is rendered smaller than the saved image.
-        previewImage.SetImage(Profile.RenderPreview(PreviewSize, false));
+        previewImage.SetImage(Profile.RenderIcon(PreviewSize, false));
     }
 
     void RefreshSettingsList()
@@ -134,7 +168,7 @@ sealed class SupportSettingsPage : ControlPanelBase
         settingsList.Clear();
         foreach (var setting in settings)
         {
-            settingsList.AddItem(setting, setting.GetIcon(), setting.GetLabel(), new string[] { setting.GetSummary(), setting.GetHint(), setting.GetTooltip() });
+            settingsList.AddItem(setting, setting.GetIcon(), setting.GetLabel(), new string[] { setting.GetPropertyValuesString(), setting.GetHint(), setting.GetTooltip() });
         }
     }
 
@@ -175,12 +209,12 @@ sealed class SupportSettingsPage : ControlPanelBase
         {
             // The true flag switches between the two preview renderings, and HidePreview draws it
             // again with false.
-            Owner.previewImage.SetImage(Profile.RenderPreview(PreviewSize, true));
+            Owner.previewImage.SetImage(Profile.RenderIcon(PreviewSize, true));
         }
 
         internal void HidePreview(object sender, EventArgs e)
         {
-            Owner.previewImage.SetImage(Profile.RenderPreview(PreviewSize, false));
+            Owner.previewImage.SetImage(Profile.RenderIcon(PreviewSize, false));
         }
 
         internal void OnSaveClicked(object sender, EventArgs e)
