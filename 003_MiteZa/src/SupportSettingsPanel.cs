@@ -29,6 +29,90 @@ internal sealed class SupportSettingsPanel : ControlPanelBase
   private IPreviewItem linkedCheck;
   private ProgressBar progressBar;
 
+  /// <summary>
+  /// One row per part in the scene, each starting from its OrientationSettings; the header row
+  /// sets every part at once. Nesting starts from the nesting defaults. Accepting runs Submit,
+  /// closing asks CanClose.
+  /// </summary>
+  public SupportSettingsPanel(IPanelView view) : base(view, ResourceStrings.GetText178(), true, true, false)
+  {
+    IServiceFactory f = AppBootstrap.ViewRegistry;
+    List<SupportProfile> profiles = PrintSession.GetCurrentMachine().supportprofiles;
+    this.partSettings = PrintSession.Models.Select(model => new OrientationSettings(model)).ToList();
+    this.headerLabel = f.CreateGroupItem(ResourceStrings.GetText178(), null);
+    this.headerLayout = f.CreateMultiGroupItem(null);
+    this.selectAllCheck = f.CreatePreviewItem(string.Empty, string.Empty, true, string.Empty);
+    this.allVersionEditor = f.CreateRangeItem(string.Empty, 1, 1, 1000, 1, string.Empty, string.Empty);
+    this.allOptimizationSelector = f.CreateEnumItem<AutoOrientateOptimization>(string.Empty, string.Empty);
+    this.allOptimizationSelector.SetValue(AutoOrientateOptimization.Surface);
+    this.allProfileList = f.CreateObjectItem<SupportProfile>(string.Empty, string.Empty);
+    this.allProfileList.FObjects = profiles;
+    this.partsLayout = f.CreateMultiGroupItem(null);
+    this.partChecks = new List<IPreviewItem>();
+    this.partLabels = new List<StatusLabel>();
+    this.versionEditors = new List<IntEditor>();
+    this.optimizationSelectors = new List<EnumSelector<AutoOrientateOptimization>>();
+    this.profileLists = new List<ISelectableList<SupportProfile>>();
+    float[] columns = new float[] { 10f, 30f, 15f, 20f, 25f };
+    this.headerLayout.AddColumns(columns);
+    this.headerLayout.AddRow(new object[] { this.selectAllCheck, string.Empty, this.allVersionEditor, this.allOptimizationSelector, this.allProfileList });
+    this.partsLayout.AddColumns(columns);
+    foreach (OrientationSettings settings in this.partSettings)
+    {
+      IPreviewItem check = f.CreatePreviewItem(string.Empty, string.Empty, settings.IsEnabled, string.Empty);
+      StatusLabel label = f.CreateFolderItem(settings.Part.Name);
+      IntEditor version = f.CreateRangeItem(string.Empty, settings.Version, 1, 1000, 1, string.Empty, string.Empty);
+      EnumSelector<AutoOrientateOptimization> optimization = f.CreateEnumItem<AutoOrientateOptimization>(string.Empty, string.Empty);
+      optimization.SetValue(settings.Optimization);
+      ISelectableList<SupportProfile> profileList = f.CreateObjectItem<SupportProfile>(string.Empty, string.Empty);
+      profileList.FObjects = profiles;
+      profileList.FSelectedObject = profiles.FirstOrDefault(p => p.SName == settings.SupportProfileName);
+      this.partChecks.Add(check);
+      this.partLabels.Add(label);
+      this.versionEditors.Add(version);
+      this.optimizationSelectors.Add(optimization);
+      this.profileLists.Add(profileList);
+      this.partsLayout.AddRow(new object[] { check, label, version, optimization, profileList });
+    }
+    this.headerLabel.AddChild(this.headerLayout);
+    this.headerLabel.AddChild(this.partsLayout);
+    // The modes are irregular nesting, rectangular nesting (which has an origin) and none, as
+    // Submit reads the index; the first two are named as the nesting algorithms.
+    List<ImageListItem> algorithms = ReflectionMapper.GetEnumOptions(typeof(NestAlgoritm));
+    NestingSettings defaults = new NestingSettings();
+    this.nestLabel = f.CreateGroupItem(ToolbarCommands.Nesting.GetToolName(), null);
+    this.nestLayout = f.CreateMultiGroupItem(null);
+    this.nestModeCombo = f.CreateComboItem(string.Empty, new List<string> { algorithms[(int)NestAlgoritm.Irregular].ReadDisplayName(), algorithms[(int)NestAlgoritm.Rectangular].ReadDisplayName(), string.Empty }, null);
+    this.spacingInput = f.CreateBoxItem(string.Empty, defaults.Margin, 0.1f, 1000f, 0.2f, StringPool.GetString(313765065), string.Empty);
+    this.copiesEditor = f.CreateRangeItem(string.Empty, defaults.NrOfRotationsToTry, 1, 50, 1, string.Empty, string.Empty);
+    this.nestOriginSelector = f.CreateEnumItem<NestOrigin>(string.Empty, string.Empty);
+    this.nestOriginSelector.SetValue(defaults.Origin);
+    this.nestLayout.AddColumns(new float[] { 100f });
+    this.nestLayout.AddRow(new object[] { this.nestModeCombo });
+    this.nestLayout.AddRow(new object[] { this.spacingInput });
+    this.nestLayout.AddRow(new object[] { this.copiesEditor });
+    this.nestLayout.AddRow(new object[] { this.nestOriginSelector });
+    this.nestLabel.AddChild(this.nestLayout);
+    this.optionsLabel = f.CreateGroupItem(string.Empty, null);
+    this.optionsLayout = f.CreateMultiGroupItem(null);
+    this.linkedCheck = f.CreatePreviewItem(string.Empty, string.Empty, false, string.Empty);
+    this.progressBar = f.CreateSeparatorItem();
+    this.optionsLayout.AddColumns(new float[] { 100f });
+    this.optionsLayout.AddRow(new object[] { this.linkedCheck });
+    this.optionsLayout.AddRow(new object[] { this.progressBar });
+    this.optionsLabel.AddChild(this.optionsLayout);
+    this.InitializeCharts(true);
+    ((Document) this.baseControl).AddItems(new INamedObject[] { this.headerLabel, this.nestLabel, this.optionsLabel, this.chart });
+    this.selectAllCheck.AddSelectionChanged(new EventHandler(this.OnSelectAllChanged));
+    this.allVersionEditor.AddChanged(new EventHandler(this.OnAllVersionChanged));
+    this.allOptimizationSelector.AddSelectionListener(new EventHandler(this.OnAllOptimizationChanged));
+    this.allProfileList.AddFinished(new EventHandler(this.OnAllProfileChanged));
+    this.nestModeCombo.AddSelectedIndexChangedHandler(new EventHandler(this.OnNestModeChanged));
+    view.SetCanExecute(new Func<bool>(this.Submit));
+    view.SetValidator(new Func<bool>(this.CanClose));
+    this.UpdateNestOrigin();
+  }
+
   protected void UpdateNestOrigin()
   {
     this.nestOriginSelector.SetIsVisible(this.nestModeCombo.GetSelectedIndex() == 1);
@@ -66,7 +150,7 @@ internal sealed class SupportSettingsPanel : ControlPanelBase
     // Every added entry sets IsEnabled to true, so this is true only when no part is checked.
     if (selected.Count<OrientationSettings>(s => s.IsEnabled) == 0)
     {
-      AppBootstrap.GetLogger().ShowWarning(ResourceStrings.ResourceString313706644(), ResourceStrings.ResourceString313706644());
+      AppBootstrap.GetLogger().ShowMessage(ResourceStrings.ResourceString313706644(), ResourceStrings.ResourceString313706644(), AlertLevel.Warning);
       return false;
     }
     // Mode index 0 and 1 set the first flag and only index 0 sets the second; spacing, origin and
@@ -174,7 +258,7 @@ internal sealed class SupportSettingsPanel : ControlPanelBase
       this.secondarySeries.SetFileName(ResourceStrings.GetText280());
       // Turns every toggle option back on and resets the view once nesting ends.
       MessageBus.GetInstance().Publish<ToggleOptions>(new ToggleOptions(true, true, true, true, true, true));
-      ToolbarCommands.Instance.ResetView(null, null);
+      ToolbarCommands.DefaultView.ResetCamera(null, null);
     });
   }
 
