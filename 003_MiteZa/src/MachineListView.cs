@@ -501,8 +501,8 @@ internal sealed class MachineListView : TreeItemBase
                 return;
             }
 
-            this.printProfileOption = mergeDialog.PrintProfileMergeOption;
-            this.supportProfileOption = mergeDialog.SupportProfileMergeOption;
+            this.printProfileOption = mergeDialog.PrimaryMergeOption;
+            this.supportProfileOption = mergeDialog.SecondaryMergeOption;
 
             // Taking new for both print and support profiles drops all local profiles, so this
             // case needs an extra warning confirmation.

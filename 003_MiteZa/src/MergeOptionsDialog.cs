@@ -5,35 +5,6 @@ using System.Windows.Forms;
 using MiteZa.fsettings;
 using MiteZa.fui.Configuration;
 using MiteZa.fui.Configuration.Dialogs;
-using MiteZa.fui.Configuration.Shortcuts;
-using MiteZa.fui.Visualization;
-using MiteZa.fui.Visualization.Manipulation;
-using MiteZa.fui.Visualization.Tools;
-using MiteZa.fui.Visualization.TreeLists;
-using MiteZa.fui.Visualization.ViewManagement;
-using MiteZa.fui.DataManagement.ModelImporting;
-using MiteZa.fui.Visualization.Annotation;
-using MiteZa.fui.Visualization.Manipulation.GrabItem;
-using MiteZa.fui.Visualization.GalleryManagement;
-using MiteZa.fui.Visualization.Support;
-using MiteZa.fui.Project;
-using MiteZa.fui.Printing;
-using MiteZa.Scripting;
-using MiteZa.fui.Dialogs;
-using MiteZa.fui.tb2c7de03;
-using MiteZa.fui.toRM3D8;
-using MiteZa.fui.toRM3D8.Dialogs;
-using MiteZa.fgui;
-using MiteZa.fgl;
-using MiteZa.miteza;
-using MiteZa.fmod;
-using MiteZa.fgi;
-using MiteZa.fgl.Help;
-using MiteZa.Licensing;
-using MiteZa.fpath;
-using MiteZa.Database;
-using MiteZa.Net;
-using MiteZa.fwininterop;
 using FTreeListObjects;
 
 #pragma warning disable IDE1006
@@ -65,6 +36,21 @@ internal sealed class MergeOptionsDialog : ControlPanelBase
     private ISelectionGroup<MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions> secondarySelector;
 
     /// <summary>
+    /// The primary group sets how print profiles are merged, the secondary one support profiles.
+    /// </summary>
+    public MergeOptionsDialog(IPanelView view) : base(view, StringPool.GetString(313609751), true, true, false)
+    {
+        primaryGroup = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+        secondaryGroup = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+        mainLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        primaryLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        secondaryLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        primarySelector = AppBootstrap.ViewRegistry.CreateEnumListItem<MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions>(string.Empty);
+        secondarySelector = AppBootstrap.ViewRegistry.CreateEnumListItem<MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions>(string.Empty);
+        BuildLayout();
+    }
+
+    /// <summary>
     /// Both selectors get a depth of 400, and each is placed in its own one-column layout inside a
     /// labelled group, stacked in the main layout.
     /// </summary>
@@ -82,7 +68,7 @@ internal sealed class MergeOptionsDialog : ControlPanelBase
         secondaryGroup.AddChild(secondaryLayout);
         mainLayout.AddControls(primaryGroup);
         mainLayout.AddControls(secondaryGroup);
-        ((Document)baseControl).AddItems(mainLayout, chart);
+        ((Document)baseControl).AddItems(new INamedObject[] { mainLayout, chart });
     }
 
     /// <summary>
