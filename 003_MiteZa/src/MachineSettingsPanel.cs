@@ -906,7 +906,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 			}
 		}
 		SupportSettingsPage page = new SupportSettingsPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602568), true), profile);
-		page.Show();
+		page.Update();
 		// A new profile is added only if the page reports it as modified, so a cancelled create
 		// adds nothing.
 		if (isNew && page.IsModified)
@@ -1230,7 +1230,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 	{
 		if (!exportFile.FLocked)
 		{
-			new MachineExportPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602776), true), machine, exportFile).Show();
+			new MachineExportPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602776), true), machine, exportFile).Update();
 			this.RefreshExportFiles();
 		}
 	}
@@ -1876,7 +1876,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 
 	private void OnEditGCodeClick(object sender, EventArgs e)
 	{
-		new GCodeExportPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602874), true), machine).Show();
+		new GCodeExportPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602874), true), machine).Update();
 		OnTextChanged();
 	}
 
