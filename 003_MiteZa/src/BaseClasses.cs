@@ -411,7 +411,7 @@ internal sealed class ImportSliceCommand : DocumentBase
         this.SetLocked(true);
         this.SetItemType(typeof (GridPainter));
         this.SetCategory(ResourceStrings.ResourceText319());
-        if (UiTheme.acyr.Count != 0)
+        if (UiTheme.fontFamilies.Count != 0)
             return;
         this.SetPrintable(false);
     }
@@ -425,10 +425,10 @@ internal sealed class ImportSliceCommand : DocumentBase
         base.OnChanged(e);
         // Returns before opening a dialog when acyr is empty. The constructor also marks the
         // command not printable in that case.
-        if (UiTheme.acyr.Count == 0)
+        if (UiTheme.fontFamilies.Count == 0)
             return;
         using FileDialog dialog = AppBootstrap.ResourceProvider.GetPathProvider();
-        if (!dialog.Show(UiTheme.acyr, true, false, ResourceStrings.LocalizedString177(), -1))
+        if (!dialog.Show(UiTheme.fontFamilies, true, false, ResourceStrings.LocalizedString177(), -1))
             return;
         SessionView sessionView = new SessionView(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313597622), true), ResourceStrings.LocalizedString177());
         IReportSession session = new ProgramLoadTask(new CompletionCallback(sessionView.ScheduleValueUpdate), new ProgressCallback(sessionView.ScheduleTrackUpdate), dialog.GetFileName(), false);

@@ -203,7 +203,7 @@ internal sealed class ClickHandler : DocumentBase
                     // All tips are cleared first so that exactly one tip stays active.
                     AppBootstrap.GetMainForm().Scene.HelperTips.ForEach(tmp => tmp.SetActive(false));
                     pnl.SetActive(true);
-                    PrintSession.History.Refresh();
+                    PrintSession.History.RecalculateCenter();
                 }
             }
             else if (AppBootstrap.GetMainForm().Scene.Measurements.GetItemCount() > 0)
@@ -231,7 +231,7 @@ internal sealed class ClickHandler : DocumentBase
                     fstl = GetObjectByCode(pickId, true);
                 }
 
-                PrintSession.History.Refresh();
+                PrintSession.History.RecalculateCenter();
                 // Display-only model types are excluded here and fall through to no action, since
                 // they are neither handled as models nor reach the SceneObject branch.
                 if ((fstl is StlModel) && (!(fstl is ObjectListDisplay)) && (!(fstl is NamedObjectDisplay)) &&
@@ -378,7 +378,7 @@ internal sealed class ClickHandler : DocumentBase
             foreach (uint u in addrs) GetObjectByCode(u, false);
         }
 
-        PrintSession.History.Refresh();
+        PrintSession.History.RecalculateCenter();
     }
 
     /// <summary>
@@ -419,7 +419,7 @@ internal sealed class ClickHandler : DocumentBase
                 if (PrintSession.GetIsSupportsVisible() && tf.IsSelected(gggLinkLine))
                 {
                     tf.HideForLayer(0);
-                    PrintSession.History.Refresh();
+                    PrintSession.History.RecalculateCenter();
                     continue;
                 }
                 
@@ -443,7 +443,7 @@ internal sealed class ClickHandler : DocumentBase
                 if (PrintSession.GetIsSupportsVisible() && fs.IsAnySelected(gggLinkLine))
                 {
                     fs.HideForLayer(0);
-                    PrintSession.History.Refresh();
+                    PrintSession.History.RecalculateCenter();
                     continue;
                 }
 
@@ -469,7 +469,7 @@ internal sealed class ClickHandler : DocumentBase
                         // Children are hidden for the picked id, whereas copies and models are
                         // hidden for layer 0.
                         mnv.HideForLayer(gggLinkLine);
-                        PrintSession.History.Refresh();
+                        PrintSession.History.RecalculateCenter();
                         continue;
                     }
 

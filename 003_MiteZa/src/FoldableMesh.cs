@@ -1433,7 +1433,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     /// </summary>
     public void ApplyTransformState(Matrix42 delta)
     {
-        if (PrintSession.History.kcf || PrintSession.IsOrthographic)
+        if (PrintSession.History.IsInteracting || PrintSession.IsOrthographic)
         {
             pendingTransform *= delta;
             pendingInverse = pendingTransform.rpx();
@@ -1670,7 +1670,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         // The pending transform is multiplied in only for the duration of this draw and undone by
         // pendingInverse further down. The two must stay paired, or transform drifts by one delta
         // every frame.
-        if (PrintSession.History.kcf && pendingTransform != Matrix42.rnt && !PrintSession.IsSliceTracking)
+        if (PrintSession.History.IsInteracting && pendingTransform != Matrix42.rnt && !PrintSession.IsSliceTracking)
         {
             transform *= pendingTransform;
             normalTransform = transform.rpx();
@@ -1680,7 +1680,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             AppBootstrap.GetDeviceService().GlEnable(GlCapability.Blend);
         }
         ServiceLocator.GetFileManager().vkc(GetDisplayedTransform(false), GetDisplayedTransform(true), SkiaHelpers.ToHsla(GetColor()), PrintSession.SliceMode, GetScale(), IsSelected(), clip, ShouldPick(), default(ColorValue?), filter);
-        if (!PrintSession.History.kcf)
+        if (!PrintSession.History.IsInteracting)
         {
             texture?.Bind(true);
         }
@@ -1688,7 +1688,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         texture?.Unbind();
         // This undoes the temporary multiply above using the same condition. If it is not undone,
         // the pending delta would be applied again on the next draw.
-        if (PrintSession.History.kcf && pendingTransform != Matrix42.rnt && !PrintSession.IsSliceTracking)
+        if (PrintSession.History.IsInteracting && pendingTransform != Matrix42.rnt && !PrintSession.IsSliceTracking)
         {
             transform *= pendingInverse;
             normalTransform = transform.rpx();
@@ -2034,7 +2034,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         {
             return;
         }
-        if (!PrintSession.GetAppSettings().DrawCreases || PrintSession.History.kcf)
+        if (!PrintSession.GetAppSettings().DrawCreases || PrintSession.History.IsInteracting)
         {
             return;
         }
@@ -3064,7 +3064,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         // The default height is layer thickness / 1000 and is replaced by the first slicer layer
         // when one exists. A thickness of 50 gives 0.05.
         float minHeight = PrintSession.GetCurrentPrintProfile().LayerThickness * 0.001f;
-        LayerInfo firstLayer = PrintSession.GetSlicer().__n5fb4edb9e3bef436c233b2bb(0);
+        LayerInfo firstLayer = PrintSession.GetSlicer().GetItem(0);
         if (firstLayer != null)
         {
             minHeight = firstLayer.Center;

@@ -56,7 +56,7 @@ internal class GlyphRenderer
 
     private bool IsDarkTheme()
     {
-        return UiTheme.acyb;
+        return UiTheme.darkTheme;
     }
 
     protected SKColor ForegroundColor()

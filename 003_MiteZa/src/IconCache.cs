@@ -57,7 +57,7 @@ internal sealed class IconCache
         SKBitmap icon = null;
         // Fetched icons are used only when the flag is set and the label is non-empty. They are
         // resized to the requested size.
-        if (UiTheme.acyc && !string.IsNullOrEmpty(renderer.Label))
+        if (UiTheme.auxiliaryFlag1 && !string.IsNullOrEmpty(renderer.Label))
         {
             icon = FetchIcon(renderer.Label, size);
         }
@@ -75,7 +75,7 @@ internal sealed class IconCache
         {
             return null;
         }
-        bool supportIconOpensource = UiTheme.acyb;
+        bool supportIconOpensource = UiTheme.darkTheme;
         SKBitmap bitmap = AppBootstrap.GetNetworkService().LoadBitmapVariant(label, supportIconOpensource);
         if (bitmap == null)
         {

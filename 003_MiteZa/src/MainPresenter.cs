@@ -117,7 +117,7 @@ internal sealed class MainPresenter
 
             if (evArgs.isRequired)
             {
-                PrintSession.History.MarkDirty();
+                PrintSession.History.RecalculateCenter();
                 Canvas.Invalidate(evArgs.isLocked);
                 if (evArgs.isSaved)
                 {
@@ -134,7 +134,7 @@ internal sealed class MainPresenter
 
     private void OnApplicationExiting(DocumentResetMessage evArgs)
     {
-        PrintSession.History.MarkDirty();
+        PrintSession.History.RecalculateCenter();
         Canvas.Invalidate(true);
         Get_PartList()?.Redraw();
     }
@@ -257,11 +257,11 @@ internal sealed class MainPresenter
                 {
                     if (stl.GetIsStale())
                     {
-                        stl.MoveBy(
+                        stl.Rotate(
                             0, // x
                             0, // y
                             level, // z
-                            PrintSession.History.GetMoveStep()
+                            PrintSession.History.GetPosition()
                         );
                     }
                 }
@@ -381,7 +381,7 @@ internal sealed class MainPresenter
 
         // Every other key, handled or not, marks the history dirty and forces a full canvas
         // invalidate.
-        PrintSession.History.MarkDirty();
+        PrintSession.History.RecalculateCenter();
         Canvas.Invalidate(true);
 
         PartListPanel partList = Get_PartList();

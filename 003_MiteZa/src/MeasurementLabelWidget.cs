@@ -319,12 +319,12 @@ internal sealed class MeasurementLabelWidget : LayoutElement {
 		if (labels.Count < 3) {
 			return;
 		}
-		int layerCount = PrintSession.GetSlicer().GetLayerCount();
+		int layerCount = PrintSession.GetSlicer().ItemCount();
 		labels[0] = layerCount.ToString();
-		int tooltipLayerCount = PrintSession.GetSlicer().GetLayerCount();
+		int tooltipLayerCount = PrintSession.GetSlicer().ItemCount();
 		tooltips[0] = tooltipLayerCount.ToString() + StringPool.GetString(313760837) + ResourceStrings.ResourceText006();
-		labels[2] = PrintSession.GetCurrentPrintProfile().FormatPrintTime(PrintSession.GetCurrentMachine(), PrintSession.GetSlicer().GetLayerCount());
-		tooltips[2] = PrintSession.GetCurrentPrintProfile().FormatPrintTimeDetails(PrintSession.GetCurrentMachine(), PrintSession.GetSlicer().GetLayerCount());
+		labels[2] = PrintSession.GetCurrentPrintProfile().FormatPrintTime(PrintSession.GetCurrentMachine(), PrintSession.GetSlicer().ItemCount());
+		tooltips[2] = PrintSession.GetCurrentPrintProfile().FormatPrintTimeDetails(PrintSession.GetCurrentMachine(), PrintSession.GetSlicer().ItemCount());
 		Invalidate();
 	}
 

@@ -277,7 +277,7 @@ internal sealed class PaintToolController : ActionCommandBase
                 PrintSession.ActiveDocument.Execute(new UniqueItemSelector(list, false), false);
             }
             else
-                PrintSession.ActiveDocument.Execute(new TriangleSelection(assignment.Owner), false);
+                PrintSession.ActiveDocument.Execute(new TriangleSelectionStep(assignment.Owner), false);
         }
     }
 

@@ -1419,9 +1419,9 @@ internal static class PrintSession
         }
         // A new slicer type forces a rebuild even when the old slicer would not have asked for
         // one.
-        if (GetSlicer().NeedsRebuild() || slicerChanged)
+        if (GetSlicer().GetShowOutline() || slicerChanged)
         {
-            GetSlicer().Rebuild(GetSliceableModels(true), GetCurrentPrintProfile());
+            GetSlicer().BuildLayers(GetSliceableModels(true), GetCurrentPrintProfile());
         }
         // Trimming must come after collection. Each name list ends with a separator that is
         // removed here, and the list is then cut down to 60 characters with an ellipsis.
@@ -1450,7 +1450,7 @@ internal static class PrintSession
             {
                 return;
             }
-            AppBootstrap.GetMainForm().Sidebar.SetSliceMax(GetSlicer().GetLayerCount());
+            AppBootstrap.GetMainForm().Sidebar.SetSliceMax(GetSlicer().ItemCount());
             if (AppBootstrap.GetConfigService() == null)
             {
                 return;
@@ -2068,7 +2068,7 @@ internal static class PrintSession
             // marker". In that case the matching plane stays unset.
             if (lowerIndex != int.MinValue)
             {
-                LayerInfo lowerLayer = GetSlicer().GetLayer(lowerIndex);
+                LayerInfo lowerLayer = GetSlicer().GetItem(lowerIndex);
                 if (lowerLayer != null)
                 {
                     IsSliceActive = true;
@@ -2084,7 +2084,7 @@ internal static class PrintSession
             }
             if (upperIndex != int.MaxValue)
             {
-                LayerInfo upperLayer = GetSlicer().GetLayer(upperIndex);
+                LayerInfo upperLayer = GetSlicer().GetItem(upperIndex);
                 if (upperLayer != null)
                 {
                     IsSliceActive = true;
@@ -2097,7 +2097,7 @@ internal static class PrintSession
         }
         else if (lowerIndex != int.MinValue)
         {
-            LayerInfo layer = GetSlicer().GetLayer(lowerIndex);
+            LayerInfo layer = GetSlicer().GetItem(lowerIndex);
             if (layer != null)
             {
                 IsSliceActive = true;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using SkiaSharp;
 using MiteZa.objects;
 
@@ -453,7 +454,7 @@ internal sealed class SceneView
 		CollectGlInfo();
 		AppBootstrap.GetDeviceService().__n50d548ef607577540e08dead(1f, 1f, 1f, 1f);
 		AppBootstrap.GetDeviceService().GlClearStencil(0);
-		AppBootstrap.GetDeviceService().GlCullFace(cwn.Back);
+		AppBootstrap.GetDeviceService().GlCullFace(CullFaceMode.Back);
 		ApplyGuideState();
 		AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
 		// Color blends by source alpha, while destination alpha is kept (Zero, One), so the
@@ -465,10 +466,10 @@ internal sealed class SceneView
 			AppBootstrap.GetDeviceService().GlEnable(GlCapability.PointSprite);
 		}
 		ServiceLocator.ResetAll();
-		TextResources.ValueA = AppBootstrap.GetDeviceService().__n6e2a2bbee685db86b5b37059(cih.Vendor);
-		TextResources.ValueB = AppBootstrap.GetDeviceService().__n6e2a2bbee685db86b5b37059(cih.Version);
-		TextResources.ValueC = AppBootstrap.GetDeviceService().__n6e2a2bbee685db86b5b37059(cih.Renderer);
-		TextResources.ValueD = AppBootstrap.GetDeviceService().__n6e2a2bbee685db86b5b37059(cih.ShadingLanguageVersion);
+		TextResources.ValueA = AppBootstrap.GetDeviceService().GlGetString(StringName.Vendor);
+		TextResources.ValueB = AppBootstrap.GetDeviceService().GlGetString(StringName.Version);
+		TextResources.ValueC = AppBootstrap.GetDeviceService().GlGetString(StringName.Renderer);
+		TextResources.ValueD = AppBootstrap.GetDeviceService().GlGetString(StringName.ShadingLanguageVersion);
 		PickBuffer().Reinitialize(GetWidth(), GetHeight());
 		nodePoints = new VertexBuffer2(100, StringPool.GetString(313616162));
 		labels = new List<HelperTip>();
@@ -546,13 +547,13 @@ internal sealed class SceneView
 			AppBootstrap.GetLogger().ShowError(string.Format(ResourceStrings.ResourceText315(), (object)format));
 		}
 		StringBuilder obj = new StringBuilder();
-		obj.Append(StringPool.GetString(313614496)).Append(AppBootstrap.GetDeviceService().__n6e2a2bbee685db86b5b37059(cih.Vendor))
+		obj.Append(StringPool.GetString(313614496)).Append(AppBootstrap.GetDeviceService().GlGetString(StringName.Vendor))
 			.AppendLine();
-		obj.Append(StringPool.GetString(313614483)).Append(AppBootstrap.GetDeviceService().__n6e2a2bbee685db86b5b37059(cih.Version))
+		obj.Append(StringPool.GetString(313614483)).Append(AppBootstrap.GetDeviceService().GlGetString(StringName.Version))
 			.AppendLine();
-		obj.Append(StringPool.GetString(313614467)).Append(AppBootstrap.GetDeviceService().__n6e2a2bbee685db86b5b37059(cih.Renderer))
+		obj.Append(StringPool.GetString(313614467)).Append(AppBootstrap.GetDeviceService().GlGetString(StringName.Renderer))
 			.AppendLine();
-		obj.Append(StringPool.GetString(313614704)).Append(AppBootstrap.GetDeviceService().__n6e2a2bbee685db86b5b37059(cih.ShadingLanguageVersion))
+		obj.Append(StringPool.GetString(313614704)).Append(AppBootstrap.GetDeviceService().GlGetString(StringName.ShadingLanguageVersion))
 			.AppendLine();
 		AppBootstrap.GetDeviceService().GlGetInteger(GlParameter.MaxRenderbufferSize);
 		AppBootstrap.GetDeviceService().GlGetIntegers(GlParameter.MaxViewportDims, array);
@@ -773,7 +774,7 @@ internal sealed class SceneView
 		}
 		// The pick buffer is resized to the last viewport size and marked dirty so ids are
 		// re-rendered at the new resolution.
-		if (lastHeight != PickBuffer().acln || lastWidth != PickBuffer().aclm)
+		if (lastHeight != PickBuffer().Height || lastWidth != PickBuffer().Width)
 		{
 			PickBuffer().EnsureSize(lastWidth, lastHeight);
 			PickBuffer().MarkDirty();
@@ -782,12 +783,12 @@ internal sealed class SceneView
 		AppBootstrap.GetDeviceService().__n50d548ef607577540e08dead(background.dje_z5XAZZ6P4_ejd, background.dje_zVHWSGFPQ_ejd, background.dje_zHB4QJAM3_ejd, 1f);
 		AppBootstrap.GetDeviceService().GlClear(StateFlag.ColorBufferBit | StateFlag.DepthBufferBit | StateFlag.StencilBufferBit);
 		BuildOverlayRenderer.DrawBed(GetWidth(), GetHeight());
-		if (!UiTheme.acyd)
+		if (!UiTheme.auxiliaryFlag2)
 		{
 			BuildOverlayRenderer.DrawBitmapOverlay(GetWidth(), GetHeight(), GetZoom());
 		}
 		// Cross-sections are skipped while the history object's kcf flag is set.
-		if (PrintSession.IsSliceActive && PrintSession.GetAppSettings().DrawCrossSection && !PrintSession.History.kcf)
+		if (PrintSession.IsSliceActive && PrintSession.GetAppSettings().DrawCrossSection && !PrintSession.History.IsInteracting)
 		{
 			SKColor sectionColor = PrintSession.GetAppSettings().CrossSectionColor;
 			SKColor supportsColor = PrintSession.GetAppSettings().CrossSectionColorSupports;
@@ -807,7 +808,7 @@ internal sealed class SceneView
 		// Culling is turned off for the model draw when slicing is shown without caps, with both
 		// limits, or while kcf is set, so the open interiors of clipped meshes stay visible.
 		// ApplyGuideState restores the configured state afterwards.
-		if (PrintSession.IsSliceActive && (!PrintSession.GetAppSettings().DrawCrossSection || (PrintSession.HasLowerSlice && PrintSession.HasUpperSlice) || PrintSession.History.kcf))
+		if (PrintSession.IsSliceActive && (!PrintSession.GetAppSettings().DrawCrossSection || (PrintSession.HasLowerSlice && PrintSession.HasUpperSlice) || PrintSession.History.IsInteracting))
 		{
 			AppBootstrap.GetDeviceService().GlDisable(GlCapability.CullFace);
 		}
@@ -823,11 +824,11 @@ internal sealed class SceneView
 		DrawHelpers();
 		if (PrintSession.IsCustomToolActive())
 		{
-			PrintSession.ajme.__nf327da80c5bc52ad2d4431c1();
+			PrintSession.ajme.OnShown();
 		}
-		if (PrintSession.History.kdr() > 0)
+		if (PrintSession.History.GetSelectedCount() > 0)
 		{
-			PrintSession.History.kdx(false);
+			PrintSession.History.DrawGumball(false);
 		}
 		if (!selectionRect.IsEmpty)
 		{
@@ -836,7 +837,7 @@ internal sealed class SceneView
 		BuildOverlayRenderer.DrawAxesPass();
 		SelectionSet().Render(GetWidth(), GetHeight(), GetZoom(), false);
 		DrawOverlays();
-		if (UiTheme.acyd && PrintSession.GetAppSettings().WorkFlows.Count == 0)
+		if (UiTheme.auxiliaryFlag2 && PrintSession.GetAppSettings().WorkFlows.Count == 0)
 		{
 			BuildOverlayRenderer.DrawBitmapOverlay(GetWidth(), GetHeight(), GetZoom());
 		}
@@ -960,9 +961,9 @@ internal sealed class SceneView
 		// off, front faces always pass and increment (IncrWrap as depth-pass op). Back faces
 		// always fail the stencil test and decrement (DecrWrap as stencil-fail op). Pixels where a
 		// closed mesh is cut by the clip plane end up with a count that differs from 127.
-		AppBootstrap.GetDeviceService().GlStencilFuncSeparate(cpf.Front, ckw.Always, 1, uint.MaxValue);
-		AppBootstrap.GetDeviceService().GlStencilFuncSeparate(cpf.Back, ckw.Never, 1, uint.MaxValue);
-		AppBootstrap.GetDeviceService().GlStencilOp(cmm.IncrWrap, cmm.DecrWrap, cmm.DecrWrap);
+		AppBootstrap.GetDeviceService().GlStencilFuncSeparate(StencilFace.Front, StencilFunction.Always, 1, uint.MaxValue);
+		AppBootstrap.GetDeviceService().GlStencilFuncSeparate(StencilFace.Back, StencilFunction.Never, 1, uint.MaxValue);
+		AppBootstrap.GetDeviceService().GlStencilOp(StencilOp.IncrWrap, StencilOp.DecrWrap, StencilOp.DecrWrap);
 		// Culling must be off so both front and back faces reach the stencil ops above.
 		AppBootstrap.GetDeviceService().GlDisable(GlCapability.CullFace);
 		// drawPreview and drawAfter select which model set contributes faces to the stencil: both,
@@ -987,9 +988,9 @@ internal sealed class SceneView
 		AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
 		// The cap plane is drawn only where 127 < stencil value, which are the pixels that
 		// received more front than back faces, i.e. inside a cut solid.
-		AppBootstrap.GetDeviceService().GlStencilFunc(ckw.Less, 127, uint.MaxValue);
-		AppBootstrap.GetDeviceService().GlStencilOp(cmm.Keep, cmm.Keep, cmm.Keep);
-		AppBootstrap.GetDeviceService().GlCullFace(cwn.Back);
+		AppBootstrap.GetDeviceService().GlStencilFunc(StencilFunction.Less, 127, uint.MaxValue);
+		AppBootstrap.GetDeviceService().GlStencilOp(StencilOp.Keep, StencilOp.Keep, StencilOp.Keep);
+		AppBootstrap.GetDeviceService().GlCullFace(CullFaceMode.Back);
 		PrintSession.DisableSliceMarkers();
 		// The plane uses a screen-sized orthographic projection at z 1000, covering the whole
 		// viewport. The stencil limits it to the section.
@@ -1239,7 +1240,7 @@ internal sealed class SceneView
 			// the view cube faces, are handled separately.
 			if (id < DragLimits.SnapshotVersion)
 			{
-				PrintSession.History.kdm(id, pickRay);
+				PrintSession.History.ActivateHandle(id, pickRay);
 			}
 			// Pressing on a view cube face starts a rotation drag just like a right drag.
 			if (SelectionSet().IsCubeFaceId(id))
@@ -1257,7 +1258,7 @@ internal sealed class SceneView
 					// ray hit on its support triangle as the grab point.
 					if (model.ContainsLayer(id))
 					{
-						PrintSession.History.kdn(model, PickPosition(model, id, pickRay));
+						PrintSession.History.AttachToPart(model, PickPosition(model, id, pickRay));
 					}
 				}
 			}
@@ -1300,7 +1301,7 @@ internal sealed class SceneView
 		}
 		if (!mouseDown)
 		{
-			if (PrintSession.IsCustomToolActive() && PrintSession.ajme.adyn())
+			if (PrintSession.IsCustomToolActive() && PrintSession.ajme.GetIsLoading())
 			{
 				UpdatePickRay(new SKPointI(x, y));
 				MessageBus.GetInstance().Publish(new ScheduledEntry(btn, x, y, flippedY, pickRay));
@@ -1343,13 +1344,13 @@ internal sealed class SceneView
 			}
 			else if (btn == EntrySource.Left)
 			{
-				if (PrintSession.History.kcf)
+				if (PrintSession.History.IsInteracting)
 				{
 					AppBootstrap.GetMainForm().lya(HoverState.Move);
 					ValueRange startRay = pickRay;
 					UpdatePickRay(new SKPointI(x, y));
 					ValueRange referenceLine = pickRay;
-					PrintSession.History.kdo(startRay, referenceLine);
+					PrintSession.History.HandleDragMove(startRay, referenceLine);
 				}
 				else if (SelectionSet().IsInteracting)
 				{
@@ -1358,7 +1359,7 @@ internal sealed class SceneView
 				}
 				else if (PrintSession.IsCustomToolActive())
 				{
-					if (PrintSession.ajme.adyd())
+					if (PrintSession.ajme.GetIsHighlighted())
 					{
 						// A rubber-band rectangle starts only after moving more than 5 px on both
 						// axes from the press and only with no hidden-flagged overlay. The size is
@@ -1368,7 +1369,7 @@ internal sealed class SceneView
 							selectionRect = new SKSizeI(x - mouseDownPoint.X, flippedY - mouseDownPoint.Y);
 						}
 					}
-					else if (PrintSession.ajme.adyf())
+					else if (PrintSession.ajme.GetIsExpanded())
 					{
 						UpdatePickRay(new SKPointI(x, y));
 						MessageBus.GetInstance().Publish(new ScheduledEntry(btn, x, y, flippedY, pickRay));
@@ -1420,12 +1421,12 @@ internal sealed class SceneView
 				UpdatePickRay(new SKPointI(x, y));
 				MessageBus.GetInstance().Publish(new aes(button, x, y, flippedY, pickRay));
 			}
-			if (PrintSession.History.kcf && !overlayHandled)
+			if (PrintSession.History.IsInteracting && !overlayHandled)
 			{
 				// In the kcf state the click is still processed only when kcg is set. Stale models
 				// reload and matching children are notified before the history object gets the
 				// final ray.
-				handleClick = PrintSession.History.kcg != null;
+				handleClick = PrintSession.History.ActivePart != null;
 				foreach (StlModel model in PrintSession.Models)
 				{
 					if (model.GetIsStale())
@@ -1437,7 +1438,7 @@ internal sealed class SceneView
 						child.__n183ff6cda2ee44c9207cb496();
 					}
 				}
-				PrintSession.History.kdp(pickRay);
+				PrintSession.History.EndDrag(pickRay);
 			}
 			if (SelectionSet().IsInteracting)
 			{
@@ -1451,7 +1452,7 @@ internal sealed class SceneView
 					// through the rectangle's center.
 					HashSet<uint> ids = PickBuffer().GetPixelsInRegion(mouseDownPoint.X, mouseDownPoint.Y, selectionRect.Width, selectionRect.Height);
 					UpdatePickRay(new SKPointI(mouseDownPoint.X + selectionRect.Width / 2, mouseDownPoint.Y + selectionRect.Height / 2));
-					ToolbarCommands.ClickHandling.nga(ids, pickRay);
+					ToolbarCommands.ClickHandling.HandleSelection(ids, pickRay);
 					// The rectangle is cleared here so it is no longer drawn. It stays set if
 					// another button was released.
 					selectionRect = SKSizeI.Empty;
@@ -1469,14 +1470,14 @@ internal sealed class SceneView
 					else
 					{
 						UpdatePickRay(new SKPointI(x, y));
-						ToolbarCommands.ClickHandling.nga(id, button, pickRay, x, y, flippedY, mouseDownTicks);
+						ToolbarCommands.ClickHandling.HandleClick(id, button, pickRay, x, y, flippedY, mouseDownTicks);
 					}
 				}
 				else if (button == EntrySource.Right && mouseDownPoint.X == x && mouseDownPoint.Y == GetHeight() - y && DateTime.Now.Ticks - mouseDownTicks < PrintSession.GetAppSettings().ContextMenuRightClickSpeedMs * 10000)
 				{
 					UpdatePickRay(new SKPointI(x, y));
 					uint id = PickBuffer().GetPixel(x, GetHeight() - y);
-					ToolbarCommands.ClickHandling.nga(id, button, pickRay, x, y, flippedY, mouseDownTicks);
+					ToolbarCommands.ClickHandling.HandleClick(id, button, pickRay, x, y, flippedY, mouseDownTicks);
 				}
 			}
 			AppBootstrap.GetMainForm().lya(HoverState.Default);
@@ -1509,7 +1510,7 @@ internal sealed class SceneView
 	{
 		// Hover highlighting is skipped while the camera moves, during kcf drags, and in SliceMode
 		// 0.
-		if (!PrintSession.GetAppSettings().HighLightOnMouseOver || IsAnimating() || PrintSession.History.kcf)
+		if (!PrintSession.GetAppSettings().HighLightOnMouseOver || IsAnimating() || PrintSession.History.IsInteracting)
 		{
 			return;
 		}
@@ -1916,14 +1917,14 @@ internal sealed class SceneView
 
 	public void AddPreview(ItemBuffer a)
 	{
-		AppBootstrap.GetMainForm().lwf.previewVisuals.AddRange(a.ajke);
+		AppBootstrap.GetMainForm().lwf.previewVisuals.AddRange(a.pendingEdges);
 		AppBootstrap.GetMainForm().lwf.previewTexts.AddRange(a.pendingNodes);
 		AppBootstrap.GetMainForm().lwf.previewElements.AddRange(a.pendingGroups);
 	}
 
 	public void AddNodes(ItemBuffer a)
 	{
-		AppBootstrap.GetMainForm().lwf.supportNodes.AddRange(a.ajke);
+		AppBootstrap.GetMainForm().lwf.supportNodes.AddRange(a.pendingEdges);
 		AppBootstrap.GetMainForm().lwf.supportBeams.AddRange(a.pendingNodes);
 		AppBootstrap.GetMainForm().lwf.supportElements.AddRange(a.pendingGroups);
 	}
@@ -1934,7 +1935,7 @@ internal sealed class SceneView
 		if (PrintSession.ActiveDocument != null)
 		{
 			PrintSession.ActiveDocument.agvx(typeof(ItemSelector));
-			PrintSession.ActiveDocument.agvx(typeof(cei));
+			PrintSession.ActiveDocument.agvx(typeof(TriangleSelectionStep));
 			PrintSession.ActiveDocument.agvx(typeof(DistinctItemSet));
 			PrintSession.ActiveDocument.agvx(typeof(UniqueItemSelector));
 		}
@@ -2556,11 +2557,11 @@ internal sealed class SceneView
 			Overlays().ForEach(overlay => overlay.Apply());
 		}
 		SetOverlays(new List<LayoutElement>());
-		Overlays().Add(new ArrowButton(OnTogglePanel, this, UiTheme.GetEmptyColor(), UiTheme.PickContrastColor(0.3f), PrintSession.GetAppSettings().ToolPanelsOnLeft ? Anchor.MidRight : Anchor.MidLeft));
+		Overlays().Add(new ArrowButton(OnTogglePanel, this, UiTheme.GetEmptyColor(), UiTheme.PickContrastColor(0.3f), PrintSession.GetAppSettings().ToolPanelsOnLeft ? Anchor.RightMid : Anchor.LeftMid));
 		BuildSliceSlider();
 		statusBadge = new ProgressBadge(null, this, UiTheme.GetEmptyColor(), UiTheme.PickContrastColor(0.3f), Anchor.TopMid);
 		Overlays().Add(statusBadge);
-		ToggleSwitchControl toggle = new ToggleSwitchControl(OnTogglePanel, this, UiTheme.GetEmptyColor(), UiTheme.PickContrastColor(0.3f), PrintSession.GetAppSettings().ToolPanelsOnLeft ? Anchor.MidRight : Anchor.MidLeft);
+		ToggleSwitchControl toggle = new ToggleSwitchControl(OnTogglePanel, this, UiTheme.GetEmptyColor(), UiTheme.PickContrastColor(0.3f), PrintSession.GetAppSettings().ToolPanelsOnLeft ? Anchor.RightMid : Anchor.LeftMid);
 		toggle.AddChangedHandler(delegate(object a, EventArgs d)
 		{
 			SizeEventArgs obj = (SizeEventArgs)(object)d;
@@ -2701,7 +2702,7 @@ internal sealed class SceneView
 
 	private void OnSlicePageClicked(object a, EventArgs d)
 	{
-		PrintSession.GetSlicer().__nf35c88799374789ca606d16e(PrintSession.GetEnabledModels(), PrintSession.GetCurrentPrintProfile());
+		PrintSession.GetSlicer().BuildLayers(PrintSession.GetEnabledModels(), PrintSession.GetCurrentPrintProfile());
 		PrintSession.RefreshSliceState();
 	}
 

@@ -717,7 +717,7 @@ internal static class ToolbarCommands
 
         // A non-empty allow list wins outright, and the deny list is then ignored. Only commands
         // whose titles are listed stay printable.
-        if (UiTheme.acwe.Count > 0)
+        if (UiTheme.pendingMessages.Count > 0)
         {
             foreach (ToolbarDefinition toolBar in toolbars)
             {
@@ -725,7 +725,7 @@ internal static class ToolbarCommands
                 {
                     // IsSupported is always true here because unsupported commands were removed
                     // above. So this reduces to membership in the allow list.
-                    functionCommand.SetPrintable((UiTheme.acwe.Contains(functionCommand.Title())) && functionCommand.IsSupported());
+                    functionCommand.SetPrintable((UiTheme.pendingMessages.Contains(functionCommand.Title())) && functionCommand.IsSupported());
                 }
             }
         }
@@ -809,7 +809,7 @@ internal static class ToolbarCommands
         }
 
         // With an allow list in force the visible set is fixed, so new commands are not offered.
-        if (UiTheme.acwe.Count > 0)
+        if (UiTheme.pendingMessages.Count > 0)
         {
             return;
         }

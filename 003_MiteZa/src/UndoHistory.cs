@@ -200,9 +200,9 @@ internal sealed class UndoHistory
 			model.UpdateBounds();
 		}
 		// The slicer is marked changed only if some model's bounds were updated.
-		if (pendingSaves.Count > 0 && !PrintSession.GetSlicer().HasChanges())
+		if (pendingSaves.Count > 0 && !PrintSession.GetSlicer().GetShowLabels())
 		{
-			PrintSession.GetSlicer().SetChanged(true);
+			PrintSession.GetSlicer().SetShowLabels(true);
 		}
 		pendingSaves.Clear();
 		foreach (StlModel model in pendingUpdates)

@@ -662,7 +662,7 @@ namespace MiteZa.objects
 			}
 			// While dragging with the bounding-box option set, only the box is drawn, unless some
 			// child is stale.
-			if (PrintSession.GetAppSettings().BoundingBoxDuringDrag && PrintSession.History.IsDragging && GetChildren2().Count((SceneObject child) => child.GetIsStale()) == 0)
+			if (PrintSession.GetAppSettings().BoundingBoxDuringDrag && PrintSession.History.IsInteracting && GetChildren2().Count((SceneObject child) => child.GetIsStale()) == 0)
 			{
 				ApplyHighlight();
 				return;
@@ -725,7 +725,7 @@ namespace MiteZa.objects
 				DrawChildren();
 				ToolbarCommands.CriticalAreaShader.SetMode(0);
 			}
-			if (!PrintSession.IsLayerPreview && !PrintSession.IsScreenshotMode && !PrintSession.History.IsDragging)
+			if (!PrintSession.IsLayerPreview && !PrintSession.IsScreenshotMode && !PrintSession.History.IsInteracting)
 			{
 				supportRenderer?.Render(this);
 			}
@@ -733,7 +733,7 @@ namespace MiteZa.objects
 
 		public void DrawChildren()
 		{
-			if (PrintSession.IsCustomToolActive() && !PrintSession.ActiveTool.ShowsStructures())
+			if (PrintSession.IsCustomToolActive() && !PrintSession.ActiveTool.GetIsInteractive())
 			{
 				return;
 			}
@@ -750,7 +750,7 @@ namespace MiteZa.objects
 		public void ApplyHighlight()
 		{
 			GetBoundingBox().Draw(SKColors.DarkGray);
-			if (!PrintSession.History.IsDragging)
+			if (!PrintSession.History.IsInteracting)
 			{
 				return;
 			}
@@ -761,11 +761,11 @@ namespace MiteZa.objects
 			// The box is moved by the drag matrix to draw the preview and then moved back by the
 			// inverse. Both steps are needed because the transform changes the stored box in
 			// place.
-			if (PrintSession.History.HasDragMatrix())
+			if (PrintSession.History.IsMoving())
 			{
-				GetBoundingBox().Transform(PrintSession.History.DragMatrix);
+				GetBoundingBox().Transform(PrintSession.History.Orientation);
 				GetBoundingBox().Draw(SKColors.Black);
-				GetBoundingBox().Transform(PrintSession.History.DragMatrix.Invert());
+				GetBoundingBox().Transform(PrintSession.History.Orientation.Invert());
 			}
 		}
 
@@ -782,7 +782,7 @@ namespace MiteZa.objects
 					mesh.Reset();
 				});
 			}
-			if (PrintSession.IsCustomToolActive() && !PrintSession.ActiveTool.ShowsStructures())
+			if (PrintSession.IsCustomToolActive() && !PrintSession.ActiveTool.GetIsInteractive())
 			{
 				return;
 			}
@@ -1017,7 +1017,7 @@ namespace MiteZa.objects
 			pendingMove = null;
 		}
 
-		public override void Rotate(float x, float y, float z, Vector32 center)
+		public virtual void Rotate(float x, float y, float z, Vector32 center)
 		{
 			foreach (FoldableMesh mesh in GetChildren())
 			{
@@ -1046,7 +1046,7 @@ namespace MiteZa.objects
 			pendingMove = null;
 		}
 
-		public override void Rotate(Vector32 first, Vector32 second, Vector32 third)
+		public virtual void Rotate(Vector32 first, Vector32 second, Vector32 third)
 		{
 			foreach (FoldableMesh mesh in GetChildren())
 			{
@@ -1597,7 +1597,7 @@ namespace MiteZa.objects
 			{
 				return;
 			}
-			if (!PrintSession.History.IsDrawReady())
+			if (!PrintSession.History.HasEditableSelection())
 			{
 				return;
 			}
@@ -1606,7 +1606,7 @@ namespace MiteZa.objects
 			Matrix42 transform = Matrix42.Identity;
 			if (GetIsStale())
 			{
-				transform = PrintSession.History.DragMatrix;
+				transform = PrintSession.History.Orientation;
 			}
 			foreach (PolygonNode path in supportPaths)
 			{
