@@ -45,7 +45,7 @@ internal sealed class ClickHandler : DocumentBase
                 // command is cached, so a live custom tool keeps its toggle state.
                 if (!PrintSession.IsCustomToolActive() || PrintSession.ActiveCommand.GetIsCached())
                 {
-                    ToolbarCommands.SelectionTool.SetPressed(false);
+                    ToolbarCommands.DeselectAll.ClearSelection(false);
                 }
             }
         }
@@ -225,7 +225,7 @@ internal sealed class ClickHandler : DocumentBase
                 if (source == EntrySource.Right)
                 {
                     if (fstl is StlModel)
-                        ToolbarCommands.SelectionTool.SetPressed(false);
+                        ToolbarCommands.DeselectAll.ClearSelection(false);
                     // The lookup runs again after the selection tool is released; a second call
                     // can toggle or change the result.
                     fstl = GetObjectByCode(pickId, true);
@@ -251,7 +251,7 @@ internal sealed class ClickHandler : DocumentBase
 
                     if (source == EntrySource.Left && AppBootstrap.GetMainForm().HasNoActiveTool())
                     {
-                        ToolbarCommands.ModelPropertiesTool.RaiseChanged(new EventArgs());
+                        ToolbarCommands.PartInfo.RaiseChanged(new EventArgs());
                     }
 
                     StlModel cl = (StlModel) fstl;
@@ -284,7 +284,7 @@ internal sealed class ClickHandler : DocumentBase
 
                     if (source == EntrySource.Left && AppBootstrap.GetMainForm().HasNoActiveTool())
                     {
-                        ToolbarCommands.PointPropertiesTool.RaiseChanged(new EventArgs());
+                        ToolbarCommands.SupportEdit.RaiseChanged(new EventArgs());
                     }
                 }
             }
@@ -324,7 +324,7 @@ internal sealed class ClickHandler : DocumentBase
 
                     if ((source == EntrySource.Left) && ((!PrintSession.GetIsSupportsHidden()) && (!PrintSession.GetIsSupportsVisible())))
                     {
-                        ToolbarCommands.SelectionTool.SetPressed(true);
+                        ToolbarCommands.DeselectAll.ClearSelection(true);
                     }
 
                     return;
@@ -344,7 +344,7 @@ internal sealed class ClickHandler : DocumentBase
     {
         if ((!PrintSession.GetIsSupportsHidden()) && (!PrintSession.GetIsSupportsVisible()))
         {
-            ToolbarCommands.SelectionTool.SetPressed(false);
+            ToolbarCommands.DeselectAll.ClearSelection(false);
         }
 
         if (PrintSession.IsCustomToolActive())

@@ -152,10 +152,10 @@ internal sealed partial class DimensionOverlayView : ComponentBase
     {
         primaryControl.AddNameChanged(new EventHandler(OnPrimaryClick));
         originalToggle.AddSelectionChanged(new EventHandler(OnToggleChanged));
-        tipWidthInput.AddValueChanged(new EventHandler(OnTipWidthChanged));
-        tipContactInput.AddValueChanged(new EventHandler(OnTipContactChanged));
-        tipJointInput.AddValueChanged(new EventHandler(OnTipJointChanged));
-        upperBeamInput.AddValueChanged(new EventHandler((object sender, EventArgs e) =>
+        tipWidthInput.AddValueChangedHandler(new EventHandler(OnTipWidthChanged));
+        tipContactInput.AddValueChangedHandler(new EventHandler(OnTipContactChanged));
+        tipJointInput.AddValueChangedHandler(new EventHandler(OnTipJointChanged));
+        upperBeamInput.AddValueChangedHandler(new EventHandler((object sender, EventArgs e) =>
         {
             // The isLoading flag is set while the inputs are filled from the selection. Returning
             // here stops the act of loading values from writing those same values back as a new
@@ -189,7 +189,7 @@ internal sealed partial class DimensionOverlayView : ComponentBase
             }
             ApplyEdits(list);
         }));
-        lowerBeamInput.AddValueChanged(new EventHandler((object sender, EventArgs e) =>
+        lowerBeamInput.AddValueChangedHandler(new EventHandler((object sender, EventArgs e) =>
         {
             if (isLoading)
             {
@@ -233,7 +233,7 @@ internal sealed partial class DimensionOverlayView : ComponentBase
             ApplyEdits(list);
         }));
         shapeSelector.AddSelectionListener(new EventHandler(OnShapeChanged));
-        curveXInput.AddValueChanged(new EventHandler((object sender, EventArgs e) =>
+        curveXInput.AddValueChangedHandler(new EventHandler((object sender, EventArgs e) =>
         {
             if (isLoading)
             {
@@ -247,32 +247,32 @@ internal sealed partial class DimensionOverlayView : ComponentBase
             }
             ApplyEdits(list);
         }));
-        curveYInput.AddValueChanged(new EventHandler(OnCurveYChanged));
-        baseDepthInput.AddValueChanged(new EventHandler(OnBaseDepthChanged));
-        baseWidthInput.AddValueChanged(new EventHandler(OnBaseWidthChanged));
-        baseHeightInput.AddValueChanged(new EventHandler(OnBaseHeightChanged));
+        curveYInput.AddValueChangedHandler(new EventHandler(OnCurveYChanged));
+        baseDepthInput.AddValueChangedHandler(new EventHandler(OnBaseDepthChanged));
+        baseWidthInput.AddValueChangedHandler(new EventHandler(OnBaseWidthChanged));
+        baseHeightInput.AddValueChangedHandler(new EventHandler(OnBaseHeightChanged));
         // Changing or clicking any input only redraws the diagram, so its highlight follows
         // HasChanges on each input. The model edits are made by the ValueChanged handlers.
-        tipWidthInput.AddChanged(new EventHandler(OnInputChanged));
-        tipContactInput.AddChanged(new EventHandler(OnInputChanged));
-        tipJointInput.AddChanged(new EventHandler(OnInputChanged));
-        upperBeamInput.AddChanged(new EventHandler(OnInputChanged));
-        lowerBeamInput.AddChanged(new EventHandler(OnInputChanged));
-        curveXInput.AddChanged(new EventHandler(OnInputChanged));
-        curveYInput.AddChanged(new EventHandler(OnInputChanged));
-        baseDepthInput.AddChanged(new EventHandler(OnInputChanged));
-        baseWidthInput.AddChanged(new EventHandler(OnInputChanged));
-        baseHeightInput.AddChanged(new EventHandler(OnInputChanged));
-        tipWidthInput.AddClicked(new EventHandler(OnInputChanged));
-        tipContactInput.AddClicked(new EventHandler(OnInputChanged));
-        tipJointInput.AddClicked(new EventHandler(OnInputChanged));
-        upperBeamInput.AddClicked(new EventHandler(OnInputChanged));
-        lowerBeamInput.AddClicked(new EventHandler(OnInputChanged));
-        curveXInput.AddClicked(new EventHandler(OnInputChanged));
-        curveYInput.AddClicked(new EventHandler(OnInputChanged));
-        baseDepthInput.AddClicked(new EventHandler(OnInputChanged));
-        baseWidthInput.AddClicked(new EventHandler(OnInputChanged));
-        baseHeightInput.AddClicked(new EventHandler(OnInputChanged));
+        tipWidthInput.AddActivatedHandler(new EventHandler(OnInputChanged));
+        tipContactInput.AddActivatedHandler(new EventHandler(OnInputChanged));
+        tipJointInput.AddActivatedHandler(new EventHandler(OnInputChanged));
+        upperBeamInput.AddActivatedHandler(new EventHandler(OnInputChanged));
+        lowerBeamInput.AddActivatedHandler(new EventHandler(OnInputChanged));
+        curveXInput.AddActivatedHandler(new EventHandler(OnInputChanged));
+        curveYInput.AddActivatedHandler(new EventHandler(OnInputChanged));
+        baseDepthInput.AddActivatedHandler(new EventHandler(OnInputChanged));
+        baseWidthInput.AddActivatedHandler(new EventHandler(OnInputChanged));
+        baseHeightInput.AddActivatedHandler(new EventHandler(OnInputChanged));
+        tipWidthInput.AddDeactivatedHandler(new EventHandler(OnInputChanged));
+        tipContactInput.AddDeactivatedHandler(new EventHandler(OnInputChanged));
+        tipJointInput.AddDeactivatedHandler(new EventHandler(OnInputChanged));
+        upperBeamInput.AddDeactivatedHandler(new EventHandler(OnInputChanged));
+        lowerBeamInput.AddDeactivatedHandler(new EventHandler(OnInputChanged));
+        curveXInput.AddDeactivatedHandler(new EventHandler(OnInputChanged));
+        curveYInput.AddDeactivatedHandler(new EventHandler(OnInputChanged));
+        baseDepthInput.AddDeactivatedHandler(new EventHandler(OnInputChanged));
+        baseWidthInput.AddDeactivatedHandler(new EventHandler(OnInputChanged));
+        baseHeightInput.AddDeactivatedHandler(new EventHandler(OnInputChanged));
         base.OnInitialized();
     }
 
@@ -561,14 +561,14 @@ internal sealed partial class DimensionOverlayView : ComponentBase
         SkiaHelpers.DrawNodeDot(canvas, jointPoint, jointSize);
         // Each edge is coloured with the selection colour when its own input has changes, and with
         // the theme text colour otherwise.
-        SkiaHelpers.DrawColoredEdge(GetEdgeColor(tipWidthInput.HasChanges()), canvas, new SKPoint(tipPoint.X - (int)tipSize / 2, tipPoint.Y), new SKPoint(tipPoint.X + (int)tipSize / 2, tipPoint.Y), null);
-        SkiaHelpers.DrawColoredEdge(GetEdgeColor(tipContactInput.HasChanges()), canvas, new SKPoint(tipPoint.X - (int)tipSize / 2 + 10f, tipPoint.Y + 20f), new SKPoint(tipPoint.X + (int)tipSize / 2 + 10f, tipPoint.Y + 10f), null);
-        SkiaHelpers.DrawColoredEdge(GetEdgeColor(tipJointInput.HasChanges()), canvas, new SKPoint(jointPoint.X - (int)jointSize / 2, jointPoint.Y), new SKPoint(jointPoint.X + (int)jointSize / 2, jointPoint.Y), null);
-        SkiaHelpers.DrawColoredEdge(GetEdgeColor(upperBeamInput.HasChanges()), canvas, new SKPoint(jointPoint.X - (int)jointSize / 2, jointPoint.Y + 30f), new SKPoint(jointPoint.X + (int)jointSize / 2, jointPoint.Y + 30f), null);
-        SkiaHelpers.DrawColoredEdge(GetEdgeColor(lowerBeamInput.HasChanges()), canvas, new SKPoint(basePoint.X - (int)lowerSize / 2, basePoint.Y - 50f), new SKPoint(basePoint.X + (int)lowerSize / 2, basePoint.Y - 50f), null);
-        SkiaHelpers.DrawColoredEdge(GetEdgeColor(baseHeightInput.HasChanges()), canvas, new SKPoint(4f, basePoint.Y), new SKPoint(4f, footPoint.Y), null);
-        SkiaHelpers.DrawColoredEdge(GetEdgeColor(baseDepthInput.HasChanges()), canvas, new SKPoint(basePoint.X - (int)baseSize / 2, basePoint.Y - 25f), new SKPoint(basePoint.X + (int)baseSize / 2, basePoint.Y - 25f), null);
-        SkiaHelpers.DrawColoredEdge(GetEdgeColor(baseWidthInput.HasChanges()), canvas, new SKPoint(footPoint.X - (int)footSize / 2, footPoint.Y + 15f), new SKPoint(footPoint.X + (int)footSize / 2, footPoint.Y + 15f), null);
+        SkiaHelpers.DrawColoredEdge(GetEdgeColor(tipWidthInput.GetIsActive()), canvas, new SKPoint(tipPoint.X - (int)tipSize / 2, tipPoint.Y), new SKPoint(tipPoint.X + (int)tipSize / 2, tipPoint.Y), null);
+        SkiaHelpers.DrawColoredEdge(GetEdgeColor(tipContactInput.GetIsActive()), canvas, new SKPoint(tipPoint.X - (int)tipSize / 2 + 10f, tipPoint.Y + 20f), new SKPoint(tipPoint.X + (int)tipSize / 2 + 10f, tipPoint.Y + 10f), null);
+        SkiaHelpers.DrawColoredEdge(GetEdgeColor(tipJointInput.GetIsActive()), canvas, new SKPoint(jointPoint.X - (int)jointSize / 2, jointPoint.Y), new SKPoint(jointPoint.X + (int)jointSize / 2, jointPoint.Y), null);
+        SkiaHelpers.DrawColoredEdge(GetEdgeColor(upperBeamInput.GetIsActive()), canvas, new SKPoint(jointPoint.X - (int)jointSize / 2, jointPoint.Y + 30f), new SKPoint(jointPoint.X + (int)jointSize / 2, jointPoint.Y + 30f), null);
+        SkiaHelpers.DrawColoredEdge(GetEdgeColor(lowerBeamInput.GetIsActive()), canvas, new SKPoint(basePoint.X - (int)lowerSize / 2, basePoint.Y - 50f), new SKPoint(basePoint.X + (int)lowerSize / 2, basePoint.Y - 50f), null);
+        SkiaHelpers.DrawColoredEdge(GetEdgeColor(baseHeightInput.GetIsActive()), canvas, new SKPoint(4f, basePoint.Y), new SKPoint(4f, footPoint.Y), null);
+        SkiaHelpers.DrawColoredEdge(GetEdgeColor(baseDepthInput.GetIsActive()), canvas, new SKPoint(basePoint.X - (int)baseSize / 2, basePoint.Y - 25f), new SKPoint(basePoint.X + (int)baseSize / 2, basePoint.Y - 25f), null);
+        SkiaHelpers.DrawColoredEdge(GetEdgeColor(baseWidthInput.GetIsActive()), canvas, new SKPoint(footPoint.X - (int)footSize / 2, footPoint.Y + 15f), new SKPoint(footPoint.X + (int)footSize / 2, footPoint.Y + 15f), null);
     }
 
     private SKColor GetEdgeColor(bool changed)

@@ -35,19 +35,19 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
         _numericUpDown.TextAlign = HorizontalAlignment.Right;
         // Limits are set before the value so set_Value clamps against the final range and not the
         // designer defaults.
-        set_Minimum(sliderMinimum);
-        set_Maximum(sliderMaximum);
-        set_Value(sliderValue);
+        SetMinimum(sliderMinimum);
+        SetMaximum(sliderMaximum);
+        SetValue(sliderValue);
         this.BackColor = System.Drawing.Color.Transparent;
-        set_Increment(sliderIncrement);
+        SetIncrement(sliderIncrement);
         // Three decimals is the default. The app setting replaces it only when settings exist and
         // the override flag is on.
-        set_DecimalPlaces(3);
+        SetDecimals(3);
         if (PrintSession.GetAppSettings() != null)
         {
             if (PrintSession.GetAppSettings().NumericInputDecimalsOverride)
             {
-                set_DecimalPlaces(PrintSession.GetAppSettings().NumericInputDecimals);
+                SetDecimals(PrintSession.GetAppSettings().NumericInputDecimals);
             }
         }
         
@@ -55,12 +55,12 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
         
         // Null text still concatenates. The check below tests the caller's text, not the combined
         // label.
-        set_LabelText(StringPool.GetString(313759784) + text + StringPool.GetString(313762152));
+        SetUnit(StringPool.GetString(313759784) + text + StringPool.GetString(313762152));
         // With no unit text the label is cleared, and the field takes its space: 40 px wider and
         // stretching with the control.
         if (String.IsNullOrEmpty(text))
         {
-            set_LabelText(string.Empty);
+            SetUnit(string.Empty);
             _numericUpDown.Width += 40;
             _numericUpDown.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
         }
@@ -85,7 +85,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     /// <summary>
     /// Dispose of the helper via an external method
     /// </summary>
-    public void DisposeNow()
+    public void Release()
     {
         this.Dispose(true);
     }
@@ -151,7 +151,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     {
         // Float ToString uses the current culture and ignores DecimalPlaces, so the text can show
         // more digits than the field.
-        return (get_Value()).ToString();
+        return (GetValue()).ToString();
     }
     
     /// <summary>
@@ -164,7 +164,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
         // Unparsable text leaves the value unchanged. Parsing follows the current culture's
         // decimal separator.
         if (float.TryParse(__v, out fv))
-            set_Value(fv);
+            SetValue(fv);
     }
 
     /// <summary>
@@ -175,7 +175,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     {
         // Unboxing needs a boxed float exactly. A boxed double, decimal or int throws
         // InvalidCastException.
-        set_Value((float)c);
+        SetValue((float)c);
     }
 
   
@@ -185,14 +185,14 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     /// <returns>Value</returns>
     public object GetTag2()
     {
-        return get_Value();
+        return GetValue();
     }
     
     /// <summary>
     /// Get this value From the <see cref="_numericUpDown"/>NumericUpDownControl
     /// </summary>
     /// <returns>Value</returns>
-    public float get_Value()
+    public float GetValue()
     {
         // Decimal to float can round values with many significant digits.
         return (float)_numericUpDown.Value;
@@ -203,7 +203,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     /// </summary>
     /// <param name="value"></param>
 
-    public void set_Value(float value)
+    public void SetValue(float value)
     {
         // Casting to decimal throws OverflowException for NaN, infinity or magnitudes beyond
         // decimal's range, so those never reach the clamp.
@@ -224,7 +224,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     /// retries if another thread swapped the delegate between the read and the write, so no handler
     /// is lost.
     /// </summary>
-    public void AddFocusLost(EventHandler value)
+    public void AddValueCommittedHandler(EventHandler value)
     {
         EventHandler handler = _valueChanged;
         EventHandler handler2;
@@ -250,7 +250,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     }
   
 
-    public void AddFocusGained(EventHandler value)
+    public void AddActivatedHandler(EventHandler value)
     {
         EventHandler EnterEvent = _focusGained;
         EventHandler handler;
@@ -276,7 +276,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
         while ((object)EnterEvent != handler);
     }
 
-    public bool get_HasFocus()
+    public bool GetIsActive()
     {
         return _hasFocus;
     }
@@ -302,24 +302,24 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     }
 
  
-    public float get_Minimum()
+    public float GetMinimum()
     {
         return (float)_numericUpDown.Minimum;
     }
 
-    public void set_Minimum(float __v)
+    public void SetMinimum(float __v)
     {
         this._numericUpDown.Minimum = (decimal)__v;
     }
 
   
-    public float get_Maximum()
+    public float GetMaximum()
     {
         return (float)_numericUpDown.Maximum;
     }
 
     
-    public void set_Maximum(float __v)
+    public void SetMaximum(float __v)
     {
         this._numericUpDown.Maximum = (decimal)__v;
     }
@@ -327,33 +327,33 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
    
     
     
-    public float get_Increment()
+    public float GetIncrement()
     {
         return (float)_numericUpDown.Increment;
     }
 
-    public void set_Increment(float __v)
+    public void SetIncrement(float __v)
     {
         this._numericUpDown.Increment = (decimal)__v;
     }
 
     
-    public int get_DecimalPlaces()
+    public int GetDecimals()
     {
         return _numericUpDown.DecimalPlaces;
     }
 
-    public void set_DecimalPlaces(int __v)
+    public void SetDecimals(int __v)
     {
         this._numericUpDown.DecimalPlaces = __v;
     }
 
-    public string get_LabelText()
+    public string GetUnit()
     {
         return _label.Text;
     }
 
-    public void set_LabelText(string __v)
+    public void SetUnit(string __v)
     {
         this._label.Text = __v;
     }
@@ -364,7 +364,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     /// Such As OnClick Events or OnValueChanged Events
     /// </summary>
     /// <param name="__v"></param>
-    public void SubscribeInnerValueChanged(EventHandler __v)
+    public void AddValueChangedHandler(EventHandler __v)
     {
         // These handlers attach to the inner NumericUpDown, so the sender is that control, not
         // this one. They fire on every change, including clamping in set_Value.
@@ -379,6 +379,26 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     public void UnsubscribeInnerValueChanged(EventHandler _e)
     {
         this._numericUpDown.ValueChanged -= _e;
+    }
+
+    public void AddDeactivatedHandler(EventHandler handler)
+    {
+        Leave += handler;
+    }
+
+    public void AddKeyDownHandler(EventHandler handler)
+    {
+        _numericUpDown.KeyDown += (sender, e) => handler(sender, e);
+    }
+
+    public void AddKeyUpHandler(EventHandler handler)
+    {
+        _numericUpDown.KeyUp += (sender, e) => handler(sender, e);
+    }
+
+    public void SetFontSize(int size)
+    {
+        Font = new System.Drawing.Font(Font.FontFamily, size);
     }
     
     
@@ -514,7 +534,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     /// Gets the Width of this Control
     /// </summary>
     /// <returns>Value</returns>
-    public int GetWidth()
+    public int GetDepth()
     {
         return this.Width;
     }
@@ -569,7 +589,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     /// Gets the Location X of this CtrlBase
     /// </summary>
     /// <returns>Value</returns>
-    public int GetX()
+    public int GetGroupId()
     {
         return this.Location.X;
     }
