@@ -509,8 +509,8 @@ internal sealed partial class DimensionOverlayView : ComponentBase
         {
             return;
         }
-        int width = previewImage.GetWidth();
-        int height = previewImage.GetHeight();
+        int width = previewImage.GetDepth();
+        int height = previewImage.GetOrder();
         // A control that has not been laid out yet reports a size of zero. Drawing is skipped
         // then, because a bitmap cannot be created with no area.
         if (width <= 0 || height <= 0)
@@ -529,7 +529,7 @@ internal sealed partial class DimensionOverlayView : ComponentBase
             canvas.Clear(SKColors.Transparent);
             DrawDiagram(width, height, canvas);
         }
-        previewImage.SetThumbnail(previewBitmap);
+        previewImage.SetImage(previewBitmap);
     }
 
     private void DrawDiagram(int width, int height, SKCanvas canvas)

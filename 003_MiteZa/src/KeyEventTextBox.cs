@@ -45,12 +45,34 @@ public sealed class KeyEventTextBox : System.Windows.Forms.TextBox, TextBox2, IV
     /// <summary>
     /// Locked only sets the flag. Disabling the control is what actually stops input.
     /// </summary>
-    public void disableEditable()
+    public void Save()
     {
         base.Enabled = false;
         BackColor = System.Drawing.Color.LightYellow;
         Locked = true;
     }
+
+    public bool IsEnabled() => PasswordMasked;
+
+    public void SetEnabled(bool value) => PasswordMasked = value;
+
+    public bool IsExpanded() => Wrapping;
+
+    public void SetExpanded(bool value) => Wrapping = value;
+
+    public bool IsSelected() => ShowScrollbar;
+
+    public void SetSelected(bool value) => ShowScrollbar = value;
+
+    public string GetName3() => DisplayText;
+
+    public void SetName3(string name) => DisplayText = name;
+
+    public SKColor GetColor() => BackColorSk;
+
+    public void SetColor(SKColor color) => BackColorSk = color;
+
+    public void SetTitle(string title) => SetCaption(title);
 
     public bool PasswordMasked
     {
@@ -187,29 +209,29 @@ public sealed class KeyEventTextBox : System.Windows.Forms.TextBox, TextBox2, IV
         bool control = (keyData2 & Keys.Control) > 0;
         bool alt = (keyData2 & Keys.Alt) > 0;
         bool isShift = (keyData2 & Keys.Shift) > 0;
-        FKey fKey = AppBootstrap.GetCacheService().RegisterKeyPress((int)keyData, control, alt, isShift, false);
+        FKey fKey = AppBootstrap.GetCacheService().ToFKey((int)keyData, control, alt, isShift, false);
         // The sender argument carries the FKey, not this control.
         this._keyup?.Invoke(fKey, EventArgs.Empty);
         // The base handler runs after the FKey subscribers.
         base.OnKeyUp(e);
     }
 
-    public void AddKeyPressed(EventHandler keybind)
+    public void AddSaved(EventHandler keybind)
     {
         this._keyup = (EventHandler)Delegate.Combine(this._keyup, keybind);
     }
 
-    public void RemoveKeyPressed(EventHandler keybind)
+    public void RemoveSaved(EventHandler keybind)
     {
         this._keyup = (EventHandler)Delegate.Remove(this._keyup, keybind);
     }
 
-    public void SubscribeContentChanged(EventHandler OnTextChanged)
+    public void AddChanged(EventHandler OnTextChanged)
     {
         base.TextChanged += OnTextChanged;
     }
 
-    public void UnsubscribeContentChanged(EventHandler dele)
+    public void RemoveChanged(EventHandler dele)
     {
         base.TextChanged -= dele;
     }

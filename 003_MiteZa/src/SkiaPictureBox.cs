@@ -60,6 +60,38 @@ public sealed class SkiaPictureBox : PictureBox, ImageView, INamedObject
         }
     }
 
+    public SKBitmap GetImage() => Picture();
+
+    public void SetImage(SKBitmap image) => SetPicture(image);
+
+    public bool IsSelected() => HasBorder();
+
+    public void SetSelected(bool value) => SetBorderFlag(value);
+
+    public bool IsHidden() => IsStretched();
+
+    public void SetHidden(bool value) => SetStretched(value);
+
+    public SKColor GetColor() => BackgroundColor();
+
+    public void SetColor(SKColor color) => SetBackgroundColor(color);
+
+    public void AddClicked(EventHandler handler) => AddClickHandler(handler);
+
+    public void RemoveClicked(EventHandler handler) => RemoveClickHandler(handler);
+
+    public void AddHovered(EventHandler handler) => AddMouseEnterHandler(handler);
+
+    public void RemoveHovered(EventHandler handler) => RemoveMouseEnterHandler(handler);
+
+    public void AddPressed(EventHandler handler) => AddMouseLeaveHandler(handler);
+
+    public void RemovePressed(EventHandler handler) => RemoveMouseLeaveHandler(handler);
+
+    public void AddReleased(EventHandler handler) => AddResizeHandler(handler);
+
+    public void RemoveReleased(EventHandler handler) => RemoveResizeHandler(handler);
+
     /// <summary>
     /// Gets whether to show the border.
     /// </summary>
