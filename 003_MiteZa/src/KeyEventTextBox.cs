@@ -45,34 +45,12 @@ public sealed class KeyEventTextBox : System.Windows.Forms.TextBox, TextBox2, IV
     /// <summary>
     /// Locked only sets the flag. Disabling the control is what actually stops input.
     /// </summary>
-    public void Save()
+    public void MakeReadOnly()
     {
         base.Enabled = false;
         BackColor = System.Drawing.Color.LightYellow;
         Locked = true;
     }
-
-    public bool IsEnabled() => PasswordMasked;
-
-    public void SetEnabled(bool value) => PasswordMasked = value;
-
-    public bool IsExpanded() => Wrapping;
-
-    public void SetExpanded(bool value) => Wrapping = value;
-
-    public bool IsSelected() => ShowScrollbar;
-
-    public void SetSelected(bool value) => ShowScrollbar = value;
-
-    public string GetName3() => DisplayText;
-
-    public void SetName3(string name) => DisplayText = name;
-
-    public SKColor GetColor() => BackColorSk;
-
-    public void SetColor(SKColor color) => BackColorSk = color;
-
-    public void SetTitle(string title) => SetCaption(title);
 
     public bool PasswordMasked
     {
@@ -86,7 +64,7 @@ public sealed class KeyEventTextBox : System.Windows.Forms.TextBox, TextBox2, IV
         }
     }
 
-    public SKColor BackColorSk
+    public SKColor SkBackColor
     {
         get
         {
@@ -134,6 +112,22 @@ public sealed class KeyEventTextBox : System.Windows.Forms.TextBox, TextBox2, IV
     /// Setting Wrapping in either direction resets the height to 100, overwriting any value stored
     /// through SetOrder.
     /// </summary>
+    public bool IsMultiline() => Wrapping;
+    public void SetMultiline(bool value) => Wrapping = value;
+    public string GetText() => Text;
+    public void SetText(string text) => Text = text;
+    public string GetTitle() => Text;
+    public void SetTitle(string text) => Text = text;
+    public string GetFileName() => Text;
+    public void SetFileName(string text) => Text = text;
+    public string __n1664f8e7f9cdd2306dbd39dc() => Text;
+    public void __nb1373c6852ea7d915392f4ea(string text) => Text = text;
+    public bool IsEnabled() => Enabled;
+    public void SetEnabled(bool value) => Enabled = value;
+    public void SetReadOnly(bool value) => ReadOnly = value;
+    public void SetVisible(bool value) => Visible = value;
+    public void __n892a811dec57bf0b70236300() => MakeReadOnly();
+
     public bool Wrapping
     {
         get
@@ -147,7 +141,7 @@ public sealed class KeyEventTextBox : System.Windows.Forms.TextBox, TextBox2, IV
         }
     }
 
-    public bool ShowScrollbar
+    public bool ScrollEnabled
     {
         get
         {
@@ -216,12 +210,12 @@ public sealed class KeyEventTextBox : System.Windows.Forms.TextBox, TextBox2, IV
         base.OnKeyUp(e);
     }
 
-    public void AddSaved(EventHandler keybind)
+    public void AddKeyCaptured(EventHandler keybind)
     {
         this._keyup = (EventHandler)Delegate.Combine(this._keyup, keybind);
     }
 
-    public void RemoveSaved(EventHandler keybind)
+    public void RemoveKeyCaptured(EventHandler keybind)
     {
         this._keyup = (EventHandler)Delegate.Remove(this._keyup, keybind);
     }

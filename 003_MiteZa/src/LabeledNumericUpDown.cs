@@ -35,19 +35,19 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
         _numericUpDown.TextAlign = HorizontalAlignment.Right;
         // Limits are set before the value so set_Value clamps against the final range and not the
         // designer defaults.
-        SetMinimum(sliderMinimum);
-        SetMaximum(sliderMaximum);
-        SetValue(sliderValue);
+        set_Minimum(sliderMinimum);
+        set_Maximum(sliderMaximum);
+        set_Value(sliderValue);
         this.BackColor = System.Drawing.Color.Transparent;
-        SetIncrement(sliderIncrement);
+        set_Increment(sliderIncrement);
         // Three decimals is the default. The app setting replaces it only when settings exist and
         // the override flag is on.
-        SetDecimals(3);
+        set_DecimalPlaces(3);
         if (PrintSession.GetAppSettings() != null)
         {
             if (PrintSession.GetAppSettings().NumericInputDecimalsOverride)
             {
-                SetDecimals(PrintSession.GetAppSettings().NumericInputDecimals);
+                set_DecimalPlaces(PrintSession.GetAppSettings().NumericInputDecimals);
             }
         }
         
@@ -55,12 +55,12 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
         
         // Null text still concatenates. The check below tests the caller's text, not the combined
         // label.
-        SetUnit(StringPool.GetString(313759784) + text + StringPool.GetString(313762152));
+        set_LabelText(StringPool.GetString(313759784) + text + StringPool.GetString(313762152));
         // With no unit text the label is cleared, and the field takes its space: 40 px wider and
         // stretching with the control.
         if (String.IsNullOrEmpty(text))
         {
-            SetUnit(string.Empty);
+            set_LabelText(string.Empty);
             _numericUpDown.Width += 40;
             _numericUpDown.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
         }
@@ -85,7 +85,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     /// <summary>
     /// Dispose of the helper via an external method
     /// </summary>
-    public void Release()
+    public new void Refresh()
     {
         this.Dispose(true);
     }
@@ -117,7 +117,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
         }
     }
 
-    public void SetBackColor(SKColor color)
+    public void SetColor(SKColor color)
     {
         // The field shows a lighter shade of the given colour, not the colour itself.
         this._numericUpDown.BackColor = BitmapExtensions.ToColor(SkiaHelpers.Lighten(color, 0.8f));
@@ -151,7 +151,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     {
         // Float ToString uses the current culture and ignores DecimalPlaces, so the text can show
         // more digits than the field.
-        return (GetValue()).ToString();
+        return (get_Value()).ToString();
     }
     
     /// <summary>
@@ -164,7 +164,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
         // Unparsable text leaves the value unchanged. Parsing follows the current culture's
         // decimal separator.
         if (float.TryParse(__v, out fv))
-            SetValue(fv);
+            set_Value(fv);
     }
 
     /// <summary>
@@ -175,7 +175,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     {
         // Unboxing needs a boxed float exactly. A boxed double, decimal or int throws
         // InvalidCastException.
-        SetValue((float)c);
+        set_Value((float)c);
     }
 
   
@@ -185,14 +185,14 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     /// <returns>Value</returns>
     public object GetTag2()
     {
-        return GetValue();
+        return get_Value();
     }
     
     /// <summary>
     /// Get this value From the <see cref="_numericUpDown"/>NumericUpDownControl
     /// </summary>
     /// <returns>Value</returns>
-    public float GetValue()
+    public float get_Value()
     {
         // Decimal to float can round values with many significant digits.
         return (float)_numericUpDown.Value;
@@ -203,7 +203,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     /// </summary>
     /// <param name="value"></param>
 
-    public void SetValue(float value)
+    public void set_Value(float value)
     {
         // Casting to decimal throws OverflowException for NaN, infinity or magnitudes beyond
         // decimal's range, so those never reach the clamp.
@@ -224,7 +224,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     /// retries if another thread swapped the delegate between the read and the write, so no handler
     /// is lost.
     /// </summary>
-    public void AddValueCommittedHandler(EventHandler value)
+    public void AddValueCommitted(EventHandler value)
     {
         EventHandler handler = _valueChanged;
         EventHandler handler2;
@@ -250,7 +250,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     }
   
 
-    public void AddActivatedHandler(EventHandler value)
+    public void AddClicked(EventHandler value)
     {
         EventHandler EnterEvent = _focusGained;
         EventHandler handler;
@@ -276,7 +276,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
         while ((object)EnterEvent != handler);
     }
 
-    public bool GetIsActive()
+    public bool HasChanges()
     {
         return _hasFocus;
     }
@@ -307,7 +307,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
         return (float)_numericUpDown.Minimum;
     }
 
-    public void SetMinimum(float __v)
+    public void set_Minimum(float __v)
     {
         this._numericUpDown.Minimum = (decimal)__v;
     }
@@ -319,7 +319,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     }
 
     
-    public void SetMaximum(float __v)
+    public void set_Maximum(float __v)
     {
         this._numericUpDown.Maximum = (decimal)__v;
     }
@@ -332,7 +332,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
         return (float)_numericUpDown.Increment;
     }
 
-    public void SetIncrement(float __v)
+    public void set_Increment(float __v)
     {
         this._numericUpDown.Increment = (decimal)__v;
     }
@@ -343,7 +343,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
         return _numericUpDown.DecimalPlaces;
     }
 
-    public void SetDecimals(int __v)
+    public void set_DecimalPlaces(int __v)
     {
         this._numericUpDown.DecimalPlaces = __v;
     }
@@ -353,7 +353,7 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
         return _label.Text;
     }
 
-    public void SetUnit(string __v)
+    public void set_LabelText(string __v)
     {
         this._label.Text = __v;
     }
@@ -379,26 +379,6 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     public void UnsubscribeInnerValueChanged(EventHandler _e)
     {
         this._numericUpDown.ValueChanged -= _e;
-    }
-
-    public void AddDeactivatedHandler(EventHandler handler)
-    {
-        Leave += handler;
-    }
-
-    public void AddKeyDownHandler(EventHandler handler)
-    {
-        _numericUpDown.KeyDown += (sender, e) => handler(sender, e);
-    }
-
-    public void AddKeyUpHandler(EventHandler handler)
-    {
-        _numericUpDown.KeyUp += (sender, e) => handler(sender, e);
-    }
-
-    public void SetFontSize(int size)
-    {
-        Font = new System.Drawing.Font(Font.FontFamily, size);
     }
     
     
@@ -657,4 +637,23 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     {
         this._kind = __v;
     }
+
+    public float GetValue() => get_Value();
+    public float __ne074c53568eaede92b955960() => get_Value();
+    public float FloatValue { get => get_Value(); set => set_Value(value); }
+    public void SetValue(float value) => set_Value(value);
+    public void __nc542bba40667ccb1447020c0(float value) => set_Value(value);
+    public void SetMinimum(float value) => set_Minimum(value);
+    public void SetMaximum(float value) => set_Maximum(value);
+    public void SetIncrement(float value) => set_Increment(value);
+    public void SetDecimals(int value) => set_DecimalPlaces(value);
+    public void SetUnit(string value) => set_LabelText(value);
+    public void AddValueChanged(EventHandler eventHandler) => AddValueChangedHandler(eventHandler);
+    public void __nf3fe9a5798972a7872503a0e(EventHandler eventHandler) => AddValueChangedHandler(eventHandler);
+    public event EventHandler ValueChanged { add => AddValueChangedHandler(value); remove => UnsubscribeInnerValueChanged(value); }
+    public void AddChanged(EventHandler eventHandler) => Leave += eventHandler;
+    public void AddKeyDownHandler(EventHandler eventHandler) => _numericUpDown.KeyDown += (s, e) => eventHandler(s, e);
+    public void AddKeyUpHandler(EventHandler eventHandler) => _numericUpDown.KeyUp += (s, e) => eventHandler(s, e);
+    public void SetFontSize(int size) => Font = new System.Drawing.Font(Font.FontFamily, size);
+    public void SetEnabled(bool enabled) => SetIsVisible(enabled);
 }

@@ -8,7 +8,6 @@ using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using MiteZa.fsettings;
-using MiteZa.ui;
 
 /// <summary>
 /// Panel that uploads a job to the controller. The source combo picks the payload: 0 exports a
@@ -213,7 +212,7 @@ internal sealed class NanoDlpUploadPanel : ControlPanelBase
         var machine = PrintSession.GetCurrentMachine();
         // With these machine slice settings, a user-supplied file is refused, and the message
         // lists the settings the file path requires.
-        if (machine.SliceFileName != StringPool.GetString(313730343) || machine.SliceFormatId == SliceFormat.Png || machine.SliceFormatId == SliceFormat.Png24 || machine.exportfiles.Count > 0 || !machine.Zip)
+        if (machine.SliceFileName != StringPool.GetString(313730343) || machine.SliceFormatId == SliceFormat.Png8 || machine.SliceFormatId == SliceFormat.Png24 || machine.exportfiles.Count > 0 || !machine.Zip)
         {
             if (!string.IsNullOrEmpty(GetFilePath()))
             {

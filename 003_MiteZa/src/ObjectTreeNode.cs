@@ -440,7 +440,7 @@ internal sealed class ObjectTreeNode : FTreeNode
 			FVisible = !FVisible;
 		}
 		// Render history, model counts and slice state are refreshed even when no model matched.
-		PrintSession.History.NewRender();
+		PrintSession.History.RecalculateCenter();
 		PrintSession.UpdateModelCounts();
 		PrintSession.RefreshSliceState();
 		MessageBus.GetInstance().Publish<ToggleOptions>(new ToggleOptions(true, false, false, true, false, true));
@@ -501,7 +501,7 @@ internal sealed class ObjectTreeNode : FTreeNode
 			}
 
 			var a3 = new PrintProfilePicker(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313607415), true), list, AlnoTorProfileId);
-			a3.ShowPicker();
+			a3.Update();
 			if (a3.SelectedProfile != null)
 			{
 				// Model id, template key and node id are all set together, keeping the model and
