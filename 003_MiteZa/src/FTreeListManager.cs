@@ -63,33 +63,33 @@ public interface ITreeNodeHost : INamedObject {
     void SetNodes(ObservableCollection<FTreeListObjects.FTreeNode> nodes);
     void AddNode(FTreeListObjects.FTreeNode node);
     void RemoveNode(FTreeListObjects.FTreeNode node);
-    void ClearNodes();
+    void RefreshRows();
 }
 
 public interface ByteSink {
-    List<ByteWriterBase> GetItems();
-    void SetItems(List<ByteWriterBase> items);
-    bool IsRunning();
-    int GetLayerCount();
-    int GetCurrentLayer();
-    int GetTotalLayers();
-    void SetCurrentLayer(int layer);
-    byte[] GetLayerData();
+    List<ByteWriterBase> Entries();
+    void Entries(List<ByteWriterBase> items);
+    bool IsAntialiased();
+    int Columns();
+    int Cursor();
+    int GetRowCount();
+    void Cursor(int layer);
+    byte[] GetData();
     /// <summary>
     /// pixels and rle_counter are ref, so they must be assigned before the call. Any update the
     /// implementation makes is left in the caller's variables, and passing the same variables to
     /// each call lets the counts carry over between layers.
     /// </summary>
-    void ExportLayer(int index, int size, int totalPixels, byte value, bool skip, ref long pixels, ref long rle_counter);
+    void WriteFill(int index, int size, int totalPixels, byte value, bool skip, ref long pixels, ref long rle_counter);
     /// <summary>
     /// Works like the overload above, but the value is read from an array starting at offset
     /// instead of being a single byte.
     /// </summary>
-    void ExportLayer(int index, int size, int totalPixels, byte[] value, int offset, bool skip, ref long pixels, ref long rle_counter);
-    void SkipLayers(int count);
-    void SetDelay(int value);
-    void Reset();
-    void Attach(SlotPool pool, int index);
+    void WriteSpan(int index, int size, int totalPixels, byte[] value, int offset, bool skip, ref long pixels, ref long rle_counter);
+    void BeginRow(int count);
+    void EndRow(int value);
+    void Finish();
+    void Release(SlotPool pool, int index);
 }
 
 /// <summary>
@@ -157,10 +157,10 @@ public interface ILayerBuilder {
 }
 
 public interface IPanelHost : IItemContainer, INamedObject {
-    void AddChild(INamedObject child);
-    void AddChild(Document child);
-    void Expand();
-    void Collapse();
+    void AddItem(INamedObject child);
+    void AddItem(Document child);
+    void ResetScroll();
+    void ClearItems();
 }
 
 internal interface AssetLoaderBase {
@@ -209,17 +209,23 @@ internal struct LookupEntry {
 }
 
 public interface DialogBase : IDisposable {
-    string GetFilePath();
-    void SetFilePath(string path);
-    int GetVersion();
-    void SetVersion(int version);
-    bool IsModified();
+    string GetFileName();
+    string GetSelectedPath();
+    string __n1e274ca642c2cd069095ad8c();
+    void SetFileName(string path);
+    void SetDefaultFileName(string path);
+    int GetFilterIndex();
+    void SetFilterIndex(int index);
+    bool ShowDialog();
+    bool __n052786cc4e11f40ad12774f3();
     string GetTitle();
     void SetTitle(string title);
-    void Load(List<TypeKey> keys, bool append);
-    void Save(string path, string name);
-    bool IsReadOnly();
-    string GetOwner();
+    void SetFilter(List<TypeKey> keys, bool showAll);
+    void SetFileTypes(List<TypeKey> keys, bool showAll);
+    void __n3835b360d604027d2f7399c1(List<TypeKey> keys, bool showAll);
+    void SetFilter(string path, string name);
+    bool HasKnownExtension();
+    string GetFileExtension();
 }
 
 /// <summary>
@@ -287,16 +293,17 @@ internal sealed class MatchResult {
 }
 
 internal interface EdgeCursor {
-    void SetLayer(int layer);
-    void SetRange(int start, int end);
-    void Clear();
-    int GetCount();
-    MatchEntry GetFirst();
-    MatchEntry GetLast();
-    int GetCapacity();
+    void FinalizeRow(int layer);
+    void Reset(int start, int end);
+    void ResetSpans();
+    int GetSpanCount();
+    int GetRunCount();
+    MatchEntry GetCurrent();
+    MatchEntry MoveNext();
+    int GetRow();
     byte[] GetData();
-    void Fill(int start, int count);
-    void Copy(int source, int target, int count);
+    void AddCell(int start, int count);
+    void AddSpan(int source, int target, int count);
 }
 
 /// <summary>
@@ -344,9 +351,9 @@ public interface IItemContainer : INamedObject {
 }
 
 internal interface IGizmoHandle {
-    List<Vector32> GetModels();
-    void SetModels(List<Vector32> models);
-    void InsertModel(Vector32 model, int index);
+    List<Vector32> GetPoints();
+    void ApplyPoints(List<Vector32> models);
+    void MovePoint(Vector32 model, int index);
 }
 
 internal abstract class DrawItem {
@@ -406,35 +413,35 @@ public interface StatusLabel : INamedObject {
 public interface ImageView : INamedObject {
     SKBitmap GetImage();
     void SetImage(SKBitmap image);
+    void SetThumbnail(SKBitmap image);
+    void __n1ad43d016742898ccf18805c(SKBitmap image);
+    int GetWidth();
+    int GetHeight();
     bool IsSelected();
     void SetSelected(bool value);
-    bool IsHidden();
-    void SetHidden(bool value);
-    SKColor GetColor();
-    void SetColor(SKColor color);
-    void AddClicked(EventHandler handler);
-    void RemoveClicked(EventHandler handler);
-    void AddHovered(EventHandler handler);
-    void RemoveHovered(EventHandler handler);
-    void AddPressed(EventHandler handler);
-    void RemovePressed(EventHandler handler);
-    void AddReleased(EventHandler handler);
-    void RemoveReleased(EventHandler handler);
+    bool IsStretched();
+    void SetStretched(bool value);
+    SKColor BackgroundColor();
+    void SetBackgroundColor(SKColor color);
+    void AddNameChanged(EventHandler handler);
+    void RemoveNameChanged(EventHandler handler);
+    void AddMouseEnter(EventHandler handler);
+    void RemoveMouseEnter(EventHandler handler);
+    void AddMouseLeave(EventHandler handler);
+    void RemoveMouseLeave(EventHandler handler);
+    void AddSizeChanged(EventHandler handler);
+    void RemoveSizeChanged(EventHandler handler);
 }
 
 public interface ChartSeries : IItemContainer, INamedObject {
-    void AddChild(INamedObject child);
-    void AddChild(Document child);
-    SKBitmap GetImage();
-    void SetImage(SKBitmap image);
-    SKColor GetColor();
-    void SetColor(SKColor color);
-    void AddClicked(EventHandler handler);
-    void RemoveClicked(EventHandler handler);
-    void Expand();
-    bool IsExpanded();
-    void SetExpanded(bool value);
-    SKSizeI GetImageSize();
+    void AddItem(INamedObject child);
+    void AddControl(Document child);
+    SKBitmap BackgroundBitmap { get; set; }
+    SKColor SkiaBackColor { get; set; }
+    event EventHandler Activated;
+    void ClearAllControls();
+    bool ScrollingEnabled { get; set; }
+    SKSizeI GetSize();
 }
 
 internal interface IProcessRunner : IDisposable {
@@ -502,20 +509,26 @@ public interface IPersistable {
 public interface TextBox2 : IVisualItem, INamedObject {
     bool IsEnabled();
     void SetEnabled(bool value);
-    bool IsExpanded();
-    void SetExpanded(bool value);
-    string GetName3();
-    void SetName3(string name);
-    SKColor GetColor();
-    void SetColor(SKColor color);
-    bool IsSelected();
-    void SetSelected(bool value);
-    void Save();
+    bool IsMultiline();
+    void SetMultiline(bool value);
+    string GetText();
+    void SetText(string name);
+    SKColor SkBackColor { get; set; }
+    bool ScrollEnabled { get; set; }
+    void SetReadOnly(bool value);
+    void SetVisible(bool value);
+    void MakeReadOnly();
+    void __n892a811dec57bf0b70236300();
     void AddChanged(EventHandler handler);
     void RemoveChanged(EventHandler handler);
-    void AddSaved(EventHandler handler);
-    void RemoveSaved(EventHandler handler);
+    void AddKeyCaptured(EventHandler handler);
+    void RemoveKeyCaptured(EventHandler handler);
     void SetTitle(string title);
+    string GetTitle();
+    string GetFileName();
+    void SetFileName(string text);
+    string __n1664f8e7f9cdd2306dbd39dc();
+    void __nb1373c6852ea7d915392f4ea(string text);
 }
 
 /// <summary>
@@ -605,14 +618,14 @@ public interface CommandItemBase {
 }
 
 internal interface IRequestHandler {
-    string GetText();
-    void SetText(string text);
-    string GetFolder();
-    void SetFolder(string folder);
-    string GetFileName();
-    void SetFileName(string fileName);
-    bool IsValid();
-    string Format(string first, string second, string third);
+    string GetUrl();
+    void SetUrl(string text);
+    string GetFilePath();
+    void SetFilePath(string folder);
+    string GetFileNameOverride();
+    void SetFileNameOverride(string fileName);
+    bool HasFileNameField();
+    string PrepareUpload(string first, string second, string third);
 }
 
 public sealed class CachedItem {
@@ -693,14 +706,14 @@ internal sealed class ChildItem {
 }
 
 internal interface MeshEdgeSet {
-    int GetLayerCount();
-    int GetWidthPixels();
-    int GetHeightPixels();
-    int GetCurrentLayer();
-    bool SliceLayer(EdgeCursor cursor);
-    void Flush();
-    void Process(List<Contour> contours, Vector2 offset, IntRange range);
-    bool IsComplete();
+    int GetOrigin();
+    int GetMinY();
+    int GetData();
+    int GetMaxY();
+    bool MoveNext(EdgeCursor cursor);
+    void FlushPending();
+    void StrokePolyline(List<PointD> contours, Vector2 offset, IntRange range);
+    bool HasEdges();
 }
 
 /// <summary>

@@ -30,7 +30,7 @@ sealed class SupportSettingsPage : ControlPanelBase
     {
         InitializeCharts(true);
         tabView.SetDepth(600);
-        previewImage.SetStretch(true);
+        previewImage.SetStretched(true);
         previewImage.SetBackgroundColor(SKColors.White);
         tabView.AddImage(StringPool.GetString(313599312), ResourceStrings.LocalizedString2542(), null);
         tabView.AddImage(StringPool.GetString(313599303), ResourceStrings.LocalizedString2352(), null);
@@ -67,7 +67,7 @@ sealed class SupportSettingsPage : ControlPanelBase
         {
             tabView.SetOrder(800);
             panelHost = AppBootstrap.ViewRegistry.CreateListBoxItem(400);
-            panelHost.SetContent((INamedObject)tabView);
+            panelHost.AddItem((INamedObject)tabView);
             ((Document)baseControl).AddItems(new INamedObject[] { mainLayout, panelHost, chart });
         }
         else
