@@ -17,9 +17,7 @@ public sealed class LayerInfo
     // Names the slicer, the layer planners and the slider read these values by: thickness,
     // slice height (centre), the planner's thickness limit (MinValue) and largest |normal z|
     // (Extra), and the slider's top height and thickness in micrometres.
-    public float Thickness => Length;
     public float ozd => Length;
-    public float Height => Center;
     public float Z => Center;
     public float ozh { get => MinValue; set => MinValue = value; }
     public float ozg { get => Extra; set => Extra = value; }
