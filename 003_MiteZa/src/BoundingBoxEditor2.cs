@@ -54,6 +54,68 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
         __nb8dcbcb8c8c1afef1327b272();
     }
 
+    /// <summary>
+    /// The step buttons carry the axis name (X, Y, Z as the build overlay names them) and, on the
+    /// negative side, the "-" marker: OnMoveButtonClick and OnSizeButtonClick read both back from
+    /// the caption. The move group is titled with the Move command's name.
+    /// </summary>
+    protected override void CreateControls()
+    {
+        BuildThreeColumnLayout();
+        string x = StringPool.GetString(313602106);
+        string y = StringPool.GetString(313602098);
+        string z = StringPool.GetString(313602090);
+        string minus = StringPool.GetString(313760863);
+        moveLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.GetString075());
+        positionLabel = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty);
+        sizeLabel = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty);
+        moveLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem();
+        positionLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem();
+        sizeLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem();
+        moveButton1 = AppBootstrap.ViewRegistry.CreateFileEntry(OnMoveButtonClick, minus + x, null, null);
+        moveButton2 = AppBootstrap.ViewRegistry.CreateFileEntry(OnMoveButtonClick, x, null, null);
+        moveButton3 = AppBootstrap.ViewRegistry.CreateFileEntry(OnMoveButtonClick, minus + y, null, null);
+        moveButton4 = AppBootstrap.ViewRegistry.CreateFileEntry(OnMoveButtonClick, y, null, null);
+        moveButton5 = AppBootstrap.ViewRegistry.CreateFileEntry(OnMoveButtonClick, minus + z, null, null);
+        moveButton6 = AppBootstrap.ViewRegistry.CreateFileEntry(OnMoveButtonClick, z, null, null);
+        moveX = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 1f, 0f, 10000f, 0.1f, "mm");
+        moveY = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 1f, 0f, 10000f, 0.1f, "mm");
+        moveZ = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 1f, 0f, 10000f, 0.1f, "mm");
+        positionX = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 0f, -10000f, 10000f, 0.1f, "mm");
+        positionY = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 0f, -10000f, 10000f, 0.1f, "mm");
+        positionZ = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 0f, -10000f, 10000f, 0.1f, "mm");
+        sideLocationSelector = AppBootstrap.ViewRegistry.CreateEnumItem<BoundingBoxSideLocation>(Guid.NewGuid().ToString(), string.Empty);
+        sizeButton1 = AppBootstrap.ViewRegistry.CreateFileEntry(OnSizeButtonClick, minus + x, null, null);
+        sizeButton2 = AppBootstrap.ViewRegistry.CreateFileEntry(OnSizeButtonClick, x, null, null);
+        sizeButton3 = AppBootstrap.ViewRegistry.CreateFileEntry(OnSizeButtonClick, minus + y, null, null);
+        sizeButton4 = AppBootstrap.ViewRegistry.CreateFileEntry(OnSizeButtonClick, y, null, null);
+        sizeButton5 = AppBootstrap.ViewRegistry.CreateFileEntry(OnSizeButtonClick, minus + z, null, null);
+        sizeButton6 = AppBootstrap.ViewRegistry.CreateFileEntry(OnSizeButtonClick, z, null, null);
+        sizeX = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 90f, 0f, 360f, 1f, "°");
+        sizeY = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 90f, 0f, 360f, 1f, "°");
+        sizeZ = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 90f, 0f, 360f, 1f, "°");
+        firstOption = AppBootstrap.ViewRegistry.CreatePreviewItem(Guid.NewGuid().ToString(), string.Empty, false, string.Empty);
+        secondOption = AppBootstrap.ViewRegistry.CreatePreviewItem(Guid.NewGuid().ToString(), string.Empty, false, string.Empty);
+        moveLayout.AddColumns(25f, 50f, 25f);
+        moveLayout.AddRow(moveButton1, moveX, moveButton2);
+        moveLayout.AddRow(moveButton3, moveY, moveButton4);
+        moveLayout.AddRow(moveButton5, moveZ, moveButton6);
+        moveLabel.AddChild(moveLayout);
+        positionLayout.AddColumns(100f);
+        positionLayout.AddRow(positionX);
+        positionLayout.AddRow(positionY);
+        positionLayout.AddRow(positionZ);
+        positionLayout.AddRow(sideLocationSelector);
+        positionLabel.AddChild(positionLayout);
+        sizeLayout.AddColumns(25f, 50f, 25f);
+        sizeLayout.AddRow(sizeButton1, sizeX, sizeButton2);
+        sizeLayout.AddRow(sizeButton3, sizeY, sizeButton4);
+        sizeLayout.AddRow(sizeButton5, sizeZ, sizeButton6);
+        sizeLayout.AddRow(firstOption);
+        sizeLabel.AddChild(sizeLayout);
+        source.AddItems(new INamedObject[] { moveLabel, positionLabel, sizeLabel, secondOption, layout });
+    }
+
     protected override void OnInitialized()
     {
         positionX.AddValueChanged(OnPositionChanged);

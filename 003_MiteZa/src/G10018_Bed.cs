@@ -79,7 +79,7 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
     {
         if (!TypeRegistry.adse)
         {
-            base.WriteData(writer);
+            base.WriteProperties(writer);
         }
         TypeRegistry.ApplyDepth(writer, PropertyCount);
         writer.Write(GetSegmentCount());
@@ -89,7 +89,7 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
     {
         if (!TypeRegistry.adse)
         {
-            base.ReadData(reader);
+            base.ReadProperties(reader);
         }
         TypeRegistry.LoadDepth(reader);
         SetSegmentCount(reader.GetInt());
@@ -137,19 +137,19 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
     {
         // Vertex Length/4 is index 2*num, which is vertex 0 of segment num/4, about a quarter turn
         // from segment 0. For example, num = 8 gives index 16 in segment 2 at 90°.
-        float result = (agpz(GetVertices()[0]) - agpz(GetVertices()[GetVertices().Length / 4])).avaf();
+        float result = (TransformToWorld(GetVertices()[0]) - TransformToWorld(GetVertices()[GetVertices().Length / 4])).avaf();
         return result;
     }
 
     public float GetFirstEdgeLength()
     {
-        float result = (agpz(GetVertices()[1]) - agpz(GetVertices()[0])).avaf();
+        float result = (TransformToWorld(GetVertices()[1]) - TransformToWorld(GetVertices()[0])).avaf();
         return result;
     }
 
     public float GetSecondEdgeLength()
     {
-        float result = (agpz(GetVertices()[5]) - agpz(GetVertices()[4])).avaf();
+        float result = (TransformToWorld(GetVertices()[5]) - TransformToWorld(GetVertices()[4])).avaf();
         return result;
     }
 
@@ -169,7 +169,7 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
 
         SetVertices(new Vector32[vertexCount]);
         SetTriangles(new Triangle[indexCount]);
-        agpa();
+        ResetTriangleIndices();
 
 
         // Vertices 0-3 form a ring at height length with width width1, and 4-7 a ring at 1 -
@@ -211,9 +211,9 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
     public override float ComputeMeshArea()
     {
         // The area is recomputed only while the flag is set, then cached until it is set again.
-        if (agmo)
+        if (areaDirty)
         {
-            agmo = false;
+            areaDirty = false;
             // This is the mean of the two edge lengths. For example, edges of 2 and 4 give 3.
             float halfWidth = 0.5f * GetSecondEdgeLength() + 0.5f * GetFirstEdgeLength();
             SetSurfaceArea(2 * halfWidth * GetBaseLength() * GetSegmentCount());
@@ -224,9 +224,9 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
     public override float ComputeVolume()
     {
         // Same caching scheme as the area, using its own flag.
-        if (agmn)
+        if (volumeDirty)
         {
-            agmn = false;
+            volumeDirty = false;
             float halfWidth = 0.5f * GetSecondEdgeLength() + 0.5f * GetFirstEdgeLength();
             float tubularness = 0.4f * halfWidth;
             SetVolume(halfWidth * tubularness * GetSegmentCount() * GetBaseLength());
@@ -354,6 +354,31 @@ internal sealed class SliceOptimizationRunner : ProgressDialogBase
         __nb8dcbcb8c8c1afef1327b272();
     }
 
+    /// <summary>
+    /// Ranges and starting values are OrientOptions' (AmountOfCalculations 64 in 16-324,
+    /// MoveToHeightAbovePlatform 5 mm in 0-100, CriticalBuildAngle 30° in 10-90). The reset button
+    /// shows the Orientation command's icon and name.
+    /// </summary>
+    protected override void CreateControls()
+    {
+        InitializeControls(true);
+        _widthValue = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.GetText143());
+        _layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem();
+        _optimizationSelector = AppBootstrap.ViewRegistry.CreateEnumListItem<AutoOrientateOptimization>(Guid.NewGuid().ToString());
+        _countInput = AppBootstrap.ViewRegistry.CreateRangeToggleItem(Guid.NewGuid().ToString(), 64, 16, 324, 1, "-", false, string.Empty);
+        _primaryInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 5f, 0f, 100f, 1f, "mm");
+        _secondaryInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 30f, 10f, 90f, 1f, "°");
+        _fileEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, ToolbarCommands.Orientation.CreateThumbnail(null), ToolbarCommands.Orientation.GetToolName());
+        _layout.AddColumns(100f);
+        _layout.AddRow(_optimizationSelector);
+        _layout.AddRow(_countInput);
+        _layout.AddRow(_primaryInput);
+        _layout.AddRow(_secondaryInput);
+        _layout.AddRow(_fileEntry);
+        _widthValue.AddChild(_layout);
+        source.AddItems(new INamedObject[] { _widthValue, layout });
+    }
+
     protected override void OnInitialized()
     {
         _fileEntry.AddNameChanged(new EventHandler(OnNameChanged));
@@ -361,9 +386,9 @@ internal sealed class SliceOptimizationRunner : ProgressDialogBase
 
     protected override void OnSecondaryChanged(object sender, EventArgs e)
     {
-        DebugDraw.LogDebugOutput(StringPool.GetString(313610717) + aeny.ToString());
+        DebugDraw.LogDebugOutput(StringPool.GetString(313610717) + isRunning.ToString());
         // When the flag is false a run is started; otherwise the current task is cancelled.
-        if (!aeny)
+        if (!isRunning)
         {
             List<StlModel> models = PrintSession.GetModelsForView();
             // If nothing is selected for view, fall back to all enabled models.
@@ -385,9 +410,9 @@ internal sealed class SliceOptimizationRunner : ProgressDialogBase
             options.uvi = models;
             ShowRunningState();
             // If background work did not start, the dialog leaves its running state at once.
-            if (ToolbarCommands.Orientation.aeek(new ProgressCallback(ReportProgress), new ExportContext(OnOptimizationFinished), options) != CommandResult.BackgroundWorkStarted)
+            if (ToolbarCommands.Orientation.StartOrientation(new ProgressCallback(ReportProgress), new ExportContext(OnOptimizationFinished), options) != CommandResult.BackgroundWorkStarted)
             {
-                __n08107ffab46f0827358754d1(null);
+                ShowIdleState(null);
                 return;
             }
         }
@@ -399,7 +424,7 @@ internal sealed class SliceOptimizationRunner : ProgressDialogBase
 
     private void OnOptimizationFinished(bool failed, string message)
     {
-        DebugDraw.LogDebugOutput(StringPool.GetString(313610681) + aeny.ToString());
+        DebugDraw.LogDebugOutput(StringPool.GetString(313610681) + isRunning.ToString());
         // Overlay and dialog updates are posted to the main thread, since the callback may arrive
         // from the background worker.
         SelectionHelper.InvokeOnMain(() =>

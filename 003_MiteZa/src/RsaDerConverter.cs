@@ -202,21 +202,21 @@ internal sealed class RsaDerConverter {
     /// Compares every field in order and stops at the first mismatch.
     /// </summary>
     public static bool KeysEqual(ref RSAParameters first, ref RSAParameters second) {
-        if (!ByteArrayComparer.nlq(first.Modulus, second.Modulus))
+        if (!RandomUtil.ArraysEqual(first.Modulus, second.Modulus))
             return false;
-        if (!ByteArrayComparer.nlq(first.Exponent, second.Exponent))
+        if (!RandomUtil.ArraysEqual(first.Exponent, second.Exponent))
             return false;
-        if (!ByteArrayComparer.nlq(first.D, second.D))
+        if (!RandomUtil.ArraysEqual(first.D, second.D))
             return false;
-        if (!ByteArrayComparer.nlq(first.P, second.P))
+        if (!RandomUtil.ArraysEqual(first.P, second.P))
             return false;
-        if (!ByteArrayComparer.nlq(first.Q, second.Q))
+        if (!RandomUtil.ArraysEqual(first.Q, second.Q))
             return false;
-        if (!ByteArrayComparer.nlq(first.DP, second.DP))
+        if (!RandomUtil.ArraysEqual(first.DP, second.DP))
             return false;
-        if (!ByteArrayComparer.nlq(first.DQ, second.DQ))
+        if (!RandomUtil.ArraysEqual(first.DQ, second.DQ))
             return false;
-        if (!ByteArrayComparer.nlq(first.InverseQ, second.InverseQ))
+        if (!RandomUtil.ArraysEqual(first.InverseQ, second.InverseQ))
             return false;
         return true;
     }

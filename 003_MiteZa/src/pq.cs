@@ -20,7 +20,7 @@ internal abstract class LayoutElement : IResettable
     public float Height;
     public float Width;
     public float Depth;
-    public SKColor Color;
+    public SKColor Background;
     public SKColor Foreground;
     public bool IsLocked;
     public bool IsHidden;
@@ -231,7 +231,8 @@ internal abstract class LayoutElement : IResettable
     {
         NeedsRefresh = true;
     }
-    void IResettable.Invalidate() => __nceda31838964c005168a7fb1();
+    public void Invalidate() => __nceda31838964c005168a7fb1();
+    public SKColor img { get => Background; set => Background = value; }
 
     /// <summary>
     /// Liefert einen spezifischen Namen für ein Item.
