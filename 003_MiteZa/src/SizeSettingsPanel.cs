@@ -14,9 +14,9 @@ internal sealed partial class SizeSettingsPanel : ProgressDialogBase
     public SizeSettingsPanel(Document document)
     : base(document, ResourceStrings.ResourceString113(), typeof(GridPainter2))
     {
-        InitializeLayout();
+        Initialize();
         // Any selection change re-checks whether the action is available.
-        MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(new System.Action<SelectionChangedMessage>(OnSelectionChanged), GetSubscriptionId());
+        MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(new System.Action<SelectionChangedMessage>(OnSelectionChanged), GetInstanceId());
         __nb8dcbcb8c8c1afef1327b272();
     }
 
@@ -37,7 +37,7 @@ internal sealed partial class SizeSettingsPanel : ProgressDialogBase
         firstImage.SetSelected(true);
         secondImage.SetSelected(true);
         groupLabel.AddChild(grid);
-        contentArea.AddItems(new INamedObject[] { groupLabel, buttonBar });
+        source.AddItems(new INamedObject[] { groupLabel, layout });
     }
 
     protected override void OnInitialized()
@@ -49,7 +49,7 @@ internal sealed partial class SizeSettingsPanel : ProgressDialogBase
     {
         // The button text doubles as the running flag. Any other text starts a run, and this label
         // cancels the current one.
-        if (actionButton.GetText() != ResourceStrings.GetText234())
+        if (secondaryControl.GetFileName() != ResourceStrings.GetText234())
         {
             // Clears results from the previous run before starting.
             secondStatus.SetText(string.Empty);
@@ -108,12 +108,12 @@ internal sealed partial class SizeSettingsPanel : ProgressDialogBase
             return;
         // isUpdating is set around OnActiveChanged to mark changes made here rather than by the
         // user.
-        isUpdating = true;
+        isLoaded = true;
         List<PrintJob> markers = PrintSession.Markers;
 
         // Enabled only when exactly one job is busy. Zero or several jobs disable it.
         base.OnActiveChanged(markers.Count(job => job.GetIsBusy()) == 1);
-        isUpdating = false;
+        isLoaded = false;
     }
 
     public override void Dispose()
@@ -130,5 +130,22 @@ internal sealed partial class SizeSettingsPanel : ProgressDialogBase
         public bool isModal;
 
         public object state;
+
+        /// <summary>
+        /// Ends the run on the main thread. A finished check (ComponentLabeler passes the job as
+        /// state and false as its first value) shows the islands and the largest regions per slice
+        /// as bar charts, red and orange as the labeler marks them, with their counts.
+        /// </summary>
+        public void ShowResult()
+        {
+            owner.FinishWithMessage(message);
+            if (isModal || !(state is SliceRendererBase job) || job.settingsHolder == null)
+                return;
+            DisplaySettings result = job.settingsHolder;
+            owner.firstImage.SetImage(SkiaHelpers.DrawBarChart(100, 200, result.GetIslandIds(), SkiaSharp.SKColors.Red));
+            owner.secondImage.SetImage(SkiaHelpers.DrawBarChart(100, 200, result.GetLargeAreaIds(), SkiaSharp.SKColors.Orange));
+            owner.firstStatus.SetText(result.GetIslands().Count.ToString());
+            owner.secondStatus.SetText(result.GetLargeAreas().Count.ToString());
+        }
     }
 }

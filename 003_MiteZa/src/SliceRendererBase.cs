@@ -356,16 +356,16 @@ public abstract class SliceRendererBase : PrintJob
 
                 if (settingsHolder != null)
                 {
-                    if (settingsHolder.ShowPrimaryPlots)
+                    if (settingsHolder.ShowIslands)
                     {
-                        foreach (var plot in settingsHolder.GetPrimaryPlots().Where(a => a.GetGridColumns() == PrintSession.LowerSliceIndex))
+                        foreach (var plot in settingsHolder.GetIslands().Where(a => a.GetGridColumns() == PrintSession.LowerSliceIndex))
                         {
                             plot.DrawGridCell(GetImageSize().VectorX, GetImageSize().VectorY, GetSliceSize().Start, GetSliceSize().End, PrintSession.LowerSliceZ, FlipY, FlipX);
                         }
                     }
-                    if (settingsHolder.ShowSecondaryPlots)
+                    if (settingsHolder.ShowLargeAreas)
                     {
-                        foreach (var plot in settingsHolder.GetSecondaryPlots().Where(a => a.GetGridColumns() == PrintSession.LowerSliceIndex))
+                        foreach (var plot in settingsHolder.GetLargeAreas().Where(a => a.GetGridColumns() == PrintSession.LowerSliceIndex))
                         {
                             plot.DrawGridCell(GetImageSize().VectorX, GetImageSize().VectorY, GetSliceSize().Start, GetSliceSize().End, PrintSession.LowerSliceZ, FlipY, FlipX);
                         }
@@ -389,17 +389,17 @@ public abstract class SliceRendererBase : PrintJob
 
         if (PrintSession.SupportMode != ViewMode2.Hidden && PrintSession.SupportMode != ViewMode2.CurrentLayer && settingsHolder != null)
         {
-            if (settingsHolder.ShowPrimaryPlots)
+            if (settingsHolder.ShowIslands)
             {
-                foreach (var plot in settingsHolder.GetPrimaryPlots())
+                foreach (var plot in settingsHolder.GetIslands())
                 {
                     float z = PrintSession.GetCurrentPrintProfile().GetLayerThicknessMm() * (plot.GetGridColumns() + 0.5f);
                     plot.DrawGridCell(GetImageSize().VectorX, GetImageSize().VectorY, GetSliceSize().Start, GetSliceSize().End, z, FlipY, FlipX);
                 }
             }
-            if (settingsHolder.ShowSecondaryPlots)
+            if (settingsHolder.ShowLargeAreas)
             {
-                foreach (var plot in settingsHolder.GetSecondaryPlots())
+                foreach (var plot in settingsHolder.GetLargeAreas())
                 {
                     float z = PrintSession.GetCurrentPrintProfile().GetLayerThicknessMm() * (plot.GetGridColumns() + 0.5f);
                     plot.DrawGridCell(GetImageSize().VectorX, GetImageSize().VectorY, GetSliceSize().Start, GetSliceSize().End, z, FlipY, FlipX);

@@ -98,7 +98,7 @@ namespace MiteZa.fobject
         {
             // The source reference is shared rather than copied. The gumball and any pending move
             // are reset, so a clone starts with no in-progress drag.
-            var copy = (FLinkedCopy)base.CloneCore();
+            var copy = (FLinkedCopy)base.__ne5786031783a3837976abec7();
             copy.source = source;
 
             copy.SetOriginalId(GetOriginalId());
@@ -194,7 +194,7 @@ namespace MiteZa.fobject
             }
             else
             {
-                ServiceLocator.GetFileManager().RenderMesh(geoTransform, geoTransform.Inverse(), SkiaHelpers.ToHsla(effectColor), PrintSession.SliceMode, 1f, false, null, AppBootstrap.GetMainForm().Viewport.hoveredId == pickId, default(ColorValue?), default(ImageFilter?));
+                ServiceLocator.GetFileManager().RenderCell(geoTransform, geoTransform.Inverse(), SkiaHelpers.ToHsla(effectColor), PrintSession.SliceMode, 1f, false, null, AppBootstrap.GetMainForm().Viewport.hoveredId == pickId, default(ColorValue?), default(ImageFilter?));
                 firstVolumeGroup.RenderBuffers();
                 foreach (SceneObject item in source.GetChildren2())
                 {
@@ -215,12 +215,12 @@ namespace MiteZa.fobject
                             continue;
                         }
 
-                        ServiceLocator.GetFileManager().RenderMesh(geoTransform, geoTransform.Inverse(), SkiaHelpers.ToHsla(effectColor), PrintSession.SliceMode, 1f, false, null, false, default(ColorValue?), default(ImageFilter?));
+                        ServiceLocator.GetFileManager().RenderCell(geoTransform, geoTransform.Inverse(), SkiaHelpers.ToHsla(effectColor), PrintSession.SliceMode, 1f, false, null, false, default(ColorValue?), default(ImageFilter?));
                         geometry.RenderBuffers();
                     }
                 }
 
-                ServiceLocator.GetFileManager().Flush();
+                ServiceLocator.GetFileManager().ResetProgram();
             }
         }
 
@@ -306,10 +306,10 @@ namespace MiteZa.fobject
             // committed position rather than an in-progress move.
             Matrix42 matF3DTransform = geoGlCord * matGlTransform;
 
-            ServiceLocator.GetPreviewManager().RegisterPick(matF3DTransform, OverlayMode.BoundingBox, this);
+            ServiceLocator.GetPreviewManager().UpdateSelection(matF3DTransform, OverlayMode.BoundingBox, this);
 
             firstVolumeGroup.RenderBuffers();
-            ServiceLocator.GetPreviewManager().Flush();
+            ServiceLocator.GetPreviewManager().ResetProgram();
         }
 
         public override void ApplyDefaultBorder()
