@@ -291,7 +291,7 @@ internal sealed class CliFileImporter : ImporterBase
             {
                 var mesher = new ContourMesher(getSliceStack().Name, geometry, true, yConvertToMeshMMDensity, yConvertToMeshIsSolid);
                 mesher.Build();
-                FoldableMesh mesh = mesher.GetMesh();
+                FoldableMesh mesh = mesher.CreateMesh();
 
 
                 if (yConvertToMeshVerySlow == true)

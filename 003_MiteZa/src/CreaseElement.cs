@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using MiteZa.objects;
-using MiteZa.io.FTypes;
+using static MiteZa.io.FTypes;
 
 [FileType(MiteZa.io.FTypes.FCriticalEdge)]
 internal sealed class CreaseElement : Part2, IPersistable
@@ -182,12 +182,12 @@ internal sealed class CreaseElement : Part2, IPersistable
 
     SkiaSharp.SKColor color = this.GetDisplayColor();
 
-    ServiceLocator.GetLayoutManager().qbs(mesh.GetDisplayedTransform(false), SkiaHelpers.ToHsla(color), 8f);
+    ServiceLocator.GetLayoutManager().ApplyTool(mesh.GetDisplayedTransform(false), SkiaHelpers.ToHsla(color), 8f);
 
 
     
     wireframe.DrawWireframe();
-    ServiceLocator.GetLayoutManager().__n3d68ee5811b04489ed97f368();
+    ServiceLocator.GetLayoutManager().ResetProgram();
   }
 
   public override bool HitTest(uint layer)

@@ -44,10 +44,10 @@ internal sealed class SliceToMeshCommand : DocumentBase
     {
         base.OnChanged(e);
 
-        if (AppBootstrap.GetMainForm().IsActiveToolType<SliceToMeshPage>())
+        if (AppBootstrap.GetMainForm().IsActiveToolType<ExposureSettingsPage>())
         {
             Document dialogSettings = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313601356), false);
-            SliceToMeshPage currentConfigurationPage = new SliceToMeshPage(dialogSettings);
+            ExposureSettingsPage currentConfigurationPage = new ExposureSettingsPage(dialogSettings);
             this.Attach(currentConfigurationPage, dialogSettings);
         }
     }
@@ -92,7 +92,7 @@ internal sealed class SliceToMeshCommand : DocumentBase
         // An empty selection completes immediately with the flag set to true and a message.
         if (this.settings.selectedObjects.Count == 0)
         {
-            cmd.Completion?.Invoke(true, null, ResourceStrings.ResourceText241());
+            cmd.Style?.Invoke(true, null, ResourceStrings.ResourceText241());
             return;
         }
 
@@ -113,8 +113,8 @@ internal sealed class SliceToMeshCommand : DocumentBase
                 var sliceMesh = (GeometryLayer2)sliceAssembly.GetChildren().First();
                 var lowerConverter = new ContourMesher(sliceAssembly.Name, sliceMesh, true, width, true);
 
-                lowerConverter.Compute();
-                var lowerVertices = lowerConverter.GetResult();
+                lowerConverter.Build();
+                var lowerVertices = lowerConverter.CreateMesh();
                 // The meshed curves take the slice layer's displayed transform, so the new model
                 // appears where the curves were shown.
                 lowerVertices.ApplyTransformState(sliceMesh.GetDisplayedTransform(false));
@@ -144,6 +144,6 @@ internal sealed class SliceToMeshCommand : DocumentBase
         {
             PrintSession.ActiveDocument.Execute(undoRedoPackage, false);
         }
-        cmd.Completion?.Invoke(false, null, null);
+        cmd.Style?.Invoke(false, null, null);
     }
 }

@@ -40,7 +40,7 @@ sealed class LineVertexBuffer : RenderItem
         colors[ItemCount] = SkiaHelpers.ToHsv(line.Color);
         positions[ItemCount] = line.End;
         ItemCount++;
-        MarkDirty();
+        RequestUpdate();
     }
 
     public void AddSegment(Vector32 start, Vector32 end, SKColor color)
@@ -52,7 +52,7 @@ sealed class LineVertexBuffer : RenderItem
         colors[ItemCount] = SkiaHelpers.ToHsv(color);
         positions[ItemCount] = end;
         ItemCount++;
-        MarkDirty();
+        RequestUpdate();
     }
 
     public void AddSegment(Vector32 start, Vector32 end)
@@ -64,7 +64,7 @@ sealed class LineVertexBuffer : RenderItem
         colors[ItemCount] = SkiaHelpers.ToHsv(SKColors.Blue);
         positions[ItemCount] = end;
         ItemCount++;
-        MarkDirty();
+        RequestUpdate();
     }
 
     public void AddSegments(List<DimensionLine> lines)
@@ -79,7 +79,7 @@ sealed class LineVertexBuffer : RenderItem
             positions[ItemCount] = line.End;
             ItemCount++;
         }
-        MarkDirty();
+        RequestUpdate();
     }
 
     public void AddPolygon(Vector2[] points, float z, SKColor color)
@@ -100,7 +100,7 @@ sealed class LineVertexBuffer : RenderItem
             positions[ItemCount].Amount = z;
             ItemCount++;
         }
-        MarkDirty();
+        RequestUpdate();
     }
 
     /// <summary>
@@ -126,7 +126,7 @@ sealed class LineVertexBuffer : RenderItem
         Array.Copy(colors, newColors, colors.Length);
         colors = newColors;
         ItemCount = itemCount;
-        MarkDirty();
+        RequestUpdate();
     }
 
     public override void ResetState()

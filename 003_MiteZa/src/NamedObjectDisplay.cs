@@ -59,7 +59,7 @@ internal sealed class NamedObjectDisplay : StlModel, IPersistable
         TypeRegistry.ApplyDepth(writer, PropertyCount);
     }
 
-    public void ReadContent(ISettingsReader reader)
+    public void ReadProperties(ISettingsReader reader)
     {
         if (!TypeRegistry.IsValidating)
         {
@@ -76,9 +76,9 @@ internal sealed class NamedObjectDisplay : StlModel, IPersistable
     public override void UpdateBounds()
     {
         // Only the first mesh counts. An empty mesh list makes First() throw.
-        BoundingBox3 bounds = new BoundingBox3(GetMeshes().First().GetBounds().GetMin(), GetMeshes().First().GetBounds().GetMax());
-        GetMeshes().First().GetDisplayedTransform(false);
-        bounds.Transform(GetMeshes().First().GetDisplayedTransform(false));
+        BoundingBox3 bounds = new BoundingBox3(GetChildren().First().GetBounds().GetMin(), GetChildren().First().GetBounds().GetMax());
+        GetChildren().First().GetDisplayedTransform(false);
+        bounds.Transform(GetChildren().First().GetDisplayedTransform(false));
 
         SetBoundingBox(bounds);
         // The clip box is a separate copy. ApplyTransform transforms both boxes, and a shared
@@ -94,9 +94,9 @@ internal sealed class NamedObjectDisplay : StlModel, IPersistable
 
     public override void RelayoutChildren()
     {
-        if (ShowChildren)
+        if (IsVisible)
         {
-            foreach (FoldableMesh mesh in GetMeshes())
+            foreach (FoldableMesh mesh in GetChildren())
             {
                 mesh.Draw(null, default, null);
             }

@@ -116,7 +116,7 @@ sealed class PlaneSelectionTool : ActionCommandBase
         {
             return;
         }
-        PrintSession.History.SetPosition(AppBootstrap.GetMainForm().Workspace.ActiveCircle.TransformToWorld(AppBootstrap.GetMainForm().Workspace.ActiveCircle.Origin));
+        PrintSession.History.SetPosition(AppBootstrap.GetMainForm().Workspace.ActiveCircle.TransformToWorld(AppBootstrap.GetMainForm().Workspace.ActiveCircle.Center));
         PrintSession.History.Gizmo.SetVisible(true);
         PrintSession.History.Gizmo.SetRotation(AppBootstrap.GetMainForm().Workspace.ActiveCircle.Rotation);
         PrintSession.History.SetGizmoMode(1);
@@ -127,7 +127,7 @@ sealed class PlaneSelectionTool : ActionCommandBase
     }
     private void OnMove(MoveEvent a)
     {
-        AppBootstrap.GetMainForm().Workspace.ActiveCircle?.Translate(a.Delta);
+        AppBootstrap.GetMainForm().Workspace.ActiveCircle?.Translate(a.Mesh);
     }
     /// <summary>
     /// A pending transform equal to Identity is skipped, so the gizmo is not moved; the finish

@@ -26,13 +26,13 @@ internal sealed class SelectionTool : ActionCommandBase
     /// </summary>
     private void ToggleLinecode3D(TileRecord2 a)
     {
-        if (a.afsp.GetChildren().Count != 1)
+        if (a.Model.GetChildren().Count != 1)
             return;
 
-        if (!(a.afsp.GetChildren().First() is GeometryLayer2))
+        if (!(a.Model.GetChildren().First() is GeometryLayer2))
             return;
 
-        GeometryLayer2 layer = (GeometryLayer2)a.afsp.GetChildren().First();
+        GeometryLayer2 layer = (GeometryLayer2)a.Model.GetChildren().First();
 
         float height;
         Vector2[] linemesh = layer.FindLayerAt(a.Tag, out height);
@@ -50,7 +50,7 @@ internal sealed class SelectionTool : ActionCommandBase
         {
             Level = height,
             Points = linemesh,
-            Owner = a.afsp,
+            Owner = a.Model,
             Material = new WireframeRenderer("Information")
         };
         // Builds the wire mesh in the layer's displayed transform, coloured with the selection
@@ -98,9 +98,9 @@ internal sealed class SelectionTool : ActionCommandBase
             {
                 // Each outline is drawn with the selection colour and a width of 4, between the
                 // layout manager's two calls.
-                ServiceLocator.GetLayoutManager().qbs(Matrix42.rnt, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().SelectionColor), 4);
+                ServiceLocator.GetLayoutManager().ApplyTool(Matrix42.rnt, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().SelectionColor), 4);
                 tmp.DrawWireframe();
-                ServiceLocator.GetLayoutManager().__n3d68ee5811b04489ed97f368();
+                ServiceLocator.GetLayoutManager().ResetProgram();
             }
         }
     }

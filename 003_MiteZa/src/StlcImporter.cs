@@ -8,7 +8,7 @@ internal sealed class StlcImporter : ImporterBase
 
     public StlcImporter(CompletionCallback a, ProgressCallback d) : base(a, d)
     {
-        this.org = false;
+        this.allowScaleOnImport = false;
     }
 
     public StlcImporter(CompletionCallback a, ProgressCallback d, string o) : base(a, d, o)

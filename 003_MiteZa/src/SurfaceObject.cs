@@ -24,7 +24,7 @@ internal sealed class SurfaceObject : Part2, IPersistable {
   public SurfaceObject(string pName, float pSize, FoldableMesh.RegionInfo dTriangleParameters, PointSampling dpointSampling, StlModel pSTLOwner, float fDepth, bool useRealCharSpacing) : base(pName, SKColors.Salmon, pSTLOwner) {
     SetSelectedIndices(dTriangleParameters.GetFaces());
     SetThickness(pSize);
-    SetOffset(dTriangleParameters.agsu);
+    SetOffset(dTriangleParameters.Area);
     SetPointSampling(dpointSampling);
     SetIsClosed(useRealCharSpacing);
     SetHeight(fDepth);
@@ -132,9 +132,9 @@ internal sealed class SurfaceObject : Part2, IPersistable {
     if (PrintSession.ajon) {
       siErrorHighlightedMesh.Reset();
     } else {
-      ServiceLocator.GetSlicerManager().hue(pParameter.GetDisplayedTransform(false), SkiaHelpers.ToHsla(HighlightColor), false, false, false);
+      ServiceLocator.GetSlicerManager().ApplyOptions(pParameter.GetDisplayedTransform(false), SkiaHelpers.ToHsla(HighlightColor), false, false, false);
       siErrorHighlightedMesh.RenderFrame();
-      ServiceLocator.GetSlicerManager().__n3d68ee5811b04489ed97f368();
+      ServiceLocator.GetSlicerManager().ResetProgram();
     }
   }
 

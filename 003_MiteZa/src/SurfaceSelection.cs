@@ -263,9 +263,9 @@ public sealed class SurfaceSelection : Part2, IPersistable
             // afterwards so later draws are not affected.
             AppBootstrap.GetDeviceService().Enable(GlCapability.Blend);
             // An alpha of 0.5 lets the model show through the marked faces.
-            ServiceLocator.GetSlicerManager().BeginDraw(context.GetDisplayedTransform(false), SkiaHelpers.ToHslaWithAlpha(GetSurfaceColor(), 0.5f), true, false, false);
+            ServiceLocator.GetSlicerManager().ApplyOptions(context.GetDisplayedTransform(false), SkiaHelpers.ToHslaWithAlpha(GetSurfaceColor(), 0.5f), true, false, false);
             mesh.RenderFrame();
-            ServiceLocator.GetSlicerManager().EndDraw();
+            ServiceLocator.GetSlicerManager().ResetProgram();
             AppBootstrap.GetDeviceService().Disable(GlCapability.Blend);
         }
     }

@@ -21,7 +21,7 @@ internal sealed class SvgImportJob : ImporterBase {
 		this.keepSvgModel = keepSvgModel;
 		this.optimizeMesh = optimizeMesh;
 		this.optimizeTarget = optimizeTarget;
-		org = false;
+		allowScaleOnImport = false;
 		autoPlaceSingle = false;
 	}
 	private SvgFileDisplay GetSvgModel() {
@@ -117,11 +117,11 @@ internal sealed class SvgImportJob : ImporterBase {
 		layer.SetBounds(new BoundingBox3(min, max));
 		// The layer goes into the SVG model even when meshing, so a kept SVG model still holds the
 		// outlines.
-		GetSvgModel().tyu().Add(layer);
+		GetSvgModel().GetChildren().Add(layer);
 		if (meshContours) {
-			ContourMesher mesher = new ContourMesher(GetSvgModel().awbe, layer, true, contourHeight, false);
-			mesher.tuc();
-			FoldableMesh mesh = mesher.tug();
+			ContourMesher mesher = new ContourMesher(GetSvgModel().Name, layer, true, contourHeight, false);
+			mesher.Build();
+			FoldableMesh mesh = mesher.CreateMesh();
 			if (optimizeMesh) {
 				MeshOptimizer optimizer = new MeshOptimizer(null, null, new List<StlModel>(), optimizeTarget, true);
 				// optimizeTarget is passed both to the constructor and here; ShouldAbort is handed
@@ -129,7 +129,7 @@ internal sealed class SvgImportJob : ImporterBase {
 				mesh = optimizer.OptimizeMesh(mesh, optimizeTarget, true, new Func<bool>(ShouldAbort));
 			}
 
-			StlModel model = new StlModel(GetSvgModel().awbe + StringPool.GetString(313601335));
+			StlModel model = new StlModel(GetSvgModel().Name + StringPool.GetString(313601335));
 			model.GetChildren().Add(mesh);
 			importedParts.Add(model);
 			// When meshing, the SVG model is added only on request; otherwise the mesh model is
@@ -142,7 +142,7 @@ internal sealed class SvgImportJob : ImporterBase {
 		}
 	}
 	private bool ShouldAbort() {
-		return gzu;
+		return stopped;
 	}
 }
 
