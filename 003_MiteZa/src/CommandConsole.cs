@@ -64,7 +64,7 @@ internal sealed class CommandConsole
                 started = true;
                 AppBootstrap.WriteHeadlessLine(StringPool.GetString(313784205));
                 AppBootstrap.WriteHeadlessLine($"{StringPool.GetString(313782346)}{UiTheme.GetPreviewText()}{StringPool.GetString(313782328)}");
-                AppBootstrap.WriteHeadlessLine($"{StringPool.GetString(313782317)}{PrintSession.Edition}");
+                AppBootstrap.WriteHeadlessLine($"{StringPool.GetString(313782317)}{PrintSession.AppVersion}");
                 AppBootstrap.WriteHeadlessLine($"{StringPool.GetString(313782290)}{AppBootstrap.GetEntryDirectory()}");
                 AppBootstrap.WriteHeadlessLine($"{StringPool.GetString(313782516)}{AppBootstrap.GetAppDataFolder()}");
                 AppBootstrap.WriteHeadlessLine(StringPool.GetString(313784205));

@@ -2,6 +2,10 @@ using SkiaSharp;
 
 internal sealed class CurveSampleView : GlyphRenderer
 {
+    public CurveSampleView(int size) : base(size, null)
+    {
+    }
+
     protected override void Initialize()
     {
         // Coordinates are fractions of the glyph box, 0 to 1. The two open polylines and two dots

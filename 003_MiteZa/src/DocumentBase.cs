@@ -408,7 +408,7 @@ public abstract class DocumentBase : CommandItemBase
     OnChanged(e);
   }
 
-  public virtual CommandResult Execute(string[] args)
+  public virtual CommandResult Execute(params string[] args)
   {
     return CommandResult.Success;
   }

@@ -10,7 +10,7 @@ internal sealed class ElementList<T> where T : struct
 	{
 	}
 
-	public ElementList(int count, int extra)
+	public ElementList(int count, int extra = 0)
 	{
 		Resize(count, extra);
 	}

@@ -912,6 +912,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     /// </summary>
     public void TransformToWorldTo(ref Vector32 point, out Vector32 result)
     {
+        result = default(Vector32);
         result.VectorX = point.VectorX * transform.rnv.VectorX + point.VectorY * transform.rnw.VectorX + point.Amount * transform.rnx.VectorX + transform.rny.VectorX;
         result.VectorY = point.VectorX * transform.rnv.VectorY + point.VectorY * transform.rnw.VectorY + point.Amount * transform.rnx.VectorY + transform.rny.VectorY;
         result.Amount = point.VectorX * transform.rnv.Amount + point.VectorY * transform.rnw.Amount + point.Amount * transform.rnx.Amount + transform.rny.Amount;
@@ -1782,7 +1783,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
 
     public virtual void DrawEdges()
     {
-        if (PrintSession.ajon || PrintSession.ajoo)
+        if (PrintSession.ajon || PrintSession.ExitRequested)
         {
             return;
         }

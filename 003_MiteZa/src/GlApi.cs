@@ -56,11 +56,6 @@ internal interface GlApi
     void GlLineWidth(float lineWidth);
 
     /// <summary>
-    /// Draws sphere and cylinder instances from the two buffers and vertex arrays passed in.
-    /// </summary>
-    void DrawInstancedShapes(int instanceCount, int numSpheres, int numCylinders, int sphereBuffer, int sphereVao, int cylinderBuffer, int cylinderVao, int vertexLocation, StateFlag stateFlags, ShapeRenderMode renderMode);
-
-    /// <summary>
     /// The data size is given in bytes as nint, not as an element count.
     /// </summary>
     void GlBufferData<T2>(BufferTarget target, nint dataSize, T2[] data, BufferUsage usage) where T2 : struct;

@@ -47,7 +47,7 @@ public sealed class GlWrapper : GlApi
         this.Messages.Clear();
     }
 
-    public void SaveLog()
+    public void FlushLog()
     {
         // Relative path, so the file lands in the process's current working directory and is
         // overwritten each time.
@@ -239,9 +239,14 @@ public sealed class GlWrapper : GlApi
         return OpenTK.Graphics.OpenGL.GL.CreateProgram();
     }
 
+    public void GlActiveTexture(int a)
+    {
+        OpenTK.Graphics.OpenGL.GL.ActiveTexture(TextureUnit.Texture0 + a);
+    }
+
     public int GlCreateShader(ShaderType a)
     {
-        return OpenTK.Graphics.OpenGL.GL.CreateShader(a);
+        return OpenTK.Graphics.OpenGL.GL.CreateShader((OpenTK.Graphics.OpenGL.ShaderType)a);
     }
 
     public void GlCullFace(CullFaceMode a)

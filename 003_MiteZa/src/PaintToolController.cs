@@ -554,7 +554,7 @@ internal sealed class PaintToolController : ActionCommandBase
         if (GetSelectedItems() == null) return;
 
         // The circle is picked at (x, pickY), while the pick ray below uses (x, y).
-        var list = AppBootstrap.GetMainForm().sceneView.PickBuffer().PickCircle(x, pickY, brushSize / 2, Selection, append);
+        var list = AppBootstrap.GetMainForm().sceneView.PickBuffer().GatherPixelsInRadius(x, pickY, brushSize / 2, Selection, append);
         if (list.Count > 0)
         {
             var list2 = new List<Triangle2>();
@@ -895,7 +895,7 @@ internal sealed class PaintToolController : ActionCommandBase
             for (var j = (int)min.Y; j < (int)max.Y; j++)
             {
                 var offset = 4 * (j * lassoWidth + i);
-                if (lassoPixels[offset + 3] != 0) list.Add(AppBootstrap.GetMainForm().sceneView.PickBuffer().PickPixel(i, j));
+                if (lassoPixels[offset + 3] != 0) list.Add(AppBootstrap.GetMainForm().sceneView.PickBuffer().GetPixel(i, j));
             }
         }
 

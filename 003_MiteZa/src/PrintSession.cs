@@ -943,9 +943,9 @@ internal static class PrintSession
     {
         // Menus, flyouts and popups are closed, and any pending command is escaped, before the
         // current tool is deactivated.
-        AppBootstrap.GetMainForm().Sidebar.CloseMenus();
-        AppBootstrap.GetMainForm().Sidebar.CloseFlyouts();
-        AppBootstrap.GetMainForm().Sidebar.ClosePopups();
+        AppBootstrap.GetMainForm().Sidebar.RegisterViewTypes();
+        AppBootstrap.GetMainForm().Sidebar.RegisterScreenTypes();
+        AppBootstrap.GetMainForm().Sidebar.RegisterLabelTypes();
         ToolbarCommands.EscapeCommand.Execute();
         bool activated = true;
         // Choosing the tool that is already active switches it off and puts the empty panel in its
@@ -1281,9 +1281,9 @@ internal static class PrintSession
                 BelowPlatformCount++;
                 BelowPlatformNames = BelowPlatformNames + model.Name + StringPool.GetString(313757252);
             }
-            if (model.GetMode() == ObjectKind.Model && model.supportRenderer != null && model.supportRenderer.HasSupports() && !model.supportRenderer.IsDisabled)
+            if (model.GetMode() == ObjectKind.Model && model.supportRenderer != null && model.supportRenderer.ShouldRender() && !model.supportRenderer.IsSlicing)
             {
-                int missing = model.supportRenderer.CountMissingSupports();
+                int missing = model.supportRenderer.GetCupCount();
                 if (missing > 0)
                 {
                     // Missing supports and overhangs add up their per-model counts. Support
@@ -1291,13 +1291,13 @@ internal static class PrintSession
                     MissingSupportCount += missing;
                     MissingSupportNames = MissingSupportNames + model.Name + StringPool.GetString(313760777) + missing.ToString() + StringPool.GetString(313760837) + ResourceStrings.ResourceString043() + StringPool.GetString(313757252);
                 }
-                int overhangs = model.supportRenderer.CountOverhangs();
+                int overhangs = model.supportRenderer.GetIslandCount();
                 if (overhangs > 0)
                 {
                     OverhangCount += overhangs;
                     OverhangNames = OverhangNames + model.Name + StringPool.GetString(313760777) + overhangs.ToString() + StringPool.GetString(313760837) + ResourceStrings.LocalizedString256() + StringPool.GetString(313757252);
                 }
-                int warnings = model.supportRenderer.CountSupportWarnings();
+                int warnings = model.supportRenderer.HasIntersectingSupports();
                 if (warnings > 0)
                 {
                     // Support warnings count one per model, and the number of warnings goes into
@@ -2187,7 +2187,7 @@ internal static class PrintSession
 
     private static void OnUpdateNoticeClicked(object sender, EventArgs e)
     {
-        ToolbarCommands.MachineUpdate.ExecuteWith(StringPool.GetString(313760790), null);
+        ToolbarCommands.MachineUpdate.Execute(StringPool.GetString(313760790), null);
     }
 
     private static void OnUpdateInfoDownloaded(object sender, DownloadDataCompletedEventArgs e)

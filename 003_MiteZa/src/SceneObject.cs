@@ -195,7 +195,7 @@ public class SceneObject : Part, IPersistable
 
     public long GetMemoryUsage()
     {
-        return GetMemorySize();
+        return base.GetMemoryUsage();
     }
 
     /// <summary>

@@ -82,7 +82,7 @@ sealed class SelectionHelper
             }
         }
 
-        AppBootstrap.GetLogger().ShowWarning(ResourceStrings.ResourceString313703876(), ResourceStrings.ResourceString313706644());
+        AppBootstrap.GetLogger().ShowMessage(ResourceStrings.ResourceString313703876(), ResourceStrings.ResourceString313706644(), AlertLevel.WARNING);
 
         return false;
     }
@@ -91,7 +91,7 @@ sealed class SelectionHelper
     #region ShowSelectionWarning
     public static void ShowSelectionWarning()
     {
-        AppBootstrap.GetLogger().ShowWarning(ResourceStrings.ResourceString313703876(), ResourceStrings.ResourceString313706644());
+        AppBootstrap.GetLogger().ShowMessage(ResourceStrings.ResourceString313703876(), ResourceStrings.ResourceString313706644(), AlertLevel.WARNING);
     }
     #endregion
 
@@ -170,7 +170,7 @@ sealed class SelectionHelper
             }
         }
 
-        AppBootstrap.GetLogger().ShowWarning(ResourceStrings.ResourceString313703876(), ResourceStrings.ResourceString313706644());
+        AppBootstrap.GetLogger().ShowMessage(ResourceStrings.ResourceString313703876(), ResourceStrings.ResourceString313706644(), AlertLevel.WARNING);
 
         return false;
     }

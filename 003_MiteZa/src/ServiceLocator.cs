@@ -299,8 +299,8 @@ internal static class ServiceLocator
     {
         DefaultProfiles.Clear();
         ProfileEntry profile = new ProfileEntry();
-        profile.xfq = StringPool.GetString(313760126);
-        profile.xfr = StringPool.GetString(313760103);
+        profile.PluginPath = StringPool.GetString(313760126);
+        profile.Compiled = StringPool.GetString(313760103);
         DefaultProfiles.Add(profile);
     }
 
@@ -308,8 +308,8 @@ internal static class ServiceLocator
     {
         DefaultLabels.Clear();
         LabelEntry label = new LabelEntry();
-        label.xfo = StringPool.GetString(313760502);
-        label.xfp = StringPool.GetString(313760468);
+        label.PluginName = StringPool.GetString(313760502);
+        label.TabInsideSliceSetup = StringPool.GetString(313760468);
         DefaultLabels.Add(label);
     }
 

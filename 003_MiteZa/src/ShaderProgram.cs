@@ -30,7 +30,7 @@ internal sealed class ShaderProgram
     /// </summary>
     public void Compile()
     {
-        this.bufferlocation = AppBootstrap.GetDeviceService().GlCreateShader(this.Owner);
+        this.bufferlocation = AppBootstrap.GetDeviceService().GlCreateShader((ShaderType)this.Owner);
         AppBootstrap.GetDeviceService().GlShaderSource(this.bufferlocation, this.AttributeName);
         AppBootstrap.GetDeviceService().GlCompileShader(this.bufferlocation);
         AppBootstrap.GetDeviceService().GlGetShader(this.bufferlocation, nc.CompileStatus, out this.CompileStatus);

@@ -179,11 +179,11 @@ internal class ShaderProgram2
         String startresult = string.Empty;
         foreach (ProfileEntry asegment in ServiceLocator.DefaultProfiles)
         {
-            if (incomming.Contains(asegment.Name) == false)
+            if (incomming.Contains(asegment.PluginPath) == false)
             {
                 continue;
             }
-            startresult = startresult + asegment.Header + Environment.NewLine + Environment.NewLine;
+            startresult = startresult + asegment.Compiled + Environment.NewLine + Environment.NewLine;
         }
         return incomming.Replace(StringPool.GetString(313659096), startresult);
     }
@@ -199,11 +199,11 @@ internal class ShaderProgram2
         }
         foreach (LabelEntry agenericc in ServiceLocator.DefaultLabels)
         {
-            if (incomming.Contains(agenericc.Name) == false)
+            if (incomming.Contains(agenericc.PluginName) == false)
             {
                 continue;
             }
-            String compomnentresult = incomming.Replace(agenericc.Name, agenericc.Value);
+            String compomnentresult = incomming.Replace(agenericc.PluginName, agenericc.TabInsideSliceSetup);
             incomming = compomnentresult;
         }
         return incomming;

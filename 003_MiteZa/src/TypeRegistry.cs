@@ -104,8 +104,8 @@ internal static class TypeRegistry
             if (arr != null && arr.Length != 0)
             {
                 FileTypeAttribute attribute = arr[0] as FileTypeAttribute;
-                typesById.Add((int)attribute.arad, type);
-                idsByType.Add(type, (int)attribute.arad);
+                typesById.Add((int)attribute.TypeId, type);
+                idsByType.Add(type, (int)attribute.TypeId);
             }
         }
     }
@@ -152,7 +152,7 @@ internal static class TypeRegistry
                 // Writing is expected to increment the depth, so sum1 counts the properties
                 // written.
                 sum1 = NestingDepth;
-                order.WriteTo(reader);
+                order.ReadProperties(reader);
                 // Reading is expected to decrement the depth, so the sign is flipped. For example,
                 // 5 writes then 5 reads give sum1 = 5 and sum2 = -1 × (5 - 5 - 5) = 5.
                 sum2 = -1 * NestingDepth;
@@ -169,13 +169,13 @@ internal static class TypeRegistry
                 }
 
                 // The enum member name for the id must equal the class name.
-                MiteZa.io.FTypes fTypes = (MiteZa.io.FTypes)attribute.arad;
+                MiteZa.io.FTypes fTypes = (MiteZa.io.FTypes)attribute.TypeId;
                 if (!fTypes.ToString().Equals(t.Name))
                 {
                     string str = StringPool.GetString(313615291);
                     string name = t.Name;
                     string str2 = StringPool.GetString(313760777);
-                    MiteZa.io.FTypes fTypes2 = (MiteZa.io.FTypes)attribute.arad;
+                    MiteZa.io.FTypes fTypes2 = (MiteZa.io.FTypes)attribute.TypeId;
                     DebugDraw.LogDebugOutput(str + name + str2 + fTypes2.ToString());
                 }
 
@@ -234,7 +234,7 @@ internal static class TypeRegistry
                 l = line.Substring(match.Index, System.Math.Min(line.Length - match.Index, 50));
                 if (l.Contains(','))
                 {
-                    s = l.Split(',', System.StringSplitOptions.None);
+                    s = l.Split(new[] { ',' }, System.StringSplitOptions.None);
                     l = s[0];
                     if (l.Contains('\u0001') || l.Contains('\u0002') || l.Contains('\u0003'))
                     {
@@ -273,7 +273,7 @@ internal static class TypeRegistry
             string typeTrueName;
             foreach (string typeName in list)
             {
-                string[] ss = typeName.Split('.', System.StringSplitOptions.None);
+                string[] ss = typeName.Split(new[] { '.' }, System.StringSplitOptions.None);
                 typeTrueName = ss[ss.Length - 1];
                 if (System.Type.GetType(typeName) == null)
                 {
