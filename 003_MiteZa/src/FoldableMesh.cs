@@ -1680,7 +1680,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         {
             AppBootstrap.GetDeviceService().GlEnable(GlCapability.Blend);
         }
-        ServiceLocator.GetFileManager().vkc(GetDisplayedTransform(false), GetDisplayedTransform(true), SkiaHelpers.ToHsla(GetColor()), PrintSession.SliceMode, GetScale(), IsSelected(), clip, ShouldPick(), default(ColorValue?), filter);
+        ServiceLocator.GetFileManager().RenderCell(GetDisplayedTransform(false), GetDisplayedTransform(true), SkiaHelpers.ToHsla(GetColor()), PrintSession.SliceMode, GetScale(), IsSelected(), clip, ShouldPick(), default(ColorValue?), filter);
         if (!PrintSession.History.IsInteracting)
         {
             texture?.Bind(true);
@@ -1699,7 +1699,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             if (!PrintSession.GetAppSettings().CollisionDetectionGroundPlane)
             {
                 AppBootstrap.GetDeviceService().GlEnable(GlCapability.Blend);
-                ServiceLocator.GetFileManager().vkc(GetDisplayedTransform(false), GetDisplayedTransform(true), SkiaHelpers.ToHsla(new SKColor(127, 127, 127)), RenderPass.Default, 1f, false, null, false, new ColorValue(0.5f, 0.5f, 0.5f, 1f), default(ImageFilter?));
+                ServiceLocator.GetFileManager().RenderCell(GetDisplayedTransform(false), GetDisplayedTransform(true), SkiaHelpers.ToHsla(new SKColor(127, 127, 127)), RenderPass.Default, 1f, false, null, false, new ColorValue(0.5f, 0.5f, 0.5f, 1f), default(ImageFilter?));
                 RenderBuffers();
                 AppBootstrap.GetDeviceService().GlDisable(GlCapability.Blend);
             }

@@ -609,7 +609,7 @@ internal static class PrintSession
         try
         {
             LabelDialog dialog = new LabelDialog(ResourceStrings.ResourceString313703785(), GetCurrentSupportProfile().SName + StringPool.GetString(313760837) + ResourceStrings.GetText315());
-            dialog.ShowDialog();
+            dialog.Update();
             string name = dialog.GetLabel();
             if (!dialog.GetChecked())
             {
