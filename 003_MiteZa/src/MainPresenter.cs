@@ -257,11 +257,11 @@ internal sealed class MainPresenter
                 {
                     if (stl.GetIsStale())
                     {
-                        stl.Rotate(
+                        stl.MoveBy(
                             0, // x
                             0, // y
                             level, // z
-                            PrintSession.History.GetPosition()
+                            PrintSession.History.GetMoveStep()
                         );
                     }
                 }

@@ -68,6 +68,14 @@ namespace FWinForms
         {
             return m_relativeLocation;
         }
+
+        /// <summary>
+        /// The keyboard nudge step: the grid-snap distance the drag also moves by.
+        /// </summary>
+        public float GetMoveStep()
+        {
+            return PrintSession.GetAppSettings().GridSnapDistance;
+        }
         public void SetPosition(Vector32 translatedPosition)
         {
             m_relativeLocation = translatedPosition;

@@ -950,6 +950,14 @@ namespace MiteZa.objects
 			pendingMove?.TranslateXYZ(x, y, z);
 		}
 
+		/// <summary>
+		/// Moves the model by (x, y, z) times step.
+		/// </summary>
+		public void MoveBy(float x, float y, float z, float step)
+		{
+			ScaleChildren(x * step, y * step, z * step);
+		}
+
 		public override void ResizeChildren(float x, float y, float z)
 		{
 			foreach (FoldableMesh mesh in GetChildren())
