@@ -203,9 +203,12 @@ internal interface IEnumeratorSource {
 }
 
 internal struct LookupEntry {
-    public int X;
-    public int Y;
-    public int Z;
+    public int Index;
+    public int Previous;
+    public int Next;
+    public int LayerIndex => Index;
+    public int PreviousLayerIndex => Previous;
+    public int NextLayerIndex => Next;
 }
 
 public interface DialogBase : IDisposable {
@@ -288,8 +291,10 @@ public interface FileDialog : IDisposable {
 }
 
 internal sealed class MatchResult {
-    public LongPoint[] Layers;
-    public List<IntVector3> Items;
+    public LongPoint[] Vertices;
+    public List<IntVector3> Triangles;
+    public LongPoint[] Points => Vertices;
+    public List<IntVector3> Segments => Triangles;
 }
 
 internal interface EdgeCursor {
@@ -547,9 +552,9 @@ internal interface EnumSelector<T0> : IVisualItem, INamedObject where T0 : Enum 
 }
 
 internal sealed class TimingEntry {
-    public long Size;
-    public string Path;
-    public bool IsCompressed;
+    public long ruf;
+    public string rug;
+    public bool ruh;
 }
 
 /// <summary>
