@@ -52,6 +52,13 @@ public sealed class CompositeNode : Timestamp, IProgressReporter
         Children.Add(child);
     }
 
+    // Names callers use for Add and HasChildren: a group runs its children when it is recorded.
+    public void Execute(IProgressReporter child) => Add(child);
+
+    public void jej(IProgressReporter child) => Add(child);
+
+    public bool HasContent() => HasChildren();
+
     public void AddRange(List<IProgressReporter> children)
     {
         Children.AddRange(children);

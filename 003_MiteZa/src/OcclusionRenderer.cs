@@ -72,7 +72,7 @@ internal sealed class OcclusionRenderer : IDisposable
     /// </summary>
     public static void UpdateOutlines(OcclusionRenderer renderer)
     {
-        if (!ToolbarCommands.OcclusionToggle.IsChecked())
+        if (!ToolbarCommands.CollisionDetection.IsChecked())
             return;
         if (renderer == null)
             return;
@@ -325,12 +325,12 @@ internal sealed class OcclusionRenderer : IDisposable
         AppBootstrap.GetDeviceService().GlDepthFunc(DepthFunction.Less);
         AppBootstrap.GetDeviceService().GlEnable(GlCapability.StencilTest);
         AppBootstrap.GetDeviceService().GlStencilFunc(StencilFunction.Always, 0, 0u);
-        AppBootstrap.GetDeviceService().GlStencilOp(StencilOperation.Keep, StencilOperation.Keep, StencilOperation.IncrWrap);
+        AppBootstrap.GetDeviceService().GlStencilOp(StencilOp.Keep, StencilOp.Keep, StencilOp.IncrWrap);
         AppBootstrap.GetDeviceService().GlEnable(GlCapability.CullFace);
         AppBootstrap.GetDeviceService().GlCullFace(CullFaceMode.Back);
         DrawModels(stencilModels, false, stencilWithChildren);
 
-        AppBootstrap.GetDeviceService().GlStencilOp(StencilOperation.Keep, StencilOperation.Keep, StencilOperation.DecrWrap);
+        AppBootstrap.GetDeviceService().GlStencilOp(StencilOp.Keep, StencilOp.Keep, StencilOp.DecrWrap);
         AppBootstrap.GetDeviceService().GlCullFace(CullFaceMode.Front);
         DrawModels(stencilModels, false, stencilWithChildren);
         ServiceLocator.ClearCache();
@@ -343,7 +343,7 @@ internal sealed class OcclusionRenderer : IDisposable
         // A white quad is drawn only where the stencil is nonzero, so any nonzero red byte in the
         // readback means interference.
         AppBootstrap.GetDeviceService().GlStencilFunc(StencilFunction.Notequal, 0, uint.MaxValue);
-        AppBootstrap.GetDeviceService().GlStencilOp(StencilOperation.Keep, StencilOperation.Keep, StencilOperation.Keep);
+        AppBootstrap.GetDeviceService().GlStencilOp(StencilOp.Keep, StencilOp.Keep, StencilOp.Keep);
 
         AppBootstrap.GetMainForm().Viewport.planeRenderer.Draw(viewSize, viewSize, centerX, centerY, planeZ, SkiaHelpers.ToHsla(SKColors.White), DrawLayer.Overlay);
         AppBootstrap.GetDeviceService().GlReadBuffer(ClearBuffer.ColorAttachment0);
@@ -369,9 +369,9 @@ internal sealed class OcclusionRenderer : IDisposable
         foreach (var stl in models)
         {
             Matrix42 transform = stl.GetChildren().First().GetDisplayedTransform(false);
-            ServiceLocator.GetNetworkManager().PushTransform(ref transform, immediate);
+            ServiceLocator.GetNetworkManager().ApplyOffset(ref transform, immediate);
             stl.GetChildren().First().RenderBuffers();
-            ServiceLocator.GetNetworkManager().PopTransform();
+            ServiceLocator.GetNetworkManager().ResetProgram();
             if (!withChildren)
                 continue;
 
@@ -394,7 +394,7 @@ internal sealed class OcclusionRenderer : IDisposable
                     continue;
                 }
                 transform = proxyItem.GetChildren().First().GetDisplayedTransform(false);
-                ServiceLocator.GetNetworkManager().PushTransform(ref transform, immediate);
+                ServiceLocator.GetNetworkManager().ApplyOffset(ref transform, immediate);
                 proxyItem.GetChildren().First().RenderBuffers();
             }
         }

@@ -12,7 +12,7 @@ internal sealed class ProjectFileLoader : ImporterBase
     public ProjectFileLoader(CompletionCallback callback, ProgressCallback progress, string path)
         : base(callback, progress, path)
     {
-        this.autoArrange = false;
+        this.allowScaleOnImport = false;
         this.autoPlaceSingle = false;
     }
 

@@ -202,7 +202,7 @@ sealed class GCodeImporter : ImporterBase
     private bool DoParse = true;
     public GCodeImporter(CompletionCallback a, ProgressCallback d, string o) : base(a, d, o)
     {
-        autoCenter = false;
+        allowScaleOnImport = false;
         autoPlaceSingle = false;
     }
     /// <summary>

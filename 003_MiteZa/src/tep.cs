@@ -32,7 +32,7 @@ class StlImporter : ImporterBase
             FilterValue = scaleBackFactor;
             FilterName = System.IO.Path.GetFileName(aFileName).Replace(directoryToCheck + "\\", "\\");
         }
-        RemoveDisabledWarnings = false;
+        allowScaleOnImport = false;
         autoPlaceSingle = false;
     }
     protected override void __nc885941863de6cebb31da6e7()
@@ -339,9 +339,9 @@ class StlImporter : ImporterBase
                 onesplit = inputLine.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 // A normal line must split into exactly five tokens, or the normal is recomputed
                 // from the vertices at endloop.
-                if (onesplit.Length == 5 && float.TryParse(onesplit[2], out normal.VectorX) &&
-                    float.TryParse(onesplit[3], out normal.VectorY) &&
-                    float.TryParse(onesplit[4], out normal.Amount))
+                if (onesplit.Length == 5 && float.TryParse(onesplit[2], out normal.X) &&
+                    float.TryParse(onesplit[3], out normal.Y) &&
+                    float.TryParse(onesplit[4], out normal.Z))
                 {
                     n = true;
                 }
@@ -353,21 +353,21 @@ class StlImporter : ImporterBase
                 {
                     // Each vertex line fills the first unfilled slot, so vertices keep their file
                     // order.
-                    if (!v1 && float.TryParse(onesplit[1], out first.VectorX) &&
-                        float.TryParse(onesplit[2], out first.VectorY) &&
-                        float.TryParse(onesplit[3], out first.Amount))
+                    if (!v1 && float.TryParse(onesplit[1], out first.X) &&
+                        float.TryParse(onesplit[2], out first.Y) &&
+                        float.TryParse(onesplit[3], out first.Z))
                     {
                         v1 = true;
                     }
-                    else if (!v2 && float.TryParse(onesplit[1], out second.VectorX) &&
-                        float.TryParse(onesplit[2], out second.VectorY) &&
-                        float.TryParse(onesplit[3], out second.Amount))
+                    else if (!v2 && float.TryParse(onesplit[1], out second.X) &&
+                        float.TryParse(onesplit[2], out second.Y) &&
+                        float.TryParse(onesplit[3], out second.Z))
                     {
                         v2 = true;
                     }
-                    else if (!v3 && float.TryParse(onesplit[1], out third.VectorX) &&
-                        float.TryParse(onesplit[2], out third.VectorY) &&
-                        float.TryParse(onesplit[3], out third.Amount))
+                    else if (!v3 && float.TryParse(onesplit[1], out third.X) &&
+                        float.TryParse(onesplit[2], out third.Y) &&
+                        float.TryParse(onesplit[3], out third.Z))
                     {
                         v3 = true;
                     }
