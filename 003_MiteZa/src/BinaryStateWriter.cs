@@ -490,7 +490,7 @@ internal sealed class BinaryStateWriter : DataWriter, IDisposable
 
         // The indexer throws when the runtime type is not registered.
         writer.Write(TypeRegistry.GetIdsByType()[value.GetType()]);
-        value.WriteData(this);
+        value.WriteProperties(this);
     }//end procedure
 
     /// <summary>
@@ -515,7 +515,7 @@ internal sealed class BinaryStateWriter : DataWriter, IDisposable
             {
                 int num = TypeRegistry.GetIdsByType()[item.GetType()];
                 writer.Write(num);
-                item.WriteData(this);
+                item.WriteProperties(this);
             }
         }
     }//end procedure

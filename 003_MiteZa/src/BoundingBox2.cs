@@ -1,4 +1,4 @@
-using MiteZa.io.FTypes;
+using static MiteZa.io.FTypes;
 using System.Collections.Generic;
 
 public sealed class BoundingBox2

@@ -144,7 +144,7 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
                 GetVertices()[i].VectorY = GetVertices()[i].VectorY * scale;
             }
         }
-        sync();
+        Invalidate();
     }
 
     /// <summary>
@@ -162,7 +162,7 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
                 GetVertices()[i].VectorY = GetVertices()[i].VectorY * scale;
             }
         }
-        sync();
+        Invalidate();
     }
 
     /// <summary>
@@ -181,7 +181,7 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
                 GetVertices()[i].VectorY = GetVertices()[i].VectorY * scale;
             }
         }
-        sync();
+        Invalidate();
     }
 
     /// <summary>

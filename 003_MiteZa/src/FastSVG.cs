@@ -521,8 +521,8 @@ internal static class MathUtil
     // Rotate a 2D point, p, by a 2D Rotation Matrix, r
     public static Vector2 Transform(this Vector2 p, Matrix2x2 r)
     {
-        float x = r.M11() * p.VectorX + r.M21() * p.VectorY;
-        float y = r.M12() * p.VectorX + r.M22() * p.VectorY;
+        float x = r.GetM11() * p.VectorX + r.GetM21() * p.VectorY;
+        float y = r.GetM12() * p.VectorX + r.GetM22() * p.VectorY;
         return new Vector2(x, y);
     }
 }

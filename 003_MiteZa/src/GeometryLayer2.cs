@@ -116,7 +116,7 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
         // WriteData and ReadState must keep the same field order: offset, primary groups,
         // secondary groups, then layers.
         if (!TypeRegistry.adse)
-            base.WriteData(writer);
+            base.WriteProperties(writer);
         TypeRegistry.ApplyDepth(writer, PropertyCount);
         // The point count is written first so that ReadState can restore it before the groups.
         writer.Write(GetOffset());
@@ -131,7 +131,7 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
         // Base state is read only under the same flag check that WriteData uses, so both sides
         // agree on whether it is present.
         if (!TypeRegistry.adse)
-            base.__nd4d8281b32c71c7e37c2dc68(reader);
+            base.ReadProperties(reader);
 
         TypeRegistry.LoadDepth(reader);
         SetOffset(reader.GetInt());

@@ -29,7 +29,7 @@ internal sealed class GeometryTextureFill : FoldableMesh, IPersistable
 		// must keep the same order.
 		if (!TypeRegistry.SkipBaseData)
 		{
-			base.WriteData(writer);
+			base.WriteProperties(writer);
 		}
 		TypeRegistry.ApplyDepth(writer, PropertyCount);
 	}
@@ -38,7 +38,7 @@ internal sealed class GeometryTextureFill : FoldableMesh, IPersistable
 	{
 		if (!TypeRegistry.SkipBaseData)
 		{
-			base.Prepare(reader);
+			base.ReadProperties(reader);
 		}
 		TypeRegistry.LoadDepth(reader);
 	}

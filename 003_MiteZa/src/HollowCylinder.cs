@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using SkiaSharp;
-using MiteZa.io.FTypes;
+using static MiteZa.io.FTypes;
 
-[FileType(typeof(FCylinderHollow))]
+[FileType(FCylinderHollow)]
 internal sealed class HollowCylinder : ConnectedMesh, IPersistable
 {
 	
@@ -110,7 +110,7 @@ internal sealed class HollowCylinder : ConnectedMesh, IPersistable
 				GetVertices()[i].VectorX *= t;
 			}
 		}
-		UpdateBuffer();
+		Invalidate();
 	}
 	/// <summary>
 	/// Mirror of ScaleLowerVertices: only the rows at z 0.9 and 1 pass the 0.75 test.
@@ -125,12 +125,12 @@ internal sealed class HollowCylinder : ConnectedMesh, IPersistable
 				GetVertices()[i].VectorX *= t;
 			}
 		}
-		UpdateBuffer();
+		Invalidate();
 	}
     public float GetHeight()
     {
-        var a = GetRange(Vector32.None2);
-        return (GetRange(Vector32.Up2) - a).Length();
+        var a = TransformToWorld(Vector32.None2);
+        return (TransformToWorld(Vector32.Up2) - a).Length();
 
     }
 }

@@ -79,7 +79,7 @@ internal sealed class LineGeometry : FoldableMesh, IPersistable
     public void WriteData(DataWriter writer)
     {
         // When the registry says to skip base data, only this class's own fields are written.
-        if (!TypeRegistry.SkipBaseData) base.WriteData(writer);
+        if (!TypeRegistry.SkipBaseData) base.WriteProperties(writer);
         TypeRegistry.ApplyDepth(writer, PropertyCount);
         writer.Write(GetLineCount());
     }//end procedure
@@ -89,7 +89,7 @@ internal sealed class LineGeometry : FoldableMesh, IPersistable
     /// </summary>
     public void Deserialize(ISettingsReader reader)
     {
-        if (!TypeRegistry.SkipBaseData) base.Deserialize(reader);
+        if (!TypeRegistry.SkipBaseData) base.ReadProperties(reader);
         TypeRegistry.LoadDepth(reader);
         SetLineCount(reader.GetInt());
     }//end procedure

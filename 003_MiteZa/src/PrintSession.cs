@@ -69,6 +69,8 @@ internal static class PrintSession
     public static TemplateRenderer SecondaryCache;
     public static int AppVersion;
     public static int CurrentVersion => AppVersion;
+    public static int VersionV2 => AppVersion;
+    public static int FormatVersion => AppVersion;
     public static int LatestVersion;
     public static bool IsVersionListLoaded;
     public static bool HasVersionCheckFailed;

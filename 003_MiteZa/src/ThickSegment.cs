@@ -1,4 +1,4 @@
-using MiteZa.io.FTypes;
+using static MiteZa.io.FTypes;
 
 internal sealed class ThickSegment : VisitableNode
 {

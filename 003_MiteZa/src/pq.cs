@@ -263,12 +263,12 @@ internal abstract class LayoutElement : IResettable
         {
             indicator.Bind(true);
             // The text is centred in the w by h box whose lower-left corner is (x, y).
-            AppBootstrap.GetMainForm().View.planeRenderer.DrawText(w, h, x + w / 2, y + h / 2, fSize);
+            AppBootstrap.GetMainForm().View.planeRenderer.Draw(w, h, x + w / 2, y + h / 2, fSize);
             indicator.Unbind();
         }
         else
         {
-            AppBootstrap.GetMainForm().View.planeRenderer.DrawText(w, h, x + w / 2, y + h / 2, fSize, SkiaHelpers.ToHsla(clr), DrawLayer.SDF_NORMAL);
+            AppBootstrap.GetMainForm().View.planeRenderer.Draw(w, h, x + w / 2, y + h / 2, fSize, SkiaHelpers.ToHsla(clr), DrawLayer.SDF_NORMAL);
         }
     }
 

@@ -25,9 +25,9 @@ internal sealed class BufferedMesh2 : FoldableMesh, IPersistable
     {
     	SetVertices(new Vector32[0]);
     	SetTriangles(new Triangle[0]);
-    	gumball = new GumballFlags(true, false, false, false);
-    	gumball.ScaleFree = true;
-    	gumball.RotateEnabled = false;
+    	gumballFlags = new GumballFlags(true, false, false, false);
+    	gumballFlags.ScaleFree = true;
+    	gumballFlags.RotateEnabled = false;
     }
 
     public BufferedMesh2 Copy()
@@ -56,7 +56,7 @@ internal sealed class BufferedMesh2 : FoldableMesh, IPersistable
     {
     	if (!TypeRegistry.SkipBaseData)
     	{
-    		base.WriteData(writer);//保存数据
+    		base.WriteProperties(writer);//保存数据
     	}
 
     	TypeRegistry.ApplyDepth(writer, PropertyCount);//保存当前类中属性个数
@@ -68,14 +68,14 @@ internal sealed class BufferedMesh2 : FoldableMesh, IPersistable
     {
     	if (!TypeRegistry.SkipBaseData)
     	{
-    		base.DeserializeState(reader);
+    		base.ReadProperties(reader);
     	}
 
     	TypeRegistry.LoadDepth(reader);
 
     	instanceCount = reader.GetInt();
 
-    	OnDataLoaded();
+    	Invalidate();
     }
 
     public override int CountTriangles()

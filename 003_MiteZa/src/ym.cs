@@ -502,7 +502,7 @@ internal sealed class ThickTriangle:FoldableMesh,IPersistable
     {
         if(!TypeRegistry.SkipBaseData)
         {
-            base.WriteData(writer);
+            base.WriteProperties(writer);
         }
         // The property count is written even when the base data is skipped, so readers must call
         // LoadDepth in the same position.
@@ -512,7 +512,7 @@ internal sealed class ThickTriangle:FoldableMesh,IPersistable
     {
         if(!TypeRegistry.SkipBaseData)
         {
-            base.ApplyEffects(reader);
+            base.ReadProperties(reader);
         }
         TypeRegistry.LoadDepth(reader);
     }
@@ -531,7 +531,7 @@ internal sealed class ThickTriangle:FoldableMesh,IPersistable
         var triangles=new Triangle[8];
         SetVertices(vertices);
         SetTriangles(triangles);
-        InitializeTriangles();
+        ResetTriangleIndices();
         // The face normal follows the winding a, b, c; swapping b and c moves the upper cap to the
         // other side. Degenerate input (collinear or repeated points) gives a zero cross product
         // and nothing useful to normalize.
