@@ -39,7 +39,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
       FoldableMesh solid = model.GetChildren().First<FoldableMesh>();
       solid.ConnectNeighbors();
       float[] faceAreas = new float[solid.GetTriangles().Length];
-      if (this.optimization == AutoOrientateOptimization.MinimizeSupportArea)
+      if (this.optimization == AutoOrientateOptimization.Surface)
       {
         for (int index = 0; index < solid.GetTriangles().Length; ++index)
           faceAreas[index] = solid.GetFaceAreaSum(index);
@@ -118,7 +118,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
           // Height holds the footprint area X times Y, which the MaximumObjects goal minimises;
           // the field name does not match its content.
           state.Height = state.aary.dje_z5XAZZ6P4_ejd * state.aary.dje_zVHWSGFPQ_ejd;
-          if (this.optimization == AutoOrientateOptimization.MinimizeSupportArea)
+          if (this.optimization == AutoOrientateOptimization.Surface)
           {
             for (int face = 0; face < solid.GetTriangles().Length; ++face)
             {

@@ -23,7 +23,7 @@ sealed class CompositeDistance : ImplicitSurface
     }
     public override float Evaluate(ref Vector32 p)
     {
-        float sd = _First.SignedDistance(ref p);
+        float sd = _First.Evaluate(ref p);
         int length = _Next.Length;
         if (length == 0)
         {
@@ -31,10 +31,10 @@ sealed class CompositeDistance : ImplicitSurface
         }
         // Minimum over the others gives their union; max(a, -b) keeps points inside a and outside
         // it. With no others the first surface is returned unchanged.
-        float sd_2 = _Next[0].SignedDistance(ref p);
+        float sd_2 = _Next[0].Evaluate(ref p);
         for (int i = 1; i < length; i++)
         {
-            sd_2 = System.Math.Min(sd_2, _Next[i].SignedDistance(ref p));
+            sd_2 = System.Math.Min(sd_2, _Next[i].Evaluate(ref p));
         }
         return System.Math.Max(sd, -sd_2);
     }

@@ -30,6 +30,6 @@ internal sealed class CompositeShape : ImplicitSurface
   {
     // Taking the minimum is exact for the union outside both shapes but only approximate inside an
     // overlap.
-    return Math.Min(this.first.Distance(ref point), this.second.Distance(ref point));
+    return Math.Min(this.first.Evaluate(ref point), this.second.Evaluate(ref point));
   }
 }

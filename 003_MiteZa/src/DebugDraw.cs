@@ -160,7 +160,7 @@ internal static class DebugDraw
 	{
 		// The bitmap is disposed once the texture is built from it. Dictionary.Add throws if a
 		// label is already registered at the same position.
-		using (var v = SkiaHelpers.RenderTextBitmap(a, UiTheme.GetFont(a), 10f, SKColors.Transparent, d))
+		using (var v = SkiaHelpers.RenderTextBitmap(a, UiTheme.GetFont(a), 10f, SKColors.Transparent, d, 0f, true))
 			Labels.Add(c, new BaseGlTexture(v, b));
 	}
 	/// <summary>

@@ -68,7 +68,7 @@ internal sealed class DisplacementTextureCommand
     if (o.selectedObjects.Count == 0)
     {
       AppBootstrap.WriteHeadlessLine(StringPool.GetString(313643042) + o.PartId.ToString());
-      return CommandResult.NoModelsFound;
+      return CommandResult.InvalidArguments;
     }
 
     // The new task replaces any active overlay and is then marked inactive; the remeshing runs as

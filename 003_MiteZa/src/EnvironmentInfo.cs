@@ -11,7 +11,7 @@ internal sealed class EnvironmentInfo {
     public EnvironmentInfo() {
         Mark = UiTheme.GetPreviewText();
         AppVersion = PrintSession.CurrentVersion.ToString();
-        Platform = RuntimeInformation.RuntimeIdentifier;
+        Platform = RuntimeInformation.OSDescription;
     }
 
     [JsonPropertyName("mark")]
@@ -21,7 +21,7 @@ internal sealed class EnvironmentInfo {
     public string OpenGl { get; set; } = StringPool.GetString(313736253);
 
     [JsonPropertyName("os")]
-    public string Platform { get; set; } = RuntimeInformation.RuntimeIdentifier;
+    public string Platform { get; set; } = RuntimeInformation.OSDescription;
 
     /// <summary>
     /// The JSON name starts with a capital letter, unlike the other keys; readers of this JSON

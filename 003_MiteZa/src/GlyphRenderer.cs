@@ -446,7 +446,7 @@ internal class GlyphRenderer
     /// The points array is scaled to pixels in place. The caller's array is changed, so passing the
     /// same array twice would scale it twice.
     /// </summary>
-    protected void DrawPolygon(SKPoint[] points, SKColor color, bool outline, string outlineKey, float outlineWidth = 1f)
+    protected void DrawPolygon(SKPoint[] points, SKColor color, bool outline = false, string outlineKey = null, float outlineWidth = 1f)
     {
         for (int i = 0; i < points.Length; i++)
         {

@@ -72,7 +72,7 @@ internal sealed class OcclusionRenderer : IDisposable
     /// </summary>
     public static void UpdateOutlines(OcclusionRenderer renderer)
     {
-        if (!ToolbarCommands.CollisionDetection.IsChecked())
+        if (!ToolbarCommands.CollisionDetection.IsActive())
             return;
         if (renderer == null)
             return;

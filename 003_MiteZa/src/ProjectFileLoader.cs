@@ -53,7 +53,7 @@ internal sealed class ProjectFileLoader : ImporterBase
                 List<byte[]> chunks = new List<byte[]>();
                 // A single byte array cannot exceed Array.MaxLength, so larger files are read in
                 // pieces of that size plus a remainder and checksummed as a list.
-                if (dataLength < Array.MaxLength)
+                if (dataLength < 0x7FFFFFC7)
                 {
                     byte[] data = reader.ReadBytes((int)(fileStream.Length - 4L));
                     storedCrc = reader.ReadUInt32();
@@ -63,11 +63,11 @@ internal sealed class ProjectFileLoader : ImporterBase
                 }
                 else
                 {
-                    long fullChunks = dataLength / Array.MaxLength;
-                    long rest = dataLength % Array.MaxLength;
+                    long fullChunks = dataLength / 0x7FFFFFC7;
+                    long rest = dataLength % 0x7FFFFFC7;
                     for (int i = 0; i < fullChunks; i++)
                     {
-                        chunks.Add(reader.ReadBytes(Array.MaxLength));
+                        chunks.Add(reader.ReadBytes(0x7FFFFFC7));
                     }
                     if (rest > 0L)
                     {

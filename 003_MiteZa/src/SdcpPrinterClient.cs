@@ -440,7 +440,7 @@ sealed partial class SdcpPrinterClient : DeviceConnectorBase
         {
             using (var input = File.OpenRead(filePath))
             {
-                byte[] hash = await md5c.ComputeHashAsync(input);
+                byte[] hash = md5c.ComputeHash(input);
                 md5 = BitConverter.ToString(hash).Replace(StringPool.GetString(313760863), string.Empty).ToLowerInvariant();
             }
         }

@@ -38,7 +38,7 @@ internal sealed class SettingsFileLoader : SettingsLoader
       // prefix never overrides the machine value.
       if (!line.StartsWith(StringPool.GetString(313639906)) && line.Contains(StringPool.GetString(313761014)))
       {
-        string[] parts = line.Split(StringPool.GetString(313761014), StringSplitOptions.RemoveEmptyEntries);
+        string[] parts = line.Split(new[] { StringPool.GetString(313761014) }, StringSplitOptions.RemoveEmptyEntries);
         // A value containing the separator itself splits into more than two parts and the line is
         // dropped silently.
         if (parts.Length == 2)
@@ -52,11 +52,11 @@ internal sealed class SettingsFileLoader : SettingsLoader
     {
       if (line.StartsWith(StringPool.GetString(313639906)))
       {
-        string[] sections = line.Split(StringPool.GetString(313639906), StringSplitOptions.RemoveEmptyEntries);
+        string[] sections = line.Split(new[] { StringPool.GetString(313639906) }, StringSplitOptions.RemoveEmptyEntries);
         if (sections.Length == 2)
         {
           string key = sections[0];
-          string[] pair = sections[1].Split(StringPool.GetString(313761014), StringSplitOptions.RemoveEmptyEntries);
+          string[] pair = sections[1].Split(new[] { StringPool.GetString(313761014) }, StringSplitOptions.RemoveEmptyEntries);
           // A profile is created even when its first line is malformed, so a name alone yields a
           // profile with default settings.
           if (!dictionary.ContainsKey(key))

@@ -98,7 +98,7 @@ internal static class SkeletonThinner
 					image[i] = 0;
 				}
 			}
-			Array.Clear(marked);
+			Array.Clear(marked, 0, marked.Length);
 			changed = 0;
 
 			// Second sub-iteration, with the mirrored conditions below, peels north-west boundary
@@ -164,7 +164,7 @@ internal static class SkeletonThinner
 					image[i] = 0;
 				}
 			}
-			Array.Clear(marked);
+			Array.Clear(marked, 0, marked.Length);
 			iteration++;
 		}
 		// The input array is thinned in place and the same array is returned.
@@ -224,7 +224,7 @@ internal static class SkeletonThinner
 		{
 			start = pending[pending.Count - 1];
 			pending.RemoveAt(pending.Count - 1);
-			Array.Clear(neighbourIndices);
+			Array.Clear(neighbourIndices, 0, neighbourIndices.Length);
 			visited[start] = true;
 			foreach (int next in GetSetNeighbours(image, width, start))
 			{

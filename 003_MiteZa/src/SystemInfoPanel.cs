@@ -92,7 +92,7 @@ internal sealed class SystemInfoPanel : TreeItemBase
         _lblOpenGLInformation.AddNameChanged(OpenGLEntry_NameChanged);
         _rtxtVersions.SetFileName(AppBootstrap.GetMainForm().Canvas.StatusText());
         // True only on Windows 10 or later.
-        _rtxtVersions.SetFileName(_rtxtVersions.GetFileName() + "Is Windows: " + OperatingSystem.IsWindowsVersionAtLeast(10) + System.Environment.NewLine);
+        _rtxtVersions.SetFileName(_rtxtVersions.GetFileName() + "Is Windows: " + (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT && System.Environment.OSVersion.Version.Major >= 10) + System.Environment.NewLine);
         _rtxtVersions.SetFileName(_rtxtVersions.GetFileName() + "CompiledTime: " + GetLinkerTime(System.Reflection.Assembly.GetExecutingAssembly()) + System.Environment.NewLine);
         string mystr = string.Empty;
         foreach (string s in DebugDraw.LogEntries)
