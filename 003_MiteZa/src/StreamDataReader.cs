@@ -2,100 +2,120 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using MiteZa.objects;
 using SkiaSharp;
 
 /// <summary>
-/// Reads back what BinaryStateWriter wrote, value for value in the same layout: collections carry
-/// an int count with -1 for null, objects a presence bool and their registered type id.
+/// Reads back what BinaryStateWriter writes, value for value in the same layout: BinaryWriter's
+/// little-endian encoding, collections and arrays prefixed by an int count with -1 for null,
+/// strings as a UTF-8 byte count and bytes, persistable objects as their registered type id
+/// followed by their own properties.
 /// </summary>
 internal sealed class StreamDataReader : ISettingsReader, IDisposable
 {
-    private BinaryReader reader;
+    private BinaryReader reader = null;
 
     public StreamDataReader(Stream stream)
     {
         reader = new BinaryReader(stream);
-    }
+    }//end constructor
 
     public void Dispose()
     {
         reader.Dispose();
-    }
-
-    public bool IsDefaultProvider() => false;
+    }//end procedure
 
     /// <summary>
-    /// The depth marker written by DataWriter.Ignore.
+    /// A stream reader reads stored data; only the stand-in reader answers true.
     /// </summary>
-    public short GetShortValue() => reader.ReadInt16();
+    public bool IsDefaultProvider()
+    {
+        return false;
+    }//end function
 
+    /// <summary>
+    /// Reads the short written by DataWriter.Ignore.
+    /// </summary>
+    public short GetShortValue()
+    {
+        return reader.ReadInt16();
+    }//end function
+
+    /// <summary>
+    /// Each element is its type id followed by its properties, so a list may mix subtypes.
+    /// </summary>
     public List<T> GetObjectList<T>() where T : IPersistable
     {
         int count = reader.ReadInt32();
-        if (count == -1)
+        if (count < 0)
         {
             return null;
         }
-        List<T> list = new List<T>(count);
+        List<T> items = new List<T>(count);
         for (int i = 0; i < count; i++)
         {
-            list.Add(ReadObject<T>(reader.ReadInt32()));
+            items.Add(CreateObject<T>());
         }
-        return list;
-    }
+        return items;
+    }//end function
 
+    /// <summary>
+    /// A false presence flag gives the default (null) value.
+    /// </summary>
     public T GetObject<T>() where T : IPersistable
     {
         if (!reader.ReadBoolean())
         {
             return default(T);
         }
-        return ReadObject<T>(reader.ReadInt32());
-    }
+        return CreateObject<T>();
+    }//end function
 
-    private T ReadObject<T>(int typeId) where T : IPersistable
+    private T CreateObject<T>() where T : IPersistable
     {
-        // Each object is created from its stored type id, so a list may hold subtypes of T.
-        T item = (T)Activator.CreateInstance(TypeRegistry.GetTypesById()[typeId]);
+        // The indexer throws when the stored id is not registered.
+        Type type = TypeRegistry.GetTypesById()[reader.ReadInt32()];
+        T item = (T)Activator.CreateInstance(type, true);
         item.ReadProperties(this);
         return item;
-    }
+    }//end function
 
     public List<Guid> GetIdList()
     {
         int count = reader.ReadInt32();
-        if (count == -1)
+        if (count < 0)
         {
             return null;
         }
-        List<Guid> list = new List<Guid>(count);
+        List<Guid> values = new List<Guid>(count);
         for (int i = 0; i < count; i++)
         {
-            list.Add(new Guid(reader.ReadBytes(16)));
+            values.Add(new Guid(reader.ReadBytes(16)));
         }
-        return list;
-    }
+        return values;
+    }//end function
 
     public List<int> GetIntList()
     {
         int count = reader.ReadInt32();
-        if (count == -1)
+        if (count < 0)
         {
             return null;
         }
-        List<int> list = new List<int>(count);
+        List<int> values = new List<int>(count);
         for (int i = 0; i < count; i++)
         {
-            list.Add(reader.ReadInt32());
+            values.Add(reader.ReadInt32());
         }
-        return list;
-    }
+        return values;
+    }//end function
 
+    /// <summary>
+    /// Per group its edge count, per edge first, second, first source and second source index.
+    /// </summary>
     public List<List<Edge>> GetLayerGroups()
     {
         int count = reader.ReadInt32();
-        if (count == -1)
+        if (count < 0)
         {
             return null;
         }
@@ -111,16 +131,19 @@ internal sealed class StreamDataReader : ISettingsReader, IDisposable
             groups.Add(edges);
         }
         return groups;
-    }
+    }//end function
 
+    /// <summary>
+    /// Per bucket the float key and its lists; per list its pair count and six floats per pair.
+    /// </summary>
     public Dictionary<float, List<List<PointPair3>>> GetPointPairLayers()
     {
         int count = reader.ReadInt32();
-        if (count == -1)
+        if (count < 0)
         {
             return null;
         }
-        Dictionary<float, List<List<PointPair3>>> layers = new Dictionary<float, List<List<PointPair3>>>(count);
+        Dictionary<float, List<List<PointPair3>>> buckets = new Dictionary<float, List<List<PointPair3>>>(count);
         for (int i = 0; i < count; i++)
         {
             float key = reader.ReadSingle();
@@ -132,23 +155,24 @@ internal sealed class StreamDataReader : ISettingsReader, IDisposable
                 List<PointPair3> pairs = new List<PointPair3>(pairCount);
                 for (int k = 0; k < pairCount; k++)
                 {
-                    pairs.Add(new PointPair3(GetPoint(), GetPoint()));
+                    Vector32 first = GetPoint();
+                    pairs.Add(new PointPair3(first, GetPoint()));
                 }
                 lists.Add(pairs);
             }
-            layers.Add(key, lists);
+            buckets[key] = lists;
         }
-        return layers;
-    }
+        return buckets;
+    }//end function
 
     public SortedDictionary<float, List<Vector2[]>> GetSortedHeightMap()
     {
         int count = reader.ReadInt32();
-        if (count == -1)
+        if (count < 0)
         {
             return null;
         }
-        SortedDictionary<float, List<Vector2[]>> map = new SortedDictionary<float, List<Vector2[]>>();
+        SortedDictionary<float, List<Vector2[]>> buckets = new SortedDictionary<float, List<Vector2[]>>();
         for (int i = 0; i < count; i++)
         {
             float key = reader.ReadSingle();
@@ -163,66 +187,69 @@ internal sealed class StreamDataReader : ISettingsReader, IDisposable
                 }
                 lists.Add(points);
             }
-            map.Add(key, lists);
+            buckets[key] = lists;
         }
-        return map;
-    }
+        return buckets;
+    }//end function
 
-    public FSupportGeometryType GetGeometryType() => (FSupportGeometryType)reader.ReadInt32();
+    public MiteZa.objects.FSupportGeometryType GetGeometryType()
+    {
+        return (MiteZa.objects.FSupportGeometryType)reader.ReadInt32();
+    }//end function
 
     public int[] GetIntArray()
     {
         int count = reader.ReadInt32();
-        if (count == -1)
+        if (count < 0)
         {
             return null;
         }
         int[] values = new int[count];
         Buffer.BlockCopy(reader.ReadBytes(count * 4), 0, values, 0, count * 4);
         return values;
-    }
+    }//end function
 
     public byte[] GetByteArray()
     {
         int count = reader.ReadInt32();
-        if (count == -1)
+        if (count < 0)
         {
             return null;
         }
         return reader.ReadBytes(count);
-    }
+    }//end function
 
     public float[] GetFloatArray()
     {
         int count = reader.ReadInt32();
-        if (count == -1)
+        if (count < 0)
         {
             return null;
         }
         float[] values = new float[count];
         Buffer.BlockCopy(reader.ReadBytes(count * 4), 0, values, 0, count * 4);
         return values;
-    }
+    }//end function
 
     public double[] GetDoubleArray()
     {
         int count = reader.ReadInt32();
-        if (count == -1)
+        if (count < 0)
         {
             return null;
         }
         double[] values = new double[count];
         Buffer.BlockCopy(reader.ReadBytes(count * 8), 0, values, 0, count * 8);
         return values;
-    }
+    }//end function
 
     /// <summary>
-    /// The prefix is the UTF-8 byte count; -1 gives null and 0 an empty string.
+    /// -1 is a null string, 0 an empty one; otherwise that many UTF-8 bytes follow.
     /// </summary>
     public string GetText()
     {
         int count = reader.ReadInt32();
-        if (count == -1)
+        if (count < 0)
         {
             return null;
         }
@@ -231,145 +258,232 @@ internal sealed class StreamDataReader : ISettingsReader, IDisposable
             return string.Empty;
         }
         return Encoding.UTF8.GetString(reader.ReadBytes(count));
-    }
+    }//end function
 
-    public string GetName() => GetText();
+    /// <summary>
+    /// Names are stored like any other string.
+    /// </summary>
+    public string GetName()
+    {
+        return GetText();
+    }//end function
 
-    public Guid GetGuid() => new Guid(reader.ReadBytes(16));
+    public Guid GetGuid()
+    {
+        return new Guid(reader.ReadBytes(16));
+    }//end function
 
-    public System.Drawing.Color GetColor() => System.Drawing.Color.FromArgb(reader.ReadInt32());
+    public System.Drawing.Color GetColor()
+    {
+        return System.Drawing.Color.FromArgb(reader.ReadInt32());
+    }//end function
 
-    public DateTime GetTimestamp() => new DateTime(reader.ReadInt64());
+    /// <summary>
+    /// Only the ticks are stored, so the kind comes back unspecified.
+    /// </summary>
+    public DateTime GetTimestamp()
+    {
+        return new DateTime(reader.ReadInt64());
+    }//end function
 
-    public SKColor GetSkColor() => SkiaHelpers.FromArgb(reader.ReadInt32());
+    public SKColor GetSkColor()
+    {
+        return SkiaHelpers.FromArgb(reader.ReadInt32());
+    }//end function
 
+    /// <summary>
+    /// Per triangle three vertex indices, three neighbour indices and the normal.
+    /// </summary>
     public Triangle[] GetItemArray()
     {
         int count = reader.ReadInt32();
-        if (count == -1)
+        if (count < 0)
         {
             return null;
         }
-        Triangle[] triangles = new Triangle[count];
+        Triangle[] values = new Triangle[count];
         for (int i = 0; i < count; i++)
         {
-            triangles[i].Vertices = new IntTriple(reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32());
-            triangles[i].Neighbors = new IntTriple(reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32());
-            triangles[i].Normal = GetPoint();
+            int v0 = reader.ReadInt32();
+            int v1 = reader.ReadInt32();
+            int v2 = reader.ReadInt32();
+            int n0 = reader.ReadInt32();
+            int n1 = reader.ReadInt32();
+            int n2 = reader.ReadInt32();
+            values[i] = new Triangle(v0, v1, v2, GetPoint(), n0, n1, n2);
         }
-        return triangles;
-    }
+        return values;
+    }//end function
 
     public Quad2[] GetSegmentArray()
     {
         int count = reader.ReadInt32();
-        if (count == -1)
+        if (count < 0)
         {
             return null;
         }
-        Quad2[] quads = new Quad2[count];
+        Quad2[] values = new Quad2[count];
         for (int i = 0; i < count; i++)
         {
-            quads[i] = new Quad2(reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32());
+            values[i] = new Quad2(reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32());
         }
-        return quads;
-    }
+        return values;
+    }//end function
 
     public Vector32[] GetPointArray()
     {
         int count = reader.ReadInt32();
-        if (count == -1)
+        if (count < 0)
         {
             return null;
         }
-        Vector32[] points = new Vector32[count];
+        Vector32[] values = new Vector32[count];
         for (int i = 0; i < count; i++)
         {
-            points[i] = GetPoint();
+            values[i] = GetPoint();
         }
-        return points;
-    }
+        return values;
+    }//end function
 
     public Vector2[] GetTriangleArray()
     {
         int count = reader.ReadInt32();
-        if (count == -1)
+        if (count < 0)
         {
             return null;
         }
-        Vector2[] points = new Vector2[count];
+        Vector2[] values = new Vector2[count];
         for (int i = 0; i < count; i++)
         {
-            points[i] = GetTriangle();
+            values[i] = GetTriangle();
         }
-        return points;
-    }
+        return values;
+    }//end function
 
-    public bool GetBool() => reader.ReadBoolean();
+    public bool GetBool()
+    {
+        return reader.ReadBoolean();
+    }//end function
 
-    public int GetInt() => reader.ReadInt32();
+    public int GetInt()
+    {
+        return reader.ReadInt32();
+    }//end function
 
-    public short GetShort() => reader.ReadInt16();
+    public short GetShort()
+    {
+        return reader.ReadInt16();
+    }//end function
 
-    public byte GetByte() => reader.ReadByte();
+    public byte GetByte()
+    {
+        return reader.ReadByte();
+    }//end function
 
-    public float GetFloat() => reader.ReadSingle();
+    public float GetFloat()
+    {
+        return reader.ReadSingle();
+    }//end function
 
-    public double GetDouble() => reader.ReadDouble();
+    public double GetDouble()
+    {
+        return reader.ReadDouble();
+    }//end function
 
-    public uint GetUInt() => reader.ReadUInt32();
+    public uint GetUInt()
+    {
+        return reader.ReadUInt32();
+    }//end function
 
-    public long GetLong() => reader.ReadInt64();
+    public long GetLong()
+    {
+        return reader.ReadInt64();
+    }//end function
 
-    public Vector2 GetTriangle() => new Vector2(reader.ReadSingle(), reader.ReadSingle());
+    /// <summary>
+    /// Two floats, x then y.
+    /// </summary>
+    public Vector2 GetTriangle()
+    {
+        float x = reader.ReadSingle();
+        return new Vector2(x, reader.ReadSingle());
+    }//end function
 
-    public Vector32 GetPoint() => new Vector32(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+    /// <summary>
+    /// Three floats, x, y and z.
+    /// </summary>
+    public Vector32 GetPoint()
+    {
+        float x = reader.ReadSingle();
+        float y = reader.ReadSingle();
+        return new Vector32(x, y, reader.ReadSingle());
+    }//end function
 
-    public ColorValue GetQuad() => new ColorValue(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+    /// <summary>
+    /// Four floats, x, y, z and w.
+    /// </summary>
+    public ColorValue GetQuad()
+    {
+        float x = reader.ReadSingle();
+        float y = reader.ReadSingle();
+        float z = reader.ReadSingle();
+        return new ColorValue(x, y, z, reader.ReadSingle());
+    }//end function
 
+    /// <summary>
+    /// The four cells row by row.
+    /// </summary>
     public Matrix2x2 GetBounds()
     {
-        Matrix2x2 matrix = new Matrix2x2();
+        Matrix2x2 value = new Matrix2x2();
         for (int i = 0; i < 2; i++)
         {
             for (int j = 0; j < 2; j++)
             {
-                matrix[i, j] = reader.ReadSingle();
+                value[i, j] = reader.ReadSingle();
             }
         }
-        return matrix;
-    }
+        return value;
+    }//end function
 
+    /// <summary>
+    /// The nine cells row by row.
+    /// </summary>
     public Category2 GetMatrix()
     {
-        Category2 matrix = new Category2();
+        Category2 value = new Category2();
         for (int i = 0; i < 3; i++)
         {
             for (int j = 0; j < 3; j++)
             {
-                matrix[i, j] = reader.ReadSingle();
+                value[i, j] = reader.ReadSingle();
             }
         }
-        return matrix;
-    }
+        return value;
+    }//end function
 
+    /// <summary>
+    /// The sixteen cells row by row.
+    /// </summary>
     public Matrix42 GetTransform()
     {
-        Matrix42 matrix = new Matrix42();
+        Matrix42 value = new Matrix42();
         for (int i = 0; i < 4; i++)
         {
             for (int j = 0; j < 4; j++)
             {
-                matrix[i, j] = reader.ReadSingle();
+                value[i, j] = reader.ReadSingle();
             }
         }
-        return matrix;
-    }
+        return value;
+    }//end function
 
+    /// <summary>
+    /// The minimum corner, then the maximum corner.
+    /// </summary>
     public BoundingBox3 GetVector()
     {
         Vector32 min = GetPoint();
-        Vector32 max = GetPoint();
-        return new BoundingBox3(min, max);
-    }
-}
+        return new BoundingBox3(min, GetPoint());
+    }//end function
+}//end class
