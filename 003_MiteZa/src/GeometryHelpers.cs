@@ -407,10 +407,10 @@ internal sealed class GeometryHelpers
     public static void ComputeBounds(Vector2[] vertices, out Vector2 min, out Vector2 max)
     {
         // With no vertices, min stays at MaxValue and max stays at MinValue, so min exceeds max.
-        min.VectorX = float.MaxValue;
-        min.VectorY = float.MaxValue;
-        max.VectorX = float.MinValue;
-        max.VectorY = float.MinValue;
+        min.X = float.MaxValue;
+        min.Y = float.MaxValue;
+        max.X = float.MinValue;
+        max.Y = float.MinValue;
         for (int t = 0; t < vertices.Length; t++)
         {
             min.VectorX = Math.Min(min.VectorX, vertices[t].VectorX);

@@ -452,7 +452,7 @@ internal sealed class MeshBuilder
         System.Collections.Generic.List<Triangle3> seeds = new System.Collections.Generic.List<Triangle3>(0);
         foreach (LongPoint[] outline in outlines)
         {
-            LongPoint kernelPoint;
+            LongPoint kernelPoint = default;
             // Counterclockwise outlines are skipped, so only clockwise ones are treated here.
             bool skip = PolygonMath.IsCounterClockwise(outline) || !PolygonMath.TryFindKernelPoint(outline, out kernelPoint);
             if (skip)

@@ -76,7 +76,7 @@ internal sealed class NestingWorker : BackgroundJobBase
     // Runs after all floors are done, so per-floor moves are not applied one by one.
     PrintSession.ApplyDocumentState(false);
     this.running = false;
-    this.resultCallback?.Invoke(false, (Exception) null);
+    this.resultCallback?.Invoke(false, (string) null);
   }
 
   public NestingWorker(ProgressCallback progress, ExportContext context, NestingSettings settings)

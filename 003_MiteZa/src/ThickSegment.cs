@@ -77,7 +77,7 @@ internal sealed class ThickSegment : VisitableNode
   {
     ThickSegment segment = this;
     
-    ThickSegment result = (ThickSegment)segment.CreateClone();
+    ThickSegment result = (ThickSegment)segment.Clone();
     
 
     return result;

@@ -26,8 +26,8 @@ public struct ValueRange {
     }
 
     public void Evaluate(float t, out Vector32 aOut) {
-        aOut.dje_z5XAZZ6P4_ejd = this.origin.dje_z5XAZZ6P4_ejd + t * this.step.dje_z5XAZZ6P4_ejd;
-        aOut.dje_zVHWSGFPQ_ejd = this.origin.dje_zVHWSGFPQ_ejd + t * this.step.dje_zVHWSGFPQ_ejd;
-        aOut.dje_zHB4QJAM3_ejd = this.origin.dje_zHB4QJAM3_ejd + t * this.step.dje_zHB4QJAM3_ejd;
+        aOut.X = this.origin.dje_z5XAZZ6P4_ejd + t * this.step.dje_z5XAZZ6P4_ejd;
+        aOut.Y = this.origin.dje_zVHWSGFPQ_ejd + t * this.step.dje_zVHWSGFPQ_ejd;
+        aOut.Z = this.origin.dje_zHB4QJAM3_ejd + t * this.step.dje_zHB4QJAM3_ejd;
     }
 }

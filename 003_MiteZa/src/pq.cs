@@ -22,6 +22,9 @@ internal abstract class LayoutElement : IResettable
     public float Depth;
     public SKColor Color;
     public SKColor Foreground;
+    // Names the elements use for the background colour.
+    public SKColor img { get => Color; set => Color = value; }
+    public SKColor Background { get => Color; set => Color = value; }
     public bool IsLocked;
     public bool IsHidden;
     public int Rank;
@@ -232,6 +235,7 @@ internal abstract class LayoutElement : IResettable
         NeedsRefresh = true;
     }
     void IResettable.Invalidate() => __nceda31838964c005168a7fb1();
+    public void Invalidate() => __nceda31838964c005168a7fb1();
 
     /// <summary>
     /// Liefert einen spezifischen Namen für ein Item.

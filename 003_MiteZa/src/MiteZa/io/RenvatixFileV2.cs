@@ -91,6 +91,30 @@ namespace MiteZa.io
             writer.Write(GetStlObjects());
             writer.Write(GetLinkedCopies());
         }
+
+        /// <summary>
+        /// Reads what WriteFull wrote, in the same order. A checksum mismatch, a newer format
+        /// version or another brand's header stops the load before any model is read.
+        /// </summary>
+        public void Read(ISettingsReader reader, uint computedCrc, uint storedCrc)
+        {
+            if (computedCrc != storedCrc)
+                throw new FirmwareException(ResourceStrings.ResourceString225());
+
+            header = System.Text.Encoding.UTF8.GetString(reader.GetByteArray());
+            version = reader.GetInt();
+            if (version > PrintSession.VersionV2)
+                throw new FirmwareException("fcf version not supported");
+
+            var wh = WhiteLabel.Renvatix3D;
+            if (!Enum.TryParse(this.header.Trim(), true, out wh))
+                throw new FirmwareException("this is not a fcf");
+            if (!wh.Equals(UiTheme.GetWhiteLabel()))
+                throw new FirmwareException("not compatible fcf");
+
+            SetStlObjects(reader.GetObjectList<StlModel>());
+            SetLinkedCopies(reader.GetObjectList<FLinkedCopy>());
+        }
         
     }
     
