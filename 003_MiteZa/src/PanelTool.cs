@@ -38,8 +38,8 @@ sealed class PanelTool : ActionCommandBase
         HelperTip o = AppBootstrap.GetMainForm().Workspace.HelperTips.FirstOrDefault((HelperTip t) => t.IsActive());
         if (o != null)
         {
-            o.position += Classe.Delta;
-            o.anchor += Classe.Delta;
+            o.position += Classe.Mesh;
+            o.anchor += Classe.Mesh;
         }
     }
     /// <summary>
@@ -52,7 +52,7 @@ sealed class PanelTool : ActionCommandBase
         if (o != null)
         {
             PrintSession.History.SetPosition(o.position);
-            PrintSession.ActiveDocument.Execute(new SourceHandlerBinding(o, PrintSession.History.Orientation.Clone()), false);
+            PrintSession.ActiveDocument.Execute(new SourceHandlerBinding(o, PrintSession.History.Orientation), false);
         }
     }
     public void OnPanelClosed(SelectionRefreshMessage a)

@@ -39,7 +39,7 @@ internal sealed class SettingQueryCommand : DocumentBase
         {
             realcfg = PrintSession.GetCurrentPrintProfile();
         }
-        else if (paramsArg.SettingType == MiteZa.fsettings.FSettingType.MachineInfo)
+        else if (paramsArg.SettingType == MiteZa.fsettings.FSettingType.Machine)
         {
             realcfg = PrintSession.GetCurrentMachine();
         }
