@@ -59,6 +59,17 @@ internal sealed class PartsPreviewView : ComponentBase
         _value = value;
     }
 
+    /// <summary>
+    /// The controls are made with the fields; this lays out the two buttons above the template box.
+    /// </summary>
+    protected override void CreateControls()
+    {
+        layout.AddColumns(50f, 50f);
+        layout.AddRow(selector, showTemplateButton);
+        layout.AddRow(chosenProfileName);
+        source.AddItems(new INamedObject[] { layout });
+    }
+
     protected override void OnInitialized()
     {
         selector.AddNameChanged(HandleSelectorClick);
