@@ -10,11 +10,9 @@ internal static class AppContext
 
 	public static SphereMesh Current2;
 
-	public static SphereMesh sjb => Current2;
-
 	public static SpiralMeshBuilder Spiral;
 
-	public static SpiralMeshBuilder sjc => Spiral;
+	public static SpiralMeshBuilder sjb => Spiral;
 
 	
 
@@ -22,13 +20,15 @@ internal static class AppContext
 
 	public static PrismMesh Prism;
 
-	public static PrismMesh sjd => Prism;
+	public static PrismMesh sjc => Prism;
 
 	
 
-	public static PrismMesh SquareMesh => Prism;
+	public static SpiralMeshBuilder SquareMesh => SpiralCoarse;
 
 	public static SpiralMeshBuilder SpiralCoarse;
+
+	public static SpiralMeshBuilder sjd => SpiralCoarse;
 
 	public static TubeMesh Tube3;
 

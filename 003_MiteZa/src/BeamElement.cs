@@ -452,7 +452,7 @@ public sealed class BeamElement : IPersistable, BaseElement, IPickable
         bool flag = Shape == ShapeKind.Cylinder;
         if (flag)
         {
-            AppContext.sjb.aaaf(triangles, vertices, ref triangleIndex, ref vertexIndex, ref start, SectionWidth, ref end, SectionHeight);
+            AppContext.sjb.SliceSegment(triangles, vertices, ref triangleIndex, ref vertexIndex, ref start, SectionWidth, ref end, SectionHeight);
         }
         else
         {

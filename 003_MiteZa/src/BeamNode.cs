@@ -281,7 +281,7 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     // unchanged.
     if (this.Shape == ShapeKind.Sphere)
     {
-      AppContext.Current2.ahpy(triangles, vertices, ref triangleIndex, ref vertexIndex, ref this.Position, this.Width);
+      AppContext.Current2.WriteVertices(triangles, vertices, ref triangleIndex, ref vertexIndex, ref this.Position, this.Width);
     }
     else
     {
@@ -289,33 +289,33 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
       {
         Vector32 start = this.GetStartPoint();
         Vector32 end = this.GetEndPoint();
-        AppContext.sjb.aaaf(triangles, vertices, ref triangleIndex, ref vertexIndex, ref start, this.Width, ref end, this.Depth);
+        AppContext.sjb.SliceSegment(triangles, vertices, ref triangleIndex, ref vertexIndex, ref start, this.Width, ref end, this.Depth);
         return;
       }
       if (this.Shape != ShapeKind.SquareBeam)
         return;
       Vector32 beamStart = this.GetStartPoint();
       Vector32 beamEnd = this.GetEndPoint();
-      AppContext.sjd.aaaf(triangles, vertices, ref triangleIndex, ref vertexIndex, ref beamStart, this.Width, ref beamEnd, this.Depth);
+      AppContext.sjd.SliceSegment(triangles, vertices, ref triangleIndex, ref vertexIndex, ref beamStart, this.Width, ref beamEnd, this.Depth);
     }
   }
 
   public int GetSectionArea()
   {
     if (this.Shape == ShapeKind.Sphere)
-      return AppContext.Current2.hsq();
+      return AppContext.Current2.GetFaceCount();
     if (this.Shape == ShapeKind.Cylinder)
-      return AppContext.sjb.hsq();
-    return this.Shape == ShapeKind.SquareBeam ? AppContext.sjd.hsq() : 0;
+      return AppContext.sjb.GetFaceCount();
+    return this.Shape == ShapeKind.SquareBeam ? AppContext.sjd.GetFaceCount() : 0;
   }
 
   public int GetSectionModulus()
   {
     if (this.Shape == ShapeKind.Sphere)
-      return AppContext.Current2.hss();
+      return AppContext.Current2.GetAdjacencyCount();
     if (this.Shape == ShapeKind.Cylinder)
-      return AppContext.sjb.hss();
-    return this.Shape == ShapeKind.SquareBeam ? AppContext.sjd.hss() : 0;
+      return AppContext.sjb.GetAdjacencyCount();
+    return this.Shape == ShapeKind.SquareBeam ? AppContext.sjd.GetAdjacencyCount() : 0;
   }
 
   public float ComputeSectionArea()
@@ -341,12 +341,12 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     if (this.Alignment == NodeKind.Column)
     {
       if (this.Shape == ShapeKind.Cylinder)
-        AppContext.sjb.aaag(this.GetStartPoint(), this.Width, this.GetEndPoint(), this.Depth, color);
+        AppContext.sjb.DrawLine(this.GetStartPoint(), this.Width, this.GetEndPoint(), this.Depth, color);
       else if (this.Shape == ShapeKind.SquareBeam)
-        AppContext.sjd.aaag(this.GetStartPoint(), this.Width, this.GetEndPoint(), this.Depth, color);
+        AppContext.sjd.DrawLine(this.GetStartPoint(), this.Width, this.GetEndPoint(), this.Depth, color);
     }
     else
-      AppContext.Current2.ahpw(this.Position, this.GetScaledWidth(), color);
+      AppContext.Current2.DrawFilled(this.Position, this.GetScaledWidth(), color);
   }
 
   /// <summary>
@@ -361,12 +361,12 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     if (this.Alignment == NodeKind.Column)
     {
       if (this.Shape == ShapeKind.Cylinder)
-        AppContext.sjb.aaah(this.GetStartPoint(), this.Width, this.GetEndPoint(), this.Depth, PrintSession.GetAppSettings().SelectionColor, this.GetFlags());
+        AppContext.sjb.DrawLineWithFlags(this.GetStartPoint(), this.Width, this.GetEndPoint(), this.Depth, PrintSession.GetAppSettings().SelectionColor, this.GetFlags());
       else if (this.Shape == ShapeKind.SquareBeam)
-        AppContext.sjd.aaah(this.GetStartPoint(), this.Width, this.GetEndPoint(), this.Depth, PrintSession.GetAppSettings().SelectionColor, this.GetFlags());
+        AppContext.sjd.DrawLineWithFlags(this.GetStartPoint(), this.Width, this.GetEndPoint(), this.Depth, PrintSession.GetAppSettings().SelectionColor, this.GetFlags());
     }
     else
-      AppContext.Current2.ahpx(this.Position, this.GetScaledWidth(), PrintSession.GetAppSettings().SelectionColor, this.GetFlags());
+      AppContext.Current2.DrawFilledWithFlags(this.Position, this.GetScaledWidth(), PrintSession.GetAppSettings().SelectionColor, this.GetFlags());
   }
 
   /// <summary>

@@ -564,6 +564,8 @@ public sealed class ItemBuffer
 
 	public List<BeamNode> pendingEdges = new List<BeamNode>();
 
+	public List<BeamNode> pendingJoints => pendingEdges;
+
 	public List<BeamElement> pendingGroups = new List<BeamElement>();
 
 	public List<Beam> selectedNodes = new List<Beam>();

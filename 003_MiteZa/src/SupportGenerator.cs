@@ -92,8 +92,8 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
                     // Tip buffers are sized up front: each tip needs one head shape from Current2
                     // and one beam from sjb, so the vertex and triangle counts are per-tip sums
                     // times the tip count.
-                    Vector32[] array2 = new Vector32[count * (AppContext.Current2.hss() + AppContext.sjb.hss())];
-                    Triangle[] array3 = new Triangle[count * (AppContext.Current2.hsq() + AppContext.sjb.hsq())];
+                    Vector32[] array2 = new Vector32[count * (AppContext.Current2.GetAdjacencyCount() + AppContext.sjb.GetAdjacencyCount())];
+                    Triangle[] array3 = new Triangle[count * (AppContext.Current2.GetFaceCount() + AppContext.sjb.GetFaceCount())];
                     int offsetv = 0;
                     int offsetf = 0;
                     foreach (Annotation tip in tips)
@@ -102,8 +102,8 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
                         Vector32 start = tip.aaxe;
                         // Both calls write at the running offsets and advance them, so the head
                         // and beam of each tip pack one after another into the shared arrays.
-                        AppContext.Current2.ahpy(array3, array2, ref offsetf, ref offsetv, ref start, volumeSettings.TipDiameter);
-                        AppContext.sjb.aaaf(array3, array2, ref offsetf, ref offsetv, ref end, volumeSettings.TipBeamDiameterBottom, ref start, volumeSettings.TipBeamDiameterTop);
+                        AppContext.Current2.WriteVertices(array3, array2, ref offsetf, ref offsetv, ref start, volumeSettings.TipDiameter);
+                        AppContext.sjb.SliceSegment(array3, array2, ref offsetf, ref offsetv, ref end, volumeSettings.TipBeamDiameterBottom, ref start, volumeSettings.TipBeamDiameterTop);
                     }
 
                     FoldableMesh mesh2 = new FoldableMesh(PrintSession.GetAppSettings().NodeLineColor);

@@ -204,6 +204,13 @@ internal sealed class TubeMesh : RenderableMesh
         ServiceLocator.GetInputManager().ResetProgram();
     }
 
+    // The beam code calls every shaft mesh with the SpiralMeshBuilder names.
+    public void SliceSegment(Triangle[] triangles, Vector32[] vertices, ref int vertexIndex, ref int triangleIndex, ref Vector32 start, float startRadius, ref Vector32 end, float endRadius) => AppendRingQuads(triangles, vertices, ref vertexIndex, ref triangleIndex, ref start, startRadius, ref end, endRadius);
+
+    public void DrawLine(Vector32 start, float startRadius, Vector32 end, float endRadius, SKColor color) => DrawStroke(start, startRadius, end, endRadius, color);
+
+    public void DrawLineWithFlags(Vector32 start, float startRadius, Vector32 end, float endRadius, SKColor color, uint id) => DrawStrokeBatch(start, startRadius, end, endRadius, color, id);
+
     public override void Render(Matrix42 transform, ColorValue color, uint id, RenderPass pass)
     {
         ServiceLocator.GetRenderManager().ApplyUniforms(transform, color, id, GetVertexCount(), pass);

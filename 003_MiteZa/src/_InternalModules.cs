@@ -149,6 +149,7 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
         double cos = System.Math.Cos(angle);
         double sin = System.Math.Sin(angle);
 
+        result = default;
         result.FirstColumn.dje_z5XAZZ6P4_ejd = cos;
         result.FirstColumn.dje_zVHWSGFPQ_ejd = sin;
         result.SecondColumn.dje_z5XAZZ6P4_ejd = -sin;
@@ -162,6 +163,7 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     }
     public static void CreateScale(double scale, out Matrix2x22 result)
     {
+        result = default;
         result.FirstColumn.dje_z5XAZZ6P4_ejd = scale;
         result.FirstColumn.dje_zVHWSGFPQ_ejd = 0;
         result.SecondColumn.dje_z5XAZZ6P4_ejd = 0;
@@ -175,6 +177,7 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     }
     public static void CreateScale(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd scale, out Matrix2x22 result)
     {
+        result = default;
         result.FirstColumn.dje_z5XAZZ6P4_ejd = scale.dje_z5XAZZ6P4_ejd;
         result.FirstColumn.dje_zVHWSGFPQ_ejd = 0;
         result.SecondColumn.dje_z5XAZZ6P4_ejd = 0;
@@ -188,6 +191,7 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     }
     public static void CreateScale(double scaleX, double scaleY, out Matrix2x22 result)
     {
+        result = default;
         result.FirstColumn.dje_z5XAZZ6P4_ejd = scaleX;
         result.FirstColumn.dje_zVHWSGFPQ_ejd = 0;
         result.SecondColumn.dje_z5XAZZ6P4_ejd = 0;
@@ -201,6 +205,7 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     }
     public static void Multiply(ref Matrix2x22 left, double scale, out Matrix2x22 result)
     {
+        result = default;
         result.FirstColumn.dje_z5XAZZ6P4_ejd = left.FirstColumn.dje_z5XAZZ6P4_ejd * scale;
         result.FirstColumn.dje_zVHWSGFPQ_ejd = left.FirstColumn.dje_zVHWSGFPQ_ejd * scale;
         result.SecondColumn.dje_z5XAZZ6P4_ejd = left.SecondColumn.dje_z5XAZZ6P4_ejd * scale;
@@ -229,6 +234,7 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
         // Each result entry pairs entries of the same column of left with the first or second
         // entries of both columns of right. Example: left columns (1,2),(3,4) and right columns
         // (5,6),(7,8) give first column (19,22).
+        result = default;
         result.FirstColumn.dje_z5XAZZ6P4_ejd = (leftM11 * rightM11) + (leftM12 * rightM21);
         result.FirstColumn.dje_zVHWSGFPQ_ejd = (leftM11 * rightM12) + (leftM12 * rightM22);
         result.SecondColumn.dje_z5XAZZ6P4_ejd = (leftM21 * rightM11) + (leftM22 * rightM21);
@@ -242,6 +248,7 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     }
     public static void Add(ref Matrix2x22 left, ref Matrix2x22 right, out Matrix2x22 result)
     {
+        result = default;
         result.FirstColumn.dje_z5XAZZ6P4_ejd = left.FirstColumn.dje_z5XAZZ6P4_ejd + right.FirstColumn.dje_z5XAZZ6P4_ejd;
         result.FirstColumn.dje_zVHWSGFPQ_ejd = left.FirstColumn.dje_zVHWSGFPQ_ejd + right.FirstColumn.dje_zVHWSGFPQ_ejd;
         result.SecondColumn.dje_z5XAZZ6P4_ejd = left.SecondColumn.dje_z5XAZZ6P4_ejd + right.SecondColumn.dje_z5XAZZ6P4_ejd;
@@ -255,6 +262,7 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     }
     public static void Subtract(ref Matrix2x22 left, ref Matrix2x22 right, out Matrix2x22 result)
     {
+        result = default;
         result.FirstColumn.dje_z5XAZZ6P4_ejd = left.FirstColumn.dje_z5XAZZ6P4_ejd - right.FirstColumn.dje_z5XAZZ6P4_ejd;
         result.FirstColumn.dje_zVHWSGFPQ_ejd = left.FirstColumn.dje_zVHWSGFPQ_ejd - right.FirstColumn.dje_zVHWSGFPQ_ejd;
         result.SecondColumn.dje_z5XAZZ6P4_ejd = left.SecondColumn.dje_z5XAZZ6P4_ejd - right.SecondColumn.dje_z5XAZZ6P4_ejd;
@@ -281,6 +289,7 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
         // determinant. Example: columns (2,0) and (0,4) have determinant 8 and invert to columns
         // (0.5,0) and (0,0.25).
         var inverseDeterminant = 1 / determinant;
+        result = default;
         result.FirstColumn.dje_z5XAZZ6P4_ejd = matrix.SecondColumn.dje_zVHWSGFPQ_ejd * inverseDeterminant;
         result.FirstColumn.dje_zVHWSGFPQ_ejd = -matrix.FirstColumn.dje_zVHWSGFPQ_ejd * inverseDeterminant;
         result.SecondColumn.dje_z5XAZZ6P4_ejd = -matrix.SecondColumn.dje_z5XAZZ6P4_ejd * inverseDeterminant;
@@ -294,6 +303,7 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     }
     public static void Transpose(ref Matrix2x22 matrix, out Matrix2x22 result)
     {
+        result = default;
         result.FirstColumn.dje_z5XAZZ6P4_ejd = matrix.FirstColumn.dje_z5XAZZ6P4_ejd;
         result.FirstColumn.dje_zVHWSGFPQ_ejd = matrix.SecondColumn.dje_z5XAZZ6P4_ejd;
         result.SecondColumn.dje_z5XAZZ6P4_ejd = matrix.FirstColumn.dje_zVHWSGFPQ_ejd;
