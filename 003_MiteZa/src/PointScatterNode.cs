@@ -25,14 +25,14 @@ internal sealed class PointScatterNode : Part2, IPersistable
     {
     }
 
-    public PointScatterNode(string name, float spacing, FoldableMesh.RegionInfo region, PointSampling sampling, StlModel model, float rotation, bool showOutline, bool isEnabled)
+    public PointScatterNode(string name, float spacing, in FoldableMesh.RegionInfo region, PointSampling sampling, StlModel model, float rotation, bool showOutline, bool isEnabled = true)
         : base(name, SKColors.Salmon, model)
     {
         // Contours are grouped from the region's edges into closed chains after the list is
         // created.
         SetSourceIndices(region.GetFaces());
         SetSpacing(spacing);
-        SetMargin(region.Margin);
+        SetMargin(region.Area);
         SetSampling(sampling);
         SetShowOutline(showOutline);
         SetRotation(rotation);

@@ -1,7 +1,7 @@
 /// <summary>
 /// Processing steps named in this enum.
 /// </summary>
-internal enum ProcessingStep {
+internal enum SupportEditorTab {
     Disk,
     MirrorDisk,
     Orientation,

@@ -84,7 +84,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         // If the large lattice type is not available, the profile is switched to split scaffolding
         // before any diameter is read. Every later diameter and spacing lookup then follows the
         // substituted type.
-        if (GetProfile().SupportStructureType == SupportStructureType.LargeLattice && !ToolbarCommands.Support.kot())
+        if (GetProfile().SupportStructureType == SupportStructureType.LargeLattice && !ToolbarCommands.Support.IsSupportEnabled())
         {
             GetProfile().SupportStructureType = SupportStructureType.SplitScaffolding;
         }
@@ -314,7 +314,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
             {
                 continue;
             }
-            item.supportRenderer?.aqgq();
+            item.supportRenderer?.CancelSlice();
             SetCurrentObject(item);
             // Reuses the existing support model by disposing its contents instead of replacing it.
             // Anything holding a reference to supportModel keeps seeing the same object.
@@ -366,7 +366,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
             gridJob.Bounds = item.GetBoundingBox().aefd();
             // The base height is the model base plus a value taken from slicer entry 0. It is
             // passed to every crease and surface Draw call.
-            SetBaseHeight(GetCurrentObject().GetBaseHeight() + PrintSession.GetSlicer().__n5fb4edb9e3bef436c233b2bb(0).oze);
+            SetBaseHeight(GetCurrentObject().GetBaseHeight() + PrintSession.GetSlicer().GetItem(0).Center);
             SetSurfacePoints(GetMeshModel().GetDisplayVertices());
             SetSurfaceNormals(GetMeshModel().GetTransformedVertices());
             // The cell grid gets the bounding-box origin and size by ref. It must be built before
@@ -734,7 +734,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                 if (!(GetSurfacePoints()[i].dje_zHB4QJAM3_ejd > criticalCosine))
                 {
                     FoldableMesh.RegionInfo item = GetMeshModel().FloodRegion(i, array, -2f, criticalCosine, maximumAngle, GetSurfacePoints(), GetSurfaceNormals());
-                    if (!(item.agsu < minimumArea))
+                    if (!(item.Area < minimumArea))
                     {
                         SurfaceCount++;
                         PointScatterNode item2 = new PointScatterNode(ResourceStrings.LocalizedString3242() + StringPool.GetString(313760837) + SurfaceCount, totalArea_Faces, in item, pointSampling, GetCurrentObject(), criticalSurfaceOffset, borders);
@@ -775,7 +775,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                 if (!(GetSurfacePoints()[i].dje_zHB4QJAM3_ejd > nonCriticalCosine) && !(GetSurfacePoints()[i].dje_zHB4QJAM3_ejd < criticalCosine))
                 {
                     FoldableMesh.RegionInfo item = GetMeshModel().FloodRegion(i, array, criticalCosine, nonCriticalCosine, maximumAngle, GetSurfacePoints(), GetSurfaceNormals());
-                    if (!(item.agsu < minimumArea))
+                    if (!(item.Area < minimumArea))
                     {
                         SurfaceCount++;
                         PointScatterNode item2 = new PointScatterNode(ResourceStrings.LocalizedString3242() + StringPool.GetString(313760837) + SurfaceCount, totalArea_Faces, in item, pointSampling, GetCurrentObject(), nonCriticalSurfaceOffset, borders, false);
@@ -924,7 +924,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
             {
                 // Planning writes into CollectedSegments for every enabled point before the
                 // per-cell loop. Every cell then filters from the same full set.
-                SupportPlanner.PlanSupports(ref item2.WorldPosition, ref item2.WorldDirection, GetCurrentObject(), GetContactGrid(), GetProfile(), tolerance2, defaultSegmentPillarDiameter, pillarThickness).fxi(item2, GetCurrentObject(), CollectedSegments);
+                SupportPlanner.PlanSupports(ref item2.WorldPosition, ref item2.WorldDirection, GetCurrentObject(), GetContactGrid(), GetProfile(), tolerance2, defaultSegmentPillarDiameter, pillarThickness).ApplyTo(item2, GetCurrentObject(), CollectedSegments);
             }
 
             // One pass per grid cell. When structure segments are off, no filtering happens, so
@@ -1063,7 +1063,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
 
     private void BuildLattice(List<SupportPoint> points, SceneItemGroup group)
     {
-        FSupportLatticeSetting supportLatticeSetting = GetProfile().SupportLatticeSetting;
+        FSupportLatticeSettings supportLatticeSetting = GetProfile().SupportLatticeSetting;
         SupportLattice.BuildSupports((from p in points
                                       select p.WorldPosition).ToList(), (from p in points
                                                                          select p.WorldDirection).ToList(), supportLatticeSetting, GetCurrentObject(), group.Solids, group.Edges, group.Notes, GetStructureMesh());
@@ -1537,7 +1537,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
             float byteClipping = Max(Bounds.dje_z5XAZZ6P4_ejd, Max(Bounds.dje_zVHWSGFPQ_ejd, Bounds.dje_zHB4QJAM3_ejd));
             int num = 150;
             float num2 = Owner.GetSupportDiameterTop();
-            float num3 = Clamp(byteClipping / num, 0.75f * num2, num2 * 3f);
+            float num3 = MathUtil.Clamp(byteClipping / num, 0.75f * num2, num2 * 3f);
             if ((int)(byteClipping / num3) > 600)
             {
                 num3 = byteClipping / 600f;

@@ -5,6 +5,20 @@ using MiteZa.objects;
 [FileType(MiteZa.io.FTypes.FSupportCross)]
 internal sealed class SupportCrossObject : SceneObject, IPersistable
 {
+    /// <summary>
+    /// Named like the cross support section of the support panel. Each point is paired with its
+    /// normal; surface points (groupByX) form one chain per row, crease points one chain.
+    /// </summary>
+    public SupportCrossObject(StlModel model, List<Vector32> points, List<Vector32> normals, bool groupByX, FSupportCrossSettings settings) : base(model, settings, ResourceStrings.ResourceString036())
+    {
+        BuildCrossSegments(points.Select((point, i) => new PathPoint(point, normals[i])).ToList(), groupByX);
+        ApplyDefaultBorder();
+    }
+
+    public SupportCrossObject()
+    {
+    }
+
     public short PropertyCount => 0;
 
     public void WriteProperties(DataWriter writer)

@@ -357,12 +357,12 @@ internal sealed class SupportEditor : ComponentBase
         {
             return;
         }
-        if (tabScene.GetSceneName() == SupportEditorTab.LeftCheek.ToString())
+        if (tabScene.GetSceneName() == SupportEditorTab.Disk.ToString())
         {
             ApplyCheek();
             return;
         }
-        if (tabScene.GetSceneName() == SupportEditorTab.RightCheek.ToString())
+        if (tabScene.GetSceneName() == SupportEditorTab.MirrorDisk.ToString())
         {
             ApplySupportPlane();
             return;
@@ -440,7 +440,7 @@ internal sealed class SupportEditor : ComponentBase
         cheekApplyButton.SetIsVisible(false);
         cheekPickButton.SetFileName(StringPool.GetString(313606763));
         planePickButton.SetFileName(ResourceStrings.LocalizedString0202());
-        if (tabScene.GetSceneName() == SupportEditorTab.LeftCheek.ToString())
+        if (tabScene.GetSceneName() == SupportEditorTab.Disk.ToString())
         {
             DrawCheekPreview();
         }
@@ -797,7 +797,7 @@ internal sealed class SupportEditor : ComponentBase
         }
         // The support is cloned so the original stays, and the transformed copy is added as a new
         // child.
-        BasicMeshSupport copy = (BasicMeshSupport)supports[0].CloneObject();
+        BasicMeshSupport copy = (BasicMeshSupport)supports[0].Clone();
         SupportCircle circle = AppBootstrap.GetMainForm().SceneView.ActiveSupportCircle;
         Matrix42 transform = Matrix42.CreateFromFrame(circle.GetWorldVertexAt(circle.Center), circle.GetTransformedVertex(circle.Normal));
         copy.GetChildren().First<FoldableMesh>().ApplyTransformState(transform);
@@ -2502,7 +2502,7 @@ internal sealed class SupportEditor : ComponentBase
         {
             child.ShowForLayer(0U);
         }
-        ToolbarCommands.Refresh.Invoke();
+        ToolbarCommands.Refresh.RaiseChanged();
         UpdateDisplay();
     }
 
