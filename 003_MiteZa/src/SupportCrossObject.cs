@@ -163,7 +163,7 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
             Vector2 direction = segment.avbg();
             // A quarter turn (pi/2) of the segment direction in the XY plane gives the
             // across-panel normal.
-            Matrix2x2 rotation = Matrix2x2.twm(1.5707964f);
+            Matrix2x2 rotation = Matrix2x2.CreateRotation(1.5707964f);
             Vector2 normal = MathUtil.Transform(direction, rotation);
             Vector32 halfThickness = new Vector32(normal * settings.Thickness * 0.5f);
             Vector32 midpoint = (end + start) / 2f;
