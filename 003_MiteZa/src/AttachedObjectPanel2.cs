@@ -221,7 +221,7 @@ sealed class AttachedObjectPanel2 : ComponentBase
         // reflects the active tool.
         if (applyToAll)//Has to be before so that it knows if it has to add them
         {
-            SetTitle(ResourceStrings.ResourceString185() + titleSuffix);
+            SetName(ResourceStrings.ResourceString185() + titleSuffix);
             int count = CountMatchingObjects();
             secondaryControl.SetIsVisible(true);
             // The button is shown only when at least one matching object exists.
@@ -230,7 +230,7 @@ sealed class AttachedObjectPanel2 : ComponentBase
         }
         else
         {
-            SetTitle(ResourceStrings.GetText015() + titleSuffix);
+            SetName(ResourceStrings.GetText015() + titleSuffix);
             secondaryControl.SetIsVisible(false);
             if (PrintSession.IsCustomToolActive())
             {

@@ -47,6 +47,10 @@ internal static class ServiceFactoryNames
 
     public static IFileEntry CreateLinkButton(this IServiceFactory factory, EventHandler onClick, string fileName, SKBitmap preview, string toolTip) => factory.CreateFileEntry(onClick, fileName, preview, toolTip);
 
+    public static IFileEntry CreateButton(this IServiceFactory factory, EventHandler onClick, string fileName, SKBitmap preview, string toolTip) => factory.CreateFileEntry(onClick, fileName, preview, toolTip);
+
+    public static ChartSeries CreateChartSeries(this IServiceFactory factory) => factory.CreateLayoutItem();
+
     public static IFileEntry __nced76373a806d71928f80af4(this IServiceFactory factory, EventHandler onClick, string fileName, SKBitmap preview, string toolTip) => factory.CreateFileEntry(onClick, fileName, preview, toolTip);
 
     public static StatusLabel CreateStatusLabel(this IServiceFactory factory, string text) => factory.CreateFolderItem(text);
