@@ -57,7 +57,7 @@ sealed class AttachedObjectPanel2 : ComponentBase
         caption = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
         layout.AddColumns([31, 13, 13, 13, 30]);
         layout.AddControls([primaryControl, profileEditEntry, profileEntry, reloadEntry, secondaryControl]);
-        source.AddItems([settingsPanel, layout]);
+        source.AddItems(new INamedObject[] { settingsPanel, layout });
     }
 
     protected override void OnInitialized()
@@ -345,7 +345,7 @@ sealed class MeshBuilder2
     {
         var mesh = connectedMesh.GetTransformedVertices();
         var oSymmetryAxisData = new StatusHolder();
-        oSymmetryAxisData.Source = connectedMesh;
+        oSymmetryAxisData.Primary = connectedMesh;
         // Loops are built before anything else; with none there is nothing to fill, so the result
         // carries only a message and no Secondary mesh.
         connectedMesh.BuildBoundaryLoopsIndexed();
@@ -562,7 +562,7 @@ sealed class MeshBuilder2
                 clip.VertexC = mesh[connectedMesh.GetTriangles()[i].Indices[2]];
                 oSymmetryAxisData.Entries.Add(clip);
             }
-            oSymmetryAxisData.Secondary = new ConnectedMesh(oSymmetryAxisData.Source.GetColor(), oSymmetryAxisData.Entries);
+            oSymmetryAxisData.Secondary = new ConnectedMesh(oSymmetryAxisData.Primary.GetColor(), oSymmetryAxisData.Entries);
 
             return oSymmetryAxisData;
         }
@@ -604,7 +604,7 @@ sealed class TrackGroup : Timestamp, IProgressReporter
     {
         foreach (var o in Tracks)
         {
-            o.Begin();
+            o.Redo();
         }
         foreach (var o in Components)
         {
@@ -618,7 +618,7 @@ sealed class TrackGroup : Timestamp, IProgressReporter
     {
         foreach (var o in Tracks)
         {
-            o.Advance();
+            o.Undo();
         }
         foreach (var o in Components)
         {
