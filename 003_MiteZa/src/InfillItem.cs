@@ -16,21 +16,21 @@ internal sealed class InfillItem : AttachedLine, IPersistable
     /// Base data is skipped while the registry asks for it; the depth is always applied with this
     /// type's count.
     /// </summary>
-    public void Serialize(DataWriter writer)
+    public new void WriteProperties(DataWriter writer)
     {
         if (!TypeRegistry.SkipBaseProperties)
         {
-            base.Serialize(writer);
+            base.WriteProperties(writer);
         }
 
         TypeRegistry.ApplyDepth(writer, PropertyCount);
     }
 
-    public void Deserialize(ISettingsReader reader)
+    public new void ReadProperties(ISettingsReader reader)
     {
         if (!TypeRegistry.SkipBaseProperties)
         {
-            base.Deserialize(reader);
+            base.ReadProperties(reader);
         }
 
         TypeRegistry.LoadDepth(reader);

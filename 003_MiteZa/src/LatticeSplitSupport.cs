@@ -22,18 +22,18 @@ internal sealed class LatticeSplitSupport : AttachedLine, IPersistable
         }
     }
 
-    public void Serialize(DataWriter obj)
+    public new void WriteProperties(DataWriter obj)
     {
         if (!TypeRegistry.SkipBaseProperties)
-            base.Serialize(obj);
+            base.WriteProperties(obj);
 
         TypeRegistry.ApplyDepth(obj, PropertyCount);
     }
 
-    public void Visit(ISettingsReader obj)
+    public new void ReadProperties(ISettingsReader obj)
     {
         if (!TypeRegistry.SkipBaseProperties)
-            base.Visit(obj);
+            base.ReadProperties(obj);
 
         TypeRegistry.LoadDepth(obj);
     }

@@ -13,11 +13,11 @@ internal sealed class SupportBody : AttachedLine, IPersistable
 	/// Base data is written unless the registry asks for it to be skipped; the property count
 	/// follows in both cases.
 	/// </summary>
-	public void Serialize(DataWriter writer)
+	public new void WriteProperties(DataWriter writer)
 	{
 		if (!TypeRegistry.SkipBaseData)
 		{
-			base.Serialize(writer);
+			base.WriteProperties(writer);
 		}
 		TypeRegistry.ApplyDepth(writer, PropertyCount);
 	}
@@ -25,11 +25,11 @@ internal sealed class SupportBody : AttachedLine, IPersistable
 	/// <summary>
 	/// This mirrors Serialize: base data is read under the same condition, then the depth.
 	/// </summary>
-	public void WriteSupportExtras(ISettingsReader reader)
+	public new void ReadProperties(ISettingsReader reader)
 	{
 		if (!TypeRegistry.SkipBaseData)
 		{
-			base.WriteSupportExtras(reader);
+			base.ReadProperties(reader);
 		}
 		TypeRegistry.LoadDepth(reader);
 	}

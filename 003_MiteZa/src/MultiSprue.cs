@@ -6,13 +6,13 @@ using System.Linq;
 [FileType(MiteZa.io.FTypes.FSprueMulti)]
 internal sealed class MultiSprue : AttachedLine, IPersistable
 {
-    public void Serialize(DataWriter data)
+    public new void WriteProperties(DataWriter data)
     {
-        if (!TypeRegistry.adse) { base.Serialize(data); } { TypeRegistry.ApplyDepth(data, PropertyCount); }
+        if (!TypeRegistry.adse) { base.WriteProperties(data); } { TypeRegistry.ApplyDepth(data, PropertyCount); }
     }
-    public void Unregister(ISettingsReader data)
+    public new void ReadProperties(ISettingsReader data)
     {
-        if (!TypeRegistry.adse) { base.Unregister(data); } { TypeRegistry.LoadDepth(data); }
+        if (!TypeRegistry.adse) { base.ReadProperties(data); } { TypeRegistry.LoadDepth(data); }
     }
     public short PropertyCount { get { return (short)0; } }
     public MultiSprue Duplicate()

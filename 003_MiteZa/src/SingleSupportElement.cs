@@ -12,16 +12,16 @@ using MiteZa.objects;
 internal sealed class SingleSupportElement : AttachedLine, IPersistable {
 	public new short PropertyCount => 0;
 
-	public new void Serialize(DataWriter parent) {
+	public new void WriteProperties(DataWriter parent) {
 		if (!TypeRegistry.SkipBase) {
-			base.Serialize(parent);
+			base.WriteProperties(parent);
 		}
 		TypeRegistry.ApplyDepth(parent, PropertyCount);
 	}
 
-	public new void WriteData(ISettingsReader parent) {
+	public new void ReadProperties(ISettingsReader parent) {
 		if (!TypeRegistry.SkipBase) {
-			base.WriteData(parent);
+			base.ReadProperties(parent);
 		}
 		TypeRegistry.LoadDepth(parent);
 	}

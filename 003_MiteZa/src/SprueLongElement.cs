@@ -5,22 +5,22 @@ using System.Linq;
 [FileType(MiteZa.io.FTypes.FSprueLong)]
 internal sealed class SprueLongElement : AttachedLine, IPersistable
 {
-    public void Serialize(DataWriter writer)
+    public new void WriteProperties(DataWriter writer)
     {
         if (!TypeRegistry.SkipBase)
         {
-            base.Serialize(writer);
+            base.WriteProperties(writer);
         }
         // Writes the depth even when the base data is skipped, so Deserialize must read it back in
         // the same order.
         TypeRegistry.ApplyDepth(writer, PropertyCount);
     }
 
-    public void Deserialize(ISettingsReader reader)
+    public new void ReadProperties(ISettingsReader reader)
     {
         if (!TypeRegistry.SkipBase)
         {
-            base.Deserialize(reader);
+            base.ReadProperties(reader);
         }
         TypeRegistry.LoadDepth(reader);
     }

@@ -8,20 +8,20 @@ using MiteZa.objects;
 [FileType(FTypes.FSprueMulti2)]
 sealed class SprueMultiFeature : AttachedLine, IPersistable
 {
-    public void Serialize(DataWriter writer)
+    public new void WriteProperties(DataWriter writer)
     {
         if (!TypeRegistry.SkipBaseData)
         {
-            base.Serialize(writer);
+            base.WriteProperties(writer);
         }
         TypeRegistry.ApplyDepth(writer, PropertyCount);
     }
 
-    public void ApplyDisplayData(ISettingsReader reader)
+    public new void ReadProperties(ISettingsReader reader)
     {
         if (!TypeRegistry.SkipBaseData)
         {
-            base.ApplyDisplayData(reader);
+            base.ReadProperties(reader);
         }
         TypeRegistry.LoadDepth(reader);
     }

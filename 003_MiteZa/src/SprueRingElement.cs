@@ -8,19 +8,19 @@ using MiteZa.objects;
 [FileType(MiteZa.io.FTypes.FSprueRing)]
 sealed class SprueRingElement : AttachedLine, IPersistable
 {
-    public new void Serialize(DataWriter writer)
+    public new void WriteProperties(DataWriter writer)
     {
         // The base data is written only when suppression is off. The depth data is always written.
         if (!TypeRegistry.IsValidating)
-            base.Serialize(writer);
+            base.WriteProperties(writer);
         TypeRegistry.ApplyDepth(writer, PropertyCount);
     }
 
-    public new void ProcessVisuals(ISettingsReader reader)
+    public new void ReadProperties(ISettingsReader reader)
     {
         // This mirrors Serialize, so the reading order matches the writing order.
         if (!TypeRegistry.IsValidating)
-            base.ProcessVisuals(reader);
+            base.ReadProperties(reader);
         TypeRegistry.LoadDepth(reader);
     }
 

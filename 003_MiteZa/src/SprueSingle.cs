@@ -8,11 +8,11 @@ internal sealed class SprueSingle : AttachedLine, IPersistable
     /// Base data is written only when TypeRegistry.adse is false, but the depth record is always
     /// written, so readers must expect it either way.
     /// </summary>
-    public void Serialize(DataWriter writer)
+    public new void WriteProperties(DataWriter writer)
     {
         if (!TypeRegistry.adse)
         {
-            base.Serialize(writer);
+            base.WriteProperties(writer);
         }
         TypeRegistry.ApplyDepth(writer, PropertyCount);
     }
@@ -21,11 +21,11 @@ internal sealed class SprueSingle : AttachedLine, IPersistable
     /// Mirrors Serialize: base state is read only when TypeRegistry.adse is false, and LoadDepth
     /// always runs last.
     /// </summary>
-    public void OnRemoved(ISettingsReader reader)
+    public new void ReadProperties(ISettingsReader reader)
     {
         if (!TypeRegistry.adse)
         {
-            base.OnRemoved(reader);
+            base.ReadProperties(reader);
         }
         TypeRegistry.LoadDepth(reader);
     }

@@ -9,11 +9,11 @@ internal sealed class SprueStarBuilder : AttachedLine, IPersistable
 
     #region Methods - Public
 
-    public void Serialize(DataWriter a)
+    public new void WriteProperties(DataWriter a)
     {
         // When TypeRegistry.adse is set, base data is skipped, but the depth is always written.
         if (!TypeRegistry.adse)
-            base.Serialize(a);
+            base.WriteProperties(a);
         TypeRegistry.ApplyDepth(a, PropertyCount);
     }
     public void ReadProperties(ISettingsReader a)

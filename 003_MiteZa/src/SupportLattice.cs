@@ -21,17 +21,17 @@ internal sealed class SupportLattice : AttachedLine, IPersistable {
     /// In compact mode the base fields are skipped and only the depth record is written; reading
     /// must follow the same mode.
     /// </summary>
-    public void Serialize(DataWriter writer) {
+    public new void WriteProperties(DataWriter writer) {
         if (!TypeRegistry.IsValidating)
-            base.Serialize(writer);
+            base.WriteProperties(writer);
         TypeRegistry.ApplyDepth(writer, PropertyCount);
     }
     /// <summary>
     /// Mirrors Serialize: base fields are read only outside compact mode, then the depth record.
     /// </summary>
-    public void WriteGeometry(ISettingsReader reader) {
+    public new void ReadProperties(ISettingsReader reader) {
         if (!TypeRegistry.IsValidating)
-            base.Deserialize(reader);
+            base.ReadProperties(reader);
         TypeRegistry.LoadDepth(reader);
     }
 

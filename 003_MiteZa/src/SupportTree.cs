@@ -8,15 +8,15 @@ using MiteZa.objects;
 internal sealed class SupportTree : AttachedLine, IPersistable {
     public short PropertyCount => 0;
 
-    public void Serialize(DataWriter writer) {
+    public new void WriteProperties(DataWriter writer) {
         if (!TypeRegistry.SkipBaseProperties)
-            base.Serialize(writer);
+            base.WriteProperties(writer);
         TypeRegistry.ApplyDepth(writer, PropertyCount);
     }
 
-    public void WriteBody(ISettingsReader reader) {
+    public new void ReadProperties(ISettingsReader reader) {
         if (!TypeRegistry.SkipBaseProperties)
-            base.WriteBody(reader);
+            base.ReadProperties(reader);
         TypeRegistry.LoadDepth(reader);
     }
 

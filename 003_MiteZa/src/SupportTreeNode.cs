@@ -9,15 +9,15 @@ internal sealed class SupportTreeNode : AttachedLine, IPersistable
 {
 	public short PropertyCount => 0;
 
-	public void Accept(ISettingsReader f)
+	public new void ReadProperties(ISettingsReader f)
 	{
-		if(!TypeRegistry.IsValidating) base.Accept(f);
+		if(!TypeRegistry.IsValidating) base.ReadProperties(f);
 		TypeRegistry.LoadDepth(f);
 	}
 
-	public void Serialize(DataWriter bw)
+	public new void WriteProperties(DataWriter bw)
 	{
-		if(!TypeRegistry.IsValidating) base.Serialize(bw);
+		if(!TypeRegistry.IsValidating) base.WriteProperties(bw);
 		TypeRegistry.ApplyDepth(bw, PropertyCount);
 	}
 

@@ -17,21 +17,21 @@ internal sealed class TipBeamBuilder : AttachedLine, IPersistable
         }
     }
 
-    public void Serialize(DataWriter writer)
+    public new void WriteProperties(DataWriter writer)
     {
         if (!TypeRegistry.adse)
         {
-            base.Serialize(writer);
+            base.WriteProperties(writer);
         }
 
         TypeRegistry.ApplyDepth(writer, PropertyCount);
     }
 
-    public void SaveSettings(ISettingsReader reader)
+    public new void ReadProperties(ISettingsReader reader)
     {
         if (!TypeRegistry.adse)
         {
-            base.__nd4d8281b32c71c7e37c2dc68(reader);
+            base.ReadProperties(reader);
         }
 
         TypeRegistry.LoadDepth(reader);
