@@ -30,23 +30,23 @@ internal sealed class SupportCircle : FoldableMesh, IPersistable {
 
     public short PropertyCount => 0;
 
-    public void WriteData(DataWriter a)
+    public new void WriteProperties(DataWriter a)
     {
         // The base mesh data is written only when adse is false; ReadData must use the same
         // condition to keep the stream aligned.
         if (!TypeRegistry.adse)
         {
-            base.WriteData(a);
+            base.WriteProperties(a);
         }
 
         TypeRegistry.ApplyDepth(a, PropertyCount);
     }
 
-    public void ReadData(ISettingsReader a)
+    public new void ReadProperties(ISettingsReader a)
     {
         if (!TypeRegistry.adse)
         {
-            base.__nd4d8281b32c71c7e37c2dc68(a);
+            base.ReadProperties(a);
         }
 
         TypeRegistry.LoadDepth(a);
