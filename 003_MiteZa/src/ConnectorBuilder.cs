@@ -18,7 +18,7 @@ internal static class ConnectorBuilder {
         trackVisited = true;
         mesher = o;
         foreach (Beam b in a)
-            if (b.EndType == ConnectionRole.Blocked)
+            if (b.EndType == BeamKind.Trunk)
                 ConnectNode(b, a, d, null, null, null, null, null, o, t);
         // Clearing these makes later direct ConnectNode calls skip the model intersection test and
         // pair tracking.
@@ -28,7 +28,7 @@ internal static class ConnectorBuilder {
     }
     public static void ConnectNode(Beam a, List<Beam> d, List<BeamElement> o, float? t, float? w, float? b, float? @do, float? c, VolumeMesher id, CellGrid f)
     {
-        if (a.EndType != ConnectionRole.Blocked)
+        if (a.EndType != BeamKind.Trunk)
             return;
         if (d.Count == 0)
             return;
@@ -56,7 +56,7 @@ internal static class ConnectorBuilder {
         Vector2 f8 = a.StartNode.xjv.avbg(), f9;
         for (int i = 0; i < d.Count; i++) {
             f2++;
-            if (d[i].EndType == ConnectionRole.Blocked && d[i] != a) {
+            if (d[i].EndType == BeamKind.Trunk && d[i] != a) {
                 if (!trackVisited || !visitedPairs.Contains(a.Id.ToString() + StringPool.GetString(313769127) + d[i].ToString())) {
                     f9 = d[i].StartNode.xjv.avbg();
                     float y = (f8 - f9).avch(), z;

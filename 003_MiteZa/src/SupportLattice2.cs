@@ -958,7 +958,7 @@ internal sealed class SupportLattice2 : SceneObject, IPersistable
         // One pass per allowed run below the tallest column. For example, a highest column level
         // of 20 with a limit of 6 gives 3 passes, checking levels h-6, h-12 and h-18 of each
         // column.
-        int passes = maxHeight / _settingsx.MaxVerticalUnsupportedHeight;
+        int passes = (int)(maxHeight / _settingsx.MaxVerticalUnsupportedHeight);
         Vector32 probe = Vector32.None2;
         for (pass = 1; pass <= passes; pass++)
         {
@@ -968,7 +968,7 @@ internal sealed class SupportLattice2 : SceneObject, IPersistable
                 {
                     if (_supportLevelsRef()[fx][fy] < 0) continue;
 
-                    level = _supportLevelsRef()[fx][fy] - pass * _settingsx.MaxVerticalUnsupportedHeight;
+                    level = (int)(_supportLevelsRef()[fx][fy] - pass * _settingsx.MaxVerticalUnsupportedHeight);
                     // Checks stop two levels above the platform, where the foot already steadies
                     // the column.
                     if (level < 2) continue;
@@ -2092,7 +2092,7 @@ internal sealed class SupportLattice2 : SceneObject, IPersistable
         CellFlags cell;
         Vector32 origin = _topLeftVertex();
 
-        prisms = new PrismMesh2[_latticeSizeX][];
+        prisms = new PrismMesh2[_latticeSizeX][][];
         for (fx = 0; fx < prisms.Length; fx++)
         {
             prisms[fx] = new PrismMesh2[_latticeSizeY][];
