@@ -32,7 +32,7 @@ internal sealed class SingleSupportElement : AttachedLine, IPersistable {
 
 	protected override Part __ne5786031783a3837976abec7() {
 		SingleSupportElement obj = base.__ne5786031783a3837976abec7() as SingleSupportElement;
-		obj.AddProperties(GetProperties().Clone());
+		obj.SetSettings(GetSettings().Clone());
 		return obj;
 	}
 

@@ -73,12 +73,12 @@ sealed class SprueMultiFeature : AttachedLine, IPersistable
 
         // A single shared junction is created before the loop so that every branch links to the
         // same node.
-        var torusJunction2 = new TraceSegment(GetSceneObject(), NodeKind2.Junction2, junction2, settings.DiameterJunction2, 0F, NodeFlag.None, 1);
+        var torusJunction2 = new TraceSegment(GetModel(), NodeKind2.Junction2, junction2, settings.DiameterJunction2, 0F, NodeFlag.None, 1);
 
         for (var i = 0; i < points.Count; i++)
         {
-            var torusObject = new TraceSegment(GetSceneObject(), NodeKind2.Object, points[i], settings.DiameterObject, 0F, NodeFlag.None, 1);
-            var torusJuntion = new TraceSegment(GetSceneObject(), NodeKind2.Junction, junctions[i], settings.DiameterJunction, 0F, NodeFlag.None, 1);
+            var torusObject = new TraceSegment(GetModel(), NodeKind2.Object, points[i], settings.DiameterObject, 0F, NodeFlag.None, 1);
+            var torusJuntion = new TraceSegment(GetModel(), NodeKind2.Junction, junctions[i], settings.DiameterJunction, 0F, NodeFlag.None, 1);
 
             // Connector links pass -1 instead of a diameter; only the middle cylinder takes
             // DiameterMiddle.
@@ -89,7 +89,7 @@ sealed class SprueMultiFeature : AttachedLine, IPersistable
             AddLink(cylinderJunction2);
         }
 
-        var toursEnd = new TraceSegment(GetSceneObject(), NodeKind2.End, end, settings.DiameterEnd, 0F, NodeFlag.None, 1);
+        var toursEnd = new TraceSegment(GetModel(), NodeKind2.End, end, settings.DiameterEnd, 0F, NodeFlag.None, 1);
 
         var cylinderMiddle = new NodeLinkElement(LinkKind.Middle, torusJunction2, toursEnd, settings.DiameterMiddle, LineKind.Cylinder);
         AddLink(cylinderMiddle);

@@ -34,7 +34,7 @@ sealed class SprueRingElement : AttachedLine, IPersistable
     /// <summary>
     /// The settings are cloned, so the copy does not share its settings object with the original.
     /// </summary>
-    protected override Part __ne5786031783a3837976abec7() { SprueRingElement o = (SprueRingElement)base.__ne5786031783a3837976abec7(); o.AssignSettings(GetSettings().Clone()); return o; }
+    protected override Part __ne5786031783a3837976abec7() { SprueRingElement o = (SprueRingElement)base.__ne5786031783a3837976abec7(); o.SetSettings(GetSettings().Clone()); return o; }
 
     /// <summary>
     /// Create Lines
@@ -58,11 +58,11 @@ sealed class SprueRingElement : AttachedLine, IPersistable
         foreach (Vector32 item in vertices)
         {
             //Startpunkt
-            TraceSegment tPoint = new TraceSegment(GetOwner(), NodeKind2.DiameterHintTip, item, svef.DiameterObject, 0f, NodeFlag.None, 1f);
+            TraceSegment tPoint = new TraceSegment(GetModel(), NodeKind2.DiameterHintTip, item, svef.DiameterObject, 0f, NodeFlag.None, 1f);
 
             //bestimme aus Richtung und halbem Diameter den VertexEnde
             Vector32 r5 = (item - center).Normalized() * d + center;
-            TraceSegment tPoint_End = new TraceSegment(GetOwner(), NodeKind2.DiameterHintBase, r5, svef.DiameterEnd, 0f, NodeFlag.None, 1f);
+            TraceSegment tPoint_End = new TraceSegment(GetModel(), NodeKind2.DiameterHintBase, r5, svef.DiameterEnd, 0f, NodeFlag.None, 1f);
 
             //Endpunkt sammeln
             lst.Add(tPoint_End);
@@ -88,7 +88,7 @@ sealed class SprueRingElement : AttachedLine, IPersistable
         FSprueRingSettings lcSVEF = (FSprueRingSettings)settings;
 
         //übersetzen
-        AssignSettings(lcSVEF);
+        SetSettings(lcSVEF);
 
         //herausfinden der enthaltenen Groups
         List<TraceSegment> lstC1 = GetItems();

@@ -26,7 +26,7 @@ internal sealed class SupportTree : AttachedLine, IPersistable {
 
     protected override Part __ne5786031783a3837976abec7() {
         var item = (SupportTree)base.__ne5786031783a3837976abec7();
-        item.SetBoundingBox(GetBoundingBox().Clone());
+        item.SetSettings(GetSettings().Clone());
         return item;
     }
 

@@ -34,7 +34,7 @@ internal sealed class SupportTreeNode : AttachedLine, IPersistable
 	protected override Part __ne5786031783a3837976abec7()
 	{
 		SupportTreeNode c = (SupportTreeNode)base.__ne5786031783a3837976abec7();
-		c.SetSupportData(GetSupportData().DeepCopy());
+		c.SetSettings(GetSettings().Clone());
 		return c;
 	}
 
