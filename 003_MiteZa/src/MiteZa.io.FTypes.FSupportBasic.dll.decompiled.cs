@@ -43,7 +43,7 @@ internal sealed class SupportBody : AttachedLine, IPersistable
 	{
 		SupportBody obj = (SupportBody)base.__ne5786031783a3837976abec7();
 		// The geometry is cloned so the copy can be edited without changing the original support.
-		obj.SetGeometry(GetGeometry().Clone());
+		obj.SetSettings(GetSettings().Clone());
 		return obj;
 	}
 

@@ -60,7 +60,7 @@ internal class SupportVolumeFeature : SceneObject, IPersistable
 
 	public void AddContourBands(List<Vector2> features)
 	{
-		__n114d64f5121f941459eb0df7();
+		ClearChildren();
 		// Base elevation of the volume; every band height below is this plus a fraction of the
 		// volume height.
 		float num = tdo().GetBaseHeight();
