@@ -12,16 +12,16 @@ using MiteZa.objects;
 internal sealed class SingleSupportElement : AttachedLine, IPersistable {
 	public new short PropertyCount => 0;
 
-	public new void Serialize(DataWriter parent) {
+	public new void WriteProperties(DataWriter parent) {
 		if (!TypeRegistry.SkipBase) {
-			base.Serialize(parent);
+			base.WriteProperties(parent);
 		}
 		TypeRegistry.ApplyDepth(parent, PropertyCount);
 	}
 
-	public new void WriteData(ISettingsReader parent) {
+	public new void ReadProperties(ISettingsReader parent) {
 		if (!TypeRegistry.SkipBase) {
-			base.WriteData(parent);
+			base.ReadProperties(parent);
 		}
 		TypeRegistry.LoadDepth(parent);
 	}
@@ -32,7 +32,7 @@ internal sealed class SingleSupportElement : AttachedLine, IPersistable {
 
 	protected override Part __ne5786031783a3837976abec7() {
 		SingleSupportElement obj = base.__ne5786031783a3837976abec7() as SingleSupportElement;
-		obj.AddProperties(GetProperties().Clone());
+		obj.SetSettings(GetSettings().Clone());
 		return obj;
 	}
 
