@@ -1,0 +1,13 @@
+using System.Net;
+using System.Net.Sockets;
+
+/// <summary>
+/// State handed through UdpClient.BeginReceive: the listening socket and the endpoint that
+/// EndReceive fills (by ref, so a field) with the sender of each datagram.
+/// </summary>
+internal sealed class _UdpListen
+{
+    public IPEndPoint Endpoint;
+
+    public UdpClient Client;
+}
