@@ -1619,7 +1619,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 	private void OnCopySupportProfileToMachineClick(object sender, EventArgs e)
 	{
 		MachinePickerDialog picker = new MachinePickerDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602913), true), machine);
-		picker.Show();
+		picker.Update();
 		if (picker.SelectedMachine != null)
 		{
 			List<SupportProfile> selected = supportProfileList.GetResults();
@@ -1763,7 +1763,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 	private void OnCopyPrintProfileToMachineClick(object sender, EventArgs e)
 	{
 		MachinePickerDialog picker = new MachinePickerDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602913), true), machine);
-		picker.Show();
+		picker.Update();
 		if (picker.SelectedMachine != null)
 		{
 			List<PrintProfile> selected = printProfileList.GetResults();
@@ -1964,12 +1964,12 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 	private void OnBrowseExternalProgramClick(object sender, EventArgs e)
 	{
 		FilePicker picker = new FilePicker(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313601592), true));
-		picker.Show();
+		picker.Update();
 		// The path is taken only when the picker was confirmed and returned a path that is not
 		// empty.
-		if (picker.IsConfirmed && !string.IsNullOrEmpty(picker.GetSelectedPath()))
+		if (picker.Accepted && !string.IsNullOrEmpty(picker.GetFileName()))
 		{
-			externalProgramPathText.SetText(picker.GetSelectedPath());
+			externalProgramPathText.SetText(picker.GetFileName());
 			OnTextChanged();
 		}
 	}
