@@ -100,12 +100,12 @@ internal sealed class ExposureSettingsPage : ProgressDialogBase
             settings.XyResolution = this.xyResolutionInput.GetValue();
             settings.KeepSliceCurves = this.keepSliceCurvesOption.GetValue();
             settings.ReduceMesh = this.reduceMeshOption.GetValue();
-            settings.Models = this.GetModels();
+            settings.selectedObjects = this.GetModels();
             // The running state is shown before Execute. Any result other than
             // BackgroundWorkStarted ends the task at once, so the panel does not stay in the
             // running state.
             this.ShowRunningState();
-            if (ToolbarCommands.MeshReduce.Execute(new ProgressCallback(ReportProgress), new CompletionCallback(OnCompleted), settings) != CommandResult.BackgroundWorkStarted)
+            if (ToolbarCommands.SliceToMesh.StartConversion(new ProgressCallback(ReportProgress), new CompletionCallback(OnCompleted), settings) != CommandResult.BackgroundWorkStarted)
             {
                 this.EndTask(null);
                 return;

@@ -34,14 +34,14 @@ internal sealed class SprueStarBuilder : AttachedLine, IPersistable
 
     #region Methods
 
-    public Model BuildModel()
+    public SprueStarBuilder BuildModel()
     {
-        return (Model)this.__ne5786031783a3837976abec7();
+        return (SprueStarBuilder)this.__ne5786031783a3837976abec7();
     }
 
     protected override Part __ne5786031783a3837976abec7()
     {
-        var attachedobject = (Model)base.__ne5786031783a3837976abec7();
+        var attachedobject = (SprueStarBuilder)base.__ne5786031783a3837976abec7();
         attachedobject.tdn(tdm().Clone());
         return attachedobject;
     }
