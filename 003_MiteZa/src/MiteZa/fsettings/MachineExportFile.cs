@@ -171,7 +171,7 @@ namespace MiteZa.fsettings
         /// </summary>
         public string GetPreviewText()
         {
-            if (fTypeId == MachineExportFileType.Empty)
+            if (fTypeId == MachineExportFileType.JobXml)
             {
                 return string.Empty;
             }
@@ -221,7 +221,7 @@ namespace MiteZa.fsettings
         /// </summary>
         public static string GetTypeDescription(MachineExportFileType type)
         {
-            if (type == MachineExportFileType.Empty)
+            if (type == MachineExportFileType.JobXml)
             {
                 return "Leer";
             }
