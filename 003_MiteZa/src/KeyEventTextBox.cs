@@ -203,7 +203,7 @@ public sealed class KeyEventTextBox : System.Windows.Forms.TextBox, TextBox2, IV
         bool control = (keyData2 & Keys.Control) > 0;
         bool alt = (keyData2 & Keys.Alt) > 0;
         bool isShift = (keyData2 & Keys.Shift) > 0;
-        FKey fKey = AppBootstrap.GetCacheService().RegisterKeyPress((int)keyData, control, alt, isShift, false);
+        FKey fKey = AppBootstrap.GetCacheService().ToFKey((int)keyData, control, alt, isShift, false);
         // The sender argument carries the FKey, not this control.
         this._keyup?.Invoke(fKey, EventArgs.Empty);
         // The base handler runs after the FKey subscribers.
