@@ -9,11 +9,11 @@ internal sealed class SprueStarBuilder : AttachedLine, IPersistable
 
     #region Methods - Public
 
-    public void Serialize(DataWriter a)
+    public new void WriteProperties(DataWriter a)
     {
         // When TypeRegistry.adse is set, base data is skipped, but the depth is always written.
         if (!TypeRegistry.adse)
-            base.Serialize(a);
+            base.WriteProperties(a);
         TypeRegistry.ApplyDepth(a, PropertyCount);
     }
     public void ReadProperties(ISettingsReader a)
@@ -34,14 +34,14 @@ internal sealed class SprueStarBuilder : AttachedLine, IPersistable
 
     #region Methods
 
-    public Model BuildModel()
+    public SprueStarBuilder BuildModel()
     {
-        return (Model)this.__ne5786031783a3837976abec7();
+        return (SprueStarBuilder)this.__ne5786031783a3837976abec7();
     }
 
     protected override Part __ne5786031783a3837976abec7()
     {
-        var attachedobject = (Model)base.__ne5786031783a3837976abec7();
+        var attachedobject = (SprueStarBuilder)base.__ne5786031783a3837976abec7();
         attachedobject.tdn(tdm().Clone());
         return attachedobject;
     }

@@ -8,15 +8,15 @@ using MiteZa.objects;
 internal sealed class SupportTree : AttachedLine, IPersistable {
     public short PropertyCount => 0;
 
-    public void Serialize(DataWriter writer) {
+    public new void WriteProperties(DataWriter writer) {
         if (!TypeRegistry.SkipBaseProperties)
-            base.Serialize(writer);
+            base.WriteProperties(writer);
         TypeRegistry.ApplyDepth(writer, PropertyCount);
     }
 
-    public void WriteBody(ISettingsReader reader) {
+    public new void ReadProperties(ISettingsReader reader) {
         if (!TypeRegistry.SkipBaseProperties)
-            base.WriteBody(reader);
+            base.ReadProperties(reader);
         TypeRegistry.LoadDepth(reader);
     }
 
@@ -26,7 +26,7 @@ internal sealed class SupportTree : AttachedLine, IPersistable {
 
     protected override Part __ne5786031783a3837976abec7() {
         var item = (SupportTree)base.__ne5786031783a3837976abec7();
-        item.SetBoundingBox(GetBoundingBox().Clone());
+        item.SetSettings(GetSettings().Clone());
         return item;
     }
 

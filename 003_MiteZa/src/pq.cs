@@ -22,6 +22,9 @@ internal abstract class LayoutElement : IResettable
     public float Depth;
     public SKColor Color;
     public SKColor Foreground;
+    // Names the elements use for the background colour.
+    public SKColor img { get => Color; set => Color = value; }
+    public SKColor Background { get => Color; set => Color = value; }
     public bool IsLocked;
     public bool IsHidden;
     public int Rank;
@@ -231,7 +234,7 @@ internal abstract class LayoutElement : IResettable
     {
         NeedsRefresh = true;
     }
-    void IResettable.Invalidate() => __nceda31838964c005168a7fb1();
+    public void Invalidate() => __nceda31838964c005168a7fb1();
 
     /// <summary>
     /// Liefert einen spezifischen Namen für ein Item.
@@ -263,12 +266,12 @@ internal abstract class LayoutElement : IResettable
         {
             indicator.Bind(true);
             // The text is centred in the w by h box whose lower-left corner is (x, y).
-            AppBootstrap.GetMainForm().View.planeRenderer.DrawText(w, h, x + w / 2, y + h / 2, fSize);
+            AppBootstrap.GetMainForm().View.planeRenderer.Draw(w, h, x + w / 2, y + h / 2, fSize);
             indicator.Unbind();
         }
         else
         {
-            AppBootstrap.GetMainForm().View.planeRenderer.DrawText(w, h, x + w / 2, y + h / 2, fSize, SkiaHelpers.ToHsla(clr), DrawLayer.SDF_NORMAL);
+            AppBootstrap.GetMainForm().View.planeRenderer.Draw(w, h, x + w / 2, y + h / 2, fSize, SkiaHelpers.ToHsla(clr), DrawLayer.SDF_NORMAL);
         }
     }
 
