@@ -17,6 +17,8 @@ internal struct DefaultInterpolatedStringHandler
 
     public void AppendFormatted<T>(T value) => builder.Append(value);
 
+    public void AppendFormatted<T>(T value, string format) => builder.Append(value is IFormattable formattable ? formattable.ToString(format, null) : value?.ToString());
+
     public string ToStringAndClear()
     {
         string result = builder.ToString();

@@ -209,7 +209,7 @@ internal sealed class TextCommand : DocumentBase
 		if (settings.selectedObjects.Count == 0)
 		{
 			AppBootstrap.WriteHeadlessLine(StringPool.GetString(313643042) + settings.PartId.ToString());
-			return CommandResult.NoSelection;
+			return CommandResult.InvalidArguments;
 		}
 		if (settings.selectedObjects.Count != 1)
 		{

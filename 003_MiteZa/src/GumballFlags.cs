@@ -247,6 +247,54 @@ public struct GumballFlags : IPersistable
         }
     }
 
+    /// <summary>
+    /// Shows or hides every handle of the gumball.
+    /// </summary>
+    public void SetVisible(bool a)
+    {
+        this.SetAll(a);
+    }
+
+    /// <summary>
+    /// The uniform scale handle (ShowHandles).
+    /// </summary>
+    public void SetScalable(bool a)
+    {
+        this.ShowHandles = a;
+    }
+
+    public bool ShowScale
+    {
+        get
+        {
+            return this.ShowHandles;
+        }
+        set
+        {
+            this.ShowHandles = value;
+        }
+    }
+
+    /// <summary>
+    /// The three rotation discs (the flags SetScales sets).
+    /// </summary>
+    public void SetRotation(bool a)
+    {
+        this.SetScales(a);
+    }
+
+    public bool ShowRotation
+    {
+        get
+        {
+            return this.ScaleEnabled || this.ScaleUniform || this.ScaleFree;
+        }
+        set
+        {
+            this.SetScales(value);
+        }
+    }
+
     public void SetTransforms(bool a)
     {
         this.TranslateEnabled = a;

@@ -1,10 +1,3 @@
-using System;
-
-/// <summary>
-/// Marks a machine property as part of the machine profile, as opposed to bookkeeping fields such
-/// as ids, flags and images.
-/// </summary>
-[AttributeUsage(AttributeTargets.Property)]
-internal sealed class ProfileSettingAttribute : Attribute
-{
-}
+// [ProfileSetting] on the machine's properties is the same marker as [LocalizedKey] on the print
+// profile's: it names the property as a template variable (the TemplateRenderer reads it).
+global using ProfileSetting = LocalizedKeyAttribute;

@@ -429,7 +429,7 @@ internal sealed class SliceCommand : DocumentBase
                         {
                             if (!string.IsNullOrEmpty(this.outputPath))
                             {
-                                ToolbarCommands.ExternalProgram.uqv(this.outputPath);
+                                ToolbarCommands.ExternalProgram.RunExternalProgram(this.outputPath);
                             }
                         }
                     }

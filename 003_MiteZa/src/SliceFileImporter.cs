@@ -27,7 +27,7 @@ sealed class SliceFileImporter : ImporterBase
 
 
     /// <summary>
-    /// importAfterOpen and autoPlaceSingle are switched off here whatever the caller passes; every
+    /// allowScaleOnImport and autoPlaceSingle are switched off here whatever the caller passes; every
     /// other flag is stored as given.
     /// </summary>
     public SliceFileImporter(CompletionCallback callback, ProgressCallback progress, string filename, bool mesh, float smoothv, bool justSep, bool adjustHollow, int adjustHollowStep, bool sed, bool separate) : base(callback, progress, filename)
@@ -37,7 +37,7 @@ sealed class SliceFileImporter : ImporterBase
         this.sed = sed;
         this.adjustHollow = adjustHollow;
         this.adjustHollowStep = adjustHollowStep;
-        this.importAfterOpen = false;
+        this.allowScaleOnImport = false;
         this.autoPlaceSingle = false;
         this.separate = separate;
         this.justSep = justSep;
@@ -236,8 +236,8 @@ sealed class SliceFileImporter : ImporterBase
                     // Each item here has the layered geometry as its first child, either added
                     // directly or during the split above.
                     ContourMesher pf2 = new ContourMesher(item.Name, (GeometryLayer2)item.GetChildren().First(), true, this.smoothv, this.sed);
-                    pf2.procmesh();
-                    var pjo = pf2.getResult();
+                    pf2.Build();
+                    FoldableMesh pjo = pf2.CreateMesh();
                     if (adjustHollow)
                     {
                         MeshOptimizer ch = new MeshOptimizer(null, null, new List<StlModel>(), adjustHollowStep, true);

@@ -55,13 +55,13 @@ internal sealed class SliceJobPage : ProgressDialogBase
 	protected override void OnInitialized()
 	{
 		percentageControl.AddValueChanged(new EventHandler(OnSettingChanged));
-		modeCombo.AddSelectionChangedHandler(new EventHandler(OnSettingChanged));
+		modeCombo.AddSelectedIndexChangedHandler(new EventHandler(OnSettingChanged));
 	}
 
 	protected override void OnSecondaryChanged(object sender, EventArgs e)
 	{
 		// The same button starts a run when idle and cancels the current task while running.
-		if (!IsRunning)
+		if (!isRunning)
 		{
 			if (!SelectionHelper.ReportItemsWithData(PrintSession.GetModelsForView().ToList()))
 			{

@@ -158,7 +158,7 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
         System.Collections.Generic.List<Vector32> supportPoints = SupportFeetConnector.CollectSupportPoints(this.tdo(), settings.Height);
         System.Collections.Generic.List<Triangle2> triangles = new System.Collections.Generic.List<Triangle2>();
         // Curved falls back to the segment builder whenever it produces no triangles.
-        if (settings.Type == MiteZa.objects.FeetConnectorType.Curved)
+        if (settings.Type == MiteZa.objects.FeetConnectorType.Triangulation)
         {
             triangles = this.BuildCurvedTriangles(settings, supportPoints);
             if (triangles.Count == 0)

@@ -110,7 +110,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 			list.Add(new Vector2(num, num2));
 			list.Add(new Vector2(0f - num, num2));
 		}
-		else if (setting.Type == BasePlateType.ConvexHull)
+		else if (setting.Type == BasePlateType.Circle)
 		{
 			// Radius is the larger half-extent of the box, so the circle touches the box sides but
 			// cuts its corners.

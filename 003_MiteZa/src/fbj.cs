@@ -89,7 +89,7 @@ internal sealed class PatternPanel : ComponentBase
     protected override void OnInitialized()
     {
         copiesInput.AddValueChangedHandler(OnCopiesChanged);
-        arrangeModeCombo.AddSelectionChangedHandler(OnGridChanged);
+        arrangeModeCombo.AddSelectedIndexChangedHandler(OnGridChanged);
         countX.AddValueChangedHandler(OnGridChanged);
         countY.AddValueChangedHandler(OnGridChanged);
         countZ.AddValueChangedHandler(OnGridChanged);

@@ -406,7 +406,7 @@ namespace FWinForms
                     }
                     allSelectedFObjects.Add((Part)linked);
                     SetPosition(GetPosition() + linked.GetAggregateBounds());
-                    Handles.IntersectWith(linked.HandleFlags);
+                    Handles.IntersectWith(linked.Gumball);
                 }
             }
             // Lock-axes is kept only for a single selected item.

@@ -14,7 +14,7 @@ namespace MiteZa.fsettings
     /// </summary>
     [Serializable]
     [StorageKey("Machine")]
-    public sealed class Machine:ProfileBase,IProfile
+    public sealed class Machine:ProfileBase,IProfile,IVariableProvider
     {
         #region Properties
         /// <summary>
@@ -672,6 +672,15 @@ The calibration mask wizard guides you through the process of creating your own 
         public Machine()
         {
             MachineHelpers.InitializeProfileLists(this);
+        }
+        /// <summary>
+        /// The machine's template variables are its [ProfileSetting] properties, which the
+        /// TemplateRenderer reads itself; the machine adds none beyond them. Its custom values are
+        /// exposed by the print profile, which holds their values.
+        /// </summary>
+        public List<ConfigEntry> GetVariables()
+        {
+            return new List<ConfigEntry>();
         }
         /// <summary>
         /// Create a new machine instance from scratch
