@@ -43,8 +43,8 @@ sealed class PanelTool : ActionCommandBase
         }
     }
     /// <summary>
-    /// The move is recorded by running a SourceHandlerBinding with a copy of the gizmo transform;
-    /// Clone keeps later gizmo changes out of the recorded step.
+    /// The move is recorded by running a SourceHandlerBinding with the translation of the gizmo's
+    /// drag transform (EndDrag publishes the commit before it resets the transform).
     /// </summary>
     private void OnCommit(CommitEvent Classe)
     {
@@ -52,7 +52,7 @@ sealed class PanelTool : ActionCommandBase
         if (o != null)
         {
             PrintSession.History.SetPosition(o.position);
-            PrintSession.ActiveDocument.Execute(new SourceHandlerBinding(o, PrintSession.History.Orientation), false);
+            PrintSession.ActiveDocument.Execute(new SourceHandlerBinding(o, PrintSession.History.Orientation.ExtractTranslation()), false);
         }
     }
     public void OnPanelClosed(SelectionRefreshMessage a)
