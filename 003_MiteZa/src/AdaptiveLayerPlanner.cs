@@ -80,7 +80,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
             foreach ( MiteZa.objects.StlModel mesh in stls )
             {
                 // Only rigid-body models add slope data; other modes leave sublayers unchanged.
-                if ( mesh.GetMode() != MiteZa.objects.StlModel.auy.RigidBody )
+                if ( mesh.GetMode() != ObjectKind.Model )
                     continue;
 
                 var stopwatch2 = new Stopwatch();

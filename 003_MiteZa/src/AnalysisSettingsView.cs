@@ -95,7 +95,7 @@ internal sealed class AnalysisSettingsView : ProgressDialogBase {
     /// One button both starts and cancels: while a job runs it cancels instead.
     /// </summary>
     protected override void OnSecondaryChanged(object sender, EventArgs e) {
-        if(!IsRunning) {
+        if(!isRunning) {
             if(!SelectionHelper.ReportItemsWithData(PrintSession.GetModelsForView().ToList())) return;
             HollowingSettings job = new HollowingSettings();
 
@@ -111,8 +111,8 @@ internal sealed class AnalysisSettingsView : ProgressDialogBase {
 
             // If the command does not start background work, the running state is ended here,
             // since the completion callback will not run.
-            if(ToolbarCommands.Hollow.Run(new ProgressCallback(ReportProgress), new CompletionCallback(OnHollowingCompleted), job) != CommandResult.BackgroundWorkStarted) {
-                EndRunningState(null);
+            if(ToolbarCommands.Hollow.RunHollow(new ProgressCallback(ReportProgress), new CompletionCallback(OnHollowingCompleted), job) != CommandResult.BackgroundWorkStarted) {
+                ShowIdleState(null);
             }
         } else {
             CancelCurrentTask();
@@ -131,7 +131,7 @@ internal sealed class AnalysisSettingsView : ProgressDialogBase {
                 var job = (CompositeNode) result;
                 PrintSession.ActiveDocument.AddNode(job, false);
                 if(runAfterCheckBox.GetValue()) {
-                    ToolbarCommands.ShowResultCommand.Execute();
+                    ToolbarCommands.TransparentView.RaiseChanged();
                 }
             }
             FinishWithMessage(null);

@@ -226,7 +226,7 @@ internal sealed partial class AxtraErpLauncher : DocumentBase
         {
             var label =
                 fileLabels[importer.GetSourcePath()];
-            ToolbarCommands.TextShapeCommand.Execute(new TextShapeSettings
+            ToolbarCommands.Text.Execute(new TextShapeSettings
             {
                 AutoPlace = true,
                 Text = label,
@@ -269,6 +269,15 @@ internal sealed partial class AxtraErpLauncher : DocumentBase
         if (result.GetValue() != null)
             SaveSettings(result.GetValue());
         LaunchErp(true);
+    }
+
+    /// <summary>
+    /// The plugin's answer in the job file; a missing or unreadable file comes back as a holder
+    /// with the message.
+    /// </summary>
+    private static ValueHolder<AxtraErpJsonFile> ReadAxtraErpJsonFile()
+    {
+        return JsonFile.LoadJson<AxtraErpJsonFile>(ErpFilePath);
     }
 
     private static string GetErpExecutablePath()

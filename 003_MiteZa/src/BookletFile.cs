@@ -8,7 +8,7 @@ using System.Linq;
 using System.Text.Json.Serialization;
 
 #region CachedMedia
-[FileType(typeof(MiteZa.io.FTypes.ProductMediaDto))]
+[FileType(MiteZa.io.FTypes.ProductMediaDto)]
 internal sealed class CachedMedia : IPersistable
 {
     #region Parameter definition

@@ -114,7 +114,7 @@ internal sealed class SliceToMeshCommand : DocumentBase
                 var lowerConverter = new ContourMesher(sliceAssembly.Name, sliceMesh, true, width, true);
 
                 lowerConverter.Build();
-                var lowerVertices = lowerConverter.CreateMesh();
+                FoldableMesh lowerVertices = lowerConverter.CreateMesh();
                 // The meshed curves take the slice layer's displayed transform, so the new model
                 // appears where the curves were shown.
                 lowerVertices.ApplyTransformState(sliceMesh.GetDisplayedTransform(false));

@@ -125,6 +125,7 @@ public interface IValueControl : IVisualItem, INamedObject {
     void AddValueChanged(EventHandler handler);
     void RemoveValueChanged(EventHandler handler);
     void ShowIcon(int icon);
+    void SetDecimalPlaces(int places);
 }
 
 internal interface EventBus {

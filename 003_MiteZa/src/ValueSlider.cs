@@ -239,6 +239,10 @@ public sealed class ValueSlider : UserControl, IValueControl, IVisualItem, IName
         }
     }
 
+    public void SetDecimalPlaces(int places) {
+        nud.DecimalPlaces = places;
+    }
+
     public void AddValueChanged(EventHandler handler) {
         EventHandler eventHandler = valueChanged;
         EventHandler eventHandler2;
