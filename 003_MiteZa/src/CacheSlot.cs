@@ -22,6 +22,6 @@ public sealed class CacheSlot
 	/// </summary>
 	public void ClearData()
 	{
-		Array.Clear(Data);
+		Array.Clear(Data, 0, Data.Length);
 	}
 }

@@ -45,10 +45,10 @@ internal sealed class CompositeBounds : ImplicitSurface
         {
             return float.MaxValue;
         }
-        float val = surfaces[0].GetDistance(ref point);
+        float val = surfaces[0].Evaluate(ref point);
         for (int i = 1; i < count; i++)
         {
-            val = Math.Min(val, surfaces[i].GetDistance(ref point));
+            val = Math.Min(val, surfaces[i].Evaluate(ref point));
         }
         return val;
     }

@@ -274,7 +274,7 @@ internal sealed class DragLimits : IDisposable
 		}
 		AppBootstrap.GetDeviceService().GlBindFramebuffer(FramebufferTarget.Framebuffer, num);
 		PrintSession.PickingMode = num2;
-		if (PrintSession.GetAppSettings().AntiAliasingInterface != AntiAliasingSettings.flagquality_NoneOpenGL)
+		if (PrintSession.GetAppSettings().AntiAliasingInterface != MiteZa.fsettings.AntiAliasing.off)
 		{
 			GlHelper.EnableMultisample();
 		}

@@ -46,14 +46,14 @@ sealed class ExocadImportCommand : StlImporter
         {
             // A deserialization or file error is reported once through the callback, and nothing
             // is imported.
-            FOpenMessageResult?.Invoke(false, this,
+            Style?.Invoke(false, this,
             ResourceStrings.ResourceString225() + StringPool.GetString(313760777) + e.Message);
             return;
         }
 
         if (mDoc == null)
         {
-            FOpenMessageResult?.Invoke(false, this, ResourceStrings.ResourceString225() + StringPool.GetString(313760777) + ResourceStrings.ResourceString320());
+            Style?.Invoke(false, this, ResourceStrings.ResourceString225() + StringPool.GetString(313760777) + ResourceStrings.ResourceString320());
             return;
         }
 

@@ -150,7 +150,7 @@ sealed class LzEncodeBuffer : EdgeCursor
         return settings;
     }
 }
-[FileType(typeof(MiteZa.io.FTypes.FGcodeFileDisplay))]
+[FileType(MiteZa.io.FTypes.FGcodeFileDisplay)]
 sealed class LayerPreviewObject : StlModel, IPersistable
 {
     Dictionary<float, List<DimensionLine>> _pointLists;
@@ -189,10 +189,10 @@ sealed class LayerPreviewObject : StlModel, IPersistable
             base.WriteProperties(writer);
         TypeRegistry.ApplyDepth(writer, PropertyCount);
     }
-    public new void Update(ISettingsReader reader)
+    public new void ReadProperties(ISettingsReader reader)
     {
         if (!TypeRegistry.SkipBaseData)
-            base.Update(reader);
+            base.ReadProperties(reader);
         TypeRegistry.LoadDepth(reader);
     }
 

@@ -110,6 +110,8 @@ public sealed class dgl : FactoryField, IntEditor
         }
     }
 
+    public int GetValue() => (int)input.Value;
+    public void SetValue(int value) => input.Value = Math.Max(input.Minimum, Math.Min(input.Maximum, value));
     public int GetWidth() => Width;
     public void SetWidth(int value) => Width = value;
     public int GetHeight() => Height;

@@ -298,14 +298,14 @@ internal static class FileSystemUtils
 		{
 			if (AppBootstrap.GetLogger().AskYesNo(filepath + Environment.NewLine +
 			                                      Environment.NewLine + ResourceStrings.ResourceString313701940(),
-				   ResourceStrings.ResourceString318()))
+				   ResourceStrings.ResourceString318()) == true)
 			{
 				try
 				{
 					File.Delete(filepath);
 				} catch (Exception ex)
 				{
-					AppBootstrap.GetLogger().ShowError(ex, ResourceStrings.GetText327(), filepath);
+					AppBootstrap.GetLogger().ShowException(ex, ResourceStrings.GetText327(), filepath);
 					// A failed deletion is reported to the user and gives false, the same as a
 					// refusal.
 					return false;
@@ -328,14 +328,14 @@ internal static class FileSystemUtils
 			{
 				return true;
 			}
-			if (AppBootstrap.GetLogger().AskYesNo(ResourceStrings.ResourceString090(), ResourceStrings.LocalizedString025()))
+			if (AppBootstrap.GetLogger().AskYesNo(ResourceStrings.ResourceString090(), ResourceStrings.LocalizedString025()) == true)
 			{
 				try
 				{
 					ClearDirectory(path);
 				} catch (Exception ex)
 				{
-					AppBootstrap.GetLogger().ShowError(ex,
+					AppBootstrap.GetLogger().ShowException(ex,
 						ResourceStrings.GetText326() + StringPool.GetString(313761014), path);
 					return false;
 				}

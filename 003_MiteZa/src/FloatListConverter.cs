@@ -13,7 +13,7 @@ internal sealed class FloatListConverter : PropertyBindingAttribute
     /// </summary>
     public override bool SetBoundValue( object target,          System.Reflection.PropertyInfo property,          string text)
     {
-        string[] parts = text.Split(PairSeparator, System.
+        string[] parts = text.Split(new[] { PairSeparator }, System.
         StringSplitOptions.
         RemoveEmptyEntries);
 

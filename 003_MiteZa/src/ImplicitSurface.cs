@@ -136,10 +136,10 @@ internal abstract class ImplicitSurface : IResettable
         color.alpha = 0.5f;
         // The outline color at half alpha; Blend is enabled above so the plane shows what lies
         // behind it.
-        ServiceLocator.GetUpdateManager().UseShader(Matrix42.Identity, color, previousTransform, volumeTexture);
+        ServiceLocator.GetUpdateManager().ApplyPlacement(Matrix42.Identity, color, previousTransform, volumeTexture);
 
         planeRenderer.DrawTriangles();
-        volumeTexture.Unbind(); ServiceLocator.GetUpdateManager().EndShader();
+        volumeTexture.Unbind(); ServiceLocator.GetUpdateManager().ResetProgram();
 
         // Restored in the reverse order of setup; skipping any of these leaves the pixel transform
         // or blending active for later draws.

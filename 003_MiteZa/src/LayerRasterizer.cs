@@ -49,7 +49,7 @@ internal sealed class LayerRasterizer : ByteWriterBase
 
         foreach (var m in models)
         {
-            if (m.GetMode() != PrintRole.Mesh)
+            if (m.GetMode() != ObjectKind.Model)
             {
                 continue;
             }

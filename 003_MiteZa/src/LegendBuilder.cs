@@ -196,7 +196,7 @@ internal sealed class LegendBuilder
 		float maxWidth = float.MinValue;
 		foreach (Element item in elements)
 		{
-			SKSize size = item.__n25ee21735a55255eade0e5f7(this);
+			SKSize size = item.Measure(this);
 			height += size.Height + GetSpacing();
 			maxWidth = Math.Max(maxWidth, size.Width);
 		}
@@ -250,7 +250,7 @@ internal sealed class LegendBuilder
 			float innerWidth = GetInnerWidth();
 			foreach (Element item in elements)
 			{
-				itemHeight = item.__n25ee21735a55255eade0e5f7(this).Height;
+				itemHeight = item.Measure(this).Height;
 				// Item rectangles run from the left padding to the inner width plus padding, so
 				// the right edge leaves the same padding.
 				SKRect itemRect = new SKRect(left, top, innerWidth + GetPadding(), top + itemHeight);

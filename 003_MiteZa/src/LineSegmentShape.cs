@@ -28,7 +28,7 @@ internal sealed class LineSegmentShape : VisitableNode {
 		return (LineSegmentShape)this.__ne5786031783a3837976abec7();
 	}
 	protected new VisitableNode __ne5786031783a3837976abec7() {
-		LineSegmentShape clone = (LineSegmentShape)base.__ne5786031783a3837976abec7();
+		LineSegmentShape clone = (LineSegmentShape)base.Clone();
 		clone.Start = this.Start;
 		clone.End = this.End;
 		clone.SetBounds(this.GetBounds());

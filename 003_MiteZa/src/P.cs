@@ -903,7 +903,7 @@ internal sealed class SaveCommand : DocumentBase
             // writing a file directly.
             if (UiTheme.GetWhiteLabel() == MiteZa.WhiteLabel.DordaNor && ModelCacheLoader.GetModelData() != null)
             {
-                ToolbarCommands.ExportCommand.RaiseChanged(new EventArgs());
+                ToolbarCommands.Generic.RaiseChanged(new EventArgs());
             }
             else if (!string.IsNullOrEmpty(FileImportExport.GetCurrentFilePath()))
             {

@@ -63,7 +63,7 @@ internal sealed class PointProbeTool : ActionCommandBase {
     if (GetPrimaryHits() == null) return;
 
     // The search uses half of searchRadius.
-    var hObjectIds = AppBootstrap.GetMainForm().lwf.PickBuffer().acly(x, z, searchRadius / 2, hitThrottle, true);
+    var hObjectIds = AppBootstrap.GetMainForm().lwf.PickBuffer().GatherPixelsInRadius(x, z, searchRadius / 2, hitThrottle, true);
 
     if (hObjectIds.Count <= 0) return;
     var locker1 = new List<Triangle2>();

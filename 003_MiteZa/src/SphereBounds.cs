@@ -47,7 +47,7 @@ sealed class SphereBounds : VisitableNode
     {
         // base.CloneNode makes the copy, and only the radius and Center are copied on top of it
         // here.
-        SphereBounds copyobj = (SphereBounds)base.CloneNode();
+        SphereBounds copyobj = (SphereBounds)base.Clone();
         copyobj.SetRadius(this.GetRadius());
         copyobj.Center = Center;
         return copyobj;

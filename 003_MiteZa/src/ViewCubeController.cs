@@ -280,7 +280,7 @@ internal sealed class ViewCubeController
                 return;
             }
 
-            ToolbarCommands.DefaultView.yuo(null, null);
+            ToolbarCommands.DefaultView.ResetCamera(null, null);
             return;
         }
 
