@@ -109,14 +109,14 @@ internal static class MachineHelpers {
     public static Machine CloneMachine(Machine m) {
         // The shallow clone shares lists with the source, so they are replaced with empty ones
         // before child copies are added.
-        Machine cloned = m.ShallowClone();
+        Machine cloned = m.Clone();
         InitializeProfileLists(cloned);
 
         cloned.Id = Guid.NewGuid();
         cloned.Default = false;
 
         foreach (MachineCustomValues item in m.customvalues) cloned.customvalues.Add(item.CloneForMachine(cloned.Id));
-        foreach (MachineExportFile mef in m.exportfiles) cloned.exportfiles.Add(mef.CloneForMachine(cloned.Id, string.Empty));
+        foreach (MachineExportFile mef in m.exportfiles) cloned.exportfiles.Add(mef.CloneWithNamePrefix(cloned.Id, string.Empty));
         // Print profiles are copied first so support profile and message references can be
         // remapped on the copies below.
         foreach (PrintProfile pp in m.printprofiles) cloned.printprofiles.Add(pp.CloneForMachine(m, cloned, false, string.Empty));

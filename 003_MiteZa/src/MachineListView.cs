@@ -363,7 +363,7 @@ internal sealed class MachineListView : TreeItemBase
         // selecting everything gives this message rather than the nothing-selected one.
         if (PrintSession.GetAppSettings().Machines2.Count == 1 || this.GetSelectedMachines().Count == PrintSession.GetAppSettings().Machines2.Count)
         {
-            AppBootstrap.GetLogger().ShowInfo(ResourceStrings.ResourceText059(), ResourceStrings.ResourceString218());
+            AppBootstrap.GetLogger().ShowInfoWithTitle(ResourceStrings.ResourceText059(), ResourceStrings.ResourceString218());
             return;
         }
 
@@ -497,14 +497,14 @@ internal sealed class MachineListView : TreeItemBase
                 return;
             }
 
-            this.printProfileOption = mergeDialog.PrintProfileMergeOption;
-            this.supportProfileOption = mergeDialog.SupportProfileMergeOption;
+            this.printProfileOption = mergeDialog.PrimaryMergeOption;
+            this.supportProfileOption = mergeDialog.SecondaryMergeOption;
 
             // Taking new for both print and support profiles drops all local profiles, so this
             // case needs an extra warning confirmation.
             if ((printProfileOption == MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions.TakeNew &&
                  supportProfileOption == MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions.TakeNew) &&
-                !AppBootstrap.GetLogger().Confirm(ResourceStrings.GetText125(), ResourceStrings.GetText119(), AlertLevel.Warning))
+                !AppBootstrap.GetLogger().ConfirmWithLevel(ResourceStrings.GetText125(), ResourceStrings.GetText119(), AlertLevel.Warning))
             {
                 return;
             }

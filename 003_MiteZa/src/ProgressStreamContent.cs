@@ -18,6 +18,14 @@ internal sealed class ProgressStreamContent : HttpContent
     ProgressCallback progressCallback;
     System.Func<bool> isCancelled;
 
+    /// <summary>
+    /// Copies in 4 KiB chunks, the usual stream copy buffer.
+    /// </summary>
+    public ProgressStreamContent(System.IO.Stream stream, ProgressCallback progress, System.Func<bool> cancelRequested)
+        : this(stream, 4096, progress, cancelRequested)
+    {
+    }
+
     public ProgressStreamContent(System.IO.Stream stream, int bufferSize,
     ProgressCallback progress, System.Func<bool> cancelRequested)
     {
