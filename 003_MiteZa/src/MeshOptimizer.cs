@@ -341,8 +341,8 @@ internal sealed class MeshOptimizer : StyledControl, IReportSession, IDisposable
         {
             return ContractResult.EdgeTooLong;
         }
-        Quadric collapseQuadric = edgeCollapses[cornerIndex].Quadric;
-        Vector32 newPosition = CoreExtensions.ToFloat(edgeCollapses[cornerIndex].Position);
+        Quadric collapseQuadric = edgeCollapses[cornerIndex].edge;
+        Vector32 newPosition = CoreExtensions.ToFloat(edgeCollapses[cornerIndex].point);
         // Both ends are checked, since each one moves to the new position.
         if (WouldFlipTriangles(a, ref newPosition, removeVertex, vertexTriangles[removeVertex], firstIndex, secondIndex))
         {

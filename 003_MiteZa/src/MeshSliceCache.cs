@@ -204,7 +204,7 @@ internal sealed class MeshSliceCache {
                         // Rows are flipped vertically: run position y maps to image row
                         // HeightCells - y - 1.
                         int header1 = (this.HeightCells - y - 1) * this.WidthCells + o;
-                        hlp.Buffer[header1] = h0.Color;
+                        hlp.Buffer[header1] = h0.Flags;
                     }
                 }
                 o++;
@@ -246,9 +246,9 @@ internal sealed class MeshSliceCache {
                         int _3d_x = x;
                         byte _1d_pixel = hlp.Buffer[o * this.WidthCells + _3d_x];
                         if  (_1d_pixel != 0)
-                            hlp.Buffer[o * this.WidthCells + _3d_x] = (byte)((h0.Color >> 1) + (_1d_pixel >> 1));
+                            hlp.Buffer[o * this.WidthCells + _3d_x] = (byte)((h0.Flags >> 1) + (_1d_pixel >> 1));
                         else
-                            hlp.Buffer[o * this.WidthCells + _3d_x] = h0.Color;
+                            hlp.Buffer[o * this.WidthCells + _3d_x] = h0.Flags;
                     }
                 }
                 o--;
@@ -438,7 +438,7 @@ internal sealed class MeshSliceCache {
             startX = lineStart;
             while (startX < linex.ComputeTotal ())
             {
-                array_03[startX] = linex.Color;
+                array_03[startX] = linex.Flags;
                 startX++;
             }
         }

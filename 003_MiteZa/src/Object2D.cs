@@ -125,7 +125,7 @@ internal sealed class MeshRenderer : RenderItem
 		}
 		// Drawing uses ItemCount, not the array length, so this must match the rebuilt slots.
 		ItemCount = 3 * _triangles.Count;
-		InvalidateBuffers();
+		RequestUpdate();
 	}
 	private void EnsureCapacity(int pNum)
 	{
@@ -154,7 +154,7 @@ internal sealed class MeshRenderer : RenderItem
 		DebugDraw.LogDebugOutput("New Size for Triangle Object -> " + CurrentVersion);
 		// The arrays were replaced by larger ones, so the GPU buffers must be uploaded again at
 		// the new size.
-		InvalidateBuffers();
+		RequestUpdate();
 	}
 	#endregion
 	#region RenderStuff

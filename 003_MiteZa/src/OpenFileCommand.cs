@@ -69,12 +69,12 @@ internal sealed class OpenFileCommand : DocumentBase
 
         try
         {
-            if (dialog.ShowOpenFileDialog(AppBootstrap.GetLanguageItemsFallback(), true, true, addToScene ? ResourceStrings.LocalizedString164() : ResourceStrings.ResourceText319(),
+            if (dialog.Show(AppBootstrap.GetLanguageItemsFallback(), true, true, addToScene ? ResourceStrings.LocalizedString164() : ResourceStrings.ResourceText319(),
                     PrintSession.GetAppSettings().OpenDialogFilterIndex))
             {
                 // The chosen filter index is stored so the next dialog opens on the same file
                 // type.
-                PrintSession.GetAppSettings().OpenDialogFilterIndex = dialog.GetFilterIndex();
+                PrintSession.GetAppSettings().OpenDialogFilterIndex = dialog.SelectedFilterIndex();
                 // The scene is reset only if at least one file was picked, so an empty selection
                 // never clears the platform.
                 if (!addToScene && dialog.GetFileNames().Length != 0)

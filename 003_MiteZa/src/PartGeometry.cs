@@ -474,7 +474,7 @@ internal sealed class PartGeometry : IVariableProvider
         {
             // With no slicer, the count becomes 0 and the time becomes empty, so stale values are
             // never shown.
-            SliceCount = PrintSession.GetSlicer().GetPrintQueueSlicesCount();
+            SliceCount = PrintSession.GetSlicer().ItemCount();
             PrintTime = PrintSession.GetCurrentPrintProfile().FormatTimeMinutes(PrintSession.GetCurrentMachine(), SliceCount);
         }
         else
@@ -493,7 +493,7 @@ internal sealed class PartGeometry : IVariableProvider
         if (PrintSession.GetSlicer() != null)
         {
             // Same logic as UpdatePricesAndSlices, but prices are left untouched.
-            SliceCount = PrintSession.GetSlicer().GetPrintQueueSlicesCount();
+            SliceCount = PrintSession.GetSlicer().ItemCount();
             PrintTime = PrintSession.GetCurrentPrintProfile().FormatTimeMinutes(PrintSession.GetCurrentMachine(), SliceCount);
         }
         else

@@ -13,4 +13,9 @@ internal interface ProfileSource
     IEnumerable<FoldableMesh> GetAllParts(bool outlines);
     IEnumerable<SceneObject> GetUnlockedChildren();
     Guid GetPrintProfileId();
+    /// <summary>
+    /// The source object's own id and print profile id (its model parts are sliced with it).
+    /// </summary>
+    Guid GetObjectId();
+    Guid GetDefaultProfileId();
 }

@@ -79,7 +79,7 @@ sealed class QuadRenderer : RenderItem
         }
 
         // The plain matrix overload always draws opaque black on the normal layer.
-        H.GetExportManager().Apply(a, new ColorValue(0, 0, 0, 1f), DrawLayer.Normal);
+        H.GetExportManager().RecordLayout(a, new ColorValue(0, 0, 0, 1f), DrawLayer.Normal);
         this.Draw();
         // The program is reset after every draw so later drawing does not inherit this transform
         // and colour.
@@ -108,7 +108,7 @@ sealed class QuadRenderer : RenderItem
             return;
         }
 
-        H.GetExportManager().Apply(a, d, o);
+        H.GetExportManager().RecordLayout(a, d, o);
         this.Draw();
         H.GetExportManager().ResetProgram();
     }
@@ -150,7 +150,7 @@ sealed class QuadRenderer : RenderItem
                       * Matrix42.CreateRotationBetween(Vector32.Up2, axis, Vector32.None2)
                       * Matrix42.CreateRotation(a);
 
-        H.GetExportManager().Apply(transform, new ColorValue(1f, 1f, 1f, 1f), DrawLayer.Normal);
+        H.GetExportManager().RecordLayout(transform, new ColorValue(1f, 1f, 1f, 1f), DrawLayer.Normal);
         AppBootstrap.GetMainForm().Viewport.SupportQuad.Draw();
 
         H.GetExportManager().ResetProgram();
@@ -164,7 +164,7 @@ sealed class QuadRenderer : RenderItem
                       * Matrix42.CreateRotation(a);
 
         // Unlike the white overload, this one draws on the overlay layer with the given colour.
-        H.GetExportManager().Apply(transform, color, DrawLayer.Overlay);
+        H.GetExportManager().RecordLayout(transform, color, DrawLayer.Overlay);
         AppBootstrap.GetMainForm().Viewport.SupportQuad.Draw();
 
         H.GetExportManager().ResetProgram();

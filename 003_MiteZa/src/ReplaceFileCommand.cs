@@ -46,7 +46,7 @@ internal sealed class ReplaceFileCommand : DocumentBase
         try
         {
             // Every chosen file is imported in turn; a cancelled dialog imports nothing.
-            if (dialog.ShowDialog(AppBootstrap.GetMachineMenuItems(), true, true, ResourceStrings.ResourceString313706548(), -1))
+            if (dialog.Show(AppBootstrap.GetMachineMenuItems(), true, true, ResourceStrings.ResourceString313706548(), -1))
                 foreach (var text in dialog.GetFileNames())
                     FileImportExport.ImportFile(text, true, false, false, false, null);
         }

@@ -202,7 +202,7 @@ internal sealed class ScriptTemplate
             liftTime = (int)(1000f * p.ZLiftDistance / (p.ZLiftSpeedBottom / 60d));
         }
         liftTime += (int)(1000f * p.ZLiftDistance / (p.ZLiftSpeedRetract / 60d));
-        float height = PrintSession.GetSlicer().GetLayer(layer).Height;
+        float height = PrintSession.GetSlicer().GetItem(layer).Height;
         int layerExposureTime = PrintSession.GetSlicer().GetExposureTime(layer, p, m);
         int notAvailable = -1;
         if (IsBalanced())

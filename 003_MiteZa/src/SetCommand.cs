@@ -33,7 +33,7 @@ internal sealed class SetCommand : DocumentBase {
 		object target = PrintSession.GetAppSettings();
 		if (setting.SettingType == FSettingType.PrintProfile) {
 			target = PrintSession.GetCurrentPrintProfile();
-		} else if (setting.SettingType == FSettingType.MachineProfileCoreSettings) {
+		} else if (setting.SettingType == FSettingType.Machine) {
 			target = PrintSession.GetCurrentMachine();
 		} else if (setting.SettingType == FSettingType.SupportProfile) {
 			target = PrintSession.GetCurrentSupportProfile();

@@ -215,10 +215,10 @@ internal sealed class SheetNester
 		LayerIntersection best = SelectBest(candidates);
 		if (best != null)
 		{
-			current.ParentId = best.Target.Id;
+			current.ParentId = best.Polygon.Id;
 			DebugDraw.LogDebugOutput(StringPool.GetString(313762823) + current.ParentId);
-			current.Rotate(best.Angle);
-			current.Rotation = best.Angle;
+			current.Rotate(best.Distance);
+			current.Rotation = best.Distance;
 			// Moves the first reference point onto the chosen position.
 			current.Translation = best.Position - current.WorkVertices[0];
 			current.ApplyOffset(ref current.Translation);
@@ -522,9 +522,9 @@ internal sealed class SheetNester
 			else if (fitMode == FitMode.Center)
 			{
 				// Distance is measured to the current best's sheet center.
-				LongPoint offset = best.Position - best.Target.GetCenter();
+				LongPoint offset = best.Position - best.Polygon.GetCenter();
 				long distance = offset.SquaredLength();
-				offset = candidates[i].Position - best.Target.GetCenter();
+				offset = candidates[i].Position - best.Polygon.GetCenter();
 				if (offset.SquaredLength() < distance)
 				{
 					best = candidates[i];

@@ -489,7 +489,7 @@ internal static class SkiaHelpers
             var list = new List<string>();
             foreach (var item in ttt)
             {
-                var t2 = UiTheme.cjkRenderer?.Invoke(item);
+                var t2 = UiTheme.cjkRenderer?.SplitTokens(item);
                 // t2 is null only if cjkRenderer changes between the check above and this call, in
                 // which case AddRange would throw.
                 list.AddRange(t2);

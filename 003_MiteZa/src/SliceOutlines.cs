@@ -56,11 +56,11 @@ internal sealed class SliceOutlines : StlModel, IPersistable
         TypeRegistry.ApplyDepth(writer, this.PropertyCount);
     }
 
-    public void DeserializeProperties(ISettingsReader reader)
+    public new void ReadProperties(ISettingsReader reader)
     {
         if (!TypeRegistry.adse)
         {
-            base.__nd4d8281b32c71c7e37c2dc68(reader);
+            base.ReadProperties(reader);
         }
         TypeRegistry.LoadDepth(reader);
     }
@@ -84,9 +84,9 @@ internal sealed class SliceOutlines : StlModel, IPersistable
         {
             return;
         }
-        int anti_aliasing = ToolbarCommands.CriticalArea.ugq();
+        int anti_aliasing = ToolbarCommands.CriticalArea.GetOption();
         bool showFirstLayerColor = PrintSession.GetAppSettings().ShowFirstLayerColor;
-        ToolbarCommands.CriticalArea.ugr(0);
+        ToolbarCommands.CriticalArea.SetOption(0);
         PrintSession.GetAppSettings().ShowFirstLayerColor = false;
         bool drawOutsideBuildTableWarning = PrintSession.GetAppSettings().DrawOutsideBuildTableWarning;
         PrintSession.GetAppSettings().DrawOutsideBuildTableWarning = false;
@@ -95,7 +95,7 @@ internal sealed class SliceOutlines : StlModel, IPersistable
         this.GetChildren().First<FoldableMesh>().Draw(null, null, null);
         PrintSession.GetAppSettings().DrawOutsideBuildTableWarning = drawOutsideBuildTableWarning;
         PrintSession.SliceMode = transparentMode;
-        ToolbarCommands.CriticalArea.ugr(anti_aliasing);
+        ToolbarCommands.CriticalArea.SetOption(anti_aliasing);
         PrintSession.GetAppSettings().ShowFirstLayerColor = showFirstLayerColor;
     }
 
@@ -127,7 +127,7 @@ internal sealed class SliceOutlines : StlModel, IPersistable
         supportGenerator.BaseIndex = 1;
         supportGenerator.AddItemsFrom(this);
         supportGenerator.Build(PrintSession.GetCurrentPrintProfile().CurveReductionEpsilon);
-        List<Polygon> polylist = supportGenerator.Layers[0].jqy();
+        List<Polygon> polylist = supportGenerator.Layers[0].GetParts();
         pplane.TranslateBy(0f, 0f, bounds.GetMin().Amount);
         // Both lists are replaced, so earlier outlines are dropped.
         this.SetOutsideOutlines(new List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>>());

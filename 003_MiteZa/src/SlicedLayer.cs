@@ -628,6 +628,29 @@ internal sealed partial class SlicedLayer
 
 
     /// <summary>
+    /// One closed contour: the comment line (when given), a plain move to the first point, then
+    /// exposed moves (WriteMove's flag set, which also counts the extrusion) along every point and
+    /// back to the first. With corner smoothing each corner gets its arc through WriteCornerArc
+    /// once the move reaches it.
+    /// </summary>
+    private void WritePath(StreamWriter instructions, List<Vector64> path, string comment)
+    {
+        if (path == null || path.Count == 0)
+            return;
+        if (comment != null)
+            instructions.WriteLine(comment);
+        int count = path.Count;
+        WriteMove(instructions, path[0], false, PrintSession.EstimatedMass);
+        for (int i = 1; i <= count; i++)
+        {
+            Vector64 point = path[i % count];
+            WriteMove(instructions, point, true, PrintSession.EstimatedMass);
+            WriteCornerArc(instructions, path[i - 1], point, path[(i + 1) % count]);
+        }
+    }
+
+
+    /// <summary>
     /// Only corners strictly between 1 and 120 degrees get an arc. The sweep is 180 plus the corner
     /// angle, cut into steps of at most 36 degrees. At 60 degrees that is 240 / 36 = 6, plus 1 = 7
     /// steps of about 34.3 degrees.

@@ -20,6 +20,6 @@ internal sealed class StartupCommand : DocumentBase
 		frm.SetIsOverlay( false );
 		PrintSession.SetActiveTool( frm, false );
 		// The toolbar button is highlighted whether or not the tool was accepted.
-		ToolbarCommands.SelectItems.SetHighlighted( true );
+		ToolbarCommands.Startup.SetHighlighted( true );
 	}
 }

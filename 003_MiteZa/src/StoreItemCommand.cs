@@ -21,8 +21,8 @@ public void Begin()
 {
 PrintSession.Models.Remove(GetItem());
 
-if (!PrintSession.GetSlicer().IsDirty())
-PrintSession.GetSlicer().SetDirty(true);
+if (!PrintSession.GetSlicer().GetShowDimensions())
+PrintSession.GetSlicer().SetShowDimensions(true);
 }
 
 /// <summary>
@@ -32,8 +32,8 @@ public void Advance()
 {
 PrintSession.Models.Add(GetItem());
 
-if (!PrintSession.GetSlicer().IsDirty())
-PrintSession.GetSlicer().SetDirty(true);
+if (!PrintSession.GetSlicer().GetShowDimensions())
+PrintSession.GetSlicer().SetShowDimensions(true);
 }
 
 public void Complete() => Begin();

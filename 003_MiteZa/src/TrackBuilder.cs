@@ -213,7 +213,7 @@ internal sealed class TrackBuilder
         // empty, nothing is built.
         if (layerInfos == null)
         {
-            LoadSamples(PrintSession.GetSlicer().GetLayerInfos());
+            LoadSamples(PrintSession.GetSlicer().Items());
         }
         if (layerInfos == null || layerInfos.Count == 0)
         {

@@ -150,7 +150,7 @@ internal sealed class ViewCubeController
             Matrix42 transform = Matrix42.rqq(icon, icon, 1f) * Matrix42.rqp(x, y, z);
             // Id 39 matches compassId, so a click here goes to the compass branch of
             // OnFaceClicked.
-            AppBootstrap.GetMainForm().lwf.planeRenderer.afuf(transform, 39u);
+            AppBootstrap.GetMainForm().lwf.planeRenderer.DrawSelected(transform, 39u);
         }
         else if (PrintSession.SupportMode == ViewMode2.Normal)
         {
@@ -276,7 +276,7 @@ internal sealed class ViewCubeController
         {
             if (PrintSession.SupportMode == ViewMode2.Normal)
             {
-                ToolbarCommands.IsometricView.ajie(null, null);
+                ToolbarCommands.IsometricView.ApplyViewSettings(null, null);
                 return;
             }
 
@@ -308,7 +308,7 @@ internal sealed class ViewCubeController
         // Leave the current special view mode before rotating, matching the compass behaviour.
         if (MpExtensions.IsValidValue(PrintSession.SupportMode))
         {
-            ToolbarCommands.IsometricView.ajie(null, null);
+            ToolbarCommands.IsometricView.ApplyViewSettings(null, null);
         }
         AppBootstrap.GetMainForm().lwf.RotateToAxis(direction);
     }

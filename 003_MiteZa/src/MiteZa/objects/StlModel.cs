@@ -1473,6 +1473,10 @@ namespace MiteZa.objects
 			return list;
 		}
 
+		public Guid GetObjectId() => Id;
+
+		public Guid GetDefaultProfileId() => PrintProfileId;
+
 		public IEnumerable<FoldableMesh> GetParts()
 		{
 			return GetChildren();
