@@ -757,7 +757,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 	{
 		// Show is modal. The list is rebuilt afterwards because the editor may have changed or
 		// added the platform.
-		new BuildPlatformEditor(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602588), true), platform, machine, isNew).Show();
+		new BuildPlatformEditor(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602588), true), platform, machine, isNew).Update();
 		RefreshBuildPlatforms();
 		OnTextChanged();
 	}
@@ -906,7 +906,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 			}
 		}
 		SupportSettingsPage page = new SupportSettingsPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602568), true), profile);
-		page.Show();
+		page.Update();
 		// A new profile is added only if the page reports it as modified, so a cancelled create
 		// adds nothing.
 		if (isNew && page.IsModified)
@@ -1148,7 +1148,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 		{
 			// After the modal mask editor closes, the custom mask is ticked and its path shown,
 			// and the preview is reloaded.
-			new LightMaskPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602893), true), machine).Show();
+			new LightMaskPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602893), true), machine).Update();
 			customLightMaskCheck.SetIsSelected(true);
 			lightMaskPathText.SetText(machine.LightMaskCustomPath);
 			OnTextChanged();
@@ -1194,7 +1194,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 				List<MachineExportFile> selected = exportFileList.GetResults();
 				foreach (MachineExportFile exportFile in selected)
 				{
-					machine.exportfiles.Add(exportFile.CloneForMachine(machine.Id, StringPool.GetString(313760837) + ResourceStrings.GetText315()));
+					machine.exportfiles.Add(exportFile.CloneWithNamePrefix(machine.Id, StringPool.GetString(313760837) + ResourceStrings.GetText315()));
 				}
 				this.RefreshExportFiles();
 			}
@@ -1251,7 +1251,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 			{
 				lockIcon = IconCache.GetIcon(typeof(CircleGeometryScene), null);
 			}
-			exportFileList.Add(item, lockIcon, item.GetDisplayName(), new string[2] { item.GetDescription(), item.GetDetails() });
+			exportFileList.Add(item, lockIcon, item.GetFileName(), new string[2] { item.GetTypeName(), item.GetPreviewText() });
 		}
 		UpdateExportFileButtons();
 	}
@@ -1342,7 +1342,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 	private void OnRenameClick(object sender, EventArgs e)
 	{
 		LabelDialog dialog = new LabelDialog(ResourceStrings.ResourceString313703785(), machine.Name);
-		dialog.Show();
+		dialog.Update();
 		if (dialog.GetChecked() && !string.IsNullOrEmpty(dialog.GetLabel()))
 		{
 			machine.Name = dialog.GetLabel();
@@ -1363,7 +1363,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 	{
 		if (!string.IsNullOrEmpty(machine.IntegrationGuide))
 		{
-			new DiameterDialog(600, 400, ResourceStrings.ResourceText060(), machine.IntegrationGuide, null).Show();
+			new DiameterDialog(600, 400, ResourceStrings.ResourceText060(), machine.IntegrationGuide, null).Update();
 		}
 	}
 
@@ -1371,7 +1371,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 	{
 		if (!string.IsNullOrEmpty(machine.VersionHistory))
 		{
-			new DiameterDialog(600, 400, ResourceStrings.GetString147(), machine.VersionHistory, null).Show();
+			new DiameterDialog(600, 400, ResourceStrings.GetString147(), machine.VersionHistory, null).Update();
 		}
 	}
 
@@ -1787,7 +1787,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 		{
 			using SKBitmap lightMask = SKBitmap.Decode(lightMaskPathText.GetText());
 			using BitmapViewer viewer = new BitmapViewer(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313604199), true), lightMask, ResourceStrings.ResourceText028());
-			viewer.Show();
+			viewer.Update();
 		}
 	}
 

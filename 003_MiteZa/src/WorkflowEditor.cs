@@ -300,7 +300,7 @@ internal sealed class WorkflowEditor : TreeItemBase
 
         var selectedValue = workflowList.GetSelectedIndex();
         LabelDialog dialog = new LabelDialog(ResourceStrings.ResourceString313703785(), wfs[selectedValue].Name);
-        dialog.ShowDialog();
+        dialog.Update();
         if (!dialog.GetChecked())
         {
             return;
@@ -321,7 +321,7 @@ internal sealed class WorkflowEditor : TreeItemBase
     private void AddWorkflow(object a, EventArgs d)
     {
         LabelDialog dialog = new LabelDialog(ResourceStrings.ResourceString313703785(), ResourceStrings.ResourceString055() + StringPool.GetString(313610033));
-        dialog.ShowDialog();
+        dialog.Update();
         if (!dialog.GetChecked())
         {
             return;
@@ -395,7 +395,7 @@ internal sealed class WorkflowEditor : TreeItemBase
 
         LabelDialog dialog =
             new LabelDialog(ResourceStrings.ResourceString313703785(), step.Name);
-        dialog.ShowDialog();
+        dialog.Update();
         if (!dialog.GetChecked())
         {
             return;
@@ -554,7 +554,7 @@ internal sealed class WorkflowEditor : TreeItemBase
         }
 
         LabelDialog dialog = new LabelDialog(ResourceStrings.ResourceString313703785(), string.Empty);
-        dialog.ShowDialog();
+        dialog.Update();
         if (!dialog.GetChecked())
         {
             return;
