@@ -45,7 +45,7 @@ internal sealed class ClickHandler : DocumentBase
                 // command is cached, so a live custom tool keeps its toggle state.
                 if (!PrintSession.IsCustomToolActive() || PrintSession.ActiveCommand.GetIsCached())
                 {
-                    ToolbarCommands.SelectionTool.SetPressed(false);
+                    ToolbarCommands.DeselectAll.ClearSelection(false);
                 }
             }
         }
@@ -203,7 +203,7 @@ internal sealed class ClickHandler : DocumentBase
                     // All tips are cleared first so that exactly one tip stays active.
                     AppBootstrap.GetMainForm().Scene.HelperTips.ForEach(tmp => tmp.SetActive(false));
                     pnl.SetActive(true);
-                    PrintSession.History.Refresh();
+                    PrintSession.History.RecalculateCenter();
                 }
             }
             else if (AppBootstrap.GetMainForm().Scene.Measurements.GetItemCount() > 0)
@@ -225,13 +225,13 @@ internal sealed class ClickHandler : DocumentBase
                 if (source == EntrySource.Right)
                 {
                     if (fstl is StlModel)
-                        ToolbarCommands.SelectionTool.SetPressed(false);
+                        ToolbarCommands.DeselectAll.ClearSelection(false);
                     // The lookup runs again after the selection tool is released; a second call
                     // can toggle or change the result.
                     fstl = GetObjectByCode(pickId, true);
                 }
 
-                PrintSession.History.Refresh();
+                PrintSession.History.RecalculateCenter();
                 // Display-only model types are excluded here and fall through to no action, since
                 // they are neither handled as models nor reach the SceneObject branch.
                 if ((fstl is StlModel) && (!(fstl is ObjectListDisplay)) && (!(fstl is NamedObjectDisplay)) &&
@@ -251,7 +251,7 @@ internal sealed class ClickHandler : DocumentBase
 
                     if (source == EntrySource.Left && AppBootstrap.GetMainForm().HasNoActiveTool())
                     {
-                        ToolbarCommands.ModelPropertiesTool.RaiseChanged(new EventArgs());
+                        ToolbarCommands.PartInfo.RaiseChanged(new EventArgs());
                     }
 
                     StlModel cl = (StlModel) fstl;
@@ -284,7 +284,7 @@ internal sealed class ClickHandler : DocumentBase
 
                     if (source == EntrySource.Left && AppBootstrap.GetMainForm().HasNoActiveTool())
                     {
-                        ToolbarCommands.PointPropertiesTool.RaiseChanged(new EventArgs());
+                        ToolbarCommands.SupportEdit.RaiseChanged(new EventArgs());
                     }
                 }
             }
@@ -324,7 +324,7 @@ internal sealed class ClickHandler : DocumentBase
 
                     if ((source == EntrySource.Left) && ((!PrintSession.GetIsSupportsHidden()) && (!PrintSession.GetIsSupportsVisible())))
                     {
-                        ToolbarCommands.SelectionTool.SetPressed(true);
+                        ToolbarCommands.DeselectAll.ClearSelection(true);
                     }
 
                     return;
@@ -344,7 +344,7 @@ internal sealed class ClickHandler : DocumentBase
     {
         if ((!PrintSession.GetIsSupportsHidden()) && (!PrintSession.GetIsSupportsVisible()))
         {
-            ToolbarCommands.SelectionTool.SetPressed(false);
+            ToolbarCommands.DeselectAll.ClearSelection(false);
         }
 
         if (PrintSession.IsCustomToolActive())
@@ -378,7 +378,7 @@ internal sealed class ClickHandler : DocumentBase
             foreach (uint u in addrs) GetObjectByCode(u, false);
         }
 
-        PrintSession.History.Refresh();
+        PrintSession.History.RecalculateCenter();
     }
 
     /// <summary>
@@ -419,7 +419,7 @@ internal sealed class ClickHandler : DocumentBase
                 if (PrintSession.GetIsSupportsVisible() && tf.IsSelected(gggLinkLine))
                 {
                     tf.HideForLayer(0);
-                    PrintSession.History.Refresh();
+                    PrintSession.History.RecalculateCenter();
                     continue;
                 }
                 
@@ -443,7 +443,7 @@ internal sealed class ClickHandler : DocumentBase
                 if (PrintSession.GetIsSupportsVisible() && fs.IsAnySelected(gggLinkLine))
                 {
                     fs.HideForLayer(0);
-                    PrintSession.History.Refresh();
+                    PrintSession.History.RecalculateCenter();
                     continue;
                 }
 
@@ -469,7 +469,7 @@ internal sealed class ClickHandler : DocumentBase
                         // Children are hidden for the picked id, whereas copies and models are
                         // hidden for layer 0.
                         mnv.HideForLayer(gggLinkLine);
-                        PrintSession.History.Refresh();
+                        PrintSession.History.RecalculateCenter();
                         continue;
                     }
 

@@ -75,7 +75,7 @@ internal sealed class IconCache
         {
             return null;
         }
-        bool supportIconOpensource = UiTheme.acyb;
+        bool supportIconOpensource = UiTheme.darkTheme;
         SKBitmap bitmap = AppBootstrap.GetNetworkService().LoadBitmapVariant(label, supportIconOpensource);
         if (bitmap == null)
         {

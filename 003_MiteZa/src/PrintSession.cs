@@ -611,7 +611,7 @@ internal static class PrintSession
         try
         {
             LabelDialog dialog = new LabelDialog(ResourceStrings.ResourceString313703785(), GetCurrentSupportProfile().SName + StringPool.GetString(313760837) + ResourceStrings.GetText315());
-            dialog.ShowDialog();
+            dialog.Update();
             string name = dialog.GetLabel();
             if (!dialog.GetChecked())
             {
@@ -945,9 +945,9 @@ internal static class PrintSession
     {
         // Menus, flyouts and popups are closed, and any pending command is escaped, before the
         // current tool is deactivated.
-        AppBootstrap.GetMainForm().Sidebar.CloseMenus();
-        AppBootstrap.GetMainForm().Sidebar.CloseFlyouts();
-        AppBootstrap.GetMainForm().Sidebar.ClosePopups();
+        AppBootstrap.GetMainForm().Sidebar.RegisterViewTypes();
+        AppBootstrap.GetMainForm().Sidebar.RegisterScreenTypes();
+        AppBootstrap.GetMainForm().Sidebar.RegisterLabelTypes();
         ToolbarCommands.EscapeCommand.Execute();
         bool activated = true;
         // Choosing the tool that is already active switches it off and puts the empty panel in its
@@ -1283,9 +1283,9 @@ internal static class PrintSession
                 BelowPlatformCount++;
                 BelowPlatformNames = BelowPlatformNames + model.Name + StringPool.GetString(313757252);
             }
-            if (model.GetMode() == ObjectKind.Model && model.supportRenderer != null && model.supportRenderer.HasSupports() && !model.supportRenderer.IsDisabled)
+            if (model.GetMode() == ObjectKind.Model && model.supportRenderer != null && model.supportRenderer.ShouldRender() && !model.supportRenderer.IsSlicing)
             {
-                int missing = model.supportRenderer.CountMissingSupports();
+                int missing = model.supportRenderer.GetCupCount();
                 if (missing > 0)
                 {
                     // Missing supports and overhangs add up their per-model counts. Support
@@ -1293,13 +1293,13 @@ internal static class PrintSession
                     MissingSupportCount += missing;
                     MissingSupportNames = MissingSupportNames + model.Name + StringPool.GetString(313760777) + missing.ToString() + StringPool.GetString(313760837) + ResourceStrings.ResourceString043() + StringPool.GetString(313757252);
                 }
-                int overhangs = model.supportRenderer.CountOverhangs();
+                int overhangs = model.supportRenderer.GetIslandCount();
                 if (overhangs > 0)
                 {
                     OverhangCount += overhangs;
                     OverhangNames = OverhangNames + model.Name + StringPool.GetString(313760777) + overhangs.ToString() + StringPool.GetString(313760837) + ResourceStrings.LocalizedString256() + StringPool.GetString(313757252);
                 }
-                int warnings = model.supportRenderer.CountSupportWarnings();
+                int warnings = model.supportRenderer.HasIntersectingSupports();
                 if (warnings > 0)
                 {
                     // Support warnings count one per model, and the number of warnings goes into
@@ -1421,9 +1421,9 @@ internal static class PrintSession
         }
         // A new slicer type forces a rebuild even when the old slicer would not have asked for
         // one.
-        if (GetSlicer().NeedsRebuild() || slicerChanged)
+        if (GetSlicer().GetShowOutline() || slicerChanged)
         {
-            GetSlicer().Rebuild(GetSliceableModels(true), GetCurrentPrintProfile());
+            GetSlicer().BuildLayers(GetSliceableModels(true), GetCurrentPrintProfile());
         }
         // Trimming must come after collection. Each name list ends with a separator that is
         // removed here, and the list is then cut down to 60 characters with an ellipsis.
@@ -1452,7 +1452,7 @@ internal static class PrintSession
             {
                 return;
             }
-            AppBootstrap.GetMainForm().Sidebar.SetSliceMax(GetSlicer().GetLayerCount());
+            AppBootstrap.GetMainForm().Sidebar.SetSliceMax(GetSlicer().ItemCount());
             if (AppBootstrap.GetConfigService() == null)
             {
                 return;
@@ -2070,7 +2070,7 @@ internal static class PrintSession
             // marker". In that case the matching plane stays unset.
             if (lowerIndex != int.MinValue)
             {
-                LayerInfo lowerLayer = GetSlicer().GetLayer(lowerIndex);
+                LayerInfo lowerLayer = GetSlicer().GetItem(lowerIndex);
                 if (lowerLayer != null)
                 {
                     IsSliceActive = true;
@@ -2086,7 +2086,7 @@ internal static class PrintSession
             }
             if (upperIndex != int.MaxValue)
             {
-                LayerInfo upperLayer = GetSlicer().GetLayer(upperIndex);
+                LayerInfo upperLayer = GetSlicer().GetItem(upperIndex);
                 if (upperLayer != null)
                 {
                     IsSliceActive = true;
@@ -2099,7 +2099,7 @@ internal static class PrintSession
         }
         else if (lowerIndex != int.MinValue)
         {
-            LayerInfo layer = GetSlicer().GetLayer(lowerIndex);
+            LayerInfo layer = GetSlicer().GetItem(lowerIndex);
             if (layer != null)
             {
                 IsSliceActive = true;
@@ -2189,7 +2189,7 @@ internal static class PrintSession
 
     private static void OnUpdateNoticeClicked(object sender, EventArgs e)
     {
-        ToolbarCommands.MachineUpdate.ExecuteWith(StringPool.GetString(313760790), null);
+        ToolbarCommands.MachineUpdate.Execute(StringPool.GetString(313760790), null);
     }
 
     private static void OnUpdateInfoDownloaded(object sender, DownloadDataCompletedEventArgs e)

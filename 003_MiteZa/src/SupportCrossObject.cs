@@ -5,6 +5,20 @@ using MiteZa.objects;
 [FileType(MiteZa.io.FTypes.FSupportCross)]
 internal sealed class SupportCrossObject : SceneObject, IPersistable
 {
+    /// <summary>
+    /// Named like the cross support section of the support panel. Each point is paired with its
+    /// normal; surface points (groupByX) form one chain per row, crease points one chain.
+    /// </summary>
+    public SupportCrossObject(StlModel model, List<Vector32> points, List<Vector32> normals, bool groupByX, FSupportCrossSettings settings) : base(model, settings, ResourceStrings.ResourceString036())
+    {
+        BuildCrossSegments(points.Select((point, i) => new PathPoint(point, normals[i])).ToList(), groupByX);
+        ApplyDefaultBorder();
+    }
+
+    public SupportCrossObject()
+    {
+    }
+
     public short PropertyCount => 0;
 
     public void WriteProperties(DataWriter writer)
@@ -149,7 +163,7 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
             Vector2 direction = segment.avbg();
             // A quarter turn (pi/2) of the segment direction in the XY plane gives the
             // across-panel normal.
-            Matrix2x2 rotation = Matrix2x2.twm(1.5707964f);
+            Matrix2x2 rotation = Matrix2x2.CreateRotation(1.5707964f);
             Vector2 normal = MathUtil.Transform(direction, rotation);
             Vector32 halfThickness = new Vector32(normal * settings.Thickness * 0.5f);
             Vector32 midpoint = (end + start) / 2f;

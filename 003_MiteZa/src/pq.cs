@@ -20,8 +20,11 @@ internal abstract class LayoutElement : IResettable
     public float Height;
     public float Width;
     public float Depth;
-    public SKColor Background;
+    public SKColor Color;
     public SKColor Foreground;
+    // Names the elements use for the background colour.
+    public SKColor img { get => Color; set => Color = value; }
+    public SKColor Background { get => Color; set => Color = value; }
     public bool IsLocked;
     public bool IsHidden;
     public int Rank;
@@ -232,7 +235,6 @@ internal abstract class LayoutElement : IResettable
         NeedsRefresh = true;
     }
     public void Invalidate() => __nceda31838964c005168a7fb1();
-    public SKColor img { get => Background; set => Background = value; }
 
     /// <summary>
     /// Liefert einen spezifischen Namen für ein Item.
