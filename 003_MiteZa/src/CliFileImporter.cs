@@ -38,7 +38,7 @@ internal sealed class CliFileImporter : ImporterBase
         this.yConvertToMeshAndAlsoKeepSlices = convert2MeshAndAlsoKeepSlices;
         this.yConvertToMeshVerySlow = convert2MeshVerySlow;
         this.yConvertToMeshSimplifyMaxTriangles = maxTriangles;
-        this.hassliceMeshData = false;
+        this.allowScaleOnImport = false;
         this.autoPlaceSingle = false;
         this.yConvertToMeshIsSolid = isSolid;
     }

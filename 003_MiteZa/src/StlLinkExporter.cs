@@ -45,7 +45,7 @@ internal sealed class StlLinkExporter : DocumentBase
 	{
 		if (string.IsNullOrEmpty(stlLinkPath))
 		{
-			if (AppBootstrap.GetLogger().AskYesNo(ResourceStrings.LocalizedString2282(), ResourceStrings.LocalizedString0302()))
+			if (AppBootstrap.GetLogger().AskYesNo(ResourceStrings.LocalizedString2282(), ResourceStrings.LocalizedString0302()) == true)
 			{
 				FilePicker picker = new FilePicker(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313601592), true));
 				picker.Update();

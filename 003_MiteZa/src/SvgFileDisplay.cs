@@ -1,6 +1,6 @@
 using System.Linq;
 
-[FileType(FIoTypes.Svg)]
+[FileType(MiteZa.io.FTypes.FSvgFileDisplay)]
 internal sealed class SvgFileDisplay : StlModel, IPersistable
 {
     public SvgFileDisplay(string filePath) : base(filePath)

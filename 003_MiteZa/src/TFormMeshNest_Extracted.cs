@@ -118,11 +118,11 @@ internal sealed class ObjectListDisplay : StlModel, IPersistable
 		TypeRegistry.ApplyDepth(writer, PropertyCount);
 	}
 
-	public void WriteTo(ISettingsReader reader)
+	public new void ReadProperties(ISettingsReader reader)
 	{
 		if (!TypeRegistry.SkipBaseData)
 		{
-			base.WriteTo(reader);
+			base.ReadProperties(reader);
 		}
 		TypeRegistry.LoadDepth(reader);
 	}

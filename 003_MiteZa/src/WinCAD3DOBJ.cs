@@ -114,7 +114,7 @@ using System.Collections.Generic;
 
 		public override void Reset()
 		{
-			ServiceLocator.GetPreviewManager().Bind(Mode, OverlayMode.Shaded, this);
+			ServiceLocator.GetPreviewManager().UpdateSelection(Mode, OverlayMode.Shaded, this);
 			RenderFrame();
 			ServiceLocator.GetPreviewManager().ResetProgram();
 		}
@@ -246,7 +246,7 @@ using System.Collections.Generic;
 			Vector32 direction = end - start;
 			float width = direction.Length() * rate * 0.5f;
 			Matrix42 m = Matrix42.Scale(width, width, direction.Length()) * Matrix42.RotateBetween(Vector32.Up2, direction.Normalized(), Vector32.None2) * Matrix42.Translate(start);
-			ServiceLocator.GetPreviewManager().Bind(m, OverlayMode.Shaded, color, false);
+			ServiceLocator.GetPreviewManager().UpdateSelection(m, OverlayMode.Shaded, color, false);
 			AppBootstrap.GetMainForm().Canvas.cylinder.RenderFrame();
 			ServiceLocator.GetPreviewManager().ResetProgram();
 		}

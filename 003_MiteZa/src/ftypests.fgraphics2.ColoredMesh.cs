@@ -49,7 +49,7 @@ internal sealed class ColoredMesh : RenderItem
         // rather than the raw SKColor.
         colors[ItemCount] = SkiaHelpers.ToHsv(d);
         ItemCount++;
-        MarkChanged();
+        RequestUpdate();
     }
 
     public void AddVertices(List<Vector32> a, List<SkiaSharp.SKColor> d)
@@ -65,7 +65,7 @@ internal sealed class ColoredMesh : RenderItem
             ItemCount++;
             counter++;
         }
-        MarkChanged();
+        RequestUpdate();
     }
 
     public void AddVerticesWithColor(List<Vector32> a, SkiaSharp.SKColor d)
@@ -80,7 +80,7 @@ internal sealed class ColoredMesh : RenderItem
             ItemCount++;
             counter++;
         }
-        MarkChanged();
+        RequestUpdate();
     }
 
     /// <summary>
