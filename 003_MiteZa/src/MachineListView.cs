@@ -363,7 +363,7 @@ internal sealed class MachineListView : TreeItemBase
         // selecting everything gives this message rather than the nothing-selected one.
         if (PrintSession.GetAppSettings().Machines2.Count == 1 || this.GetSelectedMachines().Count == PrintSession.GetAppSettings().Machines2.Count)
         {
-            AppBootstrap.GetLogger().ShowInfo(ResourceStrings.ResourceText059(), ResourceStrings.ResourceString218());
+            AppBootstrap.GetLogger().ShowInfoWithTitle(ResourceStrings.ResourceText059(), ResourceStrings.ResourceString218());
             return;
         }
 
@@ -504,7 +504,7 @@ internal sealed class MachineListView : TreeItemBase
             // case needs an extra warning confirmation.
             if ((printProfileOption == MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions.TakeNew &&
                  supportProfileOption == MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions.TakeNew) &&
-                !AppBootstrap.GetLogger().Confirm(ResourceStrings.GetText125(), ResourceStrings.GetText119(), AlertLevel.Warning))
+                !AppBootstrap.GetLogger().ConfirmWithLevel(ResourceStrings.GetText125(), ResourceStrings.GetText119(), AlertLevel.Warning))
             {
                 return;
             }
