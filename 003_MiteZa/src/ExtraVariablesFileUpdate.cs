@@ -3,6 +3,11 @@ using System.Collections.Generic;
 internal interface IVariableProvider
 {
 	List<ConfigEntry> GetVariables();
+}
+
+// net48 runs no interface bodies, so the interface's static helper stands in a static class.
+internal static class VariableProviderDefaults
+{
 	/// <summary>
 	/// Returns a new empty list on every call.
 	/// </summary>
