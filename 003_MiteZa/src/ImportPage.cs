@@ -25,6 +25,78 @@ internal sealed class ImportPage : ControlPanelBase
     private IPreviewItem firstOption;
     private IPreviewItem secondOption;
     private ProgressBar progressBar;
+
+    /// <summary>
+    /// One row per imported part of the given importers: check box, state image, name, copies,
+    /// scale, triangle count and size. Rows start pending; RefreshEntryStates marks them and shows
+    /// the primary action once none is pending. Accepting runs SubmitSelection, closing asks
+    /// ConfirmCancel. The state images are the icons of the import, mesh-errors and print-checks
+    /// commands.
+    /// </summary>
+    public ImportPage(List<ImporterBase> imports, IPanelView view) : base(view, ToolbarCommands.Import.GetToolName(), true, true, false)
+    {
+        IServiceFactory f = AppBootstrap.ViewRegistry;
+        entries = imports.SelectMany(importer => importer.importedParts.Select(part => new ModelEntry(part, importer))).ToList();
+        pendingIcon = ToolbarCommands.Import.CreateThumbnail(null);
+        warningIcon = ToolbarCommands.MeshErrors.CreateThumbnail(null);
+        okIcon = ToolbarCommands.PrintChecks.CreateThumbnail(null);
+        mainGrid = f.CreateMultiGroupItem(null);
+        panelHost = f.CreateListBoxItem(400);
+        entryGrid = f.CreateMultiGroupItem(null);
+        selectionBoxes = new List<IPreviewItem>();
+        levelEditors = new List<IntEditor>();
+        labelBoxes = new List<TextBox2>();
+        statusLabels = new List<StatusLabel>();
+        infoLabels = new List<StatusLabel>();
+        previewImages = new List<ImageView>();
+        opacityInputs = new List<NumericInput>();
+        headerLabel = f.CreateGroupItem(ToolbarCommands.Import.GetToolName(), null);
+        optionsLabel = f.CreateGroupItem(string.Empty, null);
+        optionsGrid = f.CreateMultiGroupItem(null);
+        placementSelector = f.CreateEnumItem<MiteZa.code.ImportPartPlacement>(string.Empty, string.Empty);
+        firstOption = f.CreatePreviewItem(string.Empty, string.Empty, false, string.Empty);
+        secondOption = f.CreatePreviewItem(string.Empty, string.Empty, false, string.Empty);
+        progressBar = f.CreateSeparatorItem();
+        entryGrid.AddColumns(new float[] { 5f, 5f, 25f, 10f, 10f, 15f, 30f });
+        foreach (ModelEntry entry in entries)
+        {
+            // GetOpacity holds the import scale and GetLevel the number of copies (PartImporter).
+            IPreviewItem check = f.CreatePreviewItem(string.Empty, string.Empty, true, string.Empty);
+            ImageView image = f.CreateImageItem(20, 20, pendingIcon, null, null);
+            TextBox2 label = f.CreateTextItem(string.Empty, string.Empty);
+            label.SetTitle(entry.GetLabel() ?? string.Empty);
+            IntEditor level = f.CreateRangeItem(string.Empty, entry.GetLevel(), 1, 1000, 1, string.Empty, string.Empty);
+            NumericInput opacity = f.CreateBoxItem(string.Empty, entry.GetOpacity(), 0.01f, 100f, 0.1f, string.Empty, string.Empty);
+            StatusLabel status = f.CreateFolderItem(entry.Summary());
+            StatusLabel info = f.CreateFolderItem(entry.mesh != null ? entry.Describe() : string.Empty);
+            selectionBoxes.Add(check);
+            previewImages.Add(image);
+            labelBoxes.Add(label);
+            levelEditors.Add(level);
+            opacityInputs.Add(opacity);
+            statusLabels.Add(status);
+            infoLabels.Add(info);
+            entryGrid.AddRow(new object[] { check, image, label, level, opacity, status, info });
+        }
+        panelHost.AddItem(entryGrid);
+        mainGrid.AddColumns(new float[] { 100f });
+        mainGrid.AddRow(new object[] { panelHost });
+        headerLabel.AddChild(mainGrid);
+        optionsGrid.AddColumns(new float[] { 100f });
+        optionsGrid.AddRow(new object[] { placementSelector });
+        optionsGrid.AddRow(new object[] { firstOption });
+        optionsGrid.AddRow(new object[] { secondOption });
+        optionsGrid.AddRow(new object[] { progressBar });
+        optionsLabel.AddChild(optionsGrid);
+        InitializeCharts(true);
+        ((Document)baseControl).AddItems(new INamedObject[] { headerLabel, optionsLabel, chart });
+        HookSelectionEvents();
+        MessageBus.GetInstance().Subscribe<SelectionArgs>(new Action<SelectionArgs>(OnSelectionChanged), GetIdentifier());
+        view.SetCanExecute(new Func<bool>(SubmitSelection));
+        view.SetValidator(new Func<bool>(ConfirmCancel));
+        primarySeries.SetIsVisible(false);
+        RefreshEntryStates();
+    }
     private void HookSelectionEvents()
     {
         foreach (var item in selectionBoxes)

@@ -20,6 +20,23 @@ internal sealed class MachineSelectionPanel : ControlPanelBase
 
 	private static readonly int ThumbnailSize = 100;
 
+	/// <summary>
+	/// Lists the machines by name with the current one selected; the preview shows the selected
+	/// machine's picture.
+	/// </summary>
+	public MachineSelectionPanel(IPanelView view) : base(view, ResourceStrings.ResourceText064(), true, true, false)
+	{
+		mainLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		previewImage = AppBootstrap.ViewRegistry.CreateImageItem(ThumbnailSize, ThumbnailSize, null, null, null);
+		sideLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		statusLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+		machineList = AppBootstrap.ViewRegistry.CreateObjectItem<MiteZa.fsettings.Machine>(string.Empty, string.Empty);
+		InitializeLayout();
+		machineList.AddFinished(new EventHandler((sender, e) => previewImage.SetImage(machineList.FSelectedObject?.GetIcon(ThumbnailSize))));
+		machineList.FObjects = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(PrintSession.GetAppSettings().Machines2, (MiteZa.fsettings.Machine m) => m.Name));
+		machineList.FSelectedObject = PrintSession.GetCurrentMachine();
+	}
+
 	private void InitializeLayout()
 	{
 		InitializeCharts(true);

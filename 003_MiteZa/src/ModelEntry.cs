@@ -19,7 +19,7 @@ internal sealed class ModelEntry
     public StlModel source;
     public ConnectedMesh mesh;
     public ImporterBase importer;
-    public bool isEnabled = true;
+    public bool pending = true;
 
     public ModelEntry(StlModel a, ImporterBase d)
     {
