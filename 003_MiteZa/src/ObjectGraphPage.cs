@@ -17,6 +17,21 @@ internal sealed class ObjectGraphPage : ControlPanelBase
 
 	private StatusLabel statusLabel;
 
+	/// <summary>
+	/// The list offers the given models; the chosen one takes the others' meshes as supports, and
+	/// the check box also stores the source models away.
+	/// </summary>
+	public ObjectGraphPage(IPanelView view, List<StlModel> models) : base(view, ResourceStrings.ResourceString313698211(), true, true, false)
+	{
+		this.models = models;
+		containerLabel = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+		grid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		previewItem = AppBootstrap.ViewRegistry.CreatePreviewItem(string.Empty, string.Empty, false, string.Empty);
+		modelList = AppBootstrap.ViewRegistry.CreateObjectItem<ImageListItem>(string.Empty, string.Empty);
+		statusLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+		BuildLayout();
+	}
+
 	private void BuildLayout()
 	{
 		InitializeCharts(true);
