@@ -44,6 +44,51 @@ internal sealed class MachineSetupPanel : ControlPanelBase
 
 	private bool loaded;
 
+	/// <summary>
+	/// The formula field and filter box start from the profile's grayscale filter; the calibration
+	/// is built for the profile and machine. The picker compiles a formula over NonLinearFilter
+	/// (the type ExportLookupTable evaluates). A stored table is drawn at once.
+	/// </summary>
+	public MachineSetupPanel(IPanelView view, PrintProfile profile, Machine machine) : base(view, ResourceStrings.ResourceText255(), true, true, false)
+	{
+		this.machine = machine;
+		calibration = new GrayscaleCalibration(profile, machine);
+		mainGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		fileGroup = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.LocalizedString032(), null);
+		fileGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		fileNameField = AppBootstrap.ViewRegistry.CreatePathItem(string.Empty, string.Empty);
+		fileNameField.SetName4(profile.NonLinearGrayScaleFilterFormula);
+		filterGroup = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.ResourceText255(), null);
+		filterGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		filterTextBox = AppBootstrap.ViewRegistry.CreateTextItem(string.Empty, string.Empty);
+		filterTextBox.SetText(profile.NonLinearGrayScaleFilter ?? string.Empty);
+		fileEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.LocalizedString032(), null, null);
+		previewGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		previewGroup = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+		stripsView = AppBootstrap.ViewRegistry.CreateImageItem(256, 64, null, null, null);
+		filteredView = AppBootstrap.ViewRegistry.CreateImageItem(256, 64, null, null, null);
+		imageGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		chartView = AppBootstrap.ViewRegistry.CreateImageItem(256, 256, null, null, null);
+		// One point per gray input level 0..255; ApplyFilter fills the outputs.
+		lookupChart = new ChartRenderer();
+		lookupChart.XValues = new float[256];
+		lookupChart.YValues = new float[256];
+		for (int i = 0; i < 256; i++)
+		{
+			lookupChart.XValues[i] = i;
+		}
+		BuildLayout();
+		filterTextBox.AddChanged(new EventHandler(OnFilterChanged));
+		fileNameField.AddChanged(new EventHandler(OnSourceChanged));
+		stripsView.AddSizeChanged(new EventHandler(OnLayoutChanged));
+		PickerContext picker = new PickerContext { owner = this, types = new List<Type> { typeof(NonLinearFilter) } };
+		fileEntry.AddNameChanged(new EventHandler(picker.ShowPicker));
+		if (!string.IsNullOrEmpty(profile.NonLinearGrayScaleFilter))
+		{
+			ApplyFilter();
+		}
+	}
+
 	private void BuildLayout()
 	{
 		InitializeCharts(true);
