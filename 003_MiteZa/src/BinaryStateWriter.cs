@@ -1,6 +1,3 @@
-using MiteZa.context;
-using MiteZa.enums;
-using MiteZa.interfaces;
 using MiteZa.objects;
 using FPng;
 using FTreeListObjects;
@@ -15,7 +12,6 @@ using System.Linq;
 using System.Numerics;
 using System.Windows.Forms;
 using FClipper2DotNet;
-using static FWinForms.parameters.ParameterExtra;
 using System.Text;
 using System.Runtime.InteropServices;
 using static System.Net.Mime.MediaTypeNames;
@@ -494,7 +490,7 @@ internal sealed class BinaryStateWriter : DataWriter, IDisposable
 
         // The indexer throws when the runtime type is not registered.
         writer.Write(TypeRegistry.GetIdsByType()[value.GetType()]);
-        value.WriteData(this);
+        value.WriteProperties(this);
     }//end procedure
 
     /// <summary>
@@ -519,7 +515,7 @@ internal sealed class BinaryStateWriter : DataWriter, IDisposable
             {
                 int num = TypeRegistry.GetIdsByType()[item.GetType()];
                 writer.Write(num);
-                item.WriteData(this);
+                item.WriteProperties(this);
             }
         }
     }//end procedure

@@ -35,6 +35,8 @@ internal sealed class DeselectAllCommand : DocumentBase
   /// With the select-items tool active, only support parts are deselected. Otherwise models,
   /// children, markers, linked copies and helper tips are reset and history is cleared.
   /// </summary>
+  public void aebz(bool qOne) => ClearSelection(qOne);
+
   public void ClearSelection(bool recordLinkChanged)
   {
     // The paste counter restarts on every deselect.
@@ -75,7 +77,7 @@ internal sealed class DeselectAllCommand : DocumentBase
           helperTip.SetActive(false);
       }
       // Deselecting outside the select tool also wipes undo history.
-      PrintSession.History.Clear();
+      PrintSession.History.ClearSelection();
       // EnqueueUnique collapses repeated deselects into one selection-changed message.
       MessageBus.GetInstance().EnqueueUnique<SelectionChangedMessage>(new SelectionChangedMessage());
     }

@@ -1,4 +1,3 @@
-using MiteZa.fcommon;
 using MiteZa.fprinterconnect;
 using MiteZa.fsettings;
 using FSlicer.core;
@@ -319,7 +318,7 @@ internal abstract class DeviceConnectorBase
     public static DeviceConnectorBase CreateConnector(
       FDeviceConnectorType connectorType)
     {
-        if (connectorType == FDeviceConnectorType.D2P3Dev)
+        if (connectorType == FDeviceConnectorType.HTTP_Post)
             return new FileUploader();
         if (connectorType == FDeviceConnectorType.YoungOptics_Miicraft || connectorType == FDeviceConnectorType.DentaMileDeskMC5_Connector)
             return new PrinterClient();

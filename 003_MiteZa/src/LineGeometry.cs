@@ -1,4 +1,3 @@
-using MiteZa.interfaces;
 using OpenTK.Graphics.OpenGL;
 using SkiaSharp;
 using System;
@@ -80,7 +79,7 @@ internal sealed class LineGeometry : FoldableMesh, IPersistable
     public void WriteData(DataWriter writer)
     {
         // When the registry says to skip base data, only this class's own fields are written.
-        if (!TypeRegistry.SkipBaseData) base.WriteData(writer);
+        if (!TypeRegistry.SkipBaseData) base.WriteProperties(writer);
         TypeRegistry.ApplyDepth(writer, PropertyCount);
         writer.Write(GetLineCount());
     }//end procedure
@@ -90,7 +89,7 @@ internal sealed class LineGeometry : FoldableMesh, IPersistable
     /// </summary>
     public void Deserialize(ISettingsReader reader)
     {
-        if (!TypeRegistry.SkipBaseData) base.Deserialize(reader);
+        if (!TypeRegistry.SkipBaseData) base.ReadProperties(reader);
         TypeRegistry.LoadDepth(reader);
         SetLineCount(reader.GetInt());
     }//end procedure
@@ -155,7 +154,7 @@ internal sealed class LineGeometry : FoldableMesh, IPersistable
 
         // While a transform is pending in history, the lines are drawn twice: at the combined
         // transform in the normal or selection colour, then at the displayed transform in gray.
-        if (PrintSession.History.IsActive && pendingTransform != Matrix42.Identity && !PrintSession.IsSliceTracking)
+        if (PrintSession.History.IsInteracting && pendingTransform != Matrix42.Identity && !PrintSession.IsSliceTracking)
         {
             ServiceLocator.GetCameraManager().ApplyOutsideTableStyle(GetCombinedTransform(), IsSelected() ? SkiaHelpers.ToHsla(PrintSession.GetAppSettings().SelectionColor) : SkiaHelpers.ToHsla(GetColor()), false);
             lineMesh.Draw();

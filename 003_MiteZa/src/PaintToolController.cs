@@ -2,20 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Axtra3D.Bridge.SDK.AXModules;
-using MiteZa.component;
-using MiteZa.component.tool;
-using MiteZa.data;
-using MiteZa.editing;
-using MiteZa.events.CTB;
-using MiteZa.events.frm;
-using MiteZa.events.project;
-using MiteZa.events.saveaction;
-using MiteZa.events.server;
-using MiteZa.events.slicetask;
 using MiteZa.objects;
-using MiteZa.objects3d;
-using MiteZa.tasks;
-using FWinForms.GUI.objects;
 using SkiaSharp;
 
 internal sealed class PaintToolController : ActionCommandBase
@@ -277,7 +264,7 @@ internal sealed class PaintToolController : ActionCommandBase
                 PrintSession.ActiveDocument.Execute(new UniqueItemSelector(list, false), false);
             }
             else
-                PrintSession.ActiveDocument.Execute(new TriangleSelection(assignment.Owner), false);
+                PrintSession.ActiveDocument.Execute(new TriangleSelectionStep(assignment.Owner), false);
         }
     }
 
@@ -567,7 +554,7 @@ internal sealed class PaintToolController : ActionCommandBase
         if (GetSelectedItems() == null) return;
 
         // The circle is picked at (x, pickY), while the pick ray below uses (x, y).
-        var list = AppBootstrap.GetMainForm().sceneView.PickBuffer().PickCircle(x, pickY, brushSize / 2, Selection, append);
+        var list = AppBootstrap.GetMainForm().sceneView.PickBuffer().GatherPixelsInRadius(x, pickY, brushSize / 2, Selection, append);
         if (list.Count > 0)
         {
             var list2 = new List<Triangle2>();
@@ -908,7 +895,7 @@ internal sealed class PaintToolController : ActionCommandBase
             for (var j = (int)min.Y; j < (int)max.Y; j++)
             {
                 var offset = 4 * (j * lassoWidth + i);
-                if (lassoPixels[offset + 3] != 0) list.Add(AppBootstrap.GetMainForm().sceneView.PickBuffer().PickPixel(i, j));
+                if (lassoPixels[offset + 3] != 0) list.Add(AppBootstrap.GetMainForm().sceneView.PickBuffer().GetPixel(i, j));
             }
         }
 

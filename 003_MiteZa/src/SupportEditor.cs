@@ -357,12 +357,12 @@ internal sealed class SupportEditor : ComponentBase
         {
             return;
         }
-        if (tabScene.GetSceneName() == SupportEditorTab.LeftCheek.ToString())
+        if (tabScene.GetSceneName() == SupportEditorTab.Disk.ToString())
         {
             ApplyCheek();
             return;
         }
-        if (tabScene.GetSceneName() == SupportEditorTab.RightCheek.ToString())
+        if (tabScene.GetSceneName() == SupportEditorTab.MirrorDisk.ToString())
         {
             ApplySupportPlane();
             return;
@@ -440,7 +440,7 @@ internal sealed class SupportEditor : ComponentBase
         cheekApplyButton.SetIsVisible(false);
         cheekPickButton.SetFileName(StringPool.GetString(313606763));
         planePickButton.SetFileName(ResourceStrings.LocalizedString0202());
-        if (tabScene.GetSceneName() == SupportEditorTab.LeftCheek.ToString())
+        if (tabScene.GetSceneName() == SupportEditorTab.Disk.ToString())
         {
             DrawCheekPreview();
         }
@@ -687,16 +687,16 @@ internal sealed class SupportEditor : ComponentBase
         {
             if (model == null)
             {
-                SetModel(args.Model);
+                SetModel(args.model);
             }
-            if (model != args.Model)
+            if (model != args.model)
             {
-                SetModel(args.Model);
+                SetModel(args.model);
             }
-            string pointName = StringPool.GetString(313613052) + args.Group.Id.ToString();
+            string pointName = StringPool.GetString(313613052) + args.scene.Id.ToString();
             // Branch points are labelled with the prefix plus the group id, so each support
             // collects its own pair.
-            PickablePanel panel = new PickablePanel(args.Model, args.Position, Vector32.None2, pointName, null, 0.5f);
+            PickablePanel panel = new PickablePanel(args.model, args.minBound, Vector32.None2, pointName, null, 0.5f);
             CompositeNode node = new CompositeNode();
             node.Add(new ItemSelectionNotifier(panel));
             // When the support already has two points, the one nearer the new pick is removed in
@@ -797,7 +797,7 @@ internal sealed class SupportEditor : ComponentBase
         }
         // The support is cloned so the original stays, and the transformed copy is added as a new
         // child.
-        BasicMeshSupport copy = (BasicMeshSupport)supports[0].CloneObject();
+        BasicMeshSupport copy = (BasicMeshSupport)supports[0].Clone();
         SupportCircle circle = AppBootstrap.GetMainForm().SceneView.ActiveSupportCircle;
         Matrix42 transform = Matrix42.CreateFromFrame(circle.GetWorldVertexAt(circle.Center), circle.GetTransformedVertex(circle.Normal));
         copy.GetChildren().First<FoldableMesh>().ApplyTransformState(transform);
@@ -2502,7 +2502,7 @@ internal sealed class SupportEditor : ComponentBase
         {
             child.ShowForLayer(0U);
         }
-        ToolbarCommands.Refresh.Invoke();
+        ToolbarCommands.Refresh.RaiseChanged();
         UpdateDisplay();
     }
 

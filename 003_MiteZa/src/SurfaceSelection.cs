@@ -118,7 +118,7 @@ public sealed class SurfaceSelection : Part2, IPersistable
         // The base part is written first unless SuppressBase is set, and Deserialize reads in the
         // same order.
         if (!TypeRegistry.SuppressBase)
-            base.Serialize(serializer);
+            base.WriteProperties(serializer);
         // Writes the property count, 2, so the reader knows how many values follow.
         TypeRegistry.ApplyDepth(serializer, PropertyCount);
         // The face list comes before the support flag, matching the read order.
@@ -133,7 +133,7 @@ public sealed class SurfaceSelection : Part2, IPersistable
     public void Deserialize(ISettingsReader deserializer)
     {
         if (!TypeRegistry.SuppressBase)
-            base.Deserialize(deserializer);
+            base.ReadProperties(deserializer);
         // This restores the depth that decides below whether the support flag is present.
         TypeRegistry.LoadDepth(deserializer);
         // Retrieve the face indexes
@@ -263,9 +263,9 @@ public sealed class SurfaceSelection : Part2, IPersistable
             // afterwards so later draws are not affected.
             AppBootstrap.GetDeviceService().Enable(GlCapability.Blend);
             // An alpha of 0.5 lets the model show through the marked faces.
-            ServiceLocator.GetSlicerManager().BeginDraw(context.GetDisplayedTransform(false), SkiaHelpers.ToHslaWithAlpha(GetSurfaceColor(), 0.5f), true, false, false);
+            ServiceLocator.GetSlicerManager().ApplyOptions(context.GetDisplayedTransform(false), SkiaHelpers.ToHslaWithAlpha(GetSurfaceColor(), 0.5f), true, false, false);
             mesh.RenderFrame();
-            ServiceLocator.GetSlicerManager().EndDraw();
+            ServiceLocator.GetSlicerManager().ResetProgram();
             AppBootstrap.GetDeviceService().Disable(GlCapability.Blend);
         }
     }

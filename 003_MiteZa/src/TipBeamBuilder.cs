@@ -17,21 +17,21 @@ internal sealed class TipBeamBuilder : AttachedLine, IPersistable
         }
     }
 
-    public void Serialize(DataWriter writer)
+    public new void WriteProperties(DataWriter writer)
     {
         if (!TypeRegistry.adse)
         {
-            base.Serialize(writer);
+            base.WriteProperties(writer);
         }
 
         TypeRegistry.ApplyDepth(writer, PropertyCount);
     }
 
-    public void SaveSettings(ISettingsReader reader)
+    public new void ReadProperties(ISettingsReader reader)
     {
         if (!TypeRegistry.adse)
         {
-            base.__nd4d8281b32c71c7e37c2dc68(reader);
+            base.ReadProperties(reader);
         }
 
         TypeRegistry.LoadDepth(reader);
@@ -45,7 +45,7 @@ internal sealed class TipBeamBuilder : AttachedLine, IPersistable
     protected override Part __ne5786031783a3837976abec7()
     {
         var obj = (TipBeamBuilder)base.__ne5786031783a3837976abec7();
-        obj.tdn(tdm().__n0cd1bd279dc9192d0c89a381());
+        obj.tdn(tdm().Clone());
         return obj;
     }
 

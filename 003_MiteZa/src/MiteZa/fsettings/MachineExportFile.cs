@@ -1,7 +1,5 @@
 using System;
-using MiteZa.fbase;
 using MiteZa.fsettings;
-using FWinForms.futil;
 
 namespace MiteZa.fsettings
 {
@@ -173,7 +171,7 @@ namespace MiteZa.fsettings
         /// </summary>
         public string GetPreviewText()
         {
-            if (fTypeId == MachineExportFileType.Empty)
+            if (fTypeId == MachineExportFileType.JobXml)
             {
                 return string.Empty;
             }
@@ -241,7 +239,7 @@ namespace MiteZa.fsettings
         /// </summary>
         public static string GetTypeDescription(MachineExportFileType type)
         {
-            if (type == MachineExportFileType.Empty)
+            if (type == MachineExportFileType.JobXml)
             {
                 return "Leer";
             }
