@@ -39,6 +39,45 @@ internal sealed class CacheSyncController : ControlPanelBase
     private static int panelHeight = 1000;
 
     /// <summary>
+    /// The pages form the tree; the printers group is filled from the printer list first. The
+    /// item whose key is selectKey (a printer's key, say) is shown at once, with tabName handed to
+    /// it; without one the first page is shown.
+    /// </summary>
+    public CacheSyncController(IPanelView view, List<TreeItemBase> pages, string selectKey, string tabName) : base(view, ToolbarCommands.Configuration.GetToolName(), true, true, false)
+    {
+        rootItems = pages;
+        mainLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        detailLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        fileEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, ToolbarCommands.Save.CreateThumbnail(null), ToolbarCommands.Save.GetToolName());
+        tree = AppBootstrap.ViewRegistry.CreateNullItem();
+        statusLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        panelHost = AppBootstrap.ViewRegistry.CreateListBoxItem(panelHeight);
+        detailSeries = AppBootstrap.ViewRegistry.CreateLayoutItem();
+        RefreshMachineItems();
+        tree.Items = new System.Collections.ObjectModel.ObservableCollection<FTreeItem>(rootItems.Select((TreeItemBase item) => item.ToTreeItem()));
+        // The printers group may sit at the top or one level down.
+        string machinesKey = StringPool.GetString(313760790);
+        machinesNode = tree.Items.Concat(tree.Items.SelectMany((FTreeItem node) => node.FChildren)).FirstOrDefault((FTreeItem node) => node.FKey == machinesKey);
+        InitializeCharts(true);
+        baseControl.SetWidth(panelWidth);
+        baseControl.SetHeight(panelHeight);
+        detailLayout.AddColumns(new float[] { 80f, 20f });
+        detailLayout.AddRow(new object[] { statusLabel, fileEntry });
+        detailLayout.AddRow(new object[] { detailSeries });
+        detailLayout.AddRow(new object[] { panelHost });
+        mainLayout.AddColumns(new float[] { 30f, 70f });
+        mainLayout.AddRow(new object[] { tree, detailLayout });
+        ((Document)baseControl).AddItems(new INamedObject[] { mainLayout, chart });
+        tree.SelectionChanged += OnTreeSelectionChanged;
+        fileEntry.AddNameChanged(new EventHandler(OnRefreshRequested));
+        MessageBus.GetInstance().Subscribe<TextPayload>(OnTextPayload);
+        MessageBus.GetInstance().Subscribe<MachinesChangedMessage>(OnMachinesChanged);
+        MessageBus.GetInstance().Subscribe<TextTag>(OnTextTagRemoved);
+        TreeItemBase first = string.IsNullOrEmpty(selectKey) ? null : GetAllItems().FirstOrDefault((TreeItemBase candidate) => candidate.GetKey().Equals(selectKey));
+        SelectItem(first ?? rootItems.FirstOrDefault(), tabName);
+    }
+
+    /// <summary>
     /// Walks only three levels (root, child, grandchild); checked items deeper than that are not
     /// returned, so they never get ApplyChanges.
     /// </summary>
@@ -239,7 +278,7 @@ internal sealed class CacheSyncController : ControlPanelBase
         bool flag = false;
         foreach (TreeItemBase item in GetCheckedItems())
         {
-            if (item.ApplyChanges())
+            if (item.CanActivate())
             {
                 flag = true;
             }
@@ -294,7 +333,7 @@ internal sealed class CacheSyncController : ControlPanelBase
             item.SetChecked(true);
         }
 
-        detailSeries.AddItem(item.GetHandle());
+        detailSeries.AddControl(item.GetHandle());
         item.OnTextChanged(text);
         item.OnSelected();
     }
