@@ -7,6 +7,19 @@ internal sealed class DelayedRefresh : ControlPanelBase
 
     public int DelayMilliseconds;
 
+    /// <summary>
+    /// No caller builds one yet (AppBootstrap.AppHost stays null until set). A click on the view
+    /// brings its window to the front and marks it dirty; from then on RunDelayed may focus it.
+    /// </summary>
+    public DelayedRefresh(IPanelView view, int delayMilliseconds) : base(view, string.Empty, true, true, false)
+    {
+        DelayMilliseconds = delayMilliseconds;
+        WindowActivator activator = new WindowActivator();
+        activator.window = view;
+        view.AddClicked(new EventHandler(activator.OnClicked));
+        _isOpen = true;
+    }
+
     public void RunDelayed()
     {
         // Does nothing until the panel is open.
