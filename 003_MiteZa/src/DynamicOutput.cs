@@ -48,6 +48,21 @@ internal sealed class ItemBatchSync : ControlPanelBase
 
 	private ISelectableList<ImageListItem> selector;
 
+	/// <summary>
+	/// The floors are the support-mode models (the floor filter of FloorAssignmentTool); the
+	/// selector lists the build platform as an unnamed first entry, then each floor by name.
+	/// </summary>
+	public ItemBatchSync(IPanelView view) : base(view, ResourceStrings.ResourceText192(), true, true, false)
+	{
+		models = PrintSession.Models.Where((StlModel model) => model.GetMode() == ObjectKind.Support).ToList();
+		names = new List<string> { string.Empty };
+		names.AddRange(models.Select((StlModel model) => model.Name));
+		label = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+		grid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		selector = AppBootstrap.ViewRegistry.CreateObjectItem<ImageListItem>(string.Empty, string.Empty);
+		BuildLayout();
+	}
+
 	private void BuildLayout()
 	{
 		InitializeCharts(true);
