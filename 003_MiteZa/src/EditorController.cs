@@ -51,6 +51,30 @@ sealed class EditorController : ControlPanelBase
 
     private IFileEntry entry6;
 
+    /// <summary>
+    /// The hidden BuildLayout routine creates the controls and picks the caption and the three
+    /// view flags; they are applied to the view as the base constructor applies its own. The
+    /// caption starts as the view's title, so it stays when the routine sets none. Setup then
+    /// hands the routine the licence manager.
+    /// </summary>
+    public EditorController(IPanelView view, LicenseManager manager) : base(view, view.Caption(), true, true, false)
+    {
+        licenseManager = manager;
+        string title = view.Caption();
+        bool acceptEnabled = true;
+        bool locked = true;
+        bool isChecked = false;
+        IPanelView target = view;
+        BuildLayout(ref target, ref title, ref acceptEnabled, ref locked, ref isChecked, ref label1, ref layout1, ref status1, ref status2,
+            ref progressBar, ref entry1, ref label2, ref layout2, ref textBox, ref entry2, ref entry3, ref status3,
+            ref entry4, ref label3, ref layout3, ref entry5, ref status4, ref entry6, view);
+        view.Caption(title);
+        view.SetAcceptEnabled(acceptEnabled);
+        view.SetLocked(locked);
+        view.SetChecked(isChecked);
+        Setup(manager, view);
+    }
+
     public override void Update()
     {
         // Every call passes this instance first; the routine name string must match its entry in
