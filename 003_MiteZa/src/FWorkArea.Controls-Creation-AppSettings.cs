@@ -34,6 +34,84 @@ internal sealed class SliceSetupPanel : ControlPanelBase
     private ProgressBar progressBar;
     private static readonly int LabelWidth = 75;
 
+    /// <summary>
+    /// Shows the current machine and print profile with their pictures and warnings, the output
+    /// name and folder (the default slice folder), the objects to slice and the status. Accepting
+    /// runs StartSlicing; leaving asks CanLeave.
+    /// </summary>
+    public SliceSetupPanel(IPanelView view) : base(view, ResourceStrings.LocalizedString2182(), true, true, false)
+    {
+        IServiceFactory f = AppBootstrap.ViewRegistry;
+        this.headerLabel = f.CreateGroupItem(string.Empty, null);
+        this.machineGrid = f.CreateMultiGroupItem(null);
+        this.profileGrid = f.CreateMultiGroupItem(null);
+        this.machineList = f.CreateObjectItem<Machine>(string.Empty, string.Empty);
+        this.profileList = f.CreateObjectItem<PrintProfile>(string.Empty, string.Empty);
+        this.machineEntry = f.CreateFileEntry(null, string.Empty, ToolbarCommands.Configuration.CreateThumbnail(null), ToolbarCommands.Configuration.GetToolName());
+        this.machineImage = f.CreateImageItem(100, 100, null, null, null);
+        this.profileImage = f.CreateImageItem(100, 100, null, null, null);
+        this.geometryLabel = f.CreateFolderItem(string.Empty);
+        this.geometryWarningsBox = f.CreateTextItem(string.Empty, string.Empty);
+        this.qualityLabel = f.CreateFolderItem(string.Empty);
+        this.qualityWarningsBox = f.CreateTextItem(string.Empty, string.Empty);
+        this.fillLabel = f.CreateFolderItem(string.Empty);
+        this.fillBox = f.CreateTextItem(string.Empty, string.Empty);
+        this.geometryWarningsBox.SetMultiline(true);
+        this.qualityWarningsBox.SetMultiline(true);
+        this.geometryWarningsBox.SetReadOnly(true);
+        this.qualityWarningsBox.SetReadOnly(true);
+        this.fillBox.SetReadOnly(true);
+        this.outputTitle = f.CreateGroupItem(string.Empty, null);
+        this.outputGrid = f.CreateMultiGroupItem(null);
+        this.fileNameLabel = f.CreateFolderItem(ResourceStrings.ResourceString313703030());
+        this.fileNameBox = f.CreateTextItem(string.Empty, string.Empty);
+        this.extensionLabel = f.CreateFolderItem(string.Empty);
+        this.folderBox = f.CreateTextItem(string.Empty, string.Empty);
+        this.folderBox.SetText(this.GetDefaultSliceFolder());
+        this.folderEntry = f.CreateFileEntry(null, ResourceStrings.ResourceString313697798(), null, null);
+        this.objectsTitle = f.CreateGroupItem(string.Empty, null);
+        this.objectsGrid = f.CreateMultiGroupItem(null);
+        // The object summaries carry 15-pixel colour dots (PrintSession.BuildObjectSummaries).
+        this.objectList = f.CreateRenderJob<ImageEntry>(15);
+        this.statusLabel = f.CreateFolderItem(string.Empty);
+        this.progressText = f.CreateTextItem(string.Empty, string.Empty);
+        this.progressBar = f.CreateSeparatorItem();
+        this.InitializeCharts(true);
+        this.machineGrid.AddColumn(2, true, LabelWidth);
+        this.machineGrid.AddColumn(2, false, 100f);
+        this.machineGrid.AddRow(new object[] { this.machineImage, this.machineList });
+        this.machineGrid.AddRow(new object[] { string.Empty, this.machineEntry });
+        this.profileGrid.AddColumn(2, true, LabelWidth);
+        this.profileGrid.AddColumn(2, false, 100f);
+        this.profileGrid.AddRow(new object[] { this.profileImage, this.profileList });
+        this.profileGrid.AddRow(new object[] { this.geometryLabel, this.geometryWarningsBox });
+        this.profileGrid.AddRow(new object[] { this.qualityLabel, this.qualityWarningsBox });
+        this.profileGrid.AddRow(new object[] { this.fillLabel, this.fillBox });
+        this.headerLabel.AddChild(this.machineGrid);
+        this.headerLabel.AddChild(this.profileGrid);
+        this.outputGrid.AddColumn(2, true, LabelWidth);
+        this.outputGrid.AddColumn(2, false, 100f);
+        this.outputGrid.AddRow(new object[] { this.fileNameLabel, this.fileNameBox });
+        this.outputGrid.AddRow(new object[] { string.Empty, this.extensionLabel });
+        this.outputGrid.AddRow(new object[] { this.folderEntry, this.folderBox });
+        this.outputTitle.AddChild(this.outputGrid);
+        this.objectsGrid.AddColumns(new float[] { 100f });
+        this.objectsGrid.AddRow(new object[] { this.objectList });
+        this.objectsGrid.AddRow(new object[] { this.statusLabel });
+        this.objectsGrid.AddRow(new object[] { this.progressText });
+        this.objectsGrid.AddRow(new object[] { this.progressBar });
+        this.objectsTitle.AddChild(this.objectsGrid);
+        ((Document)this.baseControl).AddItems(new INamedObject[] { this.headerLabel, this.outputTitle, this.objectsTitle, this.chart });
+        this.RestoreSelection(PrintSession.GetCurrentMachine().Id, PrintSession.GetCurrentPrintProfile().PId);
+        this.machineList.AddFinished(new EventHandler(this.OnMachineSelected));
+        this.profileList.AddFinished(new EventHandler(this.OnProfileSelected));
+        this.machineEntry.AddNameChanged(new EventHandler(this.OnEditSettingsClick));
+        this.folderEntry.AddNameChanged(new EventHandler(this.OnBrowseFolderClick));
+        view.SetCanExecute(new Func<bool>(this.StartSlicing));
+        view.SetValidator(new Func<bool>(this.CanLeave));
+        this.RefreshOverview();
+    }
+
     // create/save slice
     public string GetDefaultSliceFolder()
     {
@@ -199,7 +277,7 @@ internal sealed class SliceSetupPanel : ControlPanelBase
 
     private void RefreshOutputName()
     {
-        this.fileNameBox.SetText(PrintJob.BuildJobName(PrintSession.GetCurrentPrintProfile(), PrintSession.GetCurrentMachine(), PrintSession.GetSlicer().GetJobNumber()));
+        this.fileNameBox.SetText(PrintJob.BuildJobName(PrintSession.GetCurrentPrintProfile(), PrintSession.GetCurrentMachine(), PrintSession.GetSlicer().ItemCount()));
 
         if (UiTheme.GetIsHidden())
         {
