@@ -25,6 +25,45 @@ internal sealed class ItemBrowser : ControlPanelBase
     private static readonly int SearchMinSize = 100;
 
     /// <summary>
+    /// Lists the stored media of the given kind (the media list is fetched at start-up), with a
+    /// model filter built from their tags (first entry: no filter). multiSelect decides whether
+    /// several entries can be picked; a double-click takes one at once. Accepting queues the
+    /// selection.
+    /// </summary>
+    public ItemBrowser(IPanelView view, ListState state, string title, bool multiSelect) : base(view, title, true, true, false)
+    {
+        listState = state;
+        itemsToBeAdded = new Queue<CachedMedia>();
+        SelectedItems = new List<CachedMedia>();
+        allSupports = CachedMedia.LoadAll(state);
+        supportModels = new List<string> { string.Empty };
+        supportModels.AddRange(allSupports.Where(x => !string.IsNullOrEmpty(x.Tag)).Select(x => x.Tag).Distinct().OrderBy(x => x));
+        layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        searchTextBox = AppBootstrap.ViewRegistry.CreateTextItem(string.Empty, string.Empty);
+        modelComboBox = AppBootstrap.ViewRegistry.CreateObjectItem<ImageListItem>(string.Empty, string.Empty);
+        mediaEditorTreeListDataAccess = AppBootstrap.ViewRegistry.CreateMessageBox(SearchMinSize);
+        mediaEditorTreeListDataAccess.SetCanExecute(multiSelect);
+        infoMessage = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        progressBar = AppBootstrap.ViewRegistry.CreateSeparatorItem();
+        InitializeCharts(true);
+        layout.AddColumns(new float[] { 50f, 50f });
+        layout.AddRow(new object[] { searchTextBox, modelComboBox });
+        layout.AddRow(new object[] { mediaEditorTreeListDataAccess });
+        layout.AddRow(new object[] { infoMessage });
+        layout.AddRow(new object[] { progressBar });
+        ((Document)baseControl).AddItems(new INamedObject[] { layout, chart });
+        modelComboBox.FObjects = ReflectionMapper.ToOptions(supportModels);
+        searchTextBox.AddChanged(new EventHandler(OnSearchText));
+        modelComboBox.AddFinished(new EventHandler(OnSearchTextCleared));
+        mediaEditorTreeListDataAccess.AddFinished(new EventHandler(OnItemSelectionChanged));
+        mediaEditorTreeListDataAccess.AddProgressChanged(new EventHandler(OnTreeListItemDoubleClicked));
+        view.SetCanExecute(new Func<bool>(QueueMatchingItems));
+        RefreshList();
+        EnableDisableUI(true);
+        loaded = true;
+    }
+
+    /// <summary>
     /// Queues every selected list entry that matches a known support and starts the first download.
     /// The others start from OnDownloadCompleted.
     /// </summary>
@@ -37,7 +76,7 @@ internal sealed class ItemBrowser : ControlPanelBase
 
         if (mediaEditorTreeListDataAccess.GetResults().Count == 0)
         {
-            AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString313708374(), ResourceStrings.ResourceString313706644());
+            AppBootstrap.GetLogger().ShowMessage(ResourceStrings.ResourceString313708374(), ResourceStrings.ResourceString313706644(), AlertLevel.Error);
             return false;
         }
 
