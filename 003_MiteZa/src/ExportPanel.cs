@@ -60,7 +60,7 @@ internal sealed class ExportPanel : ControlPanelBase
   {
     try
     {
-      this.exportTargets = this.exportService.GetTargets();
+      this.exportTargets = this.exportService.DiscoverDevices().Select(device => new ExportTarget(device)).ToList();
     }
     catch (Exception ex)
     {
@@ -98,7 +98,7 @@ internal sealed class ExportPanel : ControlPanelBase
     // throws.
     ExportTarget target = this.exportTargets.SingleOrDefault<ExportTarget>(this.IsSelectedTarget);
     // A non-empty string from Prepare is the error to show; null or empty means ready to run.
-    string error = this.exportService.Prepare(target, this.outputPathBox.GetText(), this.outputNameBox.GetText(), new CompletionCallback(this.OnExportFinished), new ProgressCallback(this.OnExportProgress));
+    string error = this.exportService.StartFileTransfer(target, this.outputPathBox.GetText(), this.outputNameBox.GetText(), new CompletionCallback(this.OnExportFinished), new ProgressCallback(this.OnExportProgress));
     if (!string.IsNullOrEmpty(error))
     {
       AppBootstrap.GetLogger().ShowMessage(error, ResourceStrings.ResourceString216(), AlertLevel.Error);
@@ -106,7 +106,7 @@ internal sealed class ExportPanel : ControlPanelBase
     }
     // Inputs are hidden before Run so they cannot change while the export works.
     this.SetEditable(false);
-    this.exportService.Run();
+    this.exportService.BeginUpload();
   }
 
   /// <summary>
@@ -143,7 +143,7 @@ internal sealed class ExportPanel : ControlPanelBase
       this.captionLabel.SetText(ResourceStrings.GetString108());
       // On success the user may open the output, named by the current name box.
       if (AppBootstrap.GetLogger().Confirm(ResourceStrings.ResourceString161(), ResourceStrings.LocalizedString2122() + StringPool.GetString(313761328)))
-        this.exportService.OpenOutput(this.outputNameBox.GetText());
+        this.exportService.SendCommand(this.outputNameBox.GetText());
     });
   }
 
@@ -153,7 +153,7 @@ internal sealed class ExportPanel : ControlPanelBase
   protected override void OnSecondaryChanged(object sender, EventArgs e)
   {
     if (this.exportService.IsBusy())
-      this.exportService.Cancel();
+      this.exportService.CancelTransfer();
     this.baseControl.Close();
   }
 
@@ -182,6 +182,6 @@ internal sealed class ExportPanel : ControlPanelBase
 
   private bool IsSelectedTarget(ExportTarget target)
   {
-    return target.ToString().Equals(this.targetList.FSelectedObject);
+    return target.ToString().Equals(this.targetList.FSelectedObject?.ToString());
   }
 }
