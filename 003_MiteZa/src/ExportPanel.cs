@@ -60,7 +60,7 @@ internal sealed class ExportPanel : ControlPanelBase
   {
     try
     {
-      this.exportTargets = this.exportService.DiscoverDevices().Select(device => new ExportTarget(device)).ToList();
+      this.exportTargets = this.exportService.DiscoverDevices();
     }
     catch (Exception ex)
     {

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 /// <summary>
 /// Printer picker: a status label and machine list stacked in a side column, with a preview image
@@ -21,20 +22,25 @@ internal sealed class MachineSelectionPanel : ControlPanelBase
 	private static readonly int ThumbnailSize = 100;
 
 	/// <summary>
-	/// Lists the machines by name with the current one selected; the preview shows the selected
-	/// machine's picture.
+	/// Lists every configured machine except the given one (the machine whose profiles are being
+	/// copied), sorted by name; the preview shows the thumbnail of the machine picked.
 	/// </summary>
-	public MachineSelectionPanel(IPanelView view) : base(view, ResourceStrings.ResourceText064(), true, true, false)
+	public MachineSelectionPanel(IPanelView view, MiteZa.fsettings.Machine current) : base(view, string.Empty, true, true, false)
 	{
 		mainLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
-		previewImage = AppBootstrap.ViewRegistry.CreateImageItem(ThumbnailSize, ThumbnailSize, null, null, null);
 		sideLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 		statusLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
 		machineList = AppBootstrap.ViewRegistry.CreateObjectItem<MiteZa.fsettings.Machine>(string.Empty, string.Empty);
+		previewImage = AppBootstrap.ViewRegistry.CreateImageItem(ThumbnailSize, ThumbnailSize, null, null, null);
 		InitializeLayout();
-		machineList.AddFinished(new EventHandler((sender, e) => previewImage.SetImage(machineList.FSelectedObject?.GetIcon(ThumbnailSize))));
-		machineList.FObjects = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(PrintSession.GetAppSettings().Machines2, (MiteZa.fsettings.Machine m) => m.Name));
-		machineList.FSelectedObject = PrintSession.GetCurrentMachine();
+		machineList.AddFinished(new EventHandler(OnMachineSelected));
+		machineList.FObjects = PrintSession.GetAppSettings().Machines2.Where((MiteZa.fsettings.Machine m) => m != current).OrderBy((MiteZa.fsettings.Machine m) => m.Name).ToList();
+	}
+
+	private void OnMachineSelected(object sender, EventArgs e)
+	{
+		MiteZa.fsettings.Machine machine = machineList.FSelectedObject;
+		previewImage.SetImage(machine == null ? null : MachineHelpers.RenderMachineThumbnail(machine, ThumbnailSize, false, false));
 	}
 
 	private void InitializeLayout()
