@@ -1,7 +1,7 @@
 using System;
 
 using MiteZa.objects;
-using MiteZa.io.FTypes;
+using MiteZa.io;
 
 internal sealed class LabelDialog : ControlPanelBase
 {

@@ -28,7 +28,7 @@ internal sealed class NamedPartCommand : DocumentBase
 		foreach( var part in PrintSession.GetVisibleModels() )
 		{
 			var frm = new LabelDialog( ResourceStrings.ResourceString313696502(), part.Name );
-			frm.ShowPicker();
+			frm.Update();
 			// A dialog that is not confirmed leaves that model unchanged.
 			if( !frm.GetChecked() )
 				continue;

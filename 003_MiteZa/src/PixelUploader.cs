@@ -54,6 +54,32 @@ internal sealed class PixelUploader : SliceDataBase
         }
     }
 
+    /// <summary>
+    /// Reads a layer back as the four-byte pixels DecodeLayer makes: the rest of the stream is
+    /// taken whole.
+    /// </summary>
+    public override void WriteTo(Stream stream, SliceRendererBase renderer)
+    {
+        using (MemoryStream buffer = new MemoryStream())
+        {
+            stream.CopyTo(buffer);
+            pixelData = buffer.ToArray();
+        }
+    }
+
+    /// <summary>
+    /// The one-byte-per-pixel layer again: the first channel of every four-byte pixel.
+    /// </summary>
+    public override byte[] EncodeLayer(SliceRendererBase renderer, byte[] data = null)
+    {
+        byte[] pixels = new byte[pixelData.Length / 4];
+        for (int i = 0; i < pixels.Length; i++)
+        {
+            pixels[i] = pixelData[i * 4];
+        }
+        return pixels;
+    }
+
     private static class ProgressHolder
     {
         public static SlicerBridge.ProgressCallback ProgressCallback;

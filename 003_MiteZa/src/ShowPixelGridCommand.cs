@@ -1,7 +1,7 @@
 using System;
 using SkiaSharp;
 
-[MenuItem(CommandCategory.View, "This command helps you to show the pixel grid over your build table. This helps you to align parts of your model precisely", ImageKind.FThemeImage)]
+[MenuItem(CommandCategory.View, "This command helps you to show the pixel grid over your build table. This helps you to align parts of your model precisely", 0)]
 internal sealed class ShowPixelGridCommand : ViewBase
 {
     public ShowPixelGridCommand()
