@@ -36,6 +36,21 @@ internal sealed class MergeOptionsDialog : ControlPanelBase
     private ISelectionGroup<MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions> secondarySelector;
 
     /// <summary>
+    /// The primary group sets how print profiles are merged, the secondary one support profiles.
+    /// </summary>
+    public MergeOptionsDialog(IPanelView view) : base(view, StringPool.GetString(313609751), true, true, false)
+    {
+        primaryGroup = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+        secondaryGroup = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+        mainLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        primaryLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        secondaryLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        primarySelector = AppBootstrap.ViewRegistry.CreateEnumListItem<MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions>(string.Empty);
+        secondarySelector = AppBootstrap.ViewRegistry.CreateEnumListItem<MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions>(string.Empty);
+        BuildLayout();
+    }
+
+    /// <summary>
     /// Both selectors get a depth of 400, and each is placed in its own one-column layout inside a
     /// labelled group, stacked in the main layout.
     /// </summary>
@@ -53,7 +68,7 @@ internal sealed class MergeOptionsDialog : ControlPanelBase
         secondaryGroup.AddChild(secondaryLayout);
         mainLayout.AddControls(primaryGroup);
         mainLayout.AddControls(secondaryGroup);
-        ((Document)baseControl).AddItems(mainLayout, chart);
+        ((Document)baseControl).AddItems(new INamedObject[] { mainLayout, chart });
     }
 
     /// <summary>
