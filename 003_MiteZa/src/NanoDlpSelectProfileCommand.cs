@@ -53,7 +53,7 @@ internal sealed class NanoDlpSelectProfileCommand : DocumentBase
     {
         PrintProfileSettings settings = new PrintProfileSettings();
         // Arguments that fail to parse return InvalidArguments before any profile lookup.
-        if (!settings.ParseArguments(args))
+        if (!settings.ValidateFilters(args))
         {
             return CommandResult.InvalidArguments;
         }
@@ -66,6 +66,6 @@ internal sealed class NanoDlpSelectProfileCommand : DocumentBase
         PrintProfileSettings cModel = new();
         // A freshly constructed settings model is written, so its default values are what get
         // serialized.
-        AppBootstrap.WriteHeadlessLine(Title().Replace(StringPool.GetString(313782613), string.Empty) + StringPool.GetString(313760837) + cModel.Modelize());
+        AppBootstrap.WriteHeadlessLine(Title().Replace(StringPool.GetString(313782613), string.Empty) + StringPool.GetString(313760837) + cModel.DescribeProperties());
     }
 }

@@ -4,6 +4,14 @@ using MiteZa.objects;
 [FileType(MiteZa.io.FTypes.FSprueSingle)]
 internal sealed class SprueSingle : AttachedLine, IPersistable
 {
+    public SprueSingle()
+    {
+    }
+
+    public SprueSingle(StlModel parent, FAttachedObjectSettings settings, string name) : base(parent, settings, name, false)
+    {
+    }
+
     /// <summary>
     /// Base data is written only when TypeRegistry.adse is false, but the depth record is always
     /// written, so readers must expect it either way.

@@ -181,7 +181,7 @@ internal static class ToolbarCommands
 
     public static SupportsCommand Supports = new SupportsCommand();
 
-    public static bzm ShellSupport = new bzm();
+    public static PlaneSupportCopyCommand ShellSupport = new PlaneSupportCopyCommand();
 
     public static ShellSupportCopyCommand ShellSupportCopy = new ShellSupportCopyCommand();
 
@@ -228,7 +228,7 @@ internal static class ToolbarCommands
 
     public static AboutPanel About = new AboutPanel();
 
-    public static abh InfoPanel = new abh();
+    public static SprueSingleCommand InfoPanel = new SprueSingleCommand();
 
     public static SettingsPage Settings = new SettingsPage();
 
@@ -306,7 +306,7 @@ internal static class ToolbarCommands
     public static ObjectReportCommand ObjectReport = new ObjectReportCommand();
     public static SettingQueryCommand SettingQuery = new SettingQueryCommand();
     public static SetCommand SetSetting = new SetCommand();
-    public static anu SettingValue = new anu();
+    public static NanoDlpSelectProfileCommand SettingValue = new NanoDlpSelectProfileCommand();
     public static ActivateSupportProfileCommand ActivateSupportProfile = new ActivateSupportProfileCommand();
     public static MachineExportCommand MachineExport = new MachineExportCommand();
     public static ShowSelectedItemCommand ShowSelectedItem = new ShowSelectedItemCommand();
