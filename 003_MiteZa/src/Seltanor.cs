@@ -411,7 +411,7 @@ internal sealed class SliceCommand : DocumentBase
                     }
                     if (PrintSession.GetCurrentMachine().UdpUploadStartAfterSlicing)
                     {
-                        ToolbarCommands.UdpUpload.kbb(this.outputPath);
+                        ToolbarCommands.UdpUpload.UploadSlice(this.outputPath);
                         return;
                     }
                     if (PrintSession.GetCurrentMachine().ExternalProgram)
