@@ -182,6 +182,6 @@ internal sealed class ExportPanel : ControlPanelBase
 
   private bool IsSelectedTarget(ExportTarget target)
   {
-    return target.ToString().Equals(this.targetList.FSelectedObject);
+    return target.ToString().Equals(this.targetList.FSelectedObject?.ToString());
   }
 }
