@@ -318,6 +318,14 @@ internal abstract class ActionCommandBase
         OnUnloaded();
     }
 
+    /// <summary>
+    /// A blocking tool is one that Enter applies (see the main form's key handling), so the panel
+    /// offers its apply button for it.
+    /// </summary>
+    public bool HasChanges() => GetIsBlocking();
+
+    public void ApplyChanges() => __n73debcef49708db6003656fa();
+
     public virtual void __n73debcef49708db6003656fa()
     {
         Action action = GetOnEnter();

@@ -57,6 +57,16 @@ internal abstract class DeviceConnectorBase
         this.SetDevices(new List<FDevice>());
     }
 
+    /// <summary>
+    /// The connectors made by CreateConnector take no arguments; they start with no status and an
+    /// empty device list, like the full constructor.
+    /// </summary>
+    protected DeviceConnectorBase()
+    {
+        this.SetStatus(null);
+        this.SetDevices(new List<FDevice>());
+    }
+
     public string GetName()
     {
         return name;

@@ -50,10 +50,10 @@ internal sealed class DrainageHoleObject : SceneObject, IPersistable
     public override void ApplyDefaultBorder()
     {
         // This assumes at least one child. First() throws on an empty child list.
-        this.GetChildren().First().RenderSettings.SetDrawLineContours(false);
-        this.GetChildren().First().RenderSettings.SetLayerMiddle(true);
-        this.GetChildren().First().RenderSettings.SetLayerBottom(true);
-        this.GetChildren().First().RenderSettings.UseDefaultStyle = true;
+        this.GetChildren().First().agma.SetAll(false);
+        this.GetChildren().First().agma.Enabled = true;
+        this.GetChildren().First().agma.TranslateEnabled = true;
+        this.GetChildren().First().agma.ScaleFree = true;
     }
 
     public override void ApplySettings(FAttachedObjectSettings settings)

@@ -328,7 +328,7 @@ internal sealed class EdgeTreeFeature : IPersistable
                 current = hit.Point;
                 int previousTriangle = currentTriangle;
                 currentTriangle = hit.Triangles[0];
-                edgeIndex = mesh.GetTriangles()[currentTriangle].GetEdgeIndex(previousTriangle);
+                edgeIndex = mesh.GetTriangles()[currentTriangle].GetNeighborSlot(previousTriangle);
                 Vector32 currentFace = mesh.GetTransformedVertex(currentTriangle);
                 Vector32 previousFace = mesh.GetTransformedVertex(previousTriangle);
                 // Stops where the surface bends by more than 30 degrees between neighbouring

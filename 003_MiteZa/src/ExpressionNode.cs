@@ -49,11 +49,11 @@ internal sealed class ExpressionNode : FormulaNode
             string leftText = text.Substring(0, splitIndex);
             // The right term is checked with a null error list, so its problems make the result
             // false but are not added to errors.
-            return ExpressionTerm.IsWellFormed(text.Substring(splitIndex + 1), variables, null)
+            return ExpressionTerm.IsValid(text.Substring(splitIndex + 1), variables, null)
                 && IsWellFormed(leftText, variables, errors);
         }
 
-        return ExpressionTerm.IsWellFormed(text, variables, errors);
+        return ExpressionTerm.IsValid(text, variables, errors);
     }
 
     /// <summary>

@@ -469,6 +469,8 @@ internal abstract class ControlPanelBase : IDisposable
         this.baseControl.ReleaseResources();
     }
 
+    public void Show() => Update();
+
     public virtual void Dispose()
     {
     }

@@ -165,7 +165,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
             if (stl != null) {
                 float num = 0.1f; // precision
                 VolumeMesher cliplinesGenerator = new VolumeMesher(stl.GetChildren().First(), 0.250f, false, 0f, false, true);
-                cliplinesGenerator.Compute();
+                cliplinesGenerator.Compute(null);
                 ParallelHelper.ParallelForCancellable(PrintSession.GetAppSettings().CPUSlicingMultiThreaded, true, StringPool.GetString(313762491) + stl.Name, () => false, 0, supportLine.Segments.Count, delegate (int k, ParallelLoopState parallelLoopState) {
                     ScanlineData supportPolygons_ = supportLine.Segments[k];
                     List<PointPair3> lineSegments = new List<PointPair3>();

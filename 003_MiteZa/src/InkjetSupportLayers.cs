@@ -1,6 +1,6 @@
 internal sealed class InkjetSupportLayers : PrintJobBase {
     public InkjetSupportLayers(MiteZa.fsettings.Machine machine, string name) : base(machine, ResourceStrings.LocalizedString215()) {
-        aonv = true;
+        IsSequential = true;
         bottomLayerCount = machine.InkjetSupportBottomLayers;
         this.name = name;
         // Casting to byte first truncates out-of-range values, so the clamp itself never changes

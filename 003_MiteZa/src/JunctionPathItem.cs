@@ -2,14 +2,14 @@ using System.Collections.Generic;
 using System.Linq;
 
 [FileType(MiteZa.io.FTypes.FSprueBar)] internal sealed class JunctionPathItem : AttachedLine, IPersistable {
-    public void Serialize(DataWriter writer) {
+    public new void WriteProperties(DataWriter writer) {
         if (!TypeRegistry.adse)
-            base.Serialize(writer);
+            base.WriteProperties(writer);
         TypeRegistry.ApplyDepth(writer, PropertyCount);
         }
-    public void Update(ISettingsReader reader) {
+    public new void ReadProperties(ISettingsReader reader) {
         if (!TypeRegistry.adse)
-            base.Update(reader);
+            base.ReadProperties(reader);
         TypeRegistry.LoadDepth(reader);
         }
     public new short PropertyCount { get { return 0; } }

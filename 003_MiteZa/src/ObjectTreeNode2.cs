@@ -4,6 +4,16 @@ internal sealed class ObjectTreeNode2 : FTreeListObjects.FTreeNode
 {
   private Guid mParent;
 
+  /// <summary>
+  /// A material node is found again by the mesh id, and FParentObjectId holds the model's id.
+  /// </summary>
+  public ObjectTreeNode2(FoldableMesh mesh, Guid parent)
+    : base(string.Empty, mesh.GetId3())
+  {
+    FParentObjectId = parent;
+    UpdateName(mesh);
+  }
+
   public Guid FParentObjectId
   {
     get

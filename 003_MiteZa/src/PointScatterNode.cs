@@ -1018,9 +1018,9 @@ internal sealed class PointScatterNode : Part2, IPersistable
             return;
         }
 
-        ServiceLocator.GetSlicerManager().PushShader(mesh.GetDisplayedTransform(false), SkiaHelpers.ToHsla(GetDrawColor()), false, false, false);
+        ServiceLocator.GetSlicerManager().ApplyOptions(mesh.GetDisplayedTransform(false), SkiaHelpers.ToHsla(GetDrawColor()), false, false, false);
         renderMesh.RenderFrame();
-        ServiceLocator.GetSlicerManager().PopShader();
+        ServiceLocator.GetSlicerManager().ResetProgram();
     }
 
     public override bool HitTest(uint id)

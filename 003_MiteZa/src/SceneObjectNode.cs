@@ -42,7 +42,7 @@ sealed class SceneObjectNode : FTreeNode
 
         for (int i = 0; i < job.SliceCount; i++)
         {
-            slicesNode.Add(new LayerTreeNode(job.Slices[i].GetName(), i, FObjectId));
+            slicesNode.Add(new LayerTreeNode(job.Slices[i].GetFilenameOrDefault(), i, FObjectId));
         }
 
         for (int i = 0; i < job.GetBitmaps().Count; i++)

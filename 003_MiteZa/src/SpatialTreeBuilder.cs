@@ -119,6 +119,73 @@ internal sealed partial class SpatialTreeBuilder
         }
     }
 
+    /// <summary>
+    /// Splits a node at center into up to eight octant children. Triangles whose box straddles a
+    /// split plane stay with the node, at the front of its range; the others are regrouped by
+    /// octant behind them (through scratch) and each non-empty octant becomes a child appended
+    /// at the current node count, its bit set in ChildMask.
+    /// </summary>
+    private unsafe void SplitNode(int[] scratch, ref BoundsNode node, ref Vector32 center, ref Vector32[] mins, ref Vector32[] maxs)
+    {
+        SplitTimer.Start();
+        int start = node.Start;
+        int end = node.Start + node.Count;
+        int[] counts = new int[9];
+        ClassifyTimer.Start();
+        for (int i = start; i < end; i++)
+        {
+            int tri = indices[i];
+            counts[CollisionClassifier(ref mins[tri], ref maxs[tri], ref center)]++;
+        }
+        ClassifyTimer.Stop();
+
+        // Class 0 (straddling) first, then octants 1..8 in order.
+        int[] offsets = new int[9];
+        offsets[0] = start;
+        for (int c = 1; c < 9; c++)
+        {
+            offsets[c] = offsets[c - 1] + counts[c - 1];
+        }
+
+        PartitionTimer.Start();
+        int[] fill = (int[])offsets.Clone();
+        for (int i = start; i < end; i++)
+        {
+            int tri = indices[i];
+            scratch[fill[CollisionClassifier(ref mins[tri], ref maxs[tri], ref center)]++] = tri;
+        }
+        System.Array.Copy(scratch, start, indices, start, end - start);
+        PartitionTimer.Stop();
+
+        int parentIndex;
+        fixed (BoundsNode* first = &nodes[0], self = &node)
+        {
+            parentIndex = (int)(self - first);
+        }
+
+        node.Count = counts[0];
+        node.ChildMask = 0;
+        for (int octant = 0; octant < 8; octant++)
+        {
+            int count = counts[octant + 1];
+            if (count == 0)
+            {
+                continue;
+            }
+            BoundsNode child = default(BoundsNode);
+            // Bit n set means the upper half on that axis, as in CollisionClassifier.
+            child.Min = new Vector32((octant & 1) != 0 ? center.X : node.Min.X, (octant & 2) != 0 ? center.Y : node.Min.Y, (octant & 4) != 0 ? center.Z : node.Min.Z);
+            child.Max = new Vector32((octant & 1) != 0 ? node.Max.X : center.X, (octant & 2) != 0 ? node.Max.Y : center.Y, (octant & 4) != 0 ? node.Max.Z : center.Z);
+            child.Start = offsets[octant + 1];
+            child.Count = count;
+            child.Parent = parentIndex;
+            nodes[_currentNodeCount] = child;
+            _currentNodeCount++;
+            node.ChildMask |= (byte)(1 << octant);
+        }
+        SplitTimer.Stop();
+    }
+
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
     private int CollisionClassifier(ref Vector32 min, ref Vector32 max, ref Vector32 p)
     {

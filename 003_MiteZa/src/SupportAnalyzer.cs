@@ -1223,7 +1223,7 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 			}
 			// The carried map is rebuilt from scratch for the next layer, so support reaches up
 			// only one layer at a time.
-			Array.Clear(previous);
+			Array.Clear(previous, 0, previous.Length);
 			for (int k = 0; k < filter.Rows * filter.Columns; k++)
 			{
 				// A cell passes support upward if it was solid and got shaded below 255 in this

@@ -87,7 +87,7 @@ internal sealed class SupportRegionTool : DocumentBase
 		CompositeNode composite = new CompositeNode();
 		// Only visible models in normal mode are written; a visible model with no painted faces
 		// still gets a command with an empty face list.
-		foreach (StlModel item in PrintSession.Models.Where((StlModel model) => model.GetMode() == ModelMode.Normal && model.IsVisible))
+		foreach (StlModel item in PrintSession.Models.Where((StlModel model) => model.GetMode() == ObjectKind.Model && model.IsVisible))
 		{
 			List<Triangle2> list = AppBootstrap.GetMainForm().View.GetSelectionOutline().Where((Triangle2 face) => face.GetGroupId() == item.Id).ToList();
 			if (item.supportModel == null)

@@ -265,7 +265,7 @@ internal sealed class SupportVolumeRenderer : IDisposable
         AppBootstrap.GetDeviceService().__n4ce5409feee0cca01b665b20(FramebufferTarget.Framebuffer, previousFramebuffer);
         AppBootstrap.GetDeviceService().GlViewport(viewport[0], viewport[1], viewport[2], viewport[3]);
         // Multisampling is turned back on only when the anti-aliasing setting asks for it.
-        if (PrintSession.GetAppSettings().AntiAliasingInterface != cxt.answ)
+        if (PrintSession.GetAppSettings().AntiAliasingInterface != MiteZa.fsettings.AntiAliasing.off)
         {
             GlHelper.EnableMultisample();
         }

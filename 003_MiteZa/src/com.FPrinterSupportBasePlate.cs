@@ -87,7 +87,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 		if (setting.Type == BasePlateType.Contour_Beta)
 		{
 			bool startAtLeftMost;
-			List<List<Vector2>> list2 = tdo().atsm(true, false, out startAtLeftMost, out offset, 256);
+			List<List<Vector2>> list2 = tdo().BuildSupportLoops(true, false, out startAtLeftMost, out offset, 256);
 			if (list2.Count > 0)
 			{
 				list = list2[0];
@@ -110,7 +110,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 			list.Add(new Vector2(num, num2));
 			list.Add(new Vector2(0f - num, num2));
 		}
-		else if (setting.Type == BasePlateType.ConvexHull)
+		else if (setting.Type == BasePlateType.Circle)
 		{
 			// Radius is the larger half-extent of the box, so the circle touches the box sides but
 			// cuts its corners.
