@@ -1,4 +1,5 @@
 using System;
+using MiteZa.objects;
 
 [MenuItem(CommandCategory.Supports, "The basic support is the simplest of supports. It's only a vertical column with a configurable tip and foot. It can be used in simple scenario's where a vertical support to the ground needs to be placed.", 0)]
 internal sealed partial class BasicSupport2 : DocumentBase
@@ -56,6 +57,35 @@ internal sealed partial class BasicSupport2 : DocumentBase
     public void ApplyState(PathSegment segment)
     {
         hru(segment.Source, segment.Start, segment.End, null);
+    }
+
+    /// <summary>
+    /// Hover preview of a basic support under the point; with an id the support hangs from that
+    /// member of the existing structure instead of touching the part.
+    /// </summary>
+    private void hru(StlModel model, Vector32 point, Vector32 normal, Guid? id)
+    {
+        ItemBuffer buffer = new ItemBuffer();
+        SupportBody.BuildSupportGeometry(ref point, ref normal, id, PrintSession.GetCurrentSupportProfile().SupportBasicSettings, model, buffer, true, null);
+        ManualSupportPlacement.Preview(buffer);
+    }
+
+    /// <summary>
+    /// Builds a basic support at every picked point and commits them per model.
+    /// </summary>
+    private void hrv()
+    {
+        foreach (var picks in ManualSupportPlacement.PicksByModel())
+        {
+            ItemBuffer buffer = new ItemBuffer();
+            foreach (PickablePanel pick in picks)
+            {
+                Vector32 point = pick.anchor;
+                Vector32 normal = pick.alignment;
+                SupportBody.BuildSupportGeometry(ref point, ref normal, pick.ParentId, PrintSession.GetCurrentSupportProfile().SupportBasicSettings, picks.Key, buffer, false, null);
+            }
+            ManualSupportPlacement.Commit(picks.Key, buffer);
+        }
     }
 
     /// <summary>

@@ -1,6 +1,9 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Collections.Generic;
+using System.Linq;
+using MiteZa.objects;
 
 [MenuItem(CommandCategory.Supports, "The internal support can be used to support internal cavities. Select multiple points and press enter to generate the geometry.", 0)]
 internal sealed partial class InternalSupportFeature : ToolWindowBase
@@ -64,6 +67,33 @@ internal sealed partial class InternalSupportFeature : ToolWindowBase
 	public void ApplyPointSet(PathSegment segment)
 	{
 		abnj(segment.Source, segment.Start, segment.End);
+	}
+
+	/// <summary>
+	/// Hover preview of the internal support joining the points picked on this model and the
+	/// hovered point.
+	/// </summary>
+	private void abnj(StlModel model, Vector32 point, Vector32 normal)
+	{
+		List<PickablePanel> picks = ManualSupportPlacement.PicksOn(model);
+		List<Vector32> points = picks.Select(p => p.anchor).ToList();
+		List<Vector32> normals = picks.Select(p => p.alignment).ToList();
+		points.Add(point);
+		normals.Add(normal);
+		ManualSupportPlacement.Preview((nodes, beams, braces) => TipBeamBuilder.BuildTipBeams(points, normals, PrintSession.GetCurrentSupportProfile().SupportInternalSetting, model, nodes, beams, braces));
+	}
+
+	/// <summary>
+	/// Joins the points picked on each model into one internal support and commits it.
+	/// </summary>
+	private void abnl()
+	{
+		foreach (var picks in ManualSupportPlacement.PicksByModel())
+		{
+			List<Vector32> points = picks.Select(p => p.anchor).ToList();
+			List<Vector32> normals = picks.Select(p => p.alignment).ToList();
+			ManualSupportPlacement.Commit(picks.Key, (nodes, beams, braces) => TipBeamBuilder.BuildTipBeams(points, normals, PrintSession.GetCurrentSupportProfile().SupportInternalSetting, picks.Key, nodes, beams, braces));
+		}
 	}
 
 	public void OnCancel()

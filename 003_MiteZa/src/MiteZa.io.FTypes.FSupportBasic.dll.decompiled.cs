@@ -341,7 +341,7 @@ internal sealed class ExtrudeHolesCommand : DocumentBase
 		// The path tool opens only when the main form permits the panel.
 		if (AppBootstrap.GetMainForm().CanOpenPanel<PathTool>())
 		{
-			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313721482), isQuickExp: false);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313721482), false);
 			PathTool tool = new PathTool(document);
 			Attach(tool, document);
 		}
@@ -412,9 +412,28 @@ internal sealed partial class CrossSupportCommand : DocumentBase
 		{
 			SetHighlighted(true);
 			SetActive(true);
-			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), isQuickExp: true);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
 			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetCurrentSupportProfile().SupportCrossSettings);
 			AppBootstrap.GetMainForm().ShowPanel(panel, document, focus: true);
+		}
+	}
+
+	/// <summary>
+	/// The points picked on each model, in pick order, become one cross support chain bound to
+	/// that model.
+	/// </summary>
+	public void ApplyCrossSupport()
+	{
+		CompositeNode composite = new CompositeNode();
+		foreach (var picks in ManualSupportPlacement.PicksByModel())
+		{
+			List<Vector32> points = picks.Select(p => p.anchor).ToList();
+			List<Vector32> normals = picks.Select(p => p.alignment).ToList();
+			composite.Add(new ElementBinding(picks.Key, new SupportCrossObject(picks.Key, points, normals, false, PrintSession.GetCurrentSupportProfile().SupportCrossSettings)));
+		}
+		if (composite.HasChildren())
+		{
+			PrintSession.ActiveDocument.Submit(composite, false);
 		}
 	}
 

@@ -1,5 +1,6 @@
 using MiteZa.fservices;
 using System;
+using MiteZa.objects;
 
 [MenuItem(CommandCategory.Supports, "The single support is the most simple support. It has a foot, main column and connecting cylinder to the object. Select the object to place supports. When pressing enter you generate all meshes. When you select a single support you can edit it's properties.", 0)]
 internal sealed partial class SingleSupportCommand : DocumentBase
@@ -47,7 +48,7 @@ internal sealed partial class SingleSupportCommand : DocumentBase
 		{
 			SetHighlighted(true);
 			SetActive(true);
-			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), createNew: true);
+			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
 			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, mInitialRun: true, PrintSession.GetCurrentSupportProfile().SupportSingleSetting);
 			AppBootstrap.GetMainForm().lxj(panel, document, createNew: true);
 		}
@@ -61,6 +62,35 @@ internal sealed partial class SingleSupportCommand : DocumentBase
 	public void ApplyFromSelection(PathSegment routableObject)
 	{
 		aran(routableObject.Source, routableObject.Start, routableObject.End, null);
+	}
+
+	/// <summary>
+	/// Hover preview of a single support under the point; with an id it hangs from that member of
+	/// the existing structure.
+	/// </summary>
+	private void aran(StlModel model, Vector32 point, Vector32 normal, Guid? id)
+	{
+		ItemBuffer buffer = new ItemBuffer();
+		SingleSupportElement.BuildSupports(ref point, ref normal, id, PrintSession.GetCurrentSupportProfile().SupportSingleSetting, model, buffer, true, null);
+		ManualSupportPlacement.Preview(buffer);
+	}
+
+	/// <summary>
+	/// Builds a single support at every picked point and commits them per model.
+	/// </summary>
+	private void arao()
+	{
+		foreach (var picks in ManualSupportPlacement.PicksByModel())
+		{
+			ItemBuffer buffer = new ItemBuffer();
+			foreach (PickablePanel pick in picks)
+			{
+				Vector32 point = pick.anchor;
+				Vector32 normal = pick.alignment;
+				SingleSupportElement.BuildSupports(ref point, ref normal, pick.ParentId, PrintSession.GetCurrentSupportProfile().SupportSingleSetting, picks.Key, buffer, false, null);
+			}
+			ManualSupportPlacement.Commit(picks.Key, buffer);
+		}
 	}
 
 	public void HideSupportPanel()

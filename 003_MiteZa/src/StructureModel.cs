@@ -463,8 +463,9 @@ public class StructureModel : SceneObject, IPersistable
     /// <summary>
     /// Connects a point on a member of this structure (or a free point when there is no member)
     /// to a second point: on another member when its id is given, else on the part, where the
-    /// new end is a tip. Beams that are hit are split there. The new members go into the lists
-    /// and the change is executed as one undo step.
+    /// new end is a tip. Beams that are hit are split there. The support connector calls this
+    /// while hovering, so the new members only go into the given preview lists; the structure
+    /// and the document are left unchanged (CreateMembersFromDrag commits).
     /// </summary>
     public void CreateMembers(Vector32 start, Guid? startMember, Vector32 end, Guid? endMember, List<BeamNode> newNodes, List<Beam> newBeams, List<BeamElement> newConnections)
     {
@@ -481,7 +482,6 @@ public class StructureModel : SceneObject, IPersistable
         newNodes?.AddRange(added.Solids);
         newBeams?.AddRange(added.Edges);
         newConnections?.AddRange(added.Notes);
-        Commit(added, removed);
     }
 
     /// <summary>

@@ -1,5 +1,8 @@
 using Axtra3D.Bridge.SDK;
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using MiteZa.objects;
 
 [MenuItem(CommandCategory.Supports, "The internal props can be used to support narrow area's between to sections of a part. They generate a single beam connecting part to part.", 0)]
 internal sealed partial class SupportBeamTool : DocumentBase {
@@ -38,5 +41,27 @@ internal sealed partial class SupportBeamTool : DocumentBase {
     }
     private void ApplyRecord(ObjectRecord record) => CreateBeam(record.Model, record.PointA, record.PointB);
     public void ApplySelection(PathSegment segment) => CreateBeam(segment.Source, segment.Start, segment.End);
+    /// <summary>
+    /// Hover preview of the prop from the point already picked on this model to the hovered point.
+    /// </summary>
+    private void CreateBeam(StlModel model, Vector32 point, Vector32 normal) {
+        List<PickablePanel> picks = ManualSupportPlacement.PicksOn(model);
+        if (picks.Count != 1) {
+            return;
+        }
+        ManualSupportPlacement.Preview((nodes, beams, braces) => SupportTipBuilder.AddSupportTip(picks[0].anchor, picks[0].alignment, point, normal, PrintSession.GetCurrentSupportProfile().SupportInternalPropSettings, model, nodes, beams, braces));
+    }
+    /// <summary>
+    /// Runs when the second point is picked: the two points of one model are joined by a prop.
+    /// </summary>
+    public void ActivateTool() {
+        foreach (var picks in ManualSupportPlacement.PicksByModel()) {
+            List<PickablePanel> pair = picks.ToList();
+            if (pair.Count != 2) {
+                continue;
+            }
+            ManualSupportPlacement.Commit(picks.Key, (nodes, beams, braces) => SupportTipBuilder.AddSupportTip(pair[0].anchor, pair[0].alignment, pair[1].anchor, pair[1].alignment, PrintSession.GetCurrentSupportProfile().SupportInternalPropSettings, picks.Key, nodes, beams, braces));
+        }
+    }
     public void DeactivateTool() => SetActive(false);
 }

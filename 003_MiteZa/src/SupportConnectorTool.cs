@@ -73,7 +73,7 @@ sealed class SupportConnectorTool : ToolWindowBase
         Guid? currConnectGuid = AppBootstrap.GetMainForm().Workspace.ConnectState.outSetting.First().ParentId;
         if (!currConnectGuid.HasValue && !ss.HasValue)
         {
-            ToolbarCommands.Connector.ConnectPart(stl, pickStart, pickEnd);
+            ConnectPart(stl, pickStart, pickEnd);
             return;
         }
         StructureModel sp = stl.FindAttachedByKey(AttachmentKind.Support);
@@ -81,6 +81,28 @@ sealed class SupportConnectorTool : ToolWindowBase
         {
             sp.CreateMembers(start, currConnectGuid, pickStart, ss, AppBootstrap.GetMainForm().Workspace.supportNodes, AppBootstrap.GetMainForm().Workspace.supportBeams, AppBootstrap.GetMainForm().Workspace.supportElements);
         }
+    }
+
+    /// <summary>
+    /// Hover preview of a part-to-part connection from the first anchor to the hovered point, both
+    /// ends getting tips from the current support profile.
+    /// </summary>
+    void ConnectPart(StlModel stl, Vector32 point, Vector32 normal)
+    {
+        PickablePanel first = AppBootstrap.GetMainForm().Workspace.ConnectState.outSetting.First();
+        SceneView view = AppBootstrap.GetMainForm().Workspace;
+        SupportTipBuilder.AddSupportTip(first.anchor, first.alignment, point, normal, PrintSession.GetCurrentSupportProfile().SupportInternalPropSettings, stl, view.supportNodes, view.supportBeams, view.supportElements);
+    }
+
+    /// <summary>
+    /// Both anchors lie on the part: they are joined by a beam with tips at both ends, added to
+    /// the part's support structure as one undo step.
+    /// </summary>
+    void ConnectLoose()
+    {
+        PickablePanel first = AppBootstrap.GetMainForm().Workspace.ConnectState.outSetting.First();
+        PickablePanel last = AppBootstrap.GetMainForm().Workspace.ConnectState.outSetting.Last();
+        ManualSupportPlacement.Commit(first.Owner, (nodes, beams, braces) => SupportTipBuilder.AddSupportTip(first.anchor, first.alignment, last.anchor, last.alignment, PrintSession.GetCurrentSupportProfile().SupportInternalPropSettings, first.Owner, nodes, beams, braces));
     }
 
     public void CancelSelection()
@@ -111,7 +133,7 @@ sealed class SupportConnectorTool : ToolWindowBase
         Guid? currConnectGuid2 = AppBootstrap.GetMainForm().Workspace.ConnectState.outSetting.Last().ParentId;
         if (!currConnectGuid.HasValue && !currConnectGuid2.HasValue)
         {
-            ToolbarCommands.Connector.ConnectLoose();
+            ConnectLoose();
         }
         else
         {

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 
 using SkiaSharp;
+using System.Linq;
+using MiteZa.objects;
 
 /// <summary>
 /// Collects points and keeps the integer bounding range of all points added through AddPoint, then
@@ -178,6 +180,32 @@ internal sealed partial class InternalTreeSupport : ToolWindowBase
         ApplySelection(segment.Source, segment.Start, segment.End);
     }
     
+    /// <summary>
+    /// Hover preview of the star joining the points picked on this model and the hovered point.
+    /// </summary>
+    public void ApplySelection(StlModel model, Vector32 point, Vector32 normal)
+    {
+        List<PickablePanel> picks = ManualSupportPlacement.PicksOn(model);
+        List<Vector32> points = picks.Select(p => p.anchor).ToList();
+        List<Vector32> normals = picks.Select(p => p.alignment).ToList();
+        points.Add(point);
+        normals.Add(normal);
+        ManualSupportPlacement.Preview((nodes, beams, braces) => SupportTreeNode.BuildTipBeams(points, normals, PrintSession.GetCurrentSupportProfile().SupportInternalTreeSetting, model, nodes, beams, braces));
+    }
+
+    /// <summary>
+    /// Joins the points picked on each model into one star and commits it.
+    /// </summary>
+    public void ActivateInternalTreeSupport()
+    {
+        foreach (var picks in ManualSupportPlacement.PicksByModel())
+        {
+            List<Vector32> points = picks.Select(p => p.anchor).ToList();
+            List<Vector32> normals = picks.Select(p => p.alignment).ToList();
+            ManualSupportPlacement.Commit(picks.Key, (nodes, beams, braces) => SupportTreeNode.BuildTipBeams(points, normals, PrintSession.GetCurrentSupportProfile().SupportInternalTreeSetting, picks.Key, nodes, beams, braces));
+        }
+    }
+
     public void DisableInternalTreeSupport()
     {
         SetActive(false);
