@@ -2,6 +2,13 @@ using System.Collections.Generic;
 using System.Linq;
 
 [FileType(MiteZa.io.FTypes.FSprueBar)] internal sealed class JunctionPathItem : AttachedLine, IPersistable {
+    /// <summary>
+    /// A bar sprue on the model, named like the sprue bar tool.
+    /// </summary>
+    public JunctionPathItem(MiteZa.objects.StlModel model, MiteZa.objects.FSprueBarSettings settings) : base(model, settings, ResourceStrings.LocalizedString1932(), false) {
+        }
+    public JunctionPathItem() {
+        }
     public new void WriteProperties(DataWriter writer) {
         if (!TypeRegistry.adse)
             base.WriteProperties(writer);

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using MiteZa.objects;
 
 internal sealed partial class SprueBarTool : DocumentBase
 {
@@ -29,6 +31,25 @@ internal sealed partial class SprueBarTool : DocumentBase
 			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
 			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetAppSettings().SprueBarSettings);
 			AppBootstrap.GetMainForm().ActivateTool(panel, document, true);
+		}
+	}
+
+	/// <summary>
+	/// The points picked on each model, in pick order, become one bar sprue; the picked surface
+	/// normals give the direction the junctions stand off from the model.
+	/// </summary>
+	public void ApplyBar()
+	{
+		CompositeNode composite = new CompositeNode();
+		foreach (var picks in ManualSupportPlacement.PicksByModel())
+		{
+			JunctionPathItem bar = new JunctionPathItem(picks.Key, (FSprueBarSettings)PrintSession.GetAppSettings().SprueBarSettings.Clone());
+			bar.BuildJunctions(picks.Select(p => p.anchor).ToList(), picks.Select(p => p.alignment).ToList());
+			composite.Add(new ElementBinding(picks.Key, bar));
+		}
+		if (composite.HasChildren())
+		{
+			PrintSession.ActiveDocument.Submit(composite, false);
 		}
 	}
 

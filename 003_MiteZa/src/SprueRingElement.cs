@@ -8,6 +8,17 @@ using MiteZa.objects;
 [FileType(MiteZa.io.FTypes.FSprueRing)]
 sealed class SprueRingElement : AttachedLine, IPersistable
 {
+    /// <summary>
+    /// A ring sprue on the model, named like the sprue ring tool.
+    /// </summary>
+    public SprueRingElement(StlModel model, FSprueRingSettings settings) : base(model, settings, ResourceStrings.LocalizedString2002(), false)
+    {
+    }
+
+    public SprueRingElement()
+    {
+    }
+
     public new void WriteProperties(DataWriter writer)
     {
         // The base data is written only when suppression is off. The depth data is always written.

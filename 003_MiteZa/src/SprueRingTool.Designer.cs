@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using MiteZa.objects;
 
 internal sealed partial class SprueRingTool : DocumentBase
 {
@@ -32,6 +34,24 @@ internal sealed partial class SprueRingTool : DocumentBase
 			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
 			AttachedObjectPanel2 value = new AttachedObjectPanel2(document, true, PrintSession.GetAppSettings().SprueRingSettings);
 			AppBootstrap.GetMainForm().ActivateTool(value, document, true);
+		}
+	}
+
+	/// <summary>
+	/// The points picked on each model become one ring sprue around their centre.
+	/// </summary>
+	public void Execute()
+	{
+		CompositeNode composite = new CompositeNode();
+		foreach (var picks in ManualSupportPlacement.PicksByModel())
+		{
+			SprueRingElement ring = new SprueRingElement(picks.Key, (FSprueRingSettings)PrintSession.GetAppSettings().SprueRingSettings.Clone());
+			ring.BuildRingSegments(picks.Select(p => p.anchor).ToList());
+			composite.Add(new ElementBinding(picks.Key, ring));
+		}
+		if (composite.HasChildren())
+		{
+			PrintSession.ActiveDocument.Submit(composite, false);
 		}
 	}
 

@@ -9,6 +9,17 @@ internal sealed class SprueStarBuilder : AttachedLine, IPersistable
 
     #region Methods - Public
 
+    /// <summary>
+    /// A star sprue on the model, named like the sprue star tool.
+    /// </summary>
+    public SprueStarBuilder(StlModel model, FSprueStarInternalSettings settings) : base(model, settings, ResourceStrings.LocalizedString1962(), false)
+    {
+    }
+
+    public SprueStarBuilder()
+    {
+    }
+
     public new void WriteProperties(DataWriter a)
     {
         // When TypeRegistry.adse is set, base data is skipped, but the depth is always written.

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using MiteZa.objects;
 
 internal sealed partial class SprueStarSettingsCommand : DocumentBase
 {
@@ -38,6 +40,24 @@ internal sealed partial class SprueStarSettingsCommand : DocumentBase
 			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
 			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, mInitialRun: true, PrintSession.GetAppSettings().SprueStarInternalSettings);
 			AppBootstrap.GetMainForm().lxj(panel, document, createNew: true);
+		}
+	}
+
+	/// <summary>
+	/// The points picked on each model become one star sprue joined at their centre.
+	/// </summary>
+	public void aqzz()
+	{
+		CompositeNode composite = new CompositeNode();
+		foreach (var picks in ManualSupportPlacement.PicksByModel())
+		{
+			SprueStarBuilder star = new SprueStarBuilder(picks.Key, (FSprueStarInternalSettings)PrintSession.GetAppSettings().SprueStarInternalSettings.Clone());
+			star.BuildDiameterLayout(picks.Select(p => p.anchor).ToList());
+			composite.Add(new ElementBinding(picks.Key, star));
+		}
+		if (composite.HasChildren())
+		{
+			PrintSession.ActiveDocument.Submit(composite, false);
 		}
 	}
 
