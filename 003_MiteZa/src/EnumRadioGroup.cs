@@ -8,7 +8,7 @@ using System.Windows.Forms;
 /// Radio group with one button per value of T, built in declaration order. Button index is used
 /// directly as the enum's integer value, so T is expected to be numbered 0..n-1 without gaps.
 /// </summary>
-public sealed class EnumRadioGroup<T> : UserControl, ISelectionGroup<T>, IVisualItem, INamedObject
+public sealed class EnumRadioGroup<T> : UserControl, ISelectionGroup<T>, IVisualItem, INamedObject, OptionSelector
     where T : Enum
 {
         private List<RadioButton> radioButtons = new List<RadioButton>();
@@ -125,6 +125,8 @@ public sealed class EnumRadioGroup<T> : UserControl, ISelectionGroup<T>, IVisual
                 while ((object)eventHandler != eventHandler2);
             }
         }
+
+        public void ApplyTooltip(System.Windows.Forms.ToolTip toolTip, string text) => SetToolTips(toolTip, text);
 
         public void SetToolTips(System.Windows.Forms.ToolTip toolTip, string text)
         {

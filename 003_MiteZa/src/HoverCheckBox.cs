@@ -7,7 +7,7 @@ using System.Windows.Forms;
 /// Windows Forms check box exposed through the generic view interfaces; several accessors map to
 /// unrelated control properties, so callers must use each pair consistently.
 /// </summary>
-public sealed class HoverCheckBox : CheckBox, IPreviewItem, IVisualItem, INamedObject
+public sealed class HoverCheckBox : CheckBox, IPreviewItem, IVisualItem, INamedObject, ToggleOption
 {
     private bool _imageMode;
     private EventHandler _clickEvent;
@@ -33,6 +33,8 @@ public sealed class HoverCheckBox : CheckBox, IPreviewItem, IVisualItem, INamedO
         if(!string.IsNullOrEmpty(tag))
         { SetNote(tag);}
     }
+
+    public void ApplyTooltip(ToolTip toolTip, string text) => toolTip?.SetToolTip(this, text);
 
     private void _Disposed(object? sender, EventArgs e)
     {

@@ -3,7 +3,7 @@ using SkiaSharp;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualItem, INamedObject
+public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualItem, INamedObject, NumericEditor
 {
     #region fields
 
@@ -104,6 +104,8 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     /// </summary>
     /// <param name="toolTip"></param>
     /// <param name="text"></param>
+    public void ApplyTooltip(ToolTip toolTip, string text) => SetToolTipForChildren(toolTip, text);
+
     public void SetToolTipForChildren(ToolTip toolTip, string text)
     {
         object tb = null;

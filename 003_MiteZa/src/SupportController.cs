@@ -439,7 +439,7 @@ internal sealed class SupportController : ComponentBase
                 var newPoints = new List<SupportPoint>();
                 float referenceDiameter = GetReferenceDiameter();
                 // Generated points start one first-layer height above the model's base height.
-                float baseHeight = model.GetBaseHeight() + PrintSession.GetSlicer().GetLayer(0).LayerHeight;
+                float baseHeight = model.GetBaseHeight() + PrintSession.GetSlicer().GetItem(0).Center;
                 if (item is CreaseElement crease)
                 {
                     crease.SetWidth(creaseDensity);

@@ -100,7 +100,7 @@ internal sealed class SupportSettingsPanel3 : IDisposable
         this.btnSegmentsX.SetDecimals(0);
         tabExperimental.AddRow(ResourceStrings.GetString210(), this.btnSegmentsX);
         tabExperimental.AddRow(ResourceStrings.GetString228(), this.btnSegmentsY);
-        this.objectControlPointFilterFormula.SetToolTip(ResourceStrings.LocalizedString2802());
+        this.objectControlPointFilterFormula.SetNote(ResourceStrings.LocalizedString2802());
         tabExperimental.AddRow(ResourceStrings.LocalizedString2792(), this.objectControlPointFilterFormula);
         tabDesignSurface.AddLinkedObject(StringPool.GetString(
             313698175), ResourceStrings.ResourceString029(), tabCritical, true, IconCache.GetIcon(typeof(ArcAndDotDrawing), null));
@@ -373,7 +373,7 @@ internal sealed class SupportSettingsPanel3 : IDisposable
         this.btnSegments.SetIsSelected(profile.StructureSegments);
         this.btnSegmentsX.SetValue(profile.StructureSegmentsX);
         this.btnSegmentsY.SetValue(profile.StructureSegmentsY);
-        this.objectControlPointFilterFormula.SetText(profile.PointFilterFormula);
+        this.objectControlPointFilterFormula.SetName4(profile.PointFilterFormula);
         this.btnPlaceAboveBaseSurface.SetIsSelected(profile.PlaceAboveBase);
         this.btnPlaceAboveBaseSurfaceAmount.SetValue(profile.PlaceAboveBaseAmount);
         UpdateEnabledStates();
@@ -415,7 +415,7 @@ internal sealed class SupportSettingsPanel3 : IDisposable
         profile.StructureSegments = this.btnSegments.GetIsSelected();
         profile.StructureSegmentsX = (int)this.btnSegmentsX.GetValue();
         profile.StructureSegmentsY = (int)this.btnSegmentsY.GetValue();
-        profile.PointFilterFormula = this.objectControlPointFilterFormula.GetText();
+        profile.PointFilterFormula = this.objectControlPointFilterFormula.GetName4();
         profile.PlaceAboveBase = this.btnPlaceAboveBaseSurface.GetIsSelected();
         profile.PlaceAboveBaseAmount = this.btnPlaceAboveBaseSurfaceAmount.GetValue();
     }

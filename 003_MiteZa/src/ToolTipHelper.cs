@@ -170,9 +170,9 @@ public static class ToolTipHelper
 
     public static void SetToolTipText(ToolTip tip, INamedObject o)
     {
-        if (!string.IsNullOrEmpty(o.GetToolTip()))
+        if (!string.IsNullOrEmpty(o.GetNote()))
         {
-            string s = o.GetToolTip();
+            string s = o.GetNote();
 
             // Typed editors receive tip even when it is null. Only the generic path checks for
             // null.
@@ -192,7 +192,7 @@ public static class ToolTipHelper
         // tooltip text.
         if (o is IItemContainer)
         {
-            foreach (INamedObject m in (o as IItemContainer).GetItems())
+            foreach (INamedObject m in (o as IItemContainer).GetChildren())
             {
                 SetToolTipText(tip, m);
             }

@@ -206,7 +206,7 @@ internal sealed class VolumeSupportTool : DocumentBase
     static List<PointPair3> create_infill(VolumeSupportSettings aprofilelite, List<PolygonNode> p1)
     {
         List<PointPair3> result = new List<PointPair3>();
-        if (aprofilelite.InfillType == MiteZa.fsettings.VolumeSupportInfillType.TriangularLines)
+        if (aprofilelite.InfillType == MiteZa.fsettings.VolumeSupportInfillType.HoneyComb)
         {
             List<PointPair3> infilllines = GridLayoutBuilder.BuildHexGrid(p1, aprofilelite.InfillPatternSize);//list of start-endpoint pairs
             result.AddRange(infilllines);
