@@ -68,7 +68,7 @@ public enum ObjectKind
 {
     None,
     Model,
-    Normal,
+    Normal = Model,
     Default,
     Solid,
     Hollow,
