@@ -1,7 +1,7 @@
 using System;
 using SkiaSharp;
 
-[FileType(typeof(MiteZa.io.FTypes.FSphere))]
+[FileType(MiteZa.io.FTypes.FSphere)]
 internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
 {
     private static Vector32[] templateVertices;
@@ -26,7 +26,7 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
         Vector32[] vertices = new Vector32[templateVertices.Length];
         mesh.SetVertices(vertices);
         SetTriangles(new Triangle[templateTriangles.Length]);
-        agpa();
+        ResetTriangleIndices();
         // The buffers must be allocated at template size before these copies, because CopyTo fills
         // them in place.
         templateTriangles.CopyTo(GetTriangles(), 0);
@@ -48,18 +48,18 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
             return 0;
         }
     }
-    public void WriteData(DataWriter writer)
+    public new void WriteProperties(DataWriter writer)
     {
         if (!TypeRegistry.adse)
         {
-            base.WriteData(writer);
+            base.WriteProperties(writer);
         }
     }
-    public void ApplyTransform(ISettingsReader reader)
+    public new void ReadProperties(ISettingsReader reader)
     {
         if (!TypeRegistry.adse)
         {
-            base.__nd4d8281b32c71c7e37c2dc68(reader);
+            base.ReadProperties(reader);
         }
     }
     /// <summary>
@@ -94,11 +94,11 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
     public CanvasSettings CloneTyped()
     {
         CanvasSettings source = this;
-        return (CanvasSettings)source.__ne5786031783a3837976abec7();
+        return (CanvasSettings)source.CloneCore();
     }
-    protected FoldableMesh __ne5786031783a3837976abec7()
+    protected override FoldableMesh CloneCore()
     {
-        return (CanvasSettings)base.__ne5786031783a3837976abec7();
+        return (CanvasSettings)base.CloneCore();
     }
     /// <summary>
     /// Starts from 20 faces and multiplies by 4 for each level up to MeshDetail+1; MeshDetail 0
@@ -120,7 +120,7 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
         Vector32 sum = Vector32.None2;
         for (int index = 0; index < GetVertices().Length; index++)
         {
-            sum += weight * agpz(GetVertices()[index]);
+            sum += weight * TransformToWorld(GetVertices()[index]);
         }
         return sum;
     }
@@ -128,7 +128,7 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
     {
         // The distance from the first vertex to the centroid is taken as the radius, which assumes
         // every vertex sits equally far out.
-        return (agpz(GetVertices()[0]) - Centroid()).avaf();
+        return (TransformToWorld(GetVertices()[0]) - Centroid()).avaf();
     }
     public override float ComputeMeshArea()
     {

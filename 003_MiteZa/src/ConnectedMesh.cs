@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
-[FileType("MiteZa.io.FTypes.FMesh")]
+[FileType(MiteZa.io.FTypes.FMesh)]
 public partial class ConnectedMesh : FoldableMesh, IPersistable
 {
 	public ConnectedMesh(SKColor someColorInformation, List<Triangle2> theTriangles) : base(someColorInformation) => LoadTriangles(theTriangles);
@@ -15,14 +15,14 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 
 	public void WriteData(DataWriter sdr) {
 		if (!TypeRegistry.SkipBaseData) {
-			base.WriteData(sdr);
+			base.WriteProperties(sdr);
 		}
 		TypeRegistry.ApplyDepth(sdr, PropertyCount);
 	}
 
 	public void Render(ISettingsReader stringIndexer) {
 		if (!TypeRegistry.SkipBaseData) {
-			base.Render(stringIndexer);
+			base.ReadProperties(stringIndexer);
 		}
 		TypeRegistry.LoadDepth(stringIndexer);
 	}

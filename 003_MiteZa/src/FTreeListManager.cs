@@ -342,6 +342,7 @@ public interface ToolBase : IDisposable {
     void SetEnabled(bool value);
     void Refresh();
     void RaiseSecondaryClick();
+    bool CanConfirm();
 }
 
 /// <summary>
@@ -634,8 +635,8 @@ internal interface IRequestHandler {
 }
 
 public sealed class CachedItem {
-    public float Height;
-    public List<IndexedPoint> Segments;
+    public float ZOffset;
+    public List<IndexedPoint> MovedPoints;
 }
 
 internal struct LineIntersection {

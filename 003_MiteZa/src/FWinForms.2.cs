@@ -177,6 +177,14 @@ internal abstract class ComponentBase : ToolBase, IDisposable
     {
         OnSecondaryChanged(secondaryControl, EventArgs.Empty);
     }
+    /// <summary>
+    /// The secondary control is the panel's apply button; it can be confirmed only while it exists
+    /// and is shown (OnActiveChanged hides it when the action is unavailable).
+    /// </summary>
+    public bool CanConfirm()
+    {
+        return secondaryControl != null && secondaryControl.GetIsVisible();
+    }
     public void Refresh()
     {
         source.DoNothing();

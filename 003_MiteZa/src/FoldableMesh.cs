@@ -75,6 +75,8 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
 
     public ref GumballFlags agma => ref gumballFlags;
     public ref GumballFlags Gumball => ref gumballFlags;
+    public ref bool agmn => ref volumeDirty;
+    public ref bool agmo => ref areaDirty;
 
     private static object syncRoot = new object();
 

@@ -127,7 +127,7 @@ internal sealed class MainPresenter
 
             if (evArgs.isChecked)
             {
-                Get_PartList()?.Redraw();
+                Get_PartList()?.RefreshTree();
             }
         });
     }
@@ -136,7 +136,7 @@ internal sealed class MainPresenter
     {
         PrintSession.History.RecalculateCenter();
         Canvas.Invalidate(true);
-        Get_PartList()?.Redraw();
+        Get_PartList()?.RefreshTree();
     }
 
     /// <summary>
@@ -390,7 +390,7 @@ internal sealed class MainPresenter
             return;
         }
 
-        partList.Redraw();
+        partList.RefreshTree();
 
         #endregion
     }
@@ -957,7 +957,7 @@ internal sealed class MainPresenter
             uiComponent.Refresh();
         }
 
-        CanvasSettings.IsPrepared = false;
+        CanvasSettings.TemplateReady = false;
         CylinderShape.UnitMeshReady = false;
 
         PrintSession.SetIsSupportsHidden(false);
@@ -1099,12 +1099,12 @@ internal sealed class MainPresenter
         if (value)
         {
             Get_MachinePrintProfile().EnableEditing();
-            Get_PartList().EnableEditing();
+            Get_PartList().EnableTreeView();
         }
         else
         {
             Get_MachinePrintProfile().DisableEditing();
-            Get_PartList().DisableEditing();
+            Get_PartList().DisableTreeView();
         }
 
         Canvas.SetOverlayEnabled(value);

@@ -194,7 +194,7 @@ namespace MiteZa.objects
 
 		public virtual void UpdateBounds()
 		{
-			Tuple<BoundingBox3, BoundingBox3> bounds = AppBootstrap.GetLicenseService().ComputeBounds(this);
+			Tuple<BoundingBox3, BoundingBox3> bounds = AppBootstrap.GetLicenseService().CombineBounds(this);
 			SetBoundingBox(bounds.Item1);
 			SetClipBox(bounds.Item2);
 
@@ -223,7 +223,7 @@ namespace MiteZa.objects
 
 		public StlModel Clone3()
 		{
-			return (StlModel)CloneObject();
+			return (StlModel)__ne5786031783a3837976abec7();
 		}
 
 		/// <summary>
@@ -231,9 +231,9 @@ namespace MiteZa.objects
 		/// Children and support data are copied over with their parent set to the clone, so nothing
 		/// is shared with the source.
 		/// </summary>
-		protected virtual object CloneObject()
+		protected override Part __ne5786031783a3837976abec7()
 		{
-			StlModel clone = (StlModel)base.CloneObject();
+			StlModel clone = (StlModel)base.__ne5786031783a3837976abec7();
 			clone.SetMode(GetMode());
 			clone.SetShowObjectNames(GetShowObjectNames());
 			clone.SetChildren2(new List<SceneObject>());
@@ -725,7 +725,7 @@ namespace MiteZa.objects
 				DrawChildren();
 				ToolbarCommands.CriticalAreaShader.SetMode(0);
 			}
-			if (!PrintSession.IsLayerPreview && !PrintSession.IsScreenshotMode && !PrintSession.History.IsInteracting)
+			if (!PrintSession.IsLayerPreview && !PrintSession.PickingMode && !PrintSession.History.IsInteracting)
 			{
 				supportRenderer?.Render(this);
 			}
