@@ -102,7 +102,7 @@ internal sealed class BuildOverlayRenderer
                 // the flat frame and labels stay off too.
                 if (PrintSession.ViewSize.Z >= 0f)
                 {
-                    PrintSession.ComponentCache[stlPath].Draw();
+                    PrintSession.ComponentCache[stlPath].RelayoutChildren();
                 }
                 stlDrawn = true;
             }

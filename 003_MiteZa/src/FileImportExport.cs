@@ -241,9 +241,9 @@ internal static class FileImportExport
         }
         // When this flag is set, every import is replaced by an STL importer with its parameters,
         // whatever the extension.
-        if (ToolbarCommands.ImportMagicsThinSupports.arai)
+        if (ToolbarCommands.ImportMagicsThinSupports.IsImported)
         {
-            importer = new StlImporter(ReportResult, ReportLocation, path, ToolbarCommands.ImportMagicsThinSupports.arak, ToolbarCommands.ImportMagicsThinSupports.araj);
+            importer = new StlImporter(ReportResult, ReportLocation, path, ToolbarCommands.ImportMagicsThinSupports.SupportSuffix, ToolbarCommands.ImportMagicsThinSupports.SupportThickness);
         }
         // Reached for recognized extensions with no branch here; nothing is queued or recorded.
         if (importer == null)
@@ -280,7 +280,7 @@ internal static class FileImportExport
         {
             PrintSession.GetAppSettings().RecentFiles.RemoveRange(num, PrintSession.GetAppSettings().RecentFiles.Count - num);
         }
-        ToolbarCommands.RecentFiles.gbw();
+        ToolbarCommands.RecentFiles.RefreshRecentFiles();
     }
 
     public static void StartImport(ImporterBase importer, bool activate)
@@ -368,7 +368,7 @@ internal static class FileImportExport
         if (FileOperationBase.CountFilteredObjects(selectedOnly) == 0)
         {
             AppBootstrap.GetLogger().ShowNotice(ResourceStrings.ResourceText267());
-            ToolbarCommands.StlLinkExport.agto = false;
+            ToolbarCommands.StlLinkExport.IsExportPending = false;
             return;
         }
         string x = Path.GetExtension(path).ToLower();
@@ -383,7 +383,7 @@ internal static class FileImportExport
             StringPool.GetString(313769262)
         }.Contains(x) && FileOperationBase.HasSpecialItems(selectedOnly) && !AppBootstrap.GetLogger().ConfirmWithLevel(ResourceStrings.LocalizedString120(), ResourceStrings.GetString179(), AlertLevel.Warning))
         {
-            ToolbarCommands.StlLinkExport.agto = false;
+            ToolbarCommands.StlLinkExport.IsExportPending = false;
             return;
         }
         FileOperationBase value = null;
@@ -501,10 +501,10 @@ internal static class FileImportExport
             {
                 ToolbarCommands.Exit.RaiseChanged(EventArgs.Empty);
             }
-            if (ToolbarCommands.StlLinkExport.agto)
+            if (ToolbarCommands.StlLinkExport.IsExportPending)
             {
-                ToolbarCommands.StlLinkExport.agto = false;
-                ToolbarCommands.StlLinkExport.agtr();
+                ToolbarCommands.StlLinkExport.IsExportPending = false;
+                ToolbarCommands.StlLinkExport.OpenInStlLink();
             }
         });
     }

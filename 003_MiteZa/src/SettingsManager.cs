@@ -114,7 +114,7 @@ internal sealed class SettingsManager
             }
             foreach (MachineExportFile exportfile in item.exportfiles)
             {
-                exportfile.Normalize();
+                exportfile.NormalizeLineEndings();
             }
             // Runs only after the profiles and export files above have been normalized.
             MachineHelpers.SaveMachinePrintProfiles(item);

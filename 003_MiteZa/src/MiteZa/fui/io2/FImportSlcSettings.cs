@@ -112,4 +112,22 @@ public sealed class FImportSlcSettings : FSubSettings
             _useMultiThreading = value;
         }
     }
+
+    private bool _splitIntoSeperateParts;
+
+    /// <summary>
+    /// Passed to the SLC importer as its last flag: each contour group becomes a part of its own.
+    /// Off by default.
+    /// </summary>
+    public bool SplitIntoSeperateParts
+    {
+        get
+        {
+            return _splitIntoSeperateParts;
+        }
+        set
+        {
+            _splitIntoSeperateParts = value;
+        }
+    }
 }
