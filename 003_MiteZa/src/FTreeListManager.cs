@@ -200,7 +200,7 @@ public enum ChoiceKind : int {
 }
 
 internal interface IEnumeratorSource {
-    ICursor CreateCursor();
+    IEnumeratorBase CreateCursor();
 }
 
 internal struct LookupEntry {
