@@ -87,7 +87,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 		if (setting.Type == BasePlateType.Contour_Beta)
 		{
 			bool startAtLeftMost;
-			List<List<Vector2>> list2 = tdo().atsm(true, false, out startAtLeftMost, out offset, 256);
+			List<List<Vector2>> list2 = tdo().BuildSupportLoops(true, false, out startAtLeftMost, out offset, 256);
 			if (list2.Count > 0)
 			{
 				list = list2[0];
