@@ -18,6 +18,11 @@ internal sealed class LayerPreviewBuilder2
 
 	public List<Triangle2> FlaggedPaths = new List<Triangle2>();
 
+	/// <summary>
+	/// The half below the plane (PlaneSplitter); drawn in the flagged colour.
+	/// </summary>
+	public List<Triangle2> LowerTriangles => FlaggedPaths;
+
 	public List<Triangle2> PendingPaths = new List<Triangle2>();
 
 	public Vector32 MinBounds;
@@ -25,6 +30,11 @@ internal sealed class LayerPreviewBuilder2
 	public Vector32 MaxBounds;
 
 	public int CounterA;
+
+	/// <summary>
+	/// Triangles cut across two edges (PlaneSplitter).
+	/// </summary>
+	public ref int SplitCount => ref CounterA;
 
 	public int CounterB;
 

@@ -414,7 +414,7 @@ internal sealed class QuadBatch : RenderItem
             index++;
         }
         ItemCount = 3 * items.Count;
-        MarkDirty();
+        RequestUpdate();
     }
     /// <summary>
     /// count is in triangles; required is in vertex slots. The arrays grow only when full, and then
@@ -439,7 +439,7 @@ internal sealed class QuadBatch : RenderItem
         // arrays are swapped.
         ItemCount = savedCount;
         DebugDraw.LogDebugOutput("Updating Line Buffer");
-        MarkDirty();
+        RequestUpdate();
     }
     public override void ResetState()
     {
@@ -476,7 +476,7 @@ internal sealed class QuadBatch : RenderItem
         // after drawing.
         if (capture)
             if (ImageEditorPage.CurrentSnapshot != null)
-                ImageEditorPage.CurrentSnapshot.BeginCapture(true);
+                ImageEditorPage.CurrentSnapshot.Bind(true);
         OptionsPage options = ServiceLocator.GetSlicerManager();
         options.ApplyOptions(matrix, color, false, alternateShading, capture);
         AppBootstrap.GetDeviceService().GlBindVertexArray(LayoutHandle);
@@ -502,7 +502,7 @@ internal sealed class QuadBatch : RenderItem
         ServiceLocator.GetSlicerManager().ResetProgram();
         if (capture)
             if (ImageEditorPage.CurrentSnapshot != null)
-                ImageEditorPage.CurrentSnapshot.EndCapture();
+                ImageEditorPage.CurrentSnapshot.Unbind();
     }
     public override void Reset()
     {

@@ -16,7 +16,7 @@ internal sealed class StartupPage : ProgressDialogBase
     private TextBox2 outputBox;
 
     public StartupPage(Document document)
-            : base(document, ResourceStrings.ResourceString313701783(), typeof(MeshRepairPanel))
+            : base(document, ResourceStrings.ResourceString313701783(), typeof(MeshRepairView))
     {
         Initialize();
         // The repair tool must sit beside the entry executable; otherwise the option is hidden and

@@ -42,7 +42,7 @@ internal sealed class ZoomSettingsPanel : ControlPanelBase
         }
 
         zoomCombo = AppBootstrap.ControlFactory.CreateComboBox(StringPool.GetString(313569541), list, null);
-        zoomCombo.AddSelectionChangedHandler(new EventHandler(OnPresetChanged));
+        zoomCombo.AddSelectedIndexChangedHandler(new EventHandler(OnPresetChanged));
         customZoomInput.SetIsVisible(false);
         customZoomInput.AddValueChangedHandler(new EventHandler(OnCustomZoomChanged));
         layout.AddControls(new object[1] { zoomCombo });

@@ -190,7 +190,7 @@ namespace MiteZa.fobject
                     }
                 }
 
-                AppBootstrap.GetMainForm().Viewport.BoxRenderer.DrawBox(Matrix42.CreateTranslation(GetOffset()), SkiaHelpers.ToHsla(effectColor), 30f);
+                AppBootstrap.GetMainForm().Viewport.pointBuffer.ApplyScaled(Matrix42.CreateTranslation(GetOffset()), SkiaHelpers.ToHsla(effectColor), 30f);
             }
             else
             {
@@ -296,7 +296,7 @@ namespace MiteZa.fobject
             {
                 // In bounding-box mode, picking uses the box at the absolute offset, the same
                 // shape that RelayoutChildren draws.
-                AppBootstrap.GetMainForm().Viewport.BoxRenderer.PickBox(Matrix42.CreateTranslation(GetOffset()), pickId);
+                AppBootstrap.GetMainForm().Viewport.pointBuffer.ApplyMode(Matrix42.CreateTranslation(GetOffset()), pickId);
                 return;
             }
 
