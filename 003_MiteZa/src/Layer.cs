@@ -192,6 +192,8 @@ public abstract class Layer : IDisposable, IVariableProvider
     {
         return _parts;
     }
+
+    public List<Polygon> GetPolygons() => GetParts();
     public void SetParts(List<Polygon> value)
     {
         _parts = value;
