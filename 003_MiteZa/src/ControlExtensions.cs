@@ -47,6 +47,8 @@ internal static class ControlExtensions
 
     public static void __n0df8ebce75f2e9fae65329bb(this GridLayout grid, params object[] cells) => grid.AddRow(cells);
 
+    public static void AddElement(this GridLayout grid, params object[] cells) => grid.AddRow(cells);
+
     public static List<INamedObject> __n777c873fd9d9ce1c7626ece1(this GridLayout grid) => grid.GetChildren();
 
     public static int __ne074c53568eaede92b955960(this IntEditor editor) => editor.GetValue();
@@ -73,4 +75,17 @@ internal static class ControlExtensions
     public static T GetSelected<T>(this EnumSelector<T> selector) where T : Enum => selector.GetValue();
 
     public static T GetSelectedEnum<T>(this EnumSelector<T> selector) where T : Enum => selector.GetValue();
+
+    public static void AddSelectedValueChanged<T>(this EnumSelector<T> selector, EventHandler handler) where T : Enum => selector.AddSelectionListener(handler);
+
+    /// <summary>
+    /// Cancel is the status icon clicked while the list is read-only (being picked), which the
+    /// list raises as SelectionMade.
+    /// </summary>
+    public static void AddCanceled<T>(this IItemList<T> list, EventHandler handler) => list.AddSelectionMade(handler);
+
+    /// <summary>
+    /// Renames a tab page and gives it a new image.
+    /// </summary>
+    public static void ModifiyNiceName(this IScene scene, string name, string title, SkiaSharp.SKBitmap image) => scene.AddSection(name, title, image);
 }

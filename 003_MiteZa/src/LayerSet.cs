@@ -14,4 +14,9 @@ internal sealed class LayerSet
     public List<PolygonNode> abct => margin_expanded;
     public List<PolygonNode> abcv => margin_expanded_for_render_base;
     public List<PointPair3> abcw => polydata_infill;
+    public List<PolygonNode> surfaces => polydata;
+    public List<PolygonNode> polygons => margin_expanded;
+    public List<PolygonNode> polygonInfills => margin_expanded_for_render;
+    public List<PolygonNode> polygonInfillsGood => margin_expanded_for_render_base;
+    public List<PointPair3> lines => polydata_infill;
 }

@@ -1848,6 +1848,8 @@ internal sealed class SceneView
 		outlineLines.AddPolygon(a.Points, b, color);
 	}
 
+	public void AddPolygon(PolygonNode a, float b, SKColor color) => AddMarkerMesh(a, b, color);
+
 	public void AddLabelAt(Vector32 a, Vector32 b, SKColor color, float rounded)
 	{
 		Vector32 src = a;
@@ -1872,6 +1874,12 @@ internal sealed class SceneView
 	}
 
 	public void ClearSelection() => ClearSelectionOutline();
+
+	public void ClearHighlightedFaces() => ClearSelectionOutline();
+
+	public void HighlightFaces(List<Triangle2> a) => SetSelectionOutline(a);
+
+	public List<Triangle2> GetHighlightedFaces() => GetSelectionOutline();
 
 	public void ClearSceneNodes()
 	{
@@ -1943,6 +1951,8 @@ internal sealed class SceneView
 
 	public void aile() => RegisterViewTypes();
 
+	public void EndFaceSelection() => RegisterViewTypes();
+
 	public void RegisterScreenTypes()
 	{
 		items.Clear();
@@ -1962,6 +1972,8 @@ internal sealed class SceneView
 	
 
 	public void ClearPicks() => RegisterScreenTypes();
+
+	public void ClearSelectionVisualisation() => RegisterScreenTypes();
 
 	public void RegisterLabelTypes()
 	{
@@ -2022,6 +2034,8 @@ internal sealed class SceneView
 	
 
 	public void ClearPreview(bool a) => ClearTransient(a);
+
+	public void ClearRenderItems(bool a) => ClearTransient(a);
 
 	public void ClearTitleBanner()
 	{

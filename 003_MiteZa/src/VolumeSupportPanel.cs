@@ -98,9 +98,91 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
 
     #endregion
 
+    /// <summary>
+    /// Picks on the model add polygon points; the polygon and the controls follow the selection.
+    /// </summary>
+    public VolumeSupportPanel(Document document) : base(document, ResourceStrings.GetText066(), typeof(GeometryLayer))
+    {
+        this.Initialize();
+        MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(this.OnSelectionChanged, this.GetInstanceId());
+        MessageBus.GetInstance().Subscribe<SupportSegmentData>(this.CreateVirtualPolygon, this.GetInstanceId());
+        MessageBus.GetInstance().Subscribe<ElementHolder>(this.OnPointsChanged, this.GetInstanceId());
+        this.UpdateEnums();
+        this.ElementValueChanged();
+    }
+
+    /// <summary>
+    /// Names, defaults, ranges and units come from the VolumeSupportSettings property and its
+    /// FloatOption.
+    /// </summary>
+    private static NumericInput CreateOptionInput(VolumeSupportSettings defaults, string property)
+    {
+        System.Reflection.PropertyInfo info = typeof(VolumeSupportSettings).GetProperty(property);
+        FloatOption option = (FloatOption)Attribute.GetCustomAttribute(info, typeof(FloatOption));
+        return AppBootstrap.ViewRegistry.CreateBoxItem(property, (float)info.GetValue(defaults), option.MinValue, option.MaxValue, option.StepValue, option.Unit, string.Empty);
+    }
+
+    private static EnumSelector<T> CreateEnumInput<T>(string property, T value) where T : Enum
+    {
+        EnumSelector<T> selector = AppBootstrap.ViewRegistry.CreateEnumItem<T>(property, string.Empty);
+        selector.SetValue(value);
+        return selector;
+    }
+
     protected override void CreateControls()
     {
         this.InitializeControls(true);
+        VolumeSupportSettings defaults = new VolumeSupportSettings();
+        FloatOption angleOption = (FloatOption)Attribute.GetCustomAttribute(typeof(VolumeSupportSettings).GetProperty(nameof(VolumeSupportSettings.TipMaxSurfaceAngle)), typeof(FloatOption));
+        this.accordions = AppBootstrap.ViewRegistry.CreateScene();
+        this.accPlacement = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.ResourceString305(), null);
+        this.accInfill = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.LocalizedString187(), null);
+        this.accTips = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.ResourceString313698182(), null);
+        this.placementGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        this.infillGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        this.tipsGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        this.volumeSupportPlacementData = CreateEnumInput(nameof(VolumeSupportSettings.PlacementType), defaults.PlacementType);
+        this.volumeSupportInfillTypeData = CreateEnumInput(nameof(VolumeSupportSettings.InfillType), defaults.InfillType);
+        this.volumeSupportTipTypeData = CreateEnumInput(nameof(VolumeSupportSettings.TipType), defaults.TipType);
+        this.faceList = AppBootstrap.ViewRegistry.CreateItemList<Triangle2>(string.Empty, string.Empty);
+        this.pointList = AppBootstrap.ViewRegistry.CreateItemList<PickablePanel>(string.Empty, string.Empty);
+        this.faceListLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        this.pointListLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        this.infillWallThicknessLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        this.infillPatternSizeLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        this.outerWallThicknessLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        this.drainageHoleDiameterLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        this.tipDiameterLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        this.tipBeamDiameterTopLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        this.tipBeamDiameterBottomLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        this.tipDepthLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        this.tipDistanceLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        this.tipMaxSurfaceAngleLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        this.wallTipThicknessTopLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        this.wallTipThicknessBottomLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        this.wallTipDepthLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        this.wallTipDistanceLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        this.horizontalOffset = CreateOptionInput(defaults, nameof(VolumeSupportSettings.HorizontalOffset));
+        this.infillWallThickness = CreateOptionInput(defaults, nameof(VolumeSupportSettings.InfillWallThickness));
+        this.infillPatternSize = CreateOptionInput(defaults, nameof(VolumeSupportSettings.InfillPatternSize));
+        this.outerWallThickness = CreateOptionInput(defaults, nameof(VolumeSupportSettings.OuterWallThickness));
+        this.drainageHoleDiameter = CreateOptionInput(defaults, nameof(VolumeSupportSettings.DrainageHoleDiameter));
+        this.verticalPartOffset = CreateOptionInput(defaults, nameof(VolumeSupportSettings.VerticalPartOffset));
+        this.tipDiameter = CreateOptionInput(defaults, nameof(VolumeSupportSettings.TipDiameter));
+        this.tipBeamDiameterTop = CreateOptionInput(defaults, nameof(VolumeSupportSettings.TipBeamDiameterTop));
+        this.tipBeamDiameterBottom = CreateOptionInput(defaults, nameof(VolumeSupportSettings.TipBeamDiameterBottom));
+        this.tipDepth = CreateOptionInput(defaults, nameof(VolumeSupportSettings.TipDepth));
+        this.tipDistance = CreateOptionInput(defaults, nameof(VolumeSupportSettings.TipDistance));
+        this.wallTipThicknessTopInput = CreateOptionInput(defaults, nameof(VolumeSupportSettings.WallTipThicknessTop));
+        this.wallTipThicknessBottomInput = CreateOptionInput(defaults, nameof(VolumeSupportSettings.WallTipThicknessBottom));
+        this.wallTipDepthInput = CreateOptionInput(defaults, nameof(VolumeSupportSettings.WallTipDepth));
+        this.wallTipDistanceInput = CreateOptionInput(defaults, nameof(VolumeSupportSettings.WallTipDistance));
+        this.tipMaxSurfaceAngle = AppBootstrap.ViewRegistry.CreateRangeToggleItem(nameof(VolumeSupportSettings.TipMaxSurfaceAngle), (int)defaults.TipMaxSurfaceAngle, (int)angleOption.MinValue, (int)angleOption.MaxValue, 1, angleOption.Unit, false, string.Empty);
+        // The critical (overhang) angle read by PrintSession.GetCriticalAngle while this panel is open.
+        this.tipDistanceControl = AppBootstrap.ViewRegistry.CreateRangeToggleItem(nameof(SupportProfile.CriticalAngle), (int)PrintSession.GetCriticalAngle(), 0, 90, 1, angleOption.Unit, false, string.Empty);
+        this.chbOuterWall = AppBootstrap.ViewRegistry.CreatePreviewItem(nameof(VolumeSupportSettings.OuterWall), string.Empty, defaults.OuterWall, string.Empty);
+        this.chbDrainageHoles = AppBootstrap.ViewRegistry.CreatePreviewItem(nameof(VolumeSupportSettings.DrainageHoles), string.Empty, defaults.DrainageHoles, string.Empty);
+        this.chbChamferBottom = AppBootstrap.ViewRegistry.CreatePreviewItem(nameof(VolumeSupportSettings.ChamferBottom), string.Empty, defaults.ChamferBottom, string.Empty);
         this.placementGrid.AddColumns(new float[] { 60f, 40f });
         this.placementGrid.AddElement(new object[] { ResourceStrings.GetString081(), this.volumeSupportPlacementData });
         this.placementGrid.AddElement(new object[] { this.faceListLabel, this.faceList });
@@ -138,7 +220,7 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
         this.accTips.AddChild(this.tipsGrid);
         this.accordions.AddLinkedObject(StringPool.GetString(313606087), ResourceStrings.ResourceString313698182(), this.accTips, true, null);
         
-        this.source.InitializeContainers(new INamedObject[] { this.accordions, this.layout });
+        this.source.AddItems(new INamedObject[] { this.accordions, this.layout });
     }
 
     private void UpdateEnums()
@@ -212,17 +294,17 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
             this.RenderPreview();
         });
 
-        this.faceList.AddPickRequested((_, _) =>
+        this.faceList.AddItemsChanged((_, _) =>
         {
             PaintToolController tool = new PaintToolController(DeviceRole.Select, this.OnFaceSelectionCanceled, () =>
             {
                 this.isConfirmingSelection = true;
-                this.faceList.SetItems(AppBootstrap.GetMainForm().Viewport.FaceSelection.GetSelectedFaces().ToList());
+                this.faceList.SetItems(AppBootstrap.GetMainForm().Viewport.Selection.GetItems().ToList());
                 AppBootstrap.GetMainForm().Viewport.ClearSelectionVisualisation();
                 AppBootstrap.GetMainForm().Viewport.ClearRenderItems(true);
                 if (this.faceList.GetItems().Count > 0)
                 {
-                    AppBootstrap.GetMainForm().Viewport.HighlightFaces(AppBootstrap.GetMainForm().Viewport.FaceSelection.GetSelectedFaces());
+                    AppBootstrap.GetMainForm().Viewport.HighlightFaces(AppBootstrap.GetMainForm().Viewport.Selection.GetItems());
                     RenderPreview();
                 }
                 AppBootstrap.GetMainForm().Viewport.EndFaceSelection();
@@ -238,7 +320,7 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
                 this.faceList.SetIsReadOnly(true);
                 this.previousFaces = AppBootstrap.GetMainForm().Viewport.GetHighlightedFaces().ToList();
                 AppBootstrap.GetMainForm().Viewport.ClearHighlightedFaces();
-                AppBootstrap.GetMainForm().Viewport.FaceSelection.SetSelectedFaces(this.previousFaces, true);
+                AppBootstrap.GetMainForm().Viewport.Selection.AddItems(this.previousFaces, true);
                 this.OnActiveChanged(false);
             }
             this.ElementValueChanged();
@@ -252,7 +334,7 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
             this.ResetSelections();
         });
         
-        this.pointList.AddPickRequested(this.PointList_PickRequested);
+        this.pointList.AddItemsChanged(this.PointList_PickRequested);
         this.pointList.AddValidated(this.PointList_Validated);
         
         this.pointList.AddCanceled((_, _) =>
@@ -371,7 +453,7 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
             this.lastModel = a.model;
         }
 
-        PrintSession.ActiveDocument.ApplySelection(new ItemSelectionNotifier(new PickablePanel(a.model, a.startPoint, a.endPoint, null, null, 0.5f)), false);
+        PrintSession.ActiveDocument.RecordAction(new ItemSelectionNotifier(new PickablePanel(a.model, a.startPoint, a.endPoint, null, null, 0.5f)), false);
         
         this.DrawPolygon(AppBootstrap.GetMainForm().Viewport.PointSelection.Points.Select(p => p.anchor).ToList(), false);
         
@@ -386,12 +468,12 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
         {
             if (drawMarkers)
             {
-                AppBootstrap.GetMainForm().Viewport.AddMarker(points[i]);
+                AppBootstrap.GetMainForm().Viewport.AddTarget(points[i]);
             }
             if (points.Count > 1)
             {
                 int next = (i + 1) % points.Count;
-                AppBootstrap.GetMainForm().Viewport.AddLine(points[i], points[next], SKColors.Gray, 2f);
+                AppBootstrap.GetMainForm().Viewport.AddLabel(points[i], points[next], SKColors.Gray, 2f);
             }
         }
     }
@@ -403,7 +485,7 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
 
     protected override void OnSecondaryChanged(object sender, EventArgs e)
     {
-        if (!this.IsProcessing)
+        if (!this.isRunning)
         {
             List<StlModel> models = PrintSession.GetModelsForView();
             if (models.Count == 0)
@@ -424,7 +506,7 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
             this.ShowRunningState();
             if (ToolbarCommands.VolumeSupport.Generate(new ProgressCallback(this.ReportProgress), new CompletionCallback(this.OnGenerateCompleted), data) != CommandResult.BackgroundWorkStarted)
             {
-                this.StopProcessing(null);
+                this.ShowIdleState(null);
             }
         }
         else
@@ -442,7 +524,7 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
             AppBootstrap.GetMainForm().Viewport.ClearRenderItems(true);
             this.faceList.Reset();
             this.pointList.Reset();
-            PrintSession.GetActiveOverlay()?.ShowMessage(resultName);
+            PrintSession.GetActiveOverlay()?.WriteLine(resultName);
             base.FinishWithMessage(null);
         });
     }
@@ -516,7 +598,7 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
             {
                 Vector32 p = item.first + new Vector32(0f, 0f, zOffset);
                 Vector32 p2 = item.second + new Vector32(0f, 0f, zOffset);
-                AppBootstrap.GetMainForm().Viewport.AddLine(p, p2, polyColor, 2f);
+                AppBootstrap.GetMainForm().Viewport.AddLabel(p, p2, polyColor, 2f);
             }
         }
         
@@ -524,7 +606,9 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
         #endregion
     }
 
-    protected override void ElementValueChanged()
+    protected override void __nb8dcbcb8c8c1afef1327b272() => ElementValueChanged();
+
+    private void ElementValueChanged()
     {
         isLoaded = true;  
         this.faceListLabel.SetIsLocked(this.volumeSupportPlacementData.GetValue() == VolumeSupportPlacement.ManualFaceSelection);
@@ -707,7 +791,7 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
 
     private void FaceList_Validated(object sender, EventArgs e)
     {
-        PrintSession.ActiveTool.Confirm();
+        PrintSession.ActiveTool.__n73debcef49708db6003656fa();
     }
 
     private void FaceList_Canceled(object sender, EventArgs e)
@@ -726,7 +810,7 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
             this.pointList.SetIsReadOnly(true);
             foreach (PickablePanel point in this.pointList.GetItems())
             {
-                AppBootstrap.GetMainForm().Viewport.PointSelection.AddPoint(point);
+                AppBootstrap.GetMainForm().Viewport.PointSelection.Add(point);
             }
             AppBootstrap.GetMainForm().Viewport.ClearRenderItems(true);
             this.OnActiveChanged(false);
@@ -741,7 +825,7 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
 
     private void PointList_Validated(object sender, EventArgs e)
     {
-        PrintSession.ActiveTool.Confirm();
+        PrintSession.ActiveTool.__n73debcef49708db6003656fa();
     }
 
     private void PropertyListView_ValueChanged(object sender, EventArgs e)
