@@ -200,7 +200,7 @@ public enum ChoiceKind : int {
 }
 
 internal interface IEnumeratorSource {
-    ICursor CreateCursor();
+    IEnumeratorBase CreateCursor();
 }
 
 internal struct LookupEntry {
@@ -343,6 +343,7 @@ public interface ToolBase : IDisposable {
     void SetEnabled(bool value);
     void Refresh();
     void RaiseSecondaryClick();
+    bool CanConfirm();
 }
 
 /// <summary>
@@ -635,8 +636,8 @@ internal interface IRequestHandler {
 }
 
 public sealed class CachedItem {
-    public float Height;
-    public List<IndexedPoint> Segments;
+    public float ZOffset;
+    public List<IndexedPoint> MovedPoints;
 }
 
 internal struct LineIntersection {
