@@ -99,7 +99,8 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
     #endregion
 
     /// <summary>
-    /// Picks on the model add polygon points; the polygon and the controls follow the selection.
+    /// Segment picks on a model add polygon points (CreateVirtualPolygon); point and selection
+    /// changes redraw the polygon and refresh the controls.
     /// </summary>
     public VolumeSupportPanel(Document document) : base(document, ResourceStrings.GetText066(), typeof(GeometryLayer))
     {
