@@ -246,6 +246,580 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 	private static readonly int ThumbnailSize = 100;
 	private static readonly int ListIconSize = 60;
 
+	/// <summary>
+	/// Creates every control of the panel; the Build methods lay them out in Activate, the Init
+	/// methods hook their handlers in Deactivate. Each control that edits a machine value is named
+	/// after that Machine property, since ReflectionMapper matches controls to properties by name.
+	/// Restricted tabs are the machine's password-protected tabs (the names of MachineViewTab
+	/// members, comma separated, as MachineHelpers reads the removed profile buttons), or every tab
+	/// with PasswordAll; without a password nothing is restricted. SelectedMachineId is the
+	/// password hash LicenseGate checks the entered code against.
+	/// </summary>
+	public MachineSettingsPanel(MiteZa.fsettings.Machine machine) : base(StringPool.GetString(313604185) + machine.Id.ToString(), machine.Name, MachineHelpers.RenderMachineThumbnail(machine, 16, false, false))
+	{
+		this.machine = machine;
+		IServiceFactory f = AppBootstrap.ViewRegistry;
+		printProfileCommands = MachineHelpers.GetPrintProfileCommands(machine);
+		supportProfileCommands = MachineHelpers.GetSupportProfileCommands(machine);
+		SelectedMachineId = machine.Password;
+		restrictedTabs = new List<MiteZa.fui.Configuration.Panels.MachineViewTab>();
+		if (!string.IsNullOrEmpty(machine.Password))
+		{
+			if (machine.PasswordAll)
+			{
+				foreach (MiteZa.fui.Configuration.Panels.MachineViewTab tab in Enum.GetValues(typeof(MiteZa.fui.Configuration.Panels.MachineViewTab)))
+				{
+					if (tab != MiteZa.fui.Configuration.Panels.MachineViewTab.Unknown)
+					{
+						restrictedTabs.Add(tab);
+					}
+				}
+			}
+			else if (!string.IsNullOrEmpty(machine.PasswordProtectedTabs))
+			{
+				foreach (string name in machine.PasswordProtectedTabs.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					if (Enum.TryParse(name.Trim(), out MiteZa.fui.Configuration.Panels.MachineViewTab tab) && tab != MiteZa.fui.Configuration.Panels.MachineViewTab.Unknown)
+					{
+						restrictedTabs.Add(tab);
+					}
+				}
+			}
+		}
+		supportProfilesRestricted = restrictedTabs.Contains(MiteZa.fui.Configuration.Panels.MachineViewTab.SupportProfilesTab);
+		// The formats and connector types the brand offers; the selectors list them by index.
+		sliceFormats = UiTheme.sliceFormats.ToList();
+		deviceConnectorTypes = UiTheme.connectorTypes.ToList();
+
+		NumericInput Num(string name) => f.CreateBoxItem(name, 0f, -100000f, 100000f, 0.01f, string.Empty, string.Empty);
+		IntEditor Int(string name, int minimum, int maximum) => f.CreateRangeItem(name, minimum, minimum, maximum, 1, string.Empty, string.Empty);
+		IPreviewItem Check(string name) => f.CreatePreviewItem(name, string.Empty, false, string.Empty);
+		TextBox2 Text(string name) => f.CreateTextItem(name, string.Empty);
+		StatusLabel Label() => f.CreateFolderItem(string.Empty);
+		Label2 Group(string title) => f.CreateGroupItem(title, null);
+		GridLayout Grid() => f.CreateMultiGroupItem(null);
+		ImageView Icon(Type glyph) => f.CreateImageItem(24, 24, IconCache.GetIcon(glyph, 24), null, null);
+
+		// Header: picture, name, date and the information buttons.
+		headerLabel = Group(string.Empty);
+		headerGrid = Grid();
+		headerInfoGrid = Grid();
+		machineImage = f.CreateImageItem(ThumbnailSize, ThumbnailSize, null, null, null);
+		nameLabel = Label();
+		lastUpdatedLabel = Label();
+		renameButton = f.CreateFileEntry(null, ResourceStrings.ResourceString313703785(), null, null);
+		versionHistoryButton = f.CreateFileEntry(null, ResourceStrings.GetString147(), null, null);
+		integrationGuideButton = f.CreateFileEntry(null, ResourceStrings.ResourceText060(), null, null);
+		moreInfoButton = CreateCommandButton(ToolbarCommands.Help);
+
+		// Build platform: size and resolution, export origin, platform files, preview.
+		platformGrid = Grid();
+		platformPreview = f.CreateImageItem(250, 250, null, null, null);
+		platformSizeSection = Group(string.Empty);
+		platformSizeGrid = Grid();
+		platformWidthInput = Num(nameof(Machine.SizeX));
+		platformDepthInput = Num(nameof(Machine.SizeY));
+		platformHeightInput = Num(nameof(Machine.SizeZ));
+		resolutionXInput = Int(nameof(Machine.PixelsX), 0, 1000000);
+		resolutionYInput = Int(nameof(Machine.PixelsY), 0, 1000000);
+		originSection = Group(string.Empty);
+		originGrid = Grid();
+		originXInput = Num(nameof(Machine.OriginX));
+		originYInput = Num(nameof(Machine.OriginY));
+		// The corner glyphs with the red dot, drawn as seen from above: front is the bottom edge.
+		originFrontLeftButton = Icon(typeof(RectangleSketch));
+		originFrontRightButton = Icon(typeof(CircleMarkerCanvas));
+		originCenterButton = Icon(typeof(MarkerScene));
+		originBackLeftButton = Icon(typeof(LeftDotGlyph));
+		originBackRightButton = Icon(typeof(RightDotGlyph));
+		platformFileSection = Group(string.Empty);
+		platformFileGrid = Grid();
+		buildPlatformList = f.CreateRenderJob<BuildPlatform>(30);
+		addBuildPlatformButton = CreateCommandButton(ToolbarCommands.NewFile);
+		editBuildPlatformButton = CreateCommandButton(ToolbarCommands.Configuration);
+		duplicateBuildPlatformButton = CreateCommandButton(ToolbarCommands.Copy);
+		deleteBuildPlatformButton = CreateCommandButton(ToolbarCommands.DeleteSelection);
+
+		// Properties: material count, move distances, display units and price formula, 3D overlay,
+		// platform labels.
+		buildPropertiesSection = Group(string.Empty);
+		buildPropertiesGrid = Grid();
+		buildPropertiesInt = Int(nameof(Machine.MaterialCount), 1, 1000);
+		buildPropertiesInput1 = Num(nameof(Machine.BuildTableDistanceLow));
+		buildPropertiesInput2 = Num(nameof(Machine.BuildTableDistanceHigh));
+		buildPropertiesText1 = Text(nameof(Machine.DisplayDensity));
+		buildPropertiesText2 = Text(nameof(Machine.DisplayPricePer));
+		buildPropertiesText3 = Text(nameof(Machine.DisplayCurrency));
+		exportSink = f.CreatePathItem(nameof(Machine.DisplayPriceFormula), machine.DisplayPriceFormula);
+		customLabelCheck = Check(nameof(Machine.Display3DOverlay));
+		customLabelText = Text(nameof(Machine.Display3DOverlayText));
+		platformLabelsSection = Group(string.Empty);
+		platformLabelsGrid = Grid();
+		platformLabelsCheck = Check(nameof(Machine.PlatformUseCustomLabels));
+		platformLabelText1 = Text(nameof(Machine.PlatformLabelXmin));
+		platformLabelText2 = Text(nameof(Machine.PlatformLabelXmax));
+		platformLabelText3 = Text(nameof(Machine.PlatformLabelYmin));
+		platformLabelText4 = Text(nameof(Machine.PlatformLabelYmax));
+
+		// Support and print profiles: command buttons over the list.
+		supportProfileGrid = Grid();
+		supportProfileList = f.CreateRenderJob<SupportProfile>(ListIconSize);
+		createSupportProfileButton = CreateCommandButton(ToolbarCommands.NewFile);
+		editSupportProfileButton = CreateCommandButton(ToolbarCommands.Configuration);
+		copySupportProfileButton = CreateCommandButton(ToolbarCommands.Copy);
+		copySupportProfileToMachineButton = CreateMachinesButton();
+		exportSupportProfileButton = CreateCommandButton(ToolbarCommands.ExportSelected);
+		importSupportProfileButton = CreateCommandButton(ToolbarCommands.Import);
+		defaultSupportProfileButton = CreateCommandButton(ToolbarCommands.MachineSwitch);
+		deleteSupportProfileButton = CreateCommandButton(ToolbarCommands.DeleteSelection);
+		printProfileGrid = Grid();
+		printProfileList = f.CreateRenderJob<PrintProfile>(ListIconSize);
+		createPrintProfileButton = CreateCommandButton(ToolbarCommands.NewFile);
+		editPrintProfileButton = CreateCommandButton(ToolbarCommands.Configuration);
+		copyPrintProfileButton = CreateCommandButton(ToolbarCommands.Copy);
+		copyPrintProfileToMachineButton = CreateMachinesButton();
+		exportPrintProfileButton = CreateCommandButton(ToolbarCommands.ExportSelected);
+		importPrintProfileButton = CreateCommandButton(ToolbarCommands.Import);
+		defaultPrintProfileButton = CreateCommandButton(ToolbarCommands.MachineSwitch);
+		deletePrintProfileButton = CreateCommandButton(ToolbarCommands.DeleteSelection);
+
+		// Calibration: the light mask (the check is the flag the slicer's LightMaskFilter reads)
+		// and the SLA coordinate correction tables.
+		lightMaskSection = Group(ResourceStrings.ResourceText028());
+		lightMaskGrid = Grid();
+		lightMaskButtonsGrid = Grid();
+		customLightMaskCheck = Check(nameof(Machine.LightMaskActivated));
+		lightMaskPathText = Text(nameof(Machine.LightMaskCustomPath));
+		browseLightMaskButton = CreateCommandButton(ToolbarCommands.OpenFile);
+		editLightMaskButton = CreateCommandButton(ToolbarCommands.Configuration);
+		lightMaskImage = f.CreateImageItem(250, 250, null, null, null);
+		coordinateCorrectionSection = Group(string.Empty);
+		coordinateCorrectionGrid = Grid();
+		coordinateCorrectionCheck = Check(nameof(Machine.SlaCoordinateCorrection));
+		coordinateCorrectionText1 = Text(nameof(Machine.SlaCoordinateCorrectionX));
+		coordinateCorrectionText2 = Text(nameof(Machine.SlaCoordinateCorrectionY));
+
+		// Inkjet: head and swaths; support (offset, pattern, cone and bottom layers) with the
+		// pixel counts OnTextChanged writes; the bucket, which the pixel post processor draws.
+		inkjetSection = Group(string.Empty);
+		inkjetGrid = Grid();
+		inkjetTypeSelector = f.CreateEnumItem<MiteZa.fsettings.InkjetType>(nameof(Machine.InkjetMachineType), string.Empty);
+		inkjetDiameterInput = Num(nameof(Machine.InkjetCircularInnerRadiusMm));
+		inkjetCircularCheck = Check(nameof(Machine.InkjetCircularOutputPng));
+		inkjetInt1 = Int(nameof(Machine.NrOfSwaths), 1, 1000);
+		inkjetInput1 = Num(nameof(Machine.SwathWidth));
+		inkjetInt2 = Int(nameof(Machine.SwathNozzleCount), 1, 1000000);
+		inkjetSupportSection = Group(string.Empty);
+		inkjetSupportGrid = Grid();
+		inkjetSupportCheck = Check(nameof(Machine.InkjetAddSupport));
+		inkjetSupportAdvancedCheck = Check(nameof(Machine.InkjetAddSupportInPixelPostProcessor));
+		inkjetSupportCheck2 = Check(nameof(Machine.InkjetCalculateLiveSupportVolume));
+		supportSizeInput = Num(nameof(Machine.InkjetSupportOffset));
+		supportSizePixelsLabel = Label();
+		supportShapeSelector = f.CreateEnumItem<MiteZa.fsettings.InkjetSupportShape>(nameof(Machine.InkjetSupportShape), string.Empty);
+		supportWidthInput = Num(nameof(Machine.InkjetSupportHoleSize));
+		supportWidthPixelsLabel = Label();
+		supportHeightInput = Num(nameof(Machine.InkjetSupportWallThickness));
+		supportHeightPixelsLabel = Label();
+		supportShapeInt1 = Int(nameof(Machine.InkjetSupportConeLayers), 0, 100000);
+		supportShapeInt2 = Int(nameof(Machine.InkjetSupportBottomLayers), 0, 100000);
+		inkjetAdvancedSection = Group(string.Empty);
+		inkjetAdvancedGrid = Grid();
+		inkjetAdvancedCheck1 = Check(nameof(Machine.InkjetBucketEnabled));
+		inkjetAdvancedCheck2 = Check(nameof(Machine.InkjetBucketOnRight));
+		inkjetOffsetInput1 = Num(nameof(Machine.InkjetBucketSupportWallWidthMm));
+		inkjetOffsetInput2 = Num(nameof(Machine.InkjetBucketModelWallWidthMm));
+		inkjetOffsetInput3 = Num(nameof(Machine.InkjetBucketWidthMm));
+		inkjetOffsetInput4 = Num(nameof(Machine.InkjetBucketPaddingXDir));
+		inkjetOffsetInput5 = Num(nameof(Machine.InkjetBucketPaddingYDir));
+		inkjetAdvancedInt = Int(nameof(Machine.InkjetBucketCount), 0, 1000);
+		inkjetOffsetPixelsLabel1 = Label();
+		inkjetOffsetPixelsLabel2 = Label();
+		inkjetOffsetPixelsLabel3 = Label();
+		inkjetOffsetPixelsLabel4 = Label();
+		inkjetOffsetPixelsLabel5 = Label();
+
+		// Slice setup: the inkjet grey values of background, model and support; format, file and
+		// folder names, flips and preview; G-code; packaging; other export files.
+		sliceSetupSection = Group(string.Empty);
+		sliceSetupGrid = Grid();
+		sliceSetupInt1 = Int(nameof(Machine.InkjetBgColor), 0, 255);
+		sliceSetupInt2 = Int(nameof(Machine.InkjetModelColor), 0, 255);
+		sliceSetupInt3 = Int(nameof(Machine.InkjetSupportColor), 0, 255);
+		outputSection = Group(string.Empty);
+		outputGrid = Grid();
+		outputFormatGrid = Grid();
+		sliceFormatSelector = f.CreateObjectItem<ImageListItem>(string.Empty, string.Empty);
+		sliceFormatSelector.FObjects = sliceFormats.Select(CreateEnumListItem).ToList();
+		gcodeFileNameLabel = Label();
+		gcodeFileNameText = Text(nameof(Machine.SliceFileName));
+		outputText = Text(nameof(Machine.SliceJobName));
+		flipXCheck = Check(nameof(Machine.FlipX));
+		flipYCheck = Check(nameof(Machine.FlipY));
+		outputPreview = f.CreateImageItem(189, 189, null, null, null);
+		gcodeOutputNameLabel = Label();
+		archiveOutputNameLabel = Label();
+		gcodeSection = Group(string.Empty);
+		gcodeGrid = Grid();
+		gcodeCheck = Check(nameof(Machine.GCodeExportForDlp));
+		gcodeFileLabel = Text(string.Empty);
+		editGCodeButton = CreateCommandButton(ToolbarCommands.Configuration);
+		zipSection = Group(string.Empty);
+		zipGrid = Grid();
+		zipCheck = Check(nameof(Machine.Zip));
+		zipCheck2 = Check(nameof(Machine.DeleteFolderAfterZip));
+		outputFileNameText = Text(nameof(Machine.ZipExtension));
+		exportFilesSection = Group(string.Empty);
+		exportFilesGrid = Grid();
+		exportFileList = f.CreateRenderJob<MachineExportFile>(30);
+		addExportFileButton = CreateCommandButton(ToolbarCommands.NewFile);
+		editExportFileButton = CreateCommandButton(ToolbarCommands.Configuration);
+		copyExportFileButton = CreateCommandButton(ToolbarCommands.Copy);
+		deleteExportFileButton = CreateCommandButton(ToolbarCommands.DeleteSelection);
+
+		// Workflow, one section per connection; each is titled with the command that uses it.
+		// Device connector: type, address, the four parameters (labelled by OnTextChanged) and
+		// when to use it.
+		deviceConnectorSection = Group(ToolbarCommands.GenericDeviceConnector.GetToolName());
+		deviceConnectorGrid = Grid();
+		deviceConnectorSelector = f.CreateObjectItem<ImageListItem>(string.Empty, string.Empty);
+		deviceConnectorSelector.FObjects = deviceConnectorTypes.Select(CreateEnumListItem).ToList();
+		deviceConnectorText = Text(nameof(Machine.DeviceConnectorMachineAddress));
+		deviceConnectorCheck1 = Check(nameof(Machine.DeviceConnectorStartAfterSlicing));
+		deviceConnectorCheck2 = Check(nameof(Machine.DeviceConnectorShowInToolPane));
+		connectorFieldLabel1 = Label();
+		connectorFieldLabel2 = Label();
+		connectorFieldLabel3 = Label();
+		connectorFieldLabel4 = Label();
+		connectorFieldText1 = Text(nameof(Machine.DeviceConnectorParam1));
+		connectorFieldText2 = Text(nameof(Machine.DeviceConnectorParam2));
+		connectorFieldText3 = Text(nameof(Machine.DeviceConnectorParam3));
+		connectorFieldText4 = Text(nameof(Machine.DeviceConnectorParam4));
+		// Program started after slicing (two flags, path, name, arguments).
+		udpSection = Group(ToolbarCommands.ExternalProgram.GetToolName());
+		udpGrid = Grid();
+		udpCheck1 = Check(nameof(Machine.ExternalProgram));
+		udpCheck2 = Check(nameof(Machine.ExternalProgramSurpressQuestionToOpen));
+		udpText1 = Text(nameof(Machine.ExternalProgramPath));
+		udpText2 = Text(nameof(Machine.ExternalProgramName));
+		udpText3 = Text(nameof(Machine.ExternalProgramArguments));
+		// STL link: the program's path (with its icon and a file picker) and the file type.
+		externalProgramSection = Group(ToolbarCommands.StlLinkExport.GetToolName());
+		externalProgramGrid = Grid();
+		externalProgramPathText = Text(nameof(Machine.StlLinkPath));
+		stlLinkTypeSelector = f.CreateEnumItem<MiteZa.fsettings.StlLinkTyp>(nameof(Machine.StlLinkFileType), string.Empty);
+		browseExternalProgramButton = CreateCommandButton(ToolbarCommands.OpenFile);
+		externalProgramIcon = f.CreateImageItem(16, 16, null, null, null);
+		// NanoDLP: flag and address.
+		httpUploadSection = Group(ToolbarCommands.NanoDlp.GetToolName());
+		httpUploadGrid = Grid();
+		httpUploadCheck = Check(nameof(Machine.NanoDLP));
+		httpUploadText = Text(nameof(Machine.NanoDLPIPAddress));
+		// HTTP upload: address, file and job title parameter names, start after slicing.
+		nanoDlpSection = Group(ToolbarCommands.HttpUpload.GetToolName());
+		nanoDlpGrid = Grid();
+		nanoDlpCheck = Check(nameof(Machine.HttpUploadStartAfterSlicing));
+		nanoDlpText1 = Text(nameof(Machine.HttpUploadUrl));
+		nanoDlpText2 = Text(nameof(Machine.HttpUploadParamName));
+		nanoDlpText3 = Text(nameof(Machine.HttpUploadParamFileName));
+		// UDP upload: the two ports and start after slicing.
+		stlLinkSection = Group(ToolbarCommands.UdpUpload.GetToolName());
+		stlLinkGrid = Grid();
+		stlLinkCheck = Check(nameof(Machine.UdpUploadStartAfterSlicing));
+		stlLinkInt1 = Int(nameof(Machine.UdpServerPort), 0, 65535);
+		stlLinkInt2 = Int(nameof(Machine.UdpClientPort), 0, 65535);
+
+		// User remarks.
+		remarksSection = Group(string.Empty);
+		remarksGrid = Grid();
+		remarksText = Text(nameof(Machine.UserRemarks));
+
+		// The tab container and one grid per tab.
+		tabs = f.CreateScene();
+		buildPlatformTab = Grid();
+		propertiesTab = Grid();
+		supportProfilesTab = Grid();
+		printProfilesTab = Grid();
+		calibrationTab = Grid();
+		inkjetTab = Grid();
+		sliceSetupTab = Grid();
+		workflowTab = Grid();
+		userRemarksTab = Grid();
+	}
+
+	/// <summary>
+	/// An icon button of the toolbar command that does the same thing, with the command's name as
+	/// tooltip, as MachineListView makes its buttons. The handlers are hooked by the Init methods.
+	/// </summary>
+	private static IFileEntry CreateCommandButton(DocumentBase command)
+	{
+		return AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, command.CreateThumbnail(null), command.GetToolName());
+	}
+
+	/// <summary>
+	/// Copying to another machine has no toolbar command; its button shows the machines page's
+	/// icon and title (MachineListView), as the machine picker it opens lists those machines.
+	/// </summary>
+	private static IFileEntry CreateMachinesButton()
+	{
+		return AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, IconCache.GetIcon(typeof(RectangleSceneSetup), null), ResourceStrings.ResourceText064());
+	}
+
+	/// <summary>
+	/// A selector entry for one enum value, labelled and pictured as ReflectionMapper describes it.
+	/// </summary>
+	private static ImageListItem CreateEnumListItem<T>(T value) where T : Enum
+	{
+		ImageItem2 info = ReflectionMapper.GetEnumInfo(value);
+		return new ImageListItem(info.GetLabel(), value.ToString(), info.Thumbnail);
+	}
+
+	/// <summary>
+	/// Adds a list's columns: the icon, the name and one per detail line, the last filling the
+	/// rest of the width.
+	/// </summary>
+	private static void AddListColumns<T>(IRenderJob<T> list, int iconSize, int detailCount)
+	{
+		list.ShowMessage(iconSize, string.Empty, false);
+		list.ShowMessage(150, string.Empty, detailCount == 0);
+		for (int i = 0; i < detailCount; i++)
+		{
+			list.ShowMessage(150, string.Empty, i == detailCount - 1);
+		}
+	}
+
+	/// <summary>
+	/// A one-column grid holding the given rows; a row is an array of cells.
+	/// </summary>
+	private static GridLayout FillGrid(GridLayout grid, params object[] rows)
+	{
+		grid.AddColumns(new float[1] { 100f });
+		foreach (object row in rows)
+		{
+			if (row is object[] cells)
+			{
+				grid.AddRow(cells);
+			}
+			else
+			{
+				grid.AddRow(row);
+			}
+		}
+		return grid;
+	}
+
+	/// <summary>
+	/// Picture on the left; name with the rename button, the last update and the information
+	/// buttons on the right.
+	/// </summary>
+	private void BuildHeader()
+	{
+		headerInfoGrid.AddColumns(new float[3] { 40f, 30f, 30f });
+		headerInfoGrid.AddRow(nameLabel, renameButton);
+		headerInfoGrid.AddRow(ResourceStrings.GetString146(), lastUpdatedLabel);
+		headerInfoGrid.AddRow(versionHistoryButton, integrationGuideButton, moreInfoButton);
+		headerGrid.AddColumn(2, true, ThumbnailSize + 20);
+		headerGrid.AddColumn(2, false, 100f);
+		headerGrid.AddRow(machineImage, headerInfoGrid);
+		headerLabel.AddChild(headerGrid);
+	}
+
+	/// <summary>
+	/// Size, origin and platform sections on the left (60), the preview on the right (40).
+	/// </summary>
+	private void BuildPlatformTab()
+	{
+		FillGrid(platformSizeGrid, platformWidthInput, platformDepthInput, platformHeightInput, resolutionXInput, resolutionYInput);
+		platformSizeSection.AddChild(platformSizeGrid);
+		originGrid.AddColumns(new float[5] { 20f, 20f, 20f, 20f, 20f });
+		originGrid.AddRow(originXInput);
+		originGrid.AddRow(originYInput);
+		originGrid.AddRow(originBackLeftButton, originBackRightButton, originCenterButton, originFrontLeftButton, originFrontRightButton);
+		originSection.AddChild(originGrid);
+		AddListColumns(buildPlatformList, 30, 2);
+		platformFileGrid.AddColumns(new float[4] { 25f, 25f, 25f, 25f });
+		platformFileGrid.AddRow(addBuildPlatformButton, editBuildPlatformButton, duplicateBuildPlatformButton, deleteBuildPlatformButton);
+		platformFileGrid.AddRow(buildPlatformList);
+		platformFileSection.AddChild(platformFileGrid);
+		FillGrid(platformGrid, platformSizeSection, originSection, platformFileSection);
+		buildPlatformTab.AddRow(platformGrid, platformPreview);
+	}
+
+	/// <summary>
+	/// Build properties with the price formula's variable picker (OnShowPartTree), and the
+	/// platform labels.
+	/// </summary>
+	private void BuildPropertiesTab()
+	{
+		IFileEntry formulaButton = AppBootstrap.ViewRegistry.CreateFileEntry(OnShowPartTree, ResourceStrings.ResourceString313702585(), null, null);
+		buildPropertiesGrid.AddColumns(new float[2] { 70f, 30f });
+		buildPropertiesGrid.AddRow(buildPropertiesInt);
+		buildPropertiesGrid.AddRow(buildPropertiesInput1);
+		buildPropertiesGrid.AddRow(buildPropertiesInput2);
+		buildPropertiesGrid.AddRow(buildPropertiesText1);
+		buildPropertiesGrid.AddRow(buildPropertiesText2);
+		buildPropertiesGrid.AddRow(buildPropertiesText3);
+		buildPropertiesGrid.AddRow(exportSink, formulaButton);
+		buildPropertiesGrid.AddRow(customLabelCheck);
+		buildPropertiesGrid.AddRow(customLabelText);
+		buildPropertiesSection.AddChild(buildPropertiesGrid);
+		FillGrid(platformLabelsGrid, platformLabelsCheck, platformLabelText1, platformLabelText2, platformLabelText3, platformLabelText4);
+		platformLabelsSection.AddChild(platformLabelsGrid);
+		propertiesTab.AddRow(buildPropertiesSection);
+		propertiesTab.AddRow(platformLabelsSection);
+	}
+
+	private void BuildSupportProfilesTab()
+	{
+		AddListColumns(supportProfileList, ListIconSize, 3);
+		supportProfileGrid.AddColumns(new float[8] { 12.5f, 12.5f, 12.5f, 12.5f, 12.5f, 12.5f, 12.5f, 12.5f });
+		supportProfileGrid.AddRow(createSupportProfileButton, editSupportProfileButton, copySupportProfileButton, copySupportProfileToMachineButton, exportSupportProfileButton, importSupportProfileButton, defaultSupportProfileButton, deleteSupportProfileButton);
+		supportProfileGrid.AddRow(supportProfileList);
+		supportProfilesTab.AddRow(supportProfileGrid);
+	}
+
+	private void BuildPrintProfilesTab()
+	{
+		AddListColumns(printProfileList, ListIconSize, 3);
+		printProfileGrid.AddColumns(new float[8] { 12.5f, 12.5f, 12.5f, 12.5f, 12.5f, 12.5f, 12.5f, 12.5f });
+		printProfileGrid.AddRow(createPrintProfileButton, editPrintProfileButton, copyPrintProfileButton, copyPrintProfileToMachineButton, exportPrintProfileButton, importPrintProfileButton, defaultPrintProfileButton, deletePrintProfileButton);
+		printProfileGrid.AddRow(printProfileList);
+		printProfilesTab.AddRow(printProfileGrid);
+	}
+
+	/// <summary>
+	/// Light mask and coordinate correction; Deactivate shows each by the machine type.
+	/// </summary>
+	private void BuildCalibrationTab()
+	{
+		lightMaskButtonsGrid.AddColumns(new float[2] { 50f, 50f });
+		lightMaskButtonsGrid.AddRow(browseLightMaskButton, editLightMaskButton);
+		lightMaskGrid.AddColumns(new float[2] { 60f, 40f });
+		lightMaskGrid.AddRow(customLightMaskCheck);
+		lightMaskGrid.AddRow(lightMaskPathText, lightMaskButtonsGrid);
+		lightMaskGrid.AddRow(lightMaskImage);
+		lightMaskSection.AddChild(lightMaskGrid);
+		coordinateCorrectionText1.SetMultiline(true);
+		coordinateCorrectionText2.SetMultiline(true);
+		coordinateCorrectionGrid.AddColumns(new float[2] { 50f, 50f });
+		coordinateCorrectionGrid.AddRow(coordinateCorrectionCheck);
+		coordinateCorrectionGrid.AddRow(coordinateCorrectionText1, coordinateCorrectionText2);
+		coordinateCorrectionSection.AddChild(coordinateCorrectionGrid);
+		calibrationTab.AddRow(lightMaskSection);
+		calibrationTab.AddRow(coordinateCorrectionSection);
+	}
+
+	/// <summary>
+	/// Each millimetre value is followed by its pixel count.
+	/// </summary>
+	private void BuildInkjetTab()
+	{
+		FillGrid(inkjetGrid, inkjetTypeSelector, inkjetDiameterInput, inkjetCircularCheck, inkjetInt1, inkjetInput1, inkjetInt2);
+		inkjetSection.AddChild(inkjetGrid);
+		inkjetSupportGrid.AddColumns(new float[2] { 80f, 20f });
+		inkjetSupportGrid.AddRow(inkjetSupportCheck);
+		inkjetSupportGrid.AddRow(inkjetSupportCheck2);
+		inkjetSupportGrid.AddRow(supportSizeInput, supportSizePixelsLabel);
+		inkjetSupportGrid.AddRow(supportShapeSelector);
+		inkjetSupportGrid.AddRow(supportWidthInput, supportWidthPixelsLabel);
+		inkjetSupportGrid.AddRow(supportHeightInput, supportHeightPixelsLabel);
+		inkjetSupportGrid.AddRow(supportShapeInt1);
+		inkjetSupportGrid.AddRow(supportShapeInt2);
+		inkjetSupportGrid.AddRow(inkjetSupportAdvancedCheck);
+		inkjetSupportSection.AddChild(inkjetSupportGrid);
+		inkjetAdvancedGrid.AddColumns(new float[2] { 80f, 20f });
+		inkjetAdvancedGrid.AddRow(inkjetAdvancedCheck1);
+		inkjetAdvancedGrid.AddRow(inkjetAdvancedInt);
+		inkjetAdvancedGrid.AddRow(inkjetOffsetInput1, inkjetOffsetPixelsLabel1);
+		inkjetAdvancedGrid.AddRow(inkjetOffsetInput2, inkjetOffsetPixelsLabel2);
+		inkjetAdvancedGrid.AddRow(inkjetOffsetInput3, inkjetOffsetPixelsLabel3);
+		inkjetAdvancedGrid.AddRow(inkjetOffsetInput4, inkjetOffsetPixelsLabel4);
+		inkjetAdvancedGrid.AddRow(inkjetOffsetInput5, inkjetOffsetPixelsLabel5);
+		inkjetAdvancedGrid.AddRow(inkjetAdvancedCheck2);
+		inkjetAdvancedSection.AddChild(inkjetAdvancedGrid);
+		inkjetTab.AddRow(inkjetSection);
+		inkjetTab.AddRow(inkjetSupportSection);
+		inkjetTab.AddRow(inkjetAdvancedSection);
+	}
+
+	/// <summary>
+	/// Sections follow the machine's section flags; the grey values only apply to inkjet slices.
+	/// </summary>
+	private void BuildSliceSetupTab()
+	{
+		FillGrid(outputFormatGrid, sliceFormatSelector, gcodeFileNameLabel, gcodeFileNameText, outputText, flipXCheck, flipYCheck, gcodeOutputNameLabel);
+		outputGrid.AddColumns(new float[2] { 60f, 40f });
+		outputGrid.AddRow(outputFormatGrid, outputPreview);
+		outputSection.AddChild(outputGrid);
+		outputSection.SetIsLocked(machine.SectionSliceSetup);
+		FillGrid(sliceSetupGrid, sliceSetupInt1, sliceSetupInt2, sliceSetupInt3);
+		sliceSetupSection.AddChild(sliceSetupGrid);
+		sliceSetupSection.SetIsLocked(machine.Type == MiteZa.fsettings.MachineType.Inkjet);
+		gcodeFileLabel.SetReadOnly(true);
+		gcodeGrid.AddColumns(new float[2] { 80f, 20f });
+		gcodeGrid.AddRow(gcodeCheck);
+		gcodeGrid.AddRow(gcodeFileLabel, editGCodeButton);
+		gcodeSection.AddChild(gcodeGrid);
+		gcodeSection.SetIsLocked(machine.SectionGCode);
+		FillGrid(zipGrid, zipCheck, outputFileNameText, archiveOutputNameLabel, zipCheck2);
+		zipSection.AddChild(zipGrid);
+		zipSection.SetIsLocked(machine.SectionZipOutput);
+		AddListColumns(exportFileList, 30, 2);
+		exportFilesGrid.AddColumns(new float[4] { 25f, 25f, 25f, 25f });
+		exportFilesGrid.AddRow(addExportFileButton, editExportFileButton, copyExportFileButton, deleteExportFileButton);
+		exportFilesGrid.AddRow(exportFileList);
+		exportFilesSection.AddChild(exportFilesGrid);
+		exportFilesSection.SetIsLocked(machine.SectionOtherFilesOutput);
+		sliceSetupTab.AddRow(outputSection);
+		sliceSetupTab.AddRow(sliceSetupSection);
+		sliceSetupTab.AddRow(gcodeSection);
+		sliceSetupTab.AddRow(zipSection);
+		sliceSetupTab.AddRow(exportFilesSection);
+	}
+
+	/// <summary>
+	/// One section per connection, each shown when the machine's section flag is set.
+	/// </summary>
+	private void BuildWorkflowTab()
+	{
+		deviceConnectorGrid.AddColumns(new float[2] { 40f, 60f });
+		deviceConnectorGrid.AddRow(deviceConnectorSelector);
+		deviceConnectorGrid.AddRow(deviceConnectorText);
+		deviceConnectorGrid.AddRow(connectorFieldLabel1, connectorFieldText1);
+		deviceConnectorGrid.AddRow(connectorFieldLabel2, connectorFieldText2);
+		deviceConnectorGrid.AddRow(connectorFieldLabel3, connectorFieldText3);
+		deviceConnectorGrid.AddRow(connectorFieldLabel4, connectorFieldText4);
+		deviceConnectorGrid.AddRow(deviceConnectorCheck1);
+		deviceConnectorGrid.AddRow(deviceConnectorCheck2);
+		deviceConnectorSection.AddChild(deviceConnectorGrid);
+		deviceConnectorSection.SetIsLocked(machine.SectionDeviceConnector);
+		FillGrid(udpGrid, udpCheck1, udpText1, udpText2, udpText3, udpCheck2);
+		udpSection.AddChild(udpGrid);
+		udpSection.SetIsLocked(machine.SectionExternalProgram);
+		externalProgramGrid.AddColumn(3, true, 24f);
+		externalProgramGrid.AddColumn(3, false, 80f);
+		externalProgramGrid.AddColumn(3, false, 20f);
+		externalProgramGrid.AddRow(externalProgramIcon, externalProgramPathText, browseExternalProgramButton);
+		externalProgramGrid.AddRow(null, stlLinkTypeSelector);
+		externalProgramSection.AddChild(externalProgramGrid);
+		externalProgramSection.SetIsLocked(machine.SectionStlLinkExport);
+		FillGrid(httpUploadGrid, httpUploadCheck, httpUploadText);
+		httpUploadSection.AddChild(httpUploadGrid);
+		httpUploadSection.SetIsLocked(machine.SectionNanoDLP);
+		FillGrid(nanoDlpGrid, nanoDlpText1, nanoDlpText2, nanoDlpText3, nanoDlpCheck);
+		nanoDlpSection.AddChild(nanoDlpGrid);
+		nanoDlpSection.SetIsLocked(machine.SectionHttpUpload);
+		FillGrid(stlLinkGrid, stlLinkInt1, stlLinkInt2, stlLinkCheck);
+		stlLinkSection.AddChild(stlLinkGrid);
+		stlLinkSection.SetIsLocked(machine.SectionUdpUpload);
+		workflowTab.AddRow(deviceConnectorSection);
+		workflowTab.AddRow(udpSection);
+		workflowTab.AddRow(externalProgramSection);
+		workflowTab.AddRow(httpUploadSection);
+		workflowTab.AddRow(nanoDlpSection);
+		workflowTab.AddRow(stlLinkSection);
+	}
+
 	private void BuildUserRemarksTab()
 	{
 		remarksText.SetMultiline(true);
@@ -508,7 +1082,7 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 				supportShapeSelector.SetIsVisible(true);
 				// A triangle support hides the width, height and first shape fields; every other
 				// shape shows them.
-				bool flag = supportShapeSelector.GetSelectedValue() != InkjetSupportShape.Triangle;
+				bool flag = supportShapeSelector.GetSelectedValue() != InkjetSupportShape.None;
 				supportWidthInput.SetIsVisible(flag);
 				supportHeightInput.SetIsVisible(flag);
 				supportShapeInt1.SetIsVisible(flag);
