@@ -29,7 +29,7 @@ public abstract class FactoryField : UserControl, IVisualItem, INamedObject
     public abstract string GetCaption();
     public abstract void SetCaption(string caption);
     public void SetTag2(object tag) => SetCaption(tag?.ToString());
-    public object GetTag2() => GetCaption();
+    public virtual object GetTag2() => GetCaption();
     public bool Locked { get => locked; set => locked = value; }
 
     public string GetName() => Name;
@@ -110,6 +110,8 @@ public sealed class dgl : FactoryField, IntEditor
         }
     }
 
+    // Boxed int, so ReflectionMapper.WriteParameters can store it in an int property.
+    public override object GetTag2() => GetValue();
     public int GetValue() => (int)input.Value;
     public void SetValue(int value) => input.Value = Math.Max(input.Minimum, Math.Min(input.Maximum, value));
     public int GetWidth() => Width;
