@@ -250,10 +250,11 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 	/// Creates every control of the panel; the Build methods lay them out in Activate, the Init
 	/// methods hook their handlers in Deactivate. Each control that edits a machine value is named
 	/// after that Machine property, since ReflectionMapper matches controls to properties by name.
-	/// Restricted tabs are the machine's password-protected tabs (the names of MachineViewTab
-	/// members, comma separated, as MachineHelpers reads the removed profile buttons), or every tab
-	/// with PasswordAll; without a password nothing is restricted. SelectedMachineId is the
-	/// password hash LicenseGate checks the entered code against.
+	/// A machine with a password protects either the whole panel (PasswordAll: ShowAdvancedOptions,
+	/// which CacheSyncController checks before opening it) or the tabs PasswordProtectedTabs names
+	/// (MachineViewTab member names, comma separated, read as MachineHelpers reads the removed
+	/// profile buttons). SelectedMachineId is the password hash LicenseGate checks the entered code
+	/// against.
 	/// </summary>
 	public MachineSettingsPanel(MiteZa.fsettings.Machine machine) : base(StringPool.GetString(313604185) + machine.Id.ToString(), machine.Name, MachineHelpers.RenderMachineThumbnail(machine, 16, false, false))
 	{
@@ -265,17 +266,8 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 		restrictedTabs = new List<MiteZa.fui.Configuration.Panels.MachineViewTab>();
 		if (!string.IsNullOrEmpty(machine.Password))
 		{
-			if (machine.PasswordAll)
-			{
-				foreach (MiteZa.fui.Configuration.Panels.MachineViewTab tab in Enum.GetValues(typeof(MiteZa.fui.Configuration.Panels.MachineViewTab)))
-				{
-					if (tab != MiteZa.fui.Configuration.Panels.MachineViewTab.Unknown)
-					{
-						restrictedTabs.Add(tab);
-					}
-				}
-			}
-			else if (!string.IsNullOrEmpty(machine.PasswordProtectedTabs))
+			ShowAdvancedOptions = machine.PasswordAll;
+			if (!string.IsNullOrEmpty(machine.PasswordProtectedTabs))
 			{
 				foreach (string name in machine.PasswordProtectedTabs.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
 				{
@@ -589,23 +581,15 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 	}
 
 	/// <summary>
-	/// A one-column grid holding the given rows; a row is an array of cells.
+	/// A one-column grid with one row per control.
 	/// </summary>
-	private static GridLayout FillGrid(GridLayout grid, params object[] rows)
+	private static void FillGrid(GridLayout grid, params INamedObject[] rows)
 	{
 		grid.AddColumns(new float[1] { 100f });
-		foreach (object row in rows)
+		foreach (INamedObject row in rows)
 		{
-			if (row is object[] cells)
-			{
-				grid.AddRow(cells);
-			}
-			else
-			{
-				grid.AddRow(row);
-			}
+			grid.AddRow(row);
 		}
-		return grid;
 	}
 
 	/// <summary>
