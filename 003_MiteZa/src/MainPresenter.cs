@@ -1087,7 +1087,7 @@ internal sealed class MainPresenter
     {
         foreach (DocumentBase uiElement in uiElements)
         {
-            if (!uiElement.IsEditable())
+            if (!uiElement.Deletable())
             {
                 continue;
             }
