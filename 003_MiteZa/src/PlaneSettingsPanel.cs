@@ -50,6 +50,43 @@ internal sealed class PlaneSettingsPanel : ComponentBase
         RefreshState();
     }
 
+    /// <summary>
+    /// The group carries the owning command's name. The custom normal is entered as three
+    /// components from -1 to 1 (GetPlaneNormal normalises them) and starts at the Z axis; the
+    /// inputs show only while Custom is chosen (RefreshState). Item names are the field names, so
+    /// the stored values find their items again.
+    /// </summary>
+    protected override void CreateControls()
+    {
+        BuildThreeColumnLayout();
+        titleLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ToolbarCommands.ShellSupport.GetToolName());
+        layoutGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem();
+        directionLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        normalLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        optionsLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        directionGroup = AppBootstrap.ViewRegistry.CreateEnumListItem<PlaneDirection>(nameof(directionGroup));
+        normalXInput = AppBootstrap.ViewRegistry.CreateBoxItem(nameof(normalXInput), 0f, -1f, 1f, 0.1f, string.Empty);
+        normalYInput = AppBootstrap.ViewRegistry.CreateBoxItem(nameof(normalYInput), 0f, -1f, 1f, 0.1f, string.Empty);
+        normalZInput = AppBootstrap.ViewRegistry.CreateBoxItem(nameof(normalZInput), 1f, -1f, 1f, 0.1f, string.Empty);
+        infoBox = AppBootstrap.ViewRegistry.CreateTextItem(nameof(infoBox), string.Empty);
+        infoBox.MakeReadOnly();
+        keepActiveOption = AppBootstrap.ViewRegistry.CreatePreviewItem(nameof(keepActiveOption), string.Empty, false, string.Empty);
+        copyOption = AppBootstrap.ViewRegistry.CreatePreviewItem(nameof(copyOption), string.Empty, false, string.Empty);
+        layoutGrid.AddColumns(100f);
+        layoutGrid.AddRow(directionLabel);
+        layoutGrid.AddRow(directionGroup);
+        layoutGrid.AddRow(normalLabel);
+        layoutGrid.AddRow(normalXInput);
+        layoutGrid.AddRow(normalYInput);
+        layoutGrid.AddRow(normalZInput);
+        layoutGrid.AddRow(optionsLabel);
+        layoutGrid.AddRow(keepActiveOption);
+        layoutGrid.AddRow(copyOption);
+        layoutGrid.AddRow(infoBox);
+        titleLabel.AddChild(layoutGrid);
+        source.AddItems(new INamedObject[] { titleLabel, layout });
+    }
+
     protected override void OnInitialized()
     {
         base.OnInitialized();

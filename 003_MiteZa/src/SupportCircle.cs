@@ -28,6 +28,12 @@ internal sealed class SupportCircle : FoldableMesh, IPersistable {
         BuildRing(o, d);
     }
 
+    /// <summary>
+    /// Whether the gizmo shows its rotation handles for this plane: the circle's own gumball
+    /// flags, set in the constructor.
+    /// </summary>
+    public bool Rotation => agma.ShowRotation;
+
     public short PropertyCount => 0;
 
     public new void WriteProperties(DataWriter a)

@@ -159,6 +159,34 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		__nb8dcbcb8c8c1afef1327b272();
 	}
 
+	/// <summary>
+	/// The status lines (base, cells, floor) stay in the title group. The base group holds the
+	/// search settings and the reset button, shown once a base is picked; the cells group holds the
+	/// connect option of the copy preview, shown once cells are found. The reset button clears the
+	/// picked base and cells, as the Deselect All command does for the scene.
+	/// </summary>
+	protected override void CreateControls()
+	{
+		InitializeControls(true);
+		resultEntry = AppBootstrap.ViewRegistry.CreateFileEntry(OnResetClicked, string.Empty, ToolbarCommands.DeselectAll.CreateThumbnail(null), ToolbarCommands.DeselectAll.GetToolName());
+		topLayout.AddColumns(100f);
+		topLayout.AddRow(baseText);
+		topLayout.AddRow(cellsText);
+		topLayout.AddRow(floorText);
+		titleLabel.AddChild(topLayout);
+		baseLayout.AddColumns(100f);
+		baseLayout.AddRow(spacingInput);
+		baseLayout.AddRow(searchModeInput);
+		baseLayout.AddRow(resultEntry);
+		baseLabel.AddChild(baseLayout);
+		cellsLayout.AddColumns(100f);
+		cellsLayout.AddRow(previewToggle);
+		cellsLabel.AddChild(cellsLayout);
+		applyLayout.AddColumns(100f);
+		applyLayout.AddRow(applyEntry);
+		source.AddItems(new INamedObject[] { titleLabel, baseLabel, cellsLabel, applyLayout, layout });
+	}
+
 	protected override void OnInitialized()
 	{
 		applyEntry.AddNameChanged(OnApplyClicked);
