@@ -37,6 +37,104 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
     private List<float> customAngles;
     protected SkiaSharp.SKColor highlightColor;
 
+    /// <summary>
+    /// nestAreas is the command's ShouldUseEldera: only then can the machine's own nest areas be
+    /// listed and edited; otherwise the plate shrunk by the area margin is the one area (SyncAreas).
+    /// </summary>
+    public NestingSettingsPanel(Document document, bool nestAreas)
+        : base(document, ResourceStrings.ResourceText223(), typeof(PanelGridLayer))
+    {
+        nestAreasEnabled = nestAreas;
+        customAngles = [];
+        Initialize();
+        MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
+        MessageBus.GetInstance().Subscribe<AreasChangedArgs>(OnAreasChanged, GetInstanceId());
+        MessageBus.GetInstance().Subscribe<NestAreaChangedMessage>(OnNestAreaChanged, GetInstanceId());
+        RefreshAreaList();
+        __nb8dcbcb8c8c1afef1327b272();
+    }
+
+    /// <summary>
+    /// Inputs start at NestingSettings' defaults and take its attribute ranges; the area margin
+    /// runs from 0 (the margin StartNesting gives its default area) up to the margin's maximum.
+    /// The settings tab carries the nesting command's name. The areas tab (list, add/delete
+    /// buttons and the editor of the one selected area) is added only with nest areas enabled.
+    /// Add buttons carry the names of the picking tools they start; the red-area button shows the
+    /// red dot the list draws for it, delete the Delete Selection command's icon.
+    /// </summary>
+    protected override void CreateControls()
+    {
+        InitializeControls(true);
+        NestingSettings defaults = new NestingSettings();
+        FloatOption marginOption = (FloatOption)Attribute.GetCustomAttribute(typeof(NestingSettings).GetProperty(nameof(NestingSettings.Margin)), typeof(FloatOption));
+        IntRangeAttribute rotationsOption = (IntRangeAttribute)Attribute.GetCustomAttribute(typeof(NestingSettings).GetProperty(nameof(NestingSettings.NrOfRotationsToTry)), typeof(IntRangeAttribute));
+        scene = AppBootstrap.ViewRegistry.CreateScene();
+        settingsGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem();
+        angleGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem();
+        algorithmSelector = AppBootstrap.ViewRegistry.CreateEnumItem<MiteZa.fsettings.NestAlgoritm>(nameof(algorithmSelector), string.Empty);
+        algorithmSelector.SetValue(defaults.IrregularShapeNesting ? (defaults.ConvexShapesOnly ? MiteZa.fsettings.NestAlgoritm.Convex : MiteZa.fsettings.NestAlgoritm.Irregular) : MiteZa.fsettings.NestAlgoritm.Rectangular);
+        originSelector = AppBootstrap.ViewRegistry.CreateEnumItem<MiteZa.fsettings.NestOrigin>(nameof(NestingSettings.Origin), string.Empty);
+        originSelector.SetValue(defaults.Origin);
+        partOrderSelector = AppBootstrap.ViewRegistry.CreateEnumItem<MiteZa.fsettings.NestingPartOrder>(nameof(NestingSettings.PartOrder), string.Empty);
+        partOrderSelector.SetValue(defaults.PartOrder);
+        marginInput = AppBootstrap.ViewRegistry.CreateBoxItem(nameof(NestingSettings.Margin), defaults.Margin, marginOption.MinValue, marginOption.MaxValue, marginOption.StepValue, marginOption.Unit, string.Empty);
+        areaMarginInput = AppBootstrap.ViewRegistry.CreateBoxItem(nameof(areaMarginInput), 0f, 0f, marginOption.MaxValue, marginOption.StepValue, marginOption.Unit, string.Empty);
+        rotationsInput = AppBootstrap.ViewRegistry.CreateBoxItem(nameof(NestingSettings.NrOfRotationsToTry), defaults.NrOfRotationsToTry, rotationsOption.MinValue, rotationsOption.MaxValue, rotationsOption.StepValue, rotationsOption.Unit, string.Empty);
+        useCustomAnglesCheck = AppBootstrap.ViewRegistry.CreatePreviewItem(nameof(NestingSettings.UseCustomAngles), string.Empty, defaults.UseCustomAngles, string.Empty);
+        customAnglesBox = AppBootstrap.ViewRegistry.CreateTextItem(nameof(NestingSettings.CustomRotationAngles), string.Join(",", defaults.CustomRotationAngles));
+        overlapBasePlatesCheck = AppBootstrap.ViewRegistry.CreatePreviewItem(nameof(NestingSettings.OverlapBasePlates), string.Empty, defaults.OverlapBasePlates, string.Empty);
+        partInPartCheck = AppBootstrap.ViewRegistry.CreatePreviewItem(nameof(NestingSettings.PlacePartInPart), string.Empty, defaults.PlacePartInPart, string.Empty);
+        nestAroundHolesCheck = AppBootstrap.ViewRegistry.CreatePreviewItem(nameof(NestingSettings.NestAroundHolesInPlatform), string.Empty, defaults.NestAroundHolesInPlatform, string.Empty);
+        angleGrid.AddColumns(100f);
+        angleGrid.AddRow(rotationsInput);
+        angleGrid.AddRow(useCustomAnglesCheck);
+        angleGrid.AddRow(customAnglesBox);
+        settingsGrid.AddColumns(100f);
+        settingsGrid.AddRow(algorithmSelector);
+        settingsGrid.AddRow(originSelector);
+        settingsGrid.AddRow(partOrderSelector);
+        settingsGrid.AddRow(marginInput);
+        settingsGrid.AddRow(areaMarginInput);
+        settingsGrid.AddRow(angleGrid);
+        settingsGrid.AddRow(partInPartCheck);
+        settingsGrid.AddRow(nestAroundHolesCheck);
+        settingsGrid.AddRow(overlapBasePlatesCheck);
+        scene.AddLinkedObject(nameof(settingsGrid), ResourceStrings.ResourceText223(), settingsGrid, true, null);
+
+        areaList = AppBootstrap.ViewRegistry.CreateRenderJob<MiteZa.fsettings.public_objects.NestArea>(30);
+        addRedAreaButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, SkiaHelpers.CreateCircleIcon(SkiaSharp.SKColors.Red, 18, 18, false), null);
+        addFromPartsButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.GetText040(), null, null);
+        addFromSelectionButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.GetText041(), null, null);
+        deleteButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, ToolbarCommands.DeleteSelection.CreateThumbnail(null), ToolbarCommands.DeleteSelection.GetToolName());
+        areaTitleLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.ResourceString185());
+        areaGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem();
+        areaNameBox = AppBootstrap.ViewRegistry.CreateTextItem(nameof(areaNameBox), string.Empty);
+        areaColorField = AppBootstrap.ViewRegistry.CreateColorItem(nameof(areaColorField), SkiaSharp.SKColors.Gray, false);
+        areaEnabledCheck = AppBootstrap.ViewRegistry.CreatePreviewItem(nameof(areaEnabledCheck), string.Empty, false, string.Empty);
+        xCoordinatesBox = AppBootstrap.ViewRegistry.CreateTextItem(nameof(xCoordinatesBox), string.Empty);
+        yCoordinatesBox = AppBootstrap.ViewRegistry.CreateTextItem(nameof(yCoordinatesBox), string.Empty);
+        applyButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, null, null);
+        areaGrid.AddColumns(100f);
+        areaGrid.AddRow(areaNameBox);
+        areaGrid.AddRow(areaColorField);
+        areaGrid.AddRow(areaEnabledCheck);
+        areaGrid.AddRow(xCoordinatesBox);
+        areaGrid.AddRow(yCoordinatesBox);
+        areaGrid.AddRow(applyButton);
+        areaTitleLabel.AddChild(areaGrid);
+        if (nestAreasEnabled)
+        {
+            GridLayout areasLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem();
+            areasLayout.AddColumns(25f, 25f, 25f, 25f);
+            areasLayout.AddRow(areaList);
+            areasLayout.AddRow(addRedAreaButton, addFromPartsButton, addFromSelectionButton, deleteButton);
+            areasLayout.AddRow(areaTitleLabel);
+            scene.AddLinkedObject(nameof(areaGrid), ResourceStrings.ResourceString185(), areasLayout, true, null);
+        }
+
+        source.AddItems(new INamedObject[] { scene, layout });
+    }
+
     protected override void OnInitialized()
     {
         areaMarginInput.AddValueChanged(OnAreaMarginChanged);
@@ -141,9 +239,9 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
             // The panel switches to its running state before the command starts, and
             // CompleteRun(null) undoes that when no background work was started.
             ShowRunningState();
-            if (ToolbarCommands.Nesting.Run(ReportProgress, OnNestingFinished, settings, false) !=
+            if (ToolbarCommands.Nesting.StartNesting(ReportProgress, OnNestingFinished, settings, false) !=
                 CommandResult.BackgroundWorkStarted)
-                CompleteRun(null);
+                FinishWithMessage(null);
         }
         else
         {
