@@ -568,6 +568,30 @@ internal sealed partial class CurveCommand : DocumentBase
 		}
 	}
 
+	/// <summary>
+	/// The two points picked on a model become one long sprue between them. Two segments put one
+	/// inner node in the middle, the fewest that give the sprue its middle diameter between the
+	/// two object ends.
+	/// </summary>
+	public void OnApplied()
+	{
+		CompositeNode composite = new CompositeNode();
+		foreach (var picks in ManualSupportPlacement.PicksByModel())
+		{
+			if (picks.Count() < 2)
+			{
+				continue;
+			}
+			SprueLongElement sprue = new SprueLongElement(picks.Key, (FSprueLongSettings)PrintSession.GetAppSettings().SprueLongSettings.Clone());
+			sprue.BuildSegments(picks.First().anchor, picks.Last().anchor, 2);
+			composite.Add(new ElementBinding(picks.Key, sprue));
+		}
+		if (composite.HasChildren())
+		{
+			PrintSession.ActiveDocument.Submit(composite, false);
+		}
+	}
+
 	public void OnCancelled()
 	{
 		SetActive(false);

@@ -307,12 +307,12 @@ internal sealed class ScriptTemplate
         }
         dump = dump.Replace(StringPool.GetString(313558940), modelName);
         dump = dump.Replace(StringPool.GetString(313558921), fastTime.ToString());
-        buffer = PrintSession.Summary.FirstValue / 1000f;
+        buffer = PrintSession.Geometry.Volume / 1000f;
         dump = dump.Replace(StringPool.GetString(313557102), buffer.ToString(StringPool.GetString(313762683)));
         dump = dump.Replace("P.Name", p.PName);
-        buffer = PrintSession.Summary.SecondValue;
+        buffer = PrintSession.Geometry.Weight;
         dump = dump.Replace(StringPool.GetString(313557069), buffer.ToString(StringPool.GetString(313723746)));
-        buffer = PrintSession.Summary.ThirdValue;
+        buffer = PrintSession.Geometry.Price;
         dump = dump.Replace(StringPool.GetString(313557055), buffer.ToString(StringPool.GetString(313723746)));
         dump = dump.Replace("printer_res_X", m.PixelsX.ToString());
         dump = dump.Replace("printer_res_Y", m.PixelsY.ToString());

@@ -43,8 +43,8 @@ internal sealed class SettingsWriter
             // Counts are refreshed only after the enabled-model count has already been written
             // above, so that line may use the earlier value.
             PrintSession.UpdateModelCounts();
-            // Slice thickness from the package, divided by 1000 the same way as layer thickness.
-            streamWriter.WriteLine(StringPool.GetString(313560833) + (PrintSession.Package.SliceThickness / 1000f).ToString(StringPool.GetString(313762683)));
+            // The print volume that UpdateModelCounts has just recomputed, in millilitres (mm³ / 1000).
+            streamWriter.WriteLine(StringPool.GetString(313560833) + (PrintSession.Geometry.Volume / 1000f).ToString(StringPool.GetString(313762683)));
         }
     }
 }

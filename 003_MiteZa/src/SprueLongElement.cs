@@ -5,6 +5,17 @@ using System.Linq;
 [FileType(MiteZa.io.FTypes.FSprueLong)]
 internal sealed class SprueLongElement : AttachedLine, IPersistable
 {
+    /// <summary>
+    /// A long sprue on the model, named like the long sprue tool (CurveCommand).
+    /// </summary>
+    public SprueLongElement(StlModel model, FSprueLongSettings settings) : base(model, settings, ResourceStrings.LocalizedString1972(), false)
+    {
+    }
+
+    public SprueLongElement()
+    {
+    }
+
     public new void WriteProperties(DataWriter writer)
     {
         if (!TypeRegistry.SkipBase)

@@ -25,7 +25,7 @@ internal sealed class ToolbarItemsPage : ControlPanelBase
 
         BuildControls();
         // Settings are assigned after BuildControls, which does not read them.
-        panel.SetName(panel.GetName() + StringPool.GetString(313760844) + PrintSession.ItemCount.ToString() + StringPool.GetString(313757229));
+        panel.SetName(panel.GetName() + StringPool.GetString(313760844) + PrintSession.AppVersion.ToString() + StringPool.GetString(313757229));
         settings = toolbarSettings;
         selectAllEntry.AddNameChanged(new EventHandler(OnSelectAllChanged));
     }

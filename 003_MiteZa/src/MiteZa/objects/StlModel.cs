@@ -906,6 +906,15 @@ namespace MiteZa.objects
 			GetChildren().Clear();
 		}
 
+		/// <summary>
+		/// True once the model's meshes are released (ClearChildren empties the list; a model
+		/// built without meshes has none): nothing is left to show or check.
+		/// </summary>
+		public bool IsDisposed()
+		{
+			return GetChildren() == null || GetChildren().Count == 0;
+		}
+
 		public void ClearCaches()
 		{
 			foreach (FoldableMesh mesh in GetChildren())
