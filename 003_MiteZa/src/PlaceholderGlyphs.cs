@@ -45,3 +45,10 @@ internal sealed class SupportHelperOffIcon : GlyphRenderer
 internal sealed class SupportShapeBuilder : GlyphRenderer
 {
 }
+
+/// <summary>
+/// The part list panel's icon (PartListPanel).
+/// </summary>
+internal sealed class awu : GlyphRenderer
+{
+}
