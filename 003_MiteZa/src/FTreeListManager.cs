@@ -330,6 +330,10 @@ public interface ExportSink : IVisualItem, INamedObject {
     void SetName4(string name);
     void AddChanged(EventHandler handler);
     void RemoveChanged(EventHandler handler);
+    /// <summary>
+    /// The user asks to edit the value in the owner's picker (PartTreeDialog).
+    /// </summary>
+    void AddEditRequested(EventHandler handler);
 }
 
 public interface ToolBase : IDisposable {

@@ -191,7 +191,8 @@ public sealed class cnd : FactoryField, ComboControl
 
 /// <summary>
 /// Text field holding a path or file-name template; the owners open the picker (PartTreeDialog)
-/// themselves and write the result back.
+/// themselves (on a double-click, AddEditRequested, or from a button of their own) and write the
+/// result back.
 /// </summary>
 public sealed class boh : FactoryField, ExportSink
 {
@@ -209,6 +210,7 @@ public sealed class boh : FactoryField, ExportSink
     public void SetName4(string name) => box.Text = name ?? string.Empty;
     public void AddChanged(EventHandler handler) => box.TextChanged += handler;
     public void RemoveChanged(EventHandler handler) => box.TextChanged -= handler;
+    public void AddEditRequested(EventHandler handler) => box.DoubleClick += handler;
 }
 
 /// <summary>
