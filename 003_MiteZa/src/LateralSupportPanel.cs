@@ -60,9 +60,69 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 
 	private List<Triangle2> previousFaces;
 
+	/// <summary>
+	/// Picks on the model add polygon points; dragged helper tips move the built points; the
+	/// controls follow the selection.
+	/// </summary>
+	public LateralSupportPanel(Document document)
+		: base(document, ResourceStrings.LocalizedString312(), typeof(PolygonLayer))
+	{
+		Initialize();
+		MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
+		MessageBus.GetInstance().Subscribe<SupportSegmentData>(OnSegmentPicked, GetInstanceId());
+		MessageBus.GetInstance().Subscribe<ElementHolder>(OnPolygonChanged, GetInstanceId());
+		MessageBus.GetInstance().Subscribe<CommitEvent>(OnPointCommitted, GetInstanceId());
+		RefreshControls();
+	}
+
+	/// <summary>
+	/// Names, defaults, ranges and units come from the LateralSupportSettings property and its
+	/// FloatOption.
+	/// </summary>
+	private static NumericInput CreateOptionInput(LateralSupportSettings defaults, string property)
+	{
+		System.Reflection.PropertyInfo info = typeof(LateralSupportSettings).GetProperty(property);
+		FloatOption option = (FloatOption)Attribute.GetCustomAttribute(info, typeof(FloatOption));
+		return AppBootstrap.ViewRegistry.CreateBoxItem(property, (float)info.GetValue(defaults), option.MinValue, option.MaxValue, option.StepValue, option.Unit, string.Empty);
+	}
+
+	private static EnumSelector<T> CreateEnumInput<T>(string property, T value) where T : Enum
+	{
+		EnumSelector<T> selector = AppBootstrap.ViewRegistry.CreateEnumItem<T>(property, string.Empty);
+		selector.SetValue(value);
+		return selector;
+	}
+
 	protected override void CreateControls()
 	{
 		InitializeControls(true);
+		LateralSupportSettings defaults = new LateralSupportSettings();
+		selectionGroup = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.ResourceString305(), null);
+		shapeGroup = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.LocalizedString315(), null);
+		selectionGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		shapeGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		selectionTypeSelector = CreateEnumInput(nameof(LateralSupportSettings.SelectionType), defaults.SelectionType);
+		shapeSelector = CreateEnumInput(nameof(LateralSupportSettings.Shape), defaults.Shape);
+		infillTypeSelector = CreateEnumInput(nameof(LateralSupportSettings.InfillType), defaults.InfillType);
+		faceList = AppBootstrap.ViewRegistry.CreateItemList<Triangle2>(string.Empty, string.Empty);
+		polygonList = AppBootstrap.ViewRegistry.CreateItemList<PickablePanel>(string.Empty, string.Empty);
+		faceLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+		polygonLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+		outerWallLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+		infillWallLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+		patternSizeLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+		drainageDiameterLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+		modelOffsetInput = CreateOptionInput(defaults, nameof(LateralSupportSettings.ModelOffset));
+		shapeOffsetInput = CreateOptionInput(defaults, nameof(LateralSupportSettings.ShapeOffset));
+		outerWallInput = CreateOptionInput(defaults, nameof(LateralSupportSettings.OuterWallThickness));
+		infillWallInput = CreateOptionInput(defaults, nameof(LateralSupportSettings.InfillWallThickness));
+		patternSizeInput = CreateOptionInput(defaults, nameof(LateralSupportSettings.InfillPatternSize));
+		drainageDiameterInput = CreateOptionInput(defaults, nameof(LateralSupportSettings.DrainageHoleDiameter));
+		subtractBackSideCheck = AppBootstrap.ViewRegistry.CreatePreviewItem(nameof(LateralSupportSettings.SubtractBackSide), string.Empty, defaults.SubtractBackSide, string.Empty);
+		drainageHolesCheck = AppBootstrap.ViewRegistry.CreatePreviewItem(nameof(LateralSupportSettings.DrainageHoles), string.Empty, defaults.DrainageHoles, string.Empty);
+		// Toggled through AddNameChanged in OnInitialized; the caption switches between edit and
+		// done as point editing starts and closes.
+		editPointsButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.ResourceString193(), null, null);
 		selectionGrid.AddColumns(new float[2] { 60f, 40f });
 		selectionGrid.AddRow(new object[2] { ResourceStrings.GetString081(), selectionTypeSelector });
 		selectionGrid.AddRow(new object[2] { faceLabel, faceList });
@@ -88,24 +148,24 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 	{
 		base.OnInitialized();
 		selectionTypeSelector.AddSelectionListener(OnSelectionTypeChanged);
-		faceList.AddEditClicked(delegate
+		faceList.AddItemsChanged(delegate
 		{
 			PaintToolController paintTool = new PaintToolController(DeviceRole.FStls, OnFaceToolCanceled, delegate
 			{
 				// This is set before ResetActiveTool so the cancel callback that the reset may
 				// trigger sees a committed selection.
 				selectionCommitted = true;
-				faceList.SetItems(AppBootstrap.GetMainForm().Viewport.FaceSelector.GetSelectedFaces().ToList());
+				faceList.SetItems(AppBootstrap.GetMainForm().Viewport.Selection.GetItems().ToList());
 				AppBootstrap.GetMainForm().Viewport.ClearPolygon();
 				AppBootstrap.GetMainForm().Viewport.ClearOverlays(true);
 				// A commit with no faces still clears the viewport and closes the tool, but it
 				// does not rebuild supports.
 				if (faceList.GetItems().Count > 0)
 				{
-					AppBootstrap.GetMainForm().Viewport.HighlightFaces(AppBootstrap.GetMainForm().Viewport.FaceSelector.GetSelectedFaces());
+					AppBootstrap.GetMainForm().Viewport.HighlightFaces(AppBootstrap.GetMainForm().Viewport.Selection.GetItems());
 					RebuildSupports();
 				}
-				AppBootstrap.GetMainForm().Viewport.RefreshFaceColors();
+				AppBootstrap.GetMainForm().Viewport.RegisterViewTypes();
 				PrintSession.ResetActiveTool();
 				faceList.SetIsReadOnly(false);
 				RefreshControls();
@@ -121,7 +181,7 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 				// editing starts from the current selection.
 				previousFaces = AppBootstrap.GetMainForm().Viewport.GetHighlightedFaces().ToList();
 				AppBootstrap.GetMainForm().Viewport.ClearHighlightedFaces();
-				AppBootstrap.GetMainForm().Viewport.FaceSelector.SetSelectedFaces(previousFaces, true);
+				AppBootstrap.GetMainForm().Viewport.Selection.AddItems(previousFaces, true);
 				OnActiveChanged(false);
 				faceList.SetIsVisible(true);
 			}
@@ -133,7 +193,7 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 		{
 			ClearSelection();
 		});
-		polygonList.AddEditClicked(OnPolygonEditClicked);
+		polygonList.AddItemsChanged(OnPolygonEditClicked);
 		polygonList.AddValidated(OnPolygonValidated);
 		polygonList.AddCanceled(delegate
 		{
@@ -274,7 +334,7 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 
 	private void OnFaceSelectionValidated(object sender, EventArgs e)
 	{
-		PrintSession.Renderer.Invalidate();
+		PrintSession.ActiveTool.ApplyChanges();
 	}
 
 	/// <summary>
@@ -331,7 +391,7 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 
 	private void OnPolygonValidated(object sender, EventArgs e)
 	{
-		PrintSession.Renderer.Invalidate();
+		PrintSession.ActiveTool.ApplyChanges();
 	}
 
 	/// <summary>
@@ -462,7 +522,7 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 			ShowRunningState();
 			// Any result other than BackgroundWorkStarted means no completion callback will come,
 			// so the panel goes back to idle here.
-			if (ToolbarCommands.LateralSupport.Run(new ProgressCallback(ReportProgress), new CompletionCallback(OnSupportsCompleted), settings) != CommandResult.BackgroundWorkStarted)
+			if (ToolbarCommands.LateralSupport.Execute(new ProgressCallback(ReportProgress), new CompletionCallback(OnSupportsCompleted), settings) != CommandResult.BackgroundWorkStarted)
 			{
 				ShowIdleState(null);
 				return;
