@@ -330,6 +330,7 @@ public interface ExportSink : IVisualItem, INamedObject {
     void SetName4(string name);
     void AddChanged(EventHandler handler);
     void RemoveChanged(EventHandler handler);
+    void AddEditRequested(EventHandler handler);
 }
 
 public interface ToolBase : IDisposable {

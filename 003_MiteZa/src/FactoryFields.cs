@@ -188,17 +188,19 @@ public sealed class cnd : FactoryField, ComboControl
 }
 
 /// <summary>
-/// Text field holding a path or file-name template; the owners open the picker (PartTreeDialog)
-/// themselves and write the result back.
+/// Text field holding a path or file-name template; the button beside it raises EditRequested,
+/// on which the owners open the picker (PartTreeDialog) themselves and write the result back.
 /// </summary>
 public sealed class boh : FactoryField, ExportSink
 {
     private readonly TextBox box = new TextBox();
+    private readonly Button editButton = new Button { Text = "...", Width = 26, Dock = DockStyle.Right };
 
     public boh(string label, string path) : base(label)
     {
         box.Text = path ?? string.Empty;
         Place(box, null);
+        Controls.Add(editButton);
     }
 
     public override string GetCaption() => box.Text;
@@ -207,6 +209,7 @@ public sealed class boh : FactoryField, ExportSink
     public void SetName4(string name) => box.Text = name ?? string.Empty;
     public void AddChanged(EventHandler handler) => box.TextChanged += handler;
     public void RemoveChanged(EventHandler handler) => box.TextChanged -= handler;
+    public void AddEditRequested(EventHandler handler) => editButton.Click += handler;
 }
 
 /// <summary>
