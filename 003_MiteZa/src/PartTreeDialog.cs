@@ -258,11 +258,11 @@ internal sealed class PartTreeDialog : ControlPanelBase
     public static void Show(ExportSink a, string d, List<Type> o, string t)
     {
         sink = a;
-        PartTreeDialog dialog = new PartTreeDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313635669), true), d, sink.GetTag(), o, t);
+        PartTreeDialog dialog = new PartTreeDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313635669), true), d, sink.GetName4(), o, t);
         dialog.Update();
         if (IsOpen)
         {
-            sink.SetConfigValue(dialog.valueTextBox.GetTitle());
+            sink.SetName4(dialog.valueTextBox.GetTitle());
         }
     }
     public string GetOutputPath()
