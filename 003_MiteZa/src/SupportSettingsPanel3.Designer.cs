@@ -56,6 +56,67 @@ internal sealed class SupportSettingsPanel3 : IDisposable
     private NumericInput btnSegmentsY;
     private ExportSink objectControlPointFilterFormula;
 
+    /// <summary>
+    /// Creates the controls that BuildLayout places; ApplyProfile gives them the profile's values.
+    /// Names are the SupportProfile properties each control edits (ReadProfile); SupportProfile
+    /// carries no range attributes, so lengths take 0.1 mm steps, angles whole degrees and the
+    /// density a percentage around its 100 baseline.
+    /// </summary>
+    public SupportSettingsPanel3()
+    {
+        IServiceFactory f = AppBootstrap.ViewRegistry;
+        string mm = StringPool.GetString(313765065);
+        string degrees = StringPool.GetString(313768189);
+        string percent = StringPool.GetString(313764406);
+        MiteZa.fsettings.SupportProfile defaults = new MiteZa.fsettings.SupportProfile();
+        GeneralGroup = f.CreateMultiGroupItem(null);
+        tabDesignSurface = f.CreateScene();
+        tabCritical = f.CreateMultiGroupItem(null);
+        tabCrease = f.CreateMultiGroupItem(null);
+        tabNonCritical = f.CreateMultiGroupItem(null);
+        tabMisc = f.CreateMultiGroupItem(null);
+        tabInternal = f.CreateMultiGroupItem(null);
+        tabExperimental = f.CreateMultiGroupItem(null);
+        btnDensity = f.CreateRangeToggleItem(nameof(defaults.Density), (int)defaults.Density, 1, 1000, 1, percent, false, string.Empty);
+        objectControlStructureType = f.CreateObjectItem<ImageListItem>(nameof(defaults.SupportStructureType), string.Empty);
+        objectControlFootType = f.CreateEnumItem<MiteZa.fsettings.SupportFootType>(nameof(defaults.SupportFootType), string.Empty);
+        btnCriticalSurface = f.CreatePreviewItem(nameof(defaults.CriticalSurface), string.Empty, defaults.CriticalSurface, string.Empty);
+        btnCriticalDensity = f.CreateBoxItem(nameof(defaults.CriticalSurfaceDensity), defaults.CriticalSurfaceDensity, 0.1f, 100f, 0.1f, mm, string.Empty);
+        btnCriticalAngle = f.CreateRangeToggleItem(nameof(defaults.CriticalAngle), (int)defaults.CriticalAngle, 0, 90, 1, degrees, false, string.Empty);
+        objectControlCriticalSurfacePointSampling = f.CreateEnumItem<MiteZa.fsettings.PointSampling>(nameof(defaults.PointSampling), string.Empty);
+        btnIgnoreSmallSurfaces = f.CreatePreviewItem(nameof(defaults.IgnoreSmallSurfaces), string.Empty, defaults.IgnoreSmallSurfaces, string.Empty);
+        btnCriticalIgnoreMinSize = f.CreateBoxItem(nameof(defaults.IgnoreSmallSurfacesAmount), defaults.IgnoreSmallSurfacesAmount, 0f, 1000f, 0.1f, mm, string.Empty);
+        btnCriticalHeight = f.CreatePreviewItem(nameof(defaults.CriticalSurfaceSampleBorder), string.Empty, defaults.CriticalSurfaceSampleBorder, string.Empty);
+        btnCriticalOffset = f.CreateBoxItem(nameof(defaults.CriticalSurfaceOffset), defaults.CriticalSurfaceOffset, 0f, 100f, 0.1f, mm, string.Empty);
+        btnNonCriticalSurface = f.CreatePreviewItem(nameof(defaults.NonCriticalSurface), string.Empty, defaults.NonCriticalSurface, string.Empty);
+        btnNonCriticalDensity = f.CreateBoxItem(nameof(defaults.NonCriticalSurfaceDensity), defaults.NonCriticalSurfaceDensity, 0.1f, 100f, 0.1f, mm, string.Empty);
+        btnNonCriticalAngle = f.CreateRangeToggleItem(nameof(defaults.NonCriticalAngle), (int)defaults.NonCriticalAngle, 0, 90, 1, degrees, false, string.Empty);
+        objectControlNonCriticalPointSampling = f.CreateEnumItem<MiteZa.fsettings.PointSampling>(nameof(defaults.NonCriticalSurfacePointSampling), string.Empty);
+        btnNonCriticalIgnoreMinSize = f.CreatePreviewItem(nameof(defaults.NonCriticalSurfaceIgnoreSmall), string.Empty, defaults.NonCriticalSurfaceIgnoreSmall, string.Empty);
+        btnNonCriticalMinSize = f.CreateBoxItem(nameof(defaults.NonCriticalSurfaceMinSize), defaults.NonCriticalSurfaceMinSize, 0f, 1000f, 0.1f, mm, string.Empty);
+        btnNonCriticalHeight = f.CreatePreviewItem(nameof(defaults.NonCriticalSurfaceSampleBorder), string.Empty, defaults.NonCriticalSurfaceSampleBorder, string.Empty);
+        btnNonCriticalOffset = f.CreateBoxItem(nameof(defaults.NonCriticalSurfaceOffset), defaults.NonCriticalSurfaceOffset, 0f, 100f, 0.1f, mm, string.Empty);
+        btnCrease = f.CreatePreviewItem(nameof(defaults.Crease), string.Empty, defaults.Crease, string.Empty);
+        btnCreaseDensity = f.CreateBoxItem(nameof(defaults.CreaseDensity), defaults.CreaseDensity, 0.1f, 100f, 0.1f, mm, string.Empty);
+        btnCreaseOffset = f.CreatePreviewItem(nameof(defaults.CreaseOffset), string.Empty, defaults.CreaseOffset, string.Empty);
+        btnCreaseEdgeOffset = f.CreateBoxItem(nameof(defaults.CreaseOffsetAmount), defaults.CreaseOffsetAmount, 0f, 100f, 0.1f, mm, string.Empty);
+        btnIgnoreSmallCreases = f.CreatePreviewItem(nameof(defaults.IgnoreSmallCreases), string.Empty, defaults.IgnoreSmallCreases, string.Empty);
+        btnIgnoreSmallCreasesAmount = f.CreateBoxItem(nameof(defaults.IgnoreSmallCreasesAmount), defaults.IgnoreSmallCreasesAmount, 0f, 1000f, 0.1f, mm, string.Empty);
+        btnCreaseAngle = f.CreateBoxItem(nameof(defaults.CreaseAngle), defaults.CreaseAngle, 0f, 180f, 1f, degrees, string.Empty);
+        btnZMinima = f.CreatePreviewItem(nameof(defaults.ZMinima), string.Empty, defaults.ZMinima, string.Empty);
+        btnZMinimaTipBlend = f.CreateBoxItem(nameof(defaults.ZMinimaTipMultiplier), defaults.ZMinimaTipMultiplier, 0.1f, 10f, 0.1f, string.Empty, string.Empty);
+        btnInternalSupports = f.CreatePreviewItem(nameof(defaults.InternalSupports), string.Empty, defaults.InternalSupports, string.Empty);
+        objectControlInternalSupportCount = f.CreateRangeItem(nameof(defaults.InternalSupportFeetCount), defaults.InternalSupportFeetCount, 1, 100, 1, string.Empty, string.Empty);
+        btnSupportsLowerBorder = f.CreateBoxItem(nameof(defaults.InternalSupportsLowerBorder), defaults.InternalSupportsLowerBorder, 0f, 1000f, 0.1f, mm, string.Empty);
+        objectControlLowerBorderProps = f.CreatePreviewItem(nameof(defaults.InternalSupportsLowerBorderProps), string.Empty, defaults.InternalSupportsLowerBorderProps, string.Empty);
+        btnPlaceAboveBaseSurface = f.CreatePreviewItem(nameof(defaults.PlaceAboveBase), string.Empty, defaults.PlaceAboveBase, string.Empty);
+        btnPlaceAboveBaseSurfaceAmount = f.CreateBoxItem(nameof(defaults.PlaceAboveBaseAmount), defaults.PlaceAboveBaseAmount, 0f, 1000f, 0.1f, mm, string.Empty);
+        btnSegments = f.CreatePreviewItem(nameof(defaults.StructureSegments), string.Empty, defaults.StructureSegments, string.Empty);
+        btnSegmentsX = f.CreateBoxItem(nameof(defaults.StructureSegmentsX), defaults.StructureSegmentsX, 1f, 100f, 1f, string.Empty, string.Empty);
+        btnSegmentsY = f.CreateBoxItem(nameof(defaults.StructureSegmentsY), defaults.StructureSegmentsY, 1f, 100f, 1f, string.Empty, string.Empty);
+        objectControlPointFilterFormula = f.CreatePathItem(nameof(defaults.PointFilterFormula), defaults.PointFilterFormula);
+    }
+
     public void BuildLayout()
     {
         GeneralGroup.AddColumns(new float[] { 40.0f, 60.0f });
