@@ -41,6 +41,102 @@ internal sealed class SupportController : ComponentBase
     private List<StlModel> pendingModels;
     private static bool isImportingProfile;
 
+    /// <summary>
+    /// The panel of the support command. With beginSelection the pick-regions tool
+    /// (BeginSupportCreationFromMenu) starts as soon as the panel is open.
+    /// </summary>
+    public SupportController(Document document, bool beginSelection) : base(document, ToolbarCommands.Support)
+    {
+        pendingModels = new List<StlModel>();
+        Initialize();
+        ApplyStructureSettings();
+        ApplyFootSettings();
+        MessageBus.GetInstance().Subscribe<ObjectsChangedMessage>(OnObjectsChanged, GetInstanceId());
+        MessageBus.GetInstance().Subscribe<SceneChangedMessage>(OnSceneChanged, GetInstanceId());
+        MessageBus.GetInstance().Subscribe<ToolChangedMessage>(OnToolChanged, GetInstanceId());
+        MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
+        MessageBus.GetInstance().Subscribe<ProfileChangedMessage>(OnProfileChanged, GetInstanceId());
+        MessageBus.GetInstance().Subscribe<NavigationRequest>(OnNavigationRequested, GetInstanceId());
+        RefreshView();
+        if (beginSelection)
+        {
+            BeginSupportCreationFromMenu();
+        }
+    }
+
+    /// <summary>
+    /// Top row: close, profile edit/import/reset (notes as on the attached-object panel) and the
+    /// generate button, which is also the panel's secondary (Enter) action. Below: progress, the
+    /// support actions, the region inputs grouped under the selected point and crease counts
+    /// (labels as the support settings panel gives them) and the profile settings with the foot and
+    /// structure sections. Button captions are set by UpdateButtons.
+    /// </summary>
+    protected override void CreateControls()
+    {
+        IServiceFactory f = AppBootstrap.ViewRegistry;
+        string mm = StringPool.GetString(313765065);
+        SupportProfile defaults = new SupportProfile();
+        CreatePrimaryControl();
+        generateButton = f.CreateFileEntry(null, ResourceStrings.LocalizedString077(), IconCache.GetIcon(typeof(PolylineIconDrawer), null), null);
+        secondaryControl = generateButton;
+        profileButton = f.CreateFileEntry((sender, e) =>
+        {
+            SaveProfile(PrintSession.GetCurrentSupportProfile());
+            PrintSession.OnEditSupportProfile(sender, e);
+        }, string.Empty, null, null);
+        profileButton.SetNote(ResourceStrings.ResourceString313701326());
+        profileOptionsButton = f.CreateFileEntry(OnGlobalRefresh, string.Empty, null, null);
+        profileOptionsButton.SetNote(ResourceStrings.ResourceString313701132());
+        resetProfileButton = f.CreateFileEntry(null, string.Empty, null, null);
+        resetProfileButton.SetNote(ResourceStrings.ResourceString313702072());
+        editButton = f.CreateFileEntry(null, string.Empty, null, null);
+        deleteButton = f.CreateFileEntry(null, string.Empty, null, null);
+        selectButton = f.CreateFileEntry(null, string.Empty, null, null);
+        doneButton = f.CreateFileEntry(null, string.Empty, null, null);
+        applyButton = f.CreateFileEntry(null, string.Empty, null, null);
+        progressBar = f.CreateSeparatorItem();
+        statusLabel = f.CreateFolderItem(string.Empty);
+        densityInput = f.CreateBoxItem(nameof(SupportProfile.CriticalSurfaceDensity), defaults.CriticalSurfaceDensity, 0.1f, 100f, 0.1f, mm, string.Empty);
+        samplingSelector = f.CreateEnumItem<PointSampling>(nameof(SupportProfile.PointSampling), string.Empty);
+        sampleBorderToggle = f.CreatePreviewItem(nameof(SupportProfile.CriticalSurfaceSampleBorder), string.Empty, defaults.CriticalSurfaceSampleBorder, string.Empty);
+        offsetInput = f.CreateBoxItem(nameof(SupportProfile.CriticalSurfaceOffset), defaults.CriticalSurfaceOffset, 0f, 100f, 0.1f, mm, string.Empty);
+        creaseDensityInput = f.CreateBoxItem(nameof(SupportProfile.CreaseDensity), defaults.CreaseDensity, 0.1f, 100f, 0.1f, mm, string.Empty);
+        creaseOffsetToggle = f.CreatePreviewItem(nameof(SupportProfile.CreaseOffset), string.Empty, defaults.CreaseOffset, string.Empty);
+        creaseOffsetAmountInput = f.CreateBoxItem(nameof(SupportProfile.CreaseOffsetAmount), defaults.CreaseOffsetAmount, 0f, 100f, 0.1f, mm, string.Empty);
+        settingsPanel = new SupportSettingsPanel3();
+        settingsPanel.BuildLayout();
+        settingsScene = f.CreateScene();
+        layoutGrid = f.CreateMultiGroupItem(null);
+        layoutGrid.AddColumns(31f, 13f, 13f, 13f, 30f);
+        layoutGrid.AddRow(primaryControl, profileButton, profileOptionsButton, resetProfileButton, generateButton);
+        progressGrid = f.CreateMultiGroupItem(null);
+        progressGrid.AddColumns(100f);
+        progressGrid.AddRow(progressBar);
+        progressGrid.AddRow(statusLabel);
+        selectionGrid = f.CreateMultiGroupItem(null);
+        selectionGrid.AddColumns(50f, 50f);
+        selectionGrid.AddRow(editButton, deleteButton);
+        selectionGrid.AddRow(selectButton, doneButton);
+        selectionGrid.AddRow(applyButton);
+        pointsGrid = f.CreateMultiGroupItem(null);
+        pointsGrid.AddColumns(40f, 60f);
+        pointsGrid.AddRow(ResourceStrings.ResourceString101(), densityInput);
+        pointsGrid.AddRow(ResourceStrings.LocalizedString3292(), samplingSelector);
+        pointsGrid.AddRow(ResourceStrings.ResourceString313700846(), sampleBorderToggle);
+        pointsGrid.AddRow(ResourceStrings.ResourceText304(), offsetInput);
+        pointsCountLabel = f.CreateGroupItem(ResourceStrings.LocalizedString3282(), null);
+        pointsCountLabel.AddChild(pointsGrid);
+        creaseGrid = f.CreateMultiGroupItem(null);
+        creaseGrid.AddColumns(40f, 60f);
+        creaseGrid.AddRow(ResourceStrings.ResourceString101(), creaseDensityInput);
+        creaseGrid.AddRow(creaseOffsetToggle, creaseOffsetAmountInput);
+        creaseCountLabel = f.CreateGroupItem(ResourceStrings.ResourceString014(), null);
+        creaseCountLabel.AddChild(creaseGrid);
+        settingsTitle = f.CreateGroupItem(ResourceStrings.LocalizedString2542(), null);
+        settingsTitle.AddChild(settingsPanel.GeneralGroup);
+        source.AddItems(new INamedObject[] { layoutGrid, progressGrid, selectionGrid, pointsCountLabel, creaseCountLabel, settingsTitle, settingsScene });
+    }
+
     protected override void OnInitialized()
     {
         deleteButton.AddNameChanged(new EventHandler(OnDeleteSupports));
