@@ -41,6 +41,74 @@ internal sealed class ArraySupportPlacer : ComponentBase
 
     private IntEditor treeGroupSizeEditor;
     public static object SyncRoot = new object();
+
+    /// <summary>
+    /// Picks on the model (segments) drive the placement; moved nodes, picked points and linked
+    /// edits of the copy source rebuild the preview.
+    /// </summary>
+    public ArraySupportPlacer(Document document) : base(document, ToolbarCommands.Supports)
+    {
+        candidateSupports = new List<Triangle2>();
+        contourGroups = new List<List<IndexPair>>();
+        selectedContour = new List<IndexPair>();
+        selectedRing = new List<Vector32>();
+        innerRings = new List<List<Vector32>>();
+        supportBoxesById = new Dictionary<Guid, List<GridAccumulator>>();
+        Initialize();
+        MessageBus.GetInstance().Subscribe<SupportSegmentData>(OnSupportSegment, GetInstanceId());
+        MessageBus.GetInstance().Subscribe<ElementHolder>(OnElementHolder, GetInstanceId());
+        MessageBus.GetInstance().Subscribe<NodeMovedMessage>(OnNodeMoved, GetInstanceId());
+        MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
+        MessageBus.GetInstance().Subscribe<LinkedEditRequest>(OnLinkedEditRequest, GetInstanceId());
+        RequestUpdate();
+    }
+
+    /// <summary>
+    /// Support type, direction and options each in their own group. No settings class backs these
+    /// inputs: the spacing takes the lattice grid spacing's range and default (FSupportLatticeSettings
+    /// GridSizeX), the offset starts at 0 (no inset) and the tree group size at 1 (one tree per
+    /// point). The spacing goes through the guarded handler because fit-to-points sets it during a
+    /// rebuild.
+    /// </summary>
+    protected override void CreateControls()
+    {
+        IServiceFactory f = AppBootstrap.ViewRegistry;
+        string mm = StringPool.GetString(313765065);
+        BuildThreeColumnLayout();
+        typeLabel = f.CreateGroupItem(string.Empty, null);
+        directionLabel = f.CreateGroupItem(string.Empty, null);
+        spacingLabel = f.CreateGroupItem(string.Empty, null);
+        typeGrid = f.CreateMultiGroupItem(null);
+        directionGrid = f.CreateMultiGroupItem(null);
+        optionsGrid = f.CreateMultiGroupItem(null);
+        supportTypeSelector = f.CreateEnumListItem<ArrayPlaceSupportType>(nameof(ArrayPlaceSupportType));
+        directionSelector = f.CreateEnumListItem<ArrayPlaceSupportDirection>(nameof(ArrayPlaceSupportDirection));
+        modelText = f.CreateTextItem(string.Empty, ResourceStrings.ResourceText263());
+        spacingInput = f.CreateBoxItem(nameof(spacingInput), 5f, 0.5f, 50f, 0.5f, mm, string.Empty);
+        fitSpacingOption = f.CreatePreviewItem(nameof(fitSpacingOption), string.Empty, false, string.Empty);
+        offsetInput = f.CreateBoxItem(nameof(offsetInput), 0f, 0f, 50f, 0.1f, mm, string.Empty);
+        treeGroupSizeEditor = f.CreateRangeItem(nameof(treeGroupSizeEditor), 1, 1, 100, 1, string.Empty, string.Empty);
+        braceStrategySelector = f.CreateEnumItem<ArrayPlaceBraceStrategy>(nameof(ArrayPlaceBraceStrategy), string.Empty);
+        spacingInput.AddValueChanged(OnOptionChanged);
+        fitSpacingOption.AddSelectionChanged(OnOptionChanged);
+        offsetInput.AddValueChanged(OnValueChanged);
+        treeGroupSizeEditor.AddChanged(OnValueChanged);
+        typeGrid.AddColumns(100f);
+        typeGrid.AddRow(supportTypeSelector);
+        typeLabel.AddChild(typeGrid);
+        directionGrid.AddColumns(100f);
+        directionGrid.AddRow(directionSelector);
+        directionLabel.AddChild(directionGrid);
+        optionsGrid.AddColumns(40f, 60f);
+        optionsGrid.AddRow(modelText);
+        optionsGrid.AddRow(fitSpacingOption, spacingInput);
+        optionsGrid.AddRow(string.Empty, offsetInput);
+        optionsGrid.AddRow(string.Empty, treeGroupSizeEditor);
+        optionsGrid.AddRow(string.Empty, braceStrategySelector);
+        spacingLabel.AddChild(optionsGrid);
+        source.AddItems(new INamedObject[] { typeLabel, directionLabel, spacingLabel, layout });
+    }
+
     protected override void OnInitialized()
     {
         supportTypeSelector.SelectionChanged += new EventHandler(OnSupportTypeChanged);
