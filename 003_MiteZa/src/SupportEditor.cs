@@ -141,7 +141,7 @@ internal sealed class SupportEditor : ComponentBase
     public SupportEditor(Document document) : base(document, (DocumentBase)ToolbarCommands.Eyewear)
     {
         Initialize();
-        SetAutoUpdate(true);
+        SetEnabled(true);
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
         MessageBus.GetInstance().Subscribe<SupportSegmentData>(OnSupportSegment, GetInstanceId());
         MessageBus.GetInstance().Subscribe<GroupChangedEventArgs>(OnGroupChanged, GetInstanceId());
