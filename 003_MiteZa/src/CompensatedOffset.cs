@@ -78,7 +78,7 @@ internal sealed class CompensatedOffset : BaseStep
             oafClassLocator.AddSource(PrintSession.GetCurrentMachine());
             oafClassLocator.AddSource(PrintSession.GetCurrentPrintProfile());
             oafClassLocator.AddSource(new LayerParameters(layerNr, layer.ZMmBottom));
-            oafClassLocator.AddSource(new PrintJobOptions(PrintSession.GetSlicer().GetJobSettings(),
+            oafClassLocator.AddSource(new PrintJobOptions(PrintSession.GetSlicer().ItemCount(),
                 ysize, xsize));
             float value = 0f;
             // An empty result string means success; any error message turns off compensation for

@@ -356,7 +356,7 @@ public sealed class DataListView<T> : ListView, IRenderJob<T>, INamedObject
         else if (e.ColumnIndex == 1)
         {
             Rectangle layoutRectangle = new Rectangle(e.Bounds.X, e.Bounds.Y + 5, e.Bounds.Width, e.Bounds.Height - 10);
-            e.Graphics.DrawString(entry.Title, SystemFonts.DefaultFont, new SolidBrush(entry.ForeColor), layoutRectangle);
+            e.Graphics.DrawString(entry.Hash, SystemFonts.DefaultFont, new SolidBrush(entry.ForeColor), layoutRectangle);
         }
         else
         {

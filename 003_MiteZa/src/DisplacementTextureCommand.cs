@@ -47,6 +47,8 @@ internal sealed class DisplacementTextureCommand
 
   public void ClearBusy() => SetActive(false);
 
+  public CommandResult ipf(ProgressCallback a, CompletionCallback d, DisplacementSettings o) => ExecuteCommand(a, d, o);
+
   /// <summary>
   /// Checks run in a fixed order: license, then the selection report, then an empty selection. Only
   /// after all three pass is the overlay task installed and the call returns without waiting for

@@ -107,7 +107,7 @@ internal sealed class ExposureSettingsPage : ProgressDialogBase
             this.ShowRunningState();
             if (ToolbarCommands.SliceToMesh.StartConversion(new ProgressCallback(ReportProgress), new CompletionCallback(OnCompleted), settings) != CommandResult.BackgroundWorkStarted)
             {
-                this.EndTask(null);
+                this.FinishWithMessage(null);
                 return;
             }
         }

@@ -989,7 +989,7 @@ internal sealed class GeometryHelpers
         {
             // The segments are copied and shifted so that the query point sits at the origin. The
             // colour and tag are carried along but play no part in the test.
-            shifted.Add(new SupportSegment(segments[t].Start - point, segments[t].End - point, SkiaSharp.SKColors.Beige, segments[t].Tag));
+            shifted.Add(new SupportSegment(segments[t].Start - point, segments[t].End - point, SkiaSharp.SKColors.Beige, segments[t].Index));
         }
         int num = 0;
         int num2 = 0;

@@ -406,7 +406,7 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
             // from the loops afterwards.
             var newDisplay = new GeometryLayer2(body.CountNodes());
             newDisplay.SetLayers(new SortedDictionary<float, List<Vector2[]>>());
-            newDisplay.agly = self.agly;
+            newDisplay.transform = self.transform;
             foreach (var polygon in body.GetItems())
             {
                 var layerZ = (float)polygon.anvp;
@@ -538,10 +538,10 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
     public override float ComputeVolume()
     {
         // The volume is computed once and cached until agmn is set again.
-        if (agmn)
+        if (volumeDirty)
         {
             float volume = 0f;
-            agmn = false;
+            volumeDirty = false;
             float layerThickness = PrintSession.GetCurrentPrintProfile().atih();
             foreach (var layer in GetLayers())
             {

@@ -20,7 +20,7 @@ internal sealed class GeometryTextureFill : FoldableMesh, IPersistable
 		SetVertices(new Vector32[0]);
 		SetTriangles(new Triangle[0]);
 		texture = new BaseGlTexture(bitmap, StringPool.GetString(313721914));
-		Transform = transform;
+		this.transform = transform;
 	}
 
 	public void WriteData(DataWriter writer)
@@ -53,7 +53,7 @@ internal sealed class GeometryTextureFill : FoldableMesh, IPersistable
 		if (texture != null)
 		{
 			texture.Bind(true);
-			AppBootstrap.GetMainForm().Viewport.planeRenderer.Draw(Transform);
+			AppBootstrap.GetMainForm().Viewport.planeRenderer.Draw(transform);
 			texture.Unbind();
 		}
 	}

@@ -148,7 +148,7 @@ internal sealed class LineGeometry : FoldableMesh, IPersistable
 
         if (PrintSession.IsSliceActive)
         {
-            ServiceLocator.GetSceneManager().PrepareOutline(GetDisplayedTransform(false), SkiaHelpers.ToHsla(GetColor()), 1f, 0f);
+            ServiceLocator.GetSceneManager().ApplyTransform(GetDisplayedTransform(false), SkiaHelpers.ToHsla(GetColor()), 1f, 0f);
             lineMesh.Draw();
         }
 

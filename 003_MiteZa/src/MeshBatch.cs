@@ -26,6 +26,8 @@ internal sealed class MeshBatch
     /// </summary>
     public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd maxBounds = new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(double.MinValue);
 
+    public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd aarr => maxBounds;
+
     /// <summary>
     /// Returns the live list, so adding to it directly skips the bounds update done by AddItem.
     /// </summary>

@@ -152,7 +152,7 @@ internal sealed class NestingPlanner : BackgroundJobBase
         builder.AddItemsFrom(s);
         builder.Build(0.0f);
 
-        var polygons = builder.Layers[0].GetPolygons();
+        var polygons = builder.Layers[0].GetParts();
         int q = 0;
         foreach (var item2 in polygons)
         {

@@ -187,23 +187,23 @@ internal sealed class SupportTipBuilder : AttachedLine, IPersistable
 
     #region Public Methods
 
-    public void Serialize(DataWriter writer)
+    public new void WriteProperties(DataWriter writer)
     {
         // When TypeRegistry.adse is set, base data is skipped and only the depth marker is
         // written; ApplyPostProcess must follow the same rule so reads stay in step with writes.
         if (!TypeRegistry.adse)
         {
-            base.Serialize(writer);
+            base.WriteProperties(writer);
         }
 
         TypeRegistry.ApplyDepth(writer, PropertyCount);
     }
 
-    public void ApplyPostProcess(ISettingsReader reader)
+    public new void ReadProperties(ISettingsReader reader)
     {
         if (!TypeRegistry.adse)
         {
-            base.ApplyPostProcess(reader);
+            base.ReadProperties(reader);
         }
 
         TypeRegistry.LoadDepth(reader);

@@ -961,7 +961,7 @@ internal sealed class PagedSlider : LayoutElement
         float num2 = 4f * this.GetScale();
         // The track image is at least 100 pixels tall, even on a very short slider.
         float num3 = Math.Max(100f, this.Height - num);
-        SKBitmap sKBitmap = PrintSession.GetSlicer().__n5c3be067b4e2fbce16b363d7((int)num2, (int)num3, SKColors.LightGray);
+        SKBitmap sKBitmap = PrintSession.GetSlicer().RenderLayer((int)num2, (int)num3, SKColors.LightGray);
         if (this.trackTexture != null)
         {
             this.trackTexture.LoadBitmap(sKBitmap);

@@ -93,9 +93,9 @@ internal sealed class PartImporter : BackgroundJobBase, IReportSession, System.I
 		{
 			repairJob = new MeshRepairJob(GetWriter(), null, hidden, false);
 			repairJob.SetActive(true);
-			if (repairJob.Report.GetCommands().HasChildren())
+			if (repairJob.Report.GetConfig().HasChildren())
 			{
-				history.AddRange(repairJob.Report.GetCommands().Children);
+				history.AddRange(repairJob.Report.GetConfig().Children);
 			}
 		}
 		if (stopped)

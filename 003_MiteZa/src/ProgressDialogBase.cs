@@ -13,6 +13,7 @@ abstract class ProgressDialogBase : ComponentBase
     protected ProgressBar progressIndicator;
     protected bool showElapsedTime;
     protected bool isRunning = false;
+    protected bool aeny => isRunning;
     #endregion
 
     #region Methods
@@ -125,6 +126,8 @@ abstract class ProgressDialogBase : ComponentBase
         ShowIdleState(message);
         __nb8dcbcb8c8c1afef1327b272();
     }
+
+    protected void __n08107ffab46f0827358754d1(string message) => FinishWithMessage(message);
 
     protected virtual void ReportProgress(string message, int done, int total, string detail)
     {

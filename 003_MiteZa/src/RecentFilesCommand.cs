@@ -77,8 +77,8 @@ internal sealed class RecentFilesCommand : DocumentBase
         {
             string p = s;
 
-            ImageItem parameters = new ImageItem{FileName = p,
-                                                 FileTooltip = p };
+            ImageItem parameters = new ImageItem{Title = p,
+                                                 Description = p };
 
             r.Add(parameters);
         }
@@ -93,9 +93,9 @@ internal sealed class RecentFilesCommand : DocumentBase
     {
         foreach (ActionSet t in ChildItems())
         {
-            if (t.RecentFilesChanged == null) continue;
+            if (t.OnImagesLoaded == null) continue;
             // The list is rebuilt for each listener, so each child gets its own copy.
-            t.RecentFilesChanged.Invoke(GetProperties2());
+            t.OnImagesLoaded.Invoke(GetProperties2());
         }
     }
 }

@@ -552,14 +552,6 @@ public enum ListState
 }
 
 /// <summary>
-/// GDI object type as EnumObjects takes it (OBJ_PEN = 1).
-/// </summary>
-public enum GdiObjectType
-{
-    Pen = 1
-}
-
-/// <summary>
 /// Role of a beam end at a connection; stored as an int.
 /// </summary>
 public enum ConnectionRole

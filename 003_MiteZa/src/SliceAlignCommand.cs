@@ -117,7 +117,7 @@ internal sealed class SliceAlignCommand : DocumentBase
 			if( f.VertexC.Z < plane.Z ) plane = f.VertexC;
 		}
 
-		var pl = PrintSession.GetSlicer().GetLayers();
+		var pl = PrintSession.GetSlicer().Items();
 
 		float re = 0;
 		bool fo = false;

@@ -39,7 +39,7 @@ internal sealed class StashEditor : ComponentBase
         pstOverlapNoneRadioButton.AddValueChanged(OnControlChanged);
         pstMoveInBedVerticalRadioButton.AddValueChanged(OnControlChanged);
 
-        LoadedList.AddPickClicked((_, _) =>
+        LoadedList.AddItemsChanged((_, _) =>
         {
             PaintToolController tool = new PaintToolController(DeviceRole.Secondary, OnPickCancelled, () =>
             {
@@ -76,7 +76,7 @@ internal sealed class StashEditor : ComponentBase
             ItemsModified();
         });
         LoadedList.AddValidated(OnListValidated);
-        LoadedList.AddCleared(OnListCleared);
+        LoadedList.AddSelectionMade(OnListCleared);
         LoadedList.AddClosed((_, _) =>
         {
             AppBootstrap.GetMainForm().Viewer.ClearSelection();
@@ -91,7 +91,7 @@ internal sealed class StashEditor : ComponentBase
     }
     private void OnListValidated(object sender, EventArgs e)
     {
-        PrintSession.Preview.Refresh();
+        PrintSession.ActiveCommand.__n73debcef49708db6003656fa();
     }
     /// <summary>
     /// Runs both on a real cancel and when a finished pick resets the tool; LoadFlag tells the two

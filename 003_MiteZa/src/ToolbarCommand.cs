@@ -25,10 +25,10 @@ sealed class ToolbarCommand : ActionCommandBase
     // only selects.
     if (groupIndex > 0)
     {
-      if (AppBootstrap.GetMainForm().Toolbar.ActiveGroup.GetIndex() == groupIndex)
+      if (AppBootstrap.GetMainForm().lwf.aige.pya() == groupIndex)
       {
         GetOnEnter()?.Invoke();
-        AppBootstrap.GetMainForm().Toolbar.CloseGroup();
+        AppBootstrap.GetMainForm().lwf.RegisterScreenTypes();
       }
     }
   }
@@ -36,8 +36,8 @@ sealed class ToolbarCommand : ActionCommandBase
   public override void __n73debcef49708db6003656fa()
   {
     GetOnEnter()?.Invoke();
-    AppBootstrap.GetMainForm().Toolbar.CloseGroup();
-    AppBootstrap.GetMainForm().Toolbar.ResetSelection();
+    AppBootstrap.GetMainForm().lwf.RegisterScreenTypes();
+    AppBootstrap.GetMainForm().lwf.ResetScene();
   }
 
   public override void Activate()

@@ -280,7 +280,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
 
     public Stopwatch RenderTimer = new Stopwatch();
 
-    public ImageEditorPage(Document document) : base(document, ResourceStrings.GetText060(), ToolbarCommands.DisplacementTexture.GetTargetType())
+    public ImageEditorPage(Document document) : base(document, ResourceStrings.GetText060(), ToolbarCommands.DisplacementTexture.ItemType())
     {
         this.Initialize();
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());

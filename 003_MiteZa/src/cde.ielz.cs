@@ -105,7 +105,7 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
                 };
                 builder.AddItemsFrom(model);
                 builder.Build(PrintSession.GetCurrentPrintProfile().CurveReductionEpsilon);
-                System.Collections.Generic.List<Polygon> polygons = builder.Layers[0].jqy();
+                System.Collections.Generic.List<Polygon> polygons = builder.Layers[0].GetParts();
                 foreach (Polygon polygon in polygons)
                 {
                     points.Add(CoreExtensions.ToFloat(polygon.GetCentroid3D()));
@@ -215,7 +215,7 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
             else if (settings.Type == MiteZa.objects.FeetConnectorType.GridBuildPlate)
             {
                 QuadNode plate = BuildPlatformTools.GetDeadZoneRect(null, null);
-                Vector2 min = plate.Min, max = plate.afse;
+                Vector2 min = plate.Min, max = plate.Max;
                 float gridSize = PrintSession.GetAppSettings().GridSizeMm;
                 // Lines start half a cell in from the plate edge, so they fall between the grid
                 // lines.

@@ -415,6 +415,8 @@ internal sealed class NestingPlugin : DocumentBase
         return HasPaidLicense();
     }
 
+    public CommandResult eud(ProgressCallback progress, ExportContext context, NestingSettings settings, bool active) => StartNesting(progress, context, settings, active);
+
     public CommandResult StartNesting(ProgressCallback progress, ExportContext context, NestingSettings settings, bool active)
     {
         // When no areas are given, a default area for the current machine is written back into the

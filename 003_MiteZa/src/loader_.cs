@@ -127,7 +127,7 @@ internal sealed class PixelAlignCommand : DocumentBase
 		// Orthographic mode is on while offsets are applied, and afterwards it is set to false
 		// whatever it was before.
 		PrintSession.IsOrthographic = true;
-		foreach (StlModel model in settings.Models)
+		foreach (StlModel model in settings.selectedObjects)
 		{
 			// Models snap by the chosen corner of their bounding box; linked copies use the same
 			// corner of their outline.
@@ -135,7 +135,7 @@ internal sealed class PixelAlignCommand : DocumentBase
 			AlignFacesToPixelGrid.MoveObject(model, offset, false);
 		}
 
-		foreach (FLinkedCopy copy in settings.LinkedCopies)
+		foreach (FLinkedCopy copy in settings.linkedCopies)
 		{
 			Vector32 offset = AlignFacesToPixelGrid.GetSnapOffset(copy.CreateOutline(false).PointAt(settings.BoundingBoxPoint), settings.AlignToMultipleOfPixels);
 			AlignFacesToPixelGrid.MoveObject(copy, offset, false);
@@ -150,7 +150,7 @@ internal sealed class PixelAlignCommand : DocumentBase
 	{
 		var fk = new OrientationSettings2();
 		// On a parse failure nothing is moved.
-		if (!fk.TryParse(darfyguyadfhuiafdauia))
+		if (!fk.ValidateFilters(darfyguyadfhuiafdauia))
 		{
 			return CommandResult.InvalidArguments;
 		}
