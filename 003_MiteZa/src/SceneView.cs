@@ -1873,6 +1873,10 @@ internal sealed class SceneView
 
 	public void ClearSelection() => ClearSelectionOutline();
 
+	public void aikt(List<Triangle2> a) => SetSelectionOutline(a);
+
+	public void aiku() => ClearSelectionOutline();
+
 	public void ClearSceneNodes()
 	{
 		if (sceneNodes != null)

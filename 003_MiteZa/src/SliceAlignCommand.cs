@@ -127,16 +127,16 @@ internal sealed class SliceAlignCommand : DocumentBase
 		{
 			foreach( var al in pl )
 			{
-				if( al.GetTop() > plane.Z )
+				if( al.GetEnd() > plane.Z )
 				{
-					re = al.GetTop() - plane.Z;
+					re = al.GetEnd() - plane.Z;
 					fo        = true                 ;
 					break;
 				}
 			}
 			// When no layer top lies above the vertex, the target is the last layer's top plus its
 			// thickness.
-			if( !fo) re = pl.Last().GetTop() + pl.Last().Thickness - plane.Z;
+			if( !fo) re = pl.Last().GetEnd() + pl.Last().Thickness - plane.Z;
 		}
 		else
 		{
@@ -145,9 +145,9 @@ internal sealed class SliceAlignCommand : DocumentBase
 			for( var x = pl.Count - 1; x >= 0; --x )
 			{
 				var al = pl[x];
-				if( al.GetBottom() < plane.Z )
+				if( al.GetStart() < plane.Z )
 				{
-					re = al.GetBottom() - plane.Z;
+					re = al.GetStart() - plane.Z;
 					fo = true;
 					break;
 				}

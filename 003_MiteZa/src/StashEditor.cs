@@ -46,14 +46,14 @@ internal sealed class StashEditor : ComponentBase
                 // Marks the pick as finished so the cancel callback fired when the tool is reset
                 // below skips restoring the pre-pick selection.
                 LoadFlag = true;
-                LoadedList.SetItems(AppBootstrap.GetMainForm().Viewer.Highlights.GetItems().ToList());
+                LoadedList.SetItems(AppBootstrap.GetMainForm().Viewer.selectionTriangles.GetItems().ToList());
                 if (LoadedList.GetItems().Count > 0)
                 {
                     // Picked highlights become the viewer selection; with nothing picked the
                     // selection stays cleared.
-                    AppBootstrap.GetMainForm().Viewer.SelectTriangles(AppBootstrap.GetMainForm().Viewer.Highlights.GetItems());
+                    AppBootstrap.GetMainForm().Viewer.SetSelectionOutline(AppBootstrap.GetMainForm().Viewer.selectionTriangles.GetItems());
                 }
-                AppBootstrap.GetMainForm().Viewer.ClearHighlights();
+                AppBootstrap.GetMainForm().Viewer.RegisterViewTypes();
                 PrintSession.ResetActiveTool();
                 LoadedList.SetIsReadOnly(false);
                 ItemsModified();
@@ -68,9 +68,9 @@ internal sealed class StashEditor : ComponentBase
                 LoadedList.SetIsReadOnly(true);
                 // The current selection is kept so a cancelled pick can restore it, and shown as
                 // highlights meanwhile.
-                ansFilesToMove = AppBootstrap.GetMainForm().Viewer.GetSelectedTriangles().ToList();
+                ansFilesToMove = AppBootstrap.GetMainForm().Viewer.GetSelectionOutline().ToList();
                 AppBootstrap.GetMainForm().Viewer.ClearSelection();
-                AppBootstrap.GetMainForm().Viewer.Highlights.AddItems(ansFilesToMove, true);
+                AppBootstrap.GetMainForm().Viewer.selectionTriangles.AddItems(ansFilesToMove, true);
                 OnActiveChanged(false);
             }
             ItemsModified();
