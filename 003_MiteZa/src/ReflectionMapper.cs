@@ -167,6 +167,62 @@ internal sealed partial class ReflectionMapper
         return group;
     }
 
+    /// <summary>
+    /// Adds one row for a setting, with the control its attribute kind calls for, filled from the
+    /// current settings: a two-way choice for a NamedEntry (its name for true, Label2 for false), a
+    /// number box with the attribute's range, step, decimals and unit for a FloatRangeAttribute, a
+    /// list of the enum's members for a TypedOptionSetting, a text box for a TitledJob (its title
+    /// when the value is empty) and a check box for a flag. Labels and tooltips are the attribute's
+    /// resource keys. ValueProvider reads the control back in the property's own type, and the row
+    /// takes part in the change check from then on.
+    /// </summary>
+    public static void AddSettingRow( SettingsPropertyAttribute property, GridLayout grid, FSettings settings )
+    {
+        object value   = property.ReadValue( settings );
+        string label   = Localizer.Localize( property.Label );
+        string tooltip = Localizer.Localize( property.Tooltip );
+
+        if( property is NamedEntry choice )
+        {
+            var options = AppBootstrap.ControlFactory.CreateComboItem( property.PropertyName, new List<string> { Localizer.Localize( choice.Name ), Localizer.Localize( choice.Label2 ) }, null );
+            options.SetSelectedIndex( (bool)value ? 0 : 1 );
+            property.ValueProvider = () => options.GetSelectedIndex() == 0;
+            grid.AddRow( tooltip, options );
+        }
+        else if( property is FloatRangeAttribute range )
+        {
+            var input = AppBootstrap.ControlFactory.CreateBoxItem( property.PropertyName, Convert.ToSingle( value ), (float)range.MinValue, (float)range.MaxValue, (float)range.Step, range.Unit, tooltip );
+            input.SetDecimals( range.Decimals );
+            property.ValueProvider = () => Convert.ChangeType( input.GetValue(), property.ValueType );
+            grid.AddRow( label, input );
+        }
+        else if( property is TypedOptionSetting && property.ValueType.IsEnum )
+        {
+            var members = Enum.GetValues( property.ValueType );
+            var options = AppBootstrap.ControlFactory.CreateComboItem( property.PropertyName, GetEnumInfos( property.ValueType ).Select( x => x.GetLabel() ).ToList(), null );
+            options.SetSelectedIndex( Array.IndexOf( members, value ) );
+            property.ValueProvider = () => members.GetValue( Math.Max( 0, options.GetSelectedIndex() ) );
+            grid.AddRow( label, options );
+        }
+        else if( property.ValueType == typeof( string ) )
+        {
+            string text = (string)value;
+            if( string.IsNullOrEmpty( text ) && property is TitledJob job )
+                text = job.Title;
+            var box = AppBootstrap.ControlFactory.CreateTextItem( property.PropertyName, text ?? string.Empty );
+            property.ValueProvider = () => box.GetText();
+            grid.AddRow( label, box );
+        }
+        else
+        {
+            var check = AppBootstrap.ControlFactory.CreatePreviewItem( property.PropertyName, label, (bool)value, tooltip );
+            property.ValueProvider = () => check.GetIsSelected();
+            grid.AddRow( check );
+        }
+
+        property.IsEnabled = true;
+    }
+
     public static void ReadParameters( object source, Document document )
     {
         var props = source.GetType().GetProperties();

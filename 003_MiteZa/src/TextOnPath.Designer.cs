@@ -230,6 +230,19 @@ internal sealed class PathTool : ComponentBase
         __nb8dcbcb8c8c1afef1327b272();
     }
 
+    /// <summary>
+    /// The field-made controls go into the titled group: the picked model's name, then the preview
+    /// option; the base row with the apply button follows.
+    /// </summary>
+    protected override void CreateControls() {
+        BuildThreeColumnLayout();
+        layout.AddColumns(100f);
+        layout.AddRow(nameBox);
+        layout.AddRow(previewCheck);
+        titleLabel.AddChild(layout);
+        source.AddItems(new INamedObject[] { titleLabel, base.layout });
+    }
+
     protected override void OnInitialized() {
     }
 
