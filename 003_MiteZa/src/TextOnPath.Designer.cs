@@ -47,6 +47,44 @@ internal sealed class SelectionTool2 : ComponentBase
         __nb8dcbcb8c8c1afef1327b272();
     }
 
+    /// <summary>
+    /// Inputs start at the TextShapeSettings defaults and take its ranges and steps; the font list
+    /// holds the installed families (fontNames keeps them in list order). The group is titled with
+    /// the Text command's name and the auto-place button carries its icon and name.
+    /// </summary>
+    protected override void CreateControls() {
+        BuildThreeColumnLayout();
+        TextShapeSettings defaults = new TextShapeSettings();
+        titleLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.GetText056(), null);
+        layout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        textBox = AppBootstrap.ViewRegistry.CreateTextItem(Guid.NewGuid().ToString(), defaults.Text);
+        heightInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), defaults.Height, 0.1f, 50f, 0.1f, "mm");
+        depthInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), defaults.Depth, 0.5f, 5f, 0.1f, "mm");
+        spacingInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), defaults.Spacing, 0f, 5f, 0.1f, "mm");
+        fontNames = SkiaHelpers.GetFontFamilies();
+        fontList = AppBootstrap.ViewRegistry.CreateObjectItem<ImageListItem>(Guid.NewGuid().ToString(), string.Empty);
+        fontList.FObjects = fontNames.Select(name => new ImageListItem(name, name)).ToList();
+        fontList.SetSelectedIndex(Math.Max(0, fontNames.IndexOf(defaults.FontFamily)));
+        placementSelector = AppBootstrap.ViewRegistry.CreateEnumItem<MiteZa.fui.ToolsUI.ScaleSimple.TextShape>(Guid.NewGuid().ToString(), string.Empty);
+        mirrorCheck = AppBootstrap.ViewRegistry.CreatePreviewItem(Guid.NewGuid().ToString(), string.Empty, defaults.Mirror, string.Empty);
+        useNameCheck = AppBootstrap.ViewRegistry.CreatePreviewItem(Guid.NewGuid().ToString(), string.Empty, false, string.Empty);
+        refreshCheck = AppBootstrap.ViewRegistry.CreatePreviewItem(Guid.NewGuid().ToString(), string.Empty, false, string.Empty);
+        placeEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, ToolbarCommands.Text.CreateThumbnail(null), ToolbarCommands.Text.GetToolName());
+        layout.AddColumns(100f);
+        layout.AddRow(textBox);
+        layout.AddRow(fontList);
+        layout.AddRow(heightInput);
+        layout.AddRow(depthInput);
+        layout.AddRow(spacingInput);
+        layout.AddRow(placementSelector);
+        layout.AddRow(mirrorCheck);
+        layout.AddRow(useNameCheck);
+        layout.AddRow(refreshCheck);
+        layout.AddRow(placeEntry);
+        titleLabel.AddChild(layout);
+        source.AddItems(new INamedObject[] { titleLabel, base.layout });
+    }
+
     protected override void OnInitialized() {
         base.OnInitialized();
 

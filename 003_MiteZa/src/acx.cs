@@ -292,6 +292,54 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         this.imagePath = string.Empty;
     }
 
+    /// <summary>
+    /// The image group holds the path, the open and library buttons (titled as their dialogs) and
+    /// the preview; the face list and the parameters follow. Inputs start at the DisplacementSettings
+    /// defaults and take its ranges and steps.
+    /// </summary>
+    protected override void CreateControls()
+    {
+        this.InitializeControls(true);
+        DisplacementSettings defaults = new DisplacementSettings();
+        this.titleLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.GetText060(), null);
+        this.mainLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        this.imageLabel = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+        this.imageLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        this.imagePathTextBox = AppBootstrap.ViewRegistry.CreateTextItem(Guid.NewGuid().ToString(), string.Empty);
+        this.openFileEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.ResourceString313706548(), null, null);
+        this.libraryFileEntry = AppBootstrap.ViewRegistry.CreateFileEntry(null, ResourceStrings.ResourceString140(), null, null);
+        this.imageView = AppBootstrap.ViewRegistry.CreateImageItem(250, 250, null, null, null);
+        this.selectionLabel = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+        this.selectionLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        this.faceSelectionList = AppBootstrap.ViewRegistry.CreateItemList<Triangle2>(string.Empty, string.Empty);
+        this.parametersLayout = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        this.sizeInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), defaults.Size, 1f, 100f, 0.01f, "mm");
+        this.amplitudeInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), defaults.Amplitude, 0f, 5f, 0.01f, "mm");
+        this.offsetInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), defaults.Offset, -1f, 1f, 0.01f, "mm");
+        this.maxEdgeLengthInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), defaults.MaxEdgeLength, 0.5f, 1f, 0.01f, "mm");
+        this.maxTriangleCountInput = AppBootstrap.ViewRegistry.CreateRangeItem(Guid.NewGuid().ToString(), defaults.MaxTriangleCount, 100000, 50000000, 100000, "triangles");
+        this.imageLayout.AddColumns(50f, 50f);
+        this.imageLayout.AddRow(this.imagePathTextBox);
+        this.imageLayout.AddRow(this.openFileEntry, this.libraryFileEntry);
+        this.imageLayout.AddRow(this.imageView);
+        this.imageLabel.AddChild(this.imageLayout);
+        this.selectionLayout.AddColumns(100f);
+        this.selectionLayout.AddRow(this.faceSelectionList);
+        this.selectionLabel.AddChild(this.selectionLayout);
+        this.parametersLayout.AddColumns(100f);
+        this.parametersLayout.AddRow(this.sizeInput);
+        this.parametersLayout.AddRow(this.amplitudeInput);
+        this.parametersLayout.AddRow(this.offsetInput);
+        this.parametersLayout.AddRow(this.maxEdgeLengthInput);
+        this.parametersLayout.AddRow(this.maxTriangleCountInput);
+        this.mainLayout.AddColumns(100f);
+        this.mainLayout.AddRow(this.imageLabel);
+        this.mainLayout.AddRow(this.selectionLabel);
+        this.mainLayout.AddRow(this.parametersLayout);
+        this.titleLabel.AddChild(this.mainLayout);
+        this.source.AddItems(new INamedObject[] { this.titleLabel, this.layout });
+    }
+
     protected override void OnInitialized()
     {
         base.OnInitialized();
