@@ -33,6 +33,41 @@ internal sealed class StashEditor : ComponentBase
     private List<Triangle2> ansFilesToMove = [];
     private IItemList<Triangle2> LoadedList;
     private bool LoadFlag = false;
+    /// <summary>
+    /// The inputs are the z-bleed values of the print profile, which JunctionStroke hands to
+    /// ComputeSupports in this order: lift, keep-base flag, base margin, z-normal threshold and
+    /// minimum surface. They start at the current profile's values and use the range and step of
+    /// the profile page's number inputs. The first group (titled with the command's name) holds the
+    /// correction, the second the face pick and the automatic face choice.
+    /// </summary>
+    protected override void CreateControls()
+    {
+        BuildThreeColumnLayout();
+        MiteZa.fsettings.PrintProfile profile = PrintSession.GetCurrentPrintProfile();
+        pstAlignBedSurfacesCheckBox = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.GetText116(), null);
+        pstConstrainAlignBedSurfacesCheckBox = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        pstConstrainSpinner = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        pstMoveInBedRadioButton = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), profile.ZBleedCorrection, -100000f, 100000f, 0.01f, string.Empty);
+        pstOverlapCheckBox = AppBootstrap.ViewRegistry.CreatePreviewItem(Guid.NewGuid().ToString(), string.Empty, profile.ZBleedIgnoreBottom, string.Empty);
+        pstOverlapNoneRadioButton = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), profile.ZBleedBottomVerticesMargin, -100000f, 100000f, 0.01f, string.Empty);
+        pstSensitiveCheckBox = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+        pstStaySensitiveCheckBox = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        LoadedList = AppBootstrap.ViewRegistry.CreateItemList<Triangle2>(string.Empty, string.Empty);
+        pstMovedInBedSpinner = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        pstMoveInBedVerticalRadioButton = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), profile.ZBleedMaxZNormal, -100000f, 100000f, 0.01f, string.Empty);
+        pstOverlapUnionRadioButton = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), profile.ZBleedMinSurface, -100000f, 100000f, 0.01f, string.Empty);
+        pstConstrainAlignBedSurfacesCheckBox.AddColumns(60f, 40f);
+        pstConstrainAlignBedSurfacesCheckBox.AddRow(pstConstrainSpinner, pstMoveInBedRadioButton);
+        pstConstrainAlignBedSurfacesCheckBox.AddRow(pstOverlapCheckBox, pstOverlapNoneRadioButton);
+        pstAlignBedSurfacesCheckBox.AddChild(pstConstrainAlignBedSurfacesCheckBox);
+        pstStaySensitiveCheckBox.AddColumns(60f, 40f);
+        pstStaySensitiveCheckBox.AddRow(LoadedList);
+        pstStaySensitiveCheckBox.AddRow(pstMovedInBedSpinner, pstMoveInBedVerticalRadioButton);
+        pstStaySensitiveCheckBox.AddRow(string.Empty, pstOverlapUnionRadioButton);
+        pstSensitiveCheckBox.AddChild(pstStaySensitiveCheckBox);
+        source.AddItems(new INamedObject[] { pstAlignBedSurfacesCheckBox, pstSensitiveCheckBox, layout });
+    }
+
     protected override void OnInitialized()
     {
         pstOverlapCheckBox.AddSelectionChanged(OnControlChanged);
