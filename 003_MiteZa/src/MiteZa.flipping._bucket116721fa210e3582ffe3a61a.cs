@@ -18,6 +18,25 @@ internal sealed class BoundingBoxEditor : ComponentBase
         isReady = true;
         UpdatePreview();
     }
+    /// <summary>
+    /// The editors are OrientationSettings2's: pixel multiple 1 to 1000 in steps of 1 (default 10)
+    /// and the bounding-box point.
+    /// </summary>
+    protected override void CreateControls()
+    {
+        BuildThreeColumnLayout();
+        OrientationSettings2 defaults = new OrientationSettings2();
+        titleLabel = AppBootstrap.ViewRegistry.CreateGroupItem(ToolbarCommands.PixelAlign.GetToolName(), null);
+        layoutGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        pixelMultipleEditor = AppBootstrap.ViewRegistry.CreateRangeItem(Guid.NewGuid().ToString(), defaults.AlignToMultipleOfPixels, 1, 1000, 1, "pixels");
+        sideLocationSelector = AppBootstrap.ViewRegistry.CreateEnumItem<MiteZa.fsettings.BoundingBoxSideLocation>(Guid.NewGuid().ToString(), string.Empty);
+        layoutGrid.AddColumns(100f);
+        layoutGrid.AddRow(sideLocationSelector);
+        layoutGrid.AddRow(pixelMultipleEditor);
+        titleLabel.AddChild(layoutGrid);
+        source.AddItems(new INamedObject[] { titleLabel, layout });
+    }
+
     protected override void OnInitialized()
     {
         sideLocationSelector.AddSelectionListener(new EventHandler(OnSideLocationChanged));

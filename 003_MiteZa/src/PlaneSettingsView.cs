@@ -53,6 +53,35 @@ internal sealed class PlaneSettingsView : ComponentBase
 		RefreshControls();
 	}
 
+	/// <summary>
+	/// The group is titled with the Plane cut command's name. The custom normal's components are
+	/// unit-vector components (GetPlaneNormal normalizes them), from -1 to 1, starting at the up
+	/// direction.
+	/// </summary>
+	protected override void CreateControls()
+	{
+		BuildThreeColumnLayout();
+		panelGroup = AppBootstrap.ViewRegistry.CreateGroupItem(ToolbarCommands.PlaneCut.GetToolName(), null);
+		grid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		directionLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+		normalLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+		directionSelector = AppBootstrap.ViewRegistry.CreateEnumListItem<PlaneDirection>(string.Empty);
+		normalXInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), Vector32.Up2.VectorX, -1f, 1f, 0.01f, string.Empty);
+		normalYInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), Vector32.Up2.VectorY, -1f, 1f, 0.01f, string.Empty);
+		normalZInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), Vector32.Up2.Amount, -1f, 1f, 0.01f, string.Empty);
+		rebuildOption = AppBootstrap.ViewRegistry.CreatePreviewItem(Guid.NewGuid().ToString(), string.Empty, false, string.Empty);
+		grid.AddColumns(100f);
+		grid.AddRow(directionLabel);
+		grid.AddRow(directionSelector);
+		grid.AddRow(normalLabel);
+		grid.AddRow(normalXInput);
+		grid.AddRow(normalYInput);
+		grid.AddRow(normalZInput);
+		grid.AddRow(rebuildOption);
+		panelGroup.AddChild(grid);
+		source.AddItems(new INamedObject[] { panelGroup, layout });
+	}
+
 	protected override void OnInitialized()
 	{
 		base.OnInitialized();
