@@ -69,6 +69,71 @@ internal sealed class ScalePage : ComponentBase
 		UpdateShrinkageLabels();
 	}
 
+	/// <summary>
+	/// Four groups: uniform scale with reset and inch buttons, size per axis, shrinkage per axis
+	/// and fit. Scale and shrinkage factors use the profile page's number range and step (it edits
+	/// the same shrinkage values) and start at 1; sizes take the move range of ToolStripParameter;
+	/// the fit margin and copy count take the array-copies panel's spacing and copies inputs. Axis
+	/// inputs carry the axis letter as their unit, as the array-copies counts do.
+	/// </summary>
+	protected override void CreateControls()
+	{
+		BuildThreeColumnLayout();
+		string x = StringPool.GetString(313602106);
+		string y = StringPool.GetString(313602098);
+		string z = StringPool.GetString(313602090);
+		scaleTitle = AppBootstrap.ViewRegistry.CreateGroupItem(ToolbarCommands.Scale.GetToolName(), null);
+		sizeTitle = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+		shrinkageTitle = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+		fitTitle = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+		scaleGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		sizeGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		shrinkageGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		fitGrid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+		uniformScaleInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 1f, -100000f, 100000f, 0.01f, string.Empty);
+		uniformScaleLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+		resetButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, null, null);
+		inchButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, null, null);
+		sizeXInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 1f, -10000f, 10000f, 0.01f, x);
+		sizeYInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 1f, -10000f, 10000f, 0.01f, y);
+		sizeZInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 1f, -10000f, 10000f, 0.01f, z);
+		keepProportionsToggle = AppBootstrap.ViewRegistry.CreatePreviewItem(Guid.NewGuid().ToString(), string.Empty, false, string.Empty);
+		shrinkageXInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 1f, -100000f, 100000f, 0.01f, x);
+		shrinkageYInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 1f, -100000f, 100000f, 0.01f, y);
+		shrinkageZInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 1f, -100000f, 100000f, 0.01f, z);
+		shrinkageXLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+		shrinkageYLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+		shrinkageZLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+		loadShrinkageButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, null, null);
+		applyShrinkageButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, null, null);
+		fitSizeInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 3f, -1000f, 1000f, 0.1f, StringPool.GetString(313765065));
+		fitCountInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), 2f, 1f, 1000f, 1f, StringPool.GetString(313760863));
+		fitCountInput.SetDecimals(0);
+		fitButton = AppBootstrap.ViewRegistry.CreateFileEntry(null, string.Empty, null, null);
+		scaleGrid.AddColumns(50f, 50f);
+		scaleGrid.AddRow(uniformScaleInput, uniformScaleLabel);
+		scaleGrid.AddRow(resetButton, inchButton);
+		scaleTitle.AddChild(scaleGrid);
+		sizeGrid.AddColumns(100f);
+		sizeGrid.AddRow(sizeXInput);
+		sizeGrid.AddRow(sizeYInput);
+		sizeGrid.AddRow(sizeZInput);
+		sizeGrid.AddRow(keepProportionsToggle);
+		sizeTitle.AddChild(sizeGrid);
+		shrinkageGrid.AddColumns(50f, 50f);
+		shrinkageGrid.AddRow(shrinkageXInput, shrinkageXLabel);
+		shrinkageGrid.AddRow(shrinkageYInput, shrinkageYLabel);
+		shrinkageGrid.AddRow(shrinkageZInput, shrinkageZLabel);
+		shrinkageGrid.AddRow(loadShrinkageButton, applyShrinkageButton);
+		shrinkageTitle.AddChild(shrinkageGrid);
+		fitGrid.AddColumns(100f);
+		fitGrid.AddRow(fitSizeInput);
+		fitGrid.AddRow(fitCountInput);
+		fitGrid.AddRow(fitButton);
+		fitTitle.AddChild(fitGrid);
+		source.AddItems(new INamedObject[] { scaleTitle, sizeTitle, shrinkageTitle, fitTitle, layout });
+	}
+
 	protected override void OnInitialized()
 	{
 		resetButton.AddNameChanged(OnResetScale);
