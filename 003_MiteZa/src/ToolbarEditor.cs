@@ -70,6 +70,73 @@ sealed class ToolbarEditor : TreeItemBase
     private TreeControl availableCommandsTree;
 
     /// <summary>
+    /// The page is listed under the name new toolbars are given by default.
+    /// </summary>
+    public ToolbarEditor() : base(nameof(ToolbarEditor), ResourceStrings.ResourceString055(), (Type)null, null)
+    {
+    }
+
+    /// <summary>
+    /// Builds the controls and the layout only; Deactivate wires them and loads the toolbars. The
+    /// toolbar list with its order, rename, add and delete buttons comes first, then the selected
+    /// toolbar's flags, commands with their order buttons and the shortcut of the selected command,
+    /// then the tree of available commands with the add and remove buttons. Add and delete buttons
+    /// carry the icon and name of the New and Delete commands.
+    /// </summary>
+    public override void Activate()
+    {
+        IServiceFactory f = AppBootstrap.ViewRegistry;
+        mainLayout = f.CreateMultiGroupItem(null);
+        toolbarsLabel = f.CreateGroupItem(ResourceStrings.ResourceString055(), null);
+        toolbarsLayout = f.CreateMultiGroupItem(null);
+        toolbarList = f.CreateObjectItem<ImageListItem>(string.Empty, string.Empty);
+        moveToolbarUpButton = f.CreateFileEntry(null, string.Empty, null, null);
+        moveToolbarDownButton = f.CreateFileEntry(null, string.Empty, null, null);
+        renameToolbarButton = f.CreateFileEntry(null, string.Empty, null, null);
+        addToolbarButton = f.CreateFileEntry(null, string.Empty, ToolbarCommands.NewFile.CreateThumbnail(null), ToolbarCommands.NewFile.GetToolName());
+        deleteToolbarButton = f.CreateFileEntry(null, string.Empty, ToolbarCommands.DeleteSelection.CreateThumbnail(null), ToolbarCommands.DeleteSelection.GetToolName());
+        toolbarTitleLabel = f.CreateGroupItem(string.Empty, null);
+        commandsLayout = f.CreateMultiGroupItem(null);
+        showInMenuCheck = f.CreatePreviewItem(string.Empty, string.Empty, false, string.Empty);
+        showInToolbarCheck = f.CreatePreviewItem(string.Empty, string.Empty, false, string.Empty);
+        commandList = f.CreateRenderJob<DocumentBase>(20);
+        moveCommandUpButton = f.CreateFileEntry(null, string.Empty, null, null);
+        moveCommandDownButton = f.CreateFileEntry(null, string.Empty, null, null);
+        commandNameLabel = f.CreateGroupItem(string.Empty, null);
+        shortcutLayout = f.CreateMultiGroupItem(null);
+        shortcutTextBox = f.CreateTextItem(string.Empty, string.Empty);
+        shortcutLabel = f.CreateGroupItem(string.Empty, null);
+        availableLayout = f.CreateMultiGroupItem(null);
+        buttonsLayout = f.CreateMultiGroupItem(null);
+        addCommandButton = f.CreateFileEntry(null, string.Empty, ToolbarCommands.NewFile.CreateThumbnail(null), ToolbarCommands.NewFile.GetToolName());
+        removeCommandButton = f.CreateFileEntry(null, string.Empty, ToolbarCommands.DeleteSelection.CreateThumbnail(null), ToolbarCommands.DeleteSelection.GetToolName());
+        availableCommandsTree = f.CreateNullItem();
+        toolbarsLayout.AddColumns(100f);
+        toolbarsLayout.AddRow(toolbarList);
+        toolbarsLayout.AddRow(moveToolbarUpButton, moveToolbarDownButton, renameToolbarButton, addToolbarButton, deleteToolbarButton);
+        toolbarsLabel.AddChild(toolbarsLayout);
+        shortcutLayout.AddColumns(100f);
+        shortcutLayout.AddRow(shortcutTextBox);
+        commandNameLabel.AddChild(shortcutLayout);
+        commandsLayout.AddColumns(100f);
+        commandsLayout.AddRow(showInMenuCheck, showInToolbarCheck);
+        commandsLayout.AddRow(commandList);
+        commandsLayout.AddRow(moveCommandUpButton, moveCommandDownButton);
+        commandsLayout.AddRow(commandNameLabel);
+        toolbarTitleLabel.AddChild(commandsLayout);
+        buttonsLayout.AddColumns(50f, 50f);
+        buttonsLayout.AddRow(addCommandButton, removeCommandButton);
+        availableLayout.AddColumns(100f);
+        availableLayout.AddRow(availableCommandsTree);
+        availableLayout.AddRow(buttonsLayout);
+        shortcutLabel.AddChild(availableLayout);
+        mainLayout.AddColumns(50f, 50f);
+        mainLayout.AddRow(toolbarsLabel, shortcutLabel);
+        mainLayout.AddRow(toolbarTitleLabel);
+        GetHandle().AddItems(new INamedObject[] { mainLayout });
+    }
+
+    /// <summary>
     /// Wires all handlers, fills the command tree and loads cloned toolbars. Each call adds the
     /// handlers again, so calling it twice doubles every action.
     /// </summary>
@@ -86,7 +153,7 @@ sealed class ToolbarEditor : TreeItemBase
             {
                 return;
             }
-            if (AppBootstrap.GetLogger().AskYesNo(ResourceStrings.GetText121(), ResourceStrings.GetText119()))
+            if (AppBootstrap.GetLogger().AskYesNo(ResourceStrings.GetText121(), ResourceStrings.GetText119()) == true)
             {
                 int index = toolbarList.GetSelectedIndex();
                 toolbars.RemoveAt(index);
