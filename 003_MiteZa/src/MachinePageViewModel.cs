@@ -60,6 +60,134 @@ internal sealed class MachinePageViewModel : ComponentBase {
     private GridLayout previewGrid;
     private IFileEntry positionButton;
     private ImageView previewImage;
+    /// <summary>
+    /// The path is the file to upload (the slice output); LoadMachine builds the connector of the
+    /// current machine, and a change of machine reloads the page.
+    /// </summary>
+    public MachinePageViewModel(Document document, FileDialog dialog, string filePath) : base(document, (DocumentBase)ToolbarCommands.PrintChecks)
+    {
+        fileDialog = dialog;
+        Initialize();
+        localFileTextBox.SetText(filePath ?? string.Empty);
+        MessageBus.GetInstance().Subscribe<AreasChangedArgs>(OnAreasChanged, GetInstanceId());
+        LoadMachine(PrintSession.GetCurrentMachine());
+    }
+    /// <summary>
+    /// Laid out as the printer connection page: the machine header (picture at the machine list's
+    /// thumbnail size, name, status, address, job progress), the connection group shown while not
+    /// connected, and the tabs shown while connected (upload, printer control with the position
+    /// preview, files). Buttons start with the captions and icons UpdateControls gives them when
+    /// disconnected.
+    /// </summary>
+    protected override void CreateControls()
+    {
+        BuildTwoColumnLayout();
+        IServiceFactory f = AppBootstrap.ViewRegistry;
+        headerGrid = f.CreateMultiGroupItem(null);
+        bodyGrid = f.CreateMultiGroupItem(null);
+        moveGrid = f.CreateMultiGroupItem(null);
+        machineTitleLabel = f.CreateGroupItem(string.Empty, null);
+        infoGrid = f.CreateMultiGroupItem(null);
+        statusGrid = f.CreateMultiGroupItem(null);
+        machineImage = f.CreateImageItem(100, 100, null, null, null);
+        machineNameLabel = f.CreateFolderItem(string.Empty);
+        statusLabel = f.CreateFolderItem(string.Empty);
+        ipLabel = f.CreateFolderItem(string.Empty);
+        layerProgressBar = f.CreateSeparatorItem();
+        layerLabel = f.CreateFolderItem(string.Empty);
+        timeEstimateLabel = f.CreateFolderItem(string.Empty);
+        extraButton = f.CreateFileEntry(null, string.Empty, null, null);
+        notConnectedLabel = f.CreateGroupItem(string.Empty, null);
+        connectionGrid = f.CreateMultiGroupItem(null);
+        deviceList = f.CreateObjectItem<MiteZa.fprinterconnect.FDevice>(string.Empty, string.Empty);
+        searchDevicesButton = f.CreateFileEntry(null, ResourceStrings.ResourceString313708013(), null, null);
+        addressTextBox = f.CreateTextItem(string.Empty, string.Empty);
+        connectButton = f.CreateFileEntry(null, ResourceStrings.GetText300(), IconCache.GetIcon(typeof(BracketIconPainter), null), null);
+        rememberAddressCheck = f.CreatePreviewItem(string.Empty, string.Empty, true, string.Empty);
+        profileLabel = f.CreateFolderItem(string.Empty);
+        profileList = f.CreateObjectItem<MiteZa.fprinterconnect.FDevicePrintProfile>(string.Empty, string.Empty);
+        refreshProfilesButton = f.CreateFileEntry(null, string.Empty, null, null);
+        connectButton2 = f.CreateFileEntry(null, ResourceStrings.GetText300(), IconCache.GetIcon(typeof(BracketIconPainter), null), null);
+        connectedPanel = f.CreateScene();
+        uploadTitleLabel = f.CreateGroupItem(string.Empty, null);
+        uploadGrid = f.CreateMultiGroupItem(null);
+        localFileTextBox = f.CreateTextItem(string.Empty, string.Empty);
+        remoteFileNameTextBox = f.CreateTextItem(string.Empty, string.Empty);
+        remoteFileNameLabel = f.CreateFolderItem(string.Empty);
+        browseButton = f.CreateFileEntry(null, string.Empty, null, ResourceStrings.ResourceString313706548());
+        uploadButton = f.CreateFileEntry(null, ResourceStrings.GetString107(), null, null);
+        uploadProgressBar = f.CreateSeparatorItem();
+        uploadStatusLabel = f.CreateFolderItem(StringPool.GetString(313760837));
+        filesGrid = f.CreateMultiGroupItem(null);
+        filesHeaderGrid = f.CreateMultiGroupItem(null);
+        filesTitleLabel = f.CreateGroupItem(string.Empty, null);
+        filesButtonsGrid = f.CreateMultiGroupItem(null);
+        fileList = f.CreateRenderJob<string>(20);
+        firmwareButton = f.CreateFileEntry(null, string.Empty, null, null);
+        deleteFileButton = f.CreateFileEntry(null, string.Empty, null, null);
+        readFileButton = f.CreateFileEntry(null, string.Empty, null, null);
+        powerOffButton = f.CreateFileEntry(null, string.Empty, null, null);
+        controlTitleLabel = f.CreateGroupItem(string.Empty, null);
+        controlGrid = f.CreateMultiGroupItem(null);
+        printButton = f.CreateFileEntry(null, ResourceStrings.LocalizedString2052(), IconCache.GetIcon(typeof(CurveDefaults), null), null);
+        stopButton = f.CreateFileEntry(null, ResourceStrings.ResourceString313696770(), IconCache.GetIcon(typeof(TwoBarSketch), null), null);
+        previewGrid = f.CreateMultiGroupItem(null);
+        positionButton = f.CreateFileEntry(null, ResourceStrings.GetText232(), IconCache.GetIcon(typeof(ShapeSample), null), null);
+        previewImage = f.CreateImageItem(150, 150, null, null, null);
+
+        infoGrid.AddColumns(100f);
+        infoGrid.AddRow(machineNameLabel);
+        infoGrid.AddRow(statusLabel);
+        infoGrid.AddRow(ipLabel);
+        statusGrid.AddColumns(100f);
+        statusGrid.AddRow(layerProgressBar);
+        statusGrid.AddRow(layerLabel);
+        statusGrid.AddRow(timeEstimateLabel);
+        headerGrid.AddColumns(30f, 70f);
+        headerGrid.AddRow(machineImage, infoGrid);
+        headerGrid.AddRow(statusGrid);
+        headerGrid.AddRow(extraButton, connectButton2);
+        machineTitleLabel.AddChild(headerGrid);
+        connectionGrid.AddColumns(70f, 30f);
+        connectionGrid.AddRow(deviceList, searchDevicesButton);
+        connectionGrid.AddRow(addressTextBox, connectButton);
+        connectionGrid.AddRow(rememberAddressCheck);
+        connectionGrid.AddRow(profileLabel);
+        connectionGrid.AddRow(profileList, refreshProfilesButton);
+        notConnectedLabel.AddChild(connectionGrid);
+        uploadGrid.AddColumns(70f, 30f);
+        uploadGrid.AddRow(localFileTextBox, browseButton);
+        uploadGrid.AddRow(remoteFileNameLabel, remoteFileNameTextBox);
+        uploadGrid.AddRow(uploadProgressBar, uploadButton);
+        uploadGrid.AddRow(uploadStatusLabel);
+        uploadTitleLabel.AddChild(uploadGrid);
+        moveGrid.AddColumns(30f, 70f);
+        moveGrid.AddRow(positionButton, previewImage);
+        previewGrid.AddColumns(100f);
+        previewGrid.AddRow(moveGrid);
+        controlGrid.AddColumns(50f, 50f);
+        controlGrid.AddRow(printButton, stopButton);
+        controlGrid.AddRow(previewGrid);
+        controlTitleLabel.AddChild(controlGrid);
+        filesHeaderGrid.AddColumns(100f);
+        filesHeaderGrid.AddRow(fileList);
+        filesButtonsGrid.AddColumns(25f, 25f, 25f, 25f);
+        filesButtonsGrid.AddRow(firmwareButton, readFileButton, deleteFileButton, powerOffButton);
+        filesGrid.AddColumns(100f);
+        filesGrid.AddRow(filesHeaderGrid);
+        filesGrid.AddRow(filesButtonsGrid);
+        filesTitleLabel.AddChild(filesGrid);
+        string uploadTab = Guid.NewGuid().ToString();
+        string controlTab = Guid.NewGuid().ToString();
+        string filesTab = Guid.NewGuid().ToString();
+        connectedPanel.AddLinkedObject(uploadTab, string.Empty, uploadTitleLabel, true, null);
+        connectedPanel.AddLinkedObject(controlTab, string.Empty, controlTitleLabel, true, null);
+        connectedPanel.AddLinkedObject(filesTab, string.Empty, filesTitleLabel, true, null);
+        bodyGrid.AddColumns(100f);
+        bodyGrid.AddRow(notConnectedLabel);
+        bodyGrid.AddRow(connectedPanel);
+        source.AddItems(new INamedObject[] { machineTitleLabel, bodyGrid, layout });
+    }
     public void NotifyMessage(string message)
     {
     }
