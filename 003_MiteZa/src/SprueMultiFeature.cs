@@ -8,6 +8,17 @@ using MiteZa.objects;
 [FileType(FTypes.FSprueMulti2)]
 sealed class SprueMultiFeature : AttachedLine, IPersistable
 {
+    /// <summary>
+    /// Named after the command that places it, as the bar and ring sprues are.
+    /// </summary>
+    public SprueMultiFeature(StlModel model, FSprueMulti2Settings settings) : base(model, settings, ResourceStrings.LocalizedString1992(), false)
+    {
+    }
+
+    public SprueMultiFeature()
+    {
+    }
+
     public new void WriteProperties(DataWriter writer)
     {
         if (!TypeRegistry.SkipBaseData)

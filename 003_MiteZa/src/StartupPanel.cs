@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 internal sealed partial class StartupPanel : DocumentBase
 {
@@ -36,6 +37,25 @@ internal sealed partial class StartupPanel : DocumentBase
 			// from the app settings.
 			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetAppSettings().SprueMulti2Settings);
 			AppBootstrap.GetMainForm().ShowPanel(panel, document, true);
+		}
+	}
+
+	/// <summary>
+	/// The points picked on each model become one multi sprue: the picked surface normals give the
+	/// directions its junctions stand off from the model, as for the bar sprue.
+	/// </summary>
+	public void ApplyTool()
+	{
+		CompositeNode composite = new CompositeNode();
+		foreach (var picks in ManualSupportPlacement.PicksByModel())
+		{
+			SprueMultiFeature sprue = new SprueMultiFeature(picks.Key, (MiteZa.objects.FSprueMulti2Settings)PrintSession.GetAppSettings().SprueMulti2Settings.Clone());
+			sprue.BuildSprueGeometry(picks.Select(p => p.anchor).ToList(), picks.Select(p => p.alignment).ToList());
+			composite.Add(new ElementBinding(picks.Key, sprue));
+		}
+		if (composite.HasChildren())
+		{
+			PrintSession.ActiveDocument.Submit(composite, false);
 		}
 	}
 
