@@ -136,7 +136,7 @@ internal static class ToolbarCommands
     public static AlignFacesToPixelGrid AlignFaces = new AlignFacesToPixelGrid();
     public static PixelAlignCommand PixelAlign = new PixelAlignCommand();
     public static SliceAlignCommand SliceAlign = new SliceAlignCommand();
-    public static gm RotateTool = new gm();
+    public static RotateToolCommand RotateTool = new RotateToolCommand();
     public static OrientationTool Orientation = new OrientationTool();
 
     public static NestingPlugin Nesting = new NestingPlugin();
@@ -190,7 +190,7 @@ internal static class ToolbarCommands
     public static EyewearModule Eyewear = new EyewearModule();
 
     public static SupportRegionTool SupportMarker = new SupportRegionTool();
-    public static axc SupportGroup = new axc();
+    public static SupportGroupCommand SupportGroup = new SupportGroupCommand();
 
     public static LateralSupportCommand LateralSupport = new LateralSupportCommand();
 
@@ -288,7 +288,7 @@ internal static class ToolbarCommands
 
     public static ImportSliceCommand JobOverview = new ImportSliceCommand();
 
-    public static ayg JobSummary = new ayg();
+    public static JobSummaryCommand JobSummary = new JobSummaryCommand();
 
     public static ShowSlicePropertiesCommand ShowSliceProperties = new ShowSlicePropertiesCommand();
 
