@@ -542,13 +542,13 @@ internal sealed class ModelImportPanel : ComponentBase
     private System.Type type;
     private ModelInfoView view;
 
-    public ModelImportPanel(Document in_manager, System.Type in_type) : base(in_manager, (DocumentBase)ToolbarCommands.ModelInfoDocument)
+    public ModelImportPanel(Document in_manager, System.Type in_type) : base(in_manager, (DocumentBase)ToolbarCommands.Refresh)
     {
         this.type = in_type;
         this.Initialize();
         this.__nb8dcbcb8c8c1afef1327b272();
     }
-    public ModelImportPanel(Document in_manager, string in_mitezaName, string in_name) : base(in_manager, (DocumentBase)ToolbarCommands.ModelInfoDocument)
+    public ModelImportPanel(Document in_manager, string in_mitezaName, string in_name) : base(in_manager, (DocumentBase)ToolbarCommands.Refresh)
     {
         this.mitezaName = in_mitezaName;
         this.name = in_name;

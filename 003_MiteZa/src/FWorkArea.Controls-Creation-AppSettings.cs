@@ -467,7 +467,7 @@ internal sealed class SliceSetupPanel : ControlPanelBase
         // selection range is cleared before the slice job becomes the active overlay.
         MessageHelper.ShowMessageById(NotificationKind.MachineMessage, PrintSession.GetCurrentPrintProfile().PMachineMessageId);
         MessageBus.GetInstance().Publish<ToggleOptions>(new ToggleOptions());
-        ToolbarCommands.SceneDocument.RaiseChanged();
+        ToolbarCommands.DeselectAll.RaiseChanged();
         ToolbarCommands.DefaultView.ResetCamera(default(Vector32?), default(Vector32?));
         MessageBus.GetInstance().Publish<ToggleOptions>(new ToggleOptions(true, false, false, true, false, true));
         PrintSession.SetActiveOverlay(new SliceJob2(this.BuildOutputPath(), new ProgressCallback(this.ReportProgress), new CompletionCallback(this.OnSliceFinished), PrintSession.GetCurrentMachine(), PrintSession.GetCurrentPrintProfile()));
@@ -542,20 +542,20 @@ internal sealed class SliceSetupPanel : ControlPanelBase
                 PrintJob job = (PrintJob)result;
                 if (job is FileExporter)
                 {
-                    ToolbarCommands.SliceResults.ShowResult(job.FilePath, reopen);
+                    ToolbarCommands.Slice.RunAfterSlicing(job.FilePath, reopen);
                 }
                 else if (job.Zipped)
                 {
-                    ToolbarCommands.SliceResults.ShowResult(string.Concat(job.FilePath, StringPool.GetString(313757245), job.ZipExtension), reopen);
+                    ToolbarCommands.Slice.RunAfterSlicing(string.Concat(job.FilePath, StringPool.GetString(313757245), job.ZipExtension), reopen);
                 }
                 else
                 {
-                    ToolbarCommands.SliceResults.ShowResult(string.Concat(job.FilePath, FileSystemUtils.GetDirectorySeparator()), reopen);
+                    ToolbarCommands.Slice.RunAfterSlicing(string.Concat(job.FilePath, FileSystemUtils.GetDirectorySeparator()), reopen);
                 }
             }
             else
             {
-                ToolbarCommands.SliceResults.ShowResult(null, reopen);
+                ToolbarCommands.Slice.RunAfterSlicing(null, reopen);
             }
 
             if (!reopen)

@@ -148,7 +148,7 @@ internal sealed class LayerRenderer : SetupPage
 		ThicknessUniform.SetItemWeight(GlHelper.CurrentTime);
 		OffsetUniform.SetItemWeight(GlHelper.ElapsedTime);
 		// Label or wireframe mode forces the index to 0, overriding the current toolbar choice.
-		int index = ToolbarCommands.Current.GetIndex();
+		int index = ToolbarCommands.CriticalArea.GetOption();
 		if (PrintSession.IsLabelVisible || PrintSession.IsWireframe)
 		{
 			index = 0;

@@ -118,7 +118,7 @@ sealed class LinkedCopyNode : FTreeNode
             // Support mode is switched off when supports are neither hidden nor visible.
             if (PrintSession.GetIsSupportsHidden() == false && PrintSession.GetIsSupportsVisible() == false)
             {
-                ToolbarCommands.Instance.SetSupportMode(false);
+                ToolbarCommands.DeselectAll.ClearSelection(false);
             }
 
             // If the copy is gone from the session, only the broadcast below runs.

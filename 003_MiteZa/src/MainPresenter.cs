@@ -147,7 +147,7 @@ internal sealed class MainPresenter
     {
         Canvas.SetSliceMax(0);
         Canvas.SetSliceValue(int.MaxValue);
-        ToolbarCommands.ResetViewCommand.RaiseChanged(EventArgs.Empty);
+        ToolbarCommands.DefaultView.RaiseChanged(EventArgs.Empty);
     }
 
     private void GuiBridge_AfterActualRenderLoop(object sender, EventArgs e) { }
@@ -529,22 +529,22 @@ internal sealed class MainPresenter
         // uiElements once.
         List<CommandItemBase> SpecialUis = new List<CommandItemBase>
         {
-            ToolbarCommands.CenterMenuCommand1,
-            ToolbarCommands.CenterMenuCommand2,
-            ToolbarCommands.CenterMenuCommand3,
-            ToolbarCommands.CenterMenuCommand4,
-            ToolbarCommands.CenterMenuCommand5,
-            ToolbarCommands.CenterMenuCommand6,
-            ToolbarCommands.CenterMenuCommand7,
-            ToolbarCommands.CenterMenuCommand8,
-            ToolbarCommands.CenterMenuCommand9,
+            ToolbarCommands.ResetObjects,
+            ToolbarCommands.ClickHandling,
+            ToolbarCommands.MachineStatus,
+            ToolbarCommands.ShowEditor,
+            ToolbarCommands.DeviceStatus,
+            ToolbarCommands.StartupExtension,
+            ToolbarCommands.ProfileRefresh,
+            ToolbarCommands.ExportActionItem,
+            ToolbarCommands.ToolActivation,
 
-            ToolbarCommands.CenterMenuCommand10,
-            ToolbarCommands.CenterMenuCommand11,
-            ToolbarCommands.CenterMenuCommand12,
-            ToolbarCommands.CenterMenuCommand13,
-            ToolbarCommands.CenterMenuCommand14,
-            ToolbarCommands.SharedMenuCommand
+            ToolbarCommands.SelectAll,
+            ToolbarCommands.DeselectAll,
+            ToolbarCommands.PartInfo,
+            ToolbarCommands.Focus,
+            ToolbarCommands.NamedPart,
+            ToolbarCommands.DeleteSelection
         };
 
         foreach (CommandItemBase uiElement in SpecialUis)
@@ -555,7 +555,7 @@ internal sealed class MainPresenter
         guiBridge.BuildCenterMenu(SpecialUis);
 
 
-        List<CommandItemBase> FWorkSpaceTabCompos = new List<CommandItemBase> { ToolbarCommands.ViewMenuCommand1, ToolbarCommands.SharedMenuCommand, ToolbarCommands.ViewMenuCommand2 };
+        List<CommandItemBase> FWorkSpaceTabCompos = new List<CommandItemBase> { ToolbarCommands.DeleteSupport, ToolbarCommands.DeleteSelection, ToolbarCommands.DeleteDirectPart };
 
         foreach (CommandItemBase baseUI in FWorkSpaceTabCompos)
         {
@@ -565,7 +565,7 @@ internal sealed class MainPresenter
         guiBridge.BuildViewMenu(FWorkSpaceTabCompos);
 
 
-        List<CommandItemBase> MoveCompos = new List<CommandItemBase> { ToolbarCommands.EditMenuCommand1, ToolbarCommands.EditMenuCommand2, ToolbarCommands.EditMenuCommand3 };
+        List<CommandItemBase> MoveCompos = new List<CommandItemBase> { ToolbarCommands.ShowJobProperties, ToolbarCommands.Diagnose, ToolbarCommands.ExportJob };
 
         foreach (CommandItemBase moveTool in MoveCompos)
         {

@@ -233,7 +233,7 @@ internal sealed class ModelExporter : FileOperationBase
 
             try
             {
-                SKBitmap sKBitmap = ToolbarCommands.SnapshotCommand.RenderThumbnail(256, 256, true, SKColors.White, false, single);
+                SKBitmap sKBitmap = ToolbarCommands.TopViewExport.RenderSelection(256, 256, true, SKColors.White, false, single);
                 using FileStream stream = new FileStream(ModelCacheLoader.GetDataRoot() + FileSystemUtils.GetDirectorySeparator() + StringPool.GetString(313566352) + FileSystemUtils.GetDirectorySeparator() + manifest.id + FileSystemUtils.GetDirectorySeparator() + StringPool.GetString(313730654), FileMode.Create);
                 sKBitmap.Encode(SKEncodedImageFormat.Png, 100).SaveTo(stream);
             }
@@ -251,7 +251,7 @@ internal sealed class ModelExporter : FileOperationBase
     {
         try
         {
-            SKBitmap sKBitmap = ToolbarCommands.SnapshotCommand.RenderThumbnail(800, 600, true, SKColors.White, false, null);
+            SKBitmap sKBitmap = ToolbarCommands.TopViewExport.RenderSelection(800, 600, true, SKColors.White, false, null);
             using FileStream stream = new FileStream(ModelCacheLoader.GetDataRoot() + FileSystemUtils.GetDirectorySeparator() + StringPool.GetString(313730654), FileMode.Create);
             sKBitmap.Encode(SKEncodedImageFormat.Png, 100).SaveTo(stream);
         }

@@ -356,7 +356,7 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
 
     protected void ShowAreaInfo(MiteZa.fsettings.public_objects.NestArea a)
     {
-        ToolbarCommands.UpdateViewCommand.Execute();
+        ToolbarCommands.TopView.RaiseChanged();
     }
 
     protected void AddAreaFromSelection()

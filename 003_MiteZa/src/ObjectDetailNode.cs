@@ -48,7 +48,7 @@ internal sealed class ObjectDetailNode : FTreeListObjects.FTreeNode
 
         a.SetLayerIndex(0u);
 
-        ToolbarCommands.LayerView.RaiseChanged(EventArgs.Empty);
+        ToolbarCommands.ShowJobProperties.RaiseChanged(EventArgs.Empty);
     }
 
     private bool IsParentJob(PrintJob a)

@@ -398,7 +398,7 @@ internal sealed class ObjectTreeNode : FTreeNode
 		}
 		if (!PrintSession.GetIsSupportsHidden() && !PrintSession.GetIsSupportsVisible())
 		{
-			ToolbarCommands.Tabs.SetSelected(false);
+			ToolbarCommands.DeselectAll.ClearSelection(false);
 		}
 		var a = PrintSession.Models.FirstOrDefault(IsSameObject);
 		if (a != null)
@@ -451,7 +451,7 @@ internal sealed class ObjectTreeNode : FTreeNode
 		var a = PrintSession.Models.FirstOrDefault(IsSameObjectForSettings);
 		if (a != null)
 		{
-			ToolbarCommands.ObjectSettings.Open(a);
+			ToolbarCommands.Focus.ToggleFocus(a);
 		}
 	}
 

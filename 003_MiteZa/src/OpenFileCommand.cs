@@ -81,7 +81,7 @@ internal sealed class OpenFileCommand : DocumentBase
                     FileImportExport.ResetScene();
                 temp = dialog.GetFileNames();
 
-                if (ToolbarCommands.LaunchState.SplitImport)
+                if (ToolbarCommands.ImportMagicsThinSupports.IsImported)
                 {
                     // Files matching the deferred marker are imported after all others
 
@@ -91,7 +91,7 @@ internal sealed class OpenFileCommand : DocumentBase
                     // The input order is kept inside each group; only the marker decides which
                     // group a file lands in.
                     foreach (var file in temp)
-                        if (file.Contains(ToolbarCommands.LaunchState.DeferredMarker))
+                        if (file.Contains(ToolbarCommands.ImportMagicsThinSupports.SupportSuffix))
                             plugins.Add(file);
                         else
                             dataBases.Add(file);
@@ -106,7 +106,7 @@ internal sealed class OpenFileCommand : DocumentBase
 
                     // Split import is a one-shot flag, reset so later opens go back to the plain
                     // import path.
-                    ToolbarCommands.LaunchState.SplitImport = false;
+                    ToolbarCommands.ImportMagicsThinSupports.IsImported = false;
                 }
                 else
                 {

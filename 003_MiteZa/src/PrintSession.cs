@@ -948,7 +948,7 @@ internal static class PrintSession
         AppBootstrap.GetMainForm().Sidebar.RegisterViewTypes();
         AppBootstrap.GetMainForm().Sidebar.RegisterScreenTypes();
         AppBootstrap.GetMainForm().Sidebar.RegisterLabelTypes();
-        ToolbarCommands.EscapeCommand.Execute();
+        ToolbarCommands.SupportView.RegisterSettings();
         bool activated = true;
         // Choosing the tool that is already active switches it off and puts the empty panel in its
         // place. The return value then reports false.

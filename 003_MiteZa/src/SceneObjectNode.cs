@@ -119,7 +119,7 @@ sealed class SceneObjectNode : FTreeNode
 
     public void SelectAndNotify()
     {
-        ToolbarCommands.Default.SetActive(false);
+        ToolbarCommands.DeselectAll.ClearSelection(false);
 
         // The job's layer index is reset to zero only when a job with this id exists.
         PrintJob job = PrintSession.Markers.FirstOrDefault(JobMatch);

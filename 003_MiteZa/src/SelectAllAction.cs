@@ -31,7 +31,7 @@ internal sealed class SelectAllAction : DocumentBase
     protected override void OnChanged(EventArgs e)
     {
         base.OnChanged(e);
-        ToolbarCommands.Current.SetChecked(false);
+        ToolbarCommands.DeselectAll.ClearSelection(false);
 
         // With the item-selection tool active, only support parts are selected. Models without a
         // supportModel are skipped.

@@ -113,7 +113,7 @@ public sealed class SliceLayerCache : IDisposable
 
   public bool ShouldRender()
   {
-    return (PrintSession.GetAppSettings().ShowLargeCrossSections || PrintSession.GetAppSettings().CalculateShallowParts || PrintSession.GetAppSettings().ShowCups || PrintSession.GetAppSettings().ShowZMinima || PrintSession.GetAppSettings().ShowIslands || this.IsPreview || PrintSession.GetAppSettings().DrawPrintibility || PrintSession.GetAppSettings().CalculateExactPartSupportCollision) && ToolbarCommands.AnalysisCommand.IsChecked() && ToolbarCommands.OverlayCommand.IsChecked();
+    return (PrintSession.GetAppSettings().ShowLargeCrossSections || PrintSession.GetAppSettings().CalculateShallowParts || PrintSession.GetAppSettings().ShowCups || PrintSession.GetAppSettings().ShowZMinima || PrintSession.GetAppSettings().ShowIslands || this.IsPreview || PrintSession.GetAppSettings().DrawPrintibility || PrintSession.GetAppSettings().CalculateExactPartSupportCollision) && ToolbarCommands.Printability.IsSupported() && ToolbarCommands.CollisionDetection.IsSupported();
   }
 
   /// <summary>
@@ -221,7 +221,7 @@ public sealed class SliceLayerCache : IDisposable
     // Refresh does nothing unless the analysis overlay, the overlay, and auto-slice are all
     // enabled and the model is in its default mode. A preview that shows none of cups, islands,
     // large cross sections or printability is also skipped.
-    if (PrintSession.GetIsPreviewDirty() || !this.ShouldRender() || stl.GetMode() != default || this.IsPreview && !PrintSession.GetAppSettings().ShowCups && !PrintSession.GetAppSettings().ShowIslands && !PrintSession.GetAppSettings().ShowLargeCrossSections && !PrintSession.GetAppSettings().DrawPrintibility || !ToolbarCommands.AnalysisCommand.IsChecked() || !ToolbarCommands.OverlayCommand.IsChecked() || !ToolbarCommands.AutoSliceCommand.IsChecked())
+    if (PrintSession.GetIsPreviewDirty() || !this.ShouldRender() || stl.GetMode() != default || this.IsPreview && !PrintSession.GetAppSettings().ShowCups && !PrintSession.GetAppSettings().ShowIslands && !PrintSession.GetAppSettings().ShowLargeCrossSections && !PrintSession.GetAppSettings().DrawPrintibility || !ToolbarCommands.Printability.IsSupported() || !ToolbarCommands.CollisionDetection.IsSupported() || !ToolbarCommands.CollisionGroundPlane.IsSupported())
       return;
     if (this.IsSlicing)
     {

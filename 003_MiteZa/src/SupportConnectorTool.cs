@@ -36,7 +36,7 @@ sealed class SupportConnectorTool : ToolWindowBase
         // A new batch action is created on each change, with handlers attached to it; the tool is
         // marked active only if the session accepts it.
         base.OnChanged(e);
-        ToolbarCommands.SelectionInfo.RaiseChanged();
+        ToolbarCommands.DeselectAll.RaiseChanged();
         ItemBatchAction nm1 = new ItemBatchAction(ResourceStrings.GetText055(), new Action(JoinSupports), new Action(CancelSelection), false, 2, true);
         nm1.SetOnCommand(nm1.GetOnCommand() + new Action<PathSegment>(OnPointPicked));
         nm1.SetOnPayload(nm1.GetOnPayload() + new Action<ConnectionArgs>(o => fill_nor(o.owner, o.startVector, o.endVector, null)));

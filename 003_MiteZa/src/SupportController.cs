@@ -335,7 +335,7 @@ internal sealed class SupportController : ComponentBase
         handler.SetIsBlocking(true);
         handler.SetOnEnter(new Action(GenerateSupports));
         PrintSession.SetActiveTool(handler, false);
-        ToolbarCommands.Current.SetIsActive(true);
+        ToolbarCommands.Startup.SetHighlighted(true);
     }
 
     /// <summary>
@@ -468,7 +468,7 @@ internal sealed class SupportController : ComponentBase
 
     private void OnDoneClicked(object sender, EventArgs e)
     {
-        ToolbarCommands.Current.Execute();
+        ToolbarCommands.Startup.RaiseChanged();
     }
 
     /// <summary>
@@ -501,7 +501,7 @@ internal sealed class SupportController : ComponentBase
         command.SetIsBlocking(true);
         command.SetOnEnter(new Action(GenerateSupports));
         PrintSession.SetActiveTool(command, false);
-        ToolbarCommands.Current.SetIsActive(true);
+        ToolbarCommands.Startup.SetHighlighted(true);
     }
 
     /// <summary>

@@ -2497,7 +2497,7 @@ internal sealed class SupportEditor : ComponentBase
             return;
         }
         // Merges all child meshes, then shows every child on layer 0.
-        ToolbarCommands.MergeCommand.Run(false);
+        ToolbarCommands.ConnectSupports.JoinSupportsToMesh();
         foreach (SceneObject child in model.GetChildren2())
         {
             child.ShowForLayer(0U);

@@ -403,7 +403,7 @@ internal static class ToolbarCommands
         // be found by name.
         ToolbarDefinition tempFunctionToolbarLineHidden = new ToolbarDefinition(StringPool.GetString(313782919), false, false, false, false);
 
-        new ToolbarDefinition(StringPool.GetString(313783161), true, false, true, false);
+        ToolbarDefinition tempFunctionToolbarLineSprue = new ToolbarDefinition(StringPool.GetString(313783161), true, false, true, false);
 
         tempFunctionToolbarLineHidden.GetSubItems().AddRange(new List<DocumentBase>() {
 
@@ -664,6 +664,19 @@ internal static class ToolbarCommands
 	});
 
         functionsToolbarsLines.Add(tempFunctionToolbarLine10);
+
+        tempFunctionToolbarLineSprue.GetSubItems().AddRange(new List<DocumentBase>() {
+	  ToolbarCommands.InfoPanel,
+	  ToolbarCommands.Settings,
+	  ToolbarCommands.StartupScreen,
+	  ToolbarCommands.SprueBar,
+	  ToolbarCommands.SprueStarSettings,
+	  ToolbarCommands.SprueConnection,
+	  ToolbarCommands.Curve,
+	  ToolbarCommands.SprueReservoir,
+	});
+
+        functionsToolbarsLines.Add(tempFunctionToolbarLineSprue);
 
         // Filtering runs before the flat list is filled, so unsupported commands never reach
         // GetAllCommands or FindCommandByName.

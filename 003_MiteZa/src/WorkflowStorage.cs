@@ -50,42 +50,42 @@ internal static class WorkflowStorage {
     /// </summary>
     public static void AddDefaultSteps(FWorkFlow pCurrent) {
         FWorkFlowStep _stepFiles = new FWorkFlowStep("FW_Step_File");
-        _stepFiles.AddCommand(ToolbarCommands.FileCommand1);
-        _stepFiles.AddCommand(ToolbarCommands.FileCommand2);
-        _stepFiles.AddCommand(ToolbarCommands.FileCommand3);
+        _stepFiles.AddCommand(ToolbarCommands.NewFile);
+        _stepFiles.AddCommand(ToolbarCommands.OpenFile);
+        _stepFiles.AddCommand(ToolbarCommands.Import);
         pCurrent.Steps.Add(_stepFiles);
 
         FWorkFlowStep _stepPrepare = new FWorkFlowStep("FW_Step_Prepare");
-        _stepPrepare.AddCommand(ToolbarCommands.PrepareCommand1);
-        _stepPrepare.AddCommand(ToolbarCommands.PrepareCommand2);
-        _stepPrepare.AddCommand(ToolbarCommands.PrepareCommand3);
-        _stepPrepare.AddCommand(ToolbarCommands.PrepareCommand4);
-        _stepPrepare.AddCommand(ToolbarCommands.PrepareCommand5);
+        _stepPrepare.AddCommand(ToolbarCommands.Orientation);
+        _stepPrepare.AddCommand(ToolbarCommands.Nesting);
+        _stepPrepare.AddCommand(ToolbarCommands.Support);
+        _stepPrepare.AddCommand(ToolbarCommands.Slice);
+        _stepPrepare.AddCommand(ToolbarCommands.PrintChecks2);
         pCurrent.Steps.Add(_stepPrepare);
 
         FWorkFlowStep _stepConnect = new FWorkFlowStep("FW_Step_Connect");
-        _stepConnect.AddCommand(ToolbarCommands.ConnectCommand1);
-        _stepConnect.AddCommand(ToolbarCommands.ConnectCommand2);
-        _stepConnect.AddCommand(ToolbarCommands.ConnectCommand3);
+        _stepConnect.AddCommand(ToolbarCommands.HttpUpload);
+        _stepConnect.AddCommand(ToolbarCommands.UdpUpload);
+        _stepConnect.AddCommand(ToolbarCommands.NanoDlp);
         pCurrent.Steps.Add(_stepConnect);
 
         FWorkFlowStep _stepMachine = new FWorkFlowStep("FW_Step_Machine");
-        _stepMachine.AddCommand(ToolbarCommands.MachineCommand1);
-        _stepMachine.AddCommand(ToolbarCommands.MachineCommand2);
-        _stepMachine.AddCommand(ToolbarCommands.MachineCommand3);
-        _stepMachine.AddCommand(ToolbarCommands.MachineCommand4);
-        _stepMachine.AddCommand(ToolbarCommands.MachineCommand5);
-        _stepMachine.AddCommand(ToolbarCommands.MachineCommand6);
+        _stepMachine.AddCommand(ToolbarCommands.ListMachines);
+        _stepMachine.AddCommand(ToolbarCommands.MachineList);
+        _stepMachine.AddCommand(ToolbarCommands.MachineProfile);
+        _stepMachine.AddCommand(ToolbarCommands.MachineExport);
+        _stepMachine.AddCommand(ToolbarCommands.LoadMachine);
+        _stepMachine.AddCommand(ToolbarCommands.MachineUpdate);
         pCurrent.Steps.Add(_stepMachine);
 
         FWorkFlowStep _stepTools = new FWorkFlowStep("FW_Step_Tools");
-        _stepTools.AddCommand(ToolbarCommands.ToolsCommand1);
-        _stepTools.AddCommand(ToolbarCommands.ToolsCommand2);
+        _stepTools.AddCommand(ToolbarCommands.JoinDisjointMesh);
+        _stepTools.AddCommand(ToolbarCommands.SplitDisjoint);
         pCurrent.Steps.Add(_stepTools);
 
         FWorkFlowStep _stepResin = new FWorkFlowStep("FW_Step_Resin");
-        _stepResin.AddCommand(ToolbarCommands.ResinCommand1);
-        _stepResin.AddCommand(ToolbarCommands.ResinCommand2);
+        _stepResin.AddCommand(ToolbarCommands.SettingValue);
+        _stepResin.AddCommand(ToolbarCommands.ActivateSupportProfile);
         pCurrent.Steps.Add(_stepResin);
     }
 }

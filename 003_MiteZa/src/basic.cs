@@ -70,7 +70,7 @@ sealed class ExitCommand : DocumentBase
                 if (closeMachine == true)
                 {
                     resetMachine = true;
-                    ToolbarCommands.ResetMachine.RaiseChanged(EventArgs.Empty);
+                    ToolbarCommands.Save.RaiseChanged(EventArgs.Empty);
                     return true;
                 }
             }

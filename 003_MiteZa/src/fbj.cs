@@ -285,7 +285,7 @@ internal sealed class PatternPanel : ComponentBase
         // the command would leave it shown.
         PrintSession.ActiveDocument.ExecuteCommand(batch, false);
         SelectionHelper.HideBusy();
-        ToolbarCommands.Scene.RaiseChanged(new EventArgs());
+        ToolbarCommands.DeselectAll.RaiseChanged(new EventArgs());
         UpdateState();
     }
 

@@ -697,7 +697,7 @@ namespace MiteZa.objects
 				}
 				if (PrintSession.GetAppSettings().DrawCriticalArea)
 				{
-					ToolbarCommands.CriticalAreaShader.SetMode(1);
+					ToolbarCommands.CriticalArea.SetOption(1);
 				}
 				if (PrintSession.SliceMode != RenderPass.SupportEdit || !PrintSession.IsLayerPreview || PrintSession.IsCustomToolActive())
 				{
@@ -710,7 +710,7 @@ namespace MiteZa.objects
 				}
 				// The critical-area shader mode is reset after each draw, so it does not carry
 				// into unrelated draws.
-				ToolbarCommands.CriticalAreaShader.SetMode(0);
+				ToolbarCommands.CriticalArea.SetOption(0);
 				if (isCollisionActive && PrintSession.GetAppSettings().CollisionDetection)
 				{
 					mesh.SetColorClamped(previousColor);
@@ -720,10 +720,10 @@ namespace MiteZa.objects
 			{
 				if (PrintSession.GetAppSettings().DrawCriticalArea)
 				{
-					ToolbarCommands.CriticalAreaShader.SetMode(1);
+					ToolbarCommands.CriticalArea.SetOption(1);
 				}
 				DrawChildren();
-				ToolbarCommands.CriticalAreaShader.SetMode(0);
+				ToolbarCommands.CriticalArea.SetOption(0);
 			}
 			if (!PrintSession.IsLayerPreview && !PrintSession.PickingMode && !PrintSession.History.IsInteracting)
 			{
