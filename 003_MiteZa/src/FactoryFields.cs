@@ -29,7 +29,7 @@ public abstract class FactoryField : UserControl, IVisualItem, INamedObject
     public abstract string GetCaption();
     public abstract void SetCaption(string caption);
     public void SetTag2(object tag) => SetCaption(tag?.ToString());
-    public object GetTag2() => GetCaption();
+    public virtual object GetTag2() => GetCaption();
     public bool Locked { get => locked; set => locked = value; }
 
     public string GetName() => Name;
@@ -110,6 +110,8 @@ public sealed class dgl : FactoryField, IntEditor
         }
     }
 
+    // Boxed int, so ReflectionMapper.WriteParameters can store it in an int property.
+    public override object GetTag2() => GetValue();
     public int GetValue() => (int)input.Value;
     public void SetValue(int value) => input.Value = Math.Max(input.Minimum, Math.Min(input.Maximum, value));
     public int GetWidth() => Width;
@@ -188,17 +190,19 @@ public sealed class cnd : FactoryField, ComboControl
 }
 
 /// <summary>
-/// Text field holding a path or file-name template; the owners open the picker (PartTreeDialog)
-/// themselves and write the result back.
+/// Text field holding a path or file-name template; the button beside it raises EditRequested,
+/// on which the owners open the picker (PartTreeDialog) themselves and write the result back.
 /// </summary>
 public sealed class boh : FactoryField, ExportSink
 {
     private readonly TextBox box = new TextBox();
+    private readonly Button editButton = new Button { Text = "...", Width = 26, Dock = DockStyle.Right };
 
     public boh(string label, string path) : base(label)
     {
         box.Text = path ?? string.Empty;
         Place(box, null);
+        Controls.Add(editButton);
     }
 
     public override string GetCaption() => box.Text;
@@ -207,6 +211,7 @@ public sealed class boh : FactoryField, ExportSink
     public void SetName4(string name) => box.Text = name ?? string.Empty;
     public void AddChanged(EventHandler handler) => box.TextChanged += handler;
     public void RemoveChanged(EventHandler handler) => box.TextChanged -= handler;
+    public void AddEditRequested(EventHandler handler) => editButton.Click += handler;
 }
 
 /// <summary>
