@@ -431,7 +431,7 @@ internal sealed class SupportController : ComponentBase
         handler.SetIsBlocking(true);
         handler.SetOnEnter(new Action(GenerateSupports));
         PrintSession.SetActiveTool(handler, false);
-        ToolbarCommands.Current.SetIsActive(true);
+        ToolbarCommands.Startup.SetHighlighted(true);
     }
 
     /// <summary>
@@ -564,7 +564,7 @@ internal sealed class SupportController : ComponentBase
 
     private void OnDoneClicked(object sender, EventArgs e)
     {
-        ToolbarCommands.Current.Execute();
+        ToolbarCommands.Startup.RaiseChanged();
     }
 
     /// <summary>
@@ -597,7 +597,7 @@ internal sealed class SupportController : ComponentBase
         command.SetIsBlocking(true);
         command.SetOnEnter(new Action(GenerateSupports));
         PrintSession.SetActiveTool(command, false);
-        ToolbarCommands.Current.SetIsActive(true);
+        ToolbarCommands.Startup.SetHighlighted(true);
     }
 
     /// <summary>
