@@ -480,9 +480,9 @@ internal sealed partial class BatchTestPanel : ControlPanelBase
 			// folder.
 			SelectionHelper.InvokeOnMain((Action)delegate
 			{
-				SKBitmap surfaceImage = ToolbarCommands.SnapshotRenderer.RenderModel(1024, 768, true, SKColors.Bisque, true, model);
-				SKBitmap fullImage = ToolbarCommands.SnapshotRenderer.RenderModel(1024, 768, false, SKColors.Bisque, true, model);
-				SKBitmap viewImage = ToolbarCommands.SnapshotRenderer.CaptureView();
+				SKBitmap surfaceImage = ToolbarCommands.TopViewExport.RenderSelection(1024, 768, true, SKColors.Bisque, true, model);
+				SKBitmap fullImage = ToolbarCommands.TopViewExport.RenderSelection(1024, 768, false, SKColors.Bisque, true, model);
+				SKBitmap viewImage = ToolbarCommands.TopViewExport.RenderFullPage();
 				string viewPath = outputDir + FileSystemUtils.GetDirectorySeparator() + StringPool.GetString(313641496);
 				SkiaHelpers.SaveToFile(viewImage, viewPath);
 				string fullPath = outputDir + FileSystemUtils.GetDirectorySeparator() + StringPool.GetString(313730654);
@@ -517,7 +517,7 @@ internal sealed partial class BatchTestPanel : ControlPanelBase
 			{
 				color = SKColors.DarkRed;
 			}
-			SkiaHelpers.SaveToFile(ToolbarCommands.SnapshotRenderer.RenderModel(1024, 768, false, color, true, model), resultDirectory + FileSystemUtils.GetDirectorySeparator() + Path.GetFileName(filePath) + StringPool.GetString(313769127) + FileSystemUtils.SanitizeFileName(PrintSession.GetCurrentMachine().Name) + StringPool.GetString(313769127) + num6.ToString(StringPool.GetString(313765072)) + StringPool.GetString(313577083) + num5 + StringPool.GetString(313769127) + num8.ToString(StringPool.GetString(313765072)) + StringPool.GetString(313577083) + num7 + StringPool.GetString(313759914));
+			SkiaHelpers.SaveToFile(ToolbarCommands.TopViewExport.RenderSelection(1024, 768, false, color, true, model), resultDirectory + FileSystemUtils.GetDirectorySeparator() + Path.GetFileName(filePath) + StringPool.GetString(313769127) + FileSystemUtils.SanitizeFileName(PrintSession.GetCurrentMachine().Name) + StringPool.GetString(313769127) + num6.ToString(StringPool.GetString(313765072)) + StringPool.GetString(313577083) + num5 + StringPool.GetString(313769127) + num8.ToString(StringPool.GetString(313765072)) + StringPool.GetString(313577083) + num7 + StringPool.GetString(313759914));
 			if (color != SKColors.LightCyan && !perMachine)
 			{
 				new ProjectFileSaver(null, null, outputDir + FileSystemUtils.GetDirectorySeparator() + StringPool.GetString(313577072), false).SetActive(true);

@@ -37,6 +37,69 @@ internal sealed class WorkflowEditor : TreeItemBase
     private IFileEntry removeCommandButton;
     private TreeControl availableCommandsTree;
 
+    /// <summary>
+    /// The page is listed under the name new workflows are given by default.
+    /// </summary>
+    public WorkflowEditor() : base(nameof(WorkflowEditor), ResourceStrings.ResourceString055(), (Type)null, null)
+    {
+    }
+
+    /// <summary>
+    /// Builds the controls and the layout only; Deactivate wires them and loads the workflows. The
+    /// workflow list with its rename, add, delete, import and export buttons comes first, then the
+    /// tree of available commands with the add and remove buttons, then the selected workflow's
+    /// start-up flag and its step tree with the step buttons. Buttons carry the icon and name of
+    /// the matching commands (New, Delete, rename part, import and export configuration).
+    /// </summary>
+    public override void Activate()
+    {
+        IServiceFactory f = AppBootstrap.ViewRegistry;
+        IFileEntry Button(DocumentBase command) => f.CreateFileEntry(null, string.Empty, command.CreateThumbnail(null), command.GetToolName());
+        mainGrid = f.CreateMultiGroupItem(null);
+        workflowsLabel = f.CreateGroupItem(ResourceStrings.ResourceString055(), null);
+        workflowsGrid = f.CreateMultiGroupItem(null);
+        workflowList = f.CreateObjectItem<ImageListItem>(string.Empty, string.Empty);
+        renameWorkflowButton = Button(ToolbarCommands.NamedPart);
+        addWorkflowButton = Button(ToolbarCommands.NewFile);
+        deleteWorkflowButton = Button(ToolbarCommands.DeleteSelection);
+        importWorkflowButton = Button(ToolbarCommands.ImportConfig);
+        exportWorkflowButton = Button(ToolbarCommands.ExportConfiguration);
+        workflowNameLabel = f.CreateGroupItem(string.Empty, null);
+        workflowGrid = f.CreateMultiGroupItem(null);
+        loadAtStartupCheck = f.CreatePreviewItem(string.Empty, string.Empty, false, string.Empty);
+        workflowTree = f.CreateNullItem();
+        moveUpButton = f.CreateFileEntry(null, string.Empty, null, null);
+        moveDownButton = f.CreateFileEntry(null, string.Empty, null, null);
+        addStepButton = Button(ToolbarCommands.NewFile);
+        removeStepButton = Button(ToolbarCommands.DeleteSelection);
+        renameStepButton = Button(ToolbarCommands.NamedPart);
+        stepsLabel = f.CreateGroupItem(string.Empty, null);
+        stepButtonsGrid = f.CreateMultiGroupItem(null);
+        commandButtonsGrid = f.CreateMultiGroupItem(null);
+        addCommandButton = Button(ToolbarCommands.NewFile);
+        removeCommandButton = Button(ToolbarCommands.DeleteSelection);
+        availableCommandsTree = f.CreateNullItem();
+        workflowsGrid.AddColumns(20f, 20f, 20f, 20f, 20f);
+        workflowsGrid.AddRow(workflowList);
+        workflowsGrid.AddRow(renameWorkflowButton, addWorkflowButton, deleteWorkflowButton, importWorkflowButton, exportWorkflowButton);
+        workflowsLabel.AddChild(workflowsGrid);
+        commandButtonsGrid.AddColumns(50f, 50f);
+        commandButtonsGrid.AddRow(addCommandButton, removeCommandButton);
+        stepButtonsGrid.AddColumns(100f);
+        stepButtonsGrid.AddRow(availableCommandsTree);
+        stepButtonsGrid.AddRow(commandButtonsGrid);
+        stepsLabel.AddChild(stepButtonsGrid);
+        workflowGrid.AddColumns(20f, 20f, 20f, 20f, 20f);
+        workflowGrid.AddRow(loadAtStartupCheck);
+        workflowGrid.AddRow(workflowTree);
+        workflowGrid.AddRow(moveUpButton, moveDownButton, addStepButton, removeStepButton, renameStepButton);
+        workflowNameLabel.AddChild(workflowGrid);
+        mainGrid.AddColumns(50f, 50f);
+        mainGrid.AddRow(workflowsLabel, stepsLabel);
+        mainGrid.AddRow(workflowNameLabel);
+        GetHandle().AddItems(new INamedObject[] { mainGrid });
+    }
+
     private void UpdateControls()
     {
         addCommandButton.SetIsVisible(availableCommandsTree.SelectedItem != null);
