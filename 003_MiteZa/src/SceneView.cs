@@ -1875,6 +1875,10 @@ internal sealed class SceneView
 
 	public void ClearSelection() => ClearSelectionOutline();
 
+	public void aikt(List<Triangle2> a) => SetSelectionOutline(a);
+
+	public void aiku() => ClearSelectionOutline();
+
 	public void ClearHighlightedFaces() => ClearSelectionOutline();
 
 	public void HighlightFaces(List<Triangle2> a) => SetSelectionOutline(a);

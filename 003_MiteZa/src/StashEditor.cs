@@ -33,27 +33,62 @@ internal sealed class StashEditor : ComponentBase
     private List<Triangle2> ansFilesToMove = [];
     private IItemList<Triangle2> LoadedList;
     private bool LoadFlag = false;
+    /// <summary>
+    /// The inputs are the z-bleed values of the print profile, which JunctionStroke hands to
+    /// ComputeSupports in this order: lift, keep-base flag, base margin, z-normal threshold and
+    /// minimum surface. They start at the current profile's values and use the range and step of
+    /// the profile page's number inputs. The first group (titled with the command's name) holds the
+    /// correction, the second the face pick and the automatic face choice.
+    /// </summary>
+    protected override void CreateControls()
+    {
+        BuildThreeColumnLayout();
+        MiteZa.fsettings.PrintProfile profile = PrintSession.GetCurrentPrintProfile();
+        pstAlignBedSurfacesCheckBox = AppBootstrap.ViewRegistry.CreateGroupItem(ResourceStrings.GetText116(), null);
+        pstConstrainAlignBedSurfacesCheckBox = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        pstConstrainSpinner = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        pstMoveInBedRadioButton = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), profile.ZBleedCorrection, -100000f, 100000f, 0.01f, string.Empty);
+        pstOverlapCheckBox = AppBootstrap.ViewRegistry.CreatePreviewItem(Guid.NewGuid().ToString(), string.Empty, profile.ZBleedIgnoreBottom, string.Empty);
+        pstOverlapNoneRadioButton = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), profile.ZBleedBottomVerticesMargin, -100000f, 100000f, 0.01f, string.Empty);
+        pstSensitiveCheckBox = AppBootstrap.ViewRegistry.CreateGroupItem(string.Empty, null);
+        pstStaySensitiveCheckBox = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
+        LoadedList = AppBootstrap.ViewRegistry.CreateItemList<Triangle2>(string.Empty, string.Empty);
+        pstMovedInBedSpinner = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
+        pstMoveInBedVerticalRadioButton = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), profile.ZBleedMaxZNormal, -100000f, 100000f, 0.01f, string.Empty);
+        pstOverlapUnionRadioButton = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), profile.ZBleedMinSurface, -100000f, 100000f, 0.01f, string.Empty);
+        pstConstrainAlignBedSurfacesCheckBox.AddColumns(60f, 40f);
+        pstConstrainAlignBedSurfacesCheckBox.AddRow(pstConstrainSpinner, pstMoveInBedRadioButton);
+        pstConstrainAlignBedSurfacesCheckBox.AddRow(pstOverlapCheckBox, pstOverlapNoneRadioButton);
+        pstAlignBedSurfacesCheckBox.AddChild(pstConstrainAlignBedSurfacesCheckBox);
+        pstStaySensitiveCheckBox.AddColumns(60f, 40f);
+        pstStaySensitiveCheckBox.AddRow(LoadedList);
+        pstStaySensitiveCheckBox.AddRow(pstMovedInBedSpinner, pstMoveInBedVerticalRadioButton);
+        pstStaySensitiveCheckBox.AddRow(string.Empty, pstOverlapUnionRadioButton);
+        pstSensitiveCheckBox.AddChild(pstStaySensitiveCheckBox);
+        source.AddItems(new INamedObject[] { pstAlignBedSurfacesCheckBox, pstSensitiveCheckBox, layout });
+    }
+
     protected override void OnInitialized()
     {
         pstOverlapCheckBox.AddSelectionChanged(OnControlChanged);
         pstOverlapNoneRadioButton.AddValueChanged(OnControlChanged);
         pstMoveInBedVerticalRadioButton.AddValueChanged(OnControlChanged);
 
-        LoadedList.AddPickClicked((_, _) =>
+        LoadedList.AddItemsChanged((_, _) =>
         {
             PaintToolController tool = new PaintToolController(DeviceRole.Secondary, OnPickCancelled, () =>
             {
                 // Marks the pick as finished so the cancel callback fired when the tool is reset
                 // below skips restoring the pre-pick selection.
                 LoadFlag = true;
-                LoadedList.SetItems(AppBootstrap.GetMainForm().Viewer.Highlights.GetItems().ToList());
+                LoadedList.SetItems(AppBootstrap.GetMainForm().Viewer.selectionTriangles.GetItems().ToList());
                 if (LoadedList.GetItems().Count > 0)
                 {
                     // Picked highlights become the viewer selection; with nothing picked the
                     // selection stays cleared.
-                    AppBootstrap.GetMainForm().Viewer.SelectTriangles(AppBootstrap.GetMainForm().Viewer.Highlights.GetItems());
+                    AppBootstrap.GetMainForm().Viewer.SetSelectionOutline(AppBootstrap.GetMainForm().Viewer.selectionTriangles.GetItems());
                 }
-                AppBootstrap.GetMainForm().Viewer.ClearHighlights();
+                AppBootstrap.GetMainForm().Viewer.RegisterViewTypes();
                 PrintSession.ResetActiveTool();
                 LoadedList.SetIsReadOnly(false);
                 ItemsModified();
@@ -68,15 +103,15 @@ internal sealed class StashEditor : ComponentBase
                 LoadedList.SetIsReadOnly(true);
                 // The current selection is kept so a cancelled pick can restore it, and shown as
                 // highlights meanwhile.
-                ansFilesToMove = AppBootstrap.GetMainForm().Viewer.GetSelectedTriangles().ToList();
+                ansFilesToMove = AppBootstrap.GetMainForm().Viewer.GetSelectionOutline().ToList();
                 AppBootstrap.GetMainForm().Viewer.ClearSelection();
-                AppBootstrap.GetMainForm().Viewer.Highlights.AddItems(ansFilesToMove, true);
+                AppBootstrap.GetMainForm().Viewer.selectionTriangles.AddItems(ansFilesToMove, true);
                 OnActiveChanged(false);
             }
             ItemsModified();
         });
         LoadedList.AddValidated(OnListValidated);
-        LoadedList.AddCleared(OnListCleared);
+        LoadedList.AddSelectionMade(OnListCleared);
         LoadedList.AddClosed((_, _) =>
         {
             AppBootstrap.GetMainForm().Viewer.ClearSelection();
@@ -91,7 +126,7 @@ internal sealed class StashEditor : ComponentBase
     }
     private void OnListValidated(object sender, EventArgs e)
     {
-        PrintSession.Preview.Refresh();
+        PrintSession.ActiveCommand.__n73debcef49708db6003656fa();
     }
     /// <summary>
     /// Runs both on a real cancel and when a finished pick resets the tool; LoadFlag tells the two

@@ -141,7 +141,7 @@ internal sealed class SupportEditor : ComponentBase
     public SupportEditor(Document document) : base(document, (DocumentBase)ToolbarCommands.Eyewear)
     {
         Initialize();
-        SetAutoUpdate(true);
+        SetEnabled(true);
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
         MessageBus.GetInstance().Subscribe<SupportSegmentData>(OnSupportSegment, GetInstanceId());
         MessageBus.GetInstance().Subscribe<GroupChangedEventArgs>(OnGroupChanged, GetInstanceId());
@@ -2497,7 +2497,7 @@ internal sealed class SupportEditor : ComponentBase
             return;
         }
         // Merges all child meshes, then shows every child on layer 0.
-        ToolbarCommands.MergeCommand.Run(false);
+        ToolbarCommands.ConnectSupports.JoinSupportsToMesh();
         foreach (SceneObject child in model.GetChildren2())
         {
             child.ShowForLayer(0U);

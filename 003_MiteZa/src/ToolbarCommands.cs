@@ -136,7 +136,7 @@ internal static class ToolbarCommands
     public static AlignFacesToPixelGrid AlignFaces = new AlignFacesToPixelGrid();
     public static PixelAlignCommand PixelAlign = new PixelAlignCommand();
     public static SliceAlignCommand SliceAlign = new SliceAlignCommand();
-    public static gm RotateTool = new gm();
+    public static RotateToolCommand RotateTool = new RotateToolCommand();
     public static OrientationTool Orientation = new OrientationTool();
 
     public static NestingPlugin Nesting = new NestingPlugin();
@@ -190,7 +190,7 @@ internal static class ToolbarCommands
     public static EyewearModule Eyewear = new EyewearModule();
 
     public static SupportRegionTool SupportMarker = new SupportRegionTool();
-    public static axc SupportGroup = new axc();
+    public static SupportGroupCommand SupportGroup = new SupportGroupCommand();
 
     public static LateralSupportCommand LateralSupport = new LateralSupportCommand();
 
@@ -288,7 +288,7 @@ internal static class ToolbarCommands
 
     public static ImportSliceCommand JobOverview = new ImportSliceCommand();
 
-    public static ayg JobSummary = new ayg();
+    public static JobSummaryCommand JobSummary = new JobSummaryCommand();
 
     public static ShowSlicePropertiesCommand ShowSliceProperties = new ShowSlicePropertiesCommand();
 
@@ -403,7 +403,7 @@ internal static class ToolbarCommands
         // be found by name.
         ToolbarDefinition tempFunctionToolbarLineHidden = new ToolbarDefinition(StringPool.GetString(313782919), false, false, false, false);
 
-        new ToolbarDefinition(StringPool.GetString(313783161), true, false, true, false);
+        ToolbarDefinition tempFunctionToolbarLineSprue = new ToolbarDefinition(StringPool.GetString(313783161), true, false, true, false);
 
         tempFunctionToolbarLineHidden.GetSubItems().AddRange(new List<DocumentBase>() {
 
@@ -664,6 +664,19 @@ internal static class ToolbarCommands
 	});
 
         functionsToolbarsLines.Add(tempFunctionToolbarLine10);
+
+        tempFunctionToolbarLineSprue.GetSubItems().AddRange(new List<DocumentBase>() {
+	  ToolbarCommands.InfoPanel,
+	  ToolbarCommands.Settings,
+	  ToolbarCommands.StartupScreen,
+	  ToolbarCommands.SprueBar,
+	  ToolbarCommands.SprueStarSettings,
+	  ToolbarCommands.SprueConnection,
+	  ToolbarCommands.Curve,
+	  ToolbarCommands.SprueReservoir,
+	});
+
+        functionsToolbarsLines.Add(tempFunctionToolbarLineSprue);
 
         // Filtering runs before the flat list is filled, so unsupported commands never reach
         // GetAllCommands or FindCommandByName.
