@@ -50,8 +50,9 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
         MessageBus.GetInstance().Subscribe<AreasChangedArgs>(OnAreasChanged, GetInstanceId());
         MessageBus.GetInstance().Subscribe<NestAreaChangedMessage>(OnNestAreaChanged, GetInstanceId());
-        RefreshAreaList();
+        // UpdateControls syncs the areas first, which gives the machine its area list.
         __nb8dcbcb8c8c1afef1327b272();
+        RefreshAreaList();
     }
 
     /// <summary>
