@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using MiteZa.objects;
 
 internal sealed partial class SprueReservoirAction : DocumentBase
 {
@@ -37,6 +39,25 @@ internal sealed partial class SprueReservoirAction : DocumentBase
             AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetAppSettings().SprueReservoirInternalSettings);
 
             AppBootstrap.GetMainForm().ShowPanel(panel, document, true);
+        }
+    }
+
+    /// <summary>
+    /// The points picked on each model become one reservoir sprue; the picked surface normals give
+    /// the direction the reservoir stands off from the model.
+    /// </summary>
+    public void EndUpdated()
+    {
+        CompositeNode composite = new CompositeNode();
+        foreach (var picks in ManualSupportPlacement.PicksByModel())
+        {
+            FSprueReservoirInternal reservoir = new FSprueReservoirInternal(picks.Key, (FSprueReservoirInternalSettings)PrintSession.GetAppSettings().SprueReservoirInternalSettings.Clone());
+            reservoir.BuildReservoir(picks.Select(p => p.anchor).ToList(), picks.Select(p => p.alignment).ToList());
+            composite.Add(new ElementBinding(picks.Key, reservoir));
+        }
+        if (composite.HasChildren())
+        {
+            PrintSession.ActiveDocument.Submit(composite, false);
         }
     }
 
