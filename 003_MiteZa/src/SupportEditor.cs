@@ -181,6 +181,180 @@ internal sealed class SupportEditor : ComponentBase
         UpdateDisplay();
     }
 
+    /// <summary>
+    /// Top: close, caption and apply (the secondary action runs the Apply step of the tab
+    /// showing) and the model name. One tab per step (SupportEditorTab names), each a group with
+    /// its pick/apply buttons and inputs; the cheek and tips tabs hold their preview images. No
+    /// settings class gives the ranges, so lengths take the sibling panels' 0-100 mm, angles their
+    /// 0-180 (tilt/roll 0-360) degrees; values persist by control name through UISerialization.
+    /// Apply buttons carry the secondary action's caption and icon, the others those of the
+    /// command they run (Orientation, Mirror, RotateTool, Undo, ConnectSupports) or the caption
+    /// UpdateDisplay gives the tab's pick button.
+    /// </summary>
+    protected override void CreateControls()
+    {
+        IServiceFactory f = AppBootstrap.ViewRegistry;
+        string mm = StringPool.GetString(313765065);
+        string degrees = StringPool.GetString(313768189);
+        FSupportBasePlateSetting plateDefaults = new FSupportBasePlateSetting();
+        BuildThreeColumnLayout();
+        modelNameBox = f.CreateTextItem(string.Empty, string.Empty);
+        tabScene = f.CreateScene();
+
+        cheekPickButton = f.CreateFileEntry(null, StringPool.GetString(313606763), null, null);
+        cheekApplyButton = f.CreateFileEntry(null, ResourceStrings.ResourceText312(), IconCache.GetIcon(typeof(PolylineIconDrawer), null), null);
+        cheekAutoCheck = f.CreatePreviewItem(nameof(cheekAutoCheck), string.Empty, true, string.Empty);
+        cheekDepthInput = f.CreateBoxItem(nameof(cheekDepthInput), 1f, 0f, 100f, 0.1f, mm, string.Empty);
+        cheekWidthInput = f.CreateBoxItem(nameof(cheekWidthInput), 2f, 0.1f, 100f, 0.1f, mm, string.Empty);
+        cheekHeightInput = f.CreateBoxItem(nameof(cheekHeightInput), 2f, 0f, 100f, 0.1f, mm, string.Empty);
+        cheekExtensionInput = f.CreateBoxItem(nameof(cheekExtensionInput), 1f, 0f, 100f, 0.1f, mm, string.Empty);
+        cheekTopWidthInput = f.CreateBoxItem(nameof(cheekTopWidthInput), 1f, 0.1f, 100f, 0.1f, mm, string.Empty);
+        cheekThicknessInput = f.CreateBoxItem(nameof(cheekThicknessInput), 1f, 0.1f, 100f, 0.1f, mm, string.Empty);
+        cheekPreviewImage = f.CreateImageItem(400, 150, null, null, null);
+        cheekHeaderLayout = f.CreateMultiGroupItem(null);
+        cheekHeaderLayout.AddColumns(50f, 50f);
+        cheekHeaderLayout.AddRow(cheekPickButton, cheekApplyButton);
+        cheekLayout = f.CreateMultiGroupItem(null);
+        cheekLayout.AddColumns(50f, 50f);
+        cheekLayout.AddRow(cheekAutoCheck);
+        cheekLayout.AddRow(cheekDepthInput, cheekWidthInput);
+        cheekLayout.AddRow(cheekHeightInput, cheekExtensionInput);
+        cheekLayout.AddRow(cheekTopWidthInput, cheekThicknessInput);
+        cheekParametersLabel = f.CreateGroupItem(string.Empty, null);
+        cheekParametersLabel.AddChild(cheekLayout);
+        cheekImageLayout = f.CreateMultiGroupItem(null);
+        cheekImageLayout.AddColumns(100f);
+        cheekImageLayout.AddRow(cheekPreviewImage);
+        cheekTitleLabel = f.CreateGroupItem(StringPool.GetString(313606763), null);
+        cheekTitleLabel.AddChild(cheekHeaderLayout);
+        cheekTitleLabel.AddChild(cheekParametersLabel);
+        cheekTitleLabel.AddChild(cheekImageLayout);
+
+        planePickButton = f.CreateFileEntry(null, ResourceStrings.LocalizedString0202(), null, null);
+        planeApplyButton = f.CreateFileEntry(null, ResourceStrings.ResourceText312(), IconCache.GetIcon(typeof(PolylineIconDrawer), null), null);
+        planeHeaderLayout = f.CreateMultiGroupItem(null);
+        planeHeaderLayout.AddColumns(50f, 50f);
+        planeHeaderLayout.AddRow(planePickButton, planeApplyButton);
+        planeLayout = f.CreateMultiGroupItem(null);
+        planeLayout.AddColumns(100f);
+        planeLayout.AddRow(planeHeaderLayout);
+        planeTitleLabel = f.CreateGroupItem(ResourceStrings.LocalizedString0202(), null);
+        planeTitleLabel.AddChild(planeLayout);
+
+        orientApplyButton = f.CreateFileEntry(null, ResourceStrings.ResourceText312(), IconCache.GetIcon(typeof(PolylineIconDrawer), null), null);
+        orientUndoButton = f.CreateFileEntry(null, string.Empty, ToolbarCommands.Undo.CreateThumbnail(null), ToolbarCommands.Undo.GetToolName());
+        orientUndoButton.SetIsVisible(false);
+        orientStatusLabel = f.CreateFolderItem(string.Empty);
+        tiltAngleInput = f.CreateBoxItem(nameof(tiltAngleInput), 0f, 0f, 360f, 1f, degrees, string.Empty);
+        rollAngleInput = f.CreateBoxItem(nameof(rollAngleInput), 0f, 0f, 360f, 1f, degrees, string.Empty);
+        liftHeightInput = f.CreateBoxItem(nameof(liftHeightInput), 0f, 0f, 100f, 0.1f, mm, string.Empty);
+        // Index 0 runs the command (ApplyOrientation reads index 0 as enabled), index 1 leaves it.
+        rotateCombo = f.CreateComboItem(nameof(rotateCombo), new List<string> { ToolbarCommands.RotateTool.GetToolName(), string.Empty }, new List<SKBitmap> { ToolbarCommands.RotateTool.CreateThumbnail(null), null });
+        flipCombo = f.CreateComboItem(nameof(flipCombo), new List<string> { ToolbarCommands.Mirror.GetToolName(), string.Empty }, new List<SKBitmap> { ToolbarCommands.Mirror.CreateThumbnail(null), null });
+        orientationHeaderLayout = f.CreateMultiGroupItem(null);
+        orientationHeaderLayout.AddColumns(50f, 50f);
+        orientationHeaderLayout.AddRow(orientApplyButton, orientUndoButton);
+        orientationLayout = f.CreateMultiGroupItem(null);
+        orientationLayout.AddColumns(50f, 50f);
+        orientationLayout.AddRow(tiltAngleInput, rollAngleInput);
+        orientationLayout.AddRow(liftHeightInput);
+        orientationLayout.AddRow(rotateCombo, flipCombo);
+        orientationLayout.AddRow(orientStatusLabel);
+        orientationTitleLabel = f.CreateGroupItem(ToolbarCommands.Orientation.GetToolName(), null);
+        orientationTitleLabel.AddChild(orientationHeaderLayout);
+        orientationTitleLabel.AddChild(orientationLayout);
+
+        tipsPickButton = f.CreateFileEntry(null, StringPool.GetString(313612824), null, null);
+        tipsApplyButton = f.CreateFileEntry(null, ResourceStrings.ResourceText312(), IconCache.GetIcon(typeof(PolylineIconDrawer), null), null);
+        columnStartSelector = f.CreateEnumItem<EyewearColumnStart>(nameof(columnStartSelector), string.Empty);
+        columnStartSelector.SetValue(EyewearColumnStart.FromTip);
+        tipBelowInput = f.CreateBoxItem(nameof(tipBelowInput), 0.5f, 0f, 100f, 0.1f, mm, string.Empty);
+        tipSizeInput = f.CreateBoxItem(nameof(tipSizeInput), 1f, 0.1f, 100f, 0.1f, mm, string.Empty);
+        tipAboveInput = f.CreateBoxItem(nameof(tipAboveInput), 1f, 0f, 100f, 0.1f, mm, string.Empty);
+        topCenterSizeInput = f.CreateBoxItem(nameof(topCenterSizeInput), 5f, 0.1f, 100f, 0.1f, mm, string.Empty);
+        columnShapeSelector = f.CreateEnumItem<EyewearColumnShape>(nameof(columnShapeSelector), string.Empty);
+        columnShapeSelector.SetValue(EyewearColumnShape.Cylinder);
+        hollowBottomCheck = f.CreatePreviewItem(nameof(hollowBottomCheck), string.Empty, false, string.Empty);
+        slotCheck = f.CreatePreviewItem(nameof(slotCheck), string.Empty, false, string.Empty);
+        slotWidthInput = f.CreateBoxItem(nameof(slotWidthInput), 1f, 0.1f, 100f, 0.1f, mm, string.Empty);
+        columnScaleInput = f.CreateBoxItem(nameof(columnScaleInput), 1f, 0.1f, 10f, 0.1f, string.Empty, string.Empty);
+        columnWidthInput = f.CreateBoxItem(nameof(columnWidthInput), 3f, 0.1f, 100f, 0.1f, mm, string.Empty);
+        branchAngleInput = f.CreateBoxItem(nameof(branchAngleInput), 45f, 0f, 180f, 1f, degrees, string.Empty);
+        branchWidthInput = f.CreateBoxItem(nameof(branchWidthInput), 2f, 0.1f, 100f, 0.1f, mm, string.Empty);
+        branchDepthInput = f.CreateBoxItem(nameof(branchDepthInput), 1f, 0.1f, 100f, 0.1f, mm, string.Empty);
+        branchOffsetInput = f.CreateBoxItem(nameof(branchOffsetInput), 0.5f, 0f, 100f, 0.1f, mm, string.Empty);
+        autoBranchCheck = f.CreatePreviewItem(nameof(autoBranchCheck), string.Empty, false, string.Empty);
+        previewCheck = f.CreatePreviewItem(nameof(previewCheck), string.Empty, true, string.Empty);
+        tipsPreviewImage = f.CreateImageItem(140, 400, null, null, null);
+        tipsHeaderLayout = f.CreateMultiGroupItem(null);
+        tipsHeaderLayout.AddColumns(50f, 50f);
+        tipsHeaderLayout.AddRow(tipsPickButton, tipsApplyButton);
+        tipsLayout = f.CreateMultiGroupItem(null);
+        tipsLayout.AddColumns(100f);
+        tipsLayout.AddRow(columnStartSelector);
+        tipsLayout.AddRow(tipBelowInput);
+        tipsLayout.AddRow(tipSizeInput);
+        tipsLayout.AddRow(tipAboveInput);
+        tipsLayout.AddRow(topCenterSizeInput);
+        tipsLayout.AddRow(columnShapeSelector);
+        tipsLayout.AddRow(hollowBottomCheck);
+        tipsLayout.AddRow(slotCheck);
+        tipsLayout.AddRow(slotWidthInput);
+        tipsLayout.AddRow(columnScaleInput);
+        tipsLayout.AddRow(columnWidthInput);
+        tipsLayout.AddRow(branchAngleInput);
+        tipsLayout.AddRow(branchWidthInput);
+        tipsLayout.AddRow(branchDepthInput);
+        tipsLayout.AddRow(branchOffsetInput);
+        tipsLayout.AddRow(autoBranchCheck);
+        tipsLayout.AddRow(previewCheck);
+        // The preview sits beside the inputs, so its height (DrawTipsPreview) follows theirs.
+        tipsImageLayout = f.CreateMultiGroupItem(null);
+        tipsImageLayout.AddColumns(60f, 40f);
+        tipsImageLayout.AddRow(tipsLayout, tipsPreviewImage);
+        tipsTitleLabel = f.CreateGroupItem(StringPool.GetString(313612824), null);
+        tipsTitleLabel.AddChild(tipsHeaderLayout);
+        tipsTitleLabel.AddChild(tipsImageLayout);
+
+        basePlateApplyButton = f.CreateFileEntry(null, ResourceStrings.ResourceText312(), IconCache.GetIcon(typeof(PolylineIconDrawer), null), null);
+        basePlateHeightInput = f.CreateBoxItem(nameof(basePlateHeightInput), plateDefaults.Height, 0f, 100f, 0.1f, mm, string.Empty);
+        basePlateOffsetInput = f.CreateBoxItem(nameof(basePlateOffsetInput), plateDefaults.Offset, 0f, 100f, 0.1f, mm, string.Empty);
+        basePlateMarginInput = f.CreateBoxItem(nameof(basePlateMarginInput), plateDefaults.Offset, 0f, 100f, 0.1f, mm, string.Empty);
+        drainageHolesCheck = f.CreatePreviewItem(nameof(drainageHolesCheck), string.Empty, plateDefaults.AddDrainageHoles, string.Empty);
+        textCheck = f.CreatePreviewItem(nameof(textCheck), string.Empty, plateDefaults.AddText, string.Empty);
+        hollowCheck = f.CreatePreviewItem(nameof(hollowCheck), string.Empty, plateDefaults.Hollow, string.Empty);
+        basePlateHeaderLayout = f.CreateMultiGroupItem(null);
+        basePlateHeaderLayout.AddColumns(100f);
+        basePlateHeaderLayout.AddRow(basePlateApplyButton);
+        basePlateLayout = f.CreateMultiGroupItem(null);
+        basePlateLayout.AddColumns(50f, 50f);
+        basePlateLayout.AddRow(basePlateHeightInput, basePlateOffsetInput);
+        basePlateLayout.AddRow(basePlateMarginInput);
+        basePlateLayout.AddRow(drainageHolesCheck, textCheck);
+        basePlateLayout.AddRow(hollowCheck);
+        basePlateTitleLabel = f.CreateGroupItem(ResourceStrings.GetText162(), null);
+        basePlateTitleLabel.AddChild(basePlateHeaderLayout);
+        basePlateTitleLabel.AddChild(basePlateLayout);
+
+        unifyMeshButton = f.CreateFileEntry(null, string.Empty, ToolbarCommands.ConnectSupports.CreateThumbnail(null), ToolbarCommands.ConnectSupports.GetToolName());
+        unifyHeaderLayout = f.CreateMultiGroupItem(null);
+        unifyHeaderLayout.AddColumns(100f);
+        unifyHeaderLayout.AddRow(unifyMeshButton);
+        unifyLayout = f.CreateMultiGroupItem(null);
+        unifyLayout.AddColumns(100f);
+        unifyLayout.AddRow(unifyHeaderLayout);
+        unifyTitleLabel = f.CreateGroupItem(ToolbarCommands.ConnectSupports.GetToolName(), null);
+        unifyTitleLabel.AddChild(unifyLayout);
+
+        tabScene.AddLinkedObject(SupportEditorTab.Disk.ToString(), StringPool.GetString(313606763), cheekTitleLabel, true, null);
+        tabScene.AddLinkedObject(SupportEditorTab.MirrorDisk.ToString(), ResourceStrings.LocalizedString0202(), planeTitleLabel, false, null);
+        tabScene.AddLinkedObject(SupportEditorTab.Orientation.ToString(), ToolbarCommands.Orientation.GetToolName(), orientationTitleLabel, false, ToolbarCommands.Orientation.CreateThumbnail(null));
+        tabScene.AddLinkedObject(SupportEditorTab.Tips.ToString(), StringPool.GetString(313612824), tipsTitleLabel, false, null);
+        tabScene.AddLinkedObject(SupportEditorTab.BasePlate.ToString(), ResourceStrings.GetText162(), basePlateTitleLabel, false, null);
+        tabScene.AddLinkedObject(SupportEditorTab.UnifyMesh.ToString(), ToolbarCommands.ConnectSupports.GetToolName(), unifyTitleLabel, false, ToolbarCommands.ConnectSupports.CreateThumbnail(null));
+        source.AddItems(new INamedObject[] { layout, modelNameBox, tabScene });
+    }
+
     protected override void OnInitialized()
     {
         base.OnInitialized();
