@@ -3,7 +3,7 @@
 /// </summary>
 internal sealed class ResinSelectionPanel : ComponentBase {
     private ITagged resinInfo;
-    public ResinSelectionPanel(Document document) : base(document, (DocumentBase)ToolbarCommands.JobSummary) {
+    public ResinSelectionPanel(Document document) : base(document, (DocumentBase)ToolbarCommands.ShowSliceProperties) {
         Initialize();
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(new System.Action<SelectionChangedMessage>(OnSelectionChanged), GetInstanceId());
         __nb8dcbcb8c8c1afef1327b272();
