@@ -219,6 +219,9 @@ public struct Matrix42 : IEquatable<Matrix42>
 
     public Quaternion2 rqe(bool rowNormalise) => ExtractRotation(rowNormalise);
 
+    /// <summary>The rotation as angles in radians: roll in X, pitch in Y, yaw in Z.</summary>
+    public Vector32 RotationPitchYawRoll() => ExtractRotation().ToEulerAngles();
+
     /// <summary>The inverse (Gauss-Jordan with pivoting); throws on a singular matrix. Callers use
     /// the returned value.</summary>
     public Matrix42 Invert() => Invert(this);

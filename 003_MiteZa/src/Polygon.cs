@@ -41,6 +41,11 @@ public sealed class Polygon
     public bool anvs => IsHole;
     public bool IsClosed => IsHole;
     public bool IsCurve => ForceClockwise;
+    /// <summary>
+    /// Whether the model this polygon was cut from (Id) is shown; a polygon of an object that is
+    /// not a model (a linked copy) counts as shown.
+    /// </summary>
+    public bool IsVisible => PrintSession.Models.Find(m => m.Id == Id)?.IsVisible ?? true;
     private System.Collections.Generic.HashSet<int> connectedIndices;
     private System.Collections.Generic.List<Polygon> containedPolygons;
     private System.Collections.Generic.List<Polygon> containingPolygons;

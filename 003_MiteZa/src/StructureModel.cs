@@ -169,6 +169,66 @@ public class StructureModel : SceneObject, IPersistable
         CoreExtensions.AddIfMissing<BeamElement>(element.SecondEdge.Connections, element);
     }
 
+    /// <summary>
+    /// Takes over a line structure from an older project: each of its nodes becomes a sphere node
+    /// of the node's diameter at the same place (keeping its id), and each link a beam between
+    /// its nodes (a link over several nodes gives one beam per consecutive pair).
+    /// </summary>
+    public void Add(AttachedLine line)
+    {
+        List<TraceSegment> segments = line.GetItems() ?? new List<TraceSegment>();
+        Dictionary<TraceSegment, BeamNode> converted = new Dictionary<TraceSegment, BeamNode>();
+        foreach (TraceSegment segment in segments)
+        {
+            Vector32 position = segment.GetOrigin();
+            BeamNode node = new BeamNode(ToNodeKind(segment.GetKind()), ref position, segment.GetLength());
+            node.Id = segment.GetId();
+            converted[segment] = node;
+            AddNode(node);
+        }
+        foreach (NodeLinkElement link in line.GetLinks() ?? new List<NodeLinkElement>())
+        {
+            // A loaded link knows its nodes only by their indices in the line's node list.
+            List<TraceSegment> ends = link.GetNodes() ?? link.GetPointIndices()?.Where(i => i >= 0 && i < segments.Count).Select(i => segments[i]).ToList();
+            if (ends == null)
+            {
+                continue;
+            }
+            for (int i = 1; i < ends.Count; i++)
+            {
+                if (!converted.TryGetValue(ends[i - 1], out BeamNode start) || !converted.TryGetValue(ends[i], out BeamNode end) || start == end)
+                {
+                    continue;
+                }
+                BeamKind beamKind = start.Alignment == NodeKind.Tip || end.Alignment == NodeKind.Tip ? BeamKind.Tip : start.Alignment == NodeKind.Base || end.Alignment == NodeKind.Base ? BeamKind.Base : BeamKind.Branch;
+                AddBeam(new Beam(ShapeKind.Cylinder, beamKind, start, end, null, null));
+            }
+        }
+        MarkDirty();
+    }
+
+    private static NodeKind ToNodeKind(NodeKind2 kind)
+    {
+        switch (kind)
+        {
+            case NodeKind2.Base:
+                return NodeKind.Base;
+            case NodeKind2.Tip:
+            case NodeKind2.CylinderPoint:
+            case NodeKind2.SquarePoint:
+                return NodeKind.Tip;
+            case NodeKind2.Contact:
+                return NodeKind.Contact;
+            case NodeKind2.Junction:
+            case NodeKind2.Junction2:
+                return NodeKind.Junction;
+            case NodeKind2.Point:
+                return NodeKind.Point;
+            default:
+                return NodeKind.Joint;
+        }
+    }
+
     public void RemoveNode(BeamNode node)
     {
         nodes.Remove(node);

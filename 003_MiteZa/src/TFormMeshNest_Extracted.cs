@@ -728,6 +728,69 @@ internal sealed class FaceGroup
 		}
 	}
 
+	/// <summary>
+	/// Projects the group's vertices onto the plane fitted to its members (area-weighted normal
+	/// through the area-weighted centroid). Only a group whose member normals all lie within
+	/// cosThreshold of the fitted normal is projected. valences counts, per vertex, the groups that
+	/// have already moved it, so a vertex shared by several groups ends at the average of their
+	/// projections; a later pass continues that average.
+	/// </summary>
+	public void ProjectPoints(Triangle[] triangles, Vector32[] vertices, int[] valences, float cosThreshold)
+	{
+		if (Members.Count == 0)
+		{
+			return;
+		}
+		Vector32 normal = Vector32.Zero;
+		Vector32 centre = Vector32.Zero;
+		float totalArea = 0f;
+		foreach (int member in Members)
+		{
+			IntTriple corners = triangles[member].Vertices;
+			Vector32 p0 = vertices[corners.First];
+			Vector32 p1 = vertices[corners.Second];
+			Vector32 p2 = vertices[corners.Third];
+			// The cross product's length is twice the area, so summing it weights each normal by area.
+			Vector32 weighted = Vector32.Cross(p1 - p0, p2 - p0);
+			float area = weighted.Length() * 0.5f;
+			normal += weighted;
+			centre += (p0 + p1 + p2) / 3f * area;
+			totalArea += area;
+		}
+		if (!(totalArea > 0f) || normal.LengthSquared() == 0f)
+		{
+			return;
+		}
+		centre /= totalArea;
+		normal = normal.Normalized();
+		foreach (int member in Members)
+		{
+			if (Vector32.Dot(ref triangles[member].Normal, ref normal) < cosThreshold)
+			{
+				return;
+			}
+		}
+		HashSet<int> moved = new HashSet<int>();
+		foreach (int member in Members)
+		{
+			IntTriple corners = triangles[member].Vertices;
+			for (int k = 0; k < 3; k++)
+			{
+				int vertex = corners[k];
+				// The caller sizes valences by the triangle count; a vertex beyond it is left in place.
+				if (vertex >= valences.Length || !moved.Add(vertex))
+				{
+					continue;
+				}
+				Vector32 offset = vertices[vertex] - centre;
+				Vector32 projected = vertices[vertex] - normal * Vector32.Dot(ref offset, ref normal);
+				int valence = valences[vertex];
+				vertices[vertex] = (vertices[vertex] * valence + projected) / (valence + 1);
+				valences[vertex] = valence + 1;
+			}
+		}
+	}
+
 	public void ProcessConnections(Triangle[] triangles, Vector32[] vertices, int[] memberIndices, int groupId)
 	{
 	}
