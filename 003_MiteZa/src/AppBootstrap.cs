@@ -613,7 +613,7 @@ static class AppBootstrap
 
     public static Guid GetAppGuid()
     {
-        return new Guid(StringPool.GetString(313754137));
+        return StringPool.GetGuid(313754137);
     }
 
     /// <summary>
@@ -628,7 +628,7 @@ static class AppBootstrap
         {
             folderPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
         }
-        string folder = string.Format(StringPool.GetString(313754348) + FileSystemUtils.GetDirectorySeparator() + StringPool.GetString(313754338) + FileSystemUtils.GetDirectorySeparator(), folderPath, UiTheme.GetWhiteLabel().ToString().ToUpper(), appGuid.ToString(StringPool.GetString(313754323)).ToUpper());
+        string folder = string.Format(StringPool.GetString(313754348) + FileSystemUtils.GetDirectorySeparator() + StringPool.GetString(313754338) + FileSystemUtils.GetDirectorySeparator(), folderPath, UiTheme.GetWhiteLabel().ToString().ToUpper(), appGuid.ToString(StringPool.GetGuidFormat(313754323)).ToUpper());
         // Creates the folder as needed, so every path getter touches the disk.
         return FileSystemUtils.EnsureDirectoryExists(folder);
     }

@@ -21,7 +21,9 @@ public static class Bootstrap
             new System.Threading.ThreadExceptionEventHandler(CrashReporter.OnThreadException);
         ServiceFactory serviceFactory = new ServiceFactory();
         IServiceFactory factory = new ServiceFactoryImpl();
-        GlApi glApi = new GlWrapper();
+        // OpenTK 2.0.0 comes without its GL control, so the view has no GL context: the GL calls go to
+        // the stand-in renderer (GlStandIn.cs) instead of GlWrapper.
+        GlApi glApi = new GlStandIn();
         LicenseService licenseService = new GeometryBoundsBuilder();
         ActionLog actionLog = new DialogService();
         // net48 has no SetHighDpiMode; a process without a DPI manifest entry is DPI-unaware already.

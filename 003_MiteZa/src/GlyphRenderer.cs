@@ -474,9 +474,10 @@ internal class GlyphRenderer
 
         using SKPaint sKPaint2 = new SKPaint();
         sKPaint2.Style = SKPaintStyle.Stroke;
-        // The outline colour comes from parsing outlineKey with the "FColor/" prefix removed. The
-        // rest of the key must be text that SKColor.Parse accepts.
-        sKPaint2.Color = SKColor.Parse(outlineKey.Replace("FColor/", string.Empty));
+        // The outline colour comes from parsing outlineKey with the "FColor/" prefix removed. A key
+        // that is no colour text (a theme key such as BorderColor, or a pooled string, which the
+        // string stand-in leaves unreadable) draws in the theme's border colour.
+        sKPaint2.Color = SKColor.TryParse(outlineKey.Replace("FColor/", string.Empty), out SKColor outlineColor) ? outlineColor : UiTheme.GetBorderColor();
         sKPaint2.IsAntialias = AntiAlias;
         sKPaint2.StrokeWidth = OutlineWidth;
         // An outlineWidth of exactly 1 is taken to mean "use OutlineWidth". Any other value is

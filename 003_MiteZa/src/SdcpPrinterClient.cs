@@ -446,7 +446,7 @@ sealed partial class SdcpPrinterClient : DeviceConnectorBase
         }
 
         int blocksize = 1000000;
-        string uuid = Guid.NewGuid().ToString(StringPool.GetString(313769689));
+        string uuid = Guid.NewGuid().ToString(StringPool.GetGuidFormat(313769689));
 
         try
         {
@@ -604,7 +604,7 @@ sealed partial class SdcpPrinterClient : DeviceConnectorBase
                 MainboardID = id,
                 Data = data,
                 TimeStamp = UnixTimeConverter.ToUnixTime(DateTime.Now),
-                RequestID = Guid.NewGuid().ToString(StringPool.GetString(313769689)),
+                RequestID = Guid.NewGuid().ToString(StringPool.GetGuidFormat(313769689)),
             }
         };
 

@@ -15,4 +15,24 @@ internal static class StringPool
     {
         return System.Globalization.CultureInfo.InvariantCulture;
     }
+
+    /// <summary>
+    /// A Guid written as a pooled string. A placeholder is no Guid, so the stand-in gives one made from
+    /// the id: the id's bytes in the last field, the same Guid for the same id (nothing is decoded).
+    /// </summary>
+    public static System.Guid GetGuid(int id)
+    {
+        byte[] bytes = new byte[16];
+        System.BitConverter.GetBytes(id).CopyTo(bytes, 12);
+        return new System.Guid(bytes);
+    }
+
+    /// <summary>
+    /// A Guid format written as a pooled string. A placeholder is no Guid format, so the stand-in gives
+    /// the default one for every id.
+    /// </summary>
+    public static string GetGuidFormat(int id)
+    {
+        return string.Empty;
+    }
 }
