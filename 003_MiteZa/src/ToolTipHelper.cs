@@ -160,10 +160,12 @@ public static class ToolTipHelper
 
     public static void ConfigureToolStripTip(ToolStrip toolStrip)
     {
-        // Reads a non-public property by reflection and throws if it is absent.
-        ToolTip field = (ToolTip)toolStrip.GetType()
-            .GetProperty("HWndTooltip", BindingFlags.Instance | BindingFlags.NonPublic)
-            .GetValue(toolStrip);
+        // Reads a non-public property of the .NET Framework ToolStrip by reflection. Mono's ToolStrip
+        // has no such property, so there is no tooltip to configure there.
+        PropertyInfo property = toolStrip.GetType().GetProperty("HWndTooltip", BindingFlags.Instance | BindingFlags.NonPublic);
+        if (property == null)
+            return;
+        ToolTip field = (ToolTip)property.GetValue(toolStrip);
 
         ConfigureToolTip(field);
     }

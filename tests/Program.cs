@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using FWinForms;
+using MiteZa.fsettings;
+using Xunit;
+
+[CollectionDefinition("Program state", DisableParallelization = true)]
+public class ProgramStateCollection
+{
+}
+
+/// <summary>
+/// Brings the program to the state AppBootstrap.Initialize leaves behind BrandSetup.ApplyBrand: the same
+/// services and steps, with UiTheme.ApplyDefaults in place of a brand.
+/// </summary>
+internal static class Program
+{
+    private static bool started;
+
+    public static void StartBehindTheChecks()
+    {
+        if (started)
+            return;
+        started = true;
+        AppBootstrap.SetCrossPlatformMode(false);
+        AppBootstrap.ResourceProvider = new ServiceFactory();
+        AppBootstrap.ViewRegistry = new UiElementFactory();
+        AppBootstrap.SetPrinterService(new IconConverter());
+        AppBootstrap.SetCacheService(new KeyMapper());
+        AppBootstrap.SetLogger(new DialogService());
+        AppBootstrap.SetDeviceService(new GlStandIn());
+        AppBootstrap.SetLicenseService(new GeometryBoundsBuilder());
+        UiTheme.ApplyDefaults();
+        AppBootstrap.SetNetworkService(new ImageLoader(AppBootstrap.GetEntryDirectory() + FileSystemUtils.GetDirectorySeparator()));
+        UiTheme.InitializeLists();
+        AppBootstrap.BuildLocalizedLists();
+        AppBootstrap.SetAppSession(new LicenseManager2((int)UiTheme.GetWhiteLabel(), 0));
+        AppBootstrap.GetAppSession().IsActivated();
+        // A user who has started once: language chosen and a machine set up, so no first-run dialog
+        // waits for input.
+        SettingsManager.LoadOrCreateSettings();
+        var settings = PrintSession.GetAppSettings();
+        settings.ShownLanguageSelectionFirstTime = true;
+        if (settings.Machines2.Count == 0)
+        {
+            var machine = new Machine(MachineType.DLP, StringPool.GetString(313755335));
+            MachineHelpers.ValidateMachine(machine);
+            settings.Machines2.Add(machine);
+        }
+        SettingsManager.SaveSettings(settings, string.Empty);
+    }
+
+    /// <summary>The flat command list as initcommandsLists fills it behind its licence check.</summary>
+    public static void RegisterCommands(params DocumentBase[] commands)
+    {
+        // The real titles end with the console suffix that FindCommandByName compares with; the string
+        // stand-in's placeholders do not, so the test gives its commands that ending.
+        string suffix = StringPool.GetString(313782613);
+        foreach (DocumentBase command in commands.Where(c => !c.Title().EndsWith(suffix)))
+            command.SetTitle(command.Title() + suffix);
+        typeof(ToolbarCommands).GetField("globalFunctionsCommandsCommandsFlat", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, commands.ToList());
+    }
+
+    public static List<string[]> TakeQueuedCommands()
+    {
+        var queue = (Queue<string[]>)typeof(CommandConsole).GetField("pendingCommands", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        var list = queue.ToList();
+        queue.Clear();
+        return list;
+    }
+}
