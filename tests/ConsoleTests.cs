@@ -54,4 +54,31 @@ public class ConsoleTests
         Assert.Equal(new[] { command.Title() }, queued[0]);
         Assert.Contains(StringPool.GetString(313784242) + "unknown", output.ToString());
     }
+
+    [Fact]
+    public void TypedCommandRunsAndAnUnknownOneIsAnswered()
+    {
+        Program.StartBehindTheChecks();
+        DocumentBase command = ToolbarCommands.ListMachines;
+        Program.RegisterCommands(command);
+        var output = new StringWriter();
+        TextWriter previous = Console.Out;
+        Console.SetOut(output);
+        AppBootstrap.Headless = true;
+        try
+        {
+            CommandConsole.ParseLine(command.Title());
+            CommandConsole.ParseLine("unknown");
+        }
+        finally
+        {
+            AppBootstrap.Headless = false;
+            Console.SetOut(previous);
+            ToolbarCommands.ResetCache();
+        }
+
+        var machine = PrintSession.GetAppSettings().Machines2[0];
+        Assert.Contains(machine.Id + StringPool.GetString(313760837) + machine.Name, output.ToString());
+        Assert.Contains(StringPool.GetString(313782599), output.ToString());
+    }
 }
