@@ -62,13 +62,15 @@ public enum RenderPass
 }
 
 /// <summary>
-/// Kind of a scene object or part (StlModel.SetMode / GetMode).
+/// Kind of a scene object or part (StlModel.SetMode / GetMode). A plain part is called None, Model,
+/// Normal or NotLinked by different callers: one value.
 /// </summary>
 public enum ObjectKind
 {
     None,
-    Model,
+    Model = None,
     Normal = Model,
+    NotLinked = Model,
     Default,
     Solid,
     Hollow,
@@ -88,7 +90,6 @@ public enum ObjectKind
     Copy,
     Instance,
     Linked,
-    NotLinked,
     Fixed,
     Red,
     Gcode,

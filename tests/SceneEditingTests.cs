@@ -1,0 +1,117 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using MiteZa.objects;
+using Xunit;
+
+/// <summary>
+/// Scene editing, view and placement (issue 5, jobs C1-C24 and A9), run behind the checks through the
+/// command objects of ToolbarCommands on a small box put on the platform as the importers do.
+/// </summary>
+[Collection("Program state")]
+public class SceneEditingTests : IDisposable
+{
+    public SceneEditingTests()
+    {
+        Program.StartBehindTheChecks();
+        // The console start (StartFromCommandLine) loads the platform's meshes, a machine and its profile.
+        if (PrintSession.GetCurrentMachine() == null)
+        {
+            AppBootstrap.Headless = true;
+            AppContext.CreateMeshes();
+            AppBootstrap.LoadMachineAndProfile();
+            AppBootstrap.Headless = false;
+        }
+        // The commands report busy state and close their panels through the main window's presenter.
+        AppBootstrap.SetMainForm(new MainPresenter(AppBootstrap.ResourceProvider.GetCache()));
+        Clear();
+    }
+
+    public void Dispose()
+    {
+        Clear();
+        AppBootstrap.SetMainForm(null);
+    }
+
+    private static void Clear()
+    {
+        ToolbarCommands.DeselectAll.ClearSelection(false);
+        PrintSession.Models.Clear();
+        PrintSession.LinkedCopies.Clear();
+        PrintSession.ActiveDocument = new UndoHistory();
+        PrintSession.RefreshSliceState();
+    }
+
+    /// <summary>A 10 x 20 x 5 box read by the .obj importer and laid on the platform as FinalizeImport does.</summary>
+    private static StlModel Box(string name = "box", float x = 10, float y = 20, float z = 5)
+    {
+        var obj = new StringBuilder();
+        foreach (var v in new[] { (0, 0, 0), (x, 0, 0), (x, y, 0), (0, y, 0), (0, 0, z), (x, 0, z), (x, y, z), (0, y, z) })
+            obj.AppendLine(FormattableString.Invariant($"v {v.Item1} {v.Item2} {v.Item3}"));
+        foreach (string f in new[] { "1 3 2", "1 4 3", "5 6 7", "5 7 8", "1 2 6", "1 6 5", "2 3 7", "2 7 6", "3 4 8", "3 8 7", "4 1 5", "4 5 8" })
+            obj.AppendLine("f " + f);
+        var importer = new ObjImporter(null, null, name);
+        importer.SetFileName(name);
+        using (var reader = new StreamReader(new MemoryStream(Encoding.ASCII.GetBytes(obj.ToString())), Encoding.ASCII))
+            importer.ParseObj(reader);
+        bool headless = AppBootstrap.Headless;
+        AppBootstrap.Headless = true;
+        importer.OnCompleted();
+        importer.FinalizeImport();
+        AppBootstrap.Headless = headless;
+        return PrintSession.Models.Single(m => m.Name == name);
+    }
+
+    private static int Selected() => PrintSession.Models.Count(m => m.GetIsStale());
+
+    [Fact]
+    public void C1_CopyThenPasteAddsAnOffsetClone()
+    {
+        StlModel box = Box();
+        box.ShowForLayer(0);
+        ToolbarCommands.Copy.RaiseChanged();
+        ToolbarCommands.Paste.RaiseChanged();
+        Assert.Equal(2, PrintSession.Models.Count);
+        Assert.NotEqual(box.GetClipBox().GetMin(), PrintSession.Models[1].GetClipBox().GetMin());
+    }
+
+    [Fact]
+    public void C1_PasteLinkedCopiesAddsLinkedCopiesOfTheSelection()
+    {
+        Box().ShowForLayer(0);
+        ToolbarCommands.Copy.RaiseChanged();
+        ToolbarCommands.PasteLinkedCopies.RaiseChanged();
+        Assert.NotEmpty(PrintSession.LinkedCopies);
+    }
+
+    [Fact]
+    public void C2_DeleteSelectionRemovesTheSelectedPart()
+    {
+        Box("a");
+        Box("b").ShowForLayer(0);
+        ToolbarCommands.DeleteSelection.RaiseChanged();
+        Assert.Equal(new[] { "a" }, PrintSession.Models.Select(m => m.Name));
+    }
+
+    [Fact]
+    public void C3_SelectAllThenDeselectAll()
+    {
+        Box("a");
+        Box("b");
+        ToolbarCommands.SelectAll.RaiseChanged();
+        Assert.Equal(2, Selected());
+        ToolbarCommands.DeselectAll.RaiseChanged();
+        Assert.Equal(0, Selected());
+    }
+
+    [Fact]
+    public void A9_UndoRemovesTheImportAndRedoBringsItBack()
+    {
+        Box();
+        ToolbarCommands.Undo.Execute();
+        Assert.Empty(PrintSession.Models);
+        ToolbarCommands.Redo.Execute();
+        Assert.Single(PrintSession.Models);
+    }
+}
