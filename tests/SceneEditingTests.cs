@@ -114,4 +114,114 @@ public class SceneEditingTests : IDisposable
         ToolbarCommands.Redo.Execute();
         Assert.Single(PrintSession.Models);
     }
+
+    [Fact]
+    public void C4_PartInfoOpensThePartsPreview()
+    {
+        Box();
+        ToolbarCommands.PartInfo.RaiseChanged();
+        Assert.IsType<PartsPreviewView>(AppBootstrap.GetMainForm().GetCurrentTool());
+    }
+
+    [Fact]
+    public void C5_RenameStepOfTheRenameCommandRenamesAndUndoes()
+    {
+        StlModel box = Box("old");
+        var group = new CompositeNode();
+        group.Add(new LabeledModel(box, box.Name, "new"));
+        PrintSession.ActiveDocument.Execute(group, false);
+        Assert.Equal("new", box.Name);
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal("old", box.Name);
+    }
+
+    [Fact]
+    public void C6_FocusShowsOnlyThePartAndAgainShowsAll()
+    {
+        StlModel a = Box("a");
+        StlModel b = Box("b");
+        ToolbarCommands.Focus.ToggleFocus(a);
+        Assert.True(a.IsVisible);
+        Assert.False(b.IsVisible);
+        ToolbarCommands.Focus.ToggleFocus(a);
+        Assert.True(b.IsVisible);
+    }
+
+    [Fact]
+    public void C8_CameraPresetsSetTheViewMode()
+    {
+        Box();
+        ToolbarCommands.LeftView.RaiseChanged();
+        Assert.Equal(ViewMode2.Left, PrintSession.SupportMode);
+        ToolbarCommands.SwitchView.RaiseChanged();
+        Assert.Equal(ViewMode2.RightView, PrintSession.SupportMode);
+        ToolbarCommands.TopView.RaiseChanged();
+        Assert.Equal(ViewMode2.Top, PrintSession.SupportMode);
+        ToolbarCommands.BottomView.RaiseChanged();
+        Assert.Equal(ViewMode2.Bottom, PrintSession.SupportMode);
+        ToolbarCommands.FrontView.RaiseChanged();
+        Assert.Equal(ViewMode2.Front, PrintSession.SupportMode);
+        ToolbarCommands.IsometricView.RaiseChanged();
+        Assert.True(ToolbarCommands.IsometricView.IsActive());
+        Assert.False(ToolbarCommands.FrontView.IsActive());
+    }
+
+    [Fact]
+    public void C9_RenderModesSetTheRenderPass()
+    {
+        ToolbarCommands.WireframeView.RaiseChanged();
+        Assert.Equal(RenderPass.Wireframe, PrintSession.SliceMode);
+        ToolbarCommands.TransparentView.RaiseChanged();
+        Assert.Equal(RenderPass.TransparentMesh, PrintSession.SliceMode);
+        ToolbarCommands.AlternateViewMode.RaiseChanged();
+        Assert.Equal(RenderPass.Filled, PrintSession.SliceMode);
+        ToolbarCommands.ShadedView.RaiseChanged();
+        Assert.Equal(RenderPass.Hand, PrintSession.SliceMode);
+    }
+
+    private static void AssertToggles(DocumentBase command, Func<MiteZa.code.FSettings, bool> flag)
+    {
+        bool before = flag(PrintSession.GetAppSettings());
+        command.RaiseChanged();
+        Assert.Equal(!before, flag(PrintSession.GetAppSettings()));
+        command.RaiseChanged();
+        Assert.Equal(before, flag(PrintSession.GetAppSettings()));
+    }
+
+    [Fact]
+    public void C11_SnapAndGridTogglesFlipTheirSettings()
+    {
+        Box();
+        AssertToggles(ToolbarCommands.GridSnap, s => s.GridSnap);
+        AssertToggles(ToolbarCommands.PixelSnap, s => s.PixelSnap);
+        AssertToggles(ToolbarCommands.ShowPixelGrid, s => s.ShowPixelGrid);
+        AssertToggles(ToolbarCommands.CrossSection, s => s.DrawCrossSection);
+        AssertToggles(ToolbarCommands.LiveSupport, s => s.LiveSupportHelp);
+    }
+
+    [Fact]
+    public void C12_PrintabilityOverlaysFlipTheirSettings()
+    {
+        Box();
+        AssertToggles(ToolbarCommands.CriticalArea, s => s.DrawCriticalArea);
+        AssertToggles(ToolbarCommands.ZMinima, s => s.ShowZMinima);
+        AssertToggles(ToolbarCommands.Cups, s => s.ShowCups);
+        AssertToggles(ToolbarCommands.Islands, s => s.ShowIslands);
+        AssertToggles(ToolbarCommands.LargeCrossSection, s => s.ShowLargeCrossSections);
+        AssertToggles(ToolbarCommands.ExactSupportCollision, s => s.CalculateExactPartSupportCollision);
+        AssertToggles(ToolbarCommands.ShallowParts, s => s.CalculateShallowParts);
+    }
+
+    [Fact]
+    public void C12_PaidOverlaysStayAsTheyAreWithoutAPaidLicence()
+    {
+        var settings = PrintSession.GetAppSettings();
+        bool collision = settings.CollisionDetection, ground = settings.CollisionDetectionGroundPlane, printability = settings.DrawPrintibility;
+        ToolbarCommands.CollisionDetection.RaiseChanged();
+        ToolbarCommands.CollisionGroundPlane.RaiseChanged();
+        ToolbarCommands.Printability.RaiseChanged();
+        Assert.Equal(collision, settings.CollisionDetection);
+        Assert.Equal(ground, settings.CollisionDetectionGroundPlane);
+        Assert.Equal(printability, settings.DrawPrintibility);
+    }
 }
