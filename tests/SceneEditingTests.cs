@@ -224,4 +224,77 @@ public class SceneEditingTests : IDisposable
         Assert.Equal(ground, settings.CollisionDetectionGroundPlane);
         Assert.Equal(printability, settings.DrawPrintibility);
     }
+
+    private static Vector32 Min(StlModel m) => m.GetClipBox().GetMin();
+
+    [Fact]
+    public void C13_MoveToHeightLiftsThePartToTheMachinesTableDistance()
+    {
+        StlModel box = Box();
+        ToolbarCommands.MoveToHeightStep.RaiseChanged();
+        Assert.Equal(PrintSession.GetCurrentMachine().BuildTableDistanceLow, Min(box).Amount, 3);
+    }
+
+    [Fact]
+    public void C20_NumericMoveShiftsThePartByTheOffset()
+    {
+        StlModel box = Box();
+        Vector32 before = Min(box);
+        var move = new ToolStripParameter { TranslationX = 5, TranslationY = -3 };
+        Assert.True(move.TryParse(new string[0]));
+        ToolbarCommands.Move.ApplyMove(move);
+        Assert.Equal(before.VectorX + 5, Min(box).VectorX, 3);
+        Assert.Equal(before.VectorY - 3, Min(box).VectorY, 3);
+    }
+
+    [Fact]
+    public void C18_RotateAboutZTurnsTheFootprint()
+    {
+        StlModel box = Box();
+        var rotate = new ToolStripParameter { IsRotation = true, RotationZ = 90 };
+        Assert.True(rotate.TryParse(new string[0]));
+        ToolbarCommands.Move.ApplyMove(rotate);
+        Vector32 size = box.GetClipBox().GetSize();
+        Assert.Equal(20, size.VectorX, 2);
+        Assert.Equal(10, size.VectorY, 2);
+    }
+
+    [Fact]
+    public void C19_AutoOrientEndsWithTheBoxOnTheFloor()
+    {
+        StlModel box = Box();
+        var options = new OrientOptions();
+        Assert.True(options.ValidateFilters(new string[0]));
+        Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Orientation.StartOrientation(null, null, options));
+        for (int i = 0; i < 600 && PrintSession.GetActiveOverlay().IsOpen(); i++)
+            System.Threading.Thread.Sleep(100);
+        Assert.False(PrintSession.GetActiveOverlay().IsOpen());
+        // A valid orientation: a finite, turned box that does not reach below the platform.
+        Vector32 size = box.GetClipBox().GetSize();
+        Assert.False(float.IsNaN(size.VectorX + size.VectorY + size.Amount));
+        Assert.True(size.VectorX + size.VectorY + size.Amount >= 35 - 0.01f);
+        Assert.True(Min(box).Amount >= -0.01f);
+    }
+
+    [Fact]
+    public void C24_NestingPlacesPartsInsideThePlatformWithoutOverlap()
+    {
+        Box("a");
+        Box("b");
+        Box("c");
+        var settings = new NestingSettings();
+        Assert.True(settings.ValidateFilters(new string[0]));
+        Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Nesting.StartNesting(null, null, settings, true));
+        QuadNode platform = BuildPlatformTools.GetDeadZoneRect(null, null);
+        var boxes = PrintSession.Models.Select(m => m.GetClipBox()).ToList();
+        foreach (var b in boxes)
+        {
+            Assert.True(b.GetMin().VectorX >= platform.Min.X - 0.01f && b.GetMax().VectorX <= platform.Min.X + platform.Size.X + 0.01f, b.GetMin() + " " + b.GetMax() + " in " + platform.Min.X + "," + platform.Min.Y + " size " + platform.Size.X + "," + platform.Size.Y);
+            Assert.True(b.GetMin().VectorY >= platform.Min.Y - 0.01f && b.GetMax().VectorY <= platform.Min.Y + platform.Size.Y + 0.01f, b.GetMin() + " " + b.GetMax() + " in " + platform.Min.X + "," + platform.Min.Y + " size " + platform.Size.X + "," + platform.Size.Y);
+        }
+        for (int i = 0; i < boxes.Count; i++)
+            for (int j = i + 1; j < boxes.Count; j++)
+                Assert.False(boxes[i].GetMin().VectorX < boxes[j].GetMax().VectorX - 0.01f && boxes[j].GetMin().VectorX < boxes[i].GetMax().VectorX - 0.01f
+                    && boxes[i].GetMin().VectorY < boxes[j].GetMax().VectorY - 0.01f && boxes[j].GetMin().VectorY < boxes[i].GetMax().VectorY - 0.01f);
+    }
 }
