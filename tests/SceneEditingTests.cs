@@ -1,0 +1,300 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using MiteZa.objects;
+using Xunit;
+
+/// <summary>
+/// Scene editing, view and placement (issue 5, jobs C1-C24 and A9), run behind the checks through the
+/// command objects of ToolbarCommands on a small box put on the platform as the importers do.
+/// </summary>
+[Collection("Program state")]
+public class SceneEditingTests : IDisposable
+{
+    public SceneEditingTests()
+    {
+        Program.StartBehindTheChecks();
+        // The console start (StartFromCommandLine) loads the platform's meshes, a machine and its profile.
+        if (PrintSession.GetCurrentMachine() == null)
+        {
+            AppBootstrap.Headless = true;
+            AppContext.CreateMeshes();
+            AppBootstrap.LoadMachineAndProfile();
+            AppBootstrap.Headless = false;
+        }
+        // The commands report busy state and close their panels through the main window's presenter.
+        AppBootstrap.SetMainForm(new MainPresenter(AppBootstrap.ResourceProvider.GetCache()));
+        Clear();
+    }
+
+    public void Dispose()
+    {
+        Clear();
+        AppBootstrap.SetMainForm(null);
+    }
+
+    private static void Clear()
+    {
+        ToolbarCommands.DeselectAll.ClearSelection(false);
+        PrintSession.Models.Clear();
+        PrintSession.LinkedCopies.Clear();
+        PrintSession.ActiveDocument = new UndoHistory();
+        PrintSession.RefreshSliceState();
+    }
+
+    /// <summary>A 10 x 20 x 5 box read by the .obj importer and laid on the platform as FinalizeImport does.</summary>
+    private static StlModel Box(string name = "box", float x = 10, float y = 20, float z = 5)
+    {
+        var obj = new StringBuilder();
+        foreach (var v in new[] { (0, 0, 0), (x, 0, 0), (x, y, 0), (0, y, 0), (0, 0, z), (x, 0, z), (x, y, z), (0, y, z) })
+            obj.AppendLine(FormattableString.Invariant($"v {v.Item1} {v.Item2} {v.Item3}"));
+        foreach (string f in new[] { "1 3 2", "1 4 3", "5 6 7", "5 7 8", "1 2 6", "1 6 5", "2 3 7", "2 7 6", "3 4 8", "3 8 7", "4 1 5", "4 5 8" })
+            obj.AppendLine("f " + f);
+        var importer = new ObjImporter(null, null, name);
+        importer.SetFileName(name);
+        using (var reader = new StreamReader(new MemoryStream(Encoding.ASCII.GetBytes(obj.ToString())), Encoding.ASCII))
+            importer.ParseObj(reader);
+        bool headless = AppBootstrap.Headless;
+        AppBootstrap.Headless = true;
+        importer.OnCompleted();
+        importer.FinalizeImport();
+        AppBootstrap.Headless = headless;
+        return PrintSession.Models.Single(m => m.Name == name);
+    }
+
+    private static int Selected() => PrintSession.Models.Count(m => m.GetIsStale());
+
+    [Fact]
+    public void C1_CopyThenPasteAddsAnOffsetClone()
+    {
+        StlModel box = Box();
+        box.ShowForLayer(0);
+        ToolbarCommands.Copy.RaiseChanged();
+        ToolbarCommands.Paste.RaiseChanged();
+        Assert.Equal(2, PrintSession.Models.Count);
+        Assert.NotEqual(box.GetClipBox().GetMin(), PrintSession.Models[1].GetClipBox().GetMin());
+    }
+
+    [Fact]
+    public void C1_PasteLinkedCopiesAddsLinkedCopiesOfTheSelection()
+    {
+        Box().ShowForLayer(0);
+        ToolbarCommands.Copy.RaiseChanged();
+        ToolbarCommands.PasteLinkedCopies.RaiseChanged();
+        Assert.NotEmpty(PrintSession.LinkedCopies);
+    }
+
+    [Fact]
+    public void C2_DeleteSelectionRemovesTheSelectedPart()
+    {
+        Box("a");
+        Box("b").ShowForLayer(0);
+        ToolbarCommands.DeleteSelection.RaiseChanged();
+        Assert.Equal(new[] { "a" }, PrintSession.Models.Select(m => m.Name));
+    }
+
+    [Fact]
+    public void C3_SelectAllThenDeselectAll()
+    {
+        Box("a");
+        Box("b");
+        ToolbarCommands.SelectAll.RaiseChanged();
+        Assert.Equal(2, Selected());
+        ToolbarCommands.DeselectAll.RaiseChanged();
+        Assert.Equal(0, Selected());
+    }
+
+    [Fact]
+    public void A9_UndoRemovesTheImportAndRedoBringsItBack()
+    {
+        Box();
+        ToolbarCommands.Undo.Execute();
+        Assert.Empty(PrintSession.Models);
+        ToolbarCommands.Redo.Execute();
+        Assert.Single(PrintSession.Models);
+    }
+
+    [Fact]
+    public void C4_PartInfoOpensThePartsPreview()
+    {
+        Box();
+        ToolbarCommands.PartInfo.RaiseChanged();
+        Assert.IsType<PartsPreviewView>(AppBootstrap.GetMainForm().GetCurrentTool());
+    }
+
+    [Fact]
+    public void C5_RenameStepOfTheRenameCommandRenamesAndUndoes()
+    {
+        StlModel box = Box("old");
+        var group = new CompositeNode();
+        group.Add(new LabeledModel(box, box.Name, "new"));
+        PrintSession.ActiveDocument.Execute(group, false);
+        Assert.Equal("new", box.Name);
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal("old", box.Name);
+    }
+
+    [Fact]
+    public void C6_FocusShowsOnlyThePartAndAgainShowsAll()
+    {
+        StlModel a = Box("a");
+        StlModel b = Box("b");
+        ToolbarCommands.Focus.ToggleFocus(a);
+        Assert.True(a.IsVisible);
+        Assert.False(b.IsVisible);
+        ToolbarCommands.Focus.ToggleFocus(a);
+        Assert.True(b.IsVisible);
+    }
+
+    [Fact]
+    public void C8_CameraPresetsSetTheViewMode()
+    {
+        Box();
+        ToolbarCommands.LeftView.RaiseChanged();
+        Assert.Equal(ViewMode2.Left, PrintSession.SupportMode);
+        ToolbarCommands.SwitchView.RaiseChanged();
+        Assert.Equal(ViewMode2.RightView, PrintSession.SupportMode);
+        ToolbarCommands.TopView.RaiseChanged();
+        Assert.Equal(ViewMode2.Top, PrintSession.SupportMode);
+        ToolbarCommands.BottomView.RaiseChanged();
+        Assert.Equal(ViewMode2.Bottom, PrintSession.SupportMode);
+        ToolbarCommands.FrontView.RaiseChanged();
+        Assert.Equal(ViewMode2.Front, PrintSession.SupportMode);
+        ToolbarCommands.IsometricView.RaiseChanged();
+        Assert.True(ToolbarCommands.IsometricView.IsActive());
+        Assert.False(ToolbarCommands.FrontView.IsActive());
+    }
+
+    [Fact]
+    public void C9_RenderModesSetTheRenderPass()
+    {
+        ToolbarCommands.WireframeView.RaiseChanged();
+        Assert.Equal(RenderPass.Wireframe, PrintSession.SliceMode);
+        ToolbarCommands.TransparentView.RaiseChanged();
+        Assert.Equal(RenderPass.TransparentMesh, PrintSession.SliceMode);
+        ToolbarCommands.AlternateViewMode.RaiseChanged();
+        Assert.Equal(RenderPass.Filled, PrintSession.SliceMode);
+        ToolbarCommands.ShadedView.RaiseChanged();
+        Assert.Equal(RenderPass.Hand, PrintSession.SliceMode);
+    }
+
+    private static void AssertToggles(DocumentBase command, Func<MiteZa.code.FSettings, bool> flag)
+    {
+        bool before = flag(PrintSession.GetAppSettings());
+        command.RaiseChanged();
+        Assert.Equal(!before, flag(PrintSession.GetAppSettings()));
+        command.RaiseChanged();
+        Assert.Equal(before, flag(PrintSession.GetAppSettings()));
+    }
+
+    [Fact]
+    public void C11_SnapAndGridTogglesFlipTheirSettings()
+    {
+        Box();
+        AssertToggles(ToolbarCommands.GridSnap, s => s.GridSnap);
+        AssertToggles(ToolbarCommands.PixelSnap, s => s.PixelSnap);
+        AssertToggles(ToolbarCommands.ShowPixelGrid, s => s.ShowPixelGrid);
+        AssertToggles(ToolbarCommands.CrossSection, s => s.DrawCrossSection);
+        AssertToggles(ToolbarCommands.LiveSupport, s => s.LiveSupportHelp);
+    }
+
+    [Fact]
+    public void C12_PrintabilityOverlaysFlipTheirSettings()
+    {
+        Box();
+        AssertToggles(ToolbarCommands.CriticalArea, s => s.DrawCriticalArea);
+        AssertToggles(ToolbarCommands.ZMinima, s => s.ShowZMinima);
+        AssertToggles(ToolbarCommands.Cups, s => s.ShowCups);
+        AssertToggles(ToolbarCommands.Islands, s => s.ShowIslands);
+        AssertToggles(ToolbarCommands.LargeCrossSection, s => s.ShowLargeCrossSections);
+        AssertToggles(ToolbarCommands.ExactSupportCollision, s => s.CalculateExactPartSupportCollision);
+        AssertToggles(ToolbarCommands.ShallowParts, s => s.CalculateShallowParts);
+    }
+
+    [Fact]
+    public void C12_PaidOverlaysStayAsTheyAreWithoutAPaidLicence()
+    {
+        var settings = PrintSession.GetAppSettings();
+        bool collision = settings.CollisionDetection, ground = settings.CollisionDetectionGroundPlane, printability = settings.DrawPrintibility;
+        ToolbarCommands.CollisionDetection.RaiseChanged();
+        ToolbarCommands.CollisionGroundPlane.RaiseChanged();
+        ToolbarCommands.Printability.RaiseChanged();
+        Assert.Equal(collision, settings.CollisionDetection);
+        Assert.Equal(ground, settings.CollisionDetectionGroundPlane);
+        Assert.Equal(printability, settings.DrawPrintibility);
+    }
+
+    private static Vector32 Min(StlModel m) => m.GetClipBox().GetMin();
+
+    [Fact]
+    public void C13_MoveToHeightLiftsThePartToTheMachinesTableDistance()
+    {
+        StlModel box = Box();
+        ToolbarCommands.MoveToHeightStep.RaiseChanged();
+        Assert.Equal(PrintSession.GetCurrentMachine().BuildTableDistanceLow, Min(box).Amount, 3);
+    }
+
+    [Fact]
+    public void C20_NumericMoveShiftsThePartByTheOffset()
+    {
+        StlModel box = Box();
+        Vector32 before = Min(box);
+        var move = new ToolStripParameter { TranslationX = 5, TranslationY = -3 };
+        Assert.True(move.TryParse(new string[0]));
+        ToolbarCommands.Move.ApplyMove(move);
+        Assert.Equal(before.VectorX + 5, Min(box).VectorX, 3);
+        Assert.Equal(before.VectorY - 3, Min(box).VectorY, 3);
+    }
+
+    [Fact]
+    public void C18_RotateAboutZTurnsTheFootprint()
+    {
+        StlModel box = Box();
+        var rotate = new ToolStripParameter { IsRotation = true, RotationZ = 90 };
+        Assert.True(rotate.TryParse(new string[0]));
+        ToolbarCommands.Move.ApplyMove(rotate);
+        Vector32 size = box.GetClipBox().GetSize();
+        Assert.Equal(20, size.VectorX, 2);
+        Assert.Equal(10, size.VectorY, 2);
+    }
+
+    [Fact]
+    public void C19_AutoOrientEndsWithTheBoxOnTheFloor()
+    {
+        StlModel box = Box();
+        var options = new OrientOptions();
+        Assert.True(options.ValidateFilters(new string[0]));
+        Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Orientation.StartOrientation(null, null, options));
+        for (int i = 0; i < 600 && PrintSession.GetActiveOverlay().IsOpen(); i++)
+            System.Threading.Thread.Sleep(100);
+        Assert.False(PrintSession.GetActiveOverlay().IsOpen());
+        // A valid orientation: a finite, turned box that does not reach below the platform.
+        Vector32 size = box.GetClipBox().GetSize();
+        Assert.False(float.IsNaN(size.VectorX + size.VectorY + size.Amount));
+        Assert.True(size.VectorX + size.VectorY + size.Amount >= 35 - 0.01f);
+        Assert.True(Min(box).Amount >= -0.01f);
+    }
+
+    [Fact]
+    public void C24_NestingPlacesPartsInsideThePlatformWithoutOverlap()
+    {
+        Box("a");
+        Box("b");
+        Box("c");
+        var settings = new NestingSettings();
+        Assert.True(settings.ValidateFilters(new string[0]));
+        Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Nesting.StartNesting(null, null, settings, true));
+        QuadNode platform = BuildPlatformTools.GetDeadZoneRect(null, null);
+        var boxes = PrintSession.Models.Select(m => m.GetClipBox()).ToList();
+        foreach (var b in boxes)
+        {
+            Assert.True(b.GetMin().VectorX >= platform.Min.X - 0.01f && b.GetMax().VectorX <= platform.Min.X + platform.Size.X + 0.01f, b.GetMin() + " " + b.GetMax() + " in " + platform.Min.X + "," + platform.Min.Y + " size " + platform.Size.X + "," + platform.Size.Y);
+            Assert.True(b.GetMin().VectorY >= platform.Min.Y - 0.01f && b.GetMax().VectorY <= platform.Min.Y + platform.Size.Y + 0.01f, b.GetMin() + " " + b.GetMax() + " in " + platform.Min.X + "," + platform.Min.Y + " size " + platform.Size.X + "," + platform.Size.Y);
+        }
+        for (int i = 0; i < boxes.Count; i++)
+            for (int j = i + 1; j < boxes.Count; j++)
+                Assert.False(boxes[i].GetMin().VectorX < boxes[j].GetMax().VectorX - 0.01f && boxes[j].GetMin().VectorX < boxes[i].GetMax().VectorX - 0.01f
+                    && boxes[i].GetMin().VectorY < boxes[j].GetMax().VectorY - 0.01f && boxes[j].GetMin().VectorY < boxes[i].GetMax().VectorY - 0.01f);
+    }
+}
