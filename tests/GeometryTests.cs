@@ -112,6 +112,24 @@ public class GeometryTests
     }
 
     [Fact]
+    public void HollowingOffsetsACubeInwardByTheWallThicknessThroughTheVolumeField()
+    {
+        Program.StartBehindTheChecks();
+        var cube = new ConnectedMesh(SKColors.Gray, Cube(20f, -10f));
+        float cell = MarchingCubesMesher.ComputeCellSize(cube.GetBounds().Size(), 0f);
+        var volume = new VolumeMesher(cube, cell, true, -2f, false, true, null, null);
+
+        volume.Compute(null);
+        var mesher = new MarchingCubesMesher(volume, -2f, true);
+        mesher.Generate();
+        ConnectedMesh inner = mesher.BuildMesh();
+
+        Assert.Empty(inner.openEdges);
+        Assert.InRange(Math.Abs(inner.ComputeVolume()), 0.9f * 4096f, 1.1f * 4096f);
+        Assert.Equal(16f, inner.GetBounds().Size().X, 0);
+    }
+
+    [Fact]
     public void CameraPresetChangesTheViewAndTheCentrePixelPicksTheCubeTop()
     {
         Program.StartBehindTheChecks();
