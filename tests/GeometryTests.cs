@@ -59,6 +59,24 @@ public class GeometryTests
     }
 
     [Fact]
+    public void MeshesCombineInWorldCoordinatesAndSplitBackIntoTheirShells()
+    {
+        Program.StartBehindTheChecks();
+        var first = new ConnectedMesh(SKColors.Gray, Cube(10f, 0f));
+        var second = new ConnectedMesh(SKColors.Gray, Cube(10f, 0f));
+        second.TranslateBy(20f, 0f, 0f);
+
+        ConnectedMesh combined = ConnectedMesh.CombineMeshes(new List<FoldableMesh> { first, second }, null);
+        List<ConnectedMesh> shells = combined.SplitComponents();
+
+        Assert.Equal(30f, combined.GetBounds().GetMax().X, 3);
+        Assert.Equal(2000f, combined.ComputeVolume(), 1);
+        Assert.Equal(2, shells.Count);
+        Assert.All(shells, shell => Assert.Equal(1000f, shell.ComputeVolume(), 1));
+        Assert.All(shells, shell => Assert.Empty(shell.openEdges));
+    }
+
+    [Fact]
     public void PolygonUnionAndDifferenceGiveTheAreasOfTwoOverlappingSquares()
     {
         Program.StartBehindTheChecks();
@@ -112,6 +130,17 @@ public class GeometryTests
     }
 
     [Fact]
+    public void CancelledRemeshingLeavesAnEmptyMesh()
+    {
+        Program.StartBehindTheChecks();
+        var mesher = new MarchingCubesMesher(new CircularBound(new Vector32(0f, 0f, 5f), 5f), 0f) { IsCancelled = true };
+
+        mesher.Generate();
+
+        Assert.Empty(mesher.BuildMesh().GetTriangles());
+    }
+
+    [Fact]
     public void HollowingOffsetsACubeInwardByTheWallThicknessThroughTheVolumeField()
     {
         Program.StartBehindTheChecks();
@@ -162,6 +191,16 @@ public class GeometryTests
             PrintSession.SupportMode = mode;
             form.Close();
         }
+    }
+
+    [Fact]
+    public void PickingARayBesideTheMeshFindsNothing()
+    {
+        Program.StartBehindTheChecks();
+        var cube = new ConnectedMesh(SKColors.Gray, Cube(10f, -5f));
+
+        Assert.Null(cube.RayPick(new ValueRange(new Vector32(20f, 0f, 20f), -Vector32.UnitZ)));
+        Assert.Null(cube.RayPick(new ValueRange(new Vector32(0f, 0f, 20f), Vector32.UnitZ)));
     }
 
     [Fact]
