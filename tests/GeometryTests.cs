@@ -194,6 +194,35 @@ public class GeometryTests
     }
 
     [Fact]
+    public void SceneWithAModelDrawsAFrameThroughTheStandInRenderer()
+    {
+        Program.StartBehindTheChecks();
+        IEditorHost host = AppBootstrap.ResourceProvider.GetCache();
+        var form = (MainForm)host;
+        AppBootstrap.SetMainForm(new MainPresenter(host));
+        form.Show();
+        Application.DoEvents();
+        var model = new MiteZa.objects.StlModel("cube", new ConnectedMesh(SKColors.Gray, Cube(10f, -5f)));
+        PrintSession.Models.Add(model);
+        try
+        {
+            Assert.True(model.GetChildren().First<FoldableMesh>().needsUpload);
+            ((Control)host.Viewport).Refresh();
+            Application.DoEvents();
+
+            Assert.True(AppBootstrap.GetMainForm().Canvas.IsInitialized());
+            Assert.False(SceneView.isRendering);
+            // The frame drew the model: its mesh went to the renderer's buffers.
+            Assert.False(model.GetChildren().First<FoldableMesh>().needsUpload);
+        }
+        finally
+        {
+            PrintSession.Models.Remove(model);
+            form.Close();
+        }
+    }
+
+    [Fact]
     public void PickingARayBesideTheMeshFindsNothing()
     {
         Program.StartBehindTheChecks();
