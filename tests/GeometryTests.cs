@@ -116,6 +116,21 @@ public class GeometryTests
     }
 
     [Fact]
+    public void SlicePlanesAboveTheMeshAreLeftOutOfTheStack()
+    {
+        Program.StartBehindTheChecks();
+        var mesh = new ConnectedMesh(SKColors.Gray, Cube(10f, -5f));
+        var builder = new TrackBuilder(TickHelper.CreateTicks(12f, 1f), false) { IsCancelled = () => false, Operations = new List<BaseStep>(), ReportProgress = false };
+        builder.AddItem(Guid.NewGuid(), Guid.NewGuid(), mesh);
+
+        builder.Build(0f);
+
+        // The stack ends with the last layer a triangle reaches.
+        Assert.Equal(10, builder.Layers.Count);
+        Assert.Single(builder.Layers[9].GetParts());
+    }
+
+    [Fact]
     public void MarchingCubesMeshesASphereToAClosedMeshOfItsVolume()
     {
         Program.StartBehindTheChecks();
