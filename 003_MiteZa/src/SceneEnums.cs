@@ -413,11 +413,12 @@ public enum ActionKind
     ContactFailed,
     NotHighEnough,
     PointTooLow,
-    square,
     checkerboard,
-    randomnoise,
-    meshgrid,
-    sphere
+    sphere,
+    // StepResolver's names for the planner's outcomes: a short drop (segment), an internal support on feet, a drop to the plate.
+    square = PointTooLow,
+    randomnoise = NotHighEnough,
+    meshgrid = Succeeded
 }
 
 /// <summary>

@@ -51,7 +51,7 @@ internal sealed class StepResolver {
             cmd.BasePosition = cmd.StartPosition;
             // Keeps the X of the origin range and replaces the second component with the model's
             // base height.
-            cmd.TouchPoint = new Vector32(originRange.GetX(), stl.GetBaseHeight());
+            cmd.TouchPoint = new Vector32(originRange.ToVector2(), stl.GetBaseHeight());
             return;
         }
 

@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MiteZa.objects;
+using Xunit;
+
+/// <summary>
+/// Supports (issue 7, jobs E1-E17), run behind the licence and brand checks on a small part put on the
+/// platform as an importer puts it there.
+/// </summary>
+[Collection("Program state")]
+public class SupportTests : IDisposable
+{
+    /// <summary>An importer whose file is a box given by its corners (as the point-file importer builds one).</summary>
+    private sealed class BoxImporter : ImporterBase
+    {
+        private readonly Vector32 low, high;
+
+        public BoxImporter(Vector32 low, Vector32 high) : base(null, null, "box.stl")
+        {
+            hasPartTransforms = true;
+            autoPlaceSingle = false;
+            this.low = low;
+            this.high = high;
+        }
+
+        protected override void __nc885941863de6cebb31da6e7()
+        {
+            Vector32[] c = Enumerable.Range(0, 8).Select(i => new Vector32((i & 1) == 0 ? low.dje_z5XAZZ6P4_ejd : high.dje_z5XAZZ6P4_ejd, (i & 2) == 0 ? low.dje_zVHWSGFPQ_ejd : high.dje_zVHWSGFPQ_ejd, (i & 4) == 0 ? low.dje_zHB4QJAM3_ejd : high.dje_zHB4QJAM3_ejd)).ToArray();
+            int[] faces = { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
+            Vector32[] vertices = faces.Select(i => c[i]).ToArray();
+            var triangles = new Triangle[12];
+            for (int i = 0; i < 12; i++)
+            {
+                Vector32 e1 = vertices[i * 3 + 1] - vertices[i * 3];
+                Vector32 e2 = vertices[i * 3 + 2] - vertices[i * 3];
+                Vector32.avau(ref e1, ref e2, out triangles[i].Normal);
+                triangles[i].Normal.avai();
+            }
+            var mesh = new ConnectedMesh(PrintSession.NextObjectColor());
+            mesh.SetTriangles(triangles);
+            triangleVertexSets.Add(vertices);
+            importedParts.Add(new StlModel(GetFileName(), mesh));
+        }
+    }
+
+    /// <summary>A box part 10 x 10 x 2 mm raised 5 mm above the platform, selected, on a cleared platform.</summary>
+    private static StlModel RaisedPart()
+    {
+        Program.StartBehindTheChecks();
+        AppBootstrap.Headless = true;
+        // The steps of the command-line start (AppBootstrap.StartFromCommandLine): document, meshes, machine and profiles.
+        if (PrintSession.ActiveDocument == null)
+        {
+            PrintSession.ActiveDocument = new UndoHistory();
+            global::AppContext.CreateMeshes();
+            AppBootstrap.LoadMachineAndProfile();
+            PrintSession.RefreshSliceState();
+        }
+        PrintSession.Models.Clear();
+        var importer = new BoxImporter(new Vector32(-5f, -5f, 5f), new Vector32(5f, 5f, 7f));
+        importer.SetActive(true);
+        importer.FinalizeImport();
+        return PrintSession.Models.Single();
+    }
+
+    public void Dispose()
+    {
+        AppBootstrap.Headless = false;
+        PrintSession.Models.Clear();
+        PrintSession.SetActiveOverlay(null);
+    }
+
+    [Fact]
+    public void E1_AutomaticSupportsReachFromTheOverhangToThePlatform()
+    {
+        StlModel part = RaisedPart();
+        CommandResult result = ToolbarCommands.Support.Execute();
+        Assert.Equal(CommandResult.BackgroundWorkStarted, result);
+        IReportSession builder = PrintSession.GetActiveOverlay();
+        for (int i = 0; i < 600 && builder.IsOpen(); i++)
+            System.Threading.Thread.Sleep(100);
+        Assert.False(builder.IsOpen());
+        List<SupportPoint> supports = part.supportModel.GetSupportPoints().Where(p => p.IsEnabled).ToList();
+        Assert.NotEmpty(supports);
+        // The profile lifts the part to its height above the base; every support touches the part's
+        // lower face and stands on the platform, and the structure is added to the part.
+        float bottom = part.GetBoundingBox().GetMin().Amount;
+        Assert.All(supports, p => Assert.Equal(bottom, p.WorldPosition.Amount, 3));
+        Assert.All(supports, p => Assert.Equal(0f, p.TouchPoint.Amount, 3));
+        Assert.Contains(part.GetChildren2(), c => c is StructureModel);
+    }
+}
