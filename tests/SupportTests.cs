@@ -71,16 +71,21 @@ public class SupportTests : IDisposable
         PrintSession.SetActiveOverlay(null);
     }
 
+    private static void WaitForBackgroundWork()
+    {
+        IReportSession job = PrintSession.GetActiveOverlay();
+        for (int i = 0; i < 600 && job.IsOpen(); i++)
+            System.Threading.Thread.Sleep(100);
+        Assert.False(job.IsOpen());
+    }
+
     [Fact]
     public void E1_AutomaticSupportsReachFromTheOverhangToThePlatform()
     {
         StlModel part = RaisedPart();
         CommandResult result = ToolbarCommands.Support.Execute();
         Assert.Equal(CommandResult.BackgroundWorkStarted, result);
-        IReportSession builder = PrintSession.GetActiveOverlay();
-        for (int i = 0; i < 600 && builder.IsOpen(); i++)
-            System.Threading.Thread.Sleep(100);
-        Assert.False(builder.IsOpen());
+        WaitForBackgroundWork();
         List<SupportPoint> supports = part.supportModel.GetSupportPoints().Where(p => p.IsEnabled).ToList();
         Assert.NotEmpty(supports);
         // The profile lifts the part to its height above the base; every support touches the part's
@@ -89,5 +94,19 @@ public class SupportTests : IDisposable
         Assert.All(supports, p => Assert.Equal(bottom, p.WorldPosition.Amount, 3));
         Assert.All(supports, p => Assert.Equal(0f, p.TouchPoint.Amount, 3));
         Assert.Contains(part.GetChildren2(), c => c is StructureModel);
+    }
+
+    [Fact]
+    public void E5_LateralSupportAddsAMeshedVolumeBesideThePart()
+    {
+        StlModel part = RaisedPart();
+        // The panel's call: a polygon picked under the part, the part selected.
+        var settings = new LateralSupportSettings { SelectionType = MiteZa.fsettings.LateralSupportSelectionType.ManualPolygonSelection };
+        settings.SelectedPoints = new List<Vector32> { new Vector32(-3f, -3f, 5f), new Vector32(3f, -3f, 5f), new Vector32(3f, 3f, 5f), new Vector32(-3f, 3f, 5f) };
+        Assert.True(settings.ValidateFilters(new string[0]));
+        Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.LateralSupport.Execute(null, null, settings));
+        WaitForBackgroundWork();
+        BasicMeshSupport support = part.GetChildren2().OfType<BasicMeshSupport>().Single();
+        Assert.NotEmpty(support.GetMeshes().Single().GetTriangles());
     }
 }

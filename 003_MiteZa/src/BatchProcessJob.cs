@@ -64,6 +64,6 @@ internal sealed class BatchProcessJob : StyledControl, IReportSession, System.ID
         DebugDraw.LogElapsed(StringPool.GetString(313783114), watch);
         // Cleared before the completion callback so the handler sees the job as finished.
         running = false;
-        Style.Invoke(stopped, program, null);
+        Style?.Invoke(stopped, program, null);
     }
 }
