@@ -109,4 +109,30 @@ public class SupportTests : IDisposable
         BasicMeshSupport support = part.GetChildren2().OfType<BasicMeshSupport>().Single();
         Assert.NotEmpty(support.GetMeshes().Single().GetTriangles());
     }
+
+    [Fact]
+    public void E16_AnalysisOfASolidSlabFindsOneLargeCrossSectionAndNoCavity()
+    {
+        StlModel part = RaisedPart();
+        // The analysis panel sits in the main window, whose scene view registers the service the
+        // analyzer logs to once it is loaded.
+        if (AppBootstrap.GetConfigService() == null)
+        {
+            IEditorHost host = AppBootstrap.ResourceProvider.GetCache();
+            AppBootstrap.SetMainForm(new MainPresenter(host));
+            var form = (MainForm)host;
+            form.Show();
+            System.Windows.Forms.Application.DoEvents();
+            form.Hide();
+        }
+        // As the support settings panel starts it, run to its end on this thread.
+        bool finished = false;
+        var analyzer = new SupportAnalyzer(null, new ExportContext((stopped, error) => finished = !stopped), PrintSession.GetModelsForView(), true, true, true, true, true, true, true);
+        analyzer.SetActive(true);
+        Assert.True(finished);
+        // A solid 10 x 10 mm slab: one large cross-section group, no enclosed cavity, no cup.
+        Assert.Single(analyzer.CrossSectionGroups[part.Id]);
+        Assert.False(analyzer.EnclosedFlags[part.Id]);
+        Assert.Empty(analyzer.BlockGroups[part.Id]);
+    }
 }
