@@ -644,8 +644,8 @@ public enum PartState
     Active,
     Inverted,
     Polygon,
-    Rectangle,
-    Mesh
+    Rectangle = Active,
+    Mesh = Inverted
 }
 
 /// <summary>
