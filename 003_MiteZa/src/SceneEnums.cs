@@ -645,8 +645,8 @@ public enum PartState
     Active,
     Inverted,
     Polygon,
-    Rectangle,
-    Mesh
+    Rectangle = Active,
+    Mesh = Inverted
 }
 
 /// <summary>
