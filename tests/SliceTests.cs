@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using MiteZa.fsettings;
+using MiteZa.objects;
+using Xunit;
+
+/// <summary>
+/// Slicing and the machine print files (issue 8, jobs F1-F11 and the format rows): a small box on the
+/// current DLP machine, sliced by SliceJob2 as SliceCommand starts it, written in the machine's format.
+/// </summary>
+[Collection("Program state")]
+public class SliceTests : IDisposable
+{
+    private readonly Machine machine;
+    private readonly SliceFormat format;
+    private readonly int pixelsX, pixelsY;
+    private readonly float sizeX, sizeY, thickness;
+    private readonly string folder = Path.Combine(Path.GetTempPath(), "slicetests-" + Guid.NewGuid().ToString("N"));
+
+    public SliceTests()
+    {
+        Program.StartBehindTheChecks();
+        PrintSession.Models.Clear();
+        PrintSession.LinkedCopies.Clear();
+        PrintSession.ActiveDocument = new UndoHistory();
+        if (PrintSession.GetCurrentMachine() == null)
+        {
+            // The rest of AppBootstrap.Initialize: machine, profile and slicer.
+            AppBootstrap.LoadMachineAndProfile();
+            PrintSession.RefreshSliceState();
+        }
+        machine = PrintSession.GetCurrentMachine();
+        (format, pixelsX, pixelsY, sizeX, sizeY) = (machine.SliceFormatId, machine.PixelsX, machine.PixelsY, machine.SizeX, machine.SizeY);
+        thickness = PrintSession.GetCurrentPrintProfile().LayerThickness;
+        // A low resolution machine and thick layers keep every case tiny.
+        machine.PixelsX = 64;
+        machine.PixelsY = 40;
+        machine.SizeX = 64;
+        machine.SizeY = 40;
+        PrintSession.GetCurrentPrintProfile().LayerThickness = 100;
+        Directory.CreateDirectory(folder);
+        Box();
+    }
+
+    public void Dispose()
+    {
+        (machine.SliceFormatId, machine.PixelsX, machine.PixelsY, machine.SizeX, machine.SizeY) = (format, pixelsX, pixelsY, sizeX, sizeY);
+        PrintSession.GetCurrentPrintProfile().LayerThickness = thickness;
+        PrintSession.Models.Clear();
+        Directory.Delete(folder, true);
+    }
+
+    /// <summary>A 10 x 8 x 1 mm box read by the .obj importer and laid on the platform as FinalizeImport does.</summary>
+    private static void Box()
+    {
+        var obj = new StringBuilder();
+        foreach (var v in new[] { (0, 0, 0), (10, 0, 0), (10, 8, 0), (0, 8, 0), (0, 0, 1), (10, 0, 1), (10, 8, 1), (0, 8, 1) })
+            obj.AppendLine(FormattableString.Invariant($"v {v.Item1} {v.Item2} {v.Item3}"));
+        foreach (string f in new[] { "1 3 2", "1 4 3", "5 6 7", "5 7 8", "1 2 6", "1 6 5", "2 3 7", "2 7 6", "3 4 8", "3 8 7", "4 1 5", "4 5 8" })
+            obj.AppendLine("f " + f);
+        var importer = new ObjImporter(null, null, "box");
+        importer.SetFileName("box");
+        using (var reader = new StreamReader(new MemoryStream(Encoding.ASCII.GetBytes(obj.ToString())), Encoding.ASCII))
+            importer.ParseObj(reader);
+        bool headless = AppBootstrap.Headless;
+        AppBootstrap.Headless = true;
+        importer.OnCompleted();
+        importer.FinalizeImport();
+        AppBootstrap.Headless = headless;
+    }
+
+    /// <summary>Slices the platform as SliceCommand.StartSlicing does, but on this thread; gives the writer.</summary>
+    private PrintJob Slice(SliceFormat sliceFormat, string name)
+    {
+        machine.SliceFormatId = sliceFormat;
+        string path = Path.Combine(folder, name);
+        string error = null;
+        PrintJob written = null;
+        var job = new SliceJob2(path, null, (failed, result, message) => { error = failed ? message ?? "failed" : null; written = result as PrintJob; }, machine, PrintSession.GetCurrentPrintProfile());
+        job.SetActive(true);
+        Assert.Null(error);
+        Assert.NotNull(written);
+        return written;
+    }
+
+    [Fact]
+    public void F1_SliceWritesThePngZipOfTheDefaultFormat()
+    {
+        PrintJob job = Slice(default(SliceFormat), "box.zip");
+        Assert.Equal(10, job.SliceCount);
+        Assert.True(File.Exists(job.FilePath) || Directory.Exists(job.FilePath), job.FilePath);
+    }
+}
