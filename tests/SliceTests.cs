@@ -36,9 +36,9 @@ public class SliceTests : IDisposable
         (format, pixelsX, pixelsY, sizeX, sizeY) = (machine.SliceFormatId, machine.PixelsX, machine.PixelsY, machine.SizeX, machine.SizeY);
         thickness = PrintSession.GetCurrentPrintProfile().LayerThickness;
         // A low resolution machine and thick layers keep every case tiny.
-        machine.PixelsX = 64;
+        machine.PixelsX = 60;
         machine.PixelsY = 40;
-        machine.SizeX = 64;
+        machine.SizeX = 60;
         machine.SizeY = 40;
         PrintSession.GetCurrentPrintProfile().LayerThickness = 100;
         Directory.CreateDirectory(folder);
@@ -91,6 +91,53 @@ public class SliceTests : IDisposable
     {
         PrintJob job = Slice(default(SliceFormat), "box.zip");
         Assert.Equal(10, job.SliceCount);
-        Assert.True(File.Exists(job.FilePath) || Directory.Exists(job.FilePath), job.FilePath);
+        Assert.True(File.Exists(job.FilePath) || Directory.Exists(job.FilePath), job.FilePath + ": " + string.Join(", ", Directory.GetFileSystemEntries(folder)));
+    }
+
+    public static IEnumerable<object[]> Formats() => new[]
+    {
+        SliceFormat.Png24, SliceFormat.Png32, SliceFormat.Png8, SliceFormat.Png24_MonoScreenXDir, SliceFormat.CWS, SliceFormat.PulseSlicer_RAV,
+        SliceFormat.CTB, SliceFormat.CTBSdk, SliceFormat.CXDLP, SliceFormat.CXDLP_V3, SliceFormat.CXDLP_V4,
+        SliceFormat.Photon, SliceFormat.Photon_V2, SliceFormat.Cbddlp, SliceFormat.Cbddlp_V2, SliceFormat.PhotonS,
+        SliceFormat.PWS, SliceFormat.PWS_Anycubic, SliceFormat.PW0, SliceFormat.PWMX, SliceFormat.M5SP, SliceFormat.PW0_Anycubic,
+        SliceFormat.PWSZ, SliceFormat.PWSZ_Vector, SliceFormat.PHZ_SonicMini,
+        SliceFormat.Slc, SliceFormat.CLI, SliceFormat.Svg, SliceFormat.GCode_SLA,
+        SliceFormat.Tiff1, SliceFormat.Tiff8_Reversed, SliceFormat.CHF, SliceFormat.OSF, SliceFormat.GOO, SliceFormat.PRZ, SliceFormat.Welbetia_3MF,
+    }.Select(f => new object[] { f });
+
+    [Theory]
+    [MemberData(nameof(Formats))]
+    public void FFormat_SliceWritesTheMachinesPrintFile(SliceFormat sliceFormat)
+    {
+        PrintJob job = Slice(sliceFormat, "box");
+        Assert.Equal(10, job.SliceCount);
+        Assert.NotEmpty(Directory.GetFileSystemEntries(folder));
+    }
+
+    /// <summary>
+    /// F4: the file opens again through the reader PrintJob.CreateFromFile names for its format (the
+    /// factory's own extension test compares with pooled extensions that the string stand-in does not
+    /// give, so the reader is made here as the factory makes it), with the same layer count.
+    /// </summary>
+    [Theory]
+    [InlineData(SliceFormat.CTB)]
+    [InlineData(SliceFormat.CTBSdk)]
+    [InlineData(SliceFormat.CXDLP)]
+    [InlineData(SliceFormat.CXDLP_V4)]
+    [InlineData(SliceFormat.Photon)]
+    [InlineData(SliceFormat.PhotonS)]
+    [InlineData(SliceFormat.PWS)]
+    [InlineData(SliceFormat.PWMX)]
+    [InlineData(SliceFormat.PWSZ)]
+    [InlineData(SliceFormat.PHZ_SonicMini)]
+    [InlineData(SliceFormat.OSF)]
+    [InlineData(SliceFormat.GOO)]
+    [InlineData(SliceFormat.Welbetia_3MF)]
+    public void F4_PrintFileOpensAgainWithItsLayers(SliceFormat sliceFormat)
+    {
+        PrintJob written = Slice(sliceFormat, "box");
+        var reader = (PrintJob)Activator.CreateInstance(written.GetType(), written.FilePath);
+        reader.ImportFiles(() => false);
+        Assert.Equal(written.SliceCount, reader.Slices.Count);
     }
 }
