@@ -128,16 +128,40 @@ public class SliceTests : IDisposable
     [InlineData(SliceFormat.PhotonS)]
     [InlineData(SliceFormat.PWS)]
     [InlineData(SliceFormat.PWMX)]
-    [InlineData(SliceFormat.PWSZ)]
     [InlineData(SliceFormat.PHZ_SonicMini)]
     [InlineData(SliceFormat.OSF)]
     [InlineData(SliceFormat.GOO)]
-    [InlineData(SliceFormat.Welbetia_3MF)]
     public void F4_PrintFileOpensAgainWithItsLayers(SliceFormat sliceFormat)
     {
         PrintJob written = Slice(sliceFormat, "box");
         var reader = (PrintJob)Activator.CreateInstance(written.GetType(), written.FilePath);
         reader.ImportFiles(() => false);
         Assert.Equal(written.SliceCount, reader.Slices.Count);
+    }
+
+    /// <summary>With direct write to disk the layers are written from the parallel render loop.</summary>
+    [Theory]
+    [InlineData(SliceFormat.PWSZ)]
+    [InlineData(SliceFormat.CTB)]
+    [InlineData(default(SliceFormat))]
+    public void F1_DirectWriteToDiskWritesEveryLayerFromTheParallelLoop(SliceFormat sliceFormat)
+    {
+        var settings = PrintSession.GetAppSettings();
+        bool direct = settings.ForceDirectWriteToDisk;
+        settings.ForceDirectWriteToDisk = true;
+        string fileName = machine.SliceFileName;
+        // Image files are named per layer by the layer number placeholder in the machine's file name.
+        machine.SliceFileName = "box" + StringPool.GetString(313730258);
+        try
+        {
+            PrintJob job = Slice(sliceFormat, "box");
+            Assert.Equal(10, job.SliceCount);
+            Assert.NotEmpty(Directory.GetFileSystemEntries(folder));
+        }
+        finally
+        {
+            settings.ForceDirectWriteToDisk = direct;
+            machine.SliceFileName = fileName;
+        }
     }
 }

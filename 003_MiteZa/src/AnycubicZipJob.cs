@@ -193,8 +193,13 @@ internal sealed class AnycubicZipJob : FileExporter
         {
             path = $"{StringPool.GetString(313558008)}{layerIndex}{StringPool.GetString(313557968)}";
         }
-        using Stream stream = zipArchive.CreateEntry(path).Open();
-        slice.ReadFrom(stream, this);
+        // The direct-write path calls this from a parallel loop and ZipArchive is not thread-safe,
+        // so entries are written one at a time.
+        lock (zipArchive)
+        {
+            using Stream stream = zipArchive.CreateEntry(path).Open();
+            slice.ReadFrom(stream, this);
+        }
     }
 
     protected override void WriteBody(System.IO.Stream stream)
