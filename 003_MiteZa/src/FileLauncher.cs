@@ -17,7 +17,16 @@ internal sealed class FileLauncher
         };
         if (!string.IsNullOrEmpty(args))
             psi.Arguments = args;
-        Process.Start(psi);
+        try
+        {
+            Process.Start(psi);
+        }
+        // Mono's shell execute runs the file itself, so a document is refused; the desktop's opener
+        // opens it in its associated program as Windows does.
+        catch (System.ComponentModel.Win32Exception) when (System.Type.GetType("Mono.Runtime") != null && File.Exists(filename))
+        {
+            Process.Start(new ProcessStartInfo("xdg-open", "\"" + filename + "\"") { UseShellExecute = false });
+        }
     }
     public static void LaunchExistingFile(string filename, string args, bool waitForExit)
     {

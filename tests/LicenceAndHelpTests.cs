@@ -1,0 +1,197 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using FWinForms;
+using MiteZa;
+using Xunit;
+
+/// <summary>
+/// Licence, exit, crash report, updates, help and brands (jobs I1-I3, A10-A13, A15-A17, B28, B29). No
+/// licence server, update server or brand token is at hand: the jobs run to the code's own refusal or
+/// 'cannot connect' path, and brands are applied behind the token check.
+/// </summary>
+[Collection("Program state")]
+public class LicenceAndHelpTests
+{
+    private sealed class ExitReached : Exception
+    {
+    }
+
+    /// <summary>Runs a console job with the given input; the program's exit hook (ErrorRaised) stops the
+    /// process ending so the test can read what was said.</summary>
+    private static string RunHeadless(string input, Action job, bool expectExit)
+    {
+        var output = new StringWriter();
+        TextWriter previousOut = Console.Out;
+        TextReader previousIn = Console.In;
+        Action<string> previousHook = UiTheme.ErrorRaised;
+        Console.SetOut(output);
+        Console.SetIn(new StringReader(input));
+        UiTheme.ErrorRaised = status => throw new ExitReached();
+        AppBootstrap.Headless = true;
+        try
+        {
+            if (expectExit)
+                Assert.Throws<ExitReached>(job);
+            else
+                job();
+        }
+        finally
+        {
+            AppBootstrap.Headless = false;
+            UiTheme.ErrorRaised = previousHook;
+            Console.SetOut(previousOut);
+            Console.SetIn(previousIn);
+        }
+        return output.ToString();
+    }
+
+    [Fact]
+    public void ActivationFromTheConsoleIsRefusedWhenTheLicenceServerCannotBeReachedAndSaysSo()
+    {
+        Program.StartBehindTheChecks();
+
+        string said = RunHeadless("ABCD-1234\n", () => ToolbarCommands.LicenseHelp.RaiseChanged(EventArgs.Empty), true);
+
+        Assert.Contains(StringPool.GetString(313594978), said);
+        Assert.Contains(StringPool.GetString(313595071) + LicenseStatus.ConnectionError + StringPool.GetString(313760837) + "9999", said);
+        Assert.DoesNotContain(StringPool.GetString(313595107), said);
+        Assert.False(AppBootstrap.GetAppSession().IsAuthorized());
+    }
+
+    [Fact]
+    public void DeactivationRunsToItsEndAndReportsThatNoLicenceIsHeld()
+    {
+        Program.StartBehindTheChecks();
+        CommandResult result = CommandResult.Success;
+
+        string said = RunHeadless("SUCCESS\n", () => result = ToolbarCommands.LicenseActivation.Execute(), false);
+
+        Assert.Equal(CommandResult.Error, result);
+        Assert.Contains(StringPool.GetString(313574881), said);
+    }
+
+    [Fact]
+    public void DeactivationIsCancelledByAnyReplyButSuccess()
+    {
+        Program.StartBehindTheChecks();
+        CommandResult result = CommandResult.Success;
+
+        string said = RunHeadless("yes\n", () => result = ToolbarCommands.LicenseActivation.Execute(), false);
+
+        Assert.Equal(CommandResult.Cancelled, result);
+        Assert.DoesNotContain(StringPool.GetString(313574881), said);
+    }
+
+    [Fact]
+    public void WithoutALicenceTheSessionIsUnauthorisedNoFeatureIsOnAndTheRegistryIsEmpty()
+    {
+        Program.StartBehindTheChecks();
+        var session = (LicenseManager2)AppBootstrap.GetAppSession();
+        ToolbarCommands.ResetCache();
+
+        Assert.False(session.IsActivated());
+        Assert.False(session.IsAuthorized());
+        Assert.False(session.IsTrial());
+        Assert.False(session.HasFeature(FeatureKind.Industrial));
+        Assert.Equal(LicenseStatus.LicenseCouldNotLoadLicFile.ToString(), session.GetStatus());
+        Assert.Equal(StringPool.GetString(313526423), session.GetConsoleText());
+        Assert.Empty(ToolbarCommands.GetAllCommands());
+    }
+
+    [Fact]
+    public void LicenceGateAsksNothingWhenTheBrandIsNotCollapsed()
+    {
+        Program.StartBehindTheChecks();
+
+        Assert.False(UiTheme.GetIsCollapsed());
+        Assert.True(LicenseGate.IsLicenseValid());
+    }
+
+    [Fact]
+    public void ExitFromTheConsolePathClosesTheSessionWithoutAPrompt()
+    {
+        Program.StartBehindTheChecks();
+        var session = (LicenseManager2)AppBootstrap.GetAppSession();
+
+        CommandResult result = ToolbarCommands.Exit.Execute();
+
+        Assert.Equal(CommandResult.Success, result);
+        Assert.False(session.IsAuthorized());
+    }
+
+    [Fact]
+    public void UpdateCheckRunsToItsCannotConnectPath()
+    {
+        Program.StartBehindTheChecks();
+
+        PrintSession.CheckForUpdates();
+
+        Assert.False(PrintSession.IsNewVersionAvailable);
+    }
+
+    [Fact]
+    public void HelpPageIsGeneratedAndOpenedWithTheDesktopsOpener()
+    {
+        Program.StartBehindTheChecks();
+        string page = AppBootstrap.GetAppDataFolder() + StringPool.GetString(313648527);
+        string opened = WithBrowser(() => ToolbarCommands.HelpContents.RaiseChanged(EventArgs.Empty));
+
+        // The page template and its placeholders are hidden strings, so only the written and opened
+        // page can be checked.
+        Assert.True(File.Exists(page));
+        Assert.Equal(page, opened);
+    }
+
+    [Fact]
+    public void DordaNorBrandAppliesItsColoursAndVendorOverTheDefaults()
+    {
+        Program.StartBehindTheChecks();
+        try
+        {
+            ApplyBrandBehindTheTokenCheck(WhiteLabel.DordaNor, "ConfigureDordaNor");
+
+            Assert.Equal(WhiteLabel.DordaNor, UiTheme.GetWhiteLabel());
+            Assert.Equal(StringPool.GetString(313776185), UiTheme.GetVendorName());
+            Assert.True(ToolbarCommands.Generic.IsSupported());
+        }
+        finally
+        {
+            ApplyBrandBehindTheTokenCheck(default(WhiteLabel), null);
+        }
+    }
+
+    /// <summary>The desktop's opener (xdg-open, which Mono's shell execute uses) as a script that notes
+    /// what it was given; returns that.</summary>
+    private static string WithBrowser(Action job)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "lic-opener"), note = Path.Combine(dir, "opened");
+        Directory.CreateDirectory(dir);
+        File.Delete(note);
+        File.WriteAllText(Path.Combine(dir, "xdg-open"), "#!/bin/sh\necho -n \"$1\" > " + note + "\n");
+        System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(dir, "xdg-open")).WaitForExit();
+        string path = Environment.GetEnvironmentVariable("PATH");
+        Environment.SetEnvironmentVariable("PATH", dir + ":" + path);
+        try
+        {
+            job();
+            for (int i = 0; i < 50 && !File.Exists(note); i++)
+                System.Threading.Thread.Sleep(100);
+            return File.ReadAllText(note);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PATH", path);
+        }
+    }
+
+    /// <summary>What BrandSetup.ApplyBrand does once FindInstalledBrand has found a token.</summary>
+    internal static void ApplyBrandBehindTheTokenCheck(WhiteLabel brand, string configure)
+    {
+        UiTheme.SetWhiteLabel(brand);
+        UiTheme.ApplyDefaults();
+        if (configure != null)
+            typeof(BrandSetup).GetMethod(configure, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+    }
+}
