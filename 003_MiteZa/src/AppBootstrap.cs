@@ -97,7 +97,8 @@ static class AppBootstrap
 
     public static CrashReporter GetDataStore()
     {
-        return dataStore;
+        // The crash report panel is made on the UI thread the first time a crash asks for it.
+        return dataStore ??= new CrashReporter(ResourceProvider.CreateEntry(ResourceStrings.GetText141(), true));
     }
 
     public static void SetDataStore(CrashReporter value)
