@@ -81,7 +81,7 @@ class StlImporter : ImporterBase
         // facet before the file is taken as text.
         if (!firstline.ToLower().Substring(0, 5).Contains("solid"))
             return false;// Not an STL - ASCII should start with 'solid'
-        if (!secondline.ToLower().Substring(0, 10).Contains("facet normal"))
+        if (!secondline.ToLower().TrimStart().StartsWith("facet normal"))
             return false;// Not an STL - ASCII should continue with 'facet normal'
         return true;
     }
