@@ -26,11 +26,13 @@ public class ImportExportTests
         new[] { 2, 3, 7 }, new[] { 2, 7, 6 }, new[] { 3, 0, 4 }, new[] { 3, 4, 7 },
     };
 
-    private static string TempFile(int extensionId)
+    private static string TempFile(int extensionId) => TempFile("." + StringPool.GetString(extensionId));
+
+    private static string TempFile(string extension)
     {
         string dir = Path.Combine(Path.GetTempPath(), "miteza-io");
         Directory.CreateDirectory(dir);
-        return Path.Combine(dir, "cube." + StringPool.GetString(extensionId));
+        return Path.Combine(dir, "cube" + extension);
     }
 
     private static string Num(float f) => f.ToString(CultureInfo.InvariantCulture);
@@ -94,5 +96,115 @@ public class ImportExportTests
         File.WriteAllText(path, sb.Append("endsolid cube\n").ToString());
         ImporterBase importer = Import(cb => new StlImporter(cb, FileImportExport.ReportLocation, path));
         Assert.Equal(12, Triangles(importer));
+    }
+
+    [Fact]
+    public void ImportObj()
+    {
+        string path = TempFile(313756955);
+        File.WriteAllLines(path, CubeCorners.Select(c => "v " + string.Join(" ", c.Select(Num)))
+            .Concat(CubeFaces.Select(f => "f " + string.Join(" ", f.Select(i => (i + 1).ToString())))));
+        ImporterBase importer = Import(cb => new ObjImporter(cb, FileImportExport.ReportLocation, path));
+        Assert.Equal(12, Triangles(importer));
+    }
+
+    [Fact]
+    public void ImportAsciiPly()
+    {
+        // SplitRecord splits an element line at a hidden delimiter, so the header carries its stand-in.
+        string path = TempFile(313753632), gap = StringPool.GetString(313760837);
+        var lines = new List<string> { "ply", "format ascii 1.0", "element" + gap + "vertex" + gap + "8", "property float x", "property float y", "property float z",
+            "element" + gap + "face" + gap + "12", "property list uchar int vertex_index", "end_header" };
+        lines.AddRange(CubeCorners.Select(c => string.Join(" ", c.Select(Num))));
+        lines.AddRange(CubeFaces.Select(f => "3 " + string.Join(" ", f)));
+        File.WriteAllLines(path, lines);
+        ImporterBase importer = Import(cb => new PlyImporter(cb, FileImportExport.ReportLocation, path, MiteZa.fsettings.FUnit.Millimeters));
+        Assert.Equal(12, Triangles(importer));
+    }
+
+    /// <summary>The cube in the scene as FileImportExport.ReportResult puts an import there.</summary>
+    private static void CubeInScene()
+    {
+        Program.StartBehindTheChecks();
+        FileImportExport.ResetScene();
+        string path = BinaryStlCube();
+        // The result is handed over on the main thread; the test thread is the program's main thread here.
+        AppBootstrap.UiThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
+        FileImportExport.StartImport(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path), true);
+        Assert.Single(PrintSession.Models);
+    }
+
+    private static void Export(FileOperationBase exporter)
+    {
+        string error = "not run";
+        exporter.resultCallback = (ok, message) => error = string.IsNullOrEmpty(message) ? null : message;
+        exporter.SetWriter((a, b, c, d) => { });
+        exporter.SetActive(true);
+        Assert.Null(error);
+    }
+
+    private static int RoundTrip(Func<string, FileOperationBase> exporter, string extension, Func<CompletionCallback, string, ImporterBase> importer)
+    {
+        CubeInScene();
+        string path = TempFile(extension);
+        File.Delete(path);
+        try
+        {
+            Export(exporter(path));
+            return Triangles(Import(cb => importer(cb, path)));
+        }
+        finally
+        {
+            FileImportExport.ResetScene();
+        }
+    }
+
+    [Fact]
+    public void ExportStlAndReadBack()
+    {
+        Assert.Equal(12, RoundTrip(p => new StlExporter(null, null, p, new MiteZa.fsettings.FExportStlSettings(), false), "." + StringPool.GetString(313769306),
+            (cb, p) => new StlImporter(cb, FileImportExport.ReportLocation, p)));
+    }
+
+    [Fact]
+    public void ExportObjAndReadBack()
+    {
+        Assert.Equal(12, RoundTrip(p => new ObjExporter(null, null, p, false), "." + StringPool.GetString(313769297),
+            (cb, p) => new ObjImporter(cb, FileImportExport.ReportLocation, p)));
+    }
+
+    [Fact]
+    public void ExportPlyAndReadBack()
+    {
+        Assert.Equal(12, RoundTrip(p => new PlyExporter(null, null, p, new MiteZa.fsettings.FExportPlySettings(), false), "." + StringPool.GetString(313769284),
+            (cb, p) => new PlyImporter(cb, FileImportExport.ReportLocation, p, MiteZa.fsettings.FUnit.Millimeters)));
+    }
+
+    [Fact]
+    public void ExportAmfAndReadBack()
+    {
+        Assert.Equal(12, RoundTrip(p => new AdditiveManufacturingExporter(null, null, p, false), "." + StringPool.GetString(313769275),
+            (cb, p) => new AmfImporter(cb, FileImportExport.ReportLocation, p, true)));
+    }
+
+    [Fact]
+    public void Export3mfAndReadBack()
+    {
+        Assert.Equal(12, RoundTrip(p => new ThreeMfExporter(null, null, p, false), "." + StringPool.GetString(313769262),
+            (cb, p) => new ThreeMfImporter(cb, FileImportExport.ReportLocation, p)));
+    }
+
+    [Fact]
+    public void ExportStlcAndReadBack()
+    {
+        Assert.Equal(12, RoundTrip(p => new StlcExporter(null, null, p, false), "." + StringPool.GetString(313763995),
+            (cb, p) => new StlcImporter(cb, FileImportExport.ReportLocation, p)));
+    }
+
+    [Fact]
+    public void ProjectFileSaveThenOpen()
+    {
+        Assert.Equal(12, RoundTrip(p => new ProjectFileSaver(null, null, p, false), FWinForms.UiTheme.GetVendorName(),
+            (cb, p) => new ProjectFileLoader(cb, FileImportExport.ReportLocation, p)));
     }
 }

@@ -48,6 +48,9 @@ internal sealed class DialogService : ActionLog
 
     public void ShowMessage(string text, string caption, AlertLevel dialogType)
     {
+        // A job's status line without text (WriteLine(null) after each import) shows no box.
+        if (string.IsNullOrEmpty(text))
+            return;
         MessageBoxIcon icon = MessageBoxIcon.Information;
 
         if (dialogType == AlertLevel.ERROR)
