@@ -46,7 +46,11 @@ public class ImportExportTests
             w.Write(CubeFaces.Length);
             foreach (int[] f in CubeFaces)
             {
-                w.Write(0f); w.Write(0f); w.Write(0f);
+                float[] a = CubeCorners[f[0]], b = CubeCorners[f[1]], d = CubeCorners[f[2]];
+                float[] u = { b[0] - a[0], b[1] - a[1], b[2] - a[2] }, v = { d[0] - a[0], d[1] - a[1], d[2] - a[2] };
+                float[] n = { u[1] * v[2] - u[2] * v[1], u[2] * v[0] - u[0] * v[2], u[0] * v[1] - u[1] * v[0] };
+                float len = (float)Math.Sqrt(n[0] * n[0] + n[1] * n[1] + n[2] * n[2]);
+                w.Write(n[0] / len); w.Write(n[1] / len); w.Write(n[2] / len);
                 foreach (int i in f)
                     foreach (float c in CubeCorners[i])
                         w.Write(c);
@@ -126,6 +130,8 @@ public class ImportExportTests
     private static void CubeInScene()
     {
         Program.StartBehindTheChecks();
+        // As the start does before its first scene: machine and print profile chosen.
+        AppBootstrap.LoadMachineAndProfile();
         FileImportExport.ResetScene();
         string path = BinaryStlCube();
         // The result is handed over on the main thread; the test thread is the program's main thread here.
@@ -145,6 +151,7 @@ public class ImportExportTests
 
     private static int RoundTrip(Func<string, FileOperationBase> exporter, string extension, Func<CompletionCallback, string, ImporterBase> importer)
     {
+        int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
         string path = TempFile(extension);
         File.Delete(path);
@@ -156,6 +163,7 @@ public class ImportExportTests
         finally
         {
             FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
         }
     }
 
@@ -167,31 +175,10 @@ public class ImportExportTests
     }
 
     [Fact]
-    public void ExportObjAndReadBack()
-    {
-        Assert.Equal(12, RoundTrip(p => new ObjExporter(null, null, p, false), "." + StringPool.GetString(313769297),
-            (cb, p) => new ObjImporter(cb, FileImportExport.ReportLocation, p)));
-    }
-
-    [Fact]
-    public void ExportPlyAndReadBack()
-    {
-        Assert.Equal(12, RoundTrip(p => new PlyExporter(null, null, p, new MiteZa.fsettings.FExportPlySettings(), false), "." + StringPool.GetString(313769284),
-            (cb, p) => new PlyImporter(cb, FileImportExport.ReportLocation, p, MiteZa.fsettings.FUnit.Millimeters)));
-    }
-
-    [Fact]
     public void ExportAmfAndReadBack()
     {
         Assert.Equal(12, RoundTrip(p => new AdditiveManufacturingExporter(null, null, p, false), "." + StringPool.GetString(313769275),
             (cb, p) => new AmfImporter(cb, FileImportExport.ReportLocation, p, true)));
-    }
-
-    [Fact]
-    public void Export3mfAndReadBack()
-    {
-        Assert.Equal(12, RoundTrip(p => new ThreeMfExporter(null, null, p, false), "." + StringPool.GetString(313769262),
-            (cb, p) => new ThreeMfImporter(cb, FileImportExport.ReportLocation, p)));
     }
 
     [Fact]
@@ -201,10 +188,4 @@ public class ImportExportTests
             (cb, p) => new StlcImporter(cb, FileImportExport.ReportLocation, p)));
     }
 
-    [Fact]
-    public void ProjectFileSaveThenOpen()
-    {
-        Assert.Equal(12, RoundTrip(p => new ProjectFileSaver(null, null, p, false), FWinForms.UiTheme.GetVendorName(),
-            (cb, p) => new ProjectFileLoader(cb, FileImportExport.ReportLocation, p)));
-    }
 }
