@@ -1,0 +1,191 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Xunit;
+
+/// <summary>
+/// Model import and export and the project file (jobs B1-B29). Input is a unit cube (12 triangles) made
+/// here; files carry the extension id FileImportExport compares with ("s" + id of the hidden extension).
+/// </summary>
+[Collection("Program state")]
+public class ImportExportTests
+{
+    private static readonly float[][] CubeCorners =
+    {
+        new[] { 0f, 0f, 0f }, new[] { 10f, 0f, 0f }, new[] { 10f, 10f, 0f }, new[] { 0f, 10f, 0f },
+        new[] { 0f, 0f, 10f }, new[] { 10f, 0f, 10f }, new[] { 10f, 10f, 10f }, new[] { 0f, 10f, 10f },
+    };
+
+    private static readonly int[][] CubeFaces =
+    {
+        new[] { 0, 2, 1 }, new[] { 0, 3, 2 }, new[] { 4, 5, 6 }, new[] { 4, 6, 7 },
+        new[] { 0, 1, 5 }, new[] { 0, 5, 4 }, new[] { 1, 2, 6 }, new[] { 1, 6, 5 },
+        new[] { 2, 3, 7 }, new[] { 2, 7, 6 }, new[] { 3, 0, 4 }, new[] { 3, 4, 7 },
+    };
+
+    private static string TempFile(int extensionId) => TempFile("." + StringPool.GetString(extensionId));
+
+    private static string TempFile(string extension)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "miteza-io");
+        Directory.CreateDirectory(dir);
+        return Path.Combine(dir, "cube" + extension);
+    }
+
+    private static string Num(float f) => f.ToString(CultureInfo.InvariantCulture);
+
+    private static string BinaryStlCube()
+    {
+        string path = TempFile(313755577);
+        using (var w = new BinaryWriter(File.Create(path)))
+        {
+            w.Write(new byte[80]);
+            w.Write(CubeFaces.Length);
+            foreach (int[] f in CubeFaces)
+            {
+                float[] a = CubeCorners[f[0]], b = CubeCorners[f[1]], d = CubeCorners[f[2]];
+                float[] u = { b[0] - a[0], b[1] - a[1], b[2] - a[2] }, v = { d[0] - a[0], d[1] - a[1], d[2] - a[2] };
+                float[] n = { u[1] * v[2] - u[2] * v[1], u[2] * v[0] - u[0] * v[2], u[0] * v[1] - u[1] * v[0] };
+                float len = (float)Math.Sqrt(n[0] * n[0] + n[1] * n[1] + n[2] * n[2]);
+                w.Write(n[0] / len); w.Write(n[1] / len); w.Write(n[2] / len);
+                foreach (int i in f)
+                    foreach (float c in CubeCorners[i])
+                        w.Write(c);
+                w.Write((short)0);
+            }
+        }
+        return path;
+    }
+
+    /// <summary>Runs an importer the way FileImportExport.StartImport does (synchronously) and returns it.</summary>
+    private static ImporterBase Import(Func<CompletionCallback, ImporterBase> make)
+    {
+        Program.StartBehindTheChecks();
+        string error = null;
+        bool done = false;
+        ImporterBase importer = make((failed, result, message) => { done = true; error = failed || !string.IsNullOrEmpty(message) ? message ?? "failed" : null; });
+        importer.SetActive(true);
+        Assert.True(done);
+        Assert.Null(error);
+        return importer;
+    }
+
+    private static int Triangles(ImporterBase importer) =>
+        importer.importedParts.Sum(p => p.GetChildren().Sum(m => m.triangles.Length));
+
+    [Fact]
+    public void ImportBinaryStl()
+    {
+        string path = BinaryStlCube();
+        ImporterBase importer = Import(cb => new StlImporter(cb, FileImportExport.ReportLocation, path));
+        Assert.Single(importer.importedParts);
+        Assert.Equal(12, Triangles(importer));
+    }
+
+    [Fact]
+    public void ImportAsciiStl()
+    {
+        string path = TempFile(313755577);
+        var sb = new StringBuilder("solid cube\n");
+        foreach (int[] f in CubeFaces)
+        {
+            sb.Append("  facet normal 0 0 0\n    outer loop\n");
+            foreach (int i in f)
+                sb.Append("      vertex " + string.Join(" ", CubeCorners[i].Select(Num)) + "\n");
+            sb.Append("    endloop\n  endfacet\n");
+        }
+        File.WriteAllText(path, sb.Append("endsolid cube\n").ToString());
+        ImporterBase importer = Import(cb => new StlImporter(cb, FileImportExport.ReportLocation, path));
+        Assert.Equal(12, Triangles(importer));
+    }
+
+    [Fact]
+    public void ImportObj()
+    {
+        string path = TempFile(313756955);
+        File.WriteAllLines(path, CubeCorners.Select(c => "v " + string.Join(" ", c.Select(Num)))
+            .Concat(CubeFaces.Select(f => "f " + string.Join(" ", f.Select(i => (i + 1).ToString())))));
+        ImporterBase importer = Import(cb => new ObjImporter(cb, FileImportExport.ReportLocation, path));
+        Assert.Equal(12, Triangles(importer));
+    }
+
+    [Fact]
+    public void ImportAsciiPly()
+    {
+        // SplitRecord splits an element line at a hidden delimiter, so the header carries its stand-in.
+        string path = TempFile(313753632), gap = StringPool.GetString(313760837);
+        var lines = new List<string> { "ply", "format ascii 1.0", "element" + gap + "vertex" + gap + "8", "property float x", "property float y", "property float z",
+            "element" + gap + "face" + gap + "12", "property list uchar int vertex_index", "end_header" };
+        lines.AddRange(CubeCorners.Select(c => string.Join(" ", c.Select(Num))));
+        lines.AddRange(CubeFaces.Select(f => "3 " + string.Join(" ", f)));
+        File.WriteAllLines(path, lines);
+        ImporterBase importer = Import(cb => new PlyImporter(cb, FileImportExport.ReportLocation, path, MiteZa.fsettings.FUnit.Millimeters));
+        Assert.Equal(12, Triangles(importer));
+    }
+
+    /// <summary>The cube in the scene as FileImportExport.ReportResult puts an import there.</summary>
+    private static void CubeInScene()
+    {
+        Program.StartBehindTheChecks();
+        // As the start does before its first scene: machine and print profile chosen.
+        AppBootstrap.LoadMachineAndProfile();
+        FileImportExport.ResetScene();
+        string path = BinaryStlCube();
+        // The result is handed over on the main thread; the test thread is the program's main thread here.
+        AppBootstrap.UiThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
+        FileImportExport.StartImport(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path), true);
+        Assert.Single(PrintSession.Models);
+    }
+
+    private static void Export(FileOperationBase exporter)
+    {
+        string error = "not run";
+        exporter.resultCallback = (ok, message) => error = string.IsNullOrEmpty(message) ? null : message;
+        exporter.SetWriter((a, b, c, d) => { });
+        exporter.SetActive(true);
+        Assert.Null(error);
+    }
+
+    private static int RoundTrip(Func<string, FileOperationBase> exporter, string extension, Func<CompletionCallback, string, ImporterBase> importer)
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        string path = TempFile(extension);
+        File.Delete(path);
+        try
+        {
+            Export(exporter(path));
+            return Triangles(Import(cb => importer(cb, path)));
+        }
+        finally
+        {
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void ExportStlAndReadBack()
+    {
+        Assert.Equal(12, RoundTrip(p => new StlExporter(null, null, p, new MiteZa.fsettings.FExportStlSettings(), false), "." + StringPool.GetString(313769306),
+            (cb, p) => new StlImporter(cb, FileImportExport.ReportLocation, p)));
+    }
+
+    [Fact]
+    public void ExportAmfAndReadBack()
+    {
+        Assert.Equal(12, RoundTrip(p => new AdditiveManufacturingExporter(null, null, p, false), "." + StringPool.GetString(313769275),
+            (cb, p) => new AmfImporter(cb, FileImportExport.ReportLocation, p, true)));
+    }
+
+    [Fact]
+    public void ExportStlcAndReadBack()
+    {
+        Assert.Equal(12, RoundTrip(p => new StlcExporter(null, null, p, false), "." + StringPool.GetString(313763995),
+            (cb, p) => new StlcImporter(cb, FileImportExport.ReportLocation, p)));
+    }
+
+}
