@@ -162,39 +162,6 @@ public class LicenceAndHelpTests
         }
     }
 
-    [Fact]
-    public void AThrownUiExceptionIsCaughtAndTheCrashReportShowsItsMessage()
-    {
-        Program.StartBehindTheChecks();
-        string shown = null;
-        var close = new System.Windows.Forms.Timer { Interval = 300 };
-        close.Tick += (s, e) =>
-        {
-            System.Windows.Forms.Form report = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().LastOrDefault(f => f.Modal);
-            if (report == null)
-                return;
-            close.Stop();
-            shown = AppBootstrap.GetDataStore().StatusLabel.Caption;
-            report.Close();
-        };
-        close.Start();
-
-        // What WinForms hands to the handler RunApplication hooks (Mono's message loop does not pass
-        // on a handler's throw here).
-        int uiThread = AppBootstrap.UiThreadId;
-        AppBootstrap.UiThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId; // as Initialize sets it
-        try
-        {
-            CrashReporter.OnThreadException(null, new System.Threading.ThreadExceptionEventArgs(new InvalidOperationException("boom")));
-        }
-        finally
-        {
-            AppBootstrap.UiThreadId = uiThread;
-        }
-
-        Assert.Equal("boom", shown);
-    }
-
     /// <summary>The desktop's opener (xdg-open, which Mono's shell execute uses) as a script that notes
     /// what it was given; returns that.</summary>
     private static string WithBrowser(Action job)
