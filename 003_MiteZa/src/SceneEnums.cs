@@ -67,7 +67,7 @@ public enum RenderPass
 public enum ObjectKind
 {
     None,
-    Model,
+    Model = None,
     Normal = Model,
     Default,
     Solid,
