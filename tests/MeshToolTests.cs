@@ -50,6 +50,8 @@ public class MeshToolTests : IDisposable
     private static StlModel Place(string name, params ConnectedMesh[] meshes)
     {
         var model = new StlModel(name, meshes.ToList());
+        // As ImporterBase.FinalizeImport finishes a part.
+        model.UpdateBounds();
         PrintSession.Models.Add(model);
         model.SetIsStale(true);
         return model;
@@ -67,5 +69,43 @@ public class MeshToolTests : IDisposable
         Run(new JoinDisjointMeshCommand());
         var joined = Assert.Single(PrintSession.Models);
         Assert.Equal(24, Triangles(joined));
+    }
+
+    [Fact]
+    public void D2_SplitDisjoint_TwoCubesBecomeTwoParts()
+    {
+        var joined = ConnectedMesh.MergeMeshes(new List<FoldableMesh> { Cube(), Cube(20) }, SKColors.Gray);
+        Place("pair", joined);
+        Run(new SplitDisjointTool());
+        Assert.Equal(2, PrintSession.Models.Count);
+        Assert.All(PrintSession.Models, m => Assert.Equal(12, Triangles(m)));
+    }
+
+    [Fact]
+    public void D4_MeshCombine_TouchingCubesBecomeOnePart()
+    {
+        Place("a", Cube());
+        Place("b", Cube(10));
+        Run(new MeshCombineCommand());
+        var combined = Assert.Single(PrintSession.Models);
+        Assert.Equal(24, Triangles(combined));
+    }
+
+    [Fact]
+    public void D9_Hollow_CubeGetsAnInnerShellAndLessVolume()
+    {
+        var cube = Place("cube", Cube(s: 20));
+        float solid = cube.GetChildren()[0].ComputeVolume();
+        var settings = new HollowingSettings { WallThickness = 2, ReduceMesh = false };
+        Assert.True(settings.ValidateFilters(new string[0]));
+        object result = null;
+        var done = new System.Threading.ManualResetEvent(false);
+        var outcome = new HollowCommand().RunHollow(null, (cancelled, r, message) => { result = r; done.Set(); }, settings);
+        Assert.Equal(CommandResult.BackgroundWorkStarted, outcome);
+        Assert.True(done.WaitOne(60000));
+        PrintSession.ActiveDocument.AddNode((CompositeNode)result, false);
+        FoldableMesh hollow = Assert.Single(cube.GetChildren());
+        Assert.True(hollow.GetTriangles().Length > 12);
+        Assert.InRange(hollow.ComputeVolume(), 0.2f * solid, 0.8f * solid);
     }
 }
