@@ -30,21 +30,40 @@ public class MeshToolTests : IDisposable
         PrintSession.ActiveDocument = new UndoHistory();
     }
 
-    /// <summary>A closed axis-aligned cube of 12 outward triangles.</summary>
-    private static List<Triangle2> CubeTriangles(float x, float y, float z, float s)
+    /// <summary>A closed axis-aligned cube, each face an n x n grid of outward triangle pairs.</summary>
+    private static List<Triangle2> CubeTriangles(float x, float y, float z, float s, int n = 1)
     {
-        var p = new Vector32[8];
-        for (int i = 0; i < 8; i++)
-            p[i] = new Vector32(x + ((i & 1) != 0 ? s : 0), y + ((i & 2) != 0 ? s : 0), z + ((i & 4) != 0 ? s : 0));
-        int[] f = { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
         var list = new List<Triangle2>();
-        for (int i = 0; i < f.Length; i += 3)
-            list.Add(new Triangle2(p[f[i]], p[f[i + 1]], p[f[i + 2]]));
+        for (int axis = 0; axis < 3; axis++)
+            for (int side = 0; side < 2; side++)
+                for (int i = 0; i < n; i++)
+                    for (int j = 0; j < n; j++)
+                    {
+                        Func<int, int, Vector32> at = (u, v) =>
+                        {
+                            var c = new float[3];
+                            c[axis] = side * s;
+                            c[(axis + 1) % 3] = (i + u) * s / n;
+                            c[(axis + 2) % 3] = (j + v) * s / n;
+                            return new Vector32(x + c[0], y + c[1], z + c[2]);
+                        };
+                        // Outward winding: counter-clockwise seen from outside.
+                        if (side == 1)
+                        {
+                            list.Add(new Triangle2(at(0, 0), at(1, 0), at(1, 1)));
+                            list.Add(new Triangle2(at(0, 0), at(1, 1), at(0, 1)));
+                        }
+                        else
+                        {
+                            list.Add(new Triangle2(at(0, 0), at(1, 1), at(1, 0)));
+                            list.Add(new Triangle2(at(0, 0), at(0, 1), at(1, 1)));
+                        }
+                    }
         return list;
     }
 
-    private static ConnectedMesh Cube(float x = 0, float y = 0, float z = 0, float s = 10)
-        => new ConnectedMesh(PrintSession.NextObjectColor(), CubeTriangles(x, y, z, s));
+    private static ConnectedMesh Cube(float x = 0, float y = 0, float z = 0, float s = 10, int n = 1)
+        => new ConnectedMesh(PrintSession.NextObjectColor(), CubeTriangles(x, y, z, s, n));
 
     /// <summary>An imported part on the platform, selected.</summary>
     private static StlModel Place(string name, params ConnectedMesh[] meshes)
@@ -107,5 +126,17 @@ public class MeshToolTests : IDisposable
         FoldableMesh hollow = Assert.Single(cube.GetChildren());
         Assert.True(hollow.GetTriangles().Length > 12);
         Assert.InRange(hollow.ComputeVolume(), 0.2f * solid, 0.8f * solid);
+    }
+
+    [Fact]
+    public void D8_Reduce_HalfTheTrianglesGo()
+    {
+        var model = Place("fine", Cube(n: 6));
+        object result = null;
+        // SliceJobPage's run: the models in view, percentage, triangle-count mode; run on this thread.
+        var job = new MeshOptimizer(null, (stopped, r, message) => result = r, PrintSession.GetModelsForView().ToList(), 50, true);
+        job.SetActive(true);
+        PrintSession.ActiveDocument.RecordAction((CompositeNode)result, false);
+        Assert.InRange(Triangles(model), 1, 6 * 6 * 12 * 3 / 4);
     }
 }
