@@ -139,4 +139,20 @@ public class MeshToolTests : IDisposable
         PrintSession.ActiveDocument.RecordAction((CompositeNode)result, false);
         Assert.InRange(Triangles(model), 1, 6 * 6 * 12 * 3 / 4);
     }
+
+    [Fact]
+    public void D13_MeshErrors_OpenCubeCountsItsNakedEdgesAndOneHole()
+    {
+        var open = CubeTriangles(0, 0, 0, 10);
+        open.RemoveAt(0);
+        var mesh = new ConnectedMesh(SKColors.Gray, open);
+        Place("open", mesh);
+        // MeshCheckPanel's run over the models in view, on this thread.
+        bool finished = false;
+        new MeshProcessingTask((message, step, total, name) => { }, (stopped, message) => finished = !stopped, PrintSession.GetModelsForView()).SetActive(true);
+        Assert.True(finished);
+        Assert.Equal(3, mesh.openEdges.Count);
+        Assert.Equal(1, mesh.boundaryLoops.Count + mesh.holeLoops.Count);
+        Assert.Equal(1, mesh.pickedFace);
+    }
 }
