@@ -155,4 +155,20 @@ public class MeshToolTests : IDisposable
         Assert.Equal(1, mesh.boundaryLoops.Count + mesh.holeLoops.Count);
         Assert.Equal(1, mesh.pickedFace);
     }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void D12_Repair_EndsOnItsOwnMessageWithoutTheToolOrTheServer(bool useServer)
+    {
+        var open = CubeTriangles(0, 0, 0, 10);
+        open.RemoveAt(0);
+        Place("open", new ConnectedMesh(SKColors.Gray, open));
+        string reported = null;
+        int calls = 0;
+        // StartupPage's run, on this thread.
+        new MeshRepairJob((message, step, total, name) => { }, (failed, result, message) => { calls++; reported = message; }, PrintSession.GetModelsForView().ToList(), useServer).SetActive(true);
+        Assert.Equal(1, calls);
+        Assert.False(string.IsNullOrEmpty(reported));
+    }
 }
