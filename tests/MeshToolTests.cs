@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MiteZa.objects;
+using SkiaSharp;
+using Xunit;
+
+/// <summary>
+/// Mesh tools (issue 6, jobs D1-D22), run behind the licence checks through the commands and the
+/// mesh code they run. Models are put on the platform as the importers build them.
+/// </summary>
+[Collection("Program state")]
+public class MeshToolTests : IDisposable
+{
+    public MeshToolTests()
+    {
+        Program.StartBehindTheChecks();
+        if (AppBootstrap.GetMainForm() == null)
+            AppBootstrap.SetMainForm(new MainPresenter(AppBootstrap.ResourceProvider.GetCache()));
+        PrintSession.ActiveDocument = new UndoHistory();
+        PrintSession.Models.Clear();
+        // A machine and profile picked, as the window's and the console's start do.
+        AppBootstrap.LoadMachineAndProfile();
+        PrintSession.RefreshSliceState();
+    }
+
+    public void Dispose()
+    {
+        PrintSession.Models.Clear();
+        PrintSession.ActiveDocument = new UndoHistory();
+    }
+
+    /// <summary>A closed axis-aligned cube, each face an n x n grid of outward triangle pairs.</summary>
+    private static List<Triangle2> CubeTriangles(float x, float y, float z, float s, int n = 1)
+    {
+        var list = new List<Triangle2>();
+        for (int axis = 0; axis < 3; axis++)
+            for (int side = 0; side < 2; side++)
+                for (int i = 0; i < n; i++)
+                    for (int j = 0; j < n; j++)
+                    {
+                        Func<int, int, Vector32> at = (u, v) =>
+                        {
+                            var c = new float[3];
+                            c[axis] = side * s;
+                            c[(axis + 1) % 3] = (i + u) * s / n;
+                            c[(axis + 2) % 3] = (j + v) * s / n;
+                            return new Vector32(x + c[0], y + c[1], z + c[2]);
+                        };
+                        // Outward winding: counter-clockwise seen from outside.
+                        if (side == 1)
+                        {
+                            list.Add(new Triangle2(at(0, 0), at(1, 0), at(1, 1)));
+                            list.Add(new Triangle2(at(0, 0), at(1, 1), at(0, 1)));
+                        }
+                        else
+                        {
+                            list.Add(new Triangle2(at(0, 0), at(1, 1), at(1, 0)));
+                            list.Add(new Triangle2(at(0, 0), at(0, 1), at(1, 1)));
+                        }
+                    }
+        return list;
+    }
+
+    private static ConnectedMesh Cube(float x = 0, float y = 0, float z = 0, float s = 10, int n = 1)
+        => new ConnectedMesh(PrintSession.NextObjectColor(), CubeTriangles(x, y, z, s, n));
+
+    /// <summary>An imported part on the platform, selected.</summary>
+    private static StlModel Place(string name, params ConnectedMesh[] meshes)
+    {
+        var model = new StlModel(name, meshes.ToList());
+        // As ImporterBase.FinalizeImport finishes a part.
+        model.UpdateBounds();
+        PrintSession.Models.Add(model);
+        model.SetIsStale(true);
+        return model;
+    }
+
+    private static void Run(DocumentBase command) => command.RaiseChanged();
+
+    private static int Triangles(StlModel model) => model.GetChildren().Sum(m => m.GetTriangles().Length);
+
+    [Fact]
+    public void D1_JoinDisjointMeshes_TwoPartsBecomeOne()
+    {
+        Place("a", Cube());
+        Place("b", Cube(20));
+        Run(new JoinDisjointMeshCommand());
+        var joined = Assert.Single(PrintSession.Models);
+        Assert.Equal(24, Triangles(joined));
+    }
+
+    [Fact]
+    public void D2_SplitDisjoint_TwoCubesBecomeTwoParts()
+    {
+        var joined = ConnectedMesh.MergeMeshes(new List<FoldableMesh> { Cube(), Cube(20) }, SKColors.Gray);
+        Place("pair", joined);
+        Run(new SplitDisjointTool());
+        Assert.Equal(2, PrintSession.Models.Count);
+        Assert.All(PrintSession.Models, m => Assert.Equal(12, Triangles(m)));
+    }
+
+    [Fact]
+    public void D4_MeshCombine_TouchingCubesBecomeOnePart()
+    {
+        Place("a", Cube());
+        Place("b", Cube(10));
+        Run(new MeshCombineCommand());
+        var combined = Assert.Single(PrintSession.Models);
+        Assert.Equal(24, Triangles(combined));
+    }
+
+    [Fact]
+    public void D9_Hollow_CubeGetsAnInnerShellAndLessVolume()
+    {
+        var cube = Place("cube", Cube(s: 20));
+        float solid = cube.GetChildren()[0].ComputeVolume();
+        var settings = new HollowingSettings { WallThickness = 2, ReduceMesh = false };
+        Assert.True(settings.ValidateFilters(new string[0]));
+        object result = null;
+        var done = new System.Threading.ManualResetEvent(false);
+        var outcome = new HollowCommand().RunHollow(null, (cancelled, r, message) => { result = r; done.Set(); }, settings);
+        Assert.Equal(CommandResult.BackgroundWorkStarted, outcome);
+        Assert.True(done.WaitOne(60000));
+        PrintSession.ActiveDocument.AddNode((CompositeNode)result, false);
+        FoldableMesh hollow = Assert.Single(cube.GetChildren());
+        Assert.True(hollow.GetTriangles().Length > 12);
+        Assert.InRange(hollow.ComputeVolume(), 0.2f * solid, 0.8f * solid);
+    }
+
+    [Fact]
+    public void D8_Reduce_HalfTheTrianglesGo()
+    {
+        var model = Place("fine", Cube(n: 6));
+        object result = null;
+        // SliceJobPage's run: the models in view, percentage, triangle-count mode; run on this thread.
+        var job = new MeshOptimizer(null, (stopped, r, message) => result = r, PrintSession.GetModelsForView().ToList(), 50, true);
+        job.SetActive(true);
+        PrintSession.ActiveDocument.RecordAction((CompositeNode)result, false);
+        Assert.InRange(Triangles(model), 1, 6 * 6 * 12 * 3 / 4);
+    }
+
+    [Fact]
+    public void D13_MeshErrors_OpenCubeCountsItsNakedEdgesAndOneHole()
+    {
+        var open = CubeTriangles(0, 0, 0, 10);
+        open.RemoveAt(0);
+        var mesh = new ConnectedMesh(SKColors.Gray, open);
+        Place("open", mesh);
+        // MeshCheckPanel's run over the models in view, on this thread.
+        bool finished = false;
+        new MeshProcessingTask((message, step, total, name) => { }, (stopped, message) => finished = !stopped, PrintSession.GetModelsForView()).SetActive(true);
+        Assert.True(finished);
+        Assert.Equal(3, mesh.openEdges.Count);
+        Assert.Equal(1, mesh.boundaryLoops.Count + mesh.holeLoops.Count);
+        Assert.Equal(1, mesh.pickedFace);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void D12_Repair_EndsOnItsOwnMessageWithoutTheToolOrTheServer(bool useServer)
+    {
+        var open = CubeTriangles(0, 0, 0, 10);
+        open.RemoveAt(0);
+        Place("open", new ConnectedMesh(SKColors.Gray, open));
+        string reported = null;
+        int calls = 0;
+        // StartupPage's run, on this thread.
+        new MeshRepairJob((message, step, total, name) => { }, (failed, result, message) => { calls++; reported = message; }, PrintSession.GetModelsForView().ToList(), useServer).SetActive(true);
+        Assert.Equal(1, calls);
+        Assert.False(string.IsNullOrEmpty(reported));
+    }
+}
