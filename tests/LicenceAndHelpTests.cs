@@ -194,4 +194,94 @@ public class LicenceAndHelpTests
         if (configure != null)
             typeof(BrandSetup).GetMethod(configure, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
     }
+    /// <summary>A tetrahedron read by the .obj importer and laid in the scene as FinalizeImport does.</summary>
+    private static void ModelInScene()
+    {
+        AppBootstrap.LoadMachineAndProfile();
+        FileImportExport.ResetScene();
+        var importer = new ObjImporter(null, null, "tet");
+        importer.SetFileName("tet");
+        string obj = "v 0 0 0\nv 10 0 0\nv 0 10 0\nv 0 0 10\nf 1 3 2\nf 1 2 4\nf 2 3 4\nf 3 1 4\n";
+        using (var reader = new StreamReader(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(obj))))
+            importer.ParseObj(reader);
+        AppBootstrap.Headless = true;
+        importer.OnCompleted();
+        importer.FinalizeImport();
+        AppBootstrap.Headless = false;
+        Assert.Single(PrintSession.Models);
+    }
+
+    /// <summary>Answers every confirmation with the given reply and notes what it was asked.</summary>
+    private sealed class AnsweringLog : ActionLog
+    {
+        public readonly System.Collections.Generic.List<string> Asked = new System.Collections.Generic.List<string>();
+        public bool Reply;
+        public void ShowNoticeWithTitle(string message, string title) { }
+        public void ShowNotice(string message) { }
+        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) => Asked.Add(message);
+        public void ShowReport(string message, bool isError) => Asked.Add(message);
+        public bool Confirm(string message, string title) { Asked.Add(message); return Reply; }
+        public bool ConfirmWithLevel(string message, string title, AlertLevel level) => Confirm(message, title);
+        public bool? AskYesNo(string message, string title) => Confirm(message, title);
+        public void ShowInfo(string message) => Asked.Add(message);
+        public void ShowInfoWithTitle(string message, string title) { }
+        public void ShowWarning(string message) => Asked.Add(message);
+        public void ShowError(string message) => Asked.Add(message);
+        public void ShowException(Exception ex, string message, string title) => Asked.Add(message + ex);
+        public void CopyToClipboard(string text, bool showMessage) { }
+    }
+
+    [Fact]
+    public void AutoSaveWritesASnapshotOfTheSceneAndTheNextStartOffersItsRestore()
+    {
+        Program.StartBehindTheChecks();
+        ModelInScene();
+        var settings = PrintSession.GetAppSettings();
+        // The program's separator is a hidden string, so the folder ends with its stand-in and the
+        // snapshot (folder + time + extension) lands beside the folder; the test moves it in.
+        string sep = FileSystemUtils.GetDirectorySeparator(), parent = Path.Combine(Path.GetTempPath(), "lic-autosave");
+        string folder = Path.Combine(parent, "a") + sep, vendor = UiTheme.GetVendorName();
+        ActionLog previousLog = AppBootstrap.GetLogger();
+        var log = new AnsweringLog { Reply = false };
+        if (Directory.Exists(parent))
+            Directory.Delete(parent, true);
+        Directory.CreateDirectory(folder);
+        // A brand's project extension (a hidden string that starts with a dot) names the snapshot.
+        UiTheme.SetVendorName("." + StringPool.GetString(313766989));
+        settings.AutoSaveFolder = folder;
+        settings.AutoSave = false;
+        try
+        {
+            AutoSaveService.Start();
+            // Switching auto-save on in the settings saves at once.
+            settings.AutoSave = true;
+            MessageBus.GetInstance().Publish(new RefreshEvent());
+            string[] saved = new string[0];
+            for (int i = 0; i < 100 && (saved.Length == 0 || AutoSaveService.SaveInProgress); i++)
+            {
+                System.Threading.Thread.Sleep(100);
+                saved = Directory.GetFiles(parent, "a" + sep + "*" + UiTheme.GetVendorName());
+            }
+            settings.AutoSave = false;
+            MessageBus.GetInstance().Publish(new RefreshEvent());
+            Assert.Single(saved);
+            Assert.True(new FileInfo(saved[0]).Length > 0);
+            string snapshot = Path.Combine(folder, Path.GetFileName(saved[0]).Substring(("a" + sep).Length));
+            File.Move(saved[0], snapshot);
+
+            // The next start finds the snapshot and offers it; declining clears the folder.
+            AppBootstrap.SetLogger(log);
+            AutoSaveService.Start();
+            Assert.Contains(log.Asked, m => m.Contains(snapshot));
+            Assert.Empty(Directory.GetFiles(folder));
+        }
+        finally
+        {
+            AppBootstrap.SetLogger(previousLog);
+            settings.AutoSave = false;
+            settings.AutoSaveFolder = string.Empty;
+            UiTheme.SetVendorName(vendor);
+            FileImportExport.ResetScene();
+        }
+    }
 }
