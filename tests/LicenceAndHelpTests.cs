@@ -284,4 +284,76 @@ public class LicenceAndHelpTests
             FileImportExport.ResetScene();
         }
     }
+    /// <summary>The program's services with a save dialog that the user answers with the given path.</summary>
+    private sealed class SavingServices : IAppServices
+    {
+        private readonly IAppServices real = new ServiceFactory();
+        private readonly string path;
+        public SavingServices(string path) => this.path = path;
+        public IColorMapper GetColorMapper() => real.GetColorMapper();
+        public FileDialog GetPathProvider() => real.GetPathProvider();
+        public ConfirmDialog GetStorage() => real.GetStorage();
+        public DialogBase GetLogger() => new AnsweredSaveDialog(path);
+        public IModelItem GetSlot(int index) => real.GetSlot(index);
+        public IEditorHost GetCache() => real.GetCache();
+        public Document OpenFile(string file, bool flip = false) => real.OpenFile(file, flip);
+        public IPanelView CreateEntry(string file, bool build = true) => real.CreateEntry(file, build);
+    }
+
+    private sealed class AnsweredSaveDialog : DialogBase
+    {
+        private readonly string path;
+        public AnsweredSaveDialog(string path) => this.path = path;
+        public bool ShowDialog() => true;
+        public string GetSelectedPath() => path;
+        public string GetFileName() => path;
+        public string __n1e274ca642c2cd069095ad8c() => path;
+        public void SetFileName(string p) { }
+        public void SetDefaultFileName(string p) { }
+        public int GetFilterIndex() => 0;
+        public void SetFilterIndex(int index) { }
+        public bool __n052786cc4e11f40ad12774f3() => true;
+        public string GetTitle() => string.Empty;
+        public void SetTitle(string title) { }
+        public void SetFilter(System.Collections.Generic.List<TypeKey> keys, bool showAll) { }
+        public void SetFileTypes(System.Collections.Generic.List<TypeKey> keys, bool showAll) { }
+        public void __n3835b360d604027d2f7399c1(System.Collections.Generic.List<TypeKey> keys, bool showAll) { }
+        public void SetFilter(string p, string name) { }
+        public bool HasKnownExtension() => true;
+        public string GetFileExtension() => Path.GetExtension(path);
+        public void Dispose() { }
+    }
+
+    [Fact]
+    public void CrashReportIsSavedAsAZipHoldingTheExceptionWhereTheSaveDialogPoints()
+    {
+        Program.StartBehindTheChecks();
+        string zip = Path.Combine(Path.GetTempPath(), "lic-crash.zip");
+        File.Delete(zip);
+        IAppServices services = AppBootstrap.ResourceProvider;
+        ActionLog previousLog = AppBootstrap.GetLogger();
+        var log = new AnsweringLog();
+        try
+        {
+            AppBootstrap.SetLogger(log);
+            AppBootstrap.Headless = true;
+            CrashReporter.OnUnhandledException(this, new UnhandledExceptionEventArgs(new InvalidOperationException("lic-crash"), false));
+            AppBootstrap.Headless = false;
+            AppBootstrap.ResourceProvider = new SavingServices(zip);
+            // The Save button's click, raised on the button itself (the panel is not shown).
+            typeof(System.Windows.Forms.Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(AppBootstrap.GetDataStore().SendButton, new object[] { EventArgs.Empty });
+
+            using (var archive = Ionic.Zip.ZipFile.Read(zip))
+            using (var reader = new StreamReader(archive.Entries.Single().OpenReader()))
+                Assert.Contains("lic-crash", reader.ReadToEnd());
+            Assert.Contains(log.Asked, m => m.Contains(zip));
+        }
+        finally
+        {
+            AppBootstrap.Headless = false;
+            AppBootstrap.ResourceProvider = services;
+            AppBootstrap.SetLogger(previousLog);
+        }
+    }
 }
