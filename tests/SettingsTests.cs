@@ -1,0 +1,298 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MiteZa;
+using MiteZa.code;
+using MiteZa.fsettings;
+using MiteZa.fsettings.workflow;
+using Xunit;
+
+/// <summary>
+/// Settings, machines and profiles (jobs H1-H17): saved settings load again with the same values,
+/// configuration import/export, machines added from files, and the console's setting commands.
+/// </summary>
+[Collection("Program state")]
+public class SettingsTests
+{
+    private static string TempFile(string name)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "miteza-settings-tests");
+        Directory.CreateDirectory(dir);
+        return Path.Combine(dir, name);
+    }
+
+    /// <summary>The command-line start's next step: the current machine and its profiles are picked.</summary>
+    private static void StartWithMachine()
+    {
+        Program.StartBehindTheChecks();
+        if (PrintSession.GetCurrentMachine() == null)
+            AppBootstrap.LoadMachineAndProfile();
+    }
+
+    /// <summary>
+    /// Runs a job whose end is a message box (the program shows its results and errors in one, headless
+    /// too) and closes each box with the keyboard as a user would; returns whether a box was closed.
+    /// </summary>
+    private static bool AnsweringMessageBoxes(Action run)
+    {
+        bool done = false, closed = false;
+        string[] captions = { ResourceStrings.ResourceString216(), ResourceStrings.ResourceString313701234() };
+        var closer = new System.Threading.Thread(() =>
+        {
+            while (!done)
+            {
+                System.Threading.Thread.Sleep(300);
+                foreach (string caption in captions)
+                {
+                    using (var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdotool", "search --name " + caption + " windowfocus --sync key Return") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
+                    {
+                        p.WaitForExit();
+                        closed |= p.ExitCode == 0;
+                    }
+                }
+            }
+        }) { IsBackground = true };
+        closer.Start();
+        try
+        {
+            run();
+        }
+        finally
+        {
+            done = true;
+            closer.Join();
+        }
+        return closed;
+    }
+
+    private static string RunHeadless(Func<CommandResult> run, out CommandResult result)
+    {
+        var output = new StringWriter();
+        TextWriter previous = Console.Out;
+        Console.SetOut(output);
+        AppBootstrap.Headless = true;
+        try
+        {
+            result = run();
+        }
+        finally
+        {
+            AppBootstrap.Headless = false;
+            Console.SetOut(previous);
+        }
+        return output.ToString();
+    }
+
+    [Fact]
+    public void SavedSettingsLoadAgainWithTheSameValues()
+    {
+        Program.StartBehindTheChecks();
+        FSettings settings = PrintSession.GetAppSettings();
+        int minutes = settings.AutoSaveEveryMinutes;
+        settings.AutoSaveEveryMinutes = 37;
+        settings.ToolBarOnLeft = !settings.ToolBarOnLeft;
+        Machine machine = settings.Machines2[0];
+        string file = TempFile("settings.xml");
+        try
+        {
+            SettingsManager.SaveSettings(settings, file);
+            FSettings loaded = SettingsManager.LoadSettings(file);
+
+            Assert.Equal(37, loaded.AutoSaveEveryMinutes);
+            Assert.Equal(settings.ToolBarOnLeft, loaded.ToolBarOnLeft);
+            Assert.Equal(settings.Machines2.Count, loaded.Machines2.Count);
+            Machine back = loaded.Machines2[0];
+            Assert.Equal(machine.Id, back.Id);
+            Assert.Equal(machine.Name, back.Name);
+            Assert.Equal(machine.printprofiles.Count, back.printprofiles.Count);
+            Assert.Equal(machine.printprofiles[0].PName, back.printprofiles[0].PName);
+        }
+        finally
+        {
+            settings.AutoSaveEveryMinutes = minutes;
+            settings.ToolBarOnLeft = !settings.ToolBarOnLeft;
+        }
+    }
+
+    [Fact]
+    public void ASettingsFileThatDoesNotParseIsSetAsideAndDefaultsAreWritten()
+    {
+        Program.StartBehindTheChecks();
+        FSettings previous = PrintSession.GetAppSettings();
+        string path = AppBootstrap.GetAppDataFolder() + StringPool.GetString(313758347);
+        byte[] saved = File.ReadAllBytes(path);
+        try
+        {
+            File.WriteAllText(path, "<not settings");
+            Assert.False(SettingsManager.LoadOrCreateSettings());
+            Assert.NotEmpty(SettingsManager.LastError);
+            Assert.NotNull(PrintSession.GetAppSettings());
+            Assert.NotSame(previous, PrintSession.GetAppSettings());
+            Assert.True(File.Exists(path));
+        }
+        finally
+        {
+            File.WriteAllBytes(path, saved);
+            PrintSession.SetAppSettings(previous);
+        }
+    }
+
+    [Fact]
+    public void ExportedConfigurationImportsAgain()
+    {
+        Program.StartBehindTheChecks();
+        FSettings previous = PrintSession.GetAppSettings();
+        string file = TempFile("config.xml");
+        var export = new LicensePathSetting { LicensePath = file };
+        try
+        {
+            var import = new OutputPathSettings { Path = file };
+            CommandResult exported = default, imported = default;
+            AnsweringMessageBoxes(() => exported = ToolbarCommands.ExportConfiguration.ExportToFile(export));
+            AnsweringMessageBoxes(() => imported = ToolbarCommands.ImportConfig.ImportConfiguration(import));
+
+            Assert.Equal(CommandResult.Success, exported);
+            Assert.Equal(CommandResult.Success, imported);
+
+            Assert.NotSame(previous, PrintSession.GetAppSettings());
+            Assert.Equal(previous.Machines2.Select(m => m.Id), PrintSession.GetAppSettings().Machines2.Select(m => m.Id));
+        }
+        finally
+        {
+            PrintSession.SetAppSettings(previous);
+        }
+    }
+
+    [Fact]
+    public void ImportingAMissingConfigurationFileFailsAndKeepsTheSettings()
+    {
+        Program.StartBehindTheChecks();
+        FSettings previous = PrintSession.GetAppSettings();
+        var import = new OutputPathSettings { Path = TempFile("no-such-config.xml") };
+
+        CommandResult result = default;
+        bool shown = AnsweringMessageBoxes(() => result = ToolbarCommands.ImportConfig.ImportConfiguration(import));
+
+        Assert.Equal(CommandResult.Error, result);
+        Assert.True(shown);
+        Assert.Same(previous, PrintSession.GetAppSettings());
+    }
+
+    [Fact]
+    public void AMachineExportedToAFileIsAddedAgainUnderANewIdAndAUniqueName()
+    {
+        Program.StartBehindTheChecks();
+        FSettings settings = PrintSession.GetAppSettings();
+        Machine machine = settings.Machines2[0];
+        string file = TempFile("machine.xml");
+        MachineHelpers.ExportMachineToXml(file, machine);
+        int count = settings.Machines2.Count;
+        try
+        {
+            MachineHelpers.ImportMachineFile(file, out bool isValid, out string message);
+
+            Assert.True(isValid, message);
+            Assert.Equal(count + 1, settings.Machines2.Count);
+            Machine added = settings.Machines2.Last();
+            Assert.NotEqual(machine.Id, added.Id);
+            Assert.NotEqual(machine.Name, added.Name);
+            Assert.Equal(machine.PixelsX, added.PixelsX);
+        }
+        finally
+        {
+            while (settings.Machines2.Count > count)
+                settings.Machines2.RemoveAt(settings.Machines2.Count - 1);
+        }
+    }
+
+    [Fact]
+    public void AMachineFileThatIsNoMachineIsReportedAndNothingIsAdded()
+    {
+        Program.StartBehindTheChecks();
+        FSettings settings = PrintSession.GetAppSettings();
+        string file = TempFile("bad-machine.xml");
+        File.WriteAllText(file, "<Nothing/>");
+        int count = settings.Machines2.Count;
+
+        MachineHelpers.ImportMachineFile(file, out bool isValid, out string message);
+
+        Assert.False(isValid);
+        Assert.NotEmpty(message);
+        Assert.Equal(count, settings.Machines2.Count);
+    }
+
+    [Fact]
+    public void WorkflowSavedToAFileLoadsWithItsSteps()
+    {
+        Program.StartBehindTheChecks();
+        var workflow = new FWorkFlow();
+        WorkflowStorage.AddDefaultSteps(workflow);
+        string file = TempFile("workflow.xml");
+
+        Assert.True(WorkflowStorage.SaveWorkflow(file, workflow).GetValue());
+        FWorkFlow loaded = WorkflowStorage.LoadWorkflow(file).GetValue();
+
+        Assert.Equal(workflow.Steps.Count, loaded.Steps.Count);
+        Assert.Equal(workflow.Steps.Select(s => s.CommandsIds.Count), loaded.Steps.Select(s => s.CommandsIds.Count));
+    }
+
+    [Fact]
+    public void ListMachinesWritesOneLinePerMachine()
+    {
+        Program.StartBehindTheChecks();
+        string output = RunHeadless(() => ToolbarCommands.ListMachines.Execute(), out CommandResult result);
+
+        Assert.Equal(CommandResult.Success, result);
+        foreach (Machine machine in PrintSession.GetAppSettings().Machines2)
+            Assert.Contains(machine.Id + StringPool.GetString(313760837) + machine.Name, output);
+    }
+
+    [Fact]
+    public void MachineProfileListsThePrintProfilesOfTheCurrentMachine()
+    {
+        StartWithMachine();
+        string output = RunHeadless(() => ToolbarCommands.MachineProfile.Execute(), out CommandResult result);
+
+        Assert.Equal(CommandResult.Success, result);
+        foreach (PrintProfile profile in PrintSession.GetCurrentMachine().printprofiles)
+            Assert.Contains(profile.PId + StringPool.GetString(313760837) + profile.PName, output);
+    }
+
+    [Fact]
+    public void SettingQueryReadsTheNamedSettingOfTheCurrentMachine()
+    {
+        StartWithMachine();
+        var query = new SettingItem5 { SettingType = FSettingType.Machine, Name = "Name" };
+
+        string output = RunHeadless(() => ToolbarCommands.SettingQuery.Execute(query), out CommandResult result);
+
+        Assert.Equal(CommandResult.Success, result);
+        Assert.Equal(PrintSession.GetCurrentMachine().Name, output.Trim());
+    }
+
+    [Fact]
+    public void SetSettingAndSettingQueryRefuseAnUnknownName()
+    {
+        StartWithMachine();
+        var entry = new SettingEntry2 { SettingType = FSettingType.PrintProfile, Name = "NoSuchSetting", Value = "1" };
+        var query = new SettingItem5 { SettingType = FSettingType.PrintProfile, Name = "NoSuchSetting" };
+
+        string output = RunHeadless(() => ToolbarCommands.SetSetting.ApplySetting(entry), out CommandResult set);
+        output += RunHeadless(() => ToolbarCommands.SettingQuery.Execute(query), out CommandResult get);
+
+        Assert.Equal(CommandResult.Error, set);
+        Assert.Equal(CommandResult.Error, get);
+        Assert.Contains(StringPool.GetString(313596127) + "NoSuchSetting", output);
+    }
+
+    [Fact]
+    public void SetSettingWithAnArgumentThatIsNoPairIsRefusedBeforeAnythingChanges()
+    {
+        Program.StartBehindTheChecks();
+        string output = RunHeadless(() => ToolbarCommands.SetSetting.Execute("name"), out CommandResult result);
+
+        Assert.Equal(CommandResult.InvalidArguments, result);
+        Assert.Contains(StringPool.GetString(313782692) + "name", output);
+    }
+}
