@@ -223,6 +223,33 @@ public class SettingsTests
     }
 
     [Fact]
+    public void TheOnlineMachineLibraryThatCannotBeReachedAnswersWithItsConnectError()
+    {
+        Program.StartBehindTheChecks();
+        var library = new SettingsManager();
+        var answers = new List<string>();
+
+        library.DownloadMachineList(1, (m, c, t, d) => { }, (failed, result, message) => answers.Add(failed + "|" + message), false);
+
+        Assert.Single(answers);
+        Assert.StartsWith("True|" + ResourceStrings.ResourceString220(), answers[0]);
+    }
+
+    [Fact]
+    public void UpdateMachineFromTheLibraryThatCannotBeReachedKeepsTheMachine()
+    {
+        StartWithMachine();
+        Machine machine = PrintSession.GetCurrentMachine();
+        var options = new MachineUpdateSettings { MachineId = machine.Id };
+
+        string output = RunHeadless(() => ToolbarCommands.MachineUpdate.UpdateMachine(options), out CommandResult result);
+
+        Assert.Equal(CommandResult.Error, result);
+        Assert.Contains(ResourceStrings.ResourceString220(), output);
+        Assert.Contains(machine, PrintSession.GetAppSettings().Machines2);
+    }
+
+    [Fact]
     public void WorkflowSavedToAFileLoadsWithItsSteps()
     {
         Program.StartBehindTheChecks();
