@@ -135,4 +135,43 @@ public class SupportTests : IDisposable
         Assert.False(analyzer.EnclosedFlags[part.Id]);
         Assert.Empty(analyzer.BlockGroups[part.Id]);
     }
+
+    /// <summary>The main window and its scene view, loaded once, as the program shows them.</summary>
+    private static void EnsureMainWindow()
+    {
+        if (AppBootstrap.GetConfigService() == null)
+        {
+            IEditorHost host = AppBootstrap.ResourceProvider.GetCache();
+            AppBootstrap.SetMainForm(new MainPresenter(host));
+            var form = (MainForm)host;
+            form.Show();
+            System.Windows.Forms.Application.DoEvents();
+            form.Hide();
+        }
+    }
+
+    /// <summary>Clicks on the part as the viewport reports them (point and surface normal), then Enter.</summary>
+    private static void PickAndEnter(StlModel part, params Vector32[] points)
+    {
+        foreach (Vector32 p in points)
+            MessageBus.GetInstance().Publish(new SupportSegmentData(0, 0, 0, part, p, new Vector32(0f, 0f, -1f), default(Triangle2), 0, default(ValueRange)));
+        PrintSession.ActiveTool.ApplyChanges();
+        PrintSession.ResetActiveTool();
+    }
+
+    private static int StructureMembers(StlModel part)
+    {
+        StructureModel s = part.GetChildren2().OfType<StructureModel>().SingleOrDefault();
+        return s == null ? 0 : s.GetNodes().Count + s.GetBeams().Count;
+    }
+
+    [Fact]
+    public void E2_ArrayPlacementPutsSupportsAlongThePickedLine()
+    {
+        StlModel part = RaisedPart();
+        EnsureMainWindow();
+        ToolbarCommands.Supports.RaiseChanged();
+        PickAndEnter(part, new Vector32(-4f, 0f, 5f), new Vector32(4f, 0f, 5f));
+        Assert.True(StructureMembers(part) >= 2);
+    }
 }
