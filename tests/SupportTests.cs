@@ -174,4 +174,30 @@ public class SupportTests : IDisposable
         PickAndEnter(part, new Vector32(-4f, 0f, 5f), new Vector32(4f, 0f, 5f));
         Assert.True(StructureMembers(part) >= 2);
     }
+
+    [Theory]
+    [InlineData("single")]
+    [InlineData("basic")]
+    [InlineData("lattice")]
+    [InlineData("internal")]
+    [InlineData("tree")]
+    public void E3_ManualSupportToolBuildsItsSupportAtThePickedPoints(string type)
+    {
+        StlModel part = RaisedPart();
+        EnsureMainWindow();
+        DocumentBase tool = type == "single" ? ToolbarCommands.SingleSupport : type == "basic" ? ToolbarCommands.BasicSupport : type == "lattice" ? ToolbarCommands.LatticeSupport : type == "internal" ? (DocumentBase)ToolbarCommands.InternalSupport : ToolbarCommands.TreeSupport;
+        tool.RaiseChanged();
+        PickAndEnter(part, new Vector32(-3f, -3f, 5f), new Vector32(3f, 3f, 5f));
+        Assert.True(StructureMembers(part) >= 2);
+    }
+
+    [Fact]
+    public void E3_CrossSupportBindsAWallToThePart()
+    {
+        StlModel part = RaisedPart();
+        EnsureMainWindow();
+        ToolbarCommands.CrossSupport.RaiseChanged();
+        PickAndEnter(part, new Vector32(-3f, 0f, 5f), new Vector32(3f, 0f, 5f));
+        Assert.Contains(part.GetChildren2(), c => c is SupportCrossObject);
+    }
 }
