@@ -200,4 +200,18 @@ public class SupportTests : IDisposable
         PickAndEnter(part, new Vector32(-3f, 0f, 5f), new Vector32(3f, 0f, 5f));
         Assert.Contains(part.GetChildren2(), c => c is SupportCrossObject);
     }
+
+    [Fact]
+    public void E4_VolumeSupportFillsThePickedPolygonUnderThePart()
+    {
+        StlModel part = RaisedPart();
+        var settings = new VolumeSupportSettings { PlacementType = MiteZa.fsettings.VolumeSupportPlacement.ManualPolygonSelection };
+        settings.SelectedPoints = new List<Vector32> { new Vector32(-3f, -3f, 5f), new Vector32(3f, -3f, 5f), new Vector32(3f, 3f, 5f), new Vector32(-3f, 3f, 5f) };
+        Assert.True(settings.ValidateFilters(new string[0]));
+        Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.VolumeSupport.Generate(null, null, settings));
+        WaitForBackgroundWork();
+        // The volume and, with tips, a second mesh of tip heads and beams.
+        BasicMeshSupport support = part.GetChildren2().OfType<BasicMeshSupport>().Single();
+        Assert.All(support.GetMeshes(), m => Assert.NotEmpty(m.GetTriangles()));
+    }
 }

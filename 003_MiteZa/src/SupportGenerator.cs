@@ -132,7 +132,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
         stopwatch.Stop();
         DebugDraw.LogElapsed(StringPool.GetString(313783114), stopwatch);
         running = false;
-        Style.Invoke(stopped, supportNodes, null);
+        Style?.Invoke(stopped, supportNodes, null);
     }
 
     private void BuildSolidSupport (System.Collections.Generic.List<PolygonNode> shapes, VolumeSupportSettings settings, VolumeMesher rayCasting, Vector32[] verts, Vector32[] tris, System.Collections.Generic.List<Triangle2> triangles, System.Collections.Generic.List<Annotation> tips)
