@@ -214,4 +214,25 @@ public class SupportTests : IDisposable
         BasicMeshSupport support = part.GetChildren2().OfType<BasicMeshSupport>().Single();
         Assert.All(support.GetMeshes(), m => Assert.NotEmpty(m.GetTriangles()));
     }
+
+    [Theory]
+    [InlineData(MiteZa.fsettings.SupportFootType.BasePlate, typeof(BasePlateSupport))]
+    [InlineData(MiteZa.fsettings.SupportFootType.FeetConnector, typeof(SupportFeetConnector))]
+    public void E6_TheProfilesFootTypeAddsABasePlateOrFeetConnector(MiteZa.fsettings.SupportFootType foot, Type expected)
+    {
+        StlModel part = RaisedPart();
+        var profile = PrintSession.GetCurrentSupportProfile();
+        var before = profile.SupportFootType;
+        profile.SupportFootType = foot;
+        try
+        {
+            Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Support.Execute());
+            WaitForBackgroundWork();
+        }
+        finally
+        {
+            profile.SupportFootType = before;
+        }
+        Assert.Single(part.GetChildren2(), c => expected.IsInstanceOfType(c));
+    }
 }
