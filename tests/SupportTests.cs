@@ -235,4 +235,45 @@ public class SupportTests : IDisposable
         }
         Assert.Single(part.GetChildren2(), c => expected.IsInstanceOfType(c));
     }
+
+    /// <summary>The user's answer to the one confirmation a job asks; everything else goes to the program's logger.</summary>
+    private sealed class AnsweringLog : ActionLog
+    {
+        public readonly ActionLog inner = AppBootstrap.GetLogger();
+        public readonly List<string> Asked = new List<string>();
+        public bool Confirm(string message, string title) { Asked.Add(message); return true; }
+        public void ShowNoticeWithTitle(string message, string title) => inner.ShowNoticeWithTitle(message, title);
+        public void ShowNotice(string message) => inner.ShowNotice(message);
+        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) => inner.ShowMessage(message, title, level);
+        public void ShowReport(string message, bool isError) => inner.ShowReport(message, isError);
+        public bool ConfirmWithLevel(string message, string title, AlertLevel level) => inner.ConfirmWithLevel(message, title, level);
+        public bool? AskYesNo(string message, string title) => inner.AskYesNo(message, title);
+        public void ShowInfo(string message) => inner.ShowInfo(message);
+        public void ShowInfoWithTitle(string message, string title) => inner.ShowInfoWithTitle(message, title);
+        public void ShowWarning(string message) => inner.ShowWarning(message);
+        public void ShowError(string message) => inner.ShowError(message);
+        public void ShowException(Exception ex, string message, string title) => inner.ShowException(ex, message, title);
+        public void CopyToClipboard(string text, bool showMessage) => inner.CopyToClipboard(text, showMessage);
+    }
+
+    [Fact]
+    public void E9_DeleteSupportsAsksOnceAndRemovesTheStructure()
+    {
+        StlModel part = RaisedPart();
+        ToolbarCommands.Support.Execute();
+        WaitForBackgroundWork();
+        Assert.Contains(part.GetChildren2(), c => c is StructureModel);
+        var log = new AnsweringLog();
+        AppBootstrap.SetLogger(log);
+        try
+        {
+            ToolbarCommands.DeleteSupports.RaiseChanged();
+        }
+        finally
+        {
+            AppBootstrap.SetLogger(log.inner);
+        }
+        Assert.Single(log.Asked);
+        Assert.DoesNotContain(part.GetChildren2(), c => c is StructureModel);
+    }
 }
