@@ -276,4 +276,50 @@ public class SupportTests : IDisposable
         Assert.Single(log.Asked);
         Assert.DoesNotContain(part.GetChildren2(), c => c is StructureModel);
     }
+
+    [Fact]
+    public void E13_PaintedFacesBecomeThePartsSupportRegion()
+    {
+        StlModel part = RaisedPart();
+        EnsureMainWindow();
+        ToolbarCommands.SupportMarker.RaiseChanged();
+        // The two triangles of the lower face painted, as the paint tool outlines them; then Enter.
+        FoldableMesh mesh = part.GetChildren().First();
+        AppBootstrap.GetMainForm().View.SetSelectionOutline(new List<Triangle2> { mesh.BuildFace(0, part.Id), mesh.BuildFace(1, part.Id) });
+        PrintSession.ActiveTool.ApplyChanges();
+        Assert.True(part.supportModel.GetMetadata().GetSupported());
+        Assert.Equal(new[] { 0, 1 }, part.supportModel.GetMetadata().GetFaces().OrderBy(f => f));
+        AppBootstrap.GetMainForm().View.SetSelectionOutline(new List<Triangle2>());
+    }
+
+    [Fact]
+    public void E17_InkjetSlicingAddsSupportOnTheContours()
+    {
+        // (The pixel post-processor variant reads the written layer files back and fails on this
+        // machine's PNG-zip output: see the report.)
+        bool inPixels = false;
+        RaisedPart();
+        var machine = PrintSession.GetCurrentMachine();
+        var (type, add, pixels) = (machine.Type, machine.InkjetAddSupport, machine.InkjetAddSupportInPixelPostProcessor);
+        (machine.Type, machine.InkjetAddSupport, machine.InkjetAddSupportInPixelPostProcessor) = (MiteZa.fsettings.MachineType.Inkjet, true, inPixels);
+        string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sup2-inkjet-" + Guid.NewGuid().ToString("N"));
+        System.IO.Directory.CreateDirectory(folder);
+        try
+        {
+            string error = null;
+            object written = null;
+            var job = new SliceJob2(System.IO.Path.Combine(folder, "box.zip"), null, (failed, result, message) => { error = failed ? message ?? "failed" : null; written = result; }, machine, PrintSession.GetCurrentPrintProfile());
+            // The support step sits in exactly one of the two places.
+            Assert.Equal(!inPixels, job.CreateSupportModifiers().OfType<InkjetSupportBuilder>().Any());
+            Assert.Equal(inPixels, job.CreatePixelPostProcessors().OfType<InkjetSupportGenerator>().Any());
+            job.SetActive(true);
+            Assert.Null(error);
+            Assert.NotNull(written);
+        }
+        finally
+        {
+            (machine.Type, machine.InkjetAddSupport, machine.InkjetAddSupportInPixelPostProcessor) = (type, add, pixels);
+            System.IO.Directory.Delete(folder, true);
+        }
+    }
 }
