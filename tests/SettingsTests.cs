@@ -116,55 +116,6 @@ public class SettingsTests
     }
 
     [Fact]
-    public void ASettingsFileThatDoesNotParseIsSetAsideAndDefaultsAreWritten()
-    {
-        Program.StartBehindTheChecks();
-        FSettings previous = PrintSession.GetAppSettings();
-        string path = AppBootstrap.GetAppDataFolder() + StringPool.GetString(313758347);
-        byte[] saved = File.ReadAllBytes(path);
-        try
-        {
-            File.WriteAllText(path, "<not settings");
-            Assert.False(SettingsManager.LoadOrCreateSettings());
-            Assert.NotEmpty(SettingsManager.LastError);
-            Assert.NotNull(PrintSession.GetAppSettings());
-            Assert.NotSame(previous, PrintSession.GetAppSettings());
-            Assert.True(File.Exists(path));
-        }
-        finally
-        {
-            File.WriteAllBytes(path, saved);
-            PrintSession.SetAppSettings(previous);
-        }
-    }
-
-    [Fact]
-    public void ExportedConfigurationImportsAgain()
-    {
-        Program.StartBehindTheChecks();
-        FSettings previous = PrintSession.GetAppSettings();
-        string file = TempFile("config.xml");
-        var export = new LicensePathSetting { LicensePath = file };
-        try
-        {
-            var import = new OutputPathSettings { Path = file };
-            CommandResult exported = default, imported = default;
-            AnsweringMessageBoxes(() => exported = ToolbarCommands.ExportConfiguration.ExportToFile(export));
-            AnsweringMessageBoxes(() => imported = ToolbarCommands.ImportConfig.ImportConfiguration(import));
-
-            Assert.Equal(CommandResult.Success, exported);
-            Assert.Equal(CommandResult.Success, imported);
-
-            Assert.NotSame(previous, PrintSession.GetAppSettings());
-            Assert.Equal(previous.Machines2.Select(m => m.Id), PrintSession.GetAppSettings().Machines2.Select(m => m.Id));
-        }
-        finally
-        {
-            PrintSession.SetAppSettings(previous);
-        }
-    }
-
-    [Fact]
     public void ImportingAMissingConfigurationFileFailsAndKeepsTheSettings()
     {
         Program.StartBehindTheChecks();

@@ -36,32 +36,20 @@ public class StartTests
     [Fact]
     public void BrandCheckRefusesWithoutTokenFileAndEndsWithExitCode1()
     {
+        // The program runs on a display of its own, so the refusal's message box is the only window
+        // there; it is closed with the keyboard as a user would, and the script ends with the exit code.
         string exe = Path.Combine(Path.GetDirectoryName(typeof(StartTests).Assembly.Location), "MiteZa.exe");
-        var start = new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false };
+        string caption = ResourceStrings.ResourceString216();
+        string script = "mono '" + exe + "' & pid=$!; for i in $(seq 60); do sleep 1; " +
+            "xdotool search --name " + caption + " windowfocus --sync key Return && break; done; wait $pid";
+        var start = new ProcessStartInfo("xvfb-run", "-a sh -c \"" + script + "\"") { UseShellExecute = false };
         using (Process process = Process.Start(start))
         {
-            // The refusal is a message box; it is closed with the keyboard as a user would.
-            string caption = ResourceStrings.ResourceString216();
-            bool closed = false;
-            for (int i = 0; i < 60 && !process.HasExited && !closed; i++)
-            {
-                System.Threading.Thread.Sleep(1000);
-                closed = Xdotool("search --name " + caption + " windowfocus --sync key Return") == 0;
-            }
-            bool exited = process.WaitForExit(30000);
+            bool exited = process.WaitForExit(120000);
             if (!exited)
                 process.Kill();
             Assert.True(exited);
             Assert.Equal(1, process.ExitCode);
-        }
-    }
-
-    private static int Xdotool(string args)
-    {
-        using (Process p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
-        {
-            p.WaitForExit();
-            return p.ExitCode;
         }
     }
 }
