@@ -171,4 +171,29 @@ public class MeshToolTests : IDisposable
         Assert.Equal(1, calls);
         Assert.False(string.IsNullOrEmpty(reported));
     }
+
+    [Fact]
+    public void D14_PlaneCut_CubeCutAtMidHeightGivesTwoHalves()
+    {
+        var cube = Place("cube", Cube());
+        var mesh = (ConnectedMesh)cube.GetChildren()[0];
+        // PlaneSettingsView's click on the part: split at the picked point along the plane's normal, holes closed.
+        var result = PlaneSplitter.SplitByPlane(cube, new Vector32(5, 5, 5), new Vector32(0, 0, 1), mesh, true);
+        Assert.False(result.IsRendered, result.Label);
+        Assert.Equal(2, result.Points.Count);
+        Assert.All(result.Points, part => Assert.InRange(MeshBuilder2.BuildMesh(part).Secondary.ComputeVolume(), 450f, 550f));
+    }
+
+    [Fact]
+    public void D15_PlanarHoleFill_OpenCubeGetsClosed()
+    {
+        var open = CubeTriangles(0, 0, 0, 10);
+        open.RemoveRange(0, 2);
+        Place("open", new ConnectedMesh(SKColors.Gray, open));
+        Run(new PlanarHoleFillCommand());
+        var filled = (ConnectedMesh)PrintSession.Models.Single().GetChildren().Single();
+        filled.BuildBoundaryLoopsIndexed();
+        Assert.Empty(filled.boundaryLoops);
+        Assert.InRange(filled.ComputeVolume(), 990f, 1010f);
+    }
 }
