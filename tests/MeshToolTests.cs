@@ -196,4 +196,50 @@ public class MeshToolTests : IDisposable
         Assert.Empty(filled.boundaryLoops);
         Assert.InRange(filled.ComputeVolume(), 990f, 1010f);
     }
+
+    /// <summary>Runs a panel's background job on this thread and hands back its result node.</summary>
+    private static CompositeNode RunJob(Func<CompletionCallback, StyledControl> job)
+    {
+        object result = null;
+        string message = null;
+        job((failed, r, m) => { result = r; message = m; }).SetActive(true);
+        Assert.True(string.IsNullOrEmpty(message), message);
+        return (CompositeNode)result;
+    }
+
+    [Fact]
+    public void D7_ShrinkWrap_CubeGetsANewEnvelopeOfAboutItsVolume()
+    {
+        var cube = Place("cube", Cube());
+        // SurfaceSettingsPanel's run: models in view, grid step 1 mm, no offset.
+        var node = RunJob(done => new MeshSliceJob((m, s, t, n) => { }, done, PrintSession.GetModelsForView().ToList(), 1f, 0f));
+        PrintSession.ActiveDocument.AddNode(node, false);
+        var wrapped = Assert.Single(cube.GetChildren());
+        Assert.InRange(wrapped.ComputeVolume(), 700f, 1300f);
+    }
+
+    [Fact]
+    public void D10_Infill_LatticeIsAddedInsideTheCube()
+    {
+        var cube = Place("cube", Cube(s: 20));
+        int before = Triangles(cube);
+        // PageCache's run: models in view, cell size 8, diameter 1, joined.
+        var node = RunJob(done => new FaceMeshBuilder((m, s, t, n) => { }, done, PrintSession.GetModelsForView().ToList(), 8f, 1f, true));
+        PrintSession.ActiveDocument.agvm(node, false);
+        Assert.True(PrintSession.Models.Sum(Triangles) > before);
+    }
+
+    [Fact]
+    public void D11_ZBleedCorrection_DownFacingFacesAboveTheBedMoveUp()
+    {
+        var cube = Place("cube", Cube(z: 5));
+        var profile = PrintSession.GetCurrentPrintProfile();
+        // StashEditor's run with the profile's values, the whole model.
+        var output = new CompositeNode();
+        output.Add(new JunctionStroke(cube, 0.5f, false, profile.ZBleedBottomVerticesMargin, profile.ZBleedMaxZNormal, profile.ZBleedMinSurface));
+        PrintSession.ActiveDocument.Execute(output, false);
+        cube.UpdateBounds();
+        var mesh = cube.GetChildren()[0];
+        Assert.InRange(mesh.ComputeVolume(), 900f, 990f);
+    }
 }
