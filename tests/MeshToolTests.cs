@@ -219,14 +219,17 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D10_Infill_LatticeIsAddedInsideTheCube()
+    public void D10_Infill_LatticeIsAddedInsideTheHollowCube()
     {
-        var cube = Place("cube", Cube(s: 20));
-        int before = Triangles(cube);
-        // PageCache's run: models in view, cell size 8, diameter 1, joined.
-        var node = RunJob(done => new FaceMeshBuilder((m, s, t, n) => { }, done, PrintSession.GetModelsForView().ToList(), 8f, 1f, true));
+        // A hollowed cube: the outer shell and an inner shell facing inwards.
+        var shell = CubeTriangles(0, 0, 0, 20);
+        shell.AddRange(CubeTriangles(4, 4, 4, 12).Select(t => new Triangle2(t.VertexA, t.VertexC, t.VertexB)));
+        var cube = Place("hollow", new ConnectedMesh(SKColors.Gray, shell));
+        // PageCache's run: models in view, cell size 4, diameter 1, joined.
+        var node = RunJob(done => new FaceMeshBuilder((m, s, t, n) => { }, done, PrintSession.GetModelsForView().ToList(), 4f, 1f, true));
         PrintSession.ActiveDocument.agvm(node, false);
-        Assert.True(PrintSession.Models.Sum(Triangles) > before);
+        var lattice = Assert.Single(cube.GetChildren2().OfType<StructureModel>());
+        Assert.NotEmpty(lattice.GetBeams());
     }
 
     [Fact]
