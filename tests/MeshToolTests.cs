@@ -245,4 +245,41 @@ public class MeshToolTests : IDisposable
         var mesh = cube.GetChildren()[0];
         Assert.InRange(mesh.ComputeVolume(), 900f, 990f);
     }
+
+    /// <summary>The main window shown, so its 3D view (which tools draw in) is set up.</summary>
+    private static System.Windows.Forms.Form ShowWindow()
+    {
+        IEditorHost host = AppBootstrap.ResourceProvider.GetCache();
+        AppBootstrap.SetMainForm(new MainPresenter(host));
+        var form = (System.Windows.Forms.Form)host;
+        form.Show();
+        System.Windows.Forms.Application.DoEvents();
+        return form;
+    }
+
+    private static void CloseWindow(System.Windows.Forms.Form form)
+    {
+        PrintSession.SetActiveTool(new EmptyPanel(), false);
+        form.Close();
+    }
+
+    /// <summary>The faces of a part as the viewport's picking hands them on.</summary>
+    private static List<Triangle2> Picked(StlModel model, IEnumerable<int> faces)
+        => faces.Select(i => new Triangle2(Vector32.Zero, Vector32.Zero, Vector32.Zero, SKColors.Gray, model.Id, i)).ToList();
+
+    [Fact]
+    public void D17_Smooth_PickedFacesAreSmoothedAndTheCubeShrinks()
+    {
+        var cube = Place("cube", Cube(n: 2));
+        var mesh = cube.GetChildren()[0];
+        var form = ShowWindow();
+        try
+        {
+            Run(new SmoothCommand());
+            // The probe tool's pick of all faces.
+            MessageBus.GetInstance().Publish(new ItemList(Picked(cube, Enumerable.Range(0, mesh.GetTriangles().Length))));
+            Assert.InRange(mesh.ComputeVolume(), 100f, 990f);
+        }
+        finally { CloseWindow(form); }
+    }
 }

@@ -72,7 +72,10 @@ internal sealed class IconConverter : IFileStore
     /// </summary>
     public object CropImage(SKBitmap image, int x, int y)
     {
-        return new Cursor(new MemoryStream(BuildIconImage(image, 2, x, y)));
+        // Mono's cursor reader takes only palette cursors and fails on this 32-bit one: the plain
+        // cross cursor stands in there.
+        try { return new Cursor(new MemoryStream(BuildIconImage(image, 2, x, y))); }
+        catch (IndexOutOfRangeException) { return Cursors.Cross; }
     }
 
     /// <summary>
