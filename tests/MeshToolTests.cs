@@ -260,6 +260,8 @@ public class MeshToolTests : IDisposable
     private static void CloseWindow(System.Windows.Forms.Form form)
     {
         PrintSession.SetActiveTool(new EmptyPanel(), false);
+        // No unsaved changes, so closing asks nothing.
+        PrintSession.ActiveDocument = new UndoHistory();
         form.Close();
     }
 
@@ -279,6 +281,49 @@ public class MeshToolTests : IDisposable
             // The probe tool's pick of all faces.
             MessageBus.GetInstance().Publish(new ItemList(Picked(cube, Enumerable.Range(0, mesh.GetTriangles().Length))));
             Assert.InRange(mesh.ComputeVolume(), 100f, 990f);
+        }
+        finally { CloseWindow(form); }
+    }
+
+    /// <summary>A click on a face from above, as ClickHandler hands it to the active tool.</summary>
+    private static void Click(StlModel model, int face)
+    {
+        var mesh = model.GetChildren()[0];
+        var hit = new Vector32(5, 5, 10);
+        var triangle = mesh.BuildFace(face, model.Id);
+        ((PaintToolController)PrintSession.ActiveTool).HandleLoadMessage(new SupportSegmentData(0, 0, 0, model, hit, triangle.GetNormal(), triangle, face, new ValueRange(new Vector32(5, 5, 30), new Vector32(0, 0, -1))));
+    }
+
+    [Theory]
+    [InlineData(DeviceRole.Plane, 2)]
+    [InlineData(DeviceRole.Part, 12)]
+    public void D21_FacePaintModes_AClickOnTheTopSelectsTheirFaces(DeviceRole mode, int selected)
+    {
+        var cube = Place("cube", Cube());
+        var form = ShowWindow();
+        try
+        {
+            Assert.True(PrintSession.SetActiveTool(new PaintToolController(mode), false));
+            Click(cube, 10);
+            Assert.Equal(selected, AppBootstrap.GetMainForm().lwf.aigd.GetItems().Count);
+        }
+        finally { CloseWindow(form); }
+    }
+
+    [Fact]
+    public void D18_RemoveFaces_ThePaintedTopGoes()
+    {
+        var cube = Place("cube", Cube());
+        var form = ShowWindow();
+        try
+        {
+            Run(new RemoveFacesCommand());
+            var tool = (PaintToolController)PrintSession.ActiveTool;
+            tool.ApplyMode(DeviceRole.Plane);
+            Click(cube, 10);
+            // Enter runs the panel's remove.
+            tool.GetOnEnter()();
+            Assert.Equal(10, Triangles(PrintSession.Models.Single()));
         }
         finally { CloseWindow(form); }
     }

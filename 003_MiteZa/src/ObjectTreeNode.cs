@@ -192,7 +192,7 @@ internal sealed class ObjectTreeNode : FTreeNode
 				// The other lists are read only after openEdges is non-null. FHasErrors is only
 				// ever set here, never cleared, so a repaired mesh keeps the flag on a reused
 				// node.
-				if (o.openEdges.Count > 0 || o.degenerateFaces.Count > 0 || o.invertedFaces.Count > 0)
+				if (o.openEdges.Count > 0 || o.degenerateFaces?.Count > 0 || o.invertedFaces.Count > 0)
 				{
 					FHasErrors = true;
 				}
