@@ -291,7 +291,7 @@ public class MeshToolTests : IDisposable
         var mesh = model.GetChildren()[0];
         var hit = new Vector32(5, 5, 10);
         var triangle = mesh.BuildFace(face, model.Id);
-        ((PaintToolController)PrintSession.ActiveTool).HandleLoadMessage(new SupportSegmentData(0, 0, 0, model, hit, triangle.GetNormal(), triangle, face, new ValueRange(new Vector32(5, 5, 30), new Vector32(0, 0, -1))));
+        PrintSession.ActiveTool.HandleLoadMessage(new SupportSegmentData(0, 0, 0, model, hit, triangle.GetNormal(), triangle, face, new ValueRange(new Vector32(5, 5, 30), new Vector32(0, 0, -1))));
     }
 
     [Theory]
@@ -324,6 +324,36 @@ public class MeshToolTests : IDisposable
             // Enter runs the panel's remove.
             tool.GetOnEnter()();
             Assert.Equal(10, Triangles(PrintSession.Models.Single()));
+        }
+        finally { CloseWindow(form); }
+    }
+
+    [Fact]
+    public void D5_DrainageHole_AClickOnTheTopAddsAHole()
+    {
+        var cube = Place("cube", Cube(s: 10));
+        var form = ShowWindow();
+        try
+        {
+            Run(new AddHoleTool());
+            Click(cube, 10);
+            var hole = Assert.Single(cube.GetChildren2().OfType<DrainageHoleObject>());
+            Assert.NotEmpty(hole.GetChildren()[0].GetTriangles());
+        }
+        finally { CloseWindow(form); }
+    }
+
+    [Fact]
+    public void D6_BooleanHole_AClickOnTheTopCutsAHoleThrough()
+    {
+        var cube = Place("cube", Cube(s: 10));
+        var form = ShowWindow();
+        try
+        {
+            Run(new BooleanHoleTool());
+            Click(cube, 10);
+            float volume = cube.GetChildren().Single().ComputeVolume();
+            Assert.InRange(volume, 500f, 995f);
         }
         finally { CloseWindow(form); }
     }
