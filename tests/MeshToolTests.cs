@@ -357,4 +357,17 @@ public class MeshToolTests : IDisposable
         }
         finally { CloseWindow(form); }
     }
+
+    [Fact]
+    public void D3_MergeSupports_TheSelectedSupportJoinsThePartMesh()
+    {
+        var part = Place("part", Cube(z: 5));
+        // A support pillar under the part, added as the support tools add theirs, and selected.
+        var support = new BasicMeshSupport(part, Cube(4, 4, 0, 2), "pillar");
+        PrintSession.ActiveDocument.Execute(new ElementBinding(part, support), false);
+        support.SetIsStale(true);
+        new ConnectSupportsTool().JoinSupportsToMesh();
+        Assert.Equal(24, Triangles(part));
+        Assert.DoesNotContain(support, part.GetChildren2());
+    }
 }
