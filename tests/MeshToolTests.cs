@@ -370,4 +370,25 @@ public class MeshToolTests : IDisposable
         Assert.Equal(24, Triangles(part));
         Assert.DoesNotContain(support, part.GetChildren2());
     }
+
+    [Fact]
+    public void D16_ExtrudeOpenHoles_TheOpenCubeIsExtrudedAndClosed()
+    {
+        var open = CubeTriangles(0, 0, 5, 10);
+        open.RemoveRange(10, 2);
+        var part = Place("open", new ConnectedMesh(SKColors.Gray, open));
+        var form = ShowWindow();
+        try
+        {
+            // The command's panel (it takes the only part as its target) and its run button.
+            var panel = new MeshPanel(AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313710886), false));
+            panel.RaiseSecondaryClick();
+            panel.Dispose();
+            var mesh = (ConnectedMesh)part.GetChildren().Single();
+            Assert.True(mesh.GetTriangles().Length > 10);
+            mesh.BuildBoundaryLoopsIndexed();
+            Assert.Empty(mesh.boundaryLoops);
+        }
+        finally { CloseWindow(form); }
+    }
 }
