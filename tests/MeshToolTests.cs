@@ -391,4 +391,30 @@ public class MeshToolTests : IDisposable
         }
         finally { CloseWindow(form); }
     }
+
+    [Fact]
+    public void D20_DisplacementTexture_TheCubeIsRemeshedAndDisplaced()
+    {
+        var cube = Place("cube", Cube());
+        float solid = cube.GetChildren()[0].ComputeVolume();
+        // A black and white stripe map.
+        string map = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mesh2-map.png");
+        using (var bitmap = new SKBitmap(8, 8))
+        {
+            for (int x = 0; x < 8; x++)
+                for (int y = 0; y < 8; y++)
+                    bitmap.SetPixel(x, y, x < 4 ? SKColors.White : SKColors.Black);
+            using (var file = System.IO.File.Create(map))
+                bitmap.Encode(file, SKEncodedImageFormat.Png, 100);
+        }
+        // ImageEditorPage's run: the whole part, its settings.
+        var settings = new DisplacementSettings { DisplacementMapFilePath = map, Size = 5, Amplitude = 0.5f, Offset = 0, MaxEdgeLength = 1, MaxTriangleCount = 100000 };
+        settings.selectedObjects.Add(cube);
+        string message = null;
+        new ImageSliceTask((m, st, t, n) => { }, (failed, r, m) => message = m, settings).SetActive(true);
+        Assert.True(string.IsNullOrEmpty(message), message);
+        var textured = cube.GetChildren().Single();
+        Assert.True(textured.GetTriangles().Length > 200);
+        Assert.NotEqual(solid, textured.ComputeVolume(), 0);
+    }
 }
