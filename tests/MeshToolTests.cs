@@ -417,4 +417,16 @@ public class MeshToolTests : IDisposable
         Assert.True(textured.GetTriangles().Length > 200);
         Assert.NotEqual(solid, textured.ComputeVolume(), 0);
     }
+
+    [Fact]
+    public void D19_TextEmboss_TextIsPlacedBetweenTheTwoPickedPoints()
+    {
+        var cube = Place("cube", Cube());
+        // The text panel's settings after two picks on the top face.
+        var settings = new TextShapeSettings { Text = "AB", Height = 3, Depth = 1, Point2Other = new Vector32(2, 5, 10), Point2 = new Vector32(8, 5, 10), Normal1 = new Vector32(0, 0, 1), Normal2 = new Vector32(0, 0, 1) };
+        settings.selectedObjects.Add(cube);
+        Assert.Equal(CommandResult.Success, new TextCommand().Execute(settings));
+        var text = Assert.Single(cube.GetChildren2().OfType<BasicMeshSupport>());
+        Assert.NotEmpty(text.GetMeshes().Single().GetTriangles());
+    }
 }
