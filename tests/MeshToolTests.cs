@@ -429,4 +429,26 @@ public class MeshToolTests : IDisposable
         var text = Assert.Single(cube.GetChildren2().OfType<BasicMeshSupport>());
         Assert.NotEmpty(text.GetMeshes().Single().GetTriangles());
     }
+
+    [Fact]
+    public void D22_SplitCurves_TwoSeparateColumnsBecomeTwoParts()
+    {
+        // An SLC part as SliceFileImporter builds it: two square columns over three layers.
+        Func<float, Vector2[]> square = x => new[] { new Vector2(x, 0), new Vector2(x + 2, 0), new Vector2(x + 2, 2), new Vector2(x, 2) };
+        var layer = new GeometryLayer2(0);
+        layer.SetLayers(new SortedDictionary<float, List<Vector2[]>>());
+        for (int z = 1; z <= 3; z++)
+            layer.GetLayers()[z * 0.1f] = new List<Vector2[]> { square(0), square(5) };
+        var slc = new ObjectListDisplay("part.slc");
+        slc.GetChildren().Add(layer);
+        PrintSession.Models.Add(slc);
+        slc.SetIsStale(true);
+        // The command's overlay task, run on this thread.
+        var command = new SplitCurvesCommand();
+        PrintSession.SetActiveOverlay(new CallbackTask((failed, r, m) => { }, (n, s, p, t) => { }, command.ExecuteSplit));
+        PrintSession.GetActiveOverlay().SetActive(true);
+        PrintSession.SetActiveOverlay(null);
+        Assert.Equal(2, PrintSession.Models.Count);
+        Assert.All(PrintSession.Models, m => Assert.Equal(3, ((GeometryLayer2)m.GetChildren().Single()).GetLayers().Count));
+    }
 }

@@ -93,18 +93,11 @@ public enum ObjectKind
     Fixed,
     Red,
     Gcode,
-    Cli,
-    Slc,
-    Svg,
-    Vector,
-    Raster,
-    Hatch,
-    Contours,
-    Layers,
-    Slices,
-    SliceContours,
-    SliceCurves,
-    SliceLayers
+    // The slice-curve parts (SLC, CLI and SVG displays set Red, NameDisplay, Background) go by other
+    // names in the tools that pick them out: one value each.
+    Slc = Red, Raster = Red, SliceCurves = Red, Slices = Red,
+    Cli = NameDisplay, Hatch = NameDisplay, SliceContours = NameDisplay, Layers = NameDisplay,
+    Svg = Background, Vector = Background, SliceLayers = Background, Contours = Background
 }
 
 /// <summary>
