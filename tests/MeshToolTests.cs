@@ -297,8 +297,12 @@ public class MeshToolTests : IDisposable
     [Theory]
     [InlineData(DeviceRole.Plane, 2)]
     [InlineData(DeviceRole.Part, 12)]
+    [InlineData(DeviceRole.Region, 2)]
     public void D21_FacePaintModes_AClickOnTheTopSelectsTheirFaces(DeviceRole mode, int selected)
     {
+        // Creases at 30 degrees (the settings hold no default for the angle; 0 makes every edge one).
+        float angle = PrintSession.GetAppSettings().CreaseAngle;
+        PrintSession.GetAppSettings().CreaseAngle = 30;
         var cube = Place("cube", Cube());
         var form = ShowWindow();
         try
@@ -307,7 +311,7 @@ public class MeshToolTests : IDisposable
             Click(cube, 10);
             Assert.Equal(selected, AppBootstrap.GetMainForm().lwf.aigd.GetItems().Count);
         }
-        finally { CloseWindow(form); }
+        finally { CloseWindow(form); PrintSession.GetAppSettings().CreaseAngle = angle; }
     }
 
     [Fact]
