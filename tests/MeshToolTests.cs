@@ -434,19 +434,23 @@ public class MeshToolTests : IDisposable
         Assert.NotEmpty(text.GetMeshes().Single().GetTriangles());
     }
 
-    [Fact]
-    public void D22_SplitCurves_TwoSeparateColumnsBecomeTwoParts()
+    /// <summary>An SLC part as SliceFileImporter builds it, selected: square columns at x over three layers.</summary>
+    private static void SlcPart(params float[] xs)
     {
-        // An SLC part as SliceFileImporter builds it: two square columns over three layers.
-        Func<float, Vector2[]> square = x => new[] { new Vector2(x, 0), new Vector2(x + 2, 0), new Vector2(x + 2, 2), new Vector2(x, 2) };
         var layer = new GeometryLayer2(0);
         layer.SetLayers(new SortedDictionary<float, List<Vector2[]>>());
         for (int z = 1; z <= 3; z++)
-            layer.GetLayers()[z * 0.1f] = new List<Vector2[]> { square(0), square(5) };
+            layer.GetLayers()[z * 0.1f] = xs.Select(x => new[] { new Vector2(x, 0), new Vector2(x + 2, 0), new Vector2(x + 2, 2), new Vector2(x, 2) }).ToList();
         var slc = new ObjectListDisplay("part.slc");
         slc.GetChildren().Add(layer);
         PrintSession.Models.Add(slc);
         slc.SetIsStale(true);
+    }
+
+    [Fact]
+    public void D22_SplitCurves_TwoSeparateColumnsBecomeTwoParts()
+    {
+        SlcPart(0, 5);
         // The command's overlay task, run on this thread.
         var command = new SplitCurvesCommand();
         PrintSession.SetActiveOverlay(new CallbackTask((failed, r, m) => { }, (n, s, p, t) => { }, command.ExecuteSplit));
@@ -454,5 +458,15 @@ public class MeshToolTests : IDisposable
         PrintSession.SetActiveOverlay(null);
         Assert.Equal(2, PrintSession.Models.Count);
         Assert.All(PrintSession.Models, m => Assert.Equal(3, ((GeometryLayer2)m.GetChildren().Single()).GetLayers().Count));
+    }
+
+    [Fact]
+    public void D22_JoinSliceCurves_TwoSlcPartsBecomeOne()
+    {
+        SlcPart(0);
+        SlcPart(5);
+        Run(new JoinSliceCurvesCommand());
+        var joined = Assert.Single(PrintSession.Models);
+        Assert.All(((GeometryLayer2)joined.GetChildren().Single()).GetLayers().Values, curves => Assert.Equal(2, curves.Count));
     }
 }
