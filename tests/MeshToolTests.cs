@@ -441,8 +441,10 @@ public class MeshToolTests : IDisposable
         layer.SetLayers(new SortedDictionary<float, List<Vector2[]>>());
         for (int z = 1; z <= 3; z++)
             layer.GetLayers()[z * 0.1f] = xs.Select(x => new[] { new Vector2(x, 0), new Vector2(x + 2, 0), new Vector2(x + 2, 2), new Vector2(x, 2) }).ToList();
+        layer.ComputeBounds();
         var slc = new ObjectListDisplay("part.slc");
         slc.GetChildren().Add(layer);
+        slc.UpdateBounds();
         PrintSession.Models.Add(slc);
         slc.SetIsStale(true);
     }
@@ -468,5 +470,16 @@ public class MeshToolTests : IDisposable
         Run(new JoinSliceCurvesCommand());
         var joined = Assert.Single(PrintSession.Models);
         Assert.All(((GeometryLayer2)joined.GetChildren().Single()).GetLayers().Values, curves => Assert.Equal(2, curves.Count));
+    }
+
+    [Fact]
+    public void D22_CompactSliceCurves_AnEmptyLayerIsClosedUp()
+    {
+        SlcPart(0);
+        var layers = ((GeometryLayer2)PrintSession.Models.Single().GetChildren().Single()).GetLayers();
+        layers[0.2f].Clear();
+        Run(new CompactSliceCurvesCommand());
+        var compacted = ((GeometryLayer2)PrintSession.Models.Single().GetChildren().Single()).GetLayers();
+        Assert.Equal(new[] { 0.1f, 0.2f }, compacted.Keys);
     }
 }
