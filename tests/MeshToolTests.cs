@@ -171,4 +171,315 @@ public class MeshToolTests : IDisposable
         Assert.Equal(1, calls);
         Assert.False(string.IsNullOrEmpty(reported));
     }
+
+    [Fact]
+    public void D14_PlaneCut_CubeCutAtMidHeightGivesTwoHalves()
+    {
+        var cube = Place("cube", Cube());
+        var mesh = (ConnectedMesh)cube.GetChildren()[0];
+        // PlaneSettingsView's click on the part: split at the picked point along the plane's normal, holes closed.
+        var result = PlaneSplitter.SplitByPlane(cube, new Vector32(5, 5, 5), new Vector32(0, 0, 1), mesh, true);
+        Assert.False(result.IsRendered, result.Label);
+        Assert.Equal(2, result.Points.Count);
+        Assert.All(result.Points, part => Assert.InRange(MeshBuilder2.BuildMesh(part).Secondary.ComputeVolume(), 450f, 550f));
+    }
+
+    [Fact]
+    public void D15_PlanarHoleFill_OpenCubeGetsClosed()
+    {
+        var open = CubeTriangles(0, 0, 0, 10);
+        open.RemoveRange(0, 2);
+        Place("open", new ConnectedMesh(SKColors.Gray, open));
+        Run(new PlanarHoleFillCommand());
+        var filled = (ConnectedMesh)PrintSession.Models.Single().GetChildren().Single();
+        filled.BuildBoundaryLoopsIndexed();
+        Assert.Empty(filled.boundaryLoops);
+        Assert.InRange(filled.ComputeVolume(), 990f, 1010f);
+    }
+
+    /// <summary>Runs a panel's background job on this thread and hands back its result node.</summary>
+    private static CompositeNode RunJob(Func<CompletionCallback, StyledControl> job)
+    {
+        object result = null;
+        string message = null;
+        job((failed, r, m) => { result = r; message = m; }).SetActive(true);
+        Assert.True(string.IsNullOrEmpty(message), message);
+        return (CompositeNode)result;
+    }
+
+    [Fact]
+    public void D7_ShrinkWrap_CubeGetsANewEnvelopeOfAboutItsVolume()
+    {
+        var cube = Place("cube", Cube());
+        // SurfaceSettingsPanel's run: models in view, grid step 1 mm, no offset.
+        var node = RunJob(done => new MeshSliceJob((m, s, t, n) => { }, done, PrintSession.GetModelsForView().ToList(), 1f, 0f));
+        PrintSession.ActiveDocument.AddNode(node, false);
+        var wrapped = Assert.Single(cube.GetChildren());
+        Assert.InRange(wrapped.ComputeVolume(), 700f, 1300f);
+    }
+
+    [Fact]
+    public void D10_Infill_LatticeIsAddedInsideTheHollowCube()
+    {
+        // A hollowed cube: the outer shell and an inner shell facing inwards.
+        var shell = CubeTriangles(0, 0, 0, 20);
+        shell.AddRange(CubeTriangles(4, 4, 4, 12).Select(t => new Triangle2(t.VertexA, t.VertexC, t.VertexB)));
+        var cube = Place("hollow", new ConnectedMesh(SKColors.Gray, shell));
+        // PageCache's run: models in view, cell size 4, diameter 1, joined.
+        var node = RunJob(done => new FaceMeshBuilder((m, s, t, n) => { }, done, PrintSession.GetModelsForView().ToList(), 4f, 1f, true));
+        PrintSession.ActiveDocument.agvm(node, false);
+        var lattice = Assert.Single(cube.GetChildren2().OfType<StructureModel>());
+        Assert.NotEmpty(lattice.GetBeams());
+    }
+
+    [Fact]
+    public void D11_ZBleedCorrection_DownFacingFacesAboveTheBedMoveUp()
+    {
+        var cube = Place("cube", Cube(z: 5));
+        var profile = PrintSession.GetCurrentPrintProfile();
+        // StashEditor's run with the profile's values, the whole model.
+        var output = new CompositeNode();
+        output.Add(new JunctionStroke(cube, 0.5f, false, profile.ZBleedBottomVerticesMargin, profile.ZBleedMaxZNormal, profile.ZBleedMinSurface));
+        PrintSession.ActiveDocument.Execute(output, false);
+        cube.UpdateBounds();
+        var mesh = cube.GetChildren()[0];
+        Assert.InRange(mesh.ComputeVolume(), 900f, 990f);
+    }
+
+    /// <summary>The main window shown, so its 3D view (which tools draw in) is set up.</summary>
+    private static System.Windows.Forms.Form ShowWindow()
+    {
+        IEditorHost host = AppBootstrap.ResourceProvider.GetCache();
+        AppBootstrap.SetMainForm(new MainPresenter(host));
+        var form = (System.Windows.Forms.Form)host;
+        form.Show();
+        System.Windows.Forms.Application.DoEvents();
+        return form;
+    }
+
+    private static void CloseWindow(System.Windows.Forms.Form form)
+    {
+        PrintSession.SetActiveTool(new EmptyPanel(), false);
+        // No unsaved changes, so closing asks nothing.
+        PrintSession.ActiveDocument = new UndoHistory();
+        form.Close();
+    }
+
+    /// <summary>The faces of a part as the viewport's picking hands them on.</summary>
+    private static List<Triangle2> Picked(StlModel model, IEnumerable<int> faces)
+        => faces.Select(i => new Triangle2(Vector32.Zero, Vector32.Zero, Vector32.Zero, SKColors.Gray, model.Id, i)).ToList();
+
+    [Fact]
+    public void D17_Smooth_PickedFacesAreSmoothedAndTheCubeShrinks()
+    {
+        var cube = Place("cube", Cube(n: 2));
+        var mesh = cube.GetChildren()[0];
+        var form = ShowWindow();
+        try
+        {
+            Run(new SmoothCommand());
+            // The probe tool's pick of all faces.
+            MessageBus.GetInstance().Publish(new ItemList(Picked(cube, Enumerable.Range(0, mesh.GetTriangles().Length))));
+            Assert.InRange(mesh.ComputeVolume(), 100f, 990f);
+        }
+        finally { CloseWindow(form); }
+    }
+
+    /// <summary>A click on a face from above, as ClickHandler hands it to the active tool.</summary>
+    private static void Click(StlModel model, int face)
+    {
+        var mesh = model.GetChildren()[0];
+        var hit = new Vector32(5, 5, 10);
+        var triangle = mesh.BuildFace(face, model.Id);
+        PrintSession.ActiveTool.HandleLoadMessage(new SupportSegmentData(0, 0, 0, model, hit, triangle.GetNormal(), triangle, face, new ValueRange(new Vector32(5, 5, 30), new Vector32(0, 0, -1))));
+    }
+
+    [Theory]
+    [InlineData(DeviceRole.Plane, 2)]
+    [InlineData(DeviceRole.Part, 12)]
+    [InlineData(DeviceRole.Region, 2)]
+    public void D21_FacePaintModes_AClickOnTheTopSelectsTheirFaces(DeviceRole mode, int selected)
+    {
+        // Creases at 30 degrees (the settings hold no default for the angle; 0 makes every edge one).
+        float angle = PrintSession.GetAppSettings().CreaseAngle;
+        PrintSession.GetAppSettings().CreaseAngle = 30;
+        var cube = Place("cube", Cube());
+        var form = ShowWindow();
+        try
+        {
+            Assert.True(PrintSession.SetActiveTool(new PaintToolController(mode), false));
+            Click(cube, 10);
+            Assert.Equal(selected, AppBootstrap.GetMainForm().lwf.aigd.GetItems().Count);
+        }
+        finally { CloseWindow(form); PrintSession.GetAppSettings().CreaseAngle = angle; }
+    }
+
+    [Fact]
+    public void D18_RemoveFaces_ThePaintedTopGoes()
+    {
+        var cube = Place("cube", Cube());
+        var form = ShowWindow();
+        try
+        {
+            Run(new RemoveFacesCommand());
+            var tool = (PaintToolController)PrintSession.ActiveTool;
+            tool.ApplyMode(DeviceRole.Plane);
+            Click(cube, 10);
+            // Enter runs the panel's remove.
+            tool.GetOnEnter()();
+            Assert.Equal(10, Triangles(PrintSession.Models.Single()));
+        }
+        finally { CloseWindow(form); }
+    }
+
+    [Fact]
+    public void D5_DrainageHole_AClickOnTheTopAddsAHole()
+    {
+        var cube = Place("cube", Cube(s: 10));
+        var form = ShowWindow();
+        try
+        {
+            Run(new AddHoleTool());
+            Click(cube, 10);
+            var hole = Assert.Single(cube.GetChildren2().OfType<DrainageHoleObject>());
+            Assert.NotEmpty(hole.GetChildren()[0].GetTriangles());
+        }
+        finally { CloseWindow(form); }
+    }
+
+    [Fact]
+    public void D6_BooleanHole_AClickOnTheTopCutsAHoleThrough()
+    {
+        var cube = Place("cube", Cube(s: 10));
+        var form = ShowWindow();
+        try
+        {
+            Run(new BooleanHoleTool());
+            Click(cube, 10);
+            float volume = cube.GetChildren().Single().ComputeVolume();
+            Assert.InRange(volume, 500f, 995f);
+        }
+        finally { CloseWindow(form); }
+    }
+
+    [Fact]
+    public void D3_MergeSupports_TheSelectedSupportJoinsThePartMesh()
+    {
+        var part = Place("part", Cube(z: 5));
+        // A support pillar under the part, added as the support tools add theirs, and selected.
+        var support = new BasicMeshSupport(part, Cube(4, 4, 0, 2), "pillar");
+        PrintSession.ActiveDocument.Execute(new ElementBinding(part, support), false);
+        support.SetIsStale(true);
+        new ConnectSupportsTool().JoinSupportsToMesh();
+        Assert.Equal(24, Triangles(part));
+        Assert.DoesNotContain(support, part.GetChildren2());
+    }
+
+    [Fact]
+    public void D16_ExtrudeOpenHoles_TheOpenCubeIsExtrudedAndClosed()
+    {
+        var open = CubeTriangles(0, 0, 5, 10);
+        open.RemoveRange(10, 2);
+        var part = Place("open", new ConnectedMesh(SKColors.Gray, open));
+        var form = ShowWindow();
+        try
+        {
+            // The command's panel (it takes the only part as its target) and its run button.
+            var panel = new MeshPanel(AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313710886), false));
+            panel.RaiseSecondaryClick();
+            panel.Dispose();
+            var mesh = (ConnectedMesh)part.GetChildren().Single();
+            Assert.True(mesh.GetTriangles().Length > 10);
+            mesh.BuildBoundaryLoopsIndexed();
+            Assert.Empty(mesh.boundaryLoops);
+        }
+        finally { CloseWindow(form); }
+    }
+
+    [Fact]
+    public void D20_DisplacementTexture_TheCubeIsRemeshedAndDisplaced()
+    {
+        var cube = Place("cube", Cube());
+        float solid = cube.GetChildren()[0].ComputeVolume();
+        // A black and white stripe map.
+        string map = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mesh2-map.png");
+        using (var bitmap = new SKBitmap(8, 8))
+        {
+            for (int x = 0; x < 8; x++)
+                for (int y = 0; y < 8; y++)
+                    bitmap.SetPixel(x, y, x < 4 ? SKColors.White : SKColors.Black);
+            using (var file = System.IO.File.Create(map))
+                bitmap.Encode(file, SKEncodedImageFormat.Png, 100);
+        }
+        // ImageEditorPage's run: the whole part, its settings.
+        var settings = new DisplacementSettings { DisplacementMapFilePath = map, Size = 5, Amplitude = 0.5f, Offset = 0, MaxEdgeLength = 1, MaxTriangleCount = 100000 };
+        settings.selectedObjects.Add(cube);
+        string message = null;
+        new ImageSliceTask((m, st, t, n) => { }, (failed, r, m) => message = m, settings).SetActive(true);
+        Assert.True(string.IsNullOrEmpty(message), message);
+        var textured = cube.GetChildren().Single();
+        Assert.True(textured.GetTriangles().Length > 200);
+        Assert.NotEqual(solid, textured.ComputeVolume(), 0);
+    }
+
+    [Fact]
+    public void D19_TextEmboss_TextIsPlacedBetweenTheTwoPickedPoints()
+    {
+        var cube = Place("cube", Cube());
+        // The text panel's settings after two picks on the top face.
+        var settings = new TextShapeSettings { Text = "AB", Height = 3, Depth = 1, Point2Other = new Vector32(2, 5, 10), Point2 = new Vector32(8, 5, 10), Normal1 = new Vector32(0, 0, 1), Normal2 = new Vector32(0, 0, 1) };
+        settings.selectedObjects.Add(cube);
+        Assert.Equal(CommandResult.Success, new TextCommand().Execute(settings));
+        var text = Assert.Single(cube.GetChildren2().OfType<BasicMeshSupport>());
+        Assert.NotEmpty(text.GetMeshes().Single().GetTriangles());
+    }
+
+    /// <summary>An SLC part as SliceFileImporter builds it, selected: square columns at x over three layers.</summary>
+    private static void SlcPart(params float[] xs)
+    {
+        var layer = new GeometryLayer2(0);
+        layer.SetLayers(new SortedDictionary<float, List<Vector2[]>>());
+        for (int z = 1; z <= 3; z++)
+            layer.GetLayers()[z * 0.1f] = xs.Select(x => new[] { new Vector2(x, 0), new Vector2(x + 2, 0), new Vector2(x + 2, 2), new Vector2(x, 2) }).ToList();
+        layer.ComputeBounds();
+        var slc = new ObjectListDisplay("part.slc");
+        slc.GetChildren().Add(layer);
+        slc.UpdateBounds();
+        PrintSession.Models.Add(slc);
+        slc.SetIsStale(true);
+    }
+
+    [Fact]
+    public void D22_SplitCurves_TwoSeparateColumnsBecomeTwoParts()
+    {
+        SlcPart(0, 5);
+        // The command's overlay task, run on this thread.
+        var command = new SplitCurvesCommand();
+        PrintSession.SetActiveOverlay(new CallbackTask((failed, r, m) => { }, (n, s, p, t) => { }, command.ExecuteSplit));
+        PrintSession.GetActiveOverlay().SetActive(true);
+        PrintSession.SetActiveOverlay(null);
+        Assert.Equal(2, PrintSession.Models.Count);
+        Assert.All(PrintSession.Models, m => Assert.Equal(3, ((GeometryLayer2)m.GetChildren().Single()).GetLayers().Count));
+    }
+
+    [Fact]
+    public void D22_JoinSliceCurves_TwoSlcPartsBecomeOne()
+    {
+        SlcPart(0);
+        SlcPart(5);
+        Run(new JoinSliceCurvesCommand());
+        var joined = Assert.Single(PrintSession.Models);
+        Assert.All(((GeometryLayer2)joined.GetChildren().Single()).GetLayers().Values, curves => Assert.Equal(2, curves.Count));
+    }
+
+    [Fact]
+    public void D22_CompactSliceCurves_AnEmptyLayerIsClosedUp()
+    {
+        SlcPart(0);
+        var layers = ((GeometryLayer2)PrintSession.Models.Single().GetChildren().Single()).GetLayers();
+        layers[0.2f].Clear();
+        Run(new CompactSliceCurvesCommand());
+        var compacted = ((GeometryLayer2)PrintSession.Models.Single().GetChildren().Single()).GetLayers();
+        Assert.Equal(new[] { 0.1f, 0.2f }, compacted.Keys);
+    }
 }
