@@ -164,4 +164,62 @@ public class SliceTests : IDisposable
             machine.SliceFileName = fileName;
         }
     }
+
+    /// <summary>Runs SliceCommand as the console does: Execute starts SliceJob2, then wait as ExecuteCommand waits.</summary>
+    private PrintJob SliceFromConsole(string name)
+    {
+        // The filter must hold the pooled key/value separator that ValidateFilters looks for.
+        string path = Path.Combine(folder, name) + StringPool.GetString(313782700);
+        Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Slice.Execute("Path=" + path));
+        for (int i = 0; i < 600 && PrintSession.GetActiveOverlay() != null && PrintSession.GetActiveOverlay().IsOpen(); i++)
+            System.Threading.Thread.Sleep(100);
+        var job = ((SliceJob2)PrintSession.GetActiveOverlay()).GetExporter();
+        PrintSession.SetActiveOverlay(null);
+        return job;
+    }
+
+    [Fact]
+    public void F1_SliceCommandRunsFromTheConsoleInTheBackground()
+    {
+        PrintJob job = SliceFromConsole("box");
+        Assert.Equal(10, job.SliceCount);
+        Assert.NotEmpty(Directory.GetFileSystemEntries(folder));
+    }
+
+    [Fact]
+    public void F1_SliceCommandRefusesAMalformedFilter()
+    {
+        Assert.Equal(CommandResult.InvalidArguments, ToolbarCommands.Slice.Execute("Path"));
+        Assert.Null(PrintSession.GetActiveOverlay());
+    }
+
+    [Fact]
+    public void F3_ExtraJobFilesAreWrittenNextToTheJob()
+    {
+        var extra = new[] { MachineExportFileType.JobJson, MachineExportFileType.JobXml, MachineExportFileType.MachineXml, MachineExportFileType.SlicePartsLog }
+            .Select((type, i) => new MachineExportFile(machine.Id, i) { FTypeId = type, FFileName = "extra" + i + ".txt" }).ToList();
+        machine.exportfiles.AddRange(extra);
+        try
+        {
+            PrintJob job = SliceFromConsole("box");
+            // The program joins the names with its (pooled) directory separator.
+            foreach (var file in extra)
+                Assert.True(File.Exists(job.FilePath + FileSystemUtils.GetDirectorySeparator() + file.FFileName), file.FTypeId.ToString());
+        }
+        finally
+        {
+            extra.ForEach(file => machine.exportfiles.Remove(file));
+        }
+    }
+
+    [Fact]
+    public void F11_ThePrintSummaryHoldsTheEstimatedTimeAndResin()
+    {
+        var job = (AnycubicZipJob)Slice(SliceFormat.PWSZ, "box");
+        PrintSummary summary = job.GetExposureSettings();
+        Assert.Equal(PrintSession.GetCurrentPrintProfile().CalculatePrintSeconds(machine, 10), summary.PrintTime);
+        Assert.True(summary.PrintTime > 0);
+        // 10 x 8 x 1 mm is 80 mm3, stored as 0.08 ml.
+        Assert.Equal(0.08f, summary.Volume, 3);
+    }
 }

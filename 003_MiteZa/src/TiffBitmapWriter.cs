@@ -52,7 +52,7 @@ sealed class TiffBitmapWriter : ByteSink
             rowBits = new byte[width];
         }
         memStream = new MemoryStream();
-        tiff = Tiff.ClientOpen(StringPool.GetString(313769038), StringPool.GetString(313769025), memStream, new TiffStream());
+        tiff = Tiff.ClientOpen(StringPool.GetString(313769038), "w", memStream, new TiffStream());
         tiff.SetField(TiffTag.IMAGEWIDTH, ImageWidth);
         tiff.SetField(TiffTag.IMAGELENGTH, ImageHeight);
         tiff.SetField(TiffTag.COMPRESSION, Compression.LZW);

@@ -77,7 +77,7 @@ internal sealed class TiffImageCodec : SliceDataBase {
         SliceExportDocument document = (SliceExportDocument)renderer;
         int bitDepth = document.GetBitDepth();
         using (MemoryStream stream = new MemoryStream()) {
-            using (Tiff tiff = Tiff.ClientOpen(StringPool.GetString(313769038), StringPool.GetString(313769025), stream, new TiffStream())) {
+            using (Tiff tiff = Tiff.ClientOpen(StringPool.GetString(313769038), "w", stream, new TiffStream())) {
                 // The slice size stores width in Start and height in End.
                 int width = renderer.GetSliceSize().Start;
                 int height = renderer.GetSliceSize().End;
