@@ -54,12 +54,15 @@ public class SliceTests : IDisposable
     }
 
     /// <summary>A 10 x 8 x 1 mm box read by the .obj importer and laid on the platform as FinalizeImport does.</summary>
-    private static void Box()
+    private static void Box() => Import(new[] { (0, 0, 0), (10, 0, 0), (10, 8, 0), (0, 8, 0), (0, 0, 1), (10, 0, 1), (10, 8, 1), (0, 8, 1) },
+        new[] { "1 3 2", "1 4 3", "5 6 7", "5 7 8", "1 2 6", "1 6 5", "2 3 7", "2 7 6", "3 4 8", "3 8 7", "4 1 5", "4 5 8" });
+
+    private static void Import((int, int, int)[] vertices, string[] faces)
     {
         var obj = new StringBuilder();
-        foreach (var v in new[] { (0, 0, 0), (10, 0, 0), (10, 8, 0), (0, 8, 0), (0, 0, 1), (10, 0, 1), (10, 8, 1), (0, 8, 1) })
+        foreach (var v in vertices)
             obj.AppendLine(FormattableString.Invariant($"v {v.Item1} {v.Item2} {v.Item3}"));
-        foreach (string f in new[] { "1 3 2", "1 4 3", "5 6 7", "5 7 8", "1 2 6", "1 6 5", "2 3 7", "2 7 6", "3 4 8", "3 8 7", "4 1 5", "4 5 8" })
+        foreach (string f in faces)
             obj.AppendLine("f " + f);
         var importer = new ObjImporter(null, null, "box");
         importer.SetFileName("box");
@@ -221,5 +224,34 @@ public class SliceTests : IDisposable
         Assert.True(summary.PrintTime > 0);
         // 10 x 8 x 1 mm is 80 mm3, stored as 0.08 ml.
         Assert.Equal(0.08f, summary.Volume, 3);
+    }
+
+    [Fact]
+    public void F2_AdaptiveLayersAreThinnerOnTheSlopedRoof()
+    {
+        // A 10 x 8 mm house: upright walls to 1 mm, then a shallow gable roof with its ridge at 2 mm.
+        PrintSession.Models.Clear();
+        Import(new[] { (0, 0, 0), (10, 0, 0), (10, 8, 0), (0, 8, 0), (0, 0, 1), (10, 0, 1), (10, 8, 1), (0, 8, 1), (5, 0, 2), (5, 8, 2) },
+            new[] { "1 3 2", "1 4 3", "1 2 6", "1 6 5", "2 3 7", "2 7 6", "3 4 8", "3 8 7", "4 1 5", "4 5 8",
+                    "5 6 9", "8 10 7", "5 9 10", "5 10 8", "6 7 10", "6 10 9" });
+        // The thickness limit scales with the pixel pitch: 0.1 mm here, so the 1:5 roof asks for 0.02 mm.
+        (machine.PixelsX, machine.PixelsY) = (600, 400);
+        PrintProfile profile = PrintSession.GetCurrentPrintProfile();
+        var (mode, skip) = (profile.LayerMode, profile.AdaptiveLayerThicknessSkipBottomLayers);
+        (profile.LayerMode, profile.AdaptiveLayerThicknessSkipBottomLayers) = (FLayerMode.AdaptiveOnSurfaceAngle, false);
+        try
+        {
+            PrintSession.RefreshSliceState();
+            var layers = Assert.IsType<AdaptiveLayerPlanner>(PrintSession.GetSlicer()).Items();
+            float Thickest(Func<LayerInfo, bool> where) => layers.Where(where).Max(l => l.Length);
+            Assert.Equal(0.1f, Thickest(l => l.Center < 0.9f), 3);
+            Assert.True(Thickest(l => l.Center > 1.1f) < 0.1f);
+            Assert.Equal(2f, layers.Sum(l => l.Length), 2);
+        }
+        finally
+        {
+            (profile.LayerMode, profile.AdaptiveLayerThicknessSkipBottomLayers) = (mode, skip);
+            PrintSession.RefreshSliceState();
+        }
     }
 }
