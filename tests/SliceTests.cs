@@ -173,11 +173,12 @@ public class SliceTests : IDisposable
     {
         // The filter must hold the pooled key/value separator that ValidateFilters looks for.
         string path = Path.Combine(folder, name) + StringPool.GetString(313782700);
+        var before = PrintSession.GetActiveOverlay();
         Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Slice.Execute("Path=" + path));
         for (int i = 0; i < 600 && PrintSession.GetActiveOverlay() != null && PrintSession.GetActiveOverlay().IsOpen(); i++)
             System.Threading.Thread.Sleep(100);
         var job = ((SliceJob2)PrintSession.GetActiveOverlay()).GetExporter();
-        PrintSession.SetActiveOverlay(null);
+        PrintSession.SetActiveOverlay(before);
         return job;
     }
 
@@ -192,8 +193,9 @@ public class SliceTests : IDisposable
     [Fact]
     public void F1_SliceCommandRefusesAMalformedFilter()
     {
+        var overlay = PrintSession.GetActiveOverlay();
         Assert.Equal(CommandResult.InvalidArguments, ToolbarCommands.Slice.Execute("Path"));
-        Assert.Null(PrintSession.GetActiveOverlay());
+        Assert.Same(overlay, PrintSession.GetActiveOverlay());
     }
 
     [Fact]
