@@ -54,12 +54,15 @@ public class SliceTests : IDisposable
     }
 
     /// <summary>A 10 x 8 x 1 mm box read by the .obj importer and laid on the platform as FinalizeImport does.</summary>
-    private static void Box()
+    private static void Box() => Import(new[] { (0, 0, 0), (10, 0, 0), (10, 8, 0), (0, 8, 0), (0, 0, 1), (10, 0, 1), (10, 8, 1), (0, 8, 1) },
+        new[] { "1 3 2", "1 4 3", "5 6 7", "5 7 8", "1 2 6", "1 6 5", "2 3 7", "2 7 6", "3 4 8", "3 8 7", "4 1 5", "4 5 8" });
+
+    private static void Import((int, int, int)[] vertices, string[] faces)
     {
         var obj = new StringBuilder();
-        foreach (var v in new[] { (0, 0, 0), (10, 0, 0), (10, 8, 0), (0, 8, 0), (0, 0, 1), (10, 0, 1), (10, 8, 1), (0, 8, 1) })
+        foreach (var v in vertices)
             obj.AppendLine(FormattableString.Invariant($"v {v.Item1} {v.Item2} {v.Item3}"));
-        foreach (string f in new[] { "1 3 2", "1 4 3", "5 6 7", "5 7 8", "1 2 6", "1 6 5", "2 3 7", "2 7 6", "3 4 8", "3 8 7", "4 1 5", "4 5 8" })
+        foreach (string f in faces)
             obj.AppendLine("f " + f);
         var importer = new ObjImporter(null, null, "box");
         importer.SetFileName("box");
@@ -162,6 +165,95 @@ public class SliceTests : IDisposable
         {
             settings.ForceDirectWriteToDisk = direct;
             machine.SliceFileName = fileName;
+        }
+    }
+
+    /// <summary>Runs SliceCommand as the console does: Execute starts SliceJob2, then wait as ExecuteCommand waits.</summary>
+    private PrintJob SliceFromConsole(string name)
+    {
+        // The filter must hold the pooled key/value separator that ValidateFilters looks for.
+        string path = Path.Combine(folder, name) + StringPool.GetString(313782700);
+        var before = PrintSession.GetActiveOverlay();
+        Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Slice.Execute("Path=" + path));
+        for (int i = 0; i < 600 && PrintSession.GetActiveOverlay() != null && PrintSession.GetActiveOverlay().IsOpen(); i++)
+            System.Threading.Thread.Sleep(100);
+        var job = ((SliceJob2)PrintSession.GetActiveOverlay()).GetExporter();
+        PrintSession.SetActiveOverlay(before);
+        return job;
+    }
+
+    [Fact]
+    public void F1_SliceCommandRunsFromTheConsoleInTheBackground()
+    {
+        PrintJob job = SliceFromConsole("box");
+        Assert.Equal(10, job.SliceCount);
+        Assert.NotEmpty(Directory.GetFileSystemEntries(folder));
+    }
+
+    [Fact]
+    public void F1_SliceCommandRefusesAMalformedFilter()
+    {
+        var overlay = PrintSession.GetActiveOverlay();
+        Assert.Equal(CommandResult.InvalidArguments, ToolbarCommands.Slice.Execute("Path"));
+        Assert.Same(overlay, PrintSession.GetActiveOverlay());
+    }
+
+    [Fact]
+    public void F3_ExtraJobFilesAreWrittenNextToTheJob()
+    {
+        var extra = new[] { MachineExportFileType.JobJson, MachineExportFileType.JobXml, MachineExportFileType.MachineXml, MachineExportFileType.SlicePartsLog }
+            .Select((type, i) => new MachineExportFile(machine.Id, i) { FTypeId = type, FFileName = "extra" + i + ".txt" }).ToList();
+        machine.exportfiles.AddRange(extra);
+        try
+        {
+            PrintJob job = SliceFromConsole("box");
+            // The program joins the names with its (pooled) directory separator.
+            foreach (var file in extra)
+                Assert.True(File.Exists(job.FilePath + FileSystemUtils.GetDirectorySeparator() + file.FFileName), file.FTypeId.ToString());
+        }
+        finally
+        {
+            extra.ForEach(file => machine.exportfiles.Remove(file));
+        }
+    }
+
+    [Fact]
+    public void F11_ThePrintSummaryHoldsTheEstimatedTimeAndResin()
+    {
+        var job = (AnycubicZipJob)Slice(SliceFormat.PWSZ, "box");
+        PrintSummary summary = job.GetExposureSettings();
+        Assert.Equal(PrintSession.GetCurrentPrintProfile().CalculatePrintSeconds(machine, 10), summary.PrintTime);
+        Assert.True(summary.PrintTime > 0);
+        // 10 x 8 x 1 mm is 80 mm3, stored as 0.08 ml.
+        Assert.Equal(0.08f, summary.Volume, 3);
+    }
+
+    [Fact]
+    public void F2_AdaptiveLayersAreThinnerOnTheSlopedRoof()
+    {
+        // A 10 x 8 mm house: upright walls to 1 mm, then a shallow gable roof with its ridge at 2 mm.
+        PrintSession.Models.Clear();
+        Import(new[] { (0, 0, 0), (10, 0, 0), (10, 8, 0), (0, 8, 0), (0, 0, 1), (10, 0, 1), (10, 8, 1), (0, 8, 1), (5, 0, 2), (5, 8, 2) },
+            new[] { "1 3 2", "1 4 3", "1 2 6", "1 6 5", "2 3 7", "2 7 6", "3 4 8", "3 8 7", "4 1 5", "4 5 8",
+                    "5 6 9", "8 10 7", "5 9 10", "5 10 8", "6 7 10", "6 10 9" });
+        // The thickness limit scales with the pixel pitch: 0.1 mm here, so the 1:5 roof asks for 0.02 mm.
+        (machine.PixelsX, machine.PixelsY) = (600, 400);
+        PrintProfile profile = PrintSession.GetCurrentPrintProfile();
+        var (mode, skip) = (profile.LayerMode, profile.AdaptiveLayerThicknessSkipBottomLayers);
+        (profile.LayerMode, profile.AdaptiveLayerThicknessSkipBottomLayers) = (FLayerMode.AdaptiveOnSurfaceAngle, false);
+        try
+        {
+            PrintSession.RefreshSliceState();
+            var layers = Assert.IsType<AdaptiveLayerPlanner>(PrintSession.GetSlicer()).Items();
+            float Thickest(Func<LayerInfo, bool> where) => layers.Where(where).Max(l => l.Length);
+            Assert.Equal(0.1f, Thickest(l => l.Center < 0.9f), 3);
+            Assert.True(Thickest(l => l.Center > 1.1f) < 0.1f);
+            Assert.Equal(2f, layers.Sum(l => l.Length), 2);
+        }
+        finally
+        {
+            (profile.LayerMode, profile.AdaptiveLayerThicknessSkipBottomLayers) = (mode, skip);
+            PrintSession.RefreshSliceState();
         }
     }
 }
