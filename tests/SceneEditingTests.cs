@@ -28,9 +28,15 @@ public class SceneEditingTests : IDisposable
         Clear();
     }
 
+    private readonly IMachineConnection annotations = AppBootstrap.GetConfigService();
+
+    /// <summary>The main window's 3D view as its GL control's load event leaves it (picked points, annotations).</summary>
+    private static void ViewportLoaded() => AppBootstrap.GetMainForm().Workspace.OnLoaded(null, EventArgs.Empty);
+
     public void Dispose()
     {
         Clear();
+        AppBootstrap.SetConfigService(annotations);
         AppBootstrap.SetMainForm(null);
     }
 
@@ -150,6 +156,7 @@ public class SceneEditingTests : IDisposable
     [Fact]
     public void C8_CameraPresetsSetTheViewMode()
     {
+        var mode = PrintSession.SupportMode;
         Box();
         ToolbarCommands.LeftView.RaiseChanged();
         Assert.Equal(ViewMode2.Left, PrintSession.SupportMode);
@@ -164,11 +171,13 @@ public class SceneEditingTests : IDisposable
         ToolbarCommands.IsometricView.RaiseChanged();
         Assert.True(ToolbarCommands.IsometricView.IsActive());
         Assert.False(ToolbarCommands.FrontView.IsActive());
+        PrintSession.SupportMode = mode;
     }
 
     [Fact]
     public void C9_RenderModesSetTheRenderPass()
     {
+        var pass = PrintSession.SliceMode;
         ToolbarCommands.WireframeView.RaiseChanged();
         Assert.Equal(RenderPass.Wireframe, PrintSession.SliceMode);
         ToolbarCommands.TransparentView.RaiseChanged();
@@ -177,6 +186,7 @@ public class SceneEditingTests : IDisposable
         Assert.Equal(RenderPass.Filled, PrintSession.SliceMode);
         ToolbarCommands.ShadedView.RaiseChanged();
         Assert.Equal(RenderPass.Hand, PrintSession.SliceMode);
+        PrintSession.SliceMode = pass;
     }
 
     private static void AssertToggles(DocumentBase command, Func<MiteZa.code.FSettings, bool> flag)
@@ -297,4 +307,173 @@ public class SceneEditingTests : IDisposable
                 Assert.False(boxes[i].GetMin().VectorX < boxes[j].GetMax().VectorX - 0.01f && boxes[j].GetMin().VectorX < boxes[i].GetMax().VectorX - 0.01f
                     && boxes[i].GetMin().VectorY < boxes[j].GetMax().VectorY - 0.01f && boxes[j].GetMin().VectorY < boxes[i].GetMax().VectorY - 0.01f);
     }
+
+    /// <summary>The box with automatic supports (the Support command's job), the structure returned.</summary>
+    private static StructureModel Supported(StlModel box)
+    {
+        box.ShowForLayer(0);
+        Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Support.Execute());
+        for (int i = 0; i < 600 && PrintSession.GetActiveOverlay().IsOpen(); i++)
+            System.Threading.Thread.Sleep(100);
+        ToolbarCommands.DeselectAll.ClearSelection(false);
+        return box.GetChildren2().OfType<StructureModel>().Single();
+    }
+
+    /// <summary>The handler a panel's button calls (its apply handler), on the tool the command opened.</summary>
+    private static T OpenedTool<T>(DocumentBase command)
+    {
+        command.RaiseChanged();
+        return Assert.IsType<T>(AppBootstrap.GetMainForm().GetCurrentTool());
+    }
+
+    private static object Call(object target, string method, params object[] args) =>
+        target.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).Invoke(target, args);
+
+    private static T Field<T>(object target, string name) =>
+        (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+
+    [Fact]
+    public void C2_DeleteSupportRemovesTheWholeSelectedSupport()
+    {
+        StlModel box = Box(z: 2);
+        StructureModel support = Supported(box);
+        support.ShowForLayer(0);
+        ToolbarCommands.DeleteSupport.RaiseChanged();
+        Assert.DoesNotContain(support, box.GetChildren2());
+    }
+
+    [Fact]
+    public void C2_DeleteDirectPartRemovesOnlyTheSelectedNode()
+    {
+        StlModel box = Box(z: 2);
+        StructureModel support = Supported(box);
+        int nodes = support.GetNodes().Count;
+        // The picking pass gives the node its pick id; a click on it selects that member alone.
+        BeamNode node = support.GetNodes()[0];
+        DragLimits.WriteSeedState(node);
+        support.ShowForLayer(node.GetFlags());
+        Assert.True(support.GetIsPinned());
+        ToolbarCommands.DeleteDirectPart.RaiseChanged();
+        Assert.Contains(support, box.GetChildren2());
+        Assert.True(support.GetNodes().Count < nodes && support.GetNodes().Count > 0);
+    }
+
+    [Fact]
+    public void C7_SupportEditOpensTheEditorOfTheSelectedSupport()
+    {
+        StructureModel support = Supported(Box(z: 2));
+        support.ShowForLayer(0);
+        ToolbarCommands.SupportEdit.RaiseChanged();
+        Assert.IsType<DimensionOverlayView>(AppBootstrap.GetMainForm().GetCurrentTool());
+    }
+
+    [Fact]
+    public void C10_SupportDisplayModesSetTheProjectionMode()
+    {
+        var mode = PrintSession.ProjectionMode;
+        ToolbarCommands.SupportView.RaiseChanged();
+        Assert.Equal(ViewMode.Line, PrintSession.ProjectionMode);
+        ToolbarCommands.SupportView.RaiseChanged();
+        Assert.Equal(ViewMode.None, PrintSession.ProjectionMode);
+        ToolbarCommands.PointMode.RaiseChanged();
+        Assert.Equal(ViewMode.Points, PrintSession.ProjectionMode);
+        ToolbarCommands.ViewMode.RaiseChanged();
+        Assert.Equal(ViewMode.Normal, PrintSession.ProjectionMode);
+        PrintSession.ProjectionMode = mode;
+    }
+
+    [Fact]
+    public void C14_FloorPanelAddsAFloorGrid()
+    {
+        ViewportLoaded();
+        GridPanel panel = OpenedTool<GridPanel>(ToolbarCommands.Floor);
+        Call(panel, "OnSecondaryChanged", null, EventArgs.Empty);
+        StlModel grid = PrintSession.Models.Single(m => m.GetMode() == ObjectKind.Grid);
+        Assert.True(grid.GetClipBox().GetSize().VectorX > 0);
+    }
+
+    [Fact]
+    public void C15_OrientToFaceTurnsThePickedFaceDown()
+    {
+        StlModel box = Box();
+        // The face x = 10 (normal +X) picked: afterwards the box stands 10 high on it.
+        ToolbarCommands.OrientToFace.OnFaceSelected(new SupportSegmentData(0, 0, 0, box, new Vector32(10, 10, 2), new Vector32(1, 0, 0), default, 0, default));
+        Assert.Equal(10, box.GetClipBox().GetSize().Amount, 2);
+        Assert.Equal(0, Min(box).Amount, 2);
+    }
+
+    [Fact]
+    public void C16_OrientToPlaneThroughThreePointsTurnsThePlaneDown()
+    {
+        ViewportLoaded();
+        StlModel box = Box();
+        var points = AppBootstrap.GetMainForm().Workspace.PointSelection;
+        foreach (var p in new[] { new Vector32(0, 0, 0), new Vector32(0, 20, 0), new Vector32(0, 0, 5) })
+            points.Add(new PickablePanel(box, p, new Vector32(-1, 0, 0)));
+        ToolbarCommands.OrientToPlane.OrientToPlane();
+        points.Clear();
+        Assert.Equal(10, box.GetClipBox().GetSize().Amount, 2);
+        Assert.Equal(0, Min(box).Amount, 2);
+    }
+
+    [Fact]
+    public void C17_PixelAlignPutsTheCornerOnTheGrid()
+    {
+        StlModel box = Box();
+        box.ShowForLayer(0);
+        bool grid = PrintSession.GetAppSettings().ShowPixelGrid;
+        Assert.Equal(CommandResult.Success, ToolbarCommands.PixelAlign.Execute(new string[0]));
+        PrintSession.GetAppSettings().ShowPixelGrid = grid;
+        Vector32 corner = box.GetBoundingBox().PointAt(new OrientationSettings2().BoundingBoxPoint);
+        Assert.Equal(0, AlignFacesToPixelGrid.GetSnapOffset(corner, 10).VectorX, 3);
+        Assert.Equal(0, AlignFacesToPixelGrid.GetSnapOffset(corner, 10).VectorY, 3);
+    }
+
+    [Fact]
+    public void C18_RotateToolShowsTheGumballWithRotationOnly()
+    {
+        Box().ShowForLayer(0);
+        ToolbarCommands.RotateTool.RaiseChanged();
+        GumballFlags gizmo = PrintSession.History.Gizmo;
+        Assert.True(gizmo.ShowRotation);
+        Assert.False(gizmo.TranslateEnabled);
+        Assert.False(gizmo.ShowScale);
+    }
+
+    [Fact]
+    public void C21_MirroredCopyInXLiesBesideThePart()
+    {
+        StlModel box = Box();
+        box.ShowForLayer(0);
+        FlipMirrorPanel panel = OpenedTool<FlipMirrorPanel>(ToolbarCommands.Mirror);
+        Field<IPreviewItem>(panel, "copyBox").SetIsSelected(true);
+        Call(panel, "OnSecondaryChanged", null, EventArgs.Empty);
+        StlModel copy = PrintSession.Models.Single(m => m != box);
+        Assert.Equal(box.GetClipBox().GetMax().VectorX, Min(copy).VectorX, 2);
+        Assert.Equal(Min(box).VectorY, Min(copy).VectorY, 2);
+    }
+
+    [Fact]
+    public void C22_UniformScaleDoublesThePart()
+    {
+        StlModel box = Box();
+        box.ShowForLayer(0);
+        ScalePage page = OpenedTool<ScalePage>(ToolbarCommands.Scale);
+        Field<NumericInput>(page, "uniformScaleInput").SetValue(2);
+        Call(page, "OnUniformScaleChanged", null, EventArgs.Empty);
+        Assert.Equal(20, box.GetClipBox().GetSize().VectorX, 2);
+        Assert.Equal(10, box.GetClipBox().GetSize().Amount, 2);
+    }
+
+    [Fact]
+    public void C23_ArrayMakesTheCopiesSideBySide()
+    {
+        Box().ShowForLayer(0);
+        PatternPanel panel = OpenedTool<PatternPanel>(ToolbarCommands.ArrayCopies);
+        Field<NumericInput>(panel, "copiesInput").SetValue(3);
+        Call(panel, "OnSecondaryChanged", null, EventArgs.Empty);
+        Assert.Equal(3, PrintSession.Models.Count);
+        Assert.Equal(3, PrintSession.Models.Select(m => Min(m).VectorX + 1000 * Min(m).VectorY).Distinct().Count());
+    }
+
 }

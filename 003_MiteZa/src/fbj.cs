@@ -130,6 +130,7 @@ internal sealed class PatternPanel : ComponentBase
             }
             step++;
         }
+        isLoaded = true;
         countX.SetValue(columns);
         countY.SetValue(rows);
         countZ.SetValue(1f);
@@ -142,6 +143,8 @@ internal sealed class PatternPanel : ComponentBase
     /// </summary>
     private void OnGridChanged(object sender, EventArgs e)
     {
+        if (isLoaded)
+            return;
         isLoaded = true;
         copiesInput.SetValue((int)countX.GetValue() * (int)countY.GetValue() * (int)countZ.GetValue());
         isLoaded = false;
