@@ -377,6 +377,8 @@ public class SceneEditingTests : IDisposable
         Assert.Equal(ViewMode.None, PrintSession.ProjectionMode);
         ToolbarCommands.PointMode.RaiseChanged();
         Assert.Equal(ViewMode.Points, PrintSession.ProjectionMode);
+        ToolbarCommands.IntersectionMode.RaiseChanged();
+        Assert.Equal(ViewMode.Intersection, PrintSession.ProjectionMode);
         ToolbarCommands.ViewMode.RaiseChanged();
         Assert.Equal(ViewMode.Normal, PrintSession.ProjectionMode);
         PrintSession.ProjectionMode = mode;
