@@ -11,6 +11,8 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 
 	public ConnectedMesh(SKColor someColorInformation) : base(someColorInformation) { }
 
+	public ConnectedMesh() { }
+
 	public short PropertyCount => 0;
 
 	public void WriteData(DataWriter sdr) {

@@ -31,7 +31,7 @@ internal sealed class ThreeMfExporter : FileOperationBase
         }
         this.BeginProgress();
         this.GetWriter()?.Invoke(ResourceStrings.GetString204(), 1, 100, string.Empty);
-        XmlWriterSettings settings = new XmlWriterSettings { Indent = false };
+        XmlWriterSettings settings = new XmlWriterSettings { Indent = false, CloseOutput = true };
         using (FileStream stream = new FileStream(this.GetSourcePath(), FileMode.Create))
         using (ZipArchive zip = new ZipArchive(stream, ZipArchiveMode.Create, false))
         {
