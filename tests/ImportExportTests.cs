@@ -188,4 +188,50 @@ public class ImportExportTests
             (cb, p) => new StlcImporter(cb, FileImportExport.ReportLocation, p)));
     }
 
+    [Fact]
+    public void SaveProjectAndOpenIt()
+    {
+        Assert.Equal(12, RoundTrip(p => new ProjectFileSaver(null, null, p, false), ".prj",
+            (cb, p) => new ProjectFileLoader(cb, FileImportExport.ReportLocation, p)));
+    }
+
+    /// <summary>A 3MF package with one model part, named as ThreeMfImporter looks for it (hidden prefix and suffix).</summary>
+    private static string ThreeMfPackage(string modelXml)
+    {
+        string path = TempFile(".3mf");
+        File.Delete(path);
+        using (var zip = new Ionic.Zip.ZipFile())
+        {
+            zip.AddEntry(StringPool.GetString(313572053) + "model" + StringPool.GetString(313572064), modelXml);
+            zip.Save(path);
+        }
+        return path;
+    }
+
+    [Fact]
+    public void Export3mfAndReadBack()
+    {
+        // The exporter names its model part plainly; the importer's entry names are hidden, so the part is repacked.
+        Assert.Equal(12, RoundTrip(p => new ThreeMfExporter(null, null, p, false), ".3mf", (cb, p) =>
+        {
+            string xml;
+            using (var zip = Ionic.Zip.ZipFile.Read(p))
+            using (var r = new StreamReader(zip["3D/3dmodel.model"].OpenReader()))
+                xml = r.ReadToEnd();
+            return new ThreeMfImporter(cb, FileImportExport.ReportLocation, ThreeMfPackage(xml));
+        }));
+    }
+
+    [Fact]
+    public void Import3mf()
+    {
+        string ns = "http://schemas.microsoft.com/3dmanufacturing/core/2015/02";
+        string path = ThreeMfPackage("<model unit=\"millimeter\" xmlns=\"" + ns + "\"><resources><object id=\"1\" type=\"model\"><mesh><vertices>"
+            + string.Concat(CubeCorners.Select(c => $"<vertex x=\"{Num(c[0])}\" y=\"{Num(c[1])}\" z=\"{Num(c[2])}\"/>"))
+            + "</vertices><triangles>" + string.Concat(CubeFaces.Select(f => $"<triangle v1=\"{f[0]}\" v2=\"{f[1]}\" v3=\"{f[2]}\"/>"))
+            + "</triangles></mesh></object></resources><build><item objectid=\"1\"/></build></model>");
+        ImporterBase importer = Import(cb => new ThreeMfImporter(cb, FileImportExport.ReportLocation, path));
+        Assert.Single(importer.importedParts);
+        Assert.Equal(12, Triangles(importer));
+    }
 }

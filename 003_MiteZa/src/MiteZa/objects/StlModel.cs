@@ -172,6 +172,22 @@ namespace MiteZa.objects
 			writer.Write<ModelDataSet>(supportModel);
 		}
 
+		public override void ReadProperties(ISettingsReader reader)
+		{
+			if (!TypeRegistry.IsValidating)
+			{
+				base.ReadProperties(reader);
+			}
+			TypeRegistry.LoadDepth(reader);
+			SetBaseHeight(reader.GetFloat());
+			SetMode((ObjectKind)reader.GetInt());
+			SetChildren2(reader.GetObjectList<SceneObject>());
+			SetBoundingBox(reader.GetVector());
+			SetClipBox(reader.GetVector());
+			SetShowObjectNames(reader.GetBool());
+			supportModel = reader.GetObject<ModelDataSet>();
+		}
+
 		public bool GetIsBusy()
 		{
 			return isBusy;
