@@ -149,7 +149,7 @@ public class ImportExportTests
         Assert.Null(error);
     }
 
-    private static int RoundTrip(Func<string, FileOperationBase> exporter, string extension, Func<CompletionCallback, string, ImporterBase> importer)
+    private static int RoundTrip(Func<string, FileOperationBase> exporter, string extension, Func<CompletionCallback, string, ImporterBase> importer, Func<ImporterBase, int> measure = null)
     {
         int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
@@ -158,7 +158,7 @@ public class ImportExportTests
         try
         {
             Export(exporter(path));
-            return Triangles(Import(cb => importer(cb, path)));
+            return (measure ?? Triangles)(Import(cb => importer(cb, path)));
         }
         finally
         {
@@ -233,5 +233,110 @@ public class ImportExportTests
         ImporterBase importer = Import(cb => new ThreeMfImporter(cb, FileImportExport.ReportLocation, path));
         Assert.Single(importer.importedParts);
         Assert.Equal(12, Triangles(importer));
+    }
+
+    /// <summary>Slice-stack imports (settings as saved: kept as slices, not meshed) hold their outlines in a GeometryLayer2.</summary>
+    private static int Layers(ImporterBase importer) =>
+        importer.importedParts.SelectMany(p => p.GetChildren()).OfType<GeometryLayer2>().Sum(l => l.GetLayers().Count);
+
+    [Fact]
+    public void ExportSlcAndImportIt()
+    {
+        var s = PrintSession.GetAppSettings().ImportSlcSettings;
+        Assert.True(0 < RoundTrip(p => new SlcExportJob(null, null, p, PrintSession.GetAppSettings().ExportSlcSettings, false), ".slc",
+            (cb, p) => new SliceFileImporter(cb, FileImportExport.ReportLocation, p, !s.ImportSLC, s.XYResolution, s.KeepSLCFile, s.ReduceMesh, (int)s.ReduceMeshPct, s.UseMultiThreading, s.SplitIntoSeperateParts), Layers));
+    }
+
+    [Fact]
+    public void ImportSvgSliceStack()
+    {
+        // The exporter writes its markup as hidden strings, so the stack is made here with the names the importer compares.
+        Func<int, string> h = StringPool.GetString;
+        string square = string.Join(h(313760837), new[] { "0,0", "10,0", "10,10", "0,10" });
+        string path = TempFile(".svg");
+        File.WriteAllText(path, "<svg xmlns=\"http://www.w3.org/2000/svg\">" + string.Concat(new[] { "0.05", "0.1" }.Select(z =>
+            $"<{h(313573327)} {h(313611809)}=\"{z}\"><{h(313561297)} {h(313573308)}=\"{square}\"/></{h(313573327)}>")) + "</svg>");
+        var s = PrintSession.GetAppSettings().ImportSvgSettings;
+        ImporterBase importer = Import(cb => new SvgImportJob(cb, FileImportExport.ReportLocation, path, !s.ImportSvg, s.XYResolution, s.KeepSvgFile, s.ReduceMesh, (int)s.ReduceMeshPct));
+        Assert.Equal(2, Layers(importer));
+    }
+
+    [Fact]
+    public void ImportGcode()
+    {
+        string path = TempFile(313753981);
+        File.WriteAllLines(path, new[] { "; Perimeter", "G1 Z0.2 F600", "G1 X0 Y0", "G1 X10 Y0", "G1 X10 Y10", "G1 Z0.4", "G1 X0 Y10", "G1 X0 Y0" });
+        ImporterBase importer = Import(cb => new GCodeImporter(cb, FileImportExport.ReportLocation, path));
+        Assert.NotEmpty(((GCodeImporter)importer).GetModel().GetLayerSegments());
+    }
+
+    [Fact]
+    public void TopViewPngShowsThePlatformParts()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        try
+        {
+            using (SkiaSharp.SKBitmap image = ToolbarCommands.TopViewExport.RenderTopViewImage())
+            using (SkiaSharp.SKData png = image.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100))
+            {
+                Assert.Equal(1920, Math.Max(image.Width, image.Height));
+                Assert.Contains(image.Pixels, c => c != SkiaSharp.SKColors.White);
+                Assert.True(png.Size > 0);
+            }
+        }
+        finally
+        {
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void RecentFilesKeepTheLastTen()
+    {
+        Program.StartBehindTheChecks();
+        var settings = PrintSession.GetAppSettings();
+        List<string> before = settings.RecentFiles;
+        settings.RecentFiles = null;
+        var add = typeof(FileImportExport).GetMethod("AddToRecentFiles", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        try
+        {
+            for (int i = 0; i < 12; i++)
+                add.Invoke(null, new object[] { "f" + i });
+            add.Invoke(null, new object[] { "f5" });
+            Assert.Equal(new[] { "f5", "f11", "f10", "f9", "f8", "f7", "f6", "f4", "f3", "f2" }, settings.RecentFiles);
+        }
+        finally
+        {
+            settings.RecentFiles = before;
+        }
+    }
+
+    [Fact]
+    public void CommandLineModelCacheMode()
+    {
+        Program.StartBehindTheChecks();
+        string[] args = { StringPool.GetString(313566622), "root", StringPool.GetString(313566602), "out", "ready" };
+        bool saveEnabled = ToolbarCommands.Save.IsEnabled();
+        try
+        {
+            FileImportExport.HandleCommandLine(args);
+            Assert.Equal("root", ModelCacheLoader.GetDataRoot());
+            Assert.Equal("out", ModelCacheLoader.GetOutputDirectory());
+            Assert.True(ModelCacheLoader.GetIsReady());
+            Assert.False(ToolbarCommands.Save.IsEnabled());
+            // A wrong keyword is no cache call: the arguments are files, and missing ones are skipped.
+            FileImportExport.HandleCommandLine(new[] { "x", "root", StringPool.GetString(313566602), "out" });
+            Assert.Empty(FileImportExport.PendingFiles);
+        }
+        finally
+        {
+            ModelCacheLoader.SetDataRoot(null);
+            ModelCacheLoader.SetOutputDirectory(null);
+            ModelCacheLoader.SetIsReady(false);
+            ToolbarCommands.Save.SetEnabled(saveEnabled);
+            ToolbarCommands.SaveAs.SetEnabled(saveEnabled);
+        }
     }
 }
