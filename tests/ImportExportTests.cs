@@ -339,4 +339,26 @@ public class ImportExportTests
             ToolbarCommands.SaveAs.SetEnabled(saveEnabled);
         }
     }
+
+    [Fact]
+    public void ImportCliSliceStack()
+    {
+        // A binary CLI: text header, then per layer a layer-start command (127, z) and a polyline (130, id, dir, n, n points).
+        string path = TempFile(".cli");
+        using (var w = new BinaryWriter(File.Create(path)))
+        {
+            w.Write(Encoding.ASCII.GetBytes("$$HEADERSTART\n$$UNITS/1\n$$HEADEREND"));
+            foreach (float z in new[] { 0.05f, 0.1f, 0.15f })
+            {
+                w.Write((ushort)127); w.Write(z);
+                if (z > 0.1f) break;
+                w.Write((ushort)130); w.Write(1); w.Write(0); w.Write(5);
+                foreach (float c in new[] { 0f, 0f, 10f, 0f, 10f, 10f, 0f, 10f, 0f, 0f })
+                    w.Write(c);
+            }
+        }
+        var s = PrintSession.GetAppSettings().ImportCliSettings;
+        ImporterBase importer = Import(cb => new CliFileImporter(cb, FileImportExport.ReportLocation, path, !s.ImportSLC, s.XYResolution, s.KeepSLCFile, s.ReduceMesh, (int)s.ReduceMeshPct, s.UseMultiThreading));
+        Assert.Equal(2, Layers(importer));
+    }
 }
