@@ -361,4 +361,51 @@ public class ImportExportTests
         ImporterBase importer = Import(cb => new CliFileImporter(cb, FileImportExport.ReportLocation, path, !s.ImportSLC, s.XYResolution, s.KeepSLCFile, s.ReduceMesh, (int)s.ReduceMeshPct, s.UseMultiThreading));
         Assert.Equal(2, Layers(importer));
     }
+
+    /// <summary>Records the errors the program would show in a message box (a box would block the test).</summary>
+    private sealed class ErrorLog : ActionLog
+    {
+        public readonly List<string> Errors = new List<string>();
+        public void ShowError(string message) => Errors.Add(message);
+        public void ShowNoticeWithTitle(string message, string title) { }
+        public void ShowNotice(string message) { }
+        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) { }
+        public void ShowReport(string message, bool isError) { }
+        public bool Confirm(string message, string title) => false;
+        public bool ConfirmWithLevel(string message, string title, AlertLevel level) => false;
+        public bool? AskYesNo(string message, string title) => null;
+        public void ShowInfo(string message) { }
+        public void ShowInfoWithTitle(string message, string title) { }
+        public void ShowWarning(string message) { }
+        public void ShowException(Exception ex, string message, string title) { }
+        public void CopyToClipboard(string text, bool showMessage) { }
+    }
+
+    [Fact]
+    public void DroppedFilesGoToTheImport()
+    {
+        Program.StartBehindTheChecks();
+        var form = (MainForm)AppBootstrap.ResourceProvider.GetCache();
+        // The presenter joins the form's drop event to the import (as the start does for its window).
+        MainPresenter presenter = AppBootstrap.GetMainForm();
+        AppBootstrap.SetMainForm(new MainPresenter(form));
+        ActionLog before = AppBootstrap.GetLogger();
+        var log = new ErrorLog();
+        AppBootstrap.SetLogger(log);
+        string missing = TempFile(".missing");
+        File.Delete(missing);
+        try
+        {
+            var drop = new System.Windows.Forms.DragEventArgs(new System.Windows.Forms.DataObject(System.Windows.Forms.DataFormats.FileDrop, new[] { missing }),
+                0, 0, 0, System.Windows.Forms.DragDropEffects.Copy, System.Windows.Forms.DragDropEffects.Copy);
+            typeof(MainForm).GetMethod("MainForm_DragDrop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, new object[] { form, drop });
+            // The path reaches FileImportExport.ImportFile, which reports a file that is not there.
+            Assert.Contains(log.Errors, e => e.EndsWith(Environment.NewLine + missing));
+        }
+        finally
+        {
+            AppBootstrap.SetLogger(before);
+            AppBootstrap.SetMainForm(presenter);
+        }
+    }
 }
