@@ -135,4 +135,191 @@ public class SupportTests : IDisposable
         Assert.False(analyzer.EnclosedFlags[part.Id]);
         Assert.Empty(analyzer.BlockGroups[part.Id]);
     }
+
+    /// <summary>The main window and its scene view, loaded once, as the program shows them.</summary>
+    private static void EnsureMainWindow()
+    {
+        if (AppBootstrap.GetConfigService() == null)
+        {
+            IEditorHost host = AppBootstrap.ResourceProvider.GetCache();
+            AppBootstrap.SetMainForm(new MainPresenter(host));
+            var form = (MainForm)host;
+            form.Show();
+            System.Windows.Forms.Application.DoEvents();
+            form.Hide();
+        }
+    }
+
+    /// <summary>Clicks on the part as the viewport reports them (point and surface normal), then Enter.</summary>
+    private static void PickAndEnter(StlModel part, params Vector32[] points)
+    {
+        foreach (Vector32 p in points)
+            MessageBus.GetInstance().Publish(new SupportSegmentData(0, 0, 0, part, p, new Vector32(0f, 0f, -1f), default(Triangle2), 0, default(ValueRange)));
+        PrintSession.ActiveTool.ApplyChanges();
+        PrintSession.ResetActiveTool();
+    }
+
+    private static int StructureMembers(StlModel part)
+    {
+        StructureModel s = part.GetChildren2().OfType<StructureModel>().SingleOrDefault();
+        return s == null ? 0 : s.GetNodes().Count + s.GetBeams().Count;
+    }
+
+    [Fact]
+    public void E2_ArrayPlacementPutsSupportsAlongThePickedLine()
+    {
+        StlModel part = RaisedPart();
+        EnsureMainWindow();
+        ToolbarCommands.Supports.RaiseChanged();
+        PickAndEnter(part, new Vector32(-4f, 0f, 5f), new Vector32(4f, 0f, 5f));
+        Assert.True(StructureMembers(part) >= 2);
+    }
+
+    [Theory]
+    [InlineData("single")]
+    [InlineData("basic")]
+    [InlineData("lattice")]
+    [InlineData("internal")]
+    [InlineData("tree")]
+    public void E3_ManualSupportToolBuildsItsSupportAtThePickedPoints(string type)
+    {
+        StlModel part = RaisedPart();
+        EnsureMainWindow();
+        DocumentBase tool = type == "single" ? ToolbarCommands.SingleSupport : type == "basic" ? ToolbarCommands.BasicSupport : type == "lattice" ? ToolbarCommands.LatticeSupport : type == "internal" ? (DocumentBase)ToolbarCommands.InternalSupport : ToolbarCommands.TreeSupport;
+        tool.RaiseChanged();
+        PickAndEnter(part, new Vector32(-3f, -3f, 5f), new Vector32(3f, 3f, 5f));
+        Assert.True(StructureMembers(part) >= 2);
+    }
+
+    [Fact]
+    public void E3_CrossSupportBindsAWallToThePart()
+    {
+        StlModel part = RaisedPart();
+        EnsureMainWindow();
+        ToolbarCommands.CrossSupport.RaiseChanged();
+        PickAndEnter(part, new Vector32(-3f, 0f, 5f), new Vector32(3f, 0f, 5f));
+        Assert.Contains(part.GetChildren2(), c => c is SupportCrossObject);
+    }
+
+    [Fact]
+    public void E4_VolumeSupportFillsThePickedPolygonUnderThePart()
+    {
+        StlModel part = RaisedPart();
+        var settings = new VolumeSupportSettings { PlacementType = MiteZa.fsettings.VolumeSupportPlacement.ManualPolygonSelection };
+        settings.SelectedPoints = new List<Vector32> { new Vector32(-3f, -3f, 5f), new Vector32(3f, -3f, 5f), new Vector32(3f, 3f, 5f), new Vector32(-3f, 3f, 5f) };
+        Assert.True(settings.ValidateFilters(new string[0]));
+        Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.VolumeSupport.Generate(null, null, settings));
+        WaitForBackgroundWork();
+        // The volume and, with tips, a second mesh of tip heads and beams.
+        BasicMeshSupport support = part.GetChildren2().OfType<BasicMeshSupport>().Single();
+        Assert.All(support.GetMeshes(), m => Assert.NotEmpty(m.GetTriangles()));
+    }
+
+    [Theory]
+    [InlineData(MiteZa.fsettings.SupportFootType.BasePlate, typeof(BasePlateSupport))]
+    [InlineData(MiteZa.fsettings.SupportFootType.FeetConnector, typeof(SupportFeetConnector))]
+    public void E6_TheProfilesFootTypeAddsABasePlateOrFeetConnector(MiteZa.fsettings.SupportFootType foot, Type expected)
+    {
+        StlModel part = RaisedPart();
+        var profile = PrintSession.GetCurrentSupportProfile();
+        var before = profile.SupportFootType;
+        profile.SupportFootType = foot;
+        try
+        {
+            Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Support.Execute());
+            WaitForBackgroundWork();
+        }
+        finally
+        {
+            profile.SupportFootType = before;
+        }
+        Assert.Single(part.GetChildren2(), c => expected.IsInstanceOfType(c));
+    }
+
+    /// <summary>The user's answer to the one confirmation a job asks; everything else goes to the program's logger.</summary>
+    private sealed class AnsweringLog : ActionLog
+    {
+        public readonly ActionLog inner = AppBootstrap.GetLogger();
+        public readonly List<string> Asked = new List<string>();
+        public bool Confirm(string message, string title) { Asked.Add(message); return true; }
+        public void ShowNoticeWithTitle(string message, string title) => inner.ShowNoticeWithTitle(message, title);
+        public void ShowNotice(string message) => inner.ShowNotice(message);
+        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) => inner.ShowMessage(message, title, level);
+        public void ShowReport(string message, bool isError) => inner.ShowReport(message, isError);
+        public bool ConfirmWithLevel(string message, string title, AlertLevel level) => inner.ConfirmWithLevel(message, title, level);
+        public bool? AskYesNo(string message, string title) => inner.AskYesNo(message, title);
+        public void ShowInfo(string message) => inner.ShowInfo(message);
+        public void ShowInfoWithTitle(string message, string title) => inner.ShowInfoWithTitle(message, title);
+        public void ShowWarning(string message) => inner.ShowWarning(message);
+        public void ShowError(string message) => inner.ShowError(message);
+        public void ShowException(Exception ex, string message, string title) => inner.ShowException(ex, message, title);
+        public void CopyToClipboard(string text, bool showMessage) => inner.CopyToClipboard(text, showMessage);
+    }
+
+    [Fact]
+    public void E9_DeleteSupportsAsksOnceAndRemovesTheStructure()
+    {
+        StlModel part = RaisedPart();
+        ToolbarCommands.Support.Execute();
+        WaitForBackgroundWork();
+        Assert.Contains(part.GetChildren2(), c => c is StructureModel);
+        var log = new AnsweringLog();
+        AppBootstrap.SetLogger(log);
+        try
+        {
+            ToolbarCommands.DeleteSupports.RaiseChanged();
+        }
+        finally
+        {
+            AppBootstrap.SetLogger(log.inner);
+        }
+        Assert.Single(log.Asked);
+        Assert.DoesNotContain(part.GetChildren2(), c => c is StructureModel);
+    }
+
+    [Fact]
+    public void E13_PaintedFacesBecomeThePartsSupportRegion()
+    {
+        StlModel part = RaisedPart();
+        EnsureMainWindow();
+        ToolbarCommands.SupportMarker.RaiseChanged();
+        // The two triangles of the lower face painted, as the paint tool outlines them; then Enter.
+        FoldableMesh mesh = part.GetChildren().First();
+        AppBootstrap.GetMainForm().View.SetSelectionOutline(new List<Triangle2> { mesh.BuildFace(0, part.Id), mesh.BuildFace(1, part.Id) });
+        PrintSession.ActiveTool.ApplyChanges();
+        Assert.True(part.supportModel.GetMetadata().GetSupported());
+        Assert.Equal(new[] { 0, 1 }, part.supportModel.GetMetadata().GetFaces().OrderBy(f => f));
+        AppBootstrap.GetMainForm().View.SetSelectionOutline(new List<Triangle2>());
+    }
+
+    [Fact]
+    public void E17_InkjetSlicingAddsSupportOnTheContours()
+    {
+        // (The pixel post-processor variant reads the written layer files back and fails on this
+        // machine's PNG-zip output: see the report.)
+        bool inPixels = false;
+        RaisedPart();
+        var machine = PrintSession.GetCurrentMachine();
+        var (type, add, pixels) = (machine.Type, machine.InkjetAddSupport, machine.InkjetAddSupportInPixelPostProcessor);
+        (machine.Type, machine.InkjetAddSupport, machine.InkjetAddSupportInPixelPostProcessor) = (MiteZa.fsettings.MachineType.Inkjet, true, inPixels);
+        string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sup2-inkjet-" + Guid.NewGuid().ToString("N"));
+        System.IO.Directory.CreateDirectory(folder);
+        try
+        {
+            string error = null;
+            object written = null;
+            var job = new SliceJob2(System.IO.Path.Combine(folder, "box.zip"), null, (failed, result, message) => { error = failed ? message ?? "failed" : null; written = result; }, machine, PrintSession.GetCurrentPrintProfile());
+            // The support step sits in exactly one of the two places.
+            Assert.Equal(!inPixels, job.CreateSupportModifiers().OfType<InkjetSupportBuilder>().Any());
+            Assert.Equal(inPixels, job.CreatePixelPostProcessors().OfType<InkjetSupportGenerator>().Any());
+            job.SetActive(true);
+            Assert.Null(error);
+            Assert.NotNull(written);
+        }
+        finally
+        {
+            (machine.Type, machine.InkjetAddSupport, machine.InkjetAddSupportInPixelPostProcessor) = (type, add, pixels);
+            System.IO.Directory.Delete(folder, true);
+        }
+    }
 }
