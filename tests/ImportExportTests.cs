@@ -149,7 +149,7 @@ public class ImportExportTests
         Assert.Null(error);
     }
 
-    private static int RoundTrip(Func<string, FileOperationBase> exporter, string extension, Func<CompletionCallback, string, ImporterBase> importer)
+    private static int RoundTrip(Func<string, FileOperationBase> exporter, string extension, Func<CompletionCallback, string, ImporterBase> importer, Func<ImporterBase, int> measure = null)
     {
         int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
@@ -158,7 +158,7 @@ public class ImportExportTests
         try
         {
             Export(exporter(path));
-            return Triangles(Import(cb => importer(cb, path)));
+            return (measure ?? Triangles)(Import(cb => importer(cb, path)));
         }
         finally
         {
@@ -188,4 +188,224 @@ public class ImportExportTests
             (cb, p) => new StlcImporter(cb, FileImportExport.ReportLocation, p)));
     }
 
+    [Fact]
+    public void SaveProjectAndOpenIt()
+    {
+        Assert.Equal(12, RoundTrip(p => new ProjectFileSaver(null, null, p, false), ".prj",
+            (cb, p) => new ProjectFileLoader(cb, FileImportExport.ReportLocation, p)));
+    }
+
+    /// <summary>A 3MF package with one model part, named as ThreeMfImporter looks for it (hidden prefix and suffix).</summary>
+    private static string ThreeMfPackage(string modelXml)
+    {
+        string path = TempFile(".3mf");
+        File.Delete(path);
+        using (var zip = new Ionic.Zip.ZipFile())
+        {
+            zip.AddEntry(StringPool.GetString(313572053) + "model" + StringPool.GetString(313572064), modelXml);
+            zip.Save(path);
+        }
+        return path;
+    }
+
+    [Fact]
+    public void Export3mfAndReadBack()
+    {
+        // The exporter names its model part plainly; the importer's entry names are hidden, so the part is repacked.
+        Assert.Equal(12, RoundTrip(p => new ThreeMfExporter(null, null, p, false), ".3mf", (cb, p) =>
+        {
+            string xml;
+            using (var zip = Ionic.Zip.ZipFile.Read(p))
+            using (var r = new StreamReader(zip["3D/3dmodel.model"].OpenReader()))
+                xml = r.ReadToEnd();
+            return new ThreeMfImporter(cb, FileImportExport.ReportLocation, ThreeMfPackage(xml));
+        }));
+    }
+
+    [Fact]
+    public void Import3mf()
+    {
+        string ns = "http://schemas.microsoft.com/3dmanufacturing/core/2015/02";
+        string path = ThreeMfPackage("<model unit=\"millimeter\" xmlns=\"" + ns + "\"><resources><object id=\"1\" type=\"model\"><mesh><vertices>"
+            + string.Concat(CubeCorners.Select(c => $"<vertex x=\"{Num(c[0])}\" y=\"{Num(c[1])}\" z=\"{Num(c[2])}\"/>"))
+            + "</vertices><triangles>" + string.Concat(CubeFaces.Select(f => $"<triangle v1=\"{f[0]}\" v2=\"{f[1]}\" v3=\"{f[2]}\"/>"))
+            + "</triangles></mesh></object></resources><build><item objectid=\"1\"/></build></model>");
+        ImporterBase importer = Import(cb => new ThreeMfImporter(cb, FileImportExport.ReportLocation, path));
+        Assert.Single(importer.importedParts);
+        Assert.Equal(12, Triangles(importer));
+    }
+
+    /// <summary>Slice-stack imports (settings as saved: kept as slices, not meshed) hold their outlines in a GeometryLayer2.</summary>
+    private static int Layers(ImporterBase importer) =>
+        importer.importedParts.SelectMany(p => p.GetChildren()).OfType<GeometryLayer2>().Sum(l => l.GetLayers().Count);
+
+    [Fact]
+    public void ExportSlcAndImportIt()
+    {
+        var s = PrintSession.GetAppSettings().ImportSlcSettings;
+        Assert.True(0 < RoundTrip(p => new SlcExportJob(null, null, p, PrintSession.GetAppSettings().ExportSlcSettings, false), ".slc",
+            (cb, p) => new SliceFileImporter(cb, FileImportExport.ReportLocation, p, !s.ImportSLC, s.XYResolution, s.KeepSLCFile, s.ReduceMesh, (int)s.ReduceMeshPct, s.UseMultiThreading, s.SplitIntoSeperateParts), Layers));
+    }
+
+    [Fact]
+    public void ImportSvgSliceStack()
+    {
+        // The exporter writes its markup as hidden strings, so the stack is made here with the names the importer compares.
+        Func<int, string> h = StringPool.GetString;
+        string square = string.Join(h(313760837), new[] { "0,0", "10,0", "10,10", "0,10" });
+        string path = TempFile(".svg");
+        File.WriteAllText(path, "<svg xmlns=\"http://www.w3.org/2000/svg\">" + string.Concat(new[] { "0.05", "0.1" }.Select(z =>
+            $"<{h(313573327)} {h(313611809)}=\"{z}\"><{h(313561297)} {h(313573308)}=\"{square}\"/></{h(313573327)}>")) + "</svg>");
+        var s = PrintSession.GetAppSettings().ImportSvgSettings;
+        ImporterBase importer = Import(cb => new SvgImportJob(cb, FileImportExport.ReportLocation, path, !s.ImportSvg, s.XYResolution, s.KeepSvgFile, s.ReduceMesh, (int)s.ReduceMeshPct));
+        Assert.Equal(2, Layers(importer));
+    }
+
+    [Fact]
+    public void ImportGcode()
+    {
+        string path = TempFile(313753981);
+        File.WriteAllLines(path, new[] { "; Perimeter", "G1 Z0.2 F600", "G1 X0 Y0", "G1 X10 Y0", "G1 X10 Y10", "G1 Z0.4", "G1 X0 Y10", "G1 X0 Y0" });
+        ImporterBase importer = Import(cb => new GCodeImporter(cb, FileImportExport.ReportLocation, path));
+        Assert.NotEmpty(((GCodeImporter)importer).GetModel().GetLayerSegments());
+    }
+
+    [Fact]
+    public void TopViewPngShowsThePlatformParts()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        try
+        {
+            using (SkiaSharp.SKBitmap image = ToolbarCommands.TopViewExport.RenderTopViewImage())
+            using (SkiaSharp.SKData png = image.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100))
+            {
+                Assert.Equal(1920, Math.Max(image.Width, image.Height));
+                Assert.Contains(image.Pixels, c => c != SkiaSharp.SKColors.White);
+                Assert.True(png.Size > 0);
+            }
+        }
+        finally
+        {
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void RecentFilesKeepTheLastTen()
+    {
+        Program.StartBehindTheChecks();
+        var settings = PrintSession.GetAppSettings();
+        List<string> before = settings.RecentFiles;
+        settings.RecentFiles = null;
+        var add = typeof(FileImportExport).GetMethod("AddToRecentFiles", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        try
+        {
+            for (int i = 0; i < 12; i++)
+                add.Invoke(null, new object[] { "f" + i });
+            add.Invoke(null, new object[] { "f5" });
+            Assert.Equal(new[] { "f5", "f11", "f10", "f9", "f8", "f7", "f6", "f4", "f3", "f2" }, settings.RecentFiles);
+        }
+        finally
+        {
+            settings.RecentFiles = before;
+        }
+    }
+
+    [Fact]
+    public void CommandLineModelCacheMode()
+    {
+        Program.StartBehindTheChecks();
+        string[] args = { StringPool.GetString(313566622), "root", StringPool.GetString(313566602), "out", "ready" };
+        bool saveEnabled = ToolbarCommands.Save.IsEnabled();
+        try
+        {
+            FileImportExport.HandleCommandLine(args);
+            Assert.Equal("root", ModelCacheLoader.GetDataRoot());
+            Assert.Equal("out", ModelCacheLoader.GetOutputDirectory());
+            Assert.True(ModelCacheLoader.GetIsReady());
+            Assert.False(ToolbarCommands.Save.IsEnabled());
+            // A wrong keyword is no cache call: the arguments are files, and missing ones are skipped.
+            FileImportExport.HandleCommandLine(new[] { "x", "root", StringPool.GetString(313566602), "out" });
+            Assert.Empty(FileImportExport.PendingFiles);
+        }
+        finally
+        {
+            ModelCacheLoader.SetDataRoot(null);
+            ModelCacheLoader.SetOutputDirectory(null);
+            ModelCacheLoader.SetIsReady(false);
+            ToolbarCommands.Save.SetEnabled(saveEnabled);
+            ToolbarCommands.SaveAs.SetEnabled(saveEnabled);
+        }
+    }
+
+    [Fact]
+    public void ImportCliSliceStack()
+    {
+        // A binary CLI: text header, then per layer a layer-start command (127, z) and a polyline (130, id, dir, n, n points).
+        string path = TempFile(".cli");
+        using (var w = new BinaryWriter(File.Create(path)))
+        {
+            w.Write(Encoding.ASCII.GetBytes("$$HEADERSTART\n$$UNITS/1\n$$HEADEREND"));
+            foreach (float z in new[] { 0.05f, 0.1f, 0.15f })
+            {
+                w.Write((ushort)127); w.Write(z);
+                if (z > 0.1f) break;
+                w.Write((ushort)130); w.Write(1); w.Write(0); w.Write(5);
+                foreach (float c in new[] { 0f, 0f, 10f, 0f, 10f, 10f, 0f, 10f, 0f, 0f })
+                    w.Write(c);
+            }
+        }
+        var s = PrintSession.GetAppSettings().ImportCliSettings;
+        ImporterBase importer = Import(cb => new CliFileImporter(cb, FileImportExport.ReportLocation, path, !s.ImportSLC, s.XYResolution, s.KeepSLCFile, s.ReduceMesh, (int)s.ReduceMeshPct, s.UseMultiThreading));
+        Assert.Equal(2, Layers(importer));
+    }
+
+    /// <summary>Records the errors the program would show in a message box (a box would block the test).</summary>
+    private sealed class ErrorLog : ActionLog
+    {
+        public readonly List<string> Errors = new List<string>();
+        public void ShowError(string message) => Errors.Add(message);
+        public void ShowNoticeWithTitle(string message, string title) { }
+        public void ShowNotice(string message) { }
+        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) { }
+        public void ShowReport(string message, bool isError) { }
+        public bool Confirm(string message, string title) => false;
+        public bool ConfirmWithLevel(string message, string title, AlertLevel level) => false;
+        public bool? AskYesNo(string message, string title) => null;
+        public void ShowInfo(string message) { }
+        public void ShowInfoWithTitle(string message, string title) { }
+        public void ShowWarning(string message) { }
+        public void ShowException(Exception ex, string message, string title) { }
+        public void CopyToClipboard(string text, bool showMessage) { }
+    }
+
+    [Fact]
+    public void DroppedFilesGoToTheImport()
+    {
+        Program.StartBehindTheChecks();
+        var form = (MainForm)AppBootstrap.ResourceProvider.GetCache();
+        // The presenter joins the form's drop event to the import (as the start does for its window).
+        MainPresenter presenter = AppBootstrap.GetMainForm();
+        AppBootstrap.SetMainForm(new MainPresenter(form));
+        ActionLog before = AppBootstrap.GetLogger();
+        var log = new ErrorLog();
+        AppBootstrap.SetLogger(log);
+        string missing = TempFile(".missing");
+        File.Delete(missing);
+        try
+        {
+            var drop = new System.Windows.Forms.DragEventArgs(new System.Windows.Forms.DataObject(System.Windows.Forms.DataFormats.FileDrop, new[] { missing }),
+                0, 0, 0, System.Windows.Forms.DragDropEffects.Copy, System.Windows.Forms.DragDropEffects.Copy);
+            typeof(MainForm).GetMethod("MainForm_DragDrop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, new object[] { form, drop });
+            // The path reaches FileImportExport.ImportFile, which reports a file that is not there.
+            Assert.Contains(log.Errors, e => e.EndsWith(Environment.NewLine + missing));
+        }
+        finally
+        {
+            AppBootstrap.SetLogger(before);
+            AppBootstrap.SetMainForm(presenter);
+        }
+    }
 }
