@@ -322,4 +322,14 @@ public class SupportTests : IDisposable
             System.IO.Directory.Delete(folder, true);
         }
     }
+
+    [Fact]
+    public void E14_SprueBarToolAttachesASprueBarToThePart()
+    {
+        StlModel part = RaisedPart();
+        EnsureMainWindow();
+        ToolbarCommands.SprueBar.RaiseChanged();
+        PickAndEnter(part, new Vector32(-3f, 0f, 5f), new Vector32(3f, 0f, 5f));
+        Assert.Contains(part.GetChildren2(), c => c is JunctionPathItem);
+    }
 }

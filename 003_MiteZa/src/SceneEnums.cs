@@ -313,23 +313,18 @@ public enum LinkKind
 /// </summary>
 public enum LineKind
 {
-    None,
-    Normal,
-    Standard,
-    Middle,
-    Round,
-    Cylinder,
-    Connector,
-    CustomRadius,
-    MName,
-    ss,
     FeedGateGeometry,
     FMC3FeedGateGeometry,
     FMC4FeedGateGeometry,
     FMC8FeedGateGeometry,
     MultiFeedGateGeometry,
     FrozenGateGeometry,
-    SprueRingGeometry
+    SprueRingGeometry,
+    // The sprue builders' names: links without a size are plain cylinders, links given the middle diameter
+    // (resized by SetDimensionOffset) capped cylinders, the ring's dimension link the ring.
+    None = FeedGateGeometry, Normal = FeedGateGeometry, Standard = FeedGateGeometry, Connector = FeedGateGeometry,
+    Middle = FrozenGateGeometry, Round = FrozenGateGeometry, Cylinder = FrozenGateGeometry, CustomRadius = FrozenGateGeometry, ss = FrozenGateGeometry,
+    MName = SprueRingGeometry
 }
 
 /// <summary>

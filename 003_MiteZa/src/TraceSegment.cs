@@ -41,7 +41,8 @@ public sealed class TraceSegment : IPersistable
         SetVisible(true);
         SetLength(depth);
         SetKind(NodeType);
-        if (NodeType == NodeKind2.Joint || NodeType == NodeKind2.Branch || NodeType == NodeKind2.Tip)
+        // The sprue nodes (no kind of their own here) are drawn the same way: the flag's shape when flagged, else a sphere.
+        if (NodeType == NodeKind2.Joint || NodeType == NodeKind2.Branch || NodeType == NodeKind2.Tip || TriangleShape != NodeFlag.None && NodeType != NodeKind2.Base)
         {
             if (TriangleShape == NodeFlag.None)
             {
@@ -69,12 +70,11 @@ public sealed class TraceSegment : IPersistable
                 point.Y,
                 stl.GetBaseHeight() + BaseLegth), depth, false, true, 0f, false));
         }
-        else if (NodeType == NodeKind2.Point)
+        else
         {
             SetDrawable(new CanvasSettings(depth, point, PrintSession.GetAppSettings().NodeColor, true, true));
         }
 
-        // A kind outside the handled branches leaves the drawable null, so this line would throw.
         GetDrawable().gumballFlags.ApplyPlaneMode(NodeType);
     }
 
