@@ -131,6 +131,37 @@ public class SettingsTests
     }
 
     [Fact]
+    public void AnExportedConfigurationImportsAgainWithTheMainWindowOpenAndPicksOneOfItsMachines()
+    {
+        StartWithMachine();
+        FSettings previous = PrintSession.GetAppSettings();
+        Machine previousMachine = PrintSession.GetCurrentMachine();
+        IEditorHost host = AppBootstrap.ResourceProvider.GetCache();
+        AppBootstrap.SetMainForm(new MainPresenter(host));
+        var form = (System.Windows.Forms.Form)host;
+        form.Show();
+        System.Windows.Forms.Application.DoEvents();
+        string file = TempFile("config.xml");
+        CommandResult exported = default, imported = default;
+        try
+        {
+            AnsweringMessageBoxes(() => exported = ToolbarCommands.ExportConfiguration.ExportToFile(new LicensePathSetting { LicensePath = file }));
+            AnsweringMessageBoxes(() => imported = ToolbarCommands.ImportConfig.ImportConfiguration(new OutputPathSettings { Path = file }));
+
+            Assert.Equal(CommandResult.Success, exported);
+            Assert.Equal(CommandResult.Success, imported);
+            Assert.NotSame(previous, PrintSession.GetAppSettings());
+            Assert.Contains(PrintSession.GetCurrentMachine(), PrintSession.GetAppSettings().Machines2);
+        }
+        finally
+        {
+            PrintSession.SetAppSettings(previous);
+            PrintSession.SelectMachine(previousMachine.Id);
+            form.Close();
+        }
+    }
+
+    [Fact]
     public void AMachineExportedToAFileIsAddedAgainUnderANewIdAndAUniqueName()
     {
         Program.StartBehindTheChecks();

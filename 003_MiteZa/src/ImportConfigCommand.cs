@@ -64,6 +64,8 @@ internal sealed class ImportConfigCommand : DocumentBase
       }
       // The configuration becomes active only after loading and checking both pass.
       PrintSession.SetAppSettings(configuration);
+      // The current machine and its profiles are chosen again from the loaded machines (same id, else the first).
+      PrintSession.SelectMachine(PrintSession.GetCurrentMachine()?.Id ?? Guid.Empty);
 
       AppBootstrap.GetLogger().ShowInfoWithTitle(ResourceStrings.LocalizedString0282() + StringPool.GetString(313760837) + settings.Path, ResourceStrings.ResourceString313701234());
       var mainForm = AppBootstrap.GetMainForm();
