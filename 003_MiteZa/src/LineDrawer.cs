@@ -125,10 +125,9 @@ internal sealed class LineDrawer
 		if (clipEnabled)
 		{
 			int newCode = LineClipping.GetOutcode(x, y, Viewport);
-			// Same Y-side region at both ends. If that region lies outside, nothing is drawn but
-			// the pen still moves; if inside, returning early leaves lastX, lastY and lastCode
-			// stale.
-			if ((lastCode & 0xA) == (newCode & 0xA))
+			// Same Y-side region at both ends, and that region lies outside: nothing is drawn but
+			// the pen still moves. Segments inside the Y range go on to the X-side cases below.
+			if ((lastCode & 0xA) == (newCode & 0xA) && (lastCode & 0xA) != 0)
 			{
 				if ((lastCode & 0xA) != 0)
 				{
