@@ -4,13 +4,16 @@ using System.IO;
 using System.Linq;
 using MiteZa;
 using MiteZa.code;
+using MiteZa.fprinterconnect;
 using MiteZa.fsettings;
 using MiteZa.fsettings.workflow;
 using Xunit;
 
 /// <summary>
 /// Printer connection (jobs G1-G11): the HTTP POST upload of a slice job (G9) to a stand-in printer on
-/// 127.0.0.1 that the machine's upload settings point at, through the uploader its panel builds.
+/// 127.0.0.1 that the machine's upload settings point at, through the uploader its panel builds; the
+/// MiiCraft connector (G4) and EvreVia discovery (G5) against stand-in printers, the external program
+/// (G10), and the connectors' choice and address rules (G1, G3, G5-G7).
 /// </summary>
 [Collection("Program state")]
 public class PrinterConnectionTests
@@ -101,5 +104,139 @@ public class PrinterConnectionTests
 
         Assert.Single(errors);
         Assert.StartsWith(ResourceStrings.ResourceString227(), errors[0]);
+    }
+
+    private static Machine CurrentMachine()
+    {
+        Program.StartBehindTheChecks();
+        if (PrintSession.GetCurrentMachine() == null)
+            AppBootstrap.LoadMachineAndProfile();
+        return PrintSession.GetCurrentMachine();
+    }
+
+    [Fact]
+    public void MiiCraftConnectorConnectsReadsTheStatusAndUploadsTheJob()
+    {
+        Machine machine = CurrentMachine();
+        FDeviceConnectorType type = machine.DeviceConnectorType;
+        string address = machine.DeviceConnectorMachineAddress;
+        // A print file carries the extension PrinterClient checks for (pooled 313629928).
+        string job = Path.Combine(Path.GetTempPath(), "miteza-job" + StringPool.GetString(313629928));
+        File.WriteAllBytes(job, new byte[] { 1, 2, 3 });
+        using (var printer = new MiteZa.Stubs.MiiCraftPrinter())
+        {
+            try
+            {
+                machine.DeviceConnectorType = FDeviceConnectorType.YoungOptics_Miicraft;
+                // An address holding the full-address marker (pooled 313629736) is taken as it is.
+                machine.DeviceConnectorMachineAddress = printer.Url + StringPool.GetString(313629736);
+                DeviceConnectorBase connector = DeviceConnectorBase.CreateConnector(machine.DeviceConnectorType);
+
+                Assert.True(connector.SendCommandAsync(machine.DeviceConnectorMachineAddress).Result.GetValue());
+                Assert.True(connector.IsConnected());
+                Assert.Equal("MC-0001", ((PrinterStatus)connector.GetStatus()).SerialNumber);
+                Assert.True(connector.UploadFileAsync(null, job, null, null).Result.GetValue());
+                Assert.Equal(new byte[] { 1, 2, 3 }, printer.Files[Path.GetFileName(job)].Value);
+                // After the upload the printer is told to take the job, named without its extension.
+                Assert.Contains(printer.Commands, c => c.Value.Contains("miteza-job") && !c.Value.Contains(Path.GetFileName(job)));
+                Assert.True(connector.DisconnectAsync().Result.GetValue());
+                Assert.False(connector.IsConnected());
+            }
+            finally
+            {
+                machine.DeviceConnectorType = type;
+                machine.DeviceConnectorMachineAddress = address;
+            }
+        }
+    }
+
+    [Fact]
+    public void MiiCraftConnectorRefusesAFileThatIsNoPrintFileAndAnAddressWhereNoPrinterAnswers()
+    {
+        CurrentMachine();
+        DeviceConnectorBase connector = DeviceConnectorBase.CreateConnector(FDeviceConnectorType.DentaMileDeskMC5_Connector);
+        string url;
+        using (var printer = new MiteZa.Stubs.MiiCraftPrinter())
+            url = printer.Url;
+        string notPrintFile = Path.Combine(Path.GetTempPath(), "miteza-job.txt");
+        File.WriteAllText(notPrintFile, "text");
+
+        Assert.False(connector.SendCommandAsync(url + StringPool.GetString(313629736)).Result.GetValue());
+        Assert.False(connector.IsConnected());
+        Assert.False(connector.UploadFileAsync(null, notPrintFile, null, null).Result.GetValue());
+    }
+
+    [Fact]
+    public void ConnectorIsChosenByTheMachinesConnectorType()
+    {
+        Assert.IsType<FileUploader>(DeviceConnectorBase.CreateConnector(FDeviceConnectorType.HTTP_Post));
+        Assert.IsType<PrinterClient>(DeviceConnectorBase.CreateConnector(FDeviceConnectorType.YoungOptics_Miicraft));
+        Assert.IsType<PrinterClient>(DeviceConnectorBase.CreateConnector(FDeviceConnectorType.DentaMileDeskMC5_Connector));
+        Assert.IsType<EvreViaConnector>(DeviceConnectorBase.CreateConnector(FDeviceConnectorType.EvreVia));
+        Assert.IsType<NanoDlpConnector>(DeviceConnectorBase.CreateConnector(FDeviceConnectorType.NanoDLP));
+        Assert.IsType<SdcpPrinterClient>(DeviceConnectorBase.CreateConnector(FDeviceConnectorType.Chitubox_SDCP));
+    }
+
+    [Fact]
+    public void ConnectorsRefuseAnAddressTheyCannotReach()
+    {
+        CurrentMachine();
+        // The generic uploader, NanoDLP and EvreVia put the pooled scheme prefix (313625425) in front
+        // of an address, which then is no http address; SDCP takes only an IPv4 address.
+        foreach (FDeviceConnectorType type in new[] { FDeviceConnectorType.HTTP_Post, FDeviceConnectorType.NanoDLP, FDeviceConnectorType.EvreVia, FDeviceConnectorType.Chitubox_SDCP })
+        {
+            DeviceConnectorBase connector = DeviceConnectorBase.CreateConnector(type);
+            ValueHolder<bool> result = connector.SendCommandAsync("127.0.0.1.5").Result;
+            Assert.False(result.GetValue());
+            Assert.True(result.HasText());
+            Assert.False(connector.IsConnected());
+        }
+    }
+
+    [Fact]
+    public void EvreViaSearchListsThePrinterThatAnnouncesItself()
+    {
+        CurrentMachine();
+        DeviceConnectorBase connector = DeviceConnectorBase.CreateConnector(FDeviceConnectorType.EvreVia);
+        using (new MiteZa.Stubs.EvreViaPrinter(40334, "EvreVia One|SN42"))
+            Assert.True(connector.InitializeAsync().Result.GetValue());
+
+        FDevice device = Assert.Single(connector.GetDevices());
+        Assert.Equal("127.0.0.1", device.IpAddress);
+        Assert.Contains("SN42", device.Name);
+    }
+
+    [Fact]
+    public void ExternalProgramStartsWithTheSliceJobInItsArguments()
+    {
+        Machine machine = CurrentMachine();
+        bool on = machine.ExternalProgram;
+        string path = machine.ExternalProgramPath, arguments = machine.ExternalProgramArguments;
+        string dir = Path.Combine(Path.GetTempPath(), "miteza-external");
+        Directory.CreateDirectory(dir);
+        string script = Path.Combine(dir, "controller.sh"), output = Path.Combine(dir, "args.txt");
+        File.WriteAllText(script, "#!/bin/sh\necho \"$1|$2\" > \"$(dirname \"$0\")/args.txt\"\n");
+        System.Diagnostics.Process.Start("chmod", "+x " + script).WaitForExit();
+        File.Delete(output);
+        string slice = Path.Combine(dir, "part.zip");
+        try
+        {
+            machine.ExternalProgram = true;
+            machine.ExternalProgramPath = script;
+            machine.ExternalProgramArguments = "%FILENAME%";
+            new ExternalProgramTool().RunExternalProgram(slice);
+
+            for (int i = 0; i < 100 && !File.Exists(output); i++)
+                System.Threading.Thread.Sleep(100);
+            System.Threading.Thread.Sleep(200);
+            // The slice path comes first, then the configured arguments with their placeholders filled.
+            Assert.Equal(slice + "|part.zip", File.ReadAllText(output).Trim());
+        }
+        finally
+        {
+            machine.ExternalProgram = on;
+            machine.ExternalProgramPath = path;
+            machine.ExternalProgramArguments = arguments;
+        }
     }
 }

@@ -13,7 +13,7 @@ using System.Threading.Tasks;
 
 internal sealed class EvreViaConnector : DeviceConnectorBase
 {
-    private HttpClient httpClient;
+    private HttpClient httpClient = new HttpClient();
     private string baseUrl;
     private List<FEvreViaModel> evreViaModels;
     private List<FEvreViaProfile> evreViaProfiles;

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 internal sealed class FileUploader : DeviceConnectorBase
 {
-    private HttpClient FClient;
+    private HttpClient FClient = new HttpClient();
     private string FullPostPath;
     public override List<TypeKey> GetAvailableItems()
     {

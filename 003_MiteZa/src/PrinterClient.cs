@@ -12,7 +12,7 @@ using System.Web;
 
 internal sealed class PrinterClient : DeviceConnectorBase
 {
-	private HttpClient httpClient;
+	private HttpClient httpClient = new HttpClient();
 
 	private string baseUrl;
 

@@ -18,11 +18,11 @@ using System.Threading.Tasks;
 
 sealed partial class SdcpPrinterClient : DeviceConnectorBase
 {
-    private HttpClient? httpClient;
+    private HttpClient? httpClient = new HttpClient();
 
     static public bool ffmpegLoaded = false;
     private WebSocketClient? webSocket;
-    private List<FSdcpFindDeviceResponse> foundDevices;
+    private List<FSdcpFindDeviceResponse> foundDevices = new();
 
     private string printerIp;
     private FSdcpFindDeviceResponse currentDevice;

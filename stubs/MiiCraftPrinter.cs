@@ -1,0 +1,127 @@
+// Stands in for a YoungOptics MiiCraft / DentaMile Desk MC5 printer as PrinterClient talks to it over HTTP:
+// a GET answers the printer status as the FMiiCraftStatus DTO shows it ({"print": {state, zipfile_name,
+// initial_curing_time, is_processing_state, model_name, device_param: {name, serial_number, FW_version,
+// FW_revision}}}); a multipart POST is the uploaded job, stored under its file name; any other POST is a
+// command, recorded with its body and answered 200 OK. It listens on 127.0.0.1 only, on a free port.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace MiteZa.Stubs
+{
+    public sealed class MiiCraftPrinter : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+
+        /// <summary>http://127.0.0.1:port/ - the printer's address.</summary>
+        public string Url { get; }
+
+        /// <summary>The print state the status reports (the FMiiCraftState number).</summary>
+        public int State { get; set; }
+
+        public string JobName { get; set; } = string.Empty;
+
+        public int CuringTime { get; set; }
+
+        public string Serial { get; set; } = "MC-0001";
+
+        /// <summary>Each command POST: its path and body.</summary>
+        public List<KeyValuePair<string, string>> Commands { get; } = new List<KeyValuePair<string, string>>();
+
+        /// <summary>Each uploaded file by name: the form field and the bytes.</summary>
+        public Dictionary<string, KeyValuePair<string, byte[]>> Files { get; } = new Dictionary<string, KeyValuePair<string, byte[]>>();
+
+        public MiiCraftPrinter()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Url = "http://127.0.0.1:" + port + "/";
+            listener.Prefixes.Add(Url);
+            listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        private void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                string answer = "OK";
+                if (context.Request.HttpMethod == "GET")
+                    answer = Status();
+                else
+                {
+                    var body = new MemoryStream();
+                    context.Request.InputStream.CopyTo(body);
+                    string type = context.Request.ContentType ?? string.Empty;
+                    lock (Commands)
+                    {
+                        if (type.StartsWith("multipart/", StringComparison.OrdinalIgnoreCase))
+                            StoreFile(type, body.ToArray());
+                        else
+                            Commands.Add(new KeyValuePair<string, string>(context.Request.Url.AbsolutePath, Encoding.UTF8.GetString(body.ToArray())));
+                    }
+                }
+                byte[] data = Encoding.UTF8.GetBytes(answer);
+                context.Response.StatusCode = 200;
+                context.Response.OutputStream.Write(data, 0, data.Length);
+                context.Response.Close();
+            }
+        }
+
+        private string Status()
+        {
+            return "{\"print\":{\"state\":" + State + ",\"zipfile_name\":\"" + JobName + "\",\"initial_curing_time\":" + CuringTime
+                + ",\"is_processing_state\":0,\"model_name\":\"MiiCraft\",\"device_param\":{\"name\":\"stand-in\",\"serial_number\":\""
+                + Serial + "\",\"FW_version\":\"5.6.0.8\",\"FW_revision\":\"1\"}}}";
+        }
+
+        private void StoreFile(string contentType, byte[] body)
+        {
+            int at = contentType.IndexOf("boundary=", StringComparison.OrdinalIgnoreCase);
+            string boundary = "--" + contentType.Substring(at + 9).Trim('"');
+            // Latin-1 keeps one char per byte, so text offsets are byte offsets.
+            Encoding latin = Encoding.GetEncoding(28591);
+            foreach (string section in latin.GetString(body).Split(new[] { boundary }, StringSplitOptions.None))
+            {
+                int headerEnd = section.IndexOf("\r\n\r\n", StringComparison.Ordinal);
+                if (headerEnd < 0)
+                    continue;
+                string headers = section.Substring(0, headerEnd), name = null, fileName = null;
+                foreach (string piece in headers.Split(';', '\r', '\n'))
+                {
+                    string p = piece.Trim();
+                    if (p.StartsWith("name=", StringComparison.OrdinalIgnoreCase))
+                        name = p.Substring(5).Trim('"');
+                    else if (p.StartsWith("filename=", StringComparison.OrdinalIgnoreCase))
+                        fileName = p.Substring(9).Trim('"');
+                }
+                string data = section.Substring(headerEnd + 4);
+                if (data.EndsWith("\r\n"))
+                    data = data.Substring(0, data.Length - 2);
+                if (fileName != null)
+                    Files[fileName] = new KeyValuePair<string, byte[]>(name, latin.GetBytes(data));
+            }
+        }
+
+        public void Dispose()
+        {
+            listener.Stop();
+            listener.Close();
+        }
+    }
+}
