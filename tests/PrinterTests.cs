@@ -239,4 +239,39 @@ public class PrinterConnectionTests
             machine.ExternalProgramArguments = arguments;
         }
     }
+
+    [Fact]
+    public void UdpUploadStopsWhenTheBoardDoesNotAcknowledgeTheStartAndReportsItsAnswer()
+    {
+        Machine machine = CurrentMachine();
+        int serverPort = machine.UdpServerPort, clientPort = machine.UdpClientPort;
+        string job = SliceJob();
+        using (var board = new MiteZa.Stubs.ChituboxUdpPrinter { Reply = "busy" })
+        {
+            try
+            {
+                using (var probe = new System.Net.Sockets.UdpClient(0))
+                    machine.UdpServerPort = ((System.Net.IPEndPoint)probe.Client.LocalEndPoint).Port;
+                machine.UdpClientPort = board.Port;
+                var failures = new List<string>();
+                var finished = new System.Threading.ManualResetEvent(false);
+                // As UdpUploadTool builds it; the board as discovery lists it, by the address in its reply.
+                using (var client = new UdpTransferClient(machine.UdpServerPort, machine.UdpClientPort))
+                {
+                    var target = new UnsupervisedIPDevice("CTB 127.0.0.1", machine.UdpClientPort);
+                    Assert.Equal(string.Empty, client.StartFileTransfer(target, job, "part.ctb", (failed, result, message) => { if (failed) failures.Add(message); finished.Set(); }, (m, c, t, d) => { }));
+                    client.BeginUpload();
+                    Assert.True(finished.WaitOne(10000));
+                }
+
+                Assert.Equal(StringPool.GetString(313732053) + "part.ctb", System.Text.Encoding.ASCII.GetString(board.Received[0]));
+                Assert.Equal(new[] { "busy" }, failures);
+            }
+            finally
+            {
+                machine.UdpServerPort = serverPort;
+                machine.UdpClientPort = clientPort;
+            }
+        }
+    }
 }
