@@ -274,4 +274,30 @@ public class PrinterConnectionTests
             }
         }
     }
+
+    [Fact]
+    public void MachineSettingsNameTheConnectorFieldsAfterTheChosenConnector()
+    {
+        Machine machine = CurrentMachine();
+        FDeviceConnectorType type = machine.DeviceConnectorType;
+        machine.DeviceConnectorType = FDeviceConnectorType.HTTP_Post;
+        var panel = new MachineSettingsPanel(machine);
+        try
+        {
+            panel.Activate();
+            panel.Deactivate();
+            panel.OnTextChanged();
+
+            // The generic uploader asks for its three fields: address path, file field and note field.
+            List<string> fields = DeviceConnectorBase.CreateConnector(FDeviceConnectorType.HTTP_Post).GetValidationErrors();
+            Assert.Equal(3, fields.Count);
+            for (int i = 0; i < 3; i++)
+                Assert.Equal(fields[i], ((StatusLabel)typeof(MachineSettingsPanel).GetField("connectorFieldLabel" + (i + 1), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel)).Caption);
+        }
+        finally
+        {
+            panel.Reset();
+            machine.DeviceConnectorType = type;
+        }
+    }
 }
