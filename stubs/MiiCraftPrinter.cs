@@ -2,7 +2,7 @@
 // a GET answers the printer status as the FMiiCraftStatus DTO shows it ({"print": {state, zipfile_name,
 // initial_curing_time, is_processing_state, model_name, device_param: {name, serial_number, FW_version,
 // FW_revision}}}); a multipart POST is the uploaded job, stored under its file name; any other POST is a
-// command, recorded with its body and answered 200 OK. It listens on 127.0.0.1 only, on a free port.
+// command, recorded with its body and answered 200 OK (select the job, start it, stop a paused print). It listens on 127.0.0.1 only, on a free port.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -73,7 +73,7 @@ namespace MiteZa.Stubs
                         if (type.StartsWith("multipart/", StringComparison.OrdinalIgnoreCase))
                             StoreFile(type, body.ToArray());
                         else
-                            Commands.Add(new KeyValuePair<string, string>(context.Request.Url.AbsolutePath, Encoding.UTF8.GetString(body.ToArray())));
+                            Command(context.Request.Url.AbsolutePath, Encoding.UTF8.GetString(body.ToArray()));
                     }
                 }
                 byte[] data = Encoding.UTF8.GetBytes(answer);
@@ -81,6 +81,23 @@ namespace MiteZa.Stubs
                 context.Response.OutputStream.Write(data, 0, data.Length);
                 context.Response.Close();
             }
+        }
+
+        private bool jobSelected;
+
+        /// <summary>
+        /// A command naming the uploaded job selects it; the next command with a body then starts the
+        /// print (state Printing); a command without a body while paused ends the print (Standby).
+        /// </summary>
+        private void Command(string path, string body)
+        {
+            Commands.Add(new KeyValuePair<string, string>(path, body));
+            if (body.Length > 0 && jobSelected && State == 1)
+                State = 3;
+            else if (body.Length > 0 && JobName.Length > 0 && body.Contains(JobName))
+                jobSelected = true;
+            else if (body.Length == 0 && State == 4)
+                State = 0;
         }
 
         private string Status()

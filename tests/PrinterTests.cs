@@ -300,4 +300,27 @@ public class PrinterConnectionTests
             machine.DeviceConnectorType = type;
         }
     }
+
+    [Fact]
+    public void MiiCraftConnectorStartsTheLoadedJobAndStopsAPausedPrint()
+    {
+        CurrentMachine();
+        using (var printer = new MiteZa.Stubs.MiiCraftPrinter { State = 1, JobName = "miteza-job", CuringTime = 5 })
+        {
+            DeviceConnectorBase connector = DeviceConnectorBase.CreateConnector(FDeviceConnectorType.YoungOptics_Miicraft);
+            Assert.True(connector.SendCommandAsync(printer.Url + StringPool.GetString(313629736)).Result.GetValue());
+
+            // Print: the job the printer reports is selected, then started with its curing time.
+            Assert.True(connector.LoadSettingsAsync(null).Result.GetValue());
+            Assert.Equal(3, printer.State);
+            Assert.True(connector.IsReady());
+
+            printer.State = 4;
+            Assert.True(connector.InitializeAsync().Result.GetValue());
+            Assert.True(connector.IsBusy());
+            Assert.True(connector.StopPrintAsync().Result.GetValue());
+            Assert.Equal(0, printer.State);
+            Assert.False(connector.IsBusy());
+        }
+    }
 }
