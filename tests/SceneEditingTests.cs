@@ -384,14 +384,51 @@ public class SceneEditingTests : IDisposable
         PrintSession.ProjectionMode = mode;
     }
 
-    [Fact]
-    public void C14_FloorPanelAddsAFloorGrid()
+    /// <summary>A floor grid added through the floor tool's panel (FloorTool -> GridPanel, its apply handler).</summary>
+    private static StlModel Floor()
     {
         ViewportLoaded();
         GridPanel panel = OpenedTool<GridPanel>(ToolbarCommands.Floor);
         Call(panel, "OnSecondaryChanged", null, EventArgs.Empty);
-        StlModel grid = PrintSession.Models.Single(m => m.GetMode() == ObjectKind.Grid);
-        Assert.True(grid.GetClipBox().GetSize().VectorX > 0);
+        return PrintSession.Models.Single(m => m.GetMode() == ObjectKind.Grid);
+    }
+
+    [Fact]
+    public void C14_FloorPanelAddsAFloorGrid()
+    {
+        Assert.True(Floor().GetClipBox().GetSize().VectorX > 0);
+    }
+
+    /// <summary>The user's answer to the next modal settings dialog: entry <paramref name="entry"/> of its list, then OK.</summary>
+    private static void AnswerNextDialog(int entry)
+    {
+        var timer = new System.Windows.Forms.Timer { Interval = 20 };
+        timer.Tick += (s, e) =>
+        {
+            SettingsDialog2 dialog = System.Windows.Forms.Application.OpenForms.OfType<SettingsDialog2>().LastOrDefault(d => d.Visible);
+            if (dialog == null)
+                return;
+            timer.Dispose();
+            Controls(dialog).OfType<System.Windows.Forms.ComboBox>().Single().SelectedIndex = entry;
+            dialog.DialogResult = System.Windows.Forms.DialogResult.OK;
+        };
+        timer.Start();
+    }
+
+    private static System.Collections.Generic.IEnumerable<System.Windows.Forms.Control> Controls(System.Windows.Forms.Control parent) =>
+        parent.Controls.Cast<System.Windows.Forms.Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
+
+    [Fact]
+    public void C14_FloorAssignmentPutsTheSelectedPartOnThePickedFloorAndUndoes()
+    {
+        float top = Floor().GetBoundingBox().Size().Amount;
+        StlModel box = Box();
+        box.ShowForLayer(0);
+        AnswerNextDialog(1);
+        ToolbarCommands.FloorAssignment.RaiseChanged();
+        Assert.Equal(top, Min(box).Amount, 2);
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(0, Min(box).Amount, 2);
     }
 
     [Fact]

@@ -63,7 +63,7 @@ public enum RenderPass
 
 /// <summary>
 /// Kind of a scene object or part (StlModel.SetMode / GetMode). A plain part is called None, Model,
-/// Normal or NotLinked by different callers: one value.
+/// Normal, NotLinked or Default by different callers: one value.
 /// </summary>
 public enum ObjectKind
 {
@@ -72,7 +72,7 @@ public enum ObjectKind
     Normal = Model,
     NotLinked = Model,
     ObjetoCad = Model,
-    Default,
+    Default = Model,
     Solid,
     Hollow,
     Base,
@@ -82,7 +82,6 @@ public enum ObjectKind
     Label,
     Text,
     NameDisplay,
-    Grid,
     Background,
     Group,
     Mesh,
@@ -97,7 +96,9 @@ public enum ObjectKind
     // names in the tools that pick them out: one value each.
     Slc = Red, Raster = Red, SliceCurves = Red, Slices = Red,
     Cli = NameDisplay, Hatch = NameDisplay, SliceContours = NameDisplay, Layers = NameDisplay,
-    Svg = Background, Vector = Background, SliceLayers = Background, Contours = Background
+    Svg = Background, Vector = Background, SliceLayers = Background, Contours = Background,
+    // The floor grid (GridPanel) is the support-like kind the floor list, slicing and drawing pick out.
+    Grid = Support
 }
 
 /// <summary>
