@@ -130,12 +130,12 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C5_RenameStepOfTheRenameCommandRenamesAndUndoes()
+    public void C5_RenameCommandRenamesTheSelectedPartThroughItsDialogAndUndoes()
     {
         StlModel box = Box("old");
-        var group = new CompositeNode();
-        group.Add(new LabeledModel(box, box.Name, "new"));
-        PrintSession.ActiveDocument.Execute(group, false);
+        box.ShowForLayer(0);
+        AnswerNextDialog(c => c.OfType<System.Windows.Forms.TextBox>().Single().Text = "new");
+        ToolbarCommands.NamedPart.RaiseChanged();
         Assert.Equal("new", box.Name);
         ToolbarCommands.Undo.Execute();
         Assert.Equal("old", box.Name);
@@ -238,11 +238,18 @@ public class SceneEditingTests : IDisposable
     private static Vector32 Min(StlModel m) => m.GetClipBox().GetMin();
 
     [Fact]
-    public void C13_MoveToHeightLiftsThePartToTheMachinesTableDistance()
+    public void C13_MoveToHeightCommandsLiftAndDropThePartAndUndo()
     {
         StlModel box = Box();
+        var machine = PrintSession.GetCurrentMachine();
         ToolbarCommands.MoveToHeightStep.RaiseChanged();
-        Assert.Equal(PrintSession.GetCurrentMachine().BuildTableDistanceLow, Min(box).Amount, 3);
+        Assert.Equal(machine.BuildTableDistanceLow, Min(box).Amount, 3);
+        ToolbarCommands.HeightAdjust.RaiseChanged();
+        Assert.Equal(machine.BuildTableDistanceHigh, Min(box).Amount, 3);
+        ToolbarCommands.MoveToHeight.RaiseChanged();
+        Assert.Equal(0, Min(box).Amount, 3);
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(machine.BuildTableDistanceHigh, Min(box).Amount, 3);
     }
 
     [Fact]
@@ -399,8 +406,8 @@ public class SceneEditingTests : IDisposable
         Assert.True(Floor().GetClipBox().GetSize().VectorX > 0);
     }
 
-    /// <summary>The user's answer to the next modal settings dialog: entry <paramref name="entry"/> of its list, then OK.</summary>
-    private static void AnswerNextDialog(int entry)
+    /// <summary>The user's answer to the next modal settings dialog: <paramref name="fill"/> on its controls, then OK.</summary>
+    private static void AnswerNextDialog(Action<System.Collections.Generic.List<System.Windows.Forms.Control>> fill)
     {
         var timer = new System.Windows.Forms.Timer { Interval = 20 };
         timer.Tick += (s, e) =>
@@ -409,7 +416,7 @@ public class SceneEditingTests : IDisposable
             if (dialog == null)
                 return;
             timer.Dispose();
-            Controls(dialog).OfType<System.Windows.Forms.ComboBox>().Single().SelectedIndex = entry;
+            fill(Controls(dialog).ToList());
             dialog.DialogResult = System.Windows.Forms.DialogResult.OK;
         };
         timer.Start();
@@ -424,7 +431,7 @@ public class SceneEditingTests : IDisposable
         float top = Floor().GetBoundingBox().Size().Amount;
         StlModel box = Box();
         box.ShowForLayer(0);
-        AnswerNextDialog(1);
+        AnswerNextDialog(c => c.OfType<System.Windows.Forms.ComboBox>().Single().SelectedIndex = 1);
         ToolbarCommands.FloorAssignment.RaiseChanged();
         Assert.Equal(top, Min(box).Amount, 2);
         ToolbarCommands.Undo.Execute();
@@ -439,6 +446,28 @@ public class SceneEditingTests : IDisposable
         ToolbarCommands.OrientToFace.OnFaceSelected(new SupportSegmentData(0, 0, 0, box, new Vector32(10, 10, 2), new Vector32(1, 0, 0), default, 0, default));
         Assert.Equal(10, box.GetClipBox().GetSize().Amount, 2);
         Assert.Equal(0, Min(box).Amount, 2);
+    }
+
+    /// <summary>The index of the box's first face on its +X side.</summary>
+    private static int FaceOnPlusX(StlModel box) => Enumerable.Range(0, 12).First(i =>
+    {
+        var face = box.GetChildren().First().BuildFace(i, box.Id);
+        float x = box.GetClipBox().GetMax().VectorX;
+        return Math.Abs(face.VertexA.X - x) + Math.Abs(face.VertexB.X - x) + Math.Abs(face.VertexC.X - x) < 0.01f;
+    });
+
+    [Fact]
+    public void C15_OrientFaceAndZeroPutsThePickedFaceOnThePlatformAndUndoes()
+    {
+        StlModel box = Box();
+        ToolbarCommands.OrientFace.TryOrientToFace(new SupportSegmentData(0, 0, 0, box, new Vector32(10, 10, 2), new Vector32(1, 0, 0), default, FaceOnPlusX(box), default));
+        Assert.Equal(10, box.GetClipBox().GetSize().Amount, 2);
+        Assert.Equal(0, Min(box).Amount, 2);
+        // Two steps: the turn, then the drop.
+        ToolbarCommands.Undo.Execute();
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(5, box.GetClipBox().GetSize().Amount, 2);
+        Assert.Contains(box, PrintSession.Models);
     }
 
     [Fact]
