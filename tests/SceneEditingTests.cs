@@ -276,16 +276,30 @@ public class SceneEditingTests : IDisposable
         Assert.Equal(10, size.VectorY, 2);
     }
 
+    private static void WaitForBackgroundWork()
+    {
+        for (int i = 0; i < 600 && PrintSession.GetActiveOverlay().IsOpen(); i++)
+            System.Threading.Thread.Sleep(100);
+        Assert.False(PrintSession.GetActiveOverlay().IsOpen());
+    }
+
+    [Fact]
+    public void ConsoleEntriesRefuseAMalformedArgumentAndLeaveThePartAlone()
+    {
+        StlModel box = Box();
+        Vector32 min = Min(box), size = box.GetClipBox().GetSize();
+        foreach (DocumentBase command in new DocumentBase[] { ToolbarCommands.Orientation, ToolbarCommands.Nesting, ToolbarCommands.Move, ToolbarCommands.PixelAlign })
+            Assert.Equal(CommandResult.InvalidArguments, command.Execute("no-value"));
+        Assert.Equal(0, (Min(box) - min).Length(), 4);
+        Assert.Equal(0, (box.GetClipBox().GetSize() - size).Length(), 4);
+    }
+
     [Fact]
     public void C19_AutoOrientEndsWithTheBoxOnTheFloor()
     {
         StlModel box = Box();
-        var options = new OrientOptions();
-        Assert.True(options.ValidateFilters(new string[0]));
-        Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Orientation.StartOrientation(null, null, options));
-        for (int i = 0; i < 600 && PrintSession.GetActiveOverlay().IsOpen(); i++)
-            System.Threading.Thread.Sleep(100);
-        Assert.False(PrintSession.GetActiveOverlay().IsOpen());
+        Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Orientation.Execute());
+        WaitForBackgroundWork();
         // A valid orientation: a finite, turned box that does not reach below the platform.
         Vector32 size = box.GetClipBox().GetSize();
         Assert.False(float.IsNaN(size.VectorX + size.VectorY + size.Amount));
@@ -299,9 +313,8 @@ public class SceneEditingTests : IDisposable
         Box("a");
         Box("b");
         Box("c");
-        var settings = new NestingSettings();
-        Assert.True(settings.ValidateFilters(new string[0]));
-        Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Nesting.StartNesting(null, null, settings, true));
+        Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Nesting.Execute());
+        WaitForBackgroundWork();
         QuadNode platform = BuildPlatformTools.GetDeadZoneRect(null, null);
         var boxes = PrintSession.Models.Select(m => m.GetClipBox()).ToList();
         foreach (var b in boxes)
@@ -448,13 +461,14 @@ public class SceneEditingTests : IDisposable
         Assert.Equal(0, Min(box).Amount, 2);
     }
 
-    /// <summary>The index of the box's first face on its +X side.</summary>
-    private static int FaceOnPlusX(StlModel box) => Enumerable.Range(0, 12).First(i =>
+    /// <summary>The index of the box's first face whose three corners all lie on the side <paramref name="onSide"/> picks.</summary>
+    private static int Face(StlModel box, Func<Vector32, bool> onSide) => Enumerable.Range(0, 12).First(i =>
     {
         var face = box.GetChildren().First().BuildFace(i, box.Id);
-        float x = box.GetClipBox().GetMax().VectorX;
-        return Math.Abs(face.VertexA.X - x) + Math.Abs(face.VertexB.X - x) + Math.Abs(face.VertexC.X - x) < 0.01f;
+        return onSide(face.VertexA) && onSide(face.VertexB) && onSide(face.VertexC);
     });
+
+    private static int FaceOnPlusX(StlModel box) => Face(box, v => Math.Abs(v.X - box.GetClipBox().GetMax().VectorX) < 0.01f);
 
     [Fact]
     public void C15_OrientFaceAndZeroPutsThePickedFaceOnThePlatformAndUndoes()
@@ -495,6 +509,41 @@ public class SceneEditingTests : IDisposable
         Vector32 corner = box.GetBoundingBox().PointAt(new OrientationSettings2().BoundingBoxPoint);
         Assert.Equal(0, AlignFacesToPixelGrid.GetSnapOffset(corner, 10).VectorX, 3);
         Assert.Equal(0, AlignFacesToPixelGrid.GetSnapOffset(corner, 10).VectorY, 3);
+    }
+
+    /// <summary>The box moved by the numeric move (MoveAction), off the pixel grid and the layer planes.</summary>
+    private static StlModel ShiftedBox(float x, float y, float z)
+    {
+        StlModel box = Box();
+        var move = new ToolStripParameter { TranslationX = x, TranslationY = y, TranslationZ = z };
+        Assert.True(move.TryParse(new string[0]));
+        ToolbarCommands.Move.ApplyMove(move);
+        return box;
+    }
+
+    [Fact]
+    public void C17_AlignFaceToPixelGridPutsThePickedVertexOnTheGridAndUndoes()
+    {
+        StlModel box = ShiftedBox(0.013f, 0.021f, 0);
+        Vector32 corner = new Vector32(box.GetClipBox().GetMax().VectorX, Min(box).VectorY, Min(box).Amount);
+        ToolbarCommands.AlignFaces.AlignSelectedFace(new SupportSegmentData(0, 0, 0, box, corner, new Vector32(1, 0, 0), default, FaceOnPlusX(box), default));
+        Vector32 moved = new Vector32(box.GetClipBox().GetMax().VectorX, Min(box).VectorY, Min(box).Amount);
+        Assert.Equal(0, (AlignFacesToPixelGrid.SnapToGrid(moved) - moved).Length(), 3);
+        Assert.NotEqual(0, (moved - corner).Length(), 3);
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(corner.VectorX, box.GetClipBox().GetMax().VectorX, 3);
+    }
+
+    [Fact]
+    public void C17_AlignTopFaceToSlicePlaneLiftsItToTheNextLayerTop()
+    {
+        StlModel box = ShiftedBox(0, 0, 0.013f);
+        float top = box.GetClipBox().GetMax().Amount;
+        int face = Face(box, v => v.Z > top - 0.01f);
+        ToolbarCommands.SliceAlign.ApplyAlignment(new SupportSegmentData(0, 0, 0, box, default, new Vector32(0, 0, 1), default, face, default));
+        float aligned = box.GetClipBox().GetMax().Amount;
+        Assert.True(aligned > top);
+        Assert.Contains(PrintSession.GetSlicer().Items(), layer => Math.Abs(layer.GetEnd() - aligned) < 0.001f);
     }
 
     [Fact]
