@@ -80,6 +80,10 @@ public class SceneEditingTests : IDisposable
         ToolbarCommands.Paste.RaiseChanged();
         Assert.Equal(2, PrintSession.Models.Count);
         Assert.NotEqual(box.GetClipBox().GetMin(), PrintSession.Models[1].GetClipBox().GetMin());
+        ToolbarCommands.Undo.Execute();
+        Assert.Single(PrintSession.Models);
+        ToolbarCommands.Redo.Execute();
+        Assert.Equal(2, PrintSession.Models.Count);
     }
 
     [Fact]
@@ -98,6 +102,8 @@ public class SceneEditingTests : IDisposable
         Box("b").ShowForLayer(0);
         ToolbarCommands.DeleteSelection.RaiseChanged();
         Assert.Equal(new[] { "a" }, PrintSession.Models.Select(m => m.Name));
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(2, PrintSession.Models.Count);
     }
 
     [Fact]
@@ -146,10 +152,12 @@ public class SceneEditingTests : IDisposable
     {
         StlModel a = Box("a");
         StlModel b = Box("b");
-        ToolbarCommands.Focus.ToggleFocus(a);
+        a.ShowForLayer(0);
+        ToolbarCommands.Focus.RaiseChanged();
         Assert.True(a.IsVisible);
         Assert.False(b.IsVisible);
-        ToolbarCommands.Focus.ToggleFocus(a);
+        a.ShowForLayer(0);
+        ToolbarCommands.Focus.RaiseChanged();
         Assert.True(b.IsVisible);
     }
 
@@ -262,6 +270,10 @@ public class SceneEditingTests : IDisposable
         ToolbarCommands.Move.ApplyMove(move);
         Assert.Equal(before.VectorX + 5, Min(box).VectorX, 3);
         Assert.Equal(before.VectorY - 3, Min(box).VectorY, 3);
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(before.VectorX, Min(box).VectorX, 3);
+        ToolbarCommands.Redo.Execute();
+        Assert.Equal(before.VectorX + 5, Min(box).VectorX, 3);
     }
 
     [Fact]
@@ -274,6 +286,8 @@ public class SceneEditingTests : IDisposable
         Vector32 size = box.GetClipBox().GetSize();
         Assert.Equal(20, size.VectorX, 2);
         Assert.Equal(10, size.VectorY, 2);
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(10, box.GetClipBox().GetSize().VectorX, 2);
     }
 
     private static void WaitForBackgroundWork()
@@ -313,6 +327,7 @@ public class SceneEditingTests : IDisposable
         Box("a");
         Box("b");
         Box("c");
+        var before = PrintSession.Models.Select(Min).ToList();
         Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Nesting.Execute());
         WaitForBackgroundWork();
         QuadNode platform = BuildPlatformTools.GetDeadZoneRect(null, null);
@@ -326,6 +341,8 @@ public class SceneEditingTests : IDisposable
             for (int j = i + 1; j < boxes.Count; j++)
                 Assert.False(boxes[i].GetMin().VectorX < boxes[j].GetMax().VectorX - 0.01f && boxes[j].GetMin().VectorX < boxes[i].GetMax().VectorX - 0.01f
                     && boxes[i].GetMin().VectorY < boxes[j].GetMax().VectorY - 0.01f && boxes[j].GetMin().VectorY < boxes[i].GetMax().VectorY - 0.01f);
+        ToolbarCommands.Undo.Execute();
+        Assert.All(PrintSession.Models.Select((m, i) => (Min(m) - before[i]).Length()), d => Assert.True(d < 0.001f));
     }
 
     /// <summary>The box with automatic supports (the Support command's job), the structure returned.</summary>
@@ -496,6 +513,11 @@ public class SceneEditingTests : IDisposable
         points.Clear();
         Assert.Equal(10, box.GetClipBox().GetSize().Amount, 2);
         Assert.Equal(0, Min(box).Amount, 2);
+        // Two steps: the turn, then the drop.
+        ToolbarCommands.Undo.Execute();
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(5, box.GetClipBox().GetSize().Amount, 2);
+        Assert.Contains(box, PrintSession.Models);
     }
 
     [Fact]
@@ -568,6 +590,8 @@ public class SceneEditingTests : IDisposable
         StlModel copy = PrintSession.Models.Single(m => m != box);
         Assert.Equal(box.GetClipBox().GetMax().VectorX, Min(copy).VectorX, 2);
         Assert.Equal(Min(box).VectorY, Min(copy).VectorY, 2);
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(new[] { box }, PrintSession.Models);
     }
 
     [Fact]
@@ -580,6 +604,8 @@ public class SceneEditingTests : IDisposable
         Call(page, "OnUniformScaleChanged", null, EventArgs.Empty);
         Assert.Equal(20, box.GetClipBox().GetSize().VectorX, 2);
         Assert.Equal(10, box.GetClipBox().GetSize().Amount, 2);
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(10, box.GetClipBox().GetSize().VectorX, 2);
     }
 
     [Fact]
@@ -591,6 +617,8 @@ public class SceneEditingTests : IDisposable
         Call(panel, "OnSecondaryChanged", null, EventArgs.Empty);
         Assert.Equal(3, PrintSession.Models.Count);
         Assert.Equal(3, PrintSession.Models.Select(m => Min(m).VectorX + 1000 * Min(m).VectorY).Distinct().Count());
+        ToolbarCommands.Undo.Execute();
+        Assert.Single(PrintSession.Models);
     }
 
 }
