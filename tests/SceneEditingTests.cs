@@ -80,6 +80,10 @@ public class SceneEditingTests : IDisposable
         ToolbarCommands.Paste.RaiseChanged();
         Assert.Equal(2, PrintSession.Models.Count);
         Assert.NotEqual(box.GetClipBox().GetMin(), PrintSession.Models[1].GetClipBox().GetMin());
+        ToolbarCommands.Undo.Execute();
+        Assert.Single(PrintSession.Models);
+        ToolbarCommands.Redo.Execute();
+        Assert.Equal(2, PrintSession.Models.Count);
     }
 
     [Fact]
@@ -98,6 +102,8 @@ public class SceneEditingTests : IDisposable
         Box("b").ShowForLayer(0);
         ToolbarCommands.DeleteSelection.RaiseChanged();
         Assert.Equal(new[] { "a" }, PrintSession.Models.Select(m => m.Name));
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(2, PrintSession.Models.Count);
     }
 
     [Fact]
@@ -130,12 +136,12 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C5_RenameStepOfTheRenameCommandRenamesAndUndoes()
+    public void C5_RenameCommandRenamesTheSelectedPartThroughItsDialogAndUndoes()
     {
         StlModel box = Box("old");
-        var group = new CompositeNode();
-        group.Add(new LabeledModel(box, box.Name, "new"));
-        PrintSession.ActiveDocument.Execute(group, false);
+        box.ShowForLayer(0);
+        AnswerNextDialog(c => c.OfType<System.Windows.Forms.TextBox>().Single().Text = "new");
+        ToolbarCommands.NamedPart.RaiseChanged();
         Assert.Equal("new", box.Name);
         ToolbarCommands.Undo.Execute();
         Assert.Equal("old", box.Name);
@@ -146,10 +152,12 @@ public class SceneEditingTests : IDisposable
     {
         StlModel a = Box("a");
         StlModel b = Box("b");
-        ToolbarCommands.Focus.ToggleFocus(a);
+        a.ShowForLayer(0);
+        ToolbarCommands.Focus.RaiseChanged();
         Assert.True(a.IsVisible);
         Assert.False(b.IsVisible);
-        ToolbarCommands.Focus.ToggleFocus(a);
+        a.ShowForLayer(0);
+        ToolbarCommands.Focus.RaiseChanged();
         Assert.True(b.IsVisible);
     }
 
@@ -238,11 +246,18 @@ public class SceneEditingTests : IDisposable
     private static Vector32 Min(StlModel m) => m.GetClipBox().GetMin();
 
     [Fact]
-    public void C13_MoveToHeightLiftsThePartToTheMachinesTableDistance()
+    public void C13_MoveToHeightCommandsLiftAndDropThePartAndUndo()
     {
         StlModel box = Box();
+        var machine = PrintSession.GetCurrentMachine();
         ToolbarCommands.MoveToHeightStep.RaiseChanged();
-        Assert.Equal(PrintSession.GetCurrentMachine().BuildTableDistanceLow, Min(box).Amount, 3);
+        Assert.Equal(machine.BuildTableDistanceLow, Min(box).Amount, 3);
+        ToolbarCommands.HeightAdjust.RaiseChanged();
+        Assert.Equal(machine.BuildTableDistanceHigh, Min(box).Amount, 3);
+        ToolbarCommands.MoveToHeight.RaiseChanged();
+        Assert.Equal(0, Min(box).Amount, 3);
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(machine.BuildTableDistanceHigh, Min(box).Amount, 3);
     }
 
     [Fact]
@@ -255,6 +270,10 @@ public class SceneEditingTests : IDisposable
         ToolbarCommands.Move.ApplyMove(move);
         Assert.Equal(before.VectorX + 5, Min(box).VectorX, 3);
         Assert.Equal(before.VectorY - 3, Min(box).VectorY, 3);
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(before.VectorX, Min(box).VectorX, 3);
+        ToolbarCommands.Redo.Execute();
+        Assert.Equal(before.VectorX + 5, Min(box).VectorX, 3);
     }
 
     [Fact]
@@ -267,18 +286,34 @@ public class SceneEditingTests : IDisposable
         Vector32 size = box.GetClipBox().GetSize();
         Assert.Equal(20, size.VectorX, 2);
         Assert.Equal(10, size.VectorY, 2);
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(10, box.GetClipBox().GetSize().VectorX, 2);
+    }
+
+    private static void WaitForBackgroundWork()
+    {
+        for (int i = 0; i < 600 && PrintSession.GetActiveOverlay().IsOpen(); i++)
+            System.Threading.Thread.Sleep(100);
+        Assert.False(PrintSession.GetActiveOverlay().IsOpen());
+    }
+
+    [Fact]
+    public void ConsoleEntriesRefuseAMalformedArgumentAndLeaveThePartAlone()
+    {
+        StlModel box = Box();
+        Vector32 min = Min(box), size = box.GetClipBox().GetSize();
+        foreach (DocumentBase command in new DocumentBase[] { ToolbarCommands.Orientation, ToolbarCommands.Nesting, ToolbarCommands.Move, ToolbarCommands.PixelAlign })
+            Assert.Equal(CommandResult.InvalidArguments, command.Execute("no-value"));
+        Assert.Equal(0, (Min(box) - min).Length(), 4);
+        Assert.Equal(0, (box.GetClipBox().GetSize() - size).Length(), 4);
     }
 
     [Fact]
     public void C19_AutoOrientEndsWithTheBoxOnTheFloor()
     {
         StlModel box = Box();
-        var options = new OrientOptions();
-        Assert.True(options.ValidateFilters(new string[0]));
-        Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Orientation.StartOrientation(null, null, options));
-        for (int i = 0; i < 600 && PrintSession.GetActiveOverlay().IsOpen(); i++)
-            System.Threading.Thread.Sleep(100);
-        Assert.False(PrintSession.GetActiveOverlay().IsOpen());
+        Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Orientation.Execute());
+        WaitForBackgroundWork();
         // A valid orientation: a finite, turned box that does not reach below the platform.
         Vector32 size = box.GetClipBox().GetSize();
         Assert.False(float.IsNaN(size.VectorX + size.VectorY + size.Amount));
@@ -292,9 +327,9 @@ public class SceneEditingTests : IDisposable
         Box("a");
         Box("b");
         Box("c");
-        var settings = new NestingSettings();
-        Assert.True(settings.ValidateFilters(new string[0]));
-        Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Nesting.StartNesting(null, null, settings, true));
+        var before = PrintSession.Models.Select(Min).ToList();
+        Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Nesting.Execute());
+        WaitForBackgroundWork();
         QuadNode platform = BuildPlatformTools.GetDeadZoneRect(null, null);
         var boxes = PrintSession.Models.Select(m => m.GetClipBox()).ToList();
         foreach (var b in boxes)
@@ -306,6 +341,8 @@ public class SceneEditingTests : IDisposable
             for (int j = i + 1; j < boxes.Count; j++)
                 Assert.False(boxes[i].GetMin().VectorX < boxes[j].GetMax().VectorX - 0.01f && boxes[j].GetMin().VectorX < boxes[i].GetMax().VectorX - 0.01f
                     && boxes[i].GetMin().VectorY < boxes[j].GetMax().VectorY - 0.01f && boxes[j].GetMin().VectorY < boxes[i].GetMax().VectorY - 0.01f);
+        ToolbarCommands.Undo.Execute();
+        Assert.All(PrintSession.Models.Select((m, i) => (Min(m) - before[i]).Length()), d => Assert.True(d < 0.001f));
     }
 
     /// <summary>The box with automatic supports (the Support command's job), the structure returned.</summary>
@@ -384,14 +421,51 @@ public class SceneEditingTests : IDisposable
         PrintSession.ProjectionMode = mode;
     }
 
-    [Fact]
-    public void C14_FloorPanelAddsAFloorGrid()
+    /// <summary>A floor grid added through the floor tool's panel (FloorTool -> GridPanel, its apply handler).</summary>
+    private static StlModel Floor()
     {
         ViewportLoaded();
         GridPanel panel = OpenedTool<GridPanel>(ToolbarCommands.Floor);
         Call(panel, "OnSecondaryChanged", null, EventArgs.Empty);
-        StlModel grid = PrintSession.Models.Single(m => m.GetMode() == ObjectKind.Grid);
-        Assert.True(grid.GetClipBox().GetSize().VectorX > 0);
+        return PrintSession.Models.Single(m => m.GetMode() == ObjectKind.Grid);
+    }
+
+    [Fact]
+    public void C14_FloorPanelAddsAFloorGrid()
+    {
+        Assert.True(Floor().GetClipBox().GetSize().VectorX > 0);
+    }
+
+    /// <summary>The user's answer to the next modal settings dialog: <paramref name="fill"/> on its controls, then OK.</summary>
+    private static void AnswerNextDialog(Action<System.Collections.Generic.List<System.Windows.Forms.Control>> fill)
+    {
+        var timer = new System.Windows.Forms.Timer { Interval = 20 };
+        timer.Tick += (s, e) =>
+        {
+            SettingsDialog2 dialog = System.Windows.Forms.Application.OpenForms.OfType<SettingsDialog2>().LastOrDefault(d => d.Visible);
+            if (dialog == null)
+                return;
+            timer.Dispose();
+            fill(Controls(dialog).ToList());
+            dialog.DialogResult = System.Windows.Forms.DialogResult.OK;
+        };
+        timer.Start();
+    }
+
+    private static System.Collections.Generic.IEnumerable<System.Windows.Forms.Control> Controls(System.Windows.Forms.Control parent) =>
+        parent.Controls.Cast<System.Windows.Forms.Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
+
+    [Fact]
+    public void C14_FloorAssignmentPutsTheSelectedPartOnThePickedFloorAndUndoes()
+    {
+        float top = Floor().GetBoundingBox().Size().Amount;
+        StlModel box = Box();
+        box.ShowForLayer(0);
+        AnswerNextDialog(c => c.OfType<System.Windows.Forms.ComboBox>().Single().SelectedIndex = 1);
+        ToolbarCommands.FloorAssignment.RaiseChanged();
+        Assert.Equal(top, Min(box).Amount, 2);
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(0, Min(box).Amount, 2);
     }
 
     [Fact]
@@ -402,6 +476,29 @@ public class SceneEditingTests : IDisposable
         ToolbarCommands.OrientToFace.OnFaceSelected(new SupportSegmentData(0, 0, 0, box, new Vector32(10, 10, 2), new Vector32(1, 0, 0), default, 0, default));
         Assert.Equal(10, box.GetClipBox().GetSize().Amount, 2);
         Assert.Equal(0, Min(box).Amount, 2);
+    }
+
+    /// <summary>The index of the box's first face whose three corners all lie on the side <paramref name="onSide"/> picks.</summary>
+    private static int Face(StlModel box, Func<Vector32, bool> onSide) => Enumerable.Range(0, 12).First(i =>
+    {
+        var face = box.GetChildren().First().BuildFace(i, box.Id);
+        return onSide(face.VertexA) && onSide(face.VertexB) && onSide(face.VertexC);
+    });
+
+    private static int FaceOnPlusX(StlModel box) => Face(box, v => Math.Abs(v.X - box.GetClipBox().GetMax().VectorX) < 0.01f);
+
+    [Fact]
+    public void C15_OrientFaceAndZeroPutsThePickedFaceOnThePlatformAndUndoes()
+    {
+        StlModel box = Box();
+        ToolbarCommands.OrientFace.TryOrientToFace(new SupportSegmentData(0, 0, 0, box, new Vector32(10, 10, 2), new Vector32(1, 0, 0), default, FaceOnPlusX(box), default));
+        Assert.Equal(10, box.GetClipBox().GetSize().Amount, 2);
+        Assert.Equal(0, Min(box).Amount, 2);
+        // Two steps: the turn, then the drop.
+        ToolbarCommands.Undo.Execute();
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(5, box.GetClipBox().GetSize().Amount, 2);
+        Assert.Contains(box, PrintSession.Models);
     }
 
     [Fact]
@@ -416,6 +513,11 @@ public class SceneEditingTests : IDisposable
         points.Clear();
         Assert.Equal(10, box.GetClipBox().GetSize().Amount, 2);
         Assert.Equal(0, Min(box).Amount, 2);
+        // Two steps: the turn, then the drop.
+        ToolbarCommands.Undo.Execute();
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(5, box.GetClipBox().GetSize().Amount, 2);
+        Assert.Contains(box, PrintSession.Models);
     }
 
     [Fact]
@@ -429,6 +531,41 @@ public class SceneEditingTests : IDisposable
         Vector32 corner = box.GetBoundingBox().PointAt(new OrientationSettings2().BoundingBoxPoint);
         Assert.Equal(0, AlignFacesToPixelGrid.GetSnapOffset(corner, 10).VectorX, 3);
         Assert.Equal(0, AlignFacesToPixelGrid.GetSnapOffset(corner, 10).VectorY, 3);
+    }
+
+    /// <summary>The box moved by the numeric move (MoveAction), off the pixel grid and the layer planes.</summary>
+    private static StlModel ShiftedBox(float x, float y, float z)
+    {
+        StlModel box = Box();
+        var move = new ToolStripParameter { TranslationX = x, TranslationY = y, TranslationZ = z };
+        Assert.True(move.TryParse(new string[0]));
+        ToolbarCommands.Move.ApplyMove(move);
+        return box;
+    }
+
+    [Fact]
+    public void C17_AlignFaceToPixelGridPutsThePickedVertexOnTheGridAndUndoes()
+    {
+        StlModel box = ShiftedBox(0.013f, 0.021f, 0);
+        Vector32 corner = new Vector32(box.GetClipBox().GetMax().VectorX, Min(box).VectorY, Min(box).Amount);
+        ToolbarCommands.AlignFaces.AlignSelectedFace(new SupportSegmentData(0, 0, 0, box, corner, new Vector32(1, 0, 0), default, FaceOnPlusX(box), default));
+        Vector32 moved = new Vector32(box.GetClipBox().GetMax().VectorX, Min(box).VectorY, Min(box).Amount);
+        Assert.Equal(0, (AlignFacesToPixelGrid.SnapToGrid(moved) - moved).Length(), 3);
+        Assert.NotEqual(0, (moved - corner).Length(), 3);
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(corner.VectorX, box.GetClipBox().GetMax().VectorX, 3);
+    }
+
+    [Fact]
+    public void C17_AlignTopFaceToSlicePlaneLiftsItToTheNextLayerTop()
+    {
+        StlModel box = ShiftedBox(0, 0, 0.013f);
+        float top = box.GetClipBox().GetMax().Amount;
+        int face = Face(box, v => v.Z > top - 0.01f);
+        ToolbarCommands.SliceAlign.ApplyAlignment(new SupportSegmentData(0, 0, 0, box, default, new Vector32(0, 0, 1), default, face, default));
+        float aligned = box.GetClipBox().GetMax().Amount;
+        Assert.True(aligned > top);
+        Assert.Contains(PrintSession.GetSlicer().Items(), layer => Math.Abs(layer.GetEnd() - aligned) < 0.001f);
     }
 
     [Fact]
@@ -453,6 +590,8 @@ public class SceneEditingTests : IDisposable
         StlModel copy = PrintSession.Models.Single(m => m != box);
         Assert.Equal(box.GetClipBox().GetMax().VectorX, Min(copy).VectorX, 2);
         Assert.Equal(Min(box).VectorY, Min(copy).VectorY, 2);
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(new[] { box }, PrintSession.Models);
     }
 
     [Fact]
@@ -465,6 +604,8 @@ public class SceneEditingTests : IDisposable
         Call(page, "OnUniformScaleChanged", null, EventArgs.Empty);
         Assert.Equal(20, box.GetClipBox().GetSize().VectorX, 2);
         Assert.Equal(10, box.GetClipBox().GetSize().Amount, 2);
+        ToolbarCommands.Undo.Execute();
+        Assert.Equal(10, box.GetClipBox().GetSize().VectorX, 2);
     }
 
     [Fact]
@@ -476,6 +617,8 @@ public class SceneEditingTests : IDisposable
         Call(panel, "OnSecondaryChanged", null, EventArgs.Empty);
         Assert.Equal(3, PrintSession.Models.Count);
         Assert.Equal(3, PrintSession.Models.Select(m => Min(m).VectorX + 1000 * Min(m).VectorY).Distinct().Count());
+        ToolbarCommands.Undo.Execute();
+        Assert.Single(PrintSession.Models);
     }
 
 }
