@@ -289,29 +289,45 @@ public class MeshToolTests : IDisposable
     private static void Click(StlModel model, int face)
     {
         var mesh = model.GetChildren()[0];
-        var hit = new Vector32(5, 5, 10);
         var triangle = mesh.BuildFace(face, model.Id);
-        PrintSession.ActiveTool.HandleLoadMessage(new SupportSegmentData(0, 0, 0, model, hit, triangle.GetNormal(), triangle, face, new ValueRange(new Vector32(5, 5, 30), new Vector32(0, 0, -1))));
+        // From above or, for a face looking down, from below.
+        float up = Math.Sign(triangle.GetNormal().Z);
+        var hit = triangle.VertexA + (triangle.VertexB - triangle.VertexA) * 0.25f + (triangle.VertexC - triangle.VertexA) * 0.25f;
+        PrintSession.ActiveTool.HandleLoadMessage(new SupportSegmentData(0, 0, 0, model, hit, triangle.GetNormal(), triangle, face, new ValueRange(hit + new Vector32(0, 0, 30 * up), new Vector32(0, 0, -up))));
     }
 
-    [Theory]
-    [InlineData(DeviceRole.Plane, 2)]
-    [InlineData(DeviceRole.Part, 12)]
-    [InlineData(DeviceRole.Region, 2)]
-    public void D21_FacePaintModes_AClickOnTheTopSelectsTheirFaces(DeviceRole mode, int selected)
+    /// <summary>The seven mode buttons of the paint tool's panel at the bottom of the 3D view, in its order.</summary>
+    private static DocumentBase[] ModeButtons() => new DocumentBase[]
     {
-        // Creases at 30 degrees (the settings hold no default for the angle; 0 makes every edge one).
-        float angle = PrintSession.GetAppSettings().CreaseAngle;
-        PrintSession.GetAppSettings().CreaseAngle = 30;
-        var cube = Place("cube", Cube());
+        ToolbarCommands.MachineStatus, ToolbarCommands.ShowEditor, ToolbarCommands.DeviceStatus, ToolbarCommands.StartupExtension,
+        ToolbarCommands.ProfileRefresh, ToolbarCommands.ExportActionItem, ToolbarCommands.ToolActivation
+    };
+
+    private static int SelectedFaces() => AppBootstrap.GetMainForm().lwf.aigd.GetItems().Count;
+
+    [Theory]
+    [InlineData(0, 10, 1)]
+    [InlineData(2, 10, 2)]
+    [InlineData(3, 10, 2)]
+    [InlineData(4, 10, 12)]
+    [InlineData(5, 8, 2)]
+    public void D21_FacePaintModes_AClickWithEachModeButtonSelectsItsFaces(int button, int face, int selected)
+    {
+        // Raised, so its bottom is an overhang.
+        var cube = Place("cube", Cube(z: 5));
         var form = ShowWindow();
         try
         {
-            Assert.True(PrintSession.SetActiveTool(new PaintToolController(mode), false));
-            Click(cube, 10);
-            Assert.Equal(selected, AppBootstrap.GetMainForm().lwf.aigd.GetItems().Count);
+            // Removing faces opens the paint tool and its mode panel; a tile of the panel runs its command.
+            Run(new RemoveFacesCommand());
+            var panel = AppBootstrap.GetMainForm().sceneView.Overlays().OfType<ItemGridControl>().Single();
+            Assert.Equal(7, panel.GetItemCount());
+            Run(ModeButtons()[button]);
+            Assert.Equal(new[] { button }, Enumerable.Range(0, 7).Where(i => ModeButtons()[i].IsActive()));
+            Click(cube, face);
+            Assert.Equal(selected, SelectedFaces());
         }
-        finally { CloseWindow(form); PrintSession.GetAppSettings().CreaseAngle = angle; }
+        finally { CloseWindow(form); }
     }
 
     [Fact]

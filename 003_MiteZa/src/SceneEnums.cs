@@ -175,25 +175,27 @@ public enum ViewMode
 /// </summary>
 public enum DeviceRole
 {
-    Default,
+    Pick,
     Brush,
     Lasso,
     Plane,
     Region,
     Part,
     Overhang,
-    Pick,
     Select,
-    Editor,
-    Editing,
-    Paint,
-    Painter,
-    Profile,
-    Export,
     Faces,
     FStls,
     Secondary,
-    Support
+    Support,
+    // The seven mode buttons' commands name the modes ApplyMode sets up (by the button each mode
+    // lights and the title it shows).
+    Default = Pick,
+    Editor = Brush,
+    Editing = Plane,
+    Paint = Region,
+    Painter = Lasso,
+    Profile = Part,
+    Export = Overhang
 }
 
 /// <summary>

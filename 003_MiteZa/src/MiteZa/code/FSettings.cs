@@ -134,7 +134,7 @@ namespace MiteZa.code
         public bool UseMaterialColors { get; set; }
         public bool ShowFirstLayerColor { get; set; }
         public bool DrawCreases { get; set; }
-        public float CreaseAngle { get; set; }
+        public float CreaseAngle { get; set; } = 30f;
         public bool DrawCrossSection { get; set; }
         public bool DrawCriticalArea { get; set; }
         public bool DrawPrintibility { get; set; }
