@@ -330,6 +330,60 @@ public class MeshToolTests : IDisposable
         finally { CloseWindow(form); }
     }
 
+    /// <summary>
+    /// The view's picking pass over the part, with the top face's two triangles under the left and right
+    /// half of the view: the GL stand-in draws no ids, so the test writes what the pass would read back.
+    /// </summary>
+    private static SceneView PickTop(StlModel cube)
+    {
+        var view = AppBootstrap.GetMainForm().sceneView;
+        var buffer = view.PickBuffer();
+        buffer.EnsureSize(view.GetWidth(), view.GetHeight());
+        buffer.RefreshIfDirty();
+        uint top = cube.GetChildren()[0].GetFlags() + 10;
+        var ids = (uint[])typeof(DragLimits).GetField("pickIds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(buffer);
+        for (int i = 0; i < ids.Length; i++)
+            ids[i] = top + (i % buffer.Width < buffer.Width / 2 ? 0u : 1u);
+        return view;
+    }
+
+    /// <summary>A left-button drag through the points, as the scene view publishes press, moves and release.</summary>
+    private static void Drag(SceneView view, params SKPointI[] points)
+    {
+        int h = view.GetHeight();
+        var bus = MessageBus.GetInstance();
+        bus.Publish(new ItemBinding(EntrySource.Left, points[0].X, points[0].Y, h - points[0].Y));
+        foreach (var p in points)
+            bus.Publish(new ScheduledEntry(EntrySource.Left, p.X, p.Y, h - p.Y, view.UpdatePickRay(p)));
+        var last = points.Last();
+        bus.Publish(new aes(EntrySource.Left, last.X, last.Y, h - last.Y, view.UpdatePickRay(last)));
+    }
+
+    [Theory]
+    [InlineData(1, false)]
+    [InlineData(6, true)]
+    public void D21_BrushAndLasso_ADragAcrossTheTopSelectsItsFaces(int button, bool loop)
+    {
+        var cube = Place("cube", Cube());
+        var form = ShowWindow();
+        try
+        {
+            Run(new RemoveFacesCommand());
+            Run(ModeButtons()[button]);
+            var view = PickTop(cube);
+            int x = view.GetWidth() / 2, y = view.GetHeight() / 2;
+            if (loop)
+                Drag(view, new SKPointI(x - 30, y - 30), new SKPointI(x + 30, y - 30), new SKPointI(x + 30, y + 30), new SKPointI(x - 30, y + 30));
+            else
+                Drag(view, new SKPointI(x - 20, y), new SKPointI(x + 20, y));
+            Assert.Equal(2, SelectedFaces());
+            // The release made the stroke one undo step.
+            PrintSession.ActiveDocument.Undo();
+            Assert.Equal(0, SelectedFaces());
+        }
+        finally { CloseWindow(form); }
+    }
+
     [Fact]
     public void D18_RemoveFaces_ThePaintedTopGoes()
     {

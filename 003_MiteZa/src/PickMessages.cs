@@ -1,4 +1,6 @@
 // MessageBus messages that carry a pick ray (ValueRange).
+// The paint tool waits for the release the scene view publishes as aes.
+global using PointerReleasedEvent = aes;
 
 /// <summary>
 /// Face ids collected by a box selection while a custom tool is active, with the pick ray of the
@@ -38,24 +40,6 @@ internal sealed class FacesCollectedEvent : ConnectionBase
 }
 
 /// <summary>
-/// The pointer was released; carries the pick ray at the release point.
-/// </summary>
-internal sealed class PointerReleasedEvent : ConnectionBase
-{
-    private ValueRange range;
-
-    public PointerReleasedEvent(ValueRange range)
-    {
-        this.range = range;
-    }
-
-    public ValueRange GetRange()
-    {
-        return range;
-    }
-}
-
-/// <summary>
 /// The mouse button was released over the scene while a custom tool is active: button, position,
 /// flipped y and the pick ray, as ScheduledEntry carries them for the press.
 /// </summary>
@@ -78,5 +62,10 @@ internal sealed class aes : ConnectionBase
         Y = y;
         FlippedY = flippedY;
         Target = target;
+    }
+
+    public ValueRange GetRange()
+    {
+        return Target;
     }
 }
