@@ -157,19 +157,23 @@ public class MeshToolTests : IDisposable
     }
 
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void D12_Repair_EndsOnItsOwnMessageWithoutTheToolOrTheServer(bool useServer)
+    [InlineData(false, "s313763975")]
+    [InlineData(true, "s313764056")]
+    public void D12_Repair_EndsOnItsOwnMessageWithoutTheToolOrTheServer(bool useServer, string failure)
     {
         var open = CubeTriangles(0, 0, 0, 10);
         open.RemoveAt(0);
         Place("open", new ConnectedMesh(SKColors.Gray, open));
         string reported = null;
         int calls = 0;
-        // StartupPage's run, on this thread.
-        new MeshRepairJob((message, step, total, name) => { }, (failed, result, message) => { calls++; reported = message; }, PrintSession.GetModelsForView().ToList(), useServer).SetActive(true);
+        bool failed = false;
+        // StartupPage's run, on this thread: the local tool cannot be started, the upload to the
+        // service (its address a pooled string) cannot be made.
+        new MeshRepairJob((message, step, total, name) => { }, (stopped, result, message) => { calls++; failed = stopped; reported = message; }, PrintSession.GetModelsForView().ToList(), useServer).SetActive(true);
         Assert.Equal(1, calls);
-        Assert.False(string.IsNullOrEmpty(reported));
+        Assert.True(failed);
+        Assert.StartsWith(failure, reported);
+        Assert.Equal(11, Triangles(PrintSession.Models.Single()));
     }
 
     [Fact]
@@ -260,6 +264,9 @@ public class MeshToolTests : IDisposable
     private static void CloseWindow(System.Windows.Forms.Form form)
     {
         PrintSession.SetActiveTool(new EmptyPanel(), false);
+        // The paint tool leaves its mode button lit.
+        foreach (var button in ModeButtons())
+            button.SetActive(false);
         // No unsaved changes, so closing asks nothing.
         PrintSession.ActiveDocument = new UndoHistory();
         form.Close();
@@ -551,5 +558,69 @@ public class MeshToolTests : IDisposable
         Run(new CompactSliceCurvesCommand());
         var compacted = ((GeometryLayer2)PrintSession.Models.Single().GetChildren().Single()).GetLayers();
         Assert.Equal(new[] { 0.1f, 0.2f }, compacted.Keys);
+    }
+
+    [Fact]
+    public void D22_SliceToMesh_TheColumnBecomesAMeshPartInItsPlace()
+    {
+        SlcPart(0);
+        var slc = PrintSession.Models.Single();
+        // The command's page run: its part, its default settings (reduce 30%, curves not kept).
+        var settings = new ReductionSettings();
+        settings.selectedObjects.Add(slc);
+        string message = "not finished";
+        var done = new System.Threading.ManualResetEvent(false);
+        var outcome = ToolbarCommands.SliceToMesh.StartConversion((m, s, t, n) => { }, (failed, r, m) => { message = m; done.Set(); }, settings);
+        Assert.Equal(CommandResult.BackgroundWorkStarted, outcome);
+        Assert.True(done.WaitOne(60000));
+        PrintSession.SetActiveOverlay(null);
+        Assert.Null(message);
+        var part = Assert.Single(PrintSession.Models);
+        Assert.NotSame(slc, part);
+        Assert.InRange(part.GetChildren().Single().ComputeVolume(), 0.6f, 1.8f);
+    }
+
+    [Fact]
+    public void D22_SliceCurvePick_ThePickedCurveGoesFromItsLayer()
+    {
+        SlcPart(0, 5);
+        var slc = PrintSession.Models.Single();
+        var layer = (GeometryLayer2)slc.GetChildren().Single();
+        Run(ToolbarCommands.SliceCurveJoin);
+        var tool = (SelectionTool)PrintSession.ActiveTool;
+        // A click on the first curve of the lowest layer, as ClickHandler hands it on; Enter submits.
+        MessageBus.GetInstance().Publish(new TileRecord2(0, 0, 0, slc, layer.GetFlags(), new ValueRange(new Vector32(1, 0, 5), new Vector32(0, 0, -1))));
+        Assert.Single(tool.SelectedItems);
+        tool.GetOnEnter()();
+        Assert.Equal(new[] { 1, 2, 2 }, layer.GetLayers().Values.Select(curves => curves.Count));
+        Assert.False(PrintSession.IsActiveTool(typeof(SelectionTool)));
+    }
+
+    [Fact]
+    public void D22_SliceToMesh_NoPartEndsAtOnceWithItsMessage()
+    {
+        bool failed = false;
+        string message = null;
+        ToolbarCommands.SliceToMesh.StartConversion(null, (f, r, m) => { failed = f; message = m; }, new ReductionSettings());
+        // The overlay's work, run on this thread.
+        PrintSession.GetActiveOverlay().SetActive(true);
+        PrintSession.SetActiveOverlay(null);
+        Assert.True(failed);
+        Assert.False(string.IsNullOrEmpty(message));
+    }
+
+    [Fact]
+    public void D22_SliceCurvePick_ASecondClickOnTheCurveTakesItOutOfThePick()
+    {
+        SlcPart(0);
+        var slc = PrintSession.Models.Single();
+        var layer = (GeometryLayer2)slc.GetChildren().Single();
+        Run(ToolbarCommands.SliceCurveJoin);
+        var tool = (SelectionTool)PrintSession.ActiveTool;
+        for (int i = 0; i < 2; i++)
+            MessageBus.GetInstance().Publish(new TileRecord2(0, 0, 0, slc, layer.GetFlags() + 2, new ValueRange(new Vector32(1, 0, 5), new Vector32(0, 0, -1))));
+        Assert.Empty(tool.SelectedItems);
+        PrintSession.ResetActiveTool();
+        Assert.All(layer.GetLayers().Values, curves => Assert.Single(curves));
     }
 }
