@@ -157,19 +157,23 @@ public class MeshToolTests : IDisposable
     }
 
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void D12_Repair_EndsOnItsOwnMessageWithoutTheToolOrTheServer(bool useServer)
+    [InlineData(false, "s313763975")]
+    [InlineData(true, "s313764056")]
+    public void D12_Repair_EndsOnItsOwnMessageWithoutTheToolOrTheServer(bool useServer, string failure)
     {
         var open = CubeTriangles(0, 0, 0, 10);
         open.RemoveAt(0);
         Place("open", new ConnectedMesh(SKColors.Gray, open));
         string reported = null;
         int calls = 0;
-        // StartupPage's run, on this thread.
-        new MeshRepairJob((message, step, total, name) => { }, (failed, result, message) => { calls++; reported = message; }, PrintSession.GetModelsForView().ToList(), useServer).SetActive(true);
+        bool failed = false;
+        // StartupPage's run, on this thread: the local tool cannot be started, the upload to the
+        // service (its address a pooled string) cannot be made.
+        new MeshRepairJob((message, step, total, name) => { }, (stopped, result, message) => { calls++; failed = stopped; reported = message; }, PrintSession.GetModelsForView().ToList(), useServer).SetActive(true);
         Assert.Equal(1, calls);
-        Assert.False(string.IsNullOrEmpty(reported));
+        Assert.True(failed);
+        Assert.StartsWith(failure, reported);
+        Assert.Equal(11, Triangles(PrintSession.Models.Single()));
     }
 
     [Fact]
@@ -260,6 +264,9 @@ public class MeshToolTests : IDisposable
     private static void CloseWindow(System.Windows.Forms.Form form)
     {
         PrintSession.SetActiveTool(new EmptyPanel(), false);
+        // The paint tool leaves its mode button lit.
+        foreach (var button in ModeButtons())
+            button.SetActive(false);
         // No unsaved changes, so closing asks nothing.
         PrintSession.ActiveDocument = new UndoHistory();
         form.Close();
@@ -289,29 +296,99 @@ public class MeshToolTests : IDisposable
     private static void Click(StlModel model, int face)
     {
         var mesh = model.GetChildren()[0];
-        var hit = new Vector32(5, 5, 10);
         var triangle = mesh.BuildFace(face, model.Id);
-        PrintSession.ActiveTool.HandleLoadMessage(new SupportSegmentData(0, 0, 0, model, hit, triangle.GetNormal(), triangle, face, new ValueRange(new Vector32(5, 5, 30), new Vector32(0, 0, -1))));
+        // From above or, for a face looking down, from below.
+        float up = Math.Sign(triangle.GetNormal().Z);
+        var hit = triangle.VertexA + (triangle.VertexB - triangle.VertexA) * 0.25f + (triangle.VertexC - triangle.VertexA) * 0.25f;
+        PrintSession.ActiveTool.HandleLoadMessage(new SupportSegmentData(0, 0, 0, model, hit, triangle.GetNormal(), triangle, face, new ValueRange(hit + new Vector32(0, 0, 30 * up), new Vector32(0, 0, -up))));
+    }
+
+    /// <summary>The seven mode buttons of the paint tool's panel at the bottom of the 3D view, in its order.</summary>
+    private static DocumentBase[] ModeButtons() => new DocumentBase[]
+    {
+        ToolbarCommands.MachineStatus, ToolbarCommands.ShowEditor, ToolbarCommands.DeviceStatus, ToolbarCommands.StartupExtension,
+        ToolbarCommands.ProfileRefresh, ToolbarCommands.ExportActionItem, ToolbarCommands.ToolActivation
+    };
+
+    private static int SelectedFaces() => AppBootstrap.GetMainForm().lwf.aigd.GetItems().Count;
+
+    [Theory]
+    [InlineData(0, 10, 1)]
+    [InlineData(2, 10, 2)]
+    [InlineData(3, 10, 2)]
+    [InlineData(4, 10, 12)]
+    [InlineData(5, 8, 2)]
+    public void D21_FacePaintModes_AClickWithEachModeButtonSelectsItsFaces(int button, int face, int selected)
+    {
+        // Raised, so its bottom is an overhang.
+        var cube = Place("cube", Cube(z: 5));
+        var form = ShowWindow();
+        try
+        {
+            // Removing faces opens the paint tool and its mode panel; a tile of the panel runs its command.
+            Run(new RemoveFacesCommand());
+            var panel = AppBootstrap.GetMainForm().sceneView.Overlays().OfType<ItemGridControl>().Single();
+            Assert.Equal(7, panel.GetItemCount());
+            Run(ModeButtons()[button]);
+            Assert.Equal(new[] { button }, Enumerable.Range(0, 7).Where(i => ModeButtons()[i].IsActive()));
+            Click(cube, face);
+            Assert.Equal(selected, SelectedFaces());
+        }
+        finally { CloseWindow(form); }
+    }
+
+    /// <summary>
+    /// The view's picking pass over the part, with the top face's two triangles under the left and right
+    /// half of the view: the GL stand-in draws no ids, so the test writes what the pass would read back.
+    /// </summary>
+    private static SceneView PickTop(StlModel cube)
+    {
+        var view = AppBootstrap.GetMainForm().sceneView;
+        var buffer = view.PickBuffer();
+        buffer.EnsureSize(view.GetWidth(), view.GetHeight());
+        buffer.RefreshIfDirty();
+        uint top = cube.GetChildren()[0].GetFlags() + 10;
+        var ids = (uint[])typeof(DragLimits).GetField("pickIds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(buffer);
+        for (int i = 0; i < ids.Length; i++)
+            ids[i] = top + (i % buffer.Width < buffer.Width / 2 ? 0u : 1u);
+        return view;
+    }
+
+    /// <summary>A left-button drag through the points, as the scene view publishes press, moves and release.</summary>
+    private static void Drag(SceneView view, params SKPointI[] points)
+    {
+        int h = view.GetHeight();
+        var bus = MessageBus.GetInstance();
+        bus.Publish(new ItemBinding(EntrySource.Left, points[0].X, points[0].Y, h - points[0].Y));
+        foreach (var p in points)
+            bus.Publish(new ScheduledEntry(EntrySource.Left, p.X, p.Y, h - p.Y, view.UpdatePickRay(p)));
+        var last = points.Last();
+        bus.Publish(new aes(EntrySource.Left, last.X, last.Y, h - last.Y, view.UpdatePickRay(last)));
     }
 
     [Theory]
-    [InlineData(DeviceRole.Plane, 2)]
-    [InlineData(DeviceRole.Part, 12)]
-    [InlineData(DeviceRole.Region, 2)]
-    public void D21_FacePaintModes_AClickOnTheTopSelectsTheirFaces(DeviceRole mode, int selected)
+    [InlineData(1, false)]
+    [InlineData(6, true)]
+    public void D21_BrushAndLasso_ADragAcrossTheTopSelectsItsFaces(int button, bool loop)
     {
-        // Creases at 30 degrees (the settings hold no default for the angle; 0 makes every edge one).
-        float angle = PrintSession.GetAppSettings().CreaseAngle;
-        PrintSession.GetAppSettings().CreaseAngle = 30;
         var cube = Place("cube", Cube());
         var form = ShowWindow();
         try
         {
-            Assert.True(PrintSession.SetActiveTool(new PaintToolController(mode), false));
-            Click(cube, 10);
-            Assert.Equal(selected, AppBootstrap.GetMainForm().lwf.aigd.GetItems().Count);
+            Run(new RemoveFacesCommand());
+            Run(ModeButtons()[button]);
+            var view = PickTop(cube);
+            int x = view.GetWidth() / 2, y = view.GetHeight() / 2;
+            if (loop)
+                Drag(view, new SKPointI(x - 30, y - 30), new SKPointI(x + 30, y - 30), new SKPointI(x + 30, y + 30), new SKPointI(x - 30, y + 30));
+            else
+                Drag(view, new SKPointI(x - 20, y), new SKPointI(x + 20, y));
+            Assert.Equal(2, SelectedFaces());
+            // The release made the stroke one undo step.
+            PrintSession.ActiveDocument.Undo();
+            Assert.Equal(0, SelectedFaces());
         }
-        finally { CloseWindow(form); PrintSession.GetAppSettings().CreaseAngle = angle; }
+        finally { CloseWindow(form); }
     }
 
     [Fact]
@@ -481,5 +558,69 @@ public class MeshToolTests : IDisposable
         Run(new CompactSliceCurvesCommand());
         var compacted = ((GeometryLayer2)PrintSession.Models.Single().GetChildren().Single()).GetLayers();
         Assert.Equal(new[] { 0.1f, 0.2f }, compacted.Keys);
+    }
+
+    [Fact]
+    public void D22_SliceToMesh_TheColumnBecomesAMeshPartInItsPlace()
+    {
+        SlcPart(0);
+        var slc = PrintSession.Models.Single();
+        // The command's page run: its part, its default settings (reduce 30%, curves not kept).
+        var settings = new ReductionSettings();
+        settings.selectedObjects.Add(slc);
+        string message = "not finished";
+        var done = new System.Threading.ManualResetEvent(false);
+        var outcome = ToolbarCommands.SliceToMesh.StartConversion((m, s, t, n) => { }, (failed, r, m) => { message = m; done.Set(); }, settings);
+        Assert.Equal(CommandResult.BackgroundWorkStarted, outcome);
+        Assert.True(done.WaitOne(60000));
+        PrintSession.SetActiveOverlay(null);
+        Assert.Null(message);
+        var part = Assert.Single(PrintSession.Models);
+        Assert.NotSame(slc, part);
+        Assert.InRange(part.GetChildren().Single().ComputeVolume(), 0.6f, 1.8f);
+    }
+
+    [Fact]
+    public void D22_SliceCurvePick_ThePickedCurveGoesFromItsLayer()
+    {
+        SlcPart(0, 5);
+        var slc = PrintSession.Models.Single();
+        var layer = (GeometryLayer2)slc.GetChildren().Single();
+        Run(ToolbarCommands.SliceCurveJoin);
+        var tool = (SelectionTool)PrintSession.ActiveTool;
+        // A click on the first curve of the lowest layer, as ClickHandler hands it on; Enter submits.
+        MessageBus.GetInstance().Publish(new TileRecord2(0, 0, 0, slc, layer.GetFlags(), new ValueRange(new Vector32(1, 0, 5), new Vector32(0, 0, -1))));
+        Assert.Single(tool.SelectedItems);
+        tool.GetOnEnter()();
+        Assert.Equal(new[] { 1, 2, 2 }, layer.GetLayers().Values.Select(curves => curves.Count));
+        Assert.False(PrintSession.IsActiveTool(typeof(SelectionTool)));
+    }
+
+    [Fact]
+    public void D22_SliceToMesh_NoPartEndsAtOnceWithItsMessage()
+    {
+        bool failed = false;
+        string message = null;
+        ToolbarCommands.SliceToMesh.StartConversion(null, (f, r, m) => { failed = f; message = m; }, new ReductionSettings());
+        // The overlay's work, run on this thread.
+        PrintSession.GetActiveOverlay().SetActive(true);
+        PrintSession.SetActiveOverlay(null);
+        Assert.True(failed);
+        Assert.False(string.IsNullOrEmpty(message));
+    }
+
+    [Fact]
+    public void D22_SliceCurvePick_ASecondClickOnTheCurveTakesItOutOfThePick()
+    {
+        SlcPart(0);
+        var slc = PrintSession.Models.Single();
+        var layer = (GeometryLayer2)slc.GetChildren().Single();
+        Run(ToolbarCommands.SliceCurveJoin);
+        var tool = (SelectionTool)PrintSession.ActiveTool;
+        for (int i = 0; i < 2; i++)
+            MessageBus.GetInstance().Publish(new TileRecord2(0, 0, 0, slc, layer.GetFlags() + 2, new ValueRange(new Vector32(1, 0, 5), new Vector32(0, 0, -1))));
+        Assert.Empty(tool.SelectedItems);
+        PrintSession.ResetActiveTool();
+        Assert.All(layer.GetLayers().Values, curves => Assert.Single(curves));
     }
 }
