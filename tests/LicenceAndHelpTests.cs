@@ -356,4 +356,71 @@ public class LicenceAndHelpTests
             AppBootstrap.SetLogger(previousLog);
         }
     }
+
+    /// <summary>Every text the panel's controls show.</summary>
+    private static string ShownText(IPanelView panel)
+    {
+        var texts = new System.Collections.Generic.List<string>();
+        void Collect(System.Windows.Forms.Control control)
+        {
+            texts.Add(control.Text);
+            foreach (System.Windows.Forms.Control child in control.Controls)
+                Collect(child);
+        }
+        Collect((System.Windows.Forms.Control)panel);
+        return string.Join("\n", texts);
+    }
+
+    [Fact]
+    public void AboutPageNamesTheBrandAndShowsTheProgramsVersion()
+    {
+        Program.StartBehindTheChecks();
+        // The page AboutPanel.OnChanged builds (its Update() shows it as a modal dialog).
+        IPanelView panel = AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313757829), true);
+        using (new AboutPage(panel))
+        {
+            Assert.Equal("About " + UiTheme.GetPreviewText(), panel.GetName());
+            Assert.Contains("Version: " + typeof(AboutPage).Assembly.GetName().Version, ShownText(panel));
+            Assert.Contains(UiTheme.GetBrandName(), ShownText(panel));
+        }
+        panel.Close();
+    }
+
+    [Fact]
+    public void EulaFromTheMenuShowsTheLicenceTextAndItsButtonsChangeNothing()
+    {
+        Program.StartBehindTheChecks();
+        var settings = PrintSession.GetAppSettings();
+        bool accepted = settings.AcceptedEULA;
+        IPanelView panel = AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313597566), true);
+        new EulaDialog(panel, true);
+        Assert.Contains(string.Format(ResourceStrings.ResourceString231(), UiTheme.GetHeaderText()), ShownText(panel));
+        var form = (System.Windows.Forms.Form)panel;
+        var closing = typeof(SettingsDialog2).GetMethod("OnFormClosing", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(object), typeof(System.Windows.Forms.FormClosingEventArgs) }, null);
+        foreach (var answer in new[] { System.Windows.Forms.DialogResult.OK, System.Windows.Forms.DialogResult.Cancel })
+        {
+            form.DialogResult = answer;
+            closing.Invoke(form, new object[] { form, new System.Windows.Forms.FormClosingEventArgs(System.Windows.Forms.CloseReason.UserClosing, false) });
+        }
+        Assert.Equal(accepted, settings.AcceptedEULA);
+        panel.Close();
+    }
+
+    [Fact]
+    public void MachineConfiguratorGuideOpensItsPageWithTheDesktopsOpener()
+    {
+        Program.StartBehindTheChecks();
+        string opened = WithBrowser(() => ToolbarCommands.Help3.RaiseChanged(EventArgs.Empty));
+        Assert.Equal("https://learning.example/machine_configurator_beam.html", opened);
+    }
+
+    [Fact]
+    public void HelpCommandPrintsTheLicenceSessionsTextOnTheConsole()
+    {
+        Program.StartBehindTheChecks();
+        CommandResult result = CommandResult.Error;
+        string said = RunHeadless(string.Empty, () => result = ToolbarCommands.Help.Execute("anything"), false);
+        Assert.Equal(CommandResult.Success, result);
+        Assert.Equal(AppBootstrap.GetAppSession().GetConsoleText() + Environment.NewLine, said);
+    }
 }

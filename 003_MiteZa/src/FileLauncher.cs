@@ -21,9 +21,9 @@ internal sealed class FileLauncher
         {
             Process.Start(psi);
         }
-        // Mono's shell execute runs the file itself, so a document is refused; the desktop's opener
-        // opens it in its associated program as Windows does.
-        catch (System.ComponentModel.Win32Exception) when (System.Type.GetType("Mono.Runtime") != null && File.Exists(filename))
+        // Mono's shell execute runs the file itself, so a document or a web address is refused; the
+        // desktop's opener opens it in its associated program as Windows does.
+        catch (System.ComponentModel.Win32Exception) when (System.Type.GetType("Mono.Runtime") != null && (File.Exists(filename) || Uri.IsWellFormedUriString(filename, UriKind.Absolute)))
         {
             Process.Start(new ProcessStartInfo("xdg-open", "\"" + filename + "\"") { UseShellExecute = false });
         }
