@@ -423,4 +423,134 @@ public class LicenceAndHelpTests
         Assert.Equal(CommandResult.Success, result);
         Assert.Equal(AppBootstrap.GetAppSession().GetConsoleText() + Environment.NewLine, said);
     }
+
+    [Fact]
+    public void DordaNorExportWritesTheScenesModelsAndManifestToTheModelCache()
+    {
+        Program.StartBehindTheChecks();
+        ModelInScene();
+        MainPresenter presenter = AppBootstrap.GetMainForm();
+        var form = (MainForm)AppBootstrap.ResourceProvider.GetCache();
+        AppBootstrap.SetMainForm(new MainPresenter(form));
+        form.Show();
+        // The cache folder as the model-cache start (HandleCommandLine + ModelCacheLoader) leaves it.
+        string sep = FileSystemUtils.GetDirectorySeparator(), parent = Path.Combine(Path.GetTempPath(), "lic-cache"), root = Path.Combine(parent, "c");
+        if (Directory.Exists(parent))
+            Directory.Delete(parent, true);
+        Directory.CreateDirectory(root + sep + StringPool.GetString(313568136) + sep);
+        ModelCacheLoader.SetDataRoot(root);
+        ModelCacheLoader.SetModelData(new ModelDefinition { Id = "7", models = new System.Collections.Generic.List<string>(), modifications = new System.Collections.Generic.List<AuditRecord>() });
+        ModelCacheLoader.SetModelEntries(new System.Collections.Generic.List<ModelManifest>());
+        try
+        {
+            ApplyBrandBehindTheTokenCheck(WhiteLabel.DordaNor, "ConfigureDordaNor");
+            ToolbarCommands.Generic.RaiseChanged(EventArgs.Empty);
+            for (int i = 0; i < 100 && PrintSession.GetActiveOverlay() != null; i++)
+            {
+                System.Threading.Thread.Sleep(50);
+                System.Windows.Forms.Application.DoEvents();
+            }
+            string model = root + sep + StringPool.GetString(313566352) + sep + "1" + sep;
+            Assert.Contains("tet", File.ReadAllText(root + sep + StringPool.GetString(313566226)));
+            Assert.Contains("tet", File.ReadAllText(model + StringPool.GetString(313566341)));
+            // Header, marker, version, 4 vertices and 4 faces of the tetrahedron.
+            Assert.Equal(StringPool.GetString(313566647).Length + 16 + 4 * 24 + 4 * 12, new FileInfo(model + StringPool.GetString(313566543)).Length);
+            Assert.True(File.Exists(root + sep + StringPool.GetString(313730654)));
+        }
+        finally
+        {
+            ApplyBrandBehindTheTokenCheck(default(WhiteLabel), null);
+            ModelCacheLoader.SetDataRoot(null);
+            ModelCacheLoader.SetModelData(null);
+            ModelCacheLoader.SetModelEntries(null);
+            FileImportExport.ResetScene();
+            form.Close();
+            AppBootstrap.SetMainForm(presenter);
+        }
+    }
+
+    /// <summary>Runs the job under a brand as ApplyBrand sets it up behind the token check, then puts
+    /// every setting and hook of UiTheme back.</summary>
+    private static void UnderBrand(WhiteLabel brand, string configure, Action job)
+    {
+        FieldInfo[] fields = typeof(UiTheme).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly).ToArray();
+        object[] saved = fields.Select(f => f.GetValue(null)).ToArray();
+        try
+        {
+            ApplyBrandBehindTheTokenCheck(brand, configure);
+            job();
+        }
+        finally
+        {
+            for (int i = 0; i < fields.Length; i++)
+                fields[i].SetValue(null, saved[i]);
+        }
+    }
+
+    [Fact]
+    public void AxtraErpPluginIsRunOnAJobFileAndItsAnswerIsTaken()
+    {
+        Program.StartBehindTheChecks();
+        ActionLog previousLog = AppBootstrap.GetLogger();
+        var log = new AnsweringLog();
+        string dir = Path.Combine(Path.GetTempPath(), "lic-erp"), part = Path.Combine(dir, "part.s313755577"), plugin = null;
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(part, "solid x\nendsolid x\n");
+        AppBootstrap.SetLogger(log);
+        try
+        {
+            // Other brands do nothing.
+            ToolbarCommands.AxtraErp.RaiseChanged(EventArgs.Empty);
+            Assert.Empty(log.Asked);
+            UnderBrand(WhiteLabel.Axtra3d, "ConfigureAxtra3d", () =>
+            {
+                // Without the plugin beside the program the user is told where it was looked for.
+                ToolbarCommands.AxtraErp.RaiseChanged(EventArgs.Empty);
+                plugin = log.Asked.Single().Split(new[] { Environment.NewLine }, StringSplitOptions.None).Last();
+                // A stand-in plugin: answers in the job file it is given (after the pooled option).
+                File.WriteAllText(plugin, "#!/bin/sh\nf=\"${1#" + StringPool.GetString(313643510) + "}\"\n" +
+                    "echo '{\"PlatformName\":\"P1\",\"Files\":[{\"Path\":\"" + part + "\"}]}' > \"$f\"\n");
+                System.Diagnostics.Process.Start("chmod", "+x \"" + plugin + "\"").WaitForExit();
+                log.Asked.Clear();
+                ToolbarCommands.AxtraErp.RaiseChanged(EventArgs.Empty);
+            });
+            Assert.Equal("P1", AxtraErpLauncher.PlatformName);
+            Assert.Contains("\"Files\"", File.ReadAllText(AxtraErpLauncher.ErpFilePath));
+            // The listed part reached the import, which knows no type under the pooled extension.
+            Assert.Equal(ResourceStrings.GetString096() + StringPool.GetString(313761014) + Environment.NewLine + ".s313755577", log.Asked.Single());
+        }
+        finally
+        {
+            AppBootstrap.SetLogger(previousLog);
+            if (plugin != null)
+                File.Delete(plugin);
+            AxtraErpLauncher.PlatformName = null;
+            AxtraErpLauncher.ErpFilePath = null;
+        }
+    }
+
+    [Fact]
+    public void AxtraStartHandsTheHostSdkTheLicenceIdAndSaysWhyItCannotStart()
+    {
+        Program.StartBehindTheChecks();
+        ActionLog previousLog = AppBootstrap.GetLogger();
+        var log = new AnsweringLog();
+        int machines = PrintSession.GetAppSettings().Machines2.Count;
+        AppBootstrap.SetLogger(log);
+        try
+        {
+            // The step of the window's start (StartWithHandle) that hands the licence session's status
+            // to the brand's hook: the bridge takes it as the host's licence id. (The whole start
+            // stops earlier under this brand: its settings are encrypted with a pooled key.)
+            UnderBrand(WhiteLabel.Axtra3d, "ConfigureAxtra3d", () => UiTheme.StatusChanged(AppBootstrap.GetAppSession().GetStatus()));
+            // With no licence the status is no id, so the host is not started and the profiles stay
+            // the program's.
+            Assert.Contains(log.Asked, m => m.StartsWith(StringPool.GetString(313786223)) && m.Contains(typeof(FormatException).FullName));
+            Assert.Equal(machines, PrintSession.GetAppSettings().Machines2.Count);
+        }
+        finally
+        {
+            AppBootstrap.SetLogger(previousLog);
+        }
+    }
 }
