@@ -443,13 +443,18 @@ public class LicenceAndHelpTests
         ModelCacheLoader.SetModelEntries(new System.Collections.Generic.List<ModelManifest>());
         try
         {
-            ApplyBrandBehindTheTokenCheck(WhiteLabel.DordaNor, "ConfigureDordaNor");
+            // Other brands do nothing.
             ToolbarCommands.Generic.RaiseChanged(EventArgs.Empty);
-            for (int i = 0; i < 100 && PrintSession.GetActiveOverlay() != null; i++)
+            Assert.False(File.Exists(root + sep + StringPool.GetString(313566226)));
+            UnderBrand(WhiteLabel.DordaNor, "ConfigureDordaNor", () =>
             {
-                System.Threading.Thread.Sleep(50);
-                System.Windows.Forms.Application.DoEvents();
-            }
+                ToolbarCommands.Generic.RaiseChanged(EventArgs.Empty);
+                for (int i = 0; i < 100 && PrintSession.GetActiveOverlay() != null; i++)
+                {
+                    System.Threading.Thread.Sleep(50);
+                    System.Windows.Forms.Application.DoEvents();
+                }
+            });
             string model = root + sep + StringPool.GetString(313566352) + sep + "1" + sep;
             Assert.Contains("tet", File.ReadAllText(root + sep + StringPool.GetString(313566226)));
             Assert.Contains("tet", File.ReadAllText(model + StringPool.GetString(313566341)));
@@ -459,7 +464,6 @@ public class LicenceAndHelpTests
         }
         finally
         {
-            ApplyBrandBehindTheTokenCheck(default(WhiteLabel), null);
             ModelCacheLoader.SetDataRoot(null);
             ModelCacheLoader.SetModelData(null);
             ModelCacheLoader.SetModelEntries(null);
