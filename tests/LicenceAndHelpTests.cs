@@ -397,12 +397,24 @@ public class LicenceAndHelpTests
         Assert.Contains(string.Format(ResourceStrings.ResourceString231(), UiTheme.GetHeaderText()), ShownText(panel));
         var form = (System.Windows.Forms.Form)panel;
         var closing = typeof(SettingsDialog2).GetMethod("OnFormClosing", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(object), typeof(System.Windows.Forms.FormClosingEventArgs) }, null);
-        foreach (var answer in new[] { System.Windows.Forms.DialogResult.OK, System.Windows.Forms.DialogResult.Cancel })
+        // Accept (OK) records no acceptance, decline (Cancel) does not exit (the exit hook is not reached).
+        Action<string> exitHook = UiTheme.ErrorRaised;
+        bool exited = false;
+        UiTheme.ErrorRaised = status => exited = true;
+        try
         {
-            form.DialogResult = answer;
-            closing.Invoke(form, new object[] { form, new System.Windows.Forms.FormClosingEventArgs(System.Windows.Forms.CloseReason.UserClosing, false) });
+            foreach (var answer in new[] { System.Windows.Forms.DialogResult.OK, System.Windows.Forms.DialogResult.Cancel })
+            {
+                form.DialogResult = answer;
+                closing.Invoke(form, new object[] { form, new System.Windows.Forms.FormClosingEventArgs(System.Windows.Forms.CloseReason.UserClosing, false) });
+            }
+        }
+        finally
+        {
+            UiTheme.ErrorRaised = exitHook;
         }
         Assert.Equal(accepted, settings.AcceptedEULA);
+        Assert.False(exited);
         panel.Close();
     }
 
