@@ -142,14 +142,19 @@ public class SliceTests : IDisposable
         Assert.Equal(written.SliceCount, reader.Slices.Count);
     }
 
-    /// <summary>F5: the reopened file's first layer shows the box's 10 x 8 mm as about 80 lit 1 mm pixels.</summary>
+    /// <summary>
+    /// F5: the reopened file's first layer shows the box's 10 x 8 mm as about 80 lit 1 mm pixels, and
+    /// the writer's own job (masked on writing) still shows the same layer.
+    /// </summary>
     [Fact]
     public void F5_ALayerOfTheReopenedFileLightsTheBoxsArea()
     {
         PrintJob written = Slice(SliceFormat.CTB, "box");
         var reader = (PrintJob)Activator.CreateInstance(written.GetType(), written.FilePath);
         reader.ImportFiles(() => false);
-        Assert.InRange(((SliceRendererBase)reader).RenderSlicePixels(0).Count(pixel => pixel != 0), 70, 90);
+        byte[] layer = ((SliceRendererBase)reader).RenderSlicePixels(0);
+        Assert.InRange(layer.Count(pixel => pixel != 0), 70, 90);
+        Assert.Equal(layer, ((SliceRendererBase)written).RenderSlicePixels(0));
     }
 
     /// <summary>With direct write to disk the layers are written from the parallel render loop.</summary>

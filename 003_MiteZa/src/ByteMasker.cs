@@ -26,6 +26,8 @@ internal sealed class ByteMasker
 	public static byte[] ApplyMask(uint seed, uint key, byte[] data)
 	{
 		ByteMasker masker = new ByteMasker(seed, key);
+		// The caller's array (a layer's own data) stays as it is: the mask goes into a copy.
+		data = (byte[])data.Clone();
 		// Data is padded to a multiple of 4 for whole-word XOR and trimmed back afterwards; 4
 		// means no padding.
 		int padding = 4 - data.Length % 4;
