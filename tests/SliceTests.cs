@@ -19,6 +19,8 @@ public class SliceTests : IDisposable
     private readonly int pixelsX, pixelsY;
     private readonly float sizeX, sizeY, thickness;
     private readonly string folder = Path.Combine(Path.GetTempPath(), "slicetests-" + Guid.NewGuid().ToString("N"));
+    private readonly MainPresenter mainForm = AppBootstrap.GetMainForm();
+    private readonly IMachineConnection viewMessages = AppBootstrap.GetConfigService();
 
     public SliceTests()
     {
@@ -50,12 +52,24 @@ public class SliceTests : IDisposable
         (machine.SliceFormatId, machine.PixelsX, machine.PixelsY, machine.SizeX, machine.SizeY) = (format, pixelsX, pixelsY, sizeX, sizeY);
         PrintSession.GetCurrentPrintProfile().LayerThickness = thickness;
         PrintSession.Models.Clear();
+        PrintSession.Markers.Clear();
+        AppBootstrap.SetMainForm(mainForm);
+        AppBootstrap.SetConfigService(viewMessages);
         Directory.Delete(folder, true);
     }
 
     /// <summary>A 10 x 8 x 1 mm box read by the .obj importer and laid on the platform as FinalizeImport does.</summary>
     private static void Box() => Import(new[] { (0, 0, 0), (10, 0, 0), (10, 8, 0), (0, 8, 0), (0, 0, 1), (10, 0, 1), (10, 8, 1), (0, 8, 1) },
         new[] { "1 3 2", "1 4 3", "5 6 7", "5 7 8", "1 2 6", "1 6 5", "2 3 7", "2 7 6", "3 4 8", "3 8 7", "4 1 5", "4 5 8" });
+
+    /// <summary>A 4 x 4 x 1 mm block on the platform and, beside it, a second one floating from 2 to 3 mm.</summary>
+    private static void BlockAndFloatingBlock()
+    {
+        var corners = new[] { (0, 0, 0), (4, 0, 0), (4, 4, 0), (0, 4, 0), (0, 0, 1), (4, 0, 1), (4, 4, 1), (0, 4, 1) };
+        var faces = new[] { "1 3 2", "1 4 3", "5 6 7", "5 7 8", "1 2 6", "1 6 5", "2 3 7", "2 7 6", "3 4 8", "3 8 7", "4 1 5", "4 5 8" };
+        Import(corners.Concat(corners.Select(c => (c.Item1 + 6, c.Item2, c.Item3 + 2))).ToArray(),
+            faces.Concat(faces.Select(f => string.Join(" ", f.Split(' ').Select(i => int.Parse(i) + 8)))).ToArray());
+    }
 
     private static void Import((int, int, int)[] vertices, string[] faces)
     {
@@ -87,6 +101,57 @@ public class SliceTests : IDisposable
         Assert.Null(error);
         Assert.NotNull(written);
         return written;
+    }
+
+    /// <summary>
+    /// The print file opened again (see F4) and added to the platform's jobs as ImportSliceCommand
+    /// adds it, then picked in the view as a click on one of its layers picks it.
+    /// </summary>
+    private PrintJob Reopened(SliceFormat sliceFormat)
+    {
+        PrintJob written = Slice(sliceFormat, "box");
+        var reader = (PrintJob)Activator.CreateInstance(written.GetType(), written.FilePath);
+        reader.ImportFiles(() => false);
+        PrintSession.Markers.Add(reader);
+        reader.SetLayerIndex(0);
+        return reader;
+    }
+
+    /// <summary>Runs the command as its menu entry does and gives the panel it opens in the main window.</summary>
+    private static T OpenedPanel<T>(DocumentBase command)
+    {
+        AppBootstrap.SetMainForm(new MainPresenter(AppBootstrap.ResourceProvider.GetCache()));
+        command.RaiseChanged();
+        return Assert.IsType<T>(AppBootstrap.GetMainForm().GetCurrentTool());
+    }
+
+    private static TField Field<TField>(object target, string name) =>
+        (TField)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+
+    /// <summary>
+    /// Presses the panel's run button (the handler it calls) and waits for the check it starts in the
+    /// background; the result is shown on the calling thread, as in the console.
+    /// </summary>
+    private static void PressRun(ProgressDialogBase panel)
+    {
+        // A running check locks the window's machine/profile and part list panels, which the
+        // window's start (MainPresenter.OnStartup) sets up.
+        typeof(MainPresenter).GetMethod("Panels_Setup", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(AppBootstrap.GetMainForm(), null);
+        // The checks report to the 3D view's message overlay, which the view's load event sets up.
+        AppBootstrap.GetMainForm().Workspace.OnLoaded(null, EventArgs.Empty);
+        bool headless = AppBootstrap.Headless;
+        AppBootstrap.Headless = true;
+        try
+        {
+            panel.GetType().GetMethod("OnSecondaryChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(panel, new object[] { null, EventArgs.Empty });
+            for (int i = 0; i < 600 && PrintSession.GetActiveOverlay() != null; i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.Null(PrintSession.GetActiveOverlay());
+        }
+        finally
+        {
+            AppBootstrap.Headless = headless;
+        }
     }
 
     [Fact]
@@ -270,5 +335,68 @@ public class SliceTests : IDisposable
             (profile.LayerMode, profile.AdaptiveLayerThicknessSkipBottomLayers) = (mode, skip);
             PrintSession.RefreshSliceState();
         }
+    }
+
+    [Fact]
+    public void F6_JobPropertiesShowThePickedJob()
+    {
+        PrintJob job = Reopened(SliceFormat.CTB);
+        var panel = OpenedPanel<ActiveSelectionPanel>(ToolbarCommands.ShowJobProperties);
+        Assert.Same(job, Field<System.Windows.Forms.PropertyGrid>(panel, "selectionButton").SelectedObject);
+    }
+
+    /// <summary>F9: the job summary shows the statistics of the layer shown in the view: the box's 80 mm2.</summary>
+    [Fact]
+    public void F9_JobSummaryShowsTheViewedLayersBuildArea()
+    {
+        PrintJob job = Reopened(SliceFormat.CTB);
+        job.SetLayerCount(0);
+        var panel = OpenedPanel<ResinSelectionPanel>(ToolbarCommands.JobSummary);
+        var statistics = Assert.IsType<SliceStatistics>(Field<System.Windows.Forms.PropertyGrid>(panel, "resinInfo").SelectedObject);
+        Assert.InRange(statistics.SurfaceMm2, 70f, 90f);
+    }
+
+    [Fact]
+    public void F7_DiagnoseFindsTheFloatingBlockAsOneIsland()
+    {
+        PrintSession.Models.Clear();
+        BlockAndFloatingBlock();
+        var job = (SliceRendererBase)Reopened(SliceFormat.CTB);
+        PressRun(OpenedPanel<SizeSettingsPanel>(ToolbarCommands.Diagnose));
+        Assert.Single(job.settingsHolder.GetIslands());
+    }
+
+    /// <summary>
+    /// F8: ExportJobPlugin asks for the new file name in a save dialog; from there it runs as the
+    /// command does: the header value edited in the job's properties is in the new file.
+    /// </summary>
+    [Fact]
+    public void F8_ReExportWritesTheEditedHeaderValue()
+    {
+        var job = (ResinPrintFile)Reopened(SliceFormat.CTB);
+        job.ExposureTimeSeconds = 7.5f;
+        job.FilePath = Path.Combine(folder, "edited");
+        Assert.True(job.InitExport());
+        string error = null;
+        new PollingTask((failed, message) => error = failed ? message ?? "stopped" : error, (message, done, total, name) => { }, job).SetActive(true);
+        Assert.Null(error);
+        var again = new ResinPrintFile(job.FilePath);
+        again.ImportFiles(() => false);
+        Assert.Equal(7.5f, again.ExposureTimeSeconds);
+        Assert.Equal(job.Slices.Count, again.Slices.Count);
+    }
+
+    [Theory]
+    [InlineData(true, 1)]
+    [InlineData(false, 0)]
+    public void F10_PrintChecksCountTheIslandsOfThePartsOnThePlatform(bool floatingBlock, int islands)
+    {
+        if (floatingBlock)
+        {
+            PrintSession.Models.Clear();
+            BlockAndFloatingBlock();
+        }
+        PressRun(OpenedPanel<SupportSettingsPanel2>(ToolbarCommands.PrintChecks2));
+        Assert.Equal(islands, PrintSession.Models.Sum(model => model.supportRenderer.GetIslandCount()));
     }
 }
