@@ -185,26 +185,40 @@ public class SliceTests : IDisposable
     /// <summary>
     /// F4: the file opens again through the reader PrintJob.CreateFromFile names for its format (the
     /// factory's own extension test compares with pooled extensions that the string stand-in does not
-    /// give, so the reader is made here as the factory makes it), with the same layer count.
+    /// give, so the reader is made here as the factory makes it), with the same layer count and the
+    /// same sizes in mm and pixels. Pixels of 0.5 mm: OSF stores the pitch in hundredths of a
+    /// micrometre in 16 bits, so its pixels can be at most 0.655 mm.
     /// </summary>
     [Theory]
     [InlineData(SliceFormat.CTB)]
     [InlineData(SliceFormat.CTBSdk)]
     [InlineData(SliceFormat.CXDLP)]
+    [InlineData(SliceFormat.CXDLP_V3)]
     [InlineData(SliceFormat.CXDLP_V4)]
     [InlineData(SliceFormat.Photon)]
+    [InlineData(SliceFormat.Photon_V2)]
+    [InlineData(SliceFormat.Cbddlp)]
+    [InlineData(SliceFormat.Cbddlp_V2)]
     [InlineData(SliceFormat.PhotonS)]
     [InlineData(SliceFormat.PWS)]
+    [InlineData(SliceFormat.PWS_Anycubic)]
+    [InlineData(SliceFormat.PW0)]
     [InlineData(SliceFormat.PWMX)]
+    [InlineData(SliceFormat.M5SP)]
+    [InlineData(SliceFormat.PW0_Anycubic)]
     [InlineData(SliceFormat.PHZ_SonicMini)]
     [InlineData(SliceFormat.OSF)]
     [InlineData(SliceFormat.GOO)]
+    [InlineData(SliceFormat.PRZ)]
     public void F4_PrintFileOpensAgainWithItsLayers(SliceFormat sliceFormat)
     {
-        PrintJob written = Slice(sliceFormat, "box");
-        var reader = (PrintJob)Activator.CreateInstance(written.GetType(), written.FilePath);
+        (machine.PixelsX, machine.PixelsY) = (120, 80);
+        var written = (SliceRendererBase)Slice(sliceFormat, "box");
+        var reader = (SliceRendererBase)Activator.CreateInstance(written.GetType(), written.FilePath);
         reader.ImportFiles(() => false);
         Assert.Equal(written.SliceCount, reader.Slices.Count);
+        Assert.Equal((60f, 40f), (reader.GetImageSize().VectorX, reader.GetImageSize().VectorY));
+        Assert.Equal((120, 80), (reader.GetSliceSize().Start, reader.GetSliceSize().End));
     }
 
     /// <summary>
