@@ -304,4 +304,66 @@ public class SettingsTests
         Assert.Equal(CommandResult.InvalidArguments, result);
         Assert.Contains(StringPool.GetString(313782692) + "name", output);
     }
+
+    [Fact]
+    public void SaveSettingsRecordsTheCurrentMachineAndProfileAsLastUsedInTheSavedFile()
+    {
+        StartWithMachine();
+        FSettings settings = PrintSession.GetAppSettings();
+        Guid? machine = settings.LastUsedMachine;
+        settings.LastUsedMachine = null;
+
+        string output = RunHeadless(() => ToolbarCommands.SaveLastUsed.Execute(), out CommandResult result);
+        settings.LastUsedMachine = machine;
+        // The command answers with the file it saved to.
+        FSettings saved = SettingsManager.LoadSettings(output.Trim().Substring(StringPool.GetString(313594291).Length));
+
+        Assert.Equal(CommandResult.Success, result);
+        Assert.Equal(PrintSession.GetCurrentMachine().Id, saved.LastUsedMachine);
+        Assert.Equal(PrintSession.GetCurrentPrintProfile().PId, saved.LastUsedMachinePrintProfile);
+    }
+
+    [Fact]
+    public void ListCommandsWritesEachVisibleCommandWithItsParameters()
+    {
+        Program.StartBehindTheChecks();
+        DocumentBase hidden = ToolbarCommands.ListMachines;
+        Program.RegisterCommands(ToolbarCommands.SetSetting, ToolbarCommands.ListAll, hidden);
+        string suffix = StringPool.GetString(313782613);
+        hidden.SetVisible(false);
+        string output;
+        CommandResult result;
+        try
+        {
+            output = RunHeadless(() => ToolbarCommands.ListAll.Execute(), out result);
+        }
+        finally
+        {
+            hidden.SetVisible(true);
+            ToolbarCommands.ResetCache();
+        }
+
+        Assert.Equal(CommandResult.Success, result);
+        Assert.Contains(ToolbarCommands.SetSetting.Title().Replace(suffix, string.Empty) + StringPool.GetString(313760837) + new SettingEntry2().DescribeProperties(), output);
+        Assert.Contains(ToolbarCommands.ListAll.Title().Replace(suffix, string.Empty) + Environment.NewLine, output);
+        Assert.DoesNotContain(hidden.Title().Replace(suffix, string.Empty), output);
+    }
+
+    [Fact]
+    public void SetSettingWithATypeNumberNoProfileKindNamesTargetsTheAppSettings()
+    {
+        StartWithMachine();
+        FSettings settings = PrintSession.GetAppSettings();
+
+        // The console's "key=value" arguments are told by a pooled separator, so the entry is given
+        // as the arguments would fill it.
+        var entry = new SettingEntry2 { SettingType = (FSettingType)3, Name = "AutoSaveEveryMinutes", Value = "5" };
+
+        string output = RunHeadless(() => ToolbarCommands.SetSetting.ApplySetting(entry), out CommandResult result);
+
+        Assert.Equal(CommandResult.Success, result);
+        // The value's type is told by its pooled short name, so the value itself is not set under
+        // the string placeholders; the command reads back what the app settings hold.
+        Assert.Contains("3" + StringPool.GetString(313760837) + "AutoSaveEveryMinutes" + StringPool.GetString(313601050) + settings.AutoSaveEveryMinutes, output);
+    }
 }

@@ -31,9 +31,9 @@ internal sealed class EnumOptionAttribute : PropertyBindingAttribute
     }
 
     /// <summary>
-    /// The text is parsed as the property's own enum type. Text that names no member, or a number
-    /// that is not a defined value, leaves the property unchanged, writes the allowed names and
-    /// returns false.
+    /// The text is parsed as the property's own enum type, by member name or by number (a number
+    /// that names no member is kept: the commands take the app settings for a type they do not list).
+    /// Text that is neither leaves the property unchanged, writes the allowed names and returns false.
     /// </summary>
     public override bool SetBoundValue(object target, PropertyInfo property, string text)
     {
@@ -47,7 +47,7 @@ internal sealed class EnumOptionAttribute : PropertyBindingAttribute
         {
             value = null;
         }
-        if (value == null || !Enum.IsDefined(type, value))
+        if (value == null)
         {
             AppBootstrap.WriteHeadlessLine(SourceName + StringPool.GetString(313782700) + string.Join(ItemSeparator.ToString(), Enum.GetNames(type)));
             return false;
