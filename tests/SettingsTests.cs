@@ -66,6 +66,27 @@ public class SettingsTests
         return closed;
     }
 
+    /// <summary>An object of the given data type with every nested object and list (one item) made.</summary>
+    private static object Filled(Type type)
+    {
+        object item = Activator.CreateInstance(type, true);
+        foreach (var property in type.GetProperties().Where(p => p.CanWrite))
+        {
+            Type t = property.PropertyType;
+            if (t == typeof(string))
+                property.SetValue(item, string.Empty);
+            else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && t.GetGenericArguments()[0] != typeof(object) && t.GetGenericArguments()[0] != typeof(string))
+            {
+                var list = (System.Collections.IList)Activator.CreateInstance(t);
+                list.Add(Filled(t.GetGenericArguments()[0]));
+                property.SetValue(item, list);
+            }
+            else if (t.IsClass && t != typeof(object) && !t.IsGenericType && !t.IsArray)
+                property.SetValue(item, Filled(t));
+        }
+        return item;
+    }
+
     private static string RunHeadless(Func<CommandResult> run, out CommandResult result)
     {
         var output = new StringWriter();
@@ -365,5 +386,48 @@ public class SettingsTests
         // The value's type is told by its pooled short name, so the value itself is not set under
         // the string placeholders; the command reads back what the app settings hold.
         Assert.Contains("3" + StringPool.GetString(313760837) + "AutoSaveEveryMinutes" + StringPool.GetString(313601050) + settings.AutoSaveEveryMinutes, output);
+    }
+
+    [Fact]
+    public void AJsonMachineFileBecomesAMachineWithOneProfilePerSliceInProfileUnits()
+    {
+        Program.StartBehindTheChecks();
+        var job = (PrintJobInfo)Filled(typeof(PrintJobInfo));
+        job.printerinfo.machinename.currentvalue = "json machine";
+        job.printerinfo.resolutionx.currentvalue = 1920;
+        PrintJobSettings slice = job.material[0].slice[0];
+        slice.name = "fast";
+        slice.print.normalexposuretime.currentvalue = 2.5;
+        slice.print.layerheight.currentvalue = 0.05;
+        job.material[0].slice[0].gcode.startgcode.currentvalue = "G28~@#nM106 $(UVON)";
+        string file = TempFile("machine.json");
+        File.WriteAllText(file, System.Text.Json.JsonSerializer.Serialize(job));
+
+        Machine machine = new MachineSettingsLoader().LoadMachine(file, out bool loaded, out string message);
+
+        Assert.True(loaded, message);
+        Assert.Equal("json machine", machine.Name);
+        Assert.Equal(1920, machine.PixelsX);
+        Assert.Equal("G28" + Environment.NewLine + "M106 <UVOn>", machine.GCodeStart);
+        PrintProfile profile = Assert.Single(machine.printprofiles);
+        Assert.Equal("fast", profile.PName);
+        Assert.Equal(2500, profile.ExposureTime);
+        Assert.Equal(50f, profile.LayerThickness, 3);
+    }
+
+    [Fact]
+    public void AMachineFileMarkedAsAnotherFormatInItsFirstLinesIsRefusedWithItsMessage()
+    {
+        Program.StartBehindTheChecks();
+        FSettings settings = PrintSession.GetAppSettings();
+        string file = TempFile("other-format.xml");
+        File.WriteAllText(file, "<?xml version=\"1.0\"?>" + Environment.NewLine + "<x>" + StringPool.GetString(313645763) + "</x>");
+        int count = settings.Machines2.Count;
+
+        MachineHelpers.ImportMachineFile(file, out bool isValid, out string message);
+
+        Assert.False(isValid);
+        Assert.Equal(StringPool.GetString(313645746), message);
+        Assert.Equal(count, settings.Machines2.Count);
     }
 }
