@@ -430,4 +430,51 @@ public class SettingsTests
         Assert.Equal(StringPool.GetString(313645746), message);
         Assert.Equal(count, settings.Machines2.Count);
     }
+
+    /// <summary>The named control of a settings window, found as ReflectionMapper finds it.</summary>
+    private static T Control<T>(IPanelView view, string name) => ((Document)view).GetItems().Where(i => i.GetName() == name).OfType<T>().FirstOrDefault() ?? throw new Exception(string.Join(",", ((Document)view).GetItems().Select(i => i.GetType().Name + ":" + i.GetName())));
+
+    /// <summary>
+    /// Once the window is up, edits its controls as a user would and presses OK (its Enter key sets
+    /// the same result), so the modal loop the page runs ends by itself.
+    /// </summary>
+    private static void EditAndAcceptWhenShown(IPanelView view, Action edit)
+    {
+        var form = (System.Windows.Forms.Form)view;
+        form.Shown += (o, e) => form.BeginInvoke(new Action(() =>
+        {
+            try
+            {
+                edit();
+            }
+            finally
+            {
+                form.DialogResult = System.Windows.Forms.DialogResult.OK;
+            }
+        }));
+    }
+
+    [Fact]
+    public void APrintProfileEditedInItsPageAndAcceptedHoldsTheControlsValues()
+    {
+        StartWithMachine();
+        Machine machine = PrintSession.GetCurrentMachine();
+        var profile = new PrintProfile(machine) { PName = "edited", ExposureTime = 3000, ZLiftDistance = 4f };
+        var page = new ProfileSettingsPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602801), true), profile, machine);
+
+        int shown = 0;
+        EditAndAcceptWhenShown(page.baseControl, () =>
+        {
+            shown = Control<IntEditor>(page.baseControl, "ExposureTime").GetValue();
+            Control<IntEditor>(page.baseControl, "ExposureTime").SetValue(4500);
+            Control<NumericInput>(page.baseControl, "ZLiftDistance").SetValue(6.5f);
+        });
+        page.Update();
+
+        Assert.Equal(3000, shown);
+        Assert.True(page.IsLoaded);
+        Assert.Equal(4500, profile.ExposureTime);
+        Assert.Equal(6.5f, profile.ZLiftDistance);
+        Assert.Equal("edited", profile.PName);
+    }
 }

@@ -317,8 +317,8 @@ internal sealed partial class ProfileSettingsPage : ControlPanelBase
 
         this.InitializeCharts(true);
         this.panelHost = f.CreateListBoxItem(defaultSize);
-        foreach (INamedObject section in new INamedObject[] { this.grid01, this.sectionLabel02, this.sectionLabel03, this.singleLayerLabel, this.adaptiveLabel, this.formulaLabel, this.dataTableLabel, this.sectionLabel04, this.sectionLabel05, this.sectionLabel06, this.sectionLabel07, this.sectionLabel08, this.sectionLabel09, this.sectionLabel10, this.sectionLabel11, this.sectionLabel12, this.sectionLabel13, this.sectionLabel14, this.sectionLabel15, this.sectionLabel16, this.sectionLabel17, this.sectionLabel18, this.sectionLabel19 })
-            this.panelHost.AddItem(section);
+        // The host holds one item: the sections stand as the rows of one column.
+        this.panelHost.AddItem(Grid(new object[] { this.grid01, this.sectionLabel02, this.sectionLabel03, this.singleLayerLabel, this.adaptiveLabel, this.formulaLabel, this.dataTableLabel, this.sectionLabel04, this.sectionLabel05, this.sectionLabel06, this.sectionLabel07, this.sectionLabel08, this.sectionLabel09, this.sectionLabel10, this.sectionLabel11, this.sectionLabel12, this.sectionLabel13, this.sectionLabel14, this.sectionLabel15, this.sectionLabel16, this.sectionLabel17, this.sectionLabel18, this.sectionLabel19 }));
         ((Document)this.baseControl).AddItems(new INamedObject[] { this.panelHost, this.chart });
         view.SetCanExecute(handlers.ValidateProfileName);
 
