@@ -477,4 +477,24 @@ public class SettingsTests
         Assert.Equal(6.5f, profile.ZLiftDistance);
         Assert.Equal("edited", profile.PName);
     }
+
+    [Fact]
+    public void ASupportProfileEditedInItsPageAndAcceptedHoldsTheControlsValues()
+    {
+        StartWithMachine();
+        SupportProfile profile = PrintSession.GetCurrentSupportProfile().CloneForMachine(PrintSession.GetCurrentMachine().Id, false, string.Empty);
+        bool zMinima = profile.ZMinima;
+        var page = new SupportSettingsPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602568), true), profile);
+
+        EditAndAcceptWhenShown(page.baseControl, () =>
+        {
+            Control<NumericInput>(page.baseControl, "CriticalSurfaceDensity").SetValue(2.5f);
+            Control<IPreviewItem>(page.baseControl, "ZMinima").SetIsSelected(!zMinima);
+        });
+        page.Update();
+
+        Assert.True(page.IsModified);
+        Assert.Equal(2.5f, profile.CriticalSurfaceDensity);
+        Assert.Equal(!zMinima, profile.ZMinima);
+    }
 }
