@@ -432,7 +432,7 @@ public class SettingsTests
     }
 
     /// <summary>The named control of a settings window, found as ReflectionMapper finds it.</summary>
-    private static T Control<T>(IPanelView view, string name) => ((Document)view).GetItems().Where(i => i.GetName() == name).OfType<T>().FirstOrDefault() ?? throw new Exception(string.Join(",", ((Document)view).GetItems().Select(i => i.GetType().Name + ":" + i.GetName())));
+    private static T Control<T>(object view, string name) => ((Document)view).GetItems().Where(i => i.GetName() == name).OfType<T>().First();
 
     /// <summary>
     /// Once the window is up, edits its controls as a user would and presses OK (its Enter key sets
@@ -496,5 +496,30 @@ public class SettingsTests
         Assert.True(page.IsModified);
         Assert.Equal(2.5f, profile.CriticalSurfaceDensity);
         Assert.Equal(!zMinima, profile.ZMinima);
+    }
+
+    [Fact]
+    public void AMachineEditedInItsPanelAndAppliedHoldsTheControlsValues()
+    {
+        StartWithMachine();
+        Machine machine = MachineHelpers.CloneMachine(PrintSession.GetCurrentMachine());
+        var panel = new MachineSettingsPanel(machine);
+        try
+        {
+            // As the configuration window shows it, then applies it.
+            panel.Activate();
+            panel.Deactivate();
+            Assert.Equal(machine.PixelsX, Control<IntEditor>(panel.GetHandle(), "PixelsX").GetValue());
+            Control<IntEditor>(panel.GetHandle(), "PixelsX").SetValue(3840);
+            Control<NumericInput>(panel.GetHandle(), "SizeX").SetValue(123.5f);
+            panel.CanActivate();
+        }
+        finally
+        {
+            panel.Reset();
+        }
+
+        Assert.Equal(3840, machine.PixelsX);
+        Assert.Equal(123.5f, machine.SizeX);
     }
 }
