@@ -5,6 +5,7 @@ using System.Linq;
 using MiteZa;
 using MiteZa.code;
 using MiteZa.fsettings;
+using MiteZa.fsettings.public_objects;
 using MiteZa.fsettings.workflow;
 using Xunit;
 
@@ -521,5 +522,27 @@ public class SettingsTests
 
         Assert.Equal(3840, machine.PixelsX);
         Assert.Equal(123.5f, machine.SizeX);
+    }
+
+    [Fact]
+    public void ANewBuildPlatformEditedAndAcceptedJoinsTheMachineWithTheControlsValues()
+    {
+        StartWithMachine();
+        Machine machine = MachineHelpers.CloneMachine(PrintSession.GetCurrentMachine());
+        BuildPlatform platform = MachineHelpers.CreateDefaultBuildPlatform(machine);
+        int count = machine.buildplatforms.Count;
+        var editor = new BuildPlatformEditor(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602588), true), platform, machine, true);
+
+        EditAndAcceptWhenShown(editor.baseControl, () =>
+        {
+            Control<TextBox2>(editor.baseControl, StringPool.GetString(313729630)).SetText("plate");
+            Control<NumericInput>(editor.baseControl, StringPool.GetString(313599243)).SetValue(7f);
+        });
+        editor.Update();
+
+        Assert.Equal(count + 1, machine.buildplatforms.Count);
+        Assert.Same(platform, machine.buildplatforms.Last());
+        Assert.Equal("plate", platform.BpName);
+        Assert.Equal(7f, platform.BpDeadzoneXmin);
     }
 }
