@@ -436,23 +436,49 @@ public class SettingsTests
     private static T Control<T>(object view, string name) => ((Document)view).GetItems().Where(i => i.GetName() == name).OfType<T>().First();
 
     /// <summary>
-    /// Once the window is up, edits its controls as a user would and presses OK (its Enter key sets
-    /// the same result), so the modal loop the page runs ends by itself.
+    /// Makes the page and shows it as the program does (a modal window); once it is up, edits its
+    /// controls as a user would and presses OK (its Enter key sets the same result). On a UI thread
+    /// of its own: Mono keeps the quit that closing a main window posts in its thread's queue, and
+    /// that would end the modal loop at once.
     /// </summary>
-    private static void EditAndAcceptWhenShown(IPanelView view, Action edit)
+    private static T ShowEditAndAccept<T>(Func<T> make, Action<T> edit) where T : ControlPanelBase
     {
-        var form = (System.Windows.Forms.Form)view;
-        form.Shown += (o, e) => form.BeginInvoke(new Action(() =>
+        T page = null;
+        Exception error = null;
+        var thread = new System.Threading.Thread(() =>
         {
             try
             {
-                edit();
+                page = make();
+                var form = (System.Windows.Forms.Form)page.baseControl;
+                form.Shown += (o, e) => form.BeginInvoke(new Action(() =>
+                {
+                    try
+                    {
+                        edit(page);
+                    }
+                    catch (Exception ex)
+                    {
+                        error = ex;
+                    }
+                    finally
+                    {
+                        form.DialogResult = System.Windows.Forms.DialogResult.OK;
+                    }
+                }));
+                page.Update();
             }
-            finally
+            catch (Exception ex)
             {
-                form.DialogResult = System.Windows.Forms.DialogResult.OK;
+                error = ex;
             }
-        }));
+        });
+        thread.SetApartmentState(System.Threading.ApartmentState.STA);
+        thread.Start();
+        Assert.True(thread.Join(60000));
+        if (error != null)
+            throw new Exception(error.Message, error);
+        return page;
     }
 
     [Fact]
@@ -461,16 +487,14 @@ public class SettingsTests
         StartWithMachine();
         Machine machine = PrintSession.GetCurrentMachine();
         var profile = new PrintProfile(machine) { PName = "edited", ExposureTime = 3000, ZLiftDistance = 4f };
-        var page = new ProfileSettingsPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602801), true), profile, machine);
-
         int shown = 0;
-        EditAndAcceptWhenShown(page.baseControl, () =>
+
+        ProfileSettingsPage page = ShowEditAndAccept(() => new ProfileSettingsPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602801), true), profile, machine), p =>
         {
-            shown = Control<IntEditor>(page.baseControl, "ExposureTime").GetValue();
-            Control<IntEditor>(page.baseControl, "ExposureTime").SetValue(4500);
-            Control<NumericInput>(page.baseControl, "ZLiftDistance").SetValue(6.5f);
+            shown = Control<IntEditor>(p.baseControl, "ExposureTime").GetValue();
+            Control<IntEditor>(p.baseControl, "ExposureTime").SetValue(4500);
+            Control<NumericInput>(p.baseControl, "ZLiftDistance").SetValue(6.5f);
         });
-        page.Update();
 
         Assert.Equal(3000, shown);
         Assert.True(page.IsLoaded);
@@ -485,14 +509,12 @@ public class SettingsTests
         StartWithMachine();
         SupportProfile profile = PrintSession.GetCurrentSupportProfile().CloneForMachine(PrintSession.GetCurrentMachine().Id, false, string.Empty);
         bool zMinima = profile.ZMinima;
-        var page = new SupportSettingsPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602568), true), profile);
 
-        EditAndAcceptWhenShown(page.baseControl, () =>
+        SupportSettingsPage page = ShowEditAndAccept(() => new SupportSettingsPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602568), true), profile), p =>
         {
-            Control<NumericInput>(page.baseControl, "CriticalSurfaceDensity").SetValue(2.5f);
-            Control<IPreviewItem>(page.baseControl, "ZMinima").SetIsSelected(!zMinima);
+            Control<NumericInput>(p.baseControl, "CriticalSurfaceDensity").SetValue(2.5f);
+            Control<IPreviewItem>(p.baseControl, "ZMinima").SetIsSelected(!zMinima);
         });
-        page.Update();
 
         Assert.True(page.IsModified);
         Assert.Equal(2.5f, profile.CriticalSurfaceDensity);
@@ -531,18 +553,36 @@ public class SettingsTests
         Machine machine = MachineHelpers.CloneMachine(PrintSession.GetCurrentMachine());
         BuildPlatform platform = MachineHelpers.CreateDefaultBuildPlatform(machine);
         int count = machine.buildplatforms.Count;
-        var editor = new BuildPlatformEditor(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602588), true), platform, machine, true);
 
-        EditAndAcceptWhenShown(editor.baseControl, () =>
+        ShowEditAndAccept(() => new BuildPlatformEditor(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602588), true), platform, machine, true), p =>
         {
-            Control<TextBox2>(editor.baseControl, StringPool.GetString(313729630)).SetText("plate");
-            Control<NumericInput>(editor.baseControl, StringPool.GetString(313599243)).SetValue(7f);
+            Control<TextBox2>(p.baseControl, StringPool.GetString(313729630)).SetText("plate");
+            Control<NumericInput>(p.baseControl, StringPool.GetString(313599243)).SetValue(7f);
         });
-        editor.Update();
 
         Assert.Equal(count + 1, machine.buildplatforms.Count);
         Assert.Same(platform, machine.buildplatforms.Last());
         Assert.Equal("plate", platform.BpName);
         Assert.Equal(7f, platform.BpDeadzoneXmin);
+    }
+
+    [Fact]
+    public void GCodeTemplatesEditedInTheirPageAndAcceptedAreTheMachines()
+    {
+        StartWithMachine();
+        Machine machine = MachineHelpers.CloneMachine(PrintSession.GetCurrentMachine());
+        machine.GCodeStart = "start";
+        machine.GCodeEnd = "end";
+        IEnumerable<System.Windows.Forms.Control> All(System.Windows.Forms.Control c) => c.Controls.Cast<System.Windows.Forms.Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+
+        ShowEditAndAccept(() => new GCodeExportPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602874), true), machine), p =>
+        {
+            List<ScriptEditor> editors = All((System.Windows.Forms.Form)p.baseControl).OfType<ScriptEditor>().ToList();
+            editors.First(e => e.GetText() == "start").SetText("G28\nG1 Z<ZPos>");
+            editors.First(e => e.GetText() == "end").SetText("M18");
+        });
+
+        Assert.Equal("G28" + Environment.NewLine + "G1 Z<ZPos>", machine.GCodeStart);
+        Assert.Equal("M18", machine.GCodeEnd);
     }
 }

@@ -8,7 +8,13 @@ using System.Windows.Forms;
 public sealed class ScriptEditor : UserControl, IEditorView, INamedObject
 {
 	[DllImport("User32", EntryPoint = "LockWindowUpdate", ExactSpelling=true, CharSet=CharSet.Ansi, SetLastError=true)]
-	private static extern int LockWindowUpdate(int Handle);
+	private static extern int NativeLockWindowUpdate(int Handle);
+
+	// Mono has no User32 entry for it: there the highlighting runs without holding the redraw.
+	private static int LockWindowUpdate(int Handle)
+	{
+		try { return NativeLockWindowUpdate(Handle); } catch (TypeLoadException) { return 0; }
+	}
 
 	private string[] tokens;
 
