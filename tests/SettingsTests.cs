@@ -435,6 +435,9 @@ public class SettingsTests
     /// <summary>The named control of a settings window, found as ReflectionMapper finds it.</summary>
     private static T Control<T>(object view, string name) => ((Document)view).GetItems().Where(i => i.GetName() == name).OfType<T>().First();
 
+    /// <summary>The controls of a window, nested ones included.</summary>
+    private static IEnumerable<System.Windows.Forms.Control> All(object view) => ((System.Windows.Forms.Control)view).Controls.Cast<System.Windows.Forms.Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+
     /// <summary>
     /// Makes the page and shows it as the program does (a modal window); once it is up, edits its
     /// controls as a user would and presses OK (its Enter key sets the same result). On a UI thread
@@ -573,16 +576,65 @@ public class SettingsTests
         Machine machine = MachineHelpers.CloneMachine(PrintSession.GetCurrentMachine());
         machine.GCodeStart = "start";
         machine.GCodeEnd = "end";
-        IEnumerable<System.Windows.Forms.Control> All(System.Windows.Forms.Control c) => c.Controls.Cast<System.Windows.Forms.Control>().SelectMany(x => new[] { x }.Concat(All(x)));
-
         ShowEditAndAccept(() => new GCodeExportPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602874), true), machine), p =>
         {
-            List<ScriptEditor> editors = All((System.Windows.Forms.Form)p.baseControl).OfType<ScriptEditor>().ToList();
+            List<ScriptEditor> editors = All(p.baseControl).OfType<ScriptEditor>().ToList();
             editors.First(e => e.GetText() == "start").SetText("G28\nG1 Z<ZPos>");
             editors.First(e => e.GetText() == "end").SetText("M18");
         });
 
         Assert.Equal("G28" + Environment.NewLine + "G1 Z<ZPos>", machine.GCodeStart);
         Assert.Equal("M18", machine.GCodeEnd);
+    }
+
+    [Fact]
+    public void TheFirstRunLanguageDialogSavesTheChosenLanguageAndAsksNoMore()
+    {
+        Program.StartBehindTheChecks();
+        FSettings settings = PrintSession.GetAppSettings();
+        FCulture culture = settings.fculture;
+        settings.ShownLanguageSelectionFirstTime = false;
+        try
+        {
+            // The dialog AppBootstrap.ShowLanguageSelectionIfNeeded shows on a first interactive start.
+            ShowEditAndAccept(() => new LanguageDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313755289), true)), p =>
+            {
+                All(p.baseControl).OfType<EnumSelector<FCulture>>().Single().SetValue(FCulture.de_DE);
+                All(p.baseControl).OfType<ISelectableList<ImageListItem>>().Single().SetSelectedIndex(1);
+            });
+
+            Assert.Equal(FCulture.de_DE, PrintSession.GetAppSettings().fculture);
+            Assert.True(PrintSession.GetAppSettings().ShownLanguageSelectionFirstTime);
+        }
+        finally
+        {
+            settings.fculture = culture;
+            settings.ShownLanguageSelectionFirstTime = true;
+            SettingsManager.SaveSettings(settings, string.Empty);
+        }
+    }
+
+    [Fact]
+    public void AHeadlessFirstRunTakesEnglishWithoutAskingAndAsksNoMore()
+    {
+        Program.StartBehindTheChecks();
+        FSettings settings = PrintSession.GetAppSettings();
+        FCulture culture = settings.fculture;
+        settings.fculture = FCulture.de_DE;
+        settings.ShownLanguageSelectionFirstTime = false;
+        try
+        {
+            RunHeadless(() => { AppBootstrap.ShowLanguageSelectionIfNeeded(); return CommandResult.Success; }, out _);
+
+            Assert.Same(settings, PrintSession.GetAppSettings());
+            Assert.Equal(FCulture.en_GB, settings.fculture);
+            Assert.True(settings.ShownLanguageSelectionFirstTime);
+        }
+        finally
+        {
+            settings.fculture = culture;
+            settings.ShownLanguageSelectionFirstTime = true;
+            AppBootstrap.ApplyCulture();
+        }
     }
 }
