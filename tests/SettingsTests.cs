@@ -634,6 +634,7 @@ public class SettingsTests
         {
             settings.fculture = culture;
             settings.ShownLanguageSelectionFirstTime = true;
+            SettingsManager.SaveSettings(settings, string.Empty);
             AppBootstrap.ApplyCulture();
         }
     }
