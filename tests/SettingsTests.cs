@@ -638,4 +638,32 @@ public class SettingsTests
             AppBootstrap.ApplyCulture();
         }
     }
+
+    [Fact]
+    public void PickingAPrintProfileInTheProfilePanelMakesItTheCurrentOne()
+    {
+        StartWithMachine();
+        Machine machine = PrintSession.GetCurrentMachine();
+        PrintProfile previous = PrintSession.GetCurrentPrintProfile();
+        PrintProfile other = previous.CloneForMachine(machine, machine, false, string.Empty);
+        other.PName = "other";
+        machine.printprofiles.Add(other);
+        Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313608475), true);
+        var panel = new ProfileSelectionPanel(document);
+        try
+        {
+            // The first profile list is the print profiles', the second the materials'.
+            ISelectableList<PrintProfile> picker = All(document).OfType<ISelectableList<PrintProfile>>().First();
+            Assert.Contains(other, picker.FObjects);
+            picker.SetSelectedIndex(picker.FObjects.IndexOf(other));
+
+            Assert.Same(other, PrintSession.GetCurrentPrintProfile());
+        }
+        finally
+        {
+            MessageBus.GetInstance().UnsubscribeByToken(panel.GetInstanceId());
+            machine.printprofiles.Remove(other);
+            PrintSession.SelectPrintProfile(previous.PId);
+        }
+    }
 }
