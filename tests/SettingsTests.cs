@@ -666,4 +666,22 @@ public class SettingsTests
             PrintSession.SelectPrintProfile(previous.PId);
         }
     }
+
+    [Fact]
+    public void ALightMaskEditedCellByCellAndAcceptedIsTheMachinesWithItsMaskImage()
+    {
+        StartWithMachine();
+        Machine machine = MachineHelpers.CloneMachine(PrintSession.GetCurrentMachine());
+        string separator = StringPool.GetString(313754504);
+        machine.LightMaskPointsX = 2;
+        machine.LightMaskPointsY = 2;
+        machine.LightMaskValuesBytes = string.Join(separator, "10", "20", "30", "40");
+
+        ShowEditAndAccept(() => new LightMaskPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602893), true), machine), p =>
+            Control<IntEditor>(p.baseControl, "1" + StringPool.GetString(313758032) + "1").SetValue(99));
+
+        Assert.Equal(string.Join(separator, "10", "20", "30", "99") + separator, machine.LightMaskValuesBytes);
+        Assert.True(File.Exists(machine.LightMaskCustomPath));
+        File.Delete(machine.LightMaskCustomPath);
+    }
 }
