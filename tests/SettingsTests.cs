@@ -684,4 +684,23 @@ public class SettingsTests
         Assert.True(File.Exists(machine.LightMaskCustomPath));
         File.Delete(machine.LightMaskCustomPath);
     }
+
+    [Fact]
+    public void ExposureCalibrationGivesTheExposureTimeOfTheWorkingCurveForTheLayerThickness()
+    {
+        StartWithMachine();
+        var profile = new PrintProfile(PrintSession.GetCurrentMachine());
+
+        // As the print profile page opens it, starting from a layer thickness of 50; the user enters
+        // the resin's critical dose and penetration depth (machine intensity 100, no correction).
+        ExposureCalibrationPanel panel = ShowEditAndAccept(() => new ExposureCalibrationPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313599687), true), profile, 50f), p =>
+        {
+            Control<NumericInput>(p.baseControl, StringPool.GetString(313746483)).SetValue(100f);
+            Control<NumericInput>(p.baseControl, StringPool.GetString(313746539)).SetValue(230f);
+            Control<NumericInput>(p.baseControl, StringPool.GetString(313746455)).SetValue(80f);
+        });
+
+        Assert.Equal(50f, panel.ExposureDose);
+        Assert.Equal(1000.0 * Math.Exp(50.0 / 80.0) * (230 * 0.0001 * 80 / 100), panel.ExposureEnergy, 2);
+    }
 }
