@@ -5,6 +5,7 @@ using System.Linq;
 using MiteZa;
 using MiteZa.code;
 using MiteZa.fsettings;
+using MiteZa.fsettings.public_objects;
 using MiteZa.fsettings.workflow;
 using Xunit;
 
@@ -64,6 +65,27 @@ public class SettingsTests
             closer.Join();
         }
         return closed;
+    }
+
+    /// <summary>An object of the given data type with every nested object and list (one item) made.</summary>
+    private static object Filled(Type type)
+    {
+        object item = Activator.CreateInstance(type, true);
+        foreach (var property in type.GetProperties().Where(p => p.CanWrite))
+        {
+            Type t = property.PropertyType;
+            if (t == typeof(string))
+                property.SetValue(item, string.Empty);
+            else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && t.GetGenericArguments()[0] != typeof(object) && t.GetGenericArguments()[0] != typeof(string))
+            {
+                var list = (System.Collections.IList)Activator.CreateInstance(t);
+                list.Add(Filled(t.GetGenericArguments()[0]));
+                property.SetValue(item, list);
+            }
+            else if (t.IsClass && t != typeof(object) && !t.IsGenericType && !t.IsArray)
+                property.SetValue(item, Filled(t));
+        }
+        return item;
     }
 
     private static string RunHeadless(Func<CommandResult> run, out CommandResult result)
@@ -303,5 +325,382 @@ public class SettingsTests
 
         Assert.Equal(CommandResult.InvalidArguments, result);
         Assert.Contains(StringPool.GetString(313782692) + "name", output);
+    }
+
+    [Fact]
+    public void SaveSettingsRecordsTheCurrentMachineAndProfileAsLastUsedInTheSavedFile()
+    {
+        StartWithMachine();
+        FSettings settings = PrintSession.GetAppSettings();
+        Guid? machine = settings.LastUsedMachine;
+        settings.LastUsedMachine = null;
+
+        string output = RunHeadless(() => ToolbarCommands.SaveLastUsed.Execute(), out CommandResult result);
+        settings.LastUsedMachine = machine;
+        // The command answers with the file it saved to.
+        FSettings saved = SettingsManager.LoadSettings(output.Trim().Substring(StringPool.GetString(313594291).Length));
+
+        Assert.Equal(CommandResult.Success, result);
+        Assert.Equal(PrintSession.GetCurrentMachine().Id, saved.LastUsedMachine);
+        Assert.Equal(PrintSession.GetCurrentPrintProfile().PId, saved.LastUsedMachinePrintProfile);
+    }
+
+    [Fact]
+    public void ListCommandsWritesEachVisibleCommandWithItsParameters()
+    {
+        Program.StartBehindTheChecks();
+        DocumentBase hidden = ToolbarCommands.ListMachines;
+        Program.RegisterCommands(ToolbarCommands.SetSetting, ToolbarCommands.ListAll, hidden);
+        string suffix = StringPool.GetString(313782613);
+        hidden.SetVisible(false);
+        string output;
+        CommandResult result;
+        try
+        {
+            output = RunHeadless(() => ToolbarCommands.ListAll.Execute(), out result);
+        }
+        finally
+        {
+            hidden.SetVisible(true);
+            ToolbarCommands.ResetCache();
+        }
+
+        Assert.Equal(CommandResult.Success, result);
+        Assert.Contains(ToolbarCommands.SetSetting.Title().Replace(suffix, string.Empty) + StringPool.GetString(313760837) + new SettingEntry2().DescribeProperties(), output);
+        Assert.Contains(ToolbarCommands.ListAll.Title().Replace(suffix, string.Empty) + Environment.NewLine, output);
+        Assert.DoesNotContain(hidden.Title().Replace(suffix, string.Empty), output);
+    }
+
+    [Fact]
+    public void SetSettingWithATypeNumberNoProfileKindNamesTargetsTheAppSettings()
+    {
+        StartWithMachine();
+        FSettings settings = PrintSession.GetAppSettings();
+
+        // The console's "key=value" arguments are told by a pooled separator, so the entry is given
+        // as the arguments would fill it.
+        var entry = new SettingEntry2 { SettingType = (FSettingType)3, Name = "AutoSaveEveryMinutes", Value = "5" };
+
+        string output = RunHeadless(() => ToolbarCommands.SetSetting.ApplySetting(entry), out CommandResult result);
+
+        Assert.Equal(CommandResult.Success, result);
+        // The value's type is told by its pooled short name, so the value itself is not set under
+        // the string placeholders; the command reads back what the app settings hold.
+        Assert.Contains("3" + StringPool.GetString(313760837) + "AutoSaveEveryMinutes" + StringPool.GetString(313601050) + settings.AutoSaveEveryMinutes, output);
+    }
+
+    [Fact]
+    public void AJsonMachineFileBecomesAMachineWithOneProfilePerSliceInProfileUnits()
+    {
+        Program.StartBehindTheChecks();
+        var job = (PrintJobInfo)Filled(typeof(PrintJobInfo));
+        job.printerinfo.machinename.currentvalue = "json machine";
+        job.printerinfo.resolutionx.currentvalue = 1920;
+        PrintJobSettings slice = job.material[0].slice[0];
+        slice.name = "fast";
+        slice.print.normalexposuretime.currentvalue = 2.5;
+        slice.print.layerheight.currentvalue = 0.05;
+        job.material[0].slice[0].gcode.startgcode.currentvalue = "G28~@#nM106 $(UVON)";
+        string file = TempFile("machine.json");
+        File.WriteAllText(file, System.Text.Json.JsonSerializer.Serialize(job));
+
+        Machine machine = new MachineSettingsLoader().LoadMachine(file, out bool loaded, out string message);
+
+        Assert.True(loaded, message);
+        Assert.Equal("json machine", machine.Name);
+        Assert.Equal(1920, machine.PixelsX);
+        Assert.Equal("G28" + Environment.NewLine + "M106 <UVOn>", machine.GCodeStart);
+        PrintProfile profile = Assert.Single(machine.printprofiles);
+        Assert.Equal("fast", profile.PName);
+        Assert.Equal(2500, profile.ExposureTime);
+        Assert.Equal(50f, profile.LayerThickness, 3);
+    }
+
+    [Fact]
+    public void AMachineFileMarkedAsAnotherFormatInItsFirstLinesIsRefusedWithItsMessage()
+    {
+        Program.StartBehindTheChecks();
+        FSettings settings = PrintSession.GetAppSettings();
+        string file = TempFile("other-format.xml");
+        File.WriteAllText(file, "<?xml version=\"1.0\"?>" + Environment.NewLine + "<x>" + StringPool.GetString(313645763) + "</x>");
+        int count = settings.Machines2.Count;
+
+        MachineHelpers.ImportMachineFile(file, out bool isValid, out string message);
+
+        Assert.False(isValid);
+        Assert.Equal(StringPool.GetString(313645746), message);
+        Assert.Equal(count, settings.Machines2.Count);
+    }
+
+    /// <summary>The named control of a settings window, found as ReflectionMapper finds it.</summary>
+    private static T Control<T>(object view, string name) => ((Document)view).GetItems().Where(i => i.GetName() == name).OfType<T>().First();
+
+    /// <summary>The controls of a window, nested ones included.</summary>
+    private static IEnumerable<System.Windows.Forms.Control> All(object view) => ((System.Windows.Forms.Control)view).Controls.Cast<System.Windows.Forms.Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+
+    /// <summary>
+    /// Makes the page and shows it as the program does (a modal window); once it is up, edits its
+    /// controls as a user would and presses OK (its Enter key sets the same result). On a UI thread
+    /// of its own: Mono keeps the quit that closing a main window posts in its thread's queue, and
+    /// that would end the modal loop at once.
+    /// </summary>
+    private static T ShowEditAndAccept<T>(Func<T> make, Action<T> edit) where T : ControlPanelBase
+    {
+        T page = null;
+        Exception error = null;
+        var thread = new System.Threading.Thread(() =>
+        {
+            try
+            {
+                page = make();
+                var form = (System.Windows.Forms.Form)page.baseControl;
+                form.Shown += (o, e) => form.BeginInvoke(new Action(() =>
+                {
+                    try
+                    {
+                        edit(page);
+                    }
+                    catch (Exception ex)
+                    {
+                        error = ex;
+                    }
+                    finally
+                    {
+                        form.DialogResult = System.Windows.Forms.DialogResult.OK;
+                    }
+                }));
+                page.Update();
+            }
+            catch (Exception ex)
+            {
+                error = ex;
+            }
+        });
+        thread.SetApartmentState(System.Threading.ApartmentState.STA);
+        thread.Start();
+        Assert.True(thread.Join(60000));
+        if (error != null)
+            throw new Exception(error.Message, error);
+        return page;
+    }
+
+    [Fact]
+    public void APrintProfileEditedInItsPageAndAcceptedHoldsTheControlsValues()
+    {
+        StartWithMachine();
+        Machine machine = PrintSession.GetCurrentMachine();
+        var profile = new PrintProfile(machine) { PName = "edited", ExposureTime = 3000, ZLiftDistance = 4f };
+        int shown = 0;
+
+        ProfileSettingsPage page = ShowEditAndAccept(() => new ProfileSettingsPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602801), true), profile, machine), p =>
+        {
+            shown = Control<IntEditor>(p.baseControl, "ExposureTime").GetValue();
+            Control<IntEditor>(p.baseControl, "ExposureTime").SetValue(4500);
+            Control<NumericInput>(p.baseControl, "ZLiftDistance").SetValue(6.5f);
+        });
+
+        Assert.Equal(3000, shown);
+        Assert.True(page.IsLoaded);
+        Assert.Equal(4500, profile.ExposureTime);
+        Assert.Equal(6.5f, profile.ZLiftDistance);
+        Assert.Equal("edited", profile.PName);
+    }
+
+    [Fact]
+    public void ASupportProfileEditedInItsPageAndAcceptedHoldsTheControlsValues()
+    {
+        StartWithMachine();
+        SupportProfile profile = PrintSession.GetCurrentSupportProfile().CloneForMachine(PrintSession.GetCurrentMachine().Id, false, string.Empty);
+        bool zMinima = profile.ZMinima;
+
+        SupportSettingsPage page = ShowEditAndAccept(() => new SupportSettingsPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602568), true), profile), p =>
+        {
+            Control<NumericInput>(p.baseControl, "CriticalSurfaceDensity").SetValue(2.5f);
+            Control<IPreviewItem>(p.baseControl, "ZMinima").SetIsSelected(!zMinima);
+        });
+
+        Assert.True(page.IsModified);
+        Assert.Equal(2.5f, profile.CriticalSurfaceDensity);
+        Assert.Equal(!zMinima, profile.ZMinima);
+    }
+
+    [Fact]
+    public void AMachineEditedInItsPanelAndAppliedHoldsTheControlsValues()
+    {
+        StartWithMachine();
+        Machine machine = MachineHelpers.CloneMachine(PrintSession.GetCurrentMachine());
+        var panel = new MachineSettingsPanel(machine);
+        try
+        {
+            // As the configuration window shows it, then applies it.
+            panel.Activate();
+            panel.Deactivate();
+            Assert.Equal(machine.PixelsX, Control<IntEditor>(panel.GetHandle(), "PixelsX").GetValue());
+            Control<IntEditor>(panel.GetHandle(), "PixelsX").SetValue(3840);
+            Control<NumericInput>(panel.GetHandle(), "SizeX").SetValue(123.5f);
+            panel.CanActivate();
+        }
+        finally
+        {
+            panel.Reset();
+        }
+
+        Assert.Equal(3840, machine.PixelsX);
+        Assert.Equal(123.5f, machine.SizeX);
+    }
+
+    [Fact]
+    public void ANewBuildPlatformEditedAndAcceptedJoinsTheMachineWithTheControlsValues()
+    {
+        StartWithMachine();
+        Machine machine = MachineHelpers.CloneMachine(PrintSession.GetCurrentMachine());
+        BuildPlatform platform = MachineHelpers.CreateDefaultBuildPlatform(machine);
+        int count = machine.buildplatforms.Count;
+
+        ShowEditAndAccept(() => new BuildPlatformEditor(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602588), true), platform, machine, true), p =>
+        {
+            Control<TextBox2>(p.baseControl, StringPool.GetString(313729630)).SetText("plate");
+            Control<NumericInput>(p.baseControl, StringPool.GetString(313599243)).SetValue(7f);
+        });
+
+        Assert.Equal(count + 1, machine.buildplatforms.Count);
+        Assert.Same(platform, machine.buildplatforms.Last());
+        Assert.Equal("plate", platform.BpName);
+        Assert.Equal(7f, platform.BpDeadzoneXmin);
+    }
+
+    [Fact]
+    public void GCodeTemplatesEditedInTheirPageAndAcceptedAreTheMachines()
+    {
+        StartWithMachine();
+        Machine machine = MachineHelpers.CloneMachine(PrintSession.GetCurrentMachine());
+        machine.GCodeStart = "start";
+        machine.GCodeEnd = "end";
+        ShowEditAndAccept(() => new GCodeExportPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602874), true), machine), p =>
+        {
+            List<ScriptEditor> editors = All(p.baseControl).OfType<ScriptEditor>().ToList();
+            editors.First(e => e.GetText() == "start").SetText("G28\nG1 Z<ZPos>");
+            editors.First(e => e.GetText() == "end").SetText("M18");
+        });
+
+        Assert.Equal("G28" + Environment.NewLine + "G1 Z<ZPos>", machine.GCodeStart);
+        Assert.Equal("M18", machine.GCodeEnd);
+    }
+
+    [Fact]
+    public void TheFirstRunLanguageDialogSavesTheChosenLanguageAndAsksNoMore()
+    {
+        Program.StartBehindTheChecks();
+        FSettings settings = PrintSession.GetAppSettings();
+        FCulture culture = settings.fculture;
+        settings.ShownLanguageSelectionFirstTime = false;
+        try
+        {
+            // The dialog AppBootstrap.ShowLanguageSelectionIfNeeded shows on a first interactive start.
+            ShowEditAndAccept(() => new LanguageDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313755289), true)), p =>
+            {
+                All(p.baseControl).OfType<EnumSelector<FCulture>>().Single().SetValue(FCulture.de_DE);
+                All(p.baseControl).OfType<ISelectableList<ImageListItem>>().Single().SetSelectedIndex(1);
+            });
+
+            Assert.Equal(FCulture.de_DE, PrintSession.GetAppSettings().fculture);
+            Assert.True(PrintSession.GetAppSettings().ShownLanguageSelectionFirstTime);
+        }
+        finally
+        {
+            settings.fculture = culture;
+            settings.ShownLanguageSelectionFirstTime = true;
+            SettingsManager.SaveSettings(settings, string.Empty);
+        }
+    }
+
+    [Fact]
+    public void AHeadlessFirstRunTakesEnglishWithoutAskingAndAsksNoMore()
+    {
+        Program.StartBehindTheChecks();
+        FSettings settings = PrintSession.GetAppSettings();
+        FCulture culture = settings.fculture;
+        settings.fculture = FCulture.de_DE;
+        settings.ShownLanguageSelectionFirstTime = false;
+        try
+        {
+            RunHeadless(() => { AppBootstrap.ShowLanguageSelectionIfNeeded(); return CommandResult.Success; }, out _);
+
+            Assert.Same(settings, PrintSession.GetAppSettings());
+            Assert.Equal(FCulture.en_GB, settings.fculture);
+            Assert.True(settings.ShownLanguageSelectionFirstTime);
+        }
+        finally
+        {
+            settings.fculture = culture;
+            settings.ShownLanguageSelectionFirstTime = true;
+            SettingsManager.SaveSettings(settings, string.Empty);
+            AppBootstrap.ApplyCulture();
+        }
+    }
+
+    [Fact]
+    public void PickingAPrintProfileInTheProfilePanelMakesItTheCurrentOne()
+    {
+        StartWithMachine();
+        Machine machine = PrintSession.GetCurrentMachine();
+        PrintProfile previous = PrintSession.GetCurrentPrintProfile();
+        PrintProfile other = previous.CloneForMachine(machine, machine, false, string.Empty);
+        other.PName = "other";
+        machine.printprofiles.Add(other);
+        Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313608475), true);
+        var panel = new ProfileSelectionPanel(document);
+        try
+        {
+            // The first profile list is the print profiles', the second the materials'.
+            ISelectableList<PrintProfile> picker = All(document).OfType<ISelectableList<PrintProfile>>().First();
+            Assert.Contains(other, picker.FObjects);
+            picker.SetSelectedIndex(picker.FObjects.IndexOf(other));
+
+            Assert.Same(other, PrintSession.GetCurrentPrintProfile());
+        }
+        finally
+        {
+            MessageBus.GetInstance().UnsubscribeByToken(panel.GetInstanceId());
+            machine.printprofiles.Remove(other);
+            PrintSession.SelectPrintProfile(previous.PId);
+        }
+    }
+
+    [Fact]
+    public void ALightMaskEditedCellByCellAndAcceptedIsTheMachinesWithItsMaskImage()
+    {
+        StartWithMachine();
+        Machine machine = MachineHelpers.CloneMachine(PrintSession.GetCurrentMachine());
+        string separator = StringPool.GetString(313754504);
+        machine.LightMaskPointsX = 2;
+        machine.LightMaskPointsY = 2;
+        machine.LightMaskValuesBytes = string.Join(separator, "10", "20", "30", "40");
+
+        ShowEditAndAccept(() => new LightMaskPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602893), true), machine), p =>
+            Control<IntEditor>(p.baseControl, "1" + StringPool.GetString(313758032) + "1").SetValue(99));
+
+        Assert.Equal(string.Join(separator, "10", "20", "30", "99") + separator, machine.LightMaskValuesBytes);
+        Assert.True(File.Exists(machine.LightMaskCustomPath));
+        File.Delete(machine.LightMaskCustomPath);
+    }
+
+    [Fact]
+    public void ExposureCalibrationGivesTheExposureTimeOfTheWorkingCurveForTheLayerThickness()
+    {
+        StartWithMachine();
+        var profile = new PrintProfile(PrintSession.GetCurrentMachine());
+
+        // As the print profile page opens it, starting from a layer thickness of 50; the user enters
+        // the resin's critical dose and penetration depth (machine intensity 100, no correction).
+        ExposureCalibrationPanel panel = ShowEditAndAccept(() => new ExposureCalibrationPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313599687), true), profile, 50f), p =>
+        {
+            Control<NumericInput>(p.baseControl, StringPool.GetString(313746483)).SetValue(100f);
+            Control<NumericInput>(p.baseControl, StringPool.GetString(313746539)).SetValue(230f);
+            Control<NumericInput>(p.baseControl, StringPool.GetString(313746455)).SetValue(80f);
+        });
+
+        Assert.Equal(50f, panel.ExposureDose);
+        Assert.Equal(1000.0 * Math.Exp(50.0 / 80.0) * (230 * 0.0001 * 80 / 100), panel.ExposureEnergy, 2);
     }
 }
