@@ -59,12 +59,50 @@ internal abstract class DeviceConnectorBase
 
     /// <summary>
     /// The connectors made by CreateConnector take no arguments; they start with no status and an
-    /// empty device list, like the full constructor.
+    /// empty device list, like the full constructor, and with the host their own operations give.
     /// </summary>
     protected DeviceConnectorBase()
     {
         this.SetStatus(null);
         this.SetDevices(new List<FDevice>());
+        this.SetHost(BuildHost());
+    }
+
+    /// <summary>
+    /// A control of the connection pages is offered when the connector overrides the operation the
+    /// control calls; a group when one of its controls is. The file list is what UpdateFirmwareAsync
+    /// fills; the remote name, the profile and the selected file count where the connector's upload or
+    /// print uses that argument. Upload while printing, auto connect and auto search no connector asks for.
+    /// </summary>
+    private ConnectorHost BuildHost()
+    {
+        Func<string, bool> does = name => GetType().GetMethods().Any(m => m.Name == name && m.DeclaringType != typeof(DeviceConnectorBase) && m.GetBaseDefinition().DeclaringType == typeof(DeviceConnectorBase));
+        ConnectorHost host = new ConnectorHost();
+        host.SetFlag1(does(nameof(InitializeAsync)));
+        host.SetFlag2(does(nameof(SendCommandAsync)));
+        host.SetFlag3(does(nameof(RefreshProfilesAsync)));
+        host.SetFlag4(does(nameof(UploadFileAsync)));
+        host.SetFlag5(host.GetFlag4());
+        host.SetFlag6(this is FileUploader || this is EvreViaConnector);
+        host.SetFlag8(does(nameof(LoadSettingsAsync)) || does(nameof(StartPrintAsync)));
+        host.SetFlag9(does(nameof(StopPrintAsync)) || does(nameof(ResetAsync)));
+        host.SetFlag7(host.GetFlag8() || host.GetFlag9());
+        host.SetFlag11(does(nameof(ExposeLayerAsync)));
+        host.SetFlag12(host.GetFlag11());
+        host.SetFlag13(does(nameof(ValidateAsync)));
+        host.SetFlag10(host.GetFlag11() || host.GetFlag13());
+        host.SetFlag15(does(nameof(UpdateFirmwareAsync)));
+        host.SetFlag16(host.GetFlag15());
+        host.SetFlag17(does(nameof(ReadFileAsync)));
+        host.SetFlag18(does(nameof(DeleteFileAsync)));
+        host.SetFlag19(does(nameof(PowerOffAsync)));
+        host.SetFlag14(host.GetFlag15() || host.GetFlag17() || host.GetFlag18() || host.GetFlag19());
+        host.SetFlag21(does(nameof(ResetAsync)));
+        host.SetFlag22(does(nameof(HomeAxisAsync)) || does(nameof(MoveToPositionAsync)));
+        host.SetFlag20(host.GetFlag21() || host.GetFlag22());
+        host.SetFlag26(this is SdcpPrinterClient);
+        host.SetFlag27(this is EvreViaConnector || this is NanoDlpConnector);
+        return host;
     }
 
     public string GetName()
@@ -260,7 +298,7 @@ internal abstract class DeviceConnectorBase
         return busy;
     }
 
-    public bool IsPrinting() => IsBusy();
+    public bool IsPrinting() => IsReady();
 
     public bool IsEnabled()
     {
