@@ -13,7 +13,9 @@ using Xunit;
 /// Printer connection (jobs G1-G11): the HTTP POST upload of a slice job (G9) to a stand-in printer on
 /// 127.0.0.1 that the machine's upload settings point at, through the uploader its panel builds; the
 /// MiiCraft connector (G4) and EvreVia discovery (G5) against stand-in printers, the external program
-/// (G10), and the connectors' choice and address rules (G1, G3, G5-G7).
+/// (G10), and the connectors' choice and address rules (G1, G3, G5-G7); the connect page of the send
+/// command (G1) and the printer control panel (G2) driven through their buttons' handlers against the
+/// MiiCraft stand-in, and the capabilities each connector's host offers.
 /// </summary>
 [Collection("Program state")]
 public class PrinterConnectionTests
@@ -322,5 +324,160 @@ public class PrinterConnectionTests
             Assert.Equal(0, printer.State);
             Assert.False(connector.IsBusy());
         }
+    }
+
+    /// <summary>Answers every question with Reply and keeps what the program said.</summary>
+    private sealed class AnsweringLog : ActionLog
+    {
+        public readonly List<string> Said = new List<string>();
+        public bool Reply = true;
+        public void ShowNoticeWithTitle(string message, string title) => Said.Add(message);
+        public void ShowNotice(string message) => Said.Add(message);
+        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) => Said.Add(message);
+        public void ShowReport(string message, bool isError) => Said.Add(message);
+        public bool Confirm(string message, string title) { Said.Add(message); return Reply; }
+        public bool ConfirmWithLevel(string message, string title, AlertLevel level) => Confirm(message, title);
+        public bool? AskYesNo(string message, string title) => Confirm(message, title);
+        public void ShowInfo(string message) => Said.Add(message);
+        public void ShowInfoWithTitle(string message, string title) => Said.Add(message);
+        public void ShowWarning(string message) => Said.Add(message);
+        public void ShowError(string message) => Said.Add(message);
+        public void ShowException(Exception ex, string message, string title) => Said.Add(message + ex);
+        public void CopyToClipboard(string text, bool showMessage) { }
+    }
+
+    private static object Field(object target, string name) =>
+        target.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
+
+    /// <summary>
+    /// A button's click handler on the page, then the page's thread runs what the handler awaits
+    /// (its controls put the window message loop there) until done holds, up to 20 s.
+    /// </summary>
+    private static void Click(object page, string handler, Func<bool> done)
+    {
+        page.GetType().GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, new object[] { page, EventArgs.Empty });
+        for (int i = 0; i < 1000 && !done(); i++)
+        {
+            System.Windows.Forms.Application.DoEvents();
+            System.Threading.Thread.Sleep(20);
+        }
+        Assert.True(done(), handler + string.Join("|", ((AnsweringLog)AppBootstrap.GetLogger()).Said));
+    }
+
+    /// <summary>
+    /// Runs a page job against a MiiCraft stand-in the current machine points at, with questions
+    /// answered yes and the connector's reports run in place (no window); puts everything back.
+    /// </summary>
+    private static void WithMiiCraftMachine(MiteZa.Stubs.MiiCraftPrinter printer, Action<Machine> job)
+    {
+        Machine machine = CurrentMachine();
+        FDeviceConnectorType type = machine.DeviceConnectorType;
+        string address = machine.DeviceConnectorMachineAddress;
+        bool section = machine.SectionDeviceConnector, headless = AppBootstrap.Headless;
+        ActionLog log = AppBootstrap.GetLogger();
+        System.Threading.SynchronizationContext context = System.Threading.SynchronizationContext.Current;
+        try
+        {
+            machine.DeviceConnectorType = FDeviceConnectorType.YoungOptics_Miicraft;
+            machine.SectionDeviceConnector = true;
+            machine.DeviceConnectorMachineAddress = printer.Url + StringPool.GetString(313629736);
+            AppBootstrap.SetLogger(new AnsweringLog());
+            AppBootstrap.Headless = true;
+            job(machine);
+        }
+        finally
+        {
+            System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+            AppBootstrap.Headless = headless;
+            AppBootstrap.SetLogger(log);
+            machine.DeviceConnectorType = type;
+            machine.DeviceConnectorMachineAddress = address;
+            machine.SectionDeviceConnector = section;
+        }
+    }
+
+    [Fact]
+    public void G1_ConnectPageOfSendPrintJobConnectsToTheMachinesPrinterAndUploadsTheJob()
+    {
+        string job = Path.Combine(Path.GetTempPath(), "miteza-page-job" + StringPool.GetString(313629928));
+        File.WriteAllBytes(job, new byte[] { 5, 6, 7 });
+        using (var printer = new MiteZa.Stubs.MiiCraftPrinter())
+            WithMiiCraftMachine(printer, machine =>
+            {
+                // As GenericDeviceConnectorCommand.SendPrintJob builds it, without showing it.
+                DeviceConnectorBase connector = DeviceConnectorBase.CreateConnector(machine.DeviceConnectorType);
+                var page = new PrinterConnectPage(AppBootstrap.ResourceProvider.GetPathProvider(), AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313651143), true), connector, job);
+                var upload = (IFileEntry)Field(page, "uploadButton");
+
+                Click(page, "OnConnectClick", connector.IsConnected);
+                Click(page, "OnUploadClick", () => upload.GetFileName() == ResourceStrings.GetString107());
+
+                Assert.Equal(new byte[] { 5, 6, 7 }, printer.Files[Path.GetFileName(job)].Value);
+                Assert.Equal(connector.GetStatus().ToString(), ((TextBox2)Field(page, "statusTextBox")).GetText());
+            });
+    }
+
+    [Fact]
+    public void G2_PrinterControlPanelShowsTheMiiCraftStatusAndStartsAndStopsThePrint()
+    {
+        if (AppBootstrap.GetMainForm() == null)
+            AppBootstrap.SetMainForm(new MainPresenter(AppBootstrap.ResourceProvider.GetCache()));
+        using (var printer = new MiteZa.Stubs.MiiCraftPrinter { State = 1, JobName = "miteza-job", CuringTime = 5 })
+            WithMiiCraftMachine(printer, machine =>
+            {
+                ToolbarCommands.PrintChecks.RaiseChanged(EventArgs.Empty);
+                var page = Assert.IsType<MachinePageViewModel>(AppBootstrap.GetMainForm().GetCurrentTool());
+                try
+                {
+                    var connector = (DeviceConnectorBase)Field(page, "connector");
+                    var status = (StatusLabel)Field(page, "statusLabel");
+                    Click(page, "OnConnectClick", connector.IsConnected);
+                    // The connect reads the status before it counts as connected; the refresh button
+                    // (the search button, which asks a MiiCraft for its status) shows it connected.
+                    Click(page, "OnSearchDevicesClick", () => status.GetText() == connector.GetStatusText());
+                    Assert.StartsWith(ResourceStrings.LocalizedString149(), status.GetText());
+                    Assert.Contains("stand-in", ((StatusLabel)Field(page, "machineNameLabel")).GetText());
+
+                    // Print starts the job the printer holds; it then reports printing.
+                    Click(page, "OnPrintClick", connector.IsPrinting);
+                    Assert.Equal(3, printer.State);
+                    Assert.True(((IFileEntry)Field(page, "stopButton")).GetIsVisible());
+
+                    // The printer pauses; the page's refresh sees it and stop ends the paused print.
+                    printer.State = 4;
+                    Click(page, "OnSearchDevicesClick", connector.IsBusy);
+                    Click(page, "OnStopClick", () => printer.State == 0 && !connector.IsBusy());
+                }
+                finally
+                {
+                    AppBootstrap.GetMainForm().CloseActiveTool();
+                }
+            });
+    }
+
+    [Fact]
+    public void ConnectorsOfferTheControlsWhoseOperationTheyCarryOut()
+    {
+        CurrentMachine();
+        ConnectorHost upload = DeviceConnectorBase.CreateConnector(FDeviceConnectorType.HTTP_Post).GetHost();
+        ConnectorHost miiCraft = DeviceConnectorBase.CreateConnector(FDeviceConnectorType.YoungOptics_Miicraft).GetHost();
+        ConnectorHost nano = DeviceConnectorBase.CreateConnector(FDeviceConnectorType.NanoDLP).GetHost();
+        ConnectorHost evreVia = DeviceConnectorBase.CreateConnector(FDeviceConnectorType.EvreVia).GetHost();
+        ConnectorHost sdcp = DeviceConnectorBase.CreateConnector(FDeviceConnectorType.Chitubox_SDCP).GetHost();
+
+        // The generic uploader connects and uploads under a name of the user's; nothing else.
+        Assert.True(upload.SupportsConnect() && upload.SupportsUpload() && upload.SupportsRemoteFileName());
+        Assert.False(upload.SupportsDeviceSearch() || upload.SupportsPrintControl() || upload.SupportsFileManagement() || upload.SupportsExposure() || upload.SupportsMaintenance());
+        // MiiCraft prints, stops, exposes and manages its files, with no profiles.
+        Assert.True(miiCraft.SupportsPrinting() && miiCraft.SupportsStop() && miiCraft.SupportsExposeOn() && miiCraft.SupportsReadFile() && miiCraft.SupportsDeleteFile() && miiCraft.SupportsFileList());
+        Assert.False(miiCraft.SupportsProfiles() || miiCraft.SupportsPowerOff() || miiCraft.CanMove() || miiCraft.SupportsRemoteFileName());
+        // Profiles come with the connectors whose upload takes one.
+        Assert.True(nano.SupportsProfiles() && nano.UsesPrintProfile() && evreVia.UsesPrintProfile());
+        Assert.False(nano.SupportsPrintControl() || miiCraft.UsesPrintProfile() || sdcp.UsesPrintProfile());
+        // Only SDCP starts a print of a file picked in the printer's list; it and EvreVia search.
+        Assert.True(sdcp.RequiresFileSelection() && sdcp.SupportsDeviceSearch() && evreVia.SupportsDeviceSearch() && sdcp.CanMove());
+        Assert.False(miiCraft.RequiresFileSelection() || evreVia.SupportsPrinting());
+        foreach (ConnectorHost host in new[] { upload, miiCraft, nano, evreVia, sdcp })
+            Assert.False(host.AllowsUploadWhilePrinting() || host.AutoConnectOnStart() || host.AutoSearchOnStart());
     }
 }
