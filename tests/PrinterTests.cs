@@ -206,6 +206,8 @@ public class PrinterConnectionTests
         FDevice device = Assert.Single(connector.GetDevices());
         Assert.Equal("127.0.0.1", device.IpAddress);
         Assert.Contains("SN42", device.Name);
+        // With no profile loaded the model list answers an error without a request.
+        Assert.False(connector.UpdateFirmwareAsync().Result.GetValue());
     }
 
     [Fact]

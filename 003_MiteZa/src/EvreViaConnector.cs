@@ -16,7 +16,7 @@ internal sealed class EvreViaConnector : DeviceConnectorBase
     private HttpClient httpClient = new HttpClient();
     private string baseUrl;
     private List<FEvreViaModel> evreViaModels;
-    private List<FEvreViaProfile> evreViaProfiles;
+    private List<FEvreViaProfile> evreViaProfiles = new List<FEvreViaProfile>();
 
     /// <summary>
     /// Picks a file in the folder by suffix, preferring the first suffix over the second; if
