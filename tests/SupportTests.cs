@@ -292,16 +292,17 @@ public class SupportTests : IDisposable
         AppBootstrap.GetMainForm().View.SetSelectionOutline(new List<Triangle2>());
     }
 
-    [Fact]
-    public void E17_InkjetSlicingAddsSupportOnTheContours()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void E17_InkjetSlicingAddsSupportOnTheContoursOrInThePixels(bool inPixels)
     {
-        // (The pixel post-processor variant reads the written layer files back and fails on this
-        // machine's PNG-zip output: see the report.)
-        bool inPixels = false;
         RaisedPart();
         var machine = PrintSession.GetCurrentMachine();
-        var (type, add, pixels) = (machine.Type, machine.InkjetAddSupport, machine.InkjetAddSupportInPixelPostProcessor);
-        (machine.Type, machine.InkjetAddSupport, machine.InkjetAddSupportInPixelPostProcessor) = (MiteZa.fsettings.MachineType.Inkjet, true, inPixels);
+        var (type, add, pixels, names) = (machine.Type, machine.InkjetAddSupport, machine.InkjetAddSupportInPixelPostProcessor, machine.SliceFileName);
+        // The layer file name numbered by the layer placeholder (the pooled default carries none, so
+        // every layer would share one file).
+        (machine.Type, machine.InkjetAddSupport, machine.InkjetAddSupportInPixelPostProcessor, machine.SliceFileName) = (MiteZa.fsettings.MachineType.Inkjet, true, inPixels, StringPool.GetString(313730258));
         string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sup2-inkjet-" + Guid.NewGuid().ToString("N"));
         System.IO.Directory.CreateDirectory(folder);
         try
@@ -315,10 +316,15 @@ public class SupportTests : IDisposable
             job.SetActive(true);
             Assert.Null(error);
             Assert.NotNull(written);
+            // The bottom layer lies 5 mm under the part: the pixel pass grows support down to it (the
+            // contour pass puts its dots on the layers that hold the part's outlines only).
+            PrintJob exporter = job.GetExporter();
+            using (var bottom = SkiaSharp.SKBitmap.Decode(exporter.FilePath + FileSystemUtils.GetDirectorySeparator() + exporter.Slices[0].Filename))
+                Assert.Equal(inPixels, bottom.Pixels.Any(p => p.Red == machine.InkjetSupportColor));
         }
         finally
         {
-            (machine.Type, machine.InkjetAddSupport, machine.InkjetAddSupportInPixelPostProcessor) = (type, add, pixels);
+            (machine.Type, machine.InkjetAddSupport, machine.InkjetAddSupportInPixelPostProcessor, machine.SliceFileName) = (type, add, pixels, names);
             System.IO.Directory.Delete(folder, true);
         }
     }
