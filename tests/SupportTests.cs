@@ -329,13 +329,32 @@ public class SupportTests : IDisposable
         }
     }
 
-    [Fact]
-    public void E14_SprueBarToolAttachesASprueBarToThePart()
+    [Theory]
+    [InlineData("bar", typeof(JunctionPathItem))]
+    [InlineData("single", typeof(SprueSingle))]
+    [InlineData("multi", typeof(MultiSprue))]
+    [InlineData("multi feature", typeof(SprueMultiFeature))]
+    [InlineData("star", typeof(SprueStarBuilder))]
+    [InlineData("ring", typeof(SprueRingElement))]
+    [InlineData("curve", typeof(SprueLongElement))]
+    [InlineData("reservoir", typeof(FSprueReservoirInternal))]
+    public void E14_SprueToolAttachesItsSprueToThePart(string tool, Type expected)
     {
         StlModel part = RaisedPart();
         EnsureMainWindow();
-        ToolbarCommands.SprueBar.RaiseChanged();
+        var tools = new Dictionary<string, DocumentBase> { ["bar"] = ToolbarCommands.SprueBar, ["single"] = ToolbarCommands.InfoPanel, ["multi"] = ToolbarCommands.Settings, ["multi feature"] = ToolbarCommands.StartupScreen, ["star"] = ToolbarCommands.SprueStarSettings, ["ring"] = ToolbarCommands.SprueConnection, ["curve"] = ToolbarCommands.Curve, ["reservoir"] = ToolbarCommands.SprueReservoir };
+        tools[tool].RaiseChanged();
         PickAndEnter(part, new Vector32(-3f, 0f, 5f), new Vector32(3f, 0f, 5f));
-        Assert.Contains(part.GetChildren2(), c => c is JunctionPathItem);
+        Assert.Contains(part.GetChildren2(), c => expected.IsInstanceOfType(c));
+    }
+
+    [Fact]
+    public void E8_SupportConnectorJoinsTwoPointsOnThePartWithATippedBeam()
+    {
+        StlModel part = RaisedPart();
+        EnsureMainWindow();
+        ToolbarCommands.SupportConnector.RaiseChanged();
+        PickAndEnter(part, new Vector32(-3f, 0f, 5f), new Vector32(3f, 0f, 5f));
+        Assert.True(StructureMembers(part) >= 2);
     }
 }
