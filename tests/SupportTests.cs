@@ -357,4 +357,22 @@ public class SupportTests : IDisposable
         PickAndEnter(part, new Vector32(-3f, 0f, 5f), new Vector32(3f, 0f, 5f));
         Assert.True(StructureMembers(part) >= 2);
     }
+
+    [Fact]
+    public void E15_OutlinePreviewMergesTheSupportsOfTheSelectedPartIntoOneMesh()
+    {
+        StlModel part = RaisedPart();
+        // A meshed support under the part: the volume support of E4.
+        var settings = new VolumeSupportSettings { PlacementType = MiteZa.fsettings.VolumeSupportPlacement.ManualPolygonSelection };
+        settings.SelectedPoints = new List<Vector32> { new Vector32(-3f, -3f, 5f), new Vector32(3f, -3f, 5f), new Vector32(3f, 3f, 5f), new Vector32(-3f, 3f, 5f) };
+        settings.ValidateFilters(new string[0]);
+        ToolbarCommands.VolumeSupport.Generate(null, null, settings);
+        WaitForBackgroundWork();
+        int supportTriangles = part.GetAllParts(false).Sum(m => m.GetTriangles().Length);
+        Assert.True(supportTriangles > 0);
+        part.ShowForLayer(0);
+        ToolbarCommands.ObjectDiagram.RaiseChanged();
+        SceneObject outline = part.GetChildren2().Single(c => c.GetType() == typeof(SceneObject));
+        Assert.Equal(supportTriangles, outline.GetChildren().Single().GetTriangles().Length);
+    }
 }
