@@ -375,4 +375,25 @@ public class SupportTests : IDisposable
         SceneObject outline = part.GetChildren2().Single(c => c.GetType() == typeof(SceneObject));
         Assert.Equal(supportTriangles, outline.GetChildren().Single().GetTriangles().Length);
     }
+
+    [Fact]
+    public void E11_ShellSupportCopiesThePickedSupportMemberAcrossThePlane()
+    {
+        StlModel part = RaisedPart();
+        EnsureMainWindow();
+        ToolbarCommands.SingleSupport.RaiseChanged();
+        PickAndEnter(part, new Vector32(-3f, 0f, 5f));
+        StructureModel structure = part.GetChildren2().OfType<StructureModel>().Single();
+        int nodes = structure.GetNodes().Count;
+        ToolbarCommands.ShellSupport.RaiseChanged();
+        // A click on the part places the plane; a click on a support member (its pick id given as a
+        // picking pass gives it) picks the member; Enter copies it.
+        MessageBus.GetInstance().Publish(new SupportSegmentData(0, 0, 0, part, new Vector32(0f, 0f, 5f), new Vector32(0f, 0f, -1f), default(Triangle2), 0, default(ValueRange)));
+        BeamNode node = structure.GetNodes().First();
+        DragLimits.WriteSeedState(node);
+        MessageBus.GetInstance().Publish(new LinkedEditRequest(part, structure, node.GetFlags(), node.Position, node.Position, Guid.Empty));
+        PrintSession.ActiveTool.ApplyChanges();
+        PrintSession.ResetActiveTool();
+        Assert.True(structure.GetNodes().Count > nodes);
+    }
 }
