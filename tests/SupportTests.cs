@@ -11,26 +11,31 @@ using Xunit;
 [Collection("Program state")]
 public class SupportTests : IDisposable
 {
-    /// <summary>An importer whose file is a box given by its corners (as the point-file importer builds one).</summary>
+    /// <summary>An importer whose file holds boxes given by their corners (as the point-file importer builds one).</summary>
     private sealed class BoxImporter : ImporterBase
     {
-        private readonly Vector32 low, high;
+        private readonly Vector32[] corners;
 
-        public BoxImporter(Vector32 low, Vector32 high) : base(null, null, "box.stl")
+        /// <param name="corners">Low and high corner of each box, in pairs.</param>
+        public BoxImporter(params Vector32[] corners) : base(null, null, "box.stl")
         {
             hasPartTransforms = true;
             autoPlaceSingle = false;
-            this.low = low;
-            this.high = high;
+            this.corners = corners;
         }
 
         protected override void __nc885941863de6cebb31da6e7()
         {
-            Vector32[] c = Enumerable.Range(0, 8).Select(i => new Vector32((i & 1) == 0 ? low.dje_z5XAZZ6P4_ejd : high.dje_z5XAZZ6P4_ejd, (i & 2) == 0 ? low.dje_zVHWSGFPQ_ejd : high.dje_zVHWSGFPQ_ejd, (i & 4) == 0 ? low.dje_zHB4QJAM3_ejd : high.dje_zHB4QJAM3_ejd)).ToArray();
             int[] faces = { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
-            Vector32[] vertices = faces.Select(i => c[i]).ToArray();
-            var triangles = new Triangle[12];
-            for (int i = 0; i < 12; i++)
+            var vertices = new List<Vector32>();
+            for (int b = 0; b < corners.Length; b += 2)
+            {
+                Vector32 low = corners[b], high = corners[b + 1];
+                Vector32[] c = Enumerable.Range(0, 8).Select(i => new Vector32((i & 1) == 0 ? low.dje_z5XAZZ6P4_ejd : high.dje_z5XAZZ6P4_ejd, (i & 2) == 0 ? low.dje_zVHWSGFPQ_ejd : high.dje_zVHWSGFPQ_ejd, (i & 4) == 0 ? low.dje_zHB4QJAM3_ejd : high.dje_zHB4QJAM3_ejd)).ToArray();
+                vertices.AddRange(faces.Select(i => c[i]));
+            }
+            var triangles = new Triangle[vertices.Count / 3];
+            for (int i = 0; i < triangles.Length; i++)
             {
                 Vector32 e1 = vertices[i * 3 + 1] - vertices[i * 3];
                 Vector32 e2 = vertices[i * 3 + 2] - vertices[i * 3];
@@ -39,13 +44,13 @@ public class SupportTests : IDisposable
             }
             var mesh = new ConnectedMesh(PrintSession.NextObjectColor());
             mesh.SetTriangles(triangles);
-            triangleVertexSets.Add(vertices);
+            triangleVertexSets.Add(vertices.ToArray());
             importedParts.Add(new StlModel(GetFileName(), mesh));
         }
     }
 
     /// <summary>A box part 10 x 10 x 2 mm raised 5 mm above the platform, selected, on a cleared platform.</summary>
-    private static StlModel RaisedPart()
+    private static StlModel RaisedPart(params Vector32[] moreBoxes)
     {
         Program.StartBehindTheChecks();
         AppBootstrap.Headless = true;
@@ -58,7 +63,7 @@ public class SupportTests : IDisposable
             PrintSession.RefreshSliceState();
         }
         PrintSession.Models.Clear();
-        var importer = new BoxImporter(new Vector32(-5f, -5f, 5f), new Vector32(5f, 5f, 7f));
+        var importer = new BoxImporter(new[] { new Vector32(-5f, -5f, 5f), new Vector32(5f, 5f, 7f) }.Concat(moreBoxes).ToArray());
         importer.SetActive(true);
         importer.FinalizeImport();
         return PrintSession.Models.Single();
@@ -66,6 +71,9 @@ public class SupportTests : IDisposable
 
     public void Dispose()
     {
+        // Tool panels a test opened (they listen to clicks and selections) close as the next tool would close them.
+        PrintSession.ResetActiveTool();
+        AppBootstrap.GetMainForm()?.CloseActiveTool();
         AppBootstrap.Headless = false;
         PrintSession.Models.Clear();
         PrintSession.SetActiveOverlay(null);
@@ -395,5 +403,43 @@ public class SupportTests : IDisposable
         PrintSession.ActiveTool.ApplyChanges();
         PrintSession.ResetActiveTool();
         Assert.True(structure.GetNodes().Count > nodes);
+    }
+
+    [Fact]
+    public void E10_ShellCopyPutsTheBaseShellsSupportsUnderTheOtherShell()
+    {
+        // Two equal boxes, 20 mm apart, as two shells of one part; a single support under the first.
+        StlModel part = RaisedPart(new Vector32(15f, -5f, 5f), new Vector32(25f, 5f, 7f));
+        EnsureMainWindow();
+        ToolbarCommands.SingleSupport.RaiseChanged();
+        PickAndEnter(part, new Vector32(-3f, 0f, 5f));
+        StructureModel structure = part.GetChildren2().OfType<StructureModel>().Single();
+        int nodes = structure.GetNodes().Count;
+        ToolbarCommands.ShellSupportCopy.RaiseChanged();
+        var planner = (FloorPlanner)AppBootstrap.GetMainForm().GetCurrentTool();
+        // A click on the first shell (triangle 0) makes it the base; one on the second (triangle 12)
+        // searches its placement.
+        foreach (int triangle in new[] { 0, 12 })
+            MessageBus.GetInstance().Publish(new SupportSegmentData(0, 0, 0, part, new Vector32(0f, 0f, 5f), new Vector32(0f, 0f, -1f), default(Triangle2), triangle, default(ValueRange)));
+        WaitUntilNoOverlay();
+        // A click on a support member (its pick id given as a picking pass gives it) makes its
+        // structure the one to copy; then the panel's apply button.
+        BeamNode node = structure.GetNodes().First();
+        DragLimits.WriteSeedState(node);
+        MessageBus.GetInstance().Publish(new LinkedEditRequest(part, structure, node.GetFlags(), node.Position, node.Position, Guid.Empty));
+        typeof(FloorPlanner).GetMethod("OnApplyClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(planner, new object[] { null, EventArgs.Empty });
+        WaitUntilNoOverlay();
+        PrintSession.ResetActiveTool();
+        // The picked tip, moved as the second shell lies to the first: 20 mm along X.
+        List<BeamNode> all = part.GetChildren2().OfType<StructureModel>().SelectMany(s => s.GetNodes()).ToList();
+        Assert.Equal(nodes + 1, all.Count);
+        Assert.Contains(all, n => Math.Abs(n.Position.X - (node.Position.X + 20f)) < 1e-3f && Math.Abs(n.Position.Y - node.Position.Y) < 1e-3f && Math.Abs(n.Position.Z - node.Position.Z) < 1e-3f);
+    }
+
+    private static void WaitUntilNoOverlay()
+    {
+        for (int i = 0; i < 600 && PrintSession.GetActiveOverlay() != null; i++)
+            System.Threading.Thread.Sleep(100);
+        Assert.Null(PrintSession.GetActiveOverlay());
     }
 }
