@@ -249,10 +249,11 @@ public class SupportTests : IDisposable
     {
         public readonly ActionLog inner = AppBootstrap.GetLogger();
         public readonly List<string> Asked = new List<string>();
+        public readonly List<string> Shown = new List<string>();
         public bool Confirm(string message, string title) { Asked.Add(message); return true; }
         public void ShowNoticeWithTitle(string message, string title) => inner.ShowNoticeWithTitle(message, title);
         public void ShowNotice(string message) => inner.ShowNotice(message);
-        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) => inner.ShowMessage(message, title, level);
+        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) => Shown.Add(message);
         public void ShowReport(string message, bool isError) => inner.ShowReport(message, isError);
         public bool ConfirmWithLevel(string message, string title, AlertLevel level) => inner.ConfirmWithLevel(message, title, level);
         public bool? AskYesNo(string message, string title) => inner.AskYesNo(message, title);
@@ -441,5 +442,54 @@ public class SupportTests : IDisposable
         for (int i = 0; i < 600 && PrintSession.GetActiveOverlay() != null; i++)
             System.Threading.Thread.Sleep(100);
         Assert.Null(PrintSession.GetActiveOverlay());
+    }
+
+    [Theory]
+    [InlineData("base plate", typeof(BasePlateSupport))]
+    [InlineData("feet connector", typeof(SupportFeetConnector))]
+    public void E6_BasePlateAndFeetConnectorCommandsAddTheProfilesFootUnderTheSelectedPart(string command, Type expected)
+    {
+        StlModel part = RaisedPart();
+        ToolbarCommands.Support.Execute();
+        WaitForBackgroundWork();
+        part.ShowForLayer(0);
+        (command == "base plate" ? (DocumentBase)ToolbarCommands.BasePlateSupport : ToolbarCommands.SupportFeetConnector).RaiseChanged();
+        SceneObject foot = part.GetChildren2().Single(c => expected.IsInstanceOfType(c));
+        Assert.NotSame(PrintSession.GetCurrentSupportProfile().SupportBasePlateSetting, foot.GetSettings());
+        Assert.NotSame(PrintSession.GetCurrentSupportProfile().SupportFeetConnectorSettings, foot.GetSettings());
+        // One undo step takes it away again.
+        PrintSession.ActiveDocument.Undo();
+        Assert.DoesNotContain(part.GetChildren2(), c => expected.IsInstanceOfType(c));
+    }
+
+    [Fact]
+    public void E6_BaseConnectorJoinsTheSelectedPartsAndWantsTwoOfThem()
+    {
+        StlModel first = RaisedPart();
+        var log = new AnsweringLog();
+        AppBootstrap.SetLogger(log);
+        try
+        {
+            // One part selected: the command warns and adds nothing.
+            first.ShowForLayer(0);
+            ToolbarCommands.Connector.RaiseChanged();
+            Assert.Single(log.Shown);
+            Assert.Empty(first.GetChildren2());
+            var importer = new BoxImporter(new Vector32(15f, -5f, 5f), new Vector32(25f, 5f, 7f));
+            importer.SetActive(true);
+            importer.FinalizeImport();
+            StlModel second = PrintSession.Models.Single(m => m != first);
+            first.ShowForLayer(0);
+            second.ShowForLayer(0);
+            ToolbarCommands.Connector.RaiseChanged();
+        }
+        finally
+        {
+            AppBootstrap.SetLogger(log.inner);
+        }
+        SupportConnector connector = first.GetChildren2().OfType<SupportConnector>().Single();
+        Assert.Equal(PrintSession.Models.Select(m => m.Id), connector.GetPointIds());
+        // One bar between the two part centres.
+        Assert.NotEmpty(connector.GetChildren().Single().GetTriangles());
     }
 }

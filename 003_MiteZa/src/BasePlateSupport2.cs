@@ -22,4 +22,19 @@ internal sealed class BasePlateSupport2 : ToolWindowBase
     {
         return ResourceStrings.GetText017();
     }
+
+    /// <summary>
+    /// Places the support profile's base plate under each selected part, as the profile's base
+    /// plate foot does after automatic supports (SupportBuilder.AddFoot), in one undo step.
+    /// </summary>
+    protected override void OnChanged(System.EventArgs e)
+    {
+        base.OnChanged(e);
+        if (!SelectionHelper.SelectOneOrWarn(true))
+            return;
+        CompositeNode root = new CompositeNode();
+        foreach (MiteZa.objects.StlModel model in PrintSession.GetVisibleModels())
+            root.Add(new ElementBinding(model, new BasePlateSupport(ResourceStrings.GetText162(), model, (MiteZa.objects.FSupportBasePlateSetting)PrintSession.GetCurrentSupportProfile().SupportBasePlateSetting.Clone())));
+        PrintSession.ActiveDocument.RecordAction(root, false);
+    }
 }

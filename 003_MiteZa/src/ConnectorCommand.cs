@@ -22,4 +22,20 @@ internal sealed class ConnectorCommand : ToolWindowBase
     {
         return ResourceStrings.GetText161();
     }
+
+    /// <summary>
+    /// Joins the selected parts with base connector bars (SupportConnector) built from the support
+    /// profile's base connector settings; the connector hangs under the first selected part.
+    /// </summary>
+    protected override void OnChanged(System.EventArgs e)
+    {
+        base.OnChanged(e);
+        if (!SelectionHelper.SelectMultipleOrWarn(false))
+            return;
+        System.Collections.Generic.List<MiteZa.objects.StlModel> models = PrintSession.GetVisibleModels();
+        SupportConnector connector = new SupportConnector(models[0], null, GetToolName());
+        connector.SetPointIds(models.ConvertAll(m => m.Id));
+        connector.ApplySettings(PrintSession.GetCurrentSupportProfile().SupportBaseConnectorSetting.Clone());
+        PrintSession.ActiveDocument.RecordAction(new ElementBinding(models[0], connector), false);
+    }
 }

@@ -9,6 +9,17 @@ internal sealed class SupportConnector : SceneObject, IPersistable
 {
     private List<Guid> childrenList;
 
+    /// <summary>
+    /// For the reader: children, settings and parent are set while loading.
+    /// </summary>
+    public SupportConnector()
+    {
+    }
+
+    public SupportConnector(StlModel parent, FSupportBaseConnectorSettings settings, string name) : base(parent, settings, name)
+    {
+    }
+
     public void WriteProperties(DataWriter serializer)
     {
         if (!TypeRegistry.SkipBaseData)

@@ -49,6 +49,21 @@ internal sealed class SupportFeetConnectorCommand : ToolWindowBase
 	{
 		return ResourceStrings.ResourceString316();
 	}
+
+	/// <summary>
+	/// Joins the support feet of each selected part with the profile's feet connector, as the
+	/// profile's feet connector foot does after automatic supports (SupportBuilder.AddFoot).
+	/// </summary>
+	protected override void OnChanged(EventArgs e)
+	{
+		base.OnChanged(e);
+		if (!SelectionHelper.SelectOneOrWarn(true))
+			return;
+		CompositeNode root = new CompositeNode();
+		foreach (MiteZa.objects.StlModel model in PrintSession.GetVisibleModels())
+			root.Add(new ElementBinding(model, new SupportFeetConnector(model, (MiteZa.objects.FSupportFeetConnectorSettings)PrintSession.GetCurrentSupportProfile().SupportFeetConnectorSettings.Clone())));
+		PrintSession.ActiveDocument.RecordAction(root, false);
+	}
 }
 
 [FileType(MiteZa.io.FTypes.FSlcFileDisplay)]
