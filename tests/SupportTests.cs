@@ -492,4 +492,36 @@ public class SupportTests : IDisposable
         // One bar between the two part centres.
         Assert.NotEmpty(connector.GetChildren().Single().GetTriangles());
     }
+
+    [Fact]
+    public void E11_SupportGroupGivesTheOtherPartsMeshesToTheChosenPartAsSupports()
+    {
+        StlModel receiver = RaisedPart();
+        var importer = new BoxImporter(new Vector32(15f, -5f, 0f), new Vector32(25f, 5f, 5f));
+        importer.SetActive(true);
+        importer.FinalizeImport();
+        StlModel giver = PrintSession.Models.Single(m => m != receiver);
+        receiver.ShowForLayer(0);
+        giver.ShowForLayer(0);
+        // The page SupportGroupCommand opens on the selected parts (its Update shows it as a dialog):
+        // the receiver chosen in its list, then OK.
+        List<StlModel> models = PrintSession.GetVisibleModels();
+        var page = new ObjectGraphPage(AppBootstrap.ResourceProvider.CreateEntry(nameof(ToolbarCommands.SupportGroup), true), models);
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        ((ISelectableList<ImageListItem>)typeof(ObjectGraphPage).GetField("modelList", flags).GetValue(page)).SetSelectedIndex(models.IndexOf(receiver));
+        typeof(ObjectGraphPage).GetMethod("OnPrimaryChanged", flags).Invoke(page, new object[] { null, EventArgs.Empty });
+        BasicMeshSupport support = receiver.GetChildren2().OfType<BasicMeshSupport>().Single();
+        Assert.Equal(12, support.GetChildren().Single().GetTriangles().Length);
+    }
+
+    [Fact]
+    public void E12_EyewearEditingStaysClosedOutsideItsWhiteLabel()
+    {
+        RaisedPart();
+        EnsureMainWindow();
+        Assert.NotEqual(MiteZa.WhiteLabel.DordaNor, FWinForms.UiTheme.GetWhiteLabel());
+        Assert.False(ToolbarCommands.Eyewear.IsSupported());
+        ToolbarCommands.Eyewear.RaiseChanged();
+        Assert.False(AppBootstrap.GetMainForm().GetCurrentTool() is SupportEditor);
+    }
 }
