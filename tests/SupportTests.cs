@@ -260,7 +260,7 @@ public class SupportTests : IDisposable
         public void ShowInfo(string message) => inner.ShowInfo(message);
         public void ShowInfoWithTitle(string message, string title) => inner.ShowInfoWithTitle(message, title);
         public void ShowWarning(string message) => inner.ShowWarning(message);
-        public void ShowError(string message) => inner.ShowError(message);
+        public void ShowError(string message) => Shown.Add(message);
         public void ShowException(Exception ex, string message, string title) => inner.ShowException(ex, message, title);
         public void CopyToClipboard(string text, bool showMessage) => inner.CopyToClipboard(text, showMessage);
     }
@@ -523,5 +523,25 @@ public class SupportTests : IDisposable
         Assert.False(ToolbarCommands.Eyewear.IsSupported());
         ToolbarCommands.Eyewear.RaiseChanged();
         Assert.False(AppBootstrap.GetMainForm().GetCurrentTool() is SupportEditor);
+    }
+
+    [Fact]
+    public void E7_PlatformClosureWithoutAPlatformGeometryOnlyReportsIt()
+    {
+        RaisedPart();
+        EnsureMainWindow();
+        Assert.False(PrintSession.ComponentCache.ContainsKey(PrintSession.GetCurrentBuildPlatform().BpPlatformStlFileName ?? string.Empty));
+        var log = new AnsweringLog();
+        AppBootstrap.SetLogger(log);
+        try
+        {
+            ToolbarCommands.PlatformClosure.RaiseChanged();
+        }
+        finally
+        {
+            AppBootstrap.SetLogger(log.inner);
+        }
+        Assert.Single(log.Shown);
+        Assert.False(AppBootstrap.GetMainForm().GetCurrentTool() is SupportGeneratorPanel);
     }
 }
