@@ -11,26 +11,31 @@ using Xunit;
 [Collection("Program state")]
 public class SupportTests : IDisposable
 {
-    /// <summary>An importer whose file is a box given by its corners (as the point-file importer builds one).</summary>
+    /// <summary>An importer whose file holds boxes given by their corners (as the point-file importer builds one).</summary>
     private sealed class BoxImporter : ImporterBase
     {
-        private readonly Vector32 low, high;
+        private readonly Vector32[] corners;
 
-        public BoxImporter(Vector32 low, Vector32 high) : base(null, null, "box.stl")
+        /// <param name="corners">Low and high corner of each box, in pairs.</param>
+        public BoxImporter(params Vector32[] corners) : base(null, null, "box.stl")
         {
             hasPartTransforms = true;
             autoPlaceSingle = false;
-            this.low = low;
-            this.high = high;
+            this.corners = corners;
         }
 
         protected override void __nc885941863de6cebb31da6e7()
         {
-            Vector32[] c = Enumerable.Range(0, 8).Select(i => new Vector32((i & 1) == 0 ? low.dje_z5XAZZ6P4_ejd : high.dje_z5XAZZ6P4_ejd, (i & 2) == 0 ? low.dje_zVHWSGFPQ_ejd : high.dje_zVHWSGFPQ_ejd, (i & 4) == 0 ? low.dje_zHB4QJAM3_ejd : high.dje_zHB4QJAM3_ejd)).ToArray();
             int[] faces = { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
-            Vector32[] vertices = faces.Select(i => c[i]).ToArray();
-            var triangles = new Triangle[12];
-            for (int i = 0; i < 12; i++)
+            var vertices = new List<Vector32>();
+            for (int b = 0; b < corners.Length; b += 2)
+            {
+                Vector32 low = corners[b], high = corners[b + 1];
+                Vector32[] c = Enumerable.Range(0, 8).Select(i => new Vector32((i & 1) == 0 ? low.dje_z5XAZZ6P4_ejd : high.dje_z5XAZZ6P4_ejd, (i & 2) == 0 ? low.dje_zVHWSGFPQ_ejd : high.dje_zVHWSGFPQ_ejd, (i & 4) == 0 ? low.dje_zHB4QJAM3_ejd : high.dje_zHB4QJAM3_ejd)).ToArray();
+                vertices.AddRange(faces.Select(i => c[i]));
+            }
+            var triangles = new Triangle[vertices.Count / 3];
+            for (int i = 0; i < triangles.Length; i++)
             {
                 Vector32 e1 = vertices[i * 3 + 1] - vertices[i * 3];
                 Vector32 e2 = vertices[i * 3 + 2] - vertices[i * 3];
@@ -39,13 +44,13 @@ public class SupportTests : IDisposable
             }
             var mesh = new ConnectedMesh(PrintSession.NextObjectColor());
             mesh.SetTriangles(triangles);
-            triangleVertexSets.Add(vertices);
+            triangleVertexSets.Add(vertices.ToArray());
             importedParts.Add(new StlModel(GetFileName(), mesh));
         }
     }
 
     /// <summary>A box part 10 x 10 x 2 mm raised 5 mm above the platform, selected, on a cleared platform.</summary>
-    private static StlModel RaisedPart()
+    private static StlModel RaisedPart(params Vector32[] moreBoxes)
     {
         Program.StartBehindTheChecks();
         AppBootstrap.Headless = true;
@@ -58,7 +63,7 @@ public class SupportTests : IDisposable
             PrintSession.RefreshSliceState();
         }
         PrintSession.Models.Clear();
-        var importer = new BoxImporter(new Vector32(-5f, -5f, 5f), new Vector32(5f, 5f, 7f));
+        var importer = new BoxImporter(new[] { new Vector32(-5f, -5f, 5f), new Vector32(5f, 5f, 7f) }.Concat(moreBoxes).ToArray());
         importer.SetActive(true);
         importer.FinalizeImport();
         return PrintSession.Models.Single();
@@ -66,6 +71,9 @@ public class SupportTests : IDisposable
 
     public void Dispose()
     {
+        // Tool panels a test opened (they listen to clicks and selections) close as the next tool would close them.
+        PrintSession.ResetActiveTool();
+        AppBootstrap.GetMainForm()?.CloseActiveTool();
         AppBootstrap.Headless = false;
         PrintSession.Models.Clear();
         PrintSession.SetActiveOverlay(null);
@@ -241,17 +249,18 @@ public class SupportTests : IDisposable
     {
         public readonly ActionLog inner = AppBootstrap.GetLogger();
         public readonly List<string> Asked = new List<string>();
+        public readonly List<string> Shown = new List<string>();
         public bool Confirm(string message, string title) { Asked.Add(message); return true; }
         public void ShowNoticeWithTitle(string message, string title) => inner.ShowNoticeWithTitle(message, title);
         public void ShowNotice(string message) => inner.ShowNotice(message);
-        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) => inner.ShowMessage(message, title, level);
+        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) => Shown.Add(message);
         public void ShowReport(string message, bool isError) => inner.ShowReport(message, isError);
         public bool ConfirmWithLevel(string message, string title, AlertLevel level) => inner.ConfirmWithLevel(message, title, level);
         public bool? AskYesNo(string message, string title) => inner.AskYesNo(message, title);
         public void ShowInfo(string message) => inner.ShowInfo(message);
         public void ShowInfoWithTitle(string message, string title) => inner.ShowInfoWithTitle(message, title);
         public void ShowWarning(string message) => inner.ShowWarning(message);
-        public void ShowError(string message) => inner.ShowError(message);
+        public void ShowError(string message) => Shown.Add(message);
         public void ShowException(Exception ex, string message, string title) => inner.ShowException(ex, message, title);
         public void CopyToClipboard(string text, bool showMessage) => inner.CopyToClipboard(text, showMessage);
     }
@@ -292,16 +301,17 @@ public class SupportTests : IDisposable
         AppBootstrap.GetMainForm().View.SetSelectionOutline(new List<Triangle2>());
     }
 
-    [Fact]
-    public void E17_InkjetSlicingAddsSupportOnTheContours()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void E17_InkjetSlicingAddsSupportOnTheContoursOrInThePixels(bool inPixels)
     {
-        // (The pixel post-processor variant reads the written layer files back and fails on this
-        // machine's PNG-zip output: see the report.)
-        bool inPixels = false;
         RaisedPart();
         var machine = PrintSession.GetCurrentMachine();
-        var (type, add, pixels) = (machine.Type, machine.InkjetAddSupport, machine.InkjetAddSupportInPixelPostProcessor);
-        (machine.Type, machine.InkjetAddSupport, machine.InkjetAddSupportInPixelPostProcessor) = (MiteZa.fsettings.MachineType.Inkjet, true, inPixels);
+        var (type, add, pixels, names) = (machine.Type, machine.InkjetAddSupport, machine.InkjetAddSupportInPixelPostProcessor, machine.SliceFileName);
+        // The layer file name numbered by the layer placeholder (the pooled default carries none, so
+        // every layer would share one file).
+        (machine.Type, machine.InkjetAddSupport, machine.InkjetAddSupportInPixelPostProcessor, machine.SliceFileName) = (MiteZa.fsettings.MachineType.Inkjet, true, inPixels, StringPool.GetString(313730258));
         string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sup2-inkjet-" + Guid.NewGuid().ToString("N"));
         System.IO.Directory.CreateDirectory(folder);
         try
@@ -315,21 +325,223 @@ public class SupportTests : IDisposable
             job.SetActive(true);
             Assert.Null(error);
             Assert.NotNull(written);
+            // The bottom layer lies 5 mm under the part: the pixel pass grows support down to it (the
+            // contour pass puts its dots on the layers that hold the part's outlines only).
+            PrintJob exporter = job.GetExporter();
+            using (var bottom = SkiaSharp.SKBitmap.Decode(exporter.FilePath + FileSystemUtils.GetDirectorySeparator() + exporter.Slices[0].Filename))
+                Assert.Equal(inPixels, bottom.Pixels.Any(p => p.Red == machine.InkjetSupportColor));
         }
         finally
         {
-            (machine.Type, machine.InkjetAddSupport, machine.InkjetAddSupportInPixelPostProcessor) = (type, add, pixels);
+            (machine.Type, machine.InkjetAddSupport, machine.InkjetAddSupportInPixelPostProcessor, machine.SliceFileName) = (type, add, pixels, names);
             System.IO.Directory.Delete(folder, true);
         }
     }
 
-    [Fact]
-    public void E14_SprueBarToolAttachesASprueBarToThePart()
+    [Theory]
+    [InlineData("bar", typeof(JunctionPathItem))]
+    [InlineData("single", typeof(SprueSingle))]
+    [InlineData("multi", typeof(MultiSprue))]
+    [InlineData("multi feature", typeof(SprueMultiFeature))]
+    [InlineData("star", typeof(SprueStarBuilder))]
+    [InlineData("ring", typeof(SprueRingElement))]
+    [InlineData("curve", typeof(SprueLongElement))]
+    [InlineData("reservoir", typeof(FSprueReservoirInternal))]
+    public void E14_SprueToolAttachesItsSprueToThePart(string tool, Type expected)
     {
         StlModel part = RaisedPart();
         EnsureMainWindow();
-        ToolbarCommands.SprueBar.RaiseChanged();
+        var tools = new Dictionary<string, DocumentBase> { ["bar"] = ToolbarCommands.SprueBar, ["single"] = ToolbarCommands.InfoPanel, ["multi"] = ToolbarCommands.Settings, ["multi feature"] = ToolbarCommands.StartupScreen, ["star"] = ToolbarCommands.SprueStarSettings, ["ring"] = ToolbarCommands.SprueConnection, ["curve"] = ToolbarCommands.Curve, ["reservoir"] = ToolbarCommands.SprueReservoir };
+        tools[tool].RaiseChanged();
         PickAndEnter(part, new Vector32(-3f, 0f, 5f), new Vector32(3f, 0f, 5f));
-        Assert.Contains(part.GetChildren2(), c => c is JunctionPathItem);
+        Assert.Contains(part.GetChildren2(), c => expected.IsInstanceOfType(c));
+    }
+
+    [Fact]
+    public void E8_SupportConnectorJoinsTwoPointsOnThePartWithATippedBeam()
+    {
+        StlModel part = RaisedPart();
+        EnsureMainWindow();
+        ToolbarCommands.SupportConnector.RaiseChanged();
+        PickAndEnter(part, new Vector32(-3f, 0f, 5f), new Vector32(3f, 0f, 5f));
+        Assert.True(StructureMembers(part) >= 2);
+    }
+
+    [Fact]
+    public void E15_OutlinePreviewMergesTheSupportsOfTheSelectedPartIntoOneMesh()
+    {
+        StlModel part = RaisedPart();
+        // A meshed support under the part: the volume support of E4.
+        var settings = new VolumeSupportSettings { PlacementType = MiteZa.fsettings.VolumeSupportPlacement.ManualPolygonSelection };
+        settings.SelectedPoints = new List<Vector32> { new Vector32(-3f, -3f, 5f), new Vector32(3f, -3f, 5f), new Vector32(3f, 3f, 5f), new Vector32(-3f, 3f, 5f) };
+        settings.ValidateFilters(new string[0]);
+        ToolbarCommands.VolumeSupport.Generate(null, null, settings);
+        WaitForBackgroundWork();
+        int supportTriangles = part.GetAllParts(false).Sum(m => m.GetTriangles().Length);
+        Assert.True(supportTriangles > 0);
+        part.ShowForLayer(0);
+        ToolbarCommands.ObjectDiagram.RaiseChanged();
+        SceneObject outline = part.GetChildren2().Single(c => c.GetType() == typeof(SceneObject));
+        Assert.Equal(supportTriangles, outline.GetChildren().Single().GetTriangles().Length);
+    }
+
+    [Fact]
+    public void E11_ShellSupportCopiesThePickedSupportMemberAcrossThePlane()
+    {
+        StlModel part = RaisedPart();
+        EnsureMainWindow();
+        ToolbarCommands.SingleSupport.RaiseChanged();
+        PickAndEnter(part, new Vector32(-3f, 0f, 5f));
+        StructureModel structure = part.GetChildren2().OfType<StructureModel>().Single();
+        int nodes = structure.GetNodes().Count;
+        ToolbarCommands.ShellSupport.RaiseChanged();
+        // A click on the part places the plane; a click on a support member (its pick id given as a
+        // picking pass gives it) picks the member; Enter copies it.
+        MessageBus.GetInstance().Publish(new SupportSegmentData(0, 0, 0, part, new Vector32(0f, 0f, 5f), new Vector32(0f, 0f, -1f), default(Triangle2), 0, default(ValueRange)));
+        BeamNode node = structure.GetNodes().First();
+        DragLimits.WriteSeedState(node);
+        MessageBus.GetInstance().Publish(new LinkedEditRequest(part, structure, node.GetFlags(), node.Position, node.Position, Guid.Empty));
+        PrintSession.ActiveTool.ApplyChanges();
+        PrintSession.ResetActiveTool();
+        Assert.True(structure.GetNodes().Count > nodes);
+    }
+
+    [Fact]
+    public void E10_ShellCopyPutsTheBaseShellsSupportsUnderTheOtherShell()
+    {
+        // Two equal boxes, 20 mm apart, as two shells of one part; a single support under the first.
+        StlModel part = RaisedPart(new Vector32(15f, -5f, 5f), new Vector32(25f, 5f, 7f));
+        EnsureMainWindow();
+        ToolbarCommands.SingleSupport.RaiseChanged();
+        PickAndEnter(part, new Vector32(-3f, 0f, 5f));
+        StructureModel structure = part.GetChildren2().OfType<StructureModel>().Single();
+        int nodes = structure.GetNodes().Count;
+        ToolbarCommands.ShellSupportCopy.RaiseChanged();
+        var planner = (FloorPlanner)AppBootstrap.GetMainForm().GetCurrentTool();
+        // A click on the first shell (triangle 0) makes it the base; one on the second (triangle 12)
+        // searches its placement.
+        foreach (int triangle in new[] { 0, 12 })
+            MessageBus.GetInstance().Publish(new SupportSegmentData(0, 0, 0, part, new Vector32(0f, 0f, 5f), new Vector32(0f, 0f, -1f), default(Triangle2), triangle, default(ValueRange)));
+        WaitUntilNoOverlay();
+        // A click on a support member (its pick id given as a picking pass gives it) makes its
+        // structure the one to copy; then the panel's apply button.
+        BeamNode node = structure.GetNodes().First();
+        DragLimits.WriteSeedState(node);
+        MessageBus.GetInstance().Publish(new LinkedEditRequest(part, structure, node.GetFlags(), node.Position, node.Position, Guid.Empty));
+        typeof(FloorPlanner).GetMethod("OnApplyClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(planner, new object[] { null, EventArgs.Empty });
+        WaitUntilNoOverlay();
+        PrintSession.ResetActiveTool();
+        // The picked tip, moved as the second shell lies to the first: 20 mm along X.
+        List<BeamNode> all = part.GetChildren2().OfType<StructureModel>().SelectMany(s => s.GetNodes()).ToList();
+        Assert.Equal(nodes + 1, all.Count);
+        Assert.Contains(all, n => Math.Abs(n.Position.X - (node.Position.X + 20f)) < 1e-3f && Math.Abs(n.Position.Y - node.Position.Y) < 1e-3f && Math.Abs(n.Position.Z - node.Position.Z) < 1e-3f);
+    }
+
+    private static void WaitUntilNoOverlay()
+    {
+        for (int i = 0; i < 600 && PrintSession.GetActiveOverlay() != null; i++)
+            System.Threading.Thread.Sleep(100);
+        Assert.Null(PrintSession.GetActiveOverlay());
+    }
+
+    [Theory]
+    [InlineData("base plate", typeof(BasePlateSupport))]
+    [InlineData("feet connector", typeof(SupportFeetConnector))]
+    public void E6_BasePlateAndFeetConnectorCommandsAddTheProfilesFootUnderTheSelectedPart(string command, Type expected)
+    {
+        StlModel part = RaisedPart();
+        ToolbarCommands.Support.Execute();
+        WaitForBackgroundWork();
+        part.ShowForLayer(0);
+        (command == "base plate" ? (DocumentBase)ToolbarCommands.BasePlateSupport : ToolbarCommands.SupportFeetConnector).RaiseChanged();
+        SceneObject foot = part.GetChildren2().Single(c => expected.IsInstanceOfType(c));
+        Assert.NotSame(PrintSession.GetCurrentSupportProfile().SupportBasePlateSetting, foot.GetSettings());
+        Assert.NotSame(PrintSession.GetCurrentSupportProfile().SupportFeetConnectorSettings, foot.GetSettings());
+        // One undo step takes it away again.
+        PrintSession.ActiveDocument.Undo();
+        Assert.DoesNotContain(part.GetChildren2(), c => expected.IsInstanceOfType(c));
+    }
+
+    [Fact]
+    public void E6_BaseConnectorJoinsTheSelectedPartsAndWantsTwoOfThem()
+    {
+        StlModel first = RaisedPart();
+        var log = new AnsweringLog();
+        AppBootstrap.SetLogger(log);
+        try
+        {
+            // One part selected: the command warns and adds nothing.
+            first.ShowForLayer(0);
+            ToolbarCommands.Connector.RaiseChanged();
+            Assert.Single(log.Shown);
+            Assert.Empty(first.GetChildren2());
+            var importer = new BoxImporter(new Vector32(15f, -5f, 5f), new Vector32(25f, 5f, 7f));
+            importer.SetActive(true);
+            importer.FinalizeImport();
+            StlModel second = PrintSession.Models.Single(m => m != first);
+            first.ShowForLayer(0);
+            second.ShowForLayer(0);
+            ToolbarCommands.Connector.RaiseChanged();
+        }
+        finally
+        {
+            AppBootstrap.SetLogger(log.inner);
+        }
+        SupportConnector connector = first.GetChildren2().OfType<SupportConnector>().Single();
+        Assert.Equal(PrintSession.Models.Select(m => m.Id), connector.GetPointIds());
+        // One bar between the two part centres.
+        Assert.NotEmpty(connector.GetChildren().Single().GetTriangles());
+    }
+
+    [Fact]
+    public void E11_SupportGroupGivesTheOtherPartsMeshesToTheChosenPartAsSupports()
+    {
+        StlModel receiver = RaisedPart();
+        var importer = new BoxImporter(new Vector32(15f, -5f, 0f), new Vector32(25f, 5f, 5f));
+        importer.SetActive(true);
+        importer.FinalizeImport();
+        StlModel giver = PrintSession.Models.Single(m => m != receiver);
+        receiver.ShowForLayer(0);
+        giver.ShowForLayer(0);
+        // The page SupportGroupCommand opens on the selected parts (its Update shows it as a dialog):
+        // the receiver chosen in its list, then OK.
+        List<StlModel> models = PrintSession.GetVisibleModels();
+        var page = new ObjectGraphPage(AppBootstrap.ResourceProvider.CreateEntry(nameof(ToolbarCommands.SupportGroup), true), models);
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        ((ISelectableList<ImageListItem>)typeof(ObjectGraphPage).GetField("modelList", flags).GetValue(page)).SetSelectedIndex(models.IndexOf(receiver));
+        typeof(ObjectGraphPage).GetMethod("OnPrimaryChanged", flags).Invoke(page, new object[] { null, EventArgs.Empty });
+        BasicMeshSupport support = receiver.GetChildren2().OfType<BasicMeshSupport>().Single();
+        Assert.Equal(12, support.GetChildren().Single().GetTriangles().Length);
+    }
+
+    [Fact]
+    public void E12_EyewearEditingStaysClosedOutsideItsWhiteLabel()
+    {
+        RaisedPart();
+        EnsureMainWindow();
+        Assert.NotEqual(MiteZa.WhiteLabel.DordaNor, FWinForms.UiTheme.GetWhiteLabel());
+        Assert.False(ToolbarCommands.Eyewear.IsSupported());
+        ToolbarCommands.Eyewear.RaiseChanged();
+        Assert.False(AppBootstrap.GetMainForm().GetCurrentTool() is SupportEditor);
+    }
+
+    [Fact]
+    public void E7_PlatformClosureWithoutAPlatformGeometryOnlyReportsIt()
+    {
+        RaisedPart();
+        EnsureMainWindow();
+        Assert.False(PrintSession.ComponentCache.ContainsKey(PrintSession.GetCurrentBuildPlatform().BpPlatformStlFileName ?? string.Empty));
+        var log = new AnsweringLog();
+        AppBootstrap.SetLogger(log);
+        try
+        {
+            ToolbarCommands.PlatformClosure.RaiseChanged();
+        }
+        finally
+        {
+            AppBootstrap.SetLogger(log.inner);
+        }
+        Assert.Single(log.Shown);
+        Assert.False(AppBootstrap.GetMainForm().GetCurrentTool() is SupportGeneratorPanel);
     }
 }
