@@ -473,6 +473,104 @@ public class MeshToolTests : IDisposable
         finally { CloseWindow(form); }
     }
 
+    /// <summary>Closes the tool panel as its close button does; the panel stores its captions, which are put back.</summary>
+    private static void CloseTool()
+    {
+        var stored = PrintSession.GetAppSettings().UISerialization?.ToList();
+        AppBootstrap.GetMainForm().CloseActiveTool();
+        PrintSession.GetAppSettings().UISerialization = stored;
+    }
+
+    /// <summary>A command's button run; the panel it opens in the tool slot.</summary>
+    private static ToolBase OpenTool(DocumentBase command)
+    {
+        Run(command);
+        return AppBootstrap.GetMainForm().GetCurrentTool();
+    }
+
+    [Fact]
+    public void D16_ExtrudeHoles_PathToolExtrudesTheOpenBottomToThePlateAndCloses()
+    {
+        // Raised 5 mm, its bottom face missing.
+        var open = CubeTriangles(0, 0, 5, 10);
+        open.RemoveRange(8, 2);
+        var part = Place("open", new ConnectedMesh(SKColors.Gray, open));
+        var form = ShowWindow();
+        try
+        {
+            // The command opens the path tool, which takes the only part; its apply button runs.
+            Assert.IsType<PathTool>(OpenTool(ToolbarCommands.ExtrudeHoles)).RaiseSecondaryClick();
+            var mesh = (ConnectedMesh)part.GetChildren().Single();
+            mesh.BuildBoundaryLoopsIndexed();
+            Assert.Empty(mesh.boundaryLoops);
+            Assert.InRange(mesh.ComputeVolume(), 1490f, 1510f);
+            PrintSession.ActiveDocument.Undo();
+            Assert.Equal(10, Triangles(part));
+        }
+        finally { CloseTool(); CloseWindow(form); }
+    }
+
+    [Fact]
+    public void D16_ExtrudeHoles_WithTwoPartsTheClickedOneIsExtruded()
+    {
+        var open = CubeTriangles(0, 0, 5, 10);
+        open.RemoveRange(8, 2);
+        var part = Place("open", new ConnectedMesh(SKColors.Gray, open));
+        var closed = Place("closed", Cube(20, 0, 5));
+        var form = ShowWindow();
+        try
+        {
+            var tool = Assert.IsType<PathTool>(OpenTool(ToolbarCommands.ExtrudeHoles));
+            // No part taken yet: apply does nothing.
+            tool.RaiseSecondaryClick();
+            Assert.Equal(10, Triangles(part));
+            // A click on the open part's side (face 0, x = 0), as the scene view hands it on.
+            uint id = part.GetChildren()[0].GetFlags();
+            ToolbarCommands.ClickHandling.HandleClick(id, EntrySource.Left, new ValueRange(new Vector32(-30, 5, 10), new Vector32(1, 0, 0)), 0, 0, 0, DateTime.Now.Ticks);
+            tool.RaiseSecondaryClick();
+            Assert.Equal(20, Triangles(part));
+            Assert.Equal(12, Triangles(closed));
+        }
+        finally { CloseTool(); CloseWindow(form); }
+    }
+
+    [Fact]
+    public void D16_ExtrudeHoles_AClosedPartIsLeftAsItIs()
+    {
+        var part = Place("closed", Cube(z: 5));
+        var form = ShowWindow();
+        try
+        {
+            Assert.IsType<PathTool>(OpenTool(ToolbarCommands.ExtrudeHoles)).RaiseSecondaryClick();
+            Assert.Equal(12, Triangles(part));
+            Assert.Null(PrintSession.ActiveDocument.PeekUndo());
+        }
+        finally { CloseTool(); CloseWindow(form); }
+    }
+
+    [Theory]
+    [InlineData(nameof(ToolbarCommands.ShrinkWrap), typeof(SurfaceSettingsPanel))]
+    [InlineData(nameof(ToolbarCommands.MeshReduce), typeof(SliceJobPage))]
+    [InlineData(nameof(ToolbarCommands.Infill), typeof(PageCache))]
+    [InlineData(nameof(ToolbarCommands.ZBleedCorrection), typeof(StashEditor))]
+    [InlineData(nameof(ToolbarCommands.MeshRepair), typeof(StartupPage))]
+    [InlineData(nameof(ToolbarCommands.MeshErrors), typeof(MeshCheckPanel))]
+    [InlineData(nameof(ToolbarCommands.PlaneCut), typeof(PlaneSettingsView))]
+    [InlineData(nameof(ToolbarCommands.ExtrudeOpen), typeof(MeshPanel))]
+    [InlineData(nameof(ToolbarCommands.DisplacementTexture), typeof(ImageEditorPage))]
+    public void D7_to_D20_EachPanelCommandOpensItsPanel(string command, Type panel)
+    {
+        Place("cube", Cube());
+        var form = ShowWindow();
+        try
+        {
+            // The D7-D20 jobs above run what these panels run; here their commands' buttons open them.
+            var tool = OpenTool((DocumentBase)typeof(ToolbarCommands).GetField(command).GetValue(null));
+            Assert.IsType(panel, tool);
+        }
+        finally { CloseTool(); CloseWindow(form); }
+    }
+
     [Fact]
     public void D20_DisplacementTexture_TheCubeIsRemeshedAndDisplaced()
     {
