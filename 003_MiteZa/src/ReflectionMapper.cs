@@ -172,7 +172,7 @@ internal sealed partial class ReflectionMapper
     /// current settings: a two-way choice for a NamedEntry (its name for true, Label2 for false), a
     /// number box with the attribute's range, step, decimals and unit for a FloatRangeAttribute, a
     /// list of the enum's members for a TypedOptionSetting, a text box for a TitledJob (its title
-    /// when the value is empty) and a check box for a flag. Labels and tooltips are the attribute's
+    /// when the value is empty), a colour picker for a colour and a check box for a flag. Labels and tooltips are the attribute's
     /// resource keys. ValueProvider reads the control back in the property's own type, and the row
     /// takes part in the change check from then on.
     /// </summary>
@@ -212,6 +212,12 @@ internal sealed partial class ReflectionMapper
             var box = AppBootstrap.ControlFactory.CreateTextItem( property.PropertyName, text ?? string.Empty );
             property.ValueProvider = () => box.GetText();
             grid.AddRow( label, box );
+        }
+        else if( property.ValueType == typeof( SkiaSharp.SKColor ) )
+        {
+            var color = AppBootstrap.ControlFactory.CreateColorItem( property.PropertyName, (SkiaSharp.SKColor)value, true );
+            property.ValueProvider = () => color.GetColor();
+            grid.AddRow( label, color );
         }
         else
         {
