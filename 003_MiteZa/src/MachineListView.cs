@@ -61,7 +61,7 @@ internal sealed class MachineListView : TreeItemBase
         defaultButton = CreateCommandButton(ToolbarCommands.MachineSwitch, OnSetDefault);
         checkUpdatesButton = CreateCommandButton(ToolbarCommands.MachineUpdate, OnCheckForUpdates);
         updateButton = AppBootstrap.ViewRegistry.CreateFileEntry(OnUpdateMachines, ToolbarCommands.MachineUpdate.GetToolName(), ToolbarCommands.MachineUpdate.CreateThumbnail(null), null);
-        layout.AddColumns(new float[] { 100f });
+        layout.AddColumns(new float[] { 14f, 14f, 14f, 14f, 14f, 14f, 16f });
         layout.AddRow(new object[] { addButton, importButton, exportButton, copyButton, deleteButton, editButton, defaultButton });
         layout.AddRow(new object[] { machineList });
         layout.AddRow(new object[] { checkUpdatesButton, updateButton });

@@ -100,6 +100,7 @@ sealed class ToolbarEditor : TreeItemBase
         showInMenuCheck = f.CreatePreviewItem(string.Empty, string.Empty, false, string.Empty);
         showInToolbarCheck = f.CreatePreviewItem(string.Empty, string.Empty, false, string.Empty);
         commandList = f.CreateRenderJob<DocumentBase>(20);
+        commandList.ShowMessage(0, string.Empty, true);
         moveCommandUpButton = f.CreateFileEntry(null, string.Empty, null, null);
         moveCommandDownButton = f.CreateFileEntry(null, string.Empty, null, null);
         commandNameLabel = f.CreateGroupItem(string.Empty, null);
@@ -111,14 +112,14 @@ sealed class ToolbarEditor : TreeItemBase
         addCommandButton = f.CreateFileEntry(null, string.Empty, ToolbarCommands.NewFile.CreateThumbnail(null), ToolbarCommands.NewFile.GetToolName());
         removeCommandButton = f.CreateFileEntry(null, string.Empty, ToolbarCommands.DeleteSelection.CreateThumbnail(null), ToolbarCommands.DeleteSelection.GetToolName());
         availableCommandsTree = f.CreateNullItem();
-        toolbarsLayout.AddColumns(100f);
+        toolbarsLayout.AddColumns(20f, 20f, 20f, 20f, 20f);
         toolbarsLayout.AddRow(toolbarList);
         toolbarsLayout.AddRow(moveToolbarUpButton, moveToolbarDownButton, renameToolbarButton, addToolbarButton, deleteToolbarButton);
         toolbarsLabel.AddChild(toolbarsLayout);
         shortcutLayout.AddColumns(100f);
         shortcutLayout.AddRow(shortcutTextBox);
         commandNameLabel.AddChild(shortcutLayout);
-        commandsLayout.AddColumns(100f);
+        commandsLayout.AddColumns(50f, 50f);
         commandsLayout.AddRow(showInMenuCheck, showInToolbarCheck);
         commandsLayout.AddRow(commandList);
         commandsLayout.AddRow(moveCommandUpButton, moveCommandDownButton);

@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using FTreeListObjects;
+using MiteZa.code;
+using MiteZa.fsettings;
+using Xunit;
+
+/// <summary>
+/// The configuration window (jobs H2, H13): its pages built from the settings' attributes, a value
+/// changed on a page and accepted, and the toolbar editor.
+/// </summary>
+[Collection("Program state")]
+public class ConfigurationWindowTests
+{
+    /// <summary>Records what the program would show in a message box (a box would block the test).</summary>
+    private sealed class MessageLog : ActionLog
+    {
+        public readonly List<string> Messages = new List<string>();
+        public void ShowError(string message) => Messages.Add(message);
+        public void ShowNoticeWithTitle(string message, string title) => Messages.Add(message);
+        public void ShowNotice(string message) => Messages.Add(message);
+        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) => Messages.Add(message);
+        public void ShowReport(string message, bool isError) => Messages.Add(message);
+        public bool Confirm(string message, string title) => false;
+        public bool ConfirmWithLevel(string message, string title, AlertLevel level) => false;
+        public bool? AskYesNo(string message, string title) => null;
+        public void ShowInfo(string message) => Messages.Add(message);
+        public void ShowInfoWithTitle(string message, string title) => Messages.Add(message);
+        public void ShowWarning(string message) => Messages.Add(message);
+        public void ShowException(Exception ex, string message, string title) => Messages.Add(message);
+        public void CopyToClipboard(string text, bool showMessage) { }
+    }
+
+    /// <summary>The controls of a window, nested ones included.</summary>
+    private static IEnumerable<Control> All(Control view) => view.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+
+    /// <summary>The tree's node of the given key (three levels, as the window walks them).</summary>
+    private static FTreeItem Node(TreeControl tree, string key) =>
+        tree.Items.Concat(tree.Items.SelectMany(n => n.FChildren)).Concat(tree.Items.SelectMany(n => n.FChildren).SelectMany(n => n.FChildren)).First(n => n.FKey == key);
+
+    /// <summary>
+    /// Opens the configuration window as its command does (a modal window, on a UI thread of its own);
+    /// once it is up, runs the edit on it as a user would and presses OK. Message boxes go to a log.
+    /// </summary>
+    private static List<string> OpenEditAndAccept(Action<Form, TreeControl> edit)
+    {
+        Program.StartBehindTheChecks();
+        MainPresenter presenter = AppBootstrap.GetMainForm();
+        if (presenter == null)
+            AppBootstrap.SetMainForm(new MainPresenter(AppBootstrap.ResourceProvider.GetCache()));
+        ActionLog before = AppBootstrap.GetLogger();
+        var log = new MessageLog();
+        AppBootstrap.SetLogger(log);
+        Exception error = null;
+        var thread = new System.Threading.Thread(() =>
+        {
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (o, e) =>
+            {
+                Form form = Application.OpenForms.OfType<SettingsDialog2>().FirstOrDefault(f => f.Visible);
+                if (form == null)
+                    return;
+                timer.Stop();
+                try
+                {
+                    edit(form, All(form).OfType<TreeControl>().First());
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+                finally
+                {
+                    form.DialogResult = DialogResult.OK;
+                }
+            };
+            try
+            {
+                timer.Start();
+                ToolbarCommands.Configuration.RaiseChanged();
+            }
+            catch (Exception ex)
+            {
+                error = ex;
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        });
+        thread.SetApartmentState(System.Threading.ApartmentState.STA);
+        thread.Start();
+        try
+        {
+            Assert.True(thread.Join(60000));
+        }
+        finally
+        {
+            AppBootstrap.SetLogger(before);
+            AppBootstrap.SetMainForm(presenter);
+        }
+        if (error != null)
+            throw new Exception(error.Message, error);
+        return log.Messages;
+    }
+
+    /// <summary>The control of the open page that edits the named setting, found by its name as the rows are made.</summary>
+    private static T Row<T>(Form form, string name) => All(form).OfType<INamedObject>().Where(c => c.GetName() == name).OfType<T>().First();
+
+    /// <summary>The settings file the window saves to, read back.</summary>
+    private static FSettings Saved() =>
+        SettingsManager.LoadSettings((string)typeof(SettingsManager).GetMethod("SettingsPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null));
+
+    [Fact]
+    public void ASettingChangedOnItsPageAndAcceptedIsTheSettingsAndSavedWithThem()
+    {
+        Program.StartBehindTheChecks();
+        FSettings settings = PrintSession.GetAppSettings();
+        bool draw = settings.DrawCreases;
+        float angle = settings.CreaseAngle;
+        SkiaSharp.SKColor color = settings.CreaseColor;
+        try
+        {
+            List<string> messages = OpenEditAndAccept((form, tree) =>
+            {
+                tree.SelectedItem = Node(tree, "buildplatform");
+                Row<IPreviewItem>(form, "DrawCreases").SetIsSelected(!draw);
+                Row<NumericInput>(form, "CreaseAngle").SetValue(45f);
+                Row<ColorField>(form, "CreaseColor").SetColor(new SkiaSharp.SKColor(10, 20, 30));
+            });
+
+            Assert.Equal(new[] { ResourceStrings.GetText251() }, messages);
+            FSettings saved = Saved();
+            foreach (FSettings s in new[] { settings, saved })
+            {
+                Assert.Equal(!draw, s.DrawCreases);
+                Assert.Equal(45f, s.CreaseAngle);
+                Assert.Equal(new SkiaSharp.SKColor(10, 20, 30), s.CreaseColor);
+            }
+        }
+        finally
+        {
+            settings.DrawCreases = draw;
+            settings.CreaseAngle = angle;
+            settings.CreaseColor = color;
+            SettingsManager.SaveSettings(settings, string.Empty);
+        }
+    }
+}
