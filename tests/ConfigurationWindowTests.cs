@@ -41,10 +41,16 @@ public class ConfigurationWindowTests
         tree.Items.Concat(tree.Items.SelectMany(n => n.FChildren)).Concat(tree.Items.SelectMany(n => n.FChildren).SelectMany(n => n.FChildren)).First(n => n.FKey == key);
 
     /// <summary>
-    /// Opens the configuration window as its command does (a modal window, on a UI thread of its own);
-    /// once it is up, runs the edit on it as a user would and presses OK. Message boxes go to a log.
+    /// Opens the configuration window as its command does, and accepts it after the edit.
     /// </summary>
-    private static List<string> OpenEditAndAccept(Action<Form, TreeControl> edit)
+    private static List<string> OpenEditAndAccept(Action<Form, TreeControl> edit) =>
+        ShowEditAndAccept(() => ToolbarCommands.Configuration.RaiseChanged(), form => edit(form, All(form).OfType<TreeControl>().First()));
+
+    /// <summary>
+    /// Runs what opens a settings window (a modal window, on a UI thread of its own); once it is up,
+    /// runs the edit on it as a user would and presses OK. Message boxes go to a log.
+    /// </summary>
+    private static List<string> ShowEditAndAccept(Action open, Action<Form> edit)
     {
         Program.StartBehindTheChecks();
         MainPresenter presenter = AppBootstrap.GetMainForm();
@@ -65,7 +71,7 @@ public class ConfigurationWindowTests
                 timer.Stop();
                 try
                 {
-                    edit(form, All(form).OfType<TreeControl>().First());
+                    edit(form);
                 }
                 catch (Exception ex)
                 {
@@ -79,7 +85,7 @@ public class ConfigurationWindowTests
             try
             {
                 timer.Start();
-                ToolbarCommands.Configuration.RaiseChanged();
+                open();
             }
             catch (Exception ex)
             {
@@ -146,6 +152,107 @@ public class ConfigurationWindowTests
             settings.CreaseAngle = angle;
             settings.CreaseColor = color;
             SettingsManager.SaveSettings(settings, string.Empty);
+        }
+    }
+
+    /// <summary>A private control of a page, as the page made it.</summary>
+    private static T Field<T>(object page, string name) => (T)page.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(page);
+
+    /// <summary>
+    /// The command lists as initcommandsLists fills them behind its licence check (one group here),
+    /// during the run; the lists found before are put back after it.
+    /// </summary>
+    private static void WithCommandGroup(ToolbarDefinition group, Action run)
+    {
+        var groupsField = typeof(ToolbarCommands).GetField("functionsToolbarsLines", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        var flatField = typeof(ToolbarCommands).GetField("globalFunctionsCommandsCommandsFlat", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        object groups = groupsField.GetValue(null), flat = flatField.GetValue(null);
+        foreach (DocumentBase command in group.GetSubItems())
+            command.SetPrintable(true);
+        Program.RegisterCommands(group.GetSubItems().ToArray());
+        groupsField.SetValue(null, new List<ToolbarDefinition> { group });
+        try
+        {
+            run();
+        }
+        finally
+        {
+            groupsField.SetValue(null, groups);
+            flatField.SetValue(null, flat);
+        }
+    }
+
+    [Fact]
+    public void CommandsAddedRemovedAndMovedInTheToolbarEditorAreTheToolbarsAfterOK()
+    {
+        Program.StartBehindTheChecks();
+        FSettings settings = PrintSession.GetAppSettings();
+        List<FToolbar> toolbars = settings.ToolBars;
+        var group = new ToolbarDefinition(StringPool.GetString(313782801), true, true, false, true);
+        group.GetSubItems().AddRange(new DocumentBase[] { ToolbarCommands.Save, ToolbarCommands.SaveAs, ToolbarCommands.Configuration });
+        try
+        {
+            WithCommandGroup(group, () =>
+            {
+                settings.ToolBars = new List<FToolbar> { new FToolbar("bar") { CommandsIds = { ToolbarCommands.Save.Title(), ToolbarCommands.SaveAs.Title() }, FShortCuts = { "a", "b" } } };
+                OpenEditAndAccept((form, tree) =>
+                {
+                    tree.SelectedItem = Node(tree, "ToolbarEditor");
+                    object editor = Node(tree, "ToolbarEditor").FTag;
+                    var available = Field<TreeControl>(editor, "availableCommandsTree");
+                    var commands = (ListView)Field<object>(editor, "commandList");
+                    // Configuration added from the tree of commands, Save removed, SaveAs moved down.
+                    available.SelectedItem = available.Items[0].FChildren.First(c => (string)c.FTag == ToolbarCommands.Configuration.Title());
+                    Field<Button>(editor, "addCommandButton").PerformClick();
+                    commands.Items[0].Selected = true;
+                    Field<Button>(editor, "removeCommandButton").PerformClick();
+                    commands.Items[0].Selected = true;
+                    Field<Button>(editor, "moveCommandDownButton").PerformClick();
+                });
+            });
+
+            FToolbar bar = Assert.Single(settings.ToolBars);
+            Assert.Equal(new[] { ToolbarCommands.Configuration.Title(), ToolbarCommands.SaveAs.Title() }, bar.CommandsIds);
+            Assert.Equal(2, bar.FShortCuts.Count);
+            Assert.Equal("b", bar.FShortCuts[1]);
+        }
+        finally
+        {
+            settings.ToolBars = toolbars;
+            SettingsManager.SaveSettings(settings, string.Empty);
+        }
+    }
+
+    [Fact]
+    public void ANewCommandTickedInTheNewCommandsPageJoinsItsGroupsToolbar()
+    {
+        Program.StartBehindTheChecks();
+        FSettings app = PrintSession.GetAppSettings();
+        bool check = app.CheckForNewlyAddedCommands;
+        var group = new ToolbarDefinition(StringPool.GetString(313782801), true, true, false, true);
+        group.GetSubItems().AddRange(new DocumentBase[] { ToolbarCommands.Save, ToolbarCommands.ShowPixelGrid });
+        // Settings saved by a version older than the pixel grid command, with the group's toolbar set up.
+        var settings = new FSettings { Version = ToolbarCommands.ShowPixelGrid.DefaultHeight - 1, ToolBarIsSetup = true };
+        app.CheckForNewlyAddedCommands = true;
+        try
+        {
+            WithCommandGroup(group, () =>
+            {
+                settings.ToolBars.Add(new FToolbar(group.GetTitle()) { CommandsIds = { ToolbarCommands.Save.Title() } });
+                ShowEditAndAccept(() => ToolbarCommands.AddNewlyAddedCommands(settings), form =>
+                {
+                    // Only the command newer than the settings is offered.
+                    IPreviewItem offered = Assert.Single(All(form).OfType<IPreviewItem>());
+                    Assert.Equal(ToolbarCommands.ShowPixelGrid.Title(), offered.GetTag());
+                    offered.SetIsSelected(true);
+                });
+            });
+
+            Assert.Equal(new[] { ToolbarCommands.Save.Title(), ToolbarCommands.ShowPixelGrid.Title() }, settings.ToolBars[0].CommandsIds);
+        }
+        finally
+        {
+            app.CheckForNewlyAddedCommands = check;
         }
     }
 }
