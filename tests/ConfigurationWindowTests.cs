@@ -155,6 +155,48 @@ public class ConfigurationWindowTests
         }
     }
 
+    [Fact]
+    public void AWindowAcceptedWithNothingChangedSaysNothingAndKeepsTheSettings()
+    {
+        Program.StartBehindTheChecks();
+        FSettings settings = PrintSession.GetAppSettings();
+        bool draw = settings.DrawCreases;
+        float angle = settings.CreaseAngle;
+
+        List<string> messages = OpenEditAndAccept((form, tree) => tree.SelectedItem = Node(tree, "buildplatform"));
+
+        Assert.Empty(messages);
+        Assert.Equal(draw, settings.DrawCreases);
+        Assert.Equal(angle, settings.CreaseAngle);
+    }
+
+    [Fact]
+    public void AChoiceOfAListAndATextTypedOnAPageAreTheSettingsAfterOK()
+    {
+        Program.StartBehindTheChecks();
+        FSettings settings = PrintSession.GetAppSettings();
+        FPeriod period = settings.SettingsBackupPeriod;
+        string folder = settings.AutoSaveFolder;
+        try
+        {
+            OpenEditAndAccept((form, tree) =>
+            {
+                tree.SelectedItem = Node(tree, "backupAutoSave");
+                Row<ComboControl>(form, "SettingsBackupPeriod").SetSelectedIndex(Array.IndexOf(Enum.GetValues(typeof(FPeriod)), FPeriod.Monthly));
+                Row<TextBox2>(form, "AutoSaveFolder").SetText("saves");
+            });
+
+            Assert.Equal(FPeriod.Monthly, settings.SettingsBackupPeriod);
+            Assert.Equal("saves", settings.AutoSaveFolder);
+        }
+        finally
+        {
+            settings.SettingsBackupPeriod = period;
+            settings.AutoSaveFolder = folder;
+            SettingsManager.SaveSettings(settings, string.Empty);
+        }
+    }
+
     /// <summary>A private control of a page, as the page made it.</summary>
     private static T Field<T>(object page, string name) => (T)page.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(page);
 
@@ -215,6 +257,43 @@ public class ConfigurationWindowTests
             Assert.Equal(new[] { ToolbarCommands.Configuration.Title(), ToolbarCommands.SaveAs.Title() }, bar.CommandsIds);
             Assert.Equal(2, bar.FShortCuts.Count);
             Assert.Equal("b", bar.FShortCuts[1]);
+        }
+        finally
+        {
+            settings.ToolBars = toolbars;
+            SettingsManager.SaveSettings(settings, string.Empty);
+        }
+    }
+
+    [Fact]
+    public void TheToolbarEditorAddsNeitherACommandGroupNorACommandTheToolbarHasAlready()
+    {
+        Program.StartBehindTheChecks();
+        FSettings settings = PrintSession.GetAppSettings();
+        List<FToolbar> toolbars = settings.ToolBars;
+        var group = new ToolbarDefinition(StringPool.GetString(313782801), true, true, false, true);
+        group.GetSubItems().Add(ToolbarCommands.Save);
+        try
+        {
+            List<string> messages = null;
+            WithCommandGroup(group, () =>
+            {
+                settings.ToolBars = new List<FToolbar> { new FToolbar("bar") { CommandsIds = { ToolbarCommands.Save.Title() }, FShortCuts = { "a" } } };
+                messages = OpenEditAndAccept((form, tree) =>
+                {
+                    tree.SelectedItem = Node(tree, "ToolbarEditor");
+                    object editor = Node(tree, "ToolbarEditor").FTag;
+                    var available = Field<TreeControl>(editor, "availableCommandsTree");
+                    foreach (FTreeItem item in new[] { available.Items[0], available.Items[0].FChildren[0] })
+                    {
+                        available.SelectedItem = item;
+                        Field<Button>(editor, "addCommandButton").PerformClick();
+                    }
+                });
+            });
+
+            Assert.Empty(messages);
+            Assert.Equal(new[] { ToolbarCommands.Save.Title() }, Assert.Single(settings.ToolBars).CommandsIds);
         }
         finally
         {
