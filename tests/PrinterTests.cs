@@ -42,8 +42,6 @@ public class PrinterConnectionTests
     public void HttpUploadSendsTheSliceJobToTheMachinesUploadAddress()
     {
         Program.StartBehindTheChecks();
-        if (PrintSession.GetCurrentMachine() == null)
-            AppBootstrap.LoadMachineAndProfile();
         Machine machine = PrintSession.GetCurrentMachine();
         string url = machine.HttpUploadUrl, field = machine.HttpUploadParamName, nameField = machine.HttpUploadParamFileName;
         string job = SliceJob();
@@ -81,8 +79,6 @@ public class PrinterConnectionTests
     public void HttpUploadRefusesAFileThatIsNoSliceJobAndAMachineWithoutUploadAddress()
     {
         Program.StartBehindTheChecks();
-        if (PrintSession.GetCurrentMachine() == null)
-            AppBootstrap.LoadMachineAndProfile();
         string notZip = Path.Combine(Path.GetTempPath(), "miteza-upload-nozip.txt");
         File.WriteAllText(notZip, "text");
         var uploader = new MultipartFileUploader(null, null, "file");
@@ -111,8 +107,6 @@ public class PrinterConnectionTests
     private static Machine CurrentMachine()
     {
         Program.StartBehindTheChecks();
-        if (PrintSession.GetCurrentMachine() == null)
-            AppBootstrap.LoadMachineAndProfile();
         return PrintSession.GetCurrentMachine();
     }
 

@@ -13,7 +13,8 @@ public class ProgramStateCollection
 
 /// <summary>
 /// Brings the program to the state AppBootstrap.Initialize leaves behind BrandSetup.ApplyBrand: the same
-/// services and steps, with UiTheme.ApplyDefaults in place of a brand.
+/// services and steps, with UiTheme.ApplyDefaults in place of a brand, then the command-line start's
+/// steps up to its console loop.
 /// </summary>
 internal static class Program
 {
@@ -50,6 +51,13 @@ internal static class Program
             settings.Machines2.Add(machine);
         }
         SettingsManager.SaveSettings(settings, string.Empty);
+        // The rest of the command-line start (AppBootstrap.StartFromCommandLine) before its loop.
+        PrintSession.ActiveDocument = new UndoHistory();
+        AppContext.CreateMeshes();
+        AppBootstrap.Headless = true;
+        AppBootstrap.LoadMachineAndProfile();
+        AppBootstrap.Headless = false;
+        PrintSession.RefreshSliceState();
     }
 
     /// <summary>The flat command list as initcommandsLists fills it behind its licence check.</summary>

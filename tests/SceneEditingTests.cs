@@ -15,14 +15,6 @@ public class SceneEditingTests : IDisposable
     public SceneEditingTests()
     {
         Program.StartBehindTheChecks();
-        // The console start (StartFromCommandLine) loads the platform's meshes, a machine and its profile.
-        if (PrintSession.GetCurrentMachine() == null)
-        {
-            AppBootstrap.Headless = true;
-            AppContext.CreateMeshes();
-            AppBootstrap.LoadMachineAndProfile();
-            AppBootstrap.Headless = false;
-        }
         // The commands report busy state and close their panels through the main window's presenter.
         AppBootstrap.SetMainForm(new MainPresenter(AppBootstrap.ResourceProvider.GetCache()));
         Clear();

@@ -27,8 +27,6 @@ public class SettingsTests
     private static void StartWithMachine()
     {
         Program.StartBehindTheChecks();
-        if (PrintSession.GetCurrentMachine() == null)
-            AppBootstrap.LoadMachineAndProfile();
     }
 
     /// <summary>

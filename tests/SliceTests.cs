@@ -28,12 +28,6 @@ public class SliceTests : IDisposable
         PrintSession.Models.Clear();
         PrintSession.LinkedCopies.Clear();
         PrintSession.ActiveDocument = new UndoHistory();
-        if (PrintSession.GetCurrentMachine() == null)
-        {
-            // The rest of AppBootstrap.Initialize: machine, profile and slicer.
-            AppBootstrap.LoadMachineAndProfile();
-            PrintSession.RefreshSliceState();
-        }
         machine = PrintSession.GetCurrentMachine();
         (format, pixelsX, pixelsY, sizeX, sizeY) = (machine.SliceFormatId, machine.PixelsX, machine.PixelsY, machine.SizeX, machine.SizeY);
         thickness = PrintSession.GetCurrentPrintProfile().LayerThickness;

@@ -54,14 +54,6 @@ public class SupportTests : IDisposable
     {
         Program.StartBehindTheChecks();
         AppBootstrap.Headless = true;
-        // The steps of the command-line start (AppBootstrap.StartFromCommandLine): document, meshes, machine and profiles.
-        if (PrintSession.ActiveDocument == null)
-        {
-            PrintSession.ActiveDocument = new UndoHistory();
-            global::AppContext.CreateMeshes();
-            AppBootstrap.LoadMachineAndProfile();
-            PrintSession.RefreshSliceState();
-        }
         PrintSession.Models.Clear();
         var importer = new BoxImporter(new[] { new Vector32(-5f, -5f, 5f), new Vector32(5f, 5f, 7f) }.Concat(moreBoxes).ToArray());
         importer.SetActive(true);
