@@ -30,7 +30,8 @@ public class ImportExportTests
 
     private static string TempFile(string extension)
     {
-        string dir = Path.Combine(Path.GetTempPath(), "miteza-io");
+        // One folder per run: other runs of the suite on the machine use their own.
+        string dir = Path.Combine(Path.GetTempPath(), "miteza-io-" + System.Diagnostics.Process.GetCurrentProcess().Id);
         Directory.CreateDirectory(dir);
         return Path.Combine(dir, "cube" + extension);
     }
@@ -406,6 +407,125 @@ public class ImportExportTests
         {
             AppBootstrap.SetLogger(before);
             AppBootstrap.SetMainForm(presenter);
+        }
+    }
+
+    /// <summary>The cube in the scene exported by the given writer; gives the file's lines.</summary>
+    private static string[] ExportedLines(Func<string, FileOperationBase> exporter, string extension)
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        string path = TempFile(extension);
+        try
+        {
+            Export(exporter(path));
+            return File.ReadAllLines(path);
+        }
+        finally
+        {
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void ExportObjWritesTheCubesVerticesAndFaces()
+    {
+        // The keywords are hidden strings, so the .obj importer (plain "v"/"f") cannot read the file back.
+        string[] lines = ExportedLines(p => new ObjExporter(null, null, p, false), ".obj");
+        string vertex = StringPool.GetString(313567147), face = StringPool.GetString(313567136);
+        Assert.Equal(8, lines.Count(l => l.StartsWith(vertex)));
+        Assert.Equal(12, lines.Count(l => l.StartsWith(face)));
+    }
+
+    [Fact]
+    public void ExportAsciiPlyCountsMatchItsBody()
+    {
+        var settings = new MiteZa.fsettings.FExportPlySettings { Binary = false };
+        string[] lines = ExportedLines(p => new PlyExporter(null, null, p, settings, false), ".ply");
+        int body = Array.IndexOf(lines, "end_header") + 1;
+        Assert.Equal(new[] { "element vertex 8", "element face 12" }, lines.Where(l => l.StartsWith("element")));
+        Assert.Equal(8 + 12, lines.Length - body);
+    }
+
+    [Fact]
+    public void ReplaceFileSwapsTheMeshOfTheSelectedModel()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        MiteZa.objects.StlModel model = PrintSession.Models[0];
+        string name = model.Name, path = TempFile(313756955);
+        File.WriteAllLines(path, new[] { "v 0 0 0", "v 5 0 0", "v 0 5 0", "v 0 0 5", "f 1 3 2", "f 1 2 4", "f 2 3 4", "f 1 4 3" });
+        ActionLog before = AppBootstrap.GetLogger();
+        AppBootstrap.SetLogger(new ErrorLog());
+        try
+        {
+            // As ReplaceFileCommand captures the visible models before its dialog, and ImportFile marks the import as a replacement.
+            ToolbarCommands.ReplaceFile.SelectedIds.Add(model.Id);
+            FileImportExport.StartImport(new ObjImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path) { replaceExisting = true }, true);
+            Assert.Same(model, Assert.Single(PrintSession.Models));
+            Assert.Equal(4, model.GetChildren().Sum(m => m.triangles.Length));
+            // The other file name is not taken over when the user declines.
+            Assert.Equal(name, model.Name);
+        }
+        finally
+        {
+            AppBootstrap.SetLogger(before);
+            ToolbarCommands.ReplaceFile.SelectedIds.Clear();
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void ImportExocadPrintRequestPlacesItsModels()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        FileImportExport.ResetScene();
+        string stl = BinaryStlCube(), path = TempFile(313753938);
+        File.WriteAllText(path, "<PrintRequest><Files><File><Path>" + stl + "</Path><TransformationMatrix><_00>0</_00><_01>1</_01><_10>-1</_10><_11>0</_11></TransformationMatrix></File>"
+            + "<File><Path>" + stl + "</Path><TransformationMatrix/></File></Files></PrintRequest>");
+        // Laid out on this thread as in a headless run: the test thread has no window message loop for the layout's continuation.
+        bool headless = AppBootstrap.Headless;
+        AppBootstrap.Headless = true;
+        try
+        {
+            FileImportExport.StartImport(new ExocadImportCommand(FileImportExport.ReportResult, FileImportExport.ReportLocation, path), true);
+            Assert.Equal(2, PrintSession.Models.Count);
+            Assert.All(PrintSession.Models, m => Assert.Equal(12, m.GetChildren().Sum(c => c.triangles.Length)));
+            // Each model takes its own matrix from the request: the first is turned a quarter about Z, the second stays.
+            Vector32[] min = PrintSession.Models.Select(m => { var b = m.GetChildren()[0].GetBounds().Clone(); b.Transform(m.GetChildren()[0].GetDisplayedTransform(false)); return b.GetMin(); }).ToArray();
+            Assert.Equal(new[] { -10f, 0f }, min.Select(v => (float)Math.Round(v.X, 3)));
+        }
+        finally
+        {
+            AppBootstrap.Headless = headless;
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void ImportMagicsThinSupportsAttachesTheSupportToItsPart()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        string dir = Path.Combine(Path.GetDirectoryName(BinaryStlCube()), "supports");
+        Directory.CreateDirectory(dir);
+        string support = Path.Combine(dir, Path.GetFileName(BinaryStlCube()));
+        File.Copy(BinaryStlCube(), support, true);
+        try
+        {
+            // As FileImportExport.ImportFile builds the import while the command's settings (suffix, thickness) are set.
+            FileImportExport.StartImport(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, support, "supports", 0.5f), true);
+            MiteZa.objects.StlModel part = Assert.Single(PrintSession.Models);
+            Assert.NotEmpty(Assert.Single(part.GetChildren2()).GetChildren());
+        }
+        finally
+        {
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
         }
     }
 }
