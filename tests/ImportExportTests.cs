@@ -528,4 +528,84 @@ public class ImportExportTests
             AppBootstrap.UiThreadId = uiThread;
         }
     }
+
+    /// <summary>A stand-in external program: a script that writes the argument it was started with next to itself.</summary>
+    private static string LinkProgram(out string argumentFile)
+    {
+        string script = TempFile(".sh");
+        argumentFile = script + ".arg";
+        File.Delete(argumentFile);
+        File.WriteAllText(script, "#!/bin/sh\necho \"$1\" > \"" + argumentFile + "\"\n");
+        System.Diagnostics.Process.Start("chmod", "+x " + script).WaitForExit();
+        return script;
+    }
+
+    [Fact]
+    public void ExportToProgramOpensTheExportedStlInIt()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        MainPresenter presenter = AppBootstrap.GetMainForm();
+        // The export's end (ReportStatus) switches the main window back to editing, so the window is up.
+        IEditorHost host = AppBootstrap.ResourceProvider.GetCache();
+        AppBootstrap.SetMainForm(new MainPresenter(host));
+        var form = (System.Windows.Forms.Form)host;
+        form.Show();
+        System.Windows.Forms.Application.DoEvents();
+        ActionLog before = AppBootstrap.GetLogger();
+        AppBootstrap.SetLogger(new ErrorLog());
+        try
+        {
+            var program = new ValueEventArgs();
+            program.SetPayload(LinkProgram(out string argumentFile));
+            ToolbarCommands.ExportProgram.RaiseChanged(program);
+            // ExportFile picks no writer (the extension's dot is a hidden string), so its STL branch is taken here.
+            Assert.True(ToolbarCommands.StlLinkExport.IsExportPending);
+            string path = (string)typeof(StlLinkExporter).GetField("exportFilePath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ToolbarCommands.StlLinkExport);
+            var exporter = new StlExporter(FileImportExport.ReportStatus, null, path, new MiteZa.fsettings.FExportStlSettings(), false, null, null);
+            exporter.SetWriter((a, b, c, d) => { });
+            PrintSession.SetActiveOverlay(exporter);
+            exporter.SetActive(true);
+            Assert.False(ToolbarCommands.StlLinkExport.IsExportPending);
+            for (int i = 0; i < 100 && !File.Exists(argumentFile); i++)
+                System.Threading.Thread.Sleep(50);
+            Assert.Equal(path, File.ReadAllText(argumentFile).Trim());
+            // With the extension's dot hidden the path has no extension, so the writer takes it for a folder and adds its default name.
+            Assert.Equal(84 + 12 * 50, new FileInfo(exporter.GetSourcePath()).Length);
+            File.Delete(exporter.GetSourcePath());
+        }
+        finally
+        {
+            ToolbarCommands.StlLinkExport.IsExportPending = false;
+            PrintSession.SetActiveOverlay(null);
+            AppBootstrap.SetLogger(before);
+            form.Close();
+            AppBootstrap.SetMainForm(presenter);
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void StlLinkRefusesAProgramThatIsNotThere()
+    {
+        Program.StartBehindTheChecks();
+        MiteZa.fsettings.Machine machine = PrintSession.GetCurrentMachine() ?? PrintSession.GetAppSettings().Machines2[0];
+        string link = machine.StlLinkPath;
+        machine.StlLinkPath = TempFile(".nothing");
+        ActionLog before = AppBootstrap.GetLogger();
+        var log = new ErrorLog();
+        AppBootstrap.SetLogger(log);
+        try
+        {
+            ToolbarCommands.StlLinkExport.RaiseChanged();
+            Assert.StartsWith(machine.StlLinkPath, Assert.Single(log.Errors));
+            Assert.False(ToolbarCommands.StlLinkExport.IsExportPending);
+        }
+        finally
+        {
+            machine.StlLinkPath = link;
+            AppBootstrap.SetLogger(before);
+        }
+    }
 }
