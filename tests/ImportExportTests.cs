@@ -11,7 +11,7 @@ using Xunit;
 /// here; files carry the extension id FileImportExport compares with ("s" + id of the hidden extension).
 /// </summary>
 [Collection("Program state")]
-public class ImportExportTests
+public class ImportExportTests : IDisposable
 {
     private static readonly float[][] CubeCorners =
     {
@@ -28,12 +28,19 @@ public class ImportExportTests
 
     private static string TempFile(int extensionId) => TempFile("." + StringPool.GetString(extensionId));
 
+    // One folder per run: other runs of the suite on the machine use their own. Emptied after each test.
+    private static readonly string Folder = Path.Combine(Path.GetTempPath(), "miteza-io-" + System.Diagnostics.Process.GetCurrentProcess().Id);
+
+    public void Dispose()
+    {
+        if (Directory.Exists(Folder))
+            Directory.Delete(Folder, true);
+    }
+
     private static string TempFile(string extension)
     {
-        // One folder per run: other runs of the suite on the machine use their own.
-        string dir = Path.Combine(Path.GetTempPath(), "miteza-io-" + System.Diagnostics.Process.GetCurrentProcess().Id);
-        Directory.CreateDirectory(dir);
-        return Path.Combine(dir, "cube" + extension);
+        Directory.CreateDirectory(Folder);
+        return Path.Combine(Folder, "cube" + extension);
     }
 
     private static string Num(float f) => f.ToString(CultureInfo.InvariantCulture);
@@ -606,6 +613,69 @@ public class ImportExportTests
         {
             machine.StlLinkPath = link;
             AppBootstrap.SetLogger(before);
+        }
+    }
+
+    private static int Occurrences(string text, string word) => System.Text.RegularExpressions.Regex.Matches(text, System.Text.RegularExpressions.Regex.Escape(word)).Count;
+
+    /// <summary>The scene's cube cut in 1 mm layers (as the slicer's TrackBuilder cuts it), outlines tagged with the model's id.</summary>
+    private static List<Layer> CubeLayers()
+    {
+        MiteZa.objects.StlModel model = PrintSession.Models[0];
+        var builder = new TrackBuilder(TickHelper.CreateTicks(10f, 1f), false) { IsCancelled = () => false, Operations = new List<BaseStep>(), ReportProgress = false };
+        builder.AddItem(model.Id, Guid.NewGuid(), model.GetChildren()[0]);
+        builder.Build(0f);
+        return builder.Layers;
+    }
+
+    [Fact]
+    public void CliExportWritesAFilePerModel()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        var settings = PrintSession.GetAppSettings().ExportCliSettings;
+        (bool separate, bool binary) = (settings.SeperateFiles, settings.Binary);
+        (settings.SeperateFiles, settings.Binary) = (true, false);
+        string folder = TempFile(".cli-models");
+        try
+        {
+            new CliExporter(null, null, folder, CubeLayers()).SetActive(true);
+            // The folder separator and the line ends are hidden strings: the model's file lies beside the folder, its name joined
+            // by the separator's stand-in, and its entries are counted by their keywords.
+            string text = File.ReadAllText(Assert.Single(Directory.GetFiles(Path.GetDirectoryName(folder), Path.GetFileName(folder) + FileSystemUtils.GetDirectorySeparator() + "*")));
+            // The bottom of the first layer, then the top of each of the 10 layers, each with the cube's square.
+            Assert.Equal(11, Occurrences(text, StringPool.GetString(313568907)));
+            Assert.Equal(10, Occurrences(text, StringPool.GetString(313569146)));
+        }
+        finally
+        {
+            (settings.SeperateFiles, settings.Binary) = (separate, binary);
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void GcodeExportWritesTheLayerTemplateForEveryLayer()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        MiteZa.fsettings.Machine machine = PrintSession.GetCurrentMachine();
+        string layer = machine.GCodeLayer;
+        machine.GCodeLayer = ";layer " + StringPool.GetString(313558359);
+        string path = TempFile(".gcode");
+        try
+        {
+            new GCodeExporter(null, null, path, CubeLayers()).SetActive(true);
+            // The line end is a hidden string, so the layer lines are found by their text.
+            var layers = System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(path), ";layer (\\d+)").Cast<System.Text.RegularExpressions.Match>();
+            Assert.Equal(Enumerable.Range(0, 10).Select(i => i.ToString()), layers.Select(m => m.Groups[1].Value));
+        }
+        finally
+        {
+            machine.GCodeLayer = layer;
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
         }
     }
 }
