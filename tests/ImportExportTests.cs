@@ -144,7 +144,12 @@ public class ImportExportTests : IDisposable
         string path = BinaryStlCube();
         // The result is handed over on the main thread; the test thread is the program's main thread here.
         AppBootstrap.UiThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
+        // Laid out on this thread as in a headless run: the test thread has no message loop for the layout's continuation,
+        // which would otherwise run later on a pool thread, racing the test's next steps.
+        bool headless = AppBootstrap.Headless;
+        AppBootstrap.Headless = true;
         FileImportExport.StartImport(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path), true);
+        AppBootstrap.Headless = headless;
         Assert.Single(PrintSession.Models);
     }
 
@@ -674,6 +679,112 @@ public class ImportExportTests : IDisposable
         finally
         {
             machine.GCodeLayer = layer;
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void BatchProcessorOrientsSupportsAndNestsThePart()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        MiteZa.objects.StlModel part = PrintSession.Models[0];
+        // The batch runs on its own thread and reports back through InvokeOnMain, which a headless run does in place.
+        bool headless = AppBootstrap.Headless;
+        AppBootstrap.Headless = true;
+        // The panel BatchProcessor opens; its OK button runs Submit. Each part starts checked with the machine's first support profile.
+        var panel = new SupportSettingsPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313643602), true));
+        try
+        {
+            Assert.False(panel.Submit());
+            for (int i = 0; i < 400 && PrintSession.GetActiveOverlay() != null; i++)
+                System.Threading.Thread.Sleep(50);
+            Assert.Null(PrintSession.GetActiveOverlay());
+            Assert.NotEmpty(part.supportModel.GetSupportPoints());
+        }
+        finally
+        {
+            PrintSession.GetActiveOverlay()?.Open2();
+            PrintSession.SetActiveOverlay(null);
+            panel.Dispose();
+            AppBootstrap.Headless = headless;
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void BatchProcessorWithNoPartsStartsNothing()
+    {
+        Program.StartBehindTheChecks();
+        AppBootstrap.LoadMachineAndProfile();
+        FileImportExport.ResetScene();
+        ActionLog before = AppBootstrap.GetLogger();
+        AppBootstrap.SetLogger(new ErrorLog());
+        var panel = new SupportSettingsPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313643602), true));
+        try
+        {
+            Assert.False(panel.Submit());
+            Assert.Null(PrintSession.GetActiveOverlay());
+        }
+        finally
+        {
+            panel.Dispose();
+            AppBootstrap.SetLogger(before);
+        }
+    }
+
+    /// <summary>The program's services with a file dialog that answers OK with the given files (a real one waits for the user).</summary>
+    private sealed class PickedFiles : IAppServices, FileDialog
+    {
+        private readonly ServiceFactory services = new ServiceFactory();
+        private readonly string[] files;
+        public PickedFiles(params string[] files) { this.files = files; }
+        public FileDialog GetPathProvider() => this;
+        public string GetFileName() => files[0];
+        public string[] GetFileNames() => files;
+        public int SelectedFilterIndex() => 2;
+        public bool Show(List<TypeKey> fileTypes, bool onlyFilter, bool multiSelect, string title, int defaultIndex = -1) => true;
+        public void Dispose() { }
+        public IColorMapper GetColorMapper() => services.GetColorMapper();
+        public ConfirmDialog GetStorage() => services.GetStorage();
+        public DialogBase GetLogger() => services.GetLogger();
+        public IModelItem GetSlot(int index) => services.GetSlot(index);
+        public IEditorHost GetCache() => services.GetCache();
+        public Document OpenFile(string path, bool readOnly) => services.OpenFile(path, readOnly);
+        public IPanelView CreateEntry(string name, bool show) => services.CreateEntry(name, show);
+    }
+
+    [Fact]
+    public void OpenClearsThePlatformAndImportsMagicsSupportFilesLast()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        var settings = PrintSession.GetAppSettings();
+        var magics = ToolbarCommands.ImportMagicsThinSupports;
+        (bool imported, string suffix, int filter) = (magics.IsImported, magics.SupportSuffix, settings.OpenDialogFilterIndex);
+        IAppServices services = AppBootstrap.ResourceProvider;
+        ActionLog before = AppBootstrap.GetLogger();
+        var log = new ErrorLog();
+        AppBootstrap.SetLogger(log);
+        // Files that are not there: ImportFile names each one in its error, so the order of the imports shows.
+        string support = TempFile("_sup.missing"), part = TempFile(".missing");
+        (magics.IsImported, magics.SupportSuffix) = (true, "_sup");
+        AppBootstrap.ResourceProvider = new PickedFiles(support, part);
+        try
+        {
+            ToolbarCommands.OpenFile.ShowOpenDialog(false, false, null);
+            Assert.Empty(PrintSession.Models);
+            Assert.Equal(new[] { part, support }, log.Errors.Select(e => e.Substring(e.LastIndexOf(Environment.NewLine) + Environment.NewLine.Length)));
+            Assert.False(magics.IsImported);
+            Assert.Equal(2, settings.OpenDialogFilterIndex);
+        }
+        finally
+        {
+            AppBootstrap.ResourceProvider = services;
+            AppBootstrap.SetLogger(before);
+            (magics.IsImported, magics.SupportSuffix, settings.OpenDialogFilterIndex) = (imported, suffix, filter);
             FileImportExport.ResetScene();
             AppBootstrap.UiThreadId = uiThread;
         }
