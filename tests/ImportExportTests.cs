@@ -469,11 +469,18 @@ public class ImportExportTests : IDisposable
         string name = model.Name, path = TempFile(313756955);
         File.WriteAllLines(path, new[] { "v 0 0 0", "v 5 0 0", "v 0 5 0", "v 0 0 5", "f 1 3 2", "f 1 2 4", "f 2 3 4", "f 1 4 3" });
         ActionLog before = AppBootstrap.GetLogger();
-        AppBootstrap.SetLogger(new ErrorLog());
+        var log = new ErrorLog();
+        AppBootstrap.SetLogger(log);
+        IAppServices services = AppBootstrap.ResourceProvider;
+        AppBootstrap.ResourceProvider = new PickedFiles(path);
         try
         {
-            // As ReplaceFileCommand captures the visible models before its dialog, and ImportFile marks the import as a replacement.
-            ToolbarCommands.ReplaceFile.SelectedIds.Add(model.Id);
+            // The command keeps the selected models and hands the picked file to ImportFile, which finds no importer
+            // (the extension's dot is a hidden string); the import ImportFile makes for .obj is then run as it would run it.
+            ToolbarCommands.SelectAll.RaiseChanged();
+            ToolbarCommands.ReplaceFile.RaiseChanged();
+            Assert.Equal(new[] { model.Id }, ToolbarCommands.ReplaceFile.SelectedIds);
+            Assert.Single(log.Errors);
             FileImportExport.StartImport(new ObjImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path) { replaceExisting = true }, true);
             Assert.Same(model, Assert.Single(PrintSession.Models));
             Assert.Equal(4, model.GetChildren().Sum(m => m.triangles.Length));
@@ -482,6 +489,7 @@ public class ImportExportTests : IDisposable
         }
         finally
         {
+            AppBootstrap.ResourceProvider = services;
             AppBootstrap.SetLogger(before);
             ToolbarCommands.ReplaceFile.SelectedIds.Clear();
             FileImportExport.ResetScene();
@@ -788,5 +796,14 @@ public class ImportExportTests : IDisposable
             FileImportExport.ResetScene();
             AppBootstrap.UiThreadId = uiThread;
         }
+    }
+
+    [Fact]
+    public void ExportSvgJoinsOneGroupPerLayer()
+    {
+        var settings = new MiteZa.fsettings.FExportSvgSettings { JoinAllSVGLayersInOneFile = true, LayerThickness = 1f };
+        // The layer element's markup is a hidden string, so the SVG importer (plain names) cannot read it back: it is counted.
+        string text = string.Join("\n", ExportedLines(p => new SvgExporter(null, null, p, settings, false), ".svg"));
+        Assert.Equal(10, Occurrences(text, StringPool.GetString(313573075)));
     }
 }
