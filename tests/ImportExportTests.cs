@@ -477,7 +477,7 @@ public class ImportExportTests : IDisposable
         {
             // The command keeps the selected models and hands the picked file to ImportFile, which finds no importer
             // (the extension's dot is a hidden string); the import ImportFile makes for .obj is then run as it would run it.
-            ToolbarCommands.SelectAll.RaiseChanged();
+            model.ShowForLayer(0);
             ToolbarCommands.ReplaceFile.RaiseChanged();
             Assert.Equal(new[] { model.Id }, ToolbarCommands.ReplaceFile.SelectedIds);
             Assert.Single(log.Errors);
