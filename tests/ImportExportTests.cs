@@ -148,8 +148,14 @@ public class ImportExportTests : IDisposable
         // which would otherwise run later on a pool thread, racing the test's next steps.
         bool headless = AppBootstrap.Headless;
         AppBootstrap.Headless = true;
-        FileImportExport.StartImport(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path), true);
-        AppBootstrap.Headless = headless;
+        try
+        {
+            FileImportExport.StartImport(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path), true);
+        }
+        finally
+        {
+            AppBootstrap.Headless = headless;
+        }
         Assert.Single(PrintSession.Models);
     }
 
@@ -693,7 +699,7 @@ public class ImportExportTests : IDisposable
     }
 
     [Fact]
-    public void BatchProcessorOrientsSupportsAndNestsThePart()
+    public void BatchProcessorRunsToTheEndAndSupportsThePart()
     {
         int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
