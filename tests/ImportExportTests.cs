@@ -11,7 +11,7 @@ using Xunit;
 /// here; files carry the extension id FileImportExport compares with ("s" + id of the hidden extension).
 /// </summary>
 [Collection("Program state")]
-public class ImportExportTests
+public class ImportExportTests : IDisposable
 {
     private static readonly float[][] CubeCorners =
     {
@@ -28,11 +28,19 @@ public class ImportExportTests
 
     private static string TempFile(int extensionId) => TempFile("." + StringPool.GetString(extensionId));
 
+    // One folder per run: other runs of the suite on the machine use their own. Emptied after each test.
+    private static readonly string Folder = Path.Combine(Path.GetTempPath(), "miteza-io-" + System.Diagnostics.Process.GetCurrentProcess().Id);
+
+    public void Dispose()
+    {
+        if (Directory.Exists(Folder))
+            Directory.Delete(Folder, true);
+    }
+
     private static string TempFile(string extension)
     {
-        string dir = Path.Combine(Path.GetTempPath(), "miteza-io");
-        Directory.CreateDirectory(dir);
-        return Path.Combine(dir, "cube" + extension);
+        Directory.CreateDirectory(Folder);
+        return Path.Combine(Folder, "cube" + extension);
     }
 
     private static string Num(float f) => f.ToString(CultureInfo.InvariantCulture);
@@ -136,7 +144,18 @@ public class ImportExportTests
         string path = BinaryStlCube();
         // The result is handed over on the main thread; the test thread is the program's main thread here.
         AppBootstrap.UiThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
-        FileImportExport.StartImport(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path), true);
+        // Laid out on this thread as in a headless run: the test thread has no message loop for the layout's continuation,
+        // which would otherwise run later on a pool thread, racing the test's next steps.
+        bool headless = AppBootstrap.Headless;
+        AppBootstrap.Headless = true;
+        try
+        {
+            FileImportExport.StartImport(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path), true);
+        }
+        finally
+        {
+            AppBootstrap.Headless = headless;
+        }
         Assert.Single(PrintSession.Models);
     }
 
@@ -407,5 +426,390 @@ public class ImportExportTests
             AppBootstrap.SetLogger(before);
             AppBootstrap.SetMainForm(presenter);
         }
+    }
+
+    /// <summary>The cube in the scene exported by the given writer; gives the file's lines.</summary>
+    private static string[] ExportedLines(Func<string, FileOperationBase> exporter, string extension)
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        string path = TempFile(extension);
+        try
+        {
+            Export(exporter(path));
+            return File.ReadAllLines(path);
+        }
+        finally
+        {
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void ExportObjWritesTheCubesVerticesAndFaces()
+    {
+        // The keywords are hidden strings, so the .obj importer (plain "v"/"f") cannot read the file back.
+        string[] lines = ExportedLines(p => new ObjExporter(null, null, p, false), ".obj");
+        string vertex = StringPool.GetString(313567147), face = StringPool.GetString(313567136);
+        Assert.Equal(8, lines.Count(l => l.StartsWith(vertex)));
+        Assert.Equal(12, lines.Count(l => l.StartsWith(face)));
+    }
+
+    [Fact]
+    public void ExportAsciiPlyCountsMatchItsBody()
+    {
+        var settings = new MiteZa.fsettings.FExportPlySettings { Binary = false };
+        string[] lines = ExportedLines(p => new PlyExporter(null, null, p, settings, false), ".ply");
+        int body = Array.IndexOf(lines, "end_header") + 1;
+        Assert.Equal(new[] { "element vertex 8", "element face 12" }, lines.Where(l => l.StartsWith("element")));
+        Assert.Equal(8 + 12, lines.Length - body);
+    }
+
+    [Fact]
+    public void ReplaceFileSwapsTheMeshOfTheSelectedModel()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        MiteZa.objects.StlModel model = PrintSession.Models[0];
+        string name = model.Name, path = TempFile(313756955);
+        File.WriteAllLines(path, new[] { "v 0 0 0", "v 5 0 0", "v 0 5 0", "v 0 0 5", "f 1 3 2", "f 1 2 4", "f 2 3 4", "f 1 4 3" });
+        ActionLog before = AppBootstrap.GetLogger();
+        var log = new ErrorLog();
+        AppBootstrap.SetLogger(log);
+        IAppServices services = AppBootstrap.ResourceProvider;
+        AppBootstrap.ResourceProvider = new PickedFiles(path);
+        try
+        {
+            // The command keeps the selected models and hands the picked file to ImportFile, which finds no importer
+            // (the extension's dot is a hidden string); the import ImportFile makes for .obj is then run as it would run it.
+            model.ShowForLayer(0);
+            ToolbarCommands.ReplaceFile.RaiseChanged();
+            Assert.Equal(new[] { model.Id }, ToolbarCommands.ReplaceFile.SelectedIds);
+            Assert.Single(log.Errors);
+            FileImportExport.StartImport(new ObjImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path) { replaceExisting = true }, true);
+            Assert.Same(model, Assert.Single(PrintSession.Models));
+            Assert.Equal(4, model.GetChildren().Sum(m => m.triangles.Length));
+            // The other file name is not taken over when the user declines.
+            Assert.Equal(name, model.Name);
+        }
+        finally
+        {
+            AppBootstrap.ResourceProvider = services;
+            AppBootstrap.SetLogger(before);
+            ToolbarCommands.ReplaceFile.SelectedIds.Clear();
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void ImportExocadPrintRequestPlacesItsModels()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        FileImportExport.ResetScene();
+        string stl = BinaryStlCube(), path = TempFile(313753938);
+        File.WriteAllText(path, "<PrintRequest><Files><File><Path>" + stl + "</Path><TransformationMatrix><_00>0</_00><_01>1</_01><_10>-1</_10><_11>0</_11></TransformationMatrix></File>"
+            + "<File><Path>" + stl + "</Path><TransformationMatrix/></File></Files></PrintRequest>");
+        // Laid out on this thread as in a headless run: the test thread has no window message loop for the layout's continuation.
+        bool headless = AppBootstrap.Headless;
+        AppBootstrap.Headless = true;
+        try
+        {
+            FileImportExport.StartImport(new ExocadImportCommand(FileImportExport.ReportResult, FileImportExport.ReportLocation, path), true);
+            Assert.Equal(2, PrintSession.Models.Count);
+            Assert.All(PrintSession.Models, m => Assert.Equal(12, m.GetChildren().Sum(c => c.triangles.Length)));
+            // Each model takes its own matrix from the request: the first is turned a quarter about Z, the second stays.
+            Vector32[] min = PrintSession.Models.Select(m => { var b = m.GetChildren()[0].GetBounds().Clone(); b.Transform(m.GetChildren()[0].GetDisplayedTransform(false)); return b.GetMin(); }).ToArray();
+            Assert.Equal(new[] { -10f, 0f }, min.Select(v => (float)Math.Round(v.X, 3)));
+        }
+        finally
+        {
+            AppBootstrap.Headless = headless;
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void ImportMagicsThinSupportsAttachesTheSupportToItsPart()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        string dir = Path.Combine(Path.GetDirectoryName(BinaryStlCube()), "supports");
+        Directory.CreateDirectory(dir);
+        string support = Path.Combine(dir, Path.GetFileName(BinaryStlCube()));
+        File.Copy(BinaryStlCube(), support, true);
+        try
+        {
+            // As FileImportExport.ImportFile builds the import while the command's settings (suffix, thickness) are set.
+            FileImportExport.StartImport(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, support, "supports", 0.5f), true);
+            MiteZa.objects.StlModel part = Assert.Single(PrintSession.Models);
+            Assert.NotEmpty(Assert.Single(part.GetChildren2()).GetChildren());
+        }
+        finally
+        {
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    /// <summary>A stand-in external program: a script that writes the argument it was started with next to itself.</summary>
+    private static string LinkProgram(out string argumentFile)
+    {
+        string script = TempFile(".sh");
+        argumentFile = script + ".arg";
+        File.Delete(argumentFile);
+        File.WriteAllText(script, "#!/bin/sh\necho \"$1\" > \"" + argumentFile + "\"\n");
+        System.Diagnostics.Process.Start("chmod", "+x " + script).WaitForExit();
+        return script;
+    }
+
+    [Fact]
+    public void ExportToProgramOpensTheExportedStlInIt()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        MainPresenter presenter = AppBootstrap.GetMainForm();
+        // The export's end (ReportStatus) switches the main window back to editing, so the window is up.
+        IEditorHost host = AppBootstrap.ResourceProvider.GetCache();
+        AppBootstrap.SetMainForm(new MainPresenter(host));
+        var form = (System.Windows.Forms.Form)host;
+        form.Show();
+        System.Windows.Forms.Application.DoEvents();
+        ActionLog before = AppBootstrap.GetLogger();
+        AppBootstrap.SetLogger(new ErrorLog());
+        try
+        {
+            var program = new ValueEventArgs();
+            program.SetPayload(LinkProgram(out string argumentFile));
+            ToolbarCommands.ExportProgram.RaiseChanged(program);
+            // ExportFile picks no writer (the extension's dot is a hidden string), so its STL branch is taken here.
+            Assert.True(ToolbarCommands.StlLinkExport.IsExportPending);
+            string path = (string)typeof(StlLinkExporter).GetField("exportFilePath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ToolbarCommands.StlLinkExport);
+            var exporter = new StlExporter(FileImportExport.ReportStatus, null, path, new MiteZa.fsettings.FExportStlSettings(), false, null, null);
+            exporter.SetWriter((a, b, c, d) => { });
+            PrintSession.SetActiveOverlay(exporter);
+            exporter.SetActive(true);
+            Assert.False(ToolbarCommands.StlLinkExport.IsExportPending);
+            for (int i = 0; i < 100 && !File.Exists(argumentFile); i++)
+                System.Threading.Thread.Sleep(50);
+            Assert.Equal(path, File.ReadAllText(argumentFile).Trim());
+            // With the extension's dot hidden the path has no extension, so the writer takes it for a folder and adds its default name.
+            Assert.Equal(84 + 12 * 50, new FileInfo(exporter.GetSourcePath()).Length);
+            File.Delete(exporter.GetSourcePath());
+        }
+        finally
+        {
+            ToolbarCommands.StlLinkExport.IsExportPending = false;
+            PrintSession.SetActiveOverlay(null);
+            AppBootstrap.SetLogger(before);
+            form.Close();
+            AppBootstrap.SetMainForm(presenter);
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void StlLinkRefusesAProgramThatIsNotThere()
+    {
+        Program.StartBehindTheChecks();
+        MiteZa.fsettings.Machine machine = PrintSession.GetCurrentMachine() ?? PrintSession.GetAppSettings().Machines2[0];
+        string link = machine.StlLinkPath;
+        machine.StlLinkPath = TempFile(".nothing");
+        ActionLog before = AppBootstrap.GetLogger();
+        var log = new ErrorLog();
+        AppBootstrap.SetLogger(log);
+        try
+        {
+            ToolbarCommands.StlLinkExport.RaiseChanged();
+            Assert.StartsWith(machine.StlLinkPath, Assert.Single(log.Errors));
+            Assert.False(ToolbarCommands.StlLinkExport.IsExportPending);
+        }
+        finally
+        {
+            machine.StlLinkPath = link;
+            AppBootstrap.SetLogger(before);
+        }
+    }
+
+    private static int Occurrences(string text, string word) => System.Text.RegularExpressions.Regex.Matches(text, System.Text.RegularExpressions.Regex.Escape(word)).Count;
+
+    /// <summary>The scene's cube cut in 1 mm layers (as the slicer's TrackBuilder cuts it), outlines tagged with the model's id.</summary>
+    private static List<Layer> CubeLayers()
+    {
+        MiteZa.objects.StlModel model = PrintSession.Models[0];
+        var builder = new TrackBuilder(TickHelper.CreateTicks(10f, 1f), false) { IsCancelled = () => false, Operations = new List<BaseStep>(), ReportProgress = false };
+        builder.AddItem(model.Id, Guid.NewGuid(), model.GetChildren()[0]);
+        builder.Build(0f);
+        return builder.Layers;
+    }
+
+    [Fact]
+    public void CliExportWritesAFilePerModel()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        var settings = PrintSession.GetAppSettings().ExportCliSettings;
+        (bool separate, bool binary) = (settings.SeperateFiles, settings.Binary);
+        (settings.SeperateFiles, settings.Binary) = (true, false);
+        string folder = TempFile(".cli-models");
+        try
+        {
+            new CliExporter(null, null, folder, CubeLayers()).SetActive(true);
+            // The folder separator and the line ends are hidden strings: the model's file lies beside the folder, its name joined
+            // by the separator's stand-in, and its entries are counted by their keywords.
+            string text = File.ReadAllText(Assert.Single(Directory.GetFiles(Path.GetDirectoryName(folder), Path.GetFileName(folder) + FileSystemUtils.GetDirectorySeparator() + "*")));
+            // The bottom of the first layer, then the top of each of the 10 layers, each with the cube's square.
+            Assert.Equal(11, Occurrences(text, StringPool.GetString(313568907)));
+            Assert.Equal(10, Occurrences(text, StringPool.GetString(313569146)));
+        }
+        finally
+        {
+            (settings.SeperateFiles, settings.Binary) = (separate, binary);
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void GcodeExportWritesTheLayerTemplateForEveryLayer()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        MiteZa.fsettings.Machine machine = PrintSession.GetCurrentMachine();
+        string layer = machine.GCodeLayer;
+        machine.GCodeLayer = ";layer " + StringPool.GetString(313558359);
+        string path = TempFile(".gcode");
+        try
+        {
+            new GCodeExporter(null, null, path, CubeLayers()).SetActive(true);
+            // The line end is a hidden string, so the layer lines are found by their text.
+            var layers = System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(path), ";layer (\\d+)").Cast<System.Text.RegularExpressions.Match>();
+            Assert.Equal(Enumerable.Range(0, 10).Select(i => i.ToString()), layers.Select(m => m.Groups[1].Value));
+        }
+        finally
+        {
+            machine.GCodeLayer = layer;
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void BatchProcessorRunsToTheEndAndSupportsThePart()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        MiteZa.objects.StlModel part = PrintSession.Models[0];
+        // The batch runs on its own thread and reports back through InvokeOnMain, which a headless run does in place.
+        bool headless = AppBootstrap.Headless;
+        AppBootstrap.Headless = true;
+        // The panel BatchProcessor opens; its OK button runs Submit. Each part starts checked with the machine's first support profile.
+        var panel = new SupportSettingsPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313643602), true));
+        try
+        {
+            Assert.False(panel.Submit());
+            for (int i = 0; i < 400 && PrintSession.GetActiveOverlay() != null; i++)
+                System.Threading.Thread.Sleep(50);
+            Assert.Null(PrintSession.GetActiveOverlay());
+            Assert.NotEmpty(part.supportModel.GetSupportPoints());
+        }
+        finally
+        {
+            PrintSession.GetActiveOverlay()?.Open2();
+            PrintSession.SetActiveOverlay(null);
+            panel.Dispose();
+            AppBootstrap.Headless = headless;
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void BatchProcessorWithNoPartsStartsNothing()
+    {
+        Program.StartBehindTheChecks();
+        AppBootstrap.LoadMachineAndProfile();
+        FileImportExport.ResetScene();
+        ActionLog before = AppBootstrap.GetLogger();
+        AppBootstrap.SetLogger(new ErrorLog());
+        var panel = new SupportSettingsPanel(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313643602), true));
+        try
+        {
+            Assert.False(panel.Submit());
+            Assert.Null(PrintSession.GetActiveOverlay());
+        }
+        finally
+        {
+            panel.Dispose();
+            AppBootstrap.SetLogger(before);
+        }
+    }
+
+    /// <summary>The program's services with a file dialog that answers OK with the given files (a real one waits for the user).</summary>
+    private sealed class PickedFiles : IAppServices, FileDialog
+    {
+        private readonly ServiceFactory services = new ServiceFactory();
+        private readonly string[] files;
+        public PickedFiles(params string[] files) { this.files = files; }
+        public FileDialog GetPathProvider() => this;
+        public string GetFileName() => files[0];
+        public string[] GetFileNames() => files;
+        public int SelectedFilterIndex() => 2;
+        public bool Show(List<TypeKey> fileTypes, bool onlyFilter, bool multiSelect, string title, int defaultIndex = -1) => true;
+        public void Dispose() { }
+        public IColorMapper GetColorMapper() => services.GetColorMapper();
+        public ConfirmDialog GetStorage() => services.GetStorage();
+        public DialogBase GetLogger() => services.GetLogger();
+        public IModelItem GetSlot(int index) => services.GetSlot(index);
+        public IEditorHost GetCache() => services.GetCache();
+        public Document OpenFile(string path, bool readOnly) => services.OpenFile(path, readOnly);
+        public IPanelView CreateEntry(string name, bool show) => services.CreateEntry(name, show);
+    }
+
+    [Fact]
+    public void OpenClearsThePlatformAndImportsMagicsSupportFilesLast()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        var settings = PrintSession.GetAppSettings();
+        var magics = ToolbarCommands.ImportMagicsThinSupports;
+        (bool imported, string suffix, int filter) = (magics.IsImported, magics.SupportSuffix, settings.OpenDialogFilterIndex);
+        IAppServices services = AppBootstrap.ResourceProvider;
+        ActionLog before = AppBootstrap.GetLogger();
+        var log = new ErrorLog();
+        AppBootstrap.SetLogger(log);
+        // Files that are not there: ImportFile names each one in its error, so the order of the imports shows.
+        string support = TempFile("_sup.missing"), part = TempFile(".missing");
+        (magics.IsImported, magics.SupportSuffix) = (true, "_sup");
+        AppBootstrap.ResourceProvider = new PickedFiles(support, part);
+        try
+        {
+            ToolbarCommands.OpenFile.ShowOpenDialog(false, false, null);
+            Assert.Empty(PrintSession.Models);
+            Assert.Equal(new[] { part, support }, log.Errors.Select(e => e.Substring(e.LastIndexOf(Environment.NewLine) + Environment.NewLine.Length)));
+            Assert.False(magics.IsImported);
+            Assert.Equal(2, settings.OpenDialogFilterIndex);
+        }
+        finally
+        {
+            AppBootstrap.ResourceProvider = services;
+            AppBootstrap.SetLogger(before);
+            (magics.IsImported, magics.SupportSuffix, settings.OpenDialogFilterIndex) = (imported, suffix, filter);
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void ExportSvgJoinsOneGroupPerLayer()
+    {
+        var settings = new MiteZa.fsettings.FExportSvgSettings { JoinAllSVGLayersInOneFile = true, LayerThickness = 1f };
+        // The layer element's markup is a hidden string, so the SVG importer (plain names) cannot read it back: it is counted.
+        string text = string.Join("\n", ExportedLines(p => new SvgExporter(null, null, p, settings, false), ".svg"));
+        Assert.Equal(10, Occurrences(text, StringPool.GetString(313573075)));
     }
 }
