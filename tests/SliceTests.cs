@@ -177,6 +177,34 @@ public class SliceTests : IDisposable
     }
 
     /// <summary>
+    /// Bmp1 / Bmp1_Reversed: one 1-bit BMP per layer (named per layer by the layer number
+    /// placeholder), 60 x 40 pixels, the box's 10 x 8 mm lit as about 80 1 mm pixels; reversed
+    /// writes the same picture inverted.
+    /// </summary>
+    [Theory]
+    [InlineData(SliceFormat.Bmp1, false)]
+    [InlineData(SliceFormat.Bmp1_Reversed, true)]
+    public void FFormat_Bmp1WritesAOneBitBmpPerLayer(SliceFormat sliceFormat, bool reversed)
+    {
+        string fileName = machine.SliceFileName;
+        machine.SliceFileName = "box" + StringPool.GetString(313730258);
+        try
+        {
+            PrintJob job = Slice(sliceFormat, "box");
+            Assert.Equal(10, job.Slices.Select(slice => slice.Filename).Distinct().Count());
+            byte[] bmp = File.ReadAllBytes(job.FilePath + FileSystemUtils.GetDirectorySeparator() + job.Slices[0].Filename);
+            Assert.Equal(("BM", bmp.Length, 60, 40, (short)1), (Encoding.ASCII.GetString(bmp, 0, 2), BitConverter.ToInt32(bmp, 2), BitConverter.ToInt32(bmp, 18), BitConverter.ToInt32(bmp, 22), BitConverter.ToInt16(bmp, 28)));
+            // Rows of 60 pixels are padded to 8 bytes after the 62-byte header and palette.
+            int set = Enumerable.Range(0, 40 * 60).Count(p => (bmp[62 + p / 60 * 8 + p % 60 / 8] & (128 >> p % 60 % 8)) != 0);
+            Assert.InRange(reversed ? 2400 - set : set, 70, 90);
+        }
+        finally
+        {
+            machine.SliceFileName = fileName;
+        }
+    }
+
+    /// <summary>
     /// F4: the file opens again through the reader PrintJob.CreateFromFile names for its format (the
     /// factory's own extension test compares with pooled extensions that the string stand-in does not
     /// give, so the reader is made here as the factory makes it), with the same layer count and the

@@ -1530,6 +1530,10 @@ public abstract class PrintJob : IDisposable, IVariableProvider
         {
             printJob = new SliceExportDocument(filePath, machine, printProfile, bitmap, imageWidth, imageHeight);
         }
+        else if (machine.SliceFormatId == SliceFormat.Bmp1 || machine.SliceFormatId == SliceFormat.Bmp1_Reversed)
+        {
+            printJob = new BmpExportDocument(filePath, machine, printProfile, bitmap, imageWidth, imageHeight);
+        }
         else if (machine.SliceFormatId == SliceFormat.CHF)
         {
             printJob = new SwathPrintDocument(filePath, machine, printProfile, bitmap, imageWidth, imageHeight);
