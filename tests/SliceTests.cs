@@ -205,6 +205,35 @@ public class SliceTests : IDisposable
     }
 
     /// <summary>
+    /// G-code for DLP: with GCodeExportForDlp on, the console slice writes the machine's G-code file
+    /// beside the layers: the start lines, the layer lines once per layer with the layer's
+    /// placeholders filled in, the end lines (lines joined by the machine's pooled line ending).
+    /// </summary>
+    [Theory]
+    [InlineData(MachineType.DLP)]
+    [InlineData(MachineType.DLPSLA)]
+    public void FFormat_GCodeForDlpIsWrittenBesideTheLayers(MachineType type)
+    {
+        var saved = (machine.Type, machine.GCodeExportForDlp, machine.GCodeStart, machine.GCodeLayer, machine.GCodeEnd, machine.GCodeLineEnding);
+        (machine.Type, machine.GCodeExportForDlp, machine.GCodeStart, machine.GCodeLayer, machine.GCodeEnd) = (type, true, "G28", "G1 current_layer current_layer_1", "M84");
+        machine.GCodeLineEnding = MiteZa.fjobV2.machineexportfiles.gcode_zaxis.GCodeEndOfLineChar.LF;
+        try
+        {
+            PrintJob job = SliceFromConsole("box");
+            string gcode = File.ReadAllText(job.FilePath + FileSystemUtils.GetDirectorySeparator() + machine.GcodeFilename);
+            string[] lines = gcode.Split(new[] { StringPool.GetString(313758690) }, StringSplitOptions.None);
+            Assert.Equal(new[] { "G28", "G1 0 1" }, lines.Take(2));
+            // The SLA-style exporter writes each layer's moves after the layer's lines.
+            Assert.Equal(Enumerable.Range(0, 10).Select(i => "G1 " + i + " " + (i + 1)), lines.Where(line => line.StartsWith("G1 ")));
+            Assert.Equal(new[] { "M84", "" }, lines.Skip(lines.Length - 2));
+        }
+        finally
+        {
+            (machine.Type, machine.GCodeExportForDlp, machine.GCodeStart, machine.GCodeLayer, machine.GCodeEnd, machine.GCodeLineEnding) = saved;
+        }
+    }
+
+    /// <summary>
     /// F4: the file opens again through the reader PrintJob.CreateFromFile names for its format (the
     /// factory's own extension test compares with pooled extensions that the string stand-in does not
     /// give, so the reader is made here as the factory makes it), with the same layer count and the

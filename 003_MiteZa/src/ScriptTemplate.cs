@@ -337,8 +337,8 @@ internal sealed class ScriptTemplate
         dump = dump.Replace(StringPool.GetString(313557356), m.Name);
 
         int nextLayer = layer + 1;
-        // Chained replacements run strictly left to right on the running text.
-        dump = dump.Replace("current_layer", layer.ToString()).Replace("current_layer_index", layer.ToString(StringPool.GetString(313730350))).Replace("current_layer_1", nextLayer.ToString()).Replace("current_layer_1_index", nextLayer.ToString(StringPool.GetString(313730350)));
+        // Chained replacements run strictly left to right on the running text, so the longer names go first.
+        dump = dump.Replace("current_layer_1_index", nextLayer.ToString(StringPool.GetString(313730350))).Replace("current_layer_index", layer.ToString(StringPool.GetString(313730350))).Replace("current_layer_1", nextLayer.ToString()).Replace("current_layer", layer.ToString());
 
         // A custom setting is substituted only when its key is set, and then with three decimals.
         if (!String.IsNullOrEmpty(p.CustomSetting1Key))
