@@ -177,6 +177,63 @@ public class SliceTests : IDisposable
     }
 
     /// <summary>
+    /// Bmp1 / Bmp1_Reversed: one 1-bit BMP per layer (named per layer by the layer number
+    /// placeholder), 60 x 40 pixels, the box's 10 x 8 mm lit as about 80 1 mm pixels; reversed
+    /// writes the same picture inverted.
+    /// </summary>
+    [Theory]
+    [InlineData(SliceFormat.Bmp1, false)]
+    [InlineData(SliceFormat.Bmp1_Reversed, true)]
+    public void FFormat_Bmp1WritesAOneBitBmpPerLayer(SliceFormat sliceFormat, bool reversed)
+    {
+        string fileName = machine.SliceFileName;
+        machine.SliceFileName = "box" + StringPool.GetString(313730258);
+        try
+        {
+            PrintJob job = Slice(sliceFormat, "box");
+            Assert.Equal(10, job.Slices.Select(slice => slice.Filename).Distinct().Count());
+            byte[] bmp = File.ReadAllBytes(job.FilePath + FileSystemUtils.GetDirectorySeparator() + job.Slices[0].Filename);
+            Assert.Equal(("BM", bmp.Length, 60, 40, (short)1), (Encoding.ASCII.GetString(bmp, 0, 2), BitConverter.ToInt32(bmp, 2), BitConverter.ToInt32(bmp, 18), BitConverter.ToInt32(bmp, 22), BitConverter.ToInt16(bmp, 28)));
+            // Rows of 60 pixels are padded to 8 bytes after the 62-byte header and palette.
+            int set = Enumerable.Range(0, 40 * 60).Count(p => (bmp[62 + p / 60 * 8 + p % 60 / 8] & (128 >> p % 60 % 8)) != 0);
+            Assert.InRange(reversed ? 2400 - set : set, 70, 90);
+        }
+        finally
+        {
+            machine.SliceFileName = fileName;
+        }
+    }
+
+    /// <summary>
+    /// G-code for DLP: with GCodeExportForDlp on, the console slice writes the machine's G-code file
+    /// beside the layers: the start lines, the layer lines once per layer with the layer's
+    /// placeholders filled in, the end lines (lines joined by the machine's pooled line ending).
+    /// </summary>
+    [Theory]
+    [InlineData(MachineType.DLP)]
+    [InlineData(MachineType.DLPSLA)]
+    public void FFormat_GCodeForDlpIsWrittenBesideTheLayers(MachineType type)
+    {
+        var saved = (machine.Type, machine.GCodeExportForDlp, machine.GCodeStart, machine.GCodeLayer, machine.GCodeEnd, machine.GCodeLineEnding);
+        (machine.Type, machine.GCodeExportForDlp, machine.GCodeStart, machine.GCodeLayer, machine.GCodeEnd) = (type, true, "G28", "G1 current_layer current_layer_1", "M84");
+        machine.GCodeLineEnding = MiteZa.fjobV2.machineexportfiles.gcode_zaxis.GCodeEndOfLineChar.LF;
+        try
+        {
+            PrintJob job = SliceFromConsole("box");
+            string gcode = File.ReadAllText(job.FilePath + FileSystemUtils.GetDirectorySeparator() + machine.GcodeFilename);
+            string[] lines = gcode.Split(new[] { StringPool.GetString(313758690) }, StringSplitOptions.None);
+            Assert.Equal(new[] { "G28", "G1 0 1" }, lines.Take(2));
+            // The SLA-style exporter writes each layer's moves after the layer's lines.
+            Assert.Equal(Enumerable.Range(0, 10).Select(i => "G1 " + i + " " + (i + 1)), lines.Where(line => line.StartsWith("G1 ")));
+            Assert.Equal(new[] { "M84", "" }, lines.Skip(lines.Length - 2));
+        }
+        finally
+        {
+            (machine.Type, machine.GCodeExportForDlp, machine.GCodeStart, machine.GCodeLayer, machine.GCodeEnd, machine.GCodeLineEnding) = saved;
+        }
+    }
+
+    /// <summary>
     /// F4: the file opens again through the reader PrintJob.CreateFromFile names for its format (the
     /// factory's own extension test compares with pooled extensions that the string stand-in does not
     /// give, so the reader is made here as the factory makes it), with the same layer count and the
