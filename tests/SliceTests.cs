@@ -233,6 +233,18 @@ public class SliceTests : IDisposable
         }
     }
 
+    /// <summary>G-code templates: a longer variable name is replaced whole, not by a shorter name it starts with.</summary>
+    [Fact]
+    public void FFormat_GCodeTemplateReplacesLongerNamesWhole()
+    {
+        SliceFromConsole("box");
+        PrintProfile profile = PrintSession.GetCurrentPrintProfile();
+        string line = new ScriptTemplate("a z_lift_speed_retract_bottom b initial_exposure_time_sec c z_off_time_ms_1 d").RenderTemplate(0, 10, profile, machine, 0, 0);
+
+        // Decimal values come out in their pooled number formats.
+        Assert.Equal("a " + StringPool.GetString(313723746) + " b " + StringPool.GetString(313762683) + " c " + profile.ExposureOffTimeBetweenLayers.ToString("N0") + " d", line);
+    }
+
     /// <summary>
     /// F4: the file opens again through the reader PrintJob.CreateFromFile names for its format (the
     /// factory's own extension test compares with pooled extensions that the string stand-in does not

@@ -234,10 +234,10 @@ internal sealed class ScriptTemplate
 
         buffer = (float)p.ZLiftSpeedBottom;
         dump = dump.Replace("z_lift_speed_bottom", buffer.ToString(StringPool.GetString(313723746)));
-        buffer = (float)p.ZLiftSpeedRetract;
-        dump = dump.Replace("z_lift_speed_retract", buffer.ToString(StringPool.GetString(313723746)));
         buffer = (float)p.ZLiftSpeedRetractBottom;
         dump = dump.Replace("z_lift_speed_retract_bottom", buffer.ToString(StringPool.GetString(313723746)));
+        buffer = (float)p.ZLiftSpeedRetract;
+        dump = dump.Replace("z_lift_speed_retract", buffer.ToString(StringPool.GetString(313723746)));
         buffer = (float)p.ZLiftSpeedRetractFastBottom;
         dump = dump.Replace("z_lift_speed_fast_retract_bottom", buffer.ToString(StringPool.GetString(313723746)));
         buffer = (float)p.ZLiftSpeedRetractBottom;
@@ -270,6 +270,18 @@ internal sealed class ScriptTemplate
         dump = dump.Replace("z_lift_distance_fast", buffer.ToString(StringPool.GetString(313723746)));
         buffer = (float)p.ZLiftDistance;
         dump = dump.Replace("z_lift_distance_slow", buffer.ToString(StringPool.GetString(313723746)));
+        buffer = p.ExposureTimeBottom / 1000f;
+        dump = dump.Replace("initial_exposure_time_sec", buffer.ToString(StringPool.GetString(313762683)));
+        buffer = layerExposureTime / 1000f;
+        dump = dump.Replace("exposure_time_sec", buffer.ToString(StringPool.GetString(313762683)));
+        buffer = p.ExposureOffTimeBetweenLayers / 1000f;
+        dump = dump.Replace("z_off_time_sec_1", buffer.ToString(StringPool.GetString(313762683)));
+        buffer = p.ExposureOffTimeBetweenLayersBottom / 1000f;
+        dump = dump.Replace("z_off_time_sec", buffer.ToString(StringPool.GetString(313762683)));
+        ibuffer = p.ExposureOffTimeBetweenLayers;
+        dump = dump.Replace("z_off_time_ms_1", ibuffer.ToString("N0"));
+        ibuffer = p.ExposureOffTimeBetweenLayersBottom;
+        dump = dump.Replace("z_off_time_ms", ibuffer.ToString("N0"));
         // The names ending in _bottom are replaced before their shorter forms at 241 to 245.
         // Otherwise the shorter name would consume the start of the longer one.
         ibuffer = p.ExposureOffTimeBetweenLayersBottom;
@@ -322,18 +334,6 @@ internal sealed class ScriptTemplate
         dump = dump.Replace("printer_size_Y", buffer.ToString(StringPool.GetString(313762683)));
         buffer = m.SizeZ;
         dump = dump.Replace("printer_size_Z", buffer.ToString(StringPool.GetString(313762683)));
-        buffer = layerExposureTime / 1000f;
-        dump = dump.Replace("exposure_time_sec", buffer.ToString(StringPool.GetString(313762683)));
-        buffer = p.ExposureTimeBottom / 1000f;
-        dump = dump.Replace("initial_exposure_time_sec", buffer.ToString(StringPool.GetString(313762683)));
-        buffer = p.ExposureOffTimeBetweenLayersBottom / 1000f;
-        dump = dump.Replace("z_off_time_sec", buffer.ToString(StringPool.GetString(313762683)));
-        ibuffer = p.ExposureOffTimeBetweenLayersBottom;
-        dump = dump.Replace("z_off_time_ms", ibuffer.ToString("N0"));
-        buffer = p.ExposureOffTimeBetweenLayers / 1000f;
-        dump = dump.Replace("z_off_time_sec_1", buffer.ToString(StringPool.GetString(313762683)));
-        ibuffer = p.ExposureOffTimeBetweenLayers;
-        dump = dump.Replace("z_off_time_ms_1", ibuffer.ToString("N0"));
         dump = dump.Replace(StringPool.GetString(313557356), m.Name);
 
         int nextLayer = layer + 1;
