@@ -30,11 +30,7 @@ namespace MiteZa.Stubs
 
         public HttpUploadPrinter()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Url = "http://127.0.0.1:" + port + "/upload/";
+            Url = LoopbackUrl("upload/");
             listener.Prefixes.Add(Url);
             listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
@@ -63,7 +59,17 @@ namespace MiteZa.Stubs
             }
         }
 
-        private static List<Part> ReadParts(string contentType, byte[] body)
+        /// <summary>An address on 127.0.0.1 with a port that is free now.</summary>
+        internal static string LoopbackUrl(string path)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return "http://127.0.0.1:" + port + "/" + path;
+        }
+
+        internal static List<Part> ReadParts(string contentType, byte[] body)
         {
             var parts = new List<Part>();
             int at = contentType?.IndexOf("boundary=", StringComparison.OrdinalIgnoreCase) ?? -1;

@@ -37,11 +37,7 @@ namespace MiteZa.Stubs
 
         public MiiCraftPrinter()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Url = "http://127.0.0.1:" + port + "/";
+            Url = HttpUploadPrinter.LoopbackUrl(string.Empty);
             listener.Prefixes.Add(Url);
             listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
@@ -109,30 +105,9 @@ namespace MiteZa.Stubs
 
         private void StoreFile(string contentType, byte[] body)
         {
-            int at = contentType.IndexOf("boundary=", StringComparison.OrdinalIgnoreCase);
-            string boundary = "--" + contentType.Substring(at + 9).Trim('"');
-            // Latin-1 keeps one char per byte, so text offsets are byte offsets.
-            Encoding latin = Encoding.GetEncoding(28591);
-            foreach (string section in latin.GetString(body).Split(new[] { boundary }, StringSplitOptions.None))
-            {
-                int headerEnd = section.IndexOf("\r\n\r\n", StringComparison.Ordinal);
-                if (headerEnd < 0)
-                    continue;
-                string headers = section.Substring(0, headerEnd), name = null, fileName = null;
-                foreach (string piece in headers.Split(';', '\r', '\n'))
-                {
-                    string p = piece.Trim();
-                    if (p.StartsWith("name=", StringComparison.OrdinalIgnoreCase))
-                        name = p.Substring(5).Trim('"');
-                    else if (p.StartsWith("filename=", StringComparison.OrdinalIgnoreCase))
-                        fileName = p.Substring(9).Trim('"');
-                }
-                string data = section.Substring(headerEnd + 4);
-                if (data.EndsWith("\r\n"))
-                    data = data.Substring(0, data.Length - 2);
-                if (fileName != null)
-                    Files[fileName] = new KeyValuePair<string, byte[]>(name, latin.GetBytes(data));
-            }
+            foreach (HttpUploadPrinter.Part part in HttpUploadPrinter.ReadParts(contentType, body))
+                if (part.FileName != null)
+                    Files[part.FileName] = new KeyValuePair<string, byte[]>(part.Name, part.Data);
         }
 
         public void Dispose()
