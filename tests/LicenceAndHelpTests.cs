@@ -357,6 +357,59 @@ public class LicenceAndHelpTests
         }
     }
 
+    [Fact]
+    public void AnExceptionOnTheUiThreadOpensTheCrashPanelShowingItsMessage()
+    {
+        Program.StartBehindTheChecks();
+        var field = typeof(AppBootstrap).GetField("dataStore", BindingFlags.NonPublic | BindingFlags.Static);
+        object panelBefore = field.GetValue(null);
+        int uiThread = AppBootstrap.UiThreadId;
+        string shown = null;
+        var thread = new System.Threading.Thread(() =>
+        {
+            // The crash panel is made on the UI thread the first time a crash asks for it; once it is up
+            // (a modal window), its texts are read and it is closed with OK.
+            AppBootstrap.UiThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
+            AppBootstrap.SetDataStore(null);
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (o, e) =>
+            {
+                var form = System.Windows.Forms.Application.OpenForms.OfType<SettingsDialog2>().FirstOrDefault(f => f.Visible);
+                if (form == null)
+                    return;
+                timer.Stop();
+                shown = ShownText(form);
+                form.DialogResult = System.Windows.Forms.DialogResult.OK;
+            };
+            // As Bootstrap.RunApplication hooks it; the message loop hands an exception it catches to OnThreadException.
+            System.Threading.ThreadExceptionEventHandler hook = CrashReporter.OnThreadException;
+            System.Windows.Forms.Application.ThreadException += hook;
+            try
+            {
+                timer.Start();
+                System.Windows.Forms.Application.OnThreadException(new InvalidOperationException("ui-crash"));
+            }
+            finally
+            {
+                System.Windows.Forms.Application.ThreadException -= hook;
+                timer.Dispose();
+            }
+        });
+        thread.SetApartmentState(System.Threading.ApartmentState.STA);
+        try
+        {
+            thread.Start();
+            Assert.True(thread.Join(60000));
+        }
+        finally
+        {
+            AppBootstrap.UiThreadId = uiThread;
+            field.SetValue(null, panelBefore);
+        }
+
+        Assert.Contains("ui-crash", shown);
+    }
+
     /// <summary>Every text the panel's controls show.</summary>
     private static string ShownText(IPanelView panel)
     {
