@@ -326,6 +326,47 @@ public class SettingsTests
     }
 
     [Fact]
+    public void AMachineAndSupportProfileChosenOnTheConsoleAreTheOnesItShowsAndLists()
+    {
+        StartWithMachine();
+        FSettings settings = PrintSession.GetAppSettings();
+        Machine first = PrintSession.GetCurrentMachine();
+        (Guid printBefore, Guid supportBefore) = (PrintSession.GetCurrentPrintProfile().PId, PrintSession.GetCurrentSupportProfile().SId);
+        var second = new Machine(MachineType.DLP, "console-second");
+        MachineHelpers.ValidateMachine(second);
+        MachineHelpers.EnsureDefaultProfiles(second);
+        settings.Machines2.Add(second);
+        try
+        {
+            // The arguments as the console's "key=value" entries fill them (their separator is pooled).
+            string chosen = RunHeadless(() => ToolbarCommands.MachineExport.Run(new MachineIdSetting { MachineId = second.Id }), out CommandResult machineResult);
+            MiteZa.fsettings.SupportProfile support = second.supportprofiles.Last();
+            RunHeadless(() => ToolbarCommands.ActivateSupportProfile.ActivateProfile(new SupportProfileSettings { SupportProfileId = support.SId }), out CommandResult supportResult);
+            string unknown = RunHeadless(() => ToolbarCommands.ActivateSupportProfile.ActivateProfile(new SupportProfileSettings { SupportProfileId = Guid.NewGuid() }), out CommandResult unknownResult);
+            string shown = RunHeadless(() => ToolbarCommands.ShowSelectedItem.Execute(), out _) + RunHeadless(() => ToolbarCommands.Shader.Execute(), out _)
+                + RunHeadless(() => ToolbarCommands.SelectionLog.Execute(), out _);
+            string listed = RunHeadless(() => ToolbarCommands.Deploy.Execute(), out CommandResult listResult);
+
+            Assert.Equal(new[] { CommandResult.Success, CommandResult.Success, CommandResult.Error, CommandResult.Success }, new[] { machineResult, supportResult, unknownResult, listResult });
+            Assert.Contains(second.Id + StringPool.GetString(313760837) + second.Name, chosen);
+            Assert.Contains(StringPool.GetString(313601236), unknown);
+            PrintProfile profile = PrintSession.GetCurrentPrintProfile();
+            Assert.Equal(new[] { second.Id + StringPool.GetString(313760837) + second.Name, profile.PId + StringPool.GetString(313760837) + profile.PName,
+                support.SId + StringPool.GetString(313760837) + support.SName }, shown.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+            Assert.Contains(second.printprofiles, p => p.PId == profile.PId);
+            foreach (MiteZa.fsettings.SupportProfile listedProfile in second.supportprofiles)
+                Assert.Contains(listedProfile.SId + " (" + listedProfile.SName, listed);
+        }
+        finally
+        {
+            settings.Machines2.Remove(second);
+            PrintSession.SelectMachine(first.Id);
+            PrintSession.SelectPrintProfile(printBefore);
+            PrintSession.SelectSupportProfile(supportBefore);
+        }
+    }
+
+    [Fact]
     public void SaveSettingsRecordsTheCurrentMachineAndProfileAsLastUsedInTheSavedFile()
     {
         StartWithMachine();
