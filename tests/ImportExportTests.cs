@@ -804,6 +804,101 @@ public class ImportExportTests : IDisposable
         }
     }
 
+    /// <summary>
+    /// Runs an import command with the picked .obj file: ImportFile finds no importer for it (the extension's dot is a
+    /// hidden string), so the import ImportFile makes for .obj is then run as it would run it, its callback included.
+    /// </summary>
+    private static void ImportThroughCommand(DocumentBase command, params string[] objLines)
+    {
+        string path = TempFile(313756955);
+        File.WriteAllLines(path, objLines);
+        ActionLog before = AppBootstrap.GetLogger();
+        var log = new ErrorLog();
+        AppBootstrap.SetLogger(log);
+        IAppServices services = AppBootstrap.ResourceProvider;
+        AppBootstrap.ResourceProvider = new PickedFiles(path);
+        try
+        {
+            command.RaiseChanged();
+            // The platform is kept: the command adds to the scene.
+            Assert.Single(PrintSession.Models);
+            Assert.Single(log.Errors);
+            FileImportExport.StartImport(new ObjImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path), true);
+        }
+        finally
+        {
+            AppBootstrap.ResourceProvider = services;
+            AppBootstrap.SetLogger(before);
+        }
+    }
+
+    [Fact]
+    public void ImportAddsThePickedFileToTheModelsInTheScene()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        MiteZa.objects.StlModel cube = PrintSession.Models[0];
+        try
+        {
+            ImportThroughCommand(ToolbarCommands.Import, "v 0 0 0", "v 5 0 0", "v 0 5 0", "v 0 0 5", "f 1 3 2", "f 1 2 4", "f 2 3 4", "f 1 4 3");
+
+            Assert.Equal(2, PrintSession.Models.Count);
+            Assert.Same(cube, PrintSession.Models[0]);
+            Assert.Equal(4, PrintSession.Models[1].GetChildren().Sum(m => m.triangles.Length));
+        }
+        finally
+        {
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void ImportAndArrangeTurnsTheImportedPartAQuarterAboutZ()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        try
+        {
+            // A wedge 8 mm long in X and 2 mm wide in Y.
+            ImportThroughCommand(ToolbarCommands.ArrangeTool, "v 0 0 0", "v 8 0 0", "v 0 2 0", "v 0 0 2", "f 1 3 2", "f 1 2 4", "f 2 3 4", "f 1 4 3");
+
+            Vector32 size = PrintSession.Models[1].GetBoundingBox().Size();
+            Assert.Equal(2f, size.VectorX, 3);
+            Assert.Equal(8f, size.VectorY, 3);
+        }
+        finally
+        {
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void ImportWithRepairWithoutAPaidLicenceSaysSoAndOpensNoFileDialog()
+    {
+        Program.StartBehindTheChecks();
+        IAppServices services = AppBootstrap.ResourceProvider;
+        var output = new StringWriter();
+        TextWriter previous = Console.Out;
+        Console.SetOut(output);
+        // A file dialog that would fail the test if it were opened.
+        AppBootstrap.ResourceProvider = null;
+        AppBootstrap.Headless = true;
+        try
+        {
+            ToolbarCommands.Import2.RaiseChanged();
+        }
+        finally
+        {
+            AppBootstrap.Headless = false;
+            Console.SetOut(previous);
+            AppBootstrap.ResourceProvider = services;
+        }
+
+        Assert.Equal(StringPool.GetString(313596563), output.ToString().Trim());
+    }
+
     [Fact]
     public void ExportSvgJoinsOneGroupPerLayer()
     {
