@@ -385,10 +385,11 @@ public class ImportExportTests : IDisposable
     private sealed class ErrorLog : ActionLog
     {
         public readonly List<string> Errors = new List<string>();
+        public readonly List<string> Messages = new List<string>();
         public void ShowError(string message) => Errors.Add(message);
         public void ShowNoticeWithTitle(string message, string title) { }
         public void ShowNotice(string message) { }
-        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) { }
+        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) => Messages.Add(message);
         public void ShowReport(string message, bool isError) { }
         public bool Confirm(string message, string title) => false;
         public bool ConfirmWithLevel(string message, string title, AlertLevel level) => false;
@@ -897,6 +898,34 @@ public class ImportExportTests : IDisposable
         }
 
         Assert.Equal(StringPool.GetString(313596563), output.ToString().Trim());
+    }
+
+    [Fact]
+    public void ExportSelectedWithNothingSelectedSaysSoAndOpensNoSaveDialog()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        ActionLog before = AppBootstrap.GetLogger();
+        var log = new ErrorLog();
+        AppBootstrap.SetLogger(log);
+        IAppServices services = AppBootstrap.ResourceProvider;
+        // A save dialog would fail the test if it were opened.
+        AppBootstrap.ResourceProvider = null;
+        try
+        {
+            ToolbarCommands.DeselectAll.RaiseChanged();
+            ToolbarCommands.ExportSelected.RaiseChanged();
+
+            Assert.Equal(new[] { ResourceStrings.ResourceString313706781() }, log.Messages);
+            Assert.Empty(log.Errors);
+        }
+        finally
+        {
+            AppBootstrap.ResourceProvider = services;
+            AppBootstrap.SetLogger(before);
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
     }
 
     [Fact]
