@@ -333,6 +333,34 @@ public class ImportExportTests : IDisposable
     }
 
     [Fact]
+    public void TheRecentFilesMenuListsTheSettingsFilesAndOpensTheOneClicked()
+    {
+        Program.StartBehindTheChecks();
+        var settings = PrintSession.GetAppSettings();
+        List<string> before = settings.RecentFiles;
+        // A file that is not there: ImportFile names it in its error, so the open shows.
+        string missing = TempFile(".missing");
+        settings.RecentFiles = new List<string> { missing, "other" };
+        ActionLog logBefore = AppBootstrap.GetLogger();
+        var log = new ErrorLog();
+        AppBootstrap.SetLogger(log);
+        try
+        {
+            Assert.Equal(settings.RecentFiles, ToolbarCommands.RecentFiles.GetProperties2().Select(i => i.Title));
+            var click = new ValueEventArgs();
+            click.SetPayload(missing);
+            ToolbarCommands.RecentFiles.RaiseChanged(click);
+
+            Assert.EndsWith(Environment.NewLine + missing, Assert.Single(log.Errors));
+        }
+        finally
+        {
+            settings.RecentFiles = before;
+            AppBootstrap.SetLogger(logBefore);
+        }
+    }
+
+    [Fact]
     public void CommandLineModelCacheMode()
     {
         Program.StartBehindTheChecks();
