@@ -34,6 +34,50 @@ public class StartTests
     }
 
     [Fact]
+    public void TheSelectAllShortcutPressedInTheViewSelectsTheModels()
+    {
+        Program.StartBehindTheChecks();
+        MainPresenter before = AppBootstrap.GetMainForm();
+        ActionCommandBase toolBefore = PrintSession.ActiveTool;
+        IEditorHost host = AppBootstrap.ResourceProvider.GetCache();
+        var form = (MainForm)host;
+        AppBootstrap.SetMainForm(new MainPresenter(host));
+        // A tetrahedron laid on the platform as FinalizeImport lays an import there, not selected.
+        var importer = new ObjImporter(null, null, "keys");
+        importer.SetFileName("keys");
+        using (var reader = new StreamReader(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("v 0 0 0\nv 5 0 0\nv 0 5 0\nv 0 0 5\nf 1 3 2\nf 1 2 4\nf 2 3 4\nf 1 4 3\n"))))
+            importer.ParseObj(reader);
+        AppBootstrap.Headless = true;
+        importer.OnCompleted();
+        importer.FinalizeImport();
+        AppBootstrap.Headless = false;
+        try
+        {
+            ToolbarCommands.DeselectAll.ClearSelection(false);
+            // The window's start (its load event) puts the special commands, select all among them, where keys reach
+            // them, and leaves the support-item selection tool active, in which select all takes supports only.
+            form.Show();
+            Application.DoEvents();
+            PrintSession.ResetActiveTool();
+            ((Control)typeof(MainForm).GetField("viewport", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Focus();
+            Application.DoEvents();
+            var message = new Message();
+            typeof(MainForm).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { message, Keys.Control | Keys.A });
+
+            Assert.True(PrintSession.Models.Single(m => m.Name == "keys").GetIsStale());
+        }
+        finally
+        {
+            ToolbarCommands.DeselectAll.ClearSelection(false);
+            PrintSession.Models.Clear();
+            PrintSession.ActiveDocument = new UndoHistory();
+            form.Close();
+            AppBootstrap.SetMainForm(before);
+            PrintSession.ActiveTool = toolBefore;
+        }
+    }
+
+    [Fact]
     public void BrandCheckRefusesWithoutTokenFileAndEndsWithExitCode1()
     {
         // The program runs on a display of its own, so the refusal's message box is the only window
