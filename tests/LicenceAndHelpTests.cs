@@ -357,20 +357,18 @@ public class LicenceAndHelpTests
         }
     }
 
-    [Fact]
-    public void AnExceptionOnTheUiThreadOpensTheCrashPanelShowingItsMessage()
+    /// <summary>
+    /// Runs what opens a modal window, on a UI thread of its own that the program takes for its main thread; once the
+    /// window is up, its texts are read and it is closed with OK. Gives those texts.
+    /// </summary>
+    private static string ShownInModalWindow(Action open)
     {
-        Program.StartBehindTheChecks();
-        var field = typeof(AppBootstrap).GetField("dataStore", BindingFlags.NonPublic | BindingFlags.Static);
-        object panelBefore = field.GetValue(null);
         int uiThread = AppBootstrap.UiThreadId;
         string shown = null;
+        Exception error = null;
         var thread = new System.Threading.Thread(() =>
         {
-            // The crash panel is made on the UI thread the first time a crash asks for it; once it is up
-            // (a modal window), its texts are read and it is closed with OK.
             AppBootstrap.UiThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
-            AppBootstrap.SetDataStore(null);
             var timer = new System.Windows.Forms.Timer { Interval = 200 };
             timer.Tick += (o, e) =>
             {
@@ -381,17 +379,17 @@ public class LicenceAndHelpTests
                 shown = ShownText(form);
                 form.DialogResult = System.Windows.Forms.DialogResult.OK;
             };
-            // As Bootstrap.RunApplication hooks it; the message loop hands an exception it catches to OnThreadException.
-            System.Threading.ThreadExceptionEventHandler hook = CrashReporter.OnThreadException;
-            System.Windows.Forms.Application.ThreadException += hook;
             try
             {
                 timer.Start();
-                System.Windows.Forms.Application.OnThreadException(new InvalidOperationException("ui-crash"));
+                open();
+            }
+            catch (Exception ex)
+            {
+                error = ex;
             }
             finally
             {
-                System.Windows.Forms.Application.ThreadException -= hook;
                 timer.Dispose();
             }
         });
@@ -404,6 +402,34 @@ public class LicenceAndHelpTests
         finally
         {
             AppBootstrap.UiThreadId = uiThread;
+        }
+        if (error != null)
+            throw new Exception(error.Message, error);
+        return shown;
+    }
+
+    [Fact]
+    public void AnExceptionOnTheUiThreadOpensTheCrashPanelShowingItsMessage()
+    {
+        Program.StartBehindTheChecks();
+        var field = typeof(AppBootstrap).GetField("dataStore", BindingFlags.NonPublic | BindingFlags.Static);
+        object panelBefore = field.GetValue(null);
+        System.Threading.ThreadExceptionEventHandler hook = CrashReporter.OnThreadException;
+        string shown;
+        try
+        {
+            shown = ShownInModalWindow(() =>
+            {
+                // The crash panel is made on the UI thread the first time a crash asks for it.
+                AppBootstrap.SetDataStore(null);
+                // As Bootstrap.RunApplication hooks it; the message loop hands an exception it catches to OnThreadException.
+                System.Windows.Forms.Application.ThreadException += hook;
+                System.Windows.Forms.Application.OnThreadException(new InvalidOperationException("ui-crash"));
+            });
+        }
+        finally
+        {
+            System.Windows.Forms.Application.ThreadException -= hook;
             field.SetValue(null, panelBefore);
         }
 

@@ -27,6 +27,8 @@ public class SceneEditingTests : IDisposable
 
     public void Dispose()
     {
+        // A tool panel a test opened (the floor panel listens to machine changes) closes as the next tool would close it.
+        AppBootstrap.GetMainForm()?.CloseActiveTool();
         Clear();
         AppBootstrap.SetConfigService(annotations);
         AppBootstrap.SetMainForm(null);

@@ -336,6 +336,9 @@ public class SettingsTests
         MachineHelpers.ValidateMachine(second);
         MachineHelpers.EnsureDefaultProfiles(second);
         settings.Machines2.Add(second);
+        // A machine change reaches the window's open panels, which draw in its 3D view.
+        MainPresenter presenter = AppBootstrap.GetMainForm();
+        AppBootstrap.SetMainForm(new MainPresenter(AppBootstrap.ResourceProvider.GetCache()));
         try
         {
             // The arguments as the console's "key=value" entries fill them (their separator is pooled).
@@ -363,6 +366,7 @@ public class SettingsTests
             PrintSession.SelectMachine(first.Id);
             PrintSession.SelectPrintProfile(printBefore);
             PrintSession.SelectSupportProfile(supportBefore);
+            AppBootstrap.SetMainForm(presenter);
         }
     }
 
