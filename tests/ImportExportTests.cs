@@ -333,6 +333,34 @@ public class ImportExportTests : IDisposable
     }
 
     [Fact]
+    public void TheRecentFilesMenuListsTheSettingsFilesAndOpensTheOneClicked()
+    {
+        Program.StartBehindTheChecks();
+        var settings = PrintSession.GetAppSettings();
+        List<string> before = settings.RecentFiles;
+        // A file that is not there: ImportFile names it in its error, so the open shows.
+        string missing = TempFile(".missing");
+        settings.RecentFiles = new List<string> { missing, "other" };
+        ActionLog logBefore = AppBootstrap.GetLogger();
+        var log = new ErrorLog();
+        AppBootstrap.SetLogger(log);
+        try
+        {
+            Assert.Equal(settings.RecentFiles, ToolbarCommands.RecentFiles.GetProperties2().Select(i => i.Title));
+            var click = new ValueEventArgs();
+            click.SetPayload(missing);
+            ToolbarCommands.RecentFiles.RaiseChanged(click);
+
+            Assert.EndsWith(Environment.NewLine + missing, Assert.Single(log.Errors));
+        }
+        finally
+        {
+            settings.RecentFiles = before;
+            AppBootstrap.SetLogger(logBefore);
+        }
+    }
+
+    [Fact]
     public void CommandLineModelCacheMode()
     {
         Program.StartBehindTheChecks();
@@ -385,10 +413,11 @@ public class ImportExportTests : IDisposable
     private sealed class ErrorLog : ActionLog
     {
         public readonly List<string> Errors = new List<string>();
+        public readonly List<string> Messages = new List<string>();
         public void ShowError(string message) => Errors.Add(message);
         public void ShowNoticeWithTitle(string message, string title) { }
         public void ShowNotice(string message) { }
-        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) { }
+        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) => Messages.Add(message);
         public void ShowReport(string message, bool isError) { }
         public bool Confirm(string message, string title) => false;
         public bool ConfirmWithLevel(string message, string title, AlertLevel level) => false;
@@ -799,6 +828,129 @@ public class ImportExportTests : IDisposable
             AppBootstrap.ResourceProvider = services;
             AppBootstrap.SetLogger(before);
             (magics.IsImported, magics.SupportSuffix, settings.OpenDialogFilterIndex) = (imported, suffix, filter);
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    /// <summary>
+    /// Runs an import command with the picked .obj file: ImportFile finds no importer for it (the extension's dot is a
+    /// hidden string), so the import ImportFile makes for .obj is then run as it would run it, its callback included.
+    /// </summary>
+    private static void ImportThroughCommand(DocumentBase command, params string[] objLines)
+    {
+        string path = TempFile(313756955);
+        File.WriteAllLines(path, objLines);
+        ActionLog before = AppBootstrap.GetLogger();
+        var log = new ErrorLog();
+        AppBootstrap.SetLogger(log);
+        IAppServices services = AppBootstrap.ResourceProvider;
+        AppBootstrap.ResourceProvider = new PickedFiles(path);
+        try
+        {
+            command.RaiseChanged();
+            // The platform is kept: the command adds to the scene.
+            Assert.Single(PrintSession.Models);
+            Assert.Single(log.Errors);
+            FileImportExport.StartImport(new ObjImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path), true);
+        }
+        finally
+        {
+            AppBootstrap.ResourceProvider = services;
+            AppBootstrap.SetLogger(before);
+        }
+    }
+
+    [Fact]
+    public void ImportAddsThePickedFileToTheModelsInTheScene()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        MiteZa.objects.StlModel cube = PrintSession.Models[0];
+        try
+        {
+            ImportThroughCommand(ToolbarCommands.Import, "v 0 0 0", "v 5 0 0", "v 0 5 0", "v 0 0 5", "f 1 3 2", "f 1 2 4", "f 2 3 4", "f 1 4 3");
+
+            Assert.Equal(2, PrintSession.Models.Count);
+            Assert.Same(cube, PrintSession.Models[0]);
+            Assert.Equal(4, PrintSession.Models[1].GetChildren().Sum(m => m.triangles.Length));
+        }
+        finally
+        {
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void ImportAndArrangeTurnsTheImportedPartAQuarterAboutZ()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        try
+        {
+            // A wedge 8 mm long in X and 2 mm wide in Y.
+            ImportThroughCommand(ToolbarCommands.ArrangeTool, "v 0 0 0", "v 8 0 0", "v 0 2 0", "v 0 0 2", "f 1 3 2", "f 1 2 4", "f 2 3 4", "f 1 4 3");
+
+            Vector32 size = PrintSession.Models[1].GetBoundingBox().Size();
+            Assert.Equal(2f, size.VectorX, 3);
+            Assert.Equal(8f, size.VectorY, 3);
+        }
+        finally
+        {
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
+    public void ImportWithRepairWithoutAPaidLicenceSaysSoAndOpensNoFileDialog()
+    {
+        Program.StartBehindTheChecks();
+        IAppServices services = AppBootstrap.ResourceProvider;
+        var output = new StringWriter();
+        TextWriter previous = Console.Out;
+        Console.SetOut(output);
+        // A file dialog that would fail the test if it were opened.
+        AppBootstrap.ResourceProvider = null;
+        AppBootstrap.Headless = true;
+        try
+        {
+            ToolbarCommands.Import2.RaiseChanged();
+        }
+        finally
+        {
+            AppBootstrap.Headless = false;
+            Console.SetOut(previous);
+            AppBootstrap.ResourceProvider = services;
+        }
+
+        Assert.Equal(StringPool.GetString(313596563), output.ToString().Trim());
+    }
+
+    [Fact]
+    public void ExportSelectedWithNothingSelectedSaysSoAndOpensNoSaveDialog()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        ActionLog before = AppBootstrap.GetLogger();
+        var log = new ErrorLog();
+        AppBootstrap.SetLogger(log);
+        IAppServices services = AppBootstrap.ResourceProvider;
+        // A save dialog would fail the test if it were opened.
+        AppBootstrap.ResourceProvider = null;
+        try
+        {
+            ToolbarCommands.DeselectAll.RaiseChanged();
+            ToolbarCommands.ExportSelected.RaiseChanged();
+
+            Assert.Equal(new[] { ResourceStrings.ResourceString313706781() }, log.Messages);
+            Assert.Empty(log.Errors);
+        }
+        finally
+        {
+            AppBootstrap.ResourceProvider = services;
+            AppBootstrap.SetLogger(before);
             FileImportExport.ResetScene();
             AppBootstrap.UiThreadId = uiThread;
         }

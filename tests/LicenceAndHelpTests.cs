@@ -357,6 +357,85 @@ public class LicenceAndHelpTests
         }
     }
 
+    /// <summary>
+    /// Runs what opens a modal window, on a UI thread of its own that the program takes for its main thread; once the
+    /// window is up, its texts are read and it is closed with OK. Gives those texts.
+    /// </summary>
+    private static string ShownInModalWindow(Action open)
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        string shown = null;
+        Exception error = null;
+        var thread = new System.Threading.Thread(() =>
+        {
+            AppBootstrap.UiThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (o, e) =>
+            {
+                var form = System.Windows.Forms.Application.OpenForms.OfType<SettingsDialog2>().FirstOrDefault(f => f.Visible);
+                if (form == null)
+                    return;
+                timer.Stop();
+                shown = ShownText(form);
+                form.DialogResult = System.Windows.Forms.DialogResult.OK;
+            };
+            try
+            {
+                timer.Start();
+                open();
+            }
+            catch (Exception ex)
+            {
+                error = ex;
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        });
+        thread.SetApartmentState(System.Threading.ApartmentState.STA);
+        try
+        {
+            thread.Start();
+            Assert.True(thread.Join(60000));
+        }
+        finally
+        {
+            AppBootstrap.UiThreadId = uiThread;
+        }
+        if (error != null)
+            throw new Exception(error.Message, error);
+        return shown;
+    }
+
+    [Fact]
+    public void AnExceptionOnTheUiThreadOpensTheCrashPanelShowingItsMessage()
+    {
+        Program.StartBehindTheChecks();
+        var field = typeof(AppBootstrap).GetField("dataStore", BindingFlags.NonPublic | BindingFlags.Static);
+        object panelBefore = field.GetValue(null);
+        System.Threading.ThreadExceptionEventHandler hook = CrashReporter.OnThreadException;
+        string shown;
+        try
+        {
+            shown = ShownInModalWindow(() =>
+            {
+                // The crash panel is made on the UI thread the first time a crash asks for it.
+                AppBootstrap.SetDataStore(null);
+                // As Bootstrap.RunApplication hooks it; the message loop hands an exception it catches to OnThreadException.
+                System.Windows.Forms.Application.ThreadException += hook;
+                System.Windows.Forms.Application.OnThreadException(new InvalidOperationException("ui-crash"));
+            });
+        }
+        finally
+        {
+            System.Windows.Forms.Application.ThreadException -= hook;
+            field.SetValue(null, panelBefore);
+        }
+
+        Assert.Contains("ui-crash", shown);
+    }
+
     /// <summary>Every text the panel's controls show.</summary>
     private static string ShownText(IPanelView panel)
     {
