@@ -17,6 +17,8 @@ public class SceneEditingTests : IDisposable
         Program.StartBehindTheChecks();
         // The commands report busy state and close their panels through the main window's presenter.
         AppBootstrap.SetMainForm(new MainPresenter(AppBootstrap.ResourceProvider.GetCache()));
+        // No tool left active by an earlier test's main window (the start's item tool selects supports only).
+        PrintSession.ActiveTool = new EmptyPanel();
         Clear();
     }
 
@@ -134,8 +136,7 @@ public class SceneEditingTests : IDisposable
     {
         StlModel box = Box("old");
         box.ShowForLayer(0);
-        AnswerNextDialog(c => c.OfType<System.Windows.Forms.TextBox>().Single().Text = "new");
-        ToolbarCommands.NamedPart.RaiseChanged();
+        AnswerDialogOf(() => ToolbarCommands.NamedPart.RaiseChanged(), c => c.OfType<System.Windows.Forms.TextBox>().Single().Text = "new");
         Assert.Equal("new", box.Name);
         ToolbarCommands.Undo.Execute();
         Assert.Equal("old", box.Name);
@@ -430,7 +431,33 @@ public class SceneEditingTests : IDisposable
         Assert.True(Floor().GetClipBox().GetSize().VectorX > 0);
     }
 
-    /// <summary>The user's answer to the next modal settings dialog: <paramref name="fill"/> on its controls, then OK.</summary>
+    /// <summary>
+    /// Runs <paramref name="open"/>, which shows a modal settings dialog, and answers it as the user: <paramref name="fill"/>
+    /// on its controls, then OK. On a UI thread of its own: Mono keeps the quit that closing a main window posts in its
+    /// thread's queue, and that would end the modal loop at once.
+    /// </summary>
+    private static void AnswerDialogOf(Action open, Action<System.Collections.Generic.List<System.Windows.Forms.Control>> fill)
+    {
+        Exception error = null;
+        var thread = new System.Threading.Thread(() =>
+        {
+            try
+            {
+                AnswerNextDialog(fill);
+                open();
+            }
+            catch (Exception ex)
+            {
+                error = ex;
+            }
+        });
+        thread.SetApartmentState(System.Threading.ApartmentState.STA);
+        thread.Start();
+        Assert.True(thread.Join(60000));
+        if (error != null)
+            throw new Exception(error.Message, error);
+    }
+
     private static void AnswerNextDialog(Action<System.Collections.Generic.List<System.Windows.Forms.Control>> fill)
     {
         var timer = new System.Windows.Forms.Timer { Interval = 20 };
@@ -455,8 +482,7 @@ public class SceneEditingTests : IDisposable
         float top = Floor().GetBoundingBox().Size().Amount;
         StlModel box = Box();
         box.ShowForLayer(0);
-        AnswerNextDialog(c => c.OfType<System.Windows.Forms.ComboBox>().Single().SelectedIndex = 1);
-        ToolbarCommands.FloorAssignment.RaiseChanged();
+        AnswerDialogOf(() => ToolbarCommands.FloorAssignment.RaiseChanged(), c => c.OfType<System.Windows.Forms.ComboBox>().Single().SelectedIndex = 1);
         Assert.Equal(top, Min(box).Amount, 2);
         ToolbarCommands.Undo.Execute();
         Assert.Equal(0, Min(box).Amount, 2);
