@@ -409,6 +409,30 @@ public class LicenceAndHelpTests
     }
 
     [Fact]
+    public void A13_UpdateWindowFromTheHelpMenuChecksTheServerAndSaysItCannotBeReached()
+    {
+        Program.StartBehindTheChecks();
+        ActionLog previousLog = AppBootstrap.GetLogger();
+        var log = new AnsweringLog();
+        AppBootstrap.SetLogger(log);
+        string shown;
+        try
+        {
+            // No versions came from the start's check, so the window checks the (pooled) feed address itself.
+            Assert.Null(PrintSession.PublishedVersions);
+            shown = ShownInModalWindow(() => ToolbarCommands.Help2.RaiseChanged(EventArgs.Empty));
+        }
+        finally
+        {
+            AppBootstrap.SetLogger(previousLog);
+        }
+
+        Assert.Contains(ResourceStrings.GetString146() + StringPool.GetString(313760777) + PrintSession.CurrentVersion, shown);
+        Assert.StartsWith(ResourceStrings.ResourceString220() + StringPool.GetString(313761014) + Environment.NewLine, log.Asked.Single());
+        Assert.Null(PrintSession.PublishedVersions);
+    }
+
+    [Fact]
     public void AnExceptionOnTheUiThreadOpensTheCrashPanelShowingItsMessage()
     {
         Program.StartBehindTheChecks();

@@ -451,6 +451,99 @@ public class PrinterConnectionTests
             });
     }
 
+    /// <summary>
+    /// The NanoDLP upload panel as NanoDlpConnection.OpenConnection builds it (without showing it), its address
+    /// box holding the given address as the machine's NanoDLP address; questions answered, reports run in place.
+    /// </summary>
+    private static void WithNanoDlpPanel(string address, Action<NanoDlpUploadPanel, AnsweringLog> job)
+    {
+        Machine machine = CurrentMachine();
+        string before = machine.NanoDLPIPAddress;
+        bool headless = AppBootstrap.Headless;
+        ActionLog log = AppBootstrap.GetLogger();
+        var answers = new AnsweringLog();
+        IPanelView view = AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313593954), true);
+        try
+        {
+            machine.NanoDLPIPAddress = address;
+            AppBootstrap.SetLogger(answers);
+            AppBootstrap.Headless = true;
+            job(new NanoDlpUploadPanel(view, null), answers);
+        }
+        finally
+        {
+            view.Close();
+            AppBootstrap.Headless = headless;
+            AppBootstrap.SetLogger(log);
+            machine.NanoDLPIPAddress = before;
+        }
+    }
+
+    [Fact]
+    public void G6_NanoDlpPanelLoadsThePrintersProfilesAndRefusesToUploadAnEmptyScene()
+    {
+        using (var printer = new MiteZa.Stubs.NanoDlpPrinter { Profiles = "[{\"ProfileID\":7,\"Title\":\"Grey\",\"Depth\":50,\"CureTime\":8}]" })
+            WithNanoDlpPanel(printer.Url, (panel, log) =>
+            {
+                FileImportExport.ResetScene();
+                var list = (ISelectableList<MiteZa.fprinterconnect.nanodlp.FNanoDLPProfile>)Field(panel, "profileList");
+                Click(panel, "OnLoadProfilesClick", () => list.FObjects != null && list.FObjects.Count > 0);
+
+                Assert.Equal(new[] { StringPool.GetString(313571327) + " /" + StringPool.GetString(313571099) }, printer.Requests);
+                Assert.Equal("Grey", list.FSelectedObject.Title);
+                Assert.StartsWith("50" + StringPool.GetString(313571317), ((StatusLabel)Field(panel, "profileInfoLabel")).Caption);
+                // Upload (the panel's OK) with nothing in the scene to export.
+                Click(panel, "OnPrimaryChanged", () => log.Said.Count > 0);
+                Assert.Equal(ResourceStrings.ResourceString313703876(), log.Said.Single());
+            });
+    }
+
+    [Fact]
+    public void G6_NanoDlpPanelSaysWhyItCannotLoadProfiles()
+    {
+        // No address, an address that is no http address, and one where no printer answers.
+        string silent;
+        using (var printer = new MiteZa.Stubs.NanoDlpPrinter())
+            silent = printer.Url;
+        var said = new[] { string.Empty, "127.0.0.1/", silent }.Select(address =>
+        {
+            string info = null;
+            WithNanoDlpPanel(address, (panel, log) =>
+            {
+                var label = (StatusLabel)Field(panel, "profileInfoLabel");
+                Click(panel, "OnLoadProfilesClick", () => !string.IsNullOrEmpty(label.Caption));
+                info = label.Caption;
+            });
+            return info;
+        }).ToArray();
+
+        Assert.Equal(ResourceStrings.ResourceText211(), said[0]);
+        Assert.Equal(ResourceStrings.LocalizedString241() + StringPool.GetString(313760777) + "127.0.0.1/" + StringPool.GetString(313571099), said[1]);
+        Assert.StartsWith(ResourceStrings.ResourceString216() + StringPool.GetString(313760777), said[2]);
+    }
+
+    [Fact]
+    public void G6_SelectProfileCommandSelectsTheMachinesProfileByIdAndRefusesAnUnknownOne()
+    {
+        Machine machine = CurrentMachine();
+        Guid before = PrintSession.GetCurrentPrintProfile().PId;
+        PrintProfile other = machine.printprofiles.Last();
+        try
+        {
+            // The console's key=value filter must hold the pooled separator, which no Guid text can carry.
+            Assert.Equal(CommandResult.InvalidArguments, ToolbarCommands.SettingValue.Execute("PrintProfileId=" + other.PId));
+            Assert.Equal(CommandResult.Error, ToolbarCommands.SettingValue.Execute());
+            Assert.Equal(before, PrintSession.GetCurrentPrintProfile().PId);
+            // What Execute does with a parsed id.
+            Assert.Equal(CommandResult.Success, ToolbarCommands.SettingValue.Select(new PrintProfileSettings { PrintProfileId = other.PId }));
+            Assert.Equal(other.PId, PrintSession.GetCurrentPrintProfile().PId);
+        }
+        finally
+        {
+            PrintSession.SelectPrintProfile(before);
+        }
+    }
+
     [Fact]
     public void ConnectorsOfferTheControlsWhoseOperationTheyCarryOut()
     {
