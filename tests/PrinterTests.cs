@@ -527,7 +527,8 @@ public class PrinterConnectionTests
     {
         Machine machine = CurrentMachine();
         Guid before = PrintSession.GetCurrentPrintProfile().PId;
-        PrintProfile other = machine.printprofiles.Last();
+        PrintProfile other = PrintSession.GetCurrentPrintProfile().CloneForMachine(machine, machine, false, string.Empty);
+        machine.printprofiles.Add(other);
         try
         {
             // The console's key=value filter must hold the pooled separator, which no Guid text can carry.
@@ -540,6 +541,7 @@ public class PrinterConnectionTests
         }
         finally
         {
+            machine.printprofiles.Remove(other);
             PrintSession.SelectPrintProfile(before);
         }
     }
