@@ -156,6 +156,28 @@ public class SliceTests : IDisposable
         Assert.True(File.Exists(job.FilePath) || Directory.Exists(job.FilePath), job.FilePath + ": " + string.Join(", ", Directory.GetFileSystemEntries(folder)));
     }
 
+    /// <summary>
+    /// ThreeWn: ResinFileExporter hands the model and every layer to the vendor's native library
+    /// (SuperfineSDK, a plain stand-in here: stubs/native/SuperfineSDK.c), which writes the file;
+    /// the library's layer callback prints one progress line per layer.
+    /// </summary>
+    [Fact]
+    public void FFormat_ThreeWnHandsEveryLayerToTheNativeLibrary()
+    {
+        TextWriter console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            Assert.IsType<ResinFileExporter>(Slice(SliceFormat.ThreeWn, "box"));
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.Equal(10, output.ToString().Split('\n').Count(line => line.TrimEnd() == "1" + StringPool.GetString(313764406)));
+    }
+
     public static IEnumerable<object[]> Formats() => new[]
     {
         SliceFormat.Png24, SliceFormat.Png32, SliceFormat.Png8, SliceFormat.Png24_MonoScreenXDir, SliceFormat.CWS, SliceFormat.PulseSlicer_RAV,

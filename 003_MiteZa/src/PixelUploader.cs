@@ -34,7 +34,7 @@ internal sealed class PixelUploader : SliceDataBase
         // native code may call it.
         if (ProgressHolder.ProgressCallback == null)
             ProgressHolder.ProgressCallback = ReportProgress;
-        int ret = exporter.GetNativeLibrary().GenerateLayers(LayerNrZeroBased, layerIndex, inputByteAddress, pixelData.Length, null);
+        int ret = exporter.GetNativeLibrary().GenerateLayers(LayerNrZeroBased, layerIndex, inputByteAddress, pixelData.Length, ProgressHolder.ProgressCallback);
         DebugDraw.LogDebugOutput(StringPool.GetString(313568312) + LayerNrZeroBased + StringPool.GetString(313761014) + ret);
     }
 
