@@ -746,4 +746,311 @@ public class SettingsTests
         Assert.Equal(50f, panel.ExposureDose);
         Assert.Equal(1000.0 * Math.Exp(50.0 / 80.0) * (230 * 0.0001 * 80 / 100), panel.ExposureEnergy, 2);
     }
+
+    /// <summary>Answers the program's questions with yes and keeps its messages (a box would block the test).</summary>
+    private sealed class YesLog : ActionLog
+    {
+        public readonly List<string> Messages = new List<string>();
+        public void ShowError(string message) => Messages.Add(message);
+        public void ShowNoticeWithTitle(string message, string title) => Messages.Add(message);
+        public void ShowNotice(string message) => Messages.Add(message);
+        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) => Messages.Add(message);
+        public void ShowReport(string message, bool isError) => Messages.Add(message);
+        public bool Confirm(string message, string title) => true;
+        public bool ConfirmWithLevel(string message, string title, AlertLevel level) => true;
+        public bool? AskYesNo(string message, string title) => true;
+        public void ShowInfo(string message) => Messages.Add(message);
+        public void ShowInfoWithTitle(string message, string title) => Messages.Add(message);
+        public void ShowWarning(string message) => Messages.Add(message);
+        public void ShowException(Exception ex, string message, string title) => Messages.Add(message);
+        public void CopyToClipboard(string text, bool showMessage) { }
+    }
+
+    /// <summary>A tetrahedron model 4 mm wide, put on the platform.</summary>
+    private static MiteZa.objects.StlModel Tetrahedron()
+    {
+        Vector32 a = new Vector32(0f, 0f, 0f), b = new Vector32(4f, 0f, 0f), c = new Vector32(0f, 4f, 0f), d = new Vector32(0f, 0f, 4f);
+        var model = new MiteZa.objects.StlModel("tetra", new ConnectedMesh(SkiaSharp.SKColors.Gray, new List<Triangle2> { new Triangle2(a, c, b), new Triangle2(a, b, d), new Triangle2(a, d, c), new Triangle2(b, c, d) }));
+        model.UpdateBounds();
+        PrintSession.Models.Add(model);
+        return model;
+    }
+
+    /// <summary>The machine list page of the configuration window, built as the window shows it.</summary>
+    private static MachineListView MachineList(params Machine[] selected)
+    {
+        var page = new MachineListView();
+        page.Activate();
+        page.Deactivate();
+        var list = All(page.GetHandle()).OfType<System.Windows.Forms.ListView>().Single();
+        // A list selects only once its window exists.
+        Assert.NotEqual(IntPtr.Zero, list.Handle);
+        foreach (System.Windows.Forms.ListViewItem item in list.Items)
+            item.Selected = selected.Contains(item.Tag);
+        return page;
+    }
+
+    [Fact]
+    public void DownloadMachineFromTheLibraryThatCannotBeReachedAddsNoMachine()
+    {
+        StartWithMachine();
+        int count = PrintSession.GetAppSettings().Machines2.Count;
+        CommandResult result = default;
+        string output = null;
+
+        var run = System.Threading.Tasks.Task.Run(() => output = RunHeadless(() => ToolbarCommands.LoadMachine.LoadMachine(new TypeIdHolder { TypeId = Guid.NewGuid() }), out result));
+
+        Assert.True(run.Wait(60000));
+        Assert.Equal(CommandResult.Error, result);
+        Assert.Contains(ResourceStrings.ResourceString220(), output);
+        Assert.Equal(count, PrintSession.GetAppSettings().Machines2.Count);
+    }
+
+    [Fact]
+    public void PartReportAndObjectReportWriteEachModelsIdNameAndBox()
+    {
+        StartWithMachine();
+        MiteZa.objects.StlModel model = Tetrahedron();
+        try
+        {
+            string parts = RunHeadless(() => ToolbarCommands.PartReport.Execute(), out CommandResult partResult);
+            var option = new PartOnlyOption { PartOnly = true };
+            option.selectedObjects.Add(model);
+            string boxes = RunHeadless(() => ToolbarCommands.ObjectReport.ExecuteForObjects(option), out CommandResult boxResult);
+
+            Assert.Equal(CommandResult.Success, partResult);
+            Assert.Contains(model.Id + StringPool.GetString(313765082) + model.Name + StringPool.GetString(313765082), parts);
+            Assert.Equal(CommandResult.Success, boxResult);
+            Assert.Equal(model.GetBoundingBox().ToString(), boxes.Trim());
+        }
+        finally
+        {
+            PrintSession.Models.Remove(model);
+        }
+    }
+
+    [Fact]
+    public void ObjectReportRefusesAnUnknownPartIdBeforeAnyOutput()
+    {
+        StartWithMachine();
+        var option = new PartOnlyOption { PartId = Guid.NewGuid() };
+
+        string output = RunHeadless(() => option.ValidateFilters(new string[0]) ? ToolbarCommands.ObjectReport.ExecuteForObjects(option) : CommandResult.InvalidArguments, out CommandResult result);
+
+        Assert.Equal(CommandResult.InvalidArguments, result);
+        Assert.Equal(string.Format(StringPool.GetString(313782867), option.PartId), output.Trim());
+    }
+
+    [Fact]
+    public void MachineSwitchRemovesTheCurrentMachineAndSelectsTheFirstLeft()
+    {
+        StartWithMachine();
+        FSettings settings = PrintSession.GetAppSettings();
+        Machine first = settings.Machines2[0];
+        Machine removed = MachineHelpers.CloneMachine(first);
+        settings.Machines2.Add(removed);
+        MainPresenter presenter = AppBootstrap.GetMainForm();
+        AppBootstrap.SetMainForm(new MainPresenter(AppBootstrap.ResourceProvider.GetCache()));
+        try
+        {
+            PrintSession.SelectMachine(removed.Id);
+
+            string output = RunHeadless(() => ToolbarCommands.MachineSwitch.SwitchMachine(new MachineIdSetting { MachineId = removed.Id }), out CommandResult result);
+
+            Assert.Equal(CommandResult.Success, result);
+            Assert.DoesNotContain(removed, settings.Machines2);
+            Assert.Same(first, PrintSession.GetCurrentMachine());
+            Assert.Contains(StringPool.GetString(313650832) + first.Id, output);
+        }
+        finally
+        {
+            settings.Machines2.Remove(removed);
+            PrintSession.SelectMachine(first.Id);
+            AppBootstrap.SetMainForm(presenter);
+        }
+    }
+
+    [Fact]
+    public void MachineSwitchRefusesAnUnknownMachineAndKeepsTheList()
+    {
+        StartWithMachine();
+        int count = PrintSession.GetAppSettings().Machines2.Count;
+
+        string output = RunHeadless(() => ToolbarCommands.MachineSwitch.Execute(), out CommandResult result);
+
+        Assert.Equal(CommandResult.Error, result);
+        Assert.Equal(StringPool.GetString(313651007), output.Trim());
+        Assert.Equal(count, PrintSession.GetAppSettings().Machines2.Count);
+    }
+
+    [Fact]
+    public void RemovingTheCurrentMachineInTheMachineListSelectsAnotherAndTheLastOneIsRefused()
+    {
+        StartWithMachine();
+        FSettings settings = PrintSession.GetAppSettings();
+        Machine first = PrintSession.GetCurrentMachine();
+        Machine second = MachineHelpers.CloneMachine(first);
+        settings.Machines2.Add(second);
+        PrintSession.SelectMachine(second.Id);
+        ActionLog logger = AppBootstrap.GetLogger();
+        var log = new YesLog();
+        AppBootstrap.SetLogger(log);
+        try
+        {
+            MachineListView page = MachineList(second);
+            page.GetType().GetMethod("OnDelete", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(page, new object[] { null, EventArgs.Empty });
+
+            Assert.DoesNotContain(second, settings.Machines2);
+            Assert.NotSame(second, PrintSession.GetCurrentMachine());
+            Assert.Empty(log.Messages);
+
+            // Removing every machine is refused with a message.
+            int count = settings.Machines2.Count;
+            page = MachineList(settings.Machines2.ToArray());
+            page.GetType().GetMethod("OnDelete", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(page, new object[] { null, EventArgs.Empty });
+            Assert.Equal(count, settings.Machines2.Count);
+            Assert.Equal(new[] { ResourceStrings.ResourceText059() }, log.Messages);
+        }
+        finally
+        {
+            AppBootstrap.SetLogger(logger);
+            settings.Machines2.Remove(second);
+            PrintSession.SelectMachine(first.Id);
+        }
+    }
+
+    [Fact]
+    public void AnOutdatedMachineUpdatedFromTheLibraryWithMergeKeepsItsNameAndAddsItsOwnProfilesToTheNewOnes()
+    {
+        StartWithMachine();
+        FSettings settings = PrintSession.GetAppSettings();
+        Machine first = PrintSession.GetCurrentMachine();
+        Machine local = MachineHelpers.CloneMachine(first);
+        local.Name = "local";
+        local.LastUpdated = new DateTime(2020, 1, 1);
+        local.printprofiles[0].PName = "mine";
+        Machine downloaded = MachineHelpers.CloneMachine(local);
+        downloaded.printprofiles[0].PName = "library";
+        settings.Machines2.Add(local);
+        (bool loaded, List<FMachineListDto> remote) = (PrintSession.IsVersionListLoaded, PrintSession.RemoteMachines);
+        PrintSession.IsVersionListLoaded = true;
+        PrintSession.RemoteMachines = new List<FMachineListDto> { new FMachineListDto { TypeId = local.TypeId, LastUpdate = DateTime.Now, LastUpdateComment = "new" } };
+        try
+        {
+            // The options as the merge dialog leaves them, then the download's completion.
+            MachineListView page = MachineList(local);
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            page.GetType().GetField("printProfileOption", flags).SetValue(page, MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions.Merge);
+            page.GetType().GetField("supportProfileOption", flags).SetValue(page, MiteZa.fui.Configuration.Dialogs.MachineUpdateOptions.MergeOptions.TakeNew);
+            page.GetType().GetMethod("OnMachineDownloaded", flags).Invoke(page, new object[] { false, downloaded, null });
+
+            Assert.DoesNotContain(local, settings.Machines2);
+            Machine updated = settings.Machines2.Single(m => m.Name == "local");
+            Assert.Equal(new[] { "library", "mine" }, updated.printprofiles.Select(p => p.PName).OrderBy(n => n));
+            Assert.Equal(downloaded.supportprofiles.Count, updated.supportprofiles.Count);
+        }
+        finally
+        {
+            (PrintSession.IsVersionListLoaded, PrintSession.RemoteMachines) = (loaded, remote);
+            settings.Machines2.RemoveAll(m => m.Name == "local");
+            PrintSession.SelectMachine(first.Id);
+        }
+    }
+
+    [Fact]
+    public void ResetConfigurationWritesDefaultSettingsAsksTheLanguageAndKeepsTheMachines()
+    {
+        StartWithMachine();
+        FSettings previous = PrintSession.GetAppSettings();
+        string path = (string)typeof(SettingsManager).GetMethod("SettingsPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+        string copy = TempFile("settings-before-reset.xml");
+        File.Copy(path, copy, true);
+        previous.AutoSaveEveryMinutes = 37;
+        bool asked = false;
+        Exception error = null;
+        // On a UI thread of its own, where the language dialog's modal loop runs; it is answered once up.
+        var thread = new System.Threading.Thread(() =>
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (o, e) =>
+            {
+                var dialog = System.Windows.Forms.Application.OpenForms.OfType<SettingsDialog2>().FirstOrDefault(f => f.Visible);
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                asked = true;
+                // The user keeps the language and picks the package list's second entry.
+                All(dialog).OfType<ISelectableList<ImageListItem>>().Single().SetSelectedIndex(1);
+                dialog.DialogResult = System.Windows.Forms.DialogResult.OK;
+            };
+            try
+            {
+                timer.Start();
+                SettingsManager.ResetSettings(true);
+            }
+            catch (Exception ex)
+            {
+                error = ex;
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        });
+        thread.SetApartmentState(System.Threading.ApartmentState.STA);
+        thread.Start();
+        FSettings reset;
+        try
+        {
+            Assert.True(thread.Join(60000));
+            reset = PrintSession.GetAppSettings();
+        }
+        finally
+        {
+            File.Copy(copy, path, true);
+            PrintSession.SetAppSettings(previous);
+            previous.AutoSaveEveryMinutes = SettingsManager.LoadSettings(path).AutoSaveEveryMinutes;
+        }
+
+        Assert.Null(error);
+        Assert.True(asked);
+        Assert.NotSame(previous, reset);
+        Assert.Equal(new FSettings().AutoSaveEveryMinutes, reset.AutoSaveEveryMinutes);
+        Assert.Equal(previous.Machines2, reset.Machines2.Where(m => previous.Machines2.Contains(m)));
+    }
+
+    [Fact]
+    public void TheGreyLevelFilterOfASliceMapsEachLitPixelThroughTheProfilesTableAndLeavesBlackBlack()
+    {
+        StartWithMachine();
+        var profile = new PrintProfile(PrintSession.GetCurrentMachine())
+        {
+            NonLinearGrayScaleFilterActive = true,
+            NonLinearGrayScaleFilter = string.Join(" ", Enumerable.Range(0, 256).Select(i => 10 + i / 2)),
+        };
+        byte[] layer = { 0, 255, 100, 0 };
+
+        // As SliceJob2.CreateLayerFilters adds it for a profile with the filter on.
+        new GrayscaleCalibration(profile, PrintSession.GetCurrentMachine()).WriteBytes(layer, layer.Length);
+
+        Assert.Equal(new byte[] { 0, 137, 60, 0 }, layer);
+    }
+
+    [Fact]
+    public void AGreyLevelTableWithoutExactly256ValuesTurnsTheFilterOff()
+    {
+        StartWithMachine();
+        var profile = new PrintProfile(PrintSession.GetCurrentMachine())
+        {
+            NonLinearGrayScaleFilterActive = true,
+            NonLinearGrayScaleFilter = string.Join(" ", Enumerable.Range(0, 255).Select(i => i / 2)),
+        };
+        byte[] layer = { 0, 255, 100 };
+
+        var filter = new GrayscaleCalibration(profile, PrintSession.GetCurrentMachine());
+        filter.WriteBytes(layer, layer.Length);
+
+        Assert.False(filter.filterActive);
+        Assert.Equal(new byte[] { 0, 255, 100 }, layer);
+    }
 }
