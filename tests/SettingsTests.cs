@@ -1053,4 +1053,65 @@ public class SettingsTests
         Assert.False(filter.filterActive);
         Assert.Equal(new byte[] { 0, 255, 100 }, layer);
     }
+
+    [Fact]
+    public void AWorkflowAndAStepAddedInTheWorkflowPageAreTheSettingsAfterOK()
+    {
+        StartWithMachine();
+        FSettings settings = PrintSession.GetAppSettings();
+        List<FWorkFlow> before = settings.WorkFlows;
+        var names = new Queue<string>(new[] { "wf", "step" });
+        var answered = new HashSet<System.Windows.Forms.Form>();
+        Exception error = null;
+        // The page as the configuration window shows it, on a UI thread of its own; each name
+        // dialog its buttons open is answered once up, and OK applies the page.
+        var thread = new System.Threading.Thread(() =>
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (o, e) =>
+            {
+                var dialog = System.Windows.Forms.Application.OpenForms.OfType<SettingsDialog2>().FirstOrDefault(f => f.Visible && !answered.Contains(f));
+                if (dialog == null || names.Count == 0)
+                    return;
+                answered.Add(dialog);
+                All(dialog).OfType<TextBox2>().Single().SetText(names.Dequeue());
+                dialog.DialogResult = System.Windows.Forms.DialogResult.OK;
+            };
+            try
+            {
+                timer.Start();
+                var page = new WorkflowEditor();
+                page.Activate();
+                page.Deactivate();
+                var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                page.GetType().GetMethod("AddWorkflow", flags).Invoke(page, new object[] { null, EventArgs.Empty });
+                page.GetType().GetMethod("AddStep", flags).Invoke(page, new object[] { null, EventArgs.Empty });
+                page.CanActivate();
+            }
+            catch (Exception ex)
+            {
+                error = ex;
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        });
+        thread.SetApartmentState(System.Threading.ApartmentState.STA);
+        thread.Start();
+        try
+        {
+            Assert.True(thread.Join(60000));
+            Assert.Null(error);
+            FWorkFlow added = settings.WorkFlows.Single(w => w.Name == "wf");
+            // A new workflow starts with the default steps; the added one follows them.
+            Assert.Equal(new FWorkFlow("defaults", true).Steps.Count + 1, added.Steps.Count);
+            Assert.Equal("step", added.Steps.Last().Name);
+            Assert.Equal(before.Count + 1, settings.WorkFlows.Count);
+        }
+        finally
+        {
+            settings.WorkFlows = before;
+        }
+    }
 }
