@@ -518,6 +518,18 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
+    public void E12_EyewearEditingOpensItsEditorUnderItsWhiteLabel()
+    {
+        RaisedPart();
+        EnsureMainWindow();
+        SceneEditingTests.UnderBrand(MiteZa.WhiteLabel.DordaNor, () =>
+        {
+            ToolbarCommands.Eyewear.RaiseChanged();
+            Assert.True(AppBootstrap.GetMainForm().GetCurrentTool() is SupportEditor);
+        });
+    }
+
+    [Fact]
     public void E7_PlatformClosureWithoutAPlatformGeometryOnlyReportsIt()
     {
         RaisedPart();
