@@ -238,6 +238,52 @@ public class SceneEditingTests : IDisposable
         Assert.Equal(printability, settings.DrawPrintibility);
     }
 
+    /// <summary>Runs the job under a white label as BrandSetup.ApplyBrand sets it once its token check has passed, then
+    /// puts every setting of UiTheme back.</summary>
+    internal static void UnderBrand(MiteZa.WhiteLabel brand, Action job)
+    {
+        var fields = typeof(FWinForms.UiTheme).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly).ToArray();
+        object[] saved = fields.Select(f => f.GetValue(null)).ToArray();
+        try
+        {
+            LicenceAndHelpTests.ApplyBrandBehindTheTokenCheck(brand, "Configure" + brand);
+            job();
+        }
+        finally
+        {
+            for (int i = 0; i < fields.Length; i++)
+                fields[i].SetValue(null, saved[i]);
+        }
+    }
+
+    [Fact]
+    public void C12_PaidOverlaysFlipUnderABrandThatHasThemAndThePartIsAnalysed()
+    {
+        StlModel box = Box();
+        ViewportLoaded();
+        var settings = PrintSession.GetAppSettings();
+        UnderBrand(MiteZa.WhiteLabel.Eldera, () =>
+        {
+            AssertToggles(ToolbarCommands.CollisionDetection, s => s.CollisionDetection);
+            AssertToggles(ToolbarCommands.CollisionGroundPlane, s => s.CollisionDetectionGroundPlane);
+            AssertToggles(ToolbarCommands.Printability, s => s.DrawPrintibility);
+            // With printability on, the part's overlay analyses it and holds the under-supported areas as its texture.
+            ToolbarCommands.Printability.RaiseChanged();
+            try
+            {
+                Assert.True(settings.DrawPrintibility);
+                for (int i = 0; i < 300 && box.supportRenderer.IsSlicing; i++)
+                    System.Threading.Thread.Sleep(100);
+                Assert.True(box.supportRenderer.HasTextureData());
+            }
+            finally
+            {
+                box.supportRenderer.CancelSlice();
+                ToolbarCommands.Printability.RaiseChanged();
+            }
+        });
+    }
+
     private static Vector32 Min(StlModel m) => m.GetClipBox().GetMin();
 
     [Fact]
