@@ -929,6 +929,26 @@ public class ImportExportTests : IDisposable
     }
 
     [Fact]
+    public void ImportWithRepairUnderABrandThatHasItTakesThePickedFileIntoTheScene()
+    {
+        int uiThread = AppBootstrap.UiThreadId;
+        CubeInScene();
+        try
+        {
+            SceneEditingTests.UnderBrand(MiteZa.WhiteLabel.Eldera, () =>
+                ImportThroughCommand(ToolbarCommands.Import2, "v 0 0 0", "v 5 0 0", "v 0 5 0", "v 0 0 5", "f 1 3 2", "f 1 2 4", "f 2 3 4", "f 1 4 3"));
+
+            Assert.Equal(2, PrintSession.Models.Count);
+            Assert.Equal(4, PrintSession.Models[1].GetChildren().Sum(m => m.triangles.Length));
+        }
+        finally
+        {
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
+    }
+
+    [Fact]
     public void ExportSelectedWithNothingSelectedSaysSoAndOpensNoSaveDialog()
     {
         int uiThread = AppBootstrap.UiThreadId;
