@@ -5,6 +5,9 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using MiteZa.fservices.KeyService;
+using MiteZa.code;
+using MiteZa.fsettings;
 using Xunit;
 
 /// <summary>
@@ -74,6 +77,65 @@ public class StartTests
             form.Close();
             AppBootstrap.SetMainForm(before);
             PrintSession.ActiveTool = toolBefore;
+        }
+    }
+
+    [Fact]
+    public void TheWindowBuildsToolbarsMenusAndShortcutsFromTheRegisteredCommands()
+    {
+        Program.StartBehindTheChecks();
+        MainPresenter before = AppBootstrap.GetMainForm();
+        FSettings settings = PrintSession.GetAppSettings();
+        List<FToolbar> toolbars = settings.ToolBars;
+        bool setUp = settings.ToolBarIsSetup;
+        FKey key = ToolbarCommands.SaveAs.Key();
+        var groupsField = typeof(ToolbarCommands).GetField("functionsToolbarsLines", BindingFlags.NonPublic | BindingFlags.Static);
+        var flatField = typeof(ToolbarCommands).GetField("globalFunctionsCommandsCommandsFlat", BindingFlags.NonPublic | BindingFlags.Static);
+        object groups = groupsField.GetValue(null), flat = flatField.GetValue(null);
+        // One group as initcommandsLists fills it behind its licence check, shown as a tool strip and a menu.
+        var group = new ToolbarDefinition(StringPool.GetString(313782801), true, true, false, true);
+        group.GetSubItems().AddRange(new DocumentBase[] { ToolbarCommands.Save, ToolbarCommands.SaveAs });
+        group.GetSubItems().ForEach(c => c.SetPrintable(true));
+        Program.RegisterCommands(group.GetSubItems().ToArray());
+        groupsField.SetValue(null, new List<ToolbarDefinition> { group });
+        IEditorHost host = AppBootstrap.ResourceProvider.GetCache();
+        var form = (MainForm)host;
+        try
+        {
+            // First setup gives the group's toolbar; the user adds one of their own, save-as with a shortcut,
+            // and the stored settings are what the window's start loads.
+            settings.ToolBars = new List<FToolbar>();
+            settings.ToolBarIsSetup = false;
+            ToolbarCommands.InitializeToolBars(settings);
+            settings.ToolBars.Add(new FToolbar("mine") { ShowInToolbar = true, CommandsIds = { ToolbarCommands.SaveAs.Title() }, FShortCuts = { "Control+Shift+F2" } });
+            SettingsManager.SaveSettings(settings, string.Empty);
+            AppBootstrap.SetMainForm(new MainPresenter(host));
+            form.Show();
+            Application.DoEvents();
+
+            var panel = ((ToolStripContainer)typeof(MainForm).GetField("toolStripContainer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).TopToolStripPanel;
+            var strips = panel.Controls.OfType<ToolStrip>().Where(s => !(s is MenuStrip)).Select(s => s.Items.Cast<ToolStripItem>().Select(b => (string)b.Tag).ToList()).ToList();
+            Assert.Contains(strips, t => t.SequenceEqual(new[] { ToolbarCommands.Save.Title(), ToolbarCommands.SaveAs.Title() }));
+            Assert.Contains(strips, t => t.SequenceEqual(new[] { ToolbarCommands.SaveAs.Title() }));
+            var menu = (ToolStripMenuItem)panel.Controls.OfType<MenuStrip>().Single().Items[0];
+            Assert.Equal(Localizer.Localize(group.GetTitle()), menu.Text);
+            var items = menu.DropDownItems.OfType<ToolStripMenuItem>().ToList();
+            Assert.Equal(new[] { ToolbarCommands.Save.Title(), ToolbarCommands.SaveAs.Title() }, items.Select(i => (string)i.Tag));
+            // The user's shortcut is the command's key and the menu shows it.
+            Assert.Equal(FKey.Control | FKey.Shift | FKey.F2, ToolbarCommands.SaveAs.Key());
+            Assert.Equal(Keys.Control | Keys.Shift | Keys.F2, items[1].ShortcutKeys);
+        }
+        finally
+        {
+            form.Close();
+            AppBootstrap.SetMainForm(before);
+            ToolbarCommands.SaveAs.SetKey(key);
+            settings.ToolBars = toolbars;
+            settings.ToolBarIsSetup = setUp;
+            SettingsManager.SaveSettings(settings, string.Empty);
+            PrintSession.SetAppSettings(settings);
+            groupsField.SetValue(null, groups);
+            flatField.SetValue(null, flat);
         }
     }
 

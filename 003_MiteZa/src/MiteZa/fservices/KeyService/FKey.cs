@@ -3,9 +3,9 @@ namespace MiteZa.fservices.KeyService;
 /// A key with modifier flags. The low 16 bits (FKeyMasks.KeyCode) hold the key code with the
 /// values of System.Windows.Forms.Keys, so a Keys key code casts to the FKey of the same key;
 /// the modifiers use the Keys modifier bits, plus Meta above them. KeyMapper converts to and from
-/// Keys by member name.
+/// Keys by member name. Not [Flags]: with two zero names (None, Unknown) Mono writes a key as "Unknown, F2",
+/// a name Keys has not; the key part alone (masked) is what gets its name written.
 /// </summary>
-[System.Flags]
 public enum FKey
 {
 	None = 0,
