@@ -89,15 +89,7 @@ public class StartTests
         List<FToolbar> toolbars = settings.ToolBars;
         bool setUp = settings.ToolBarIsSetup;
         FKey key = ToolbarCommands.SaveAs.Key();
-        var groupsField = typeof(ToolbarCommands).GetField("functionsToolbarsLines", BindingFlags.NonPublic | BindingFlags.Static);
-        var flatField = typeof(ToolbarCommands).GetField("globalFunctionsCommandsCommandsFlat", BindingFlags.NonPublic | BindingFlags.Static);
-        object groups = groupsField.GetValue(null), flat = flatField.GetValue(null);
-        // One group as initcommandsLists fills it behind its licence check, shown as a tool strip and a menu.
-        var group = new ToolbarDefinition(StringPool.GetString(313782801), true, true, false, true);
-        group.GetSubItems().AddRange(new DocumentBase[] { ToolbarCommands.Save, ToolbarCommands.SaveAs });
-        group.GetSubItems().ForEach(c => c.SetPrintable(true));
-        Program.RegisterCommands(group.GetSubItems().ToArray());
-        groupsField.SetValue(null, new List<ToolbarDefinition> { group });
+        ToolbarDefinition group = RegisterGroup();
         IEditorHost host = AppBootstrap.ResourceProvider.GetCache();
         var form = (MainForm)host;
         try
@@ -134,10 +126,68 @@ public class StartTests
             settings.ToolBarIsSetup = setUp;
             SettingsManager.SaveSettings(settings, string.Empty);
             PrintSession.SetAppSettings(settings);
-            groupsField.SetValue(null, groups);
-            flatField.SetValue(null, flat);
+            RestoreCommands();
         }
     }
+
+    [Fact]
+    public void StoredToolbarsKeepOnlyRegisteredCommandsAndTheirShortcutsStayPaired()
+    {
+        Program.StartBehindTheChecks();
+        RegisterGroup();
+        string file = Path.Combine(Path.GetTempPath(), "a2-toolbars.xml");
+        try
+        {
+            // Set up once and then every toolbar deleted: no defaults come back.
+            var settings = new FSettings { ToolBarIsSetup = true };
+            ToolbarCommands.InitializeToolBars(settings);
+            Assert.Empty(settings.ToolBars);
+            // A shortcut list that does not pair with the ids is rebuilt from the commands' keys, unknown ids skipped.
+            string save = ToolbarCommands.Save.Title();
+            settings.ToolBars.Add(new FToolbar("mine") { CommandsIds = { save, "gone" }, FShortCuts = { "x" } });
+            settings.ToolBars.Add(new FToolbar("old") { CommandsIds = { "gone" }, FShortCuts = { "Control+F2" } });
+            ToolbarCommands.InitializeToolBars(settings);
+            Assert.Equal(new[] { ToolbarCommands.Save.Key().ToDisplayString() }, settings.ToolBars[0].FShortCuts);
+            // Loading drops ids no command has, with their shortcuts, and a toolbar left with none.
+            settings.ToolBars[0].FShortCuts.Add("Control+F3");
+            SettingsManager.SaveSettings(settings, file);
+            FToolbar mine = SettingsManager.LoadSettings(file).ToolBars.Single();
+            Assert.Equal(new[] { save }, mine.CommandsIds);
+            Assert.Equal(new[] { ToolbarCommands.Save.Key().ToDisplayString() }, mine.FShortCuts);
+        }
+        finally
+        {
+            File.Delete(file);
+            RestoreCommands();
+        }
+    }
+
+    private static object savedGroups, savedFlat;
+
+    /// <summary>
+    /// One group (save, save as) as initcommandsLists fills its lists behind its licence check, shown as a tool
+    /// strip and a menu; RestoreCommands puts the lists found before back.
+    /// </summary>
+    private static ToolbarDefinition RegisterGroup()
+    {
+        savedGroups = GroupsField.GetValue(null);
+        savedFlat = FlatField.GetValue(null);
+        var group = new ToolbarDefinition(StringPool.GetString(313782801), true, true, false, true);
+        group.GetSubItems().AddRange(new DocumentBase[] { ToolbarCommands.Save, ToolbarCommands.SaveAs });
+        group.GetSubItems().ForEach(c => c.SetPrintable(true));
+        Program.RegisterCommands(group.GetSubItems().ToArray());
+        GroupsField.SetValue(null, new List<ToolbarDefinition> { group });
+        return group;
+    }
+
+    private static void RestoreCommands()
+    {
+        GroupsField.SetValue(null, savedGroups);
+        FlatField.SetValue(null, savedFlat);
+    }
+
+    private static readonly FieldInfo GroupsField = typeof(ToolbarCommands).GetField("functionsToolbarsLines", BindingFlags.NonPublic | BindingFlags.Static);
+    private static readonly FieldInfo FlatField = typeof(ToolbarCommands).GetField("globalFunctionsCommandsCommandsFlat", BindingFlags.NonPublic | BindingFlags.Static);
 
     [Fact]
     public void BrandCheckRefusesWithoutTokenFileAndEndsWithExitCode1()
