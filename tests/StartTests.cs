@@ -5,6 +5,9 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using MiteZa.fservices.KeyService;
+using MiteZa.code;
+using MiteZa.fsettings;
 using Xunit;
 
 /// <summary>
@@ -76,6 +79,115 @@ public class StartTests
             PrintSession.ActiveTool = toolBefore;
         }
     }
+
+    [Fact]
+    public void TheWindowBuildsToolbarsMenusAndShortcutsFromTheRegisteredCommands()
+    {
+        Program.StartBehindTheChecks();
+        MainPresenter before = AppBootstrap.GetMainForm();
+        FSettings settings = PrintSession.GetAppSettings();
+        List<FToolbar> toolbars = settings.ToolBars;
+        bool setUp = settings.ToolBarIsSetup;
+        FKey key = ToolbarCommands.SaveAs.Key();
+        ToolbarDefinition group = RegisterGroup();
+        IEditorHost host = AppBootstrap.ResourceProvider.GetCache();
+        var form = (MainForm)host;
+        try
+        {
+            // First setup gives the group's toolbar; the user adds one of their own, save-as with a shortcut,
+            // and the stored settings are what the window's start loads.
+            settings.ToolBars = new List<FToolbar>();
+            settings.ToolBarIsSetup = false;
+            ToolbarCommands.InitializeToolBars(settings);
+            settings.ToolBars.Add(new FToolbar("mine") { ShowInToolbar = true, CommandsIds = { ToolbarCommands.SaveAs.Title() }, FShortCuts = { "Control+Shift+F2" } });
+            SettingsManager.SaveSettings(settings, string.Empty);
+            AppBootstrap.SetMainForm(new MainPresenter(host));
+            form.Show();
+            Application.DoEvents();
+
+            var panel = ((ToolStripContainer)typeof(MainForm).GetField("toolStripContainer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).TopToolStripPanel;
+            var strips = panel.Controls.OfType<ToolStrip>().Where(s => !(s is MenuStrip)).Select(s => s.Items.Cast<ToolStripItem>().Select(b => (string)b.Tag).ToList()).ToList();
+            Assert.Contains(strips, t => t.SequenceEqual(new[] { ToolbarCommands.Save.Title(), ToolbarCommands.SaveAs.Title() }));
+            Assert.Contains(strips, t => t.SequenceEqual(new[] { ToolbarCommands.SaveAs.Title() }));
+            var menu = (ToolStripMenuItem)panel.Controls.OfType<MenuStrip>().Single().Items[0];
+            Assert.Equal(Localizer.Localize(group.GetTitle()), menu.Text);
+            var items = menu.DropDownItems.OfType<ToolStripMenuItem>().ToList();
+            Assert.Equal(new[] { ToolbarCommands.Save.Title(), ToolbarCommands.SaveAs.Title() }, items.Select(i => (string)i.Tag));
+            // The user's shortcut is the command's key and the menu shows it.
+            Assert.Equal(FKey.Control | FKey.Shift | FKey.F2, ToolbarCommands.SaveAs.Key());
+            Assert.Equal(Keys.Control | Keys.Shift | Keys.F2, items[1].ShortcutKeys);
+        }
+        finally
+        {
+            form.Close();
+            AppBootstrap.SetMainForm(before);
+            ToolbarCommands.SaveAs.SetKey(key);
+            settings.ToolBars = toolbars;
+            settings.ToolBarIsSetup = setUp;
+            SettingsManager.SaveSettings(settings, string.Empty);
+            PrintSession.SetAppSettings(settings);
+            RestoreCommands();
+        }
+    }
+
+    [Fact]
+    public void StoredToolbarsKeepOnlyRegisteredCommandsAndTheirShortcutsStayPaired()
+    {
+        Program.StartBehindTheChecks();
+        RegisterGroup();
+        string file = Path.Combine(Path.GetTempPath(), "a2-toolbars.xml");
+        try
+        {
+            // Set up once and then every toolbar deleted: no defaults come back.
+            var settings = new FSettings { ToolBarIsSetup = true };
+            ToolbarCommands.InitializeToolBars(settings);
+            Assert.Empty(settings.ToolBars);
+            // A shortcut list that does not pair with the ids is rebuilt from the commands' keys, unknown ids skipped.
+            string save = ToolbarCommands.Save.Title();
+            settings.ToolBars.Add(new FToolbar("mine") { CommandsIds = { save, "gone" }, FShortCuts = { "x" } });
+            settings.ToolBars.Add(new FToolbar("old") { CommandsIds = { "gone" }, FShortCuts = { "Control+F2" } });
+            ToolbarCommands.InitializeToolBars(settings);
+            Assert.Equal(new[] { ToolbarCommands.Save.Key().ToDisplayString() }, settings.ToolBars[0].FShortCuts);
+            // Loading drops ids no command has, with their shortcuts, and a toolbar left with none.
+            settings.ToolBars[0].FShortCuts.Add("Control+F3");
+            SettingsManager.SaveSettings(settings, file);
+            FToolbar mine = SettingsManager.LoadSettings(file).ToolBars.Single();
+            Assert.Equal(new[] { save }, mine.CommandsIds);
+            Assert.Equal(new[] { ToolbarCommands.Save.Key().ToDisplayString() }, mine.FShortCuts);
+        }
+        finally
+        {
+            File.Delete(file);
+            RestoreCommands();
+        }
+    }
+
+    private static object savedGroups, savedFlat;
+
+    /// <summary>
+    /// One group (save, save as) as initcommandsLists fills its lists behind its licence check, shown as a tool
+    /// strip and a menu; RestoreCommands puts the lists found before back.
+    /// </summary>
+    private static ToolbarDefinition RegisterGroup()
+    {
+        savedGroups = GroupsField.GetValue(null);
+        savedFlat = FlatField.GetValue(null);
+        var group = new ToolbarDefinition(StringPool.GetString(313782801), true, true, false, true);
+        group.GetSubItems().AddRange(new DocumentBase[] { ToolbarCommands.Save, ToolbarCommands.SaveAs });
+        group.GetSubItems().ForEach(c => c.SetPrintable(true));
+        Program.RegisterCommands(group.GetSubItems().ToArray());
+        GroupsField.SetValue(null, new List<ToolbarDefinition> { group });
+        return group;
+    }
+
+    private static void RestoreCommands()
+    {
+        GroupsField.SetValue(null, savedGroups);
+        FlatField.SetValue(null, savedFlat);
+    }
+
+    private static readonly FieldInfo GroupsField = typeof(ToolbarCommands).GetField("functionsToolbarsLines", BindingFlags.NonPublic | BindingFlags.Static);
+    private static readonly FieldInfo FlatField = typeof(ToolbarCommands).GetField("globalFunctionsCommandsCommandsFlat", BindingFlags.NonPublic | BindingFlags.Static);
 
     [Fact]
     public void BrandCheckRefusesWithoutTokenFileAndEndsWithExitCode1()
