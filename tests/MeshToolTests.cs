@@ -699,9 +699,10 @@ public class MeshToolTests : IDisposable
     {
         bool failed = false;
         string message = null;
-        ToolbarCommands.SliceToMesh.StartConversion(null, (f, r, m) => { failed = f; message = m; }, new ReductionSettings());
-        // The overlay's work, run on this thread.
-        PrintSession.GetActiveOverlay().SetActive(true);
+        var done = new System.Threading.ManualResetEvent(false);
+        ToolbarCommands.SliceToMesh.StartConversion(null, (f, r, m) => { failed = f; message = m; done.Set(); }, new ReductionSettings());
+        // The overlay's work runs on its own thread; the overlay is cleared once it has reported.
+        Assert.True(done.WaitOne(60000));
         PrintSession.SetActiveOverlay(null);
         Assert.True(failed);
         Assert.False(string.IsNullOrEmpty(message));
