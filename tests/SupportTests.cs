@@ -530,6 +530,36 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
+    public void E12_EyewearOrientationLiftsThePartAndItsUndoButtonPutsItBack()
+    {
+        StlModel part = RaisedPart();
+        EnsureMainWindow();
+        SceneEditingTests.UnderBrand(MiteZa.WhiteLabel.DordaNor, () =>
+        {
+            ToolbarCommands.Eyewear.RaiseChanged();
+            var editor = Assert.IsType<SupportEditor>(AppBootstrap.GetMainForm().GetCurrentTool());
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            System.Reflection.MethodInfo click = typeof(System.Windows.Forms.Control).GetMethod("OnClick", flags);
+            NumericInput lift = (NumericInput)typeof(SupportEditor).GetField("liftHeightInput", flags).GetValue(editor);
+            float saved = lift.GetValue();
+            try
+            {
+                // A click on the part, as the viewport hands it on, gives the editor its model.
+                MessageBus.GetInstance().Publish(new SupportSegmentData(0, 0, 0, part, new Vector32(0f, 0f, 7f), new Vector32(0f, 0f, 1f), default(Triangle2), 0, default(ValueRange)));
+                lift.SetValue(1f);
+                click.Invoke(typeof(SupportEditor).GetField("orientApplyButton", flags).GetValue(editor), new object[] { EventArgs.Empty });
+                Assert.Equal(1f, part.GetBoundingBox().GetMin().Amount, 3);
+                click.Invoke(typeof(SupportEditor).GetField("orientUndoButton", flags).GetValue(editor), new object[] { EventArgs.Empty });
+                Assert.Equal(5f, part.GetBoundingBox().GetMin().Amount, 3);
+            }
+            finally
+            {
+                lift.SetValue(saved);
+            }
+        });
+    }
+
+    [Fact]
     public void E7_PlatformClosureWithoutAPlatformGeometryOnlyReportsIt()
     {
         RaisedPart();
