@@ -530,7 +530,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E12_EyewearOrientationLiftsThePartAndItsUndoButtonPutsItBack()
+    public void E12_EyewearCheekFromTwelvePicksAddsOneSupportToThePartAndUndoTakesItOff()
     {
         StlModel part = RaisedPart();
         EnsureMainWindow();
@@ -539,22 +539,21 @@ public class SupportTests : IDisposable
             ToolbarCommands.Eyewear.RaiseChanged();
             var editor = Assert.IsType<SupportEditor>(AppBootstrap.GetMainForm().GetCurrentTool());
             var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-            System.Reflection.MethodInfo click = typeof(System.Windows.Forms.Control).GetMethod("OnClick", flags);
-            NumericInput lift = (NumericInput)typeof(SupportEditor).GetField("liftHeightInput", flags).GetValue(editor);
-            float saved = lift.GetValue();
+            Action<string> click = button => typeof(System.Windows.Forms.Control).GetMethod("OnClick", flags).Invoke(typeof(SupportEditor).GetField(button, flags).GetValue(editor), new object[] { EventArgs.Empty });
             try
             {
-                // A click on the part, as the viewport hands it on, gives the editor its model.
-                MessageBus.GetInstance().Publish(new SupportSegmentData(0, 0, 0, part, new Vector32(0f, 0f, 7f), new Vector32(0f, 0f, 1f), default(Triangle2), 0, default(ValueRange)));
-                lift.SetValue(1f);
-                click.Invoke(typeof(SupportEditor).GetField("orientApplyButton", flags).GetValue(editor), new object[] { EventArgs.Empty });
-                Assert.Equal(1f, part.GetBoundingBox().GetMin().Amount, 3);
-                click.Invoke(typeof(SupportEditor).GetField("orientUndoButton", flags).GetValue(editor), new object[] { EventArgs.Empty });
-                Assert.Equal(5f, part.GetBoundingBox().GetMin().Amount, 3);
+                // Its pick button, then twelve clicks in a ring on the part's top face as the viewport hands them on.
+                click("cheekPickButton");
+                for (int i = 0; i < 12; i++)
+                    MessageBus.GetInstance().Publish(new SupportSegmentData(0, 0, 0, part, new Vector32(4f * (float)Math.Cos(i * Math.PI / 6), 4f * (float)Math.Sin(i * Math.PI / 6), 7f), new Vector32(0f, 0f, 1f), default(Triangle2), 0, default(ValueRange)));
+                click("cheekApplyButton");
+                Assert.IsType<BasicMeshSupport>(Assert.Single(part.GetChildren2()));
+                ToolbarCommands.Undo.RaiseChanged();
+                Assert.Empty(part.GetChildren2());
             }
             finally
             {
-                lift.SetValue(saved);
+                AppBootstrap.GetMainForm().SceneView.RegisterScreenTypes();
             }
         });
     }
