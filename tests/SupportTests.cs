@@ -530,6 +530,35 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
+    public void E12_EyewearCheekFromTwelvePicksAddsOneSupportToThePartAndUndoTakesItOff()
+    {
+        StlModel part = RaisedPart();
+        EnsureMainWindow();
+        SceneEditingTests.UnderBrand(MiteZa.WhiteLabel.DordaNor, () =>
+        {
+            ToolbarCommands.Eyewear.RaiseChanged();
+            var editor = Assert.IsType<SupportEditor>(AppBootstrap.GetMainForm().GetCurrentTool());
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            Action<string> click = button => typeof(System.Windows.Forms.Control).GetMethod("OnClick", flags).Invoke(typeof(SupportEditor).GetField(button, flags).GetValue(editor), new object[] { EventArgs.Empty });
+            try
+            {
+                // Its pick button, then twelve clicks in a ring on the part's top face as the viewport hands them on.
+                click("cheekPickButton");
+                for (int i = 0; i < 12; i++)
+                    MessageBus.GetInstance().Publish(new SupportSegmentData(0, 0, 0, part, new Vector32(4f * (float)Math.Cos(i * Math.PI / 6), 4f * (float)Math.Sin(i * Math.PI / 6), 7f), new Vector32(0f, 0f, 1f), default(Triangle2), 0, default(ValueRange)));
+                click("cheekApplyButton");
+                Assert.IsType<BasicMeshSupport>(Assert.Single(part.GetChildren2()));
+                ToolbarCommands.Undo.RaiseChanged();
+                Assert.Empty(part.GetChildren2());
+            }
+            finally
+            {
+                AppBootstrap.GetMainForm().SceneView.RegisterScreenTypes();
+            }
+        });
+    }
+
+    [Fact]
     public void E7_PlatformClosureWithoutAPlatformGeometryOnlyReportsIt()
     {
         RaisedPart();
