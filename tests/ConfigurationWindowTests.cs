@@ -14,25 +14,6 @@ using Xunit;
 [Collection("Program state")]
 public class ConfigurationWindowTests
 {
-    /// <summary>Records what the program would show in a message box (a box would block the test).</summary>
-    private sealed class MessageLog : ActionLog
-    {
-        public readonly List<string> Messages = new List<string>();
-        public void ShowError(string message) => Messages.Add(message);
-        public void ShowNoticeWithTitle(string message, string title) => Messages.Add(message);
-        public void ShowNotice(string message) => Messages.Add(message);
-        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) => Messages.Add(message);
-        public void ShowReport(string message, bool isError) => Messages.Add(message);
-        public bool Confirm(string message, string title) => false;
-        public bool ConfirmWithLevel(string message, string title, AlertLevel level) => false;
-        public bool? AskYesNo(string message, string title) => null;
-        public void ShowInfo(string message) => Messages.Add(message);
-        public void ShowInfoWithTitle(string message, string title) => Messages.Add(message);
-        public void ShowWarning(string message) => Messages.Add(message);
-        public void ShowException(Exception ex, string message, string title) => Messages.Add(message);
-        public void CopyToClipboard(string text, bool showMessage) { }
-    }
-
     /// <summary>The controls of a window, nested ones included.</summary>
     private static IEnumerable<Control> All(Control view) => view.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
 
@@ -57,7 +38,7 @@ public class ConfigurationWindowTests
         if (presenter == null)
             AppBootstrap.SetMainForm(new MainPresenter(AppBootstrap.ResourceProvider.GetCache()));
         ActionLog before = AppBootstrap.GetLogger();
-        var log = new MessageLog();
+        var log = new RecordingLog();
         AppBootstrap.SetLogger(log);
         Exception error = null;
         var thread = new System.Threading.Thread(() =>

@@ -322,26 +322,6 @@ public class PrinterConnectionTests
         }
     }
 
-    /// <summary>Answers every question with Reply and keeps what the program said.</summary>
-    private sealed class AnsweringLog : ActionLog
-    {
-        public readonly List<string> Said = new List<string>();
-        public bool Reply = true;
-        public void ShowNoticeWithTitle(string message, string title) => Said.Add(message);
-        public void ShowNotice(string message) => Said.Add(message);
-        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) => Said.Add(message);
-        public void ShowReport(string message, bool isError) => Said.Add(message);
-        public bool Confirm(string message, string title) { Said.Add(message); return Reply; }
-        public bool ConfirmWithLevel(string message, string title, AlertLevel level) => Confirm(message, title);
-        public bool? AskYesNo(string message, string title) => Confirm(message, title);
-        public void ShowInfo(string message) => Said.Add(message);
-        public void ShowInfoWithTitle(string message, string title) => Said.Add(message);
-        public void ShowWarning(string message) => Said.Add(message);
-        public void ShowError(string message) => Said.Add(message);
-        public void ShowException(Exception ex, string message, string title) => Said.Add(message + ex);
-        public void CopyToClipboard(string text, bool showMessage) { }
-    }
-
     private static object Field(object target, string name) =>
         target.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
 
@@ -357,7 +337,7 @@ public class PrinterConnectionTests
             System.Windows.Forms.Application.DoEvents();
             System.Threading.Thread.Sleep(20);
         }
-        Assert.True(done(), handler + string.Join("|", ((AnsweringLog)AppBootstrap.GetLogger()).Said));
+        Assert.True(done(), handler + string.Join("|", ((RecordingLog)AppBootstrap.GetLogger()).Messages));
     }
 
     /// <summary>
@@ -377,7 +357,7 @@ public class PrinterConnectionTests
             machine.DeviceConnectorType = FDeviceConnectorType.YoungOptics_Miicraft;
             machine.SectionDeviceConnector = true;
             machine.DeviceConnectorMachineAddress = printer.Url + StringPool.GetString(313629736);
-            AppBootstrap.SetLogger(new AnsweringLog());
+            AppBootstrap.SetLogger(new RecordingLog { Reply = true });
             AppBootstrap.Headless = true;
             job(machine);
         }
@@ -455,13 +435,13 @@ public class PrinterConnectionTests
     /// The NanoDLP upload panel as NanoDlpConnection.OpenConnection builds it (without showing it), its address
     /// box holding the given address as the machine's NanoDLP address; questions answered, reports run in place.
     /// </summary>
-    private static void WithNanoDlpPanel(string address, Action<NanoDlpUploadPanel, AnsweringLog> job)
+    private static void WithNanoDlpPanel(string address, Action<NanoDlpUploadPanel, RecordingLog> job)
     {
         Machine machine = CurrentMachine();
         string before = machine.NanoDLPIPAddress;
         bool headless = AppBootstrap.Headless;
         ActionLog log = AppBootstrap.GetLogger();
-        var answers = new AnsweringLog();
+        var answers = new RecordingLog { Reply = true };
         IPanelView view = AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313593954), true);
         try
         {
@@ -493,8 +473,8 @@ public class PrinterConnectionTests
                 Assert.Equal("Grey", list.FSelectedObject.Title);
                 Assert.StartsWith("50" + StringPool.GetString(313571317), ((StatusLabel)Field(panel, "profileInfoLabel")).Caption);
                 // Upload (the panel's OK) with nothing in the scene to export.
-                Click(panel, "OnPrimaryChanged", () => log.Said.Count > 0);
-                Assert.Equal(ResourceStrings.ResourceString313703876(), log.Said.Single());
+                Click(panel, "OnPrimaryChanged", () => log.Messages.Count > 0);
+                Assert.Equal(ResourceStrings.ResourceString313703876(), log.Messages.Single());
             });
     }
 

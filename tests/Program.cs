@@ -79,3 +79,26 @@ internal static class Program
         return list;
     }
 }
+
+/// <summary>
+/// Keeps what the program would show in a message box (a box would block a test) and answers its
+/// questions with Reply (a dismissed yes/no question when Reply is false).
+/// </summary>
+internal sealed class RecordingLog : ActionLog
+{
+    public readonly List<string> Messages = new List<string>();
+    public bool Reply;
+    public void ShowError(string message) => Messages.Add(message);
+    public void ShowNoticeWithTitle(string message, string title) => Messages.Add(message);
+    public void ShowNotice(string message) => Messages.Add(message);
+    public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) => Messages.Add(message);
+    public void ShowReport(string message, bool isError) => Messages.Add(message);
+    public bool Confirm(string message, string title) => Reply;
+    public bool ConfirmWithLevel(string message, string title, AlertLevel level) => Reply;
+    public bool? AskYesNo(string message, string title) => Reply ? true : (bool?)null;
+    public void ShowInfo(string message) => Messages.Add(message);
+    public void ShowInfoWithTitle(string message, string title) => Messages.Add(message);
+    public void ShowWarning(string message) => Messages.Add(message);
+    public void ShowException(Exception ex, string message, string title) => Messages.Add(message);
+    public void CopyToClipboard(string text, bool showMessage) { }
+}

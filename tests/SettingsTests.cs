@@ -747,25 +747,6 @@ public class SettingsTests
         Assert.Equal(1000.0 * Math.Exp(50.0 / 80.0) * (230 * 0.0001 * 80 / 100), panel.ExposureEnergy, 2);
     }
 
-    /// <summary>Answers the program's questions with yes and keeps its messages (a box would block the test).</summary>
-    private sealed class YesLog : ActionLog
-    {
-        public readonly List<string> Messages = new List<string>();
-        public void ShowError(string message) => Messages.Add(message);
-        public void ShowNoticeWithTitle(string message, string title) => Messages.Add(message);
-        public void ShowNotice(string message) => Messages.Add(message);
-        public void ShowMessage(string message, string title = "", AlertLevel level = AlertLevel.INFORMATION) => Messages.Add(message);
-        public void ShowReport(string message, bool isError) => Messages.Add(message);
-        public bool Confirm(string message, string title) => true;
-        public bool ConfirmWithLevel(string message, string title, AlertLevel level) => true;
-        public bool? AskYesNo(string message, string title) => true;
-        public void ShowInfo(string message) => Messages.Add(message);
-        public void ShowInfoWithTitle(string message, string title) => Messages.Add(message);
-        public void ShowWarning(string message) => Messages.Add(message);
-        public void ShowException(Exception ex, string message, string title) => Messages.Add(message);
-        public void CopyToClipboard(string text, bool showMessage) { }
-    }
-
     /// <summary>A tetrahedron model 4 mm wide, put on the platform.</summary>
     private static MiteZa.objects.StlModel Tetrahedron()
     {
@@ -893,7 +874,7 @@ public class SettingsTests
         settings.Machines2.Add(second);
         PrintSession.SelectMachine(second.Id);
         ActionLog logger = AppBootstrap.GetLogger();
-        var log = new YesLog();
+        var log = new RecordingLog { Reply = true };
         AppBootstrap.SetLogger(log);
         try
         {
