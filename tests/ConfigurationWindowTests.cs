@@ -40,56 +40,15 @@ public class ConfigurationWindowTests
         ActionLog before = AppBootstrap.GetLogger();
         var log = new RecordingLog();
         AppBootstrap.SetLogger(log);
-        Exception error = null;
-        var thread = new System.Threading.Thread(() =>
-        {
-            var timer = new Timer { Interval = 200 };
-            timer.Tick += (o, e) =>
-            {
-                Form form = Application.OpenForms.OfType<SettingsDialog2>().FirstOrDefault(f => f.Visible);
-                if (form == null)
-                    return;
-                timer.Stop();
-                try
-                {
-                    edit(form);
-                }
-                catch (Exception ex)
-                {
-                    error = ex;
-                }
-                finally
-                {
-                    form.DialogResult = DialogResult.OK;
-                }
-            };
-            try
-            {
-                timer.Start();
-                open();
-            }
-            catch (Exception ex)
-            {
-                error = ex;
-            }
-            finally
-            {
-                timer.Dispose();
-            }
-        });
-        thread.SetApartmentState(System.Threading.ApartmentState.STA);
-        thread.Start();
         try
         {
-            Assert.True(thread.Join(60000));
+            Program.AnswerDialogs(open, form => { edit(form); return false; });
         }
         finally
         {
             AppBootstrap.SetLogger(before);
             AppBootstrap.SetMainForm(presenter);
         }
-        if (error != null)
-            throw new Exception(error.Message, error);
         return log.Messages;
     }
 

@@ -365,46 +365,18 @@ public class LicenceAndHelpTests
     {
         int uiThread = AppBootstrap.UiThreadId;
         string shown = null;
-        Exception error = null;
-        var thread = new System.Threading.Thread(() =>
-        {
-            AppBootstrap.UiThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
-            var timer = new System.Windows.Forms.Timer { Interval = 200 };
-            timer.Tick += (o, e) =>
-            {
-                var form = System.Windows.Forms.Application.OpenForms.OfType<SettingsDialog2>().FirstOrDefault(f => f.Visible);
-                if (form == null)
-                    return;
-                timer.Stop();
-                shown = ShownText(form);
-                form.DialogResult = System.Windows.Forms.DialogResult.OK;
-            };
-            try
-            {
-                timer.Start();
-                open();
-            }
-            catch (Exception ex)
-            {
-                error = ex;
-            }
-            finally
-            {
-                timer.Dispose();
-            }
-        });
-        thread.SetApartmentState(System.Threading.ApartmentState.STA);
         try
         {
-            thread.Start();
-            Assert.True(thread.Join(60000));
+            Program.AnswerDialogs(() =>
+            {
+                AppBootstrap.UiThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
+                open();
+            }, form => { shown = ShownText(form); return false; });
         }
         finally
         {
             AppBootstrap.UiThreadId = uiThread;
         }
-        if (error != null)
-            throw new Exception(error.Message, error);
         return shown;
     }
 

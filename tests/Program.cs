@@ -71,6 +71,61 @@ internal static class Program
         typeof(ToolbarCommands).GetField("globalFunctionsCommandsCommandsFlat", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, commands.ToList());
     }
 
+    /// <summary>
+    /// Runs <paramref name="open"/>, which shows modal settings dialogs, on a UI thread of its own: Mono keeps the
+    /// quit that closing a main window posts in its thread's queue, and that would end a modal loop at once. Each
+    /// dialog that comes up is handed to <paramref name="answer"/> as the user, then closed with OK; answer says
+    /// whether more dialogs are to come. The first exception of open or answer is thrown here.
+    /// </summary>
+    public static void AnswerDialogs(Action open, Func<SettingsDialog2, bool> answer)
+    {
+        Exception error = null;
+        var thread = new System.Threading.Thread(() =>
+        {
+            var answered = new HashSet<SettingsDialog2>();
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (o, e) =>
+            {
+                SettingsDialog2 dialog = System.Windows.Forms.Application.OpenForms.OfType<SettingsDialog2>().FirstOrDefault(f => f.Visible && !answered.Contains(f));
+                if (dialog == null)
+                    return;
+                answered.Add(dialog);
+                try
+                {
+                    if (!answer(dialog))
+                        timer.Stop();
+                }
+                catch (Exception ex)
+                {
+                    timer.Stop();
+                    error = error ?? ex;
+                }
+                finally
+                {
+                    dialog.DialogResult = System.Windows.Forms.DialogResult.OK;
+                }
+            };
+            try
+            {
+                timer.Start();
+                open();
+            }
+            catch (Exception ex)
+            {
+                error = error ?? ex;
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        });
+        thread.SetApartmentState(System.Threading.ApartmentState.STA);
+        thread.Start();
+        Assert.True(thread.Join(60000));
+        if (error != null)
+            throw new Exception(error.Message, error);
+    }
+
     public static List<string[]> TakeQueuedCommands()
     {
         var queue = (Queue<string[]>)typeof(CommandConsole).GetField("pendingCommands", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);

@@ -136,7 +136,7 @@ public class SceneEditingTests : IDisposable
     {
         StlModel box = Box("old");
         box.ShowForLayer(0);
-        AnswerDialogOf(() => ToolbarCommands.NamedPart.RaiseChanged(), c => c.OfType<System.Windows.Forms.TextBox>().Single().Text = "new");
+        Program.AnswerDialogs(() => ToolbarCommands.NamedPart.RaiseChanged(), d => { Controls(d).OfType<System.Windows.Forms.TextBox>().Single().Text = "new"; return false; });
         Assert.Equal("new", box.Name);
         ToolbarCommands.Undo.Execute();
         Assert.Equal("old", box.Name);
@@ -477,48 +477,6 @@ public class SceneEditingTests : IDisposable
         Assert.True(Floor().GetClipBox().GetSize().VectorX > 0);
     }
 
-    /// <summary>
-    /// Runs <paramref name="open"/>, which shows a modal settings dialog, and answers it as the user: <paramref name="fill"/>
-    /// on its controls, then OK. On a UI thread of its own: Mono keeps the quit that closing a main window posts in its
-    /// thread's queue, and that would end the modal loop at once.
-    /// </summary>
-    private static void AnswerDialogOf(Action open, Action<System.Collections.Generic.List<System.Windows.Forms.Control>> fill)
-    {
-        Exception error = null;
-        var thread = new System.Threading.Thread(() =>
-        {
-            try
-            {
-                AnswerNextDialog(fill);
-                open();
-            }
-            catch (Exception ex)
-            {
-                error = ex;
-            }
-        });
-        thread.SetApartmentState(System.Threading.ApartmentState.STA);
-        thread.Start();
-        Assert.True(thread.Join(60000));
-        if (error != null)
-            throw new Exception(error.Message, error);
-    }
-
-    private static void AnswerNextDialog(Action<System.Collections.Generic.List<System.Windows.Forms.Control>> fill)
-    {
-        var timer = new System.Windows.Forms.Timer { Interval = 20 };
-        timer.Tick += (s, e) =>
-        {
-            SettingsDialog2 dialog = System.Windows.Forms.Application.OpenForms.OfType<SettingsDialog2>().LastOrDefault(d => d.Visible);
-            if (dialog == null)
-                return;
-            timer.Dispose();
-            fill(Controls(dialog).ToList());
-            dialog.DialogResult = System.Windows.Forms.DialogResult.OK;
-        };
-        timer.Start();
-    }
-
     private static System.Collections.Generic.IEnumerable<System.Windows.Forms.Control> Controls(System.Windows.Forms.Control parent) =>
         parent.Controls.Cast<System.Windows.Forms.Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
 
@@ -528,7 +486,7 @@ public class SceneEditingTests : IDisposable
         float top = Floor().GetBoundingBox().Size().Amount;
         StlModel box = Box();
         box.ShowForLayer(0);
-        AnswerDialogOf(() => ToolbarCommands.FloorAssignment.RaiseChanged(), c => c.OfType<System.Windows.Forms.ComboBox>().Single().SelectedIndex = 1);
+        Program.AnswerDialogs(() => ToolbarCommands.FloorAssignment.RaiseChanged(), d => { Controls(d).OfType<System.Windows.Forms.ComboBox>().Single().SelectedIndex = 1; return false; });
         Assert.Equal(top, Min(box).Amount, 2);
         ToolbarCommands.Undo.Execute();
         Assert.Equal(0, Min(box).Amount, 2);

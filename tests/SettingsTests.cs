@@ -948,42 +948,17 @@ public class SettingsTests
         File.Copy(path, copy, true);
         previous.AutoSaveEveryMinutes = 37;
         bool asked = false;
-        Exception error = null;
-        // On a UI thread of its own, where the language dialog's modal loop runs; it is answered once up.
-        var thread = new System.Threading.Thread(() =>
-        {
-            var timer = new System.Windows.Forms.Timer { Interval = 200 };
-            timer.Tick += (o, e) =>
-            {
-                var dialog = System.Windows.Forms.Application.OpenForms.OfType<SettingsDialog2>().FirstOrDefault(f => f.Visible);
-                if (dialog == null)
-                    return;
-                timer.Stop();
-                asked = true;
-                // The user keeps the language and picks the package list's second entry.
-                All(dialog).OfType<ISelectableList<ImageListItem>>().Single().SetSelectedIndex(1);
-                dialog.DialogResult = System.Windows.Forms.DialogResult.OK;
-            };
-            try
-            {
-                timer.Start();
-                SettingsManager.ResetSettings(true);
-            }
-            catch (Exception ex)
-            {
-                error = ex;
-            }
-            finally
-            {
-                timer.Dispose();
-            }
-        });
-        thread.SetApartmentState(System.Threading.ApartmentState.STA);
-        thread.Start();
         FSettings reset;
         try
         {
-            Assert.True(thread.Join(60000));
+            // The language dialog is answered once up.
+            Program.AnswerDialogs(() => SettingsManager.ResetSettings(true), dialog =>
+            {
+                asked = true;
+                // The user keeps the language and picks the package list's second entry.
+                All(dialog).OfType<ISelectableList<ImageListItem>>().Single().SetSelectedIndex(1);
+                return false;
+            });
             reset = PrintSession.GetAppSettings();
         }
         finally
@@ -993,7 +968,6 @@ public class SettingsTests
             previous.AutoSaveEveryMinutes = SettingsManager.LoadSettings(path).AutoSaveEveryMinutes;
         }
 
-        Assert.Null(error);
         Assert.True(asked);
         Assert.NotSame(previous, reset);
         Assert.Equal(new FSettings().AutoSaveEveryMinutes, reset.AutoSaveEveryMinutes);
@@ -1042,25 +1016,12 @@ public class SettingsTests
         FSettings settings = PrintSession.GetAppSettings();
         List<FWorkFlow> before = settings.WorkFlows;
         var names = new Queue<string>(new[] { "wf", "step" });
-        var answered = new HashSet<System.Windows.Forms.Form>();
-        Exception error = null;
-        // The page as the configuration window shows it, on a UI thread of its own; each name
-        // dialog its buttons open is answered once up, and OK applies the page.
-        var thread = new System.Threading.Thread(() =>
+        try
         {
-            var timer = new System.Windows.Forms.Timer { Interval = 200 };
-            timer.Tick += (o, e) =>
+            // The page as the configuration window shows it; each name dialog its buttons open is
+            // answered once up, and OK applies the page.
+            Program.AnswerDialogs(() =>
             {
-                var dialog = System.Windows.Forms.Application.OpenForms.OfType<SettingsDialog2>().FirstOrDefault(f => f.Visible && !answered.Contains(f));
-                if (dialog == null || names.Count == 0)
-                    return;
-                answered.Add(dialog);
-                All(dialog).OfType<TextBox2>().Single().SetText(names.Dequeue());
-                dialog.DialogResult = System.Windows.Forms.DialogResult.OK;
-            };
-            try
-            {
-                timer.Start();
                 var page = new WorkflowEditor();
                 page.Activate();
                 page.Deactivate();
@@ -1068,22 +1029,11 @@ public class SettingsTests
                 page.GetType().GetMethod("AddWorkflow", flags).Invoke(page, new object[] { null, EventArgs.Empty });
                 page.GetType().GetMethod("AddStep", flags).Invoke(page, new object[] { null, EventArgs.Empty });
                 page.CanActivate();
-            }
-            catch (Exception ex)
+            }, dialog =>
             {
-                error = ex;
-            }
-            finally
-            {
-                timer.Dispose();
-            }
-        });
-        thread.SetApartmentState(System.Threading.ApartmentState.STA);
-        thread.Start();
-        try
-        {
-            Assert.True(thread.Join(60000));
-            Assert.Null(error);
+                All(dialog).OfType<TextBox2>().Single().SetText(names.Dequeue());
+                return names.Count > 0;
+            });
             FWorkFlow added = settings.WorkFlows.Single(w => w.Name == "wf");
             // A new workflow starts with the default steps; the added one follows them.
             Assert.Equal(new FWorkFlow("defaults", true).Steps.Count + 1, added.Steps.Count);
