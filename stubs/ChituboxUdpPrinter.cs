@@ -30,19 +30,19 @@ namespace MiteZa.Stubs
             var from = new IPEndPoint(IPAddress.Any, 0);
             while (true)
             {
-                byte[] data;
                 try
                 {
-                    data = socket.Receive(ref from);
+                    byte[] data = socket.Receive(ref from);
+                    lock (Received)
+                        Received.Add(data);
+                    byte[] answer = Encoding.ASCII.GetBytes(Reply);
+                    socket.Send(answer, answer.Length, from);
                 }
                 catch (Exception)
                 {
+                    // Dispose closed the socket.
                     return;
                 }
-                lock (Received)
-                    Received.Add(data);
-                byte[] answer = Encoding.ASCII.GetBytes(Reply);
-                socket.Send(answer, answer.Length, from);
             }
         }
 

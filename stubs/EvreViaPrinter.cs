@@ -19,10 +19,17 @@ namespace MiteZa.Stubs
             byte[] data = Encoding.UTF8.GetBytes(announcement);
             new Thread(() =>
             {
-                while (running)
+                try
                 {
-                    sender.Send(data, data.Length, new IPEndPoint(IPAddress.Loopback, port));
-                    Thread.Sleep(200);
+                    while (running)
+                    {
+                        sender.Send(data, data.Length, new IPEndPoint(IPAddress.Loopback, port));
+                        Thread.Sleep(200);
+                    }
+                }
+                catch (Exception)
+                {
+                    // Dispose closed the socket between two announcements.
                 }
             }) { IsBackground = true }.Start();
         }

@@ -40,22 +40,21 @@ namespace MiteZa.Stubs
         {
             while (listener.IsListening)
             {
-                HttpListenerContext context;
                 try
                 {
-                    context = listener.GetContext();
+                    HttpListenerContext context = listener.GetContext();
+                    var body = new MemoryStream();
+                    context.Request.InputStream.CopyTo(body);
+                    lock (Received)
+                        Received.AddRange(ReadParts(context.Request.ContentType, body.ToArray()));
+                    context.Response.StatusCode = 200;
+                    context.Response.Close();
+                    Uploaded.Set();
                 }
                 catch (Exception)
                 {
-                    return;
+                    // Dispose stopped the listener, or the client dropped the connection.
                 }
-                var body = new MemoryStream();
-                context.Request.InputStream.CopyTo(body);
-                lock (Received)
-                    Received.AddRange(ReadParts(context.Request.ContentType, body.ToArray()));
-                context.Response.StatusCode = 200;
-                context.Response.Close();
-                Uploaded.Set();
             }
         }
 

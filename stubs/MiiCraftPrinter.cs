@@ -47,35 +47,34 @@ namespace MiteZa.Stubs
         {
             while (listener.IsListening)
             {
-                HttpListenerContext context;
                 try
                 {
-                    context = listener.GetContext();
+                    HttpListenerContext context = listener.GetContext();
+                    string answer = "OK";
+                    if (context.Request.HttpMethod == "GET")
+                        answer = Status();
+                    else
+                    {
+                        var body = new MemoryStream();
+                        context.Request.InputStream.CopyTo(body);
+                        string type = context.Request.ContentType ?? string.Empty;
+                        lock (Commands)
+                        {
+                            if (type.StartsWith("multipart/", StringComparison.OrdinalIgnoreCase))
+                                StoreFile(type, body.ToArray());
+                            else
+                                Command(context.Request.Url.AbsolutePath, Encoding.UTF8.GetString(body.ToArray()));
+                        }
+                    }
+                    byte[] data = Encoding.UTF8.GetBytes(answer);
+                    context.Response.StatusCode = 200;
+                    context.Response.OutputStream.Write(data, 0, data.Length);
+                    context.Response.Close();
                 }
                 catch (Exception)
                 {
-                    return;
+                    // Dispose stopped the listener, or the client dropped the connection.
                 }
-                string answer = "OK";
-                if (context.Request.HttpMethod == "GET")
-                    answer = Status();
-                else
-                {
-                    var body = new MemoryStream();
-                    context.Request.InputStream.CopyTo(body);
-                    string type = context.Request.ContentType ?? string.Empty;
-                    lock (Commands)
-                    {
-                        if (type.StartsWith("multipart/", StringComparison.OrdinalIgnoreCase))
-                            StoreFile(type, body.ToArray());
-                        else
-                            Command(context.Request.Url.AbsolutePath, Encoding.UTF8.GetString(body.ToArray()));
-                    }
-                }
-                byte[] data = Encoding.UTF8.GetBytes(answer);
-                context.Response.StatusCode = 200;
-                context.Response.OutputStream.Write(data, 0, data.Length);
-                context.Response.Close();
             }
         }
 

@@ -31,22 +31,21 @@ namespace MiteZa.Stubs
         {
             while (listener.IsListening)
             {
-                HttpListenerContext context;
                 try
                 {
-                    context = listener.GetContext();
+                    HttpListenerContext context = listener.GetContext();
+                    lock (Requests)
+                        Requests.Add(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath);
+                    byte[] body = Encoding.UTF8.GetBytes(Profiles);
+                    context.Response.ContentType = "application/json";
+                    context.Response.ContentLength64 = body.Length;
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
                 }
                 catch (Exception)
                 {
-                    return;
+                    // Dispose stopped the listener, or the client dropped the connection.
                 }
-                lock (Requests)
-                    Requests.Add(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath);
-                byte[] body = Encoding.UTF8.GetBytes(Profiles);
-                context.Response.ContentType = "application/json";
-                context.Response.ContentLength64 = body.Length;
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
             }
         }
 
