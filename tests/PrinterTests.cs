@@ -326,18 +326,44 @@ public class PrinterConnectionTests
         target.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
 
     /// <summary>
-    /// A button's click handler on the page, then the page's thread runs what the handler awaits
-    /// (its controls put the window message loop there) until done holds, up to 20 s.
+    /// A button's click handler on the page, then the test's thread runs what the handler awaits, as the
+    /// program's UI thread does, until done holds, up to 20 s. Mono's WinForms context would post it to
+    /// whichever thread first made that context, which a test thread of the pool need not be.
     /// </summary>
     private static void Click(object page, string handler, Func<bool> done)
     {
-        page.GetType().GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, new object[] { page, EventArgs.Empty });
-        for (int i = 0; i < 1000 && !done(); i++)
+        var previous = System.Threading.SynchronizationContext.Current;
+        bool autoInstall = System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall;
+        System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
+        System.Threading.SynchronizationContext.SetSynchronizationContext(UiThread);
+        try
         {
-            System.Windows.Forms.Application.DoEvents();
-            System.Threading.Thread.Sleep(20);
+            page.GetType().GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, new object[] { page, EventArgs.Empty });
+            for (int i = 0; i < 1000 && !done(); i++)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                while (UiThread.Posted.TryTake(out Action posted, 20))
+                    posted();
+            }
+        }
+        finally
+        {
+            System.Threading.SynchronizationContext.SetSynchronizationContext(previous);
+            System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = autoInstall;
         }
         Assert.True(done(), handler + string.Join("|", ((RecordingLog)AppBootstrap.GetLogger()).Messages));
+    }
+
+    private static readonly PostedWork UiThread = new PostedWork();
+
+    /// <summary>The context the pages' handlers await under: what they post waits until a Click runs it.</summary>
+    private sealed class PostedWork : System.Threading.SynchronizationContext
+    {
+        public readonly System.Collections.Concurrent.BlockingCollection<Action> Posted = new System.Collections.Concurrent.BlockingCollection<Action>();
+
+        public override void Post(System.Threading.SendOrPostCallback d, object state) => Posted.Add(() => d(state));
+
+        public override System.Threading.SynchronizationContext CreateCopy() => this;
     }
 
     /// <summary>

@@ -7,8 +7,21 @@ using MiteZa.fsettings;
 using Xunit;
 
 [CollectionDefinition("Program state", DisableParallelization = true)]
-public class ProgramStateCollection
+public class ProgramStateCollection : ICollectionFixture<ProgramStateCollection.ThreadPoolRoom>
 {
+    /// <summary>
+    /// A test runs on a thread of the pool and holds it while it waits for the program's background work
+    /// (timers, Task.Run, HTTP replies), which needs the pool too: on a machine with one or two cores the
+    /// pool would have no thread left for it. In the program the waiting UI thread is no pool thread.
+    /// </summary>
+    public sealed class ThreadPoolRoom
+    {
+        public ThreadPoolRoom()
+        {
+            System.Threading.ThreadPool.GetMinThreads(out int workers, out int ports);
+            System.Threading.ThreadPool.SetMinThreads(Math.Max(workers, 16), ports);
+        }
+    }
 }
 
 /// <summary>

@@ -196,8 +196,11 @@ public class StartTests
         // there; it is closed with the keyboard as a user would, and the script ends with the exit code.
         string exe = Path.Combine(Path.GetDirectoryName(typeof(StartTests).Assembly.Location), "MiteZa.exe");
         string caption = ResourceStrings.ResourceString216();
+        // The program's exit code is written down, apart from the display wrapper's own.
+        string code = Path.Combine(Path.GetTempPath(), "brand-check-exit-code");
+        File.Delete(code);
         string script = "mono '" + exe + "' & pid=$!; for i in $(seq 60); do sleep 1; " +
-            "xdotool search --name " + caption + " windowfocus --sync key Return && break; done; wait $pid";
+            "xdotool search --name " + caption + " windowfocus --sync key Return && break; done; wait $pid; echo $? > '" + code + "'";
         var start = new ProcessStartInfo("xvfb-run", "-a sh -c \"" + script + "\"") { UseShellExecute = false };
         using (Process process = Process.Start(start))
         {
@@ -205,7 +208,7 @@ public class StartTests
             if (!exited)
                 process.Kill();
             Assert.True(exited);
-            Assert.Equal(1, process.ExitCode);
+            Assert.Equal("1", File.ReadAllText(code).Trim());
         }
     }
 }
