@@ -559,6 +559,48 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
+    public void E12_EyewearTipsStandAColumnOnTheGroundTheBasePlateGoesUnderItAndThePlaneMirrorsTheSupport()
+    {
+        StlModel part = RaisedPart();
+        EnsureMainWindow();
+        SceneEditingTests.UnderBrand(MiteZa.WhiteLabel.DordaNor, () =>
+        {
+            ToolbarCommands.Eyewear.RaiseChanged();
+            var editor = Assert.IsType<SupportEditor>(AppBootstrap.GetMainForm().GetCurrentTool());
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            Action<string> click = button => typeof(System.Windows.Forms.Control).GetMethod("OnClick", flags).Invoke(typeof(SupportEditor).GetField(button, flags).GetValue(editor), new object[] { EventArgs.Empty });
+            Action<float, float, float> pick = (x, y, z) => MessageBus.GetInstance().Publish(new SupportSegmentData(0, 0, 0, part, new Vector32(x, y, z), new Vector32(0f, 0f, z > 6f ? 1f : -1f), default(Triangle2), 0, default(ValueRange)));
+            Func<int, BoundingBox3> bounds = i => part.GetChildren2()[i].GetChildren().Single().ComputeTransformedBounds(null);
+            try
+            {
+                // The part chosen by a first pick; the tips pick button, three picks on its underside (z = 5), apply:
+                // the tip reaches 0.5 mm into the part and its column stands on the ground.
+                pick(0f, 0f, 7f);
+                click("tipsPickButton");
+                pick(-1f, -1f, 5f); pick(1f, -1f, 5f); pick(0f, 1f, 5f);
+                click("tipsApplyButton");
+                Assert.Equal(new[] { 0f, 5.5f }, new[] { bounds(0).GetMin().Amount, bounds(0).GetMax().Amount });
+                click("basePlateApplyButton");
+                Assert.True(part.GetChildren2()[1] is BasePlateSupport && bounds(1).GetMin().Amount == 0f && bounds(1).GetMin().VectorX < bounds(0).GetMin().VectorX && bounds(1).GetMax().VectorX > bounds(0).GetMax().VectorX);
+                ToolbarCommands.Undo.RaiseChanged();
+                // The plane copies the one support named as the cheek's filter (a hidden string) mirrored across the plane picked at z = 5.
+                part.GetChildren2().Single().Name = StringPool.GetString(313613026);
+                click("planePickButton");
+                pick(0f, 0f, 5f);
+                click("planeApplyButton");
+                Assert.Equal(new[] { 4.5f, 10f }, new[] { bounds(1).GetMin().Amount, bounds(1).GetMax().Amount });
+                ToolbarCommands.Undo.RaiseChanged();
+                ToolbarCommands.Undo.RaiseChanged();
+                Assert.Empty(part.GetChildren2());
+            }
+            finally
+            {
+                AppBootstrap.GetMainForm().SceneView.RegisterScreenTypes();
+            }
+        });
+    }
+
+    [Fact]
     public void E7_PlatformClosureWithoutAPlatformGeometryOnlyReportsIt()
     {
         RaisedPart();
@@ -577,4 +619,5 @@ public class SupportTests : IDisposable
         Assert.Single(log.Shown);
         Assert.False(AppBootstrap.GetMainForm().GetCurrentTool() is SupportGeneratorPanel);
     }
+
 }
