@@ -619,5 +619,4 @@ public class SupportTests : IDisposable
         Assert.Single(log.Shown);
         Assert.False(AppBootstrap.GetMainForm().GetCurrentTool() is SupportGeneratorPanel);
     }
-
 }
