@@ -529,27 +529,21 @@ public class SupportTests : IDisposable
         });
     }
 
-    [Fact]
-    public void E12_EyewearCheekFromTwelvePicksAddsOneSupportToThePartAndUndoTakesItOff()
+    /// <summary>
+    /// The eyewear editor opened under its white label; the job clicks its buttons (by field name). The scene
+    /// view's screens are put back after.
+    /// </summary>
+    private static void WithEyewearEditor(Action<Action<string>> job)
     {
-        StlModel part = RaisedPart();
         EnsureMainWindow();
         SceneEditingTests.UnderBrand(MiteZa.WhiteLabel.DordaNor, () =>
         {
             ToolbarCommands.Eyewear.RaiseChanged();
             var editor = Assert.IsType<SupportEditor>(AppBootstrap.GetMainForm().GetCurrentTool());
             var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-            Action<string> click = button => typeof(System.Windows.Forms.Control).GetMethod("OnClick", flags).Invoke(typeof(SupportEditor).GetField(button, flags).GetValue(editor), new object[] { EventArgs.Empty });
             try
             {
-                // Its pick button, then twelve clicks in a ring on the part's top face as the viewport hands them on.
-                click("cheekPickButton");
-                for (int i = 0; i < 12; i++)
-                    MessageBus.GetInstance().Publish(new SupportSegmentData(0, 0, 0, part, new Vector32(4f * (float)Math.Cos(i * Math.PI / 6), 4f * (float)Math.Sin(i * Math.PI / 6), 7f), new Vector32(0f, 0f, 1f), default(Triangle2), 0, default(ValueRange)));
-                click("cheekApplyButton");
-                Assert.IsType<BasicMeshSupport>(Assert.Single(part.GetChildren2()));
-                ToolbarCommands.Undo.RaiseChanged();
-                Assert.Empty(part.GetChildren2());
+                job(button => typeof(System.Windows.Forms.Control).GetMethod("OnClick", flags).Invoke(typeof(SupportEditor).GetField(button, flags).GetValue(editor), new object[] { EventArgs.Empty }));
             }
             finally
             {
@@ -559,44 +553,49 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
+    public void E12_EyewearCheekFromTwelvePicksAddsOneSupportToThePartAndUndoTakesItOff()
+    {
+        StlModel part = RaisedPart();
+        WithEyewearEditor(click =>
+        {
+            // Its pick button, then twelve clicks in a ring on the part's top face as the viewport hands them on.
+            click("cheekPickButton");
+            for (int i = 0; i < 12; i++)
+                MessageBus.GetInstance().Publish(new SupportSegmentData(0, 0, 0, part, new Vector32(4f * (float)Math.Cos(i * Math.PI / 6), 4f * (float)Math.Sin(i * Math.PI / 6), 7f), new Vector32(0f, 0f, 1f), default(Triangle2), 0, default(ValueRange)));
+            click("cheekApplyButton");
+            Assert.IsType<BasicMeshSupport>(Assert.Single(part.GetChildren2()));
+            ToolbarCommands.Undo.RaiseChanged();
+            Assert.Empty(part.GetChildren2());
+        });
+    }
+
+    [Fact]
     public void E12_EyewearTipsStandAColumnOnTheGroundTheBasePlateGoesUnderItAndThePlaneMirrorsTheSupport()
     {
         StlModel part = RaisedPart();
-        EnsureMainWindow();
-        SceneEditingTests.UnderBrand(MiteZa.WhiteLabel.DordaNor, () =>
+        WithEyewearEditor(click =>
         {
-            ToolbarCommands.Eyewear.RaiseChanged();
-            var editor = Assert.IsType<SupportEditor>(AppBootstrap.GetMainForm().GetCurrentTool());
-            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-            Action<string> click = button => typeof(System.Windows.Forms.Control).GetMethod("OnClick", flags).Invoke(typeof(SupportEditor).GetField(button, flags).GetValue(editor), new object[] { EventArgs.Empty });
             Action<float, float, float> pick = (x, y, z) => MessageBus.GetInstance().Publish(new SupportSegmentData(0, 0, 0, part, new Vector32(x, y, z), new Vector32(0f, 0f, z > 6f ? 1f : -1f), default(Triangle2), 0, default(ValueRange)));
             Func<int, BoundingBox3> bounds = i => part.GetChildren2()[i].GetChildren().Single().ComputeTransformedBounds(null);
-            try
-            {
-                // The part chosen by a first pick; the tips pick button, three picks on its underside (z = 5), apply:
-                // the tip reaches 0.5 mm into the part and its column stands on the ground.
-                pick(0f, 0f, 7f);
-                click("tipsPickButton");
-                pick(-1f, -1f, 5f); pick(1f, -1f, 5f); pick(0f, 1f, 5f);
-                click("tipsApplyButton");
-                Assert.Equal(new[] { 0f, 5.5f }, new[] { bounds(0).GetMin().Amount, bounds(0).GetMax().Amount });
-                click("basePlateApplyButton");
-                Assert.True(part.GetChildren2()[1] is BasePlateSupport && bounds(1).GetMin().Amount == 0f && bounds(1).GetMin().VectorX < bounds(0).GetMin().VectorX && bounds(1).GetMax().VectorX > bounds(0).GetMax().VectorX);
-                ToolbarCommands.Undo.RaiseChanged();
-                // The plane copies the one support named as the cheek's filter (a hidden string) mirrored across the plane picked at z = 5.
-                part.GetChildren2().Single().Name = StringPool.GetString(313613026);
-                click("planePickButton");
-                pick(0f, 0f, 5f);
-                click("planeApplyButton");
-                Assert.Equal(new[] { 4.5f, 10f }, new[] { bounds(1).GetMin().Amount, bounds(1).GetMax().Amount });
-                ToolbarCommands.Undo.RaiseChanged();
-                ToolbarCommands.Undo.RaiseChanged();
-                Assert.Empty(part.GetChildren2());
-            }
-            finally
-            {
-                AppBootstrap.GetMainForm().SceneView.RegisterScreenTypes();
-            }
+            // The part chosen by a first pick; the tips pick button, three picks on its underside (z = 5), apply:
+            // the tip reaches 0.5 mm into the part and its column stands on the ground.
+            pick(0f, 0f, 7f);
+            click("tipsPickButton");
+            pick(-1f, -1f, 5f); pick(1f, -1f, 5f); pick(0f, 1f, 5f);
+            click("tipsApplyButton");
+            Assert.Equal(new[] { 0f, 5.5f }, new[] { bounds(0).GetMin().Amount, bounds(0).GetMax().Amount });
+            click("basePlateApplyButton");
+            Assert.True(part.GetChildren2()[1] is BasePlateSupport && bounds(1).GetMin().Amount == 0f && bounds(1).GetMin().VectorX < bounds(0).GetMin().VectorX && bounds(1).GetMax().VectorX > bounds(0).GetMax().VectorX);
+            ToolbarCommands.Undo.RaiseChanged();
+            // The plane copies the one support named as the cheek's filter (a hidden string) mirrored across the plane picked at z = 5.
+            part.GetChildren2().Single().Name = StringPool.GetString(313613026);
+            click("planePickButton");
+            pick(0f, 0f, 5f);
+            click("planeApplyButton");
+            Assert.Equal(new[] { 4.5f, 10f }, new[] { bounds(1).GetMin().Amount, bounds(1).GetMax().Amount });
+            ToolbarCommands.Undo.RaiseChanged();
+            ToolbarCommands.Undo.RaiseChanged();
+            Assert.Empty(part.GetChildren2());
         });
     }
 
