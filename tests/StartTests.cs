@@ -193,10 +193,10 @@ public class StartTests
     public void BrandCheckRefusesWithoutTokenFileAndEndsWithExitCode1()
     {
         // The program runs on a display of its own, so the refusal's message box is the only window
-        // there; it is closed with the keyboard as a user would, and the script ends with the exit code.
+        // there; it is closed with the keyboard as a user would, and the script writes down the program's exit code
+        // (apart from the display wrapper's own).
         string exe = Path.Combine(Path.GetDirectoryName(typeof(StartTests).Assembly.Location), "MiteZa.exe");
         string caption = ResourceStrings.ResourceString216();
-        // The program's exit code is written down, apart from the display wrapper's own.
         string code = Path.Combine(Path.GetTempPath(), "brand-check-exit-code");
         File.Delete(code);
         string script = "mono '" + exe + "' & pid=$!; for i in $(seq 60); do sleep 1; " +
