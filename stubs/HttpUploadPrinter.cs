@@ -5,13 +5,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
 namespace MiteZa.Stubs
 {
-    public sealed class HttpUploadPrinter : IDisposable
+    public sealed class HttpUploadPrinter : LoopbackHttpServer
     {
         public sealed class Part
         {
@@ -20,52 +19,23 @@ namespace MiteZa.Stubs
             public byte[] Data;
         }
 
-        private readonly HttpListener listener = new HttpListener();
-
-        public string Url { get; }
-
         public List<Part> Received { get; } = new List<Part>();
 
         public AutoResetEvent Uploaded { get; } = new AutoResetEvent(false);
 
-        public HttpUploadPrinter()
+        public HttpUploadPrinter() : base("upload/")
         {
-            Url = LoopbackUrl("upload/");
-            listener.Prefixes.Add(Url);
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
         }
 
-        private void Serve()
+        protected override void Answer(HttpListenerContext context)
         {
-            while (listener.IsListening)
-            {
-                try
-                {
-                    HttpListenerContext context = listener.GetContext();
-                    var body = new MemoryStream();
-                    context.Request.InputStream.CopyTo(body);
-                    lock (Received)
-                        Received.AddRange(ReadParts(context.Request.ContentType, body.ToArray()));
-                    context.Response.StatusCode = 200;
-                    context.Response.Close();
-                    Uploaded.Set();
-                }
-                catch (Exception)
-                {
-                    // Dispose stopped the listener, or the client dropped the connection.
-                }
-            }
-        }
-
-        /// <summary>An address on 127.0.0.1 with a port that is free now.</summary>
-        internal static string LoopbackUrl(string path)
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return "http://127.0.0.1:" + port + "/" + path;
+            var body = new MemoryStream();
+            context.Request.InputStream.CopyTo(body);
+            lock (Received)
+                Received.AddRange(ReadParts(context.Request.ContentType, body.ToArray()));
+            context.Response.StatusCode = 200;
+            context.Response.Close();
+            Uploaded.Set();
         }
 
         internal static List<Part> ReadParts(string contentType, byte[] body)
@@ -100,12 +70,6 @@ namespace MiteZa.Stubs
                     return p.Substring(key.Length + 1).Trim('"');
             }
             return null;
-        }
-
-        public void Dispose()
-        {
-            listener.Stop();
-            listener.Close();
         }
     }
 }

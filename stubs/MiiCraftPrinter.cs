@@ -7,19 +7,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 
 namespace MiteZa.Stubs
 {
-    public sealed class MiiCraftPrinter : IDisposable
+    public sealed class MiiCraftPrinter : LoopbackHttpServer
     {
-        private readonly HttpListener listener = new HttpListener();
-
-        /// <summary>http://127.0.0.1:port/ - the printer's address.</summary>
-        public string Url { get; }
-
         /// <summary>The print state the status reports (the FMiiCraftState number).</summary>
         public int State { get; set; }
 
@@ -35,47 +28,32 @@ namespace MiteZa.Stubs
         /// <summary>Each uploaded file by name: the form field and the bytes.</summary>
         public Dictionary<string, KeyValuePair<string, byte[]>> Files { get; } = new Dictionary<string, KeyValuePair<string, byte[]>>();
 
-        public MiiCraftPrinter()
+        public MiiCraftPrinter() : base(string.Empty)
         {
-            Url = HttpUploadPrinter.LoopbackUrl(string.Empty);
-            listener.Prefixes.Add(Url);
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
         }
 
-        private void Serve()
+        protected override void Answer(HttpListenerContext context)
         {
-            while (listener.IsListening)
+            string answer = "OK";
+            if (context.Request.HttpMethod == "GET")
+                answer = Status();
+            else
             {
-                try
+                var body = new MemoryStream();
+                context.Request.InputStream.CopyTo(body);
+                string type = context.Request.ContentType ?? string.Empty;
+                lock (Commands)
                 {
-                    HttpListenerContext context = listener.GetContext();
-                    string answer = "OK";
-                    if (context.Request.HttpMethod == "GET")
-                        answer = Status();
+                    if (type.StartsWith("multipart/", StringComparison.OrdinalIgnoreCase))
+                        StoreFile(type, body.ToArray());
                     else
-                    {
-                        var body = new MemoryStream();
-                        context.Request.InputStream.CopyTo(body);
-                        string type = context.Request.ContentType ?? string.Empty;
-                        lock (Commands)
-                        {
-                            if (type.StartsWith("multipart/", StringComparison.OrdinalIgnoreCase))
-                                StoreFile(type, body.ToArray());
-                            else
-                                Command(context.Request.Url.AbsolutePath, Encoding.UTF8.GetString(body.ToArray()));
-                        }
-                    }
-                    byte[] data = Encoding.UTF8.GetBytes(answer);
-                    context.Response.StatusCode = 200;
-                    context.Response.OutputStream.Write(data, 0, data.Length);
-                    context.Response.Close();
-                }
-                catch (Exception)
-                {
-                    // Dispose stopped the listener, or the client dropped the connection.
+                        Command(context.Request.Url.AbsolutePath, Encoding.UTF8.GetString(body.ToArray()));
                 }
             }
+            byte[] data = Encoding.UTF8.GetBytes(answer);
+            context.Response.StatusCode = 200;
+            context.Response.OutputStream.Write(data, 0, data.Length);
+            context.Response.Close();
         }
 
         private bool jobSelected;
@@ -107,12 +85,6 @@ namespace MiteZa.Stubs
             foreach (HttpUploadPrinter.Part part in HttpUploadPrinter.ReadParts(contentType, body))
                 if (part.FileName != null)
                     Files[part.FileName] = new KeyValuePair<string, byte[]>(part.Name, part.Data);
-        }
-
-        public void Dispose()
-        {
-            listener.Stop();
-            listener.Close();
         }
     }
 }

@@ -1,58 +1,31 @@
 // Stands in for a printer running NanoDLP, as its upload panel (NanoDlpUploadPanel) asks it for its resin
 // profiles: it listens on 127.0.0.1 only, notes each request's method and path, and answers every request
 // with the given JSON profile list.
-using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Text;
-using System.Threading;
 
 namespace MiteZa.Stubs
 {
-    public sealed class NanoDlpPrinter : IDisposable
+    public sealed class NanoDlpPrinter : LoopbackHttpServer
     {
-        private readonly HttpListener listener = new HttpListener();
-
-        public string Url { get; }
-
         public string Profiles { get; set; } = "[]";
 
         public List<string> Requests { get; } = new List<string>();
 
-        public NanoDlpPrinter()
+        public NanoDlpPrinter() : base(string.Empty)
         {
-            Url = HttpUploadPrinter.LoopbackUrl(string.Empty);
-            listener.Prefixes.Add(Url);
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
         }
 
-        private void Serve()
+        protected override void Answer(HttpListenerContext context)
         {
-            while (listener.IsListening)
-            {
-                try
-                {
-                    HttpListenerContext context = listener.GetContext();
-                    lock (Requests)
-                        Requests.Add(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath);
-                    byte[] body = Encoding.UTF8.GetBytes(Profiles);
-                    context.Response.ContentType = "application/json";
-                    context.Response.ContentLength64 = body.Length;
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                }
-                catch (Exception)
-                {
-                    // Dispose stopped the listener, or the client dropped the connection.
-                }
-            }
-        }
-
-        public void Dispose()
-        {
-            listener.Stop();
-            listener.Close();
+            lock (Requests)
+                Requests.Add(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath);
+            byte[] body = Encoding.UTF8.GetBytes(Profiles);
+            context.Response.ContentType = "application/json";
+            context.Response.ContentLength64 = body.Length;
+            context.Response.OutputStream.Write(body, 0, body.Length);
+            context.Response.Close();
         }
     }
 }
