@@ -28,11 +28,25 @@ public class ImportExportTests : IDisposable
 
     private static string TempFile(int extensionId) => TempFile("." + StringPool.GetString(extensionId));
 
+    /// <summary>A 5 mm tetrahedron of 4 triangles as OBJ lines.</summary>
+    private static readonly string[] Tetrahedron = { "v 0 0 0", "v 5 0 0", "v 0 5 0", "v 0 0 5", "f 1 3 2", "f 1 2 4", "f 2 3 4", "f 1 4 3" };
+
     // One folder per run: other runs of the suite on the machine use their own. Emptied after each test.
     private static readonly string Folder = Path.Combine(Path.GetTempPath(), "miteza-io-" + System.Diagnostics.Process.GetCurrentProcess().Id);
 
+    /// <summary>The program's main thread before the test: CubeInScene makes the test's thread the main thread.</summary>
+    private readonly int uiThread = AppBootstrap.UiThreadId;
+
+    private static bool cubeInScene;
+
     public void Dispose()
     {
+        if (cubeInScene)
+        {
+            cubeInScene = false;
+            FileImportExport.ResetScene();
+            AppBootstrap.UiThreadId = uiThread;
+        }
         if (Directory.Exists(Folder))
             Directory.Delete(Folder, true);
     }
@@ -134,9 +148,13 @@ public class ImportExportTests : IDisposable
         Assert.Equal(12, Triangles(importer));
     }
 
-    /// <summary>The cube in the scene as FileImportExport.ReportResult puts an import there.</summary>
+    /// <summary>
+    /// The cube in the scene as FileImportExport.ReportResult puts an import there; after the test Dispose clears the
+    /// scene and gives the main thread back.
+    /// </summary>
     private static void CubeInScene()
     {
+        cubeInScene = true;
         Program.StartBehindTheChecks();
         // As the start does before its first scene: machine and print profile chosen.
         AppBootstrap.LoadMachineAndProfile();
@@ -170,20 +188,11 @@ public class ImportExportTests : IDisposable
 
     private static int RoundTrip(Func<string, FileOperationBase> exporter, string extension, Func<CompletionCallback, string, ImporterBase> importer, Func<ImporterBase, int> measure = null)
     {
-        int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
         string path = TempFile(extension);
         File.Delete(path);
-        try
-        {
-            Export(exporter(path));
-            return (measure ?? Triangles)(Import(cb => importer(cb, path)));
-        }
-        finally
-        {
-            FileImportExport.ResetScene();
-            AppBootstrap.UiThreadId = uiThread;
-        }
+        Export(exporter(path));
+        return (measure ?? Triangles)(Import(cb => importer(cb, path)));
     }
 
     [Fact]
@@ -292,22 +301,13 @@ public class ImportExportTests : IDisposable
     [Fact]
     public void TopViewPngShowsThePlatformParts()
     {
-        int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
-        try
+        using (SkiaSharp.SKBitmap image = ToolbarCommands.TopViewExport.RenderTopViewImage())
+        using (SkiaSharp.SKData png = image.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100))
         {
-            using (SkiaSharp.SKBitmap image = ToolbarCommands.TopViewExport.RenderTopViewImage())
-            using (SkiaSharp.SKData png = image.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100))
-            {
-                Assert.Equal(1920, Math.Max(image.Width, image.Height));
-                Assert.Contains(image.Pixels, c => c != SkiaSharp.SKColors.White);
-                Assert.True(png.Size > 0);
-            }
-        }
-        finally
-        {
-            FileImportExport.ResetScene();
-            AppBootstrap.UiThreadId = uiThread;
+            Assert.Equal(1920, Math.Max(image.Width, image.Height));
+            Assert.Contains(image.Pixels, c => c != SkiaSharp.SKColors.White);
+            Assert.True(png.Size > 0);
         }
     }
 
@@ -460,19 +460,10 @@ public class ImportExportTests : IDisposable
     /// <summary>The cube in the scene exported by the given writer; gives the file's lines.</summary>
     private static string[] ExportedLines(Func<string, FileOperationBase> exporter, string extension)
     {
-        int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
         string path = TempFile(extension);
-        try
-        {
-            Export(exporter(path));
-            return File.ReadAllLines(path);
-        }
-        finally
-        {
-            FileImportExport.ResetScene();
-            AppBootstrap.UiThreadId = uiThread;
-        }
+        Export(exporter(path));
+        return File.ReadAllLines(path);
     }
 
     [Fact]
@@ -498,11 +489,10 @@ public class ImportExportTests : IDisposable
     [Fact]
     public void ReplaceFileSwapsTheMeshOfTheSelectedModel()
     {
-        int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
         MiteZa.objects.StlModel model = PrintSession.Models[0];
         string name = model.Name, path = TempFile(313756955);
-        File.WriteAllLines(path, new[] { "v 0 0 0", "v 5 0 0", "v 0 5 0", "v 0 0 5", "f 1 3 2", "f 1 2 4", "f 2 3 4", "f 1 4 3" });
+        File.WriteAllLines(path, Tetrahedron);
         ActionLog before = AppBootstrap.GetLogger();
         var log = new ErrorLog();
         AppBootstrap.SetLogger(log);
@@ -527,15 +517,12 @@ public class ImportExportTests : IDisposable
             AppBootstrap.ResourceProvider = services;
             AppBootstrap.SetLogger(before);
             ToolbarCommands.ReplaceFile.SelectedIds.Clear();
-            FileImportExport.ResetScene();
-            AppBootstrap.UiThreadId = uiThread;
         }
     }
 
     [Fact]
     public void ImportExocadPrintRequestPlacesItsModels()
     {
-        int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
         FileImportExport.ResetScene();
         string stl = BinaryStlCube(), path = TempFile(313753938);
@@ -556,32 +543,21 @@ public class ImportExportTests : IDisposable
         finally
         {
             AppBootstrap.Headless = headless;
-            FileImportExport.ResetScene();
-            AppBootstrap.UiThreadId = uiThread;
         }
     }
 
     [Fact]
     public void ImportMagicsThinSupportsAttachesTheSupportToItsPart()
     {
-        int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
         string dir = Path.Combine(Path.GetDirectoryName(BinaryStlCube()), "supports");
         Directory.CreateDirectory(dir);
         string support = Path.Combine(dir, Path.GetFileName(BinaryStlCube()));
         File.Copy(BinaryStlCube(), support, true);
-        try
-        {
-            // As FileImportExport.ImportFile builds the import while the command's settings (suffix, thickness) are set.
-            FileImportExport.StartImport(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, support, "supports", 0.5f), true);
-            MiteZa.objects.StlModel part = Assert.Single(PrintSession.Models);
-            Assert.NotEmpty(Assert.Single(part.GetChildren2()).GetChildren());
-        }
-        finally
-        {
-            FileImportExport.ResetScene();
-            AppBootstrap.UiThreadId = uiThread;
-        }
+        // As FileImportExport.ImportFile builds the import while the command's settings (suffix, thickness) are set.
+        FileImportExport.StartImport(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, support, "supports", 0.5f), true);
+        MiteZa.objects.StlModel part = Assert.Single(PrintSession.Models);
+        Assert.NotEmpty(Assert.Single(part.GetChildren2()).GetChildren());
     }
 
     /// <summary>A stand-in external program: a script that writes the argument it was started with next to itself.</summary>
@@ -598,7 +574,6 @@ public class ImportExportTests : IDisposable
     [Fact]
     public void ExportToProgramOpensTheExportedStlInIt()
     {
-        int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
         MainPresenter presenter = AppBootstrap.GetMainForm();
         // The export's end (ReportStatus) switches the main window back to editing, so the window is up.
@@ -636,8 +611,6 @@ public class ImportExportTests : IDisposable
             AppBootstrap.SetLogger(before);
             form.Close();
             AppBootstrap.SetMainForm(presenter);
-            FileImportExport.ResetScene();
-            AppBootstrap.UiThreadId = uiThread;
         }
     }
 
@@ -679,7 +652,6 @@ public class ImportExportTests : IDisposable
     [Fact]
     public void CliExportWritesAFilePerModel()
     {
-        int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
         var settings = PrintSession.GetAppSettings().ExportCliSettings;
         (bool separate, bool binary) = (settings.SeperateFiles, settings.Binary);
@@ -698,15 +670,12 @@ public class ImportExportTests : IDisposable
         finally
         {
             (settings.SeperateFiles, settings.Binary) = (separate, binary);
-            FileImportExport.ResetScene();
-            AppBootstrap.UiThreadId = uiThread;
         }
     }
 
     [Fact]
     public void GcodeExportWritesTheLayerTemplateForEveryLayer()
     {
-        int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
         MiteZa.fsettings.Machine machine = PrintSession.GetCurrentMachine();
         string layer = machine.GCodeLayer;
@@ -722,15 +691,12 @@ public class ImportExportTests : IDisposable
         finally
         {
             machine.GCodeLayer = layer;
-            FileImportExport.ResetScene();
-            AppBootstrap.UiThreadId = uiThread;
         }
     }
 
     [Fact]
     public void BatchProcessorRunsToTheEndAndSupportsThePart()
     {
-        int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
         MiteZa.objects.StlModel part = PrintSession.Models[0];
         // The batch runs on its own thread and reports back through InvokeOnMain, which a headless run does in place.
@@ -752,8 +718,6 @@ public class ImportExportTests : IDisposable
             PrintSession.SetActiveOverlay(null);
             panel.Dispose();
             AppBootstrap.Headless = headless;
-            FileImportExport.ResetScene();
-            AppBootstrap.UiThreadId = uiThread;
         }
     }
 
@@ -802,7 +766,6 @@ public class ImportExportTests : IDisposable
     [Fact]
     public void OpenClearsThePlatformAndImportsMagicsSupportFilesLast()
     {
-        int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
         var settings = PrintSession.GetAppSettings();
         var magics = ToolbarCommands.ImportMagicsThinSupports;
@@ -828,8 +791,6 @@ public class ImportExportTests : IDisposable
             AppBootstrap.ResourceProvider = services;
             AppBootstrap.SetLogger(before);
             (magics.IsImported, magics.SupportSuffix, settings.OpenDialogFilterIndex) = (imported, suffix, filter);
-            FileImportExport.ResetScene();
-            AppBootstrap.UiThreadId = uiThread;
         }
     }
 
@@ -864,43 +825,25 @@ public class ImportExportTests : IDisposable
     [Fact]
     public void ImportAddsThePickedFileToTheModelsInTheScene()
     {
-        int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
         MiteZa.objects.StlModel cube = PrintSession.Models[0];
-        try
-        {
-            ImportThroughCommand(ToolbarCommands.Import, "v 0 0 0", "v 5 0 0", "v 0 5 0", "v 0 0 5", "f 1 3 2", "f 1 2 4", "f 2 3 4", "f 1 4 3");
+        ImportThroughCommand(ToolbarCommands.Import, Tetrahedron);
 
-            Assert.Equal(2, PrintSession.Models.Count);
-            Assert.Same(cube, PrintSession.Models[0]);
-            Assert.Equal(4, PrintSession.Models[1].GetChildren().Sum(m => m.triangles.Length));
-        }
-        finally
-        {
-            FileImportExport.ResetScene();
-            AppBootstrap.UiThreadId = uiThread;
-        }
+        Assert.Equal(2, PrintSession.Models.Count);
+        Assert.Same(cube, PrintSession.Models[0]);
+        Assert.Equal(4, PrintSession.Models[1].GetChildren().Sum(m => m.triangles.Length));
     }
 
     [Fact]
     public void ImportAndArrangeTurnsTheImportedPartAQuarterAboutZ()
     {
-        int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
-        try
-        {
-            // A wedge 8 mm long in X and 2 mm wide in Y.
-            ImportThroughCommand(ToolbarCommands.ArrangeTool, "v 0 0 0", "v 8 0 0", "v 0 2 0", "v 0 0 2", "f 1 3 2", "f 1 2 4", "f 2 3 4", "f 1 4 3");
+        // A wedge 8 mm long in X and 2 mm wide in Y.
+        ImportThroughCommand(ToolbarCommands.ArrangeTool, "v 0 0 0", "v 8 0 0", "v 0 2 0", "v 0 0 2", "f 1 3 2", "f 1 2 4", "f 2 3 4", "f 1 4 3");
 
-            Vector32 size = PrintSession.Models[1].GetBoundingBox().Size();
-            Assert.Equal(2f, size.VectorX, 3);
-            Assert.Equal(8f, size.VectorY, 3);
-        }
-        finally
-        {
-            FileImportExport.ResetScene();
-            AppBootstrap.UiThreadId = uiThread;
-        }
+        Vector32 size = PrintSession.Models[1].GetBoundingBox().Size();
+        Assert.Equal(2f, size.VectorX, 3);
+        Assert.Equal(8f, size.VectorY, 3);
     }
 
     [Fact]
@@ -931,27 +874,17 @@ public class ImportExportTests : IDisposable
     [Fact]
     public void ImportWithRepairUnderABrandThatHasItTakesThePickedFileIntoTheScene()
     {
-        int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
-        try
-        {
-            SceneEditingTests.UnderBrand(MiteZa.WhiteLabel.Eldera, () =>
-                ImportThroughCommand(ToolbarCommands.Import2, "v 0 0 0", "v 5 0 0", "v 0 5 0", "v 0 0 5", "f 1 3 2", "f 1 2 4", "f 2 3 4", "f 1 4 3"));
+        SceneEditingTests.UnderBrand(MiteZa.WhiteLabel.Eldera, () =>
+            ImportThroughCommand(ToolbarCommands.Import2, Tetrahedron));
 
-            Assert.Equal(2, PrintSession.Models.Count);
-            Assert.Equal(4, PrintSession.Models[1].GetChildren().Sum(m => m.triangles.Length));
-        }
-        finally
-        {
-            FileImportExport.ResetScene();
-            AppBootstrap.UiThreadId = uiThread;
-        }
+        Assert.Equal(2, PrintSession.Models.Count);
+        Assert.Equal(4, PrintSession.Models[1].GetChildren().Sum(m => m.triangles.Length));
     }
 
     [Fact]
     public void ExportSelectedWithNothingSelectedSaysSoAndOpensNoSaveDialog()
     {
-        int uiThread = AppBootstrap.UiThreadId;
         CubeInScene();
         ActionLog before = AppBootstrap.GetLogger();
         var log = new ErrorLog();
@@ -971,8 +904,6 @@ public class ImportExportTests : IDisposable
         {
             AppBootstrap.ResourceProvider = services;
             AppBootstrap.SetLogger(before);
-            FileImportExport.ResetScene();
-            AppBootstrap.UiThreadId = uiThread;
         }
     }
 
