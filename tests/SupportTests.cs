@@ -49,6 +49,9 @@ public class SupportTests : IDisposable
         }
     }
 
+    /// <summary>A 6 x 6 mm square picked on the raised part's underside (z = 5), as the support panels hand it on.</summary>
+    private static List<Vector32> SquareUnderThePart() => new List<Vector32> { new Vector32(-3f, -3f, 5f), new Vector32(3f, -3f, 5f), new Vector32(3f, 3f, 5f), new Vector32(-3f, 3f, 5f) };
+
     /// <summary>A box part 10 x 10 x 2 mm raised 5 mm above the platform, selected, on a cleared platform.</summary>
     private static StlModel RaisedPart(params Vector32[] moreBoxes)
     {
@@ -102,7 +105,7 @@ public class SupportTests : IDisposable
         StlModel part = RaisedPart();
         // The panel's call: a polygon picked under the part, the part selected.
         var settings = new LateralSupportSettings { SelectionType = MiteZa.fsettings.LateralSupportSelectionType.ManualPolygonSelection };
-        settings.SelectedPoints = new List<Vector32> { new Vector32(-3f, -3f, 5f), new Vector32(3f, -3f, 5f), new Vector32(3f, 3f, 5f), new Vector32(-3f, 3f, 5f) };
+        settings.SelectedPoints = SquareUnderThePart();
         Assert.True(settings.ValidateFilters(new string[0]));
         Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.LateralSupport.Execute(null, null, settings));
         WaitForBackgroundWork();
@@ -206,7 +209,7 @@ public class SupportTests : IDisposable
     {
         StlModel part = RaisedPart();
         var settings = new VolumeSupportSettings { PlacementType = MiteZa.fsettings.VolumeSupportPlacement.ManualPolygonSelection };
-        settings.SelectedPoints = new List<Vector32> { new Vector32(-3f, -3f, 5f), new Vector32(3f, -3f, 5f), new Vector32(3f, 3f, 5f), new Vector32(-3f, 3f, 5f) };
+        settings.SelectedPoints = SquareUnderThePart();
         Assert.True(settings.ValidateFilters(new string[0]));
         Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.VolumeSupport.Generate(null, null, settings));
         WaitForBackgroundWork();
@@ -365,7 +368,7 @@ public class SupportTests : IDisposable
         StlModel part = RaisedPart();
         // A meshed support under the part: the volume support of E4.
         var settings = new VolumeSupportSettings { PlacementType = MiteZa.fsettings.VolumeSupportPlacement.ManualPolygonSelection };
-        settings.SelectedPoints = new List<Vector32> { new Vector32(-3f, -3f, 5f), new Vector32(3f, -3f, 5f), new Vector32(3f, 3f, 5f), new Vector32(-3f, 3f, 5f) };
+        settings.SelectedPoints = SquareUnderThePart();
         settings.ValidateFilters(new string[0]);
         ToolbarCommands.VolumeSupport.Generate(null, null, settings);
         WaitForBackgroundWork();
