@@ -332,6 +332,8 @@ public class PrinterConnectionTests
     /// </summary>
     private static void Click(object page, string handler, Func<bool> done)
     {
+        // A user's click reaches a button only while the page's window is enabled.
+        Assert.True(!(page is ControlPanelBase panel) || ((System.Windows.Forms.Control)panel.baseControl).Enabled, handler + ": window disabled");
         var previous = System.Threading.SynchronizationContext.Current;
         bool autoInstall = System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall;
         System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
@@ -411,7 +413,8 @@ public class PrinterConnectionTests
                 var page = new PrinterConnectPage(AppBootstrap.ResourceProvider.GetPathProvider(), AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313651143), true), connector, job);
                 var upload = (IFileEntry)Field(page, "uploadButton");
 
-                Click(page, "OnConnectClick", connector.IsConnected);
+                // The connect command ends when the page's controls are set back after it.
+                Click(page, "OnConnectClick", () => connector.IsConnected() && !(bool)Field(page, "busy"));
                 Click(page, "OnUploadClick", () => upload.GetFileName() == ResourceStrings.GetString107());
 
                 Assert.Equal(new byte[] { 5, 6, 7 }, printer.Files[Path.GetFileName(job)].Value);

@@ -836,8 +836,9 @@ internal sealed class PrinterConnectPage : ControlPanelBase
     }
 
     /// <summary>
-    /// Two phases share one busy flag. Disabling hides each action control and sets busy first.
-    /// Enabling does not simply show everything again: UpdateControlStates recomputes each control
+    /// Two phases share one busy flag. Disabling turns off the page's window and each action control
+    /// and sets busy first. Enabling turns the window back on but does not simply show everything
+    /// again: UpdateControlStates recomputes each control
     /// from the connector's connected, printing, busy and enabled state. Only then is busy cleared,
     /// so CheckNotBusy keeps refusing until the controls are rebuilt.
     /// </summary>
@@ -845,6 +846,7 @@ internal sealed class PrinterConnectPage : ControlPanelBase
     {
         if (enabled)
         {
+            baseControl.SetEnabled(true);
             UpdateControlStates();
             busy = false;
             return;
