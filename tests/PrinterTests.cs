@@ -461,50 +461,54 @@ public class PrinterConnectionTests
     }
 
     /// <summary>
-    /// The NanoDLP upload panel as NanoDlpConnection.OpenConnection builds it (without showing it), its address
-    /// box holding the given address as the machine's NanoDLP address; questions answered, reports run in place.
+    /// The NanoDLP upload panel as the NanoDLP menu entry shows it (a dialog), its address box holding the given
+    /// address as the machine's NanoDLP address, over an empty scene; questions answered, reports kept.
+    /// The job is the panel's user; then the panel is closed with its OK, which is its upload. Gives the reports.
     /// </summary>
-    private static void WithNanoDlpPanel(string address, Action<NanoDlpUploadPanel, RecordingLog> job)
+    private static RecordingLog WithNanoDlpPanel(string address, Action<NanoDlpUploadPanel> job)
     {
         Machine machine = CurrentMachine();
         string before = machine.NanoDLPIPAddress;
         bool headless = AppBootstrap.Headless;
         ActionLog log = AppBootstrap.GetLogger();
         var answers = new RecordingLog { Reply = true };
-        IPanelView view = AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313593954), true);
         try
         {
             machine.NanoDLPIPAddress = address;
             AppBootstrap.SetLogger(answers);
             AppBootstrap.Headless = true;
-            job(new NanoDlpUploadPanel(view, null), answers);
+            FileImportExport.ResetScene();
+            // The shown dialog's OK handler belongs to the panel the menu entry made.
+            NanoDlpUploadPanel shown = null;
+            Program.AnswerDialogs(() => ToolbarCommands.NanoDlp.RaiseChanged(), dialog => { job(shown = (NanoDlpUploadPanel)((Delegate)Field(dialog, "clicked")).Target); return false; });
+            Assert.NotNull(shown);
         }
         finally
         {
-            view.Close();
             AppBootstrap.Headless = headless;
             AppBootstrap.SetLogger(log);
             machine.NanoDLPIPAddress = before;
         }
+        return answers;
     }
 
     [Fact]
-    public void G6_NanoDlpPanelLoadsThePrintersProfilesAndRefusesToUploadAnEmptyScene()
+    public void G6_NanoDlpMenuShowsThePanelThatLoadsThePrintersProfilesAndRefusesToUploadAnEmptyScene()
     {
         using (var printer = new MiteZa.Stubs.NanoDlpPrinter { Profiles = "[{\"ProfileID\":7,\"Title\":\"Grey\",\"Depth\":50,\"CureTime\":8}]" })
-            WithNanoDlpPanel(printer.Url, (panel, log) =>
+        {
+            RecordingLog log = WithNanoDlpPanel(printer.Url, panel =>
             {
-                FileImportExport.ResetScene();
                 var list = (ISelectableList<MiteZa.fprinterconnect.nanodlp.FNanoDLPProfile>)Field(panel, "profileList");
                 Click(panel, "OnLoadProfilesClick", () => list.FObjects != null && list.FObjects.Count > 0);
 
                 Assert.Equal(new[] { StringPool.GetString(313571327) + " /" + StringPool.GetString(313571099) }, printer.Requests);
                 Assert.Equal("Grey", list.FSelectedObject.Title);
                 Assert.StartsWith("50" + StringPool.GetString(313571317), ((StatusLabel)Field(panel, "profileInfoLabel")).Caption);
-                // Upload (the panel's OK) with nothing in the scene to export.
-                Click(panel, "OnPrimaryChanged", () => log.Messages.Count > 0);
-                Assert.Equal(ResourceStrings.ResourceString313703876(), log.Messages.Single());
             });
+            // The upload (the panel's OK) with nothing in the scene to export.
+            Assert.Equal(ResourceStrings.ResourceString313703876(), log.Messages.Single());
+        }
     }
 
     [Fact]
@@ -517,7 +521,7 @@ public class PrinterConnectionTests
         var said = new[] { string.Empty, "127.0.0.1/", silent }.Select(address =>
         {
             string info = null;
-            WithNanoDlpPanel(address, (panel, log) =>
+            WithNanoDlpPanel(address, panel =>
             {
                 var label = (StatusLabel)Field(panel, "profileInfoLabel");
                 Click(panel, "OnLoadProfilesClick", () => !string.IsNullOrEmpty(label.Caption));

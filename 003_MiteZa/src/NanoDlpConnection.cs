@@ -37,8 +37,8 @@ internal sealed class NanoDlpConnection : DocumentBase
     {
         IPanelView view = AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313593954), true);
         NanoDlpUploadPanel item = new NanoDlpUploadPanel(view, ipaddress);
-        // The panel is cleared right after it is created, so it never starts with earlier upload
-        // state.
+        // The panel is shown (as a dialog) right after it is created, a fresh one each time, so it
+        // never starts with earlier upload state.
         item.ClearPanel();
     }
 }

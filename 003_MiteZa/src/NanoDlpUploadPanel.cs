@@ -116,7 +116,7 @@ internal sealed class NanoDlpUploadPanel : ControlPanelBase
 
     public void ClearPanel()
     {
-        baseControl.Update();
+        Update();
     }
 
     /// <summary>
