@@ -100,6 +100,24 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
+    public void E1_TheSupportPanelOpensFromItsButtonAndItsGenerateButtonMakesTheSupports()
+    {
+        StlModel part = RaisedPart();
+        EnsureMainWindow();
+        // No tool active: the window starts in the select tool, in which Generate only adds points to the picked regions.
+        PrintSession.ResetActiveTool();
+        ToolbarCommands.Support.RaiseChanged();
+        var panel = Assert.IsType<SupportController>(AppBootstrap.GetMainForm().GetCurrentTool());
+        // The part clicked, then the panel's Generate button.
+        part.ShowForLayer(0);
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        typeof(System.Windows.Forms.Control).GetMethod("OnClick", flags).Invoke(typeof(SupportController).GetField("generateButton", flags).GetValue(panel), new object[] { EventArgs.Empty });
+        WaitUntilNoOverlay();
+        Assert.NotEmpty(part.supportModel.GetSupportPoints().Where(p => p.IsEnabled));
+        Assert.Contains(part.GetChildren2(), c => c is StructureModel);
+    }
+
+    [Fact]
     public void E5_LateralSupportAddsAMeshedVolumeBesideThePart()
     {
         StlModel part = RaisedPart();

@@ -160,7 +160,14 @@ public sealed class DockedTabControl : TabControl, IScene , IItemContainer , INa
         }
     }
 
-    public void AddSection( string key, string name, SKBitmap image ) => UpdateTabPage( key, name, image );
+    /// <summary> apply text and image to the page with the specified key, adding the page if there is none yet. </summary>
+    public void AddSection( string key, string name, SKBitmap image )
+    {
+        if ( TabPages.IndexOfKey( key ) == -1 )
+            AddImage( key, name, image );
+        else
+            UpdateTabPage( key, name, image );
+    }
 
     public int GetWidth() => Width;
 
