@@ -157,6 +157,47 @@ public class SliceTests : IDisposable
     }
 
     /// <summary>
+    /// F1 from the window: the Slice button opens the slice dialog on the box, its start button slices in the
+    /// background, then the dialog is closed. Its folder is the settings' default slice folder, given with a
+    /// trailing separator (the dialog joins folder and name with a pooled separator).
+    /// </summary>
+    [Fact]
+    public void F1_TheSliceDialogFromTheSliceButtonWritesThePrintFile()
+    {
+        AppBootstrap.SetMainForm(new MainPresenter(AppBootstrap.ResourceProvider.GetCache()));
+        var settings = PrintSession.GetAppSettings();
+        var saved = (settings.DefaultSliceFolder, machine.SliceFileName);
+        settings.DefaultSliceFolder = folder + Path.DirectorySeparatorChar;
+        // The dialog wants the layer number placeholder in the layer file name (the pooled default
+        // carries none); the layer namer's own placeholder numbers the layers.
+        machine.SliceFileName = StringPool.GetString(313569855) + StringPool.GetString(313730258);
+        // The job's closing line would be a message box; its end is handed on without a main window's loop.
+        ActionLog before = AppBootstrap.GetLogger();
+        AppBootstrap.SetLogger(new RecordingLog());
+        AppBootstrap.Headless = true;
+        try
+        {
+            Program.AnswerDialogs(() => ToolbarCommands.Slice.RaiseChanged(), dialog =>
+            {
+                dialog.DialogResult = System.Windows.Forms.DialogResult.OK;
+                for (int i = 0; i < 600 && PrintSession.GetActiveOverlay() != null; i++)
+                    System.Threading.Thread.Sleep(100);
+                dialog.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+                return false;
+            });
+        }
+        finally
+        {
+            AppBootstrap.Headless = false;
+            AppBootstrap.SetLogger(before);
+            (settings.DefaultSliceFolder, machine.SliceFileName) = saved;
+        }
+        // The job's folder and its ten layer files, numbered after the placeholder.
+        Assert.Single(Directory.GetDirectories(folder));
+        Assert.Equal(10, Directory.GetFiles(folder, "*" + StringPool.GetString(313569855) + "*").Length);
+    }
+
+    /// <summary>
     /// ThreeWn: ResinFileExporter hands the model and every layer to the vendor's native library
     /// (SuperfineSDK, a plain stand-in here: stubs/native/SuperfineSDK.c), which writes the file;
     /// the library's layer callback prints one progress line per layer.

@@ -71,8 +71,13 @@ internal sealed class SliceSetupPanel : ControlPanelBase
         this.folderEntry = f.CreateFileEntry(null, ResourceStrings.ResourceString313697798(), null, null);
         this.objectsTitle = f.CreateGroupItem(string.Empty, null);
         this.objectsGrid = f.CreateMultiGroupItem(null);
-        // The object summaries carry 15-pixel colour dots (PrintSession.BuildObjectSummaries).
+        // The object summaries carry 15-pixel colour dots (PrintSession.BuildObjectSummaries), a
+        // name and two details (RefreshObjectList); the last column takes the rest of the width.
         this.objectList = f.CreateRenderJob<ImageEntry>(15);
+        this.objectList.ShowMessage(15, string.Empty, false);
+        this.objectList.ShowMessage(150, string.Empty, false);
+        this.objectList.ShowMessage(100, string.Empty, false);
+        this.objectList.ShowMessage(100, string.Empty, true);
         this.statusLabel = f.CreateFolderItem(string.Empty);
         this.progressText = f.CreateTextItem(string.Empty, string.Empty);
         this.progressBar = f.CreateSeparatorItem();
