@@ -213,6 +213,18 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
+    public void E3_LatticeUnderAPartLessThanTwoCellsUpStandsOnThePlatform()
+    {
+        // The part's underside at z 5, less than two cells (of the default 5.4 mm) above the platform.
+        StlModel part = RaisedPart();
+        EnsureMainWindow();
+        ToolbarCommands.LatticeSupport.RaiseChanged();
+        PickAndEnter(part, new Vector32(-3f, -3f, 5f), new Vector32(3f, 3f, 5f));
+        List<BeamNode> nodes = part.GetChildren2().OfType<StructureModel>().Single().GetNodes();
+        Assert.All(nodes, n => Assert.True(n.Position.Z >= 0f, n.Position.ToString()));
+    }
+
+    [Fact]
     public void E3_CrossSupportBindsAWallToThePart()
     {
         StlModel part = RaisedPart();

@@ -94,9 +94,9 @@ internal sealed class SupportLattice : AttachedLine, IPersistable {
                     Vector32 pointsup = new Vector32(grop.GetX(), grop.GetY(), modelmin + enter * settings.GridSizeZ);
                     // Keeps the lowest joint among all contacts that reach this node.
                     if (grop.GetNode() == null || pointsup.Amount < grop.GetNode().Position.Amount) {
-                        // At level zero there is no room for a joint, so a foot is placed on the
-                        // base instead.
-                        if (enter == 0) {
+                        // At level zero, or below it for a contact less than two cells above the
+                        // base, there is no room for a joint, so a foot is placed on the base instead.
+                        if (enter <= 0) {
                             var foot = new Vector32(grop.GetX(), grop.GetY(), modelmin + (settings.FootHeight / 2));
                             grop.SetNode(new BeamNode(ShapeKind.Cylinder, NodeKind.Base, ref foot, settings.DiameterFootBottom, settings.DiameterFootTop, settings.FootHeight));
                         } else {
