@@ -292,6 +292,23 @@ public class MeshToolTests : IDisposable
         finally { CloseWindow(form); }
     }
 
+    [Fact]
+    public void D17_SmoothApply_TheSelectedPartIsSmoothedAndUndoPutsItBack()
+    {
+        var cube = Place("cube", Cube(n: 2));
+        var before = cube.GetChildren()[0].GetVertices().ToArray();
+        var form = ShowWindow();
+        try
+        {
+            // The panel's apply button.
+            Assert.IsType<ObjectSelectionView>(OpenTool(new SmoothCommand())).RaiseSecondaryClick();
+            Assert.NotEqual(before, cube.GetChildren()[0].GetVertices());
+            PrintSession.ActiveDocument.Undo();
+            Assert.Equal(before, cube.GetChildren()[0].GetVertices());
+        }
+        finally { CloseTool(); CloseWindow(form); }
+    }
+
     /// <summary>A click on a face from above, as ClickHandler hands it to the active tool.</summary>
     private static void Click(StlModel model, int face)
     {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using MiteZa.objects;
 
@@ -59,6 +60,24 @@ internal sealed class ObjectSelectionView : ComponentBase
 
 	protected override void OnSecondaryChanged(object sender, EventArgs e)
 	{
+		SelectionHelper.ShowBusy();
+		// Every mesh of the selected parts is smoothed on a copy, and the copies replace them as one change.
+		CompositeNode composite = new CompositeNode();
+		foreach (StlModel model in PrintSession.GetModelsForView())
+		{
+			List<FoldableMesh> meshes = model.GetChildren().Select(m => m.Clone()).ToList();
+			foreach (FoldableMesh mesh in meshes)
+			{
+				mesh.SmoothVertices();
+				mesh.Invalidate();
+			}
+			composite.Add(new ItemBinding2(model, meshes));
+		}
+		if (composite.HasChildren())
+		{
+			PrintSession.ActiveDocument.agvm(composite, false);
+		}
+		SelectionHelper.HideBusy();
 	}
 
 	protected override void __nb8dcbcb8c8c1afef1327b272()
