@@ -156,6 +156,17 @@ public class MeshToolTests : IDisposable
         Assert.Equal(1, mesh.pickedFace);
     }
 
+    [Fact]
+    public void D13_DegenerateFaces_AFaceWithTwoEqualCornersIsReported()
+    {
+        var faces = CubeTriangles(0, 0, 0, 10);
+        faces[0] = new Triangle2(faces[0].VertexA, faces[0].VertexB, faces[0].VertexB);
+        var mesh = new ConnectedMesh(SKColors.Gray, faces);
+        // The import page's warning note (the mesh check panel sums the same list).
+        Assert.Single(mesh.degenerateFaces);
+        Assert.Contains(ResourceStrings.ResourceString079() + StringPool.GetString(313760777) + 1 + Environment.NewLine, mesh.BuildReport(true));
+    }
+
     [Theory]
     [InlineData(false, "s313763975")]
     [InlineData(true, "s313764056")]

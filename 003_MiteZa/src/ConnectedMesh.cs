@@ -61,6 +61,7 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 		int step = FBaseMeshFaces.Length / opInterval;
 
 		ResetTriangleIndices();
+		degenerateFaces = new List<int[]>();
 
 		for (int theIndex = 0; theIndex < FBaseMeshFaces.Length; theIndex++)
 		{
@@ -78,6 +79,13 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 				FBaseMeshFaces[theIndex].Vertices[corner] = myIndex;
 			}
 
+			// A face with two corners welded into one vertex has no area; it is kept and listed for the checks.
+			IntTriple face = FBaseMeshFaces[theIndex].Vertices;
+			if (face.First == face.Second || face.Second == face.Third || face.Third == face.First)
+			{
+				degenerateFaces.Add(new int[] { face.First, face.Second, face.Third });
+			}
+
 			if (isCancellable && (interval - opCount) * step < theIndex)
 			{
 				interval++;
@@ -86,8 +94,6 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 		}
 
 		FBaseMeshVertices = indexMap.Keys.ToArray();
-
-		degenerateFaces = new List<int[]>();
 	}
 
 	// The analysis below reads and fills the base mesh's arrays and defect lists under these names.
