@@ -691,16 +691,18 @@ public class MeshToolTests : IDisposable
     {
         SlcPart(0);
         var slc = PrintSession.Models.Single();
-        // The command's page run: its part, its default settings (reduce 30%, curves not kept).
-        var settings = new ReductionSettings();
-        settings.selectedObjects.Add(slc);
-        string message = "not finished";
-        var done = new System.Threading.ManualResetEvent(false);
-        var outcome = ToolbarCommands.SliceToMesh.StartConversion((m, s, t, n) => { }, (failed, r, m) => { message = m; done.Set(); }, settings);
-        Assert.Equal(CommandResult.BackgroundWorkStarted, outcome);
-        Assert.True(done.WaitOne(60000));
-        PrintSession.SetActiveOverlay(null);
-        Assert.Null(message);
+        // The command's page and its run button, with its defaults (curves not kept). The job reports back
+        // through InvokeOnMain, which a headless run does in place; the page then clears the overlay.
+        var form = ShowWindow();
+        AppBootstrap.Headless = true;
+        try
+        {
+            Assert.IsType<ExposureSettingsPage>(OpenTool(ToolbarCommands.SliceToMesh)).RaiseSecondaryClick();
+            for (int i = 0; i < 600 && PrintSession.GetActiveOverlay() != null; i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.Null(PrintSession.GetActiveOverlay());
+        }
+        finally { AppBootstrap.Headless = false; CloseTool(); CloseWindow(form); }
         var part = Assert.Single(PrintSession.Models);
         Assert.NotSame(slc, part);
         Assert.InRange(part.GetChildren().Single().ComputeVolume(), 0.6f, 1.8f);

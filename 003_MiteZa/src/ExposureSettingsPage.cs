@@ -139,14 +139,14 @@ internal sealed class ExposureSettingsPage : ProgressDialogBase
     }
 
     /// <summary>
-    /// Only selected models of kind Model, Group or Mesh count. The list is empty when none
-    /// qualify.
+    /// Only selected slice-curve parts (kinds SliceCurves, SliceContours, SliceLayers) count. The
+    /// list is empty when none qualify.
     /// </summary>
     private List<StlModel> GetModels()
     {
         return PrintSession.Models
             .Where(model => model.GetIsStale())
-            .Where(model => model.GetMode() == ObjectKind.Model || model.GetMode() == ObjectKind.Group || model.GetMode() == ObjectKind.Mesh)
+            .Where(model => model.GetMode() == ObjectKind.SliceCurves || model.GetMode() == ObjectKind.SliceContours || model.GetMode() == ObjectKind.SliceLayers)
             .ToList();
     }
 
