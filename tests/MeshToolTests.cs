@@ -111,18 +111,21 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D9_Hollow_CubeGetsAnInnerShellAndLessVolume()
+    public void D9_Hollow_FromTheConsoleTheCubeGetsAnInnerShellAndLessVolume()
     {
         var cube = Place("cube", Cube(s: 20));
         float solid = cube.GetChildren()[0].ComputeVolume();
-        var settings = new HollowingSettings { WallThickness = 2, ReduceMesh = false };
-        Assert.True(settings.ValidateFilters(new string[0]));
-        object result = null;
-        var done = new System.Threading.ManualResetEvent(false);
-        var outcome = new HollowCommand().RunHollow(null, (cancelled, r, message) => { result = r; done.Set(); }, settings);
-        Assert.Equal(CommandResult.BackgroundWorkStarted, outcome);
-        Assert.True(done.WaitOne(60000));
-        PrintSession.ActiveDocument.AddNode((CompositeNode)result, false);
+        Program.RegisterCommands(ToolbarCommands.Hollow);
+        AppBootstrap.Headless = true;
+        try
+        {
+            // Typed without arguments: the default settings on the selected part. The console waits for the job.
+            CommandConsole.ParseLine(ToolbarCommands.Hollow.Title());
+            // The job clears its running flag, which ends the console's wait, just before it reports.
+            for (int i = 0; i < 50 && PrintSession.ActiveDocument.PeekUndo() == null; i++)
+                System.Threading.Thread.Sleep(100);
+        }
+        finally { AppBootstrap.Headless = false; PrintSession.SetActiveOverlay(null); ToolbarCommands.ResetCache(); }
         FoldableMesh hollow = Assert.Single(cube.GetChildren());
         Assert.True(hollow.GetTriangles().Length > 12);
         Assert.InRange(hollow.ComputeVolume(), 0.2f * solid, 0.8f * solid);

@@ -60,8 +60,15 @@ internal sealed class HollowCommand : DocumentBase
 		{
 			return CommandResult.InvalidArguments;
 		}
-		// On the argument-driven path no progress or completion callbacks are passed.
-		return RunHollow(null, null, settings);
+		// On the argument-driven path no progress callback is passed; the hollowed meshes are handed
+		// to the scene as the panel's completion does.
+		return RunHollow(null, (cancelled, result, message) => SelectionHelper.InvokeOnMain(delegate
+		{
+			if (!cancelled && string.IsNullOrEmpty(message))
+			{
+				PrintSession.ActiveDocument.AddNode((CompositeNode)result, false);
+			}
+		}), settings);
 	}
 
 	public override void Persist()
