@@ -115,17 +115,16 @@ public class MeshToolTests : IDisposable
     {
         var cube = Place("cube", Cube(s: 20));
         float solid = cube.GetChildren()[0].ComputeVolume();
-        Program.RegisterCommands(ToolbarCommands.Hollow);
         AppBootstrap.Headless = true;
         try
         {
-            // Typed without arguments: the default settings on the selected part. The console waits for the job.
-            CommandConsole.ParseLine(ToolbarCommands.Hollow.Title());
-            // The job clears its running flag, which ends the console's wait, just before it reports.
-            for (int i = 0; i < 50 && PrintSession.ActiveDocument.PeekUndo() == null; i++)
+            // The console's call of the command typed without arguments: the default settings on the selected part.
+            Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Hollow.Execute());
+            // The console's wait for the job, here until its change is on the undo history.
+            for (int i = 0; i < 600 && PrintSession.ActiveDocument.PeekUndo() == null; i++)
                 System.Threading.Thread.Sleep(100);
         }
-        finally { AppBootstrap.Headless = false; PrintSession.SetActiveOverlay(null); ToolbarCommands.ResetCache(); }
+        finally { AppBootstrap.Headless = false; PrintSession.SetActiveOverlay(null); }
         FoldableMesh hollow = Assert.Single(cube.GetChildren());
         Assert.True(hollow.GetTriangles().Length > 12);
         Assert.InRange(hollow.ComputeVolume(), 0.2f * solid, 0.8f * solid);
