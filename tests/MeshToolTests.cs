@@ -111,18 +111,20 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D9_Hollow_CubeGetsAnInnerShellAndLessVolume()
+    public void D9_Hollow_FromTheConsoleTheCubeGetsAnInnerShellAndLessVolume()
     {
         var cube = Place("cube", Cube(s: 20));
         float solid = cube.GetChildren()[0].ComputeVolume();
-        var settings = new HollowingSettings { WallThickness = 2, ReduceMesh = false };
-        Assert.True(settings.ValidateFilters(new string[0]));
-        object result = null;
-        var done = new System.Threading.ManualResetEvent(false);
-        var outcome = new HollowCommand().RunHollow(null, (cancelled, r, message) => { result = r; done.Set(); }, settings);
-        Assert.Equal(CommandResult.BackgroundWorkStarted, outcome);
-        Assert.True(done.WaitOne(60000));
-        PrintSession.ActiveDocument.AddNode((CompositeNode)result, false);
+        AppBootstrap.Headless = true;
+        try
+        {
+            // The console's call of the command typed without arguments: the default settings on the selected part.
+            Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Hollow.Execute());
+            // The console's wait for the job, here until its change is on the undo history.
+            for (int i = 0; i < 600 && PrintSession.ActiveDocument.PeekUndo() == null; i++)
+                System.Threading.Thread.Sleep(100);
+        }
+        finally { AppBootstrap.Headless = false; PrintSession.SetActiveOverlay(null); }
         FoldableMesh hollow = Assert.Single(cube.GetChildren());
         Assert.True(hollow.GetTriangles().Length > 12);
         Assert.InRange(hollow.ComputeVolume(), 0.2f * solid, 0.8f * solid);
@@ -154,6 +156,17 @@ public class MeshToolTests : IDisposable
         Assert.Equal(3, mesh.openEdges.Count);
         Assert.Equal(1, mesh.boundaryLoops.Count + mesh.holeLoops.Count);
         Assert.Equal(1, mesh.pickedFace);
+    }
+
+    [Fact]
+    public void D13_DegenerateFaces_AFaceWithTwoEqualCornersIsReported()
+    {
+        var faces = CubeTriangles(0, 0, 0, 10);
+        faces[0] = new Triangle2(faces[0].VertexA, faces[0].VertexB, faces[0].VertexB);
+        var mesh = new ConnectedMesh(SKColors.Gray, faces);
+        // The import page's warning note (the mesh check panel sums the same list).
+        Assert.Single(mesh.degenerateFaces);
+        Assert.Contains(ResourceStrings.ResourceString079() + StringPool.GetString(313760777) + 1 + Environment.NewLine, mesh.BuildReport(true));
     }
 
     [Theory]
@@ -290,6 +303,23 @@ public class MeshToolTests : IDisposable
             Assert.InRange(mesh.ComputeVolume(), 100f, 990f);
         }
         finally { CloseWindow(form); }
+    }
+
+    [Fact]
+    public void D17_SmoothApply_TheSelectedPartIsSmoothedAndUndoPutsItBack()
+    {
+        var cube = Place("cube", Cube(n: 2));
+        var before = cube.GetChildren()[0].GetVertices().ToArray();
+        var form = ShowWindow();
+        try
+        {
+            // The panel's apply button.
+            Assert.IsType<ObjectSelectionView>(OpenTool(new SmoothCommand())).RaiseSecondaryClick();
+            Assert.NotEqual(before, cube.GetChildren()[0].GetVertices());
+            PrintSession.ActiveDocument.Undo();
+            Assert.Equal(before, cube.GetChildren()[0].GetVertices());
+        }
+        finally { CloseTool(); CloseWindow(form); }
     }
 
     /// <summary>A click on a face from above, as ClickHandler hands it to the active tool.</summary>
@@ -663,16 +693,18 @@ public class MeshToolTests : IDisposable
     {
         SlcPart(0);
         var slc = PrintSession.Models.Single();
-        // The command's page run: its part, its default settings (reduce 30%, curves not kept).
-        var settings = new ReductionSettings();
-        settings.selectedObjects.Add(slc);
-        string message = "not finished";
-        var done = new System.Threading.ManualResetEvent(false);
-        var outcome = ToolbarCommands.SliceToMesh.StartConversion((m, s, t, n) => { }, (failed, r, m) => { message = m; done.Set(); }, settings);
-        Assert.Equal(CommandResult.BackgroundWorkStarted, outcome);
-        Assert.True(done.WaitOne(60000));
-        PrintSession.SetActiveOverlay(null);
-        Assert.Null(message);
+        // The command's page and its run button, with its defaults (curves not kept). The job reports back
+        // through InvokeOnMain, which a headless run does in place; the page then clears the overlay.
+        var form = ShowWindow();
+        AppBootstrap.Headless = true;
+        try
+        {
+            Assert.IsType<ExposureSettingsPage>(OpenTool(ToolbarCommands.SliceToMesh)).RaiseSecondaryClick();
+            for (int i = 0; i < 600 && PrintSession.GetActiveOverlay() != null; i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.Null(PrintSession.GetActiveOverlay());
+        }
+        finally { AppBootstrap.Headless = false; CloseTool(); CloseWindow(form); }
         var part = Assert.Single(PrintSession.Models);
         Assert.NotSame(slc, part);
         Assert.InRange(part.GetChildren().Single().ComputeVolume(), 0.6f, 1.8f);
