@@ -162,19 +162,36 @@ public class ImportExportTests : IDisposable
         string path = BinaryStlCube();
         // The result is handed over on the main thread; the test thread is the program's main thread here.
         AppBootstrap.UiThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
-        // Laid out on this thread as in a headless run: the test thread has no message loop for the layout's continuation,
-        // which would otherwise run later on a pool thread, racing the test's next steps.
+        ImportIntoScene(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path));
+        Assert.Single(PrintSession.Models);
+    }
+
+    /// <summary>
+    /// Runs the import as FileImportExport.StartImport does, laid out on this thread as in a headless run: the test thread has no
+    /// message loop for the layout's continuation, which would otherwise run later on a pool thread, racing the test's next steps.
+    /// </summary>
+    private static void ImportIntoScene(ImporterBase importer)
+    {
         bool headless = AppBootstrap.Headless;
         AppBootstrap.Headless = true;
         try
         {
-            FileImportExport.StartImport(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path), true);
+            FileImportExport.StartImport(importer, true);
         }
         finally
         {
             AppBootstrap.Headless = headless;
         }
-        Assert.Single(PrintSession.Models);
+    }
+
+    /// <summary>The cube and, imported after it, the tetrahedron in the scene.</summary>
+    private static void CubeAndTetrahedronInScene()
+    {
+        CubeInScene();
+        string path = TempFile(313756955);
+        File.WriteAllLines(path, Tetrahedron);
+        ImportIntoScene(new ObjImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path));
+        Assert.Equal(2, PrintSession.Models.Count);
     }
 
     private static void Export(FileOperationBase exporter)
@@ -234,6 +251,18 @@ public class ImportExportTests : IDisposable
             zip.Save(path);
         }
         return path;
+    }
+
+    [Fact]
+    public void StlcOfTwoMeshesReadsBackWithEveryTriangleOnItsOwnVertices()
+    {
+        CubeAndTetrahedronInScene();
+        string path = TempFile("." + StringPool.GetString(313763995));
+        Export(new StlcExporter(null, null, path, false));
+        ConnectedMesh mesh = (ConnectedMesh)Import(cb => new StlcImporter(cb, FileImportExport.ReportLocation, path)).importedParts.Single().GetChildren().Single();
+        Assert.Equal(12 + 4, mesh.GetTriangles().Length);
+        // Every one of the 8 + 4 vertices is used: the tetrahedron's triangles do not point at the cube's vertices.
+        Assert.Equal(Enumerable.Range(0, 8 + 4), mesh.GetTriangles().SelectMany(t => new[] { t.Vertices[0], t.Vertices[1], t.Vertices[2] }).Distinct().OrderBy(i => i));
     }
 
     [Fact]

@@ -273,8 +273,8 @@ internal sealed class ModelExporter : FileOperationBase
         // reader can size its buffers before reading the data.
         binaryWriter.Write(305419896u);
         binaryWriter.Write(1);
-        // Totals cover all meshes together; the vertex indices written later are per-mesh, so they
-        // are relative to each mesh's own vertex block.
+        // Totals cover all meshes together; the vertices of all meshes come first, then the
+        // triangles, each index offset by the vertices of the meshes before its own.
         int faceCount = meshes.Sum((FoldableMesh mesh) => mesh.GetTriangles().Length);
         int vertexCount = meshes.Sum((FoldableMesh mesh) => mesh.GetVertices().Length);
         binaryWriter.Write(vertexCount);
@@ -290,14 +290,19 @@ internal sealed class ModelExporter : FileOperationBase
                 binaryWriter.Write((double)worldVertex.VectorY);
                 binaryWriter.Write((double)worldVertex.VectorZ);
             }
+        }
 
+        int offset = 0;
+        foreach (FoldableMesh item in meshes)
+        {
             Triangle[] array2 = item.GetTriangles();
             foreach (Triangle triangle in array2)
             {
-                binaryWriter.Write(triangle.Vertices[0]);
-                binaryWriter.Write(triangle.Vertices[1]);
-                binaryWriter.Write(triangle.Vertices[2]);
+                binaryWriter.Write(triangle.Vertices[0] + offset);
+                binaryWriter.Write(triangle.Vertices[1] + offset);
+                binaryWriter.Write(triangle.Vertices[2] + offset);
             }
+            offset += item.GetVertices().Length;
         }
     }
 }

@@ -47,8 +47,8 @@ internal sealed class StlcExporter : FileOperationBase {
 		resultCallback?.Invoke(false, null);
 	}
 	/// <summary>
-	/// Layout of the zipped entry: vertex count, triangle count, then per mesh its vertices as
-	/// three floats followed by its triangles as three indices.
+	/// Layout of the zipped entry: vertex count, triangle count, then the vertices of all meshes as
+	/// three floats followed by the triangles of all meshes as three indices.
 	/// </summary>
 	public MemoryStream BuildArchiveStream()
 	{
@@ -64,8 +64,6 @@ internal sealed class StlcExporter : FileOperationBase {
 
 			foreach (var cps in GetMeshes())
 			{
-				// Triangle indices are written unchanged, so they stay relative to their own mesh;
-				// a reader has to offset them by the vertices of earlier meshes.
 				foreach (Vector32 vertex in cps.GetVertices())
 				{
 					Vector32 mirVertex = vertex;
@@ -81,13 +79,20 @@ internal sealed class StlcExporter : FileOperationBase {
 					bw.Write(mirVertex.Y);
 					bw.Write(mirVertex.Z);
 				}
+			}
 
+			// Triangle indices are offset by the vertices of the meshes before their own, so they
+			// index the whole vertex list above.
+			int offset = 0;
+			foreach (var cps in GetMeshes())
+			{
 				foreach (Triangle stlIndex in cps.GetTriangles())
 				{
-					bw.Write(stlIndex.Vertices[0]);
-					bw.Write(stlIndex.Vertices[1]);
-					bw.Write(stlIndex.Vertices[2]);
+					bw.Write(stlIndex.Vertices[0] + offset);
+					bw.Write(stlIndex.Vertices[1] + offset);
+					bw.Write(stlIndex.Vertices[2] + offset);
 				}
+				offset += cps.GetVertices().Length;
 			}
 
 			// Rewinding does not matter to WriteTo, which copies the whole buffer whatever the
