@@ -266,6 +266,26 @@ public class ImportExportTests : IDisposable
     }
 
     [Fact]
+    public void TheImportCheckPageAddsEachPartOfATwoPartAmfOnce()
+    {
+        CubeAndTetrahedronInScene();
+        string path = TempFile("." + StringPool.GetString(313769275));
+        Export(new AdditiveManufacturingExporter(null, null, path, false));
+        FileImportExport.ResetScene();
+        // The import as ImportFile makes it for the import-with-repair command (skipExisting): its result opens the check page,
+        // whose OK adds the checked parts; once they are in, the page is closed.
+        Program.AnswerDialogs(() => ImportIntoScene(new AmfImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path) { skipExisting = true }), page =>
+        {
+            Assert.False(page.GetCanExecute()());
+            for (int i = 0; i < 200 && PrintSession.GetActiveOverlay() != null; i++)
+                System.Threading.Thread.Sleep(50);
+            page.Close();
+            return false;
+        });
+        Assert.Equal(new[] { 12, 4 }, PrintSession.Models.Select(m => m.GetChildren().Sum(c => c.triangles.Length)));
+    }
+
+    [Fact]
     public void Export3mfAndReadBack()
     {
         // The exporter names its model part plainly; the importer's entry names are hidden, so the part is repacked.

@@ -80,7 +80,9 @@ internal sealed class PartImporter : BackgroundJobBase, IReportSession, System.I
 			QuadNode placed = ImporterBase.PlaceImportedPart(partMesh.source, placementOption, list);
 			list.Add(placed);
 			partMesh.importer.RecordAddition(partMesh.source);
-			if (partMesh.importer.commandHistory.HasChildren())
+			// An importer's history holds the additions of all its entries, so it is added once, at
+			// its last entry.
+			if (partMesh == partMeshes.Last((ModelEntry p) => p.importer == partMesh.importer) && partMesh.importer.commandHistory.HasChildren())
 			{
 				history.AddRange(partMesh.importer.commandHistory.Children);
 			}
