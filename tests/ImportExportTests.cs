@@ -409,15 +409,36 @@ public class ImportExportTests : IDisposable
         }
     }
 
-    [Fact]
-    public void CommandLineModelCacheMode()
+    /// <summary>The five arguments of the model-cache ready mode (data root, output folder, ready).</summary>
+    private static string[] ReadyModeArguments(string root) => new[] { StringPool.GetString(313566622), root, StringPool.GetString(313566602), "out", "ready" };
+
+    /// <summary>Runs the job in the model-cache mode the command line starts, then leaves that mode.</summary>
+    private static void InModelCacheMode(string[] args, Action job)
     {
         Program.StartBehindTheChecks();
-        string[] args = { StringPool.GetString(313566622), "root", StringPool.GetString(313566602), "out", "ready" };
         bool saveEnabled = ToolbarCommands.Save.IsEnabled();
         try
         {
             FileImportExport.HandleCommandLine(args);
+            job();
+        }
+        finally
+        {
+            ModelCacheLoader.SetDataRoot(null);
+            ModelCacheLoader.SetOutputDirectory(null);
+            ModelCacheLoader.SetIsReady(false);
+            ModelCacheLoader.SetModelData(null);
+            ModelCacheLoader.SetModelEntries(null);
+            ToolbarCommands.Save.SetEnabled(saveEnabled);
+            ToolbarCommands.SaveAs.SetEnabled(saveEnabled);
+        }
+    }
+
+    [Fact]
+    public void CommandLineModelCacheMode()
+    {
+        InModelCacheMode(ReadyModeArguments("root"), () =>
+        {
             Assert.Equal("root", ModelCacheLoader.GetDataRoot());
             Assert.Equal("out", ModelCacheLoader.GetOutputDirectory());
             Assert.True(ModelCacheLoader.GetIsReady());
@@ -425,15 +446,37 @@ public class ImportExportTests : IDisposable
             // A wrong keyword is no cache call: the arguments are files, and missing ones are skipped.
             FileImportExport.HandleCommandLine(new[] { "x", "root", StringPool.GetString(313566602), "out" });
             Assert.Empty(FileImportExport.PendingFiles);
-        }
-        finally
+        });
+    }
+
+    [Fact]
+    public void ModelCacheReadyModeSavesTheProjectAndWritesTheExport()
+    {
+        CubeInScene();
+        string sep = FileSystemUtils.GetDirectorySeparator(), root = TempFile(".cache"), index = root + sep + StringPool.GetString(313566226);
+        Directory.CreateDirectory(root + sep + StringPool.GetString(313568136) + sep);
+        // The cache's index, which the start loads.
+        File.WriteAllText(index, "{\"Id\":\"7\",\"models\":[],\"modifications\":[]}");
+        Action settle = () =>
         {
-            ModelCacheLoader.SetDataRoot(null);
-            ModelCacheLoader.SetOutputDirectory(null);
-            ModelCacheLoader.SetIsReady(false);
-            ToolbarCommands.Save.SetEnabled(saveEnabled);
-            ToolbarCommands.SaveAs.SetEnabled(saveEnabled);
-        }
+            for (int i = 0; i < 100 && PrintSession.GetActiveOverlay() != null; i++)
+            {
+                System.Threading.Thread.Sleep(50);
+                System.Windows.Forms.Application.DoEvents();
+            }
+        };
+        WithMainWindow(() => InModelCacheMode(ReadyModeArguments(root), () => SceneEditingTests.UnderBrand(MiteZa.WhiteLabel.DordaNor, () =>
+        {
+            // The cache load that the start (ProcessStartupFiles) begins once the main window is up.
+            FileImportExport.StartImport(new ModelCacheLoader(FileImportExport.ReportResult, FileImportExport.ReportLocation), false);
+            settle();
+            Assert.NotNull(ModelCacheLoader.GetModelData());
+            ToolbarCommands.Generic.RaiseChanged(EventArgs.Empty);
+            settle();
+            Assert.True(File.Exists(ModelCacheLoader.GetCacheFilePath()));
+            Assert.Contains("cube", File.ReadAllText(index));
+            Assert.True(File.Exists(root + sep + StringPool.GetString(313566352) + sep + "1" + sep + StringPool.GetString(313566543)));
+        })));
     }
 
     [Fact]
@@ -620,47 +663,61 @@ public class ImportExportTests : IDisposable
         return script;
     }
 
-    [Fact]
-    public void ExportToProgramOpensTheExportedStlInIt()
+    /// <summary>Runs the job with the main window up: an export's end (ReportStatus) switches it back to editing.</summary>
+    private static void WithMainWindow(Action job)
     {
-        CubeInScene();
         MainPresenter presenter = AppBootstrap.GetMainForm();
-        // The export's end (ReportStatus) switches the main window back to editing, so the window is up.
         IEditorHost host = AppBootstrap.ResourceProvider.GetCache();
         AppBootstrap.SetMainForm(new MainPresenter(host));
         var form = (System.Windows.Forms.Form)host;
         form.Show();
         System.Windows.Forms.Application.DoEvents();
-        ActionLog before = AppBootstrap.GetLogger();
-        AppBootstrap.SetLogger(new ErrorLog());
         try
         {
-            var program = new ValueEventArgs();
-            program.SetPayload(LinkProgram(out string argumentFile));
-            ToolbarCommands.ExportProgram.RaiseChanged(program);
-            // ExportFile picks no writer (the extension's dot is a hidden string), so its STL branch is taken here.
-            Assert.True(ToolbarCommands.StlLinkExport.IsExportPending);
-            string path = (string)typeof(StlLinkExporter).GetField("exportFilePath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ToolbarCommands.StlLinkExport);
-            var exporter = new StlExporter(FileImportExport.ReportStatus, null, path, new MiteZa.fsettings.FExportStlSettings(), false, null, null);
-            exporter.SetWriter((a, b, c, d) => { });
-            PrintSession.SetActiveOverlay(exporter);
-            exporter.SetActive(true);
-            Assert.False(ToolbarCommands.StlLinkExport.IsExportPending);
-            for (int i = 0; i < 100 && !File.Exists(argumentFile); i++)
-                System.Threading.Thread.Sleep(50);
-            Assert.Equal(path, File.ReadAllText(argumentFile).Trim());
-            // With the extension's dot hidden the path has no extension, so the writer takes it for a folder and adds its default name.
-            Assert.Equal(84 + 12 * 50, new FileInfo(exporter.GetSourcePath()).Length);
-            File.Delete(exporter.GetSourcePath());
+            job();
         }
         finally
         {
-            ToolbarCommands.StlLinkExport.IsExportPending = false;
-            PrintSession.SetActiveOverlay(null);
-            AppBootstrap.SetLogger(before);
             form.Close();
             AppBootstrap.SetMainForm(presenter);
         }
+    }
+
+    [Fact]
+    public void ExportToProgramOpensTheExportedStlInIt()
+    {
+        CubeInScene();
+        WithMainWindow(() =>
+        {
+            ActionLog before = AppBootstrap.GetLogger();
+            AppBootstrap.SetLogger(new ErrorLog());
+            try
+            {
+                var program = new ValueEventArgs();
+                program.SetPayload(LinkProgram(out string argumentFile));
+                ToolbarCommands.ExportProgram.RaiseChanged(program);
+                // ExportFile picks no writer (the extension's dot is a hidden string), so its STL branch is taken here.
+                Assert.True(ToolbarCommands.StlLinkExport.IsExportPending);
+                string path = (string)typeof(StlLinkExporter).GetField("exportFilePath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ToolbarCommands.StlLinkExport);
+                var exporter = new StlExporter(FileImportExport.ReportStatus, null, path, new MiteZa.fsettings.FExportStlSettings(), false, null, null);
+                exporter.SetWriter((a, b, c, d) => { });
+                PrintSession.SetActiveOverlay(exporter);
+                exporter.SetActive(true);
+                Assert.False(ToolbarCommands.StlLinkExport.IsExportPending);
+                for (int i = 0; i < 100 && !File.Exists(argumentFile); i++)
+                    System.Threading.Thread.Sleep(50);
+                Assert.Equal(path, File.ReadAllText(argumentFile).Trim());
+                // With the extension's dot hidden the path has no extension, so the writer takes it for a folder and adds its default name.
+                Assert.Equal(84 + 12 * 50, new FileInfo(exporter.GetSourcePath()).Length);
+                File.Delete(exporter.GetSourcePath());
+            }
+            finally
+            {
+                ToolbarCommands.StlLinkExport.IsExportPending = false;
+                PrintSession.SetActiveOverlay(null);
+                AppBootstrap.SetLogger(before);
+            }
+        });
     }
 
     [Fact]

@@ -39,14 +39,6 @@ sealed class GenericCommand : DocumentBase
         }
 
 
-        // The document is saved first only when the model cache is ready; otherwise export runs
-        // without saving.
-        if (ModelCacheLoader.GetIsReady())
-        {
-            
-            ToolbarCommands.Save.RaiseChanged(EventArgs.Empty);
-        }
-
         FileImportExport.RunExport(new ModelExporter(FileImportExport.ReportStatus, FileImportExport.ReportProgress));
     }
 }
