@@ -162,19 +162,36 @@ public class ImportExportTests : IDisposable
         string path = BinaryStlCube();
         // The result is handed over on the main thread; the test thread is the program's main thread here.
         AppBootstrap.UiThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
-        // Laid out on this thread as in a headless run: the test thread has no message loop for the layout's continuation,
-        // which would otherwise run later on a pool thread, racing the test's next steps.
+        ImportIntoScene(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path));
+        Assert.Single(PrintSession.Models);
+    }
+
+    /// <summary>
+    /// Runs the import as FileImportExport.StartImport does, laid out on this thread as in a headless run: the test thread has no
+    /// message loop for the layout's continuation, which would otherwise run later on a pool thread, racing the test's next steps.
+    /// </summary>
+    private static void ImportIntoScene(ImporterBase importer)
+    {
         bool headless = AppBootstrap.Headless;
         AppBootstrap.Headless = true;
         try
         {
-            FileImportExport.StartImport(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path), true);
+            FileImportExport.StartImport(importer, true);
         }
         finally
         {
             AppBootstrap.Headless = headless;
         }
-        Assert.Single(PrintSession.Models);
+    }
+
+    /// <summary>The cube and, imported after it, the tetrahedron in the scene.</summary>
+    private static void CubeAndTetrahedronInScene()
+    {
+        CubeInScene();
+        string path = TempFile(313756955);
+        File.WriteAllLines(path, Tetrahedron);
+        ImportIntoScene(new ObjImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path));
+        Assert.Equal(2, PrintSession.Models.Count);
     }
 
     private static void Export(FileOperationBase exporter)
@@ -234,6 +251,38 @@ public class ImportExportTests : IDisposable
             zip.Save(path);
         }
         return path;
+    }
+
+    [Fact]
+    public void StlcOfTwoMeshesReadsBackWithEveryTriangleOnItsOwnVertices()
+    {
+        CubeAndTetrahedronInScene();
+        string path = TempFile("." + StringPool.GetString(313763995));
+        Export(new StlcExporter(null, null, path, false));
+        ConnectedMesh mesh = (ConnectedMesh)Import(cb => new StlcImporter(cb, FileImportExport.ReportLocation, path)).importedParts.Single().GetChildren().Single();
+        Assert.Equal(12 + 4, mesh.GetTriangles().Length);
+        // Every one of the 8 + 4 vertices is used: the tetrahedron's triangles do not point at the cube's vertices.
+        Assert.Equal(Enumerable.Range(0, 8 + 4), mesh.GetTriangles().SelectMany(t => new[] { t.Vertices[0], t.Vertices[1], t.Vertices[2] }).Distinct().OrderBy(i => i));
+    }
+
+    [Fact]
+    public void TheImportCheckPageAddsEachPartOfATwoPartAmfOnce()
+    {
+        CubeAndTetrahedronInScene();
+        string path = TempFile("." + StringPool.GetString(313769275));
+        Export(new AdditiveManufacturingExporter(null, null, path, false));
+        FileImportExport.ResetScene();
+        // The import as ImportFile makes it for the import-with-repair command (skipExisting): its result opens the check page,
+        // whose OK adds the checked parts; once they are in, the page is closed.
+        Program.AnswerDialogs(() => ImportIntoScene(new AmfImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, path) { skipExisting = true }), page =>
+        {
+            Assert.False(page.GetCanExecute()());
+            for (int i = 0; i < 200 && PrintSession.GetActiveOverlay() != null; i++)
+                System.Threading.Thread.Sleep(50);
+            page.Close();
+            return false;
+        });
+        Assert.Equal(new[] { 12, 4 }, PrintSession.Models.Select(m => m.GetChildren().Sum(c => c.triangles.Length)));
     }
 
     [Fact]
@@ -360,15 +409,36 @@ public class ImportExportTests : IDisposable
         }
     }
 
-    [Fact]
-    public void CommandLineModelCacheMode()
+    /// <summary>The five arguments of the model-cache ready mode (data root, output folder, ready).</summary>
+    private static string[] ReadyModeArguments(string root) => new[] { StringPool.GetString(313566622), root, StringPool.GetString(313566602), "out", "ready" };
+
+    /// <summary>Runs the job in the model-cache mode the command line starts, then leaves that mode.</summary>
+    private static void InModelCacheMode(string[] args, Action job)
     {
         Program.StartBehindTheChecks();
-        string[] args = { StringPool.GetString(313566622), "root", StringPool.GetString(313566602), "out", "ready" };
         bool saveEnabled = ToolbarCommands.Save.IsEnabled();
         try
         {
             FileImportExport.HandleCommandLine(args);
+            job();
+        }
+        finally
+        {
+            ModelCacheLoader.SetDataRoot(null);
+            ModelCacheLoader.SetOutputDirectory(null);
+            ModelCacheLoader.SetIsReady(false);
+            ModelCacheLoader.SetModelData(null);
+            ModelCacheLoader.SetModelEntries(null);
+            ToolbarCommands.Save.SetEnabled(saveEnabled);
+            ToolbarCommands.SaveAs.SetEnabled(saveEnabled);
+        }
+    }
+
+    [Fact]
+    public void CommandLineModelCacheMode()
+    {
+        InModelCacheMode(ReadyModeArguments("root"), () =>
+        {
             Assert.Equal("root", ModelCacheLoader.GetDataRoot());
             Assert.Equal("out", ModelCacheLoader.GetOutputDirectory());
             Assert.True(ModelCacheLoader.GetIsReady());
@@ -376,15 +446,37 @@ public class ImportExportTests : IDisposable
             // A wrong keyword is no cache call: the arguments are files, and missing ones are skipped.
             FileImportExport.HandleCommandLine(new[] { "x", "root", StringPool.GetString(313566602), "out" });
             Assert.Empty(FileImportExport.PendingFiles);
-        }
-        finally
+        });
+    }
+
+    [Fact]
+    public void ModelCacheReadyModeSavesTheProjectAndWritesTheExport()
+    {
+        CubeInScene();
+        string sep = FileSystemUtils.GetDirectorySeparator(), root = TempFile(".cache"), index = root + sep + StringPool.GetString(313566226);
+        Directory.CreateDirectory(root + sep + StringPool.GetString(313568136) + sep);
+        // The cache's index, which the start loads.
+        File.WriteAllText(index, "{\"Id\":\"7\",\"models\":[],\"modifications\":[]}");
+        Action settle = () =>
         {
-            ModelCacheLoader.SetDataRoot(null);
-            ModelCacheLoader.SetOutputDirectory(null);
-            ModelCacheLoader.SetIsReady(false);
-            ToolbarCommands.Save.SetEnabled(saveEnabled);
-            ToolbarCommands.SaveAs.SetEnabled(saveEnabled);
-        }
+            for (int i = 0; i < 100 && PrintSession.GetActiveOverlay() != null; i++)
+            {
+                System.Threading.Thread.Sleep(50);
+                System.Windows.Forms.Application.DoEvents();
+            }
+        };
+        WithMainWindow(() => InModelCacheMode(ReadyModeArguments(root), () => SceneEditingTests.UnderBrand(MiteZa.WhiteLabel.DordaNor, () =>
+        {
+            // The cache load that the start (ProcessStartupFiles) begins once the main window is up.
+            FileImportExport.StartImport(new ModelCacheLoader(FileImportExport.ReportResult, FileImportExport.ReportLocation), false);
+            settle();
+            Assert.NotNull(ModelCacheLoader.GetModelData());
+            ToolbarCommands.Generic.RaiseChanged(EventArgs.Empty);
+            settle();
+            Assert.True(File.Exists(ModelCacheLoader.GetCacheFilePath()));
+            Assert.Contains("cube", File.ReadAllText(index));
+            Assert.True(File.Exists(root + sep + StringPool.GetString(313566352) + sep + "1" + sep + StringPool.GetString(313566543)));
+        })));
     }
 
     [Fact]
@@ -571,47 +663,61 @@ public class ImportExportTests : IDisposable
         return script;
     }
 
-    [Fact]
-    public void ExportToProgramOpensTheExportedStlInIt()
+    /// <summary>Runs the job with the main window up: an export's end (ReportStatus) switches it back to editing.</summary>
+    private static void WithMainWindow(Action job)
     {
-        CubeInScene();
         MainPresenter presenter = AppBootstrap.GetMainForm();
-        // The export's end (ReportStatus) switches the main window back to editing, so the window is up.
         IEditorHost host = AppBootstrap.ResourceProvider.GetCache();
         AppBootstrap.SetMainForm(new MainPresenter(host));
         var form = (System.Windows.Forms.Form)host;
         form.Show();
         System.Windows.Forms.Application.DoEvents();
-        ActionLog before = AppBootstrap.GetLogger();
-        AppBootstrap.SetLogger(new ErrorLog());
         try
         {
-            var program = new ValueEventArgs();
-            program.SetPayload(LinkProgram(out string argumentFile));
-            ToolbarCommands.ExportProgram.RaiseChanged(program);
-            // ExportFile picks no writer (the extension's dot is a hidden string), so its STL branch is taken here.
-            Assert.True(ToolbarCommands.StlLinkExport.IsExportPending);
-            string path = (string)typeof(StlLinkExporter).GetField("exportFilePath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ToolbarCommands.StlLinkExport);
-            var exporter = new StlExporter(FileImportExport.ReportStatus, null, path, new MiteZa.fsettings.FExportStlSettings(), false, null, null);
-            exporter.SetWriter((a, b, c, d) => { });
-            PrintSession.SetActiveOverlay(exporter);
-            exporter.SetActive(true);
-            Assert.False(ToolbarCommands.StlLinkExport.IsExportPending);
-            for (int i = 0; i < 100 && !File.Exists(argumentFile); i++)
-                System.Threading.Thread.Sleep(50);
-            Assert.Equal(path, File.ReadAllText(argumentFile).Trim());
-            // With the extension's dot hidden the path has no extension, so the writer takes it for a folder and adds its default name.
-            Assert.Equal(84 + 12 * 50, new FileInfo(exporter.GetSourcePath()).Length);
-            File.Delete(exporter.GetSourcePath());
+            job();
         }
         finally
         {
-            ToolbarCommands.StlLinkExport.IsExportPending = false;
-            PrintSession.SetActiveOverlay(null);
-            AppBootstrap.SetLogger(before);
             form.Close();
             AppBootstrap.SetMainForm(presenter);
         }
+    }
+
+    [Fact]
+    public void ExportToProgramOpensTheExportedStlInIt()
+    {
+        CubeInScene();
+        WithMainWindow(() =>
+        {
+            ActionLog before = AppBootstrap.GetLogger();
+            AppBootstrap.SetLogger(new ErrorLog());
+            try
+            {
+                var program = new ValueEventArgs();
+                program.SetPayload(LinkProgram(out string argumentFile));
+                ToolbarCommands.ExportProgram.RaiseChanged(program);
+                // ExportFile picks no writer (the extension's dot is a hidden string), so its STL branch is taken here.
+                Assert.True(ToolbarCommands.StlLinkExport.IsExportPending);
+                string path = (string)typeof(StlLinkExporter).GetField("exportFilePath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ToolbarCommands.StlLinkExport);
+                var exporter = new StlExporter(FileImportExport.ReportStatus, null, path, new MiteZa.fsettings.FExportStlSettings(), false, null, null);
+                exporter.SetWriter((a, b, c, d) => { });
+                PrintSession.SetActiveOverlay(exporter);
+                exporter.SetActive(true);
+                Assert.False(ToolbarCommands.StlLinkExport.IsExportPending);
+                for (int i = 0; i < 100 && !File.Exists(argumentFile); i++)
+                    System.Threading.Thread.Sleep(50);
+                Assert.Equal(path, File.ReadAllText(argumentFile).Trim());
+                // With the extension's dot hidden the path has no extension, so the writer takes it for a folder and adds its default name.
+                Assert.Equal(84 + 12 * 50, new FileInfo(exporter.GetSourcePath()).Length);
+                File.Delete(exporter.GetSourcePath());
+            }
+            finally
+            {
+                ToolbarCommands.StlLinkExport.IsExportPending = false;
+                PrintSession.SetActiveOverlay(null);
+                AppBootstrap.SetLogger(before);
+            }
+        });
     }
 
     [Fact]
