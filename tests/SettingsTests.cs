@@ -1045,4 +1045,33 @@ public class SettingsTests
             settings.WorkFlows = before;
         }
     }
+
+    [Fact]
+    public void ApplyingAWorkflowShowsItsStepsWithTheFirstSelected()
+    {
+        StartWithMachine();
+        FSettings settings = PrintSession.GetAppSettings();
+        List<FWorkFlow> before = settings.WorkFlows;
+        var workflow = new FWorkFlow("wf", true);
+        settings.WorkFlows = new List<FWorkFlow> { workflow };
+        MainPresenter presenter = AppBootstrap.GetMainForm();
+        AppBootstrap.SetMainForm(new MainPresenter(AppBootstrap.ResourceProvider.GetCache()));
+        try
+        {
+            // As the workflow menu's button applies it.
+            PrintSession.SetWorkflow(workflow);
+
+            var steps = AppBootstrap.GetMainForm().Sidebar.Overlays().OfType<ItemGroupControl>().Single(g => g.GetKind() == StringPool.GetString(313616200));
+            var buttons = (List<ToggleButton>)typeof(ItemGroupControl).GetField("items", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(steps);
+            Assert.Equal(workflow.Steps.Select(s => s.Name), buttons.Select(b => b.Caption));
+            Assert.Equal(new[] { true }.Concat(Enumerable.Repeat(false, buttons.Count - 1)), buttons.Select(b => b.IsChecked()));
+            Assert.Same(workflow.Steps[0], PrintSession.CurrentStep);
+        }
+        finally
+        {
+            PrintSession.SetWorkflow(null);
+            settings.WorkFlows = before;
+            AppBootstrap.SetMainForm(presenter);
+        }
+    }
 }

@@ -974,6 +974,20 @@ internal sealed class MainPresenter
 
     public void RefreshView() => ResetEditorState();
 
+    /// <summary>
+    /// What a step change needs: the commands' states and the 3D view. Unlike ResetEditorState it
+    /// does not rebuild the workflow menu, which sets the workflow again.
+    /// </summary>
+    public void RefreshStep()
+    {
+        foreach (DocumentBase uiComponent in uiElements)
+        {
+            uiComponent.Refresh();
+        }
+
+        ThreeDLayoutChange(new ToggleOptions(true, false, false, true, false, true));
+    }
+
     public void ResetHostLayout()
     {
         guiBridge.RefreshLayout();

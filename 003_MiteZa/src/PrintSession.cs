@@ -708,7 +708,7 @@ internal static class PrintSession
         {
             DebugDraw.LogDebugOutput(StringPool.GetString(313761192) + index.ToString());
         }
-        AppBootstrap.GetMainForm().ResetEditorState();
+        AppBootstrap.GetMainForm().RefreshStep();
         AppBootstrap.GetMainForm().Sidebar.SetActivePanel(index);
     }
 
