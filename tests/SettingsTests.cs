@@ -949,10 +949,15 @@ public class SettingsTests
         previous.AutoSaveEveryMinutes = 37;
         bool asked = false;
         FSettings reset;
+        ActionLog logger = AppBootstrap.GetLogger();
+        AppBootstrap.SetLogger(new RecordingLog { Reply = true });
+        MainPresenter presenter = AppBootstrap.GetMainForm();
+        AppBootstrap.SetMainForm(new MainPresenter(AppBootstrap.ResourceProvider.GetCache()));
         try
         {
-            // The language dialog is answered once up.
-            Program.AnswerDialogs(() => SettingsManager.ResetSettings(true), dialog =>
+            // The command's two questions (reset? keep the machines?) are answered yes, the language
+            // dialog once up.
+            Program.AnswerDialogs(() => ToolbarCommands.ResetConfiguration.RaiseChanged(), dialog =>
             {
                 asked = true;
                 // The user keeps the language and picks the package list's second entry.
@@ -963,6 +968,8 @@ public class SettingsTests
         }
         finally
         {
+            AppBootstrap.SetLogger(logger);
+            AppBootstrap.SetMainForm(presenter);
             File.Copy(copy, path, true);
             PrintSession.SetAppSettings(previous);
             previous.AutoSaveEveryMinutes = SettingsManager.LoadSettings(path).AutoSaveEveryMinutes;
