@@ -949,10 +949,15 @@ public class SettingsTests
         previous.AutoSaveEveryMinutes = 37;
         bool asked = false;
         FSettings reset;
+        ActionLog logger = AppBootstrap.GetLogger();
+        AppBootstrap.SetLogger(new RecordingLog { Reply = true });
+        MainPresenter presenter = AppBootstrap.GetMainForm();
+        AppBootstrap.SetMainForm(new MainPresenter(AppBootstrap.ResourceProvider.GetCache()));
         try
         {
-            // The language dialog is answered once up.
-            Program.AnswerDialogs(() => SettingsManager.ResetSettings(true), dialog =>
+            // The command's two questions (reset? keep the machines?) are answered yes, the language
+            // dialog once up.
+            Program.AnswerDialogs(() => ToolbarCommands.ResetConfiguration.RaiseChanged(), dialog =>
             {
                 asked = true;
                 // The user keeps the language and picks the package list's second entry.
@@ -963,6 +968,8 @@ public class SettingsTests
         }
         finally
         {
+            AppBootstrap.SetLogger(logger);
+            AppBootstrap.SetMainForm(presenter);
             File.Copy(copy, path, true);
             PrintSession.SetAppSettings(previous);
             previous.AutoSaveEveryMinutes = SettingsManager.LoadSettings(path).AutoSaveEveryMinutes;
@@ -1043,6 +1050,35 @@ public class SettingsTests
         finally
         {
             settings.WorkFlows = before;
+        }
+    }
+
+    [Fact]
+    public void ApplyingAWorkflowShowsItsStepsWithTheFirstSelected()
+    {
+        StartWithMachine();
+        FSettings settings = PrintSession.GetAppSettings();
+        List<FWorkFlow> before = settings.WorkFlows;
+        var workflow = new FWorkFlow("wf", true);
+        settings.WorkFlows = new List<FWorkFlow> { workflow };
+        MainPresenter presenter = AppBootstrap.GetMainForm();
+        AppBootstrap.SetMainForm(new MainPresenter(AppBootstrap.ResourceProvider.GetCache()));
+        try
+        {
+            // As the workflow menu's button applies it.
+            PrintSession.SetWorkflow(workflow);
+
+            var steps = AppBootstrap.GetMainForm().Sidebar.Overlays().OfType<ItemGroupControl>().Single(g => g.GetKind() == StringPool.GetString(313616200));
+            var buttons = (List<ToggleButton>)typeof(ItemGroupControl).GetField("items", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(steps);
+            Assert.Equal(workflow.Steps.Select(s => s.Name), buttons.Select(b => b.Caption));
+            Assert.Equal(new[] { true }.Concat(Enumerable.Repeat(false, buttons.Count - 1)), buttons.Select(b => b.IsChecked()));
+            Assert.Same(workflow.Steps[0], PrintSession.CurrentStep);
+        }
+        finally
+        {
+            PrintSession.SetWorkflow(null);
+            settings.WorkFlows = before;
+            AppBootstrap.SetMainForm(presenter);
         }
     }
 }
