@@ -45,15 +45,7 @@ public class StartTests
         IEditorHost host = AppBootstrap.ResourceProvider.GetCache();
         var form = (MainForm)host;
         AppBootstrap.SetMainForm(new MainPresenter(host));
-        // A tetrahedron laid on the platform as FinalizeImport lays an import there, not selected.
-        var importer = new ObjImporter(null, null, "keys");
-        importer.SetFileName("keys");
-        using (var reader = new StreamReader(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("v 0 0 0\nv 5 0 0\nv 0 5 0\nv 0 0 5\nf 1 3 2\nf 1 2 4\nf 2 3 4\nf 1 4 3\n"))))
-            importer.ParseObj(reader);
-        AppBootstrap.Headless = true;
-        importer.OnCompleted();
-        importer.FinalizeImport();
-        AppBootstrap.Headless = false;
+        Tetrahedron("keys");
         try
         {
             ToolbarCommands.DeselectAll.ClearSelection(false);
@@ -80,6 +72,19 @@ public class StartTests
         }
     }
 
+    /// <summary>A tetrahedron laid on the platform as FinalizeImport lays an import there (an undo step), not selected.</summary>
+    private static void Tetrahedron(string name)
+    {
+        var importer = new ObjImporter(null, null, name);
+        importer.SetFileName(name);
+        using (var reader = new StreamReader(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("v 0 0 0\nv 5 0 0\nv 0 5 0\nv 0 0 5\nf 1 3 2\nf 1 2 4\nf 2 3 4\nf 1 4 3\n"))))
+            importer.ParseObj(reader);
+        AppBootstrap.Headless = true;
+        importer.OnCompleted();
+        importer.FinalizeImport();
+        AppBootstrap.Headless = false;
+    }
+
     [Fact]
     public void TheWindowBuildsToolbarsMenusAndShortcutsFromTheRegisteredCommands()
     {
@@ -89,7 +94,7 @@ public class StartTests
         List<FToolbar> toolbars = settings.ToolBars;
         bool setUp = settings.ToolBarIsSetup;
         FKey key = ToolbarCommands.SaveAs.Key();
-        ToolbarDefinition group = RegisterGroup();
+        ToolbarDefinition group = RegisterGroup(ToolbarCommands.Save, ToolbarCommands.SaveAs);
         IEditorHost host = AppBootstrap.ResourceProvider.GetCache();
         var form = (MainForm)host;
         try
@@ -131,10 +136,53 @@ public class StartTests
     }
 
     [Fact]
+    public void ControlZPressedInTheWindowRunsUndoOnly()
+    {
+        Program.StartBehindTheChecks();
+        MainPresenter before = AppBootstrap.GetMainForm();
+        FSettings settings = PrintSession.GetAppSettings();
+        List<FToolbar> toolbars = settings.ToolBars;
+        bool setUp = settings.ToolBarIsSetup;
+        RegisterGroup(ToolbarCommands.Undo, ToolbarCommands.Redo);
+        var form = (MainForm)AppBootstrap.ResourceProvider.GetCache();
+        try
+        {
+            // First setup: the group's toolbar with the commands' default shortcuts, which the window's start loads.
+            settings.ToolBars = new List<FToolbar>();
+            settings.ToolBarIsSetup = false;
+            ToolbarCommands.InitializeToolBars(settings);
+            SettingsManager.SaveSettings(settings, string.Empty);
+            AppBootstrap.SetMainForm(new MainPresenter(form));
+            form.Show();
+            Application.DoEvents();
+            Tetrahedron("undo");
+            ((Control)typeof(MainForm).GetField("viewport", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Focus();
+            Application.DoEvents();
+            typeof(MainForm).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { new Message(), Keys.Control | Keys.Z });
+
+            // The import is undone and not redone.
+            Assert.Empty(PrintSession.Models);
+            Assert.Equal(1, PrintSession.ActiveDocument.GetRedoCount());
+        }
+        finally
+        {
+            PrintSession.Models.Clear();
+            PrintSession.ActiveDocument = new UndoHistory();
+            form.Close();
+            AppBootstrap.SetMainForm(before);
+            settings.ToolBars = toolbars;
+            settings.ToolBarIsSetup = setUp;
+            SettingsManager.SaveSettings(settings, string.Empty);
+            PrintSession.SetAppSettings(settings);
+            RestoreCommands();
+        }
+    }
+
+    [Fact]
     public void StoredToolbarsKeepOnlyRegisteredCommandsAndTheirShortcutsStayPaired()
     {
         Program.StartBehindTheChecks();
-        RegisterGroup();
+        RegisterGroup(ToolbarCommands.Save, ToolbarCommands.SaveAs);
         string file = Path.Combine(Path.GetTempPath(), "a2-toolbars.xml");
         try
         {
@@ -165,15 +213,15 @@ public class StartTests
     private static object savedGroups, savedFlat;
 
     /// <summary>
-    /// One group (save, save as) as initcommandsLists fills its lists behind its licence check, shown as a tool
+    /// One group of the commands given as initcommandsLists fills its lists behind its licence check, shown as a tool
     /// strip and a menu; RestoreCommands puts the lists found before back.
     /// </summary>
-    private static ToolbarDefinition RegisterGroup()
+    private static ToolbarDefinition RegisterGroup(params DocumentBase[] commands)
     {
         savedGroups = GroupsField.GetValue(null);
         savedFlat = FlatField.GetValue(null);
         var group = new ToolbarDefinition(StringPool.GetString(313782801), true, true, false, true);
-        group.GetSubItems().AddRange(new DocumentBase[] { ToolbarCommands.Save, ToolbarCommands.SaveAs });
+        group.GetSubItems().AddRange(commands);
         group.GetSubItems().ForEach(c => c.SetPrintable(true));
         Program.RegisterCommands(group.GetSubItems().ToArray());
         GroupsField.SetValue(null, new List<ToolbarDefinition> { group });
