@@ -179,6 +179,33 @@ public class StartTests
     }
 
     [Fact]
+    public void ARightDragInTheStartViewTurnsTheCamera()
+    {
+        Program.StartBehindTheChecks();
+        MainPresenter before = AppBootstrap.GetMainForm();
+        var form = (MainForm)AppBootstrap.ResourceProvider.GetCache();
+        AppBootstrap.SetMainForm(new MainPresenter(form));
+        try
+        {
+            form.Show();
+            Application.DoEvents();
+            Assert.Equal(ViewMode2.Perspective, PrintSession.SupportMode);
+            var viewport = (Control)typeof(MainForm).GetField("viewport", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            Vector32 eye = PrintSession.SliceTop;
+            foreach (var (name, x) in new[] { ("OnMouseDown", 100), ("OnMouseMove", 160), ("OnMouseUp", 160) })
+                typeof(GlViewport).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(viewport, new object[] { new MouseEventArgs(MouseButtons.Right, 1, x, 100, 0) });
+
+            Assert.NotEqual(eye, PrintSession.SliceTop);
+        }
+        finally
+        {
+            form.Close();
+            AppBootstrap.SetMainForm(before);
+            ToolbarCommands.DefaultView.ResetCamera(null, null);
+        }
+    }
+
+    [Fact]
     public void StoredToolbarsKeepOnlyRegisteredCommandsAndTheirShortcutsStayPaired()
     {
         Program.StartBehindTheChecks();

@@ -131,17 +131,19 @@ public enum HoverState
 
 /// <summary>
 /// Camera view / view mode of the scene (PrintSession.SupportMode) and of rendered views.
-/// None and Undefined mean no view (MpExtensions.IsValidValue).
 /// </summary>
 public enum ViewMode2
 {
-    None,
-    Undefined,
-    Normal,
+    // MpExtensions.IsValidValue takes None and Undefined for the free-camera views, the ones not
+    // fixed along an axis: the perspective view (the start's; the default, in which OrientFaceTool
+    // sizes its arrow by the eye's distance) and the isometric one.
     Perspective,
+    None = Perspective,
+    Normal,
     Orthographic,
     Orbit,
     Isometric,
+    Undefined = Isometric,
     Top,
     Bottom,
     Left,
