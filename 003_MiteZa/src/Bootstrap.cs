@@ -19,6 +19,7 @@ public static class Bootstrap
         Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
         Application.ThreadException +=
             new System.Threading.ThreadExceptionEventHandler(CrashReporter.OnThreadException);
+        AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CrashReporter.OnUnhandledException);
         ServiceFactory serviceFactory = new ServiceFactory();
         IServiceFactory factory = new ServiceFactoryImpl();
         // OpenTK 2.0.0 comes without its GL control, so the view has no GL context: the GL calls go to
