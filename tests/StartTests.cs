@@ -192,8 +192,13 @@ public class StartTests
             Assert.Equal(ViewMode2.Perspective, PrintSession.SupportMode);
             var viewport = (Control)typeof(MainForm).GetField("viewport", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
             Vector32 eye = PrintSession.SliceTop;
-            foreach (var (name, x) in new[] { ("OnMouseDown", 100), ("OnMouseMove", 160), ("OnMouseUp", 160) })
+            // Pressed and moved, as a hand moves: the view takes a move 40 ms after the one before at the earliest.
+            // (A release would run the licence-expiry check, which ends the process once an earlier test's import set a deadline.)
+            foreach (var (name, x) in new[] { ("OnMouseDown", 100), ("OnMouseMove", 160) })
+            {
+                System.Threading.Thread.Sleep(50);
                 typeof(GlViewport).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(viewport, new object[] { new MouseEventArgs(MouseButtons.Right, 1, x, 100, 0) });
+            }
 
             Assert.NotEqual(eye, PrintSession.SliceTop);
         }
