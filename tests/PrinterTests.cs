@@ -524,7 +524,9 @@ public class PrinterConnectionTests
             WithNanoDlpPanel(address, panel =>
             {
                 var label = (StatusLabel)Field(panel, "profileInfoLabel");
-                Click(panel, "OnLoadProfilesClick", () => !string.IsNullOrEmpty(label.Caption));
+                var button = (IFileEntry)Field(panel, "loadProfilesButton");
+                // Until the load has ended (its button's caption is back) the dialog stays open.
+                Click(panel, "OnLoadProfilesClick", () => !string.IsNullOrEmpty(label.Caption) && button.GetFileName() == ResourceStrings.ResourceString313701727());
                 info = label.Caption;
             });
             return info;
