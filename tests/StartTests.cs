@@ -89,49 +89,29 @@ public class StartTests
     public void TheWindowBuildsToolbarsMenusAndShortcutsFromTheRegisteredCommands()
     {
         Program.StartBehindTheChecks();
-        MainPresenter before = AppBootstrap.GetMainForm();
-        FSettings settings = PrintSession.GetAppSettings();
-        List<FToolbar> toolbars = settings.ToolBars;
-        bool setUp = settings.ToolBarIsSetup;
         FKey key = ToolbarCommands.SaveAs.Key();
         ToolbarDefinition group = RegisterGroup(ToolbarCommands.Save, ToolbarCommands.SaveAs);
-        IEditorHost host = AppBootstrap.ResourceProvider.GetCache();
-        var form = (MainForm)host;
         try
         {
-            // First setup gives the group's toolbar; the user adds one of their own, save-as with a shortcut,
-            // and the stored settings are what the window's start loads.
-            settings.ToolBars = new List<FToolbar>();
-            settings.ToolBarIsSetup = false;
-            ToolbarCommands.InitializeToolBars(settings);
-            settings.ToolBars.Add(new FToolbar("mine") { ShowInToolbar = true, CommandsIds = { ToolbarCommands.SaveAs.Title() }, FShortCuts = { "Control+Shift+F2" } });
-            SettingsManager.SaveSettings(settings, string.Empty);
-            AppBootstrap.SetMainForm(new MainPresenter(host));
-            form.Show();
-            Application.DoEvents();
-
-            var panel = ((ToolStripContainer)typeof(MainForm).GetField("toolStripContainer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).TopToolStripPanel;
-            var strips = panel.Controls.OfType<ToolStrip>().Where(s => !(s is MenuStrip)).Select(s => s.Items.Cast<ToolStripItem>().Select(b => (string)b.Tag).ToList()).ToList();
-            Assert.Contains(strips, t => t.SequenceEqual(new[] { ToolbarCommands.Save.Title(), ToolbarCommands.SaveAs.Title() }));
-            Assert.Contains(strips, t => t.SequenceEqual(new[] { ToolbarCommands.SaveAs.Title() }));
-            var menu = (ToolStripMenuItem)panel.Controls.OfType<MenuStrip>().Single().Items[0];
-            Assert.Equal(Localizer.Localize(group.GetTitle()), menu.Text);
-            var items = menu.DropDownItems.OfType<ToolStripMenuItem>().ToList();
-            Assert.Equal(new[] { ToolbarCommands.Save.Title(), ToolbarCommands.SaveAs.Title() }, items.Select(i => (string)i.Tag));
-            // The user's shortcut is the command's key and the menu shows it.
-            Assert.Equal(FKey.Control | FKey.Shift | FKey.F2, ToolbarCommands.SaveAs.Key());
-            Assert.Equal(Keys.Control | Keys.Shift | Keys.F2, items[1].ShortcutKeys);
+            // The user adds a toolbar of their own, save-as with a shortcut.
+            InTheWindowWithItsToolbars(settings => settings.ToolBars.Add(new FToolbar("mine") { ShowInToolbar = true, CommandsIds = { ToolbarCommands.SaveAs.Title() }, FShortCuts = { "Control+Shift+F2" } }), form =>
+            {
+                var panel = ((ToolStripContainer)typeof(MainForm).GetField("toolStripContainer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).TopToolStripPanel;
+                var strips = panel.Controls.OfType<ToolStrip>().Where(s => !(s is MenuStrip)).Select(s => s.Items.Cast<ToolStripItem>().Select(b => (string)b.Tag).ToList()).ToList();
+                Assert.Contains(strips, t => t.SequenceEqual(new[] { ToolbarCommands.Save.Title(), ToolbarCommands.SaveAs.Title() }));
+                Assert.Contains(strips, t => t.SequenceEqual(new[] { ToolbarCommands.SaveAs.Title() }));
+                var menu = (ToolStripMenuItem)panel.Controls.OfType<MenuStrip>().Single().Items[0];
+                Assert.Equal(Localizer.Localize(group.GetTitle()), menu.Text);
+                var items = menu.DropDownItems.OfType<ToolStripMenuItem>().ToList();
+                Assert.Equal(new[] { ToolbarCommands.Save.Title(), ToolbarCommands.SaveAs.Title() }, items.Select(i => (string)i.Tag));
+                // The user's shortcut is the command's key and the menu shows it.
+                Assert.Equal(FKey.Control | FKey.Shift | FKey.F2, ToolbarCommands.SaveAs.Key());
+                Assert.Equal(Keys.Control | Keys.Shift | Keys.F2, items[1].ShortcutKeys);
+            });
         }
         finally
         {
-            form.Close();
-            AppBootstrap.SetMainForm(before);
             ToolbarCommands.SaveAs.SetKey(key);
-            settings.ToolBars = toolbars;
-            settings.ToolBarIsSetup = setUp;
-            SettingsManager.SaveSettings(settings, string.Empty);
-            PrintSession.SetAppSettings(settings);
-            RestoreCommands();
         }
     }
 
@@ -139,35 +119,54 @@ public class StartTests
     public void ControlZPressedInTheWindowRunsUndoOnly()
     {
         Program.StartBehindTheChecks();
+        RegisterGroup(ToolbarCommands.Undo, ToolbarCommands.Redo);
+        InTheWindowWithItsToolbars(settings => { }, form =>
+        {
+            try
+            {
+                Tetrahedron("undo");
+                ((Control)typeof(MainForm).GetField("viewport", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Focus();
+                Application.DoEvents();
+                typeof(MainForm).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { new Message(), Keys.Control | Keys.Z });
+
+                // The import is undone and not redone.
+                Assert.Empty(PrintSession.Models);
+                Assert.Equal(1, PrintSession.ActiveDocument.GetRedoCount());
+            }
+            finally
+            {
+                // Nothing left to save, so closing the window asks nothing.
+                PrintSession.Models.Clear();
+                PrintSession.ActiveDocument = new UndoHistory();
+            }
+        });
+    }
+
+    /// <summary>
+    /// First setup: the registered group's toolbar with the commands' default shortcuts (and what the test adds) stored,
+    /// so the window's start loads them; the window shown for the job, then closed, the settings and commands put back.
+    /// </summary>
+    private static void InTheWindowWithItsToolbars(Action<FSettings> add, Action<MainForm> job)
+    {
         MainPresenter before = AppBootstrap.GetMainForm();
         FSettings settings = PrintSession.GetAppSettings();
         List<FToolbar> toolbars = settings.ToolBars;
         bool setUp = settings.ToolBarIsSetup;
-        RegisterGroup(ToolbarCommands.Undo, ToolbarCommands.Redo);
         var form = (MainForm)AppBootstrap.ResourceProvider.GetCache();
         try
         {
-            // First setup: the group's toolbar with the commands' default shortcuts, which the window's start loads.
             settings.ToolBars = new List<FToolbar>();
             settings.ToolBarIsSetup = false;
             ToolbarCommands.InitializeToolBars(settings);
+            add(settings);
             SettingsManager.SaveSettings(settings, string.Empty);
             AppBootstrap.SetMainForm(new MainPresenter(form));
             form.Show();
             Application.DoEvents();
-            Tetrahedron("undo");
-            ((Control)typeof(MainForm).GetField("viewport", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Focus();
-            Application.DoEvents();
-            typeof(MainForm).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { new Message(), Keys.Control | Keys.Z });
-
-            // The import is undone and not redone.
-            Assert.Empty(PrintSession.Models);
-            Assert.Equal(1, PrintSession.ActiveDocument.GetRedoCount());
+            job(form);
         }
         finally
         {
-            PrintSession.Models.Clear();
-            PrintSession.ActiveDocument = new UndoHistory();
             form.Close();
             AppBootstrap.SetMainForm(before);
             settings.ToolBars = toolbars;
