@@ -104,7 +104,7 @@ public class SupportTests : IDisposable
     {
         StlModel part = RaisedPart();
         EnsureMainWindow();
-        // No tool active: the window starts in the select tool, in which Generate only adds points to the picked regions.
+        // No tool left active by an earlier test: inside the pick-regions tools Generate only adds points to the picked regions.
         PrintSession.ResetActiveTool();
         ToolbarCommands.Support.RaiseChanged();
         var panel = Assert.IsType<SupportController>(AppBootstrap.GetMainForm().GetCurrentTool());
