@@ -334,13 +334,19 @@ public class PrinterConnectionTests
     {
         // A user's click reaches a button only while the page's window is enabled.
         Assert.True(!(page is ControlPanelBase panel) || ((System.Windows.Forms.Control)panel.baseControl).Enabled, handler + ": window disabled");
+        Await(() => page.GetType().GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, new object[] { page, EventArgs.Empty }), done, handler);
+    }
+
+    /// <summary>Runs what a click or a close starts, then what it awaits, as the UI thread would (see Click).</summary>
+    private static void Await(Action act, Func<bool> done, string what)
+    {
         var previous = System.Threading.SynchronizationContext.Current;
         bool autoInstall = System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall;
         System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
         System.Threading.SynchronizationContext.SetSynchronizationContext(UiThread);
         try
         {
-            page.GetType().GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, new object[] { page, EventArgs.Empty });
+            act();
             for (int i = 0; i < 1000 && !done(); i++)
             {
                 System.Windows.Forms.Application.DoEvents();
@@ -353,7 +359,7 @@ public class PrinterConnectionTests
             System.Threading.SynchronizationContext.SetSynchronizationContext(previous);
             System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = autoInstall;
         }
-        Assert.True(done(), handler + string.Join("|", ((RecordingLog)AppBootstrap.GetLogger()).Messages));
+        Assert.True(done(), what + string.Join("|", ((RecordingLog)AppBootstrap.GetLogger()).Messages));
     }
 
     private static readonly PostedWork UiThread = new PostedWork();
@@ -425,6 +431,7 @@ public class PrinterConnectionTests
     [Fact]
     public void G2_PrinterControlPanelShowsTheMiiCraftStatusAndStartsAndStopsThePrint()
     {
+        Program.StartBehindTheChecks();
         if (AppBootstrap.GetMainForm() == null)
             AppBootstrap.SetMainForm(new MainPresenter(AppBootstrap.ResourceProvider.GetCache()));
         using (var printer = new MiteZa.Stubs.MiiCraftPrinter { State = 1, JobName = "miteza-job", CuringTime = 5 })
@@ -432,9 +439,9 @@ public class PrinterConnectionTests
             {
                 ToolbarCommands.PrintChecks.RaiseChanged(EventArgs.Empty);
                 var page = Assert.IsType<MachinePageViewModel>(AppBootstrap.GetMainForm().GetCurrentTool());
+                var connector = (DeviceConnectorBase)Field(page, "connector");
                 try
                 {
-                    var connector = (DeviceConnectorBase)Field(page, "connector");
                     var status = (StatusLabel)Field(page, "statusLabel");
                     Click(page, "OnConnectClick", connector.IsConnected);
                     // The connect reads the status before it counts as connected; the refresh button
@@ -455,7 +462,13 @@ public class PrinterConnectionTests
                 }
                 finally
                 {
-                    AppBootstrap.GetMainForm().CloseActiveTool();
+                    // Closed while connected, the page leaves the message bus at once (a later machine change would reach
+                    // its disposed controls), then its disconnect ends while the printer still answers.
+                    Await(() =>
+                    {
+                        AppBootstrap.GetMainForm().CloseActiveTool();
+                        Assert.Equal(0, MessageBus.GetInstance().CountByToken(page.GetInstanceId()));
+                    }, () => !connector.IsConnected(), "close");
                 }
             });
     }

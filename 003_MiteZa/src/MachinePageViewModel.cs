@@ -788,10 +788,12 @@ internal sealed class MachinePageViewModel : ComponentBase {
     }
     /// <summary>
     /// An open connection is closed before base disposal; since the method is async void,
-    /// base.Dispose runs only after the disconnect completes and the caller does not wait for it.
+    /// base.Dispose runs only after the disconnect completes and the caller does not wait for it,
+    /// so the page leaves the message bus first: a machine change no longer reaches its disposed controls.
     /// </summary>
     public override async void Dispose()
     {
+        MessageBus.GetInstance().UnsubscribeByToken(GetInstanceId());
         if (connector != null)
         {
             if (connector.IsConnected())
