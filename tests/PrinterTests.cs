@@ -412,20 +412,24 @@ public class PrinterConnectionTests
         string job = Path.Combine(Path.GetTempPath(), "miteza-page-job" + StringPool.GetString(313629928));
         File.WriteAllBytes(job, new byte[] { 5, 6, 7 });
         using (var printer = new MiteZa.Stubs.MiiCraftPrinter())
-            WithMiiCraftMachine(printer, machine =>
+            WithMiiCraftMachine(printer, machine => Program.AnswerDialogs(() => ToolbarCommands.GenericDeviceConnector.SendPrintJob(job), dialog =>
             {
-                // As GenericDeviceConnectorCommand.SendPrintJob builds it, without showing it.
-                DeviceConnectorBase connector = DeviceConnectorBase.CreateConnector(machine.DeviceConnectorType);
-                var page = new PrinterConnectPage(AppBootstrap.ResourceProvider.GetPathProvider(), AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313651143), true), connector, job);
+                // The dialog SendPrintJob shows: Connect, then Upload, pressed in it; it stays open and fits on the screen.
+                var page = (PrinterConnectPage)((Delegate)Field(dialog, "clicked")).Target;
+                var connector = (DeviceConnectorBase)Field(page, "connector");
                 var upload = (IFileEntry)Field(page, "uploadButton");
+                Func<bool> shown = () => ((System.Windows.Forms.Control)upload).Visible && dialog.Height <= System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height;
 
                 // The connect command ends when the page's controls are set back after it.
                 Click(page, "OnConnectClick", () => connector.IsConnected() && !(bool)Field(page, "busy"));
+                Assert.True(shown(), dialog.Bounds.ToString());
                 Click(page, "OnUploadClick", () => upload.GetFileName() == ResourceStrings.GetString107());
+                Assert.True(shown(), dialog.Bounds.ToString());
 
                 Assert.Equal(new byte[] { 5, 6, 7 }, printer.Files[Path.GetFileName(job)].Value);
                 Assert.Equal(connector.GetStatus().ToString(), ((TextBox2)Field(page, "statusTextBox")).GetText());
-            });
+                return false;
+            }));
     }
 
     [Fact]

@@ -175,10 +175,12 @@ public class SliceTests : IDisposable
         ActionLog before = AppBootstrap.GetLogger();
         AppBootstrap.SetLogger(new RecordingLog());
         AppBootstrap.Headless = true;
+        var bounds = System.Drawing.Rectangle.Empty;
         try
         {
             Program.AnswerDialogs(() => ToolbarCommands.Slice.RaiseChanged(), dialog =>
             {
+                bounds = dialog.Bounds;
                 dialog.DialogResult = System.Windows.Forms.DialogResult.OK;
                 for (int i = 0; i < 600 && PrintSession.GetActiveOverlay() != null; i++)
                     System.Threading.Thread.Sleep(100);
@@ -192,6 +194,8 @@ public class SliceTests : IDisposable
             AppBootstrap.SetLogger(before);
             (settings.DefaultSliceFolder, machine.SliceFileName) = saved;
         }
+        // The whole dialog, its start (OK) button included, fits on the screen (where it stands is the window manager's).
+        Assert.True(bounds.Height <= System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height, bounds.ToString());
         // The job's folder and its ten layer files, numbered after the placeholder.
         Assert.Single(Directory.GetDirectories(folder));
         Assert.Equal(10, Directory.GetFiles(folder, "*" + StringPool.GetString(313569855) + "*").Length);

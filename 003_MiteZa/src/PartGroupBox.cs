@@ -38,16 +38,20 @@ public sealed class PartGroupBox : GroupBox, Label2, IItemContainer, INamedObjec
     public void AddChild(INamedObject v)
     {
         // A ColumnPanel makes the box taller by that panel's own order value, which is its height
-        // here, and is padded with blank cells before being added.
+        // here, and is padded with blank cells before being added. It is docked to the top, not
+        // filling the box: under Mono a filling auto-size table in an auto-size box grows with
+        // every layout pass.
         if (v is ColumnPanel)
         {
             SetOrder(GetOrder() + v.GetOrder());
             ((ColumnPanel)v).AddBlankCells();
+            ((ColumnPanel)v).Dock = DockStyle.Top;
         }
 
         // Adds the child to the WinForms controls and to the children list together, so the two
-        // stay in step.
+        // stay in step; docking takes the children in the order they were added.
         Controls.Add((Control)v);
+        ((Control)v).BringToFront();
         GetChildren().Add(v);
     }
 
