@@ -319,6 +319,7 @@ public class ImportExportTests : IDisposable
     [Fact]
     public void ExportSlcAndImportIt()
     {
+        Program.StartBehindTheChecks();
         var s = PrintSession.GetAppSettings().ImportSlcSettings;
         Assert.True(0 < RoundTrip(p => new SlcExportJob(null, null, p, PrintSession.GetAppSettings().ExportSlcSettings, false), ".slc",
             (cb, p) => new SliceFileImporter(cb, FileImportExport.ReportLocation, p, !s.ImportSLC, s.XYResolution, s.KeepSLCFile, s.ReduceMesh, (int)s.ReduceMeshPct, s.UseMultiThreading, s.SplitIntoSeperateParts), Layers));
@@ -327,6 +328,7 @@ public class ImportExportTests : IDisposable
     [Fact]
     public void ImportSvgSliceStack()
     {
+        Program.StartBehindTheChecks();
         // The exporter writes its markup as hidden strings, so the stack is made here with the names the importer compares.
         Func<int, string> h = StringPool.GetString;
         string square = string.Join(h(313760837), new[] { "0,0", "10,0", "10,10", "0,10" });
@@ -482,6 +484,7 @@ public class ImportExportTests : IDisposable
     [Fact]
     public void ImportCliSliceStack()
     {
+        Program.StartBehindTheChecks();
         // A binary CLI: text header, then per layer a layer-start command (127, z) and a polyline (130, id, dir, n, n points).
         string path = TempFile(".cli");
         using (var w = new BinaryWriter(File.Create(path)))

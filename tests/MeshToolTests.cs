@@ -716,14 +716,19 @@ public class MeshToolTests : IDisposable
         SlcPart(0, 5);
         var slc = PrintSession.Models.Single();
         var layer = (GeometryLayer2)slc.GetChildren().Single();
-        Run(ToolbarCommands.SliceCurveJoin);
-        var tool = (SelectionTool)PrintSession.ActiveTool;
-        // A click on the first curve of the lowest layer, as ClickHandler hands it on; Enter submits.
-        MessageBus.GetInstance().Publish(new TileRecord2(0, 0, 0, slc, layer.GetFlags(), new ValueRange(new Vector32(1, 0, 5), new Vector32(0, 0, -1))));
-        Assert.Single(tool.SelectedItems);
-        tool.GetOnEnter()();
-        Assert.Equal(new[] { 1, 2, 2 }, layer.GetLayers().Values.Select(curves => curves.Count));
-        Assert.False(PrintSession.IsActiveTool(typeof(SelectionTool)));
+        var form = ShowWindow();
+        try
+        {
+            Run(ToolbarCommands.SliceCurveJoin);
+            var tool = (SelectionTool)PrintSession.ActiveTool;
+            // A click on the first curve of the lowest layer, as ClickHandler hands it on; Enter submits.
+            MessageBus.GetInstance().Publish(new TileRecord2(0, 0, 0, slc, layer.GetFlags(), new ValueRange(new Vector32(1, 0, 5), new Vector32(0, 0, -1))));
+            Assert.Single(tool.SelectedItems);
+            tool.GetOnEnter()();
+            Assert.Equal(new[] { 1, 2, 2 }, layer.GetLayers().Values.Select(curves => curves.Count));
+            Assert.False(PrintSession.IsActiveTool(typeof(SelectionTool)));
+        }
+        finally { CloseWindow(form); }
     }
 
     [Fact]
@@ -746,12 +751,17 @@ public class MeshToolTests : IDisposable
         SlcPart(0);
         var slc = PrintSession.Models.Single();
         var layer = (GeometryLayer2)slc.GetChildren().Single();
-        Run(ToolbarCommands.SliceCurveJoin);
-        var tool = (SelectionTool)PrintSession.ActiveTool;
-        for (int i = 0; i < 2; i++)
-            MessageBus.GetInstance().Publish(new TileRecord2(0, 0, 0, slc, layer.GetFlags() + 2, new ValueRange(new Vector32(1, 0, 5), new Vector32(0, 0, -1))));
-        Assert.Empty(tool.SelectedItems);
-        PrintSession.ResetActiveTool();
-        Assert.All(layer.GetLayers().Values, curves => Assert.Single(curves));
+        var form = ShowWindow();
+        try
+        {
+            Run(ToolbarCommands.SliceCurveJoin);
+            var tool = (SelectionTool)PrintSession.ActiveTool;
+            for (int i = 0; i < 2; i++)
+                MessageBus.GetInstance().Publish(new TileRecord2(0, 0, 0, slc, layer.GetFlags() + 2, new ValueRange(new Vector32(1, 0, 5), new Vector32(0, 0, -1))));
+            Assert.Empty(tool.SelectedItems);
+            PrintSession.ResetActiveTool();
+            Assert.All(layer.GetLayers().Values, curves => Assert.Single(curves));
+        }
+        finally { CloseWindow(form); }
     }
 }

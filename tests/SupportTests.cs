@@ -56,6 +56,8 @@ public class SupportTests : IDisposable
     private static StlModel RaisedPart(params Vector32[] moreBoxes)
     {
         Program.StartBehindTheChecks();
+        // Dispose ends the active tool, which the main window's side bar holds.
+        EnsureMainWindow();
         AppBootstrap.Headless = true;
         PrintSession.Models.Clear();
         var importer = new BoxImporter(new[] { new Vector32(-5f, -5f, 5f), new Vector32(5f, 5f, 7f) }.Concat(moreBoxes).ToArray());
