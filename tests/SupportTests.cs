@@ -105,7 +105,6 @@ public class SupportTests : IDisposable
     public void E1_TheSupportPanelOpensFromItsButtonAndItsGenerateButtonMakesTheSupports()
     {
         StlModel part = RaisedPart();
-        EnsureMainWindow();
         // No tool left active by an earlier test: inside the pick-regions tools Generate only adds points to the picked regions.
         PrintSession.ResetActiveTool();
         ToolbarCommands.Support.RaiseChanged();
@@ -192,7 +191,6 @@ public class SupportTests : IDisposable
     public void E2_ArrayPlacementPutsSupportsAlongThePickedLine()
     {
         StlModel part = RaisedPart();
-        EnsureMainWindow();
         ToolbarCommands.Supports.RaiseChanged();
         PickAndEnter(part, new Vector32(-4f, 0f, 5f), new Vector32(4f, 0f, 5f));
         Assert.True(StructureMembers(part) >= 2);
@@ -207,7 +205,6 @@ public class SupportTests : IDisposable
     public void E3_ManualSupportToolBuildsItsSupportAtThePickedPoints(string type)
     {
         StlModel part = RaisedPart();
-        EnsureMainWindow();
         DocumentBase tool = type == "single" ? ToolbarCommands.SingleSupport : type == "basic" ? ToolbarCommands.BasicSupport : type == "lattice" ? ToolbarCommands.LatticeSupport : type == "internal" ? (DocumentBase)ToolbarCommands.InternalSupport : ToolbarCommands.TreeSupport;
         tool.RaiseChanged();
         PickAndEnter(part, new Vector32(-3f, -3f, 5f), new Vector32(3f, 3f, 5f));
@@ -219,7 +216,6 @@ public class SupportTests : IDisposable
     {
         // The part's underside at z 5, less than two cells (of the default 5.4 mm) above the platform.
         StlModel part = RaisedPart();
-        EnsureMainWindow();
         ToolbarCommands.LatticeSupport.RaiseChanged();
         PickAndEnter(part, new Vector32(-3f, -3f, 5f), new Vector32(3f, 3f, 5f));
         List<BeamNode> nodes = part.GetChildren2().OfType<StructureModel>().Single().GetNodes();
@@ -230,7 +226,6 @@ public class SupportTests : IDisposable
     public void E3_CrossSupportBindsAWallToThePart()
     {
         StlModel part = RaisedPart();
-        EnsureMainWindow();
         ToolbarCommands.CrossSupport.RaiseChanged();
         PickAndEnter(part, new Vector32(-3f, 0f, 5f), new Vector32(3f, 0f, 5f));
         Assert.Contains(part.GetChildren2(), c => c is SupportCrossObject);
@@ -317,7 +312,6 @@ public class SupportTests : IDisposable
     public void E13_PaintedFacesBecomeThePartsSupportRegion()
     {
         StlModel part = RaisedPart();
-        EnsureMainWindow();
         ToolbarCommands.SupportMarker.RaiseChanged();
         // The two triangles of the lower face painted, as the paint tool outlines them; then Enter.
         FoldableMesh mesh = part.GetChildren().First();
@@ -377,7 +371,6 @@ public class SupportTests : IDisposable
     public void E14_SprueToolAttachesItsSprueToThePart(string tool, Type expected)
     {
         StlModel part = RaisedPart();
-        EnsureMainWindow();
         var tools = new Dictionary<string, DocumentBase> { ["bar"] = ToolbarCommands.SprueBar, ["single"] = ToolbarCommands.InfoPanel, ["multi"] = ToolbarCommands.Settings, ["multi feature"] = ToolbarCommands.StartupScreen, ["star"] = ToolbarCommands.SprueStarSettings, ["ring"] = ToolbarCommands.SprueConnection, ["curve"] = ToolbarCommands.Curve, ["reservoir"] = ToolbarCommands.SprueReservoir };
         tools[tool].RaiseChanged();
         PickAndEnter(part, new Vector32(-3f, 0f, 5f), new Vector32(3f, 0f, 5f));
@@ -388,7 +381,6 @@ public class SupportTests : IDisposable
     public void E8_SupportConnectorJoinsTwoPointsOnThePartWithATippedBeam()
     {
         StlModel part = RaisedPart();
-        EnsureMainWindow();
         ToolbarCommands.SupportConnector.RaiseChanged();
         PickAndEnter(part, new Vector32(-3f, 0f, 5f), new Vector32(3f, 0f, 5f));
         Assert.True(StructureMembers(part) >= 2);
@@ -416,7 +408,6 @@ public class SupportTests : IDisposable
     public void E11_ShellSupportCopiesThePickedSupportMemberAcrossThePlane()
     {
         StlModel part = RaisedPart();
-        EnsureMainWindow();
         ToolbarCommands.SingleSupport.RaiseChanged();
         PickAndEnter(part, new Vector32(-3f, 0f, 5f));
         StructureModel structure = part.GetChildren2().OfType<StructureModel>().Single();
@@ -438,7 +429,6 @@ public class SupportTests : IDisposable
     {
         // Two equal boxes, 20 mm apart, as two shells of one part; a single support under the first.
         StlModel part = RaisedPart(new Vector32(15f, -5f, 5f), new Vector32(25f, 5f, 7f));
-        EnsureMainWindow();
         ToolbarCommands.SingleSupport.RaiseChanged();
         PickAndEnter(part, new Vector32(-3f, 0f, 5f));
         StructureModel structure = part.GetChildren2().OfType<StructureModel>().Single();
@@ -545,7 +535,6 @@ public class SupportTests : IDisposable
     public void E12_EyewearEditingStaysClosedOutsideItsWhiteLabel()
     {
         RaisedPart();
-        EnsureMainWindow();
         Assert.NotEqual(MiteZa.WhiteLabel.DordaNor, FWinForms.UiTheme.GetWhiteLabel());
         Assert.False(ToolbarCommands.Eyewear.IsSupported());
         ToolbarCommands.Eyewear.RaiseChanged();
@@ -556,7 +545,6 @@ public class SupportTests : IDisposable
     public void E12_EyewearEditingOpensItsEditorUnderItsWhiteLabel()
     {
         RaisedPart();
-        EnsureMainWindow();
         SceneEditingTests.UnderBrand(MiteZa.WhiteLabel.DordaNor, () =>
         {
             ToolbarCommands.Eyewear.RaiseChanged();
@@ -638,7 +626,6 @@ public class SupportTests : IDisposable
     public void E7_PlatformClosureWithoutAPlatformGeometryOnlyReportsIt()
     {
         RaisedPart();
-        EnsureMainWindow();
         Assert.False(PrintSession.ComponentCache.ContainsKey(PrintSession.GetCurrentBuildPlatform().BpPlatformStlFileName ?? string.Empty));
         var log = new AnsweringLog();
         AppBootstrap.SetLogger(log);
