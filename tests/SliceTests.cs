@@ -481,6 +481,28 @@ public class SliceTests : IDisposable
         }
     }
 
+    /// <summary>F2: a profile without machine energy gives an exponential adaptive exposure past the int range; it is capped.</summary>
+    [Fact]
+    public void F2_AdaptiveExponentialExposureWithoutMachineEnergyIsCapped()
+    {
+        PrintProfile profile = PrintSession.GetCurrentPrintProfile();
+        var (mode, skip, type, energy) = (profile.LayerMode, profile.AdaptiveLayerThicknessSkipBottomLayers, profile.AdaptiveLayerExposureType, profile.ExposureEnergyMachine);
+        (profile.LayerMode, profile.AdaptiveLayerThicknessSkipBottomLayers) = (FLayerMode.AdaptiveOnSurfaceAngle, false);
+        (profile.AdaptiveLayerExposureType, profile.ExposureEnergyMachine) = (AdaptiveLayerExposureType.Exponential, 0f);
+        try
+        {
+            PrintSession.RefreshSliceState();
+            var planner = Assert.IsType<AdaptiveLayerPlanner>(PrintSession.GetSlicer());
+            Assert.Equal(int.MaxValue, planner.GetExposureTime(0, profile, machine));
+        }
+        finally
+        {
+            (profile.LayerMode, profile.AdaptiveLayerThicknessSkipBottomLayers) = (mode, skip);
+            (profile.AdaptiveLayerExposureType, profile.ExposureEnergyMachine) = (type, energy);
+            PrintSession.RefreshSliceState();
+        }
+    }
+
     [Fact]
     public void F6_JobPropertiesShowThePickedJob()
     {

@@ -67,6 +67,13 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
                     GetItems().Add( layer );
                 }
 
+                if ( SelectionHelper.IsOnMainThread() )
+                {
+                    AppBootstrap.GetConfigService().StartJob( LogLevel.ann );
+                    AppBootstrap.GetMainForm().lya( HoverState.Normal );
+                }
+
+                MessageBus.GetInstance().Publish< LayersChangedEvent >( new LayersChangedEvent() );
                 return;
             }
 
@@ -308,8 +315,8 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
             double exposure = 1000d * Math.Exp( thickness / penetrationDepth ) * (dose / machineEnergy) * overCure;
 
             // Very large results are capped before casting to int.
-            if ( exposure > 7.922816251426434e+28 )
-                exposure = 7.922816251426434e+27;
+            if ( exposure > int.MaxValue )
+                exposure = int.MaxValue;
 
             return ( int ) exposure;
         }
