@@ -133,7 +133,7 @@ internal sealed class AmfImporter : ImporterBase {
                     Material material = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Where(document.Materials, m => m.Id == volume.Materialid));
 
                     if (material != null) {
-                        mesh.SetColorClamped(new SkiaSharp.SKColor((byte)(material.BaseColor.G * 255f), (byte)(material.BaseColor.B * 255f), (byte)(material.BaseColor.A * 255f), (byte)(material.BaseColor.R * 255f)));
+                        mesh.SetColorClamped(new SkiaSharp.SKColor((byte)(material.BaseColor.R * 255f), (byte)(material.BaseColor.G * 255f), (byte)(material.BaseColor.B * 255f), (byte)(material.BaseColor.A * 255f)));
                     }
 
                     meshes.Add(mesh);
