@@ -161,6 +161,7 @@ internal sealed class AnycubicZipJob : FileExporter
         catch (Exception)
         {
             written = false;
+            throw;
         }
     }
 
