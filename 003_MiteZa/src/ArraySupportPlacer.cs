@@ -201,6 +201,7 @@ internal sealed class ArraySupportPlacer : ComponentBase
             return;
 
         AppBootstrap.GetMainForm().Viewport.ClearPicks();
+        innerRings?.Clear();
 
         RequestUpdate();
     }
