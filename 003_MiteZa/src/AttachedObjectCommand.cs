@@ -51,11 +51,11 @@ internal sealed class AttachedObjectCommand : Timestamp, IProgressReporter
     }
 
     /// <summary>
-    /// Unlike Begin and Advance, this does not check for a selected mesh and throws when none is
+    /// Like Begin and Advance, this checks for a selected mesh and leaves out its name when none is
     /// selected.
     /// </summary>
     public string GetStatusText()
     {
-        return StringPool.GetString(313783301) + _print.Name + StringPool.GetString(313757237) + _print.SelectedMesh().Name + StringPool.GetString(313757229);
+        return StringPool.GetString(313783301) + _print.Name + StringPool.GetString(313757237) + (_print.SelectedMesh() != null ? _print.SelectedMesh().Name : string.Empty) + StringPool.GetString(313757229);
     }
 }
