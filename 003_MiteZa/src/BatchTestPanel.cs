@@ -170,11 +170,11 @@ internal sealed partial class BatchTestPanel : ControlPanelBase
 					obj.SetText(obj.GetText() + item.Name + Environment.NewLine);
 				}
 				// The list is stored under the brand that is applied at this moment, so
-				// BrandSetup.ApplyBrand has to run before LoadMachineList. Add throws if the same
-				// brand loads a second time without clearing the dictionary first.
-				machinesByBrand.Add(UiTheme.GetWhiteLabel(), source);
-				waitingForList = false;
+				// BrandSetup.ApplyBrand has to run before LoadMachineList. A second load for the
+				// same brand replaces the stored list.
+				machinesByBrand[UiTheme.GetWhiteLabel()] = source;
 			}
+			waitingForList = false;
 		});
 	}
 
@@ -275,6 +275,11 @@ internal sealed partial class BatchTestPanel : ControlPanelBase
 	private bool StartRun()
 	{
 		PrintSession.GetAppSettings().AutoScaleOnImport = true;
+		if (!Directory.Exists(sourceFolderBox.GetText()))
+		{
+			AppBootstrap.GetLogger().ShowMessage(StringPool.GetString(313576561));
+			return false;
+		}
 		resultDirectory = outputFolderBox.GetText() + FileSystemUtils.GetDirectorySeparator() + StringPool.GetString(313576515);
 		if (Directory.Exists(resultDirectory))
 		{
@@ -305,8 +310,8 @@ internal sealed partial class BatchTestPanel : ControlPanelBase
 				waitingForList = true;
 				LoadMachineList();
 				// Blocks this worker thread until OnMachineListLoaded clears the flag on the main
-				// thread. On a failed download the flag is never cleared, so this loop keeps
-				// waiting.
+				// thread. The flag is also cleared on a failed download, which leaves no list
+				// stored for that brand.
 				while (waitingForList)
 				{
 					Thread.Sleep(100);
@@ -317,7 +322,11 @@ internal sealed partial class BatchTestPanel : ControlPanelBase
 			foreach (WhiteLabel brand in Enum.GetValues(typeof(WhiteLabel)))
 			{
 				BrandSetup.ApplyBrand(brand);
-				foreach (FMachineListDto item in machinesByBrand[brand])
+				if (!machinesByBrand.TryGetValue(brand, out List<FMachineListDto> brandMachines))
+				{
+					continue;
+				}
+				foreach (FMachineListDto item in brandMachines)
 				{
 					if (cancelRequested)
 					{
@@ -371,8 +380,8 @@ internal sealed partial class BatchTestPanel : ControlPanelBase
 		for (int i = 0; i < 1; i++)
 		{
 			DebugDraw.FlushAll();
-			// Zero-based position of the current profile, only used for the log line. It is -1 if
-			// the profile is not in the machine's list.
+			// Zero-based position of the current profile, used for the log line and the first-import
+			// check. It is -1 if the profile is not in the machine's list.
 			int num = PrintSession.GetCurrentMachine().printprofiles.IndexOf(PrintSession.GetCurrentPrintProfile());
 			int count = PrintSession.GetCurrentMachine().printprofiles.Count;
 			string outputDir = outputFolderBox.GetText() + FileSystemUtils.GetDirectorySeparator() + Path.GetFileName(filePath) + StringPool.GetString(313576492);
@@ -404,7 +413,7 @@ internal sealed partial class BatchTestPanel : ControlPanelBase
 			// In per-machine mode the test model is imported only for the first machine and then
 			// kept. Later machines and profiles slice the model already in the session, because
 			// the models are cleared only after the last machine.
-			if (!perMachine || (perMachine && processedMachines == 0))
+			if (!perMachine || (perMachine && processedMachines == 0 && num <= 0))
 			{
 				ImportModel(filePath);
 				AppendLog(StringPool.GetString(313576669));
@@ -424,6 +433,10 @@ internal sealed partial class BatchTestPanel : ControlPanelBase
 				}
 				stopwatch.Stop();
 				AppendLog(StringPool.GetString(313576585) + stopwatch.ElapsedMilliseconds + StringPool.GetString(313764723));
+			}
+			else
+			{
+				model = PrintSession.Models.Last();
 			}
 			if (!flag)
 			{
