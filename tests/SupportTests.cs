@@ -222,6 +222,23 @@ public class SupportTests : IDisposable
         Assert.All(nodes, n => Assert.True(n.Position.Z >= 0f, n.Position.ToString()));
     }
 
+    /// <summary>A brace between two sloped lattice beams, moved up by 1 mm, has both ends 1 mm higher.</summary>
+    [Fact]
+    public void E3_ABraceBetweenSlopedBeamsMovesUpByTheOffset()
+    {
+        Program.StartBehindTheChecks();
+        EnsureMainWindow();
+        Beam Sloped(float x)
+        {
+            Vector32 low = new Vector32(x, 0f, 0f), high = new Vector32(x + 10f, 0f, 10f);
+            return new Beam(ShapeKind.Beam, BeamKind.Standard, new BeamNode(NodeKind.Joint, ref low, 1f), new BeamNode(NodeKind.Joint, ref high, 1f));
+        }
+        var brace = new BeamElement(Sloped(0f), 0.2f, Sloped(5f), 0.2f, 1f, 1f);
+        Assert.Equal(1f, brace.ApplyOffset(1f), 3);
+        Assert.Equal(3f, brace.GetStartPoint().Z, 3);
+        Assert.Equal(3f, brace.GetEndPoint().Z, 3);
+    }
+
     [Fact]
     public void E3_CrossSupportBindsAWallToThePart()
     {

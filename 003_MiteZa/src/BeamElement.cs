@@ -301,13 +301,13 @@ public sealed class BeamElement : IPersistable, BaseElement, IPickable
         }
         else
         {
-            // The raised point is projected back onto the beam as a length ratio; with a beam 10
-            // long and a point 4 from its start, the ratio becomes 0.4. A beam whose start and end
-            // nodes coincide divides by zero here.
+            // The raised point's height is mapped back onto the beam's vertical span as a ratio;
+            // with a beam rising 10 and a point 4 above its start, the ratio becomes 0.4. A beam
+            // whose start and end nodes share a height divides by zero here.
             Vector32 p = GetStartPoint() + new Vector32(0f, 0f, offset);
-            FirstRatio = MathUtil.Clamp((p - FirstEdge.StartNode.xjv).avaf() / (FirstEdge.EndNode.xjv - FirstEdge.StartNode.xjv).avaf(), 0f, 1f);
+            FirstRatio = MathUtil.Clamp((p.Amount - FirstEdge.StartNode.xjv.Amount) / (FirstEdge.EndNode.xjv.Amount - FirstEdge.StartNode.xjv.Amount), 0f, 1f);
             Vector32 p2 = GetEndPoint() + new Vector32(0f, 0f, offset);
-            SecondRatio = MathUtil.Clamp((p2 - SecondEdge.StartNode.xjv).avaf() / (SecondEdge.EndNode.xjv - SecondEdge.StartNode.xjv).avaf(), 0f, 1f);
+            SecondRatio = MathUtil.Clamp((p2.Amount - SecondEdge.StartNode.xjv.Amount) / (SecondEdge.EndNode.xjv.Amount - SecondEdge.StartNode.xjv.Amount), 0f, 1f);
             result = offset;
         }
 
