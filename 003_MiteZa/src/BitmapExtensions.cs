@@ -79,9 +79,9 @@ public static class BitmapExtensions
 		{
 			for (int y = 0; y < height; y++)
 			{
-				// This indexes the packed array with the stride of the locked data. It matches the
-				// packed layout only when stride equals width times bytes per pixel.
-				int sourceIndex = x * bytesPerPixel + y * stride;
+				// This indexes the packed array with its own row length of width times bytes per
+				// pixel.
+				int sourceIndex = x * bytesPerPixel + y * width * bytesPerPixel;
 				int targetIndex = x + y * width;
 				channel[targetIndex] = pixels[sourceIndex];
 			}
@@ -100,7 +100,10 @@ public static class BitmapExtensions
 		{
 			bitmap.Encode(memoryStream, SKEncodedImageFormat.Png, 100);
 			memoryStream.Position = 0L;
-			return (System.Drawing.Bitmap)System.Drawing.Image.FromStream(memoryStream);
+			using (System.Drawing.Image decoded = System.Drawing.Image.FromStream(memoryStream))
+			{
+				return new System.Drawing.Bitmap(decoded);
+			}
 		}
 	}
 
