@@ -357,7 +357,7 @@ internal sealed class BoundingBox
         copy.Scale = scale;
         // The copy gets a new identifier so it can be told apart from the source box.
         copy.SetBoxId(Guid.NewGuid());
-        this.BuildPlanes();
+        copy.BuildPlanes();
         return copy;
     }
 
