@@ -172,7 +172,7 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
         SetMin(new Vector32(float.MaxValue));
         SetMax(new Vector32(float.MinValue));
 
-        // Each branch calls CreateOutline(true) again for min and for max, so the outline is built
+        // Each branch calls CreateOutline again for min and for max, so the outline is built
         // twice per copy.
         foreach (MiteZa.fobject.FLinkedCopy copy in copies)
         {
@@ -183,9 +183,9 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
             }
             else
             {
-                SetMin(Vector32.ComponentMin(copy.CreateOutline(true).GetMin(), GetMin()));
+                SetMin(Vector32.ComponentMin(copy.CreateOutline(false).GetMin(), GetMin()));
                 SetMax(
-                    Vector32.ComponentMax(copy.CreateOutline(true).GetMax(), GetMax()));
+                    Vector32.ComponentMax(copy.CreateOutline(false).GetMax(), GetMax()));
             }
         }
     }
