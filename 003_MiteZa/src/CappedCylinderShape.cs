@@ -41,8 +41,9 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
         ApplyTransformState(matrixB);
         ApplyTransformState(matrixT);
 
-        // Bounds stay in local unit space, before the transforms above.
-        SetBounds(new BoundingBox3(new Vector32(-0.5f, -0.5f, 0f), new Vector32(0.5f, 0.5f, 1f)));
+        // Bounds stay in local space, before the transforms above.
+        float max_radius = System.Math.Max(GetBottomRadius(), System.Math.Max(GetMiddleRadius(), GetTopRadius()));
+        SetBounds(new BoundingBox3(new Vector32(-max_radius, -max_radius, 0f), new Vector32(max_radius, max_radius, 1f)));
     }
 
     public short PropertyCount { get { return 3; } }

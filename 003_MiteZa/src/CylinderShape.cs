@@ -62,8 +62,9 @@ internal sealed class CylinderShape : ConnectedMesh, IPersistable
         ApplyTransformState(Matrix42.generate_rotation_matrix(Vector32.Up2, Up - Down, Vector32.None2));
         ApplyTransformState(Matrix42.generate_translation_matrix(Down.VectorX, Down.VectorY, Down.Amount));
 
-        // Bounds stay in local unit space, before the transforms above.
-        SetBounds(new BoundingBox3(new Vector32(-0.5f, -0.5f, 0f), new Vector32(0.5f, 0.5f, 1f)));
+        // Bounds stay in local space, before the transforms above.
+        float maxRadius = System.Math.Max(GetBottomRadius(), GetTopRadius());
+        SetBounds(new BoundingBox3(new Vector32(-maxRadius, -maxRadius, 0f), new Vector32(maxRadius, maxRadius, 1f)));
     }
 
     public new short PropertyCount { get { return 2; } }
