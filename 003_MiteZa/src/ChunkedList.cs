@@ -163,9 +163,9 @@ internal sealed class ChunkedList<T> : System.Collections.Generic.IEnumerable<T>
         byte[] bytes = new byte[Count() * elementSize];
         int chunkIndex;
         int offset = 0;
-        int chunkCount = chunks.Count;
+        int chunkCount = lastChunkIndex + 1;
         // All chunks except the final one are copied in full; only lastChunkLength elements come
-        // from the final one. This assumes no trailing chunks lie past lastChunkIndex.
+        // from the final one. Any trailing chunks past lastChunkIndex are skipped.
         for (chunkIndex = 0; chunkIndex < chunkCount - 1; chunkIndex++) {
             System.Buffer.BlockCopy(chunks[chunkIndex], 0, bytes, offset, chunkCapacity * elementSize);
             offset += chunkCapacity * elementSize;
@@ -184,13 +184,15 @@ internal sealed class ChunkedList<T> : System.Collections.Generic.IEnumerable<T>
             offset += chunkCapacity;
         }
         // When items divide evenly, the last full chunk becomes the end with length equal to
-        // capacity, and no empty chunk is added. An empty array leaves no chunks at all, so
-        // lastChunkIndex becomes -1.
+        // capacity, and no empty chunk is added. An empty array gets a single empty chunk, so
+        // lastChunkIndex becomes 0.
         lastChunkLength = items.Length - offset;
         if (lastChunkLength != 0) {
             T[] chunk = new T[chunkCapacity];
             System.Array.Copy(items, offset, chunk, 0, lastChunkLength);
             chunks.Add(chunk);
+        } else if (fullChunks == 0) {
+            chunks.Add(new T[chunkCapacity]);
         } else {
             lastChunkLength = chunkCapacity;
         }
@@ -228,7 +230,7 @@ internal sealed class ChunkedList<T> : System.Collections.Generic.IEnumerable<T>
     }
     public static unsafe void WriteTo(ChunkedList<double> source, double* target) {
         var destination = new System.IntPtr(target);
-        int chunkCount = source.chunks.Count;
+        int chunkCount = source.lastChunkIndex + 1;
         int i = 0;
         while (i < chunkCount - 1) {
             System.Runtime.InteropServices.Marshal.Copy(source.chunks[i], 0, destination, source.chunkCapacity);
@@ -240,7 +242,7 @@ internal sealed class ChunkedList<T> : System.Collections.Generic.IEnumerable<T>
     }
     public static unsafe void WriteTo(ChunkedList<float> source, float* target) {
         var destination = new System.IntPtr(target);
-        int chunkCount = source.chunks.Count;
+        int chunkCount = source.lastChunkIndex + 1;
         int i = 0;
         while (i < chunkCount - 1) {
             System.Runtime.InteropServices.Marshal.Copy(source.chunks[i], 0, destination, source.chunkCapacity);
@@ -251,7 +253,7 @@ internal sealed class ChunkedList<T> : System.Collections.Generic.IEnumerable<T>
     }
     public static unsafe void WriteTo(ChunkedList<int> source, int* target) {
         var destination = new System.IntPtr(target);
-        int chunkCount = source.chunks.Count;
+        int chunkCount = source.lastChunkIndex + 1;
         int i = 0;
         while (i < chunkCount - 1) {
             System.Runtime.InteropServices.Marshal.Copy(source.chunks[i], 0, destination, source.chunkCapacity);
