@@ -489,7 +489,7 @@ public class ImportExportTests : IDisposable
         string path = TempFile(".cli");
         using (var w = new BinaryWriter(File.Create(path)))
         {
-            w.Write(Encoding.ASCII.GetBytes("$$HEADERSTART\n$$UNITS/1\n$$HEADEREND"));
+            w.Write(Encoding.ASCII.GetBytes("$$HEADERSTART\n$$BINARY\n$$UNITS/1\n$$HEADEREND"));
             foreach (float z in new[] { 0.05f, 0.1f, 0.15f })
             {
                 w.Write((ushort)127); w.Write(z);

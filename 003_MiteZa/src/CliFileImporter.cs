@@ -2,6 +2,7 @@ using MiteZa.fsettings;
 using MiteZa.objects;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -93,7 +94,7 @@ internal sealed class CliFileImporter : ImporterBase
                     ys_isbinary = true;
                 else if (cmd.Contains("$$UNITS/"))
                 {
-                    if (!float.TryParse(cmd.Replace("$$UNITS/", string.Empty), out xy_scale))
+                    if (!float.TryParse(cmd.Replace("$$UNITS/", string.Empty), NumberStyles.Float, CultureInfo.InvariantCulture, out xy_scale))
                     { this.headerLines.Add("error parsing: " + cmd); }
                 }
                 else if (cmd.Contains("$$DIMENSION/"))
@@ -112,7 +113,7 @@ internal sealed class CliFileImporter : ImporterBase
             int layerCount = 0;
             bool foundScale2 = false;
 
-            if (ys_isbinary)
+            if (!ys_isbinary)
             {
                 br.ReadChars(17);
                 string str = string.Empty;
@@ -145,7 +146,7 @@ internal sealed class CliFileImporter : ImporterBase
 
                             var oldRealZ = realz;
                             float f = 0.0f;
-                            if (float.TryParse(str.Replace("$$HATCHES/", string.Empty), out f) == false)
+                            if (float.TryParse(str.Replace("$$HATCHES/", string.Empty), NumberStyles.Float, CultureInfo.InvariantCulture, out f) == false)
                                 this.headerLines.Add("error parsing: " + str);
                             realz = f * xy_scale;
 
@@ -184,8 +185,8 @@ internal sealed class CliFileImporter : ImporterBase
                                 var allpoints = new Vector2[numOfPoints - 1];
                                 for (int jj = 0; jj < numOfPoints - 1; jj++)
                                 {
-                                    var x = float.Parse(array[3 + (jj * 2)]) * xy_scale;
-                                    var y = float.Parse(array[3 + (jj * 2) + 1]) * xy_scale;
+                                    var x = float.Parse(array[3 + (jj * 2)], CultureInfo.InvariantCulture) * xy_scale;
+                                    var y = float.Parse(array[3 + (jj * 2) + 1], CultureInfo.InvariantCulture) * xy_scale;
                                     allpoints[jj].VectorX = x;
                                     allpoints[jj].VectorY = y;
 
