@@ -226,9 +226,11 @@ internal sealed class ClickHandler : DocumentBase
                 {
                     if (fstl is StlModel)
                         ToolbarCommands.DeselectAll.ClearSelection(false);
-                    // The lookup runs again after the selection tool is released; a second call
-                    // can toggle or change the result.
-                    fstl = GetObjectByCode(pickId, true);
+                    // The lookup runs again after the selection tool is released. In the visible
+                    // mode it runs only when that deselected the object, since a second call would
+                    // hide an object that is still selected.
+                    if (!PrintSession.GetIsSupportsVisible() || !fstl.GetIsStale())
+                        fstl = GetObjectByCode(pickId, true);
                 }
 
                 PrintSession.History.RecalculateCenter();
