@@ -147,9 +147,14 @@ internal static class ClusterAnalysis
                 counts[nearest]++;
                 sums[nearest] += vec;
             }
-            // Sums become means here; a group with no members divides by a zero count.
+            // Sums become means here; a group with no members keeps its previous centroid.
             for (int l = 0; l < clusterCount; l++)
             {
+                if (counts[l] == 0)
+                {
+                    sums[l] = centroids[l];
+                    continue;
+                }
                 sums[l] /= counts[l];
             }
             bool converged = true;
