@@ -81,4 +81,25 @@ public class ConsoleTests
         Assert.Contains(machine.Id + StringPool.GetString(313760837) + machine.Name, output.ToString());
         Assert.Contains(StringPool.GetString(313782599), output.ToString());
     }
+
+    [Fact]
+    public void RunLoopEndsAtTheEndOfInput()
+    {
+        Program.StartBehindTheChecks();
+        TextReader previousIn = Console.In;
+        TextWriter previous = Console.Out;
+        Console.SetIn(new StringReader(string.Empty));
+        Console.SetOut(new StringWriter());
+        AppBootstrap.Headless = true;
+        try
+        {
+            Assert.True(System.Threading.Tasks.Task.Run(() => CommandConsole.RunLoop()).Wait(10000));
+        }
+        finally
+        {
+            AppBootstrap.Headless = false;
+            Console.SetOut(previous);
+            Console.SetIn(previousIn);
+        }
+    }
 }

@@ -52,7 +52,8 @@ internal sealed class CommandConsole
     }
 
     /// <summary>
-    /// Never returns. Queued command-line groups run before any typed input is read.
+    /// Returns only at the end of input. Queued command-line groups run before any typed input
+    /// is read.
     /// </summary>
     public static void RunLoop()
     {
@@ -77,9 +78,14 @@ internal sealed class CommandConsole
             }
             else
             {
-                // ReadLine returns null at end of input. ParseLine then reports it as empty and
-                // the loop keeps asking.
+                // ReadLine returns null at end of input. No more input can arrive, so the loop
+                // then ends instead of asking again.
                 string input = Console.ReadLine();
+                if (input == null)
+                {
+                    return;
+                }
+
                 ParseLine(input);
             }
         }
