@@ -25,7 +25,7 @@ sealed class ComponentLabeler : StyledControl, IReportSession {
 
   protected override void __nc885941863de6cebb31da6e7() {//RunInBackground
     defectPoints = new DisplaySettings(ptools.SliceCount);
-    deflects = new List<List<RangeTracker>>();
+    deflects = Enumerable.Range(0, ptools.SliceCount).Select(_ => new List<RangeTracker>()).ToList();
     objectsCount = new int[ptools.SliceCount];
     maxdefject = new int[ptools.SliceCount];
 
@@ -76,8 +76,8 @@ sealed class ComponentLabeler : StyledControl, IReportSession {
     // region of 2000 gives 1900, and only regions above it are marked.
     int maxbb = (95 * maxDefectCount) / 100;
 
-    // In the parallel path the lists in deflects arrive in completion order, so i is a list
-    // position and not necessarily a slice number.
+    // Each list in deflects is stored at the index of its slice, so i is the slice number in
+    // both paths.
     for (int i = 0; i < deflects.Count; i++) {
       foreach (var item in deflects[i]) {
         if (item.Count > maxbb) {
@@ -103,7 +103,7 @@ sealed class ComponentLabeler : StyledControl, IReportSession {
       foreach (var item in analisResult.Where(x => !x.HasValues)) {
         defectPoints.GetIslands().Add(new ScatterPlot(i, SKColors.Red, item));
       }
-      deflects.Add(analisResult);
+      deflects[i] = analisResult;
 
       // An empty slice leaves both per-slice values at zero.
       if (analisResult.Count > 0) {
