@@ -214,6 +214,30 @@ public class MeshToolTests : IDisposable
         Assert.InRange(filled.ComputeVolume(), 990f, 1010f);
     }
 
+    [Fact]
+    public void D15_PlanarHoleFill_TheMirroredCopyOfAnOpenCubeGetsClosedFacingOut()
+    {
+        var open = CubeTriangles(0, 0, 0, 10);
+        open.RemoveRange(0, 2);
+        var part = Place("open", new ConnectedMesh(SKColors.Gray, open));
+        // The mirror tool's copy in X: the copy's faces are turned back, its open edges are kept as found before.
+        var mirror = (FlipMirrorPanel)OpenTool(ToolbarCommands.Mirror);
+        try
+        {
+            ((IPreviewItem)typeof(FlipMirrorPanel).GetField("copyBox", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(mirror)).SetIsSelected(true);
+            mirror.RaiseSecondaryClick();
+        }
+        finally { CloseTool(); }
+        var copy = PrintSession.Models.Single(m => m != part);
+        part.SetIsStale(false);
+        copy.SetIsStale(true);
+        Run(new PlanarHoleFillCommand());
+        var filled = (ConnectedMesh)copy.GetChildren().Single();
+        filled.BuildBoundaryLoopsIndexed();
+        Assert.Empty(filled.boundaryLoops);
+        Assert.InRange(filled.ComputeVolume(), 990f, 1010f);
+    }
+
     /// <summary>Runs a panel's background job on this thread and hands back its result node.</summary>
     private static CompositeNode RunJob(Func<CompletionCallback, StyledControl> job)
     {

@@ -700,10 +700,13 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 
 					if (currentMaterial.HasReverseEdge(edgeFm.FirstIndex, edgeFm.SecondIndex))
 					{
-						foreach (IndexPair edge3 in edgesList)
+						for (int k = 0; k < edgesList.Count; k++)
 						{
+							IndexPair edge3 = edgesList[k];
 							edge3.Swap();
+							edgesList[k] = edge3;
 						}
+						edgesList.Reverse();
 						break;
 					}
 				}
@@ -847,10 +850,13 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 					if (currentMaterial.HasReverseEdge(edgeEnforcerFinal.FirstIndex,
 						    edgeEnforcerFinal.SecondIndex))
 					{
-						foreach (IndexPair edge3 in edgesList)
+						for (int k = 0; k < edgesList.Count; k++)
 						{
+							IndexPair edge3 = edgesList[k];
 							edge3.Swap();
+							edgesList[k] = edge3;
 						}
+						edgesList.Reverse();
 
 						break;
 					}
