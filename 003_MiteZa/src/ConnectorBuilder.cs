@@ -172,16 +172,19 @@ internal static class ConnectorBuilder {
         }
         if (!ud1)
         {
+            bool hit = false;
             if (mesher != null)
             {
                 var p0 = new Vector32(d.StartNode.xjv.avbg(), o);
                 var p1 = new Vector32(t.StartNode.xjv.avbg(), w);
-                // The result of this intersection test is ignored, so the first diagonal is always
-                // added.
-                mesher.Intersect(ref p0, ref p1, 0.5f * c / 0.6f, null);
+                // The first diagonal is dropped if it passes through the model.
+                hit = mesher.Intersect(ref p0, ref p1, 0.5f * c / 0.6f, null);
             }
-            a.Add(new BeamElement(d, d.GetRatioAt(o), t, t.GetRatioAt(w), b, c, ConnectionRole.Connector));
-            id++;
+            if (!hit)
+            {
+                a.Add(new BeamElement(d, d.GetRatioAt(o), t, t.GetRatioAt(w), b, c, ConnectionRole.Connector));
+                id++;
+            }
         }
         if (!uda)
         {
