@@ -895,7 +895,7 @@ internal sealed class ContourBuilder
             vertices.Add(segments[i].Start);
         }
 
-        var layerThickness = layers[level].Thickness;
+        var layerThickness = layers[OffsetLevel(level)].Thickness;
         CurveTimer.Start();
         var polygon = new Polygon(vertices, height, 0,
             GetIsSecondary(), OffsetLevel(level), GetIsReversed(), Id, GetKey(), layerThickness);
