@@ -200,6 +200,7 @@ internal sealed class BinRecord : SliceDataBase
         if (header2.HasAntiAliasing())
         {
             int pr = 256 / header2.AntiAliasingLevel;
+            GetLayerBuffers().Clear();
             for (int i = 1; i < header2.AntiAliasingLevel; i++)
             {
                 // Sublayer thresholds sit 3 above each step, for example level 4 gives 67, 131 and

@@ -444,6 +444,7 @@ internal sealed class ImageLayer : SliceDataBase
         if (format.AntiAliasLevel > 1)
         {
             int step = 256 / format.AntiAliasLevel;
+            GetLayerBuffers().Clear();
             for (int level = 1; level < format.AntiAliasLevel; level++)
             {
                 // Level thresholds sit a little above each multiple of the step. For example, with
