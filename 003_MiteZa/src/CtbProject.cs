@@ -524,8 +524,8 @@ internal sealed class CtbProject : FileExporter
 
     #region ZCDecoderAction 
     /// <summary>
-    /// The header is read first, then each layer in order. If cancelled, the method returns before
-    /// OnAfterImport, so the reader is left open.
+    /// The header is read first, then each layer in order. If cancelled, the layer loop stops and
+    /// OnAfterImport still closes the reader.
     /// </summary>
     public override void ImportFiles(Func<bool> isCancelled)
     {
@@ -537,7 +537,7 @@ internal sealed class CtbProject : FileExporter
         {
             // Cancel ?
             if (isCancelled())
-                return;
+                break;
 
             // Load layer
             WriteLayer(null, i);
@@ -637,7 +637,7 @@ internal sealed class CtbProject : FileExporter
     }
 
     /// <summary>
-    /// Closes and releases the reader. It is only reached when the import completes without being
+    /// Closes and releases the reader. It is reached both when the import completes and when it is
     /// cancelled.
     /// </summary>
     protected override void OnAfterImport()
