@@ -17,6 +17,7 @@ using Control = System.Windows.Forms.Control;
 internal sealed class DashedSymbol : TreeItemBase
 {
     private GridLayout gridLayout = AppBootstrap.ControlFactory.CreateGridLayout(null);
+    private bool gridAdded;
 
     public DashedSymbol() : base(StringPool.GetString(313783161), ResourceStrings.LocalizedString2012(), (Type)null, (List<TreeItemBase>)null)
     {
@@ -24,11 +25,16 @@ internal sealed class DashedSymbol : TreeItemBase
 
     public override void Activate()
     {
+        // The grid is created once per instance, so its columns are added on the first Activate
+        // only.
+        if (gridAdded)
+        {
+            return;
+        }
+        gridAdded = true;
         // The widths 70 and 30 give the first column 70 percent and the second 30 percent when
         // read as parts of 100.
         gridLayout.AddColumns(new float[] { 70f, 30f });
-        // Each Activate adds two more columns to the same grid, since the grid is created once per
-        // instance.
         GetHandle().AddItems(new INamedObject[] { gridLayout });
     }//end procedure
 
