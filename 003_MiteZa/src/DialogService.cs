@@ -42,8 +42,8 @@ internal sealed class DialogService : ActionLog
 
     public void ShowNoticeWithTitle(string text, string caption)
     {
-        // Arguments are passed swapped, so caption becomes the message body and text the title.
-        ShowMessage(caption, text, AlertLevel.INFORMATION);
+        // Text becomes the message body and caption the title.
+        ShowMessage(text, caption, AlertLevel.INFORMATION);
     }
 
     public void ShowMessage(string text, string caption, AlertLevel dialogType)
