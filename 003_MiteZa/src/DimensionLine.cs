@@ -157,5 +157,10 @@ public struct DimensionLine
         // elsewhere.
         Start += offset;
         End += offset;
+        if (ShowDimension)
+        {
+            ArrowLeft += offset;
+            ArrowRight += offset;
+        }
     }
 }
