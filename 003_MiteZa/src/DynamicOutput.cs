@@ -320,8 +320,12 @@ internal sealed class TextCommand : DocumentBase
 		}
 		// Every glyph is scaled by the same factor, taken from the tallest combined extent, so
 		// letters keep their relative sizes. For example, with settings.Height = 5 and glyphs
-		// spanning Y from -0.2 to 0.8, the scale is 5 / 1 = 5. If no glyph is valid, Max throws on
-		// the empty list.
+		// spanning Y from -0.2 to 0.8, the scale is 5 / 1 = 5. If no glyph is valid, an empty
+		// mesh is returned.
+		if (glyphs.Count == 0)
+		{
+			return new ConnectedMesh(PrintSession.GetAppSettings().NodeLineColor, new List<Triangle2>());
+		}
 		maxY = glyphs.Max(outline => outline.GetMax().VectorY);
 		minY = glyphs.Min(outline => outline.GetMin().VectorY);
 		height = maxY - minY;
