@@ -156,13 +156,12 @@ public sealed class EnumRadioGroup<T> : UserControl, ISelectionGroup<T>, IVisual
 		public void SetCaption(string value)
 		{
 			// Non-numeric text leaves the selection unchanged. A parsed index is stored even when
-			// out of range, but only 1..Count-1 checks a button, so 0 never re-checks the first
-			// button.
+			// out of range, but only 0..Count-1 checks a button.
 			int index = 0;
             if(int.TryParse(value, out index))
 			{
 				selectedIndex = index;
-				if (index > 0)
+				if (index >= 0)
 				{
 					if (index < radioButtons.Count)
 					{
