@@ -205,6 +205,15 @@ public class PrinterConnectionTests
     }
 
     [Fact]
+    public void EvreViaDisconnectsWithNoPrintStartedListener()
+    {
+        CurrentMachine();
+        DeviceConnectorBase connector = DeviceConnectorBase.CreateConnector(FDeviceConnectorType.EvreVia);
+        Assert.True(connector.DisconnectAsync().Result.GetValue());
+        Assert.False(connector.IsConnected());
+    }
+
+    [Fact]
     public void ExternalProgramStartsWithTheSliceJobInItsArguments()
     {
         Machine machine = CurrentMachine();

@@ -162,7 +162,7 @@ internal sealed class EvreViaConnector : DeviceConnectorBase
     public override async Task<ValueHolder<bool>> DisconnectAsync()
     {
         connected = false;
-        GetPrintStartedHandler().Invoke(this, EventArgs.Empty);
+        GetPrintStartedHandler()?.Invoke(this, EventArgs.Empty);
         return new ValueHolder<bool>(true);
     }
 
@@ -380,6 +380,7 @@ internal sealed class EvreViaConnector : DeviceConnectorBase
         cancellationToken = cancellationSource.Token;
         isTransferring = true;
         string message = null;
+        bool bTemp = false;
 
         try
         {
@@ -412,7 +413,6 @@ internal sealed class EvreViaConnector : DeviceConnectorBase
             }
 
             // Handle custom file name
-            bool bTemp = false;
             if (!string.IsNullOrEmpty(file_upload))
             {
                 StorageHelper.TryEnsureDirectory();
@@ -475,6 +475,10 @@ internal sealed class EvreViaConnector : DeviceConnectorBase
         catch (Exception e)
         {
             isTransferring = false;
+            if (bTemp)
+            {
+                StorageHelper.TryResetDirectory();
+            }
             // A cancelled upload surfaces as an exception and is reported as a cancellation rather
             // than as an error.
             if (cancellationToken.IsCancellationRequested)

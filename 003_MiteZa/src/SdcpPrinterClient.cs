@@ -1044,7 +1044,7 @@ sealed partial class SdcpPrinterClient : DeviceConnectorBase
             connected = false;
 
             // Raised so listeners refresh after the connection closes.
-            GetPrintStartedHandler().Invoke(this, EventArgs.Empty);
+            GetPrintStartedHandler()?.Invoke(this, EventArgs.Empty);
 
             return new ValueHolder<bool>(true);
         }
