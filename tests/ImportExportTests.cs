@@ -642,6 +642,33 @@ public class ImportExportTests : IDisposable
     }
 
     [Fact]
+    public void ImportExocadPrintRequestGivesEachModelItsOwnMatrixPastAMissingFile()
+    {
+        CubeInScene();
+        FileImportExport.ResetScene();
+        string stl = BinaryStlCube(), path = TempFile(313753938);
+        File.WriteAllText(path, "<PrintRequest><Files><File><Path>" + stl + ".missing</Path><TransformationMatrix><_00>0</_00><_01>1</_01><_10>-1</_10><_11>0</_11></TransformationMatrix></File>"
+            + "<File><Path>" + stl + "</Path><TransformationMatrix/></File></Files></PrintRequest>");
+        bool headless = AppBootstrap.Headless;
+        AppBootstrap.Headless = true;
+        // The missing file's warning goes to a log instead of a message box.
+        ActionLog before = AppBootstrap.GetLogger();
+        AppBootstrap.SetLogger(new RecordingLog());
+        try
+        {
+            FileImportExport.StartImport(new ExocadImportCommand(FileImportExport.ReportResult, FileImportExport.ReportLocation, path), true);
+            // The found file keeps its own (unturned) matrix, not the missing entry's quarter turn.
+            var model = Assert.Single(PrintSession.Models);
+            Assert.Equal(1f, model.GetChildren()[0].GetDisplayedTransform(false).Row0.X, 3);
+        }
+        finally
+        {
+            AppBootstrap.Headless = headless;
+            AppBootstrap.SetLogger(before);
+        }
+    }
+
+    [Fact]
     public void ImportMagicsThinSupportsAttachesTheSupportToItsPart()
     {
         CubeInScene();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -21,6 +22,11 @@ sealed class ExocadImportCommand : StlImporter
     /// model is recorded.
     /// </summary>
     ExocadFiles mDoc;
+
+    /// <summary>
+    /// Entries of mDoc.Files whose mesh file was found, in the order they were read.
+    /// </summary>
+    readonly List<ExocadFile> mLoadedFiles = new List<ExocadFile>();
 
     public ExocadImportCommand(CompletionCallback completion, ProgressCallback progress, string path) : base(completion, progress, path)
     {
@@ -70,6 +76,7 @@ sealed class ExocadImportCommand : StlImporter
                 continue;
             }
 
+            mLoadedFiles.Add(f);
             using Stream str = File.OpenRead(f.Path);
 
             // The STL format is detected per file, so text and binary meshes can be mixed in one
@@ -90,16 +97,16 @@ sealed class ExocadImportCommand : StlImporter
     }
     public override void RecordAddition(StlModel a)
     {
-        // The model's position in importedParts is taken as its index into mDoc.Files; a skipped
-        // file shifts every later model onto the wrong entry.
+        // The model's position in importedParts is taken as its index into the entries whose
+        // mesh file was found.
         int index = importedParts.IndexOf(a);
-        var o = mDoc.Files[index].TransformationMatrix.GetTransformationMatrix();
+        var o = mLoadedFiles[index].TransformationMatrix.GetTransformationMatrix();
         o.RotationPitchYawRoll();
         a.GetChildren().First().ApplyTransformState(o);
 
         commandHistory.Add(new SelectedStlItem(a));
            
-        var material = mDoc.Files[index].Material;
+        var material = mLoadedFiles[index].Material;
         // With no material, the current print profile stays selected.
         if (!string.IsNullOrEmpty(material))
         {
