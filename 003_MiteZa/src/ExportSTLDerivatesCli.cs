@@ -225,9 +225,9 @@ internal sealed class CliExporter : FileOperationBase
         {
             Layer layer = layers[i];
             writer.WriteLine(StringPool.GetString(313568907) + FormatCoordinate(layers[i].ZMmTop));
-            // GetParts is read without a null check here, although FindFirstLayerWithParts allows
-            // null.
-            foreach (Polygon polygon in layer.GetParts())
+            // GetParts may return null, as FindFirstLayerWithParts allows; that layer then has no
+            // polylines.
+            foreach (Polygon polygon in layer.GetParts() ?? Enumerable.Empty<Polygon>())
             {
                 if (polygon.Vertices != null)
                 {
@@ -293,7 +293,7 @@ internal sealed class CliExporter : FileOperationBase
             Layer layer = layers[i];
             writer.Write(layerCommand);
             writer.Write(ScaleCoordinate(layers[i].ZMmTop));
-            foreach (Polygon polygon in layer.GetParts())
+            foreach (Polygon polygon in layer.GetParts() ?? Enumerable.Empty<Polygon>())
             {
                 if (polygon.Vertices != null)
                 {
