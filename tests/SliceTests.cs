@@ -366,6 +366,16 @@ public class SliceTests : IDisposable
         Assert.Equal(layer, ((SliceRendererBase)written).RenderSlicePixels(0));
     }
 
+    /// <summary>F5: a layer of the encrypted CXDLP v4 file shows the box's area each time it is read.</summary>
+    [Fact]
+    public void F5_ALayerOfTheEncryptedFileReadsTheSameEachTime()
+    {
+        var written = (SliceRendererBase)Slice(SliceFormat.CXDLP_V4, "box");
+        byte[] layer = written.RenderSlicePixels(0);
+        Assert.InRange(layer.Count(pixel => pixel != 0), 70, 90);
+        Assert.Equal(layer, written.RenderSlicePixels(0));
+    }
+
     /// <summary>With direct write to disk the layers are written from the parallel render loop.</summary>
     [Theory]
     [InlineData(SliceFormat.PWSZ)]

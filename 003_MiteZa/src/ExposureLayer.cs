@@ -311,6 +311,12 @@ internal sealed class ExposureLayer : SliceDataBase
             }
         }
 
+        // Scramble the stored slice array again so it keeps its encrypted form.
+        if (tr.EncryptionKey > 0)
+        {
+            Xor(tr.EncryptionKey, (uint)LayerNrZeroBased, GetSliceData());
+        }
+
         return arrDecodedFrame;
     }
 
