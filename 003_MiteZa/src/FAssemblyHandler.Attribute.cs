@@ -154,13 +154,14 @@ internal sealed class IndexedMinHeap : IEnumerable<int>, System.Collections.IEnu
     {
         if (position == this.count)
         {
+            this.positions[this.nodes[position].Key] = -1;
             this.nodes[position] = default(HeapNode);
             this.count--;
             return;
         }
         this.Swap(position, this.count);
-        // The vacated tail slot is reset to default, so its Position of 0 makes Contains reject
-        // any stale key that still points there.
+        // The removed key, now in the tail slot, is marked absent and the slot reset to default.
+        this.positions[this.nodes[this.count].Key] = -1;
         this.nodes[this.count] = default(HeapNode);
         this.count--;
         this.Restore(position);
