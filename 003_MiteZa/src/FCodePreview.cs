@@ -81,8 +81,8 @@ sealed class LzEncodeBuffer : EdgeCursor
     public void AddMatch(int count, int segments, int setting)
     {
         // A match merges only when it is contiguous, the current entry is also a match, and it
-        // carries the same setting value that the entry stored in start.
-        if (count == totalCount + 1 && list[indexCommand].setCount < 0 && setting == list[indexCommand].start)
+        // carries the same setting value that the entry stored at its start index.
+        if (count == totalCount + 1 && list[indexCommand].setCount < 0 && (byte)setting == settings[list[indexCommand].start])
         {
             list[indexCommand].setCount -= segments;
         }
