@@ -278,12 +278,17 @@ public sealed class FTreeView : TreeView, TreeControl, INamedObject
 
     public void AddItem(FTreeItem item, FTreeItem parent)
     {
-        // With a parent given that has no node, parentNode stays null, the node is added at the
-        // top level, and reading its Tag then throws.
+        // With a parent given that has no node, the item is only added to that parent's children
+        // and no node is created.
         TreeNode parentNode = null;
         if (parent != null)
         {
             parentNode = FindNode(parent);
+            if (parentNode == null)
+            {
+                parent.FChildren.Add(item);
+                return;
+            }
         }
 
         AddNode(item, parentNode);
