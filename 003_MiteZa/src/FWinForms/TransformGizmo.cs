@@ -105,11 +105,9 @@ namespace FWinForms
 
                 //find the biggest movement that does not exceed the step size in each axis
                 translationVector.VectorX = 0;
-                // Steps are counted with Floor, so a negative remainder rounds away from zero.
-                // With a grid of 1 mm and an accumulated -0.3, Floor gives -1, so a full -1 mm
-                // step goes out at once and the remainder becomes 0.7. Positive motion waits until
-                // a whole step has built up.
-                int x_steps = (int)System.Math.Floor(translationInOtherCoordSystem.VectorX / PrintSession.GetAppSettings().GridSnapDistance);
+                // Steps are counted with Truncate, so a partial step is held back in either
+                // direction. Motion waits until a whole step has built up.
+                int x_steps = (int)System.Math.Truncate(translationInOtherCoordSystem.VectorX / PrintSession.GetAppSettings().GridSnapDistance);
                 if (x_steps != 0)
                 {
                     // Keep only the remainder below one step. With a step of 0.5 and an
@@ -118,7 +116,7 @@ namespace FWinForms
                     translationVector.VectorX = x_steps * PrintSession.GetAppSettings().GridSnapDistance;
                 }
                 translationVector.VectorY = 0;
-                int y_steps = (int)System.Math.Floor(translationInOtherCoordSystem.VectorY / PrintSession.GetAppSettings().GridSnapDistance);
+                int y_steps = (int)System.Math.Truncate(translationInOtherCoordSystem.VectorY / PrintSession.GetAppSettings().GridSnapDistance);
                 if (y_steps != 0)
                 {
                     translationInOtherCoordSystem.VectorY = translationInOtherCoordSystem.VectorY - y_steps * PrintSession.GetAppSettings().GridSnapDistance;
@@ -126,7 +124,7 @@ namespace FWinForms
                 }
                 // Z uses the same whole-step rule as X and Y, applied to the Amount component.
                 translationVector.Amount = 0;
-                int z_steps = (int)System.Math.Floor(translationInOtherCoordSystem.Amount / PrintSession.GetAppSettings().GridSnapDistance);
+                int z_steps = (int)System.Math.Truncate(translationInOtherCoordSystem.Amount / PrintSession.GetAppSettings().GridSnapDistance);
                 if (z_steps != 0)
                 {
                     translationInOtherCoordSystem.Amount = translationInOtherCoordSystem.Amount - z_steps * PrintSession.GetAppSettings().GridSnapDistance;
@@ -244,23 +242,22 @@ namespace FWinForms
                 float step = PrintSession.GetAppSettings().GridSnapAngle;
                 //find the biggest movement that does not exceed the step size in each axis
                 rotation.X = 0;
-                // As with translation, Floor makes negative angles emit a full step early. With a
-                // 15° step, -4° gives -15° at once and 11° is left over.
-                int x_steps = (int)System.Math.Floor(rotationInOtherCoordSystem.X / step);
+                // As with translation, Truncate holds back partial steps in either direction.
+                int x_steps = (int)System.Math.Truncate(rotationInOtherCoordSystem.X / step);
                 if (x_steps != 0)
                 {
                     rotationInOtherCoordSystem.X = rotationInOtherCoordSystem.X - x_steps * step;
                     rotation.X = x_steps * step;
                 }
                 rotation.Y = 0;
-                int y_steps = (int)System.Math.Floor(rotationInOtherCoordSystem.Y / step);
+                int y_steps = (int)System.Math.Truncate(rotationInOtherCoordSystem.Y / step);
                 if (y_steps != 0)
                 {
                     rotationInOtherCoordSystem.Y = rotationInOtherCoordSystem.Y - y_steps * step;
                     rotation.Y = y_steps * step;
                 }
                 rotation.Z = 0;
-                int z_steps = (int)System.Math.Floor(rotationInOtherCoordSystem.Z / step);
+                int z_steps = (int)System.Math.Truncate(rotationInOtherCoordSystem.Z / step);
                 if (z_steps != 0)
                 {
                     rotationInOtherCoordSystem.Z = rotationInOtherCoordSystem.Z - z_steps * step;
@@ -669,9 +666,8 @@ namespace FWinForms
                 Vector32 start = GeometryMath.RayLineIntersection(rayStart, new Vector32(0f, 1f, 0f), GetPosition());
                 Vector32 end = GeometryMath.RayLineIntersection(rayEnd, new Vector32(0f, 1f, 0f), GetPosition());
 
-                // The ratio of distances from the origin to the two hit points. It is measured
-                // from the origin, not from the gumball position.
-                float scaleFactor = end.Length() / start.Length();
+                // The ratio of distances from the gumball position to the two hit points.
+                float scaleFactor = (end - GetPosition()).Length() / (start - GetPosition()).Length();
                 // The ratio is pushed a further 2% in the direction it already points. Even a tiny
                 // drag therefore scales visibly: a ratio of 1.001 becomes about 1.021.
                 if (scaleFactor > 1f)
