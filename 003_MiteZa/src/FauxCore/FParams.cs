@@ -208,6 +208,9 @@ public class FParams : FPatchPlace
 
         //materials presets
 
+        if (presetMaterials.Count > 0)
+            return;
+
         FMacMaterial material = new FMacMaterial(Guid.NewGuid(), "Aluminium");
         material.alphaMode = 0;
         material.alphaCutoff = 1;
