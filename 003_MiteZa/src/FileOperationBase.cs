@@ -172,6 +172,10 @@ internal abstract class FileOperationBase : BackgroundJobBase
         foreach (MiteZa.objects.StlModel tool in GetFilteredObjects(staleOnly))
         {
             list.AddRange(tool.ToChildList());
+            if (tool.GetChildren2() == null)
+            {
+                continue;
+            }
             foreach (SceneObject child in tool.GetChildren2())
             {
                 list.AddRange(child.ToChildList());
@@ -197,7 +201,7 @@ internal abstract class FileOperationBase : BackgroundJobBase
                     trianglesCount += tool.ToChildList().Sum((FoldableMesh mesh) => mesh.CountTriangles());
                     objectsCount++;
                 }
-                if (!includeChildren)
+                if (!includeChildren || tool.GetChildren2() == null)
                 {
                     continue;
                 }
@@ -223,7 +227,7 @@ internal abstract class FileOperationBase : BackgroundJobBase
                 trianglesCount += lCopy.ToChildList().Sum((FoldableMesh mesh) => mesh.CountTriangles());
                 objectsCount++;
             }
-            if (includeChildren)
+            if (includeChildren && lCopy.GetChildren2() != null)
             {
                 foreach (SceneObject child2 in lCopy.GetChildren2())
                 {
