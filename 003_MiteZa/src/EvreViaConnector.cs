@@ -429,7 +429,7 @@ internal sealed class EvreViaConnector : DeviceConnectorBase
                 file_print = newFile;
             }
 
-            using (var stream = new FileStream(file_print, FileMode.Open))
+            using (var stream = new FileStream(file_print, FileMode.Open, FileAccess.Read))
             {
                 using (var content = new StreamContent(stream))
                 {

@@ -95,7 +95,7 @@ internal sealed class FileUploader : DeviceConnectorBase
         context.isUploading = true;
         try
         {
-            using (context.stream = new FileStream(filePath, FileMode.Open))
+            using (context.stream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
             {
                 // The multipart boundary gets the current ticks added so it changes from one
                 // upload to the next.

@@ -163,7 +163,7 @@ internal sealed class NanoDlpConnector : DeviceConnectorBase
         bool uploading = true;
         try
         {
-            fileStream = new FileStream(path, FileMode.Open);
+            fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
 
             // The tick count makes the boundary differ per call, e.g. 27 dashes followed by the
             // current ticks.

@@ -184,7 +184,7 @@ internal sealed class PrinterClient : DeviceConnectorBase
 		string responseText = string.Empty;
 		try
 		{
-			fileStream = new FileStream(filePath, FileMode.Open);
+			fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
 			try
 			{
 				using (MultipartFormDataContent multipartFormDataContent = new MultipartFormDataContent(StringPool.GetString(313731822) + DateTime.Now.Ticks))

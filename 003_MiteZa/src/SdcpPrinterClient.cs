@@ -450,7 +450,7 @@ sealed partial class SdcpPrinterClient : DeviceConnectorBase
 
         try
         {
-            using (Stream fs = new FileStream(filePath, FileMode.Open))
+            using (Stream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
             {
                 byte[] buff = new byte[blocksize];
 
