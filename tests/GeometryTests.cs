@@ -59,6 +59,34 @@ public class GeometryTests
     }
 
     [Fact]
+    public void TheOuterLoopOfAnOpenBoxRunsAlongItsOpenEdge()
+    {
+        Program.StartBehindTheChecks();
+        var mesh = new ConnectedMesh(SKColors.Gray, Cube(10f, 0f).Skip(2).ToList());
+
+        List<Vector32> loop = mesh.GetOuterLoop(Enumerable.Range(0, mesh.GetTriangles().Length).ToList());
+
+        Assert.Equal(4, loop.Count);
+        Assert.All(loop, p => Assert.Equal(0f, p.Z, 3));
+    }
+
+    [Fact]
+    public void BoundsOfAMeshUnderUpdateWithNoPendingVerticesDoNotWaitForTheUpdate()
+    {
+        Program.StartBehindTheChecks();
+        var mesh = new ConnectedMesh(SKColors.Gray, Cube(10f, 0f));
+        mesh.SetUpdating(true);
+
+        var bounds = System.Threading.Tasks.Task.Run(() => mesh.ComputeTransformedBounds(null));
+        bool done = bounds.Wait(5000);
+        if (done)
+            mesh.SetUpdating(false);
+
+        Assert.True(done);
+        Assert.Equal(10f, bounds.Result.Size().Z, 3);
+    }
+
+    [Fact]
     public void MeshesCombineInWorldCoordinatesAndSplitBackIntoTheirShells()
     {
         Program.StartBehindTheChecks();

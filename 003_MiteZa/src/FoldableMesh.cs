@@ -672,7 +672,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 }
                 else
                 {
-                    source = GetVertices();
+                    source = vertices;
                 }
             }
             else
@@ -881,7 +881,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 {
                     return GetPendingVertices()[face * 3 + corner];
                 }
-                return GetVertices()[GetTriangles()[face].Vertices[corner]];
+                return vertices[triangles[face].Vertices[corner]];
             }
             return GetVertices()[GetTriangles()[face].Vertices[corner]];
         }
@@ -2514,19 +2514,25 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     {
         List<int> indices = new List<int>();
         List<Vector32> added = new List<Vector32>();
-        for (int v = 0; v < GetVertices().Length; v++)
+        foreach (Vector32 point in points)
         {
-            foreach (Vector32 point in points)
+            int found = -1;
+            for (int v = 0; v < GetVertices().Length; v++)
             {
                 if (point.Equals(GetVertices()[v]))
                 {
-                    indices.Add(v);
+                    found = v;
+                    break;
                 }
-                else
-                {
-                    indices.Add(GetVertices().Length + added.Count);
-                    added.Add(point);
-                }
+            }
+            if (found >= 0)
+            {
+                indices.Add(found);
+            }
+            else
+            {
+                indices.Add(GetVertices().Length + added.Count);
+                added.Add(point);
             }
         }
         if (added.Count > 0)
@@ -2534,6 +2540,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             Vector32[] merged = new Vector32[added.Count + GetVertices().Length];
             GetVertices().CopyTo(merged, 0);
             added.ToArray().CopyTo(merged, GetVertices().Length);
+            SetVertices(merged);
         }
         return indices;
     }
@@ -2614,6 +2621,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         newTriangles.CopyTo(mergedTriangles, GetTriangles().Length);
         SetVertices(mergedVertices);
         SetTriangles(mergedTriangles);
+        ClearAdjacency();
     }
 
     /// <summary>
@@ -3287,7 +3295,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 for (int k = 0; k < 3; k++)
                 {
                     int neighbor = GetTriangles()[face].Neighbors[k];
-                    if (!visited[neighbor] && !GeometryHelpers2.IsWithinDistance(cosLimit, ref triangles[face].Normal, ref triangles[neighbor].Normal))
+                    if (neighbor >= 0 && !visited[neighbor] && !GeometryHelpers2.IsWithinDistance(cosLimit, ref triangles[face].Normal, ref triangles[neighbor].Normal))
                     {
                         queue.Enqueue(neighbor);
                         visited[neighbor] = true;
@@ -3349,15 +3357,15 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         {
             IntTriple neighbors = triangles[face].Neighbors;
             IntTriple corners = triangles[face].Vertices;
-            if (inRegion[neighbors.First] == 0)
+            if (neighbors.First < 0 || inRegion[neighbors.First] == 0)
             {
                 border.Add(new IndexPair(corners.First, corners.Second));
             }
-            if (inRegion[neighbors.Second] == 0)
+            if (neighbors.Second < 0 || inRegion[neighbors.Second] == 0)
             {
                 border.Add(new IndexPair(corners.Second, corners.Third));
             }
-            if (inRegion[neighbors.Third] == 0)
+            if (neighbors.Third < 0 || inRegion[neighbors.Third] == 0)
             {
                 border.Add(new IndexPair(corners.Third, corners.First));
             }
