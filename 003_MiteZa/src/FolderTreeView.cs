@@ -288,7 +288,7 @@ public sealed class FolderTreeView : TreeView, TreeControl, INamedObject
 
     /// <summary>
     /// A null parentItem adds at root level. If parentItem is given but not found in the tree,
-    /// parent stays null, the node lands at root, and parent.Tag then throws.
+    /// the item is added to parentItem's children only, without a node.
     /// </summary>
     public void AddItem(FTreeItem item, FTreeItem parentItem)
     {
@@ -296,6 +296,11 @@ public sealed class FolderTreeView : TreeView, TreeControl, INamedObject
         if(parentItem != null)
         {
             parent = FindNode(parentItem);
+            if (parent == null)
+            {
+                parentItem.FChildren.Add(item);
+                return;
+            }
         }
         AddNode(item, parent);
 
