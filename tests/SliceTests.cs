@@ -312,6 +312,17 @@ public class SliceTests : IDisposable
         Assert.Equal("a " + StringPool.GetString(313723746) + " b " + StringPool.GetString(313762683) + " c " + profile.ExposureOffTimeBetweenLayers.ToString("N0") + " d", line);
     }
 
+    /// <summary>Layer formulas (thickness, exposure): less-or-equal and greater-or-equal pick the branch their comparison gives.</summary>
+    [Fact]
+    public void FFormat_LayerFormulaComparesLessOrEqualAndGreaterOrEqual()
+    {
+        string[] layer = { "n" };
+        Assert.Equal(30.0, new FormulaNode2("n<=5?30:3", layer, null).Evaluate(new double[] { 5 }));
+        Assert.Equal(3.0, new FormulaNode2("n<=5?30:3", layer, null).Evaluate(new double[] { 6 }));
+        Assert.Equal(30.0, new FormulaNode2("n>=5?30:3", layer, null).Evaluate(new double[] { 5 }));
+        Assert.Equal(3.0, new FormulaNode2("n>=5?30:3", layer, null).Evaluate(new double[] { 4 }));
+    }
+
     /// <summary>
     /// F4: the file opens again through the reader PrintJob.CreateFromFile names for its format (the
     /// factory's own extension test compares with pooled extensions that the string stand-in does not

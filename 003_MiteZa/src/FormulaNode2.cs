@@ -223,6 +223,10 @@ internal sealed class FormulaNode2 : FormulaNode
 		}
 		if (a == "<=")
 		{
+			return ComparisonOp.LessOrEqual;
+		}
+		if (a == ">=")
+		{
 			return ComparisonOp.GreaterOrEqual;
 		}
 		if (a == ">d")
