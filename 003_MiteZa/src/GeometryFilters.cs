@@ -85,7 +85,12 @@ atan = Math.Atan(Math.Abs(gv_dir.Z) / xy) * MathUtil.RadToDeg;
 float min_angle = MathUtil.Clamp(PrintSession.GetCriticalAngle() + 5.0f, 0.0f, 89f);
 // Directions pointing up count as 0 degrees and are always forced down.
 if (atan < min_angle)
+{
+if (xy == 0)
+gv_dir = -Vector32.Up2;
+else
 gv_dir.Z = (float)(-1.0 * Math.Tan(MathUtil.DegToRad * min_angle) * xy);
+}
 }
 
 // The direction is normalised so that dt is the distance moved.
