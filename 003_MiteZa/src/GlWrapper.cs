@@ -179,6 +179,7 @@ public sealed class GlWrapper : GlApi
 
         long elapsedTime;
         GL.GetQueryObject(a, GetQueryObjectParam.QueryResult, out elapsedTime);
+        GL.DeleteQuery(a);
         // Get the elapsed time for rendering
         return elapsedTime / 1000000.0f;
     }
