@@ -430,11 +430,11 @@ internal class GlyphRenderer
         skPaint.Color = color;
         skPaint.StrokeWidth = strokeUnit * width;
         skPaint.IsAntialias = AntiAlias;
-        // The coordinates add up as floats: 0, 0.33, 0.66, 0.99. All four are below 1, so this
-        // draws a 4x4 grid of 0.27-wide squares.
-        for (float x = 0f; x < 1f; x += 0.33f)
+        // The coordinates add up as floats: 0, 0.33, 0.66. The loops stop before 0.99, so this
+        // draws a 3x3 grid of 0.27-wide squares.
+        for (float x = 0f; x < 0.9f; x += 0.33f)
         {
-            for (float y = 0f; y < 1f; y += 0.33f)
+            for (float y = 0f; y < 0.9f; y += 0.33f)
             {
                 // This DrawRect overload takes x, y, width and height, not two corners.
                 Canvas.DrawRect(x * pixelSize, y * pixelSize, 0.27f * pixelSize, 0.27f * pixelSize, skPaint);
