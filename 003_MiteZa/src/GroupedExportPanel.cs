@@ -77,10 +77,10 @@ internal sealed class GroupedExportPanel : ComponentBase
                     if (stlModel != null)
                     {
                         // If the model cannot be selected, the whole loop ends and the cleanup
-                        // below is skipped, so the busy indicator stays shown.
+                        // below still runs, so the busy indicator is hidden.
                         if (!SelectionHelper.SelectItem(stlModel))
                         {
-                            return;
+                            break;
                         }
                         CompositeNode node = new CompositeNode();
                         ConnectedMesh mesh = (ConnectedMesh)System.Linq.Enumerable.First<FoldableMesh>(stlModel.GetChildren());
@@ -101,11 +101,14 @@ internal sealed class GroupedExportPanel : ComponentBase
                             if (this.largestOnlyOption.__ne074c53568eaede92b955960())
                             {
                                 // Ties on triangle count keep the earlier part, since
-                                // OrderByDescending is a stable sort. An empty part list throws
-                                // here.
-                                ConnectedMesh largest = System.Linq.Enumerable.First<ConnectedMesh>(System.Linq.Enumerable.OrderByDescending<ConnectedMesh, int>(parts, (ConnectedMesh obj) => obj.GetTriangles().Length));
-                                MiteZa.objects.StlModel obj2 = new MiteZa.objects.StlModel(stlModel.Name + StringPool.GetString(313610177), largest);
-                                node.Add(new SelectedStlItem(obj2));
+                                // OrderByDescending is a stable sort. An empty part list adds
+                                // no new model.
+                                ConnectedMesh largest = System.Linq.Enumerable.FirstOrDefault<ConnectedMesh>(System.Linq.Enumerable.OrderByDescending<ConnectedMesh, int>(parts, (ConnectedMesh obj) => obj.GetTriangles().Length));
+                                if (largest != null)
+                                {
+                                    MiteZa.objects.StlModel obj2 = new MiteZa.objects.StlModel(stlModel.Name + StringPool.GetString(313610177), largest);
+                                    node.Add(new SelectedStlItem(obj2));
+                                }
                             }
                             else
                             {
@@ -133,7 +136,7 @@ internal sealed class GroupedExportPanel : ComponentBase
                 }
             }
         }
-        // Cleanup runs only when the loop finishes without an early return.
+        // Cleanup runs after the loop, also when it ends early.
         AppBootstrap.GetMainForm().lwf.aile();
         infoBox.SetTitle(string.Empty);
         SelectionHelper.HideBusy();
