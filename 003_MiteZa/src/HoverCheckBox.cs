@@ -41,12 +41,12 @@ public sealed class HoverCheckBox : CheckBox, IPreviewItem, IVisualItem, INamedO
     }
 
     /// <summary>
-    /// Hides Control.Refresh: calling it through a HoverCheckBox reference disposes the control,
-    /// while a Control reference still repaints.
+    /// Hides Control.Refresh: calling it through a HoverCheckBox reference repaints the control,
+    /// as a Control reference does.
     /// </summary>
     public new void Refresh()
     {
-        base.Dispose(true);
+        base.Refresh();
     }
     public void SetThumbnail(SKBitmap bitmap)
     {
