@@ -652,6 +652,17 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
+    public void D20_DisplacementTexture_AMissingMapEndsTheRunWithOneFailedCompletion()
+    {
+        var cube = Place("cube", Cube());
+        var settings = new DisplacementSettings { DisplacementMapFilePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mesh2-no-map.png"), Size = 5, Amplitude = 0.5f, Offset = 0, MaxEdgeLength = 1, MaxTriangleCount = 100000 };
+        settings.selectedObjects.Add(cube);
+        var completions = new List<bool>();
+        new ImageSliceTask((m, st, t, n) => { }, (failed, r, m) => completions.Add(failed), settings).SetActive(true);
+        Assert.True(Assert.Single(completions));
+    }
+
+    [Fact]
     public void D19_TextEmboss_TextIsPlacedBetweenTheTwoPickedPoints()
     {
         var cube = Place("cube", Cube());

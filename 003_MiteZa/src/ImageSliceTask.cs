@@ -31,13 +31,14 @@ internal sealed class ImageSliceTask : StyledControl, IReportSession, IDisposabl
         Stopwatch stopwatch = new Stopwatch();
         stopwatch.Start();
         DebugDraw.RestartTimer();
-        // When the map fails to load, the completion callback fires here with stopped set; the
-        // loop then runs with no map, ApplyDisplacement returns false, and the callback fires a
-        // second time at the end.
+        // When the map fails to load, the completion callback fires here with stopped set and the
+        // run ends.
         if (!LoadDisplacementMap())
         {
             stopped = true;
+            running = false;
             Style.Invoke(stopped, null, null);
+            return;
         }
 
         DebugDraw.StopTimer(StringPool.GetString(313783209));
