@@ -194,6 +194,25 @@ public class ImportExportTests : IDisposable
         Assert.Equal(2, PrintSession.Models.Count);
     }
 
+    [Fact]
+    public void ASecondAutoPlacedCubeIsPlacedBesideTheFirst()
+    {
+        CubeInScene();
+        var placement = PrintSession.GetAppSettings().ImportPlacement;
+        PrintSession.GetAppSettings().ImportPlacement = MiteZa.code.ImportPartPlacement.AutoArrange;
+        try
+        {
+            ImportIntoScene(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, BinaryStlCube()));
+            Assert.Equal(2, PrintSession.Models.Count);
+            BoundingBox3 a = PrintSession.Models[0].GetClipBox(), b = PrintSession.Models[1].GetClipBox();
+            Assert.True(a.GetMax().X <= b.GetMin().X || b.GetMax().X <= a.GetMin().X || a.GetMax().Y <= b.GetMin().Y || b.GetMax().Y <= a.GetMin().Y);
+        }
+        finally
+        {
+            PrintSession.GetAppSettings().ImportPlacement = placement;
+        }
+    }
+
     private static void Export(FileOperationBase exporter)
     {
         string error = "not run";

@@ -240,9 +240,9 @@ internal abstract class ImporterBase : StyledControl
 					if (autoPlaceSingle && importedParts.Count == 1 && !flag)
 					{
 						List<QuadNode> list = new List<QuadNode>();
-						// Footprints of models that are not visible and not linked are passed to
+						// Footprints of models that are visible and not linked are passed to
 						// the placer as occupied areas.
-						foreach (MiteZa.objects.StlModel model in PrintSession.Models.Where((MiteZa.objects.StlModel m) => !m.IsVisible && m.GetMode() == ObjectKind.NotLinked))
+						foreach (MiteZa.objects.StlModel model in PrintSession.Models.Where((MiteZa.objects.StlModel m) => m.IsVisible && m.GetMode() == ObjectKind.NotLinked))
 						{
 							list.Add(new QuadNode(model.GetClipBox().GetMin().avbg(), model.GetClipBox()
 								.GetMax()
