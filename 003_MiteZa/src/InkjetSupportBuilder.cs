@@ -114,6 +114,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
             foreach (ScanlineData supportPolygon in supportLayerContainer.Segments) {
                 num = 1;
                 for (k = 0; k < supportPolygon.gts.Count; k++) {
+                    num = 1;
                     for (alpha = a.Count - 1; alpha >= 0; alpha--) {
                         byte b = supportPolygon.gtu[k, alpha];
                         byte b2 = supportPolygon.gtt[k, alpha];
@@ -301,6 +302,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                 }
             }
             SupportLine supportLine = supportLines.FirstOrDefault(s => s.Id == group.Key);
+            if (supportLine == null) { continue; }
             int rowCount = supportLine.Segments.Count;
             foreach (List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd> outline in outlines) {
                 List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>> innerHoles = GetDirectHoles(outline, outlines, holes);
@@ -327,9 +329,8 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                                 Vector32 from = CoreExtensions.ToFloat(new Point3D(start.dje_z5XAZZ6P4_ejd, start.dje_zVHWSGFPQ_ejd, a[0].anvp));
                                 Vector32 to = CoreExtensions.ToFloat(new Point3D(end.dje_z5XAZZ6P4_ejd, end.dje_zVHWSGFPQ_ejd, a[0].anvp));
                                 PointPair3 segment = new PointPair3(from, to);
-                                // The counter is stored in the column given by the first polygon's
-                                // Priority value, not by d.
-                                int layerIndex = a[0].Priority;
+                                // The counter is stored in the column of layer d.
+                                int layerIndex = d;
                                 ScanlineData scanline = supportLine.Segments[row];
                                 for (int l = 0; l < scanline.gts.Count; l++) {
                                     if (segment.IntersectsY(scanline.gts[l])) {
