@@ -96,9 +96,9 @@ internal sealed partial class InkjetSupportGenerator : PrintJobBase {
                 // Pixels within halfSize of any cell edge take the wall value and the rest take
                 // the hole value. Tiling these cells gives a grid of holes separated by walls.
                 if ((x >= (this._patternWidth - halfSize) || y >= (this._patternHeight - halfSize)) || (x <= halfSize || y <= halfSize)) {
-                    this._supportPattern[index] = 127;
+                    this._supportPattern[index] = this._supportColor;
                 } else {
-                    this._supportPattern[index] = 63;
+                    this._supportPattern[index] = this._supportHoleColor;
                 }
             }
         }
