@@ -44,6 +44,7 @@ internal sealed class InkjetSupportLayers : PrintJobBase {
             first.WriteTo(input, renderer);
         }
         byte[] pixels = first.EncodeLayer(renderer, null);
+        byte[] originalPixels = (byte[])pixels.Clone();
         // Only pixels exactly equal to the model color are recoloured to support; background and
         // other values are kept.
         for (int i = 0; i < pixels.Length; i++) {
@@ -72,6 +73,7 @@ internal sealed class InkjetSupportLayers : PrintJobBase {
             }
             z += layerHeight;
         }
+        first.DecodeLayer(originalPixels, renderer);
     }
 
     public override void RenderLayer(SliceRendererBase renderer, SliceDataBase slice, int layerIndex) {
