@@ -29,6 +29,14 @@ public class GeometryTests
     }
 
     [Fact]
+    public void ClosestPointOnATriangleBeyondACornerIsThatCorner()
+    {
+        var corners = new[] { new Vector32(0f, 0f, 0f), new Vector32(10f, 0f, 0f), new Vector32(0f, 10f, 0f) };
+
+        Assert.Equal(corners[1], Intersections.ClosestPointOnTriangle(corners, Vector32.UnitZ, new Vector32(12f, -2f, 0f)));
+    }
+
+    [Fact]
     public void ClosedCubeMeshHasItsBoundsVolumeAreaAndNoErrors()
     {
         Program.StartBehindTheChecks();

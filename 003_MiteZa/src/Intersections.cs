@@ -161,9 +161,9 @@ sealed class Intersections
         offset = projected - closest20;
         float distance20 = offset.LengthSquared();
 
-        // Comparisons are strict, so a tie between edges falls through to the 2-0 edge. This is
-        // usually a shared corner, so the point is the same.
-        if (distance01 < distance12 && distance01 < distance20)
+        // A tie involving the 0-1 edge returns that edge, other ties fall through to the 2-0 edge.
+        // A tie is usually a shared corner, so the point is the same.
+        if (distance01 <= distance12 && distance01 <= distance20)
         {
             return closest01;
         }
@@ -205,7 +205,7 @@ sealed class Intersections
         offset = projected - closest20;
         float distance20 = offset.LengthSquared();
 
-        if (distance01 < distance12 && distance01 < distance20)
+        if (distance01 <= distance12 && distance01 <= distance20)
         {
             return closest01;
         }
@@ -534,9 +534,9 @@ sealed class Intersections
     {
         axis = axis.Normalized();
         // Crossing the axis with a parallel helper would give a zero vector, so Up is replaced
-        // when the axis equals it exactly.
+        // when the axis equals it or its opposite exactly.
         Vector32 helper = Vector32.Up;
-        if (axis == Vector32.Up)
+        if (axis == Vector32.Up || axis == Vector32.None2 - Vector32.Up)
         {
             helper = Vector32.Front;
         }
@@ -759,13 +759,13 @@ sealed class Intersections
         {
             float startShift = minZ.Value - line.Start.Amount;
 
-            line.Start = line.Start + direction * startShift;
+            line.Start = line.Start + direction * (startShift / direction.Amount);
         }
         if (maxZ.HasValue && maxZ < (boundary = line.End.Amount))
         {
             float endShift = line.End.Amount - maxZ.Value;
 
-            line.End = line.End - direction * endShift;
+            line.End = line.End - direction * (endShift / direction.Amount);
         }
 
         return line;
@@ -826,6 +826,7 @@ sealed class Intersections
         maxZ = float.MinValue;
 
         float halfLength = length / 2.0f;
+        Vector32[] worldCorners = (Vector32[])corners.Clone();
         for (index = 0; index < 8; index++)
         {
             Vector32 corner = corners[index];
@@ -858,7 +859,7 @@ sealed class Intersections
 
         for (index = 0; index < 12; index++)
         {
-            if (TestEdgeAgainstBox(center, axis, radius, length, corners[faces[index, 0]], corners[faces[index, 1]], corners[faces[index, 2]]))
+            if (TestEdgeAgainstBox(center, axis, radius, length, worldCorners[faces[index, 0]], worldCorners[faces[index, 1]], worldCorners[faces[index, 2]]))
             {
                 return true;
             }
