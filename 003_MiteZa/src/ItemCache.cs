@@ -35,6 +35,7 @@ internal sealed class ItemCache : TimedOperation
         if (elements.ContainsKey(obj.Id))
         {
             obj.RestoreSupports(elements[obj.Id]);
+            elements.Remove(obj.Id);
         }
         sw.Stop();
     }
