@@ -376,7 +376,7 @@ internal sealed class ItemGridControl : LayoutElement
 						CollapseExpanded();
 					}
 				}
-				else
+				else if (row == 0 && pressedRow == 0)
 				{
 					items[column].Clicked?.Invoke(this, EventArgs.Empty);
 				}
