@@ -50,11 +50,11 @@ internal sealed class ItemGroupNode : TreeItemBase
     }
 
     /// <summary>
-    /// Appends to the items list without clearing it, so each activation adds another layout for
-    /// every format.
+    /// Rebuilds the items list, so each activation shows one layout for every format.
     /// </summary>
     public override void Activate()
     {
+        items.Clear();
         foreach (SettingsFormat format in GetFormats())
         {
             Label2 layout = ReflectionMapper.BuildLayout(GetProperties(), format, PrintSession.GetAppSettings());
