@@ -195,7 +195,7 @@ public sealed class KeyEventTextBox : System.Windows.Forms.TextBox, TextBox2, IV
         Keys keyData2 = Keys.Modifiers & e.KeyData;
         // A release of only a modifier key is swallowed. Subscribers and the base handler never
         // see it.
-        if (e.KeyCode == Keys.ControlKey || e.KeyCode == Keys.LShiftKey || e.KeyCode == Keys.RShiftKey || e.KeyCode == Keys.RControlKey || e.KeyCode == Keys.LControlKey || e.KeyCode == Keys.ShiftKey || e.KeyCode == Keys.Alt)
+        if (e.KeyCode == Keys.ControlKey || e.KeyCode == Keys.LShiftKey || e.KeyCode == Keys.RShiftKey || e.KeyCode == Keys.RControlKey || e.KeyCode == Keys.LControlKey || e.KeyCode == Keys.ShiftKey || e.KeyCode == Keys.Menu)
         {
             return;
         }
