@@ -118,7 +118,7 @@ internal sealed class LateralSupportCommand : DocumentBase
 			VolumeMesher cached = EntryCache[model.Id];
 			// A hollow support needs the cached field to reach past offset plus wall. The mesher
 			// is built at 1.1 times that, so anything under 1.09 times is discarded and rebuilt.
-			if (settings.InfillType == LateralSupportInfillType.Hollow && cached.Offset < 1.09f * (settings.ModelOffset + settings.OuterWallThickness))
+			if ((settings.InfillType == LateralSupportInfillType.Hollow || settings.InfillType == LateralSupportInfillType.HollowWithGyroid) && cached.Offset < 1.09f * (settings.ModelOffset + settings.OuterWallThickness))
 			{
 				EntryCache.Remove(model.Id);
 			}
@@ -289,7 +289,7 @@ internal sealed class LateralSupportCommand : DocumentBase
 				Vector32 mid = shape.GetMidpoint();
 				// Each hole runs as a long bar at z = 0 through the midpoint, one along X and one
 				// along Y, reaching past the bounds by a factor of 10.
-				cutters.Add(new BoundsPair(new Vector32(max.X * 10f, mid.Y, 0f), new Vector32(min.Y * 10f, mid.Y, 0f), diameter));
+				cutters.Add(new BoundsPair(new Vector32(max.X * 10f, mid.Y, 0f), new Vector32(min.X * 10f, mid.Y, 0f), diameter));
 				cutters.Add(new BoundsPair(new Vector32(mid.X, max.Y * 10f, 0f), new Vector32(mid.X, min.Y * 10f, 0f), diameter));
 			}
 		}
