@@ -525,6 +525,27 @@ public class SliceTests : IDisposable
     }
 
     [Fact]
+    public void F2_DataTableLayersReadTheirDecimalThicknessUnderACommaCulture()
+    {
+        PrintProfile profile = PrintSession.GetCurrentPrintProfile();
+        var (mode, data, culture) = (profile.LayerMode, profile.LayerThicknessData, System.Threading.Thread.CurrentThread.CurrentCulture);
+        (profile.LayerMode, profile.LayerThicknessData) = (FLayerMode.DataTable, "100 50.5");
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            PrintSession.RefreshSliceState();
+            // 50.5 micrometres, not 505.
+            Assert.Equal(0.0505f, Assert.IsType<LayerProfileLoader>(PrintSession.GetSlicer()).Items().First().Length, 4);
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            (profile.LayerMode, profile.LayerThicknessData) = (mode, data);
+            PrintSession.RefreshSliceState();
+        }
+    }
+
+    [Fact]
     public void F6_JobPropertiesShowThePickedJob()
     {
         PrintJob job = Reopened(SliceFormat.CTB);

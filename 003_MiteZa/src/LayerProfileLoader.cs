@@ -3,6 +3,7 @@ using MiteZa.objects;
 using SkiaSharp;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -59,12 +60,12 @@ internal sealed class LayerProfileLoader : ItemSequence, ILayerBuilder
             }
 
             int PartsFromIndex = labels.Count;
+            hasExposureColumn = false;
             if (labels.Count > 2)
             {
                 if (labels[2].Equals(StringPool.GetString(313769146)))
                 {
-                    // This flag is only ever set here, never cleared, so it stays set for later
-                    // profiles.
+                    // This flag is cleared above for each rebuilt profile and set only here.
                     hasExposureColumn = true;
                 }
             }
@@ -96,7 +97,7 @@ internal sealed class LayerProfileLoader : ItemSequence, ILayerBuilder
                     // Thickness is given in micrometres and scaled by 0.001 below. Commas are
                     // accepted as decimal separators; rows that don't parse are skipped.
                     if (int.TryParse(Columns[0], out int RepeatLayerValve) &&
-                        float.TryParse(Columns[1].Replace(',', '.'), out ThicknessVal))
+                        float.TryParse(Columns[1].Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out ThicknessVal))
                     {
                         for (int j = 0; j < RepeatLayerValve; j++)
                         {
@@ -113,7 +114,7 @@ internal sealed class LayerProfileLoader : ItemSequence, ILayerBuilder
                                 if (Columns.Length > 2)
                                 {
                                     // When parsing fails, TryParse writes 0 into the exposure.
-                                    float.TryParse(Columns[2].Replace(',', '.'), out OutthicknessV2);
+                                    float.TryParse(Columns[2].Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out OutthicknessV2);
                                 }
                             }
 
@@ -126,7 +127,7 @@ internal sealed class LayerProfileLoader : ItemSequence, ILayerBuilder
                                 ExposureVal = 0;
                                 if (Columns.Length > exposurendx)
                                 {
-                                    float.TryParse(Columns[exposurendx].Replace(',', '.'), out ExposureVal);
+                                    float.TryParse(Columns[exposurendx].Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out ExposureVal);
                                 }
 
                                 columnValues[exposurendx].Add(ExposureVal);
