@@ -154,7 +154,7 @@ internal sealed class LayerRenderer : SetupPage
 			index = 0;
 		}
 		IndexFlag.SetValue(index);
-		IsLocked.SetValue(PrintSession.IsLabelVisible);
+		IsLocked.SetValue(PrintSession.IsWireframe);
 		MinX.SetItemWeight(PrintSession.SnapTolerance);
 		MinY.SetItemWeight(PrintSession.MinimumZ);
 		// The border defaults to opaque black when no border is given. Selection overrides both
