@@ -191,9 +191,9 @@ internal sealed class LegendBuilder
 	public SKSizeI MeasureSize()
 	{
 		float height = 2f * GetPadding();
-		// With no elements this stays at float.MinValue, so the width check below shrinks the
-		// minimum width to an invalid value.
-		float maxWidth = float.MinValue;
+		// With no elements this stays at zero, so the width check below shrinks the minimum
+		// width to the padding alone.
+		float maxWidth = 0f;
 		foreach (Element item in elements)
 		{
 			SKSize size = item.Measure(this);
