@@ -37,6 +37,14 @@ public class GeometryTests
     }
 
     [Fact]
+    public void ClosestPointOnATriangleToAPointAboveItIsItsFootOnTheFace()
+    {
+        var corners = new[] { new Vector32(0f, 0f, 0f), new Vector32(10f, 0f, 0f), new Vector32(0f, 10f, 0f) };
+
+        Assert.Equal(new Vector32(2f, 3f, 0f), Intersections.ClosestPointOnTriangle(corners, Vector32.UnitZ, new Vector32(2f, 3f, 5f)));
+    }
+
+    [Fact]
     public void ClosedCubeMeshHasItsBoundsVolumeAreaAndNoErrors()
     {
         Program.StartBehindTheChecks();

@@ -70,7 +70,7 @@ internal struct LightBeam
   public Vector32 SnapToLine(Vector32 point)
   {
     float num = Vector32.avat(Vector32.avaj(point, this.GetOrigin()), this.GetDirection());
-    return point + this.GetDirection() * num;
+    return point - this.GetDirection() * num;
   }
 
   public float GetSignedOffset(Vector32 point)
