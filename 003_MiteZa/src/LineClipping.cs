@@ -110,6 +110,8 @@ internal static class LineClipping
                     {
                         if (t1 > 0d)
                         {
+                            // The entry point replaces any corner written above, keeping at most two points.
+                            i = j = count = 0;
                             if (tb > ti)
                             {
                                 x[i++] = (int)x0;
