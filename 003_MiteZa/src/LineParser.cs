@@ -41,6 +41,10 @@ internal sealed class LineParser : TokenSplitter
         merger.PendingText = string.Empty;
         merger.Results = new System.Collections.Generic.List<string>();
         tokens.ForEach(merger.Accept);
+        if (merger.State == StringPool.GetString(313768173))
+        {
+            merger.Results.Add(merger.PendingText);
+        }
         return merger.Results;
     }
 
@@ -97,14 +101,14 @@ internal sealed class LineParser : TokenSplitter
             // being emitted.
             if (System.Text.RegularExpressions.Regex.IsMatch(token, LineParser.secondaryPattern))
             {
+                PendingText = State == StringPool.GetString(313768173) ? PendingText + token : token;
                 State = StringPool.GetString(313768173);
-                PendingText = token;
                 return;
             }
-            if (System.Text.RegularExpressions.Regex.IsMatch(token, LineParser.trailingPattern))
+            if (Results.Count > 0 && System.Text.RegularExpressions.Regex.IsMatch(token, LineParser.trailingPattern))
             {
-                // Assumes Results is non-empty. If the first fragment matches the trailing
-                // pattern, Count - 1 is -1 and this throws.
+                // Applies only once Results is non-empty. A first fragment matching the trailing
+                // pattern falls through and is handled like any other token.
                 Results[Results.Count - 1] += token;
                 State = StringPool.GetString(313768155);
                 PendingText = token;
