@@ -102,6 +102,17 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
+    public void E1_TheSupportPanelsRunWithNestingOffStillReportsItsEnd()
+    {
+        StlModel part = RaisedPart();
+        var settings = new OrientationSettings(part) { Optimization = MiteZa.fsettings.AutoOrientateOptimization.None, SupportProfileName = ResourceStrings.ResourceText254() };
+        int ends = 0;
+        // SupportSettingsPanel's run with its third nesting mode (no nesting), on this thread.
+        new LinkedCopyNestingTask(false, new List<OrientationSettings> { settings }, (failed, message) => ends++, (m, s, t, n) => { }, false, false, 1f, default(MiteZa.fsettings.NestOrigin), 1).SetActive(true);
+        Assert.Equal(1, ends);
+    }
+
+    [Fact]
     public void E1_TheSupportPanelOpensFromItsButtonAndItsGenerateButtonMakesTheSupports()
     {
         StlModel part = RaisedPart();

@@ -102,9 +102,9 @@ internal sealed class LinkedCopyNestingTask : BackgroundJobBase, IReportSession,
 
         CompositeNode nodes = new();
         // Parts with the "no support" name that were still auto-oriented are split into child
-        // nodes. This filter does not check IsEnabled, so disabled parts are split as well.
+        // nodes. Only enabled parts are split.
         foreach (OrientationSettings item in from a in orientationSettings
-                                             where a.SupportProfileName == ResourceStrings.ResourceText254() && a.Optimization != MiteZa.fsettings.AutoOrientateOptimization.None
+                                             where a.IsEnabled && a.SupportProfileName == ResourceStrings.ResourceText254() && a.Optimization != MiteZa.fsettings.AutoOrientateOptimization.None
                                              select a)
         {
             CompositeNode children = item.Part.SplitChildren(true, true);
@@ -196,9 +196,8 @@ internal sealed class LinkedCopyNestingTask : BackgroundJobBase, IReportSession,
 
             ToolbarCommands.Nesting.eud(GetWriter(), (ExportContext)null, nesting, true);
             NestAreaFactory.ClearNestAreas();
-            // Success is reported only when nesting ran; without nesting the method returns
-            // without calling resultCallback.
-            resultCallback?.Invoke(false, null);
         }
+        // Success is reported once all steps finish, whether or not nesting ran.
+        resultCallback?.Invoke(false, null);
     }
 }
