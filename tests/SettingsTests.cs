@@ -209,6 +209,22 @@ public class SettingsTests
     }
 
     [Fact]
+    public void AnExportedMachinesPrintProfilesBelongToTheMachineInTheFile()
+    {
+        Program.StartBehindTheChecks();
+        Machine machine = PrintSession.GetAppSettings().Machines2[0];
+        string file = TempFile("profiles-machine.xml");
+
+        MachineHelpers.ExportMachineToXml(file, machine);
+
+        Machine written;
+        using (FileStream stream = File.OpenRead(file))
+            written = (Machine)new System.Xml.Serialization.XmlSerializer(typeof(Machine)).Deserialize(stream);
+        Assert.NotEqual(machine.Id, written.Id);
+        Assert.All(written.printprofiles, p => Assert.Equal(written.Id, p.PMachineId));
+    }
+
+    [Fact]
     public void AMachineFileThatIsNoMachineIsReportedAndNothingIsAdded()
     {
         Program.StartBehindTheChecks();

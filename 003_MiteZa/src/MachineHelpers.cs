@@ -209,12 +209,12 @@ internal static class MachineHelpers {
         // name CloneMachine might alter.
         Machine m = CloneMachine(machine);
         m.Name = machine.Name;
-        // Only profiles with PCanExport are exported. These are the source machine's own objects,
-        // not the cloned ones.
+        // Only profiles with PCanExport are exported. The exported objects are the cloned copies,
+        // which keep the same order as the source machine's profiles.
         List<PrintProfile> rm = new List<PrintProfile>();
-        foreach (var pp in machine.printprofiles) {
-            if (!pp.PCanExport) continue;
-            rm.Add(pp);
+        for (int i = 0; i < machine.printprofiles.Count; i++) {
+            if (!machine.printprofiles[i].PCanExport) continue;
+            rm.Add(m.printprofiles[i]);
         }
         m.printprofiles = rm;
         // An export always contains at least one print profile, a new placeholder when none may be
