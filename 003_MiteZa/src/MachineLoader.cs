@@ -32,7 +32,7 @@ internal sealed class MachineLoader : SettingsLoader
         }
 
         // The file is opened a second time so the XML reader starts from the beginning.
-        using ( FileStream stream = new FileStream( filePath, FileMode.Open ) )
+        using ( FileStream stream = new FileStream( filePath, FileMode.Open, FileAccess.Read ) )
         {
             var serializer = new XmlSerializer( typeof( MiteZa.fsettings.Machine ) );
 
