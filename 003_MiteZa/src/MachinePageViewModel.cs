@@ -312,11 +312,14 @@ internal sealed class MachinePageViewModel : ComponentBase {
     /// </summary>
     private void OnPrintFinished(object sender, System.EventArgs e)
     {
-        fileList.Clear();
-        foreach (var file in connector.GetMessages())
+        SelectionHelper.InvokeOnMain(delegate ()
         {
-            fileList.AddItem(file, IconCache.GetIcon(typeof(CurveSampleScene), 20), file, System.Array.Empty<string>());
-        }
+            fileList.Clear();
+            foreach (var file in connector.GetMessages())
+            {
+                fileList.AddItem(file, IconCache.GetIcon(typeof(CurveSampleScene), 20), file, System.Array.Empty<string>());
+            }
+        });
     }
     /// <summary>
     /// Copies the selected device's IP address into the address box; a cleared selection leaves the
@@ -394,7 +397,7 @@ internal sealed class MachinePageViewModel : ComponentBase {
     /// </summary>
     private void OnProfilesChanged(object sender, System.EventArgs e)
     {
-        profileList.FObjects = connector.GetPrintProfiles().ToList();
+        SelectionHelper.InvokeOnMain(() => profileList.FObjects = connector.GetPrintProfiles().ToList());
     }
     private void OnBrowseClick(object sender, System.EventArgs e)
     {
@@ -671,11 +674,14 @@ internal sealed class MachinePageViewModel : ComponentBase {
         // selected, which also fills the address box through OnDeviceSelected.
         connector.SetConnectionChangedHandler(connector.GetConnectionChangedHandler() + new System.EventHandler(delegate (object sender, System.EventArgs e)
         {
-            deviceList.FObjects = connector.GetDevices().ToList();
-            if (connector.GetDevices().Count > 0)
+            SelectionHelper.InvokeOnMain(delegate ()
             {
-                deviceList.FSelectedObject = connector.GetDevices()[0];
-            }
+                deviceList.FObjects = connector.GetDevices().ToList();
+                if (connector.GetDevices().Count > 0)
+                {
+                    deviceList.FSelectedObject = connector.GetDevices()[0];
+                }
+            });
         }));
         connector.SetProfileChangedHandler(connector.GetProfileChangedHandler() + new System.EventHandler(OnProfilesChanged));
         // Only a non-empty local path that is a directory is passed to the connector's formatter;
