@@ -207,11 +207,11 @@ internal sealed class MachineSelectionViewModel
     ConnectState state = new ConnectState();
     state.Machine = a;
     state.Owner = this;
-    // A default profile needs no download: it is created from its type and name on a worker
-    // thread, and the UI is not disabled.
+    // A default profile needs no download: it is created from its type and name on the UI
+    // thread once the accept check has returned, and the UI is not disabled.
     if (state.Machine.IsDefault)
     {
-      Task.Run(new Action(state.AddAndFinish));
+      Task.Run(() => SelectionHelper.InvokeOnMain(new Action(state.AddAndFinish)));
     }
     else
     {
@@ -400,8 +400,8 @@ internal sealed class MachineSelectionViewModel
     public Action ReturnAction;
 
     /// <summary>
-    /// Runs on a worker thread through Task.Run and continues the queue from there; only the final
-    /// completion step is sent to the UI thread.
+    /// Runs on the UI thread through InvokeOnMain, sent from a worker so the accept check returns
+    /// first, and continues the queue from there.
     /// </summary>
     internal void AddAndFinish()
     {
