@@ -476,6 +476,20 @@ public class SettingsTests
     }
 
     [Fact]
+    public void AJsonMachineFilesTopBuildAreaOffsetBecomesThePlatformsUpperYDeadZone()
+    {
+        Program.StartBehindTheChecks();
+        var job = (PrintJobInfo)Filled(typeof(PrintJobInfo));
+        job.printerinfo.buildareaoffsetright.currentvalue = 2;
+        job.printerinfo.buildareaoffsettop.currentvalue = 7;
+
+        Machine machine = MachineSettingsLoader.BuildMachine(job);
+
+        Assert.Equal(2f, machine.buildplatforms[0].BpDeadzoneXmax);
+        Assert.Equal(7f, machine.buildplatforms[0].BpDeadzoneYmax);
+    }
+
+    [Fact]
     public void AMachineFileMarkedAsAnotherFormatInItsFirstLinesIsRefusedWithItsMessage()
     {
         Program.StartBehindTheChecks();

@@ -54,7 +54,7 @@ internal sealed class MachineSettingsLoader : SettingsLoader
             m.buildplatforms[0].BpDeadzoneYmin = (float)printerinfo.buildareaoffsetbottom.currentvalue;
             m.buildplatforms[0].BpDeadzoneXmin = (float)printerinfo.buildareaoffsetleft.currentvalue;
             m.buildplatforms[0].BpDeadzoneXmax = (float)printerinfo.buildareaoffsetright.currentvalue;
-            m.buildplatforms[0].BpDeadzoneYmax = (float)printerinfo.buildareaoffsetright.currentvalue;
+            m.buildplatforms[0].BpDeadzoneYmax = (float)printerinfo.buildareaoffsettop.currentvalue;
         }
 
         // fdecodegc also sets GCodeExportForDlp, so every G-code section leaves the machine in DLP
