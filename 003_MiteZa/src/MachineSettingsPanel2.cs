@@ -128,7 +128,7 @@ internal sealed class MachineSettingsPanel2 : ControlPanelBase
 	{
 		PrintSession.SelectMachine(machineList.FSelectedObject.Id);
 		PrintSession.SelectPrintProfile(printProfileList.FSelectedObject.PId);
-		if (UiTheme.GetShowLegend())
+		if (UiTheme.GetShowLegend() && supportProfileList.FSelectedObject != null)
 		{
 			PrintSession.SelectSupportProfile(supportProfileList.FSelectedObject.SId);
 		}
