@@ -553,7 +553,7 @@ public sealed partial class MainForm : Form, IEditorHost
         }
         else if (roquayd == HoverState.RETICULE)
         {
-            mpasr = Cursors.WaitCursor;
+            mpasr = Cursors.Cross;
         }
         else if (roquayd == HoverState.MOVE)
         {
