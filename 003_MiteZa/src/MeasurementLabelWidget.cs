@@ -106,7 +106,7 @@ internal sealed class MeasurementLabelWidget : LayoutElement {
 			using (SkiaSharp.SKPaint paint = new SkiaSharp.SKPaint(font)) {
 				paint.TextAlign = SkiaSharp.SKTextAlign.Left;
 				paint.IsAntialias = true;
-				SkiaHelpers.DrawWrappedText(canvas, font, text, new SkiaSharp.SKRect(margin, margin, size.Width - margin, size.Height - margin), UiTheme.PickContrastColor(0.3f), SkiaSharp.SKTextAlign.Left);
+				SkiaHelpers.DrawWrappedText(canvas, font, text, new SkiaSharp.SKRect(margin, margin, size.Width + margin, size.Height + margin), UiTheme.PickContrastColor(0.3f), SkiaSharp.SKTextAlign.Left);
 			}
 		}
 		tooltipTexture = new BaseGlTexture(bitmap, StringPool.GetString(313577301));
