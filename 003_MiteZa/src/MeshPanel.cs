@@ -178,7 +178,7 @@ internal sealed class MeshPanel : ComponentBase
                     {
                         // At the wrap-around, a closing edge that already has a neighbour was
                         // filled earlier in this pass.
-                        if(lid==tmpLine.Count-1)
+                        if(lid==tmpLine.Count-1 && lineSegment2.Marker != -2)
                         {
                             int edgeIndex = triangles[lineSegment2.Marker].GetEdgeIndex(lineSegment2.FirstIndex, lineSegment2.SecondIndex);
                             if (triangles[lineSegment2.Marker].Neighbors[edgeIndex] != -1)
