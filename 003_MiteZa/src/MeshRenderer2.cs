@@ -78,9 +78,9 @@ internal sealed class MeshRenderer2 : RenderItem
             array[num * 6] = current.TopLeft;
             array[num * 6 + 1] = current.TopRight;
             array[num * 6 + 2] = current.BottomRight;
-            array[num * 6 + 3] = current.TopRight;
-            array[num * 6 + 4] = current.BottomLeft;
-            array[num * 6 + 5] = current.BottomRight;
+            array[num * 6 + 3] = current.TopLeft;
+            array[num * 6 + 4] = current.BottomRight;
+            array[num * 6 + 5] = current.BottomLeft;
             num++;
         }
         // Every vertex gets the same colour d.
