@@ -348,7 +348,7 @@ internal sealed class MeshRepairJob : StyledControl, IReportSession, IDisposable
 	}
 
 	/// <summary>
-	/// Polls once per second until the status moves past Repair_Success, which relies on the enum
+	/// Polls once per second until the status reaches Repair_Success or beyond, which relies on the enum
 	/// order of RepairStatus.
 	/// </summary>
 	private bool PollServerStatus()
@@ -358,7 +358,7 @@ internal sealed class MeshRepairJob : StyledControl, IReportSession, IDisposable
 			RepairStatus repairStatus = RepairStatus.Inserted;
 			Uri requestUri = new Uri(serviceUrl + StringPool.GetString(313764207) + jobId.ToString());
 			using WebClient webClient = new WebClient();
-			while (repairStatus <= RepairStatus.Repair_Success)
+			while (repairStatus < RepairStatus.Repair_Success)
 			{
 				if (stopped)
 				{
@@ -411,7 +411,7 @@ internal sealed class MeshRepairJob : StyledControl, IReportSession, IDisposable
 		RepairStatus repairStatus = RepairStatus.Inserted;
 		try
 		{
-			while (repairStatus <= RepairStatus.Repair_Success)
+			while (repairStatus < RepairStatus.Repair_Success)
 			{
 				if (stopped)
 				{
@@ -435,6 +435,10 @@ internal sealed class MeshRepairJob : StyledControl, IReportSession, IDisposable
 				}
 				// Natural ordering makes "10" sort after "9", so Last() picks the newest file.
 				List<string> list = Directory.GetFiles(outputFolderPath).OrderBy(a => a, new NaturalStringComparer<string>(true)).ToList();
+				if (list.Count == 0)
+				{
+					continue;
+				}
 				// The procs list is never filled, so every pass re-reads the newest file.
 				string fileName = Path.GetFileName(list.Last());
 				if (!procs.Contains(fileName))
