@@ -260,6 +260,18 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
+    public void D7_ShrinkWrap_APartWithoutAMeshIsPassedOverAndTheNextIsWrapped()
+    {
+        // A part without a mesh child, listed first.
+        var empty = new StlModel("empty", new List<ConnectedMesh>());
+        var cube = Place("cube", Cube());
+        var original = cube.GetChildren().Single();
+        var node = RunJob(done => new MeshSliceJob((m, s, t, n) => { }, done, new List<StlModel> { empty, cube }, 1f, 0f));
+        PrintSession.ActiveDocument.AddNode(node, false);
+        Assert.NotSame(original, Assert.Single(cube.GetChildren()));
+    }
+
+    [Fact]
     public void D10_Infill_LatticeIsAddedInsideTheHollowCube()
     {
         // A hollowed cube: the outer shell and an inner shell facing inwards.

@@ -56,7 +56,7 @@ internal sealed class MeshSliceJob : StyledControl, IReportSession, System.IDisp
 
 	/// <summary>
 	/// Each step checks stopped so a cancel takes effect between stages; a model with no mesh child
-	/// ends the whole loop, not just that model.
+	/// is skipped and the loop goes on to the next model.
 	/// </summary>
 	protected override void __nc885941863de6cebb31da6e7()
 	{
@@ -69,7 +69,7 @@ internal sealed class MeshSliceJob : StyledControl, IReportSession, System.IDisp
 			FoldableMesh mesh = System.Linq.Enumerable.FirstOrDefault(stl.GetChildren());
 			if (mesh == null)
 			{
-				break;
+				continue;
 			}
 			// A segment size that is unset or at least a tenth of the bounding box diagonal is
 			// recomputed. With portion 100 the argument is 100 / 3 - 33 = 0. The new value carries
