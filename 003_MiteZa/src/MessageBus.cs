@@ -16,7 +16,11 @@ internal sealed class MessageBus : EventBus {
         if (subscribers.TryGetValue(typeof(T), out System.Collections.Generic.List<TaggedPayload> handlers)) {
             // Iterates a copy, so handlers may subscribe or unsubscribe during dispatch without
             // breaking the loop.
-            foreach (TaggedPayload handler in handlers.ToArray()) {
+            TaggedPayload[] snapshot;
+            lock (handlers) {
+                snapshot = handlers.ToArray();
+            }
+            foreach (TaggedPayload handler in snapshot) {
                 ((System.Action<T>)handler.GetPayload()).Invoke(message);
             }
         }
@@ -41,8 +45,7 @@ internal sealed class MessageBus : EventBus {
     /// </summary>
     public void Subscribe<T>(System.Action<T> handler, System.Guid token = new System.Guid()) where T : ConnectionBase {
         System.Collections.Generic.List<TaggedPayload> handlers = subscribers.GetOrAdd(typeof(T), type => new System.Collections.Generic.List<TaggedPayload>());
-        // The list is locked on add and per-type removal; Publish and the token methods copy it
-        // without taking the lock.
+        // The list is locked on add, removal and every copy.
         lock (handlers) {
             handlers.Add(new TaggedPayload(handler, token));
         }
@@ -62,9 +65,11 @@ internal sealed class MessageBus : EventBus {
     }
     public void UnsubscribeByToken(System.Guid token) {
         foreach (KeyValuePair<System.Type,List<TaggedPayload>> pair in subscribers) {
-            foreach (TaggedPayload entry in pair.Value.ToList()) {
-                if (entry.GetIdentifier().Equals(token)) {
-                    pair.Value.Remove(entry);
+            lock (pair.Value) {
+                foreach (TaggedPayload entry in pair.Value.ToList()) {
+                    if (entry.GetIdentifier().Equals(token)) {
+                        pair.Value.Remove(entry);
+                    }
                 }
             }
         }
@@ -72,7 +77,11 @@ internal sealed class MessageBus : EventBus {
     public int CountByToken(System.Guid token) {
         int count = 0;
         foreach (KeyValuePair<System.Type, List<TaggedPayload>> pair in subscribers) {
-            foreach (TaggedPayload entry in pair.Value.ToList()) {
+            List<TaggedPayload> entries;
+            lock (pair.Value) {
+                entries = pair.Value.ToList();
+            }
+            foreach (TaggedPayload entry in entries) {
                 if (entry.GetIdentifier().Equals(token)) {
                     count = count + 1;
                 }
@@ -92,7 +101,10 @@ internal sealed class MessageBus : EventBus {
             if (item.GetType() == typeof(T)) {
                 T message = (T)(object)item;
                 if (subscribers.TryGetValue(typeof(T), out List<TaggedPayload> handlers)) {
-                    TaggedPayload[] snapshot = handlers.ToArray();
+                    TaggedPayload[] snapshot;
+                    lock (handlers) {
+                        snapshot = handlers.ToArray();
+                    }
                     for (int i = 0; i < snapshot.Length; i++) {
                         TaggedPayload handler = snapshot[i];
                         // A message whose type has no subscribers is discarded by the final clear,
