@@ -20,11 +20,12 @@ namespace MiteZa.fprinterconnect
         {
             return null;
         }
+        string id;
         public string GetId()
         {
-            // Each call produces a new Guid, so the result cannot be used to identify the same
-            // device twice.
-            return Guid.NewGuid().ToString();
+            // A Guid is created on the first call and kept, so the same device always
+            // returns the same id.
+            return id ?? (id = Guid.NewGuid().ToString());
         }
         public string GetName()
         {
