@@ -22,8 +22,8 @@ namespace MiteZa.fprinterconnect
         }
         public string GetId()
         {
-            // Returns a fresh Guid on every call and does not return the Id property.
-            return Guid.NewGuid().ToString();
+            // Returns the stored Id property.
+            return Id;
         }
         public string GetName()
         {
