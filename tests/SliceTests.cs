@@ -243,6 +243,21 @@ public class SliceTests : IDisposable
         Assert.NotEmpty(Directory.GetFileSystemEntries(folder));
     }
 
+    [Fact]
+    public void SlaCustomOffsetsAreReadAlikeUnderACultureWithADecimalComma()
+    {
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(new List<float> { -0.05f, -0.1f }, PrintProfile.BuildSlicePositions(0.067f, 1f, 0.067f, true, "0,05mm" + Environment.NewLine + "0.1"));
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+        }
+    }
+
     /// <summary>
     /// Bmp1 / Bmp1_Reversed: one 1-bit BMP per layer (named per layer by the layer number
     /// placeholder), 60 x 40 pixels, the box's 10 x 8 mm lit as about 80 1 mm pixels; reversed

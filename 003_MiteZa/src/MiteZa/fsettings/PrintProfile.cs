@@ -1869,13 +1869,13 @@ namespace MiteZa.fsettings
                 foreach (string Val in Offsets.Split(new[] { System.Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries))
                 {
                     // A trailing "mm" and a comma used as decimal separator are tolerated. The
-                    // result is then parsed with the current culture, so a line like "0,05mm"
+                    // result is then parsed with the invariant culture, so a line like "0,05mm"
                     // becomes "0.05" before parsing.
                     string Val2 = Val.Replace("mm", String.Empty).Replace(',', '.').Trim();
                     float OutVal = -1;
                     // Lines that do not parse are skipped silently, so the result can be shorter
                     // than the number of lines entered.
-                    if (float.TryParse(Val2, out OutVal))
+                    if (float.TryParse(Val2, NumberStyles.Float, CultureInfo.InvariantCulture, out OutVal))
                     {
                         // Entered distances are positive, and the stored offset is negated so that
                         // all entries point inward.
