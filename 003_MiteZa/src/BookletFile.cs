@@ -456,7 +456,9 @@ internal sealed class CachedMedia : IPersistable
             }
             // The decoded bitmap is returned to the caller. The built-in UiTheme.SplashImage is
             // not replaced.
-            cachedBitmap = dto.DecodeImage();
+            SKBitmap decoded = dto.DecodeImage();
+            if (decoded == null) return new Tuple<SKBitmap, int>(cachedBitmap, 0);
+            cachedBitmap = decoded;
             return new Tuple<SKBitmap, int>(cachedBitmap, dto.SplashScreenDelayMs);
         }
         catch (Exception ex)

@@ -299,7 +299,12 @@ namespace MiteZa.fsettings.v2
                 }
                 // Invalid Base64 throws FormatException, which the catch turns into the default
                 // bitmap with delay 0.
-                defaultBitmap = takeme.DecodeImage();
+                SKBitmap decoded = takeme.DecodeImage();
+                if (decoded == null)
+                {
+                    return new Tuple<SKBitmap, int>(defaultBitmap, 0);
+                }
+                defaultBitmap = decoded;
                 return new Tuple<SKBitmap, int>(defaultBitmap, takeme.SplashScreenDelayMs);
             }
             catch (Exception)
