@@ -575,7 +575,7 @@ namespace MiteZa.objects
 					catch (OperationCanceledException)
 					{
 					}
-				}, cancellationToken);
+				});
 				return;
 			}
 			// The synchronous build ignores cancellation, but it still checks the generation. A
@@ -1315,6 +1315,10 @@ namespace MiteZa.objects
 							lowest = worldVertex.Amount;
 						}
 					}
+				}
+				else if (worldVertices[j].Amount < lowest)
+				{
+					lowest = worldVertices[j].Amount;
 				}
 			}
 			// When the whole mesh is lifted, every vertex is shifted back down so the lowest point
