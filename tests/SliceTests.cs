@@ -244,6 +244,22 @@ public class SliceTests : IDisposable
     }
 
     [Fact]
+    public void FFormat_OsfHeaderTotalLiftIsTheSlowPlusTheFastDistance()
+    {
+        PrintProfile profile = PrintSession.GetCurrentPrintProfile();
+        var saved = (profile.ZLiftDistance, profile.ZLiftDistanceFast);
+        (profile.ZLiftDistance, profile.ZLiftDistanceFast) = (2f, 3f);
+        try
+        {
+            Assert.Equal(5f, ((ModelDocument)Reopened(SliceFormat.OSF)).ZLiftDistanceTotal, 3);
+        }
+        finally
+        {
+            (profile.ZLiftDistance, profile.ZLiftDistanceFast) = saved;
+        }
+    }
+
+    [Fact]
     public void SlaCustomOffsetsAreReadAlikeUnderACultureWithADecimalComma()
     {
         var culture = System.Threading.Thread.CurrentThread.CurrentCulture;

@@ -53,10 +53,10 @@ sealed class ModelDocument : FileExporter
         TimeAfterReturn = pf.ExposureOffTimeBetweenLayers;
         ZLiftDistanceBottom = pf.ZLiftDistanceBottom;
         // The bottom total is the fast lift distance plus the slow bottom distance. The non-bottom
-        // total on the next line takes ZLiftDistanceFast alone, without adding ZLiftDistance.
+        // total likewise adds ZLiftDistance to ZLiftDistanceFast.
         ZLiftDistanceBottomTotal = pf.ZLiftDistanceFastBottom + pf.ZLiftDistanceBottom;
         ZLiftDistance = pf.ZLiftDistance;
-        ZLiftDistanceTotal = pf.ZLiftDistanceFast;
+        ZLiftDistanceTotal = pf.ZLiftDistanceFast + pf.ZLiftDistance;
         ZLiftRetractDistanceBottom = pf.ZLiftDistanceRetractSlowBottom;
         // Retract totals are slow plus fast. For example, 2 plus 3 gives a total of 5, written to
         // the file as 5000.
