@@ -96,12 +96,17 @@ internal sealed class ModelExporter : FileOperationBase
         // New ids continue from the count of existing subfolders, for example 5 folders gives 6, 7
         // and so on. If folders and ids diverge, ids can collide.
         int modelCount = Directory.GetDirectories(ModelCacheLoader.GetDataRoot() + FileSystemUtils.GetDirectorySeparator() + StringPool.GetString(313568136) + FileSystemUtils.GetDirectorySeparator()).Length;
+        if (ModelCacheLoader.GetModelEntries() == null)
+        {
+            return false;
+        }
+
         // The model list is rebuilt on each export from the current session models only.
         ModelCacheLoader.GetModelData().models.Clear();
         foreach (StlModel single in PrintSession.Models)
         {
-            // GetModelEntries is dereferenced here without the null check above, so it must be
-            // non-null by this point.
+            // GetModelEntries was checked for null before this loop, so it is non-null by this
+            // point.
             ModelManifest manifest = ModelCacheLoader.GetModelEntries().FirstOrDefault((ModelManifest entry) => entry.name == single.Name);
             if (manifest == null)
             {
