@@ -17,6 +17,7 @@ internal sealed class NanoDlpUploadPanel : ControlPanelBase
 {
     private string filePath;
     private bool uploadCompleted;
+    private Exception uploadError;
     private ComboControl sourceCombo;
     private List<NanoDLPProfile> profiles;
     private Label2 urlLabel;
@@ -316,16 +317,22 @@ internal sealed class NanoDlpUploadPanel : ControlPanelBase
         // Must be reset before the upload starts: ExecuteUpload polls this flag to know when to
         // return.
         SetUploadCompleted(false);
+        uploadError = null;
         progressBar.SetValue(0);
         SetControlsVisible(false);
 
-        // ExecuteUpload catches its own upload errors. The controls are restored, the info is
-        // shown and the panel closes after it returns.
+        // ExecuteUpload catches its own upload errors. The controls are restored after it returns;
+        // the info is shown and the panel closes unless the upload reported an error.
         await Task.Run(() => ExecuteUpload(baseUrl, profile, encodedProfileName));
 
         progressBar.SetValue(0);
         primarySeries.SetIsVisible(true);
         SetControlsVisible(true);
+        if (uploadError != null)
+        {
+            AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString216() + StringPool.GetString(313760777) + uploadError.Message);
+            return;
+        }
         AppBootstrap.GetLogger().ShowInfoWithTitle(ResourceStrings.GetString115(), ResourceStrings.GetString108());
         baseControl.Close();
     }
@@ -413,8 +420,8 @@ internal sealed class NanoDlpUploadPanel : ControlPanelBase
         }
         catch (Exception ex)
         {
-            // The error is shown through the main thread because this code runs on a worker.
-            SelectionHelper.InvokeOnMain(() => AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString216() + StringPool.GetString(313760777) + ex.Message));
+            // The error is kept for Upload, which shows it on the main thread once this worker ends.
+            uploadError = ex;
         }
     }
 
@@ -442,6 +449,7 @@ internal sealed class NanoDlpUploadPanel : ControlPanelBase
     {
         // Raised by WebClient when the async upload ends, including on failure. This releases the
         // polling loop in ExecuteUpload.
+        uploadError = e.Error;
         SetUploadCompleted(true);
     }
 
