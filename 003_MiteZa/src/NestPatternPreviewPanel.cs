@@ -37,6 +37,7 @@ sealed class NestPatternPreviewPanel : ControlPanelBase
     distanceXInput.AddValueChangedHandler(new System.EventHandler(OnInputChanged));
     itemSizeInput.AddValueChangedHandler(new System.EventHandler(OnInputChanged));
     spacingInput.AddValueChangedHandler(new System.EventHandler(OnInputChanged));
+    showPatternCheck.AddSelectionChanged(new System.EventHandler(OnInputChanged));
     // The defaults derive from the bed size. For a 3000 by 1500 bed: item 200, 10 columns 300
     // apart, 5 rows, row distance 300. Each SetValue fires OnInputChanged, which repaints the
     // preview.
