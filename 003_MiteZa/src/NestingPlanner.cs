@@ -171,6 +171,10 @@ internal sealed class NestingPlanner : BackgroundJobBase
     void AddPart(StlModel s, bool add)
     {
         var polygon = CreatePolygon(s);
+        if (polygon == null)
+        {
+            return;
+        }
         if (add == true)
         {
             nester.AddPlaced(polygon);
@@ -213,7 +217,7 @@ internal sealed class NestingPlanner : BackgroundJobBase
                 outer = PolylineTools.SimplifyPolyline(item, tolerance);
             }
         }
-        // A part with no outer loop gives null, and that null is passed on to the nester.
+        // A part with no outer loop gives null, and the callers skip it.
         if (outer == null)
         {
             return null;
@@ -246,6 +250,10 @@ internal sealed class NestingPlanner : BackgroundJobBase
         if (lb == null)
         {
             lb = CreatePolygon(o);
+            if (lb == null)
+            {
+                return;
+            }
         }
         // The shift moves the original's outline from its clip box center to the copy's offset.
         // For example, an offset of (30, 10) with a center of (10, 10) moves every vertex and hole
@@ -370,7 +378,7 @@ internal sealed class NestingPlanner : BackgroundJobBase
             this.nester = new SheetNester(scale, margin, fitMode, partOrder, placePartInPart, convexOnly);
 
             AddNestAreas();
-            foreach (var item in parts.Where(b => b.GetBaseHeight() == level))
+            foreach (var item in parts.Where(b => b.GetMode() == ObjectKind.Normal && b.IsVisible && b.GetBaseHeight() == level))
             {
                 AddPart(item, false);
             }
