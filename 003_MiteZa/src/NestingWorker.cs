@@ -31,11 +31,10 @@ internal sealed class NestingWorker : BackgroundJobBase
       hulls = new List<QuadNode>();
       foreach (StlModel part in this.SelectedParts.Where<StlModel>(new Func<StlModel, bool>(filter.MatchesAngle)).ToList<StlModel>())
         hulls.Add(new QuadNode(part.GetClipBox().GetMin().ToVector2(), part.GetClipBox().GetMax().ToVector2(), part.Id));
-      // Copies are looked up only when none were passed in, and only on the first floor; later
-      // floors reuse that same list.
-      if (this.SelectedCopies == null)
-        this.SelectedCopies = PrintSession.LinkedCopies.Where<FLinkedCopy>(new Func<FLinkedCopy, bool>(filter.MatchesAngleCopy)).ToList<FLinkedCopy>();
-      foreach (FLinkedCopy flinkedCopy in this.SelectedCopies)
+      // Copies are picked per floor, from the passed-in list when there is one, else from all
+      // linked copies.
+      List<FLinkedCopy> floorCopies = (this.SelectedCopies ?? PrintSession.LinkedCopies).Where<FLinkedCopy>(new Func<FLinkedCopy, bool>(filter.MatchesAngleCopy)).ToList<FLinkedCopy>();
+      foreach (FLinkedCopy flinkedCopy in floorCopies)
         hulls.Add(new QuadNode(flinkedCopy.CreateOutline(true).GetMin().ToVector2(), flinkedCopy.CreateOutline(true).GetMax().ToVector2(), flinkedCopy.Id));
       // Largest diagonal first, so big items claim space before small ones fill the gaps.
       List<QuadNode> list = ((IEnumerable<QuadNode>) hulls).OrderByDescending<QuadNode, float>((Func<QuadNode, float>) (a => a.Size.Length())).ToList<QuadNode>();
@@ -151,9 +150,9 @@ internal sealed class NestingWorker : BackgroundJobBase
     internal bool MatchesAngle(StlModel a) => a.GetMode() == ObjectKind.Model && a.IsVisible && (double) (float) Math.Round((double) a.GetBaseHeight(), 3) == (double) this.Angle;
 
     /// <summary>
-    /// Rounds to a whole number, unlike the 3-decimal rounding used for parts.
+    /// Uses the same 3-decimal rounding as MatchesAngle, so a copy shares its floor with the parts.
     /// </summary>
-    internal bool MatchesAngleCopy(FLinkedCopy a) => a.IsVisible && (double) (float) Math.Round((double) a.GetScale()) == (double) this.Angle;
+    internal bool MatchesAngleCopy(FLinkedCopy a) => a.IsVisible && (double) (float) Math.Round((double) a.GetScale(), 3) == (double) this.Angle;
   }
 
   private sealed class ItemIdMatcher
