@@ -135,6 +135,17 @@ public class ImportExportTests : IDisposable
     }
 
     [Fact]
+    public void ImportObjWhoseFacesAlsoNameTextureAndNormalIndices()
+    {
+        // Faces as "v/vt/vn" and "v//vn": only the index before the first slash is a vertex.
+        string path = TempFile(313756955);
+        File.WriteAllLines(path, CubeCorners.Select(c => "v " + string.Join(" ", c.Select(Num)))
+            .Concat(CubeFaces.Select((f, n) => "f " + string.Join(" ", f.Select(i => (i + 1) + (n % 2 == 0 ? "/1/1" : "//1"))))));
+        ImporterBase importer = Import(cb => new ObjImporter(cb, FileImportExport.ReportLocation, path));
+        Assert.Equal(12, Triangles(importer));
+    }
+
+    [Fact]
     public void ImportAsciiPly()
     {
         // SplitRecord splits an element line at a hidden delimiter, so the header carries its stand-in.

@@ -81,9 +81,9 @@ internal sealed class ObjImporter : ImporterBase
                     // obj files can have many different elements to define the model.
                     ColReadString = ColReadString.Trim(spaceSeparator);
 
-                    // Slashes become spaces so "f 1/2/3" splits into separate tokens; "//" is
-                    // dropped first, so "1//3" becomes "13".
-                    ColReadString = ColReadString.Replace("//", string.Empty).Replace("/", " ").Trim();
+                    // Face references such as "1/2/3" or "1//3" stay whole tokens; only the
+                    // vertex index before the first slash is used below.
+                    ColReadString = ColReadString.Trim();
                     var parts = ColReadString.Split(spaceSeparator);
 
                     switch (parts[0])
