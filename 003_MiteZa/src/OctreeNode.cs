@@ -209,6 +209,7 @@ public sealed class OctreeNode
         if (!OverlapOnAxes(orgPts, msg, svol.Bounds, spsn, oVerts, dvol.Bounds, dpsn))
             return false;
 
+        bool anyHit = false;
         //hop down to children, check if exists and intersect children
         foreach (var triTheOneIndex in svol.triangleIds)
         {
@@ -244,20 +245,29 @@ public sealed class OctreeNode
                 else
                 {
                     if (haveIntersectedTris)
+                    {
                         accuList.Add(new RayTriangle
                         { VertexIndex = setTriaIndex, Mesh = spsn });
+                        anyHit = true;
+                    }
                 }
             }
         }
-        // Every child of one node is paired with every child of the other, so the work grows with
-        // the product of the child counts.
+        // Each child of one node is paired with the whole other node, and this node's own
+        // triangles are paired with each child of the other.
         for (int i = 0; i < 8; ++i)
             if (svol.Children[i] != null)
-                for (int j = 0; j < 8; ++j)
-                    if (dvol.Children[j] != null)
-                        if (IntersectsRecursive(spsn, svol.Children[i], dpsn, dvol.Children[j], orgPts, satIntDirs, accuList))
-                            return true;
-        return false;
+                if (IntersectsRecursive(spsn, svol.Children[i], dpsn, dvol, orgPts, satIntDirs, accuList))
+                    return true;
+        if (svol.triangleIds.Count != 0 && dvol.HasChildren())
+        {
+            var ownTris = new OctreeNode(svol.Bounds, new List<int>(svol.triangleIds));
+            for (int j = 0; j < 8; ++j)
+                if (dvol.Children[j] != null)
+                    if (IntersectsRecursive(spsn, ownTris, dpsn, dvol.Children[j], orgPts, satIntDirs, accuList))
+                        return true;
+        }
+        return anyHit;
     }
 
     private static void DrawBox(Vector32[] msg, SkiaSharp.SKColor color)
