@@ -1,7 +1,7 @@
 internal sealed class OrientationSettings2 : PartSelector
 {
     /// <summary>Bounding box point</summary>
-    [EnumOption("BoundingBoxPoint", null, typeof(MiteZa.fsettings.AutoOrientateOptimization), true)]
+    [EnumOption("BoundingBoxPoint", null, typeof(MiteZa.fsettings.BoundingBoxSideLocation), true)]
     public MiteZa.fsettings.BoundingBoxSideLocation BoundingBoxPoint { get; set; }
 
     /// <summary>
