@@ -180,7 +180,7 @@ internal sealed class PagedSlider : LayoutElement
     private int GetBottomPadding()
     {
         int result = 0;
-        if (!PrintSession.GetSlicer().GetShowOutline())
+        if (PrintSession.GetSlicer() != null && !PrintSession.GetSlicer().GetShowOutline())
         {
             result = 16;
         }
