@@ -458,6 +458,23 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
+    public void D21_Lasso_ALoopPastTheTopOfTheViewSelectsTheFacesInside()
+    {
+        var cube = Place("cube", Cube());
+        var form = ShowWindow();
+        try
+        {
+            Run(new RemoveFacesCommand());
+            Run(ModeButtons()[6]);
+            var view = PickTop(cube);
+            int x = view.GetWidth() / 2, y = view.GetHeight() / 2;
+            Drag(view, new SKPointI(x - 30, -20), new SKPointI(x + 30, -20), new SKPointI(x + 30, y + 30), new SKPointI(x - 30, y + 30));
+            Assert.Equal(2, SelectedFaces());
+        }
+        finally { CloseWindow(form); }
+    }
+
+    [Fact]
     public void D18_RemoveFaces_ThePaintedTopGoes()
     {
         var cube = Place("cube", Cube());

@@ -363,7 +363,7 @@ internal sealed class PaintToolController : ActionCommandBase
             if (model != null)
             {
                 var triangle = model.FindSupportTriangle(faceId, true);
-                if (Vector32.Dot(triangle.GetNormal(), range.step) > 0) continue;
+                if (triangle != null && Vector32.Dot(triangle.GetNormal(), range.step) > 0) continue;
 
                 if (triangle != null)
                 {
@@ -512,6 +512,7 @@ internal sealed class PaintToolController : ActionCommandBase
     public override void OnUnloaded()
     {
         if (lassoTexture != null) GlHelper.Enqueue(lassoTexture);
+        lassoTexture = null;
     }
 
     /// <summary>
@@ -619,13 +620,13 @@ internal sealed class PaintToolController : ActionCommandBase
         var guid = Guid.Empty;
         foreach (var triangle in GetSelectedItems())
         {
-            if (!AppBootstrap.GetMainForm().sceneView.selectionLayer.IsSelected(triangle) && triangle.NeighborA != -1)
+            if (triangle.NeighborA != -1 && !AppBootstrap.GetMainForm().sceneView.selectionLayer.ContainsKey(triangle.NeighborA, triangle.GetGroupId()))
                 neighborIndices.Add(triangle.NeighborA);
 
-            if (!AppBootstrap.GetMainForm().sceneView.selectionLayer.IsSelected(triangle) && triangle.NeighborB != -1)
+            if (triangle.NeighborB != -1 && !AppBootstrap.GetMainForm().sceneView.selectionLayer.ContainsKey(triangle.NeighborB, triangle.GetGroupId()))
                 neighborIndices.Add(triangle.NeighborB);
 
-            if (!AppBootstrap.GetMainForm().sceneView.selectionLayer.IsSelected(triangle) && triangle.NeighborC != -1)
+            if (triangle.NeighborC != -1 && !AppBootstrap.GetMainForm().sceneView.selectionLayer.ContainsKey(triangle.NeighborC, triangle.GetGroupId()))
                 neighborIndices.Add(triangle.NeighborC);
 
             guid = triangle.GetGroupId();
@@ -890,9 +891,9 @@ internal sealed class PaintToolController : ActionCommandBase
         // alpha, whether outline or filled interior, adds the face id under it from the pick
         // buffer.
         var list = new List<uint>();
-        for (var i = (int)min.X; i < (int)max.X; i++)
+        for (var i = Math.Max(0, (int)min.X); i < Math.Min(lassoWidth, (int)max.X); i++)
         {
-            for (var j = (int)min.Y; j < (int)max.Y; j++)
+            for (var j = Math.Max(0, (int)min.Y); j < Math.Min(lassoHeight, (int)max.Y); j++)
             {
                 var offset = 4 * (j * lassoWidth + i);
                 if (lassoPixels[offset + 3] != 0) list.Add(AppBootstrap.GetMainForm().sceneView.PickBuffer().GetPixel(i, j));
@@ -964,6 +965,7 @@ internal sealed class PaintToolController : ActionCommandBase
                 // bytes.
                 lassoPixels = new byte[lassoHeight * lassoWidth * 4];
                 lassoPoints.Clear();
+                if (lassoTexture != null) GlHelper.Enqueue(lassoTexture);
                 lassoTexture = new BaseGlTexture(StringPool.GetString(313769711));
                 lassoTexture.LoadRaw(lassoPixels, lassoWidth, lassoHeight, PixelFormat.Rgba);
             }
