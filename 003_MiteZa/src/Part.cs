@@ -405,13 +405,14 @@ public class Part : IPersistable, IVariableProvider
         List<Triangle2> result = new List<Triangle2>();
         foreach (var element in GetChildren())
         {
-            // result is reassigned on each pass, so only the last child's region is returned;
-            // every child's triangles are still stamped with this part's Id.
-            result = element.CollectFaceRegion(faceIndex, SKColors.Gray, Id, tolerance, flag, regions);
-            foreach (var triangle in result)
+            // Each child's region is appended to result, so all children's regions are returned;
+            // every child's triangles are stamped with this part's Id.
+            var region = element.CollectFaceRegion(faceIndex, SKColors.Gray, Id, tolerance, flag, regions);
+            foreach (var triangle in region)
             {
                 triangle.SetGroupId(Id);
             }
+            result.AddRange(region);
         }
         return result;
     }
