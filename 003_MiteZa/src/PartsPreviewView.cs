@@ -165,6 +165,11 @@ internal sealed class PartsPreviewView : ComponentBase
     protected override void __nb8dcbcb8c8c1afef1327b272() => RefreshDisplayData();
     private void RefreshDisplayData()
     {
+        // While the template is being edited the box keeps the edited text.
+        if (_firstPrintProfileDisplay)
+        {
+            return;
+        }
         // The flag is set only for the duration of one render.
         this.isLoaded = true;
         string previewText = string.Empty;
