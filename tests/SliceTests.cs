@@ -625,6 +625,14 @@ public class SliceTests : IDisposable
         Assert.Equal(job.Slices.Count, again.Slices.Count);
     }
 
+    /// <summary>A layer whose last pixel stands alone ends in a one-byte token; it decodes too.</summary>
+    [Fact]
+    public void LayerCodecsKeepALoneLastPixel()
+    {
+        Assert.Equal(new byte[] { 0, 0, 200 }, PixelRunCodec.DecodeSpanRuns(3, 1, PixelRunCodec.EncodeVarintRuns(new byte[] { 0, 0, 200 }, 3, 1)));
+        Assert.Equal(new byte[] { 0, 0, 255 }, PixelRunCodec.DecodeParityRuns(3, 1, PixelRunCodec.EncodeFlaggedRuns(new byte[] { 0, 0, 255 }, 3, 1, 0)));
+    }
+
     [Theory]
     [InlineData(true, 1)]
     [InlineData(false, 0)]

@@ -225,7 +225,7 @@ internal static class PixelRunCodec
                     {
                         byte nextBlue = data[4 * (i + 1)];
                         byte nextGreen = data[(4 * (i + 1)) + 1];
-                        if (data[(4 * (i + 1)) + 2] == red && nextGreen == green && nextBlue == blue)
+                        if (data[(4 * (i + 1)) + 2] == data[(4 * i) + 2] && nextGreen == green && nextBlue == data[4 * i])
                         {
                             matching = true;
                             runLength += 1;
@@ -547,8 +547,8 @@ internal static class PixelRunCodec
             position = 0;
             for (i = 0; i < data.Length; i++)
             {
-                // A token is only started while at least two bytes remain.
-                if (position >= output.Length || i + 1 >= data.Length)
+                // A run token is only started while at least two bytes remain.
+                if (position >= output.Length || (i + 1 >= data.Length && (data[i] & 0x80) == 0x80))
                 {
                     break;
                 }
@@ -638,7 +638,7 @@ internal static class PixelRunCodec
             position = 0;
             for (i = 0; i < data.Length; i++)
             {
-                if (position >= output.Length || i + 1 >= data.Length)
+                if (position >= output.Length || (i + 1 >= data.Length && (data[i] & 0x01) == 0x01))
                 {
                     break;
                 }
@@ -981,9 +981,9 @@ internal static class PixelRunCodec
                     byte nextBlue = data[4 * (i + 1)];
                     byte nextGreen = data[(4 * (i + 1)) + 1];
 
-                    if (data[(4 * (i + 1)) + 2] == red &&
+                    if (data[(4 * (i + 1)) + 2] == data[(4 * i) + 2] &&
                         nextGreen == green &&
-                        nextBlue == blue)
+                        nextBlue == data[4 * i])
                     {
                         runLength += 1;
                         i += 1;
