@@ -612,6 +612,16 @@ public class ImportExportTests : IDisposable
     }
 
     [Fact]
+    public void ExportBinaryPlyHeaderLinesEndInLineFeeds()
+    {
+        var settings = new MiteZa.fsettings.FExportPlySettings { Binary = true };
+        CubeInScene();
+        string path = TempFile(".ply");
+        Export(new PlyExporter(null, null, path, settings, false));
+        Assert.StartsWith("ply\nformat binary_little_endian 1.0\n", Encoding.ASCII.GetString(File.ReadAllBytes(path)));
+    }
+
+    [Fact]
     public void ReplaceFileSwapsTheMeshOfTheSelectedModel()
     {
         CubeInScene();

@@ -153,27 +153,27 @@ internal sealed class PlyExporter : FileOperationBase
         using (BinaryWriter bw = new BinaryWriter(fs, System.Text.Encoding.ASCII))
         {
             bw.Write(System.Text.Encoding.ASCII.GetBytes("ply"));
-            // Each header line ends with a single 0x0D byte instead of the line ending that
-            // WriteLine would give.
-            bw.Write((byte)0x0D);
+            // Each header line ends with a single 0x0A byte, independent of the platform line
+            // ending that WriteLine would give.
+            bw.Write((byte)0x0A);
             bw.Write(System.Text.Encoding.ASCII.GetBytes("format binary_little_endian 1.0"));
-            bw.Write((byte)0x0D);
+            bw.Write((byte)0x0A);
             bw.Write(System.Text.Encoding.ASCII.GetBytes("comment by Example Labs - www.examplelabs.example"));
-            bw.Write((byte)0x0D);
+            bw.Write((byte)0x0A);
             bw.Write(System.Text.Encoding.ASCII.GetBytes("element vertex " + numberOfPoints));
-            bw.Write((byte)0x0D);
+            bw.Write((byte)0x0A);
             bw.Write(System.Text.Encoding.ASCII.GetBytes("property float x"));
-            bw.Write((byte)0x0D);
+            bw.Write((byte)0x0A);
             bw.Write(System.Text.Encoding.ASCII.GetBytes("property float y"));
-            bw.Write((byte)0x0D);
+            bw.Write((byte)0x0A);
             bw.Write(System.Text.Encoding.ASCII.GetBytes("property float z"));
-            bw.Write((byte)0x0D);
+            bw.Write((byte)0x0A);
             bw.Write(System.Text.Encoding.ASCII.GetBytes("element face " + numberOfFaces));
-            bw.Write((byte)0x0D);
+            bw.Write((byte)0x0A);
             bw.Write(System.Text.Encoding.ASCII.GetBytes("property list uchar int vertex_indices"));
-            bw.Write((byte)0x0D);
+            bw.Write((byte)0x0A);
             bw.Write(System.Text.Encoding.ASCII.GetBytes("end_header"));
-            bw.Write((byte)0x0D);
+            bw.Write((byte)0x0A);
 
             // This rebuilds the offset list the same way as the ASCII path. The list is never
             // cleared, so a second export on the same instance appends to the entries already
