@@ -159,6 +159,30 @@ public class ImportExportTests : IDisposable
         Assert.Equal(12, Triangles(importer));
     }
 
+    [Fact]
+    public void ImportBinaryPlyWithCrLfHeader()
+    {
+        // A header written with Windows line ends: the data starts after the LF of "end_header".
+        string path = TempFile(313753632), gap = StringPool.GetString(313760837);
+        string header = string.Join("\r\n", "ply", "format binary_little_endian 1.0", "element" + gap + "vertex" + gap + "8", "property float x",
+            "property float y", "property float z", "element" + gap + "face" + gap + "12", "property list uchar int vertex_index", "end_header") + "\r\n";
+        using (var w = new BinaryWriter(File.Create(path)))
+        {
+            w.Write(Encoding.ASCII.GetBytes(header));
+            foreach (float[] c in CubeCorners)
+                foreach (float f in c)
+                    w.Write(f);
+            foreach (int[] f in CubeFaces)
+            {
+                w.Write((byte)3);
+                foreach (int i in f)
+                    w.Write(i);
+            }
+        }
+        ImporterBase importer = Import(cb => new PlyImporter(cb, FileImportExport.ReportLocation, path, MiteZa.fsettings.FUnit.Millimeters));
+        Assert.Equal(12, Triangles(importer));
+    }
+
     /// <summary>
     /// The cube in the scene as FileImportExport.ReportResult puts an import there; after the test Dispose clears the
     /// scene and gives the main thread back.

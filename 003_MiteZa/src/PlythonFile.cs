@@ -67,8 +67,8 @@ internal sealed class PlyImporter : ImporterBase
         StreamReader sr = new StreamReader(streamData, Encoding.ASCII, true, 2048);
         sr.ReadLine(); // ply
         string format = sr.ReadLine();
-        // Any format line other than these two exact strings, compared lower-cased, is treated as
-        // binary big-endian.
+        // Any format line other than the ASCII one, compared lower-cased, is treated as binary;
+        // it is big-endian only when it is the binary_big_endian format line.
         if (format.ToLower().Equals("format ascii 1.0"))
         {
             SetIsAscii(true);
@@ -76,7 +76,7 @@ internal sealed class PlyImporter : ImporterBase
         else
         {
             SetIsAscii(false);
-            if (!format.ToLower().Equals("format ascii 1.0z"))
+            if (format.ToLower().Equals("format binary_big_endian 1.0"))
                 SetIsBigEndian(true);
         }
 
@@ -99,15 +99,14 @@ internal sealed class PlyImporter : ImporterBase
             }
             else if (line.Substring(0, 8).Equals("property"))
             {
-                // Column positions are only recorded for float x/y/z; a double coordinate in an
-                // ASCII file leaves its index at zero.
+                // Column positions are recorded for float and double x/y/z.
                 if (curpolygon.Label.Equals("vertex"))
                 { 
-                    if (line.Equals("property float x"))
+                    if (line.Equals("property float x") || line.Equals("property double x"))
                         propertyIndices[0] = vertexID;
-                    else if (line.Equals("property float y"))
+                    else if (line.Equals("property float y") || line.Equals("property double y"))
                         propertyIndices[1] = vertexID;
-                    else if (line.Equals("property float z"))
+                    else if (line.Equals("property float z") || line.Equals("property double z"))
                         propertyIndices[2] = vertexID;
                 }
 
@@ -137,9 +136,9 @@ internal sealed class PlyImporter : ImporterBase
             headerlines.Add(br.ReadByte());
             header = Encoding.UTF8.GetString(headerlines.ToArray());
         }
-        // Skips the newline that follows "end_header"; a CRLF line ending would leave one byte
-        // behind and shift every value after it.
-        br.ReadByte();
+        // Skips the newline that follows "end_header": LF, CR or CRLF.
+        if (br.ReadByte() == '\r' && br.PeekChar() == '\n')
+            br.ReadByte();
 
         SetModel(new ConnectedMesh(PrintSession.NextObjectColor()));
 
@@ -175,27 +174,27 @@ internal sealed class PlyImporter : ImporterBase
                             // Only float and double coordinates are read; any other type is
                             // skipped by its byte size and leaves that coordinate at zero.
                             if (curproperty.kind.Equals("float"))
-                                x = br.ReadSingle();
+                                x = BitConverter.ToSingle(ReadOrdered(br, 4), 0);
                             else if (curproperty.kind.Equals("double"))
-                                x = (float)br.ReadDouble();
+                                x = (float)BitConverter.ToDouble(ReadOrdered(br, 8), 0);
                             else
                                 br.ReadBytes(curproperty.score);
                         }
                         else if (curproperty.label.Equals("y"))
                         {
                             if (curproperty.kind.Equals("float"))
-                                y = br.ReadSingle();
+                                y = BitConverter.ToSingle(ReadOrdered(br, 4), 0);
                             else if (curproperty.kind.Equals("double"))
-                                y = (float)br.ReadDouble();
+                                y = (float)BitConverter.ToDouble(ReadOrdered(br, 8), 0);
                             else
                                 br.ReadBytes(curproperty.score);
                         }
                         else if (curproperty.label.Equals("z"))
                         {
                             if (curproperty.kind.Equals("float"))
-                                z = br.ReadSingle();
+                                z = BitConverter.ToSingle(ReadOrdered(br, 4), 0);
                             else if (curproperty.kind.Equals("double"))
-                                z = (float)br.ReadDouble();
+                                z = (float)BitConverter.ToDouble(ReadOrdered(br, 8), 0);
                             else
                                 br.ReadBytes(curproperty.score);
                         }
@@ -232,13 +231,17 @@ internal sealed class PlyImporter : ImporterBase
                         {
 
                             int facesOne = 0;
-                            if (curproperty.listcountpropertytype.Equals("uchar") || curproperty.listcountpropertytype.Equals("char"))
-                                facesOne = br.ReadChar();
+                            if (curproperty.listcountpropertytype.Equals("uchar") || curproperty.listcountpropertytype.Equals("char") || curproperty.listcountpropertytype.Equals("uint8") || curproperty.listcountpropertytype.Equals("int8"))
+                                facesOne = br.ReadByte();
+                            else if (curproperty.listcountpropertytype.Equals("ushort") || curproperty.listcountpropertytype.Equals("short") || curproperty.listcountpropertytype.Equals("uint16") || curproperty.listcountpropertytype.Equals("int16"))
+                                facesOne = BitConverter.ToUInt16(ReadOrdered(br, 2), 0);
+                            else if (curproperty.listcountpropertytype.Equals("uint") || curproperty.listcountpropertytype.Equals("int") || curproperty.listcountpropertytype.Equals("uint32") || curproperty.listcountpropertytype.Equals("int32"))
+                                facesOne = BitConverter.ToInt32(ReadOrdered(br, 4), 0);
 
                             List<int> triindices = new List<int>();
                             for (int f = 0; f < facesOne; f++)
                             {
-                                int idx = br.ReadInt32();
+                                int idx = BitConverter.ToInt32(ReadOrdered(br, 4), 0);
                                 // Faces may only refer to vertices already read, so the vertex
                                 // element has to come before the face element.
                                 CheckVertexIndex(idx, vertices.Count);
@@ -378,9 +381,9 @@ internal sealed class PlyImporter : ImporterBase
                     var faceone = int.Parse(linexyz[0], CultureInfo.InvariantCulture);
 
                     // With the list count in field 0 and n indices after it, n-2 fan triangles are
-                    // built from field 1; e.g. "4 0 1 2 3" gives two. The count field itself is
-                    // not used.
-                    var facestart = linexyz.Length - 3;
+                    // built from field 1; e.g. "4 0 1 2 3" gives two. The count field gives n,
+                    // so fields after the list are not read.
+                    var facestart = faceone - 2;
                     int primo = facestart > 0 ? int.Parse(linexyz[1], CultureInfo.InvariantCulture) : 0;
                     for (int t = 0; t < facestart; t++)
                     {
@@ -446,6 +449,14 @@ internal sealed class PlyImporter : ImporterBase
     {
         if (index < 0 || index >= vertexCount)
             throw new InvalidDataException("PLY face references a vertex index outside the vertex list.");
+    }
+
+    private byte[] ReadOrdered(BinaryReader br, int size)
+    {
+        byte[] bytes = br.ReadBytes(size);
+        if (GetIsBigEndian() == BitConverter.IsLittleEndian)
+            Array.Reverse(bytes);
+        return bytes;
     }
 }
 
