@@ -327,15 +327,15 @@ internal sealed class PointScatterNode : Part2, IPersistable
         var countY = (int)((bounds.GetMax().VectorY - bounds.GetMin().VectorY) / val);
         var hitCountMax = countX * countY;
 
-        var pointsPerArea = node.GetMargin();
+        var pointsPerArea = id.Sum(f => mesh.GetFaceArea(f));
         float[] propArea = new float[id.Count];
         float[] cdf = new float[id.Count];
 
         for (int i = 0; i < id.Count; i++)
         {
             var index = id[i];
-            // Each face's weight is its area divided by the margin value. The cumulative array cdf
-            // is therefore not normalised to 1.
+            // Each face's weight is its area divided by the total area of all faces. The cumulative
+            // array cdf is therefore normalised to 1.
             var triArea = mesh.GetFaceArea(index) / pointsPerArea;
             propArea[i] = triArea;
 
