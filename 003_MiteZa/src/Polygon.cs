@@ -345,7 +345,7 @@ public sealed class Polygon
     public Polygon CloneWithOffset(System.Guid id, Point2D offset)
     {
         // MemberwiseClone copies references. Every list that must not be shared with the source is
-        // replaced below, but PolarVertices still points at the source's list.
+        // replaced below.
         Polygon clone = (Polygon)MemberwiseClone();
         clone.Id = id;
         clone.MinBounds = MinBounds + offset;
@@ -359,6 +359,10 @@ public sealed class Polygon
         for (int i = 0; i < Vertices.Count; i++)
         {
             clone.Vertices.Add(Vertices[i] + offset);
+        }
+        if (PolarVertices != null)
+        {
+            clone.BuildPolarVertices();
         }
         if (GetMeshPoints() != null)
         {
@@ -386,7 +390,7 @@ public sealed class Polygon
 
     public void RecomputeArea()
     {
-        SetArea(GeometryHelpers.ComputeSignedArea(Vertices));
+        SetArea(System.Math.Abs(GeometryHelpers.ComputeSignedArea(Vertices)));
     }
 
     public void RecomputePerimeter()
@@ -711,6 +715,10 @@ public sealed class Polygon
                                 }
                             }
                         }
+                    }
+                    if (next < 0)
+                    {
+                        break;
                     }
                     current = next;
                 }
