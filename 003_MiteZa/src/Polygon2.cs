@@ -221,6 +221,7 @@ sealed class Polygon2
         int maxLength = this.Vertices.Length;
         var outer = PolygonMath.FromFloatPoints(this.Vertices, resolution, false, 0);
 
+        this.isConvexComputed = false;
         if (convexHull)
         {
             outer = PolygonMath.ConvexHull(outer);
