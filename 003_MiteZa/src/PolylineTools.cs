@@ -116,11 +116,10 @@ internal sealed class PolylineTools
             // segments divide by zero here.
             if (MathUtil.RadToDeg * MathUtil.AcosRad(Vector2.Dot(toCurrent, toNext) / (toCurrent.Length() * toNext.Length())) < minAngle)
             {
-                // On a flat point, the loop jumps past the next point. Whether the loop bound
-                // still fits i + 1 after the extra increment depends on the list length.
+                // On a flat point, the loop jumps past the next point and keeps that point instead.
                 last = points[i + 1];
                 i++;
-                result.Add(points[i + 1]);
+                result.Add(points[i]);
             }
             else
             {
@@ -424,9 +423,8 @@ internal sealed class PolylineTools
                     start = polygon[endIndex];
                     end = polygon[startIndex];
                 }
-                // Snaps x down to the line at or below start.X. For negative offsets, C# % keeps
-                // the sign, so this can differ from Floor by one line.
-                x = start.X - (start.X - origin) % spacing;
+                // Snaps x down to the line at or below start.X, matching lineIndex below.
+                x = origin + Math.Floor((start.X - origin) / spacing) * spacing;
                 int lineIndex = (int)Math.Floor((start.X - origin) / spacing);
                 for (; x + spacing < end.X;)
                 {
