@@ -88,8 +88,8 @@ internal sealed partial class BuildPlatformEditor : ControlPanelBase
 
         // The name check is chained onto the view's existing CanExecute delegate rather than
         // replacing it.
-        Func<bool> canExecute = view.GetCanExecute();
-        canExecute += CheckName;
+        Func<bool> previousCanExecute = view.GetCanExecute();
+        Func<bool> canExecute = () => (previousCanExecute == null || previousCanExecute()) && CheckName();
         view.SetCanExecute(canExecute);
 
         // The STL file is deleted right away once confirmed, not when the dialog is confirmed, so
