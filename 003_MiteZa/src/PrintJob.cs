@@ -818,7 +818,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
                 .FirstOrDefault(a => a.PVVariableName.Equals(StringPool.GetString(313730456)));
             if (cvv != null && !string.IsNullOrEmpty(cvv.PVValue))
             {
-                bmpstr = CoreExtensions.ToStringOrEmpty(cvv.PVValue);
+                bmpstr = CoreExtensions.ToStringOrEmpty(cvv.PVValue).Replace(StringPool.GetString(313757245), string.Empty).ToLower();
             }
 
             // Only top-level files are checked. Images in the active profile's extension are
