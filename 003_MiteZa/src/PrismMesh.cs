@@ -147,8 +147,8 @@ sealed class PrismMesh : RenderableMesh
         //bestimme die Lokalen Achsen
         float ax = Dir.ToXY().Length();
         // If start and end share X and Y, the horizontal length is zero and this direction cannot
-        // be defined. The rotation below then has no usable axis.
-        Vector2 ay = Dir.ToXY().Normalized();
+        // be defined. The X axis is then used so the rotation below stays valid.
+        Vector2 ay = ax > 0f ? Dir.ToXY().Normalized() : new Vector2(1f, 0f);
 
         //erstelle die Segmente
         for (int i = 0; i < Adjacency.Length; i++)
