@@ -106,6 +106,8 @@ internal sealed class ProfileSelectionPanel : ComponentBase
         // While set, every selection handler returns at once. This keeps assignments to
         // FSelectedObject below from feeding back into the session.
         isRefreshing = true;
+        try
+        {
         // changeSource holds the selector whose handler is running. That selector's list is not
         // rebuilt under it when the session triggers a refresh during the handler.
         if (changeSource == null || changeSource != machineSelector)
@@ -174,9 +176,12 @@ internal sealed class ProfileSelectionPanel : ComponentBase
         supportProfileSelector.SetIsLocked(UiTheme.GetShowSplash());
         supportLabel.SetIsLocked(UiTheme.GetShowSplash());
         supportSettingsEntry.SetIsLocked(UiTheme.GetShowSplash());
-        // This is not in a finally block. If anything above throws, the flag stays set and every
-        // selection handler keeps returning early.
-        isRefreshing = false;
+        }
+        finally
+        {
+            // Cleared even if anything above throws, so the selection handlers keep working.
+            isRefreshing = false;
+        }
     }
     private void OnMachineSelected(object sender, EventArgs e)
     {
