@@ -335,6 +335,12 @@ internal sealed partial class ProfileSettingsPage
             }
         }
 
+        // In text mode the text box holds the current tables, so the list is read from it first.
+        if (this.editAsTextCheck.GetIsSelected())
+        {
+            this.layerTables = TextGrid.ParseTable(this.layerTableTextBox.GetText());
+        }
+
         // The table list, including the header row at index 0, is serialised back into the profile
         // as text.
         this.Profile.LayerThicknessData = TextGrid.FormatTables(this.layerTables);
