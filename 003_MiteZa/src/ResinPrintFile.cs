@@ -319,10 +319,9 @@ internal sealed class ResinPrintFile : FileExporter
         this.RestTimeAfterLift = 0f;
         this.RestTimeBeforeLift = 0f;
         this.BottomRetractHeight2 = 0f;
-        // SliceCount is read while the file is still being built, so it may not yet equal
-        // totalNrOfLayers. If there are no slices yet, the cast of -1 to uint wraps around to
-        // uint.MaxValue.
-        this.LastLayerIndex = (uint)(this.SliceCount - 1);
+        // The last layer index is taken from totalNrOfLayers, because the slices may not be
+        // loaded yet while the file is still being built.
+        this.LastLayerIndex = (uint)(totalNrOfLayers - 1);
     }
 
     public ResinPrintFile(string path)
