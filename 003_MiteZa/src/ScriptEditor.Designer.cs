@@ -353,7 +353,7 @@ public sealed class ScriptEditor : UserControl, IEditorView, INamedObject
 		bool inCode = false;
 		int codeLength = 0;
 		int codeStart = 0;
-		int restLength = firstCharIndexFromLine + text.Length - selectionStart;
+		int restLength = text.Length - startIndex;
 		editorBox.Select(firstCharIndexFromLine + startIndex, restLength);
 		editorBox.SelectionColor = defaultColor;
 		int j;
