@@ -109,21 +109,27 @@ sealed partial class SdcpPrinterClient : DeviceConnectorBase
             }
         });
 
-        udpClient.EnableBroadcast = true;
-        string request = StringPool.GetString(313731853);
-        byte[] data = Encoding.UTF8.GetBytes(request);
-        await udpClient.SendAsync(data, data.Length, StringPool.GetString(313624043), remotePort);
+        try
+        {
+            udpClient.EnableBroadcast = true;
+            string request = StringPool.GetString(313731853);
+            byte[] data = Encoding.UTF8.GetBytes(request);
+            await udpClient.SendAsync(data, data.Length, StringPool.GetString(313624043), remotePort);
 
-        await Task.Delay(1500);
-        listening = false;
+            await Task.Delay(1500);
+            listening = false;
 
-        // Sends an empty datagram to our own listening port. This unblocks the pending Receive so
-        // the loop can see the cleared flag and exit before the socket is closed.
-        udpClient.Send(new byte[0], 0, StringPool.GetString(313624021), port);
-        await Task.Delay(500);
-
-        udpClient.Close();
-        udpClient.Dispose();
+            // Sends an empty datagram to our own listening port. This unblocks the pending Receive so
+            // the loop can see the cleared flag and exit before the socket is closed.
+            udpClient.Send(new byte[0], 0, StringPool.GetString(313624021), port);
+            await Task.Delay(500);
+        }
+        finally
+        {
+            listening = false;
+            udpClient.Close();
+            udpClient.Dispose();
+        }
 
         // No reply within the window counts as a failure. The existing device lists are left as
         // they were in that case.
