@@ -59,11 +59,12 @@ internal sealed class SettingsDialog : ControlPanelBase
     }
 
     /// <summary>
-    /// Returns the choice recorded by the primary or secondary handler; the flag is static, so it
-    /// holds the last choice made in any instance of this dialog.
+    /// Returns the choice recorded by the primary or secondary handler; the flag is cleared before
+    /// each dialog is shown, so closing without a choice returns false.
     /// </summary>
     public static bool ShowAndConfirm(ItemContainer m, SettingsFormat s, FSubSettings t)
     {
+        _mc = false;
         SettingsDialog c = new SettingsDialog(AppBootstrap.Dialogs2.__na54a09b08be9f209738565b2(StringPool.GetString(313639631), true), m, s, t);
 
         AppBootstrap.SetWorkspace(c);
