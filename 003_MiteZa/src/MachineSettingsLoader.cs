@@ -85,7 +85,7 @@ internal sealed class MachineSettingsLoader : SettingsLoader
         else if (printerinfo.projecttype.currentvalue.Equals(2))
         {
             m.FlipX = false;
-            m.FlipY = false;
+            m.FlipY = true;
         }
 
         // The default profiles are cleared only when at least one slice will replace them. An

@@ -166,7 +166,7 @@ internal sealed class SettingsFileLoader : SettingsLoader
         else if (Value.Equals(StringPool.GetString(313646443)))
         {
           machine.FlipX = false;
-          machine.FlipY = false;
+          machine.FlipY = true;
         }
       }
     }
