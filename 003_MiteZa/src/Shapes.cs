@@ -73,12 +73,21 @@ public sealed class PolygonNode
     {
         // Depth is set when the node is attached. ContainsPoint relies on it, so nodes must be
         // linked through AddChild.
-        child.Depth = Depth + 1;
+        child.SetDepth(Depth + 1);
         if (Children == null)
         {
             Children = new List<PolygonNode>();
         }
         Children.Add(child);
+    }
+    private void SetDepth(int depth)
+    {
+        Depth = depth;
+        if (Children == null) { return; }
+        foreach (PolygonNode child in Children)
+        {
+            child.SetDepth(depth + 1);
+        }
     }
     public void ComputeBounds()
     {
@@ -384,10 +393,9 @@ internal sealed class TextButton : LayoutElement
     }
     private bool OnRealButton(int x, int y)
     {
-        // x is compared with Width - Height without subtracting X, so the test is in local terms,
-        // while HitTest uses absolute X.
+        // x is compared with X + Width - Height, so the test uses absolute X, as HitTest does.
         return HitTest(x, y)
-            && x > Width - Height;
+            && x > X + Width - Height;
     }
     public override bool IsInside(int x, int y)
     {
