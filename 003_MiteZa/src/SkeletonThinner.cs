@@ -87,10 +87,7 @@ internal static class SkeletonThinner
 			}
 			// Deletion waits until the whole scan is done, so every pixel in a sub-iteration is
 			// judged against the same image.
-			if (changed == 0)
-			{
-				break;
-			}
+			int firstChanged = changed;
 			for (i = 0; i < image.Length; i++)
 			{
 				if (marked[i] > 0)
@@ -153,6 +150,7 @@ internal static class SkeletonThinner
 					}
 				}
 			}
+			changed += firstChanged;
 			if (changed == 0)
 			{
 				break;
