@@ -345,7 +345,7 @@ internal static class SkiaHelpers
         float l = max / 255f;
         // Rotates the hue by 180 degrees and keeps saturation and value. For example, hue 30
         // becomes 210.
-        return SKColor.FromHsv((hue + 180) % 360, x, l);
+        return SKColor.FromHsv((hue + 180) % 360, x * 100, l * 100);
     }
 
     public static SKBitmap CreateBlankBitmap(float width, float height)
@@ -637,8 +637,8 @@ internal static class SkiaHelpers
         // fit inside the rect minus padding, both in width and in height.
         float size = rect.Height * 1.1f;
         var localFont = new SKFont(font.Typeface, size);
-        // This loop ends only once the text fits. Non-positive sizes are never checked for, so the
-        // loop relies on text shrinking below any positive rect.
+        // This loop ends once the text fits, or when the size would drop to zero or below, in which
+        // case the last positive size is kept.
         while (true)
         {
             var rectT2 = SkiaHelpers.MeasureTextBounds(localFont, text);
@@ -651,6 +651,7 @@ internal static class SkiaHelpers
                 }
             }
             size--;
+            if (size <= 0) break;
             localFont.Dispose();
             // After the first pass the typeface comes from UiTheme.GetFont(text) instead of font,
             // so the passed font sets only the starting typeface.
@@ -1630,7 +1631,7 @@ internal static class SkiaHelpers
 
             for (int a2 = 0; a2 < a; a2++)
             {
-                SKColor curCol = SKColor.FromHsl((float)(a2 * m) * 100, (float)(s_value) * 100, (float)(var) * 100, 255);
+                SKColor curCol = SKColor.FromHsl((float)(a2 * m) * 360, (float)(s_value) * 100, (float)(var) * 100, 255);
                 target.SetPixel(a1, a2, curCol);
             }
         }
