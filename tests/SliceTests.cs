@@ -275,6 +275,28 @@ public class SliceTests : IDisposable
     }
 
     /// <summary>
+    /// CHF: the ring 4.5 mm round the box's centre crosses the 10 x 8 mm box in an arc round 0 and one
+    /// across ±π, so its PNG row is lit at both of the image's ends.
+    /// </summary>
+    [Fact]
+    public void FFormat_ChfLightsTheArcAcrossThePiSeam()
+    {
+        (float width, int nozzles, float radius) = (machine.SwathWidth, machine.SwathNozzleCount, machine.InkjetCircularInnerRadiusMm);
+        (machine.SwathWidth, machine.SwathNozzleCount, machine.InkjetCircularInnerRadiusMm) = (8f, 8, 1f);
+        try
+        {
+            Slice(SliceFormat.CHF, "box");
+            var png = SkiaSharp.SKBitmap.Decode(Directory.GetFiles(folder).Single(file => file.EndsWith(StringPool.GetString(313759914))));
+            // Rows run from the outermost ring inward: row 4 is nozzle 3, at 1 + 3.5 mm.
+            Assert.True(png.GetPixel(0, 4).Red > 0 && png.GetPixel(png.Width - 1, 4).Red > 0);
+        }
+        finally
+        {
+            (machine.SwathWidth, machine.SwathNozzleCount, machine.InkjetCircularInnerRadiusMm) = (width, nozzles, radius);
+        }
+    }
+
+    /// <summary>
     /// Bmp1 / Bmp1_Reversed: one 1-bit BMP per layer (named per layer by the layer number
     /// placeholder), 60 x 40 pixels, the box's 10 x 8 mm lit as about 80 1 mm pixels; reversed
     /// writes the same picture inverted.

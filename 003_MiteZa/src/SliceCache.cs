@@ -79,9 +79,14 @@ internal sealed class SliceCache : Layer
                         // from start up to, but not including, end are set white.
                         int start = (int)((coord.X + Math.PI) / (2 * Math.PI) * width);
                         int end = (int)((coord.Y + Math.PI) / (2 * Math.PI) * width);
+                        if (end < start)
+                        {
+                            end += width;
+                        }
+
                         for (int x = start; x < end; x++)
                         {
-                            b[x] = 255;
+                            b[x % width] = 255;
                         }
                     }
 
