@@ -99,10 +99,11 @@ class SliceClipper : BaseStep
                         PolyFillType.pftNonZero
                         );
 
-        // An empty intersection skips the part without adding it to the removal list, so the
-        // original part is kept.
+        // An empty intersection means the outline lies wholly outside the box, so the part is
+        // dropped.
         if (solution.Count == 0)
         {
+          remove_after_list.Add(p1);
           continue;
         }
 
