@@ -143,10 +143,7 @@ internal sealed class SliceExportJob : SliceRendererBase
         base.PrepareOutputFolder();
 
         Directory.CreateDirectory(this.FilePath + FileSystemUtils.GetDirectorySeparator() + tv_inbox);
-        if (ExportMode != ExportMode.Double)
-        {
-            Directory.CreateDirectory(this.FilePath + FileSystemUtils.GetDirectorySeparator() + tv_outbox);
-        }
+        Directory.CreateDirectory(this.FilePath + FileSystemUtils.GetDirectorySeparator() + tv_outbox);
 
         Directory.CreateDirectory(this.FilePath + FileSystemUtils.GetDirectorySeparator() + tv_middlebox);
     }
