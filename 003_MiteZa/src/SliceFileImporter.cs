@@ -342,11 +342,11 @@ sealed class SliceFileImporter : ImporterBase
                         break;
                     }
                     i2++;
-                    // Returns the first layer's z minus the second's, which is negative for layers
+                    // Returns the second layer's z minus the first's, which is positive for layers
                     // that rise. This value is not scaled by 1000.
                     if (i2 == 2)
                     {
-                        return before - z;
+                        return z - before;
                     }
                     for (int n = 0; n < numOutlines; n++)
                     {
