@@ -107,6 +107,7 @@ internal sealed class SliceJob2 : StyledControl, IReportSession, IDisposable {
 				correction.ApplyStep(model);
 			}
 		}
+		try {
 		Logger.Write(1, 100, ResourceStrings.GetText227());
 		PrintSession.GetSlicer().BuildLayers(PrintSession.GetSliceableModels(true), PrintSession.GetCurrentPrintProfile());
 		sliceOperations = CreateSupportOperations();
@@ -165,6 +166,7 @@ internal sealed class SliceJob2 : StyledControl, IReportSession, IDisposable {
 				writeWatch.Stop();
 			}
 		}
+		} finally {
 		// Corrections are undone in reverse order so each undo sees the mesh state its own apply
 		// produced; this runs even after cancellation, so every correction applied above is rolled
 		// back.
@@ -173,6 +175,7 @@ internal sealed class SliceJob2 : StyledControl, IReportSession, IDisposable {
 			foreach (TimedOperation correction in meshCorrections) {
 				correction.UndoStep(model);
 			}
+		}
 		}
 		FinishJob();
 	}
