@@ -679,25 +679,23 @@ public class ImportExportTests : IDisposable
         }
     }
 
-    [Fact]
-    public void ImportExocadPrintRequestPlacesItsModels()
+    /// <summary>
+    /// Imports a print request of two entries for the same cube, the first turned a quarter about Z and named with
+    /// firstSuffix added to its path. Laid out on this thread as in a headless run: the test thread has no window
+    /// message loop for the layout's continuation.
+    /// </summary>
+    private static void ImportExocadPrintRequest(string firstSuffix)
     {
         CubeInScene();
         FileImportExport.ResetScene();
         string stl = BinaryStlCube(), path = TempFile(313753938);
-        File.WriteAllText(path, "<PrintRequest><Files><File><Path>" + stl + "</Path><TransformationMatrix><_00>0</_00><_01>1</_01><_10>-1</_10><_11>0</_11></TransformationMatrix></File>"
+        File.WriteAllText(path, "<PrintRequest><Files><File><Path>" + stl + firstSuffix + "</Path><TransformationMatrix><_00>0</_00><_01>1</_01><_10>-1</_10><_11>0</_11></TransformationMatrix></File>"
             + "<File><Path>" + stl + "</Path><TransformationMatrix/></File></Files></PrintRequest>");
-        // Laid out on this thread as in a headless run: the test thread has no window message loop for the layout's continuation.
         bool headless = AppBootstrap.Headless;
         AppBootstrap.Headless = true;
         try
         {
             FileImportExport.StartImport(new ExocadImportCommand(FileImportExport.ReportResult, FileImportExport.ReportLocation, path), true);
-            Assert.Equal(2, PrintSession.Models.Count);
-            Assert.All(PrintSession.Models, m => Assert.Equal(12, m.GetChildren().Sum(c => c.triangles.Length)));
-            // Each model takes its own matrix from the request: the first is turned a quarter about Z, the second stays.
-            Vector32[] min = PrintSession.Models.Select(m => { var b = m.GetChildren()[0].GetBounds().Clone(); b.Transform(m.GetChildren()[0].GetDisplayedTransform(false)); return b.GetMin(); }).ToArray();
-            Assert.Equal(new[] { -10f, 0f }, min.Select(v => (float)Math.Round(v.X, 3)));
         }
         finally
         {
@@ -706,30 +704,33 @@ public class ImportExportTests : IDisposable
     }
 
     [Fact]
+    public void ImportExocadPrintRequestPlacesItsModels()
+    {
+        ImportExocadPrintRequest(string.Empty);
+        Assert.Equal(2, PrintSession.Models.Count);
+        Assert.All(PrintSession.Models, m => Assert.Equal(12, m.GetChildren().Sum(c => c.triangles.Length)));
+        // Each model takes its own matrix from the request: the first is turned a quarter about Z, the second stays.
+        Vector32[] min = PrintSession.Models.Select(m => { var b = m.GetChildren()[0].GetBounds().Clone(); b.Transform(m.GetChildren()[0].GetDisplayedTransform(false)); return b.GetMin(); }).ToArray();
+        Assert.Equal(new[] { -10f, 0f }, min.Select(v => (float)Math.Round(v.X, 3)));
+    }
+
+    [Fact]
     public void ImportExocadPrintRequestGivesEachModelItsOwnMatrixPastAMissingFile()
     {
-        CubeInScene();
-        FileImportExport.ResetScene();
-        string stl = BinaryStlCube(), path = TempFile(313753938);
-        File.WriteAllText(path, "<PrintRequest><Files><File><Path>" + stl + ".missing</Path><TransformationMatrix><_00>0</_00><_01>1</_01><_10>-1</_10><_11>0</_11></TransformationMatrix></File>"
-            + "<File><Path>" + stl + "</Path><TransformationMatrix/></File></Files></PrintRequest>");
-        bool headless = AppBootstrap.Headless;
-        AppBootstrap.Headless = true;
         // The missing file's warning goes to a log instead of a message box.
         ActionLog before = AppBootstrap.GetLogger();
         AppBootstrap.SetLogger(new RecordingLog());
         try
         {
-            FileImportExport.StartImport(new ExocadImportCommand(FileImportExport.ReportResult, FileImportExport.ReportLocation, path), true);
-            // The found file keeps its own (unturned) matrix, not the missing entry's quarter turn.
-            var model = Assert.Single(PrintSession.Models);
-            Assert.Equal(1f, model.GetChildren()[0].GetDisplayedTransform(false).Row0.X, 3);
+            ImportExocadPrintRequest(".missing");
         }
         finally
         {
-            AppBootstrap.Headless = headless;
             AppBootstrap.SetLogger(before);
         }
+        // The found file keeps its own (unturned) matrix, not the missing entry's quarter turn.
+        var model = Assert.Single(PrintSession.Models);
+        Assert.Equal(1f, model.GetChildren()[0].GetDisplayedTransform(false).Row0.X, 3);
     }
 
     [Fact]

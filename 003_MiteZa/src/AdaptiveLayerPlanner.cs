@@ -67,13 +67,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
                     GetItems().Add( layer );
                 }
 
-                if ( SelectionHelper.IsOnMainThread() )
-                {
-                    AppBootstrap.GetConfigService().StartJob( LogLevel.ann );
-                    AppBootstrap.GetMainForm().lya( HoverState.Normal );
-                }
-
-                MessageBus.GetInstance().Publish< LayersChangedEvent >( new LayersChangedEvent() );
+                FinishBuild();
                 return;
             }
 
@@ -234,14 +228,23 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
 
             SetItems( cont );
 
-            if ( SelectionHelper.IsOnMainThread() )
-            {
-                AppBootstrap.GetConfigService().StartJob( LogLevel.ann );
-                AppBootstrap.GetMainForm().lya( HoverState.Normal );
-            }
-
-            MessageBus.GetInstance().Publish< LayersChangedEvent >( new LayersChangedEvent() );
+            FinishBuild();
         }
+    }
+
+    /// <summary>
+    /// Ends a build, the uniform fallback as well as the adaptive one: the busy state set at its
+    /// start is cleared and listeners learn of the new layers.
+    /// </summary>
+    private void FinishBuild()
+    {
+        if ( SelectionHelper.IsOnMainThread() )
+        {
+            AppBootstrap.GetConfigService().StartJob( LogLevel.ann );
+            AppBootstrap.GetMainForm().lya( HoverState.Normal );
+        }
+
+        MessageBus.GetInstance().Publish< LayersChangedEvent >( new LayersChangedEvent() );
     }
 
 

@@ -700,13 +700,7 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 
 					if (currentMaterial.HasReverseEdge(edgeFm.FirstIndex, edgeFm.SecondIndex))
 					{
-						for (int k = 0; k < edgesList.Count; k++)
-						{
-							IndexPair edge3 = edgesList[k];
-							edge3.Swap();
-							edgesList[k] = edge3;
-						}
-						edgesList.Reverse();
+						ReverseLoop(edgesList);
 						break;
 					}
 				}
@@ -850,13 +844,7 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 					if (currentMaterial.HasReverseEdge(edgeEnforcerFinal.FirstIndex,
 						    edgeEnforcerFinal.SecondIndex))
 					{
-						for (int k = 0; k < edgesList.Count; k++)
-						{
-							IndexPair edge3 = edgesList[k];
-							edge3.Swap();
-							edgesList[k] = edge3;
-						}
-						edgesList.Reverse();
+						ReverseLoop(edgesList);
 
 						break;
 					}
@@ -872,6 +860,21 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 				}
 			}
 		}
+	}
+
+	/// <summary>
+	/// Turns a loop around: each edge is swapped in place (IndexPair is a struct) and the order is
+	/// reversed, so the edges still join end to start.
+	/// </summary>
+	private static void ReverseLoop(List<IndexPair> loop)
+	{
+		for (int k = 0; k < loop.Count; k++)
+		{
+			IndexPair edge = loop[k];
+			edge.Swap();
+			loop[k] = edge;
+		}
+		loop.Reverse();
 	}
 
 	public void SplitLoopIntoCycles(List<IndexPair> loop, HashSet<int> branchVertices, List<List<IndexPair>> cycles)

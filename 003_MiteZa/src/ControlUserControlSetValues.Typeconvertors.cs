@@ -33,7 +33,7 @@ internal sealed class ListPropertyEditor : PropertyBindingAttribute
                 continue;
             }
 
-            AppBootstrap.WriteHeadlessLine(string.Format(StringPool.GetString(313723123) + text.Replace("{", "{{").Replace("}", "}}") + StringPool.GetString(313724553), SourceName, o, GetFormatDescription()));
+            AppBootstrap.WriteHeadlessLine(string.Format(StringPool.GetString(313723123) + EscapeFormat(text) + StringPool.GetString(313724553), SourceName, o, GetFormatDescription()));
             return false;
         }
 

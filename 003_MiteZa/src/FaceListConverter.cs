@@ -34,7 +34,7 @@ internal sealed class FaceListConverter : PropertyBindingAttribute
                 i++;
                 continue;
             }
-            AppBootstrap.WriteHeadlessLine(string.Format(StringPool.GetString(313723331) + array[i].Replace("{", "{{").Replace("}", "}}") + StringPool.GetString(313724553), SourceName, value, this.GetFormatHint()));
+            AppBootstrap.WriteHeadlessLine(string.Format(StringPool.GetString(313723331) + EscapeFormat(array[i]) + StringPool.GetString(313724553), SourceName, value, this.GetFormatHint()));
             return false;
         }
         // The property is assigned only after every entry has parsed.

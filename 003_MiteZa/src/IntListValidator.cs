@@ -28,7 +28,7 @@ internal sealed class IntListValidator : PropertyBindingAttribute
                 floorList.Add(val);
             else
             {
-                AppBootstrap.WriteHeadlessLine(string.Format(StringPool.GetString(313724749) + floor.Replace("{", "{{").Replace("}", "}}") + StringPool.GetString(313724553), (SourceName), text, GetFormatHint()));
+                AppBootstrap.WriteHeadlessLine(string.Format(StringPool.GetString(313724749) + EscapeFormat(floor) + StringPool.GetString(313724553), (SourceName), text, GetFormatHint()));
                 return false;
             }
         }

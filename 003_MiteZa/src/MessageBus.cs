@@ -16,11 +16,7 @@ internal sealed class MessageBus : EventBus {
         if (subscribers.TryGetValue(typeof(T), out System.Collections.Generic.List<TaggedPayload> handlers)) {
             // Iterates a copy, so handlers may subscribe or unsubscribe during dispatch without
             // breaking the loop.
-            TaggedPayload[] snapshot;
-            lock (handlers) {
-                snapshot = handlers.ToArray();
-            }
-            foreach (TaggedPayload handler in snapshot) {
+            foreach (TaggedPayload handler in Snapshot(handlers)) {
                 ((System.Action<T>)handler.GetPayload()).Invoke(message);
             }
         }
@@ -77,11 +73,7 @@ internal sealed class MessageBus : EventBus {
     public int CountByToken(System.Guid token) {
         int count = 0;
         foreach (KeyValuePair<System.Type, List<TaggedPayload>> pair in subscribers) {
-            List<TaggedPayload> entries;
-            lock (pair.Value) {
-                entries = pair.Value.ToList();
-            }
-            foreach (TaggedPayload entry in entries) {
+            foreach (TaggedPayload entry in Snapshot(pair.Value)) {
                 if (entry.GetIdentifier().Equals(token)) {
                     count = count + 1;
                 }
@@ -101,10 +93,7 @@ internal sealed class MessageBus : EventBus {
             if (item.GetType() == typeof(T)) {
                 T message = (T)(object)item;
                 if (subscribers.TryGetValue(typeof(T), out List<TaggedPayload> handlers)) {
-                    TaggedPayload[] snapshot;
-                    lock (handlers) {
-                        snapshot = handlers.ToArray();
-                    }
+                    TaggedPayload[] snapshot = Snapshot(handlers);
                     for (int i = 0; i < snapshot.Length; i++) {
                         TaggedPayload handler = snapshot[i];
                         // A message whose type has no subscribers is discarded by the final clear,
@@ -116,5 +105,14 @@ internal sealed class MessageBus : EventBus {
             }
         }
         pending.Clear();
+    }
+    /// <summary>
+    /// Copies a handler list under the lock that Subscribe and the removals take, so it can be
+    /// walked while other threads change it.
+    /// </summary>
+    private static TaggedPayload[] Snapshot(List<TaggedPayload> handlers) {
+        lock (handlers) {
+            return handlers.ToArray();
+        }
     }
 }

@@ -42,7 +42,7 @@ internal sealed class NestedListConverter : PropertyBindingAttribute
                 }
                 else
                 {
-                    AppBootstrap.WriteHeadlessLine(string.Format(StringPool.GetString(313723123) + text3.Replace("{", "{{").Replace("}", "}}") + StringPool.GetString(313724553), SourceName, value, GetFormatHint()));
+                    AppBootstrap.WriteHeadlessLine(string.Format(StringPool.GetString(313723123) + EscapeFormat(text3) + StringPool.GetString(313724553), SourceName, value, GetFormatHint()));
 
                     return false;
                 }

@@ -23,4 +23,13 @@ internal abstract class PropertyBindingAttribute : Attribute
 
     public string SourceName { get; set; }
     public string TargetName { get; set; }
+
+    /// <summary>
+    /// Doubles the braces of entered text that goes into a format string, so "{1}" is written as
+    /// it was typed instead of being read as a placeholder.
+    /// </summary>
+    protected static string EscapeFormat(string text)
+    {
+        return text.Replace("{", "{{").Replace("}", "}}");
+    }
 }

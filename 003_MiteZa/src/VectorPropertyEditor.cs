@@ -16,7 +16,7 @@ internal sealed class VectorPropertyEditor : PropertyBindingAttribute
         if(!Vector32.avcc(text,out var parsedValue))
         {
             //Inform the user that there is a problem.
-            AppBootstrap.WriteHeadlessLine(String.Format(StringPool.GetString(313723123) + text.Replace("{", "{{").Replace("}", "}}") + StringPool.GetString(313724553), SourceName, text, GetFormatHint()));
+            AppBootstrap.WriteHeadlessLine(String.Format(StringPool.GetString(313723123) + EscapeFormat(text) + StringPool.GetString(313724553), SourceName, text, GetFormatHint()));
             return false;
         }
         property.SetValue(target, parsedValue);
