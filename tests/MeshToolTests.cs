@@ -115,16 +115,20 @@ public class MeshToolTests : IDisposable
     {
         var cube = Place("cube", Cube(s: 20));
         float solid = cube.GetChildren()[0].ComputeVolume();
+        // The history publishes its reset once a recorded change is applied to the scene; the job's thread is then done with it.
+        bool applied = false;
+        Guid token = Guid.NewGuid();
+        MessageBus.GetInstance().Subscribe<DocumentResetMessage>(m => applied = PrintSession.ActiveDocument.PeekUndo() != null, token);
         AppBootstrap.Headless = true;
         try
         {
             // The console's call of the command typed without arguments: the default settings on the selected part.
             Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Hollow.Execute());
-            // The console's wait for the job, here until its change is on the undo history.
-            for (int i = 0; i < 600 && PrintSession.ActiveDocument.PeekUndo() == null; i++)
+            // The console's wait for the job, here until its change is on the undo history and applied.
+            for (int i = 0; i < 600 && !applied; i++)
                 System.Threading.Thread.Sleep(100);
         }
-        finally { AppBootstrap.Headless = false; PrintSession.SetActiveOverlay(null); }
+        finally { AppBootstrap.Headless = false; MessageBus.GetInstance().UnsubscribeByToken(token); PrintSession.SetActiveOverlay(null); }
         FoldableMesh hollow = Assert.Single(cube.GetChildren());
         Assert.True(hollow.GetTriangles().Length > 12);
         Assert.InRange(hollow.ComputeVolume(), 0.2f * solid, 0.8f * solid);
