@@ -276,10 +276,11 @@ public sealed class SliceLayerCache : IDisposable
     if (this.restartPending)
     {
       this.restartPending = false;
-      // IsSlicing stays true across the restart, so Render and the texture getters keep reporting
-      // no data in the gap. StartSlice can return early when running headless or when the preview
-      // is dirty, and then IsSlicing stays true with no analyzer.
-      this.IsSlicing = true;
+      // IsSlicing is cleared first and StartSlice sets it again when the new run begins. StartSlice
+      // can return early when running headless or when the preview is dirty, and then the cache is
+      // left idle with no analyzer so a later Refresh can start a run.
+      this.analyzer = null;
+      this.IsSlicing = false;
       this.StartSlice();
     }
     else
