@@ -171,12 +171,13 @@ internal sealed class SliceExportJob : SliceRendererBase
         SlotPool slotPool = new SlotPool(this.Slices.Count, this.GetSliceSize().Width * this.GetSliceSize().Height);
 
 
+        this.SetLayers(zoneSet);
+
         ParallelHelper.ParallelForCancellable(isThreaded, true, ResourceStrings.LocalizedString1542(), cancelJob, 0, this.Slices.Count,
             (a, b) =>
             {
 
                 PngFormat work = (PngFormat)this.Slices[a];
-                this.SetLayers(zoneSet);
 
                 List<Polygon> primaryParts = work.GetParts();
                 List<Polygon> secondaryParts = new List<Polygon>();

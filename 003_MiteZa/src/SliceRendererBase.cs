@@ -175,13 +175,13 @@ public abstract class SliceRendererBase : PrintJob
         // One pool sized for every slice, each slot holding width times height bytes; each layer
         // returns its slot through mask.Release.
         SlotPool slotPool = new SlotPool(Slices.Count, GetSliceSize().Start * GetSliceSize().End);
+        // Runs once before the parallel loop, so all tasks share layer lists built from the same
+        // models.
+        SetLayers(models);
 
         ParallelHelper.ParallelForCancellable(useMultiThreadingInExport, true, ResourceStrings.LocalizedString1542(), cancellationRequested, 0, Slices.Count, (index, state) =>
         {
             SliceDataBase ci = (SliceDataBase)Slices[index];
-            // Runs inside every parallel iteration, so all tasks rebuild the shared layer lists
-            // from the same models.
-            SetLayers(models);
 
             Stopwatch sw = new Stopwatch();
             sw.Start();
@@ -343,7 +343,7 @@ public abstract class SliceRendererBase : PrintJob
                 {
                     SetActiveHeatmap(new HeatmapItem(GetSliceSize().Start, GetSliceSize().End, GetPixelBuffer(), PrintSession.LowerSliceIndex, BackgroundColor, GetIsDirty()));
                 }
-                if (PrintSession.LowerSliceIndex != GetActiveHeatmap().index || GetActiveHeatmap().Color != BackgroundColor || GetActiveHeatmap().useAlpha != GetIsDirty())
+                if (GetActiveHeatmap() != null && (PrintSession.LowerSliceIndex != GetActiveHeatmap().index || GetActiveHeatmap().Color != BackgroundColor || GetActiveHeatmap().useAlpha != GetIsDirty()))
                 {
                     if (FillPixelBuffer(PrintSession.LowerSliceIndex, GetIsDirty()))
                     {
@@ -352,7 +352,7 @@ public abstract class SliceRendererBase : PrintJob
                             MessageBus.GetInstance().Publish<SelectionChangedMessage>(new SelectionChangedMessage());
                     }
                 }
-                GetActiveHeatmap().DrawGrid(PrintSession.LowerSliceZ, FlipX, FlipY, GetImageSize().VectorX, GetImageSize().VectorY, GetIsDirty());
+                GetActiveHeatmap()?.DrawGrid(PrintSession.LowerSliceZ, FlipX, FlipY, GetImageSize().VectorX, GetImageSize().VectorY, GetIsDirty());
 
                 if (settingsHolder != null)
                 {
