@@ -831,8 +831,8 @@ internal sealed class SoftwareRenderer : IDisposable {
             var bottomStart = mirrorStart;
             for (var column = 0; column < imageWidth; column++) {
                 var offset = column * 4;
-                // Only the B, G and R channels are swapped, so alpha stays with its original row.
-                for (channel = 0; channel < 3; channel++) {
+                // All four channels are swapped, so alpha moves with its colour.
+                for (channel = 0; channel < 4; channel++) {
                     var swap = pixels[topStart + offset + channel];
                     pixels[topStart + offset + channel] = pixels[bottomStart + offset + channel];
                     pixels[bottomStart + offset + channel] = swap;
