@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using MiteZa.fobject;
@@ -380,9 +381,9 @@ internal sealed class StlExporter : FileOperationBase
         for (int triangle = 0; triangle < mesh.GetTriangles().Length; triangle++)
         {
             Vector32 normal = mesh.GetTransformedVertex(triangle);
-            // Numbers are formatted with the current culture unless the pooled format specifies
-            // otherwise.
-            writer.WriteLine(StringPool.GetString(313566062) + normal.X.ToString(format) + separator + normal.Y.ToString(format) + separator + normal.Z.ToString(format));
+            // Numbers are formatted with the invariant culture, so the decimal separator is
+            // always a point.
+            writer.WriteLine(StringPool.GetString(313566062) + normal.X.ToString(format, CultureInfo.InvariantCulture) + separator + normal.Y.ToString(format, CultureInfo.InvariantCulture) + separator + normal.Z.ToString(format, CultureInfo.InvariantCulture));
             writer.WriteLine(StringPool.GetString(313566032));
             for (int corner = 0; corner < 3; corner++)
             {
@@ -391,7 +392,7 @@ internal sealed class StlExporter : FileOperationBase
                 {
                     vertex.Z = 0f;
                 }
-                writer.WriteLine(StringPool.GetString(313566015) + vertex.X.ToString(format) + separator + vertex.Y.ToString(format) + separator + vertex.Z.ToString(format));
+                writer.WriteLine(StringPool.GetString(313566015) + vertex.X.ToString(format, CultureInfo.InvariantCulture) + separator + vertex.Y.ToString(format, CultureInfo.InvariantCulture) + separator + vertex.Z.ToString(format, CultureInfo.InvariantCulture));
             }
             writer.WriteLine(StringPool.GetString(313565996));
             writer.WriteLine(StringPool.GetString(313565980));
