@@ -111,9 +111,8 @@ sealed class StripBuilder
         for (int i = 1; i < _Contours.Count; i++)
         {
             List<Vector2> inner = plane.BuildBoundedEntries(_Contours[i]);
-            // This tests the outline, not the hole, and the outline is already counter-clockwise
-            // here, so every hole is reversed.
-            if (GeometryHelpers.IsCounterClockwise(outer))
+            // Each hole is forced clockwise, opposite to the outline.
+            if (GeometryHelpers.IsCounterClockwise(inner))
             {
                 inner.Reverse();
             }
