@@ -294,6 +294,31 @@ public class SupportTests : IDisposable
         Assert.Single(part.GetChildren2(), c => expected.IsInstanceOfType(c));
     }
 
+    [Fact]
+    public void E1_SinglePolesInStructureSegmentsAreBuiltOnceAndKeepTheProfilesBrace()
+    {
+        StlModel part = RaisedPart();
+        var profile = PrintSession.GetCurrentSupportProfile();
+        var before = (profile.SupportStructureType, profile.StructureSegments, profile.StructureSegmentsX, profile.StructureSegmentsY, profile.SupportSingleSetting.Brace);
+        // Single poles with braces, the platform split into 2 x 2 structure segments.
+        (profile.SupportStructureType, profile.StructureSegments, profile.StructureSegmentsX, profile.StructureSegmentsY, profile.SupportSingleSetting.Brace) = (MiteZa.fsettings.SupportStructureType.SinglePoles, true, 2, 2, true);
+        bool brace;
+        try
+        {
+            Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Support.Execute());
+            WaitForBackgroundWork();
+            brace = profile.SupportSingleSetting.Brace;
+        }
+        finally
+        {
+            (profile.SupportStructureType, profile.StructureSegments, profile.StructureSegmentsX, profile.StructureSegmentsY, profile.SupportSingleSetting.Brace) = before;
+        }
+        // One tip per support point, and the profile still asks for braces.
+        int points = part.supportModel.GetSupportPoints().Count(p => p.IsEnabled);
+        Assert.Equal(points, part.GetChildren2().OfType<StructureModel>().Single().GetNodes().Count(n => n.Alignment == NodeKind.Tip));
+        Assert.True(brace);
+    }
+
     /// <summary>The user's answer to the one confirmation a job asks; everything else goes to the program's logger.</summary>
     private sealed class AnsweringLog : ActionLog
     {

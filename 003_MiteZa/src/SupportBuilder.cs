@@ -928,8 +928,8 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
             }
 
             // One pass per grid cell. When structure segments are off, no filtering happens, so
-            // every cell processes all points. Single poles and lattice always get the unfiltered
-            // list, whatever the setting.
+            // every cell processes all points. Single poles and lattice get the list that still
+            // includes hidden points.
             foreach (RegionFilter section in GetStructureMesh().cells)
             {
                 SegmentFilter segmentFilter = new SegmentFilter();
@@ -950,6 +950,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                 if (GetProfile().StructureSegments)
                 {
                     postRays = postRays.Where(segmentFilter.MatchesSegment).ToList();
+                    list = list.Where(segmentFilter.MatchesSegment).ToList();
                     list2 = list2.Where(segmentFilter.MatchesCandidate).ToList();
                 }
                 if (postRays.Count == 0 && list2.Count == 0)
@@ -1008,8 +1009,8 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
 
     /// <summary>
     /// Brace is turned off in the shared settings objects while the poles are built, and the
-    /// original value decides whether connectors are added once at the end. The settings object
-    /// keeps Brace false afterwards.
+    /// original value decides whether connectors are added once at the end. The original Brace
+    /// values are restored afterwards.
     /// </summary>
     private void BuildSinglePoles(List<SupportPoint> points, SceneItemGroup group)
     {
@@ -1017,11 +1018,15 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         bool brace = supportSingleSetting.Brace;
         supportSingleSetting.Brace = false;
         FSupportInternalSettings supportInternalSetting = GetProfile().SupportInternalSetting;
+        bool internalBrace = supportInternalSetting.Brace;
         supportInternalSetting.Brace = false;
+        int firstEdge = group.Edges.Count;
         foreach (SupportPoint item in points)
         {
             if (stopped)
             {
+                supportSingleSetting.Brace = brace;
+                supportInternalSetting.Brace = internalBrace;
                 return;
             }
             if (!item.IsCollapsed)
@@ -1055,9 +1060,11 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                 TipBeamBuilder.BuildTipBeams(list, list2, supportInternalSetting, GetCurrentObject(), group.Solids, group.Edges, group.Notes);
             }
         }
+        supportSingleSetting.Brace = brace;
+        supportInternalSetting.Brace = internalBrace;
         if (brace)
         {
-            ConnectorBuilder.ConnectAll(group.Edges, group.Notes, GetContactGrid(), GetStructureMesh());
+            ConnectorBuilder.ConnectAll(group.Edges.GetRange(firstEdge, group.Edges.Count - firstEdge), group.Notes, GetContactGrid(), GetStructureMesh());
         }
     }
 
