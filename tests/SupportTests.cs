@@ -130,6 +130,24 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
+    public void E1_AfterTheSupportPanelsBuildItsDoneAndApplyButtonsStayHidden()
+    {
+        RaisedPart();
+        PrintSession.ResetActiveTool();
+        ToolbarCommands.Support.RaiseChanged();
+        var panel = Assert.IsType<SupportController>(AppBootstrap.GetMainForm().GetCurrentTool());
+        PrintSession.Models.Single().ShowForLayer(0);
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        INamedObject Button(string name) => (INamedObject)typeof(SupportController).GetField(name, flags).GetValue(panel);
+        typeof(System.Windows.Forms.Control).GetMethod("OnClick", flags).Invoke(Button("generateButton"), new object[] { EventArgs.Empty });
+        // The build's end (its callback included) as the job reports it.
+        WaitForBackgroundWork();
+        // Done and apply belong to the pick-regions tools, which are not active after a build.
+        Assert.False(Button("doneButton").GetIsVisible());
+        Assert.False(Button("applyButton").GetIsVisible());
+    }
+
+    [Fact]
     public void E5_LateralSupportAddsAMeshedVolumeBesideThePart()
     {
         StlModel part = RaisedPart();

@@ -179,7 +179,7 @@ internal sealed class SupportController : ComponentBase
     /// <summary>
     /// Foot section is rebuilt from scratch: the old renderer is disposed, and the base plate or
     /// feet connector gets its own settings; for any other foot type no renderer is created and
-    /// footSettings still holds the disposed one.
+    /// footSettings is left null.
     /// </summary>
     protected void ApplyFootSettings()
     {
@@ -187,6 +187,7 @@ internal sealed class SupportController : ComponentBase
         if (footSettings != null)
         {
             footSettings.Dispose();
+            footSettings = null;
         }
         FAttachedObjectSettings settings = PrintSession.GetCurrentSupportProfile().SupportFeetConnectorSettings;
         SupportFootType footType = settingsPanel.GetFootType();
@@ -676,9 +677,9 @@ internal sealed class SupportController : ComponentBase
             PrintSession.GetActiveOverlay()?.Dispose();
             PrintSession.SetActiveOverlay(null);
             PrintSession.ResetActiveTool();
+            SetControlsEnabled(true);
             RefreshView();
             MessageBus.GetInstance().Publish<ToggleOptions>(new ToggleOptions());
-            SetControlsEnabled(true);
         });
     }
 
