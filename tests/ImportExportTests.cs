@@ -944,7 +944,7 @@ public class ImportExportTests : IDisposable
     }
 
     /// <summary>The program's services with a file dialog that answers OK with the given files (a real one waits for the user).</summary>
-    private sealed class PickedFiles : IAppServices, FileDialog
+    internal sealed class PickedFiles : IAppServices, FileDialog
     {
         private readonly ServiceFactory services = new ServiceFactory();
         private readonly string[] files;

@@ -598,6 +598,30 @@ public class SettingsTests
     }
 
     [Fact]
+    public void ASupportProfilesPictureLoadedFromAFileThatIsNoImageLeavesThePictureAsItWas()
+    {
+        StartWithMachine();
+        SupportProfile profile = PrintSession.GetCurrentSupportProfile().CloneForMachine(PrintSession.GetCurrentMachine().Id, false, string.Empty);
+        byte[] picture = profile.SImage;
+        string file = TempFile("no-image.png");
+        File.WriteAllText(file, "no image");
+        var page = new SupportSettingsPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602568), true), profile);
+        IAppServices services = AppBootstrap.ResourceProvider;
+        AppBootstrap.ResourceProvider = new ImportExportTests.PickedFiles(file);
+        try
+        {
+            // The handler of the page's picture button, as a click on it runs it.
+            typeof(SupportSettingsPage).GetMethod("OnLoadImageClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, new object[] { null, EventArgs.Empty });
+        }
+        finally
+        {
+            AppBootstrap.ResourceProvider = services;
+        }
+
+        Assert.Same(picture, profile.SImage);
+    }
+
+    [Fact]
     public void AMachineEditedInItsPanelAndAppliedHoldsTheControlsValues()
     {
         StartWithMachine();

@@ -1947,6 +1947,10 @@ internal sealed partial class MachineSettingsPanel : TreeItemBase
 					return;
 				}
 				SKBitmap image = SKBitmap.Decode(dialog.GetFileName());
+				if (image == null)
+				{
+					return;
+				}
 				// Stored images are always 150 x 150. Other sizes are resized to that, without
 				// keeping the aspect ratio.
 				if (image.Width != 150 || image.Height != 150)

@@ -122,6 +122,10 @@ sealed class SupportSettingsPage : ControlPanelBase
         if (dialog.Show(AppBootstrap.GetHelpMenuItems(), true, false, ResourceStrings.ResourceString313708192(), -1))
         {
             var bitmap = SKBitmap.Decode(dialog.GetSelectedPath());
+            if (bitmap == null)
+            {
+                return;
+            }
             // Only an image that is not already exactly 150 by 150 pixels is resized, so a
             // correctly sized picture is stored without another resampling pass.
             if (bitmap.Width != 150 || bitmap.Height != 150)
