@@ -580,6 +580,21 @@ public class SettingsTests
     }
 
     [Fact]
+    public void ASupportProfileAcceptedUneditedInItsPageKeepsItsSampleBorderChoices()
+    {
+        StartWithMachine();
+        SupportProfile profile = PrintSession.GetCurrentSupportProfile().CloneForMachine(PrintSession.GetCurrentMachine().Id, false, string.Empty);
+        var defaults = new SupportProfile();
+        profile.CriticalSurfaceSampleBorder = !defaults.CriticalSurfaceSampleBorder;
+        profile.NonCriticalSurfaceSampleBorder = !defaults.NonCriticalSurfaceSampleBorder;
+
+        ShowEditAndAccept(() => new SupportSettingsPage(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313602568), true), profile), p => { });
+
+        Assert.Equal(!defaults.CriticalSurfaceSampleBorder, profile.CriticalSurfaceSampleBorder);
+        Assert.Equal(!defaults.NonCriticalSurfaceSampleBorder, profile.NonCriticalSurfaceSampleBorder);
+    }
+
+    [Fact]
     public void ASupportProfileEditedInItsPageAndAcceptedHoldsTheControlsValues()
     {
         StartWithMachine();

@@ -411,6 +411,7 @@ internal sealed class SupportSettingsPanel3 : IDisposable
         this.btnCriticalAngle.Value = (int)profile.CriticalAngle;
         this.btnIgnoreSmallSurfaces.SetIsSelected(profile.IgnoreSmallSurfaces);
         this.btnCriticalIgnoreMinSize.SetValue(profile.IgnoreSmallSurfacesAmount);
+        this.btnCriticalHeight.SetIsSelected(profile.CriticalSurfaceSampleBorder);
         this.btnNonCriticalSurface.SetIsSelected(profile.NonCriticalSurface);
         this.btnNonCriticalDensity.SetValue(profile.NonCriticalSurfaceDensity);
         this.objectControlNonCriticalPointSampling.SetValue(profile.NonCriticalSurfacePointSampling);
@@ -418,6 +419,7 @@ internal sealed class SupportSettingsPanel3 : IDisposable
         this.btnNonCriticalAngle.Value = (int)profile.NonCriticalAngle;
         this.btnNonCriticalIgnoreMinSize.SetIsSelected(profile.NonCriticalSurfaceIgnoreSmall);
         this.btnNonCriticalMinSize.SetValue(profile.NonCriticalSurfaceMinSize);
+        this.btnNonCriticalHeight.SetIsSelected(profile.NonCriticalSurfaceSampleBorder);
         this.btnCrease.SetIsSelected(profile.Crease);
         this.btnCreaseDensity.SetValue(profile.CreaseDensity);
         this.btnCreaseOffset.SetIsSelected(profile.CreaseOffset);
