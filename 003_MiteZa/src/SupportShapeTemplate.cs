@@ -15,6 +15,7 @@ sealed class SupportShapeTemplate : GlyphRenderer
       new SKPoint(0.9f, 0.2f),
       new SKPoint(0.2f, 0.2f),
       new SKPoint(0.2f, 0.7f),
+      new SKPoint(0.9f, 0.7f),
       new SKPoint(0.9f, 0.9f),
       new SKPoint(0f, 0.9f),
     }, UiTheme.GetShadowColor(), false, StringPool.GetString(313769862), 1f);
