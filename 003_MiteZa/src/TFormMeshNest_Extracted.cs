@@ -700,10 +700,11 @@ internal sealed class FaceGroup
 						IndexD = corners[start]
 					};
 					Connections.Add(connection);
-					// Marking both sides stops either triangle from joining a second quad; later j
-					// iterations still run for triangle i but skip neighbours already paired.
+					// Marking both sides stops either triangle from joining a second quad; no later j
+					// iterations run for triangle i once it is paired.
 					paired[i] = true;
 					paired[neighborMember] = true;
+					break;
 				}
 			}
 		}
