@@ -150,7 +150,7 @@ internal sealed class TextOverlayLayer : LayoutElement
         // The text sits at the bottom of the bitmap, inside a 4-unit padding.
         float tyOffset = Height - padding - size.Height;
 
-        SkiaHelpers.DrawWrappedText(textCanvas, fnt, text, new SKRect(padding, tyOffset, size.Width - padding, size.Height - padding), Foreground, SKTextAlign.Right);
+        SkiaHelpers.DrawWrappedText(textCanvas, fnt, text, new SKRect(padding, tyOffset, Width - padding, Height - padding), Foreground, SKTextAlign.Right);
 
         fnt.Size /= scale;
 
