@@ -85,7 +85,7 @@ internal sealed class TextShapeSettings : PartSelector
         set { _point = value; }
     }
 
-    [VectorPropertyEditor("Point 2", null)]
+    [VectorPropertyEditor("Point 1", null)]
     public Vector32 Point2
     {
         get { return _point2; }
