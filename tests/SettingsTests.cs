@@ -970,6 +970,17 @@ public class SettingsTests
     }
 
     [Fact]
+    public void TheMachineListShownAgainHoldsOneThumbnailPerMachine()
+    {
+        StartWithMachine();
+        MachineListView page = MachineList();
+        // The page reloads its list each time it is shown again.
+        page.Deactivate();
+        var list = All(page.GetHandle()).OfType<System.Windows.Forms.ListView>().Single();
+        Assert.Equal(list.Items.Count, list.LargeImageList.Images.Count);
+    }
+
+    [Fact]
     public void AnOutdatedMachineUpdatedFromTheLibraryWithMergeKeepsItsNameAndAddsItsOwnProfilesToTheNewOnes()
     {
         StartWithMachine();

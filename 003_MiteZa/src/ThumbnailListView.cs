@@ -11,6 +11,7 @@ using SkiaSharp;
 public sealed class ThumbnailListView : ListView, IMessageBox, INamedObject
 {
     private ImageList imageList;
+    private readonly List<Image> thumbnails = new List<Image>();
     private EventHandler itemActivated;
     private string note;
     private int stateCode;
@@ -110,9 +111,11 @@ public sealed class ThumbnailListView : ListView, IMessageBox, INamedObject
 
     public void ShowMessage(string key, SKBitmap bitmap, string tooltip = null, object tag = null)
     {
-        // Each thumbnail is appended to the shared ImageList and never removed, so ClearItems
-        // leaves earlier images in place and image indexes keep growing.
-        imageList.Images.Add(BitmapExtensions.SkBitmapToBitmap(bitmap));
+        // Each thumbnail is appended to the shared ImageList; ClearItems removes and disposes
+        // them, so image indexes restart from zero.
+        Image thumbnail = BitmapExtensions.SkBitmapToBitmap(bitmap);
+        thumbnails.Add(thumbnail);
+        imageList.Images.Add(thumbnail);
         var item = new ListViewItem();
         // The item points at the image just added; this holds only while images are added solely
         // here, one per item.
@@ -126,6 +129,13 @@ public sealed class ThumbnailListView : ListView, IMessageBox, INamedObject
     public void ClearItems()
     {
         Items.Clear();
+        imageList.Images.Clear();
+        foreach (Image thumbnail in thumbnails)
+        {
+            thumbnail.Dispose();
+        }
+
+        thumbnails.Clear();
     }
 
     /// <summary>
