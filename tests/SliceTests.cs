@@ -647,6 +647,24 @@ public class SliceTests : IDisposable
         Assert.Equal(job.Slices.Count, again.Slices.Count);
     }
 
+    /// <summary>Reversed 1-bit TIFF: a sampled (second set) pixel clears its bit, as it sets it in the plain TIFF.</summary>
+    [Fact]
+    public void FFormat_ReversedOneBitTiffShowsASampledPixel()
+    {
+        // 1-bit jobs rasterize without anti-aliasing (SliceExportDocument); full level 15 is lit.
+        PixelPacking.SetMode(AntiAliasingSamples.None);
+        var sink = new TiffBitmapWriter(new IntRange(8, 1), new Vector2(100f, 100f), true, 1);
+        long lit = 0, sum = 0;
+        sink.BeginRow(0);
+        sink.WriteFill(0, 0, 0, 15, true, ref lit, ref sum);
+        sink.EndRow(0);
+        sink.Finish();
+        var row = new byte[1];
+        using (var tiff = BitMiracle.LibTiff.Classic.Tiff.ClientOpen("layer", "r", new MemoryStream(sink.GetData()), new BitMiracle.LibTiff.Classic.TiffStream()))
+            tiff.ReadScanline(row, 0);
+        Assert.Equal(0x7F, row[0]);
+    }
+
     /// <summary>A layer whose last pixel stands alone ends in a one-byte token; it decodes too.</summary>
     [Fact]
     public void LayerCodecsKeepALoneLastPixel()

@@ -191,7 +191,7 @@ sealed class TiffBitmapWriter : ByteSink
                     // Bits are filled MSB first to match FILLORDER: pixel 0 is 0x80, pixel 9 is
                     // 0x40 in byte 1.
                     byte mask = (byte)(128 >> i % 8);
-                    if (rowPixelsVirtual[i] > 127)
+                    if (rowPixelsVirtual[i] >= 127)
                     {
                         rowBits[i / 8] &= (byte)~mask;
                     }

@@ -117,17 +117,15 @@ internal sealed class TiffImageCodec : SliceDataBase {
                                 // Bits are packed most significant first, matching FILLORDER
                                 // MSB2LSB: x = 10 lands in byte 1 under mask 128 >> 2 = 0x20.
                                 byte mask = (byte)(128 >> x % 8);
-                                // In reversed 1-bit output, a pixel above 127 clears its bit in
-                                // the all-ones row, so bright source pixels come out as 0.
-                                if (value > 127) {
+                                // In reversed 1-bit output, a pixel of 127 or more clears its bit
+                                // in the all-ones row, so bright source pixels come out as 0.
+                                if (value >= 127) {
                                     scanline[x / 8] &= (byte)~mask;
                                 }
                             }
                         } else {
                             for (int x = 0; x < width; x++) {
-                                // In normal 1-bit output, a pixel of 127 or more sets its bit; the
-                                // cutoff here is >= 127 while the reversed branch uses > 127, so a
-                                // value of exactly 127 is handled differently by the two branches.
+                                // In normal 1-bit output, a pixel of 127 or more sets its bit.
                                 if (pixels[row * width + x] >= 127) {
                                     scanline[x / 8] |= (byte)(128 >> x % 8);
                                 }
