@@ -180,6 +180,10 @@ internal sealed class TileGridView : LayoutElement
         {
             background.Apply();
         }
+        if (backgroundLock != null)
+        {
+            backgroundLock.Apply();
+        }
         // Rebuilds both textures; this runs whenever NeedsRefresh is set.
         using (var bitmap = SkiaHelpers.CreateBlankBitmap(Width, Height))
         {
