@@ -379,7 +379,7 @@ internal sealed class TrackBuilder
             var e1 = info.Thickness;
             return e1;
         });
-        float range = (num2 - num + maxThickness) * 1000f;
+        float range = (Math.Max(num2, num2 - num) + maxThickness) * 1000f;
         lookup = new LookupEntry[(int)range + 1];
         for (int i = 0; i < lookup.Length; i++)
         {
