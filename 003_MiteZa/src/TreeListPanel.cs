@@ -19,8 +19,8 @@ public sealed class TreeListPanel : UserControl, ITreeNodeHost, INamedObject
     public TreeListPanel(string c_, int d_, int e_)
     {
         SetNodes(new ObservableCollection<FTreeNode>());
-        SetName(Guid.NewGuid().ToString());
         InitializeComponent();
+        SetName(Guid.NewGuid().ToString());
         SetupDataAccessors();
         // Expansion getters are set before any node is shown, so expandability is known from the
         // start.
@@ -200,6 +200,9 @@ public sealed class TreeListPanel : UserControl, ITreeNodeHost, INamedObject
     private string ACollect(FTreeIcon fTreeIcon)
     {
         string key = fTreeIcon.FIconKey;
+
+        if (FTreeListView.SmallImageList == null)
+            FTreeListView.SmallImageList = new ImageList(components);
 
         if (!FTreeListView.SmallImageList!.Images.ContainsKey(key))
         {
