@@ -303,6 +303,22 @@ public class MeshToolTests : IDisposable
         Assert.InRange(mesh.ComputeVolume(), 900f, 990f);
     }
 
+    [Fact]
+    public void D11_ZBleedCorrection_ADownFacingSurfaceBelowTheMinimumStaysPut()
+    {
+        // One part: a 10 mm cube (bottom 100 mm2) and a 0.5 mm cube (bottom 0.25 mm2, under the
+        // profile's minimum surface of 1 mm2), both above the bed.
+        var faces = CubeTriangles(0, 0, 5, 10);
+        faces.AddRange(CubeTriangles(20, 0, 5, 0.5f));
+        var part = Place("part", new ConnectedMesh(SKColors.Gray, faces));
+        var profile = PrintSession.GetCurrentPrintProfile();
+        var output = new CompositeNode();
+        output.Add(new JunctionStroke(part, 0.5f, false, profile.ZBleedBottomVerticesMargin, profile.ZBleedMaxZNormal, profile.ZBleedMinSurface));
+        PrintSession.ActiveDocument.Execute(output, false);
+        // The big cube loses its 0.5 mm bleed (950 mm3), the small one keeps its 0.125 mm3.
+        Assert.InRange(part.GetChildren()[0].ComputeVolume(), 950.1f, 950.2f);
+    }
+
     /// <summary>The main window shown, so its 3D view (which tools draw in) is set up.</summary>
     private static System.Windows.Forms.Form ShowWindow()
     {

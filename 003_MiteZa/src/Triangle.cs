@@ -206,9 +206,9 @@ public struct Triangle : IEquatable<Triangle>
 			this.Neighbors.Third = newNeighbor;
 	}
 	/// <summary>
-	/// The third corner passed is Vertices[0] again, and point is not used.
+	/// The point is not used.
 	/// </summary>
-	public float ComputeWeight(Vector32[] points, Vector32 point) => ArcGeometry.TriangleArea(ref points[this.Vertices[0]], ref points[this.Vertices[1]], ref points[this.Vertices[0]]);
+	public float ComputeWeight(Vector32[] points, Vector32 point) => ArcGeometry.TriangleArea(ref points[this.Vertices[0]], ref points[this.Vertices[1]], ref points[this.Vertices[2]]);
 	/// <summary>
 	/// Absolute value of the 2D shoelace formula over X and Y only; Z is ignored. Example: (0,0),
 	/// (2,0), (0,2) gives 0.5 * |0 + 2*2 + 0| = 2.
@@ -384,7 +384,7 @@ public struct Triangle : IEquatable<Triangle>
 			if(hit.Intersects == true) {
 				result.Point = hit.Point;
 				result.Hit = true;
-				if(hit.SegmentParameter == 0.0f) {
+				if(hit.SegmentParameter >= 0.0f && hit.SegmentParameter <= 1.0f) {
 					result.Triangles = new int[] { this.Neighbors[slot] };
 				}
 			}
