@@ -155,7 +155,7 @@ internal static class TypeRegistry
                 order.ReadProperties(reader);
                 // Reading is expected to decrement the depth, so the sign is flipped. For example,
                 // 5 writes then 5 reads give sum1 = 5 and sum2 = -1 × (5 - 5 - 5) = 5.
-                sum2 = -1 * NestingDepth;
+                sum2 = -1 * (NestingDepth - sum1);
                 if (((sum1 != order.PropertyCount) || (sum2 != order.PropertyCount)) || (sum2 != sum1))
                 {
                     DebugDraw.LogDebugOutput(StringPool.GetString(313615154) + t.Name + StringPool.GetString(313615125) + sum2.ToString() + StringPool.GetString(313615111) + sum1.ToString() + StringPool.GetString(313615351) + order.PropertyCount.ToString());
