@@ -283,6 +283,26 @@ public class PrinterConnectionTests
     }
 
     [Fact]
+    public void UdpSendThatFailsToGoOutLeavesTheClientFreeForTheNextSend()
+    {
+        Machine machine = CurrentMachine();
+        string job = SliceJob();
+        int listenPort;
+        using (var probe = new System.Net.Sockets.UdpClient(0))
+            listenPort = ((System.Net.IPEndPoint)probe.Client.LocalEndPoint).Port;
+        using (var client = new UdpTransferClient(listenPort, machine.UdpClientPort))
+        {
+            // A discovery reply that names no IPv4 address gives the device an empty address.
+            var target = new UnsupervisedIPDevice("CTB", machine.UdpClientPort);
+            Assert.Equal(string.Empty, client.StartFileTransfer(target, job, "part.ctb", (failed, result, message) => { }, (m, c, t, d) => { }));
+            Assert.Throws<FormatException>(() => client.SendCommand("part.ctb"));
+
+            // ExportPanel refuses every later upload while the client says it is busy.
+            Assert.False(client.IsBusy());
+        }
+    }
+
+    [Fact]
     public void MachineSettingsNameTheConnectorFieldsAfterTheChosenConnector()
     {
         Machine machine = CurrentMachine();

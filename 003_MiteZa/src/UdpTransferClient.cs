@@ -211,7 +211,7 @@ internal sealed class UdpTransferClient : TCPUnsupervisedBase, IDisposable
             // one; KB here means 1000 bytes, and the total is rounded up to whole packets.
             int uploadedInKB = (int)(iterationCount * upDataSize / (float)1000);
             int totalInKB = (int)(packCount * upDataSize / (float)1000);
-            ProgressHandler.Invoke(StringPool.GetString(313731984) + uploadedInKB + StringPool.GetString(313761022) + totalInKB + StringPool.GetString(313731969), iterationCount, packCount, fullPath);
+            ProgressHandler?.Invoke(StringPool.GetString(313731984) + uploadedInKB + StringPool.GetString(313761022) + totalInKB + StringPool.GetString(313731969), iterationCount, packCount, fullPath);
         }
         // After all packets, the total byte length and then the path are sent as commands, and
         // both must be acknowledged.
@@ -260,22 +260,30 @@ internal sealed class UdpTransferClient : TCPUnsupervisedBase, IDisposable
         timerCount = 0;
         // Replies are cleared before each send, so callers only see replies to the latest command.
         lock (receivedBuffersLock) receivedBuffers = new List<string>();
-        IPEndPoint ip;
-        if (ipd == null)
+        try
         {
-            var ipByt = GetLocalIPv4Address().GetAddressBytes();
-            // With no device chosen, the send goes to the .255 address of the first local IPv4
-            // address, which only reaches the whole subnet on a /24 network.
-            ipByt[3] = 255;
-            ip = new IPEndPoint(new IPAddress(ipByt), sendPort);
+            IPEndPoint ip;
+            if (ipd == null)
+            {
+                var ipByt = GetLocalIPv4Address().GetAddressBytes();
+                // With no device chosen, the send goes to the .255 address of the first local IPv4
+                // address, which only reaches the whole subnet on a /24 network.
+                ipByt[3] = 255;
+                ip = new IPEndPoint(new IPAddress(ipByt), sendPort);
+            }
+            else
+            {
+                ip = new IPEndPoint(IPAddress.Parse(ipd.GetIP1()), ipd.GetSendPort());
+            }
+            sendTime = DateTime.Now;
+            sendTimeTick = sendTime.Ticks;
+            _UdpListener.Send(buffer, buffer.Length, ip);
         }
-        else
+        catch
         {
-            ip = new IPEndPoint(IPAddress.Parse(ipd.GetIP1()), ipd.GetSendPort());
+            sending = false;
+            throw;
         }
-        sendTime = DateTime.Now;
-        sendTimeTick = sendTime.Ticks;
-        _UdpListener.Send(buffer, buffer.Length, ip);
         bool result;
         if (waitMS)
         {
@@ -301,7 +309,7 @@ internal sealed class UdpTransferClient : TCPUnsupervisedBase, IDisposable
                     }
                 }
             // Success depends only on the first two characters of the newest reply.
-            result = lastReceivedBuffer != null && lastReceivedBuffer.Length >= 2 && lastReceivedBuffer.Substring(0, 2).Equals(StringPool.GetString(313730097));
+            result = receivedTime >= sendTime && lastReceivedBuffer != null && lastReceivedBuffer.Length >= 2 && lastReceivedBuffer.Substring(0, 2).Equals(StringPool.GetString(313730097));
             return result;
         }
         // Without waiting, the full timeout is always slept and true is returned, so replies
@@ -318,13 +326,21 @@ internal sealed class UdpTransferClient : TCPUnsupervisedBase, IDisposable
             return;
         }
         var res = (_UdpListen)ar.AsyncState;
-        var receiveBytes = res.Client.EndReceive(ar, ref res.Endpoint);
+        byte[] receiveBytes;
+        try
+        {
+            receiveBytes = res.Client.EndReceive(ar, ref res.Endpoint);
+        }
+        catch (SocketException)
+        {
+            res.Client.BeginReceive(new AsyncCallback(UdpListener_CallBack), res);
+            return;
+        }
         lastReceivedBuffer = Encoding.ASCII.GetString(receiveBytes);
         receivedTime = DateTime.Now;
         receivedTimeTick = receivedTime.Ticks;
         lock (receivedBuffersLock) receivedBuffers.Add(lastReceivedBuffer);
-        // The receive is re-armed only after a datagram has been handled, so an exception above
-        // stops all further listening.
+        // The receive is re-armed after a datagram or a socket error has been handled.
         res.Client.BeginReceive(new AsyncCallback(UdpListener_CallBack), res);
     }
 
@@ -349,7 +365,18 @@ internal sealed class UdpTransferClient : TCPUnsupervisedBase, IDisposable
         try
         {
             byte[] array = File.ReadAllBytes(FilePath);
-            Task.Run(() => SendChunks(array, FileName));
+            Task.Run(() =>
+            {
+                try
+                {
+                    SendChunks(array, FileName);
+                }
+                catch (Exception ex)
+                {
+                    isWorking = false;
+                    CompletionHandler?.Invoke(true, null, ResourceStrings.ResourceString227() + Environment.NewLine + ex.Message);
+                }
+            });
         }
         catch (Exception)
         {
