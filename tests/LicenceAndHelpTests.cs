@@ -131,6 +131,52 @@ public class LicenceAndHelpTests
         Assert.False(PrintSession.IsNewVersionAvailable);
     }
 
+    /// <summary>The pooled base address is a placeholder scheme; requests to it go by HTTP to the rest of the address.</summary>
+    private sealed class PlaceholderScheme : System.Net.IWebRequestCreate
+    {
+        public System.Net.WebRequest Create(Uri uri) => System.Net.WebRequest.Create(uri.OriginalString.Substring(StringPool.GetString(313760984).Length));
+    }
+
+    /// <summary>Runs what the web client posts on a pool thread and keeps what escapes it, where the program would crash.</summary>
+    private sealed class CatchingContext : System.Threading.SynchronizationContext
+    {
+        public Exception Escaped;
+
+        public override void Post(System.Threading.SendOrPostCallback d, object state) => System.Threading.ThreadPool.QueueUserWorkItem(_ =>
+        {
+            try { d(state); } catch (Exception ex) { Escaped = ex; }
+        });
+    }
+
+    [Fact]
+    public void UpdateCheckReportsAFeedThatCannotBeDecryptedAsAnError()
+    {
+        Program.StartBehindTheChecks();
+        // The feed setting points at this machine, whose server answers 200 with an empty body.
+        using (var server = new MiteZa.Stubs.HttpUploadPrinter())
+        {
+            System.Net.WebRequest.RegisterPrefix(StringPool.GetString(313760984) + server.Url, new PlaceholderScheme());
+            string reported = null;
+            var done = new System.Threading.ManualResetEvent(false);
+            var checker = new UpdateChecker((failed, result, message) => { reported = failed ? message : "no error"; done.Set(); }, null, UiTheme.GetWhiteLabel());
+            checker.SetFeedUrl(server.Url);
+            var context = new CatchingContext();
+            System.Threading.SynchronizationContext previous = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+            try
+            {
+                checker.SetActive(true);
+            }
+            finally
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(previous);
+            }
+
+            Assert.True(done.WaitOne(10000), "no report; escaped the completion handler: " + context.Escaped);
+            Assert.StartsWith(ResourceStrings.ResourceString220() + StringPool.GetString(313761014) + Environment.NewLine, reported);
+        }
+    }
+
     [Fact]
     public void HelpPageIsGeneratedAndOpenedWithTheDesktopsOpener()
     {

@@ -53,7 +53,16 @@ internal sealed class DownloadTask : StyledControl, IReportSession, IDisposable
                     }
                     else
                     {
-                        var dataBytes = CryptoHelper.DecryptBytes(e.Result, UiTheme.GetWhiteLabel());
+                        byte[] dataBytes;
+                        try
+                        {
+                            dataBytes = CryptoHelper.DecryptBytes(e.Result, UiTheme.GetWhiteLabel());
+                        }
+                        catch (Exception decryptEx)
+                        {
+                            Style?.Invoke(true, null, ResourceStrings.ResourceString220() + StringPool.GetString(313761014) + Environment.NewLine + decryptEx.Message);
+                            return;
+                        }
 
                         Style?.Invoke(false, dataBytes, null);
                     }

@@ -54,9 +54,18 @@ internal sealed class UpdateChecker : StyledControl, IReportSession, IDisposable
                 }
                 else
                 {
-                    // A decryption or JSON failure here throws inside the completion handler, not
+                    // A decryption or JSON failure here is caught inside the completion handler, not
                     // in the catch block below.
-                    List<PublishesDto> list = JsonSerializer.Deserialize<List<PublishesDto>>(CryptoHelper.DecryptToString(e.Result, whiteLabel), JsonFile.CreateJsonOptions(false));
+                    List<PublishesDto> list;
+                    try
+                    {
+                        list = JsonSerializer.Deserialize<List<PublishesDto>>(CryptoHelper.DecryptToString(e.Result, whiteLabel), JsonFile.CreateJsonOptions(false));
+                    }
+                    catch (Exception parseEx)
+                    {
+                        Style?.Invoke(true, null, ResourceStrings.ResourceString220() + StringPool.GetString(313761014) + Environment.NewLine + parseEx.Message);
+                        return;
+                    }
                     Style?.Invoke(false, list, null);
                 }
             };
