@@ -393,7 +393,7 @@ internal sealed class ViewCubeController
 
     /// <summary>
     /// Clears faces and AxisSprites so the next Render rebuilds them; the cube and compass sprites
-    /// are left assigned after Apply.
+    /// are cleared after Apply so they are recreated.
     /// </summary>
     public void ReleaseResources()
     {
@@ -412,7 +412,9 @@ internal sealed class ViewCubeController
         AxisSprites.Clear();
 
         CompassSprite?.Apply();
+        CompassSprite = null;
 
         CubeSprite?.Apply();
+        CubeSprite = null;
     }
 }
