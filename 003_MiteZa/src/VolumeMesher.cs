@@ -893,7 +893,7 @@ public sealed class VolumeMesher {
                                     // between the two ends. Each end is weighted by the other
                                     // end's magnitude, so the result lands nearer the end with the
                                     // smaller value.
-                                    hitDistance = startValue * inverseSum * enter + endValue * inverseSum * exit;
+                                    hitDistance = startValue * inverseSum * exit + endValue * inverseSum * enter;
                                     hitValue = new ColorValue(startValue * inverseSum * exitPoint + endValue * inverseSum * enterPoint, direction * hitDistance);
                                     hits.Add(hitValue);
                                 }
@@ -943,6 +943,7 @@ public sealed class VolumeMesher {
                     segmentStart = hits[index].avin();
                     inside = true;
                 }
+                reference = hits[index].avin();
             }
             index++;
         }
