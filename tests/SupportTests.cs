@@ -291,6 +291,18 @@ public class SupportTests : IDisposable
         Assert.All(support.GetMeshes(), m => Assert.NotEmpty(m.GetTriangles()));
     }
 
+    [Fact]
+    public void E4_TheVolumeSupportPanelStartsWithTheDefaultWallTipDistance()
+    {
+        RaisedPart();
+        PrintSession.ResetActiveTool();
+        ToolbarCommands.VolumeSupport.RaiseChanged();
+        var panel = Assert.IsType<VolumeSupportPanel>(AppBootstrap.GetMainForm().GetCurrentTool());
+        // The settings the panel's Generate hands on, read from its controls.
+        var settings = (VolumeSupportSettings)typeof(VolumeSupportPanel).GetMethod("CreatePreview", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(panel, null);
+        Assert.Equal(new VolumeSupportSettings().WallTipDistance, settings.WallTipDistance);
+    }
+
     [Theory]
     [InlineData(MiteZa.fsettings.SupportFootType.BasePlate, typeof(BasePlateSupport))]
     [InlineData(MiteZa.fsettings.SupportFootType.FeetConnector, typeof(SupportFeetConnector))]

@@ -89,7 +89,7 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
         set => this.wallTipDepth = value;
     }
     
-    [FloatOption("WallTipDistance", null, -1f, 1f, 0.01f, "mm")]
+    [FloatOption("WallTipDistance", null, 0.5f, 100f, 0.01f, "mm")]
     public float WallTipDistance
     {
         get => this.wallTipDistance;

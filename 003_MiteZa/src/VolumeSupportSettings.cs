@@ -94,9 +94,9 @@ internal sealed class VolumeSupportSettings : PartSelector
     [FloatOption("WallTipDepth", null, -1F, 1F, 0.01F, "mm")]
     public float WallTipDepth { get { return wallTipDepth; } set { wallTipDepth = value; } }
     /// <summary>
-    /// The range is -1 to 1, but the default of 1.5 lies outside it.
+    /// Like TipDistance, the range is 0.5 to 100 and includes the default of 1.5.
     /// </summary>
-    [FloatOption("WallTipDistance", null, -1F, 1F, 0.01F, "mm")]
+    [FloatOption("WallTipDistance", null, 0.5F, 100F, 0.01F, "mm")]
     public float WallTipDistance { get { return wallTipDistance; } set { wallTipDistance = value; } }
     /// <summary>
     /// Returns an empty string when the settings are usable, and otherwise the first problem found.
