@@ -343,7 +343,6 @@ internal sealed class WelbeTia3mfExporter : JobBase
             }
 
             writer.WriteLine(string.Concat(hn.fru(-1615647120), start.ToString(), hn.fru(-1615646821)));
-            index++;
 
             writer.WriteLine(hn.fru(-1615646827));
         }
