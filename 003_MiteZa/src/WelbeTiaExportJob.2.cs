@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
@@ -267,7 +268,7 @@ internal sealed class WelbeTiaExportJob : JobBase
             }
         }
 
-        _printbannermf_as_writer.WriteLine("		<type n=\"" + _printbanner_type + "\" z=\"" + _maxliftz.ToString("0.##") + "\">");
+        _printbannermf_as_writer.WriteLine("		<type n=\"" + _printbanner_type + "\" z=\"" + _maxliftz.ToString("0.##", CultureInfo.InvariantCulture) + "\">");
         foreach (ShapeGroup _layer in Layers)
         {
             write_printbanner_as_manifestfile(_printbannermf_as_writer, _layer, _printbanner_vector);
@@ -285,7 +286,7 @@ internal sealed class WelbeTiaExportJob : JobBase
             return;
         }
 
-        _printbannermf_as_writer.WriteLine("			<layer z=\"" + _data_layers.auhq.ToString("0.##") + "\">");
+        _printbannermf_as_writer.WriteLine("			<layer z=\"" + _data_layers.auhq.ToString("0.##", CultureInfo.InvariantCulture) + "\">");
         _printbannermf_as_writer.WriteLine("				<pans>");
         double _path_x = 0;
         double _path_y = 0;
@@ -297,7 +298,7 @@ internal sealed class WelbeTiaExportJob : JobBase
                 // OriginX 100 is written as x="5.5".
                 _path_x = _segmentpoints.dje_z4X3NL8FZ_ejd - AppContext.aarc().OriginX;
                 _path_y = _segmentpoints.dje_zN5GFPYJJ_ejd - AppContext.aarc().OriginY;
-                _printbannermf_as_writer.WriteLine("					<pP x=\"" + _path_x.ToString("0.####") + "\" y=\"" + _path_y.ToString("0.####") + "\"></pP>");
+                _printbannermf_as_writer.WriteLine("					<pP x=\"" + _path_x.ToString("0.####", CultureInfo.InvariantCulture) + "\" y=\"" + _path_y.ToString("0.####", CultureInfo.InvariantCulture) + "\"></pP>");
             }
         }
         _printbannermf_as_writer.WriteLine("				</pans>");
