@@ -27,7 +27,7 @@ public sealed class Build {
 
 /// <summary>
 /// Instance wrapper over the native slicer; every nonzero status from the SDK calls becomes an
-/// exception, so callers see only 0 or a throw.
+/// exception, so callers see only 0 or a throw, except QueryImageIndex, which returns the index.
 /// </summary>
 internal sealed class ResinSlicerSdk
 {
@@ -125,7 +125,7 @@ internal sealed class ResinSlicerSdk
     }
     public int QueryImageIndex(int number)
     {
-        return CheckSdkResult(GetAvailableImageIndex(number));
+        return GetAvailableImageIndex(number);
     }
     public int WaitForCompletion(int number)
     {
