@@ -404,6 +404,18 @@ public class ImportExportTests : IDisposable
     }
 
     [Fact]
+    public void ImportGcodeKeepsAMissingAxisAndTheDrawnLayerHeight()
+    {
+        string path = TempFile(313753981);
+        File.WriteAllLines(path, new[] { "G1 Z0.2 F600", "G1 X0 Y0", "G1 X10 Y10", "G1 X20", "G1 Z5" });
+        var layers = ((GCodeImporter)Import(cb => new GCodeImporter(cb, FileImportExport.ReportLocation, path))).GetModel().GetLayerSegments();
+        // The closing lift draws nothing, so the last layer stays at 0.2; X20 keeps Y10.
+        Assert.False(layers.ContainsKey(5f));
+        List<DimensionLine> layer = layers[0.2f];
+        Assert.Equal(layer[1].End.Y, layer[2].End.Y);
+    }
+
+    [Fact]
     public void TopViewPngShowsThePlatformParts()
     {
         CubeInScene();

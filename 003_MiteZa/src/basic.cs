@@ -417,9 +417,9 @@ sealed class GCodeImporter : ImporterBase
                     subList = new List<DimensionLine>();
                 }
                 // G-code coordinates are relative to the platform origin; adding rootPosition
-                // places them in scene space. An axis missing from the line stays 0 here, not the
-                // previous position.
-                var newPosition = new Vector32(newPositionX + rootPosition.X, newPositionY + rootPosition.Y, zValue);
+                // places them in scene space. An axis missing from the line keeps the previous
+                // position.
+                var newPosition = new Vector32(xchanged ? newPositionX + rootPosition.X : currentPosition.X, ychanged ? newPositionY + rootPosition.Y : currentPosition.Y, zValue);
                 // The first segment starts at Vector32.None2, so the first XY move draws a line
                 // from that start point.
                 var line1 = new DimensionLine(currentPosition, newPosition, currentColor, null, scalefactor, false, false);
@@ -444,16 +444,16 @@ sealed class GCodeImporter : ImporterBase
             }
         }
         // The final layer never sees a following Z change, so its segments are flushed here under
-        // the last Z value.
+        // the Z they were drawn at.
         if (subList.Count > 0)
         {
-            if (GetModel().GetLayerSegments().ContainsKey(zValue))
+            if (GetModel().GetLayerSegments().ContainsKey(currentPosition.Z))
             {
-                GetModel().GetLayerSegments()[zValue].AddRange(subList);
+                GetModel().GetLayerSegments()[currentPosition.Z].AddRange(subList);
             }
             else
             {
-                GetModel().GetLayerSegments().Add(zValue, subList);
+                GetModel().GetLayerSegments().Add(currentPosition.Z, subList);
             }
         }
         GetModel().SetBoundingBox(new BoundingBox3(lastPosition, maxPosition));
