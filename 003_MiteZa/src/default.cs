@@ -59,14 +59,19 @@ internal sealed class TiffImageCodec : SliceDataBase {
                 int scanlineSize = tiff.ScanlineSize();
                 byte[] scanline = new byte[width];
                 for (int row = 0; row < height; row++) {
-                    // Rows are copied only when bitsPerSample is not 1, so for 1-bit images the
-                    // buffer comes back as it was passed in, or zero-filled if it was allocated
-                    // here.
+                    // Rows are copied as they are when bitsPerSample is not 1; 1-bit rows are
+                    // unpacked to one byte per pixel, undoing the packing done in DecodeLayer.
                     if (bitsPerSample != 1) {
                         tiff.ReadScanline(scanline, row);
                         // Each row is copied to offset width * row, so row 3 of a 100-pixel-wide
                         // image starts at index 300.
                         Array.Copy(scanline, 0, pixels, width * row, scanline.Length);
+                    } else {
+                        tiff.ReadScanline(scanline, row);
+                        for (int x = 0; x < width; x++) {
+                            bool set = (scanline[x / 8] & (128 >> x % 8)) != 0;
+                            pixels[width * row + x] = (byte)(set != document.IsReversed() ? 255 : 0);
+                        }
                     }
                 }
                 return pixels;
