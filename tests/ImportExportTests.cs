@@ -1128,4 +1128,26 @@ public class ImportExportTests : IDisposable
         string text = string.Join("\n", ExportedLines(p => new SvgExporter(null, null, p, settings, false), ".svg"));
         Assert.Equal(10, Occurrences(text, StringPool.GetString(313573075)));
     }
+
+    [Fact]
+    public void ExportSvgPolygonsOfTwoOverlappingOutlinesFinishes()
+    {
+        Program.StartBehindTheChecks();
+        AppBootstrap.LoadMachineAndProfile();
+        Func<double, double, FLanguage.Vector2d> pt = (x, y) => new FLanguage.Vector2d(x, y);
+        // Each outline's first vertex lies inside the other one.
+        var layer = new LayerStream(0, 0.1f, 0.1f);
+        layer.SetParts(new List<Polygon>
+        {
+            new Polygon(new List<FLanguage.Vector2d> { pt(10, 10), pt(0, 10), pt(0, 0), pt(10, 0) }, 0.1, 0, false, 0, false, Guid.Empty, Guid.Empty, 0f),
+            new Polygon(new List<FLanguage.Vector2d> { pt(5, 5), pt(15, 5), pt(15, 15), pt(5, 15) }, 0.1, 0, false, 0, false, Guid.Empty, Guid.Empty, 0f),
+        });
+        var settings = new MiteZa.fsettings.FExportSvgSettings();
+        var exporter = new SvgExporter(null, null, TempFile(".svg"), new List<Layer> { layer }, true, false, false, false, settings);
+        var done = new System.Threading.ManualResetEventSlim();
+        exporter.resultCallback = (ok, message) => done.Set();
+        exporter.SetWriter((a, b, c, d) => { });
+        exporter.SetActive();
+        Assert.True(done.Wait(20000), "the export did not finish");
+    }
 }

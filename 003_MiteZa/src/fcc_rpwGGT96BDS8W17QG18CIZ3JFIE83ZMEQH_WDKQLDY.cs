@@ -173,17 +173,14 @@ internal sealed class SvgExporter : FileOperationBase
             sizeY = sBox.Size().VectorY;
             _DispOffset = sBox.GetMin().GetVector2DXY();
             Vector2 pitch = MachineHelpers.GetPixelPitch(null);
-            // In pixel mode the cropped size and offset are divided by the pixel pitch. A 40 mm
-            // box with a 0.05 mm pitch becomes 800 wide, and an offset of 10 mm becomes 200.
+            // In pixel mode the cropped size is divided by the pixel pitch. A 40 mm
+            // box with a 0.05 mm pitch becomes 800 wide.
             if (_UsePixelsForSize)
             {
                 sizeX /= pitch.VectorX;
                 sizeY /= pitch.VectorY;
-                // The offset is in pixels from here on, but the vertex writers subtract it before
-                // scaling, so in pixel mode a millimetre coordinate has a pixel offset taken off
-                // it.
-                _DispOffset.VectorX = _DispOffset.VectorX / pitch.VectorX;
-                _DispOffset.VectorY = _DispOffset.VectorY / pitch.VectorY;
+                // The offset stays in millimetres, because the vertex writers subtract it before
+                // scaling.
             }
         }
 
@@ -271,9 +268,14 @@ internal sealed class SvgExporter : FileOperationBase
                 {
                     File.Delete(fileOnlyEnding);
                 }
-                // The zip holds every file in the folder, including files left over from earlier
-                // exports.
-                System.IO.Compression.ZipFile.CreateFromDirectory(fileName, fileOnlyEnding);
+                // The zip holds only the files written by this export.
+                using (var zip = System.IO.Compression.ZipFile.Open(fileOnlyEnding, System.IO.Compression.ZipArchiveMode.Create))
+                {
+                    foreach (string exFile in exFiles)
+                    {
+                        System.IO.Compression.ZipFileExtensions.CreateEntryFromFile(zip, exFile, Path.GetFileName(exFile));
+                    }
+                }
             }
         }
         timer.Stop();
@@ -347,7 +349,9 @@ internal sealed class SvgExporter : FileOperationBase
         }
         // Each outline is written only once no outline still queued has its first vertex inside it
         // ('i'), so contained outlines come out before the ones around them. An outline sent back
-        // to the end of the queue is tested again on a later round.
+        // to the end of the queue is tested again on a later round. If every queued outline is
+        // sent back in a row, the next one is written anyway.
+        int deferred = 0;
         while (subPolyXYList.Count > 0)
         {
             var subPoly = subPolyXYList.Dequeue();
@@ -362,13 +366,15 @@ internal sealed class SvgExporter : FileOperationBase
                     break;
                 }
             }
-            if (innerInter)
+            if (innerInter && deferred <= subPolyXYList.Count)
             {
                 subPolyXYList.Enqueue(subPoly);
+                deferred++;
             }
             else
             {
                 FWriteLayerPath(bw, subPoly);
+                deferred = 0;
             }
         }
 
