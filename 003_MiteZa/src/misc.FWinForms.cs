@@ -129,9 +129,9 @@ internal sealed class TemplateRenderer
                         {
                             bNov.Add(ic);
                         }
-                        // Dictionary.Add throws if two list properties share a key, including when
-                        // the same list key is met again on a later AddSource.
-                        odkazovanyBalicek.Add(zobradzovatFormatDefinice, bNov);
+                        // A list met again under the same key, including on a later AddSource,
+                        // replaces the one registered before.
+                        odkazovanyBalicek[zobradzovatFormatDefinice] = bNov;
                     }
                 }
 
