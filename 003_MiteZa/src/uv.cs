@@ -80,7 +80,7 @@ internal sealed class BufferedMesh2 : FoldableMesh, IPersistable
 
     public override int CountTriangles()
     {
-    	var triangles = instanceCount * sourceMesh.GetFaceCount();
+    	var triangles = sourceMesh == null ? 0 : instanceCount * sourceMesh.GetFaceCount();
 
     	return triangles;
     }
