@@ -94,11 +94,11 @@ public sealed class EnumComboBox<T0>:ComboBox, EnumSelector<T0>,IVisualItem,INam
     void OnSelectionChangeCommitted(object? sender,EventArgs e)
     {
         // Disabled entries stay visible in the list, so a user can still pick one. The choice is
-        // rejected here and the selection is reset to the first item.
+        // rejected here and the selection is reset to the fallback index.
         if(disabledIndices.Contains(SelectedIndex))
         {
             MessageBox.Show(StringPool.GetString(313525736));
-            SelectedIndex=0;
+            SelectedIndex=fallbackIndex;
         }
     }
     protected override void OnDrawItem(DrawItemEventArgs e)
