@@ -123,25 +123,12 @@ public class SupportTests : IDisposable
         // The part clicked, then the panel's Generate button.
         part.ShowForLayer(0);
         var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-        typeof(System.Windows.Forms.Control).GetMethod("OnClick", flags).Invoke(typeof(SupportController).GetField("generateButton", flags).GetValue(panel), new object[] { EventArgs.Empty });
-        WaitUntilNoOverlay();
-        Assert.NotEmpty(part.supportModel.GetSupportPoints().Where(p => p.IsEnabled));
-        Assert.Contains(part.GetChildren2(), c => c is StructureModel);
-    }
-
-    [Fact]
-    public void E1_AfterTheSupportPanelsBuildItsDoneAndApplyButtonsStayHidden()
-    {
-        RaisedPart();
-        PrintSession.ResetActiveTool();
-        ToolbarCommands.Support.RaiseChanged();
-        var panel = Assert.IsType<SupportController>(AppBootstrap.GetMainForm().GetCurrentTool());
-        PrintSession.Models.Single().ShowForLayer(0);
-        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
         INamedObject Button(string name) => (INamedObject)typeof(SupportController).GetField(name, flags).GetValue(panel);
         typeof(System.Windows.Forms.Control).GetMethod("OnClick", flags).Invoke(Button("generateButton"), new object[] { EventArgs.Empty });
         // The build's end (its callback included) as the job reports it.
         WaitForBackgroundWork();
+        Assert.NotEmpty(part.supportModel.GetSupportPoints().Where(p => p.IsEnabled));
+        Assert.Contains(part.GetChildren2(), c => c is StructureModel);
         // Done and apply belong to the pick-regions tools, which are not active after a build.
         Assert.False(Button("doneButton").GetIsVisible());
         Assert.False(Button("applyButton").GetIsVisible());
