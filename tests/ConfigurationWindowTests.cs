@@ -8,7 +8,7 @@ using MiteZa.fsettings;
 using Xunit;
 
 /// <summary>
-/// The configuration window (jobs H2, H13): its pages built from the settings' attributes, a value
+/// The configuration window: its pages built from the settings' attributes, a value
 /// changed on a page and accepted, and the toolbar editor.
 /// </summary>
 [Collection("Program state")]

@@ -7,7 +7,7 @@ using SkiaSharp;
 using Xunit;
 
 /// <summary>
-/// Geometry and mesh core (issue 3: jobs K, A7, A8): the maths layer, meshes and their error analysis,
+/// Geometry and mesh core: the maths layer, meshes and their error analysis,
 /// polygon booleans, slicing to contours, marching-cubes remeshing, the 3D view's camera and picking, and
 /// the 3D mouse stand-in.
 /// </summary>

@@ -7,7 +7,7 @@ using System.Text;
 using Xunit;
 
 /// <summary>
-/// Model import and export and the project file (jobs B1-B29). Input is a unit cube (12 triangles) made
+/// Model import and export and the project file. Input is a unit cube (12 triangles) made
 /// here; files carry the extension id FileImportExport compares with ("s" + id of the hidden extension).
 /// </summary>
 [Collection("Program state")]

@@ -7,7 +7,7 @@ using MiteZa;
 using Xunit;
 
 /// <summary>
-/// Licence, exit, crash report, updates, help and brands (jobs I1-I3, A10-A13, A15-A17, B28, B29). No
+/// Licence, exit, crash report, updates, help and brands. No
 /// licence server, update server or brand token is at hand: the jobs run to the code's own refusal or
 /// 'cannot connect' path, and brands are applied behind the token check.
 /// </summary>
@@ -427,7 +427,7 @@ public class LicenceAndHelpTests
     }
 
     [Fact]
-    public void A13_UpdateWindowFromTheHelpMenuChecksTheServerAndSaysItCannotBeReached()
+    public void UpdateWindowFromTheHelpMenuChecksTheServerAndSaysItCannotBeReached()
     {
         Program.StartBehindTheChecks();
         ActionLog previousLog = AppBootstrap.GetLogger();

@@ -6,7 +6,7 @@ using SkiaSharp;
 using Xunit;
 
 /// <summary>
-/// Mesh tools (issue 6, jobs D1-D22), run behind the licence checks through the commands and the
+/// Mesh tools, run behind the licence checks through the commands and the
 /// mesh code they run. Models are put on the platform as the importers build them.
 /// </summary>
 [Collection("Program state")]
@@ -81,7 +81,7 @@ public class MeshToolTests : IDisposable
     private static int Triangles(StlModel model) => model.GetChildren().Sum(m => m.GetTriangles().Length);
 
     [Fact]
-    public void D1_JoinDisjointMeshes_TwoPartsBecomeOne()
+    public void JoinDisjointMeshes_TwoPartsBecomeOne()
     {
         Place("a", Cube());
         Place("b", Cube(20));
@@ -91,7 +91,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D2_SplitDisjoint_TwoCubesBecomeTwoParts()
+    public void SplitDisjoint_TwoCubesBecomeTwoParts()
     {
         var joined = ConnectedMesh.MergeMeshes(new List<FoldableMesh> { Cube(), Cube(20) }, SKColors.Gray);
         Place("pair", joined);
@@ -101,7 +101,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D4_MeshCombine_TouchingCubesBecomeOnePart()
+    public void MeshCombine_TouchingCubesBecomeOnePart()
     {
         Place("a", Cube());
         Place("b", Cube(10));
@@ -111,7 +111,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D9_Hollow_FromTheConsoleTheCubeGetsAnInnerShellAndLessVolume()
+    public void Hollow_FromTheConsoleTheCubeGetsAnInnerShellAndLessVolume()
     {
         var cube = Place("cube", Cube(s: 20));
         float solid = cube.GetChildren()[0].ComputeVolume();
@@ -135,7 +135,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D8_Reduce_HalfTheTrianglesGo()
+    public void Reduce_HalfTheTrianglesGo()
     {
         var model = Place("fine", Cube(n: 6));
         object result = null;
@@ -147,7 +147,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D13_MeshErrors_OpenCubeCountsItsNakedEdgesAndOneHole()
+    public void MeshErrors_OpenCubeCountsItsNakedEdgesAndOneHole()
     {
         var open = CubeTriangles(0, 0, 0, 10);
         open.RemoveAt(0);
@@ -163,7 +163,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D13_DegenerateFaces_AFaceWithTwoEqualCornersIsReported()
+    public void DegenerateFaces_AFaceWithTwoEqualCornersIsReported()
     {
         var faces = CubeTriangles(0, 0, 0, 10);
         faces[0] = new Triangle2(faces[0].VertexA, faces[0].VertexB, faces[0].VertexB);
@@ -176,7 +176,7 @@ public class MeshToolTests : IDisposable
     [Theory]
     [InlineData(false, "s313763975")]
     [InlineData(true, "s313764056")]
-    public void D12_Repair_EndsOnItsOwnMessageWithoutTheToolOrTheServer(bool useServer, string failure)
+    public void Repair_EndsOnItsOwnMessageWithoutTheToolOrTheServer(bool useServer, string failure)
     {
         var open = CubeTriangles(0, 0, 0, 10);
         open.RemoveAt(0);
@@ -194,7 +194,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D14_PlaneCut_CubeCutAtMidHeightGivesTwoHalves()
+    public void PlaneCut_CubeCutAtMidHeightGivesTwoHalves()
     {
         var cube = Place("cube", Cube());
         var mesh = (ConnectedMesh)cube.GetChildren()[0];
@@ -206,7 +206,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D15_PlanarHoleFill_OpenCubeGetsClosed()
+    public void PlanarHoleFill_OpenCubeGetsClosed()
     {
         var open = CubeTriangles(0, 0, 0, 10);
         open.RemoveRange(0, 2);
@@ -219,7 +219,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D15_PlanarHoleFill_TheMirroredCopyOfAnOpenCubeGetsClosedFacingOut()
+    public void PlanarHoleFill_TheMirroredCopyOfAnOpenCubeGetsClosedFacingOut()
     {
         var open = CubeTriangles(0, 0, 0, 10);
         open.RemoveRange(0, 2);
@@ -253,7 +253,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D7_ShrinkWrap_CubeGetsANewEnvelopeOfAboutItsVolume()
+    public void ShrinkWrap_CubeGetsANewEnvelopeOfAboutItsVolume()
     {
         var cube = Place("cube", Cube());
         // SurfaceSettingsPanel's run: models in view, grid step 1 mm, no offset.
@@ -264,7 +264,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D7_ShrinkWrap_APartWithoutAMeshIsPassedOverAndTheNextIsWrapped()
+    public void ShrinkWrap_APartWithoutAMeshIsPassedOverAndTheNextIsWrapped()
     {
         // A part without a mesh child, listed first.
         var empty = new StlModel("empty", new List<ConnectedMesh>());
@@ -276,7 +276,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D10_Infill_LatticeIsAddedInsideTheHollowCube()
+    public void Infill_LatticeIsAddedInsideTheHollowCube()
     {
         // A hollowed cube: the outer shell and an inner shell facing inwards.
         var shell = CubeTriangles(0, 0, 0, 20);
@@ -290,7 +290,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D11_ZBleedCorrection_DownFacingFacesAboveTheBedMoveUp()
+    public void ZBleedCorrection_DownFacingFacesAboveTheBedMoveUp()
     {
         var cube = Place("cube", Cube(z: 5));
         var profile = PrintSession.GetCurrentPrintProfile();
@@ -304,7 +304,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D11_ZBleedCorrection_ADownFacingSurfaceBelowTheMinimumStaysPut()
+    public void ZBleedCorrection_ADownFacingSurfaceBelowTheMinimumStaysPut()
     {
         // One part: a 10 mm cube (bottom 100 mm2) and a 0.5 mm cube (bottom 0.25 mm2, under the
         // profile's minimum surface of 1 mm2), both above the bed.
@@ -346,7 +346,7 @@ public class MeshToolTests : IDisposable
         => faces.Select(i => new Triangle2(Vector32.Zero, Vector32.Zero, Vector32.Zero, SKColors.Gray, model.Id, i)).ToList();
 
     [Fact]
-    public void D17_Smooth_PickedFacesAreSmoothedAndTheCubeShrinks()
+    public void Smooth_PickedFacesAreSmoothedAndTheCubeShrinks()
     {
         var cube = Place("cube", Cube(n: 2));
         var mesh = cube.GetChildren()[0];
@@ -362,7 +362,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D17_SmoothApply_TheSelectedPartIsSmoothedAndUndoPutsItBack()
+    public void SmoothApply_TheSelectedPartIsSmoothedAndUndoPutsItBack()
     {
         var cube = Place("cube", Cube(n: 2));
         var before = cube.GetChildren()[0].GetVertices().ToArray();
@@ -404,7 +404,7 @@ public class MeshToolTests : IDisposable
     [InlineData(3, 10, 2)]
     [InlineData(4, 10, 12)]
     [InlineData(5, 8, 2)]
-    public void D21_FacePaintModes_AClickWithEachModeButtonSelectsItsFaces(int button, int face, int selected)
+    public void FacePaintModes_AClickWithEachModeButtonSelectsItsFaces(int button, int face, int selected)
     {
         // Raised, so its bottom is an overhang.
         var cube = Place("cube", Cube(z: 5));
@@ -455,7 +455,7 @@ public class MeshToolTests : IDisposable
     [Theory]
     [InlineData(1, false)]
     [InlineData(6, true)]
-    public void D21_BrushAndLasso_ADragAcrossTheTopSelectsItsFaces(int button, bool loop)
+    public void BrushAndLasso_ADragAcrossTheTopSelectsItsFaces(int button, bool loop)
     {
         var cube = Place("cube", Cube());
         var form = ShowWindow();
@@ -478,7 +478,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D21_Lasso_ALoopPastTheTopOfTheViewSelectsTheFacesInside()
+    public void Lasso_ALoopPastTheTopOfTheViewSelectsTheFacesInside()
     {
         var cube = Place("cube", Cube());
         var form = ShowWindow();
@@ -495,7 +495,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D18_RemoveFaces_ThePaintedTopGoes()
+    public void RemoveFaces_ThePaintedTopGoes()
     {
         var cube = Place("cube", Cube());
         var form = ShowWindow();
@@ -513,7 +513,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D5_DrainageHole_AClickOnTheTopAddsAHole()
+    public void DrainageHole_AClickOnTheTopAddsAHole()
     {
         var cube = Place("cube", Cube(s: 10));
         var form = ShowWindow();
@@ -528,7 +528,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D6_BooleanHole_AClickOnTheTopCutsAHoleThrough()
+    public void BooleanHole_AClickOnTheTopCutsAHoleThrough()
     {
         var cube = Place("cube", Cube(s: 10));
         var form = ShowWindow();
@@ -543,7 +543,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D3_MergeSupports_TheSelectedSupportJoinsThePartMesh()
+    public void MergeSupports_TheSelectedSupportJoinsThePartMesh()
     {
         var part = Place("part", Cube(z: 5));
         // A support pillar under the part, added as the support tools add theirs, and selected.
@@ -556,7 +556,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D16_ExtrudeOpenHoles_TheOpenCubeIsExtrudedAndClosed()
+    public void ExtrudeOpenHoles_TheOpenCubeIsExtrudedAndClosed()
     {
         var open = CubeTriangles(0, 0, 5, 10);
         open.RemoveRange(10, 2);
@@ -592,7 +592,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D16_ExtrudeHoles_PathToolExtrudesTheOpenBottomToThePlateAndCloses()
+    public void ExtrudeHoles_PathToolExtrudesTheOpenBottomToThePlateAndCloses()
     {
         // Raised 5 mm, its bottom face missing.
         var open = CubeTriangles(0, 0, 5, 10);
@@ -614,7 +614,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D16_ExtrudeHoles_WithTwoPartsTheClickedOneIsExtruded()
+    public void ExtrudeHoles_WithTwoPartsTheClickedOneIsExtruded()
     {
         var open = CubeTriangles(0, 0, 5, 10);
         open.RemoveRange(8, 2);
@@ -638,7 +638,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D16_ExtrudeHoles_AClosedPartIsLeftAsItIs()
+    public void ExtrudeHoles_AClosedPartIsLeftAsItIs()
     {
         var part = Place("closed", Cube(z: 5));
         var form = ShowWindow();
@@ -661,13 +661,13 @@ public class MeshToolTests : IDisposable
     [InlineData(nameof(ToolbarCommands.PlaneCut), typeof(PlaneSettingsView))]
     [InlineData(nameof(ToolbarCommands.ExtrudeOpen), typeof(MeshPanel))]
     [InlineData(nameof(ToolbarCommands.DisplacementTexture), typeof(ImageEditorPage))]
-    public void D7_to_D20_EachPanelCommandOpensItsPanel(string command, Type panel)
+    public void EachPanelCommandOpensItsPanel(string command, Type panel)
     {
         Place("cube", Cube());
         var form = ShowWindow();
         try
         {
-            // The D7-D20 jobs above run what these panels run; here their commands' buttons open them.
+            // The tests above run what these panels run; here their commands' buttons open them.
             var tool = OpenTool((DocumentBase)typeof(ToolbarCommands).GetField(command).GetValue(null));
             Assert.IsType(panel, tool);
         }
@@ -675,7 +675,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D20_DisplacementTexture_TheCubeIsRemeshedAndDisplaced()
+    public void DisplacementTexture_TheCubeIsRemeshedAndDisplaced()
     {
         var cube = Place("cube", Cube());
         float solid = cube.GetChildren()[0].ComputeVolume();
@@ -701,7 +701,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D20_DisplacementTexture_AMissingMapEndsTheRunWithOneFailedCompletion()
+    public void DisplacementTexture_AMissingMapEndsTheRunWithOneFailedCompletion()
     {
         var cube = Place("cube", Cube());
         var settings = new DisplacementSettings { DisplacementMapFilePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mesh2-no-map.png"), Size = 5, Amplitude = 0.5f, Offset = 0, MaxEdgeLength = 1, MaxTriangleCount = 100000 };
@@ -712,7 +712,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D19_TextEmboss_TextIsPlacedBetweenTheTwoPickedPoints()
+    public void TextEmboss_TextIsPlacedBetweenTheTwoPickedPoints()
     {
         var cube = Place("cube", Cube());
         // The text panel's settings after two picks on the top face.
@@ -739,7 +739,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D22_SplitCurves_TwoSeparateColumnsBecomeTwoParts()
+    public void SplitCurves_TwoSeparateColumnsBecomeTwoParts()
     {
         SlcPart(0, 5);
         // The command's overlay task, run on this thread.
@@ -752,7 +752,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D22_JoinSliceCurves_TwoSlcPartsBecomeOne()
+    public void JoinSliceCurves_TwoSlcPartsBecomeOne()
     {
         SlcPart(0);
         SlcPart(5);
@@ -762,7 +762,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D22_CompactSliceCurves_AnEmptyLayerIsClosedUp()
+    public void CompactSliceCurves_AnEmptyLayerIsClosedUp()
     {
         SlcPart(0);
         var layers = ((GeometryLayer2)PrintSession.Models.Single().GetChildren().Single()).GetLayers();
@@ -773,7 +773,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D22_SliceToMesh_TheColumnBecomesAMeshPartInItsPlace()
+    public void SliceToMesh_TheColumnBecomesAMeshPartInItsPlace()
     {
         SlcPart(0);
         var slc = PrintSession.Models.Single();
@@ -795,7 +795,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D22_SliceCurvePick_ThePickedCurveGoesFromItsLayer()
+    public void SliceCurvePick_ThePickedCurveGoesFromItsLayer()
     {
         SlcPart(0, 5);
         var slc = PrintSession.Models.Single();
@@ -816,7 +816,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D22_SliceToMesh_NoPartEndsAtOnceWithItsMessage()
+    public void SliceToMesh_NoPartEndsAtOnceWithItsMessage()
     {
         bool failed = false;
         string message = null;
@@ -830,7 +830,7 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
-    public void D22_SliceCurvePick_ASecondClickOnTheCurveTakesItOutOfThePick()
+    public void SliceCurvePick_ASecondClickOnTheCurveTakesItOutOfThePick()
     {
         SlcPart(0);
         var slc = PrintSession.Models.Single();

@@ -10,11 +10,11 @@ using MiteZa.fsettings.workflow;
 using Xunit;
 
 /// <summary>
-/// Printer connection (jobs G1-G11): the HTTP POST upload of a slice job (G9) to a stand-in printer on
+/// Printer connection: the HTTP POST upload of a slice job to a stand-in printer on
 /// 127.0.0.1 that the machine's upload settings point at, through the uploader its panel builds; the
-/// MiiCraft connector (G4) and EvreVia discovery (G5) against stand-in printers, the external program
-/// (G10), and the connectors' choice and address rules (G1, G3, G5-G7); the connect page of the send
-/// command (G1) and the printer control panel (G2) driven through their buttons' handlers against the
+/// MiiCraft connector and EvreVia discovery against stand-in printers, the external program,
+/// and the connectors' choice and address rules; the connect page of the send
+/// command and the printer control panel driven through their buttons' handlers against the
 /// MiiCraft stand-in, and the capabilities each connector's host offers.
 /// </summary>
 [Collection("Program state")]
@@ -436,7 +436,7 @@ public class PrinterConnectionTests
     }
 
     [Fact]
-    public void G1_ConnectPageOfSendPrintJobConnectsToTheMachinesPrinterAndUploadsTheJob()
+    public void ConnectPageOfSendPrintJobConnectsToTheMachinesPrinterAndUploadsTheJob()
     {
         string job = Path.Combine(Path.GetTempPath(), "miteza-page-job" + StringPool.GetString(313629928));
         File.WriteAllBytes(job, new byte[] { 5, 6, 7 });
@@ -462,7 +462,7 @@ public class PrinterConnectionTests
     }
 
     [Fact]
-    public void G2_PrinterControlPanelShowsTheMiiCraftStatusAndStartsAndStopsThePrint()
+    public void PrinterControlPanelShowsTheMiiCraftStatusAndStartsAndStopsThePrint()
     {
         Program.StartBehindTheChecks();
         if (AppBootstrap.GetMainForm() == null)
@@ -539,7 +539,7 @@ public class PrinterConnectionTests
     }
 
     [Fact]
-    public void G6_NanoDlpMenuShowsThePanelThatLoadsThePrintersProfilesAndRefusesToUploadAnEmptyScene()
+    public void NanoDlpMenuShowsThePanelThatLoadsThePrintersProfilesAndRefusesToUploadAnEmptyScene()
     {
         using (var printer = new MiteZa.Stubs.NanoDlpPrinter { Profiles = "[{\"ProfileID\":7,\"Title\":\"Grey\",\"Depth\":50,\"CureTime\":8}]" })
         {
@@ -558,7 +558,7 @@ public class PrinterConnectionTests
     }
 
     [Fact]
-    public void G6_NanoDlpPanelSaysWhyItCannotLoadProfiles()
+    public void NanoDlpPanelSaysWhyItCannotLoadProfiles()
     {
         // No address, an address that is no http address, and one where no printer answers.
         string silent;
@@ -584,7 +584,7 @@ public class PrinterConnectionTests
     }
 
     [Fact]
-    public void G6_SelectProfileCommandSelectsTheMachinesProfileByIdAndRefusesAnUnknownOne()
+    public void SelectProfileCommandSelectsTheMachinesProfileByIdAndRefusesAnUnknownOne()
     {
         Machine machine = CurrentMachine();
         Guid before = PrintSession.GetCurrentPrintProfile().PId;

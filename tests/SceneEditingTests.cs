@@ -6,7 +6,7 @@ using MiteZa.objects;
 using Xunit;
 
 /// <summary>
-/// Scene editing, view and placement (issue 5, jobs C1-C24 and A9), run behind the checks through the
+/// Scene editing, view and placement, run behind the checks through the
 /// command objects of ToolbarCommands on a small box put on the platform as the importers do.
 /// </summary>
 [Collection("Program state")]
@@ -68,7 +68,7 @@ public class SceneEditingTests : IDisposable
     private static int Selected() => PrintSession.Models.Count(m => m.GetIsStale());
 
     [Fact]
-    public void C1_CopyThenPasteAddsAnOffsetClone()
+    public void CopyThenPasteAddsAnOffsetClone()
     {
         StlModel box = Box();
         box.ShowForLayer(0);
@@ -83,7 +83,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C1_PasteLinkedCopiesAddsLinkedCopiesOfTheSelection()
+    public void PasteLinkedCopiesAddsLinkedCopiesOfTheSelection()
     {
         Box().ShowForLayer(0);
         ToolbarCommands.Copy.RaiseChanged();
@@ -92,7 +92,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C2_DeleteSelectionRemovesTheSelectedPart()
+    public void DeleteSelectionRemovesTheSelectedPart()
     {
         Box("a");
         Box("b").ShowForLayer(0);
@@ -103,7 +103,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C3_SelectAllThenDeselectAll()
+    public void SelectAllThenDeselectAll()
     {
         Box("a");
         Box("b");
@@ -114,7 +114,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void A9_UndoRemovesTheImportAndRedoBringsItBack()
+    public void UndoRemovesTheImportAndRedoBringsItBack()
     {
         Box();
         ToolbarCommands.Undo.Execute();
@@ -124,7 +124,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C4_PartInfoOpensThePartsPreview()
+    public void PartInfoOpensThePartsPreview()
     {
         Box();
         ToolbarCommands.PartInfo.RaiseChanged();
@@ -132,7 +132,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C5_RenameCommandRenamesTheSelectedPartThroughItsDialogAndUndoes()
+    public void RenameCommandRenamesTheSelectedPartThroughItsDialogAndUndoes()
     {
         StlModel box = Box("old");
         box.ShowForLayer(0);
@@ -143,7 +143,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C6_FocusShowsOnlyThePartAndAgainShowsAll()
+    public void FocusShowsOnlyThePartAndAgainShowsAll()
     {
         StlModel a = Box("a");
         StlModel b = Box("b");
@@ -157,7 +157,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C8_CameraPresetsSetTheViewMode()
+    public void CameraPresetsSetTheViewMode()
     {
         var mode = PrintSession.SupportMode;
         Box();
@@ -178,7 +178,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C9_RenderModesSetTheRenderPass()
+    public void RenderModesSetTheRenderPass()
     {
         var pass = PrintSession.SliceMode;
         ToolbarCommands.WireframeView.RaiseChanged();
@@ -202,7 +202,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C11_SnapAndGridTogglesFlipTheirSettings()
+    public void SnapAndGridTogglesFlipTheirSettings()
     {
         Box();
         AssertToggles(ToolbarCommands.GridSnap, s => s.GridSnap);
@@ -213,7 +213,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C12_PrintabilityOverlaysFlipTheirSettings()
+    public void PrintabilityOverlaysFlipTheirSettings()
     {
         Box();
         AssertToggles(ToolbarCommands.CriticalArea, s => s.DrawCriticalArea);
@@ -226,7 +226,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C12_PaidOverlaysStayAsTheyAreWithoutAPaidLicence()
+    public void PaidOverlaysStayAsTheyAreWithoutAPaidLicence()
     {
         var settings = PrintSession.GetAppSettings();
         bool collision = settings.CollisionDetection, ground = settings.CollisionDetectionGroundPlane, printability = settings.DrawPrintibility;
@@ -257,7 +257,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C12_PaidOverlaysFlipUnderABrandThatHasThemAndThePartIsAnalysed()
+    public void PaidOverlaysFlipUnderABrandThatHasThemAndThePartIsAnalysed()
     {
         StlModel box = Box();
         ViewportLoaded();
@@ -287,7 +287,7 @@ public class SceneEditingTests : IDisposable
     private static Vector32 Min(StlModel m) => m.GetClipBox().GetMin();
 
     [Fact]
-    public void C13_MoveToHeightCommandsLiftAndDropThePartAndUndo()
+    public void MoveToHeightCommandsLiftAndDropThePartAndUndo()
     {
         StlModel box = Box();
         var machine = PrintSession.GetCurrentMachine();
@@ -302,7 +302,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C20_NumericMoveShiftsThePartByTheOffset()
+    public void NumericMoveShiftsThePartByTheOffset()
     {
         StlModel box = Box();
         Vector32 before = Min(box);
@@ -318,7 +318,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C18_RotateAboutZTurnsTheFootprint()
+    public void RotateAboutZTurnsTheFootprint()
     {
         StlModel box = Box();
         var rotate = new ToolStripParameter { IsRotation = true, RotationZ = 90 };
@@ -350,7 +350,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C19_AutoOrientEndsWithTheBoxOnTheFloor()
+    public void AutoOrientEndsWithTheBoxOnTheFloor()
     {
         StlModel box = Box();
         Assert.Equal(CommandResult.BackgroundWorkStarted, ToolbarCommands.Orientation.Execute());
@@ -363,7 +363,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C24_NestingPlacesPartsInsideThePlatformWithoutOverlap()
+    public void NestingPlacesPartsInsideThePlatformWithoutOverlap()
     {
         Box("a");
         Box("b");
@@ -411,7 +411,7 @@ public class SceneEditingTests : IDisposable
         (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
 
     [Fact]
-    public void C2_DeleteSupportRemovesTheWholeSelectedSupport()
+    public void DeleteSupportRemovesTheWholeSelectedSupport()
     {
         StlModel box = Box(z: 2);
         StructureModel support = Supported(box);
@@ -421,7 +421,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C2_DeleteDirectPartRemovesOnlyTheSelectedNode()
+    public void DeleteDirectPartRemovesOnlyTheSelectedNode()
     {
         StlModel box = Box(z: 2);
         StructureModel support = Supported(box);
@@ -437,7 +437,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C7_SupportEditOpensTheEditorOfTheSelectedSupport()
+    public void SupportEditOpensTheEditorOfTheSelectedSupport()
     {
         StructureModel support = Supported(Box(z: 2));
         support.ShowForLayer(0);
@@ -446,7 +446,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C10_SupportDisplayModesSetTheProjectionMode()
+    public void SupportDisplayModesSetTheProjectionMode()
     {
         var mode = PrintSession.ProjectionMode;
         ToolbarCommands.SupportView.RaiseChanged();
@@ -472,7 +472,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C14_FloorPanelAddsAFloorGrid()
+    public void FloorPanelAddsAFloorGrid()
     {
         Assert.True(Floor().GetClipBox().GetSize().VectorX > 0);
     }
@@ -481,7 +481,7 @@ public class SceneEditingTests : IDisposable
         parent.Controls.Cast<System.Windows.Forms.Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
 
     [Fact]
-    public void C14_FloorAssignmentPutsTheSelectedPartOnThePickedFloorAndUndoes()
+    public void FloorAssignmentPutsTheSelectedPartOnThePickedFloorAndUndoes()
     {
         float top = Floor().GetBoundingBox().Size().Amount;
         StlModel box = Box();
@@ -493,7 +493,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C15_OrientToFaceTurnsThePickedFaceDown()
+    public void OrientToFaceTurnsThePickedFaceDown()
     {
         StlModel box = Box();
         // The face x = 10 (normal +X) picked: afterwards the box stands 10 high on it.
@@ -512,7 +512,7 @@ public class SceneEditingTests : IDisposable
     private static int FaceOnPlusX(StlModel box) => Face(box, v => Math.Abs(v.X - box.GetClipBox().GetMax().VectorX) < 0.01f);
 
     [Fact]
-    public void C15_OrientFaceAndZeroPutsThePickedFaceOnThePlatformAndUndoes()
+    public void OrientFaceAndZeroPutsThePickedFaceOnThePlatformAndUndoes()
     {
         StlModel box = Box();
         ToolbarCommands.OrientFace.TryOrientToFace(new SupportSegmentData(0, 0, 0, box, new Vector32(10, 10, 2), new Vector32(1, 0, 0), default, FaceOnPlusX(box), default));
@@ -526,7 +526,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C16_OrientToPlaneThroughThreePointsTurnsThePlaneDown()
+    public void OrientToPlaneThroughThreePointsTurnsThePlaneDown()
     {
         ViewportLoaded();
         StlModel box = Box();
@@ -545,7 +545,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C17_PixelAlignPutsTheCornerOnTheGrid()
+    public void PixelAlignPutsTheCornerOnTheGrid()
     {
         StlModel box = Box();
         box.ShowForLayer(0);
@@ -568,7 +568,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C17_AlignFaceToPixelGridPutsThePickedVertexOnTheGridAndUndoes()
+    public void AlignFaceToPixelGridPutsThePickedVertexOnTheGridAndUndoes()
     {
         StlModel box = ShiftedBox(0.013f, 0.021f, 0);
         Vector32 corner = new Vector32(box.GetClipBox().GetMax().VectorX, Min(box).VectorY, Min(box).Amount);
@@ -581,7 +581,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C17_AlignTopFaceToSlicePlaneLiftsItToTheNextLayerTop()
+    public void AlignTopFaceToSlicePlaneLiftsItToTheNextLayerTop()
     {
         StlModel box = ShiftedBox(0, 0, 0.013f);
         float top = box.GetClipBox().GetMax().Amount;
@@ -593,7 +593,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C18_RotateToolShowsTheGumballWithRotationOnly()
+    public void RotateToolShowsTheGumballWithRotationOnly()
     {
         Box().ShowForLayer(0);
         ToolbarCommands.RotateTool.RaiseChanged();
@@ -604,7 +604,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C21_MirroredCopyInXLiesBesideThePart()
+    public void MirroredCopyInXLiesBesideThePart()
     {
         StlModel box = Box();
         box.ShowForLayer(0);
@@ -619,7 +619,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C22_UniformScaleDoublesThePart()
+    public void UniformScaleDoublesThePart()
     {
         StlModel box = Box();
         box.ShowForLayer(0);
@@ -633,7 +633,7 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
-    public void C23_ArrayMakesTheCopiesSideBySide()
+    public void ArrayMakesTheCopiesSideBySide()
     {
         Box().ShowForLayer(0);
         PatternPanel panel = OpenedTool<PatternPanel>(ToolbarCommands.ArrayCopies);

@@ -10,7 +10,7 @@ using MiteZa.fsettings.workflow;
 using Xunit;
 
 /// <summary>
-/// Settings, machines and profiles (jobs H1-H17): saved settings load again with the same values,
+/// Settings, machines and profiles: saved settings load again with the same values,
 /// configuration import/export, machines added from files, and the console's setting commands.
 /// </summary>
 [Collection("Program state")]

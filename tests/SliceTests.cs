@@ -8,7 +8,7 @@ using MiteZa.objects;
 using Xunit;
 
 /// <summary>
-/// Slicing and the machine print files (issue 8, jobs F1-F11 and the format rows): a small box on the
+/// Slicing and the machine print files: a small box on the
 /// current DLP machine, sliced by SliceJob2 as SliceCommand starts it, written in the machine's format.
 /// </summary>
 [Collection("Program state")]
@@ -98,7 +98,7 @@ public class SliceTests : IDisposable
     }
 
     /// <summary>
-    /// The print file opened again (see F4) and added to the platform's jobs as ImportSliceCommand
+    /// The print file opened again and added to the platform's jobs as ImportSliceCommand
     /// adds it, then picked in the view as a click on one of its layers picks it.
     /// </summary>
     private PrintJob Reopened(SliceFormat sliceFormat)
@@ -149,7 +149,7 @@ public class SliceTests : IDisposable
     }
 
     [Fact]
-    public void F1_SliceWritesThePngZipOfTheDefaultFormat()
+    public void SliceWritesThePngZipOfTheDefaultFormat()
     {
         PrintJob job = Slice(default(SliceFormat), "box.zip");
         Assert.Equal(10, job.SliceCount);
@@ -157,12 +157,12 @@ public class SliceTests : IDisposable
     }
 
     /// <summary>
-    /// F1 from the window: the Slice button opens the slice dialog on the box, its start button slices in the
+    /// From the window: the Slice button opens the slice dialog on the box, its start button slices in the
     /// background, then the dialog is closed. Its folder is the settings' default slice folder, given with a
     /// trailing separator (the dialog joins folder and name with a pooled separator).
     /// </summary>
     [Fact]
-    public void F1_TheSliceDialogFromTheSliceButtonWritesThePrintFile()
+    public void TheSliceDialogFromTheSliceButtonWritesThePrintFile()
     {
         AppBootstrap.SetMainForm(new MainPresenter(AppBootstrap.ResourceProvider.GetCache()));
         var settings = PrintSession.GetAppSettings();
@@ -207,7 +207,7 @@ public class SliceTests : IDisposable
     /// the library's layer callback prints one progress line per layer.
     /// </summary>
     [Fact]
-    public void FFormat_ThreeWnHandsEveryLayerToTheNativeLibrary()
+    public void ThreeWnHandsEveryLayerToTheNativeLibrary()
     {
         TextWriter console = Console.Out;
         var output = new StringWriter();
@@ -236,7 +236,7 @@ public class SliceTests : IDisposable
 
     [Theory]
     [MemberData(nameof(Formats))]
-    public void FFormat_SliceWritesTheMachinesPrintFile(SliceFormat sliceFormat)
+    public void SliceWritesTheMachinesPrintFile(SliceFormat sliceFormat)
     {
         PrintJob job = Slice(sliceFormat, "box");
         Assert.Equal(10, job.SliceCount);
@@ -244,7 +244,7 @@ public class SliceTests : IDisposable
     }
 
     [Fact]
-    public void FFormat_OsfHeaderTotalLiftIsTheSlowPlusTheFastDistance()
+    public void OsfHeaderTotalLiftIsTheSlowPlusTheFastDistance()
     {
         PrintProfile profile = PrintSession.GetCurrentPrintProfile();
         var saved = (profile.ZLiftDistance, profile.ZLiftDistanceFast);
@@ -279,7 +279,7 @@ public class SliceTests : IDisposable
     /// across ±π, so its PNG row is lit at both of the image's ends.
     /// </summary>
     [Fact]
-    public void FFormat_ChfLightsTheArcAcrossThePiSeam()
+    public void ChfLightsTheArcAcrossThePiSeam()
     {
         (float width, int nozzles, float radius) = (machine.SwathWidth, machine.SwathNozzleCount, machine.InkjetCircularInnerRadiusMm);
         (machine.SwathWidth, machine.SwathNozzleCount, machine.InkjetCircularInnerRadiusMm) = (8f, 8, 1f);
@@ -304,7 +304,7 @@ public class SliceTests : IDisposable
     [Theory]
     [InlineData(SliceFormat.Bmp1, false)]
     [InlineData(SliceFormat.Bmp1_Reversed, true)]
-    public void FFormat_Bmp1WritesAOneBitBmpPerLayer(SliceFormat sliceFormat, bool reversed)
+    public void Bmp1WritesAOneBitBmpPerLayer(SliceFormat sliceFormat, bool reversed)
     {
         string fileName = machine.SliceFileName;
         machine.SliceFileName = "box" + StringPool.GetString(313730258);
@@ -332,7 +332,7 @@ public class SliceTests : IDisposable
     [Theory]
     [InlineData(MachineType.DLP)]
     [InlineData(MachineType.DLPSLA)]
-    public void FFormat_GCodeForDlpIsWrittenBesideTheLayers(MachineType type)
+    public void GCodeForDlpIsWrittenBesideTheLayers(MachineType type)
     {
         var saved = (machine.Type, machine.GCodeExportForDlp, machine.GCodeStart, machine.GCodeLayer, machine.GCodeEnd, machine.GCodeLineEnding);
         (machine.Type, machine.GCodeExportForDlp, machine.GCodeStart, machine.GCodeLayer, machine.GCodeEnd) = (type, true, "G28", "G1 current_layer current_layer_1", "M84");
@@ -355,7 +355,7 @@ public class SliceTests : IDisposable
 
     /// <summary>G-code templates: a longer variable name is replaced whole, not by a shorter name it starts with.</summary>
     [Fact]
-    public void FFormat_GCodeTemplateReplacesLongerNamesWhole()
+    public void GCodeTemplateReplacesLongerNamesWhole()
     {
         SliceFromConsole("box");
         PrintProfile profile = PrintSession.GetCurrentPrintProfile();
@@ -367,7 +367,7 @@ public class SliceTests : IDisposable
 
     /// <summary>Layer formulas (thickness, exposure): less-or-equal and greater-or-equal pick the branch their comparison gives.</summary>
     [Fact]
-    public void FFormat_LayerFormulaComparesLessOrEqualAndGreaterOrEqual()
+    public void LayerFormulaComparesLessOrEqualAndGreaterOrEqual()
     {
         string[] layer = { "n" };
         Assert.Equal(30.0, new FormulaNode2("n<=5?30:3", layer, null).Evaluate(new double[] { 5 }));
@@ -377,7 +377,7 @@ public class SliceTests : IDisposable
     }
 
     /// <summary>
-    /// F4: the file opens again through the reader PrintJob.CreateFromFile names for its format (the
+    /// The file opens again through the reader PrintJob.CreateFromFile names for its format (the
     /// factory's own extension test compares with pooled extensions that the string stand-in does not
     /// give, so the reader is made here as the factory makes it), with the same layer count and the
     /// same sizes in mm and pixels. Pixels of 0.5 mm: OSF stores the pitch in hundredths of a
@@ -404,7 +404,7 @@ public class SliceTests : IDisposable
     [InlineData(SliceFormat.OSF)]
     [InlineData(SliceFormat.GOO)]
     [InlineData(SliceFormat.PRZ)]
-    public void F4_PrintFileOpensAgainWithItsLayers(SliceFormat sliceFormat)
+    public void PrintFileOpensAgainWithItsLayers(SliceFormat sliceFormat)
     {
         (machine.PixelsX, machine.PixelsY) = (120, 80);
         var written = (SliceRendererBase)Slice(sliceFormat, "box");
@@ -416,11 +416,11 @@ public class SliceTests : IDisposable
     }
 
     /// <summary>
-    /// F5: the reopened file's first layer shows the box's 10 x 8 mm as about 80 lit 1 mm pixels, and
+    /// The reopened file's first layer shows the box's 10 x 8 mm as about 80 lit 1 mm pixels, and
     /// the writer's own job (masked on writing) still shows the same layer.
     /// </summary>
     [Fact]
-    public void F5_ALayerOfTheReopenedFileLightsTheBoxsArea()
+    public void ALayerOfTheReopenedFileLightsTheBoxsArea()
     {
         PrintJob written = Slice(SliceFormat.CTB, "box");
         var reader = (PrintJob)Activator.CreateInstance(written.GetType(), written.FilePath);
@@ -430,9 +430,9 @@ public class SliceTests : IDisposable
         Assert.Equal(layer, ((SliceRendererBase)written).RenderSlicePixels(0));
     }
 
-    /// <summary>F5: a layer of the encrypted CXDLP v4 file shows the box's area each time it is read.</summary>
+    /// <summary>A layer of the encrypted CXDLP v4 file shows the box's area each time it is read.</summary>
     [Fact]
-    public void F5_ALayerOfTheEncryptedFileReadsTheSameEachTime()
+    public void ALayerOfTheEncryptedFileReadsTheSameEachTime()
     {
         var written = (SliceRendererBase)Slice(SliceFormat.CXDLP_V4, "box");
         byte[] layer = written.RenderSlicePixels(0);
@@ -445,7 +445,7 @@ public class SliceTests : IDisposable
     [InlineData(SliceFormat.PWSZ)]
     [InlineData(SliceFormat.CTB)]
     [InlineData(default(SliceFormat))]
-    public void F1_DirectWriteToDiskWritesEveryLayerFromTheParallelLoop(SliceFormat sliceFormat)
+    public void DirectWriteToDiskWritesEveryLayerFromTheParallelLoop(SliceFormat sliceFormat)
     {
         var settings = PrintSession.GetAppSettings();
         bool direct = settings.ForceDirectWriteToDisk;
@@ -481,7 +481,7 @@ public class SliceTests : IDisposable
     }
 
     [Fact]
-    public void F1_SliceCommandRunsFromTheConsoleInTheBackground()
+    public void SliceCommandRunsFromTheConsoleInTheBackground()
     {
         PrintJob job = SliceFromConsole("box");
         Assert.Equal(10, job.SliceCount);
@@ -489,7 +489,7 @@ public class SliceTests : IDisposable
     }
 
     [Fact]
-    public void F1_SliceCommandRefusesAMalformedFilter()
+    public void SliceCommandRefusesAMalformedFilter()
     {
         var overlay = PrintSession.GetActiveOverlay();
         Assert.Equal(CommandResult.InvalidArguments, ToolbarCommands.Slice.Execute("Path"));
@@ -497,7 +497,7 @@ public class SliceTests : IDisposable
     }
 
     [Fact]
-    public void F3_ExtraJobFilesAreWrittenNextToTheJob()
+    public void ExtraJobFilesAreWrittenNextToTheJob()
     {
         var extra = new[] { MachineExportFileType.JobJson, MachineExportFileType.JobXml, MachineExportFileType.MachineXml, MachineExportFileType.SlicePartsLog }
             .Select((type, i) => new MachineExportFile(machine.Id, i) { FTypeId = type, FFileName = "extra" + i + ".txt" }).ToList();
@@ -516,7 +516,7 @@ public class SliceTests : IDisposable
     }
 
     [Fact]
-    public void F11_ThePrintSummaryHoldsTheEstimatedTimeAndResin()
+    public void ThePrintSummaryHoldsTheEstimatedTimeAndResin()
     {
         var job = (AnycubicZipJob)Slice(SliceFormat.PWSZ, "box");
         PrintSummary summary = job.GetExposureSettings();
@@ -527,7 +527,7 @@ public class SliceTests : IDisposable
     }
 
     [Fact]
-    public void F2_AdaptiveLayersAreThinnerOnTheSlopedRoof()
+    public void AdaptiveLayersAreThinnerOnTheSlopedRoof()
     {
         // A 10 x 8 mm house: upright walls to 1 mm, then a shallow gable roof with its ridge at 2 mm.
         PrintSession.Models.Clear();
@@ -555,9 +555,9 @@ public class SliceTests : IDisposable
         }
     }
 
-    /// <summary>F2: a profile without machine energy gives an exponential adaptive exposure past the int range; it is capped.</summary>
+    /// <summary>A profile without machine energy gives an exponential adaptive exposure past the int range; it is capped.</summary>
     [Fact]
-    public void F2_AdaptiveExponentialExposureWithoutMachineEnergyIsCapped()
+    public void AdaptiveExponentialExposureWithoutMachineEnergyIsCapped()
     {
         PrintProfile profile = PrintSession.GetCurrentPrintProfile();
         var (mode, skip, type, energy) = (profile.LayerMode, profile.AdaptiveLayerThicknessSkipBottomLayers, profile.AdaptiveLayerExposureType, profile.ExposureEnergyMachine);
@@ -578,7 +578,7 @@ public class SliceTests : IDisposable
     }
 
     [Fact]
-    public void F2_DataTableLayersReadTheirDecimalThicknessUnderACommaCulture()
+    public void DataTableLayersReadTheirDecimalThicknessUnderACommaCulture()
     {
         PrintProfile profile = PrintSession.GetCurrentPrintProfile();
         var (mode, data, culture) = (profile.LayerMode, profile.LayerThicknessData, System.Threading.Thread.CurrentThread.CurrentCulture);
@@ -599,16 +599,16 @@ public class SliceTests : IDisposable
     }
 
     [Fact]
-    public void F6_JobPropertiesShowThePickedJob()
+    public void JobPropertiesShowThePickedJob()
     {
         PrintJob job = Reopened(SliceFormat.CTB);
         var panel = OpenedPanel<ActiveSelectionPanel>(ToolbarCommands.ShowJobProperties);
         Assert.Same(job, Field<System.Windows.Forms.PropertyGrid>(panel, "selectionButton").SelectedObject);
     }
 
-    /// <summary>F9: the job summary shows the statistics of the layer shown in the view: the box's 80 mm2.</summary>
+    /// <summary>The job summary shows the statistics of the layer shown in the view: the box's 80 mm2.</summary>
     [Fact]
-    public void F9_JobSummaryShowsTheViewedLayersBuildArea()
+    public void JobSummaryShowsTheViewedLayersBuildArea()
     {
         PrintJob job = Reopened(SliceFormat.CTB);
         job.SetLayerCount(0);
@@ -618,7 +618,7 @@ public class SliceTests : IDisposable
     }
 
     [Fact]
-    public void F7_DiagnoseFindsTheFloatingBlockAsOneIsland()
+    public void DiagnoseFindsTheFloatingBlockAsOneIsland()
     {
         PrintSession.Models.Clear();
         BlockAndFloatingBlock();
@@ -628,11 +628,11 @@ public class SliceTests : IDisposable
     }
 
     /// <summary>
-    /// F8: ExportJobPlugin asks for the new file name in a save dialog; from there it runs as the
+    /// ExportJobPlugin asks for the new file name in a save dialog; from there it runs as the
     /// command does: the header value edited in the job's properties is in the new file.
     /// </summary>
     [Fact]
-    public void F8_ReExportWritesTheEditedHeaderValue()
+    public void ReExportWritesTheEditedHeaderValue()
     {
         var job = (ResinPrintFile)Reopened(SliceFormat.CTB);
         job.ExposureTimeSeconds = 7.5f;
@@ -649,7 +649,7 @@ public class SliceTests : IDisposable
 
     /// <summary>Reversed 1-bit TIFF: a sampled (second set) pixel clears its bit, as it sets it in the plain TIFF.</summary>
     [Fact]
-    public void FFormat_ReversedOneBitTiffShowsASampledPixel()
+    public void ReversedOneBitTiffShowsASampledPixel()
     {
         // 1-bit jobs rasterize without anti-aliasing (SliceExportDocument); full level 15 is lit.
         PixelPacking.SetMode(AntiAliasingSamples.None);
@@ -676,7 +676,7 @@ public class SliceTests : IDisposable
     [Theory]
     [InlineData(true, 1)]
     [InlineData(false, 0)]
-    public void F10_PrintChecksCountTheIslandsOfThePartsOnThePlatform(bool floatingBlock, int islands)
+    public void PrintChecksCountTheIslandsOfThePartsOnThePlatform(bool floatingBlock, int islands)
     {
         if (floatingBlock)
         {

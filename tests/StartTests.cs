@@ -11,7 +11,7 @@ using MiteZa.fsettings;
 using Xunit;
 
 /// <summary>
-/// The start (issue: build and start). The brand check refuses a start without its token file, so the
+/// The start. The brand check refuses a start without its token file, so the
 /// tests of the window run the code that comes after that check, as AppBootstrap.Initialize does.
 /// </summary>
 [Collection("Program state")]

@@ -5,7 +5,7 @@ using MiteZa.objects;
 using Xunit;
 
 /// <summary>
-/// Supports (issue 7, jobs E1-E17), run behind the licence and brand checks on a small part put on the
+/// Supports, run behind the licence and brand checks on a small part put on the
 /// platform as an importer puts it there.
 /// </summary>
 [Collection("Program state")]
@@ -85,7 +85,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E1_AutomaticSupportsReachFromTheOverhangToThePlatform()
+    public void AutomaticSupportsReachFromTheOverhangToThePlatform()
     {
         StlModel part = RaisedPart();
         CommandResult result = ToolbarCommands.Support.Execute();
@@ -102,7 +102,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E1_TheSupportPanelsRunWithNestingOffStillReportsItsEnd()
+    public void TheSupportPanelsRunWithNestingOffStillReportsItsEnd()
     {
         StlModel part = RaisedPart();
         var settings = new OrientationSettings(part) { Optimization = MiteZa.fsettings.AutoOrientateOptimization.None, SupportProfileName = ResourceStrings.ResourceText254() };
@@ -113,7 +113,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E1_TheSupportPanelOpensFromItsButtonAndItsGenerateButtonMakesTheSupports()
+    public void TheSupportPanelOpensFromItsButtonAndItsGenerateButtonMakesTheSupports()
     {
         StlModel part = RaisedPart();
         // No tool left active by an earlier test: inside the pick-regions tools Generate only adds points to the picked regions.
@@ -135,7 +135,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E5_LateralSupportAddsAMeshedVolumeBesideThePart()
+    public void LateralSupportAddsAMeshedVolumeBesideThePart()
     {
         StlModel part = RaisedPart();
         // The panel's call: a polygon picked under the part, the part selected.
@@ -149,7 +149,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E16_AnalysisOfASolidSlabFindsOneLargeCrossSectionAndNoCavity()
+    public void AnalysisOfASolidSlabFindsOneLargeCrossSectionAndNoCavity()
     {
         StlModel part = RaisedPart();
         // The analysis panel sits in the main window, whose scene view registers the service the
@@ -204,7 +204,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E2_ArrayPlacementPutsSupportsAlongThePickedLine()
+    public void ArrayPlacementPutsSupportsAlongThePickedLine()
     {
         StlModel part = RaisedPart();
         ToolbarCommands.Supports.RaiseChanged();
@@ -218,7 +218,7 @@ public class SupportTests : IDisposable
     [InlineData("lattice")]
     [InlineData("internal")]
     [InlineData("tree")]
-    public void E3_ManualSupportToolBuildsItsSupportAtThePickedPoints(string type)
+    public void ManualSupportToolBuildsItsSupportAtThePickedPoints(string type)
     {
         StlModel part = RaisedPart();
         DocumentBase tool = type == "single" ? ToolbarCommands.SingleSupport : type == "basic" ? ToolbarCommands.BasicSupport : type == "lattice" ? ToolbarCommands.LatticeSupport : type == "internal" ? (DocumentBase)ToolbarCommands.InternalSupport : ToolbarCommands.TreeSupport;
@@ -228,7 +228,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E3_LatticeUnderAPartLessThanTwoCellsUpStandsOnThePlatform()
+    public void LatticeUnderAPartLessThanTwoCellsUpStandsOnThePlatform()
     {
         // The part's underside at z 5, less than two cells (of the default 5.4 mm) above the platform.
         StlModel part = RaisedPart();
@@ -240,7 +240,7 @@ public class SupportTests : IDisposable
 
     /// <summary>A brace between two sloped lattice beams, moved up by 1 mm, has both ends 1 mm higher.</summary>
     [Fact]
-    public void E3_ABraceBetweenSlopedBeamsMovesUpByTheOffset()
+    public void ABraceBetweenSlopedBeamsMovesUpByTheOffset()
     {
         Program.StartBehindTheChecks();
         EnsureMainWindow();
@@ -256,7 +256,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E3_CrossSupportBindsAWallToThePart()
+    public void CrossSupportBindsAWallToThePart()
     {
         StlModel part = RaisedPart();
         ToolbarCommands.CrossSupport.RaiseChanged();
@@ -265,7 +265,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E4_VolumeSupportFillsThePickedPolygonUnderThePart()
+    public void VolumeSupportFillsThePickedPolygonUnderThePart()
     {
         StlModel part = RaisedPart();
         var settings = new VolumeSupportSettings { PlacementType = MiteZa.fsettings.VolumeSupportPlacement.ManualPolygonSelection };
@@ -279,7 +279,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E4_TheVolumeSupportPanelStartsWithTheDefaultWallTipDistance()
+    public void TheVolumeSupportPanelStartsWithTheDefaultWallTipDistance()
     {
         RaisedPart();
         PrintSession.ResetActiveTool();
@@ -293,7 +293,7 @@ public class SupportTests : IDisposable
     [Theory]
     [InlineData(MiteZa.fsettings.SupportFootType.BasePlate, typeof(BasePlateSupport))]
     [InlineData(MiteZa.fsettings.SupportFootType.FeetConnector, typeof(SupportFeetConnector))]
-    public void E6_TheProfilesFootTypeAddsABasePlateOrFeetConnector(MiteZa.fsettings.SupportFootType foot, Type expected)
+    public void TheProfilesFootTypeAddsABasePlateOrFeetConnector(MiteZa.fsettings.SupportFootType foot, Type expected)
     {
         StlModel part = RaisedPart();
         var profile = PrintSession.GetCurrentSupportProfile();
@@ -312,7 +312,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E1_SinglePolesInStructureSegmentsAreBuiltOnceAndKeepTheProfilesBrace()
+    public void SinglePolesInStructureSegmentsAreBuiltOnceAndKeepTheProfilesBrace()
     {
         StlModel part = RaisedPart();
         var profile = PrintSession.GetCurrentSupportProfile();
@@ -358,7 +358,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E9_DeleteSupportsAsksOnceAndRemovesTheStructure()
+    public void DeleteSupportsAsksOnceAndRemovesTheStructure()
     {
         StlModel part = RaisedPart();
         ToolbarCommands.Support.Execute();
@@ -379,7 +379,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E13_PaintedFacesBecomeThePartsSupportRegion()
+    public void PaintedFacesBecomeThePartsSupportRegion()
     {
         StlModel part = RaisedPart();
         ToolbarCommands.SupportMarker.RaiseChanged();
@@ -395,7 +395,7 @@ public class SupportTests : IDisposable
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
-    public void E17_InkjetSlicingAddsSupportOnTheContoursOrInThePixels(bool inPixels)
+    public void InkjetSlicingAddsSupportOnTheContoursOrInThePixels(bool inPixels)
     {
         RaisedPart();
         var machine = PrintSession.GetCurrentMachine();
@@ -438,7 +438,7 @@ public class SupportTests : IDisposable
     [InlineData("ring", typeof(SprueRingElement))]
     [InlineData("curve", typeof(SprueLongElement))]
     [InlineData("reservoir", typeof(FSprueReservoirInternal))]
-    public void E14_SprueToolAttachesItsSprueToThePart(string tool, Type expected)
+    public void SprueToolAttachesItsSprueToThePart(string tool, Type expected)
     {
         StlModel part = RaisedPart();
         var tools = new Dictionary<string, DocumentBase> { ["bar"] = ToolbarCommands.SprueBar, ["single"] = ToolbarCommands.InfoPanel, ["multi"] = ToolbarCommands.Settings, ["multi feature"] = ToolbarCommands.StartupScreen, ["star"] = ToolbarCommands.SprueStarSettings, ["ring"] = ToolbarCommands.SprueConnection, ["curve"] = ToolbarCommands.Curve, ["reservoir"] = ToolbarCommands.SprueReservoir };
@@ -448,7 +448,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E8_SupportConnectorJoinsTwoPointsOnThePartWithATippedBeam()
+    public void SupportConnectorJoinsTwoPointsOnThePartWithATippedBeam()
     {
         StlModel part = RaisedPart();
         ToolbarCommands.SupportConnector.RaiseChanged();
@@ -457,10 +457,10 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E15_OutlinePreviewMergesTheSupportsOfTheSelectedPartIntoOneMesh()
+    public void OutlinePreviewMergesTheSupportsOfTheSelectedPartIntoOneMesh()
     {
         StlModel part = RaisedPart();
-        // A meshed support under the part: the volume support of E4.
+        // A meshed support under the part: the volume support.
         var settings = new VolumeSupportSettings { PlacementType = MiteZa.fsettings.VolumeSupportPlacement.ManualPolygonSelection };
         settings.SelectedPoints = SquareUnderThePart();
         settings.ValidateFilters(new string[0]);
@@ -475,7 +475,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E11_ShellSupportCopiesThePickedSupportMemberAcrossThePlane()
+    public void ShellSupportCopiesThePickedSupportMemberAcrossThePlane()
     {
         StlModel part = RaisedPart();
         ToolbarCommands.SingleSupport.RaiseChanged();
@@ -495,7 +495,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E10_ShellCopyPutsTheBaseShellsSupportsUnderTheOtherShell()
+    public void ShellCopyPutsTheBaseShellsSupportsUnderTheOtherShell()
     {
         // Two equal boxes, 20 mm apart, as two shells of one part; a single support under the first.
         StlModel part = RaisedPart(new Vector32(15f, -5f, 5f), new Vector32(25f, 5f, 7f));
@@ -534,7 +534,7 @@ public class SupportTests : IDisposable
     [Theory]
     [InlineData("base plate", typeof(BasePlateSupport))]
     [InlineData("feet connector", typeof(SupportFeetConnector))]
-    public void E6_BasePlateAndFeetConnectorCommandsAddTheProfilesFootUnderTheSelectedPart(string command, Type expected)
+    public void BasePlateAndFeetConnectorCommandsAddTheProfilesFootUnderTheSelectedPart(string command, Type expected)
     {
         StlModel part = RaisedPart();
         ToolbarCommands.Support.Execute();
@@ -550,7 +550,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E6_BaseConnectorJoinsTheSelectedPartsAndWantsTwoOfThem()
+    public void BaseConnectorJoinsTheSelectedPartsAndWantsTwoOfThem()
     {
         StlModel first = RaisedPart();
         var log = new AnsweringLog();
@@ -581,7 +581,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E11_SupportGroupGivesTheOtherPartsMeshesToTheChosenPartAsSupports()
+    public void SupportGroupGivesTheOtherPartsMeshesToTheChosenPartAsSupports()
     {
         StlModel receiver = RaisedPart();
         var importer = new BoxImporter(new Vector32(15f, -5f, 0f), new Vector32(25f, 5f, 5f));
@@ -602,7 +602,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E12_EyewearEditingStaysClosedOutsideItsWhiteLabel()
+    public void EyewearEditingStaysClosedOutsideItsWhiteLabel()
     {
         RaisedPart();
         Assert.NotEqual(MiteZa.WhiteLabel.DordaNor, FWinForms.UiTheme.GetWhiteLabel());
@@ -612,7 +612,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E12_EyewearEditingOpensItsEditorUnderItsWhiteLabel()
+    public void EyewearEditingOpensItsEditorUnderItsWhiteLabel()
     {
         RaisedPart();
         SceneEditingTests.UnderBrand(MiteZa.WhiteLabel.DordaNor, () =>
@@ -646,7 +646,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E12_EyewearCheekFromTwelvePicksAddsOneSupportToThePartAndUndoTakesItOff()
+    public void EyewearCheekFromTwelvePicksAddsOneSupportToThePartAndUndoTakesItOff()
     {
         StlModel part = RaisedPart();
         WithEyewearEditor(click =>
@@ -663,7 +663,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E12_EyewearTipsStandAColumnOnTheGroundTheBasePlateGoesUnderItAndThePlaneMirrorsTheSupport()
+    public void EyewearTipsStandAColumnOnTheGroundTheBasePlateGoesUnderItAndThePlaneMirrorsTheSupport()
     {
         StlModel part = RaisedPart();
         WithEyewearEditor(click =>
@@ -693,7 +693,7 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
-    public void E7_PlatformClosureWithoutAPlatformGeometryOnlyReportsIt()
+    public void PlatformClosureWithoutAPlatformGeometryOnlyReportsIt()
     {
         RaisedPart();
         Assert.False(PrintSession.ComponentCache.ContainsKey(PrintSession.GetCurrentBuildPlatform().BpPlatformStlFileName ?? string.Empty));
