@@ -130,7 +130,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
                 }
             }
 
-            float tan_form = _pixelPitch.dje_z5XAZZ6P4_ejd;
+            float tan_form = _pixelPitch.X;
 
             foreach ( LayerInfo l1 in sublayers )
             {

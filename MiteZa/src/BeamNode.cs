@@ -120,9 +120,9 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
 
   public bool GetIsSelected() => this.IsSelected;
 
-  public Vector32 GetStartPoint() => new Vector32(this.Position.dje_z5XAZZ6P4_ejd, this.Position.dje_zVHWSGFPQ_ejd, this.Position.dje_zHB4QJAM3_ejd - 0.5f * this.Height);
+  public Vector32 GetStartPoint() => new Vector32(this.Position.X, this.Position.dje_zVHWSGFPQ_ejd, this.Position.dje_zHB4QJAM3_ejd - 0.5f * this.Height);
 
-  public Vector32 GetEndPoint() => new Vector32(this.Position.dje_z5XAZZ6P4_ejd, this.Position.dje_zVHWSGFPQ_ejd, this.Position.dje_zHB4QJAM3_ejd + 0.5f * this.Height);
+  public Vector32 GetEndPoint() => new Vector32(this.Position.X, this.Position.dje_zVHWSGFPQ_ejd, this.Position.dje_zHB4QJAM3_ejd + 0.5f * this.Height);
 
   public float GetScaledWidth()
   {
@@ -188,14 +188,14 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     {
       float num1 = this.Width > this.Depth ? this.Width : this.Depth;
       float num2 = Math.Max(0.0f, this.Position.dje_zHB4QJAM3_ejd - 0.5f * this.Height);
-      a.dje_z5XAZZ6P4_ejd = this.Position.dje_z5XAZZ6P4_ejd - num1 < a.dje_z5XAZZ6P4_ejd ? this.Position.dje_z5XAZZ6P4_ejd - num1 : a.dje_z5XAZZ6P4_ejd;
+      a.X = this.Position.X - num1 < a.X ? this.Position.X - num1 : a.X;
       a.dje_zVHWSGFPQ_ejd = this.Position.dje_zVHWSGFPQ_ejd - num1 < a.dje_zVHWSGFPQ_ejd ? this.Position.dje_zVHWSGFPQ_ejd - num1 : a.dje_zVHWSGFPQ_ejd;
       a.dje_zHB4QJAM3_ejd = num2 < a.dje_zHB4QJAM3_ejd ? num2 : a.dje_zHB4QJAM3_ejd;
     }
     else
     {
       float num5 = 0.5f * this.Width;
-      a.dje_z5XAZZ6P4_ejd = (double) this.Position.dje_z5XAZZ6P4_ejd - (double) num5 < (double) a.dje_z5XAZZ6P4_ejd ? this.Position.dje_z5XAZZ6P4_ejd - num5 : a.dje_z5XAZZ6P4_ejd;
+      a.X = (double) this.Position.X - (double) num5 < (double) a.X ? this.Position.X - num5 : a.X;
       a.dje_zVHWSGFPQ_ejd = (double) this.Position.dje_zVHWSGFPQ_ejd - (double) num5 < (double) a.dje_zVHWSGFPQ_ejd ? this.Position.dje_zVHWSGFPQ_ejd - num5 : a.dje_zVHWSGFPQ_ejd;
       a.dje_zHB4QJAM3_ejd = (double) this.Position.dje_zHB4QJAM3_ejd - (double) num5 < (double) a.dje_zHB4QJAM3_ejd ? this.Position.dje_zHB4QJAM3_ejd - num5 : a.dje_zHB4QJAM3_ejd;
     }
@@ -211,14 +211,14 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     {
       float num1 = this.Width > this.Depth ? this.Width : this.Depth;
       float num2 = this.Position.dje_zHB4QJAM3_ejd + 0.5f * this.Height;
-      a.dje_z5XAZZ6P4_ejd = this.Position.dje_z5XAZZ6P4_ejd + num1 > a.dje_z5XAZZ6P4_ejd ? this.Position.dje_z5XAZZ6P4_ejd + num1 : a.dje_z5XAZZ6P4_ejd;
+      a.X = this.Position.X + num1 > a.X ? this.Position.X + num1 : a.X;
       a.dje_zVHWSGFPQ_ejd = this.Position.dje_zVHWSGFPQ_ejd + num1 > a.dje_zVHWSGFPQ_ejd ? this.Position.dje_zVHWSGFPQ_ejd + num1 : a.dje_zVHWSGFPQ_ejd;
       a.dje_zHB4QJAM3_ejd = num2 > a.dje_zHB4QJAM3_ejd ? num2 : a.dje_zHB4QJAM3_ejd;
     }
     else
     {
       float num5 = 0.5f * this.Width;
-      a.dje_z5XAZZ6P4_ejd = (double) this.Position.dje_z5XAZZ6P4_ejd + (double) num5 > (double) a.dje_z5XAZZ6P4_ejd ? this.Position.dje_z5XAZZ6P4_ejd + num5 : a.dje_z5XAZZ6P4_ejd;
+      a.X = (double) this.Position.X + (double) num5 > (double) a.X ? this.Position.X + num5 : a.X;
       a.dje_zVHWSGFPQ_ejd = (double) this.Position.dje_zVHWSGFPQ_ejd + (double) num5 > (double) a.dje_zVHWSGFPQ_ejd ? this.Position.dje_zVHWSGFPQ_ejd + num5 : a.dje_zVHWSGFPQ_ejd;
       a.dje_zHB4QJAM3_ejd = (double) this.Position.dje_zHB4QJAM3_ejd + (double) num5 > (double) a.dje_zHB4QJAM3_ejd ? this.Position.dje_zHB4QJAM3_ejd + num5 : a.dje_zHB4QJAM3_ejd;
     }
@@ -229,7 +229,7 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     // A zero vector leaves the node unchanged.
     if ((double) a.avag() == 0.0)
       return;
-    this.Position.dje_z5XAZZ6P4_ejd += a.dje_z5XAZZ6P4_ejd;
+    this.Position.X += a.X;
     this.Position.dje_zVHWSGFPQ_ejd += a.dje_zVHWSGFPQ_ejd;
     this.Position.dje_zHB4QJAM3_ejd += a.dje_zHB4QJAM3_ejd;
   }
@@ -238,7 +238,7 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
   {
     if ((double) a.avag() == 0.0)
       return;
-    this.Position.dje_z5XAZZ6P4_ejd += a.dje_z5XAZZ6P4_ejd;
+    this.Position.X += a.X;
     this.Position.dje_zVHWSGFPQ_ejd += a.dje_zVHWSGFPQ_ejd;
     // Columns only move in X and Y; their height stays fixed.
     if (this.Alignment == NodeKind.Column)

@@ -51,8 +51,6 @@ public struct ColorValue : IEquatable<ColorValue>
 
     public float VectorW { get => W; set => W = value; }
 
-    public float dje_z5XAZZ6P4_ejd { get => X; set => X = value; }
-
     public float dje_zVHWSGFPQ_ejd { get => Y; set => Y = value; }
 
     public float dje_zHB4QJAM3_ejd { get => Z; set => Z = value; }

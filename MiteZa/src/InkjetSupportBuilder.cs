@@ -253,7 +253,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                             // object is also marked.
                             RayTriangle bvh_1 = list[list.Count - 1];
                             var b3 = bvh_1.GetHitPoint();
-                            Vector32 test = new Vector32(b3.dje_z5XAZZ6P4_ejd, b3.dje_zVHWSGFPQ_ejd, 0);
+                            Vector32 test = new Vector32(b3.X, b3.dje_zVHWSGFPQ_ejd, 0);
                             lineSegments.Add(new PointPair3(b3, test));
 
                             foreach (Layer layer in a) {
@@ -312,9 +312,9 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                 for (int i = 0; i < rowCount + 1; i++) {
                     rows.Add(new List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>());
                 }
-                rows = PolylineTools.GenerateContourLines(outline, supportLine.Start.dje_z5XAZZ6P4_ejd, horizontalInterval, rows);
+                rows = PolylineTools.GenerateContourLines(outline, supportLine.Start.X, horizontalInterval, rows);
                 foreach (List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd> hole in innerHoles) {
-                    rows = PolylineTools.GenerateContourLines(hole, supportLine.Start.dje_z5XAZZ6P4_ejd, horizontalInterval, rows);
+                    rows = PolylineTools.GenerateContourLines(hole, supportLine.Start.X, horizontalInterval, rows);
                 }
                 for (int row = 0; row < rowCount; row++) {
                     // Sorting the crossings of a row pairs them as enter and exit points. Spans
@@ -326,8 +326,8 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                             if (j % 2 == 0) {
                                 dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd start = points[j];
                                 dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd end = points[j + 1];
-                                Vector32 from = CoreExtensions.ToFloat(new Point3D(start.dje_z5XAZZ6P4_ejd, start.dje_zVHWSGFPQ_ejd, a[0].anvp));
-                                Vector32 to = CoreExtensions.ToFloat(new Point3D(end.dje_z5XAZZ6P4_ejd, end.dje_zVHWSGFPQ_ejd, a[0].anvp));
+                                Vector32 from = CoreExtensions.ToFloat(new Point3D(start.X, start.dje_zVHWSGFPQ_ejd, a[0].anvp));
+                                Vector32 to = CoreExtensions.ToFloat(new Point3D(end.X, end.dje_zVHWSGFPQ_ejd, a[0].anvp));
                                 PointPair3 segment = new PointPair3(from, to);
                                 // The counter is stored in the column of layer d.
                                 int layerIndex = d;

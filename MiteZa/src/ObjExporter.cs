@@ -100,12 +100,12 @@ internal sealed class ObjExporter : FileOperationBase {
             Vector32 point = trace.GetWorldVertexAt(trace.GetVertices()[vertexCounter]);
             // Moves coordinates so they are relative to the current machine origin, not the bed's
             // absolute position.
-            point.dje_z5XAZZ6P4_ejd -= PrintSession.GetCurrentMachine().OriginX;
+            point.X -= PrintSession.GetCurrentMachine().OriginX;
             point.dje_zVHWSGFPQ_ejd -= PrintSession.GetCurrentMachine().OriginY;
 
             // InvariantCulture keeps '.' as the decimal separator whatever the system locale.
             writer.WriteLine(StringPool.GetString(313567147)
-                             + point.dje_z5XAZZ6P4_ejd.ToString(CultureInfo.InvariantCulture)
+                             + point.X.ToString(CultureInfo.InvariantCulture)
                              + StringPool.GetString(313760837) + point.dje_zVHWSGFPQ_ejd.ToString(CultureInfo.InvariantCulture)
                              + StringPool.GetString(313760837) + point.dje_zHB4QJAM3_ejd.ToString(CultureInfo.InvariantCulture)
             );

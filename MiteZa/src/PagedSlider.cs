@@ -287,7 +287,7 @@ internal sealed class PagedSlider : LayoutElement
     private bool IsOverHandle(int mx, int my, bool end)
     {
         Vector2 d = GetHandlePosition(end ? GetEndIndex() : GetStartIndex());
-        return mx <= d.dje_z5XAZZ6P4_ejd + Width && mx >= d.dje_z5XAZZ6P4_ejd && (my <= d.VectorY + Width && my >= d.VectorY);
+        return mx <= d.X + Width && mx >= d.X && (my <= d.VectorY + Width && my >= d.VectorY);
     }
 
     public override bool HitTest(int mx, int my)
@@ -801,7 +801,7 @@ internal sealed class PagedSlider : LayoutElement
         this.DrawStroke(this.X, this.Y + this.Width, this.X + this.Width, this.Y + this.Width, this.Depth, SKColors.Gray, 1f);
         this.DrawStroke(this.X, this.Y + this.Height - this.Width, this.X + this.Width, this.Y + this.Height - this.Width, this.Depth, SKColors.Gray, 1f);
         Vector2 t = this.GetHandlePosition(this.GetStartIndex());
-        this.DrawFrame(t.dje_z5XAZZ6P4_ejd, t.VectorY, this.Width, this.Width, this.Depth + 0.9f, this.Foreground, this.startHandleTexture, false);
+        this.DrawFrame(t.X, t.VectorY, this.Width, this.Width, this.Depth + 0.9f, this.Foreground, this.startHandleTexture, false);
         if (this.draggingStart || this.HasSelection())
         {
             if (this.GetStartIndex() != int.MinValue)
@@ -809,19 +809,19 @@ internal sealed class PagedSlider : LayoutElement
                 float num7 = t.VectorY + this.Width / 2f - this.labelHeight / 2;
                 // The label sits to the left of its handle, half a handle width away, and is
                 // vertically centred on it.
-                this.DrawFrame(t.dje_z5XAZZ6P4_ejd - this.labelWidth - this.Width / 2f, num7, this.labelWidth, this.labelHeight, this.Depth + 0.9f, this.Foreground, this.startLabelTexture, false);
+                this.DrawFrame(t.X - this.labelWidth - this.Width / 2f, num7, this.labelWidth, this.labelHeight, this.Depth + 0.9f, this.Foreground, this.startLabelTexture, false);
             }
         }
         if (this.IsRangeMode() || this.draggingEnd)
         {
             t = this.GetHandlePosition(this.GetEndIndex());
-            this.DrawFrame(t.dje_z5XAZZ6P4_ejd, t.VectorY, this.Width, handleSize, this.Depth + 0.9f, this.Foreground, this.endHandleTexture, false);
+            this.DrawFrame(t.X, t.VectorY, this.Width, handleSize, this.Depth + 0.9f, this.Foreground, this.endHandleTexture, false);
             if (this.draggingEnd || this.HasSelection())
             {
                 if (this.GetEndIndex() != int.MaxValue)
                 {
                     float num8 = t.VectorY + this.Width / 2f - this.labelHeight / 2;
-                    this.DrawFrame(t.dje_z5XAZZ6P4_ejd - this.labelWidth - this.Width / 2f, num8, this.labelWidth, this.labelHeight, this.Depth + 0.9f, this.Foreground, this.endLabelTexture, false);
+                    this.DrawFrame(t.X - this.labelWidth - this.Width / 2f, num8, this.labelWidth, this.labelHeight, this.Depth + 0.9f, this.Foreground, this.endLabelTexture, false);
                 }
             }
         }

@@ -45,8 +45,6 @@ public struct Point3D : IEquatable<Point3D>
 
     public double Amount { get => Z; set => Z = value; }
 
-    public double dje_z5XAZZ6P4_ejd { get => X; set => X = value; }
-
     public double dje_zVHWSGFPQ_ejd { get => Y; set => Y = value; }
 
     public double dje_zHB4QJAM3_ejd { get => Z; set => Z = value; }

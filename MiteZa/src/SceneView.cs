@@ -780,7 +780,7 @@ internal sealed class SceneView
 			PickBuffer().MarkDirty();
 		}
 		ColorValue background = SkiaHelpers.ToHsla(UiTheme.GetBackgroundColor());
-		AppBootstrap.GetDeviceService().__n50d548ef607577540e08dead(background.dje_z5XAZZ6P4_ejd, background.dje_zVHWSGFPQ_ejd, background.dje_zHB4QJAM3_ejd, 1f);
+		AppBootstrap.GetDeviceService().__n50d548ef607577540e08dead(background.X, background.dje_zVHWSGFPQ_ejd, background.dje_zHB4QJAM3_ejd, 1f);
 		AppBootstrap.GetDeviceService().GlClear(StateFlag.ColorBufferBit | StateFlag.DepthBufferBit | StateFlag.StencilBufferBit);
 		BuildOverlayRenderer.DrawBed(GetWidth(), GetHeight());
 		if (!UiTheme.auxiliaryFlag2)
@@ -1107,9 +1107,9 @@ internal sealed class SceneView
 		BaseGlTexture texture = new BaseGlTexture(sKBitmap, StringPool.GetString(313614803));
 		texture.Bind(true);
 		// The position is rounded to whole pixels to keep bitmap text sharp.
-		b.dje_z5XAZZ6P4_ejd = (float)Math.Round(b.dje_z5XAZZ6P4_ejd, 0);
+		b.X = (float)Math.Round(b.X, 0);
 		b.dje_zVHWSGFPQ_ejd = (float)Math.Round(b.dje_zVHWSGFPQ_ejd, 0);
-		AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(sKBitmap.Width, sKBitmap.Height, b.dje_z5XAZZ6P4_ejd, b.dje_zVHWSGFPQ_ejd, 0.9f);
+		AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(sKBitmap.Width, sKBitmap.Height, b.X, b.dje_zVHWSGFPQ_ejd, 0.9f);
 		texture.Unbind();
 		FinishFrame();
 		// The temporary texture is released right after drawing. It is created anew on every call.
@@ -1582,9 +1582,9 @@ internal sealed class SceneView
 		// Rotation angles come from the change in atan2 angle of the mirrored or symmetric cursor
 		// point since the press, doubled and negated. Each axis is computed independently from its
 		// own coordinate.
-		float pitch = -2f * ((float)Math.Atan2(pointY.dje_z5XAZZ6P4_ejd, pointY.dje_zVHWSGFPQ_ejd) - (float)Math.Atan2(rotateStartY.dje_z5XAZZ6P4_ejd, rotateStartY.dje_zVHWSGFPQ_ejd));
+		float pitch = -2f * ((float)Math.Atan2(pointY.X, pointY.dje_zVHWSGFPQ_ejd) - (float)Math.Atan2(rotateStartY.X, rotateStartY.dje_zVHWSGFPQ_ejd));
 		Vector2 pointX = SceneLayout().ToSymmetricPoint(x, GetWidth());
-		float yaw = -2f * ((float)Math.Atan2(pointX.dje_zVHWSGFPQ_ejd, pointX.dje_z5XAZZ6P4_ejd) - (float)Math.Atan2(rotateStartX.dje_zVHWSGFPQ_ejd, rotateStartX.dje_z5XAZZ6P4_ejd));
+		float yaw = -2f * ((float)Math.Atan2(pointX.dje_zVHWSGFPQ_ejd, pointX.X) - (float)Math.Atan2(rotateStartX.dje_zVHWSGFPQ_ejd, rotateStartX.X));
 		Matrix42 pitchRotation = Matrix42.rql(Quaternion2.FromAxisAngle(rightAxis, pitch));
 		Matrix42 yawRotation = Matrix42.rql(Quaternion2.FromAxisAngle(Vector32.Up2, yaw));
 		// Pitch is applied first about the right axis captured at press, starting from the press
@@ -1747,7 +1747,7 @@ internal sealed class SceneView
 		// below are computed from the mirrored value.
 		if (PrintSession.SupportMode == ViewMode2.Left)
 		{
-			anchor.dje_z5XAZZ6P4_ejd *= -1f;
+			anchor.X *= -1f;
 		}
 		Vector32 eyeOffset = PrintSession.SliceTop - anchor;
 		// This is the part of the eye offset removed by scaling. For example, an offset of 100
@@ -2205,7 +2205,7 @@ internal sealed class SceneView
 		ColorValue clip = default(ColorValue);
 		// Window to normalized device coordinates: x maps 0..width to −1..1, y is flipped, and
 		// depth 0..1 maps to −1..1.
-		clip.dje_z5XAZZ6P4_ejd = (a.dje_z5XAZZ6P4_ejd - (float)array[0]) / (float)array[2] * 2f - 1f;
+		clip.X = (a.X - (float)array[0]) / (float)array[2] * 2f - 1f;
 		clip.dje_zVHWSGFPQ_ejd = 1f - (a.dje_zVHWSGFPQ_ejd - (float)array[1]) / (float)array[3] * 2f;
 		clip.dje_zHB4QJAM3_ejd = a.dje_zHB4QJAM3_ejd * 2f - 1f;
 		clip.dje_zV46EEA6K_ejd = 1f;
@@ -2221,7 +2221,7 @@ internal sealed class SceneView
 		}
 		ColorValue world = ColorValue.avho(clip, Matrix42.rpt(Matrix42.rrc(viewMatrix, projectionMatrix)));
 		// Divides by w to leave homogeneous space.
-		return new Vector32(world.dje_z5XAZZ6P4_ejd, world.dje_zVHWSGFPQ_ejd, world.dje_zHB4QJAM3_ejd) / world.dje_zV46EEA6K_ejd;
+		return new Vector32(world.X, world.dje_zVHWSGFPQ_ejd, world.dje_zHB4QJAM3_ejd) / world.dje_zV46EEA6K_ejd;
 	}
 
 	public ValueRange UpdatePickRay(SKPointI pt, Matrix42? projection = null, Matrix42? view = null)
@@ -2250,7 +2250,7 @@ internal sealed class SceneView
 		Vector32 projected = ScreenToPlane(p);
 		// NDC −1..1 back to pixels. For example, x 0 on an 800 px view gives 400. y is bottom-up
 		// here.
-		return new Vector2((projected.dje_z5XAZZ6P4_ejd + 1f) / 2f * (float)windowX, (projected.dje_zVHWSGFPQ_ejd + 1f) / 2f * (float)windowY);
+		return new Vector2((projected.X + 1f) / 2f * (float)windowX, (projected.dje_zVHWSGFPQ_ejd + 1f) / 2f * (float)windowY);
 	}
 
 	public Vector32 PickPosition(StlModel model, uint id, ValueRange ray)

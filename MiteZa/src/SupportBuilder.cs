@@ -1175,7 +1175,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         Vector32 position = GetCurrentObject().GetBoundingBox().aeez();
         Vector32 size = GetCurrentObject().GetBoundingBox().aefd();
         // At least one bucket per axis, so a model that is flat in X or Y still gets a valid grid.
-        int num3 = Max(1, (int)Ceiling((double)(size.dje_z5XAZZ6P4_ejd / (double)num2)));
+        int num3 = Max(1, (int)Ceiling((double)(size.X / (double)num2)));
         int num4 = Max(1, (int)Ceiling((double)(size.dje_zVHWSGFPQ_ejd / (double)num2)));
         FrameOutliner[] array = new FrameOutliner[num3 * num4];
         for (int i = 0; i < num4; i++)
@@ -1190,7 +1190,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
             Vector32 offset = item.WorldPosition - position;
             // Points outside the bounding box are clamped into the edge buckets rather than
             // dropped.
-            int num5 = MathUtil.Clamp((int)Floor((double)(offset.dje_z5XAZZ6P4_ejd / (double)num2)), 0, num3 - 1);
+            int num5 = MathUtil.Clamp((int)Floor((double)(offset.X / (double)num2)), 0, num3 - 1);
             int num6 = MathUtil.Clamp((int)Floor((double)(offset.dje_zVHWSGFPQ_ejd / (double)num2)), 0, num4 - 1);
             array[num6 * num3 + num5].Outlines.Add(item);
         }
@@ -1445,10 +1445,10 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
             {
                 continue;
             }
-            variables.X = item.WorldPosition.dje_z5XAZZ6P4_ejd;
+            variables.X = item.WorldPosition.X;
             variables.Y = item.WorldPosition.dje_zVHWSGFPQ_ejd;
             variables.Z = item.WorldPosition.dje_zHB4QJAM3_ejd;
-            variables.nX = item.WorldDirection.dje_z5XAZZ6P4_ejd;
+            variables.nX = item.WorldDirection.X;
             variables.nY = item.WorldDirection.dje_zVHWSGFPQ_ejd;
             variables.nZ = item.WorldDirection.dje_zHB4QJAM3_ejd;
             variables.PointType = (int)item.PointType;
@@ -1492,8 +1492,8 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         }
         Vector32 size = GetCurrentObject().GetBoundingBox().aefd();
         Vector32 position = GetCurrentObject().GetBoundingBox().aeez();
-        float num2 = (float)Sqrt((double)(size.dje_z5XAZZ6P4_ejd * size.dje_zVHWSGFPQ_ejd / (float)num));
-        int num3 = (int)Ceiling((double)(size.dje_z5XAZZ6P4_ejd / num2));
+        float num2 = (float)Sqrt((double)(size.X * size.dje_zVHWSGFPQ_ejd / (float)num));
+        int num3 = (int)Ceiling((double)(size.X / num2));
         int num4 = (int)Ceiling((double)(size.dje_zVHWSGFPQ_ejd / num2));
         FrameOutliner[] array = new FrameOutliner[num3 * num4];
         for (int i = 0; i < num4; i++)
@@ -1506,7 +1506,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         foreach (SupportPoint item in points)
         {
             Vector32 offset = item.WorldPosition - position;
-            int num5 = MathUtil.Clamp((int)Floor((double)(offset.dje_z5XAZZ6P4_ejd / (double)num2)), 0, num3 - 1);
+            int num5 = MathUtil.Clamp((int)Floor((double)(offset.X / (double)num2)), 0, num3 - 1);
             int num6 = MathUtil.Clamp((int)Floor((double)(offset.dje_zVHWSGFPQ_ejd / (double)num2)), 0, num4 - 1);
             array[num6 * num3 + num5].Outlines.Add(item);
         }
@@ -1541,7 +1541,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         /// </summary>
         internal void BuildGrid()
         {
-            float byteClipping = Max(Bounds.dje_z5XAZZ6P4_ejd, Max(Bounds.dje_zVHWSGFPQ_ejd, Bounds.dje_zHB4QJAM3_ejd));
+            float byteClipping = Max(Bounds.X, Max(Bounds.dje_zVHWSGFPQ_ejd, Bounds.dje_zHB4QJAM3_ejd));
             int num = 150;
             float num2 = Owner.GetSupportDiameterTop();
             float num3 = MathUtil.Clamp(byteClipping / num, 0.75f * num2, num2 * 3f);
@@ -1582,7 +1582,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
             {
                 if (Abs(point.WorldPosition.dje_zHB4QJAM3_ejd - this.Anchor.WorldPosition.dje_zHB4QJAM3_ejd) < this.Linker.Spacing)
                 {
-                    if (Abs(point.WorldPosition.dje_z5XAZZ6P4_ejd - this.Anchor.WorldPosition.dje_z5XAZZ6P4_ejd) < this.Linker.Spacing)
+                    if (Abs(point.WorldPosition.X - this.Anchor.WorldPosition.X) < this.Linker.Spacing)
                     {
                         return Abs(point.WorldPosition.dje_zVHWSGFPQ_ejd - this.Anchor.WorldPosition.dje_zVHWSGFPQ_ejd) < this.Linker.Spacing;
                     }

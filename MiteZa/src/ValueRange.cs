@@ -13,7 +13,7 @@ public struct ValueRange {
         // A zero direction component gives an infinite reciprocal, which float division allows
         // without throwing.
         this.inverseStep = new Vector32(
-            1.0f / this.step.dje_z5XAZZ6P4_ejd,
+            1.0f / this.step.X,
             1.0f / this.step.dje_zVHWSGFPQ_ejd,
             1.0f / this.step.dje_zHB4QJAM3_ejd);
     }
@@ -26,7 +26,7 @@ public struct ValueRange {
     }
 
     public void Evaluate(float t, out Vector32 aOut) {
-        aOut.X = this.origin.dje_z5XAZZ6P4_ejd + t * this.step.dje_z5XAZZ6P4_ejd;
+        aOut.X = this.origin.X + t * this.step.X;
         aOut.Y = this.origin.dje_zVHWSGFPQ_ejd + t * this.step.dje_zVHWSGFPQ_ejd;
         aOut.Z = this.origin.dje_zHB4QJAM3_ejd + t * this.step.dje_zHB4QJAM3_ejd;
     }

@@ -246,7 +246,7 @@ internal sealed class ViewCubeController
                                              (PrintSession.SliceTop - PrintSession.MinPoint).avbg());
             // AngleBetweenRad is unsigned, so the sign is restored from the eye's x side to turn
             // labels the correct way.
-            if (PrintSession.SliceTop.dje_z5XAZZ6P4_ejd < 0f)
+            if (PrintSession.SliceTop.X < 0f)
             {
                 angle *= -1f;
             }
@@ -254,7 +254,7 @@ internal sealed class ViewCubeController
             Matrix42 transform = Matrix42.rqq(labelWidth, labelHeight, 1f)
                 * Matrix42.rqm(90f * MathUtil.DegToRad)
                 * Matrix42.rqo(angle)
-                * Matrix42.rqp(position.dje_z5XAZZ6P4_ejd, position.dje_zVHWSGFPQ_ejd, position.dje_zHB4QJAM3_ejd);
+                * Matrix42.rqp(position.X, position.dje_zVHWSGFPQ_ejd, position.dje_zHB4QJAM3_ejd);
             sprite.Bind(true);
             AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(transform);
             sprite.Unbind();

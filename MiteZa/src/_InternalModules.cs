@@ -25,15 +25,15 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     /// </summary>
     public double Determinant()
     {
-        double m11 = FirstColumn.dje_z5XAZZ6P4_ejd;
+        double m11 = FirstColumn.X;
         double m12 = FirstColumn.dje_zVHWSGFPQ_ejd;
-        double m21 = SecondColumn.dje_z5XAZZ6P4_ejd;
+        double m21 = SecondColumn.X;
         double m22 = SecondColumn.dje_zVHWSGFPQ_ejd;
         return (m11 * m22) - (m12 * m21);
     }
     public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd GetXs()
     {
-        return new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(FirstColumn.dje_z5XAZZ6P4_ejd, SecondColumn.dje_z5XAZZ6P4_ejd);
+        return new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(FirstColumn.X, SecondColumn.X);
     }
     /// <summary>
     /// Takes the first value for the first column and the second value for the second column,
@@ -41,8 +41,8 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     /// </summary>
     public void SetXs(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd value)
     {
-        FirstColumn.dje_z5XAZZ6P4_ejd = value.dje_z5XAZZ6P4_ejd;
-        SecondColumn.dje_z5XAZZ6P4_ejd = value.dje_zVHWSGFPQ_ejd;
+        FirstColumn.X = value.X;
+        SecondColumn.X = value.dje_zVHWSGFPQ_ejd;
     }
     public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd GetYs()
     {
@@ -50,16 +50,16 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     }
     public void SetYs(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd value)
     {
-        FirstColumn.dje_zVHWSGFPQ_ejd = value.dje_z5XAZZ6P4_ejd;
+        FirstColumn.dje_zVHWSGFPQ_ejd = value.X;
         SecondColumn.dje_zVHWSGFPQ_ejd = value.dje_zVHWSGFPQ_ejd;
     }
     public double GetFirstX()
     {
-        return FirstColumn.dje_z5XAZZ6P4_ejd;
+        return FirstColumn.X;
     }
     public void SetFirstX(double value)
     {
-        FirstColumn.dje_z5XAZZ6P4_ejd = value;
+        FirstColumn.X = value;
     }
     public double GetFirstY()
     {
@@ -71,11 +71,11 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     }
     public double GetSecondX()
     {
-        return SecondColumn.dje_z5XAZZ6P4_ejd;
+        return SecondColumn.X;
     }
     public void SetSecondX(double value)
     {
-        SecondColumn.dje_z5XAZZ6P4_ejd = value;
+        SecondColumn.X = value;
     }
     public double GetSecondY()
     {
@@ -87,16 +87,16 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     }
     public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd GetMainDiagonal()
     {
-        return new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(FirstColumn.dje_z5XAZZ6P4_ejd, SecondColumn.dje_zVHWSGFPQ_ejd);
+        return new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(FirstColumn.X, SecondColumn.dje_zVHWSGFPQ_ejd);
     }
     public void SetMainDiagonal(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd value)
     {
-        FirstColumn.dje_z5XAZZ6P4_ejd = value.dje_z5XAZZ6P4_ejd;
+        FirstColumn.X = value.X;
         SecondColumn.dje_zVHWSGFPQ_ejd = value.dje_zVHWSGFPQ_ejd;
     }
     public double Trace()
     {
-        return FirstColumn.dje_z5XAZZ6P4_ejd + SecondColumn.dje_zVHWSGFPQ_ejd;
+        return FirstColumn.X + SecondColumn.dje_zVHWSGFPQ_ejd;
     }
     /// <summary>
     /// The column is checked here and only 0 or 1 is accepted; the row is handed to the column's
@@ -150,9 +150,9 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
         double sin = System.Math.Sin(angle);
 
         result = default;
-        result.FirstColumn.dje_z5XAZZ6P4_ejd = cos;
+        result.FirstColumn.X = cos;
         result.FirstColumn.dje_zVHWSGFPQ_ejd = sin;
-        result.SecondColumn.dje_z5XAZZ6P4_ejd = -sin;
+        result.SecondColumn.X = -sin;
         result.SecondColumn.dje_zVHWSGFPQ_ejd = cos;
     }
     public static Matrix2x22 CreateRotation(double angle)
@@ -164,9 +164,9 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     public static void CreateScale(double scale, out Matrix2x22 result)
     {
         result = default;
-        result.FirstColumn.dje_z5XAZZ6P4_ejd = scale;
+        result.FirstColumn.X = scale;
         result.FirstColumn.dje_zVHWSGFPQ_ejd = 0;
-        result.SecondColumn.dje_z5XAZZ6P4_ejd = 0;
+        result.SecondColumn.X = 0;
         result.SecondColumn.dje_zVHWSGFPQ_ejd = scale;
     }
     public static Matrix2x22 CreateScale(double scale)
@@ -178,9 +178,9 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     public static void CreateScale(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd scale, out Matrix2x22 result)
     {
         result = default;
-        result.FirstColumn.dje_z5XAZZ6P4_ejd = scale.dje_z5XAZZ6P4_ejd;
+        result.FirstColumn.X = scale.X;
         result.FirstColumn.dje_zVHWSGFPQ_ejd = 0;
-        result.SecondColumn.dje_z5XAZZ6P4_ejd = 0;
+        result.SecondColumn.X = 0;
         result.SecondColumn.dje_zVHWSGFPQ_ejd = scale.dje_zVHWSGFPQ_ejd;
     }
     public static Matrix2x22 CreateScale(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd scale)
@@ -192,9 +192,9 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     public static void CreateScale(double scaleX, double scaleY, out Matrix2x22 result)
     {
         result = default;
-        result.FirstColumn.dje_z5XAZZ6P4_ejd = scaleX;
+        result.FirstColumn.X = scaleX;
         result.FirstColumn.dje_zVHWSGFPQ_ejd = 0;
-        result.SecondColumn.dje_z5XAZZ6P4_ejd = 0;
+        result.SecondColumn.X = 0;
         result.SecondColumn.dje_zVHWSGFPQ_ejd = scaleY;
     }
     public static Matrix2x22 CreateScale(double scaleX, double scaleY)
@@ -206,9 +206,9 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     public static void Multiply(ref Matrix2x22 left, double scale, out Matrix2x22 result)
     {
         result = default;
-        result.FirstColumn.dje_z5XAZZ6P4_ejd = left.FirstColumn.dje_z5XAZZ6P4_ejd * scale;
+        result.FirstColumn.X = left.FirstColumn.X * scale;
         result.FirstColumn.dje_zVHWSGFPQ_ejd = left.FirstColumn.dje_zVHWSGFPQ_ejd * scale;
-        result.SecondColumn.dje_z5XAZZ6P4_ejd = left.SecondColumn.dje_z5XAZZ6P4_ejd * scale;
+        result.SecondColumn.X = left.SecondColumn.X * scale;
         result.SecondColumn.dje_zVHWSGFPQ_ejd = left.SecondColumn.dje_zVHWSGFPQ_ejd * scale;
     }
     public static Matrix2x22 Multiply(Matrix2x22 left, double scale)
@@ -221,23 +221,23 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     {
         // All eight inputs are copied into locals before any result field is written, so the same
         // variable may be passed as left, right and result without reading half-updated values.
-        double leftM11 = left.FirstColumn.dje_z5XAZZ6P4_ejd;
+        double leftM11 = left.FirstColumn.X;
         double leftM12 = left.FirstColumn.dje_zVHWSGFPQ_ejd;
-        double leftM21 = left.SecondColumn.dje_z5XAZZ6P4_ejd;
+        double leftM21 = left.SecondColumn.X;
         double leftM22 = left.SecondColumn.dje_zVHWSGFPQ_ejd;
 
-        double rightM11 = right.FirstColumn.dje_z5XAZZ6P4_ejd;
+        double rightM11 = right.FirstColumn.X;
         double rightM12 = right.FirstColumn.dje_zVHWSGFPQ_ejd;
-        double rightM21 = right.SecondColumn.dje_z5XAZZ6P4_ejd;
+        double rightM21 = right.SecondColumn.X;
         double rightM22 = right.SecondColumn.dje_zVHWSGFPQ_ejd;
 
         // Each result entry pairs entries of the same column of left with the first or second
         // entries of both columns of right. Example: left columns (1,2),(3,4) and right columns
         // (5,6),(7,8) give first column (19,22).
         result = default;
-        result.FirstColumn.dje_z5XAZZ6P4_ejd = (leftM11 * rightM11) + (leftM12 * rightM21);
+        result.FirstColumn.X = (leftM11 * rightM11) + (leftM12 * rightM21);
         result.FirstColumn.dje_zVHWSGFPQ_ejd = (leftM11 * rightM12) + (leftM12 * rightM22);
-        result.SecondColumn.dje_z5XAZZ6P4_ejd = (leftM21 * rightM11) + (leftM22 * rightM21);
+        result.SecondColumn.X = (leftM21 * rightM11) + (leftM22 * rightM21);
         result.SecondColumn.dje_zVHWSGFPQ_ejd = (leftM21 * rightM12) + (leftM22 * rightM22);
     }
     public static Matrix2x22 Multiply(Matrix2x22 left, Matrix2x22 right)
@@ -249,9 +249,9 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     public static void Add(ref Matrix2x22 left, ref Matrix2x22 right, out Matrix2x22 result)
     {
         result = default;
-        result.FirstColumn.dje_z5XAZZ6P4_ejd = left.FirstColumn.dje_z5XAZZ6P4_ejd + right.FirstColumn.dje_z5XAZZ6P4_ejd;
+        result.FirstColumn.X = left.FirstColumn.X + right.FirstColumn.X;
         result.FirstColumn.dje_zVHWSGFPQ_ejd = left.FirstColumn.dje_zVHWSGFPQ_ejd + right.FirstColumn.dje_zVHWSGFPQ_ejd;
-        result.SecondColumn.dje_z5XAZZ6P4_ejd = left.SecondColumn.dje_z5XAZZ6P4_ejd + right.SecondColumn.dje_z5XAZZ6P4_ejd;
+        result.SecondColumn.X = left.SecondColumn.X + right.SecondColumn.X;
         result.SecondColumn.dje_zVHWSGFPQ_ejd = left.SecondColumn.dje_zVHWSGFPQ_ejd + right.SecondColumn.dje_zVHWSGFPQ_ejd;
     }
     public static Matrix2x22 Add(Matrix2x22 left, Matrix2x22 right)
@@ -263,9 +263,9 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     public static void Subtract(ref Matrix2x22 left, ref Matrix2x22 right, out Matrix2x22 result)
     {
         result = default;
-        result.FirstColumn.dje_z5XAZZ6P4_ejd = left.FirstColumn.dje_z5XAZZ6P4_ejd - right.FirstColumn.dje_z5XAZZ6P4_ejd;
+        result.FirstColumn.X = left.FirstColumn.X - right.FirstColumn.X;
         result.FirstColumn.dje_zVHWSGFPQ_ejd = left.FirstColumn.dje_zVHWSGFPQ_ejd - right.FirstColumn.dje_zVHWSGFPQ_ejd;
-        result.SecondColumn.dje_z5XAZZ6P4_ejd = left.SecondColumn.dje_z5XAZZ6P4_ejd - right.SecondColumn.dje_z5XAZZ6P4_ejd;
+        result.SecondColumn.X = left.SecondColumn.X - right.SecondColumn.X;
         result.SecondColumn.dje_zVHWSGFPQ_ejd = left.SecondColumn.dje_zVHWSGFPQ_ejd - right.SecondColumn.dje_zVHWSGFPQ_ejd;
     }
     public static Matrix2x22 Subtract(Matrix2x22 left, Matrix2x22 right)
@@ -290,10 +290,10 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
         // (0.5,0) and (0,0.25).
         var inverseDeterminant = 1 / determinant;
         result = default;
-        result.FirstColumn.dje_z5XAZZ6P4_ejd = matrix.SecondColumn.dje_zVHWSGFPQ_ejd * inverseDeterminant;
+        result.FirstColumn.X = matrix.SecondColumn.dje_zVHWSGFPQ_ejd * inverseDeterminant;
         result.FirstColumn.dje_zVHWSGFPQ_ejd = -matrix.FirstColumn.dje_zVHWSGFPQ_ejd * inverseDeterminant;
-        result.SecondColumn.dje_z5XAZZ6P4_ejd = -matrix.SecondColumn.dje_z5XAZZ6P4_ejd * inverseDeterminant;
-        result.SecondColumn.dje_zVHWSGFPQ_ejd = matrix.FirstColumn.dje_z5XAZZ6P4_ejd * inverseDeterminant;
+        result.SecondColumn.X = -matrix.SecondColumn.X * inverseDeterminant;
+        result.SecondColumn.dje_zVHWSGFPQ_ejd = matrix.FirstColumn.X * inverseDeterminant;
     }
     public static Matrix2x22 Invert(Matrix2x22 matrix)
     {
@@ -304,9 +304,9 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     public static void Transpose(ref Matrix2x22 matrix, out Matrix2x22 result)
     {
         result = default;
-        result.FirstColumn.dje_z5XAZZ6P4_ejd = matrix.FirstColumn.dje_z5XAZZ6P4_ejd;
-        result.FirstColumn.dje_zVHWSGFPQ_ejd = matrix.SecondColumn.dje_z5XAZZ6P4_ejd;
-        result.SecondColumn.dje_z5XAZZ6P4_ejd = matrix.FirstColumn.dje_zVHWSGFPQ_ejd;
+        result.FirstColumn.X = matrix.FirstColumn.X;
+        result.FirstColumn.dje_zVHWSGFPQ_ejd = matrix.SecondColumn.X;
+        result.SecondColumn.X = matrix.FirstColumn.dje_zVHWSGFPQ_ejd;
         result.SecondColumn.dje_zVHWSGFPQ_ejd = matrix.SecondColumn.dje_zVHWSGFPQ_ejd;
     }
     public static Matrix2x22 Transpose(Matrix2x22 matrix)
