@@ -91,14 +91,14 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
           Vector2 angles = directions[index];
           // The X angle feeds rqn and the Y angle feeds rqm; the angles are kept in Scale and
           // Offset so the chosen candidate records which rotation it came from.
-          Matrix42 rotation = Matrix42.rqn(angles.X * MathUtil.DegToRad) * Matrix42.rqm(angles.dje_zVHWSGFPQ_ejd * MathUtil.DegToRad);
+          Matrix42 rotation = Matrix42.rqn(angles.X * MathUtil.DegToRad) * Matrix42.rqm(angles.Y * MathUtil.DegToRad);
           // Face normals are brought into the rotated frame through this inverse instead of
           // rotating each normal by the forward matrix.
           Matrix42 inverse = Matrix42.rpt(rotation);
           RenderState state = new RenderState();
           state.Transform = rotation;
           state.Scale = angles.X;
-          state.Offset = angles.dje_zVHWSGFPQ_ejd;
+          state.Offset = angles.Y;
           Vector32[] vertices = new Vector32[solid.GetVertices().Length];
           for (int vertex = 0; vertex < solid.GetVertices().Length; ++vertex)
           {
@@ -111,13 +111,13 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
           state.aary = state.maxCorner - state.minCorner;
           // The fit test uses strict comparisons, so an extent exactly equal to the build volume
           // still counts as not fitting.
-          if (state.aary.X < this.buildVolume.X && state.aary.dje_zVHWSGFPQ_ejd < this.buildVolume.dje_zVHWSGFPQ_ejd && state.aary.dje_zHB4QJAM3_ejd < this.buildVolume.dje_zHB4QJAM3_ejd)
+          if (state.aary.X < this.buildVolume.X && state.aary.Y < this.buildVolume.Y && state.aary.dje_zHB4QJAM3_ejd < this.buildVolume.dje_zHB4QJAM3_ejd)
             state.IsEnabled = true;
           // aase holds the rotated Z extent, which is the build height the Speed goal minimises.
           state.aase = state.aary.dje_zHB4QJAM3_ejd;
           // Height holds the footprint area X times Y, which the MaximumObjects goal minimises;
           // the field name does not match its content.
-          state.Height = state.aary.X * state.aary.dje_zVHWSGFPQ_ejd;
+          state.Height = state.aary.X * state.aary.Y;
           if (this.optimization == AutoOrientateOptimization.Surface)
           {
             for (int face = 0; face < solid.GetTriangles().Length; ++face)
@@ -210,13 +210,13 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
         if (lower.X < -this.buildVolume.X / 2f)
           correctionX = -this.buildVolume.X / 2f - lower.X;
         float correctionY = 0f;
-        if (upper.dje_zVHWSGFPQ_ejd > this.buildVolume.dje_zVHWSGFPQ_ejd / 2f)
-          correctionY = this.buildVolume.dje_zVHWSGFPQ_ejd / 2f - upper.dje_zVHWSGFPQ_ejd;
-        if (lower.dje_zVHWSGFPQ_ejd < -this.buildVolume.dje_zVHWSGFPQ_ejd / 2f)
-          correctionY = -this.buildVolume.dje_zVHWSGFPQ_ejd / 2f - lower.dje_zVHWSGFPQ_ejd;
+        if (upper.Y > this.buildVolume.Y / 2f)
+          correctionY = this.buildVolume.Y / 2f - upper.Y;
+        if (lower.Y < -this.buildVolume.Y / 2f)
+          correctionY = -this.buildVolume.Y / 2f - lower.Y;
         model.SetTransformForAll(transform);
         // Z is lifted so the lowest rotated point rests at baseHeight.
-        model.ScaleChildren(shift.X + correctionX, shift.dje_zVHWSGFPQ_ejd + correctionY, -best.minCorner.dje_zHB4QJAM3_ejd + this.baseHeight);
+        model.ScaleChildren(shift.X + correctionX, shift.Y + correctionY, -best.minCorner.dje_zHB4QJAM3_ejd + this.baseHeight);
         PrintSession.IsOrthographic = false;
         PrintSession.ApplyDocumentState(false);
       }
@@ -276,7 +276,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
             Vector32 difference = mesh.GetTriangles()[neighbour].oke - normal;
             // Neighbours join a patch only when their normal matches the seed's normal within
             // 0.001 on each axis, not the previous face's normal.
-            if (Math.Abs(difference.X) < 0.001f && Math.Abs(difference.dje_zVHWSGFPQ_ejd) < 0.001f && Math.Abs(difference.dje_zHB4QJAM3_ejd) < 0.001f)
+            if (Math.Abs(difference.X) < 0.001f && Math.Abs(difference.Y) < 0.001f && Math.Abs(difference.dje_zHB4QJAM3_ejd) < 0.001f)
             {
               queue.Enqueue(neighbour);
               ++visitedCount;
@@ -344,12 +344,12 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     for (int index = 0; index < count; ++index)
     {
       Vector32 normal = mesh.GetTriangles()[index].oke;
-      if (!float.IsNaN(normal.dje_zHB4QJAM3_ejd) && !float.IsNaN(normal.X) && !float.IsNaN(normal.dje_zVHWSGFPQ_ejd))
+      if (!float.IsNaN(normal.dje_zHB4QJAM3_ejd) && !float.IsNaN(normal.X) && !float.IsNaN(normal.Y))
       {
         // The clamp keeps a component of exactly 1 in the last bin: (1+1)*5 = 10 would be out of
         // range.
         int x = Math.Min((int) ((normal.X + 1f) * binScale), bins - 1);
-        int y = Math.Min((int) ((normal.dje_zVHWSGFPQ_ejd + 1f) * binScale), bins - 1);
+        int y = Math.Min((int) ((normal.Y + 1f) * binScale), bins - 1);
         int z = Math.Min((int) ((normal.dje_zHB4QJAM3_ejd + 1f) * binScale), bins - 1);
         binAreas[x, y, z] += areas[index];
         binFaces[x, y, z].Add(index);
@@ -390,7 +390,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
         Vector32 difference = group.Anchor - normal;
         // Within the winning bin, faces are grouped by almost identical normals, within 0.0001, so
         // the chosen face is truly flat and not just similar in direction.
-        if (Math.Abs(difference.X) < 0.0001f && Math.Abs(difference.dje_zVHWSGFPQ_ejd) < 0.0001f && Math.Abs(difference.dje_zHB4QJAM3_ejd) < 0.0001f)
+        if (Math.Abs(difference.X) < 0.0001f && Math.Abs(difference.Y) < 0.0001f && Math.Abs(difference.dje_zHB4QJAM3_ejd) < 0.0001f)
         {
           group.Thickness += areas[face];
           ++group.Rank;

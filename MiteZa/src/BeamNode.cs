@@ -120,9 +120,9 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
 
   public bool GetIsSelected() => this.IsSelected;
 
-  public Vector32 GetStartPoint() => new Vector32(this.Position.X, this.Position.dje_zVHWSGFPQ_ejd, this.Position.dje_zHB4QJAM3_ejd - 0.5f * this.Height);
+  public Vector32 GetStartPoint() => new Vector32(this.Position.X, this.Position.Y, this.Position.dje_zHB4QJAM3_ejd - 0.5f * this.Height);
 
-  public Vector32 GetEndPoint() => new Vector32(this.Position.X, this.Position.dje_zVHWSGFPQ_ejd, this.Position.dje_zHB4QJAM3_ejd + 0.5f * this.Height);
+  public Vector32 GetEndPoint() => new Vector32(this.Position.X, this.Position.Y, this.Position.dje_zHB4QJAM3_ejd + 0.5f * this.Height);
 
   public float GetScaledWidth()
   {
@@ -189,14 +189,14 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
       float num1 = this.Width > this.Depth ? this.Width : this.Depth;
       float num2 = Math.Max(0.0f, this.Position.dje_zHB4QJAM3_ejd - 0.5f * this.Height);
       a.X = this.Position.X - num1 < a.X ? this.Position.X - num1 : a.X;
-      a.dje_zVHWSGFPQ_ejd = this.Position.dje_zVHWSGFPQ_ejd - num1 < a.dje_zVHWSGFPQ_ejd ? this.Position.dje_zVHWSGFPQ_ejd - num1 : a.dje_zVHWSGFPQ_ejd;
+      a.Y = this.Position.Y - num1 < a.Y ? this.Position.Y - num1 : a.Y;
       a.dje_zHB4QJAM3_ejd = num2 < a.dje_zHB4QJAM3_ejd ? num2 : a.dje_zHB4QJAM3_ejd;
     }
     else
     {
       float num5 = 0.5f * this.Width;
       a.X = (double) this.Position.X - (double) num5 < (double) a.X ? this.Position.X - num5 : a.X;
-      a.dje_zVHWSGFPQ_ejd = (double) this.Position.dje_zVHWSGFPQ_ejd - (double) num5 < (double) a.dje_zVHWSGFPQ_ejd ? this.Position.dje_zVHWSGFPQ_ejd - num5 : a.dje_zVHWSGFPQ_ejd;
+      a.Y = (double) this.Position.Y - (double) num5 < (double) a.Y ? this.Position.Y - num5 : a.Y;
       a.dje_zHB4QJAM3_ejd = (double) this.Position.dje_zHB4QJAM3_ejd - (double) num5 < (double) a.dje_zHB4QJAM3_ejd ? this.Position.dje_zHB4QJAM3_ejd - num5 : a.dje_zHB4QJAM3_ejd;
     }
   }
@@ -212,14 +212,14 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
       float num1 = this.Width > this.Depth ? this.Width : this.Depth;
       float num2 = this.Position.dje_zHB4QJAM3_ejd + 0.5f * this.Height;
       a.X = this.Position.X + num1 > a.X ? this.Position.X + num1 : a.X;
-      a.dje_zVHWSGFPQ_ejd = this.Position.dje_zVHWSGFPQ_ejd + num1 > a.dje_zVHWSGFPQ_ejd ? this.Position.dje_zVHWSGFPQ_ejd + num1 : a.dje_zVHWSGFPQ_ejd;
+      a.Y = this.Position.Y + num1 > a.Y ? this.Position.Y + num1 : a.Y;
       a.dje_zHB4QJAM3_ejd = num2 > a.dje_zHB4QJAM3_ejd ? num2 : a.dje_zHB4QJAM3_ejd;
     }
     else
     {
       float num5 = 0.5f * this.Width;
       a.X = (double) this.Position.X + (double) num5 > (double) a.X ? this.Position.X + num5 : a.X;
-      a.dje_zVHWSGFPQ_ejd = (double) this.Position.dje_zVHWSGFPQ_ejd + (double) num5 > (double) a.dje_zVHWSGFPQ_ejd ? this.Position.dje_zVHWSGFPQ_ejd + num5 : a.dje_zVHWSGFPQ_ejd;
+      a.Y = (double) this.Position.Y + (double) num5 > (double) a.Y ? this.Position.Y + num5 : a.Y;
       a.dje_zHB4QJAM3_ejd = (double) this.Position.dje_zHB4QJAM3_ejd + (double) num5 > (double) a.dje_zHB4QJAM3_ejd ? this.Position.dje_zHB4QJAM3_ejd + num5 : a.dje_zHB4QJAM3_ejd;
     }
   }
@@ -230,7 +230,7 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     if ((double) a.avag() == 0.0)
       return;
     this.Position.X += a.X;
-    this.Position.dje_zVHWSGFPQ_ejd += a.dje_zVHWSGFPQ_ejd;
+    this.Position.Y += a.Y;
     this.Position.dje_zHB4QJAM3_ejd += a.dje_zHB4QJAM3_ejd;
   }
 
@@ -239,7 +239,7 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     if ((double) a.avag() == 0.0)
       return;
     this.Position.X += a.X;
-    this.Position.dje_zVHWSGFPQ_ejd += a.dje_zVHWSGFPQ_ejd;
+    this.Position.Y += a.Y;
     // Columns only move in X and Y; their height stays fixed.
     if (this.Alignment == NodeKind.Column)
       return;

@@ -38,7 +38,7 @@ internal static class CoreExtensions
     public static dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd Min(this dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd a, dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd b)
     {
         a.X = a.X > b.X ? a.X : b.X;
-        a.dje_zVHWSGFPQ_ejd = a.dje_zVHWSGFPQ_ejd > b.dje_zVHWSGFPQ_ejd ? a.dje_zVHWSGFPQ_ejd : b.dje_zVHWSGFPQ_ejd;
+        a.Y = a.Y > b.Y ? a.Y : b.Y;
         return a;
     }
 
@@ -48,7 +48,7 @@ internal static class CoreExtensions
     public static dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd Max(this dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd a, dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd b)
     {
         a.X = a.X < b.X ? a.X : b.X;
-        a.dje_zVHWSGFPQ_ejd = a.dje_zVHWSGFPQ_ejd < b.dje_zVHWSGFPQ_ejd ? a.dje_zVHWSGFPQ_ejd : b.dje_zVHWSGFPQ_ejd;
+        a.Y = a.Y < b.Y ? a.Y : b.Y;
         return a;
     }
 
@@ -58,7 +58,7 @@ internal static class CoreExtensions
     public static Vector2 Min(this Vector2 a, Vector2 b)
     {
         a.X = a.X > b.X ? a.X : b.X;
-        a.dje_zVHWSGFPQ_ejd = a.dje_zVHWSGFPQ_ejd > b.dje_zVHWSGFPQ_ejd ? a.dje_zVHWSGFPQ_ejd : b.dje_zVHWSGFPQ_ejd;
+        a.Y = a.Y > b.Y ? a.Y : b.Y;
         return a;
     }
 
@@ -68,7 +68,7 @@ internal static class CoreExtensions
     public static Vector2 Max(this Vector2 a, Vector2 b)
     {
         a.X = a.X < b.X ? a.X : b.X;
-        a.dje_zVHWSGFPQ_ejd = a.dje_zVHWSGFPQ_ejd < b.dje_zVHWSGFPQ_ejd ? a.dje_zVHWSGFPQ_ejd : b.dje_zVHWSGFPQ_ejd;
+        a.Y = a.Y < b.Y ? a.Y : b.Y;
         return a;
     }
 
@@ -78,30 +78,30 @@ internal static class CoreExtensions
     /// </summary>
     public static string ToFormattedString(this Vector32 a, string b)
     {
-        return a.X.ToString(b) + "," + a.dje_zVHWSGFPQ_ejd.ToString(b) + "," + a.dje_zHB4QJAM3_ejd.ToString(b);
+        return a.X.ToString(b) + "," + a.Y.ToString(b) + "," + a.dje_zHB4QJAM3_ejd.ToString(b);
     }
 
     public static Vector32 ToFloat(this Point3D a)
     {
-        return new Vector32((float)a.X, (float)a.dje_zVHWSGFPQ_ejd, (float)a.dje_zHB4QJAM3_ejd);
+        return new Vector32((float)a.X, (float)a.Y, (float)a.dje_zHB4QJAM3_ejd);
     }
     public static Point3D ToDouble(this Vector32 a)
     {
-        return new Point3D(a.X, a.dje_zVHWSGFPQ_ejd, a.dje_zHB4QJAM3_ejd);
+        return new Point3D(a.X, a.Y, a.dje_zHB4QJAM3_ejd);
     }
     /// <summary>
     /// Double-precision 2D vector to Vector2
     /// </summary>
     public static Vector2 ToFloat(this dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd a)
     {
-        return new Vector2((float)a.X, (float)a.dje_zVHWSGFPQ_ejd);
+        return new Vector2((float)a.X, (float)a.Y);
     }
     /// <summary>
     /// Vector2 to double-precision 2D vector
     /// </summary>
     public static dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd ToDouble(this Vector2 a)
     {
-        return new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(a.X, a.dje_zVHWSGFPQ_ejd);
+        return new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(a.X, a.Y);
     }
 
     public static bool HasNegativeDeterminant(this Matrix42 a)
@@ -148,13 +148,13 @@ internal static class CoreExtensions
         // vectors.
         const float num = 0.0001f;
 
-        return Math.Abs(a.X - b.X) < num && Math.Abs(a.dje_zVHWSGFPQ_ejd - b.dje_zVHWSGFPQ_ejd) < num && Math.Abs(a.dje_zHB4QJAM3_ejd - b.dje_zHB4QJAM3_ejd) < num;
+        return Math.Abs(a.X - b.X) < num && Math.Abs(a.Y - b.Y) < num && Math.Abs(a.dje_zHB4QJAM3_ejd - b.dje_zHB4QJAM3_ejd) < num;
     }
 
     public static bool HasNaN(this Vector32 a)
     {
         // Returns true if any of the three components is NaN.
-        if (!float.IsNaN(a.X) && !float.IsNaN(a.dje_zVHWSGFPQ_ejd))
+        if (!float.IsNaN(a.X) && !float.IsNaN(a.Y))
         {
             return float.IsNaN(a.dje_zHB4QJAM3_ejd);
         }
@@ -184,8 +184,8 @@ internal static class CoreExtensions
         // standard 2D rotation matrix.
         double num = MathUtil.DegToRad * howMuch;
         dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd result = dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.dje_zUW4BXDKL_ejd;
-        result.X = a.X * Math.Cos(num) - a.dje_zVHWSGFPQ_ejd * Math.Sin(num);
-        result.dje_zVHWSGFPQ_ejd = a.X * Math.Sin(num) + a.dje_zVHWSGFPQ_ejd * Math.Cos(num);
+        result.X = a.X * Math.Cos(num) - a.Y * Math.Sin(num);
+        result.Y = a.X * Math.Sin(num) + a.Y * Math.Cos(num);
         return result;
     }
     public static ClipperLib.IntPoint Rotate(this ClipperLib.IntPoint a, double howMuch)
@@ -204,8 +204,8 @@ internal static class CoreExtensions
     {
         double num = MathUtil.DegToRad * howMuch;
         Vector2 result = Vector2.Default2;
-        result.X = (float)(a.X * Math.Cos(num) - a.dje_zVHWSGFPQ_ejd * Math.Sin(num));
-        result.dje_zVHWSGFPQ_ejd = (float)(a.X * Math.Sin(num) + a.dje_zVHWSGFPQ_ejd * Math.Cos(num));
+        result.X = (float)(a.X * Math.Cos(num) - a.Y * Math.Sin(num));
+        result.Y = (float)(a.X * Math.Sin(num) + a.Y * Math.Cos(num));
         return result;
     }
     public static string ToDecimalString(this double a)

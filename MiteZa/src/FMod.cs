@@ -107,7 +107,7 @@ internal sealed class SupportGeneratorPanel : ComponentBase
 
         foreach (var outline in outlines.GetOutsideOutlines())
         {
-            List<Vector2> points = outline.Select(p => new Vector2((float)p.X, (float)p.dje_zVHWSGFPQ_ejd)).ToList();
+            List<Vector2> points = outline.Select(p => new Vector2((float)p.X, (float)p.Y)).ToList();
 
             // Skips outlines whose bounds do not overlap, within 0.001, the clip box of any
             // enabled model.

@@ -355,10 +355,10 @@ internal class GlyphRenderer
                 .avcy(new Vector2(-toWidth / 2f, 0f), rotation);
             // The four corners form a quad whose width tapers from fromWidth at the start to
             // toWidth at the end.
-            SKPoint corner1 = new SKPoint(start.X + startLeft.X, start.Y + startLeft.dje_zVHWSGFPQ_ejd);
-            SKPoint corner2 = new SKPoint(start.X + startRight.X, start.Y + startRight.dje_zVHWSGFPQ_ejd);
-            SKPoint corner3 = new SKPoint(end.X + endRight.X, end.Y + endRight.dje_zVHWSGFPQ_ejd);
-            SKPoint corner4 = new SKPoint(end.X + endLeft.X, end.Y + endLeft.dje_zVHWSGFPQ_ejd);
+            SKPoint corner1 = new SKPoint(start.X + startLeft.X, start.Y + startLeft.Y);
+            SKPoint corner2 = new SKPoint(start.X + startRight.X, start.Y + startRight.Y);
+            SKPoint corner3 = new SKPoint(end.X + endRight.X, end.Y + endRight.Y);
+            SKPoint corner4 = new SKPoint(end.X + endLeft.X, end.Y + endLeft.Y);
             SKPoint[] points = new[]
             {
                 corner1,

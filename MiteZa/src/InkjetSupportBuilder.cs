@@ -253,7 +253,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                             // object is also marked.
                             RayTriangle bvh_1 = list[list.Count - 1];
                             var b3 = bvh_1.GetHitPoint();
-                            Vector32 test = new Vector32(b3.X, b3.dje_zVHWSGFPQ_ejd, 0);
+                            Vector32 test = new Vector32(b3.X, b3.Y, 0);
                             lineSegments.Add(new PointPair3(b3, test));
 
                             foreach (Layer layer in a) {
@@ -320,14 +320,14 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                     // Sorting the crossings of a row pairs them as enter and exit points. Spans
                     // run from an even index to the next odd index, which is the inside of the
                     // region under even-odd filling.
-                    List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd> points = rows[row].OrderBy(p => p.dje_zVHWSGFPQ_ejd).ToList();
+                    List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd> points = rows[row].OrderBy(p => p.Y).ToList();
                     if (points.Count > 1) {
                         for (int j = 0; j < points.Count - 1; j++) {
                             if (j % 2 == 0) {
                                 dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd start = points[j];
                                 dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd end = points[j + 1];
-                                Vector32 from = CoreExtensions.ToFloat(new Point3D(start.X, start.dje_zVHWSGFPQ_ejd, a[0].anvp));
-                                Vector32 to = CoreExtensions.ToFloat(new Point3D(end.X, end.dje_zVHWSGFPQ_ejd, a[0].anvp));
+                                Vector32 from = CoreExtensions.ToFloat(new Point3D(start.X, start.Y, a[0].anvp));
+                                Vector32 to = CoreExtensions.ToFloat(new Point3D(end.X, end.Y, a[0].anvp));
                                 PointPair3 segment = new PointPair3(from, to);
                                 // The counter is stored in the column of layer d.
                                 int layerIndex = d;

@@ -110,7 +110,7 @@ internal struct LightBeam
       // Each entry holds the snapped point, taken relative to the origin and measured against each
       // stored bound axis in turn.
       entry.X = Vector32.avat(dot - this.GetOrigin(), tuple.Item1);
-      entry.dje_zVHWSGFPQ_ejd = Vector32.avat(dot - this.GetOrigin(), tuple.Item2);
+      entry.Y = Vector32.avat(dot - this.GetOrigin(), tuple.Item2);
       entries.Add(entry);
     }
     return entries;
@@ -123,7 +123,7 @@ internal struct LightBeam
     LightBeam self1 = this;
     Vector32 lower = self1.GetLowerBound();
     Vector2 local = offset;
-    return start + lower * local.X + this.GetUpperBound() * offset.dje_zVHWSGFPQ_ejd;
+    return start + lower * local.X + this.GetUpperBound() * offset.Y;
   }
 
   public float IntersectSegment(ValueRange range)

@@ -101,12 +101,12 @@ internal sealed class ObjExporter : FileOperationBase {
             // Moves coordinates so they are relative to the current machine origin, not the bed's
             // absolute position.
             point.X -= PrintSession.GetCurrentMachine().OriginX;
-            point.dje_zVHWSGFPQ_ejd -= PrintSession.GetCurrentMachine().OriginY;
+            point.Y -= PrintSession.GetCurrentMachine().OriginY;
 
             // InvariantCulture keeps '.' as the decimal separator whatever the system locale.
             writer.WriteLine(StringPool.GetString(313567147)
                              + point.X.ToString(CultureInfo.InvariantCulture)
-                             + StringPool.GetString(313760837) + point.dje_zVHWSGFPQ_ejd.ToString(CultureInfo.InvariantCulture)
+                             + StringPool.GetString(313760837) + point.Y.ToString(CultureInfo.InvariantCulture)
                              + StringPool.GetString(313760837) + point.dje_zHB4QJAM3_ejd.ToString(CultureInfo.InvariantCulture)
             );
         }

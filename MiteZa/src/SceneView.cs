@@ -780,7 +780,7 @@ internal sealed class SceneView
 			PickBuffer().MarkDirty();
 		}
 		ColorValue background = SkiaHelpers.ToHsla(UiTheme.GetBackgroundColor());
-		AppBootstrap.GetDeviceService().__n50d548ef607577540e08dead(background.X, background.dje_zVHWSGFPQ_ejd, background.dje_zHB4QJAM3_ejd, 1f);
+		AppBootstrap.GetDeviceService().__n50d548ef607577540e08dead(background.X, background.Y, background.dje_zHB4QJAM3_ejd, 1f);
 		AppBootstrap.GetDeviceService().GlClear(StateFlag.ColorBufferBit | StateFlag.DepthBufferBit | StateFlag.StencilBufferBit);
 		BuildOverlayRenderer.DrawBed(GetWidth(), GetHeight());
 		if (!UiTheme.auxiliaryFlag2)
@@ -1108,8 +1108,8 @@ internal sealed class SceneView
 		texture.Bind(true);
 		// The position is rounded to whole pixels to keep bitmap text sharp.
 		b.X = (float)Math.Round(b.X, 0);
-		b.dje_zVHWSGFPQ_ejd = (float)Math.Round(b.dje_zVHWSGFPQ_ejd, 0);
-		AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(sKBitmap.Width, sKBitmap.Height, b.X, b.dje_zVHWSGFPQ_ejd, 0.9f);
+		b.Y = (float)Math.Round(b.Y, 0);
+		AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(sKBitmap.Width, sKBitmap.Height, b.X, b.Y, 0.9f);
 		texture.Unbind();
 		FinishFrame();
 		// The temporary texture is released right after drawing. It is created anew on every call.
@@ -1582,9 +1582,9 @@ internal sealed class SceneView
 		// Rotation angles come from the change in atan2 angle of the mirrored or symmetric cursor
 		// point since the press, doubled and negated. Each axis is computed independently from its
 		// own coordinate.
-		float pitch = -2f * ((float)Math.Atan2(pointY.X, pointY.dje_zVHWSGFPQ_ejd) - (float)Math.Atan2(rotateStartY.X, rotateStartY.dje_zVHWSGFPQ_ejd));
+		float pitch = -2f * ((float)Math.Atan2(pointY.X, pointY.Y) - (float)Math.Atan2(rotateStartY.X, rotateStartY.Y));
 		Vector2 pointX = SceneLayout().ToSymmetricPoint(x, GetWidth());
-		float yaw = -2f * ((float)Math.Atan2(pointX.dje_zVHWSGFPQ_ejd, pointX.X) - (float)Math.Atan2(rotateStartX.dje_zVHWSGFPQ_ejd, rotateStartX.X));
+		float yaw = -2f * ((float)Math.Atan2(pointX.Y, pointX.X) - (float)Math.Atan2(rotateStartX.Y, rotateStartX.X));
 		Matrix42 pitchRotation = Matrix42.rql(Quaternion2.FromAxisAngle(rightAxis, pitch));
 		Matrix42 yawRotation = Matrix42.rql(Quaternion2.FromAxisAngle(Vector32.Up2, yaw));
 		// Pitch is applied first about the right axis captured at press, starting from the press
@@ -2206,7 +2206,7 @@ internal sealed class SceneView
 		// Window to normalized device coordinates: x maps 0..width to −1..1, y is flipped, and
 		// depth 0..1 maps to −1..1.
 		clip.X = (a.X - (float)array[0]) / (float)array[2] * 2f - 1f;
-		clip.dje_zVHWSGFPQ_ejd = 1f - (a.dje_zVHWSGFPQ_ejd - (float)array[1]) / (float)array[3] * 2f;
+		clip.Y = 1f - (a.Y - (float)array[1]) / (float)array[3] * 2f;
 		clip.dje_zHB4QJAM3_ejd = a.dje_zHB4QJAM3_ejd * 2f - 1f;
 		clip.dje_zV46EEA6K_ejd = 1f;
 		Matrix42 viewMatrix = PrintSession.GetBaseTransform();
@@ -2221,7 +2221,7 @@ internal sealed class SceneView
 		}
 		ColorValue world = ColorValue.avho(clip, Matrix42.rpt(Matrix42.rrc(viewMatrix, projectionMatrix)));
 		// Divides by w to leave homogeneous space.
-		return new Vector32(world.X, world.dje_zVHWSGFPQ_ejd, world.dje_zHB4QJAM3_ejd) / world.dje_zV46EEA6K_ejd;
+		return new Vector32(world.X, world.Y, world.dje_zHB4QJAM3_ejd) / world.dje_zV46EEA6K_ejd;
 	}
 
 	public ValueRange UpdatePickRay(SKPointI pt, Matrix42? projection = null, Matrix42? view = null)
@@ -2250,7 +2250,7 @@ internal sealed class SceneView
 		Vector32 projected = ScreenToPlane(p);
 		// NDC −1..1 back to pixels. For example, x 0 on an 800 px view gives 400. y is bottom-up
 		// here.
-		return new Vector2((projected.X + 1f) / 2f * (float)windowX, (projected.dje_zVHWSGFPQ_ejd + 1f) / 2f * (float)windowY);
+		return new Vector2((projected.X + 1f) / 2f * (float)windowX, (projected.Y + 1f) / 2f * (float)windowY);
 	}
 
 	public Vector32 PickPosition(StlModel model, uint id, ValueRange ray)

@@ -1176,7 +1176,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         Vector32 size = GetCurrentObject().GetBoundingBox().aefd();
         // At least one bucket per axis, so a model that is flat in X or Y still gets a valid grid.
         int num3 = Max(1, (int)Ceiling((double)(size.X / (double)num2)));
-        int num4 = Max(1, (int)Ceiling((double)(size.dje_zVHWSGFPQ_ejd / (double)num2)));
+        int num4 = Max(1, (int)Ceiling((double)(size.Y / (double)num2)));
         FrameOutliner[] array = new FrameOutliner[num3 * num4];
         for (int i = 0; i < num4; i++)
         {
@@ -1191,7 +1191,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
             // Points outside the bounding box are clamped into the edge buckets rather than
             // dropped.
             int num5 = MathUtil.Clamp((int)Floor((double)(offset.X / (double)num2)), 0, num3 - 1);
-            int num6 = MathUtil.Clamp((int)Floor((double)(offset.dje_zVHWSGFPQ_ejd / (double)num2)), 0, num4 - 1);
+            int num6 = MathUtil.Clamp((int)Floor((double)(offset.Y / (double)num2)), 0, num4 - 1);
             array[num6 * num3 + num5].Outlines.Add(item);
         }
         for (int k = 0; k < num3; k++)
@@ -1446,10 +1446,10 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                 continue;
             }
             variables.X = item.WorldPosition.X;
-            variables.Y = item.WorldPosition.dje_zVHWSGFPQ_ejd;
+            variables.Y = item.WorldPosition.Y;
             variables.Z = item.WorldPosition.dje_zHB4QJAM3_ejd;
             variables.nX = item.WorldDirection.X;
-            variables.nY = item.WorldDirection.dje_zVHWSGFPQ_ejd;
+            variables.nY = item.WorldDirection.Y;
             variables.nZ = item.WorldDirection.dje_zHB4QJAM3_ejd;
             variables.PointType = (int)item.PointType;
             expression.AddSource(variables);
@@ -1492,9 +1492,9 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         }
         Vector32 size = GetCurrentObject().GetBoundingBox().aefd();
         Vector32 position = GetCurrentObject().GetBoundingBox().aeez();
-        float num2 = (float)Sqrt((double)(size.X * size.dje_zVHWSGFPQ_ejd / (float)num));
+        float num2 = (float)Sqrt((double)(size.X * size.Y / (float)num));
         int num3 = (int)Ceiling((double)(size.X / num2));
-        int num4 = (int)Ceiling((double)(size.dje_zVHWSGFPQ_ejd / num2));
+        int num4 = (int)Ceiling((double)(size.Y / num2));
         FrameOutliner[] array = new FrameOutliner[num3 * num4];
         for (int i = 0; i < num4; i++)
         {
@@ -1507,7 +1507,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         {
             Vector32 offset = item.WorldPosition - position;
             int num5 = MathUtil.Clamp((int)Floor((double)(offset.X / (double)num2)), 0, num3 - 1);
-            int num6 = MathUtil.Clamp((int)Floor((double)(offset.dje_zVHWSGFPQ_ejd / (double)num2)), 0, num4 - 1);
+            int num6 = MathUtil.Clamp((int)Floor((double)(offset.Y / (double)num2)), 0, num4 - 1);
             array[num6 * num3 + num5].Outlines.Add(item);
         }
         return array;
@@ -1541,7 +1541,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         /// </summary>
         internal void BuildGrid()
         {
-            float byteClipping = Max(Bounds.X, Max(Bounds.dje_zVHWSGFPQ_ejd, Bounds.dje_zHB4QJAM3_ejd));
+            float byteClipping = Max(Bounds.X, Max(Bounds.Y, Bounds.dje_zHB4QJAM3_ejd));
             int num = 150;
             float num2 = Owner.GetSupportDiameterTop();
             float num3 = MathUtil.Clamp(byteClipping / num, 0.75f * num2, num2 * 3f);
@@ -1584,7 +1584,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                 {
                     if (Abs(point.WorldPosition.X - this.Anchor.WorldPosition.X) < this.Linker.Spacing)
                     {
-                        return Abs(point.WorldPosition.dje_zVHWSGFPQ_ejd - this.Anchor.WorldPosition.dje_zVHWSGFPQ_ejd) < this.Linker.Spacing;
+                        return Abs(point.WorldPosition.Y - this.Anchor.WorldPosition.Y) < this.Linker.Spacing;
                     }
                 }
             }

@@ -179,7 +179,7 @@ public sealed class SupportPoint : IPersistable, IPickable {
     {
         // A point more than ten times the machine size from the origin on any axis is disabled and
         // logged; for SizeX 200 the limit is 2000.
-        if (Math.Abs(WorldPosition.X) > 10f * a.SizeX || Math.Abs(WorldPosition.dje_zVHWSGFPQ_ejd) > 10f * a.SizeY ||
+        if (Math.Abs(WorldPosition.X) > 10f * a.SizeX || Math.Abs(WorldPosition.Y) > 10f * a.SizeY ||
             Math.Abs(WorldPosition.dje_zHB4QJAM3_ejd) > 10f * a.SizeZ)
         {
             IsEnabled = false;

@@ -24,7 +24,7 @@ internal struct SupportSegment {
         double offset = Math.Min(0.05000000074505806, Math.Max(0.05000000074505806, 0.10000000149011612 * _length));
         // The label sits 0.05 beyond End along the segment direction and 0.025 to one side, using
         // the perpendicular (y, -x).
-        LabelPosition = d + offset * direction + 0.5 * offset * new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(direction.dje_zVHWSGFPQ_ejd, -direction.X);
+        LabelPosition = d + offset * direction + 0.5 * offset * new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(direction.Y, -direction.X);
     }
 
     /// <summary>

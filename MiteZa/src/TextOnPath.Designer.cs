@@ -378,8 +378,8 @@ internal sealed class PathTool : ComponentBase
                 Vector32 top1 = mesh.GetWorldVertexAt(pair.FirstIndex);
                 Vector32 top2 = mesh.GetWorldVertexAt(pair.SecondIndex);
 
-                Vector32 bottom1 = new Vector32(top1.X, top1.dje_zVHWSGFPQ_ejd, 0f);
-                Vector32 bottom2 = new Vector32(top2.X, top2.dje_zVHWSGFPQ_ejd, 0f);
+                Vector32 bottom1 = new Vector32(top1.X, top1.Y, 0f);
+                Vector32 bottom2 = new Vector32(top2.X, top2.Y, 0f);
 
                 triangles.Add(new Triangle2(top2, top1, bottom1));
                 triangles.Add(new Triangle2(bottom1, bottom2, top2));

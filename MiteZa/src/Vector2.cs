@@ -39,8 +39,6 @@ public struct Vector2 : IEquatable<Vector2>
 
     public float VectorY { get => Y; set => Y = value; }
 
-    public float dje_zVHWSGFPQ_ejd { get => Y; set => Y = value; }
-
     public static readonly Vector2 Default2 = new Vector2(0f, 0f);
 
     public static readonly Vector2 Zero = Default2;

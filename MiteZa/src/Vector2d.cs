@@ -33,8 +33,6 @@ public struct Vector2d : IEquatable<Vector2d>
 
     public double VectorY { get => Y; set => Y = value; }
 
-    public double dje_zVHWSGFPQ_ejd { get => Y; set => Y = value; }
-
     public static readonly Vector2d Zero = new Vector2d(0.0, 0.0);
 
     public static readonly Vector2d dje_zUW4BXDKL_ejd = Zero;

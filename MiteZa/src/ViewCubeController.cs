@@ -254,7 +254,7 @@ internal sealed class ViewCubeController
             Matrix42 transform = Matrix42.rqq(labelWidth, labelHeight, 1f)
                 * Matrix42.rqm(90f * MathUtil.DegToRad)
                 * Matrix42.rqo(angle)
-                * Matrix42.rqp(position.X, position.dje_zVHWSGFPQ_ejd, position.dje_zHB4QJAM3_ejd);
+                * Matrix42.rqp(position.X, position.Y, position.dje_zHB4QJAM3_ejd);
             sprite.Bind(true);
             AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(transform);
             sprite.Unbind();

@@ -321,7 +321,7 @@ internal sealed class WelbeTiaExportJob : ExportBase
                             // Coordinates are written relative to the current machine's origin,
                             // not the slicer's absolute position.
                             pt_x = pt.X - PrintSession.GetCurrentMachine().OriginX;
-                            pt_y = pt.dje_zVHWSGFPQ_ejd - PrintSession.GetCurrentMachine().OriginY;
+                            pt_y = pt.Y - PrintSession.GetCurrentMachine().OriginY;
 
                             writer.WriteLine(StringPool.GetString(313561870) + pt_x.ToString(StringPool.GetString(313762683)) + StringPool.GetString(313562103) + pt_y.ToString(StringPool.GetString(313762683)) + StringPool.GetString(313562091));
                         }

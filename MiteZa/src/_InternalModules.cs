@@ -26,9 +26,9 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     public double Determinant()
     {
         double m11 = FirstColumn.X;
-        double m12 = FirstColumn.dje_zVHWSGFPQ_ejd;
+        double m12 = FirstColumn.Y;
         double m21 = SecondColumn.X;
-        double m22 = SecondColumn.dje_zVHWSGFPQ_ejd;
+        double m22 = SecondColumn.Y;
         return (m11 * m22) - (m12 * m21);
     }
     public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd GetXs()
@@ -42,16 +42,16 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     public void SetXs(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd value)
     {
         FirstColumn.X = value.X;
-        SecondColumn.X = value.dje_zVHWSGFPQ_ejd;
+        SecondColumn.X = value.Y;
     }
     public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd GetYs()
     {
-        return new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(FirstColumn.dje_zVHWSGFPQ_ejd, SecondColumn.dje_zVHWSGFPQ_ejd);
+        return new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(FirstColumn.Y, SecondColumn.Y);
     }
     public void SetYs(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd value)
     {
-        FirstColumn.dje_zVHWSGFPQ_ejd = value.X;
-        SecondColumn.dje_zVHWSGFPQ_ejd = value.dje_zVHWSGFPQ_ejd;
+        FirstColumn.Y = value.X;
+        SecondColumn.Y = value.Y;
     }
     public double GetFirstX()
     {
@@ -63,11 +63,11 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     }
     public double GetFirstY()
     {
-        return FirstColumn.dje_zVHWSGFPQ_ejd;
+        return FirstColumn.Y;
     }
     public void SetFirstY(double value)
     {
-        FirstColumn.dje_zVHWSGFPQ_ejd = value;
+        FirstColumn.Y = value;
     }
     public double GetSecondX()
     {
@@ -79,24 +79,24 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     }
     public double GetSecondY()
     {
-        return SecondColumn.dje_zVHWSGFPQ_ejd;
+        return SecondColumn.Y;
     }
     public void SetSecondY(double value)
     {
-        SecondColumn.dje_zVHWSGFPQ_ejd = value;
+        SecondColumn.Y = value;
     }
     public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd GetMainDiagonal()
     {
-        return new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(FirstColumn.X, SecondColumn.dje_zVHWSGFPQ_ejd);
+        return new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(FirstColumn.X, SecondColumn.Y);
     }
     public void SetMainDiagonal(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd value)
     {
         FirstColumn.X = value.X;
-        SecondColumn.dje_zVHWSGFPQ_ejd = value.dje_zVHWSGFPQ_ejd;
+        SecondColumn.Y = value.Y;
     }
     public double Trace()
     {
-        return FirstColumn.X + SecondColumn.dje_zVHWSGFPQ_ejd;
+        return FirstColumn.X + SecondColumn.Y;
     }
     /// <summary>
     /// The column is checked here and only 0 or 1 is accepted; the row is handed to the column's
@@ -151,9 +151,9 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
 
         result = default;
         result.FirstColumn.X = cos;
-        result.FirstColumn.dje_zVHWSGFPQ_ejd = sin;
+        result.FirstColumn.Y = sin;
         result.SecondColumn.X = -sin;
-        result.SecondColumn.dje_zVHWSGFPQ_ejd = cos;
+        result.SecondColumn.Y = cos;
     }
     public static Matrix2x22 CreateRotation(double angle)
     {
@@ -165,9 +165,9 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     {
         result = default;
         result.FirstColumn.X = scale;
-        result.FirstColumn.dje_zVHWSGFPQ_ejd = 0;
+        result.FirstColumn.Y = 0;
         result.SecondColumn.X = 0;
-        result.SecondColumn.dje_zVHWSGFPQ_ejd = scale;
+        result.SecondColumn.Y = scale;
     }
     public static Matrix2x22 CreateScale(double scale)
     {
@@ -179,9 +179,9 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     {
         result = default;
         result.FirstColumn.X = scale.X;
-        result.FirstColumn.dje_zVHWSGFPQ_ejd = 0;
+        result.FirstColumn.Y = 0;
         result.SecondColumn.X = 0;
-        result.SecondColumn.dje_zVHWSGFPQ_ejd = scale.dje_zVHWSGFPQ_ejd;
+        result.SecondColumn.Y = scale.Y;
     }
     public static Matrix2x22 CreateScale(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd scale)
     {
@@ -193,9 +193,9 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     {
         result = default;
         result.FirstColumn.X = scaleX;
-        result.FirstColumn.dje_zVHWSGFPQ_ejd = 0;
+        result.FirstColumn.Y = 0;
         result.SecondColumn.X = 0;
-        result.SecondColumn.dje_zVHWSGFPQ_ejd = scaleY;
+        result.SecondColumn.Y = scaleY;
     }
     public static Matrix2x22 CreateScale(double scaleX, double scaleY)
     {
@@ -207,9 +207,9 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     {
         result = default;
         result.FirstColumn.X = left.FirstColumn.X * scale;
-        result.FirstColumn.dje_zVHWSGFPQ_ejd = left.FirstColumn.dje_zVHWSGFPQ_ejd * scale;
+        result.FirstColumn.Y = left.FirstColumn.Y * scale;
         result.SecondColumn.X = left.SecondColumn.X * scale;
-        result.SecondColumn.dje_zVHWSGFPQ_ejd = left.SecondColumn.dje_zVHWSGFPQ_ejd * scale;
+        result.SecondColumn.Y = left.SecondColumn.Y * scale;
     }
     public static Matrix2x22 Multiply(Matrix2x22 left, double scale)
     {
@@ -222,23 +222,23 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
         // All eight inputs are copied into locals before any result field is written, so the same
         // variable may be passed as left, right and result without reading half-updated values.
         double leftM11 = left.FirstColumn.X;
-        double leftM12 = left.FirstColumn.dje_zVHWSGFPQ_ejd;
+        double leftM12 = left.FirstColumn.Y;
         double leftM21 = left.SecondColumn.X;
-        double leftM22 = left.SecondColumn.dje_zVHWSGFPQ_ejd;
+        double leftM22 = left.SecondColumn.Y;
 
         double rightM11 = right.FirstColumn.X;
-        double rightM12 = right.FirstColumn.dje_zVHWSGFPQ_ejd;
+        double rightM12 = right.FirstColumn.Y;
         double rightM21 = right.SecondColumn.X;
-        double rightM22 = right.SecondColumn.dje_zVHWSGFPQ_ejd;
+        double rightM22 = right.SecondColumn.Y;
 
         // Each result entry pairs entries of the same column of left with the first or second
         // entries of both columns of right. Example: left columns (1,2),(3,4) and right columns
         // (5,6),(7,8) give first column (19,22).
         result = default;
         result.FirstColumn.X = (leftM11 * rightM11) + (leftM12 * rightM21);
-        result.FirstColumn.dje_zVHWSGFPQ_ejd = (leftM11 * rightM12) + (leftM12 * rightM22);
+        result.FirstColumn.Y = (leftM11 * rightM12) + (leftM12 * rightM22);
         result.SecondColumn.X = (leftM21 * rightM11) + (leftM22 * rightM21);
-        result.SecondColumn.dje_zVHWSGFPQ_ejd = (leftM21 * rightM12) + (leftM22 * rightM22);
+        result.SecondColumn.Y = (leftM21 * rightM12) + (leftM22 * rightM22);
     }
     public static Matrix2x22 Multiply(Matrix2x22 left, Matrix2x22 right)
     {
@@ -250,9 +250,9 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     {
         result = default;
         result.FirstColumn.X = left.FirstColumn.X + right.FirstColumn.X;
-        result.FirstColumn.dje_zVHWSGFPQ_ejd = left.FirstColumn.dje_zVHWSGFPQ_ejd + right.FirstColumn.dje_zVHWSGFPQ_ejd;
+        result.FirstColumn.Y = left.FirstColumn.Y + right.FirstColumn.Y;
         result.SecondColumn.X = left.SecondColumn.X + right.SecondColumn.X;
-        result.SecondColumn.dje_zVHWSGFPQ_ejd = left.SecondColumn.dje_zVHWSGFPQ_ejd + right.SecondColumn.dje_zVHWSGFPQ_ejd;
+        result.SecondColumn.Y = left.SecondColumn.Y + right.SecondColumn.Y;
     }
     public static Matrix2x22 Add(Matrix2x22 left, Matrix2x22 right)
     {
@@ -264,9 +264,9 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     {
         result = default;
         result.FirstColumn.X = left.FirstColumn.X - right.FirstColumn.X;
-        result.FirstColumn.dje_zVHWSGFPQ_ejd = left.FirstColumn.dje_zVHWSGFPQ_ejd - right.FirstColumn.dje_zVHWSGFPQ_ejd;
+        result.FirstColumn.Y = left.FirstColumn.Y - right.FirstColumn.Y;
         result.SecondColumn.X = left.SecondColumn.X - right.SecondColumn.X;
-        result.SecondColumn.dje_zVHWSGFPQ_ejd = left.SecondColumn.dje_zVHWSGFPQ_ejd - right.SecondColumn.dje_zVHWSGFPQ_ejd;
+        result.SecondColumn.Y = left.SecondColumn.Y - right.SecondColumn.Y;
     }
     public static Matrix2x22 Subtract(Matrix2x22 left, Matrix2x22 right)
     {
@@ -290,10 +290,10 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
         // (0.5,0) and (0,0.25).
         var inverseDeterminant = 1 / determinant;
         result = default;
-        result.FirstColumn.X = matrix.SecondColumn.dje_zVHWSGFPQ_ejd * inverseDeterminant;
-        result.FirstColumn.dje_zVHWSGFPQ_ejd = -matrix.FirstColumn.dje_zVHWSGFPQ_ejd * inverseDeterminant;
+        result.FirstColumn.X = matrix.SecondColumn.Y * inverseDeterminant;
+        result.FirstColumn.Y = -matrix.FirstColumn.Y * inverseDeterminant;
         result.SecondColumn.X = -matrix.SecondColumn.X * inverseDeterminant;
-        result.SecondColumn.dje_zVHWSGFPQ_ejd = matrix.FirstColumn.X * inverseDeterminant;
+        result.SecondColumn.Y = matrix.FirstColumn.X * inverseDeterminant;
     }
     public static Matrix2x22 Invert(Matrix2x22 matrix)
     {
@@ -305,9 +305,9 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     {
         result = default;
         result.FirstColumn.X = matrix.FirstColumn.X;
-        result.FirstColumn.dje_zVHWSGFPQ_ejd = matrix.SecondColumn.X;
-        result.SecondColumn.X = matrix.FirstColumn.dje_zVHWSGFPQ_ejd;
-        result.SecondColumn.dje_zVHWSGFPQ_ejd = matrix.SecondColumn.dje_zVHWSGFPQ_ejd;
+        result.FirstColumn.Y = matrix.SecondColumn.X;
+        result.SecondColumn.X = matrix.FirstColumn.Y;
+        result.SecondColumn.Y = matrix.SecondColumn.Y;
     }
     public static Matrix2x22 Transpose(Matrix2x22 matrix)
     {
