@@ -31,7 +31,7 @@ public class SupportTests : IDisposable
             for (int b = 0; b < corners.Length; b += 2)
             {
                 Vector32 low = corners[b], high = corners[b + 1];
-                Vector32[] c = Enumerable.Range(0, 8).Select(i => new Vector32((i & 1) == 0 ? low.X : high.X, (i & 2) == 0 ? low.Y : high.Y, (i & 4) == 0 ? low.dje_zHB4QJAM3_ejd : high.dje_zHB4QJAM3_ejd)).ToArray();
+                Vector32[] c = Enumerable.Range(0, 8).Select(i => new Vector32((i & 1) == 0 ? low.X : high.X, (i & 2) == 0 ? low.Y : high.Y, (i & 4) == 0 ? low.Z : high.Z)).ToArray();
                 vertices.AddRange(faces.Select(i => c[i]));
             }
             var triangles = new Triangle[vertices.Count / 3];

@@ -111,10 +111,10 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
           state.aary = state.maxCorner - state.minCorner;
           // The fit test uses strict comparisons, so an extent exactly equal to the build volume
           // still counts as not fitting.
-          if (state.aary.X < this.buildVolume.X && state.aary.Y < this.buildVolume.Y && state.aary.dje_zHB4QJAM3_ejd < this.buildVolume.dje_zHB4QJAM3_ejd)
+          if (state.aary.X < this.buildVolume.X && state.aary.Y < this.buildVolume.Y && state.aary.Z < this.buildVolume.Z)
             state.IsEnabled = true;
           // aase holds the rotated Z extent, which is the build height the Speed goal minimises.
-          state.aase = state.aary.dje_zHB4QJAM3_ejd;
+          state.aase = state.aary.Z;
           // Height holds the footprint area X times Y, which the MaximumObjects goal minimises;
           // the field name does not match its content.
           state.Height = state.aary.X * state.aary.Y;
@@ -126,7 +126,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
               Vector32.avba(ref solid.GetTriangles()[face].Normal, ref inverse, out normal);
               // A face counts as overhang when the angle between its normal and straight down is
               // within overhangAngle; a normal of (0,0,-1) gives 0°.
-              if (MathUtil.AcosRad(-normal.dje_zHB4QJAM3_ejd) * degreesPerRadian <= this.overhangAngle)
+              if (MathUtil.AcosRad(-normal.Z) * degreesPerRadian <= this.overhangAngle)
                 state.Width += faceAreas[face];
             }
           }
@@ -145,14 +145,14 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
               Vector32.avba(ref solid.GetTriangles()[face].Normal, ref inverse, out normal);
               // Only faces whose normal points downward contribute; the !(>= 0) form also lets a
               // NaN Z component through.
-              if (!(normal.dje_zHB4QJAM3_ejd >= 0f))
+              if (!(normal.Z >= 0f))
               {
                 Vector32 first = vertices[solid.GetTriangles()[face].okf[0]];
                 Vector32 second = vertices[solid.GetTriangles()[face].okf[1]];
                 Vector32 third = vertices[solid.GetTriangles()[face].okf[2]];
                 // The centroid height above the lowest point weights each face's area, so downward
                 // faces high above the plate cost more.
-                float height = 0.3333333f * (first.dje_zHB4QJAM3_ejd + second.dje_zHB4QJAM3_ejd + third.dje_zHB4QJAM3_ejd) - state.minCorner.dje_zHB4QJAM3_ejd;
+                float height = 0.3333333f * (first.Z + second.Z + third.Z) - state.minCorner.Z;
                 state.aash += height * solid.GetTriangles()[face].ComputeArea(ref first, ref second, ref third);
               }
             }
@@ -216,7 +216,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
           correctionY = -this.buildVolume.Y / 2f - lower.Y;
         model.SetTransformForAll(transform);
         // Z is lifted so the lowest rotated point rests at baseHeight.
-        model.ScaleChildren(shift.X + correctionX, shift.Y + correctionY, -best.minCorner.dje_zHB4QJAM3_ejd + this.baseHeight);
+        model.ScaleChildren(shift.X + correctionX, shift.Y + correctionY, -best.minCorner.Z + this.baseHeight);
         PrintSession.IsOrthographic = false;
         PrintSession.ApplyDocumentState(false);
       }
@@ -276,7 +276,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
             Vector32 difference = mesh.GetTriangles()[neighbour].oke - normal;
             // Neighbours join a patch only when their normal matches the seed's normal within
             // 0.001 on each axis, not the previous face's normal.
-            if (Math.Abs(difference.X) < 0.001f && Math.Abs(difference.Y) < 0.001f && Math.Abs(difference.dje_zHB4QJAM3_ejd) < 0.001f)
+            if (Math.Abs(difference.X) < 0.001f && Math.Abs(difference.Y) < 0.001f && Math.Abs(difference.Z) < 0.001f)
             {
               queue.Enqueue(neighbour);
               ++visitedCount;
@@ -344,13 +344,13 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     for (int index = 0; index < count; ++index)
     {
       Vector32 normal = mesh.GetTriangles()[index].oke;
-      if (!float.IsNaN(normal.dje_zHB4QJAM3_ejd) && !float.IsNaN(normal.X) && !float.IsNaN(normal.Y))
+      if (!float.IsNaN(normal.Z) && !float.IsNaN(normal.X) && !float.IsNaN(normal.Y))
       {
         // The clamp keeps a component of exactly 1 in the last bin: (1+1)*5 = 10 would be out of
         // range.
         int x = Math.Min((int) ((normal.X + 1f) * binScale), bins - 1);
         int y = Math.Min((int) ((normal.Y + 1f) * binScale), bins - 1);
-        int z = Math.Min((int) ((normal.dje_zHB4QJAM3_ejd + 1f) * binScale), bins - 1);
+        int z = Math.Min((int) ((normal.Z + 1f) * binScale), bins - 1);
         binAreas[x, y, z] += areas[index];
         binFaces[x, y, z].Add(index);
         // For fewer than 100 triangles progressStep is zero, so progress advances at every face.
@@ -390,7 +390,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
         Vector32 difference = group.Anchor - normal;
         // Within the winning bin, faces are grouped by almost identical normals, within 0.0001, so
         // the chosen face is truly flat and not just similar in direction.
-        if (Math.Abs(difference.X) < 0.0001f && Math.Abs(difference.Y) < 0.0001f && Math.Abs(difference.dje_zHB4QJAM3_ejd) < 0.0001f)
+        if (Math.Abs(difference.X) < 0.0001f && Math.Abs(difference.Y) < 0.0001f && Math.Abs(difference.Z) < 0.0001f)
         {
           group.Thickness += areas[face];
           ++group.Rank;
@@ -441,7 +441,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
       int touching = 0;
       foreach (int face in vertexFaces[segment.Id])
       {
-        bool facesDown = MathUtil.AcosRad(-normals[face].dje_zHB4QJAM3_ejd) * MathUtil.RadToDeg <= this.overhangAngle;
+        bool facesDown = MathUtil.AcosRad(-normals[face].Z) * MathUtil.RadToDeg <= this.overhangAngle;
         if (marks[face] == (byte) 0)
         {
           if (facesDown)
@@ -464,7 +464,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
           int neighbour = mesh.GetTriangles()[current].okg[edge];
           if (neighbour != -1 && marks[neighbour] == (byte) 0)
           {
-            if (MathUtil.AcosRad(-normals[neighbour].dje_zHB4QJAM3_ejd) * MathUtil.RadToDeg <= this.overhangAngle)
+            if (MathUtil.AcosRad(-normals[neighbour].Z) * MathUtil.RadToDeg <= this.overhangAngle)
             {
               marks[neighbour] = (byte) 1;
               area += mesh.GetFaceArea(neighbour);
@@ -497,7 +497,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
           if (marks[face] == (byte) 0)
           {
             // Here any downward-facing normal counts, not only faces within overhangAngle.
-            if (normals[face].dje_zHB4QJAM3_ejd < 0f)
+            if (normals[face].Z < 0f)
             {
               marks[face] = (byte) 1;
               area += mesh.GetFaceArea(face);
@@ -515,7 +515,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
             int neighbour = mesh.GetTriangles()[current].okg[edge];
             if (neighbour != -1 && marks[neighbour] == (byte) 0)
             {
-              if (normals[neighbour].dje_zHB4QJAM3_ejd < 0f)
+              if (normals[neighbour].Z < 0f)
               {
                 marks[neighbour] = (byte) 1;
                 area += mesh.GetFaceArea(neighbour);

@@ -112,7 +112,7 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     if (TypeRegistry.NestingDepth == 0)
     {
       if (this.Alignment == NodeKind.Column)
-        this.Height = this.Position.dje_zHB4QJAM3_ejd * 2f;
+        this.Height = this.Position.Z * 2f;
     }
     else
       this.Height = reader.GetFloat();
@@ -120,9 +120,9 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
 
   public bool GetIsSelected() => this.IsSelected;
 
-  public Vector32 GetStartPoint() => new Vector32(this.Position.X, this.Position.Y, this.Position.dje_zHB4QJAM3_ejd - 0.5f * this.Height);
+  public Vector32 GetStartPoint() => new Vector32(this.Position.X, this.Position.Y, this.Position.Z - 0.5f * this.Height);
 
-  public Vector32 GetEndPoint() => new Vector32(this.Position.X, this.Position.Y, this.Position.dje_zHB4QJAM3_ejd + 0.5f * this.Height);
+  public Vector32 GetEndPoint() => new Vector32(this.Position.X, this.Position.Y, this.Position.Z + 0.5f * this.Height);
 
   public float GetScaledWidth()
   {
@@ -187,17 +187,17 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     if (this.Alignment == NodeKind.Column)
     {
       float num1 = this.Width > this.Depth ? this.Width : this.Depth;
-      float num2 = Math.Max(0.0f, this.Position.dje_zHB4QJAM3_ejd - 0.5f * this.Height);
+      float num2 = Math.Max(0.0f, this.Position.Z - 0.5f * this.Height);
       a.X = this.Position.X - num1 < a.X ? this.Position.X - num1 : a.X;
       a.Y = this.Position.Y - num1 < a.Y ? this.Position.Y - num1 : a.Y;
-      a.dje_zHB4QJAM3_ejd = num2 < a.dje_zHB4QJAM3_ejd ? num2 : a.dje_zHB4QJAM3_ejd;
+      a.Z = num2 < a.Z ? num2 : a.Z;
     }
     else
     {
       float num5 = 0.5f * this.Width;
       a.X = (double) this.Position.X - (double) num5 < (double) a.X ? this.Position.X - num5 : a.X;
       a.Y = (double) this.Position.Y - (double) num5 < (double) a.Y ? this.Position.Y - num5 : a.Y;
-      a.dje_zHB4QJAM3_ejd = (double) this.Position.dje_zHB4QJAM3_ejd - (double) num5 < (double) a.dje_zHB4QJAM3_ejd ? this.Position.dje_zHB4QJAM3_ejd - num5 : a.dje_zHB4QJAM3_ejd;
+      a.Z = (double) this.Position.Z - (double) num5 < (double) a.Z ? this.Position.Z - num5 : a.Z;
     }
   }
 
@@ -210,17 +210,17 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     if (this.Alignment == NodeKind.Column)
     {
       float num1 = this.Width > this.Depth ? this.Width : this.Depth;
-      float num2 = this.Position.dje_zHB4QJAM3_ejd + 0.5f * this.Height;
+      float num2 = this.Position.Z + 0.5f * this.Height;
       a.X = this.Position.X + num1 > a.X ? this.Position.X + num1 : a.X;
       a.Y = this.Position.Y + num1 > a.Y ? this.Position.Y + num1 : a.Y;
-      a.dje_zHB4QJAM3_ejd = num2 > a.dje_zHB4QJAM3_ejd ? num2 : a.dje_zHB4QJAM3_ejd;
+      a.Z = num2 > a.Z ? num2 : a.Z;
     }
     else
     {
       float num5 = 0.5f * this.Width;
       a.X = (double) this.Position.X + (double) num5 > (double) a.X ? this.Position.X + num5 : a.X;
       a.Y = (double) this.Position.Y + (double) num5 > (double) a.Y ? this.Position.Y + num5 : a.Y;
-      a.dje_zHB4QJAM3_ejd = (double) this.Position.dje_zHB4QJAM3_ejd + (double) num5 > (double) a.dje_zHB4QJAM3_ejd ? this.Position.dje_zHB4QJAM3_ejd + num5 : a.dje_zHB4QJAM3_ejd;
+      a.Z = (double) this.Position.Z + (double) num5 > (double) a.Z ? this.Position.Z + num5 : a.Z;
     }
   }
 
@@ -231,7 +231,7 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
       return;
     this.Position.X += a.X;
     this.Position.Y += a.Y;
-    this.Position.dje_zHB4QJAM3_ejd += a.dje_zHB4QJAM3_ejd;
+    this.Position.Z += a.Z;
   }
 
   public void TranslateHorizontal(ref Vector32 a)
@@ -243,13 +243,13 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     // Columns only move in X and Y; their height stays fixed.
     if (this.Alignment == NodeKind.Column)
       return;
-    this.Position.dje_zHB4QJAM3_ejd += a.dje_zHB4QJAM3_ejd;
+    this.Position.Z += a.Z;
   }
 
   public void ApplyTransform(ref Matrix42 a)
   {
     // Z is saved first because columns must keep their height after the transform.
-    float savedZ = this.Position.dje_zHB4QJAM3_ejd;
+    float savedZ = this.Position.Z;
     Vector32.avbc(ref this.Position, ref a, out this.Position);
     // Sizes scale only when all three scale factors are positive and none equals 1. The X factor
     // is then used for width, depth and the widths of the attached beam ends.
@@ -268,7 +268,7 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     }
     if (this.Alignment != NodeKind.Column)
       return;
-    this.Position.dje_zHB4QJAM3_ejd = savedZ;
+    this.Position.Z = savedZ;
   }
 
   public void Tessellate(

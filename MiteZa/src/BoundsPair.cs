@@ -18,7 +18,7 @@ internal sealed class BoundsPair : ImplicitSurface {
 	public override Vector32 GetMin() {
 		float x = Math.Max(start.X, end.X) + radius + radius * 2f * ImplicitSurface.ThresholdValue;
 		float y = Math.Max(start.Y, end.Y) + radius + radius * 2f * ImplicitSurface.ThresholdValue;
-		float z = Math.Max(start.dje_zHB4QJAM3_ejd, end.dje_zHB4QJAM3_ejd) + radius + radius * 2f * ImplicitSurface.ThresholdValue;
+		float z = Math.Max(start.Z, end.Z) + radius + radius * 2f * ImplicitSurface.ThresholdValue;
 		return new Vector32(x, y, z);
 	}
 
@@ -26,7 +26,7 @@ internal sealed class BoundsPair : ImplicitSurface {
 	public override Vector32 GetMax() {
 		float x = Math.Min(start.X, end.X) - radius - radius * 2f * ImplicitSurface.ThresholdValue;
 		float y = Math.Min(start.Y, end.Y) - radius - radius * 2f * ImplicitSurface.ThresholdValue;
-		float z = Math.Min(start.dje_zHB4QJAM3_ejd, end.dje_zHB4QJAM3_ejd) - radius - radius * 2f * ImplicitSurface.ThresholdValue;
+		float z = Math.Min(start.Z, end.Z) - radius - radius * 2f * ImplicitSurface.ThresholdValue;
 		return new Vector32(x, y, z);
 	}
 

@@ -216,15 +216,15 @@ internal static class ConnectorBuilder {
     }
     private static void GetZRange(Beam a, float d, float o, out float t, out float w)
     {
-        t = Math.Min(a.StartNode.xjv.dje_zHB4QJAM3_ejd,
-                a.EndNode.xjv.dje_zHB4QJAM3_ejd);
+        t = Math.Min(a.StartNode.xjv.Z,
+                a.EndNode.xjv.Z);
         // Bottom is kept above the minimum height and half a brace height.
         if (t < d)
             t = d;
         if (t < 0.5f * o)
             t = 0.5f * o;
-        w = Math.Max(a.StartNode.xjv.dje_zHB4QJAM3_ejd,
-                a.EndNode.xjv.dje_zHB4QJAM3_ejd) - 0.5f * o;
+        w = Math.Max(a.StartNode.xjv.Z,
+                a.EndNode.xjv.Z) - 0.5f * o;
         // Bottom is clamped to the top, so the range can shrink to zero but never invert.
         if (t > w)
             t = w;

@@ -78,16 +78,16 @@ internal static class CoreExtensions
     /// </summary>
     public static string ToFormattedString(this Vector32 a, string b)
     {
-        return a.X.ToString(b) + "," + a.Y.ToString(b) + "," + a.dje_zHB4QJAM3_ejd.ToString(b);
+        return a.X.ToString(b) + "," + a.Y.ToString(b) + "," + a.Z.ToString(b);
     }
 
     public static Vector32 ToFloat(this Point3D a)
     {
-        return new Vector32((float)a.X, (float)a.Y, (float)a.dje_zHB4QJAM3_ejd);
+        return new Vector32((float)a.X, (float)a.Y, (float)a.Z);
     }
     public static Point3D ToDouble(this Vector32 a)
     {
-        return new Point3D(a.X, a.Y, a.dje_zHB4QJAM3_ejd);
+        return new Point3D(a.X, a.Y, a.Z);
     }
     /// <summary>
     /// Double-precision 2D vector to Vector2
@@ -148,7 +148,7 @@ internal static class CoreExtensions
         // vectors.
         const float num = 0.0001f;
 
-        return Math.Abs(a.X - b.X) < num && Math.Abs(a.Y - b.Y) < num && Math.Abs(a.dje_zHB4QJAM3_ejd - b.dje_zHB4QJAM3_ejd) < num;
+        return Math.Abs(a.X - b.X) < num && Math.Abs(a.Y - b.Y) < num && Math.Abs(a.Z - b.Z) < num;
     }
 
     public static bool HasNaN(this Vector32 a)
@@ -156,7 +156,7 @@ internal static class CoreExtensions
         // Returns true if any of the three components is NaN.
         if (!float.IsNaN(a.X) && !float.IsNaN(a.Y))
         {
-            return float.IsNaN(a.dje_zHB4QJAM3_ejd);
+            return float.IsNaN(a.Z);
         }
 
         return true;

@@ -39,7 +39,7 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
 
         Matrix42 rotation = Matrix42.rqj(Vector32.Up2, c2 - c1, Vector32.None2);
 
-        Matrix42 translation = Matrix42.rqp(c1.X, c1.Y, c1.dje_zHB4QJAM3_ejd);
+        Matrix42 translation = Matrix42.rqp(c1.X, c1.Y, c1.Z);
 
         // The order is scale, then rotate Up2 onto c2 - c1, then move to c1. Scaling after the
         // rotation would stretch along the wrong axis.
@@ -641,7 +641,7 @@ internal sealed class AdditiveManufacturingExporter : FileOperationBase
                 {
                     X = vertex.X,
                     Y = vertex.Y,
-                    Z = vertex.dje_zHB4QJAM3_ejd
+                    Z = vertex.Z
                 }
             });
         }

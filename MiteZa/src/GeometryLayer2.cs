@@ -507,10 +507,10 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
                 {
                     max.VectorX = Math.Max(point.VectorX, max.VectorX);
                     max.VectorY = Math.Max(point.VectorY, max.VectorY);
-                    max.dje_zHB4QJAM3_ejd = Math.Max(layer.Key, max.dje_zHB4QJAM3_ejd);
+                    max.Z = Math.Max(layer.Key, max.Z);
                     min.VectorX = Math.Min(point.VectorX, min.VectorX);
                     min.VectorY = Math.Min(point.VectorY, min.VectorY);
-                    min.dje_zHB4QJAM3_ejd = Math.Min(layer.Key, min.dje_zHB4QJAM3_ejd);
+                    min.Z = Math.Min(layer.Key, min.Z);
                 }
                 SetOffset(GetOffset() + points.Length);
             }
@@ -522,13 +522,13 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
             // at 0, and half of that otherwise.
             if (GetLayers().Keys.First() == 0)
             {
-                min.dje_zHB4QJAM3_ejd = 0;
-                max.dje_zHB4QJAM3_ejd += PrintSession.GetCurrentPrintProfile().atih();
+                min.Z = 0;
+                max.Z += PrintSession.GetCurrentPrintProfile().atih();
             }
             else
             {
-                min.dje_zHB4QJAM3_ejd = 0;
-                max.dje_zHB4QJAM3_ejd += 0.5f * PrintSession.GetCurrentPrintProfile().atih();
+                min.Z = 0;
+                max.Z += 0.5f * PrintSession.GetCurrentPrintProfile().atih();
             }
         }
         SetBounds(new BoundingBox3(min, max));

@@ -140,7 +140,7 @@ internal abstract class ImporterBase : StyledControl
 					float doubleArea = cross.avaf();
 					// Dot product of the face normal with a vertex, i.e. the signed distance of
 					// the triangle's plane from the origin.
-					float height = normal.X * v0.X + normal.Y * v0.Y + normal.dje_zHB4QJAM3_ejd * v0.dje_zHB4QJAM3_ejd;
+					float height = normal.X * v0.X + normal.Y * v0.Y + normal.Z * v0.Z;
 					// Triangles with a NaN area or distance are left out of both sums instead of
 					// turning the totals into NaN.
 					if (!float.IsNaN(doubleArea) && !float.IsNaN(height))
@@ -332,7 +332,7 @@ internal abstract class ImporterBase : StyledControl
 		Vector32 partSize = part.GetChildren().First().GetBounds().Size();
 		float minimumSize = 5.5f;
 		// A part that exceeds the build box on any single axis counts as too large.
-		if (partSize.X > buildSize.X || partSize.Y > buildSize.Y || partSize.dje_zHB4QJAM3_ejd > buildSize.dje_zHB4QJAM3_ejd)
+		if (partSize.X > buildSize.X || partSize.Y > buildSize.Y || partSize.Z > buildSize.Z)
 		{
 			if (PrintSession.GetAppSettings().AutoScaleOnImport || autoScaleAccepted)
 			{
@@ -362,18 +362,18 @@ internal abstract class ImporterBase : StyledControl
 				return true;
 			}
 		}
-		else if (partSize.X < minimumSize && partSize.Y < minimumSize && partSize.dje_zHB4QJAM3_ejd < minimumSize)
+		else if (partSize.X < minimumSize && partSize.Y < minimumSize && partSize.Z < minimumSize)
 		{
 			if (!AppBootstrap.GetLogger().Confirm(ResourceStrings.GetString088(), ResourceStrings.GetString087()))
 			{
 				return false;
 			}
 			Vector32 center = part.GetBoundingBox().Center();
-			float bottom = part.GetBoundingBox().GetMin().dje_zHB4QJAM3_ejd;
+			float bottom = part.GetBoundingBox().GetMin().Z;
 			float inch = 25.4f;
 			// Computes where the lowest point lands after scaling by 25.4 around the centre, so
 			// the part can then be shifted to sit at z = 0.
-			float scaledBottom = Vector32.avbc(new Vector32(0f, 0f, bottom), Matrix42.rqq(inch, inch, inch, center)).dje_zHB4QJAM3_ejd;
+			float scaledBottom = Vector32.avbc(new Vector32(0f, 0f, bottom), Matrix42.rqq(inch, inch, inch, center)).Z;
 			part.TransformChildren(inch, inch, inch, center);
 			// Moves the scaled part so its centre is at x, y = 0 and its new bottom at z = 0.
 			part.ScaleChildren(0f - center.X, 0f - center.Y, 0f - scaledBottom);
@@ -414,7 +414,7 @@ internal abstract class ImporterBase : StyledControl
 		QuadNode footprint = new QuadNode(box.GetMin().avbg(), box.GetMax().avbg());
 		// Offset that centres the footprint on the origin in x and y and drops the lowest point to
 		// z = 0.
-		Vector32 toOrigin = new Vector32(0f - footprint.Center.X, 0f - footprint.Center.Y, 0f - box.GetMin().dje_zHB4QJAM3_ejd);
+		Vector32 toOrigin = new Vector32(0f - footprint.Center.X, 0f - footprint.Center.Y, 0f - box.GetMin().Z);
 		switch (placement)
 		{
 		case ImportPartPlacement.Center:
@@ -462,7 +462,7 @@ internal abstract class ImporterBase : StyledControl
 			}
 			else if (part is FLinkedCopy movedCopy)
 			{
-				movedCopy.ScaleChildren(offset.X, offset.Y, offset.dje_zHB4QJAM3_ejd);
+				movedCopy.ScaleChildren(offset.X, offset.Y, offset.Z);
 			}
 		}
 		return footprint;

@@ -107,7 +107,7 @@ internal sealed class ObjExporter : FileOperationBase {
             writer.WriteLine(StringPool.GetString(313567147)
                              + point.X.ToString(CultureInfo.InvariantCulture)
                              + StringPool.GetString(313760837) + point.Y.ToString(CultureInfo.InvariantCulture)
-                             + StringPool.GetString(313760837) + point.dje_zHB4QJAM3_ejd.ToString(CultureInfo.InvariantCulture)
+                             + StringPool.GetString(313760837) + point.Z.ToString(CultureInfo.InvariantCulture)
             );
         }
 

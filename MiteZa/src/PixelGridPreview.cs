@@ -120,7 +120,7 @@ internal sealed class PixelGridPreview : BaseGlTexture
 		float num = (centerOnHeight ? (GetHeight2() / 2f) : 0f);
 		// Order is offset, rotate, then translate to the origin, so centring happens in the
 		// label's own frame.
-		transform = Matrix42.rqp(0f, num, 0f) * Matrix42.rqo(rotation * MathUtil.DegToRad) * Matrix42.rqp(position.X, position.Y, position.dje_zHB4QJAM3_ejd);
+		transform = Matrix42.rqp(0f, num, 0f) * Matrix42.rqo(rotation * MathUtil.DegToRad) * Matrix42.rqp(position.X, position.Y, position.Z);
 		Bind(true);
 		AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(left * transform);
 		Unbind();

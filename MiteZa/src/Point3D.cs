@@ -45,8 +45,6 @@ public struct Point3D : IEquatable<Point3D>
 
     public double Amount { get => Z; set => Z = value; }
 
-    public double dje_zHB4QJAM3_ejd { get => Z; set => Z = value; }
-
     public static readonly Point3D Zero = new Point3D(0.0, 0.0, 0.0);
 
     public static readonly Point3D Empty = Zero;

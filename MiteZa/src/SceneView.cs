@@ -780,7 +780,7 @@ internal sealed class SceneView
 			PickBuffer().MarkDirty();
 		}
 		ColorValue background = SkiaHelpers.ToHsla(UiTheme.GetBackgroundColor());
-		AppBootstrap.GetDeviceService().__n50d548ef607577540e08dead(background.X, background.Y, background.dje_zHB4QJAM3_ejd, 1f);
+		AppBootstrap.GetDeviceService().__n50d548ef607577540e08dead(background.X, background.Y, background.Z, 1f);
 		AppBootstrap.GetDeviceService().GlClear(StateFlag.ColorBufferBit | StateFlag.DepthBufferBit | StateFlag.StencilBufferBit);
 		BuildOverlayRenderer.DrawBed(GetWidth(), GetHeight());
 		if (!UiTheme.auxiliaryFlag2)
@@ -910,7 +910,7 @@ internal sealed class SceneView
 			ColorValue lowerMarker = PrintSession.LowerSliceMarker;
 			ColorValue upperMarker = PrintSession.UpperSliceMarker;
 			// The eye is below the lower slice height: draw with only the lower marker active.
-			if (PrintSession.SliceTop.dje_zHB4QJAM3_ejd < PrintSession.LowerSliceZ)
+			if (PrintSession.SliceTop.Z < PrintSession.LowerSliceZ)
 			{
 				PrintSession.DisableSliceMarkers();
 				PrintSession.HasUpperSlice = false;
@@ -918,7 +918,7 @@ internal sealed class SceneView
 				DrawSectionPass(a, drawPreview, drawAfter);
 			}
 			// The eye is above the upper slice height: draw with only the upper marker active.
-			if (PrintSession.SliceTop.dje_zHB4QJAM3_ejd > PrintSession.UpperSliceZ)
+			if (PrintSession.SliceTop.Z > PrintSession.UpperSliceZ)
 			{
 				PrintSession.DisableSliceMarkers();
 				PrintSession.HasLowerSlice = false;
@@ -1624,7 +1624,7 @@ internal sealed class SceneView
 			Vector32 normal = triangle.GetNormal();
 			if (PrintSession.GetAppSettings().LiveSupportHelp)
 			{
-				PrintSession.UnsetZ = value.dje_zHB4QJAM3_ejd;
+				PrintSession.UnsetZ = value.Z;
 				// The tolerance grows with eye distance relative to machine width. For example, a
 				// distance of 400 on a 200-wide machine gives 400 / 200 × 0.05 = 0.1.
 				PrintSession.SliceTolerance = (PrintSession.SliceTop - value).avaf() / PrintSession.GetCurrentMachine().SizeX * 0.05f;
@@ -2117,11 +2117,11 @@ internal sealed class SceneView
 				{
 					// In orthographic mode push/pull zooms the projection instead of moving the
 					// eye, and z translation is dropped.
-					if (PrintSession.SupportMode == ViewMode2.Orthographic && translation.dje_zHB4QJAM3_ejd != 0f)
+					if (PrintSession.SupportMode == ViewMode2.Orthographic && translation.Z != 0f)
 					{
 						float zoom = 1f + speed * (siEvent.arpy().arqg()[2] / 10000f) * Math.Max(PrintSession.ScaleY, 1f);
 						PrintSession.ScaleY *= zoom;
-						translation.dje_zHB4QJAM3_ejd = 0f;
+						translation.Z = 0f;
 					}
 					Matrix42 move = Matrix42.rqp(translation);
 					PrintSession.SetBaseTransform(Matrix42.rrc(PrintSession.GetBaseTransform(), move));
@@ -2207,7 +2207,7 @@ internal sealed class SceneView
 		// depth 0..1 maps to −1..1.
 		clip.X = (a.X - (float)array[0]) / (float)array[2] * 2f - 1f;
 		clip.Y = 1f - (a.Y - (float)array[1]) / (float)array[3] * 2f;
-		clip.dje_zHB4QJAM3_ejd = a.dje_zHB4QJAM3_ejd * 2f - 1f;
+		clip.Z = a.Z * 2f - 1f;
 		clip.dje_zV46EEA6K_ejd = 1f;
 		Matrix42 viewMatrix = PrintSession.GetBaseTransform();
 		Matrix42 projectionMatrix = PrintSession.GetAuxTransform();
@@ -2221,7 +2221,7 @@ internal sealed class SceneView
 		}
 		ColorValue world = ColorValue.avho(clip, Matrix42.rpt(Matrix42.rrc(viewMatrix, projectionMatrix)));
 		// Divides by w to leave homogeneous space.
-		return new Vector32(world.X, world.Y, world.dje_zHB4QJAM3_ejd) / world.dje_zV46EEA6K_ejd;
+		return new Vector32(world.X, world.Y, world.Z) / world.dje_zV46EEA6K_ejd;
 	}
 
 	public ValueRange UpdatePickRay(SKPointI pt, Matrix42? projection = null, Matrix42? view = null)

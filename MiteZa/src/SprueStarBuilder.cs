@@ -66,7 +66,7 @@ internal sealed class SprueStarBuilder : AttachedLine, IPersistable
     {
         ClearAll();
         var setting = (FSprueStarInternalSettings)tdm();
-        var vc = new Vector32(listgeometry.Average(io => io.X), listgeometry.Average(io => io.Y), listgeometry.Average(io => io.dje_zHB4QJAM3_ejd));
+        var vc = new Vector32(listgeometry.Average(io => io.X), listgeometry.Average(io => io.Y), listgeometry.Average(io => io.Z));
         var fly = new TraceSegment(tdo(), NodeKind2.mid, vc, setting.DiameterJoint, 0, NodeFlag.xyz, 1);
         foreach (var item in listgeometry)
         {

@@ -345,7 +345,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                 // Gap between the model's lowest bounding-box Z and the requested height above the
                 // base. For example, base 0, amount 5 and a model bottom at 3 gives 2, so the
                 // model is moved. Gaps under 0.001 are treated as already aligned.
-                float num = GetCurrentObject().GetBaseHeight() + GetProfile().PlaceAboveBaseAmount - GetCurrentObject().GetBoundingBox().aeez().dje_zHB4QJAM3_ejd;
+                float num = GetCurrentObject().GetBaseHeight() + GetProfile().PlaceAboveBaseAmount - GetCurrentObject().GetBoundingBox().aeez().Z;
                 if (GetProfile().PlaceAboveBase && Abs(num) > 0.001f)
                 {
                     // The orthographic flag is set only for the duration of the height offset and
@@ -731,7 +731,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
             {
                 array[i] = true;
                 // The negated comparison also lets a NaN component through as critical.
-                if (!(GetSurfacePoints()[i].dje_zHB4QJAM3_ejd > criticalCosine))
+                if (!(GetSurfacePoints()[i].Z > criticalCosine))
                 {
                     FoldableMesh.RegionInfo item = GetMeshModel().FloodRegion(i, array, -2f, criticalCosine, maximumAngle, GetSurfacePoints(), GetSurfaceNormals());
                     if (!(item.Area < minimumArea))
@@ -772,7 +772,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
             if (!array[i])
             {
                 array[i] = true;
-                if (!(GetSurfacePoints()[i].dje_zHB4QJAM3_ejd > nonCriticalCosine) && !(GetSurfacePoints()[i].dje_zHB4QJAM3_ejd < criticalCosine))
+                if (!(GetSurfacePoints()[i].Z > nonCriticalCosine) && !(GetSurfacePoints()[i].Z < criticalCosine))
                 {
                     FoldableMesh.RegionInfo item = GetMeshModel().FloodRegion(i, array, criticalCosine, nonCriticalCosine, maximumAngle, GetSurfacePoints(), GetSurfaceNormals());
                     if (!(item.Area < minimumArea))
@@ -1182,7 +1182,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         {
             for (int j = 0; j < num3; j++)
             {
-                array[i * num3 + j] = new FrameOutliner(position + new Vector32((float)j * num2, (float)i * num2, 0f), new Vector32(num2, num2, size.dje_zHB4QJAM3_ejd));
+                array[i * num3 + j] = new FrameOutliner(position + new Vector32((float)j * num2, (float)i * num2, 0f), new Vector32(num2, num2, size.Z));
             }
         }
         foreach (SupportPoint item in points)
@@ -1447,10 +1447,10 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
             }
             variables.X = item.WorldPosition.X;
             variables.Y = item.WorldPosition.Y;
-            variables.Z = item.WorldPosition.dje_zHB4QJAM3_ejd;
+            variables.Z = item.WorldPosition.Z;
             variables.nX = item.WorldDirection.X;
             variables.nY = item.WorldDirection.Y;
-            variables.nZ = item.WorldDirection.dje_zHB4QJAM3_ejd;
+            variables.nZ = item.WorldDirection.Z;
             variables.PointType = (int)item.PointType;
             expression.AddSource(variables);
             if (expression.GetLastValue() < 0f)
@@ -1473,7 +1473,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         linker.Spacing = GetSupportDiameterTop();
         linker.SpacingSquared = linker.Spacing * linker.Spacing;
         linker.MaxDistanceSquared = linker.SpacingSquared;
-        linker.Buckets = BuildBuckets(GetCurrentObject().supportModel.GetShapes().Where((SupportPoint a) => a.IsEnabled && a.PointType != LineStyle.Manual).OrderBy((SupportPoint a) => a.WorldPosition.dje_zHB4QJAM3_ejd).ToList());
+        linker.Buckets = BuildBuckets(GetCurrentObject().supportModel.GetShapes().Where((SupportPoint a) => a.IsEnabled && a.PointType != LineStyle.Manual).OrderBy((SupportPoint a) => a.WorldPosition.Z).ToList());
 
         ParallelHelper.ParallelFor(true, 0, linker.Buckets.Length, new Action<int, ParallelLoopState>(linker.LinkBucket));
     }
@@ -1500,7 +1500,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         {
             for (int j = 0; j < num3; j++)
             {
-                array[i * num3 + j] = new FrameOutliner(position + new Vector32((float)j * num2, (float)i * num2, 0f), new Vector32(num2, num2, size.dje_zHB4QJAM3_ejd));
+                array[i * num3 + j] = new FrameOutliner(position + new Vector32((float)j * num2, (float)i * num2, 0f), new Vector32(num2, num2, size.Z));
             }
         }
         foreach (SupportPoint item in points)
@@ -1541,7 +1541,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         /// </summary>
         internal void BuildGrid()
         {
-            float byteClipping = Max(Bounds.X, Max(Bounds.Y, Bounds.dje_zHB4QJAM3_ejd));
+            float byteClipping = Max(Bounds.X, Max(Bounds.Y, Bounds.Z));
             int num = 150;
             float num2 = Owner.GetSupportDiameterTop();
             float num3 = MathUtil.Clamp(byteClipping / num, 0.75f * num2, num2 * 3f);
@@ -1580,7 +1580,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         {
             if (point.IsEnabled)
             {
-                if (Abs(point.WorldPosition.dje_zHB4QJAM3_ejd - this.Anchor.WorldPosition.dje_zHB4QJAM3_ejd) < this.Linker.Spacing)
+                if (Abs(point.WorldPosition.Z - this.Anchor.WorldPosition.Z) < this.Linker.Spacing)
                 {
                     if (Abs(point.WorldPosition.X - this.Anchor.WorldPosition.X) < this.Linker.Spacing)
                     {
@@ -1690,7 +1690,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                             {
                                 if (item2.Id.Equals(matcher.Anchor.Id) && !matcher.Anchor.Id.Equals(Empty))
                                 {
-                                    if (matcher.Anchor.WorldPosition.dje_zHB4QJAM3_ejd > item2.WorldPosition.dje_zHB4QJAM3_ejd)
+                                    if (matcher.Anchor.WorldPosition.Z > item2.WorldPosition.Z)
                                     {
                                         matcher.Anchor.SetColorCode(ColorCode.SameGroup);
                                     }
@@ -1716,7 +1716,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                             {
                                 item2.SetColorCode(ColorCode.NonCreaseNeighbour);
                             }
-                            else if (matcher.Anchor.WorldPosition.dje_zHB4QJAM3_ejd > item2.WorldPosition.dje_zHB4QJAM3_ejd)
+                            else if (matcher.Anchor.WorldPosition.Z > item2.WorldPosition.Z)
                             {
                                 matcher.Anchor.SetColorCode(ColorCode.HigherNeighbour);
                             }

@@ -180,7 +180,7 @@ public sealed class SupportPoint : IPersistable, IPickable {
         // A point more than ten times the machine size from the origin on any axis is disabled and
         // logged; for SizeX 200 the limit is 2000.
         if (Math.Abs(WorldPosition.X) > 10f * a.SizeX || Math.Abs(WorldPosition.Y) > 10f * a.SizeY ||
-            Math.Abs(WorldPosition.dje_zHB4QJAM3_ejd) > 10f * a.SizeZ)
+            Math.Abs(WorldPosition.Z) > 10f * a.SizeZ)
         {
             IsEnabled = false;
             DebugDraw.LogDebugOutput(StringPool.GetString(313572096) + WorldPosition);

@@ -63,7 +63,7 @@ internal sealed class TipBeamBuilder : AttachedLine, IPersistable
         }
 
         // If several points share the top height, IndexOf picks the first equal one.
-        Vector32 top = tipPoints.OrderByDescending(p => p.dje_zHB4QJAM3_ejd).FirstOrDefault();
+        Vector32 top = tipPoints.OrderByDescending(p => p.Z).FirstOrDefault();
         int topIndex = tipPoints.IndexOf(top);
         Vector32 topNormal = tipNormals[topIndex];
         List<Vector32> otherPoints = new List<Vector32>();
@@ -118,7 +118,7 @@ internal sealed class TipBeamBuilder : AttachedLine, IPersistable
 
         // The junction sits spread units above the centroid of the other points, so wider layouts
         // get a higher junction.
-        Vector32 junction = new Vector32(otherPoints.Average(p => p.X), otherPoints.Average(p => p.Y), otherPoints.Average(p => p.dje_zHB4QJAM3_ejd)) + new Vector32(0f, 0f, spread);
+        Vector32 junction = new Vector32(otherPoints.Average(p => p.X), otherPoints.Average(p => p.Y), otherPoints.Average(p => p.Z)) + new Vector32(0f, 0f, spread);
         BeamNode topNode = new BeamNode(NodeKind.Contact, ref topContact, settings.DiameterTop);
         BeamNode junctionNode = new BeamNode(NodeKind.Junction, ref junction, settings.DiameterMiddle);
         nodes.Add(topNode);

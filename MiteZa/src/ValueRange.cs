@@ -15,7 +15,7 @@ public struct ValueRange {
         this.inverseStep = new Vector32(
             1.0f / this.step.X,
             1.0f / this.step.Y,
-            1.0f / this.step.dje_zHB4QJAM3_ejd);
+            1.0f / this.step.Z);
     }
 
     /// <summary>
@@ -28,6 +28,6 @@ public struct ValueRange {
     public void Evaluate(float t, out Vector32 aOut) {
         aOut.X = this.origin.X + t * this.step.X;
         aOut.Y = this.origin.Y + t * this.step.Y;
-        aOut.Z = this.origin.dje_zHB4QJAM3_ejd + t * this.step.dje_zHB4QJAM3_ejd;
+        aOut.Z = this.origin.Z + t * this.step.Z;
     }
 }

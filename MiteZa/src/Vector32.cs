@@ -94,8 +94,6 @@ public struct Vector32 : IEquatable<Vector32>
 
     public float VectorZ { get => Z; set => Z = value; }
 
-    public float dje_zHB4QJAM3_ejd { get => Z; set => Z = value; }
-
     public float x { get => X; set => X = value; }
 
     public float y { get => Y; set => Y = value; }

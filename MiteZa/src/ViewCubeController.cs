@@ -98,8 +98,8 @@ internal sealed class ViewCubeController
         {
             // The shadow is only drawn while the view looks down from above, i.e. when the eye's z
             // difference is positive.
-            if (ShadowSprite != null && PrintSession.SliceTop.dje_zHB4QJAM3_ejd
-                - PrintSession.MinPoint.dje_zHB4QJAM3_ejd > 0f)
+            if (ShadowSprite != null && PrintSession.SliceTop.Z
+                - PrintSession.MinPoint.Z > 0f)
             {
                 ShadowSprite.Bind(true);
                 AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(Matrix42.rqq(1.4f) * Matrix42.rqp(0f, 0f, -0.6f));
@@ -254,7 +254,7 @@ internal sealed class ViewCubeController
             Matrix42 transform = Matrix42.rqq(labelWidth, labelHeight, 1f)
                 * Matrix42.rqm(90f * MathUtil.DegToRad)
                 * Matrix42.rqo(angle)
-                * Matrix42.rqp(position.X, position.Y, position.dje_zHB4QJAM3_ejd);
+                * Matrix42.rqp(position.X, position.Y, position.Z);
             sprite.Bind(true);
             AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(transform);
             sprite.Unbind();

@@ -546,7 +546,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 
 	public override void Reset()
 	{
-		if (!PrintSession.IsModified && !(PrintSession.ViewSize.dje_zHB4QJAM3_ejd < 0f))
+		if (!PrintSession.IsModified && !(PrintSession.ViewSize.Z < 0f))
 		{
 			base.Reset();
 		}
