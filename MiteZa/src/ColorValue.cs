@@ -51,8 +51,6 @@ public struct ColorValue : IEquatable<ColorValue>
 
     public float VectorW { get => W; set => W = value; }
 
-    public float dje_zV46EEA6K_ejd { get => W; set => W = value; }
-
     public float R { get => X; set => X = value; }
 
     public float G { get => Y; set => Y = value; }

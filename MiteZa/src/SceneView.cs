@@ -2208,7 +2208,7 @@ internal sealed class SceneView
 		clip.X = (a.X - (float)array[0]) / (float)array[2] * 2f - 1f;
 		clip.Y = 1f - (a.Y - (float)array[1]) / (float)array[3] * 2f;
 		clip.Z = a.Z * 2f - 1f;
-		clip.dje_zV46EEA6K_ejd = 1f;
+		clip.W = 1f;
 		Matrix42 viewMatrix = PrintSession.GetBaseTransform();
 		Matrix42 projectionMatrix = PrintSession.GetAuxTransform();
 		if (view.HasValue)
@@ -2221,7 +2221,7 @@ internal sealed class SceneView
 		}
 		ColorValue world = ColorValue.avho(clip, Matrix42.rpt(Matrix42.rrc(viewMatrix, projectionMatrix)));
 		// Divides by w to leave homogeneous space.
-		return new Vector32(world.X, world.Y, world.Z) / world.dje_zV46EEA6K_ejd;
+		return new Vector32(world.X, world.Y, world.Z) / world.W;
 	}
 
 	public ValueRange UpdatePickRay(SKPointI pt, Matrix42? projection = null, Matrix42? view = null)
@@ -2237,7 +2237,7 @@ internal sealed class SceneView
 	public Vector32 ScreenToPlane(Vector32 p)
 	{
 		ColorValue projected = ColorValue.avho(ColorValue.avho(new ColorValue(p, 1f), PrintSession.GetBaseTransform()), PrintSession.GetAuxTransform());
-		return projected.avin() / projected.dje_zV46EEA6K_ejd;
+		return projected.avin() / projected.W;
 	}
 
 	public Vector2 ProjectToScreen(Vector32 p)

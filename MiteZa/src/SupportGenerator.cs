@@ -599,7 +599,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
         if (rayCasting.Intersect(ref input, ref next, 0f, raycastBuffer))
         {
             // The buffer is sorted by the absolute hit value, so the closest hit is taken first.
-            raycastBuffer = raycastBuffer.OrderBy((ColorValue p) => System.Math.Abs(p.dje_zV46EEA6K_ejd)).ToList();
+            raycastBuffer = raycastBuffer.OrderBy((ColorValue p) => System.Math.Abs(p.W)).ToList();
             if (raycastBuffer.Count > 0)
             {
                 ColorValue hit = raycastBuffer[0];
@@ -639,7 +639,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
             array[i].VectorY = System.Math.Abs(pixelRay * 1.5f);
             if (castRay.Intersect(ref next, ref next2, 0f, list))
             {
-                list = list.OrderBy((ColorValue p) => System.Math.Abs(p.dje_zV46EEA6K_ejd)).ToList();
+                list = list.OrderBy((ColorValue p) => System.Math.Abs(p.W)).ToList();
                 if (list.Count > 0)
                 {
                     ColorValue hit = list[0];

@@ -915,7 +915,7 @@ public sealed class VolumeMesher {
         // Hits are ordered by distance along the ray, since the sign only encodes direction.
         IOrderedEnumerable<ColorValue> ordered = System.Linq.Enumerable.OrderBy(hits, hit => {
             var current = hit;
-            float distance = Math.Abs(current.dje_zV46EEA6K_ejd);
+            float distance = Math.Abs(current.W);
             return distance;
         });
         hits = System.Linq.Enumerable.ToList(ordered);
@@ -923,7 +923,7 @@ public sealed class VolumeMesher {
         Vector32 segmentStart = start;
         // When the first crossing leads from inside to outside, the start point is already inside.
         // The inside segment then begins at that crossing.
-        if (hits[0].dje_zV46EEA6K_ejd < 0f) {
+        if (hits[0].W < 0f) {
             segmentStart = hits[0].avin();
             hits.RemoveAt(0);
         }
