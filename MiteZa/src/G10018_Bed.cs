@@ -177,7 +177,7 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
         Vector32[] crossVetices = { new Vector32(0f, -widthmult, length), new Vector32(width1, -widthmult, length), new Vector32(width1, widthmult, length), new Vector32(0f, widthmult, length), new Vector32(0f, -widthmult, 1f - length), new Vector32(width2, -widthmult, 1f - length), new Vector32(width2, widthmult, 1f - length), new Vector32(0f, widthmult, 1f - length) };
         int[,] tris = { { 0, 2, 1 }, { 0, 3, 2 }, { 4, 5, 6 }, { 4, 6, 7 }, { 0, 1, 4 }, { 1, 5, 4 }, { 1, 2, 5 }, { 2, 6, 5 }, { 3, 6, 2 }, { 3, 7, 6 }, { 0, 4, 7 }, { 0, 7, 3 } };
 
-        Vector32[] normals = { -Vector32.Up2, -Vector32.Up2, Vector32.Up2, Vector32.Up2, -Vector32.Front, -Vector32.Front, Vector32.dje_zU3QLF8JZ_ejd, Vector32.dje_zU3QLF8JZ_ejd, Vector32.Front, Vector32.Front, -Vector32.dje_zU3QLF8JZ_ejd, -Vector32.dje_zU3QLF8JZ_ejd };
+        Vector32[] normals = { -Vector32.Up2, -Vector32.Up2, Vector32.Up2, Vector32.Up2, -Vector32.Front, -Vector32.Front, Vector32.UnitX, Vector32.UnitX, Vector32.Front, Vector32.Front, -Vector32.UnitX, -Vector32.UnitX };
 
 
         for (int n = 0; n < num; n++)

@@ -173,7 +173,7 @@ internal struct LightBeam
 
   public Tuple<Vector32, Vector32> FindBounds()
   {
-    Vector32 t1 = Vector32.avau(Vector32.dje_zU3QLF8JZ_ejd, this.GetDirection());
+    Vector32 t1 = Vector32.avau(Vector32.UnitX, this.GetDirection());
     Vector32 t2 = t1.avah();
     // The second axis is built from t2, so t2 must be computed before it and the order cannot be
     // swapped.

@@ -258,7 +258,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
     {
         PlaneDirection direction = directionGroup.GetSelectedEnum();
         // When the direction is neither Z, Y nor Custom, this starting vector is returned.
-        Vector32 normal = Vector32.dje_zU3QLF8JZ_ejd;
+        Vector32 normal = Vector32.UnitX;
         if (direction == PlaneDirection.Z)
         {
             normal = Vector32.Up2;

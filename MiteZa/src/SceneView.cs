@@ -487,13 +487,13 @@ internal sealed class SceneView
 		axisLine.SetPoints(new Vector32[2]
 		{
 			Vector32.None2,
-			Vector32.dje_zU3QLF8JZ_ejd
+			Vector32.UnitX
 		});
 		edgeMesh = new WireframeRenderer(StringPool.GetString(313614398));
 		edgeMesh.BuildEdgeMesh(new Vector32[2]
 		{
 			Vector32.None2,
-			Vector32.dje_zU3QLF8JZ_ejd
+			Vector32.UnitX
 		}, null);
 		cylinder = new BufferedMesh(0f, StringPool.GetString(313614371));
 		cylinder.BuildCylinder(10);

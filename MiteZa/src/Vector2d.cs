@@ -45,10 +45,6 @@ public struct Vector2d : IEquatable<Vector2d>
 
     public static readonly Vector2d UnitY = new Vector2d(0.0, 1.0);
 
-    public static readonly Vector2d dje_zU3QLF8JZ_ejd = UnitX;
-
-    public static readonly Vector2d dje_z7UAX3JJQ_ejd = UnitY;
-
     public double this[int index]
     {
         get

@@ -333,7 +333,7 @@ internal sealed class ViewCubeController
                                 Matrix42.rqm(180f * MathUtil.DegToRad)
                                 * Matrix42.rqp(0f, 0f, -0.5f)));
 
-        faces.Add(new ToolbarIcon(-Vector32.dje_zU3QLF8JZ_ejd,
+        faces.Add(new ToolbarIcon(-Vector32.UnitX,
                                 ResourceStrings.ResourceText013(),
                                 13u,
                                 new List<uint>() { 26, 30, 23, 22 },
@@ -342,7 +342,7 @@ internal sealed class ViewCubeController
                                 * Matrix42.rqo(-90f * MathUtil.DegToRad)
                                 * Matrix42.rqp(-0.5f, 0f, 0f)));
 
-        faces.Add(new ToolbarIcon(Vector32.dje_zU3QLF8JZ_ejd,
+        faces.Add(new ToolbarIcon(Vector32.UnitX,
                                 ResourceStrings.ResourceString313700550(),
                                 14u,
                                 new List<uint>() { 24, 28, 25, 20 },

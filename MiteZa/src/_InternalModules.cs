@@ -18,7 +18,7 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
         SecondColumn = new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(secondX, secondY);
     }
 
-    public static readonly Matrix2x22 Identity = new Matrix2x22(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.dje_zU3QLF8JZ_ejd, dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.dje_z7UAX3JJQ_ejd);
+    public static readonly Matrix2x22 Identity = new Matrix2x22(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.UnitX, dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.UnitY);
     public static readonly Matrix2x22 Zero = new Matrix2x22(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.dje_zUW4BXDKL_ejd, dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.dje_zUW4BXDKL_ejd);
     /// <summary>
     /// Example: columns (1,2) and (3,4) give 1*4 - 2*3 = -2.
