@@ -69,8 +69,6 @@ public struct ColorValue : IEquatable<ColorValue>
 
     public static readonly ColorValue None2 = new ColorValue(0f, 0f, 0f, 0f);
 
-    public static readonly ColorValue dje_zUW4BXDKL_ejd = None2;
-
     public static readonly ColorValue Default = None2;
 
     public static readonly ColorValue One = new ColorValue(1f, 1f, 1f, 1f);

@@ -183,7 +183,7 @@ internal static class CoreExtensions
         // The angle is in degrees, and a positive value rotates counterclockwise using the
         // standard 2D rotation matrix.
         double num = MathUtil.DegToRad * howMuch;
-        dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd result = dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.dje_zUW4BXDKL_ejd;
+        dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd result = dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.Zero;
         result.X = a.X * Math.Cos(num) - a.Y * Math.Sin(num);
         result.Y = a.X * Math.Sin(num) + a.Y * Math.Cos(num);
         return result;

@@ -59,7 +59,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
         dotRadius = a; // set dot radius
         horizontalInterval = 1.5f * a; // horizontal base interval
         verticalInterval = (float)Math.Sqrt(3) * a; // vertical base interval
-        dotShape = GeometryHelpers.GenerateCirclePoints(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.dje_zUW4BXDKL_ejd, dotRadius - d / 2, 6, false);
+        dotShape = GeometryHelpers.GenerateCirclePoints(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.Zero, dotRadius - d / 2, 6, false);
         halfVerticalInterval = verticalInterval / 2; // half the height of the hexagon
     }
     /// <summary>

@@ -144,7 +144,7 @@ internal sealed class LayerStack
     {
         List<SlicedLayer> remaining = layers.Where(l => l.GetOuterContour().Count > 0).ToList();
         List<SlicedLayer> sorted = layers.Where(l => l.GetOuterContour().Count == 0).ToList();
-        Vector64 position = Vector64.dje_zUW4BXDKL_ejd;
+        Vector64 position = Vector64.Zero;
         while (remaining.Count > 0)
         {
             SlicedLayer next = remaining.OrderBy(l => (l.GetOuterContour()[0] - position).aupb()).First();

@@ -914,7 +914,7 @@ internal sealed class SceneView
 			{
 				PrintSession.DisableSliceMarkers();
 				PrintSession.HasUpperSlice = false;
-				PrintSession.UpperSliceMarker = ColorValue.dje_zUW4BXDKL_ejd;
+				PrintSession.UpperSliceMarker = ColorValue.None2;
 				DrawSectionPass(a, drawPreview, drawAfter);
 			}
 			// The eye is above the upper slice height: draw with only the upper marker active.
@@ -922,7 +922,7 @@ internal sealed class SceneView
 			{
 				PrintSession.DisableSliceMarkers();
 				PrintSession.HasLowerSlice = false;
-				PrintSession.LowerSliceMarker = ColorValue.dje_zUW4BXDKL_ejd;
+				PrintSession.LowerSliceMarker = ColorValue.None2;
 				PrintSession.HasUpperSlice = true;
 				PrintSession.UpperSliceMarker = upperMarker;
 				DrawSectionPass(a, drawPreview, drawAfter);

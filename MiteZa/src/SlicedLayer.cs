@@ -452,7 +452,7 @@ internal sealed partial class SlicedLayer
 
 
         int counter = 0;
-        Vector64 lastTangential = Vector64.dje_zUW4BXDKL_ejd; // remembering the last start point from the last outline path to determine customm start based on distance for the next
+        Vector64 lastTangential = Vector64.Zero; // remembering the last start point from the last outline path to determine customm start based on distance for the next
 
         if (GCodeExporter.WallsStartFromInside)
             perimeters.Reverse();

@@ -35,8 +35,6 @@ public struct Vector2d : IEquatable<Vector2d>
 
     public static readonly Vector2d Zero = new Vector2d(0.0, 0.0);
 
-    public static readonly Vector2d dje_zUW4BXDKL_ejd = Zero;
-
     public static readonly Vector2d Default2 = Zero;
 
     public static readonly Vector2d None2 = Zero;

@@ -19,7 +19,7 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     }
 
     public static readonly Matrix2x22 Identity = new Matrix2x22(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.UnitX, dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.UnitY);
-    public static readonly Matrix2x22 Zero = new Matrix2x22(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.dje_zUW4BXDKL_ejd, dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.dje_zUW4BXDKL_ejd);
+    public static readonly Matrix2x22 Zero = new Matrix2x22(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.Zero, dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.Zero);
     /// <summary>
     /// Example: columns (1,2) and (3,4) give 1*4 - 2*3 = -2.
     /// </summary>
