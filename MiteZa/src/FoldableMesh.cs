@@ -1655,15 +1655,15 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         vertexBufferId = gl.__n72bdf62166efe73381eada8f();
         normalBufferId = gl.__n72bdf62166efe73381eada8f();
         gl.GlBindBuffer(BufferTarget.ArrayBuffer, vertexBufferId);
-        gl.GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(positions.Length * Vector32.dje_zVPLQDSMKP2VLHT2_ejd), positions, BufferUsage.StaticDraw);
+        gl.GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(positions.Length * Vector32.SizeInBytes), positions, BufferUsage.StaticDraw);
         gl.GlEnableVertexAttribArray(0);
         // Attribute 0 is position and attribute 1 is normal, both three floats with a stride of
         // one Vector32. The shader bindings depend on this numbering.
-        gl.GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.dje_zVPLQDSMKP2VLHT2_ejd, 0);
+        gl.GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
         gl.GlBindBuffer(BufferTarget.ArrayBuffer, normalBufferId);
-        gl.GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(normals.Length * Vector32.dje_zVPLQDSMKP2VLHT2_ejd), normals, BufferUsage.StaticDraw);
+        gl.GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(normals.Length * Vector32.SizeInBytes), normals, BufferUsage.StaticDraw);
         gl.GlEnableVertexAttribArray(1);
-        gl.GlVertexAttribPointer(1, 3, AttribType.Float, false, Vector32.dje_zVPLQDSMKP2VLHT2_ejd, 0);
+        gl.GlVertexAttribPointer(1, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
         gl.__nbbe8ad0cd5659b36e683aea2(0);
         gl.GlBindBuffer(BufferTarget.ArrayBuffer, 0);
     }

@@ -25,11 +25,11 @@ internal sealed class LineBuffer : RenderItem
         AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(LayoutHandle);
         BoundsHandle = AppBootstrap.GetDeviceService().__n72bdf62166efe73381eada8f();
         AppBootstrap.GetDeviceService().__nf6e8020621577860b630ba86(BufferTarget.ArrayBuffer, BoundsHandle);
-        // Byte size is vertex count times Vector32.dje_zVPLQDSMKP2VLHT2_ejd, the same value used
+        // Byte size is vertex count times Vector32.SizeInBytes, the same value used
         // as the stride below, so the two must stay in step.
-        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new System.IntPtr(this.vertices.Length * Vector32.dje_zVPLQDSMKP2VLHT2_ejd), this.vertices, BufferUsage.StaticDraw);
+        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new System.IntPtr(this.vertices.Length * Vector32.SizeInBytes), this.vertices, BufferUsage.StaticDraw);
         // Slot 0 reads three Float components per vertex, starting at offset 0.
-        AppBootstrap.GetDeviceService().__nca3eea2e884ac5286fd5162b(0, 3, AttribType.Float, false, Vector32.dje_zVPLQDSMKP2VLHT2_ejd, 0);
+        AppBootstrap.GetDeviceService().__nca3eea2e884ac5286fd5162b(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().__nfc3a61e7b52675a3c921a46e(0);
         AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(0);
         AppBootstrap.GetDeviceService().__nf6e8020621577860b630ba86(BufferTarget.ArrayBuffer, 0);

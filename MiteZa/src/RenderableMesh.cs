@@ -102,10 +102,10 @@ internal abstract class RenderableMesh : IResettable
         AppBootstrap.GetDeviceService().GlGenVertexArrays(1, out BufferId);
         AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(BufferId);
         VertexBuffer.Bind();
-        AppBootstrap.GetDeviceService().__nca3eea2e884ac5286fd5162b(0, 3, AttribType.Float, false, Vector32.dje_zVPLQDSMKP2VLHT2_ejd, 0);
+        AppBootstrap.GetDeviceService().__nca3eea2e884ac5286fd5162b(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().__nfc3a61e7b52675a3c921a46e(0);
         NormalBuffer.Bind();
-        AppBootstrap.GetDeviceService().__nca3eea2e884ac5286fd5162b(1, 3, AttribType.Float, false, Vector32.dje_zVPLQDSMKP2VLHT2_ejd, 0);
+        AppBootstrap.GetDeviceService().__nca3eea2e884ac5286fd5162b(1, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().__nfc3a61e7b52675a3c921a46e(1);
         // Both bindings are cleared at the end so later setup cannot change this mesh's state by
         // accident.

@@ -130,8 +130,6 @@ public struct Vector32 : IEquatable<Vector32>
 
     public static readonly int sizeInBytes = SizeInBytes;
 
-    public static readonly int dje_zVPLQDSMKP2VLHT2_ejd = SizeInBytes;
-
     public float Length()
     {
         return (float)Math.Sqrt(X * X + Y * Y + Z * Z);

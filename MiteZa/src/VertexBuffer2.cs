@@ -124,8 +124,8 @@ internal sealed class VertexBuffer2 : RenderItem
         AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(this.LayoutHandle);
         this.BoundsHandle = AppBootstrap.GetDeviceService().__n72bdf62166efe73381eada8f();
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, this.BoundsHandle);
-        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(this.lineVertexData.Length * Vector32.dje_zVPLQDSMKP2VLHT2_ejd), this.lineVertexData, BufferUsage.StreamDraw);
-        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.dje_zVPLQDSMKP2VLHT2_ejd, 0);
+        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(this.lineVertexData.Length * Vector32.SizeInBytes), this.lineVertexData, BufferUsage.StreamDraw);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(0);
         AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(0);
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
@@ -139,7 +139,7 @@ internal sealed class VertexBuffer2 : RenderItem
     private void __n5602bf39feec07dfec253c7d()
     {
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, this.BoundsHandle);
-        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(this.lineVertexData.Length * Vector32.dje_zVPLQDSMKP2VLHT2_ejd), this.lineVertexData, BufferUsage.StreamDraw);
+        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(this.lineVertexData.Length * Vector32.SizeInBytes), this.lineVertexData, BufferUsage.StreamDraw);
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
     }
 
