@@ -35,7 +35,7 @@ internal static class CoreExtensions
     /// <summary>
     /// (x > y) ? x : y
     /// </summary>
-    public static dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd Min(this dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd a, dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd b)
+    public static Vector2d Min(this Vector2d a, Vector2d b)
     {
         a.X = a.X > b.X ? a.X : b.X;
         a.Y = a.Y > b.Y ? a.Y : b.Y;
@@ -45,7 +45,7 @@ internal static class CoreExtensions
     /// <summary>
     /// (x < y) ? x : y
     /// </summary>
-    public static dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd Max(this dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd a, dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd b)
+    public static Vector2d Max(this Vector2d a, Vector2d b)
     {
         a.X = a.X < b.X ? a.X : b.X;
         a.Y = a.Y < b.Y ? a.Y : b.Y;
@@ -92,16 +92,16 @@ internal static class CoreExtensions
     /// <summary>
     /// Double-precision 2D vector to Vector2
     /// </summary>
-    public static Vector2 ToFloat(this dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd a)
+    public static Vector2 ToFloat(this Vector2d a)
     {
         return new Vector2((float)a.X, (float)a.Y);
     }
     /// <summary>
     /// Vector2 to double-precision 2D vector
     /// </summary>
-    public static dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd ToDouble(this Vector2 a)
+    public static Vector2d ToDouble(this Vector2 a)
     {
-        return new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(a.X, a.Y);
+        return new Vector2d(a.X, a.Y);
     }
 
     public static bool HasNegativeDeterminant(this Matrix42 a)
@@ -178,12 +178,12 @@ internal static class CoreExtensions
         return false;
     }
 
-    public static dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd Rotate(this dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd a, double howMuch)
+    public static Vector2d Rotate(this Vector2d a, double howMuch)
     {
         // The angle is in degrees, and a positive value rotates counterclockwise using the
         // standard 2D rotation matrix.
         double num = MathUtil.DegToRad * howMuch;
-        dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd result = dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.Zero;
+        Vector2d result = Vector2d.Zero;
         result.X = a.X * Math.Cos(num) - a.Y * Math.Sin(num);
         result.Y = a.X * Math.Sin(num) + a.Y * Math.Cos(num);
         return result;

@@ -14,9 +14,9 @@ internal sealed class CorrectionLayer : BaseStep
 {
 	private bool correctionEnabled;
 
-	private List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd> correctionX;
+	private List<Vector2d> correctionX;
 
-	private List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd> correctionY;
+	private List<Vector2d> correctionY;
 
 	public CorrectionLayer(Machine machine)
 		: base(ResourceStrings.ResourceText057())
@@ -52,7 +52,7 @@ internal sealed class CorrectionLayer : BaseStep
 				// Y, not on X.
 				double num2 = GeometryHelpers.InterpolateProfile(correctionX, item.Vertices[num].VectorX);
 				double num3 = GeometryHelpers.InterpolateProfile(correctionY, item.Vertices[num].VectorY);
-				item.Vertices[num] += new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(num2, num3);
+				item.Vertices[num] += new Vector2d(num2, num3);
 				num++;
 			}
 		}
@@ -63,9 +63,9 @@ internal sealed class CorrectionLayer : BaseStep
 	/// Each line must give two leading numbers separated by one space after the regex cleanup.
 	/// Malformed or short lines are skipped, and empty input yields an empty list.
 	/// </summary>
-	public static List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd> ParseCorrections(string corData)
+	public static List<Vector2d> ParseCorrections(string corData)
 	{
-		List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd> list = new List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>();
+		List<Vector2d> list = new List<Vector2d>();
 		if (string.IsNullOrEmpty(corData))
 		{
 			return list;
@@ -86,7 +86,7 @@ internal sealed class CorrectionLayer : BaseStep
 				double result2 = 0.0;
 				if (double.TryParse(array[0], out result) && double.TryParse(array[1], out result2))
 				{
-					list.Add(new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(result, result2));
+					list.Add(new Vector2d(result, result2));
 				}
 			}
 		}

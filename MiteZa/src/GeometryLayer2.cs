@@ -331,7 +331,7 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
                 // Every loop on the first layer starts a body of its own
                 foreach (var @set in layer.Value)
                 {
-                    var tempPolygon = new Polygon(@set.Select(x => new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(x.VectorX, x.VectorY)).ToList(),
+                    var tempPolygon = new Polygon(@set.Select(x => new Vector2d(x.VectorX, x.VectorY)).ToList(),
                         layer.Key, 0, false, i, false, Guid.Empty, Guid.Empty, 0f);
                     var toAdd = new MeshBatch();
                     toAdd.AddItem(tempPolygon);
@@ -344,7 +344,7 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
                 foreach (var @set in layer.Value)
                 {
                     matchingBodies.Clear();
-                    var tempPolygon = new Polygon(@set.Select(x => new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(x.VectorX, x.VectorY)).ToList(),
+                    var tempPolygon = new Polygon(@set.Select(x => new Vector2d(x.VectorX, x.VectorY)).ToList(),
                         layer.Key, 0, false, i, false, Guid.Empty, Guid.Empty, 0f);
                     foreach (var body in bodyList)
                     {

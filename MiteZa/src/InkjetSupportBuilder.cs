@@ -14,7 +14,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
     private MiteZa.fsettings.InkjetSupportShape supportShape;
     private float dropDiameter; // drop diameter
     private float touchInterval; // touch interval
-    private List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>[] textures;
+    private List<Vector2d>[] textures;
     private int dropCount = 1000; // drop count
     private List<SupportLine> supportLines = new List<SupportLine>(); // support lines per object
     private float horizontalInterval = 0.6f; // Horizontal base interval between drops
@@ -22,7 +22,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
     private float dotRadius = 0.25f; // radius of a dot
     private int alphaCount = 40; // alpha count
     private bool supportEnabled = true;
-    private List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd> dotShape = new List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>();
+    private List<Vector2d> dotShape = new List<Vector2d>();
     private readonly object lockObject = new object();
     #endregion
     #region constructor
@@ -59,7 +59,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
         dotRadius = a; // set dot radius
         horizontalInterval = 1.5f * a; // horizontal base interval
         verticalInterval = (float)Math.Sqrt(3) * a; // vertical base interval
-        dotShape = GeometryHelpers.GenerateCirclePoints(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.Zero, dotRadius - d / 2, 6, false);
+        dotShape = GeometryHelpers.GenerateCirclePoints(Vector2d.Zero, dotRadius - d / 2, 6, false);
         halfVerticalInterval = verticalInterval / 2; // half the height of the hexagon
     }
     /// <summary>
@@ -68,11 +68,11 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
     /// its multiplication is skipped.
     /// </summary>
     private void CalculateTextures() {
-        textures = new List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>[alphaCount];
+        textures = new List<Vector2d>[alphaCount];
         double num = 1;
         for (int i = 1; i <= alphaCount; i++) {
             num = (double)i / alphaCount;
-            List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd> list = dotShape.ToList();
+            List<Vector2d> list = dotShape.ToList();
             for (int j = 0; j < list.Count; j++) {
                 if (num != 1) {
                     list[j] *= num;
@@ -140,16 +140,16 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
     /// groups are skipped.
     /// </summary>
     private void CreateSupportLines(Dictionary<int, List<Polygon>> a, int d) {
-        dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd min;
-        dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd max;
+        Vector2d min;
+        Vector2d max;
         SupportLine o;
         foreach (KeyValuePair<int, List<Polygon>> t in a) {
             if (t.Value.Count == 0) { continue; }
-            min = new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(double.MinValue, double.MinValue);
-            max = new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(double.MaxValue, double.MaxValue);
+            min = new Vector2d(double.MinValue, double.MinValue);
+            max = new Vector2d(double.MaxValue, double.MaxValue);
             foreach (Polygon w in t.Value) {
-                min = dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.aupv(w.MaxBounds, min);
-                max = dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.aupu(w.MinBounds, max);
+                min = Vector2d.aupv(w.MaxBounds, min);
+                max = Vector2d.aupu(w.MinBounds, max);
             }
             o = new SupportLine(t.Value[0].anvl, max, min, horizontalInterval, verticalInterval, halfVerticalInterval, d);
             supportLines.Add(o);
@@ -289,10 +289,10 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
             // on this layer.
             paths = GeometryHelpers.OffsetPaths(paths, -1.05f * dotRadius, true);
             if (paths.Count == 0) { continue; }
-            List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>> contours = GeometryHelpers.FromClipperPaths(paths);
-            List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>> outlines = new List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>>();
-            List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>> holes = new List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>>();
-            foreach (List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd> contour in contours) {
+            List<List<Vector2d>> contours = GeometryHelpers.FromClipperPaths(paths);
+            List<List<Vector2d>> outlines = new List<List<Vector2d>>();
+            List<List<Vector2d>> holes = new List<List<Vector2d>>();
+            foreach (List<Vector2d> contour in contours) {
                 // Counter-clockwise contours are treated as outer boundaries and all other
                 // contours as holes.
                 if (GeometryHelpers.IsCounterClockwise(contour)) {
@@ -304,28 +304,28 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
             SupportLine supportLine = supportLines.FirstOrDefault(s => s.Id == group.Key);
             if (supportLine == null) { continue; }
             int rowCount = supportLine.Segments.Count;
-            foreach (List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd> outline in outlines) {
-                List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>> innerHoles = GetDirectHoles(outline, outlines, holes);
-                List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>> rows = new List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>>();
+            foreach (List<Vector2d> outline in outlines) {
+                List<List<Vector2d>> innerHoles = GetDirectHoles(outline, outlines, holes);
+                List<List<Vector2d>> rows = new List<List<Vector2d>>();
                 // One more row list than there are scanlines is created. Only the first rowCount
                 // lists are read further down.
                 for (int i = 0; i < rowCount + 1; i++) {
-                    rows.Add(new List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>());
+                    rows.Add(new List<Vector2d>());
                 }
                 rows = PolylineTools.GenerateContourLines(outline, supportLine.Start.X, horizontalInterval, rows);
-                foreach (List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd> hole in innerHoles) {
+                foreach (List<Vector2d> hole in innerHoles) {
                     rows = PolylineTools.GenerateContourLines(hole, supportLine.Start.X, horizontalInterval, rows);
                 }
                 for (int row = 0; row < rowCount; row++) {
                     // Sorting the crossings of a row pairs them as enter and exit points. Spans
                     // run from an even index to the next odd index, which is the inside of the
                     // region under even-odd filling.
-                    List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd> points = rows[row].OrderBy(p => p.Y).ToList();
+                    List<Vector2d> points = rows[row].OrderBy(p => p.Y).ToList();
                     if (points.Count > 1) {
                         for (int j = 0; j < points.Count - 1; j++) {
                             if (j % 2 == 0) {
-                                dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd start = points[j];
-                                dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd end = points[j + 1];
+                                Vector2d start = points[j];
+                                Vector2d end = points[j + 1];
                                 Vector32 from = CoreExtensions.ToFloat(new Point3D(start.X, start.Y, a[0].anvp));
                                 Vector32 to = CoreExtensions.ToFloat(new Point3D(end.X, end.Y, a[0].anvp));
                                 PointPair3 segment = new PointPair3(from, to);
@@ -351,12 +351,12 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
     /// another outline, itself inside a, contains the hole's second point. Such a hole belongs to
     /// that nested outline.
     /// </summary>
-    private List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>> GetDirectHoles(List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd> a, List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>> d, List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>> o) {
-        List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>> result = new List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>>();
-        foreach (List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd> hole in o) {
+    private List<List<Vector2d>> GetDirectHoles(List<Vector2d> a, List<List<Vector2d>> d, List<List<Vector2d>> o) {
+        List<List<Vector2d>> result = new List<List<Vector2d>>();
+        foreach (List<Vector2d> hole in o) {
             if (GeometryHelpers.ClassifyPointInPolygon(a, hole[0]) != 'i') { continue; }
             bool nested = false;
-            foreach (List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd> outline in d) {
+            foreach (List<Vector2d> outline in d) {
                 if (outline != a && GeometryHelpers.ClassifyPointWinding(outline, hole[1]) == Containment.Inside && GeometryHelpers.ClassifyPointWinding(a, outline[0]) == Containment.Inside) {
                     nested = true;
                 }
@@ -390,18 +390,18 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                         double num4 = supportPolygon.gts[j];
                         double y = supportPolygon.gtr;
                         int num5 = supportPolygon.gtu[j, d];
-                        List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd> list2 = new List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>(this.dotShape.Count);
+                        List<Vector2d> list2 = new List<Vector2d>(this.dotShape.Count);
                         // The value in gtu is the support depth and is at least 1 here. A depth
                         // below alphaCount picks textures[depth - 1], which is scaled by depth /
                         // alphaCount. For example, with alphaCount 40 and depth 10 the dot is
                         // drawn at 0.25 of full size. Any deeper value uses the full dotShape.
                         if (num5 < alphaCount) { // scaled textures
                             for (int j2 = 0; j2 < this.dotShape.Count; j2++) {
-                                list2.Add(this.textures[num5 - 1][j2] + new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(y, num4));
+                                list2.Add(this.textures[num5 - 1][j2] + new Vector2d(y, num4));
                             }
                         } else { // last texture
                             for (int k = 0; k < this.dotShape.Count; k++) {
-                                list2.Add(this.dotShape[k] + new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(y, num4)); //DOT center pos
+                                list2.Add(this.dotShape[k] + new Vector2d(y, num4)); //DOT center pos
                             }
                         }
                         // The dot is offset to (gtr, gts[j]). It takes its Z value and its

@@ -1,5 +1,4 @@
 // Names under which the program writes the maths types declared beside this file.
-global using dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd = FLanguage.Vector2d;
 global using Vector2d = FLanguage.Vector2d;
 global using Vector2D = FLanguage.Vector2d;
 global using Vector64 = FLanguage.Vector2d;

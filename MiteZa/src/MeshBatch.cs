@@ -19,14 +19,14 @@ internal sealed class MeshBatch
     /// <summary>
     /// Lower bounds of all polygons
     /// </summary>
-    public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd minBounds = new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(double.MaxValue);
+    public Vector2d minBounds = new Vector2d(double.MaxValue);
     /// <summary>
     /// Bounds start inverted (min at MaxValue, max at MinValue) so the first AddItem sets them to
     /// that polygon's bounds; with no items they stay inverted.
     /// </summary>
-    public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd maxBounds = new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(double.MinValue);
+    public Vector2d maxBounds = new Vector2d(double.MinValue);
 
-    public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd aarr => maxBounds;
+    public Vector2d aarr => maxBounds;
 
     /// <summary>
     /// Returns the live list, so adding to it directly skips the bounds update done by AddItem.
@@ -42,8 +42,8 @@ internal sealed class MeshBatch
     /// </summary>
     public void AddItem(Polygon polygon)
     {
-        minBounds = dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.aupu(minBounds, polygon.MinBounds);
-        maxBounds = dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.aupv(maxBounds, polygon.MaxBounds);
+        minBounds = Vector2d.aupu(minBounds, polygon.MinBounds);
+        maxBounds = Vector2d.aupv(maxBounds, polygon.MaxBounds);
         items.Add(polygon);
     }
 

@@ -15,22 +15,22 @@ internal sealed class SliceOutlines : StlModel, IPersistable
     {
     }
 
-    public List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>> GetOutsideOutlines()
+    public List<List<Vector2d>> GetOutsideOutlines()
     {
         return this.printOutline;
     }
 
-    public void SetOutsideOutlines(List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>> outlines)
+    public void SetOutsideOutlines(List<List<Vector2d>> outlines)
     {
         this.printOutline = outlines;
     }
 
-    public List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>> GetInsideOutlines()
+    public List<List<Vector2d>> GetInsideOutlines()
     {
         return this.supportOutline;
     }
 
-    public void SetInsideOutlines(List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>> outlines)
+    public void SetInsideOutlines(List<List<Vector2d>> outlines)
     {
         this.supportOutline = outlines;
     }
@@ -130,8 +130,8 @@ internal sealed class SliceOutlines : StlModel, IPersistable
         List<Polygon> polylist = supportGenerator.Layers[0].GetParts();
         pplane.TranslateBy(0f, 0f, bounds.GetMin().Amount);
         // Both lists are replaced, so earlier outlines are dropped.
-        this.SetOutsideOutlines(new List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>>());
-        this.SetInsideOutlines(new List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>>());
+        this.SetOutsideOutlines(new List<List<Vector2d>>());
+        this.SetInsideOutlines(new List<List<Vector2d>>());
         foreach (Polygon polygon in polylist)
         {
             // Counter-clockwise polygons go to inside outlines, all others to outside.
@@ -146,7 +146,7 @@ internal sealed class SliceOutlines : StlModel, IPersistable
         }
     }
 
-    private List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>> printOutline;
+    private List<List<Vector2d>> printOutline;
 
-    private List<List<dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd>> supportOutline;
+    private List<List<Vector2d>> supportOutline;
 }

@@ -5,26 +5,26 @@ using System;
 /// end point.
 /// </summary>
 internal struct SupportSegment {
-    public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd Start;
-    public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd End;
-    public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd LabelPosition;
+    public Vector2d Start;
+    public Vector2d End;
+    public Vector2d LabelPosition;
     private SkiaSharp.SKColor _color;
     private double _length;
     public int Index;
 
-    public SupportSegment(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd a, dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd d, SkiaSharp.SKColor o, int t)
+    public SupportSegment(Vector2d a, Vector2d d, SkiaSharp.SKColor o, int t)
     {
         Start = a;
         End = d;
         _color = o;
         _length = (d - a).aupa();
         Index = t;
-        dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd direction = (a - d).aupe();
+        Vector2d direction = (a - d).aupe();
         // Min and Max use the same bound, so the offset is always 0.05 whatever the length.
         double offset = Math.Min(0.05000000074505806, Math.Max(0.05000000074505806, 0.10000000149011612 * _length));
         // The label sits 0.05 beyond End along the segment direction and 0.025 to one side, using
         // the perpendicular (y, -x).
-        LabelPosition = d + offset * direction + 0.5 * offset * new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(direction.Y, -direction.X);
+        LabelPosition = d + offset * direction + 0.5 * offset * new Vector2d(direction.Y, -direction.X);
     }
 
     /// <summary>
@@ -35,12 +35,12 @@ internal struct SupportSegment {
         return (End - Start).aupa();
     }
 
-    public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd GetMidpoint()
+    public Vector2d GetMidpoint()
     {
         return (Start + End) / 2d;
     }
 
-    public SupportSegment Translate(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd a)
+    public SupportSegment Translate(Vector2d a)
     {
         return new SupportSegment(Start + a, End + a, _color, Index);
     }
@@ -53,7 +53,7 @@ internal struct SupportSegment {
         return -1f;
     }
 
-    public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd GetDirection()
+    public Vector2d GetDirection()
     {
         return End - Start;
     }

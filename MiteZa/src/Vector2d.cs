@@ -5,7 +5,7 @@ namespace FLanguage;
 
 /// <summary>
 /// 2-D double vector (OpenTK Vector2d: X, Y in sequence). The program writes it under several
-/// names (dje_z3XQ..., Vector2D, Vector2d, Vector64, Point2D, PlanarVector, Vector3D in
+/// names (Vector2D, Vector2d, Vector64, Point2D, PlanarVector, Vector3D in
 /// TrackBuilder; aliases in MathAliases.cs) and once qualified as FLanguage.Vector2d. aupa/aupb/
 /// aupe are Length/LengthSquared/Normalized, aupu/aupv ComponentMin/Max.
 /// </summary>

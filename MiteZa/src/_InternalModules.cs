@@ -4,22 +4,22 @@
 /// </summary>
 internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
 {
-    public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd FirstColumn;
-    public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd SecondColumn;
+    public Vector2d FirstColumn;
+    public Vector2d SecondColumn;
 
-    public Matrix2x22(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd firstColumn, dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd secondColumn)
+    public Matrix2x22(Vector2d firstColumn, Vector2d secondColumn)
     {
         FirstColumn = firstColumn;
         SecondColumn = secondColumn;
     }
     public Matrix2x22(double firstX, double firstY, double secondX, double secondY)
     {
-        FirstColumn = new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(firstX, firstY);
-        SecondColumn = new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(secondX, secondY);
+        FirstColumn = new Vector2d(firstX, firstY);
+        SecondColumn = new Vector2d(secondX, secondY);
     }
 
-    public static readonly Matrix2x22 Identity = new Matrix2x22(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.UnitX, dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.UnitY);
-    public static readonly Matrix2x22 Zero = new Matrix2x22(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.Zero, dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd.Zero);
+    public static readonly Matrix2x22 Identity = new Matrix2x22(Vector2d.UnitX, Vector2d.UnitY);
+    public static readonly Matrix2x22 Zero = new Matrix2x22(Vector2d.Zero, Vector2d.Zero);
     /// <summary>
     /// Example: columns (1,2) and (3,4) give 1*4 - 2*3 = -2.
     /// </summary>
@@ -31,24 +31,24 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
         double m22 = SecondColumn.Y;
         return (m11 * m22) - (m12 * m21);
     }
-    public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd GetXs()
+    public Vector2d GetXs()
     {
-        return new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(FirstColumn.X, SecondColumn.X);
+        return new Vector2d(FirstColumn.X, SecondColumn.X);
     }
     /// <summary>
     /// Takes the first value for the first column and the second value for the second column,
     /// mirroring GetXs.
     /// </summary>
-    public void SetXs(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd value)
+    public void SetXs(Vector2d value)
     {
         FirstColumn.X = value.X;
         SecondColumn.X = value.Y;
     }
-    public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd GetYs()
+    public Vector2d GetYs()
     {
-        return new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(FirstColumn.Y, SecondColumn.Y);
+        return new Vector2d(FirstColumn.Y, SecondColumn.Y);
     }
-    public void SetYs(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd value)
+    public void SetYs(Vector2d value)
     {
         FirstColumn.Y = value.X;
         SecondColumn.Y = value.Y;
@@ -85,11 +85,11 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
     {
         SecondColumn.Y = value;
     }
-    public dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd GetMainDiagonal()
+    public Vector2d GetMainDiagonal()
     {
-        return new dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd(FirstColumn.X, SecondColumn.Y);
+        return new Vector2d(FirstColumn.X, SecondColumn.Y);
     }
-    public void SetMainDiagonal(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd value)
+    public void SetMainDiagonal(Vector2d value)
     {
         FirstColumn.X = value.X;
         SecondColumn.Y = value.Y;
@@ -175,7 +175,7 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
         CreateScale(scale, out result);
         return result;
     }
-    public static void CreateScale(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd scale, out Matrix2x22 result)
+    public static void CreateScale(Vector2d scale, out Matrix2x22 result)
     {
         result = default;
         result.FirstColumn.X = scale.X;
@@ -183,7 +183,7 @@ internal struct Matrix2x22 : System.IEquatable<Matrix2x22>
         result.SecondColumn.X = 0;
         result.SecondColumn.Y = scale.Y;
     }
-    public static Matrix2x22 CreateScale(dje_z3XQDA62TJ2ZEXVR5B64FSUY5JWAQ_ejd scale)
+    public static Matrix2x22 CreateScale(Vector2d scale)
     {
         Matrix2x22 result;
         CreateScale(scale, out result);
