@@ -227,7 +227,7 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
   public void Translate(ref Vector32 a)
   {
     // A zero vector leaves the node unchanged.
-    if ((double) a.avag() == 0.0)
+    if ((double) a.LengthSquared() == 0.0)
       return;
     this.Position.X += a.X;
     this.Position.Y += a.Y;
@@ -236,7 +236,7 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
 
   public void TranslateHorizontal(ref Vector32 a)
   {
-    if ((double) a.avag() == 0.0)
+    if ((double) a.LengthSquared() == 0.0)
       return;
     this.Position.X += a.X;
     this.Position.Y += a.Y;
@@ -324,7 +324,7 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
       return ShapeIntegrals.IntegrateFirstMoment(this.Height, this.Width, this.Depth);
     if (this.Shape == ShapeKind.Sphere)
       return ShapeIntegrals.IntegrateSquare(this.Width);
-    return this.Shape == ShapeKind.SquareBeam ? ShapeIntegrals.IntegrateSecondMoment((this.GetEndPoint() - this.GetStartPoint()).avaf(), this.Width, this.Depth) : 0.0f;
+    return this.Shape == ShapeKind.SquareBeam ? ShapeIntegrals.IntegrateSecondMoment((this.GetEndPoint() - this.GetStartPoint()).Length(), this.Width, this.Depth) : 0.0f;
   }
 
   public bool CanBeShown()

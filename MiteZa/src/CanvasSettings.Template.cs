@@ -29,7 +29,7 @@ internal sealed partial class CanvasSettings
                 new Vector32(t, 0f, -1f), new Vector32(t, 0f, 1f), new Vector32(-t, 0f, -1f), new Vector32(-t, 0f, 1f) };
             for (int index = 0; index < subdivisionVertices.Length; index++)
             {
-                subdivisionVertices[index] = subdivisionVertices[index].avah();
+                subdivisionVertices[index] = subdivisionVertices[index].Normalized();
             }
             subdivisionFaces = new int[,] {
                 { 0, 11, 5 }, { 0, 5, 1 }, { 0, 1, 7 }, { 0, 7, 10 }, { 0, 10, 11 },
@@ -46,7 +46,7 @@ internal sealed partial class CanvasSettings
                 int first = subdivisionFaces[face, 0];
                 int second = subdivisionFaces[face, 1];
                 int third = subdivisionFaces[face, 2];
-                Vector32 normal = Vector32.avau(subdivisionVertices[second] - subdivisionVertices[first], subdivisionVertices[third] - subdivisionVertices[first]).avah();
+                Vector32 normal = Vector32.avau(subdivisionVertices[second] - subdivisionVertices[first], subdivisionVertices[third] - subdivisionVertices[first]).Normalized();
                 triangles[face] = new Triangle(first, second, third, normal);
             }
             ConnectedMesh.LinkNeighbors(triangles);

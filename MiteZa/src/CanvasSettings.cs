@@ -128,7 +128,7 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
     {
         // The distance from the first vertex to the centroid is taken as the radius, which assumes
         // every vertex sits equally far out.
-        return (TransformToWorld(GetVertices()[0]) - Centroid()).avaf();
+        return (TransformToWorld(GetVertices()[0]) - Centroid()).Length();
     }
     public override float ComputeMeshArea()
     {
@@ -194,15 +194,15 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
 
             Vector32 edge = Vector32.avab(first, second);
 
-            Vector32 firstSecond = edge.avah();
+            Vector32 firstSecond = edge.Normalized();
 
             edge = Vector32.avab(second, third);
 
-            Vector32 secondThird = edge.avah();
+            Vector32 secondThird = edge.Normalized();
 
             edge = Vector32.avab(third, first);
 
-            Vector32 thirdFirst = edge.avah();
+            Vector32 thirdFirst = edge.Normalized();
             int[] cornerFirst = IndexVertices(lookup, new Vector32[] {
             first, firstSecond, thirdFirst });
             faces[face * 4, 0] = cornerFirst[0];
@@ -344,7 +344,7 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
         {
             Vector32 edgeA = positions[index * 3 + 1] - positions[index * 3];
             Vector32 edgeB = positions[index * 3 + 2] - positions[index * 3];
-            Vector32 normal = Vector32.avau(edgeA, edgeB).avah();
+            Vector32 normal = Vector32.avau(edgeA, edgeB).Normalized();
             normals[index * 3] = normal;
             normals[index * 3 + 1] = normal;
             normals[index * 3 + 2] = normal;

@@ -71,7 +71,7 @@ internal static class ClusterAnalysis
         {
             if (i != index && labels[i] == label)
             {
-                sum_a += (point - points[i]).avaf();
+                sum_a += (point - points[i]).Length();
                 dem++;
             }
         }
@@ -87,7 +87,7 @@ internal static class ClusterAnalysis
                 {
                     if (labels[k] == j)
                     {
-                        otherSum += (point - points[k]).avaf();
+                        otherSum += (point - points[k]).Length();
                         count++;
                     }
                 }
@@ -135,8 +135,8 @@ internal static class ClusterAnalysis
                 for (int k = 0; k < centroids.Length; k++)
                 {
                     Vector32 vec2 = centroids[k];
-                    // The assignment step uses avag while the convergence test uses avaf.
-                    double distance = (vec2 - vec).avag();
+                    // The assignment step uses LengthSquared while the convergence test uses Length.
+                    double distance = (vec2 - vec).LengthSquared();
                     if (distance < nearestDistance)
                     {
                         nearest = k;
@@ -162,7 +162,7 @@ internal static class ClusterAnalysis
             {
                 // Iteration stops only when no centroid moves more than tolerance; there is no
                 // iteration cap.
-                if ((sums[m] - centroids[m]).avaf() > tolerance)
+                if ((sums[m] - centroids[m]).Length() > tolerance)
                 {
                     converged = false;
                 }

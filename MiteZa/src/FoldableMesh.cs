@@ -603,7 +603,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             Vector32 edge2 = verts[corners.Third] - verts[corners.First];
             Vector32 normal;
             Vector32.avau(ref edge1, ref edge2, out normal);
-            tris[i].Normal = normal.avah();
+            tris[i].Normal = normal.Normalized();
         }
     }
 
@@ -620,7 +620,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             {
                 Vector32 edge1 = GetVertices()[GetTriangles()[face].Vertices[1]] - GetVertices()[GetTriangles()[face].Vertices[0]];
                 Vector32 edge2 = GetVertices()[GetTriangles()[face].Vertices[2]] - GetVertices()[GetTriangles()[face].Vertices[0]];
-                GetTriangles()[face].Normal = Vector32.avau(edge1, edge2).avah();
+                GetTriangles()[face].Normal = Vector32.avau(edge1, edge2).Normalized();
             }
         }
     }
@@ -736,7 +736,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     /// </summary>
     public Vector32 TransformNormal(Vector32 normal)
     {
-        return Vector32.avba(normal, normalTransform).avah();
+        return Vector32.avba(normal, normalTransform).Normalized();
     }
 
     public void TransformPointTo(ref Vector32 point, out Vector32 result)
@@ -781,12 +781,12 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             tri.GetOtherVertices(vertex, out first, out second);
             Vector32 edge1 = GetVertices()[first] - GetVertices()[vertex];
             Vector32 edge2 = GetVertices()[second] - GetVertices()[vertex];
-            edge1.avai();
-            edge2.avai();
+            edge1.Normalize();
+            edge2.Normalize();
             float angle = MathUtil.AcosRad(Vector32.avat(ref edge1, ref edge2));
             result = result + angle * faceNormals[face];
         }
-        result.avai();
+        result.Normalize();
     }
 
     public Vector32 GetWorldVertexTransformed(int index)
@@ -814,7 +814,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         {
             for (int i = 0; i < GetTriangles().Length; i++)
             {
-                result[i] = result[i].avah();
+                result[i] = result[i].Normalized();
             }
         }
         return result;
@@ -844,7 +844,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         {
             for (int i = 0; i < vertexNormals.Length; i++)
             {
-                result[i] = result[i].avah();
+                result[i] = result[i].Normalized();
             }
         }
         return result;
@@ -1359,7 +1359,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             Vector32[] corners = GetFaceVertices(face);
             Vector32 normal = TransformNormal(GetTriangles()[face].Normal);
             Vector32 candidate = GetTriangles()[face].GetClosestPoint(corners[0], corners[1], corners[2], point, normal);
-            float distance = (candidate - point).avaf();
+            float distance = (candidate - point).Length();
             if (distance < best)
             {
                 best = distance;
@@ -1464,11 +1464,11 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         // The length of each basis row is the scale along that axis. For example, rows of length
         // 2, 2 and 2 give scaleX = scaleY = scaleZ = 2.
         Vector32 axis = delta.rnv.avin();
-        float scaleX = axis.avaf();
+        float scaleX = axis.Length();
         axis = delta.rnw.avin();
-        float scaleY = axis.avaf();
+        float scaleY = axis.Length();
         axis = delta.rnx.avin();
-        float scaleZ = axis.avaf();
+        float scaleZ = axis.Length();
         if (!MathUtil.IsOneWithin(scaleX, 1e-05f) || !MathUtil.IsOneWithin(scaleY, 1e-05f) || !MathUtil.IsOneWithin(scaleZ, 1e-05f))
         {
             anyDirty = true;
@@ -2183,13 +2183,13 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             edge.RowSpan = faceA;
             edge.ColumnSpan = faceB;
             sum = GetTriangles()[edge.RowSpan].Normal + GetTriangles()[edge.ColumnSpan].Normal;
-            edge.Start = sum.avah();
+            edge.Start = sum.Normalized();
             sum = faceNormals[edge.RowSpan] + faceNormals[edge.ColumnSpan];
-            edge.End = sum.avah();
+            edge.End = sum.Normalized();
             edge.SetFirst(points[edge.Row]);
             edge.SetSecond(points[edge.Column]);
             sum = edge.GetSecond() - edge.GetFirst();
-            edge.Left = sum.avaf();
+            edge.Left = sum.Length();
             // The third corner of faceB decides, through faceA's plane, whether the crease is
             // convex enough to count as visible.
             int opposite = GetTriangles()[faceB].Vertices.SelectOther(from, to);
@@ -2264,11 +2264,11 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         float area = 0f;
         float areaSum = 0f;
         Vector32 axis = transform.rnv.avin();
-        float scaleX = axis.avaf();
+        float scaleX = axis.Length();
         axis = transform.rnw.avin();
-        float scaleY = axis.avaf();
+        float scaleY = axis.Length();
         axis = transform.rnx.avin();
-        float scaleZ = axis.avaf();
+        float scaleZ = axis.Length();
         Vector32 work1 = Vector32.None2;
         Vector32 work2 = Vector32.None2;
         Vector32 work3 = Vector32.None2;
@@ -2848,7 +2848,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         }
         for (int i = 0; i < gradients.Length; i++)
         {
-            gradients[i].avai();
+            gradients[i].Normalize();
         }
         return gradients;
     }
@@ -2891,7 +2891,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         }
         for (int i = 0; i < vertexNormals.Length; i++)
         {
-            vertexNormals[i].avai();
+            vertexNormals[i].Normalize();
         }
         foreach (List<int> list in vertexNeighbors)
         {
@@ -3311,7 +3311,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                     group.Min = points[GetTriangles()[start].Vertices[k]];
                 }
             }
-            group.Anchor.avai();
+            group.Anchor.Normalize();
             if (group.Extent > minArea)
             {
                 groups.Add(group);
@@ -3327,7 +3327,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         {
             sum += GetTransformedVertex(face);
         }
-        sum.avai();
+        sum.Normalize();
         return sum;
     }
 
@@ -3396,9 +3396,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             Vector32 a = GetVertices()[GetTriangles()[face].Vertices[0]] - point;
             Vector32 b = GetVertices()[GetTriangles()[face].Vertices[1]] - point;
             Vector32 c = GetVertices()[GetTriangles()[face].Vertices[2]] - point;
-            float lengthA = a.avaf();
-            float lengthB = b.avaf();
-            float lengthC = c.avaf();
+            float lengthA = a.Length();
+            float lengthB = b.Length();
+            float lengthC = c.Length();
             float dotAB = 0f;
             float dotCB = 0f;
             float dotAC = 0f;
@@ -3421,9 +3421,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         Vector32 a = GetVertices()[GetTriangles()[face].Vertices[0]] - point;
         Vector32 b = GetVertices()[GetTriangles()[face].Vertices[1]] - point;
         Vector32 c = GetVertices()[GetTriangles()[face].Vertices[2]] - point;
-        float lengthA = a.avaf();
-        float lengthB = b.avaf();
-        float lengthC = c.avaf();
+        float lengthA = a.Length();
+        float lengthB = b.Length();
+        float lengthC = c.Length();
         double denominator = lengthA * lengthB * lengthC + Vector32.avat(a, b) * lengthC + Vector32.avat(c, b) * lengthA + Vector32.avat(c, a) * lengthB;
         double numerator = a.VectorX * (b.VectorY * c.Amount - c.VectorY * b.Amount) - a.VectorY * (b.VectorX * c.Amount - c.VectorX * b.Amount) + a.Amount * (b.VectorX * c.VectorY - c.VectorX * b.VectorY);
         return 2d * Math.Atan2(numerator, denominator);

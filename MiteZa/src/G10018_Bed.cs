@@ -28,7 +28,7 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
         c1 = x1;
         c2 = x2;
 
-        float dist = (c2 - c1).avaf();
+        float dist = (c2 - c1).Length();
 
         // The mesh is built in unit height and later scaled by dist along Up2, so height is
         // divided by dist to keep its real size after scaling.
@@ -137,19 +137,19 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
     {
         // Vertex Length/4 is index 2*num, which is vertex 0 of segment num/4, about a quarter turn
         // from segment 0. For example, num = 8 gives index 16 in segment 2 at 90°.
-        float result = (TransformToWorld(GetVertices()[0]) - TransformToWorld(GetVertices()[GetVertices().Length / 4])).avaf();
+        float result = (TransformToWorld(GetVertices()[0]) - TransformToWorld(GetVertices()[GetVertices().Length / 4])).Length();
         return result;
     }
 
     public float GetFirstEdgeLength()
     {
-        float result = (TransformToWorld(GetVertices()[1]) - TransformToWorld(GetVertices()[0])).avaf();
+        float result = (TransformToWorld(GetVertices()[1]) - TransformToWorld(GetVertices()[0])).Length();
         return result;
     }
 
     public float GetSecondEdgeLength()
     {
-        float result = (TransformToWorld(GetVertices()[5]) - TransformToWorld(GetVertices()[4])).avaf();
+        float result = (TransformToWorld(GetVertices()[5]) - TransformToWorld(GetVertices()[4])).Length();
         return result;
     }
 

@@ -137,7 +137,7 @@ internal abstract class ImporterBase : StyledControl
 					Vector32.avau(ref edge1, ref edge2, out Vector32 cross);
 					// The cross product length is twice the triangle's area; for edges (2,0,0) and
 					// (0,3,0) it is 6, area 3.
-					float doubleArea = cross.avaf();
+					float doubleArea = cross.Length();
 					// Dot product of the face normal with a vertex, i.e. the signed distance of
 					// the triangle's plane from the origin.
 					float height = normal.X * v0.X + normal.Y * v0.Y + normal.Z * v0.Z;
@@ -450,7 +450,7 @@ internal abstract class ImporterBase : StyledControl
 		}
 		}
 		// A zero-length offset skips the move entirely.
-		if (offset.avaf() > 0f)
+		if (offset.Length() > 0f)
 		{
 			if (part is MiteZa.objects.StlModel movedStl)
 			{

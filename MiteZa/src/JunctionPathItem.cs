@@ -67,7 +67,7 @@ using System.Linq;
             }
 
         // Last point with custom Radius
-        Vector32 pEnd = dxdDeviceJunction + (dxdDeviceJunction - dxdBodyJunction).avah() * settings.Length;
+        Vector32 pEnd = dxdDeviceJunction + (dxdDeviceJunction - dxdBodyJunction).Normalized() * settings.Length;
         TraceSegment p7last = new TraceSegment(this.tdo(), NodeKind2.End, pEnd, settings.DiameterJunction, 0f, NodeFlag.None, 1f);
         NodeLinkElement dayLast = new NodeLinkElement(LinkKind.End, lBody[0], p7last, settings.DiameterMiddle, LineKind.CustomRadius);
         this.AddLink(dayLast);

@@ -19,8 +19,8 @@ internal struct Keyframe {
     public Keyframe(Vector32 inHandle, Vector32 outHandle, float weight) {
         this.HasValue = true;
         this.InHandle = inHandle;
-        // Only the out handle passes through avah.
-        this.OutHandle = outHandle.avah();
+        // Only the out handle passes through Normalized.
+        this.OutHandle = outHandle.Normalized();
         this.Weight = weight;
     }
 }

@@ -174,11 +174,11 @@ internal struct LightBeam
   public Tuple<Vector32, Vector32> FindBounds()
   {
     Vector32 t1 = Vector32.avau(Vector32.UnitX, this.GetDirection());
-    Vector32 t2 = t1.avah();
+    Vector32 t2 = t1.Normalized();
     // The second axis is built from t2, so t2 must be computed before it and the order cannot be
     // swapped.
     t1 = Vector32.avau(t2, this.GetDirection());
-    Vector32 second = t1.avah();
+    Vector32 second = t1.Normalized();
     return new Tuple<Vector32, Vector32>(t2, second);
   }
 }

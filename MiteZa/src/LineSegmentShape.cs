@@ -7,7 +7,7 @@ internal sealed class LineSegmentShape : VisitableNode {
 		this.Start = nlBoundPt;
 		this.End = nrBoundPt;
 		Vector32 delta = nrBoundPt - nlBoundPt;
-		this.SetThickness(delta.avaf());
+		this.SetThickness(delta.Length());
 		// The bounds start at Start and extend by the vector to End; the thickness is a measure
 		// taken from that same vector.
 		this.SetBounds(new ValueRange(nlBoundPt, nrBoundPt - nlBoundPt));

@@ -207,7 +207,7 @@ internal sealed class MeshPanel : ComponentBase
                         var lastPoint = item.GetWorldVertexAt(lineSegment2.SecondIndex);
                         // Normal of the candidate triangle, used both for the projection test and
                         // for the stored face.
-                        var normal = Vector32.avau(cornerPoint - lastPoint, firstPoint - cornerPoint).avah();
+                        var normal = Vector32.avau(cornerPoint - lastPoint, firstPoint - cornerPoint).Normalized();
                         var edgeToFirst = firstPoint - cornerPoint;
                         var edgeToLast = lastPoint - cornerPoint;
                         var closingEdge = firstPoint - lastPoint;
@@ -216,7 +216,7 @@ internal sealed class MeshPanel : ComponentBase
                         var center = 0.33333334f * (firstPoint + cornerPoint + lastPoint);
                         // Longest edge of the corner triangle, kept squared to avoid a root in the
                         // distance test below.
-                        float maxEdgeSquared = Math.Max(Math.Max(edgeToFirst.avag(), edgeToLast.avag()), closingEdge.avag());
+                        float maxEdgeSquared = Math.Max(Math.Max(edgeToFirst.LengthSquared(), edgeToLast.LengthSquared()), closingEdge.LengthSquared());
                         float maxEdge = (float)Math.Sqrt(maxEdgeSquared);
 
                         var neighborNormal = Vector32.None2;
@@ -227,8 +227,8 @@ internal sealed class MeshPanel : ComponentBase
                         // skipped.
                         if (neighborNormal != Vector32.None2)
                         {
-                            var cornerNormal = Vector32.avau(cornerPoint - firstPoint, lastPoint - cornerPoint).avah();
-                            if (Vector32.avat(neighborNormal.avah(), cornerNormal) > 0f)
+                            var cornerNormal = Vector32.avau(cornerPoint - firstPoint, lastPoint - cornerPoint).Normalized();
+                            if (Vector32.avat(neighborNormal.Normalized(), cornerNormal) > 0f)
                             {
                                 keptLines.Add(lineSegment1); continue;
                             }
@@ -258,12 +258,12 @@ internal sealed class MeshPanel : ComponentBase
                                         Vector32 distance = candidatePoint - center;
                                         // Only points within a radius of about 1.41 times the
                                         // longest edge from the centroid are tested.
-                                        if (distance.avag() <= 2f * maxEdgeSquared)
+                                        if (distance.LengthSquared() <= 2f * maxEdgeSquared)
                                         {
                                             LightBeam beam = new LightBeam(normal, center);
                                             var projected = beam.SnapToLine(candidatePoint);
                                             Vector32 offset = Intersections.ClosestPointOnTriangle(new Vector32[] { firstPoint, lastPoint, cornerPoint }, normal, projected) - projected;
-                                            if (offset.avaf() < maxEdge * 0.05f){
+                                            if (offset.Length() < maxEdge * 0.05f){
                                                 is_candidate = true;
                                             }
                                         }

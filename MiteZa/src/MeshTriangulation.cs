@@ -260,9 +260,9 @@ internal static class MeshTriangulation
     {
         var c = triangles[triIndex].Vertices;
 
-        float ab = (vertices[c.First] - vertices[c.Second]).avag();
-        float bc = (vertices[c.Second] - vertices[c.Third]).avag();
-        float ca = (vertices[c.Third] - vertices[c.First]).avag();
+        float ab = (vertices[c.First] - vertices[c.Second]).LengthSquared();
+        float bc = (vertices[c.Second] - vertices[c.Third]).LengthSquared();
+        float ca = (vertices[c.Third] - vertices[c.First]).LengthSquared();
 
         edgeLengths[triIndex].VectorX = ab;
         edgeLengths[triIndex].VectorY = bc;

@@ -130,7 +130,7 @@ internal sealed class ObjImporter : ImporterBase
                                 // fan's first vertex.
                                 var tmp_normal = Vector32.avau(vertices[parts2] - vertices[parts0],
                                         vertices[parts3] - vertices[parts0])
-                                    .avah();
+                                    .Normalized();
 
                                 normals.Add(tmp_normal);
                             }

@@ -44,7 +44,7 @@ internal sealed class OrientToFaceTool : DocumentBase
         // The arrow scales with distance from the slice top, divided by 20; in the other support
         // mode it is 75 times the slice height.
         Vector32 vector3d = mesh.Start - PrintSession.SliceTop;
-        float num = vector3d.avaf() / 20f;
+        float num = vector3d.Length() / 20f;
         if (PrintSession.SupportMode != 0)
         {
             num = PrintSession.SliceHeight * 75f;

@@ -269,9 +269,9 @@ internal sealed class PlaneSettingsPanel : ComponentBase
         }
         if (direction == PlaneDirection.Custom)
         {
-            // The custom normal is built from the three inputs and passed through avah before it
+            // The custom normal is built from the three inputs and passed through Normalized before it
             // is used.
-            normal = new Vector32(normalXInput.__ne074c53568eaede92b955960(), normalYInput.__ne074c53568eaede92b955960(), normalZInput.__ne074c53568eaede92b955960()).avah();
+            normal = new Vector32(normalXInput.__ne074c53568eaede92b955960(), normalYInput.__ne074c53568eaede92b955960(), normalZInput.__ne074c53568eaede92b955960()).Normalized();
         }
         return normal;
     }

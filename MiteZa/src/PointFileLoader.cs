@@ -100,7 +100,7 @@ internal sealed class PointFileLoader : ImporterBase
             // Normal is the normalized cross product of two edges, so winding order sets its
             // direction.
             Vector32.avau(ref edge1, ref edge2, out normal);
-            normal.avai();
+            normal.Normalize();
             mesh.GetTriangles()[i].Normal = normal;
         }
         triangleVertexSets.Add(vertices);

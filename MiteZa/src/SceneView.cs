@@ -672,7 +672,7 @@ internal sealed class SceneView
 				farPlane = 25000f;
 				PrintSession.SetAuxTransform(Matrix42.rqu(num4 / -2f, num4 / 2f, num5 / -2f + num6, num5 / 2f + num6, nearPlane, farPlane));
 			}
-			PrintSession.SliceBottom.avai();
+			PrintSession.SliceBottom.Normalize();
 			PrintSession.SetBaseTransform(Matrix42.rqz(PrintSession.SliceTop, PrintSession.MinPoint, PrintSession.SliceBottom));
 		}
 		// The slider is null until the first frame builds overlays. Slice markers are then left as
@@ -1198,7 +1198,7 @@ internal sealed class SceneView
 		startTarget = PrintSession.MinPoint;
 		// The right axis is the cross product of view direction and up, normalized. It is captured
 		// at press so rotation pitches about a fixed axis during the drag.
-		rightAxis = Vector32.avau(PrintSession.SliceTop - PrintSession.MinPoint, PrintSession.SliceBottom).avah();
+		rightAxis = Vector32.avau(PrintSession.SliceTop - PrintSession.MinPoint, PrintSession.SliceBottom).Normalized();
 		isPanning = false;
 		isRotating = false;
 		UpdatePickRay(new SKPointI(x, y));
@@ -1591,7 +1591,7 @@ internal sealed class SceneView
 		// eye. The up vector is then recomputed from that axis, and finally both eye and up are
 		// yawed about world up. This keeps the horizon level. Reversing the order would tilt it.
 		PrintSession.SliceTop = Vector32.avbc(startEye - PrintSession.MinPoint, pitchRotation.rpx()) + PrintSession.MinPoint;
-		PrintSession.SliceBottom = Vector32.avau(rightAxis, PrintSession.SliceTop - PrintSession.MinPoint).avah();
+		PrintSession.SliceBottom = Vector32.avau(rightAxis, PrintSession.SliceTop - PrintSession.MinPoint).Normalized();
 		PrintSession.SliceTop = Vector32.avbc(PrintSession.SliceTop - PrintSession.MinPoint, yawRotation.rpx()) + PrintSession.MinPoint;
 		PrintSession.SliceBottom = Vector32.avbc(PrintSession.SliceBottom, yawRotation.rpx());
 	}
@@ -1627,7 +1627,7 @@ internal sealed class SceneView
 				PrintSession.UnsetZ = value.Z;
 				// The tolerance grows with eye distance relative to machine width. For example, a
 				// distance of 400 on a 200-wide machine gives 400 / 200 × 0.05 = 0.1.
-				PrintSession.SliceTolerance = (PrintSession.SliceTop - value).avaf() / PrintSession.GetCurrentMachine().SizeX * 0.05f;
+				PrintSession.SliceTolerance = (PrintSession.SliceTop - value).Length() / PrintSession.GetCurrentMachine().SizeX * 0.05f;
 			}
 			MessageBus.GetInstance().Publish(new PathSegment(model, value, normal, triangle.GetIndex(), triangle));
 			return true;
@@ -1755,10 +1755,10 @@ internal sealed class SceneView
 		Vector32 eyeShift = eyeOffset - eyeOffset * factor;
 		// Zooming in is allowed only while the eye still moves more than 0.1 units, so the eye
 		// cannot collapse onto the anchor point.
-		bool zoomIn = factor < 1f && eyeShift.avaf() > 0.1;
+		bool zoomIn = factor < 1f && eyeShift.Length() > 0.1;
 		// Zooming out is allowed only while the new eye stays within 20 times the build box
 		// diagonal length. This caps how far the camera can back away.
-		bool zoomOut = factor > 1f && (PrintSession.SliceTop - eyeShift).avaf() < 20f * BuildPlatformTools.GetBuildBox(null, null).Size().avaf();
+		bool zoomOut = factor > 1f && (PrintSession.SliceTop - eyeShift).Length() < 20f * BuildPlatformTools.GetBuildBox(null, null).Size().Length();
 		// When neither limit allows the step, the method returns before the eye, target, scale or
 		// projection are changed.
 		if (!zoomIn && !zoomOut)
@@ -2073,7 +2073,7 @@ internal sealed class SceneView
 					spaceMouseActive = true;
 					// The target distance is captured once per motion burst, so the target can be
 					// rebuilt from the view matrix at a constant distance.
-					spaceMouseDistance = (PrintSession.MinPoint - PrintSession.SliceTop).avaf();
+					spaceMouseDistance = (PrintSession.MinPoint - PrintSession.SliceTop).Length();
 				}
 				Vector32 pivot = Vector32.None2;
 				// cameraMode flips the sign of all motion, moving the camera instead of the
@@ -2082,7 +2082,7 @@ internal sealed class SceneView
 				double fov = 0.6283185482025146;
 				// Translation speed scales with the eye's distance from the origin (÷30), so moves
 				// feel similar at any zoom.
-				float moveScale = 0.001f * ((pivot - PrintSession.SliceTop).avaf() / 30f) * speed;
+				float moveScale = 0.001f * ((pivot - PrintSession.SliceTop).Length() / 30f) * speed;
 				float moveX = (0f - siEvent.arpy().arqg()[0]) * moveScale * sign;
 				float moveY = (0f - siEvent.arpy().arqg()[1]) * moveScale * sign;
 				float moveZ = siEvent.arpy().arqg()[2] * moveScale * sign;
@@ -2105,15 +2105,15 @@ internal sealed class SceneView
 						PrintSession.SetBaseTransform(Matrix42.rqp(-pivot) * spin * toPivot * PrintSession.GetBaseTransform());
 					}
 				}
-				else if (rotation.avaf() > 0f)
+				else if (rotation.Length() > 0f)
 				{
-					Matrix42 turn = Matrix42.rql(Quaternion2.FromAxisAngle(rotation, rotation.avaf()));
+					Matrix42 turn = Matrix42.rql(Quaternion2.FromAxisAngle(rotation, rotation.Length()));
 					Vector32 viewPivot = Vector32.avbc(pivot, PrintSession.GetBaseTransform());
 					Matrix42 toPivot = Matrix42.rqp(viewPivot);
 					Matrix42 fromPivot = Matrix42.rqp(-viewPivot);
 					PrintSession.SetBaseTransform(PrintSession.GetBaseTransform() * fromPivot * turn * toPivot);
 				}
-				if (translation.avaf() > 0f)
+				if (translation.Length() > 0f)
 				{
 					// In orthographic mode push/pull zooms the projection instead of moving the
 					// eye, and z translation is dropped.
@@ -2135,7 +2135,7 @@ internal sealed class SceneView
 			else
 			{
 				Vector32 origin = Vector32.None2;
-				float moveScale = 0.001f * ((origin - PrintSession.SliceTop).avaf() / 30f) * speed;
+				float moveScale = 0.001f * ((origin - PrintSession.SliceTop).Length() / 30f) * speed;
 				float moveX = siEvent.arpy().arqg()[0] * moveScale;
 				float moveY = 0f - siEvent.arpy().arqg()[2] * moveScale;
 				// In fixed views the second axis zooms by adjusting the orthographic scale

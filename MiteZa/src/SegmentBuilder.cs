@@ -22,7 +22,7 @@ internal sealed class SegmentBuilder
 			int num2 = 0;
 			foreach (Vector32 item2 in points)
 			{
-				float num3 = (item2 - item).avaf();
+				float num3 = (item2 - item).Length();
 				if (num3 < num)
 				{
 					num = num3;

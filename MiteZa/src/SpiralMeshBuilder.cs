@@ -63,8 +63,8 @@ internal sealed class SpiralMeshBuilder : RenderableMesh {
         int hv = vertexIndex;
         float dist;
         Vector32 direction = (end - start);
-        dist = direction.avaf();
-        direction.avai();
+        dist = direction.Length();
+        direction.Normalize();
         Vector32 up = Vector32.Up2;
         // Rotation onto the segment direction comes first, then translation to start, so scaling
         // and length are set in local space.

@@ -71,9 +71,9 @@ internal sealed class SprueSingle : AttachedLine, IPersistable
         // Clearing first keeps repeated builds from stacking extra nodes and links.
         ClearAll();
         FSprueSingleSettings settings = (FSprueSingleSettings)tdm();
-        // The tip lies settings.Length away from the hanging point, in the direction given by avah
+        // The tip lies settings.Length away from the hanging point, in the direction given by Normalized
         // on the normal.
-        var tip = hangingPoint + normalHangingPoint.avah() * settings.Length;
+        var tip = hangingPoint + normalHangingPoint.Normalized() * settings.Length;
 
         var beginEdge = new TraceSegment(tdo(), NodeKind2.Begin, hangingPoint, settings.DiameterBegin, 0f, NodeFlag.None, 1f);
         var endEdge = new TraceSegment(tdo(), NodeKind2.End, tip, settings.DiameterEnd, 0f, NodeFlag.None, 1f);

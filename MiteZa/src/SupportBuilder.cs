@@ -1126,7 +1126,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                     // The crease is split wherever consecutive points are more than 1.1 times the
                     // crease density apart. For example, density 2 splits at gaps over 2.2. Runs
                     // of two points or fewer are discarded.
-                    if ((list.Last() - point.WorldPosition).avaf() > 1.1f * this.GetCreaseDensity())
+                    if ((list.Last() - point.WorldPosition).Length() > 1.1f * this.GetCreaseDensity())
                     {
                         if (list.Count > 2)
                         {
@@ -1402,7 +1402,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
     private bool IsObstructed(SupportPoint point)
     {
         Vector32 vector = point.aiab - point.WorldPosition;
-        Vector32 vector2 = vector.avah();
+        Vector32 vector2 = vector.Normalized();
         Vector32 position = point.WorldPosition + GetContactGrid().CellSize / 4f * vector2;
         if (GetContactGrid().SampleField(ref position) < 0f)
         {
@@ -1674,7 +1674,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                         }
                         Vector32 particlePosition = item2.WorldPosition - matcher.Anchor.WorldPosition;
 
-                        float pillarAvoidanceWindowRadius = particlePosition.avag();
+                        float pillarAvoidanceWindowRadius = particlePosition.LengthSquared();
                         if (!(pillarAvoidanceWindowRadius > this.SpacingSquared))
                         {
                             int num = this.PairCount;

@@ -65,7 +65,7 @@ internal sealed class SupportCircle : FoldableMesh, IPersistable {
         // the cross product gives a usable tangent.
         Vector32 offset = d + new Vector32(1.234234f, 2.3453434f, 3.3454354f);
         Vector32 cross = Vector32.avau(offset, d);
-        Tangent = cross.avah();
+        Tangent = cross.Normalized();
         int segments = 16;
         // Rotation of 2π/16 about the normal; sixteen steps close the ring.
         Matrix42 rotation = Matrix42.rqh(d, (float)(6.283185307179586 / segments));

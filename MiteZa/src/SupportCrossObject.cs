@@ -96,7 +96,7 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
             Vector32 direction = directions[i];
             // The wall node is WallObjectDistance from the tip along the normalised direction.
             // Each point needs a matching entry in directions.
-            Vector32 offsetPoint = start + wallObjectDistance * direction.avah();
+            Vector32 offsetPoint = start + wallObjectDistance * direction.Normalized();
             BeamNode tipNode = new BeamNode(NodeKind.Tip, ref tipPoint, settings.DiameterTop);
             nodes.Add(tipNode);
             BeamNode wallNode = new BeamNode(NodeKind.Joint, ref offsetPoint, settings.DiameterTop);
@@ -150,7 +150,7 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
         {
             // Wall points are pushed WallObjectDistance out along the contact normal, the same way
             // as in BuildTipBeams.
-            Vector32 wallPoint = points[i].lkd + settings.WallObjectDistance * points[i].lke.avah();
+            Vector32 wallPoint = points[i].lkd + settings.WallObjectDistance * points[i].lke.Normalized();
             wallPoints.Add(wallPoint);
         }
         int j;
@@ -159,7 +159,7 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
             Vector32 start = wallPoints[j];
             Vector32 end = wallPoints[j + 1];
             Vector32 segment = end - start;
-            segment = segment.avah();
+            segment = segment.Normalized();
             Vector2 direction = segment.avbg();
             // A quarter turn (pi/2) of the segment direction in the XY plane gives the
             // across-panel normal.
@@ -271,8 +271,8 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
         // Each hollow opening gets half of the length that remains after the two end walls and the
         // cross bar are taken out, with 1.2 times CrossThickness kept clear. For example, length
         // 10, WallThickness 0.5 and CrossThickness 1 give 0.5 * (10 - 1 - 1.2) = 3.9.
-        float innerWidth = 0.5f * ((start - end).avaf() - 2f * settings.WallThickness - settings.CrossThickness * 1.2f);
-        float outerWidth = 0.5f * ((start - end).avaf() - settings.CrossThickness * 1.2f);
+        float innerWidth = 0.5f * ((start - end).Length() - 2f * settings.WallThickness - settings.CrossThickness * 1.2f);
+        float outerWidth = 0.5f * ((start - end).Length() - settings.CrossThickness * 1.2f);
         // Openings narrower than 0.1 would give degenerate triangles, so such short panels are
         // built solid.
         if (innerWidth < 0.1f)
@@ -405,7 +405,7 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
         Vector32 apex = new Vector32(center.VectorX, center.VectorY, height);
         // The top is kept halfWidth below the panel height so the pyramid cap fits under the
         // panel. If the result is negative, it is clamped to 0.1.
-        float topHeight = apex.Amount - halfWidth.avaf();
+        float topHeight = apex.Amount - halfWidth.Length();
         if (topHeight < 0f)
         {
             topHeight = 0.1f;

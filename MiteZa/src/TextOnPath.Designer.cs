@@ -144,8 +144,8 @@ internal sealed class SelectionTool2 : ComponentBase
         List<PickablePanel> anchors = AppBootstrap.GetMainForm().lwf.aige.pxz;
         CompositeNode node = new CompositeNode();
         if (anchors.Count == 2) {
-            float firstDistance = (anchors[0].anchor - data.startPoint).avaf();
-            float secondDistance = (anchors[1].anchor - data.startPoint).avaf();
+            float firstDistance = (anchors[0].anchor - data.startPoint).Length();
+            float secondDistance = (anchors[1].anchor - data.startPoint).Length();
             if (firstDistance > secondDistance)
                 node.Add(new ItemAddAction(anchors[1]));
             else

@@ -15,8 +15,8 @@ internal sealed class ThickSegment : VisitableNode
     SetThickness(_thickness);
     SetStart(_beginStage);
     SetOffset(_capLength);
-    // The end is stored as the result of avah on the second point, not the point as passed.
-    SetEnd(_capStart2Point.avah());
+    // The end is stored as the result of Normalized on the second point, not the point as passed.
+    SetEnd(_capStart2Point.Normalized());
   }
 
   public float GetThickness()

@@ -92,7 +92,7 @@ internal sealed class TipBeamBuilder : AttachedLine, IPersistable
                 if (i < otherPoints.Count - 1)
                 {
                     gap = otherPoints[i] - otherPoints[i + 1];
-                    float length = gap.avaf();
+                    float length = gap.Length();
                     if (length > spread)
                     {
                         spread = length;
@@ -101,7 +101,7 @@ internal sealed class TipBeamBuilder : AttachedLine, IPersistable
                 else
                 {
                     gap = otherPoints[i] - otherPoints[0];
-                    float length = gap.avaf();
+                    float length = gap.Length();
                     if (length > spread)
                     {
                         spread = length;

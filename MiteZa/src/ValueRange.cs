@@ -8,7 +8,7 @@ public struct ValueRange {
 
     public ValueRange(Vector32 aStart, Vector32 aDirection) {
         this.origin = aStart;
-        this.step = aDirection.avah();
+        this.step = aDirection.Normalized();
 
         // A zero direction component gives an infinite reciprocal, which float division allows
         // without throwing.

@@ -139,14 +139,10 @@ public struct Vector32 : IEquatable<Vector32>
 
     public float GetLength() => Length();
 
-    public float avaf() => Length();
-
     public float LengthSquared()
     {
         return X * X + Y * Y + Z * Z;
     }
-
-    public float avag() => LengthSquared();
 
     public Vector32 Normalized()
     {
@@ -154,8 +150,6 @@ public struct Vector32 : IEquatable<Vector32>
         v.Normalize();
         return v;
     }
-
-    public Vector32 avah() => Normalized();
 
     /// <summary>Normalises in place and also returns the result (callers use both forms).</summary>
     public Vector32 Normalize()
@@ -166,8 +160,6 @@ public struct Vector32 : IEquatable<Vector32>
         Z *= scale;
         return this;
     }
-
-    public Vector32 avai() => Normalize();
 
     public Vector32 Initialize() => Normalize();
 

@@ -303,7 +303,7 @@ internal sealed class ViewCubeController
                 direction += face.position;
             }
         }
-        direction.avai();
+        direction.Normalize();
 
         // Leave the current special view mode before rotating, matching the compass behaviour.
         if (MpExtensions.IsValidValue(PrintSession.SupportMode))

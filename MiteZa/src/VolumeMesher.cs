@@ -753,7 +753,7 @@ public sealed class VolumeMesher {
         bestDistance = float.MaxValue;
         foreach (Triangle2 triangle in triangles) {
             triangle.ComputeNormal();
-            distance = (Intersections.ClosestPointOnTriangle(triangle.VertexA, triangle.VertexB, triangle.fix, triangle.GetNormal(), point) - point).avag();
+            distance = (Intersections.ClosestPointOnTriangle(triangle.VertexA, triangle.VertexB, triangle.fix, triangle.GetNormal(), point) - point).LengthSquared();
             if (distance < bestDistance) {
                 result = triangle.GetNormal();
                 bestDistance = distance;
@@ -791,7 +791,7 @@ public sealed class VolumeMesher {
         int direction;
         ValueRange ray = new ValueRange(start, end - start);
         Vector32 delta = end - start;
-        length = delta.avaf();
+        length = delta.Length();
         boxEnter = 0f;
         boxExit = 0f;
         if (!IntersectBox(ref ray, ref Origin, ref Corner, out boxEnter, out boxExit)) {
@@ -808,7 +808,7 @@ public sealed class VolumeMesher {
             clippedEnd = ray.Evaluate(boxExit) - ray.step * 0.0001f;
         }
         delta = clippedEnd - clippedStart;
-        length = delta.avaf();
+        length = delta.Length();
         Vector32 startCell = (clippedStart - Origin) / CellSize;
         endCell = (clippedEnd - Origin) / CellSize;
         minX = MathUtil.Clamp((int) Math.Floor(Math.Min(startCell.VectorX, endCell.VectorX)), 0, CountX - 1);

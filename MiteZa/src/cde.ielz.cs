@@ -244,7 +244,7 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
             // A segment is skipped if one already kept has the same two ends within 0.001, in
             // either direction. This stops spider or minimal layouts from stacking the same bar
             // twice.
-            if (!uniqueSegments.Any((other)=>(segment.first - other.first).avaf() < 0.001f && (segment.second - other.second).avaf() < 0.001f) && !uniqueSegments.Any((other)=>(segment.first - other.second).avaf() < 0.001f && (segment.second - other.first).avaf() < 0.001f))
+            if (!uniqueSegments.Any((other)=>(segment.first - other.first).Length() < 0.001f && (segment.second - other.second).Length() < 0.001f) && !uniqueSegments.Any((other)=>(segment.first - other.second).Length() < 0.001f && (segment.second - other.first).Length() < 0.001f))
             {
                 uniqueSegments.Add(segment);
             }

@@ -316,7 +316,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 								// The wall vertex nearer beamStart becomes point1, so point1 stays
 								// on the start side and point2 on the end side whichever triangle
 								// was matched.
-								if ((wallHit - beamStart).avaf() < (wallHit - beamEnd).avaf())
+								if ((wallHit - beamStart).Length() < (wallHit - beamEnd).Length())
 								{
 									point1 = wallHit;
 									point2 = wallFaces.FirstOrDefault((Triangle2 tri) => tri.IsNear(point1, tolerance) && tri.IsNear(beamEnd, tolerance) && tri.Id != topFace.Id).PickVertexAwayFrom(beamEnd, point1, tolerance);
@@ -328,7 +328,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 								}
 								middleFace = rimFaces.FirstOrDefault((Triangle2 tri) => tri.IsNear(point2, tolerance) && tri.IsNear(point1, tolerance));
 								Vector32 rimHit = middleFace.PickVertexAwayFrom(point2, point1, tolerance);
-								if ((rimHit - point2).avaf() < (rimHit - point1).avaf())
+								if ((rimHit - point2).Length() < (rimHit - point1).Length())
 								{
 									point3 = rimHit;
 									point4 = rimFaces.FirstOrDefault((Triangle2 tri) => tri.IsNear(point3, tolerance) && tri.IsNear(point1, tolerance) && tri.Id != middleFace.Id).PickVertexAwayFrom(point3, point1, tolerance);
@@ -340,7 +340,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 								}
 								bottomFace = sideFaces.FirstOrDefault((Triangle2 tri) => tri.IsNear(point3, tolerance) && tri.IsNear(point4, tolerance));
 								Vector32 sideHit = bottomFace.PickVertexAwayFrom(point3, point4, tolerance);
-								if ((sideHit - point3).avaf() < (sideHit - point4).avaf())
+								if ((sideHit - point3).Length() < (sideHit - point4).Length())
 								{
 									point5 = sideHit;
 									point6 = sideFaces.FirstOrDefault((Triangle2 tri) => tri.IsNear(point5, tolerance) && tri.IsNear(point4, tolerance) && tri.Id != bottomFace.Id).PickVertexAwayFrom(point5, point4, tolerance);
@@ -363,13 +363,13 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 							wallFaces.RemoveAll((Triangle2 tri) => tri.IsNear(point2, tolerance) && tri.IsNear(point1, tolerance));
 							sideFaces.RemoveAll((Triangle2 tri) => tri.IsNear(point3, tolerance) && tri.IsNear(point4, tolerance));
 							sideFaces.RemoveAll((Triangle2 tri) => tri.IsNear(point6, tolerance) && tri.IsNear(point5, tolerance));
-							Vector32 floorDirection = (beamEnd - beamStart).avah();
+							Vector32 floorDirection = (beamEnd - beamStart).Normalized();
 							Vector32 floorCenter = (beamEnd + beamStart) / 2f;
 							Vector32 a1 = floorCenter - floorDirection * 0.5f * drainageSize;
 							Vector32 a2 = floorCenter + floorDirection * 0.5f * drainageSize;
 							Vector32 wallEndMid = (beamEnd + point2) / 2f;
 							Vector32 wallStartMid = (beamStart + point1) / 2f;
-							Vector32 wallDirection = (wallStartMid - wallEndMid).avah();
+							Vector32 wallDirection = (wallStartMid - wallEndMid).Normalized();
 							Vector32 wallCenter = (wallStartMid + wallEndMid) / 2f;
 							Vector32 b1 = wallCenter - wallDirection * 0.5f * drainageSize;
 							Vector32 b2 = wallCenter + wallDirection * 0.5f * drainageSize;
@@ -379,14 +379,14 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 							float outerWeight = 0.8f;
 							Vector32 rimRight = outerWeight * point4 + (1f - outerWeight) * point6;
 							Vector32 rimLeft = outerWeight * point3 + (1f - outerWeight) * point5;
-							Vector32 rimDirection = (rimRight - rimLeft).avah();
+							Vector32 rimDirection = (rimRight - rimLeft).Normalized();
 							Vector32 rimCenter = (rimLeft + rimRight) / 2f;
 							Vector32 c1 = rimCenter - rimDirection * 0.5f * drainageSize;
 							Vector32 c2 = rimCenter + rimDirection * 0.5f * drainageSize;
 							float innerWeight = 0.2f;
 							Vector32 lowRight = innerWeight * point4 + (1f - innerWeight) * point6;
 							Vector32 lowLeft = innerWeight * point3 + (1f - innerWeight) * point5;
-							Vector32 lowDirection = (lowLeft - lowRight).avah();
+							Vector32 lowDirection = (lowLeft - lowRight).Normalized();
 							Vector32 lowCenter = (lowLeft + lowRight) / 2f;
 							Vector32 d1 = lowCenter - lowDirection * 0.5f * drainageSize;
 							Vector32 d2 = lowCenter + lowDirection * 0.5f * drainageSize;

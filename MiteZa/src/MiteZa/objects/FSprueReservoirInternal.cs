@@ -68,7 +68,7 @@ namespace MiteZa.objects
             ClearAll();
             FSprueReservoirInternalSettings settings = (FSprueReservoirInternalSettings)tdm();
             Vector32 centre = new Vector32(points.Average(p => p.X), points.Average(p => p.Y), points.Average(p => p.Z));
-            Vector32 direction = new Vector32(normals.Average(n => n.X), normals.Average(n => n.Y), normals.Average(n => n.Z)).avah();
+            Vector32 direction = new Vector32(normals.Average(n => n.X), normals.Average(n => n.Y), normals.Average(n => n.Z)).Normalized();
             TraceSegment reservoir = new TraceSegment(tdo(), NodeKind2.End, centre + direction * settings.Length, settings.DiameterEnd, 0f, NodeFlag.None, 1f);
             foreach (Vector32 point in points)
             {
