@@ -199,9 +199,9 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
         Vector32 middle = (best.maxCorner + best.minCorner) / 2f;
         // Only X and Y are shifted, so the candidate's centre lands on the model's original
         // bounding-box centre.
-        Vector2 shift = center.avbg() - middle.avbg();
-        Vector2 upper = best.maxCorner.avbg() + shift;
-        Vector2 lower = best.minCorner.avbg() + shift;
+        Vector2 shift = center.Xy() - middle.Xy();
+        Vector2 upper = best.maxCorner.Xy() + shift;
+        Vector2 lower = best.minCorner.Xy() + shift;
         float correctionX = 0f;
         // If the shifted bounds pass half the build volume on either side, the model is pushed
         // back inside; for a part wider than the plate the lower-edge check runs last and wins.

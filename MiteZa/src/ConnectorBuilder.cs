@@ -53,12 +53,12 @@ internal static class ConnectorBuilder {
         int f1 = 0;
         int f2 = -1;
         float f5 = 0f, f6 = 0f;
-        Vector2 f8 = a.StartNode.xjv.avbg(), f9;
+        Vector2 f8 = a.StartNode.xjv.Xy(), f9;
         for (int i = 0; i < d.Count; i++) {
             f2++;
             if (d[i].EndType == BeamKind.Trunk && d[i] != a) {
                 if (!trackVisited || !visitedPairs.Contains(a.Id.ToString() + StringPool.GetString(313769127) + d[i].ToString())) {
-                    f9 = d[i].StartNode.xjv.avbg();
+                    f9 = d[i].StartNode.xjv.Xy();
                     float y = (f8 - f9).avch(), z;
                     // Partners are skipped if farther than the reach or closer than the thinner
                     // end width.
@@ -175,8 +175,8 @@ internal static class ConnectorBuilder {
             bool hit = false;
             if (mesher != null)
             {
-                var p0 = new Vector32(d.StartNode.xjv.avbg(), o);
-                var p1 = new Vector32(t.StartNode.xjv.avbg(), w);
+                var p0 = new Vector32(d.StartNode.xjv.Xy(), o);
+                var p1 = new Vector32(t.StartNode.xjv.Xy(), w);
                 // The first diagonal is dropped if it passes through the model.
                 hit = mesher.Intersect(ref p0, ref p1, 0.5f * c / 0.6f, null);
             }
@@ -190,8 +190,8 @@ internal static class ConnectorBuilder {
         {
             if (mesher != null)
             {
-                var p0 = new Vector32(d.StartNode.xjv.avbg(), w);
-                var p1 = new Vector32(t.StartNode.xjv.avbg(), o);
+                var p0 = new Vector32(d.StartNode.xjv.Xy(), w);
+                var p1 = new Vector32(t.StartNode.xjv.Xy(), o);
                 // The second diagonal is dropped if it passes through the model.
                 if (mesher.Intersect(ref p0, ref p1, 0.5f * c / 0.6f, null))
                     return;

@@ -247,10 +247,10 @@ internal sealed class ContourMesher
                 for (index = 0; index < polygon.Length; index++)
                 {
                     nextIndex = (index + 1) % polygon.Length;
-                    this.boundsMin.avbh(Vector2.avcq(polygon[index], this.boundsMin.avbg()));
-                    this.boundsMin.avbh(Vector2.avcq(polygon[nextIndex], this.boundsMin.avbg()));
-                    this.boundsMax.avbh(Vector2.avcr(polygon[index], this.boundsMax.avbg()));
-                    this.boundsMax.avbh(Vector2.avcr(polygon[nextIndex], this.boundsMax.avbg()));
+                    this.boundsMin.SetXY(Vector2.avcq(polygon[index], this.boundsMin.Xy()));
+                    this.boundsMin.SetXY(Vector2.avcq(polygon[nextIndex], this.boundsMin.Xy()));
+                    this.boundsMax.SetXY(Vector2.avcr(polygon[index], this.boundsMax.Xy()));
+                    this.boundsMax.SetXY(Vector2.avcr(polygon[nextIndex], this.boundsMax.Xy()));
                 }
             }
         }

@@ -140,7 +140,7 @@ internal sealed class LayerPreviewPage : DocumentBase
         // Everything built so far, body and digits alike, is raised by the height of the support
         // profile, so the grid below fills the gap from zero up to that height.
         triangles.ForEach(x => x.Translate(new Vector32(0, 0, hri)));
-        var cuff = GenerateGridPaths(RayTubeTopL.avbg(), RayTubeTopUR.avbg(), 2, 1.5f, 0.8f);
+        var cuff = GenerateGridPaths(RayTubeTopL.Xy(), RayTubeTopUR.Xy(), 2, 1.5f, 0.8f);
         // Closed profile of one support rib in the XZ plane: a base from 0.3 to 0.5 widening to 0
         // to 0.8 at the raised height. It is swept along each grid path.
         List<Vector32> toolbtm = new()

@@ -244,9 +244,9 @@ internal abstract class ImporterBase : StyledControl
 						// the placer as occupied areas.
 						foreach (MiteZa.objects.StlModel model in PrintSession.Models.Where((MiteZa.objects.StlModel m) => m.IsVisible && m.GetMode() == ObjectKind.NotLinked))
 						{
-							list.Add(new QuadNode(model.GetClipBox().GetMin().avbg(), model.GetClipBox()
+							list.Add(new QuadNode(model.GetClipBox().GetMin().Xy(), model.GetClipBox()
 								.GetMax()
-								.avbg()));
+								.Xy()));
 						}
 						PlaceImportedPart(stl, PrintSession.GetAppSettings().ImportPlacement, list);
 					}
@@ -411,7 +411,7 @@ internal abstract class ImporterBase : StyledControl
 		{
 			box = linkedCopy.CreateOutline(true).Clone();
 		}
-		QuadNode footprint = new QuadNode(box.GetMin().avbg(), box.GetMax().avbg());
+		QuadNode footprint = new QuadNode(box.GetMin().Xy(), box.GetMax().Xy());
 		// Offset that centres the footprint on the origin in x and y and drops the lowest point to
 		// z = 0.
 		Vector32 toOrigin = new Vector32(0f - footprint.Center.X, 0f - footprint.Center.Y, 0f - box.GetMin().Z);

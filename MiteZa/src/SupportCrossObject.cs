@@ -160,7 +160,7 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
             Vector32 end = wallPoints[j + 1];
             Vector32 segment = end - start;
             segment = segment.Normalized();
-            Vector2 direction = segment.avbg();
+            Vector2 direction = segment.Xy();
             // A quarter turn (pi/2) of the segment direction in the XY plane gives the
             // across-panel normal.
             Matrix2x2 rotation = Matrix2x2.CreateRotation(1.5707964f);
@@ -180,12 +180,12 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
     private float BuildWallPanel(FSupportCrossSettings settings, List<Triangle2> triangles, Vector32 start, Vector32 end, Vector32 startNormal, Vector32 endNormal, Vector32 offset, Vector2 direction, Vector2 normal)
     {
         List<Vector32> outline = new List<Vector32>();
-        outline.Add(new Vector32(start.avbg()) - offset);
-        outline.Add(new Vector32(end.avbg()) - offset);
-        outline.Add(new Vector32(end.avbg()));
-        outline.Add(new Vector32(end.avbg()) + offset);
-        outline.Add(new Vector32(start.avbg()) + offset);
-        outline.Add(new Vector32(start.avbg()));
+        outline.Add(new Vector32(start.Xy()) - offset);
+        outline.Add(new Vector32(end.Xy()) - offset);
+        outline.Add(new Vector32(end.Xy()));
+        outline.Add(new Vector32(end.Xy()) + offset);
+        outline.Add(new Vector32(start.Xy()) + offset);
+        outline.Add(new Vector32(start.Xy()));
         LightBeam startBeam = new LightBeam(startNormal, start);
         LightBeam endBeam = new LightBeam(endNormal, end);
         for (int i = 0; i < 6; i++)

@@ -276,7 +276,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
             {
                 foreach (Vector32 item7 in item6)
                 {
-                    Vector2 value2 = item7.avbg();
+                    Vector2 value2 = item7.Xy();
                     // Tips are thinned along each path: a new tip is placed only when it is at
                     // least one spacing from the last one placed. The last position carries over
                     // between paths.
@@ -355,7 +355,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
             float? num = CastRayUp(ref vPos, castRay, raycastBuffer);
             if (num.HasValue)
             {
-                list[i] = new Vector32(list[i].avbg(), num.Value);
+                list[i] = new Vector32(list[i].Xy(), num.Value);
                 heights.Add(num.Value);
             }
             else
@@ -388,7 +388,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
                 continue;
             }
 
-            list[item] = new Vector32(list[item].avbg(), defaultHeight);
+            list[item] = new Vector32(list[item].Xy(), defaultHeight);
         }
 
         return list;
@@ -479,7 +479,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
         // The profile is built in a local 2D frame: x runs along the segment and y is height. The
         // frame is rotated 90° to stand upright, turned to the segment direction and moved to its
         // start.
-        Vector2 value = line.second.avbg() - line.first.avbg();
+        Vector2 value = line.second.Xy() - line.first.Xy();
         float num = (float)System.Math.Atan2(value.VectorY, value.VectorX);
         Matrix42 transform = Matrix42.rqm(MathUtil.DegToRad * 90f) * Matrix42.rqo(num) * Matrix42.rqp(line.first);
         foreach (Triangle2 item in list2)
@@ -490,19 +490,19 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
             // clamped to z = 0.
             if (value2.Amount < 0f)
             {
-                item.VertexB = new Vector32(value2.avbg(), 0f);
+                item.VertexB = new Vector32(value2.Xy(), 0f);
             }
 
             Vector32 value3 = item.fix;
             if (value3.Amount < 0f)
             {
-                item.fix = new Vector32(value3.avbg(), 0f);
+                item.fix = new Vector32(value3.Xy(), 0f);
             }
 
             Vector32 value4 = item.VertexA;
             if (value4.Amount < 0f)
             {
-                item.VertexA = new Vector32(value4.avbg(), 0f);
+                item.VertexA = new Vector32(value4.Xy(), 0f);
             }
         }
 
@@ -524,13 +524,13 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
         int val = System.Math.Max(1, (int)(num / settings.TipDistance));
         float num2 = num / (float)val;
         float num3 = num2 / 2f;
-        Vector2 value = (line.second - line.first).avbg().avck();
+        Vector2 value = (line.second - line.first).Xy().avck();
         Vector2 value2 = value * num2;
         float num4 = value2.avcg();
         float num5 = PrintSession.GetAngleCosine(settings.TipMaxSurfaceAngle);
         for (int i = 0; i < val; i++)
         {
-            Vector2 value3 = line.first.avbg() + num3 * value + (float)i * value2;
+            Vector2 value3 = line.first.Xy() + num3 * value + (float)i * value2;
             float xpos = num3 + (float)i * num4;
             float height = InterpolateHeight(xpos, groundPoints);
             Vector32 point = new Vector32(value3, height);
@@ -618,14 +618,14 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
 
     private Vector2[] SampleGroundProfile (ref PointPair3 pair, VolumeMesher castRay, float pixelRay)
     {
-        Vector2 delta = pair.first.avbg() - pair.second.avbg();
+        Vector2 delta = pair.first.Xy() - pair.second.Xy();
         float length = delta.avcg();
         // At least minSampleCount samples are taken, and about one sample per wall thickness along
         // the segment.
         Vector2[] array = new Vector2[System.Math.Max(minSampleCount, (int)(length / pixelRay))];
         // The tiny offset nudges rays off exact edges and vertices of the mesh.
-        Vector2 position = pair.first.avbg() + new Vector2(0.0013f, 0.0013f);
-        Vector2 value2 = (pair.second.avbg() - pair.first.avbg()) / (float)(array.Length - 1);
+        Vector2 position = pair.first.Xy() + new Vector2(0.0013f, 0.0013f);
+        Vector2 value2 = (pair.second.Xy() - pair.first.Xy()) / (float)(array.Length - 1);
         float num2 = value2.avcg();
         int num3 = 0;
         for (int i = 0; i < array.Length; i++)

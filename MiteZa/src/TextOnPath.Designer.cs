@@ -384,7 +384,7 @@ internal sealed class PathTool : ComponentBase
                 triangles.Add(new Triangle2(top2, top1, bottom1));
                 triangles.Add(new Triangle2(bottom1, bottom2, top2));
 
-                if (closeBottom) outline.Add(bottom1.avbg());
+                if (closeBottom) outline.Add(bottom1.Xy());
             }
 
             if (outline.Count > 0) outlines.Add(outline);

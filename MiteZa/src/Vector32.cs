@@ -213,8 +213,6 @@ public struct Vector32 : IEquatable<Vector32>
 
     public Vector2 GetXY() => new Vector2(X, Y);
 
-    public Vector2 avbg() => new Vector2(X, Y);
-
     public Vector2 ToPlanar() => new Vector2(X, Y);
 
     public Vector2 GetVector2DXY() => new Vector2(X, Y);
@@ -230,8 +228,6 @@ public struct Vector32 : IEquatable<Vector32>
         X = value.X;
         Y = value.Y;
     }
-
-    public void avbh(Vector2 value) => SetXY(value);
 
     public static Vector32 Add(Vector32 a, Vector32 b) => new Vector32(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
 

@@ -243,7 +243,7 @@ internal sealed class ViewCubeController
             position += origin;
             float angle = MathUtil.AngleBetweenRad(
                                              -Vector2.UnitUp,
-                                             (PrintSession.SliceTop - PrintSession.MinPoint).avbg());
+                                             (PrintSession.SliceTop - PrintSession.MinPoint).Xy());
             // AngleBetweenRad is unsigned, so the sign is restored from the eye's x side to turn
             // labels the correct way.
             if (PrintSession.SliceTop.X < 0f)

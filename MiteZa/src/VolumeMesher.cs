@@ -948,7 +948,7 @@ public sealed class VolumeMesher {
             index++;
         }
         if (inside) {
-            segments.Add(new PointPair3(segmentStart, new Vector32(segmentStart.avbg(), 0f)));
+            segments.Add(new PointPair3(segmentStart, new Vector32(segmentStart.Xy(), 0f)));
         }
     }
     public float SampleField(ref Vector32 point) {

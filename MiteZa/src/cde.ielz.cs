@@ -257,14 +257,14 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
         float inset = settings.Width/4f;
         foreach (PointPair3 segment in uniqueSegments)
         {
-            Vector2 direction = (segment.second.avbg() - segment.first.avbg()).avck();
+            Vector2 direction = (segment.second.Xy() - segment.first.Xy()).avck();
             Vector2 normal = new Vector2(-direction.VectorY, direction.VectorX);
             float halfWidth = 0.5f*settings.Width - inset;
             System.Collections.Generic.List<Vector2> outline = new System.Collections.Generic.List<Vector2>();
-            outline.Add(segment.first.avbg() + -normal*halfWidth);
-            outline.Add(segment.second.avbg() + -normal*halfWidth);
-            outline.Add(segment.second.avbg() + normal*halfWidth);
-            outline.Add(segment.first.avbg() + normal*halfWidth);
+            outline.Add(segment.first.Xy() + -normal*halfWidth);
+            outline.Add(segment.second.Xy() + -normal*halfWidth);
+            outline.Add(segment.second.Xy() + normal*halfWidth);
+            outline.Add(segment.first.Xy() + normal*halfWidth);
             outlines.Add(outline);
         }
         System.Collections.Generic.List<System.Collections.Generic.List<Vector2>> merged = GeometryHelpers.FromClipperPathsFloat(GeometryHelpers.OffsetPaths(GeometryHelpers.NormalizePaths(GeometryHelpers.ToClipperPaths(outlines)), inset, true));
@@ -314,7 +314,7 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
             // Points are scaled by 1000 to integers before Distinct, so points closer than 0.001
             // mm merge before triangulation.
             float scale = 1000f;
-            System.Collections.Generic.List<LongPoint> scaledPoints = PolygonMath.FromFloatPoints(points.Select((point)=>point.avbg()).ToArray(), (long)scale, false, 0).ToList().Distinct().ToList();
+            System.Collections.Generic.List<LongPoint> scaledPoints = PolygonMath.FromFloatPoints(points.Select((point)=>point.Xy()).ToArray(), (long)scale, false, 0).ToList().Distinct().ToList();
             foreach (Triangle3 face in MeshBuilder.Triangulate(new System.Collections.Generic.List<LongPoint[]>(), scaledPoints, false))
             {
                 Vector2 cornerA = new Vector2(face.VertexA.X/scale, face.VertexA.Y/scale), cornerB = new Vector2(face.VertexB.X/scale, face.VertexB.Y/scale), cornerC = new Vector2(face.VertexC.X/scale, face.VertexC.Y/scale);

@@ -116,16 +116,16 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 			// cuts its corners.
 			float num3 = Math.Max(bb.GetMax().VectorX - bb.Center().VectorX, bb.GetMax().VectorY - bb.Center().VectorY);
 			Vector32 center = bb.Center();
-			list = GeometryHelpers.GenerateCirclePoints(center.avbg(), num3, 32, true);
+			list = GeometryHelpers.GenerateCirclePoints(center.Xy(), num3, 32, true);
 		}
 		else if (setting.Type == BasePlateType.OutsideCircle)
 		{
 			// Radius is the half diagonal, so the circle encloses the whole bounding box, corners
 			// included.
 			Vector32 halfDiagonal = bb.GetMax() - bb.Center();
-			float diameter = halfDiagonal.avbg().avcg();
+			float diameter = halfDiagonal.Xy().avcg();
 			Vector32 center = bb.Center();
-			list = GeometryHelpers.GenerateCirclePoints(center.avbg(), diameter, 32, true);
+			list = GeometryHelpers.GenerateCirclePoints(center.Xy(), diameter, 32, true);
 		}
 		// A failing or degenerate offset leaves the unexpanded outline in place; only results with
 		// more than three points are accepted.
