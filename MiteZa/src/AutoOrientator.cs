@@ -105,8 +105,8 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
             // Vertices combine the current display rotation with the trial rotation, so the bounds
             // describe the model as it would sit after reorientation.
             vertices[vertex] = Vector32.avbc(solid.GetVertices()[vertex], baseRotation * rotation);
-            state.minCorner = Vector32.avam(vertices[vertex], state.minCorner);
-            state.maxCorner = Vector32.avan(vertices[vertex], state.maxCorner);
+            state.minCorner = Vector32.ComponentMin(vertices[vertex], state.minCorner);
+            state.maxCorner = Vector32.ComponentMax(vertices[vertex], state.maxCorner);
           }
           state.aary = state.maxCorner - state.minCorner;
           // The fit test uses strict comparisons, so an extent exactly equal to the build volume
@@ -312,8 +312,8 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     for (int index = 0; index < mesh.GetVertices().Length; ++index)
     {
       Vector32 vertex = Vector32.avbc(mesh.GetVertices()[index], displayRotation * state.Transform);
-      state.minCorner = Vector32.avam(vertex, state.minCorner);
-      state.maxCorner = Vector32.avan(vertex, state.maxCorner);
+      state.minCorner = Vector32.ComponentMin(vertex, state.minCorner);
+      state.maxCorner = Vector32.ComponentMax(vertex, state.maxCorner);
     }
     return state;
   }
@@ -419,8 +419,8 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     for (int index = 0; index < mesh.GetVertices().Length; ++index)
     {
       Vector32 vertex = Vector32.avbc(mesh.GetVertices()[index], displayRotation * state.Transform);
-      state.minCorner = Vector32.avam(vertex, state.minCorner);
-      state.maxCorner = Vector32.avan(vertex, state.maxCorner);
+      state.minCorner = Vector32.ComponentMin(vertex, state.minCorner);
+      state.maxCorner = Vector32.ComponentMax(vertex, state.maxCorner);
     }
     return state;
   }

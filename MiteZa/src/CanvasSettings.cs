@@ -192,15 +192,15 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
             Vector32 second = subdivisionVertices[subdivisionFaces[face, 1]];
             Vector32 third = subdivisionVertices[subdivisionFaces[face, 2]];
 
-            Vector32 edge = Vector32.avab(first, second);
+            Vector32 edge = Vector32.Add(first, second);
 
             Vector32 firstSecond = edge.Normalized();
 
-            edge = Vector32.avab(second, third);
+            edge = Vector32.Add(second, third);
 
             Vector32 secondThird = edge.Normalized();
 
-            edge = Vector32.avab(third, first);
+            edge = Vector32.Add(third, first);
 
             Vector32 thirdFirst = edge.Normalized();
             int[] cornerFirst = IndexVertices(lookup, new Vector32[] {

@@ -13,12 +13,12 @@ internal sealed class CombinedRegion : ImplicitSurface {
     }
     [System.Runtime.CompilerServices.SpecialName] public override Vector32 GetMin() {
         Vector32 min = first.GetMin();
-        Vector32 result = Vector32.avam(min, second.GetMin());
+        Vector32 result = Vector32.ComponentMin(min, second.GetMin());
         return result;
     }
     [System.Runtime.CompilerServices.SpecialName] public override Vector32 GetMax() {
         Vector32 max = first.GetMax();
-        Vector32 result = Vector32.avan(max, second.GetMax());
+        Vector32 result = Vector32.ComponentMax(max, second.GetMax());
         return result;
     }
     /// <summary>

@@ -1322,8 +1322,8 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             boxes[i].IsValid = true;
             for (int k = 0; k < 3; k++)
             {
-                Vector32.avam(ref boxes[i].Min, ref GetVertices()[tris[i].Vertices[k]], out boxes[i].Min);
-                Vector32.avan(ref boxes[i].Max, ref GetVertices()[tris[i].Vertices[k]], out boxes[i].Max);
+                Vector32.ComponentMin(ref boxes[i].Min, ref GetVertices()[tris[i].Vertices[k]], out boxes[i].Min);
+                Vector32.ComponentMax(ref boxes[i].Max, ref GetVertices()[tris[i].Vertices[k]], out boxes[i].Max);
             }
         }
         return boxes;
@@ -1340,8 +1340,8 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         for (int k = 0; k < 3; k++)
         {
             Vector32 p = GetFaceVertex(face, k);
-            min = Vector32.avam(min, p);
-            max = Vector32.avan(max, p);
+            min = Vector32.ComponentMin(min, p);
+            max = Vector32.ComponentMax(max, p);
         }
         return new RayTriangle(max, min, face, this);
     }

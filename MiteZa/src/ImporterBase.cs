@@ -126,12 +126,12 @@ internal abstract class ImporterBase : StyledControl
 					Vector32 v1 = triangleVertexSets[i][j * 3 + 1];
 					Vector32 v2 = triangleVertexSets[i][j * 3 + 2];
 					Vector32 normal = triangles[j].Normal;
-					Vector32.avan(ref v0, ref max, out max);
-					Vector32.avam(ref v0, ref min, out min);
-					Vector32.avan(ref v1, ref max, out max);
-					Vector32.avam(ref v1, ref min, out min);
-					Vector32.avan(ref v2, ref max, out max);
-					Vector32.avam(ref v2, ref min, out min);
+					Vector32.ComponentMax(ref v0, ref max, out max);
+					Vector32.ComponentMin(ref v0, ref min, out min);
+					Vector32.ComponentMax(ref v1, ref max, out max);
+					Vector32.ComponentMin(ref v1, ref min, out min);
+					Vector32.ComponentMax(ref v2, ref max, out max);
+					Vector32.ComponentMin(ref v2, ref min, out min);
 					Vector32 edge1 = v1 - v0;
 					Vector32 edge2 = v2 - v0;
 					Vector32.avau(ref edge1, ref edge2, out Vector32 cross);

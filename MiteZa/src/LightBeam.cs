@@ -64,12 +64,12 @@ internal struct LightBeam
 
   public float GetProjection(Vector32 point)
   {
-    return Vector32.avat(Vector32.avaj(point, this.GetOrigin()), this.GetDirection());
+    return Vector32.avat(Vector32.Subtract(point, this.GetOrigin()), this.GetDirection());
   }
 
   public Vector32 SnapToLine(Vector32 point)
   {
-    float num = Vector32.avat(Vector32.avaj(point, this.GetOrigin()), this.GetDirection());
+    float num = Vector32.avat(Vector32.Subtract(point, this.GetOrigin()), this.GetDirection());
     return point - this.GetDirection() * num;
   }
 

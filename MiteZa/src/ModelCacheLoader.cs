@@ -346,8 +346,8 @@ internal sealed class ModelCacheLoader : ImporterBase
                     {
                         Vector32 vertex = new Vector32((float)reader.ReadDouble(), (float)reader.ReadDouble(), (float)reader.ReadDouble());
                         mesh.GetVertices()[i] = vertex;
-                        max = Vector32.avan(vertex, max);
-                        min = Vector32.avam(vertex, min);
+                        max = Vector32.ComponentMax(vertex, max);
+                        min = Vector32.ComponentMin(vertex, min);
                         i++;
                     }
                 }

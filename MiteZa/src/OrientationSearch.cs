@@ -117,8 +117,8 @@ internal sealed class OrientationSearch : StyledControl, IReportSession, IDispos
                 for (int k = 0; k < 3; k++)
                 {
                     Vector32 vertex = sourceVertices[mesh.GetTriangles()[i].okf[k]];
-                    groups[group].minPoint = Vector32.avam(groups[group].minPoint, vertex);
-                    groups[group].maxPoint = Vector32.avan(groups[group].maxPoint, vertex);
+                    groups[group].minPoint = Vector32.ComponentMin(groups[group].minPoint, vertex);
+                    groups[group].maxPoint = Vector32.ComponentMax(groups[group].maxPoint, vertex);
                 }
             }
         }

@@ -89,8 +89,8 @@ internal sealed class StlcImporter : ImporterBase
                             this.GetMesh().GetVertices()[i] = vertex;
                             // Running max and min are kept to build the bounding box without a
                             // second pass.
-                            max = Vector32.avan(vertex, max);
-                            min = Vector32.avam(vertex, min);
+                            max = Vector32.ComponentMax(vertex, max);
+                            min = Vector32.ComponentMin(vertex, min);
                         }
                         for (int j = 0; j < num2; j++)
                         {

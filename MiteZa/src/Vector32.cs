@@ -231,11 +231,7 @@ public struct Vector32 : IEquatable<Vector32>
 
     public static Vector32 Add(Vector32 a, Vector32 b) => new Vector32(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
 
-    public static Vector32 avab(Vector32 a, Vector32 b) => Add(a, b);
-
     public static Vector32 Subtract(Vector32 a, Vector32 b) => new Vector32(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-
-    public static Vector32 avaj(Vector32 a, Vector32 b) => Subtract(a, b);
 
     public static Vector32 ComponentMin(Vector32 a, Vector32 b)
     {
@@ -256,14 +252,6 @@ public struct Vector32 : IEquatable<Vector32>
     {
         result = ComponentMax(a, b);
     }
-
-    public static Vector32 avam(Vector32 a, Vector32 b) => ComponentMin(a, b);
-
-    public static void avam(ref Vector32 a, ref Vector32 b, out Vector32 result) => result = ComponentMin(a, b);
-
-    public static Vector32 avan(Vector32 a, Vector32 b) => ComponentMax(a, b);
-
-    public static void avan(ref Vector32 a, ref Vector32 b, out Vector32 result) => result = ComponentMax(a, b);
 
     public static Vector32 Min(Vector32 a, Vector32 b) => ComponentMin(a, b);
 

@@ -304,8 +304,8 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 			Triangle triangle = mesh.GetTriangles()[i];
 			for (int j = 0; j < 3; j++)
 			{
-				min = Vector32.avam(min, vertices[triangle.Vertices[j]]);
-				max = Vector32.avan(max, vertices[triangle.Vertices[j]]);
+				min = Vector32.ComponentMin(min, vertices[triangle.Vertices[j]]);
+				max = Vector32.ComponentMax(max, vertices[triangle.Vertices[j]]);
 			}
 		}
 		return new BoundingBox3(min, max);

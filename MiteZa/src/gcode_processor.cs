@@ -72,8 +72,8 @@ internal sealed class SvgImportJob : ImporterBase {
 						Vector32 point = new Vector32(x, y, z);
 						// Bounds take the layer z as well, so the box spans every layer height,
 						// not just the outline extent.
-						max = Vector32.avan(point, max);
-						min = Vector32.avam(point, min);
+						max = Vector32.ComponentMax(point, max);
+						min = Vector32.ComponentMin(point, min);
 						pointCount++;
 						contour[i].VectorX = x;
 						contour[i].VectorY = y;
@@ -91,8 +91,8 @@ internal sealed class SvgImportJob : ImporterBase {
 								float x = float.Parse(segmentPairs[i].Split(new[] { ',' }, StringSplitOptions.None)[0]);
 								float y = float.Parse(segmentPairs[i].Split(new[] { ',' }, StringSplitOptions.None)[1]);
 								Vector32 point = new Vector32(x, y, z);
-								max = Vector32.avan(point, max);
-								min = Vector32.avam(point, min);
+								max = Vector32.ComponentMax(point, max);
+								min = Vector32.ComponentMin(point, min);
 								pointCount++;
 								contour[i].VectorX = x;
 								contour[i].VectorY = y;
