@@ -39,7 +39,7 @@ public class SupportTests : IDisposable
             {
                 Vector32 e1 = vertices[i * 3 + 1] - vertices[i * 3];
                 Vector32 e2 = vertices[i * 3 + 2] - vertices[i * 3];
-                Vector32.avau(ref e1, ref e2, out triangles[i].Normal);
+                Vector32.Cross(ref e1, ref e2, out triangles[i].Normal);
                 triangles[i].Normal.Normalize();
             }
             var mesh = new ConnectedMesh(PrintSession.NextObjectColor());

@@ -46,7 +46,7 @@ internal sealed partial class CanvasSettings
                 int first = subdivisionFaces[face, 0];
                 int second = subdivisionFaces[face, 1];
                 int third = subdivisionFaces[face, 2];
-                Vector32 normal = Vector32.avau(subdivisionVertices[second] - subdivisionVertices[first], subdivisionVertices[third] - subdivisionVertices[first]).Normalized();
+                Vector32 normal = Vector32.Cross(subdivisionVertices[second] - subdivisionVertices[first], subdivisionVertices[third] - subdivisionVertices[first]).Normalized();
                 triangles[face] = new Triangle(first, second, third, normal);
             }
             ConnectedMesh.LinkNeighbors(triangles);

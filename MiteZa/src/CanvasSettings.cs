@@ -344,7 +344,7 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
         {
             Vector32 edgeA = positions[index * 3 + 1] - positions[index * 3];
             Vector32 edgeB = positions[index * 3 + 2] - positions[index * 3];
-            Vector32 normal = Vector32.avau(edgeA, edgeB).Normalized();
+            Vector32 normal = Vector32.Cross(edgeA, edgeB).Normalized();
             normals[index * 3] = normal;
             normals[index * 3 + 1] = normal;
             normals[index * 3 + 2] = normal;
@@ -386,7 +386,7 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
             baseIndex = start + index * 3;
             edgeA = positions[baseIndex + 1] - positions[baseIndex];
             edgeB = positions[baseIndex + 2] - positions[baseIndex];
-            Vector32.avau(ref edgeA, ref edgeB, out normal);
+            Vector32.Cross(ref edgeA, ref edgeB, out normal);
             normals[normalOffset] = normal;
             normalOffset++;
             normals[normalOffset] = normal;

@@ -602,7 +602,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             Vector32 edge1 = verts[corners.Second] - verts[corners.First];
             Vector32 edge2 = verts[corners.Third] - verts[corners.First];
             Vector32 normal;
-            Vector32.avau(ref edge1, ref edge2, out normal);
+            Vector32.Cross(ref edge1, ref edge2, out normal);
             tris[i].Normal = normal.Normalized();
         }
     }
@@ -620,7 +620,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             {
                 Vector32 edge1 = GetVertices()[GetTriangles()[face].Vertices[1]] - GetVertices()[GetTriangles()[face].Vertices[0]];
                 Vector32 edge2 = GetVertices()[GetTriangles()[face].Vertices[2]] - GetVertices()[GetTriangles()[face].Vertices[0]];
-                GetTriangles()[face].Normal = Vector32.avau(edge1, edge2).Normalized();
+                GetTriangles()[face].Normal = Vector32.Cross(edge1, edge2).Normalized();
             }
         }
     }
@@ -783,7 +783,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             Vector32 edge2 = GetVertices()[second] - GetVertices()[vertex];
             edge1.Normalize();
             edge2.Normalize();
-            float angle = MathUtil.AcosRad(Vector32.avat(ref edge1, ref edge2));
+            float angle = MathUtil.AcosRad(Vector32.Dot(ref edge1, ref edge2));
             result = result + angle * faceNormals[face];
         }
         result.Normalize();
@@ -2841,7 +2841,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             Vector32 edge1 = points[i1] - points[i0];
             Vector32 edge2 = points[i2] - points[i0];
             Vector32 cross;
-            Vector32.avau(ref edge1, ref edge2, out cross);
+            Vector32.Cross(ref edge1, ref edge2, out cross);
             gradients[i0] += cross;
             gradients[i1] += cross;
             gradients[i2] += cross;
@@ -2884,7 +2884,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             Vector32 edge1 = vertices[b] - vertices[a];
             Vector32 edge2 = vertices[c] - vertices[a];
             Vector32 cross;
-            Vector32.avau(ref edge1, ref edge2, out cross);
+            Vector32.Cross(ref edge1, ref edge2, out cross);
             vertexNormals[a] += cross;
             vertexNormals[b] += cross;
             vertexNormals[c] += cross;
@@ -3402,9 +3402,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             float dotAB = 0f;
             float dotCB = 0f;
             float dotAC = 0f;
-            Vector32.avat(ref a, ref b, out dotAB);
-            Vector32.avat(ref c, ref b, out dotCB);
-            Vector32.avat(ref a, ref c, out dotAC);
+            Vector32.Dot(ref a, ref b, out dotAB);
+            Vector32.Dot(ref c, ref b, out dotCB);
+            Vector32.Dot(ref a, ref c, out dotAC);
             double denominator = lengthA * lengthB * lengthC + dotAB * lengthC + dotCB * lengthA + dotAC * lengthB;
             double numerator = a.VectorX * (b.VectorY * c.Amount - c.VectorY * b.Amount) - a.VectorY * (b.VectorX * c.Amount - c.VectorX * b.Amount) + a.Amount * (b.VectorX * c.VectorY - c.VectorX * b.VectorY);
             total += Math.Atan2(numerator, denominator);
@@ -3424,7 +3424,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         float lengthA = a.Length();
         float lengthB = b.Length();
         float lengthC = c.Length();
-        double denominator = lengthA * lengthB * lengthC + Vector32.avat(a, b) * lengthC + Vector32.avat(c, b) * lengthA + Vector32.avat(c, a) * lengthB;
+        double denominator = lengthA * lengthB * lengthC + Vector32.Dot(a, b) * lengthC + Vector32.Dot(c, b) * lengthA + Vector32.Dot(c, a) * lengthB;
         double numerator = a.VectorX * (b.VectorY * c.Amount - c.VectorY * b.Amount) - a.VectorY * (b.VectorX * c.Amount - c.VectorX * b.Amount) + a.Amount * (b.VectorX * c.VectorY - c.VectorX * b.VectorY);
         return 2d * Math.Atan2(numerator, denominator);
     }

@@ -134,7 +134,7 @@ internal abstract class ImporterBase : StyledControl
 					Vector32.ComponentMin(ref v2, ref min, out min);
 					Vector32 edge1 = v1 - v0;
 					Vector32 edge2 = v2 - v0;
-					Vector32.avau(ref edge1, ref edge2, out Vector32 cross);
+					Vector32.Cross(ref edge1, ref edge2, out Vector32 cross);
 					// The cross product length is twice the triangle's area; for edges (2,0,0) and
 					// (0,3,0) it is 6, area 3.
 					float doubleArea = cross.Length();

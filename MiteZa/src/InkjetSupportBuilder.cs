@@ -239,8 +239,8 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                             // second is negative.
                             for (var i = 1; i < list.Count - 2; i += 2) {
                                 var q = i + 1;
-                                var f1 = Vector32.avat(list[0].Mesh.GetTransformedVertex(list[i].VertexIndex), @return);
-                                var f2 = Vector32.avat(list[0].Mesh.GetTransformedVertex(list[q].VertexIndex), @return);
+                                var f1 = Vector32.Dot(list[0].Mesh.GetTransformedVertex(list[i].VertexIndex), @return);
+                                var f2 = Vector32.Dot(list[0].Mesh.GetTransformedVertex(list[q].VertexIndex), @return);
                                 if (f1 > 0.0f && f2 < 0.0f) {
                                     RayTriangle bvh_ = list[i];
                                     var a = bvh_.GetHitPoint();

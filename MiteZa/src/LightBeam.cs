@@ -20,7 +20,7 @@ internal struct LightBeam
     this.SetOrigin(origin);
     // Reach is computed once from the starting origin and direction. Later calls to SetOrigin or
     // SetDirection do not recompute it.
-    this.SetReach(Vector32.avat(origin, direction));
+    this.SetReach(Vector32.Dot(origin, direction));
     this.SetBlocked(false);
     // New beams start disabled and unblocked, and callers must turn them on explicitly.
     this.SetEnabled(false);
@@ -64,12 +64,12 @@ internal struct LightBeam
 
   public float GetProjection(Vector32 point)
   {
-    return Vector32.avat(Vector32.Subtract(point, this.GetOrigin()), this.GetDirection());
+    return Vector32.Dot(Vector32.Subtract(point, this.GetOrigin()), this.GetDirection());
   }
 
   public Vector32 SnapToLine(Vector32 point)
   {
-    float num = Vector32.avat(Vector32.Subtract(point, this.GetOrigin()), this.GetDirection());
+    float num = Vector32.Dot(Vector32.Subtract(point, this.GetOrigin()), this.GetDirection());
     return point - this.GetDirection() * num;
   }
 
@@ -77,7 +77,7 @@ internal struct LightBeam
   {
     Vector32 dot = point;
     LightBeam self = this;
-    return Vector32.avat(dot, self.GetDirection()) - self.GetReach();
+    return Vector32.Dot(dot, self.GetDirection()) - self.GetReach();
   }
 
   public List<Vector32> ProjectAll(
@@ -109,8 +109,8 @@ internal struct LightBeam
       Vector2 entry = new Vector2();
       // Each entry holds the snapped point, taken relative to the origin and measured against each
       // stored bound axis in turn.
-      entry.X = Vector32.avat(dot - this.GetOrigin(), tuple.Item1);
-      entry.Y = Vector32.avat(dot - this.GetOrigin(), tuple.Item2);
+      entry.X = Vector32.Dot(dot - this.GetOrigin(), tuple.Item1);
+      entry.Y = Vector32.Dot(dot - this.GetOrigin(), tuple.Item2);
       entries.Add(entry);
     }
     return entries;
@@ -130,9 +130,9 @@ internal struct LightBeam
   {
     float num1 = -1f;
     LightBeam self1 = this;
-    float num2 = Vector32.avat(range.step, self1.GetDirection());
+    float num2 = Vector32.Dot(range.step, self1.GetDirection());
     LightBeam self2 = this;
-    float num3 = Vector32.avat(range.origin, self2.GetDirection());
+    float num3 = Vector32.Dot(range.origin, self2.GetDirection());
     // -1 is the no-hit result. A zero or positive value here is rejected up front, so only
     // negative values ever reach the division below.
     if ((double) num2 >= 0.0)
@@ -146,12 +146,12 @@ internal struct LightBeam
 
   public float IntersectSegmentBetween(Vector32 start, Vector32 end)
   {
-    float num = Vector32.avat(end - start, this.GetDirection());
+    float num = Vector32.Dot(end - start, this.GetDirection());
     // A zero denominator would divide by zero, so it returns the no-hit value instead.
     if ((double) num == 0.0)
       return -1f;
     LightBeam self = this;
-    float digit = Vector32.avat(self.GetOrigin() - start, this.GetDirection()) / num;
+    float digit = Vector32.Dot(self.GetOrigin() - start, this.GetDirection()) / num;
     // Only strictly interior hits count. A parameter of exactly 0 or 1 at either endpoint returns
     // -1.
     return (double) digit > 0.0 && (double) digit < 1.0 ? digit : -1f;
@@ -160,9 +160,9 @@ internal struct LightBeam
   public float IntersectLine(ValueRange range)
   {
     LightBeam self1 = this;
-    float num1 = Vector32.avat(range.step, self1.GetDirection());
+    float num1 = Vector32.Dot(range.step, self1.GetDirection());
     LightBeam self2 = this;
-    float num2 = Vector32.avat(range.origin, self2.GetDirection());
+    float num2 = Vector32.Dot(range.origin, self2.GetDirection());
     // Unlike IntersectSegment, any nonzero value is accepted here, so both signs are tested.
     if ((double) num1 == 0.0)
       return -1f;
@@ -173,11 +173,11 @@ internal struct LightBeam
 
   public Tuple<Vector32, Vector32> FindBounds()
   {
-    Vector32 t1 = Vector32.avau(Vector32.UnitX, this.GetDirection());
+    Vector32 t1 = Vector32.Cross(Vector32.UnitX, this.GetDirection());
     Vector32 t2 = t1.Normalized();
     // The second axis is built from t2, so t2 must be computed before it and the order cannot be
     // swapped.
-    t1 = Vector32.avau(t2, this.GetDirection());
+    t1 = Vector32.Cross(t2, this.GetDirection());
     Vector32 second = t1.Normalized();
     return new Tuple<Vector32, Vector32>(t2, second);
   }

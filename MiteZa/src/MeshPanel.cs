@@ -207,7 +207,7 @@ internal sealed class MeshPanel : ComponentBase
                         var lastPoint = item.GetWorldVertexAt(lineSegment2.SecondIndex);
                         // Normal of the candidate triangle, used both for the projection test and
                         // for the stored face.
-                        var normal = Vector32.avau(cornerPoint - lastPoint, firstPoint - cornerPoint).Normalized();
+                        var normal = Vector32.Cross(cornerPoint - lastPoint, firstPoint - cornerPoint).Normalized();
                         var edgeToFirst = firstPoint - cornerPoint;
                         var edgeToLast = lastPoint - cornerPoint;
                         var closingEdge = firstPoint - lastPoint;
@@ -227,8 +227,8 @@ internal sealed class MeshPanel : ComponentBase
                         // skipped.
                         if (neighborNormal != Vector32.None2)
                         {
-                            var cornerNormal = Vector32.avau(cornerPoint - firstPoint, lastPoint - cornerPoint).Normalized();
-                            if (Vector32.avat(neighborNormal.Normalized(), cornerNormal) > 0f)
+                            var cornerNormal = Vector32.Cross(cornerPoint - firstPoint, lastPoint - cornerPoint).Normalized();
+                            if (Vector32.Dot(neighborNormal.Normalized(), cornerNormal) > 0f)
                             {
                                 keptLines.Add(lineSegment1); continue;
                             }

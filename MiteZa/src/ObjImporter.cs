@@ -128,7 +128,7 @@ internal sealed class ObjImporter : ImporterBase
 
                                 // Each triangle's normal comes from the two edges leaving the
                                 // fan's first vertex.
-                                var tmp_normal = Vector32.avau(vertices[parts2] - vertices[parts0],
+                                var tmp_normal = Vector32.Cross(vertices[parts2] - vertices[parts0],
                                         vertices[parts3] - vertices[parts0])
                                     .Normalized();
 

@@ -99,7 +99,7 @@ internal sealed class PointFileLoader : ImporterBase
             Vector32 normal;
             // Normal is the normalized cross product of two edges, so winding order sets its
             // direction.
-            Vector32.avau(ref edge1, ref edge2, out normal);
+            Vector32.Cross(ref edge1, ref edge2, out normal);
             normal.Normalize();
             mesh.GetTriangles()[i].Normal = normal;
         }

@@ -46,7 +46,7 @@ internal sealed class PointProbeTool : ActionCommandBase {
 
   public override void HandleLoadMessage(SupportSegmentData e) {
     // Picks are ignored when the value returned here is positive.
-    if (Vector32.avat(e.endPoint, e.owner.step) > 0) { return; }
+    if (Vector32.Dot(e.endPoint, e.owner.step) > 0) { return; }
 
     PickPoint(true, e.originX, e.originY, e.originZ);
   }
@@ -82,7 +82,7 @@ internal sealed class PointProbeTool : ActionCommandBase {
       var hLoc = cf;
 
       // Triangles are dropped when the value returned here is positive.
-      if (Vector32.avat(hLoc.GetNormal(), range.step) > 0f) continue;
+      if (Vector32.Dot(hLoc.GetNormal(), range.step) > 0f) continue;
 
       locker1.Add(hLoc);
       locker2.Add(hLoc.GetIndex());

@@ -67,7 +67,7 @@ internal abstract class RenderableMesh : IResettable
         {
             Vector32 edge1 = Vertices2[i * 3 + 1] - Vertices2[i * 3];
             Vector32 edge2 = Vertices2[i * 3 + 2] - Vertices2[i * 3];
-            Vector32.avav(ref edge1, ref edge2, out normal);
+            Vector32.Cross(ref edge1, ref edge2, out normal);
             Normals[i * 3] = normal;
             Normals[i * 3 + 1] = normal;
             Normals[i * 3 + 2] = normal;

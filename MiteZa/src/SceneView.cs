@@ -1198,7 +1198,7 @@ internal sealed class SceneView
 		startTarget = PrintSession.MinPoint;
 		// The right axis is the cross product of view direction and up, normalized. It is captured
 		// at press so rotation pitches about a fixed axis during the drag.
-		rightAxis = Vector32.avau(PrintSession.SliceTop - PrintSession.MinPoint, PrintSession.SliceBottom).Normalized();
+		rightAxis = Vector32.Cross(PrintSession.SliceTop - PrintSession.MinPoint, PrintSession.SliceBottom).Normalized();
 		isPanning = false;
 		isRotating = false;
 		UpdatePickRay(new SKPointI(x, y));
@@ -1591,7 +1591,7 @@ internal sealed class SceneView
 		// eye. The up vector is then recomputed from that axis, and finally both eye and up are
 		// yawed about world up. This keeps the horizon level. Reversing the order would tilt it.
 		PrintSession.SliceTop = Vector32.avbc(startEye - PrintSession.MinPoint, pitchRotation.rpx()) + PrintSession.MinPoint;
-		PrintSession.SliceBottom = Vector32.avau(rightAxis, PrintSession.SliceTop - PrintSession.MinPoint).Normalized();
+		PrintSession.SliceBottom = Vector32.Cross(rightAxis, PrintSession.SliceTop - PrintSession.MinPoint).Normalized();
 		PrintSession.SliceTop = Vector32.avbc(PrintSession.SliceTop - PrintSession.MinPoint, yawRotation.rpx()) + PrintSession.MinPoint;
 		PrintSession.SliceBottom = Vector32.avbc(PrintSession.SliceBottom, yawRotation.rpx());
 	}

@@ -64,7 +64,7 @@ internal sealed class SupportCircle : FoldableMesh, IPersistable {
         // Offsetting the normal by a fixed non-axis vector yields a vector not parallel to it, so
         // the cross product gives a usable tangent.
         Vector32 offset = d + new Vector32(1.234234f, 2.3453434f, 3.3454354f);
-        Vector32 cross = Vector32.avau(offset, d);
+        Vector32 cross = Vector32.Cross(offset, d);
         Tangent = cross.Normalized();
         int segments = 16;
         // Rotation of 2π/16 about the normal; sixteen steps close the ring.

@@ -284,24 +284,12 @@ public struct Vector32 : IEquatable<Vector32>
 
     public static void Dot(ref Vector32 a, ref Vector32 b, out float result) => result = a.X * b.X + a.Y * b.Y + a.Z * b.Z;
 
-    public static float avat(Vector32 a, Vector32 b) => Dot(a, b);
-
-    public static float avat(ref Vector32 a, ref Vector32 b) => Dot(a, b);
-
-    public static void avat(ref Vector32 a, ref Vector32 b, out float result) => result = Dot(a, b);
-
     public static Vector32 Cross(Vector32 a, Vector32 b)
     {
         return new Vector32(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
     }
 
     public static void Cross(ref Vector32 a, ref Vector32 b, out Vector32 result) => result = Cross(a, b);
-
-    public static Vector32 avau(Vector32 a, Vector32 b) => Cross(a, b);
-
-    public static void avau(ref Vector32 a, ref Vector32 b, out Vector32 result) => result = Cross(a, b);
-
-    public static void avav(ref Vector32 a, ref Vector32 b, out Vector32 result) => result = Cross(a, b);
 
     /// <summary>Face normal from two edges: their cross product, normalised.</summary>
     public static Vector32 CalculateNormals(Vector32 edge1, Vector32 edge2) => Cross(edge1, edge2).Normalized();

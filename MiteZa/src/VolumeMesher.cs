@@ -1136,9 +1136,9 @@ public sealed class VolumeMesher {
                 int lockSlot;
                 Vector32 edge0 = vertexB - vertexA;
                 Vector32 edge1 = vertexC - vertexA;
-                edge0Sq = Vector32.avat(ref edge0, ref edge0);
-                edgeDot = Vector32.avat(ref edge0, ref edge1);
-                edge1Sq = Vector32.avat(ref edge1, ref edge1);
+                edge0Sq = Vector32.Dot(ref edge0, ref edge0);
+                edgeDot = Vector32.Dot(ref edge0, ref edge1);
+                edge1Sq = Vector32.Dot(ref edge1, ref edge1);
                 // The node box is widened by MarginCells on each side, plus one more on the
                 // maximum side to make up for truncation, then clamped to the grid.
                 minX = MathUtil.Clamp((int) MathUtil.Min3(gridA.VectorX, gridB.VectorX, gridC.VectorX) - MarginCells, 0, Owner.CountX - 1);
