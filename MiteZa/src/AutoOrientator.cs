@@ -104,7 +104,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
           {
             // Vertices combine the current display rotation with the trial rotation, so the bounds
             // describe the model as it would sit after reorientation.
-            vertices[vertex] = Vector32.avbc(solid.GetVertices()[vertex], baseRotation * rotation);
+            vertices[vertex] = Vector32.Transform(solid.GetVertices()[vertex], baseRotation * rotation);
             state.minCorner = Vector32.ComponentMin(vertices[vertex], state.minCorner);
             state.maxCorner = Vector32.ComponentMax(vertices[vertex], state.maxCorner);
           }
@@ -123,7 +123,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
             for (int face = 0; face < solid.GetTriangles().Length; ++face)
             {
               Vector32 normal;
-              Vector32.avba(ref solid.GetTriangles()[face].Normal, ref inverse, out normal);
+              Vector32.TransformNormalInverse(ref solid.GetTriangles()[face].Normal, ref inverse, out normal);
               // A face counts as overhang when the angle between its normal and straight down is
               // within overhangAngle; a normal of (0,0,-1) gives 0°.
               if (MathUtil.AcosRad(-normal.Z) * degreesPerRadian <= this.overhangAngle)
@@ -134,7 +134,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
           {
             Vector32[] normals = new Vector32[solid.CountTriangles()];
             for (int face = 0; face < normals.Length; ++face)
-              Vector32.avba(ref solid.GetTriangles()[face].Normal, ref inverse, out normals[face]);
+              Vector32.TransformNormalInverse(ref solid.GetTriangles()[face].Normal, ref inverse, out normals[face]);
             this.AnalyseIslands(solid, vertices, normals, state);
           }
           else if (this.optimization == AutoOrientateOptimization.MinimizeUnsupportedVolume)
@@ -142,7 +142,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
             for (int face = 0; face < solid.GetTriangles().Length; ++face)
             {
               Vector32 normal;
-              Vector32.avba(ref solid.GetTriangles()[face].Normal, ref inverse, out normal);
+              Vector32.TransformNormalInverse(ref solid.GetTriangles()[face].Normal, ref inverse, out normal);
               // Only faces whose normal points downward contribute; the !(>= 0) form also lets a
               // NaN Z component through.
               if (!(normal.Z >= 0f))
@@ -311,7 +311,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     state.Transform = Matrix42.rqj(best.Anchor, new Vector32(0f, 0f, -1f), model.GetBoundingBox().aefc());
     for (int index = 0; index < mesh.GetVertices().Length; ++index)
     {
-      Vector32 vertex = Vector32.avbc(mesh.GetVertices()[index], displayRotation * state.Transform);
+      Vector32 vertex = Vector32.Transform(mesh.GetVertices()[index], displayRotation * state.Transform);
       state.minCorner = Vector32.ComponentMin(vertex, state.minCorner);
       state.maxCorner = Vector32.ComponentMax(vertex, state.maxCorner);
     }
@@ -418,7 +418,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     state.Transform = Matrix42.rqj(largest.Anchor, new Vector32(0f, 0f, -1f), model.GetBoundingBox().aefc());
     for (int index = 0; index < mesh.GetVertices().Length; ++index)
     {
-      Vector32 vertex = Vector32.avbc(mesh.GetVertices()[index], displayRotation * state.Transform);
+      Vector32 vertex = Vector32.Transform(mesh.GetVertices()[index], displayRotation * state.Transform);
       state.minCorner = Vector32.ComponentMin(vertex, state.minCorner);
       state.maxCorner = Vector32.ComponentMax(vertex, state.maxCorner);
     }

@@ -250,7 +250,7 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
   {
     // Z is saved first because columns must keep their height after the transform.
     float savedZ = this.Position.Z;
-    Vector32.avbc(ref this.Position, ref a, out this.Position);
+    Vector32.Transform(ref this.Position, ref a, out this.Position);
     // Sizes scale only when all three scale factors are positive and none equals 1. The X factor
     // is then used for width, depth and the widths of the attached beam ends.
     if ((double) a.roi() > 0.0 && (double) a.ros() > 0.0 && (double) a.rpc() > 0.0 && (double) a.roi() != 1.0 && (double) a.ros() != 1.0 && (double) a.rpc() != 1.0)

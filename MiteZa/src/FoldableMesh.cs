@@ -736,12 +736,12 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     /// </summary>
     public Vector32 TransformNormal(Vector32 normal)
     {
-        return Vector32.avba(normal, normalTransform).Normalized();
+        return Vector32.TransformNormalInverse(normal, normalTransform).Normalized();
     }
 
     public void TransformPointTo(ref Vector32 point, out Vector32 result)
     {
-        Vector32.avba(ref point, ref normalTransform, out result);
+        Vector32.TransformNormalInverse(ref point, ref normalTransform, out result);
     }
 
     public Vector32 GetTransformedVertex(int face)
@@ -905,7 +905,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
 
     public Vector32 TransformToWorld(Vector32 point)
     {
-        return Vector32.avbc(point, transform);
+        return Vector32.Transform(point, transform);
     }
 
     /// <summary>
@@ -1036,7 +1036,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     public Vector32 TransformVertex(ref Vector32 point)
     {
         Vector32 result;
-        Vector32.avbc(ref point, ref normalTransform, out result);
+        Vector32.Transform(ref point, ref normalTransform, out result);
         return result;
     }
 

@@ -195,13 +195,13 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
                     GetTriangles()[n * 12 + i].Vertices[j] = tris[i, j] + 8 * n;
                 }
 
-                GetTriangles()[n * 12 + i].Normal = Vector32.avbc(normals[i], imove);
+                GetTriangles()[n * 12 + i].Normal = Vector32.Transform(normals[i], imove);
 
             }
 
             for (i = 0; i < 8; i++)
             {
-                GetVertices()[n * 8 + i] = Vector32.avbc(crossVetices[i], imove);
+                GetVertices()[n * 8 + i] = Vector32.Transform(crossVetices[i], imove);
             }
         }
 

@@ -172,7 +172,7 @@ internal sealed class OrientationSearch : StyledControl, IReportSession, IDispos
                 Matrix42 turn = Matrix42.rqo(angle * MathUtil.DegToRad);
                 for (int t = 0; t < displayVertices.Length; t++)
                 {
-                    rotated[t] = Vector32.avbc(displayVertices[t], turn);
+                    rotated[t] = Vector32.Transform(displayVertices[t], turn);
                 }
 
                 group.Accumulate(gridSize, groupIndices, rotated, areas, cellScale);
@@ -205,7 +205,7 @@ internal sealed class OrientationSearch : StyledControl, IReportSession, IDispos
             Matrix42 transform = toOrigin * rotation * fromOrigin;
             for (int c = 0; c < 8; c++)
             {
-                group.corners[c] = Vector32.avbc(reference.bounds.Corners()[c], transform);
+                group.corners[c] = Vector32.Transform(reference.bounds.Corners()[c], transform);
             }
 
             group.mode = transform;

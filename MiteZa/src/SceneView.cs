@@ -1590,10 +1590,10 @@ internal sealed class SceneView
 		// Pitch is applied first about the right axis captured at press, starting from the press
 		// eye. The up vector is then recomputed from that axis, and finally both eye and up are
 		// yawed about world up. This keeps the horizon level. Reversing the order would tilt it.
-		PrintSession.SliceTop = Vector32.avbc(startEye - PrintSession.MinPoint, pitchRotation.rpx()) + PrintSession.MinPoint;
+		PrintSession.SliceTop = Vector32.Transform(startEye - PrintSession.MinPoint, pitchRotation.rpx()) + PrintSession.MinPoint;
 		PrintSession.SliceBottom = Vector32.Cross(rightAxis, PrintSession.SliceTop - PrintSession.MinPoint).Normalized();
-		PrintSession.SliceTop = Vector32.avbc(PrintSession.SliceTop - PrintSession.MinPoint, yawRotation.rpx()) + PrintSession.MinPoint;
-		PrintSession.SliceBottom = Vector32.avbc(PrintSession.SliceBottom, yawRotation.rpx());
+		PrintSession.SliceTop = Vector32.Transform(PrintSession.SliceTop - PrintSession.MinPoint, yawRotation.rpx()) + PrintSession.MinPoint;
+		PrintSession.SliceBottom = Vector32.Transform(PrintSession.SliceBottom, yawRotation.rpx());
 	}
 
 	private bool ShowLiveSupportHelp(int a, int d)
@@ -2108,7 +2108,7 @@ internal sealed class SceneView
 				else if (rotation.Length() > 0f)
 				{
 					Matrix42 turn = Matrix42.rql(Quaternion2.FromAxisAngle(rotation, rotation.Length()));
-					Vector32 viewPivot = Vector32.avbc(pivot, PrintSession.GetBaseTransform());
+					Vector32 viewPivot = Vector32.Transform(pivot, PrintSession.GetBaseTransform());
 					Matrix42 toPivot = Matrix42.rqp(viewPivot);
 					Matrix42 fromPivot = Matrix42.rqp(-viewPivot);
 					PrintSession.SetBaseTransform(PrintSession.GetBaseTransform() * fromPivot * turn * toPivot);

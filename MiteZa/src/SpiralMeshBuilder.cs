@@ -83,7 +83,7 @@ internal sealed class SpiralMeshBuilder : RenderableMesh {
                 // the direction.
                 vertices[vertexIndex].Amount = dist;
                 }
-            Vector32.avbc(ref vertices[vertexIndex], ref transform, out vertices[vertexIndex]);
+            Vector32.Transform(ref vertices[vertexIndex], ref transform, out vertices[vertexIndex]);
             vertexIndex++;
             }
         for (i = 0; i < this.Faces.Length; i++) {

@@ -72,14 +72,14 @@ internal sealed class SupportCircle : FoldableMesh, IPersistable {
         Rim = new List<Vector32>();
         _batch.Clear();
         Vector32 current = Tangent;
-        Vector32 next = Vector32.avbc(current, rotation);
+        Vector32 next = Vector32.Transform(current, rotation);
         for (int i = 0; i < segments; i++)
         {
             // Each triangle is a fan slice from the centre between consecutive rim points at
             // Radius.
             _batch.AddTriangle(a, a + current * Radius, a + next * Radius);
-            current = Vector32.avbc(current, rotation);
-            next = Vector32.avbc(next, rotation);
+            current = Vector32.Transform(current, rotation);
+            next = Vector32.Transform(next, rotation);
         }
 
         Center = a;

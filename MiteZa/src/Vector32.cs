@@ -316,10 +316,6 @@ public struct Vector32 : IEquatable<Vector32>
 
     public static Vector32 TransformPosition(Vector32 v, Matrix42 m) => Transform(v, m);
 
-    public static Vector32 avbc(Vector32 v, Matrix42 m) => Transform(v, m);
-
-    public static void avbc(ref Vector32 v, ref Matrix42 m, out Vector32 result) => result = Transform(v, m);
-
     /// <summary>Direction transform (w = 0): the translation row is left out.</summary>
     public static Vector32 TransformVector(Vector32 v, Matrix42 m)
     {
@@ -339,9 +335,7 @@ public struct Vector32 : IEquatable<Vector32>
             n.X * inverse.Row2.X + n.Y * inverse.Row2.Y + n.Z * inverse.Row2.Z);
     }
 
-    public static Vector32 avba(Vector32 n, Matrix42 inverse) => TransformNormalInverse(n, inverse);
-
-    public static void avba(ref Vector32 n, ref Matrix42 inverse, out Vector32 result) => result = TransformNormalInverse(n, inverse);
+    public static void TransformNormalInverse(ref Vector32 n, ref Matrix42 inverse, out Vector32 result) => result = TransformNormalInverse(n, inverse);
 
     /// <summary>Translation that brings the transformed minimum corner to the origin.</summary>
     public static Vector32 GetOriginTranslation(Vector32 minBounds, Matrix42 transform) => Transform(minBounds, transform);
@@ -365,8 +359,6 @@ public struct Vector32 : IEquatable<Vector32>
         result = new Vector32(px, py, pz);
         return true;
     }
-
-    public static bool avcc(string text, out Vector32 result) => TryParse(text, out result);
 
     public static Vector32 operator +(Vector32 a, Vector32 b) => new Vector32(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
 

@@ -13,7 +13,7 @@ internal sealed class VectorPropertyEditor : PropertyBindingAttribute
     public override bool SetBoundValue(object target, PropertyInfo property, string text)
     {
         // On a failed parse the property is left unchanged and false is returned.
-        if(!Vector32.avcc(text,out var parsedValue))
+        if(!Vector32.TryParse(text,out var parsedValue))
         {
             //Inform the user that there is a problem.
             AppBootstrap.WriteHeadlessLine(String.Format(StringPool.GetString(313723123) + EscapeFormat(text) + StringPool.GetString(313724553), SourceName, text, GetFormatHint()));
