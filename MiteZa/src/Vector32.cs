@@ -4,10 +4,8 @@ using System.Runtime.InteropServices;
 
 /// <summary>
 /// 3-D float vector (OpenTK Vector3 layout: X, Y, Z in sequence, 12 bytes), uploaded as is to GL
-/// vertex buffers. The components are also reached as VectorX/VectorY/Amount (VectorZ), as the
-/// hashed names and in lower case; the 3-4 letter statics are the OpenTK operations in their
-/// declaration order (avab Add, avaj Subtract, avam/avan ComponentMin/Max, avat Dot, avau/avav
-/// Cross, avba TransformNormalInverse, avbc TransformPosition, avcc TryParse).
+/// vertex buffers. The components are also reached as VectorX/VectorY/Amount (VectorZ) and in
+/// lower case.
 /// </summary>
 [Serializable]
 [StructLayout(LayoutKind.Sequential)]
