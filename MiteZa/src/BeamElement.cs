@@ -431,7 +431,7 @@ public sealed class BeamElement : IPersistable, BaseElement, IPickable
         float result;
         if (flag)
         {
-            result = (GetStartPoint() - GetEndPoint()).Xy().avcg() * SectionHeight * SectionWidth;
+            result = (GetStartPoint() - GetEndPoint()).Xy().Length() * SectionHeight * SectionWidth;
         }
         else
         {

@@ -59,7 +59,7 @@ internal static class ConnectorBuilder {
             if (d[i].EndType == BeamKind.Trunk && d[i] != a) {
                 if (!trackVisited || !visitedPairs.Contains(a.Id.ToString() + StringPool.GetString(313769127) + d[i].ToString())) {
                     f9 = d[i].StartNode.xjv.Xy();
-                    float y = (f8 - f9).avch(), z;
+                    float y = (f8 - f9).LengthSquared(), z;
                     // Partners are skipped if farther than the reach or closer than the thinner
                     // end width.
                     if (y > r || y < x * x)

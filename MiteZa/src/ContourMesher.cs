@@ -247,10 +247,10 @@ internal sealed class ContourMesher
                 for (index = 0; index < polygon.Length; index++)
                 {
                     nextIndex = (index + 1) % polygon.Length;
-                    this.boundsMin.SetXY(Vector2.avcq(polygon[index], this.boundsMin.Xy()));
-                    this.boundsMin.SetXY(Vector2.avcq(polygon[nextIndex], this.boundsMin.Xy()));
-                    this.boundsMax.SetXY(Vector2.avcr(polygon[index], this.boundsMax.Xy()));
-                    this.boundsMax.SetXY(Vector2.avcr(polygon[nextIndex], this.boundsMax.Xy()));
+                    this.boundsMin.SetXY(Vector2.ComponentMin(polygon[index], this.boundsMin.Xy()));
+                    this.boundsMin.SetXY(Vector2.ComponentMin(polygon[nextIndex], this.boundsMin.Xy()));
+                    this.boundsMax.SetXY(Vector2.ComponentMax(polygon[index], this.boundsMax.Xy()));
+                    this.boundsMax.SetXY(Vector2.ComponentMax(polygon[nextIndex], this.boundsMax.Xy()));
                 }
             }
         }
@@ -359,7 +359,7 @@ internal sealed class ContourMesher
                     int minY = MathUtil.Clamp((int)Math.Min(startY, endY) - this.GetPadding(), 0, this.GetGridSizeY() - 1);
                     int maxY = MathUtil.Clamp((int)Math.Max(startY, endY) + this.GetPadding() + 1, 0, this.GetGridSizeY() - 1);
                     Vector2 edge = polygon[next] - polygon[i];
-                    float invLengthSq = 1f / Vector2.avcv(edge, edge);
+                    float invLengthSq = 1f / Vector2.Dot(edge, edge);
                     float t = 0f;
                     float distance = 3.40282347E+38f;
                     Vector2 point = Vector2.Zero;
@@ -369,7 +369,7 @@ internal sealed class ContourMesher
                         for (int x = minX; x <= maxX; x++)
                         {
                             point.X = (float)x * this.GetCellSize() + this.GetOrigin().X;
-                            t = Vector2.avcv(point - polygon[i], edge) * invLengthSq;
+                            t = Vector2.Dot(point - polygon[i], edge) * invLengthSq;
                             // Clamping t to [0,1] measures distance to the segment rather than to
                             // the infinite line. A zero-length edge gives an infinite invLengthSq.
                             if (t < 0f)
@@ -380,7 +380,7 @@ internal sealed class ContourMesher
                             {
                                 t = 1f;
                             }
-                            distance = (polygon[i] + (edge * t) - point).avcg();
+                            distance = (polygon[i] + (edge * t) - point).Length();
                             // The stored value is the minimum over every edge of every polygon in
                             // the slice.
                             if (distance < this.GetCurrentField()[x][y])
@@ -644,7 +644,7 @@ internal sealed class ContourMesher
                         int minY = MathUtil.Clamp((int)Math.Min(startY, endY) - this.GetPadding(), 0, this.GetGridSizeY() - 1);
                         int maxY = MathUtil.Clamp((int)Math.Max(startY, endY) + this.GetPadding() + 1, 0, this.GetGridSizeY() - 1);
                         Vector2 edge = polygon[next] - polygon[i];
-                        float invLengthSq = 1f / Vector2.avcv(edge, edge);
+                        float invLengthSq = 1f / Vector2.Dot(edge, edge);
                         float t = 0f;
                         float distance = 3.40282347E+38f;
                         Vector2 point = Vector2.Zero;
@@ -654,7 +654,7 @@ internal sealed class ContourMesher
                             for (int x = minX; x <= maxX; x++)
                             {
                                 point.X = (float)x * this.GetCellSize() + this.GetOrigin().X;
-                                t = Vector2.avcv(point - polygon[i], edge) * invLengthSq;
+                                t = Vector2.Dot(point - polygon[i], edge) * invLengthSq;
                                 if (t < 0f)
                                 {
                                     t = 0f;
@@ -663,7 +663,7 @@ internal sealed class ContourMesher
                                 {
                                     t = 1f;
                                 }
-                                distance = (polygon[i] + (edge * t) - point).avcg();
+                                distance = (polygon[i] + (edge * t) - point).Length();
                                 if (distance < group.GetGradients()[x][y])
                                 {
                                     group.GetGradients()[x][y] = distance;

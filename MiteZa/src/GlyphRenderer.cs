@@ -346,13 +346,13 @@ internal class GlyphRenderer
             float angle = -(float)Math.Atan2(end.X - start.X, end.Y - start.Y);
             Quaternion2 rotation = Quaternion2.FromAxisAngle(Vector32.Up2, angle);
             Vector2 startLeft = Vector2
-                .avcy(new Vector2(-fromWidth / 2f, 0f), rotation);
+                .Transform(new Vector2(-fromWidth / 2f, 0f), rotation);
             Vector2 startRight = Vector2
-                .avcy(new Vector2(fromWidth / 2f, 0f), rotation);
+                .Transform(new Vector2(fromWidth / 2f, 0f), rotation);
             Vector2 endRight = Vector2
-                .avcy(new Vector2(toWidth / 2f, 0f), rotation);
+                .Transform(new Vector2(toWidth / 2f, 0f), rotation);
             Vector2 endLeft = Vector2
-                .avcy(new Vector2(-toWidth / 2f, 0f), rotation);
+                .Transform(new Vector2(-toWidth / 2f, 0f), rotation);
             // The four corners form a quad whose width tapers from fromWidth at the start to
             // toWidth at the end.
             SKPoint corner1 = new SKPoint(start.X + startLeft.X, start.Y + startLeft.Y);

@@ -1300,13 +1300,13 @@ internal static class SkiaHelpers
 
         //vertices from the top of line
 
-        Vector2 topRight = Vector2.avcy
+        Vector2 topRight = Vector2.Transform
             (new Vector2(-sizeOfNode / 2, 0), rot);
-        Vector2 topLeft = Vector2.avcy
+        Vector2 topLeft = Vector2.Transform
             (new Vector2(+sizeOfNode / 2, 0), rot);
-        Vector2 bottomRight = Vector2.avcy
+        Vector2 bottomRight = Vector2.Transform
             (new Vector2(+distanceToNode / 2, 0), rot);
-        Vector2 bottomLeft = Vector2.avcy
+        Vector2 bottomLeft = Vector2.Transform
             (new Vector2(-distanceToNode / 2, 0), rot);
 
         // Creates a quad whose width is sizeOfNode at a and distanceToNode at b, with corners
@@ -1433,9 +1433,9 @@ internal static class SkiaHelpers
 
             // Marks a point 5 stroke widths from b along each of the two lines and joins them,
             // closing a triangle at b.
-            Vector2 destination = c1 + distance.avck() * width * 5f;
+            Vector2 destination = c1 + distance.Normalized() * width * 5f;
 
-            Vector2 left2 = c1 + left.avck() * width * 5f;
+            Vector2 left2 = c1 + left.Normalized() * width * 5f;
 
             canvas.DrawLine(SkiaHelpers.ToSkPoint(left2), SkiaHelpers.ToSkPoint(destination), linesView);
         }
@@ -1495,9 +1495,9 @@ internal static class SkiaHelpers
         int halfTriangleWidth = (triangleLength - 2) / 2;
 
         // The shaft stops at the base of the head so the thick stroke does not poke past the tip.
-        Vector2 distance3 = distance2 + ((distance - distance2).avck() * (float)triangleLength);
+        Vector2 distance3 = distance2 + ((distance - distance2).Normalized() * (float)triangleLength);
         Vector2 distance4 = distance2 - distance;
-        Vector2 distance5 = distance4.avck() * (float)halfTriangleWidth;
+        Vector2 distance5 = distance4.Normalized() * (float)halfTriangleWidth;
         // Base corners are taken perpendicular to the direction of the line on each side of its
         // base.
         Vector2 distance6 = distance3 + new Vector2(-distance5.VectorY, distance5.VectorX);
@@ -1831,7 +1831,7 @@ internal static class SkiaHelpers
 
         // Only local X is scaled by the segment length, so the outline's X range of 0..1 spans
         // start to end. Local Y is its width in pixels.
-        float fu = ((c - b).avcg() / 1f);
+        float fu = ((c - b).Length() / 1f);
 
 
         for (int i = 0; i < dut.Count; ++i)
@@ -1841,7 +1841,7 @@ internal static class SkiaHelpers
 
         for (int i = 0; i < dut.Count; i++)
         {
-            dut[i] = Vector2.avcy(dut[i], rot);
+            dut[i] = Vector2.Transform(dut[i], rot);
         }
 
         for (int i = 0; i < dut.Count; i++)

@@ -1210,7 +1210,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                         {
                             foreach (SupportPoint item3 in array[n * num3 + m].Outlines)
                             {
-                                if (item3 != item2 && (item3.WorldPosition.Xy() - item2.WorldPosition.Xy()).avch() < aDistanceForPostRaySmoothingSqrd)
+                                if (item3 != item2 && (item3.WorldPosition.Xy() - item2.WorldPosition.Xy()).LengthSquared() < aDistanceForPostRaySmoothingSqrd)
                                 {
                                     item2.CloneChildren.Add(item3);
                                 }

@@ -265,8 +265,8 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
         {
             canHollow = false;
         }
-        Vector32 wallOffset = new Vector32(direction.avck() * settings.WallThickness);
-        Vector32 normalOffset = new Vector32(normal.avck() * settings.WallThickness);
+        Vector32 wallOffset = new Vector32(direction.Normalized() * settings.WallThickness);
+        Vector32 normalOffset = new Vector32(normal.Normalized() * settings.WallThickness);
         List<Vector32> inner = new List<Vector32>();
         // Each hollow opening gets half of the length that remains after the two end walls and the
         // cross bar are taken out, with 1.2 times CrossThickness kept clear. For example, length
@@ -283,8 +283,8 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
         // outer edge stays one wall outside the inner one.
         innerWidth = System.Math.Min(innerWidth, settings.Thickness * 1.5f);
         outerWidth = System.Math.Min(outerWidth, settings.Thickness * 1.5f + settings.WallThickness);
-        Vector32 innerStep = new Vector32(direction.avck() * innerWidth);
-        Vector32 outerStep = new Vector32(direction.avck() * outerWidth);
+        Vector32 innerStep = new Vector32(direction.Normalized() * innerWidth);
+        Vector32 outerStep = new Vector32(direction.Normalized() * outerWidth);
         // The arch rises by outerWidth, so an opening is about as tall as it is wide.
         float height = outerWidth;
         if (!settings.Hollow || !canHollow)

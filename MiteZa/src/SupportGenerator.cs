@@ -280,7 +280,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
                     // Tips are thinned along each path: a new tip is placed only when it is at
                     // least one spacing from the last one placed. The last position carries over
                     // between paths.
-                    if ((lastTip - value2).avcg() >= num)
+                    if ((lastTip - value2).Length() >= num)
                     {
                         float end = item7.Amount + settings.TipDepth;
                         // The tip beam starts below the surface by the offset plus the bottom beam
@@ -524,9 +524,9 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
         int val = System.Math.Max(1, (int)(num / settings.TipDistance));
         float num2 = num / (float)val;
         float num3 = num2 / 2f;
-        Vector2 value = (line.second - line.first).Xy().avck();
+        Vector2 value = (line.second - line.first).Xy().Normalized();
         Vector2 value2 = value * num2;
-        float num4 = value2.avcg();
+        float num4 = value2.Length();
         float num5 = PrintSession.GetAngleCosine(settings.TipMaxSurfaceAngle);
         for (int i = 0; i < val; i++)
         {
@@ -619,14 +619,14 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
     private Vector2[] SampleGroundProfile (ref PointPair3 pair, VolumeMesher castRay, float pixelRay)
     {
         Vector2 delta = pair.first.Xy() - pair.second.Xy();
-        float length = delta.avcg();
+        float length = delta.Length();
         // At least minSampleCount samples are taken, and about one sample per wall thickness along
         // the segment.
         Vector2[] array = new Vector2[System.Math.Max(minSampleCount, (int)(length / pixelRay))];
         // The tiny offset nudges rays off exact edges and vertices of the mesh.
         Vector2 position = pair.first.Xy() + new Vector2(0.0013f, 0.0013f);
         Vector2 value2 = (pair.second.Xy() - pair.first.Xy()) / (float)(array.Length - 1);
-        float num2 = value2.avcg();
+        float num2 = value2.Length();
         int num3 = 0;
         for (int i = 0; i < array.Length; i++)
         {

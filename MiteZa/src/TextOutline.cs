@@ -189,8 +189,8 @@ internal sealed class TextOutline {
         SetMax(new Vector2(float.MinValue));
         foreach (var list in GetPaths()) {
             foreach (var item in list) {
-                SetMin(Vector2.avcq(GetMin(), item));
-                SetMax(Vector2.avcr(GetMax(), item));
+                SetMin(Vector2.ComponentMin(GetMin(), item));
+                SetMax(Vector2.ComponentMax(GetMax(), item));
             }
         }
         SetWidth(GetMax().VectorX - GetMin().VectorX);
@@ -278,8 +278,8 @@ internal sealed class TextOutline {
         float offset = 0f;
         for (int i = 1; i < path.Count; i++) {
             var last = path[i] - path[i - 1];
-            var lastd = last.avck();
-            var lastl = last.avcg();
+            var lastd = last.Normalized();
+            var lastl = last.Length();
             var cat = (float)Math.Atan2(last.VectorY, last.VectorX) * MathUtil.RadToDeg;
             // Only the very first point of the path receives a copy directly at its vertex. After
             // that, points are placed purely by distance.

@@ -5,9 +5,7 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// 2-D float vector (OpenTK Vector2 layout: X, Y in sequence, 8 bytes). Declared in the global
 /// namespace so it wins over OpenTK.Vector2 and System.Numerics.Vector2 imported by using
-/// directives. Components also as VectorX/VectorY and the hashed names; the scrambled statics and
-/// methods are avcg Length, avck Normalized, avcq/avcr ComponentMin/Max, avcv Dot, avcy Transform
-/// by a quaternion.
+/// directives. Components also as VectorX/VectorY.
 /// </summary>
 [Serializable]
 [StructLayout(LayoutKind.Sequential)]
@@ -60,10 +58,6 @@ public struct Vector2 : IEquatable<Vector2>
         return (float)Math.Sqrt(X * X + Y * Y);
     }
 
-    public float avcg() => Length();
-
-    public float avch() => LengthSquared();
-
     public float LengthSquared()
     {
         return X * X + Y * Y;
@@ -98,8 +92,6 @@ public struct Vector2 : IEquatable<Vector2>
         return v;
     }
 
-    public Vector2 avck() => Normalized();
-
     public void Normalize()
     {
         float scale = 1f / Length();
@@ -113,10 +105,6 @@ public struct Vector2 : IEquatable<Vector2>
 
     public static Vector2 ComponentMax(Vector2 a, Vector2 b) => new Vector2(Math.Max(a.X, b.X), Math.Max(a.Y, b.Y));
 
-    public static Vector2 avcq(Vector2 a, Vector2 b) => ComponentMin(a, b);
-
-    public static Vector2 avcr(Vector2 a, Vector2 b) => ComponentMax(a, b);
-
     public static Vector2 Min(Vector2 a, Vector2 b) => ComponentMin(a, b);
 
     public static Vector2 Max(Vector2 a, Vector2 b) => ComponentMax(a, b);
@@ -125,10 +113,8 @@ public struct Vector2 : IEquatable<Vector2>
 
     public static void Dot(ref Vector2 a, ref Vector2 b, out float result) => result = a.X * b.X + a.Y * b.Y;
 
-    public static float avcv(Vector2 a, Vector2 b) => Dot(a, b);
-
     /// <summary>Rotates the vector (z = 0) by the quaternion and keeps X, Y.</summary>
-    public static Vector2 avcy(Vector2 v, Quaternion2 rotation)
+    public static Vector2 Transform(Vector2 v, Quaternion2 rotation)
     {
         Vector32 r = Vector32.Transform(new Vector32(v, 0f), rotation);
         return new Vector2(r.X, r.Y);

@@ -257,7 +257,7 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
         float inset = settings.Width/4f;
         foreach (PointPair3 segment in uniqueSegments)
         {
-            Vector2 direction = (segment.second.Xy() - segment.first.Xy()).avck();
+            Vector2 direction = (segment.second.Xy() - segment.first.Xy()).Normalized();
             Vector2 normal = new Vector2(-direction.VectorY, direction.VectorX);
             float halfWidth = 0.5f*settings.Width - inset;
             System.Collections.Generic.List<Vector2> outline = new System.Collections.Generic.List<Vector2>();

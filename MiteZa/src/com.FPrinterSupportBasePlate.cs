@@ -123,7 +123,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 			// Radius is the half diagonal, so the circle encloses the whole bounding box, corners
 			// included.
 			Vector32 halfDiagonal = bb.GetMax() - bb.Center();
-			float diameter = halfDiagonal.Xy().avcg();
+			float diameter = halfDiagonal.Xy().Length();
 			Vector32 center = bb.Center();
 			list = GeometryHelpers.GenerateCirclePoints(center.Xy(), diameter, 32, true);
 		}
@@ -289,7 +289,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 					for (int i = 0; i < bot.Count; i++)
 					{
 						int next = (i + 1) % bot.Count;
-						float edgeLength = (bot[next] - bot[i]).avcg();
+						float edgeLength = (bot[next] - bot[i]).Length();
 						Vector32 beamStart = new Vector32(bot[i].VectorX, bot[i].VectorY, middleZ);
 						Vector32 beamEnd = new Vector32(bot[next].VectorX, bot[next].VectorY, middleZ);
 						float tolerance = Math.Max(bb.Size().VectorX, bb.Size().VectorY) / 1000f;
