@@ -148,8 +148,8 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
             min = new Vector2d(double.MinValue, double.MinValue);
             max = new Vector2d(double.MaxValue, double.MaxValue);
             foreach (Polygon w in t.Value) {
-                min = Vector2d.aupv(w.MaxBounds, min);
-                max = Vector2d.aupu(w.MinBounds, max);
+                min = Vector2d.ComponentMax(w.MaxBounds, min);
+                max = Vector2d.ComponentMin(w.MinBounds, max);
             }
             o = new SupportLine(t.Value[0].anvl, max, min, horizontalInterval, verticalInterval, halfVerticalInterval, d);
             supportLines.Add(o);

@@ -147,7 +147,7 @@ internal sealed class LayerStack
         Vector64 position = Vector64.Zero;
         while (remaining.Count > 0)
         {
-            SlicedLayer next = remaining.OrderBy(l => (l.GetOuterContour()[0] - position).aupb()).First();
+            SlicedLayer next = remaining.OrderBy(l => (l.GetOuterContour()[0] - position).LengthSquared()).First();
             remaining.Remove(next);
             sorted.Add(next);
             position = next.GetOuterContour()[0];

@@ -42,8 +42,8 @@ internal sealed class MeshBatch
     /// </summary>
     public void AddItem(Polygon polygon)
     {
-        minBounds = Vector2d.aupu(minBounds, polygon.MinBounds);
-        maxBounds = Vector2d.aupv(maxBounds, polygon.MaxBounds);
+        minBounds = Vector2d.ComponentMin(minBounds, polygon.MinBounds);
+        maxBounds = Vector2d.ComponentMax(maxBounds, polygon.MaxBounds);
         items.Add(polygon);
     }
 

@@ -309,12 +309,12 @@ internal sealed partial class SlicedLayer
             // turned back by -angle before it is stored.
             List<Vector64> rotated = GeometryHelpers.ScalePoints(contour, angle);
             Margins bounds = GeometryHelpers.ComputeBoundingBox(rotated, 0d, 0.5 * spacing);
-            Vector64 across = (bounds.Bottom - bounds.Left).aupe();
+            Vector64 across = (bounds.Bottom - bounds.Left).Normalized();
             Vector64 along = bounds.Top - bounds.Left;
             // Rounds down. A length of 10 at spacing 0.4 gives 25 rows. One extra row is allocated
             // so GenerateContourLines can fill index steps, but only the first steps rows are
             // emitted.
-            int steps = (int)(along.aupa() / spacing);
+            int steps = (int)(along.Length() / spacing);
             // The two ends of a segment get opposite signs of this vector (d * b and d * -b). The
             // profile's wall overlap therefore moves both ends along the row, and the serpentine
             // flip d keeps that consistent on reversed rows.
@@ -661,8 +661,8 @@ internal sealed partial class SlicedLayer
             return;
 
         float angle = default(float);
-        Vector64 ba = (a - b).aupe();
-        Vector64 bc = (c - b).aupe();
+        Vector64 ba = (a - b).Normalized();
+        Vector64 bc = (c - b).Normalized();
 
 
         angle = MathUtil.AngleBetween(ba, bc);
@@ -686,7 +686,7 @@ internal sealed partial class SlicedLayer
                 float sectionSize = 180f + angle;
                 int sectionsCount = (int)(sectionSize / 36) + 1;
                 float deltaAngle = sectionSize / sectionsCount;
-                Vector64 normal = (ba + bc).aupe();
+                Vector64 normal = (ba + bc).Normalized();
                 Vector64 center = b - normal * (double)h;
 
                 // Set coordinate reference
@@ -730,17 +730,17 @@ internal sealed partial class SlicedLayer
             double x = 0;
             // Skips the square root when the value is tiny or negative, so x stays 0 instead of
             // becoming NaN.
-            if (centerToStartAngle.aupb() - start.mbt() * start.mbt() > 0.000001)
+            if (centerToStartAngle.LengthSquared() - start.mbt() * start.mbt() > 0.000001)
             {
-                x = Math.Sqrt(centerToStartAngle.aupb() - start.mbt() * start.mbt());
+                x = Math.Sqrt(centerToStartAngle.LengthSquared() - start.mbt() * start.mbt());
             }
             Vector64 p1 = start.mbp();
-            Vector64 p2 = start.mbr() + edge1.aupe() * x;
+            Vector64 p2 = start.mbr() + edge1.Normalized() * x;
             bool run = true;
 
             if (angletoRotate <= 90)
             {
-                p1 = start.mbp() + edge1.aupe() * x;
+                p1 = start.mbp() + edge1.Normalized() * x;
                 p2 = start.mbr();
                 WriteMove(instructions, p1, false, PrintSession.EstimatedMass);
                 run = false;
@@ -819,7 +819,7 @@ internal sealed partial class SlicedLayer
 
         double distx, disty;
         Vector64 ljq = PrintSession.AlignmentX - vec;
-        distx = ljq.aupa();
+        distx = ljq.Length();
         // Uses EstimatedFilament, which is updated only when HasFeed is set, so without it the
         // time still uses the previous value.
         PrintSession.TotalTime += distx / PrintSession.EstimatedFilament;

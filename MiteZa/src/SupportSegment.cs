@@ -17,9 +17,9 @@ internal struct SupportSegment {
         Start = a;
         End = d;
         _color = o;
-        _length = (d - a).aupa();
+        _length = (d - a).Length();
         Index = t;
-        Vector2d direction = (a - d).aupe();
+        Vector2d direction = (a - d).Normalized();
         // Min and Max use the same bound, so the offset is always 0.05 whatever the length.
         double offset = Math.Min(0.05000000074505806, Math.Max(0.05000000074505806, 0.10000000149011612 * _length));
         // The label sits 0.05 beyond End along the segment direction and 0.025 to one side, using
@@ -32,7 +32,7 @@ internal struct SupportSegment {
     /// </summary>
     public double GetLength()
     {
-        return (End - Start).aupa();
+        return (End - Start).Length();
     }
 
     public Vector2d GetMidpoint()

@@ -6,8 +6,7 @@ namespace FLanguage;
 /// <summary>
 /// 2-D double vector (OpenTK Vector2d: X, Y in sequence). The program writes it under several
 /// names (Vector2D, Vector2d, Vector64, Point2D, PlanarVector, Vector3D in
-/// TrackBuilder; aliases in MathAliases.cs) and once qualified as FLanguage.Vector2d. aupa/aupb/
-/// aupe are Length/LengthSquared/Normalized, aupu/aupv ComponentMin/Max.
+/// TrackBuilder; aliases in MathAliases.cs) and once qualified as FLanguage.Vector2d.
 /// </summary>
 [Serializable]
 [StructLayout(LayoutKind.Sequential)]
@@ -67,11 +66,7 @@ public struct Vector2d : IEquatable<Vector2d>
 
     public double Length() => Math.Sqrt(X * X + Y * Y);
 
-    public double aupa() => Length();
-
     public double LengthSquared() => X * X + Y * Y;
-
-    public double aupb() => LengthSquared();
 
     public void Normalize()
     {
@@ -87,17 +82,11 @@ public struct Vector2d : IEquatable<Vector2d>
         return v;
     }
 
-    public Vector2d aupe() => Normalized();
-
     public static double Dot(Vector2d a, Vector2d b) => a.X * b.X + a.Y * b.Y;
 
     public static Vector2d ComponentMin(Vector2d a, Vector2d b) => new Vector2d(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y));
 
     public static Vector2d ComponentMax(Vector2d a, Vector2d b) => new Vector2d(Math.Max(a.X, b.X), Math.Max(a.Y, b.Y));
-
-    public static Vector2d aupu(Vector2d a, Vector2d b) => ComponentMin(a, b);
-
-    public static Vector2d aupv(Vector2d a, Vector2d b) => ComponentMax(a, b);
 
     public static Vector2d operator +(Vector2d a, Vector2d b) => new Vector2d(a.X + b.X, a.Y + b.Y);
 
