@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// 4-D float vector (OpenTK Vector4 layout: X, Y, Z, W in sequence, 16 bytes). Used as an RGBA
 /// colour (R, G, B, A), as a matrix row (Matrix42.Row0-3) and as an (xyz, w) record: a ray hit
 /// with its distance, a curve sample with its parameter (Weight), a tip with its Radius, an axis
-/// with its angle. avin is Xyz, avho the static transform by a Matrix42.
+/// with its angle.
 /// </summary>
 [Serializable]
 [StructLayout(LayoutKind.Sequential)]
@@ -110,8 +110,6 @@ public struct ColorValue : IEquatable<ColorValue>
         Z = value.Z;
     }
 
-    public Vector32 avin() => GetXyz();
-
     public Vector32 GetPosition() => GetXyz();
 
     public Vector32 GetPoint() => GetXyz();
@@ -133,8 +131,6 @@ public struct ColorValue : IEquatable<ColorValue>
             v.X * m.Row0.Z + v.Y * m.Row1.Z + v.Z * m.Row2.Z + v.W * m.Row3.Z,
             v.X * m.Row0.W + v.Y * m.Row1.W + v.Z * m.Row2.W + v.W * m.Row3.W);
     }
-
-    public static ColorValue avho(ColorValue v, Matrix42 m) => Transform(v, m);
 
     public static float Dot(ColorValue a, ColorValue b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z + a.W * b.W;
 

@@ -700,8 +700,8 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             if (p.VectorY > max.VectorY) max.VectorY = p.VectorY;
             if (p.Amount > max.Amount) max.Amount = p.Amount;
         }
-        min += m.rny.avin();
-        max += m.rny.avin();
+        min += m.rny.GetXyz();
+        max += m.rny.GetXyz();
         return new BoundingBox3(min, max);
     }
 
@@ -1446,28 +1446,28 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         normalTransform = transform.rpx();
         // Each translation axis is checked on its own with a tolerance of 1e-05. A Z shift dirties
         // the support volume; an X or Y shift dirties only the translation state.
-        if (!MathUtil.IsZeroWithin(delta.rny.avin().Amount, 1e-05f))
+        if (!MathUtil.IsZeroWithin(delta.rny.GetXyz().Amount, 1e-05f))
         {
             supportDirty = true;
             anyDirty = true;
         }
-        if (!MathUtil.IsZeroWithin(delta.rny.avin().VectorX, 1e-05f))
+        if (!MathUtil.IsZeroWithin(delta.rny.GetXyz().VectorX, 1e-05f))
         {
             translationDirty = true;
             anyDirty = true;
         }
-        if (!MathUtil.IsZeroWithin(delta.rny.avin().VectorY, 1e-05f))
+        if (!MathUtil.IsZeroWithin(delta.rny.GetXyz().VectorY, 1e-05f))
         {
             translationDirty = true;
             anyDirty = true;
         }
         // The length of each basis row is the scale along that axis. For example, rows of length
         // 2, 2 and 2 give scaleX = scaleY = scaleZ = 2.
-        Vector32 axis = delta.rnv.avin();
+        Vector32 axis = delta.rnv.GetXyz();
         float scaleX = axis.Length();
-        axis = delta.rnw.avin();
+        axis = delta.rnw.GetXyz();
         float scaleY = axis.Length();
-        axis = delta.rnx.avin();
+        axis = delta.rnx.GetXyz();
         float scaleZ = axis.Length();
         if (!MathUtil.IsOneWithin(scaleX, 1e-05f) || !MathUtil.IsOneWithin(scaleY, 1e-05f) || !MathUtil.IsOneWithin(scaleZ, 1e-05f))
         {
@@ -2263,11 +2263,11 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         float dot = 0f;
         float area = 0f;
         float areaSum = 0f;
-        Vector32 axis = transform.rnv.avin();
+        Vector32 axis = transform.rnv.GetXyz();
         float scaleX = axis.Length();
-        axis = transform.rnw.avin();
+        axis = transform.rnw.GetXyz();
         float scaleY = axis.Length();
-        axis = transform.rnx.avin();
+        axis = transform.rnx.GetXyz();
         float scaleZ = axis.Length();
         Vector32 work1 = Vector32.None2;
         Vector32 work2 = Vector32.None2;

@@ -2128,9 +2128,9 @@ internal sealed class SceneView
 				}
 				// Eye, up and target are read back from the inverse view matrix so mouse and
 				// 3D-mouse navigation share the same camera state.
-				PrintSession.SliceTop = PrintSession.GetBaseTransform().rpx().rny.avin();
-				PrintSession.SliceBottom = PrintSession.GetBaseTransform().rpx().rnw.avin();
-				PrintSession.MinPoint = PrintSession.SliceTop - PrintSession.GetBaseTransform().rpx().rnx.avin() * spaceMouseDistance;
+				PrintSession.SliceTop = PrintSession.GetBaseTransform().rpx().rny.GetXyz();
+				PrintSession.SliceBottom = PrintSession.GetBaseTransform().rpx().rnw.GetXyz();
+				PrintSession.MinPoint = PrintSession.SliceTop - PrintSession.GetBaseTransform().rpx().rnx.GetXyz() * spaceMouseDistance;
 			}
 			else
 			{
@@ -2219,7 +2219,7 @@ internal sealed class SceneView
 		{
 			projectionMatrix = projection.Value;
 		}
-		ColorValue world = ColorValue.avho(clip, Matrix42.rpt(Matrix42.rrc(viewMatrix, projectionMatrix)));
+		ColorValue world = ColorValue.Transform(clip, Matrix42.rpt(Matrix42.rrc(viewMatrix, projectionMatrix)));
 		// Divides by w to leave homogeneous space.
 		return new Vector32(world.X, world.Y, world.Z) / world.W;
 	}
@@ -2236,8 +2236,8 @@ internal sealed class SceneView
 
 	public Vector32 ScreenToPlane(Vector32 p)
 	{
-		ColorValue projected = ColorValue.avho(ColorValue.avho(new ColorValue(p, 1f), PrintSession.GetBaseTransform()), PrintSession.GetAuxTransform());
-		return projected.avin() / projected.W;
+		ColorValue projected = ColorValue.Transform(ColorValue.Transform(new ColorValue(p, 1f), PrintSession.GetBaseTransform()), PrintSession.GetAuxTransform());
+		return projected.GetXyz() / projected.W;
 	}
 
 	public Vector2 ProjectToScreen(Vector32 p)

@@ -603,7 +603,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
             if (raycastBuffer.Count > 0)
             {
                 ColorValue hit = raycastBuffer[0];
-                Vector32 next2 = hit.avin();
+                Vector32 next2 = hit.GetXyz();
                 if (rayCasting.FindNearestVertex(ref next2).Amount > 0f)
                 {
                     return default(float?);
@@ -643,7 +643,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
                 if (list.Count > 0)
                 {
                     ColorValue hit = list[0];
-                    Vector32 next3 = hit.avin();
+                    Vector32 next3 = hit.GetXyz();
                     if (castRay.FindNearestVertex(ref next3).Amount > 0f)
                     {
                         array[i].VectorY += 0f;

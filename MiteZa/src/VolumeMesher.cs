@@ -924,7 +924,7 @@ public sealed class VolumeMesher {
         // When the first crossing leads from inside to outside, the start point is already inside.
         // The inside segment then begins at that crossing.
         if (hits[0].W < 0f) {
-            segmentStart = hits[0].avin();
+            segmentStart = hits[0].GetXyz();
             hits.RemoveAt(0);
         }
         bool inside = true;
@@ -937,13 +937,13 @@ public sealed class VolumeMesher {
                 if (inside) {
                     inside = false;
                     if (!skipLeading || segments.Count != 0) {
-                        segments.Add(new PointPair3(segmentStart, hits[index].avin()));
+                        segments.Add(new PointPair3(segmentStart, hits[index].GetXyz()));
                     }
                 } else {
-                    segmentStart = hits[index].avin();
+                    segmentStart = hits[index].GetXyz();
                     inside = true;
                 }
-                reference = hits[index].avin();
+                reference = hits[index].GetXyz();
             }
             index++;
         }
