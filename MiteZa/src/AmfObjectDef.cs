@@ -22,9 +22,6 @@ public sealed class ObjectDef
     [XmlElement(ElementName = "mesh")]
     public AmfMesh Mesh { get; set; }
 
-    [XmlIgnore]
-    public AmfMesh dje_z9S9LE22Z_ejd { get => Mesh; set => Mesh = value; }
-
     [XmlAttribute(AttributeName = "id")]
     public string Id { get; set; }
 
@@ -59,14 +56,8 @@ public sealed class AmfMesh
     [XmlElement(ElementName = "vertices")]
     public AmfVertices Vertices { get; set; }
 
-    [XmlIgnore]
-    public AmfVertices dje_zPNACEGZ4AEDX7U27H3HYQ_ejd { get => Vertices; set => Vertices = value; }
-
     [XmlElement(ElementName = "volume")]
     public List<VolumeDef> Volumes { get; set; }
-
-    [XmlIgnore]
-    public List<VolumeDef> dje_zLU5T42ZX_ejd { get => Volumes; set => Volumes = value; }
 }
 
 /// <summary>
@@ -77,9 +68,6 @@ public sealed class AmfVertices
 {
     [XmlElement(ElementName = "vertex")]
     public List<Vertex2> Vertex { get; set; }
-
-    [XmlIgnore]
-    public List<Vertex2> dje_zXZAKK5V5_ejd { get => Vertex; set => Vertex = value; }
 }
 
 /// <summary>
@@ -96,9 +84,6 @@ public sealed class VolumeDef
 
     [XmlIgnore]
     public List<TriangleDef> TriangleList { get => Triangles; set => Triangles = value; }
-
-    [XmlIgnore]
-    public List<TriangleDef> dje_zDKTXRB7U_ejd { get => Triangles; set => Triangles = value; }
 }
 
 /// <summary>
@@ -115,13 +100,4 @@ public sealed class TriangleDef
 
     [XmlElement(ElementName = "v3")]
     public int V3 { get; set; }
-
-    [XmlIgnore]
-    public int dje_zUYSJN9XC_ejd { get => V1; set => V1 = value; }
-
-    [XmlIgnore]
-    public int dje_zGGT7K2WS_ejd { get => V2; set => V2 = value; }
-
-    [XmlIgnore]
-    public int dje_z8DFEVZPR_ejd { get => V3; set => V3 = value; }
 }

@@ -591,11 +591,11 @@ internal sealed class AdditiveManufacturingExporter : FileOperationBase
             });
 
             ObjectDef o = new ObjectDef();
-            o.dje_z9S9LE22Z_ejd = new dje_zQVWQTATT2P4NGX7CMRPUQNEG36X9ZBU5GVTDZTXN_ejd();
+            o.Mesh = new dje_zQVWQTATT2P4NGX7CMRPUQNEG36X9ZBU5GVTDZTXN_ejd();
 
-            o.dje_z9S9LE22Z_ejd.dje_zPNACEGZ4AEDX7U27H3HYQ_ejd = new dje_zKV62BJQ5BXWPAHVFBCYD8QRW6KVDNCF64NN3ALQHYKBGBT2_ejd();
-            o.dje_z9S9LE22Z_ejd.dje_zPNACEGZ4AEDX7U27H3HYQ_ejd.dje_zXZAKK5V5_ejd = new List<dje_zXH45VA8U63GYEZ7TSC497XS7QRUQGJG684JVSAE2_ejd>();
-            o.dje_z9S9LE22Z_ejd.dje_zLU5T42ZX_ejd = new List<VolumeDef>();
+            o.Mesh.Vertices = new dje_zKV62BJQ5BXWPAHVFBCYD8QRW6KVDNCF64NN3ALQHYKBGBT2_ejd();
+            o.Mesh.Vertices.Vertex = new List<dje_zXH45VA8U63GYEZ7TSC497XS7QRUQGJG684JVSAE2_ejd>();
+            o.Mesh.Volumes = new List<VolumeDef>();
 
             // Reset the offset for each model, because every ObjectDef has its own vertex list
             // that starts at index 0.
@@ -603,14 +603,14 @@ internal sealed class AdditiveManufacturingExporter : FileOperationBase
 
             foreach (FoldableMesh mesh in mf.GetChildren())
             {
-                CreateOject(o.dje_z9S9LE22Z_ejd, mesh, index);
+                CreateOject(o.Mesh, mesh, index);
             }
 
             foreach (SceneObject item in mf.GetChildren2())
             {
                 foreach (FoldableMesh mesh in item.ToChildList())
                 {
-                    CreateOject(o.dje_z9S9LE22Z_ejd, mesh, index);
+                    CreateOject(o.Mesh, mesh, index);
                 }
             }
 
@@ -635,9 +635,9 @@ internal sealed class AdditiveManufacturingExporter : FileOperationBase
         {
             Vector32 vertex = mesh.TransformToWorld(mesh.GetVertices()[i]);
 
-            target.dje_zPNACEGZ4AEDX7U27H3HYQ_ejd.dje_zXZAKK5V5_ejd.Add(new dje_zXH45VA8U63GYEZ7TSC497XS7QRUQGJG684JVSAE2_ejd
+            target.Vertices.Vertex.Add(new dje_zXH45VA8U63GYEZ7TSC497XS7QRUQGJG684JVSAE2_ejd
             {
-                dje_z484HGJ5Z_ejd = new dje_zPNPCF935C857VL8URSHD9C9WQMMFW99KH9LTC3W5_ejd
+                Coordinates = new dje_zPNPCF935C857VL8URSHD9C9WQMMFW99KH9LTC3W5_ejd
                 {
                     X = vertex.X,
                     Y = vertex.Y,
@@ -649,18 +649,18 @@ internal sealed class AdditiveManufacturingExporter : FileOperationBase
         VolumeDef volume = new VolumeDef
         {
             Materialid = index.ToString(),
-            dje_zDKTXRB7U_ejd = new List<TriangleDef>()
+            Triangles = new List<TriangleDef>()
         };
 
         for (int i = 0; i < mesh.GetTriangles().Length; i++)
         {
             TriangleDef triangle = new TriangleDef();
-            triangle.dje_zUYSJN9XC_ejd = mesh.GetTriangles()[i].Vertices[0] + this.GetFirstObjectStartIndex();
-            triangle.dje_zGGT7K2WS_ejd = mesh.GetTriangles()[i].Vertices[1] + this.GetFirstObjectStartIndex();
-            triangle.dje_z8DFEVZPR_ejd = mesh.GetTriangles()[i].Vertices[2] + this.GetFirstObjectStartIndex();
-            volume.dje_zDKTXRB7U_ejd.Add(triangle);
+            triangle.V1 = mesh.GetTriangles()[i].Vertices[0] + this.GetFirstObjectStartIndex();
+            triangle.V2 = mesh.GetTriangles()[i].Vertices[1] + this.GetFirstObjectStartIndex();
+            triangle.V3 = mesh.GetTriangles()[i].Vertices[2] + this.GetFirstObjectStartIndex();
+            volume.Triangles.Add(triangle);
         }
-        target.dje_zLU5T42ZX_ejd.Add(volume);
+        target.Volumes.Add(volume);
 
         // Advance the offset after the triangles are written, so the next mesh's indices start
         // after this mesh's vertices.

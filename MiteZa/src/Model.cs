@@ -7,9 +7,6 @@ public sealed class Vertex2
 
     [XmlElement(ElementName="coordinates")]
     public positionType Coordinates{ get { return this.coordinatesField; } set { this.coordinatesField = value; } }
-
-    [XmlIgnore]
-    public positionType dje_z484HGJ5Z_ejd { get { return this.coordinatesField; } set { this.coordinatesField = value; } }
 }
 
 /// <summary>
