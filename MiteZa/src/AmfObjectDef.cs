@@ -1,7 +1,3 @@
-global using dje_zQVWQTATT2P4NGX7CMRPUQNEG36X9ZBU5GVTDZTXN_ejd = AmfMesh;
-global using dje_zKV62BJQ5BXWPAHVFBCYD8QRW6KVDNCF64NN3ALQHYKBGBT2_ejd = AmfVertices;
-global using dje_zXH45VA8U63GYEZ7TSC497XS7QRUQGJG684JVSAE2_ejd = Vertex2;
-global using dje_zPNPCF935C857VL8URSHD9C9WQMMFW99KH9LTC3W5_ejd = Coordinates;
 global using positionType = Coordinates;
 
 using System.Collections.Generic;
@@ -10,8 +6,7 @@ using System.Xml.Serialization;
 // The AMF object tree read by AmfImporter and written by AdditiveManufacturingExporter
 // (G10018_Bed.cs): <object id><mesh><vertices><vertex><coordinates><x/><y/><z/>...</vertices>
 // <volume materialid><triangle><v1/><v2/><v3/></triangle></volume></mesh></object>. AMF has no
-// XML namespace. The exporter names some members and types by their scrambled names; those are
-// the same members under a second name, kept out of the XML with XmlIgnore.
+// XML namespace.
 
 /// <summary>
 /// One AMF object: an id and one mesh.

@@ -591,10 +591,10 @@ internal sealed class AdditiveManufacturingExporter : FileOperationBase
             });
 
             ObjectDef o = new ObjectDef();
-            o.Mesh = new dje_zQVWQTATT2P4NGX7CMRPUQNEG36X9ZBU5GVTDZTXN_ejd();
+            o.Mesh = new AmfMesh();
 
-            o.Mesh.Vertices = new dje_zKV62BJQ5BXWPAHVFBCYD8QRW6KVDNCF64NN3ALQHYKBGBT2_ejd();
-            o.Mesh.Vertices.Vertex = new List<dje_zXH45VA8U63GYEZ7TSC497XS7QRUQGJG684JVSAE2_ejd>();
+            o.Mesh.Vertices = new AmfVertices();
+            o.Mesh.Vertices.Vertex = new List<Vertex2>();
             o.Mesh.Volumes = new List<VolumeDef>();
 
             // Reset the offset for each model, because every ObjectDef has its own vertex list
@@ -629,15 +629,15 @@ internal sealed class AdditiveManufacturingExporter : FileOperationBase
     /// volume. Triangle indices are shifted by the running vertex count. For example, if the first
     /// mesh had 8 vertices, a second mesh's triangle (0,1,2) is written as (8,9,10).
     /// </summary>
-    private void CreateOject(dje_zQVWQTATT2P4NGX7CMRPUQNEG36X9ZBU5GVTDZTXN_ejd target, FoldableMesh mesh, int index)
+    private void CreateOject(AmfMesh target, FoldableMesh mesh, int index)
     {
         for (int i = 0; i < mesh.GetVertices().Length; i++)
         {
             Vector32 vertex = mesh.TransformToWorld(mesh.GetVertices()[i]);
 
-            target.Vertices.Vertex.Add(new dje_zXH45VA8U63GYEZ7TSC497XS7QRUQGJG684JVSAE2_ejd
+            target.Vertices.Vertex.Add(new Vertex2
             {
-                Coordinates = new dje_zPNPCF935C857VL8URSHD9C9WQMMFW99KH9LTC3W5_ejd
+                Coordinates = new Coordinates
                 {
                     X = vertex.X,
                     Y = vertex.Y,
