@@ -59,9 +59,6 @@ public sealed class AmfDocument {
         }
     }
 
-    [System.Xml.Serialization.XmlIgnoreAttribute()]
-    public System.Collections.Generic.List<Metadata> dje_zGARVT8EZ_ejd { get { return metadataList; } set { this.metadataList = value; } }
-
     [System.Xml.Serialization.XmlElementAttribute(ElementName="object")]
     public System.Collections.Generic.List<ObjectDef> Objects {
         get {

@@ -553,14 +553,14 @@ internal sealed class AdditiveManufacturingExporter : FileOperationBase
     private AmfDocument BuildDocument()
     {
         AmfDocument result = new AmfDocument();
-        result.dje_zGARVT8EZ_ejd = new List<Metadata>();
-        result.dje_zGARVT8EZ_ejd.Add(new Metadata
+        result.MetadataList = new List<Metadata>();
+        result.MetadataList.Add(new Metadata
         {
             Type = StringPool.GetString(313568698),
             Text = this.GetFileName()
         });
 
-        result.dje_zGARVT8EZ_ejd.Add(new Metadata
+        result.MetadataList.Add(new Metadata
         {
             Type = StringPool.GetString(313568689),
             Text = this.GetFileName()
