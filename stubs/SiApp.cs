@@ -43,7 +43,7 @@ public static class SiApp
     }
 
     /// <summary>Result of SiGetEvent (SiReturnCode's event values).</summary>
-    public enum dje_zL4LAQ4CXJZ5RA6A_ejd
+    public enum SpwRetVal
     {
         SI_BAD_VALUE = 3,
         SI_IS_EVENT = 4,
@@ -52,7 +52,7 @@ public static class SiApp
     }
 
     /// <summary>Event type of a device event.</summary>
-    public enum dje_zGSXB499TL5RFRW2_ejd
+    public enum SiEventType
     {
         SI_BUTTON_EVENT = 1,
         SI_MOTION_EVENT = 2,
@@ -74,7 +74,7 @@ public static class SiApp
     }
 
     /// <summary>Navigation commands a device button can send (the view commands MiteZa handles).</summary>
-    public enum dje_zKZGM5338CB5TUYQ_ejd
+    public enum V3DCMD
     {
         V3DCMD_NOOP = 0,
         V3DCMD_VIEW_TOP = 16,
@@ -93,7 +93,7 @@ public static class SiApp
     }
 
     /// <summary>A window message handed over for decoding (SiGetEventData).</summary>
-    public class dje_zACZ9ZW34B2R2F2Q_ejd
+    public class SiGetEventData
     {
         public int Msg { get; set; }
 
@@ -113,20 +113,20 @@ public static class SiApp
     /// <summary>Command data of an event: pressed count and command id.</summary>
     public class SiCommandData
     {
-        public int dje_zMPVMR72468SU8TA_ejd { get; set; }
+        public int Pressed { get; set; }
 
-        public dje_zKZGM5338CB5TUYQ_ejd dje_z4RRULWFATMHXYW2_ejd { get; set; }
+        public V3DCMD FunctionNumber { get; set; }
     }
 
     /// <summary>A decoded device event (SiSpwEvent).</summary>
-    public class dje_zC54Q362NNJMMXUQ_ejd
+    public class SiSpwEvent
     {
         private readonly SiMotionData motion = new SiMotionData();
         private readonly SiCommandData command = new SiCommandData();
 
-        public dje_zGSXB499TL5RFRW2_ejd Type { get; set; }
+        public SiEventType Type { get; set; }
 
-        public dje_zGSXB499TL5RFRW2_ejd arpw() => Type;
+        public SiEventType arpw() => Type;
 
         public SiMotionData arpy() => motion;
 
@@ -178,15 +178,15 @@ public static class SiApp
         return false;
     }
 
-    public static void SiGetEventWinInit(dje_zACZ9ZW34B2R2F2Q_ejd eventData, int msg, IntPtr wParam, IntPtr lParam)
+    public static void SiGetEventWinInit(SiGetEventData eventData, int msg, IntPtr wParam, IntPtr lParam)
     {
         eventData.Msg = msg;
         eventData.WParam = wParam;
         eventData.LParam = lParam;
     }
 
-    public static dje_zL4LAQ4CXJZ5RA6A_ejd SiGetEvent(IntPtr handle, int flags, dje_zACZ9ZW34B2R2F2Q_ejd eventData, dje_zC54Q362NNJMMXUQ_ejd siEvent)
+    public static SpwRetVal SiGetEvent(IntPtr handle, int flags, SiGetEventData eventData, SiSpwEvent siEvent)
     {
-        return handle == IntPtr.Zero ? dje_zL4LAQ4CXJZ5RA6A_ejd.SI_BAD_VALUE : dje_zL4LAQ4CXJZ5RA6A_ejd.SI_NOT_EVENT;
+        return handle == IntPtr.Zero ? SpwRetVal.SI_BAD_VALUE : SpwRetVal.SI_NOT_EVENT;
     }
 }

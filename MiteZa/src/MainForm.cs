@@ -846,7 +846,7 @@ public sealed partial class MainForm : Form, IEditorHost
         // SpaceMouse messages are decoded and forwarded, then still passed to the base handler.
         if (MiteZa.fcode.ui.SiApp.IsSpaceMouseMessage(msg.Msg))
         {
-            MiteZa.fcode.ui.SiApp.dje_zACZ9ZW34B2R2F2Q_ejd val = new MiteZa.fcode.ui.SiApp.dje_zACZ9ZW34B2R2F2Q_ejd();
+            MiteZa.fcode.ui.SiApp.SiGetEventData val = new MiteZa.fcode.ui.SiApp.SiGetEventData();
             MiteZa.fcode.ui.SiApp.SiGetEventWinInit(val, msg.Msg, msg.WParam, msg.LParam);
             AppBootstrap.GetMainForm()?.lwf?.OnSpaceMouseEvent(val);
         }

@@ -2050,18 +2050,18 @@ internal sealed class SceneView
 		titleBanner = null;
 	}
 
-	public void OnSpaceMouseEvent(MiteZa.fcode.ui.SiApp.dje_zACZ9ZW34B2R2F2Q_ejd a)
+	public void OnSpaceMouseEvent(MiteZa.fcode.ui.SiApp.SiGetEventData a)
 	{
 		if (!CanHandleInput())
 		{
 			return;
 		}
-		MiteZa.fcode.ui.SiApp.dje_zC54Q362NNJMMXUQ_ejd siEvent = new MiteZa.fcode.ui.SiApp.dje_zC54Q362NNJMMXUQ_ejd();
-		if (MiteZa.fcode.ui.SiApp.SiGetEvent(SiAppHost.openHandle, 1, a, siEvent) != MiteZa.fcode.ui.SiApp.dje_zL4LAQ4CXJZ5RA6A_ejd.SI_IS_EVENT)
+		MiteZa.fcode.ui.SiApp.SiSpwEvent siEvent = new MiteZa.fcode.ui.SiApp.SiSpwEvent();
+		if (MiteZa.fcode.ui.SiApp.SiGetEvent(SiAppHost.openHandle, 1, a, siEvent) != MiteZa.fcode.ui.SiApp.SpwRetVal.SI_IS_EVENT)
 		{
 			return;
 		}
-		if (siEvent.arpw().Equals(MiteZa.fcode.ui.SiApp.dje_zGSXB499TL5RFRW2_ejd.SI_MOTION_EVENT))
+		if (siEvent.arpw().Equals(MiteZa.fcode.ui.SiApp.SiEventType.SI_MOTION_EVENT))
 		{
 			float speed = PrintSession.GetAppSettings().Mouse3DSpeed * 0.3f;
 			bool lockHorizon = PrintSession.GetAppSettings().Mouse3DLockHorizon;
@@ -2161,33 +2161,33 @@ internal sealed class SceneView
 			ApplyProjection();
 			Invalidate(false);
 		}
-		else if (siEvent.arpw().Equals(MiteZa.fcode.ui.SiApp.dje_zGSXB499TL5RFRW2_ejd.SI_ZERO_EVENT))
+		else if (siEvent.arpw().Equals(MiteZa.fcode.ui.SiApp.SiEventType.SI_ZERO_EVENT))
 		{
 			// The zero event ends the motion burst. The next motion recaptures the target
 			// distance.
 			spaceMouseActive = false;
 			Invalidate(true);
 		}
-		else if (siEvent.arpw().Equals(MiteZa.fcode.ui.SiApp.dje_zGSXB499TL5RFRW2_ejd.SI_CMD_EVENT))
+		else if (siEvent.arpw().Equals(MiteZa.fcode.ui.SiApp.SiEventType.SI_CMD_EVENT))
 		{
 			// Only button presses (positive press count) trigger view commands.
-			if (siEvent.arpz().dje_zMPVMR72468SU8TA_ejd <= 0)
+			if (siEvent.arpz().Pressed <= 0)
 			{
 				return;
 			}
-			if (siEvent.arpz().dje_z4RRULWFATMHXYW2_ejd == MiteZa.fcode.ui.SiApp.dje_zKZGM5338CB5TUYQ_ejd.V3DCMD_VIEW_TOP)
+			if (siEvent.arpz().FunctionNumber == MiteZa.fcode.ui.SiApp.V3DCMD.V3DCMD_VIEW_TOP)
 			{
 				ToolbarCommands.TopView.RaiseChanged();
 			}
-			else if (siEvent.arpz().dje_z4RRULWFATMHXYW2_ejd == MiteZa.fcode.ui.SiApp.dje_zKZGM5338CB5TUYQ_ejd.V3DCMD_VIEW_BOTTOM)
+			else if (siEvent.arpz().FunctionNumber == MiteZa.fcode.ui.SiApp.V3DCMD.V3DCMD_VIEW_BOTTOM)
 			{
 				ToolbarCommands.BottomView.RaiseChanged();
 			}
-			else if (siEvent.arpz().dje_z4RRULWFATMHXYW2_ejd == MiteZa.fcode.ui.SiApp.dje_zKZGM5338CB5TUYQ_ejd.V3DCMD_VIEW_LEFT)
+			else if (siEvent.arpz().FunctionNumber == MiteZa.fcode.ui.SiApp.V3DCMD.V3DCMD_VIEW_LEFT)
 			{
 				ToolbarCommands.LeftView.RaiseChanged();
 			}
-			else if (siEvent.arpz().dje_z4RRULWFATMHXYW2_ejd == MiteZa.fcode.ui.SiApp.dje_zKZGM5338CB5TUYQ_ejd.V3DCMD_VIEW_FRONT)
+			else if (siEvent.arpz().FunctionNumber == MiteZa.fcode.ui.SiApp.V3DCMD.V3DCMD_VIEW_FRONT)
 			{
 				ToolbarCommands.FrontView.RaiseChanged();
 			}
