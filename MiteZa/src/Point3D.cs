@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 /// <summary>
 /// 3-D double vector (OpenTK Vector3d: X, Y, Z in sequence). Z is also Amount/VectorZ, X and Y
-/// also VectorX/VectorY and the hashed names shared with Vector32.
+/// also VectorX/VectorY.
 /// </summary>
 [Serializable]
 [StructLayout(LayoutKind.Sequential)]
