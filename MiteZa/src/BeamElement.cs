@@ -87,17 +87,17 @@ public sealed class BeamElement : IPersistable, BaseElement, IPickable
     /// </summary>
     public Vector32 GetStartPoint()
     {
-        Vector32 start = FirstEdge.StartNode.xjv;
-        Vector32 end = FirstEdge.EndNode.xjv;
-        Vector32 point = start + (end - FirstEdge.StartNode.xjv) * FirstRatio;
+        Vector32 start = FirstEdge.StartNode.Position;
+        Vector32 end = FirstEdge.EndNode.Position;
+        Vector32 point = start + (end - FirstEdge.StartNode.Position) * FirstRatio;
         return point;
     }
 
     public Vector32 GetEndPoint()
     {
-        Vector32 start = SecondEdge.StartNode.xjv;
-        Vector32 end = SecondEdge.EndNode.xjv;
-        Vector32 point = start + (end - SecondEdge.StartNode.xjv) * SecondRatio;
+        Vector32 start = SecondEdge.StartNode.Position;
+        Vector32 end = SecondEdge.EndNode.Position;
+        Vector32 point = start + (end - SecondEdge.StartNode.Position) * SecondRatio;
         return point;
     }
 
@@ -305,9 +305,9 @@ public sealed class BeamElement : IPersistable, BaseElement, IPickable
             // with a beam rising 10 and a point 4 above its start, the ratio becomes 0.4. A beam
             // whose start and end nodes share a height divides by zero here.
             Vector32 p = GetStartPoint() + new Vector32(0f, 0f, offset);
-            FirstRatio = MathUtil.Clamp((p.Amount - FirstEdge.StartNode.xjv.Amount) / (FirstEdge.EndNode.xjv.Amount - FirstEdge.StartNode.xjv.Amount), 0f, 1f);
+            FirstRatio = MathUtil.Clamp((p.Amount - FirstEdge.StartNode.Position.Amount) / (FirstEdge.EndNode.Position.Amount - FirstEdge.StartNode.Position.Amount), 0f, 1f);
             Vector32 p2 = GetEndPoint() + new Vector32(0f, 0f, offset);
-            SecondRatio = MathUtil.Clamp((p2.Amount - SecondEdge.StartNode.xjv.Amount) / (SecondEdge.EndNode.xjv.Amount - SecondEdge.StartNode.xjv.Amount), 0f, 1f);
+            SecondRatio = MathUtil.Clamp((p2.Amount - SecondEdge.StartNode.Position.Amount) / (SecondEdge.EndNode.Position.Amount - SecondEdge.StartNode.Position.Amount), 0f, 1f);
             result = offset;
         }
 
@@ -319,8 +319,8 @@ public sealed class BeamElement : IPersistable, BaseElement, IPickable
     /// </summary>
     public float GetMaxOffset()
     {
-        float firstTop = System.Math.Max(FirstEdge.StartNode.xjv.Amount, FirstEdge.EndNode.xjv.Amount);
-        float secondTop = System.Math.Max(SecondEdge.StartNode.xjv.Amount, SecondEdge.EndNode.xjv.Amount);
+        float firstTop = System.Math.Max(FirstEdge.StartNode.Position.Amount, FirstEdge.EndNode.Position.Amount);
+        float secondTop = System.Math.Max(SecondEdge.StartNode.Position.Amount, SecondEdge.EndNode.Position.Amount);
         return System.Math.Min(firstTop - GetStartPoint().Amount, secondTop - GetEndPoint().Amount);
     }
 
@@ -329,8 +329,8 @@ public sealed class BeamElement : IPersistable, BaseElement, IPickable
     /// </summary>
     public float GetMinOffset()
     {
-        float firstBottom = System.Math.Min(FirstEdge.StartNode.xjv.Amount, FirstEdge.EndNode.xjv.Amount);
-        float secondBottom = System.Math.Min(SecondEdge.StartNode.xjv.Amount, SecondEdge.EndNode.xjv.Amount);
+        float firstBottom = System.Math.Min(FirstEdge.StartNode.Position.Amount, FirstEdge.EndNode.Position.Amount);
+        float secondBottom = System.Math.Min(SecondEdge.StartNode.Position.Amount, SecondEdge.EndNode.Position.Amount);
         return System.Math.Max(firstBottom - GetStartPoint().Amount, secondBottom - GetEndPoint().Amount);
     }
 

@@ -48,8 +48,6 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
   {
   }
 
-  public Vector32 xjv => this.Position;
-
   public List<int> GetPointIndices() => this.pointIndices;
 
   public void SetPointIndices(List<int> indices) => this.pointIndices = indices;

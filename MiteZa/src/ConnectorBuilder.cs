@@ -53,12 +53,12 @@ internal static class ConnectorBuilder {
         int f1 = 0;
         int f2 = -1;
         float f5 = 0f, f6 = 0f;
-        Vector2 f8 = a.StartNode.xjv.Xy(), f9;
+        Vector2 f8 = a.StartNode.Position.Xy(), f9;
         for (int i = 0; i < d.Count; i++) {
             f2++;
             if (d[i].EndType == BeamKind.Trunk && d[i] != a) {
                 if (!trackVisited || !visitedPairs.Contains(a.Id.ToString() + StringPool.GetString(313769127) + d[i].ToString())) {
-                    f9 = d[i].StartNode.xjv.Xy();
+                    f9 = d[i].StartNode.Position.Xy();
                     float y = (f8 - f9).LengthSquared(), z;
                     // Partners are skipped if farther than the reach or closer than the thinner
                     // end width.
@@ -175,8 +175,8 @@ internal static class ConnectorBuilder {
             bool hit = false;
             if (mesher != null)
             {
-                var p0 = new Vector32(d.StartNode.xjv.Xy(), o);
-                var p1 = new Vector32(t.StartNode.xjv.Xy(), w);
+                var p0 = new Vector32(d.StartNode.Position.Xy(), o);
+                var p1 = new Vector32(t.StartNode.Position.Xy(), w);
                 // The first diagonal is dropped if it passes through the model.
                 hit = mesher.Intersect(ref p0, ref p1, 0.5f * c / 0.6f, null);
             }
@@ -190,8 +190,8 @@ internal static class ConnectorBuilder {
         {
             if (mesher != null)
             {
-                var p0 = new Vector32(d.StartNode.xjv.Xy(), w);
-                var p1 = new Vector32(t.StartNode.xjv.Xy(), o);
+                var p0 = new Vector32(d.StartNode.Position.Xy(), w);
+                var p1 = new Vector32(t.StartNode.Position.Xy(), o);
                 // The second diagonal is dropped if it passes through the model.
                 if (mesher.Intersect(ref p0, ref p1, 0.5f * c / 0.6f, null))
                     return;
@@ -216,15 +216,15 @@ internal static class ConnectorBuilder {
     }
     private static void GetZRange(Beam a, float d, float o, out float t, out float w)
     {
-        t = Math.Min(a.StartNode.xjv.Z,
-                a.EndNode.xjv.Z);
+        t = Math.Min(a.StartNode.Position.Z,
+                a.EndNode.Position.Z);
         // Bottom is kept above the minimum height and half a brace height.
         if (t < d)
             t = d;
         if (t < 0.5f * o)
             t = 0.5f * o;
-        w = Math.Max(a.StartNode.xjv.Z,
-                a.EndNode.xjv.Z) - 0.5f * o;
+        w = Math.Max(a.StartNode.Position.Z,
+                a.EndNode.Position.Z) - 0.5f * o;
         // Bottom is clamped to the top, so the range can shrink to zero but never invert.
         if (t > w)
             t = w;
