@@ -10,15 +10,15 @@ internal sealed class HatchSegment
     private double spacing;
 
     /// <summary>Whether the segment is exposed; false for travel links.</summary>
-    public bool mbn() { return draw; }
-    public void mbo(bool value) { draw = value; }
+    public bool IsDrawn() { return draw; }
+    public void SetDrawn(bool value) { draw = value; }
     /// <summary>Start point.</summary>
-    public Vector64 mbp() { return start; }
-    public void mbq(Vector64 value) { start = value; }
+    public Vector64 GetStart() { return start; }
+    public void SetStart(Vector64 value) { start = value; }
     /// <summary>End point.</summary>
-    public Vector64 mbr() { return end; }
-    public void mbs(Vector64 value) { end = value; }
+    public Vector64 GetEnd() { return end; }
+    public void SetEnd(Vector64 value) { end = value; }
     /// <summary>Row spacing.</summary>
-    public double mbt() { return spacing; }
-    public void mbu(double value) { spacing = value; }
+    public double GetSpacing() { return spacing; }
+    public void SetSpacing(double value) { spacing = value; }
 }

@@ -320,7 +320,7 @@ internal sealed partial class SlicedLayer
             // flip d keeps that consistent on reversed rows.
             Vector64 overlap = across * -1d * (double)PrintSession.GetCurrentPrintProfile().SLAWallOverlap;
             // When earlier contours already produced segments, the first segment of this contour
-            // is preceded by a non-drawn link from the last segment's mbr.
+            // is preceded by a non-drawn link from the last segment's GetEnd.
             bool connectToPrevious = hatching.Count > 0;
             double startX = bounds.Left.VectorX;
 
@@ -369,30 +369,30 @@ internal sealed partial class SlicedLayer
                         {
                             connectToPrevious = false;
                             HatchSegment connector = new HatchSegment();
-                            connector.mbo(false);
-                            connector.mbq(hatching.Last().mbr());
-                            connector.mbs(point1);
-                            connector.mbu(spacing);
+                            connector.SetDrawn(false);
+                            connector.SetStart(hatching.Last().GetEnd());
+                            connector.SetEnd(point1);
+                            connector.SetSpacing(spacing);
                             hatching.Add(connector);
                         }
 
                         // Every row after the very first segment starts with a non-drawn link from
-                        // the previous segment's mbr to this row's first point.
+                        // the previous segment's GetEnd to this row's first point.
                         if (j == 0 && hatching.Count > 0)
                         {
                             HatchSegment rowStart = new HatchSegment();
-                            rowStart.mbo(false);
-                            rowStart.mbq(hatching.Last().mbr());
-                            rowStart.mbs(point1);
-                            rowStart.mbu(spacing);
+                            rowStart.SetDrawn(false);
+                            rowStart.SetStart(hatching.Last().GetEnd());
+                            rowStart.SetEnd(point1);
+                            rowStart.SetSpacing(spacing);
                             hatching.Add(rowStart);
                         }
 
                         HatchSegment add = new HatchSegment();
-                        add.mbo(draw);
-                        add.mbq(point1);
-                        add.mbs(point2);
-                        add.mbu(spacing);
+                        add.SetDrawn(draw);
+                        add.SetStart(point1);
+                        add.SetEnd(point2);
+                        add.SetSpacing(spacing);
                         hatching.Add(add);
                     }
                 }
@@ -553,8 +553,8 @@ internal sealed partial class SlicedLayer
 
 
     /// <summary>
-    /// Segments chain end to start. After one positioning move to the first segment's mbp, each
-    /// segment writes only its mbr.
+    /// Segments chain end to start. After one positioning move to the first segment's GetStart, each
+    /// segment writes only its GetEnd.
     /// </summary>
     private void WriteInfillLines(StreamWriter instructions)
     {
@@ -574,18 +574,18 @@ internal sealed partial class SlicedLayer
             HatchSegment item = GetInfillLines()[i];
 
             if (i == 0)
-                WriteMove(instructions, item.mbp(), false, PrintSession.EstimatedMass);
+                WriteMove(instructions, item.GetStart(), false, PrintSession.EstimatedMass);
 
-            // Segments whose mbn() is false are curved only when hatch smoothing is on and a
+            // Segments whose IsDrawn() is false are curved only when hatch smoothing is on and a
             // following segment exists. The last one is always written straight.
-            if (item.mbn() == true || PrintSession.GetCurrentPrintProfile().SLAHatchSmoothing == false)
-                WriteMove(instructions, item.mbr(), item.mbn(), PrintSession.EstimatedMass);
+            if (item.IsDrawn() == true || PrintSession.GetCurrentPrintProfile().SLAHatchSmoothing == false)
+                WriteMove(instructions, item.GetEnd(), item.IsDrawn(), PrintSession.EstimatedMass);
             else
             {
                 if (GetInfillLines().Count > i + 1)
                     WriteSmoothedSegment(instructions, item, GetInfillLines()[i + 1]);
                 else
-                    WriteMove(instructions, item.mbr(), item.mbn(), PrintSession.EstimatedMass);
+                    WriteMove(instructions, item.GetEnd(), item.IsDrawn(), PrintSession.EstimatedMass);
             }
         }
     } // End of the WriteInfillLines function
@@ -612,16 +612,16 @@ internal sealed partial class SlicedLayer
             HatchSegment item = GetSkinLines()[i];
 
             if (i == 0)
-                WriteMove(instructions, item.mbp(), false, PrintSession.EstimatedMass);
+                WriteMove(instructions, item.GetStart(), false, PrintSession.EstimatedMass);
 
-            if (item.mbn() == true || PrintSession.GetCurrentPrintProfile().SLAHatchSmoothing == false)
-                WriteMove(instructions, item.mbr(), item.mbn(), PrintSession.EstimatedMass);
+            if (item.IsDrawn() == true || PrintSession.GetCurrentPrintProfile().SLAHatchSmoothing == false)
+                WriteMove(instructions, item.GetEnd(), item.IsDrawn(), PrintSession.EstimatedMass);
             else
             {
                 if (GetSkinLines().Count > i + 1)
                     WriteSmoothedSegment(instructions, item, GetSkinLines()[i + 1]);
                 else
-                    WriteMove(instructions, item.mbr(), item.mbn(), PrintSession.EstimatedMass);
+                    WriteMove(instructions, item.GetEnd(), item.IsDrawn(), PrintSession.EstimatedMass);
             }
         }
     } // End of the WriteSkinLines function
@@ -718,30 +718,30 @@ internal sealed partial class SlicedLayer
     {
         float angle = default(float);
         Vector64 edge1 = PrintSession.AlignmentX - PrintSession.AlignmentY;
-        Vector64 edge2 = end.mbr() - start.mbr();
+        Vector64 edge2 = end.GetEnd() - start.GetEnd();
 
         angle = MathUtil.AngleBetween(edge1, edge2);
 
         if (angle > 170)
         {
-            Vector64 centerToStartAngle = start.mbr() - start.mbp();
+            Vector64 centerToStartAngle = start.GetEnd() - start.GetStart();
             float angletoRotate = MathUtil.AngleBetween(centerToStartAngle, edge1);
 
             double x = 0;
             // Skips the square root when the value is tiny or negative, so x stays 0 instead of
             // becoming NaN.
-            if (centerToStartAngle.LengthSquared() - start.mbt() * start.mbt() > 0.000001)
+            if (centerToStartAngle.LengthSquared() - start.GetSpacing() * start.GetSpacing() > 0.000001)
             {
-                x = Math.Sqrt(centerToStartAngle.LengthSquared() - start.mbt() * start.mbt());
+                x = Math.Sqrt(centerToStartAngle.LengthSquared() - start.GetSpacing() * start.GetSpacing());
             }
-            Vector64 p1 = start.mbp();
-            Vector64 p2 = start.mbr() + edge1.Normalized() * x;
+            Vector64 p1 = start.GetStart();
+            Vector64 p2 = start.GetEnd() + edge1.Normalized() * x;
             bool run = true;
 
             if (angletoRotate <= 90)
             {
-                p1 = start.mbp() + edge1.Normalized() * x;
-                p2 = start.mbr();
+                p1 = start.GetStart() + edge1.Normalized() * x;
+                p2 = start.GetEnd();
                 WriteMove(instructions, p1, false, PrintSession.EstimatedMass);
                 run = false;
             }
@@ -749,7 +749,7 @@ internal sealed partial class SlicedLayer
             Vector64 nor = (p2 + p1) / 2d;
             Vector64 newVector = p1 - nor;
             int dir = 1;
-            if (GeometryHelpers.IsRightOfEdge(PrintSession.AlignmentY, PrintSession.AlignmentX, start.mbr()))
+            if (GeometryHelpers.IsRightOfEdge(PrintSession.AlignmentY, PrintSession.AlignmentX, start.GetEnd()))
                 dir = -1;
 
 
@@ -765,11 +765,11 @@ internal sealed partial class SlicedLayer
 
             if (run)
             {
-                WriteMove(instructions, start.mbr(), false, PrintSession.EstimatedMass);
+                WriteMove(instructions, start.GetEnd(), false, PrintSession.EstimatedMass);
             }
         }
         else
-            WriteMove(instructions, start.mbr(), start.mbn(), PrintSession.EstimatedMass);
+            WriteMove(instructions, start.GetEnd(), start.IsDrawn(), PrintSession.EstimatedMass);
 
     } // End of the WriteSmoothedSegment function
 
@@ -904,11 +904,11 @@ internal sealed partial class SlicedLayer
         {
 
             var startColor = SKColors.Red;
-            if (item.mbn())
+            if (item.IsDrawn())
                 startColor = SKColors.SkyBlue;
 
-            Vector32 v1 = new Vector32((float)item.mbp().VectorX, (float)item.mbp().VectorY, GetZHeight());
-            Vector32 v2 = new Vector32((float)item.mbr().VectorX, (float)item.mbr().VectorY, GetZHeight());
+            Vector32 v1 = new Vector32((float)item.GetStart().VectorX, (float)item.GetStart().VectorY, GetZHeight());
+            Vector32 v2 = new Vector32((float)item.GetEnd().VectorX, (float)item.GetEnd().VectorY, GetZHeight());
             global::DebugDraw.AddPrimitive(new DimensionLine(v1, v2, startColor, null, 1f, true, false));
         }
 
@@ -916,11 +916,11 @@ internal sealed partial class SlicedLayer
         {
 
             var startColor = SKColors.MediumPurple;
-            if (item.mbn())
+            if (item.IsDrawn())
                 startColor = SKColors.Pink;
 
-            Vector32 v1 = new Vector32((float)item.mbp().VectorX, (float)item.mbp().VectorY, GetZHeight());
-            Vector32 v2 = new Vector32((float)item.mbr().VectorX, (float)item.mbr().VectorY, GetZHeight());
+            Vector32 v1 = new Vector32((float)item.GetStart().VectorX, (float)item.GetStart().VectorY, GetZHeight());
+            Vector32 v2 = new Vector32((float)item.GetEnd().VectorX, (float)item.GetEnd().VectorY, GetZHeight());
 
             global::DebugDraw.AddPrimitive(new DimensionLine(v1, v2, startColor, null, 1f, true, false));
         }
