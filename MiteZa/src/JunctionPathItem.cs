@@ -21,7 +21,7 @@ using System.Linq;
         }
     public new short PropertyCount { get { return 0; } }
     public JunctionPathItem CloneTyped() { return ((JunctionPathItem)this.__ne5786031783a3837976abec7()); }
-    protected override Part __ne5786031783a3837976abec7() { JunctionPathItem ret = ((JunctionPathItem)base.__ne5786031783a3837976abec7()); ret.tdn(this.tdm().Clone()); return ret; }
+    protected override Part __ne5786031783a3837976abec7() { JunctionPathItem ret = ((JunctionPathItem)base.__ne5786031783a3837976abec7()); ret.SetSettings(this.GetSettings().Clone()); return ret; }
     /// <summary>
     /// Both lists must be non-empty and the same length; First and Last throw on empty input, and
     /// index i_ is read from each.
@@ -29,7 +29,7 @@ using System.Linq;
     public void BuildJunctions(System.Collections.Generic.List<Vector32> lServicePoints, System.Collections.Generic.List<Vector32> lServiceTangents) {
         this.ClearAll();
         int i;
-        MiteZa.objects.FSprueBarSettings settings = ((MiteZa.objects.FSprueBarSettings)this.tdm());
+        MiteZa.objects.FSprueBarSettings settings = ((MiteZa.objects.FSprueBarSettings)this.GetSettings());
 
         // point
         Vector32 dxdDeviceJunction = lServicePoints.First() + lServiceTangents.First() * settings.DistanceJunction;
@@ -50,8 +50,8 @@ using System.Linq;
                 p = dxdDeviceJunction;
             if (i_ == lServicePoints.Count - 1)
                 p = dxdBodyJunction;
-            lBody.Add(new TraceSegment(this.tdo(), NodeKind2.Junction, p, settings.DiameterJunction, 0f, NodeFlag.None, 1f));
-            lJunction.Add(new TraceSegment(this.tdo(), NodeKind2.Object, lServicePoints[i_], settings.DiameterObject, 0f, NodeFlag.None, 1f));
+            lBody.Add(new TraceSegment(this.GetModel(), NodeKind2.Junction, p, settings.DiameterJunction, 0f, NodeFlag.None, 1f));
+            lJunction.Add(new TraceSegment(this.GetModel(), NodeKind2.Object, lServicePoints[i_], settings.DiameterObject, 0f, NodeFlag.None, 1f));
             }
         NodeLinkElement day;
         NodeLinkElement day_;
@@ -68,14 +68,14 @@ using System.Linq;
 
         // Last point with custom Radius
         Vector32 pEnd = dxdDeviceJunction + (dxdDeviceJunction - dxdBodyJunction).Normalized() * settings.Length;
-        TraceSegment p7last = new TraceSegment(this.tdo(), NodeKind2.End, pEnd, settings.DiameterJunction, 0f, NodeFlag.None, 1f);
+        TraceSegment p7last = new TraceSegment(this.GetModel(), NodeKind2.End, pEnd, settings.DiameterJunction, 0f, NodeFlag.None, 1f);
         NodeLinkElement dayLast = new NodeLinkElement(LinkKind.End, lBody[0], p7last, settings.DiameterMiddle, LineKind.CustomRadius);
         this.AddLink(dayLast);
         }
 
     public override void ApplySettings(MiteZa.objects.FAttachedObjectSettings newSettings) {
         MiteZa.objects.FSprueBarSettings settings = ((MiteZa.objects.FSprueBarSettings)newSettings);
-        this.tdn(settings);
+        this.SetSettings(settings);
         foreach (TraceSegment p in this.GetItems().Where((TraceSegment node) => { return node.GetKind() == NodeKind2.Object; })) {
             p.Rescale(settings.DiameterObject, true);
             }

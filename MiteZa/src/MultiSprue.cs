@@ -27,7 +27,7 @@ internal sealed class MultiSprue : AttachedLine, IPersistable
         MultiSprue copy = (MultiSprue)base.__ne5786031783a3837976abec7();
         // The copy gets its own settings clone, so later changes to one object do not reach the
         // other.
-        copy.tdn(tdm().Clone());
+        copy.SetSettings(GetSettings().Clone());
         return copy;
     }
 
@@ -35,7 +35,7 @@ internal sealed class MultiSprue : AttachedLine, IPersistable
     {
         // Existing nodes and links are cleared first so rebuilding never leaves duplicates.
         ClearAll();
-        FSprueMultiSettings settings = (FSprueMultiSettings)tdm();
+        FSprueMultiSettings settings = (FSprueMultiSettings)GetSettings();
         // An empty listIn makes Average throw InvalidOperationException; the same holds for
         // listOut below.
         var avgInX = listIn.Average(p => p.X);
@@ -57,16 +57,16 @@ internal sealed class MultiSprue : AttachedLine, IPersistable
         var end = junction + (avgOutPrime * settings.Length);
         // One shared junction node is reused by every object link and the stem, so rescaling it
         // affects all of them.
-        var junctionPoint = new TraceSegment(this.tdo(), NodeKind2.Position, junction, settings.DiameterJunction, 0f, NodeFlag.Sprue, 1f);
+        var junctionPoint = new TraceSegment(this.GetModel(), NodeKind2.Position, junction, settings.DiameterJunction, 0f, NodeFlag.Sprue, 1f);
         for (int i = 0; i < listIn.Count; i++)
         {
-            var inPoint = new TraceSegment(this.tdo(), NodeKind2.Sprue, listIn[i], settings.DiameterObject, 0f, NodeFlag.Sprue, 1f);
+            var inPoint = new TraceSegment(this.GetModel(), NodeKind2.Sprue, listIn[i], settings.DiameterObject, 0f, NodeFlag.Sprue, 1f);
             // Object links pass -1 as their diameter, unlike the stem, which takes DiameterMiddle.
             var line = new NodeLinkElement(LinkKind.Object, inPoint, junctionPoint, -1f, LineKind.Normal);
             this.AddLink(line);
         }
 
-        var endPoint = new TraceSegment(this.tdo(), NodeKind2.End, end, settings.DiameterEnd, 0f, NodeFlag.Sprue, 1f);
+        var endPoint = new TraceSegment(this.GetModel(), NodeKind2.End, end, settings.DiameterEnd, 0f, NodeFlag.Sprue, 1f);
         var outline = new NodeLinkElement(LinkKind.End, junctionPoint, endPoint, settings.DiameterMiddle, LineKind.Middle);
         this.AddLink(outline);
     }
@@ -74,7 +74,7 @@ internal sealed class MultiSprue : AttachedLine, IPersistable
     public override void ApplySettings(FAttachedObjectSettings s)
     {
         FSprueMultiSettings settings = (FSprueMultiSettings)s;
-        this.tdn(settings);
+        this.SetSettings(settings);
 
         var objectPoints = this.GetItems().Where(p => p.GetKind() == NodeKind2.Sprue);
         foreach (var o in objectPoints)

@@ -223,9 +223,9 @@ internal sealed class SupportTipBuilder : AttachedLine, IPersistable
     protected override Part __ne5786031783a3837976abec7()
     {
         SupportTipBuilder fStl = (SupportTipBuilder)base.__ne5786031783a3837976abec7();
-        // The tdm data is copied separately after the base clone, so the clone does not share it
+        // The GetSettings data is copied separately after the base clone, so the clone does not share it
         // with the source.
-        fStl.tdn(tdm().Clone());
+        fStl.SetSettings(GetSettings().Clone());
 
         return fStl;
     }

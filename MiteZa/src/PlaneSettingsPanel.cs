@@ -231,7 +231,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
         ToolbarCommands.DeselectAll.RaiseChanged(EventArgs.Empty);
         // Segment data for another model drops the current view so it does not stay tied to a
         // stale model.
-        if (ActiveView != null && !ReferenceEquals(ActiveView.tdo(), data.model))
+        if (ActiveView != null && !ReferenceEquals(ActiveView.GetModel(), data.model))
         {
             ClearActiveView();
         }

@@ -20,7 +20,7 @@ internal sealed class PrintProfileTreeNode : FTreeNode
 
 	public PrintProfileTreeNode(SceneObject sceneObject) : base(sceneObject.Name, new Guid?(sceneObject.Id))
 	{
-		FParentObjectId = sceneObject.tdo().Id;
+		FParentObjectId = sceneObject.GetModel().Id;
 		AlnoTorProfileId = sceneObject.PrintProfileId;
 		LoadFromObject(sceneObject);
 		base.FIcon3 = new FTreeIcon(GetColorBitmap, GetColorName, ApplyColorToObjects, ResourceStrings.GetText289(), null);

@@ -43,16 +43,6 @@ public class SceneObject : Part, IPersistable
         settings = value;
     }
 
-    public FAttachedObjectSettings tdm()
-    {
-        return GetSettings();
-    }
-
-    public void tdn(FAttachedObjectSettings value)
-    {
-        SetSettings(value);
-    }
-
     public FAttachedObjectSettings GetAttachedSettings()
     {
         return GetSettings();
@@ -71,11 +61,6 @@ public class SceneObject : Part, IPersistable
         return parent;
     }
 
-    public StlModel tdo()
-    {
-        return GetModel();
-    }
-
     public StlModel GetParentModel()
     {
         return GetModel();
@@ -92,11 +77,6 @@ public class SceneObject : Part, IPersistable
     public void SetParent(StlModel value)
     {
         parent = value;
-    }
-
-    public List<FoldableMesh> tyu()
-    {
-        return GetChildren();
     }
 
     public List<FoldableMesh> GetMeshes()
@@ -252,11 +232,6 @@ public class SceneObject : Part, IPersistable
             }
         }
         return true;
-    }
-
-    public bool tzc()
-    {
-        return GetIsStale();
     }
 
     public void __n183ff6cda2ee44c9207cb496()

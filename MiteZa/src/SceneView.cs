@@ -1433,7 +1433,7 @@ internal sealed class SceneView
 					{
 						model.OnAfterLoad();
 					}
-					foreach (SceneObject child in model.GetChildren2().Where(c => c.tzc()))
+					foreach (SceneObject child in model.GetChildren2().Where(c => c.GetIsStale()))
 					{
 						child.__n183ff6cda2ee44c9207cb496();
 					}

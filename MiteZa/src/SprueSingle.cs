@@ -58,7 +58,7 @@ internal sealed class SprueSingle : AttachedLine, IPersistable
     protected override Part __ne5786031783a3837976abec7()
     {
         SprueSingle sprue = (SprueSingle)base.__ne5786031783a3837976abec7();
-        sprue.tdn(tdm().Clone());
+        sprue.SetSettings(GetSettings().Clone());
         return sprue;
     }
 
@@ -70,13 +70,13 @@ internal sealed class SprueSingle : AttachedLine, IPersistable
     {
         // Clearing first keeps repeated builds from stacking extra nodes and links.
         ClearAll();
-        FSprueSingleSettings settings = (FSprueSingleSettings)tdm();
+        FSprueSingleSettings settings = (FSprueSingleSettings)GetSettings();
         // The tip lies settings.Length away from the hanging point, in the direction given by Normalized
         // on the normal.
         var tip = hangingPoint + normalHangingPoint.Normalized() * settings.Length;
 
-        var beginEdge = new TraceSegment(tdo(), NodeKind2.Begin, hangingPoint, settings.DiameterBegin, 0f, NodeFlag.None, 1f);
-        var endEdge = new TraceSegment(tdo(), NodeKind2.End, tip, settings.DiameterEnd, 0f, NodeFlag.None, 1f);
+        var beginEdge = new TraceSegment(GetModel(), NodeKind2.Begin, hangingPoint, settings.DiameterBegin, 0f, NodeFlag.None, 1f);
+        var endEdge = new TraceSegment(GetModel(), NodeKind2.End, tip, settings.DiameterEnd, 0f, NodeFlag.None, 1f);
         var middleEdge = new NodeLinkElement(LinkKind.Middle, beginEdge, endEdge, settings.DiameterMiddle, LineKind.Round);
 
         AddLink(middleEdge);
@@ -90,7 +90,7 @@ internal sealed class SprueSingle : AttachedLine, IPersistable
     {
         FSprueSingleSettings s = (FSprueSingleSettings)attachedObjectSettings;
         // Stores the new settings before rescaling, so a later Clone copies the values now in use.
-        tdn(s);
+        SetSettings(s);
         GetItems().Where(j => j.GetKind() == NodeKind2.Begin).FirstOrDefault().Rescale(s.DiameterBegin, true);
         GetItems().Where(j => j.GetKind() == NodeKind2.End).FirstOrDefault().Rescale(s.DiameterEnd, false);
         GetLinks().Where(j => j.GetOwner() == LinkKind.Middle).FirstOrDefault().SetDimensionOffset(s.DiameterMiddle);

@@ -53,7 +53,7 @@ internal sealed class SprueStarBuilder : AttachedLine, IPersistable
     protected override Part __ne5786031783a3837976abec7()
     {
         var attachedobject = (SprueStarBuilder)base.__ne5786031783a3837976abec7();
-        attachedobject.tdn(tdm().Clone());
+        attachedobject.SetSettings(GetSettings().Clone());
         return attachedobject;
     }
 
@@ -65,12 +65,12 @@ internal sealed class SprueStarBuilder : AttachedLine, IPersistable
     public void BuildDiameterLayout(List<Vector32> listgeometry)
     {
         ClearAll();
-        var setting = (FSprueStarInternalSettings)tdm();
+        var setting = (FSprueStarInternalSettings)GetSettings();
         var vc = new Vector32(listgeometry.Average(io => io.X), listgeometry.Average(io => io.Y), listgeometry.Average(io => io.Z));
-        var fly = new TraceSegment(tdo(), NodeKind2.mid, vc, setting.DiameterJoint, 0, NodeFlag.xyz, 1);
+        var fly = new TraceSegment(GetModel(), NodeKind2.mid, vc, setting.DiameterJoint, 0, NodeFlag.xyz, 1);
         foreach (var item in listgeometry)
         {
-            var cross = new TraceSegment(tdo(), NodeKind2.sgl, item, setting.DiameterObject, 0, NodeFlag.xyz, 1);
+            var cross = new TraceSegment(GetModel(), NodeKind2.sgl, item, setting.DiameterObject, 0, NodeFlag.xyz, 1);
             var line = new NodeLinkElement(LinkKind.cyl, cross, fly, setting.DiameterMiddle, LineKind.ss);
             this.AddLink(line);
         }
@@ -79,7 +79,7 @@ internal sealed class SprueStarBuilder : AttachedLine, IPersistable
     public override void ApplySettings(FAttachedObjectSettings settings)
     {
         var setting = (FSprueStarInternalSettings)settings;
-        this.tdn(setting);
+        this.SetSettings(setting);
         // Snapshot with ToList before rescaling, so the query is not enumerated while items
         // change.
         var sg = this.GetItems().Where(io => io.GetKind() == NodeKind2.sgl);

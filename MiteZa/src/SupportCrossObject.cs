@@ -51,7 +51,7 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
         SupportCrossObject copy = (SupportCrossObject)base.__ne5786031783a3837976abec7();
         // Settings are cloned so that the copy does not share the settings object with the
         // original.
-        copy.tdn(tdm().Clone());
+        copy.SetSettings(GetSettings().Clone());
         return copy;
     }
 
@@ -114,7 +114,7 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
     public void BuildCrossSegments(List<PathPoint> points, bool groupByX)
     {
         ClearChildren();
-        FSupportCrossSettings settings = (FSupportCrossSettings)tdm();
+        FSupportCrossSettings settings = (FSupportCrossSettings)GetSettings();
         List<Triangle2> triangles = new List<Triangle2>();
         if (groupByX)
         {

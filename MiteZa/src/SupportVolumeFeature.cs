@@ -49,7 +49,7 @@ internal class SupportVolumeFeature : SceneObject, IPersistable
 
 	public override void ClearNodeSelection()
 	{
-		foreach (FoldableMesh item in tyu())
+		foreach (FoldableMesh item in GetMeshes())
 		{
 			item.agma.SetAll(false);
 			item.agma.Enabled = true;
@@ -63,7 +63,7 @@ internal class SupportVolumeFeature : SceneObject, IPersistable
 		ClearChildren();
 		// Base elevation of the volume; every band height below is this plus a fraction of the
 		// volume height.
-		float num = tdo().GetBaseHeight();
+		float num = GetModel().GetBaseHeight();
 		List<List<Vector2>> nodesCollection = new List<List<Vector2>>() { features };
 		List<Triangle2> bottomFaces = FaceBuilder.BuildLayerFaces(nodesCollection, num, true, 5000f, null);
 		List<Triangle2> topFaces = FaceBuilder.BuildLayerFaces(nodesCollection, num + GetHeight(), false, 5000f, null);
@@ -87,7 +87,7 @@ internal class SupportVolumeFeature : SceneObject, IPersistable
 		allFaces.AddRange(lowerBand);
 		allFaces.AddRange(bottomBand);
 		ConnectedMesh item = new ConnectedMesh(PrintSession.GetAppSettings().NodeLineColor, allFaces);
-		tyu().Add(item);
+		GetMeshes().Add(item);
 	}
 
 	public override void UpdateFocus()
@@ -95,21 +95,21 @@ internal class SupportVolumeFeature : SceneObject, IPersistable
 		// When supports are to be hidden, the first mesh is scaled to 0.3 rather than removed.
 		if (PrintSession.ShouldHideSupports(0f))
 		{
-			if (tyu().Count > 0)
+			if (GetMeshes().Count > 0)
 			{
-				Enumerable.First(tyu()).SetScale(0.3f);
+				Enumerable.First(GetMeshes()).SetScale(0.3f);
 			}
 		}
-		else if (tyu().Count > 0)
+		else if (GetMeshes().Count > 0)
 		{
-			Enumerable.First(tyu()).SetScale(1f);
+			Enumerable.First(GetMeshes()).SetScale(1f);
 		}
 		base.UpdateFocus();
 	}
 
 	public override void TranslateNodes(float delta_u, float delta_v, float delta_w)
 	{
-		foreach (FoldableMesh item in tyu())
+		foreach (FoldableMesh item in GetMeshes())
 		{
 			item.TranslateBy(delta_u, delta_v, delta_w);
 		}
@@ -123,7 +123,7 @@ internal class SupportVolumeFeature : SceneObject, IPersistable
 		{
 			return;
 		}
-		foreach (FoldableMesh item in tyu())
+		foreach (FoldableMesh item in GetMeshes())
 		{
 			item.ApplyRotation(x, y, z, center, false);
 		}

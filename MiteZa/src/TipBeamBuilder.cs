@@ -45,7 +45,7 @@ internal sealed class TipBeamBuilder : AttachedLine, IPersistable
     protected override Part __ne5786031783a3837976abec7()
     {
         var obj = (TipBeamBuilder)base.__ne5786031783a3837976abec7();
-        obj.tdn(tdm().Clone());
+        obj.SetSettings(GetSettings().Clone());
         return obj;
     }
 

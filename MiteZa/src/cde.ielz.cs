@@ -51,7 +51,7 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
     {
         SupportFeetConnector copy = (SupportFeetConnector)base.__ne5786031783a3837976abec7();
         // The settings are cloned too, so editing the copy does not change the original.
-        copy.tdn(this.tdm().Clone());
+        copy.SetSettings(this.GetSettings().Clone());
         return copy;
     }
     public override void ApplyDefaultBorder()
@@ -154,8 +154,8 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
     {
         // The old mesh is dropped before rebuilding, so only one mesh child ever exists.
         base.ClearChildren();
-        MiteZa.objects.FSupportFeetConnectorSettings settings = (MiteZa.objects.FSupportFeetConnectorSettings)this.tdm();
-        System.Collections.Generic.List<Vector32> supportPoints = SupportFeetConnector.CollectSupportPoints(this.tdo(), settings.Height);
+        MiteZa.objects.FSupportFeetConnectorSettings settings = (MiteZa.objects.FSupportFeetConnectorSettings)this.GetSettings();
+        System.Collections.Generic.List<Vector32> supportPoints = SupportFeetConnector.CollectSupportPoints(this.GetModel(), settings.Height);
         System.Collections.Generic.List<Triangle2> triangles = new System.Collections.Generic.List<Triangle2>();
         // Curved falls back to the segment builder whenever it produces no triangles.
         if (settings.Type == MiteZa.objects.FeetConnectorType.Triangulation)
@@ -199,7 +199,7 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
             }
             else if (settings.Type == MiteZa.objects.FeetConnectorType.Grid)
             {
-                BoundingBox3 bounds = this.tdo().GetBoundingBox();
+                BoundingBox3 bounds = this.GetModel().GetBoundingBox();
                 // Grid lines are six widths apart over the model bounds. For example, Width 1.5
                 // gives spacing 9 mm.
                 float spacing = settings.Width*6f;
@@ -417,7 +417,7 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
     }
     public override void ApplySettings(MiteZa.objects.FAttachedObjectSettings settings)
     {
-        this.tdn((MiteZa.objects.FSupportFeetConnectorSettings)settings);
+        this.SetSettings((MiteZa.objects.FSupportFeetConnectorSettings)settings);
         this.RebuildConnector();
         this.ApplyDefaultBorder();
         this.ShowForLayer(0u);

@@ -65,7 +65,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 	protected override Part __ne5786031783a3837976abec7()
 	{
 		BasePlateSupport obj = (BasePlateSupport)base.__ne5786031783a3837976abec7();
-		obj.tdn(tdm().Clone());
+		obj.SetSettings(GetSettings().Clone());
 		return obj;
 	}
 
@@ -87,7 +87,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 		if (setting.Type == BasePlateType.Contour_Beta)
 		{
 			bool startAtLeftMost;
-			List<List<Vector2>> list2 = tdo().BuildSupportLoops(true, false, out startAtLeftMost, out offset, 256);
+			List<List<Vector2>> list2 = GetModel().BuildSupportLoops(true, false, out startAtLeftMost, out offset, 256);
 			if (list2.Count > 0)
 			{
 				list = list2[0];
@@ -165,15 +165,15 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 	/// </summary>
 	private BoundingBox3 getBoundingBox()
 	{
-		BoundingBox3 boundingBox = tdo().GetClipBox();
-		if (tdo().GetChildren2().Any((SceneObject x) => x is BasePlateSupport))
+		BoundingBox3 boundingBox = GetModel().GetClipBox();
+		if (GetModel().GetChildren2().Any((SceneObject x) => x is BasePlateSupport))
 		{
-			List<SceneObject> children = tdo().GetChildren2();
+			List<SceneObject> children = GetModel().GetChildren2();
 			BasePlateSupport basePlate = (BasePlateSupport)children.FirstOrDefault((SceneObject x) => x is BasePlateSupport);
-			tdo().GetChildren2().Remove(basePlate);
-			tdo().UpdateBounds();
-			boundingBox = tdo().GetClipBox();
-			tdo().GetChildren2().Add(basePlate);
+			GetModel().GetChildren2().Remove(basePlate);
+			GetModel().UpdateBounds();
+			boundingBox = GetModel().GetClipBox();
+			GetModel().GetChildren2().Add(basePlate);
 		}
 		return boundingBox;
 	}
@@ -241,13 +241,13 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 	public void GenerateSupportMesh(List<Vector2> customPoints)
 	{
 		List<Triangle2> allTriangles = new List<Triangle2>();
-		FSupportBasePlateSetting setting = (FSupportBasePlateSetting)tdm();
+		FSupportBasePlateSetting setting = (FSupportBasePlateSetting)GetSettings();
 		BoundingBox3 bb = getBoundingBox();
 		Vector32 min = bb.GetMin();
 		Vector32 max = bb.GetMax();
-		float bottomZ = tdo().GetBaseHeight();
-		float middleZ = tdo().GetBaseHeight() + setting.Height / 2f;
-		float topZ = tdo().GetBaseHeight() + setting.Height;
+		float bottomZ = GetModel().GetBaseHeight();
+		float middleZ = GetModel().GetBaseHeight() + setting.Height / 2f;
+		float topZ = GetModel().GetBaseHeight() + setting.Height;
 		float drainageSize = setting.DrainageHoleLength;
 		List<Vector2> outline = customPoints ?? BuildPlateOutline(setting, bb);
 		// The outer contour is grown by twice Offset; middle sits one Offset inside it and is the
@@ -475,7 +475,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 		try
 		{
 			List<TextOutline> list = new List<TextOutline>();
-			string text = tdo().Name.Replace(StringPool.GetString(313769306), string.Empty).Replace(' ', '-');
+			string text = GetModel().Name.Replace(StringPool.GetString(313769306), string.Empty).Replace(' ', '-');
 			for (int i = 0; i < text.Length; i++)
 			{
 				TextOutline textOutline = new TextOutline(text[i].ToString(), fontName, height * 0.4f);
@@ -515,7 +515,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 	/// </summary>
 	public override void ApplySettings(FAttachedObjectSettings settings)
 	{
-		tdn((FSupportBasePlateSetting)settings);
+		SetSettings((FSupportBasePlateSetting)settings);
 		GenerateSupportMesh(null);
 		ApplyDefaultBorder();
 		ShowForLayer(0u);

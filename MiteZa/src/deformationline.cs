@@ -321,7 +321,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		{
 			return;
 		}
-		if (request.Part.tdo() != model)
+		if (request.Part.GetModel() != model)
 		{
 			return;
 		}

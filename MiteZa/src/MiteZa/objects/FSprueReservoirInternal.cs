@@ -54,7 +54,7 @@ namespace MiteZa.objects
         protected override Part __ne5786031783a3837976abec7()
         {
             FSprueReservoirInternal copy = (FSprueReservoirInternal)base.__ne5786031783a3837976abec7();
-            copy.tdn(tdm().Clone());
+            copy.SetSettings(GetSettings().Clone());
             return copy;
         }
 
@@ -66,13 +66,13 @@ namespace MiteZa.objects
         public void BuildReservoir(List<Vector32> points, List<Vector32> normals)
         {
             ClearAll();
-            FSprueReservoirInternalSettings settings = (FSprueReservoirInternalSettings)tdm();
+            FSprueReservoirInternalSettings settings = (FSprueReservoirInternalSettings)GetSettings();
             Vector32 centre = new Vector32(points.Average(p => p.X), points.Average(p => p.Y), points.Average(p => p.Z));
             Vector32 direction = new Vector32(normals.Average(n => n.X), normals.Average(n => n.Y), normals.Average(n => n.Z)).Normalized();
-            TraceSegment reservoir = new TraceSegment(tdo(), NodeKind2.End, centre + direction * settings.Length, settings.DiameterEnd, 0f, NodeFlag.None, 1f);
+            TraceSegment reservoir = new TraceSegment(GetModel(), NodeKind2.End, centre + direction * settings.Length, settings.DiameterEnd, 0f, NodeFlag.None, 1f);
             foreach (Vector32 point in points)
             {
-                TraceSegment contact = new TraceSegment(tdo(), NodeKind2.Begin, point, settings.DiameterObject, 0f, NodeFlag.None, 1f);
+                TraceSegment contact = new TraceSegment(GetModel(), NodeKind2.Begin, point, settings.DiameterObject, 0f, NodeFlag.None, 1f);
                 AddLink(new NodeLinkElement(LinkKind.Middle, contact, reservoir, settings.DiameterMiddle, LineKind.Round));
             }
         }
@@ -84,7 +84,7 @@ namespace MiteZa.objects
         public override void ApplySettings(FAttachedObjectSettings attachedObjectSettings)
         {
             FSprueReservoirInternalSettings settings = (FSprueReservoirInternalSettings)attachedObjectSettings;
-            tdn(settings);
+            SetSettings(settings);
             foreach (var node in GetItems().Where(n => n.GetKind() == NodeKind2.Begin).ToList())
             {
                 node.Rescale(settings.DiameterObject, true);
