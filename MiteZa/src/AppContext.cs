@@ -12,23 +12,13 @@ internal static class AppContext
 
 	public static SpiralMeshBuilder Spiral;
 
-	public static SpiralMeshBuilder sjb => Spiral;
-
-	
-
 	public static SpiralMeshBuilder CylinderMesh => Spiral;
 
 	public static PrismMesh Prism;
 
-	public static PrismMesh sjc => Prism;
-
-	
-
 	public static SpiralMeshBuilder SquareMesh => SpiralCoarse;
 
 	public static SpiralMeshBuilder SpiralCoarse;
-
-	public static SpiralMeshBuilder sjd => SpiralCoarse;
 
 	public static TubeMesh Tube3;
 

@@ -199,14 +199,14 @@ public sealed class BeamElement : IPersistable, BaseElement, IPickable
         int result;
         if (flag)
         {
-            result = AppContext.sjb.GetFaceCount();
+            result = AppContext.Spiral.GetFaceCount();
         }
         else
         {
             bool flag2 = Shape == ShapeKind.Beam;
             if (flag2)
             {
-                result = AppContext.sjc.GetFaceCount();
+                result = AppContext.Prism.GetFaceCount();
             }
             else
             {
@@ -223,14 +223,14 @@ public sealed class BeamElement : IPersistable, BaseElement, IPickable
         int result;
         if (flag)
         {
-            result = AppContext.sjb.GetAdjacencyCount();
+            result = AppContext.Spiral.GetAdjacencyCount();
         }
         else
         {
             bool flag2 = Shape == ShapeKind.Beam;
             if (flag2)
             {
-                result = AppContext.sjc.GetAdjacencyCount();
+                result = AppContext.Prism.GetAdjacencyCount();
             }
             else
             {
@@ -357,7 +357,7 @@ public sealed class BeamElement : IPersistable, BaseElement, IPickable
             bool flag2 = Shape == ShapeKind.Beam;
             if (flag2)
             {
-                AppContext.sjc.DrawSegment(GetStartPoint(), GetEndPoint(), SectionWidth, SectionHeight, color);
+                AppContext.Prism.DrawSegment(GetStartPoint(), GetEndPoint(), SectionWidth, SectionHeight, color);
             }
         }
     }
@@ -375,7 +375,7 @@ public sealed class BeamElement : IPersistable, BaseElement, IPickable
             bool flag2 = Shape == ShapeKind.Beam;
             if (flag2)
             {
-                AppContext.sjc.DrawSegmentFlags(GetStartPoint(), GetEndPoint(), SectionWidth, SectionHeight, PrintSession.GetAppSettings().SelectionColor, GetFlags());
+                AppContext.Prism.DrawSegmentFlags(GetStartPoint(), GetEndPoint(), SectionWidth, SectionHeight, PrintSession.GetAppSettings().SelectionColor, GetFlags());
             }
         }
     }
@@ -452,14 +452,14 @@ public sealed class BeamElement : IPersistable, BaseElement, IPickable
         bool flag = Shape == ShapeKind.Cylinder;
         if (flag)
         {
-            AppContext.sjb.SliceSegment(triangles, vertices, ref triangleIndex, ref vertexIndex, ref start, SectionWidth, ref end, SectionHeight);
+            AppContext.Spiral.SliceSegment(triangles, vertices, ref triangleIndex, ref vertexIndex, ref start, SectionWidth, ref end, SectionHeight);
         }
         else
         {
             bool flag2 = Shape == ShapeKind.Beam;
             if (flag2)
             {
-                AppContext.sjc.UpdateVertices(triangles, vertices, ref triangleIndex, ref vertexIndex, ref start, ref end, SectionWidth, SectionHeight);
+                AppContext.Prism.UpdateVertices(triangles, vertices, ref triangleIndex, ref vertexIndex, ref start, ref end, SectionWidth, SectionHeight);
             }
         }
     }

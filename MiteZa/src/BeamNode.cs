@@ -287,14 +287,14 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
       {
         Vector32 start = this.GetStartPoint();
         Vector32 end = this.GetEndPoint();
-        AppContext.sjb.SliceSegment(triangles, vertices, ref triangleIndex, ref vertexIndex, ref start, this.Width, ref end, this.Depth);
+        AppContext.Spiral.SliceSegment(triangles, vertices, ref triangleIndex, ref vertexIndex, ref start, this.Width, ref end, this.Depth);
         return;
       }
       if (this.Shape != ShapeKind.SquareBeam)
         return;
       Vector32 beamStart = this.GetStartPoint();
       Vector32 beamEnd = this.GetEndPoint();
-      AppContext.sjd.SliceSegment(triangles, vertices, ref triangleIndex, ref vertexIndex, ref beamStart, this.Width, ref beamEnd, this.Depth);
+      AppContext.SpiralCoarse.SliceSegment(triangles, vertices, ref triangleIndex, ref vertexIndex, ref beamStart, this.Width, ref beamEnd, this.Depth);
     }
   }
 
@@ -303,8 +303,8 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     if (this.Shape == ShapeKind.Sphere)
       return AppContext.Current2.GetFaceCount();
     if (this.Shape == ShapeKind.Cylinder)
-      return AppContext.sjb.GetFaceCount();
-    return this.Shape == ShapeKind.SquareBeam ? AppContext.sjd.GetFaceCount() : 0;
+      return AppContext.Spiral.GetFaceCount();
+    return this.Shape == ShapeKind.SquareBeam ? AppContext.SpiralCoarse.GetFaceCount() : 0;
   }
 
   public int GetSectionModulus()
@@ -312,8 +312,8 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     if (this.Shape == ShapeKind.Sphere)
       return AppContext.Current2.GetAdjacencyCount();
     if (this.Shape == ShapeKind.Cylinder)
-      return AppContext.sjb.GetAdjacencyCount();
-    return this.Shape == ShapeKind.SquareBeam ? AppContext.sjd.GetAdjacencyCount() : 0;
+      return AppContext.Spiral.GetAdjacencyCount();
+    return this.Shape == ShapeKind.SquareBeam ? AppContext.SpiralCoarse.GetAdjacencyCount() : 0;
   }
 
   public float ComputeSectionArea()
@@ -339,9 +339,9 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     if (this.Alignment == NodeKind.Column)
     {
       if (this.Shape == ShapeKind.Cylinder)
-        AppContext.sjb.DrawLine(this.GetStartPoint(), this.Width, this.GetEndPoint(), this.Depth, color);
+        AppContext.Spiral.DrawLine(this.GetStartPoint(), this.Width, this.GetEndPoint(), this.Depth, color);
       else if (this.Shape == ShapeKind.SquareBeam)
-        AppContext.sjd.DrawLine(this.GetStartPoint(), this.Width, this.GetEndPoint(), this.Depth, color);
+        AppContext.SpiralCoarse.DrawLine(this.GetStartPoint(), this.Width, this.GetEndPoint(), this.Depth, color);
     }
     else
       AppContext.Current2.DrawFilled(this.Position, this.GetScaledWidth(), color);
@@ -359,9 +359,9 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     if (this.Alignment == NodeKind.Column)
     {
       if (this.Shape == ShapeKind.Cylinder)
-        AppContext.sjb.DrawLineWithFlags(this.GetStartPoint(), this.Width, this.GetEndPoint(), this.Depth, PrintSession.GetAppSettings().SelectionColor, this.GetFlags());
+        AppContext.Spiral.DrawLineWithFlags(this.GetStartPoint(), this.Width, this.GetEndPoint(), this.Depth, PrintSession.GetAppSettings().SelectionColor, this.GetFlags());
       else if (this.Shape == ShapeKind.SquareBeam)
-        AppContext.sjd.DrawLineWithFlags(this.GetStartPoint(), this.Width, this.GetEndPoint(), this.Depth, PrintSession.GetAppSettings().SelectionColor, this.GetFlags());
+        AppContext.SpiralCoarse.DrawLineWithFlags(this.GetStartPoint(), this.Width, this.GetEndPoint(), this.Depth, PrintSession.GetAppSettings().SelectionColor, this.GetFlags());
     }
     else
       AppContext.Current2.DrawFilledWithFlags(this.Position, this.GetScaledWidth(), PrintSession.GetAppSettings().SelectionColor, this.GetFlags());

@@ -90,10 +90,10 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
                 {
                     int count = tips.Count;
                     // Tip buffers are sized up front: each tip needs one head shape from Current2
-                    // and one beam from sjb, so the vertex and triangle counts are per-tip sums
+                    // and one beam from Spiral, so the vertex and triangle counts are per-tip sums
                     // times the tip count.
-                    Vector32[] array2 = new Vector32[count * (AppContext.Current2.GetAdjacencyCount() + AppContext.sjb.GetAdjacencyCount())];
-                    Triangle[] array3 = new Triangle[count * (AppContext.Current2.GetFaceCount() + AppContext.sjb.GetFaceCount())];
+                    Vector32[] array2 = new Vector32[count * (AppContext.Current2.GetAdjacencyCount() + AppContext.Spiral.GetAdjacencyCount())];
+                    Triangle[] array3 = new Triangle[count * (AppContext.Current2.GetFaceCount() + AppContext.Spiral.GetFaceCount())];
                     int offsetv = 0;
                     int offsetf = 0;
                     foreach (Annotation tip in tips)
@@ -103,7 +103,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
                         // Both calls write at the running offsets and advance them, so the head
                         // and beam of each tip pack one after another into the shared arrays.
                         AppContext.Current2.WriteVertices(array3, array2, ref offsetf, ref offsetv, ref start, volumeSettings.TipDiameter);
-                        AppContext.sjb.SliceSegment(array3, array2, ref offsetf, ref offsetv, ref end, volumeSettings.TipBeamDiameterBottom, ref start, volumeSettings.TipBeamDiameterTop);
+                        AppContext.Spiral.SliceSegment(array3, array2, ref offsetf, ref offsetv, ref end, volumeSettings.TipBeamDiameterBottom, ref start, volumeSettings.TipBeamDiameterTop);
                     }
 
                     FoldableMesh mesh2 = new FoldableMesh(PrintSession.GetAppSettings().NodeLineColor);
