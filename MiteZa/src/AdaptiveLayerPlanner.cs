@@ -104,7 +104,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
 
                     /// skip horizontal faces.
                     if ( integrationZ > 0.99999f ) continue;
-                    var idx = meshData.GetTriangles()[ii].okf;
+                    var idx = meshData.GetTriangles()[ii].Vertices;
 
                     Vector32 v0 = vert[ idx[0] ];
                     Vector32 v1 = vert[ idx[1] ];

@@ -147,9 +147,9 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
               // NaN Z component through.
               if (!(normal.Z >= 0f))
               {
-                Vector32 first = vertices[solid.GetTriangles()[face].okf[0]];
-                Vector32 second = vertices[solid.GetTriangles()[face].okf[1]];
-                Vector32 third = vertices[solid.GetTriangles()[face].okf[2]];
+                Vector32 first = vertices[solid.GetTriangles()[face].Vertices[0]];
+                Vector32 second = vertices[solid.GetTriangles()[face].Vertices[1]];
+                Vector32 third = vertices[solid.GetTriangles()[face].Vertices[2]];
                 // The centroid height above the lowest point weights each face's area, so downward
                 // faces high above the plate cost more.
                 float height = 0.3333333f * (first.Z + second.Z + third.Z) - state.minCorner.Z;
@@ -258,7 +258,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
       queue.Enqueue(seed);
       ++visitedCount;
       visited[seed] = true;
-      Vector32 normal = mesh.GetTriangles()[seed].oke;
+      Vector32 normal = mesh.GetTriangles()[seed].Normal;
       float area = areas[seed];
       if (progress * progressStep < visitedCount)
       {
@@ -270,10 +270,10 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
         int current = queue.Dequeue();
         for (int edge = 0; edge < 3; ++edge)
         {
-          int neighbour = mesh.GetTriangles()[current].okg[edge];
+          int neighbour = mesh.GetTriangles()[current].Neighbors[edge];
           if (neighbour != -1 && !visited[neighbour])
           {
-            Vector32 difference = mesh.GetTriangles()[neighbour].oke - normal;
+            Vector32 difference = mesh.GetTriangles()[neighbour].Normal - normal;
             // Neighbours join a patch only when their normal matches the seed's normal within
             // 0.001 on each axis, not the previous face's normal.
             if (Math.Abs(difference.X) < 0.001f && Math.Abs(difference.Y) < 0.001f && Math.Abs(difference.Z) < 0.001f)
@@ -343,7 +343,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     }
     for (int index = 0; index < count; ++index)
     {
-      Vector32 normal = mesh.GetTriangles()[index].oke;
+      Vector32 normal = mesh.GetTriangles()[index].Normal;
       if (!float.IsNaN(normal.Z) && !float.IsNaN(normal.X) && !float.IsNaN(normal.Y))
       {
         // The clamp keeps a component of exactly 1 in the last bin: (1+1)*5 = 10 would be out of
@@ -384,7 +384,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     foreach (int face in bestFaces)
     {
       bool merged = false;
-      Vector32 normal = mesh.GetTriangles()[face].oke;
+      Vector32 normal = mesh.GetTriangles()[face].Normal;
       foreach (PolylineNode group in groups)
       {
         Vector32 difference = group.Anchor - normal;
@@ -461,7 +461,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
         int current = queue.Dequeue();
         for (int edge = 0; edge < 3; ++edge)
         {
-          int neighbour = mesh.GetTriangles()[current].okg[edge];
+          int neighbour = mesh.GetTriangles()[current].Neighbors[edge];
           if (neighbour != -1 && marks[neighbour] == (byte) 0)
           {
             if (MathUtil.AcosRad(-normals[neighbour].Z) * MathUtil.RadToDeg <= this.overhangAngle)
@@ -512,7 +512,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
           int current = queue.Dequeue();
           for (int edge = 0; edge < 3; ++edge)
           {
-            int neighbour = mesh.GetTriangles()[current].okg[edge];
+            int neighbour = mesh.GetTriangles()[current].Neighbors[edge];
             if (neighbour != -1 && marks[neighbour] == (byte) 0)
             {
               if (normals[neighbour].Z < 0f)

@@ -115,7 +115,7 @@ internal sealed class ObjExporter : FileOperationBase {
         for (int i = 0; i < trace.GetTriangles().Length; i++) {
             writer.Write(StringPool.GetString(313567136));
             for (int j = 0; j < 3; j++)
-                writer.Write(StringPool.GetString(313760837) + (trace.GetTriangles()[i].okf[j] + vertexIndex + 1).ToString());
+                writer.Write(StringPool.GetString(313760837) + (trace.GetTriangles()[i].Vertices[j] + vertexIndex + 1).ToString());
 
             writer.WriteLine();
         }

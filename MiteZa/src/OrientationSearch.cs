@@ -116,7 +116,7 @@ internal sealed class OrientationSearch : StyledControl, IReportSession, IDispos
             {
                 for (int k = 0; k < 3; k++)
                 {
-                    Vector32 vertex = sourceVertices[mesh.GetTriangles()[i].okf[k]];
+                    Vector32 vertex = sourceVertices[mesh.GetTriangles()[i].Vertices[k]];
                     groups[group].minPoint = Vector32.ComponentMin(groups[group].minPoint, vertex);
                     groups[group].maxPoint = Vector32.ComponentMax(groups[group].maxPoint, vertex);
                 }

@@ -115,12 +115,12 @@ internal sealed class SurfaceObject : Part2, IPersistable {
 
       for (int w = 0; w < GetSelectedIndices().Count; w++) {
         var aq = GetSelectedIndices()[w];
-        var i = pParameter.GetTriangles()[aq].oke;
+        var i = pParameter.GetTriangles()[aq].Normal;
 
         ae[w] = i;
 
         for (var ay = 0; ay < 3; ay++) {
-          var at = pParameter.GetVertices()[pParameter.GetTriangles()[aq].okf[ay]];
+          var at = pParameter.GetVertices()[pParameter.GetTriangles()[aq].Vertices[ay]];
           a[w * 3 + ay] = at;
         }
       }

@@ -12,9 +12,6 @@ public struct Triangle : IEquatable<Triangle>
 	public Vector32 Normal;
 	public IntTriple Vertices;
 	public IntTriple Neighbors;
-	public Vector32 oke => this.Normal;
-	public IntTriple okf => this.Vertices;
-	public IntTriple okg => this.Neighbors;
 	public IntTriple Indices => this.Vertices;
 	public IntTriple VertexIndices => this.Vertices;
 	/// <summary>
