@@ -9,8 +9,6 @@ internal sealed class ItemCollection {
 
     public List<PickablePanel> Points => Items;
 
-    public List<PickablePanel> pxz => Items;
-
     public List<PickablePanel> outSetting => Items;
 
     public ItemCollection() {
@@ -21,8 +19,6 @@ internal sealed class ItemCollection {
     }
 
     public int GetPointCount() => GetCount();
-
-    public int pya() => GetCount();
 
     /// <summary>
     /// Returns null when no panel has the flag; if several do, the earliest added wins.

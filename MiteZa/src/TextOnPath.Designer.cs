@@ -109,7 +109,7 @@ internal sealed class SelectionTool2 : ComponentBase
     private void PlaceText(bool autoPlace) {
         if (!PrintSession.IsCustomToolActive()) return;
 
-        if (!autoPlace && AppBootstrap.GetMainForm().lwf.aige.pxz.Count != 2)
+        if (!autoPlace && AppBootstrap.GetMainForm().lwf.aige.Items.Count != 2)
             return;
 
         if (textBox.__n1664f8e7f9cdd2306dbd39dc().Length == 0)
@@ -141,7 +141,7 @@ internal sealed class SelectionTool2 : ComponentBase
             textBox.__nb1373c6852ea7d915392f4ea(model.Name.Replace(StringPool.GetString(313769306), string.Empty));
         }
 
-        List<PickablePanel> anchors = AppBootstrap.GetMainForm().lwf.aige.pxz;
+        List<PickablePanel> anchors = AppBootstrap.GetMainForm().lwf.aige.Items;
         CompositeNode node = new CompositeNode();
         if (anchors.Count == 2) {
             float firstDistance = (anchors[0].anchor - data.startPoint).Length();
@@ -160,7 +160,7 @@ internal sealed class SelectionTool2 : ComponentBase
     private TextShapeSettings CreateSettings(bool autoPlace) {
         if (model == null) return null;
         if (textBox.__n1664f8e7f9cdd2306dbd39dc().Length == 0) return null;
-        if (!autoPlace && AppBootstrap.GetMainForm().lwf.aige.pxz.Count != 2)
+        if (!autoPlace && AppBootstrap.GetMainForm().lwf.aige.Items.Count != 2)
             return null;
 
         Vector32 firstPoint = Vector32.None2;
@@ -169,8 +169,8 @@ internal sealed class SelectionTool2 : ComponentBase
         Vector32 firstNormal = Vector32.None2;
         Vector32 secondNormal = Vector32.None2;
         if (!autoPlace) {
-            PickablePanel first = AppBootstrap.GetMainForm().lwf.aige.pxz[0];
-            PickablePanel second = AppBootstrap.GetMainForm().lwf.aige.pxz[1];
+            PickablePanel first = AppBootstrap.GetMainForm().lwf.aige.Items[0];
+            PickablePanel second = AppBootstrap.GetMainForm().lwf.aige.Items[1];
             firstPoint = first.anchor;
             secondPoint = second.anchor;
             firstNormal = first.alignment;

@@ -25,7 +25,7 @@ sealed class ToolbarCommand : ActionCommandBase
     // only selects.
     if (groupIndex > 0)
     {
-      if (AppBootstrap.GetMainForm().lwf.aige.pya() == groupIndex)
+      if (AppBootstrap.GetMainForm().lwf.aige.GetCount() == groupIndex)
       {
         GetOnEnter()?.Invoke();
         AppBootstrap.GetMainForm().lwf.RegisterScreenTypes();
