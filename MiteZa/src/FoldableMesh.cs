@@ -1946,7 +1946,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         }
         if (PrintSession.IsActiveTool(typeof(RequestHandler)))
         {
-            List<SupportPoint> points = model.supportModel.qpw();
+            List<SupportPoint> points = model.supportModel.GetShapes();
             IEnumerable<SupportPoint> enabled = points.Where(p => p.IsEnabled);
             // More than 500 enabled tips, when that option holds, are skipped entirely to keep
             // drawing responsive.
@@ -1959,26 +1959,26 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 point.UpdateWorldPosition(this);
                 point.DrawTip();
             }
-            if (model.supportModel.qqg() != null)
+            if (model.supportModel.GetMetadata() != null)
             {
-                model.supportModel.qqg().OnPrepare(this);
+                model.supportModel.GetMetadata().OnPrepare(this);
             }
         }
         else if (PrintSession.IsActiveTool(typeof(SelectItemsCommand)))
         {
-            foreach (Part2 part in model.supportModel.qqc())
+            foreach (Part2 part in model.supportModel.GetChildren())
             {
                 part.OnPrepare(this);
             }
-            foreach (SupportPoint point in model.supportModel.qpw().Where(p => p.IsEnabled))
+            foreach (SupportPoint point in model.supportModel.GetShapes().Where(p => p.IsEnabled))
             {
                 point.UpdateWorldPosition(this);
                 point.DrawTip();
             }
         }
-        else if (!PrintSession.IsCustomToolActive() && model.supportModel.qqg() != null)
+        else if (!PrintSession.IsCustomToolActive() && model.supportModel.GetMetadata() != null)
         {
-            model.supportModel.qqg().OnPrepare(this);
+            model.supportModel.GetMetadata().OnPrepare(this);
         }
     }
 
@@ -2003,7 +2003,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         }
         if (PrintSession.IsActiveTool(typeof(RequestHandler)))
         {
-            foreach (SupportPoint point in model.supportModel.qpw().Where(p => p.IsEnabled))
+            foreach (SupportPoint point in model.supportModel.GetShapes().Where(p => p.IsEnabled))
             {
                 point.UpdateWorldPosition(this);
                 point.Reset();
@@ -2011,7 +2011,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         }
         else if (PrintSession.IsActiveTool(typeof(SelectItemsCommand)))
         {
-            foreach (Part2 part in model.supportModel.qqc())
+            foreach (Part2 part in model.supportModel.GetChildren())
             {
                 part.OnPrepare(this);
             }

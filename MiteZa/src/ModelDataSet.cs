@@ -35,9 +35,6 @@ public sealed class ModelDataSet : IPersistable, IDisposable
     public SurfaceSelection GetMetadata() => _metadata;
     public void SetMetadata(SurfaceSelection value) => _metadata = value;
     public List<SupportPoint> GetSupportPoints() => _shapes;
-    public List<SupportPoint> qpw() => _shapes;
-    public List<Part2> qqc() => _children;
-    public SurfaceSelection qqg() => _metadata;
 
     /// <summary>
     /// This must equal the number of Write calls in WriteProperties.

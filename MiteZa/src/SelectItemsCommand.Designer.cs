@@ -26,7 +26,7 @@ internal sealed class SelectItemsCommand : ActionCommandBase
             {
                 if (good.supportModel != null)
                 {
-                    if (good.supportModel.qqc().Where(e => e.HitTest(item)).FirstOrDefault() is Part2 ee)
+                    if (good.supportModel.GetChildren().Where(e => e.HitTest(item)).FirstOrDefault() is Part2 ee)
                     {
                         ee.SetSelected(true);
                         under++;

@@ -50,7 +50,7 @@ public sealed class SupportPoint : IPersistable, IPickable {
 
     /// <summary>
     /// World position and direction start as None2 until UpdateWorldPosition runs; Scale is taken
-    /// from the first entry of the support model's qpw list when one exists, otherwise it stays
+    /// from the first entry of the support model's GetShapes list when one exists, otherwise it stays
     /// 0.7.
     /// </summary>
     public SupportPoint(StlModel a, Vector32 d, Vector32 o, LineStyle t, Guid w, int @as,
@@ -71,9 +71,9 @@ public sealed class SupportPoint : IPersistable, IPickable {
         Samples = new List<Vector32>();
         if (a.supportModel != null)
         {
-            if (a.supportModel.qpw() != null && a.supportModel.qpw().Count > 0)
+            if (a.supportModel.GetShapes() != null && a.supportModel.GetShapes().Count > 0)
             {
-                Scale = a.supportModel.qpw()[0].Scale;
+                Scale = a.supportModel.GetShapes()[0].Scale;
             }
         }
     }

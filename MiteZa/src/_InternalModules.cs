@@ -519,14 +519,14 @@ internal sealed class ModelItem : Timestamp, IProgressReporter
     {
         if (GetModel().supportModel != null)
         {
-            GetModel().supportModel.qqc().Remove(GetOwner());
+            GetModel().supportModel.GetChildren().Remove(GetOwner());
         }
     }
     public void Advance()
     {
         if (GetModel().supportModel != null)
         {
-            GetModel().supportModel.qqc().Add(GetOwner());
+            GetModel().supportModel.GetChildren().Add(GetOwner());
         }
     }
     /// <summary>
