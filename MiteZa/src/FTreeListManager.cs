@@ -555,9 +555,9 @@ internal interface EnumSelector<T0> : IVisualItem, INamedObject where T0 : Enum 
 }
 
 internal sealed class TimingEntry {
-    public long ruf;
-    public string rug;
-    public bool ruh;
+    public long Elapsed;
+    public string Label;
+    public bool Hidden;
 }
 
 /// <summary>

@@ -84,9 +84,9 @@ internal sealed class PerformanceLog
 		{
 			entries.Add(new TimingEntry
 			{
-				rug = label,
-				ruf = elapsed,
-				ruh = hidden
+				Label = label,
+				Elapsed = elapsed,
+				Hidden = hidden
 			});
 		}
 	}
@@ -96,11 +96,11 @@ internal sealed class PerformanceLog
 		DebugDraw.LogDebugOutput(StringPool.GetString(313769231) + title + StringPool.GetString(313769460));
 		foreach (TimingEntry item in entries)
 		{
-			DebugDraw.LogDebugOutput(item.rug + StringPool.GetString(313760777) + item.ruf + StringPool.GetString(313764723));
+			DebugDraw.LogDebugOutput(item.Label + StringPool.GetString(313760777) + item.Elapsed + StringPool.GetString(313764723));
 		}
 		// Example: laps 40 and 25 plus a hidden 100 give 65 here, while the total timer may read
 		// more.
-		long visibleTotal = entries.Where((TimingEntry entry) => !entry.ruh).Sum((TimingEntry entry) => entry.ruf);
+		long visibleTotal = entries.Where((TimingEntry entry) => !entry.Hidden).Sum((TimingEntry entry) => entry.Elapsed);
 		DebugDraw.LogDebugOutput(StringPool.GetString(313769440) + totalTimer.ElapsedMilliseconds.ToString() + StringPool.GetString(313769409));
 		DebugDraw.LogDebugOutput(StringPool.GetString(313769399) + visibleTotal + StringPool.GetString(313769409));
 		DebugDraw.LogDebugOutput(StringPool.GetString(313769231) + title + StringPool.GetString(313769460));
