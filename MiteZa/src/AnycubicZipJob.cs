@@ -32,7 +32,7 @@ internal sealed class AnycubicZipJob : FileExporter
     {
         UseShortNames = useShortNames;
         SetIsPrepared(false);
-        SetFilePath(path, PrintJob.ztp(machine.SliceFormatId, machine.ZipExtension));
+        SetFilePath(path, PrintJob.GetContainerExtension(machine.SliceFormatId, machine.ZipExtension));
         SetSettingsManifest(new MiteZa.fjobV2.fpixeljob.fjobsinglefile.anycubiczip.SettingsManifest(machine, profile));
         SetLayersControllerManifest(new MiteZa.fjobV2.fpixeljob.fjobsinglefile.anycubiczip.LayersControllerManifest(machine, profile, layerCount));
         // Usage is divided by 1000 before it is stored in the summary, so it is passed in units a

@@ -27,8 +27,6 @@ internal abstract class ExportBase : PrintJob
     // its extension, the preview bitmaps, the file name template, and the steps before and after
     // writing (PrepareOutputFolder and Finish, as in PrintJob.Run).
 
-    protected void zte(bool value) => SetIsPrepared(value);
-
     protected void SetHasMachine(bool value) => SetIsPrepared(value);
 
     protected void Configure(bool value) => SetIsPrepared(value);
@@ -48,10 +46,6 @@ internal abstract class ExportBase : PrintJob
     protected List<Layer> awec => Slices;
 
     protected List<Layer> Layers => Slices;
-
-    protected void ztq(string path, string extension) => SetFilePath(path, extension);
-
-    protected List<SkiaSharp.SKBitmap> zsz() => GetBitmaps();
 
     protected string GetFileNameTemplate() => GetSliceFileName();
 

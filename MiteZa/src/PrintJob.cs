@@ -1220,8 +1220,6 @@ public abstract class PrintJob : IDisposable, IVariableProvider
         return IsContainerFormat(format) ? format.GetAttribute<UiOptionAttribute>().Description : zipExtension;
     }
 
-    public static string ztp(SliceFormat format, string zipExtension) => GetContainerExtension(format, zipExtension);
-
     public static string GetOutputFileName(SliceFormat format, string zipExtension) => GetContainerExtension(format, zipExtension);
 
     /// <summary>

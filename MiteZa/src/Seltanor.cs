@@ -217,14 +217,14 @@ internal sealed class GcodeExportJob : ExportBase
     {
         // The full constructor turns the flag on and takes its file name from the machine. The
         // path-only constructor leaves it off and never sets a file name.
-        this.zte(true);
+        this.SetIsPrepared(true);
         this.aweg = w;
         this.SetGcodeFilename(d.GcodeFilename);
     }
 
     public GcodeExportJob(string a) : base(a)
     {
-        this.zte(false);
+        this.SetIsPrepared(false);
     }
 
     public string GetGcodeFilename()

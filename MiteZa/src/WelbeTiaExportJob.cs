@@ -36,12 +36,12 @@ internal sealed class WelbeTiaExportJob : ExportBase
         slicethickness = 4;
         targetmaterial = StringPool.GetString(313563077);
         laserpenetration = StringPool.GetString(313563063);
-        ztq(filename, StringPool.GetString(313769262));
-        zte(false);
+        SetFilePath(filename, StringPool.GetString(313769262));
+        SetIsPrepared(false);
         aweg = nocopies;
 
         // The preview is resized to 512x512 before it is stored.
-        zsz().Add(SkiaHelpers.Resize(bmap, 512, 512));
+        GetBitmaps().Add(SkiaHelpers.Resize(bmap, 512, 512));
 
         //(welbetia) überschreiben aus Maschineneinstellung
         foreach (MiteZa.fsettings.MachineCustomValues value in selmach.customvalues)
@@ -96,7 +96,7 @@ internal sealed class WelbeTiaExportJob : ExportBase
         slicethickness = 4;
         targetmaterial = StringPool.GetString(313563077);
         laserpenetration = StringPool.GetString(313563063);
-        zte(false);
+        SetIsPrepared(false);
     }
 
     public override string GetOutputPath()
@@ -210,10 +210,10 @@ internal sealed class WelbeTiaExportJob : ExportBase
             {
                 WriteModel(archive, Guid.NewGuid());
                 // Only the first preview image is stored.
-                if (zsz().Count > 0)
+                if (GetBitmaps().Count > 0)
                 {
                     using (var stream = archive.CreateEntry(StringPool.GetString(313561231)).Open())
-                        SkiaHelpers.EncodeToStream(zsz()[0], stream);
+                        SkiaHelpers.EncodeToStream(GetBitmaps()[0], stream);
                 }
             }
 
