@@ -269,7 +269,7 @@ internal abstract class ImporterBase : StyledControl
 			PrintSession.ActiveDocument.agvm(commandHistory, accNotify: false);
 			if (PrintSession.GetAppSettings().SelectImportedObject && !replaceExisting && !AppBootstrap.Headless)
 			{
-				ToolbarCommands.ResetObjects.zco(importedParts);
+				ToolbarCommands.ResetObjects.ResetObjects(importedParts);
 			}
 			else
 			{

@@ -35,8 +35,6 @@ internal sealed class ResetObjectsTool : DocumentBase
     }
 
 
-    public void zco(List<StlModel> models) => ResetObjects(models);
-
     public void ResetObjects(List<StlModel> models)
     {
         // An empty list changes no model, but both messages below are still sent.

@@ -286,7 +286,7 @@ internal sealed class PathTool : ComponentBase
 
     private void OnSegmentPicked(SupportSegmentData data) {
         ToolbarCommands.DeselectAll.RaiseChanged(EventArgs.Empty);
-        ToolbarCommands.ResetObjects.zco(new List<StlModel> { data.model });
+        ToolbarCommands.ResetObjects.ResetObjects(new List<StlModel> { data.model });
 
         SelectModel(data.model);
         __nb8dcbcb8c8c1afef1327b272();
