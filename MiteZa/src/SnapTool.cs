@@ -21,8 +21,6 @@ internal sealed class SnapTool : SetupPage
         SnapSettings.SetValue(enabled);
     }
 
-    public void mcu(Matrix42 transform, Matrix42 parameters, bool enabled) => ApplySnap(transform, parameters, enabled);
-
     public void __n3d68ee5811b04489ed97f368() => ResetProgram();
 
     public override void ResetProgram()

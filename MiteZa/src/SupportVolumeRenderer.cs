@@ -219,14 +219,14 @@ internal sealed class SupportVolumeRenderer : IDisposable
         Matrix42 transform = model.GetChildren().First().GetDisplayedTransform(false);
         Matrix42 displayedTransform = model.GetChildren().First().GetDisplayedTransform(true);
         // First pass draws with depth testing, before blending is enabled.
-        ServiceLocator.GetDialogManager().mcu(transform, displayedTransform, false);
+        ServiceLocator.GetDialogManager().ApplySnap(transform, displayedTransform, false);
         model.GetChildren().First().RenderBuffers();
         AppBootstrap.GetDeviceService().GlEnable(GlCapability.Blend);
         // The second pass adds each fragment's output with blend One, One and no depth test, so
         // overlapping surfaces accumulate per pixel.
         AppBootstrap.GetDeviceService().GlBlendFunc(BlendFactor.One, BlendFactor.One);
         AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
-        ServiceLocator.GetDialogManager().mcu(transform, displayedTransform, true);
+        ServiceLocator.GetDialogManager().ApplySnap(transform, displayedTransform, true);
         model.GetChildren().First().RenderBuffers();
         AppBootstrap.GetDeviceService().GlReadBuffer(ClearBuffer.ColorAttachment0);
         AppBootstrap.GetDeviceService().GlReadPixels<float>(0, 0, Width, Height, PixelFormat.Rgba, PixelType.Float, pixelBuffer);
