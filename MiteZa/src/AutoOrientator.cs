@@ -24,7 +24,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     this.stepCount = options.awdt;
     this.baseHeight = options.awdu;
     this.overhangAngle = options.awdv;
-    this.models = options.uvi;
+    this.models = options.selectedObjects;
     this.buildVolume = BuildPlatformTools.GetBuildBox(null, null).aefd();
   }
 

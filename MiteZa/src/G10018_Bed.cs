@@ -407,7 +407,7 @@ internal sealed class SliceOptimizationRunner : ProgressDialogBase
             options.awdv = _secondaryInput.__ne074c53568eaede92b955960();
             options.awdu = _primaryInput.__ne074c53568eaede92b955960();
             options.awds = _optimizationSelector.GetSelectedEnum();
-            options.uvi = models;
+            options.selectedObjects = models;
             ShowRunningState();
             // If background work did not start, the dialog leaves its running state at once.
             if (ToolbarCommands.Orientation.StartOrientation(new ProgressCallback(ReportProgress), new ExportContext(OnOptimizationFinished), options) != CommandResult.BackgroundWorkStarted)

@@ -93,5 +93,4 @@ internal sealed class OrientOptions : PartSelector
     public int awdt { get => AmountOfCalculations; set => AmountOfCalculations = value; }
     public float awdu { get => MoveToHeightAbovePlatform; set => MoveToHeightAbovePlatform = value; }
     public float awdv { get => CriticalBuildAngle; set => CriticalBuildAngle = value; }
-    public System.Collections.Generic.List<MiteZa.objects.StlModel> uvi { get => selectedObjects; set => selectedObjects = value; }
 }
