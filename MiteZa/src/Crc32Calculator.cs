@@ -7,7 +7,6 @@ using System.Collections.Generic;
 internal sealed class Crc32Calculator
 {
     public uint crc;
-    public uint uuu => crc;
     private uint[] table = new uint[256];
 
     public Crc32Calculator()
