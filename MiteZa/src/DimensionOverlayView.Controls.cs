@@ -6,7 +6,7 @@ internal sealed partial class DimensionOverlayView
 {
     /// <summary>
     /// The panel takes its name and icon from the edit-support command that opens it. The values
-    /// are loaded by yja, which the command calls right after opening or when it reuses the panel;
+    /// are loaded by ReloadFromSelection, which the command calls right after opening or when it reuses the panel;
     /// selection and picked-group messages reload them as well.
     /// </summary>
     public DimensionOverlayView(Document document) : base(document, ToolbarCommands.SupportEdit)
@@ -77,7 +77,7 @@ internal sealed partial class DimensionOverlayView
         return grid;
     }
 
-    public void yja()
+    public void ReloadFromSelection()
     {
         LoadFromSelection();
     }

@@ -61,7 +61,7 @@ sealed class SupportEditTool : DocumentBase
                 DimensionOverlayView editor = new DimensionOverlayView(document);
                 AppBootstrap.GetMainForm().lxj(editor, document, true);
 
-                editor.yja();
+                editor.ReloadFromSelection();
 
                 return;
             }
@@ -70,7 +70,7 @@ sealed class SupportEditTool : DocumentBase
 
             if (activeEditor != null)
             {
-                activeEditor.yja();
+                activeEditor.ReloadFromSelection();
                 return;
             }
         }
