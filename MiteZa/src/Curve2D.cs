@@ -16,13 +16,4 @@ internal sealed class Curve2D
         LineWidthCompensation = lineWidthCompensation;
         Reserved = reserved;
     }
-
-    /// <summary>
-    /// Layer spacing of the range starting at MinZ; the importers take it (times 1000, in microns)
-    /// as the file's layer thickness.
-    /// </summary>
-    public float minz()
-    {
-        return LayerThickness;
-    }
 }

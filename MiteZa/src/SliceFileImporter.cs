@@ -125,10 +125,10 @@ sealed class SliceFileImporter : ImporterBase
             }
             if (pj.GetObjects().Count > 0)
             {
-                // The first entry's minz is multiplied by 1000 to give the spacing; 0.05 becomes
+                // The first entry's LayerThickness is multiplied by 1000 to give the spacing; 0.05 becomes
                 // 50. The adopt check in RecordAddition compares this value with the profile
                 // thickness.
-                pj.SetSpacing(pj.GetObjects().First().minz() * 1000f);
+                pj.SetSpacing(pj.GetObjects().First().LayerThickness * 1000f);
             }
             // 400 is only the expected layer total for progress reporting; it changes when a layer
             // descriptor line can be parsed.
@@ -326,7 +326,7 @@ sealed class SliceFileImporter : ImporterBase
                 // is empty.
                 if (aabbs.Count > 0)
                 {
-                    return aabbs.First().minz() * 1000f;
+                    return aabbs.First().LayerThickness * 1000f;
                 }
 
                 bool eof = false;
