@@ -13,16 +13,7 @@ public sealed class LayerInfo
     public float Extra;
     public float Thickness => Length;
     public float Height => Center;
-
-    // Names the slicer, the layer planners and the slider read these values by: thickness,
-    // slice height (centre), the planner's thickness limit (MinValue) and largest |normal z|
-    // (Extra), and the slider's top height and thickness in micrometres.
-    public float ozd => Length;
     public float Z => Center;
-    public float ozh { get => MinValue; set => MinValue = value; }
-    public float ozg { get => Extra; set => Extra = value; }
-    public float ozl() => GetEnd();
-    public int ozj() => GetMicrometers();
 
     public LayerInfo(float length, float center, int index)
     {
