@@ -21,7 +21,7 @@ internal sealed class ProfileItem
     /// <summary>
     /// The projected outline points.
     /// </summary>
-    public System.Collections.Generic.List<Vector2> nml()
+    public System.Collections.Generic.List<Vector2> GetRecords()
     {
         return records;
     }

@@ -152,7 +152,7 @@ internal sealed class TextOutline {
             // Each node adds its own record list first, followed by one path per item, so the
             // outer outline and its inner outlines end up next to each other in the path list.
             GetPaths().Add(pr.GetRecords());
-            foreach (var po in pr.GetItems()) GetPaths().Add(po.nml());
+            foreach (var po in pr.GetItems()) GetPaths().Add(po.GetRecords());
         }
 
         // The bounds must be refreshed here, because the horizontal centre used on the next lines
