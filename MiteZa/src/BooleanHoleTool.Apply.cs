@@ -10,7 +10,7 @@ using MiteZa.objects;
 /// </summary>
 internal sealed partial class BooleanHoleTool
 {
-    private void zcp(SupportSegmentData e)
+    private void CutHole(SupportSegmentData e)
     {
         StlModel model = e.model;
         FoldableMesh mesh = model?.GetChildren().FirstOrDefault();

@@ -33,7 +33,7 @@ internal sealed partial class BooleanHoleTool : DocumentBase
         base.OnChanged(a);
         // CancelHoleCreation is passed as the cancel callback, so cancelling the command makes the
         // tool inactive again.
-        var command = new ActionCommand(ResourceStrings.GetText020(), zcp, CancelHoleCreation, true);
+        var command = new ActionCommand(ResourceStrings.GetText020(), CutHole, CancelHoleCreation, true);
 
         command.SetOnCommand(AddHoleTool.lnq);
 
