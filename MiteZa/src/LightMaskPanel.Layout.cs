@@ -6,7 +6,7 @@
 /// </summary>
 internal sealed partial class LightMaskPanel
 {
-    private void ywc()
+    private void BuildLayout()
     {
         InitializeCharts(true);
         points_layout.AddColumns(new float[] { 40f, 40f, 20f });

@@ -48,7 +48,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
     public LightMaskPanel(IPanelView parent, MiteZa.fsettings.Machine m) : base(parent, ResourceStrings.LocalizedString1462(), true, true, false)
     {
         machine = m;
-        ywc();
+        BuildLayout();
         line_mask_x_num.__nc542bba40667ccb1447020c0(m.LightMaskPointsX);
         line_mask_y_num.__nc542bba40667ccb1447020c0(m.LightMaskPointsY);
         SetMmValues(m.LightMaskValuesMm);
