@@ -1644,7 +1644,7 @@ internal sealed class SceneView
 		}
 		if (child is StructureModel structure)
 		{
-			Vector32? hit = structure.muc(ref pickRay, id, out Guid guid, out Vector32 hitNormal);
+			Vector32? hit = structure.TryPick(ref pickRay, id, out Guid guid, out Vector32 hitNormal);
 			if (!hit.HasValue)
 			{
 				return false;

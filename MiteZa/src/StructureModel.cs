@@ -430,11 +430,6 @@ public class StructureModel : SceneObject, IPersistable
         return null;
     }
 
-    public Vector32? muc(ref ValueRange ray, uint id, out Guid tag, out Vector32 normal)
-    {
-        return TryPick(ref ray, id, out tag, out normal);
-    }
-
     /// <summary>
     /// Nearest approach of the ray to the segment a-b, moved back along the ray to the surface of
     /// a tube of the given radius around the segment.
