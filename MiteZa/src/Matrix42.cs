@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 /// row vectors (v * M), translation in Row3, products apply left to right. The scrambled names
 /// follow Matrix4's declaration order: fields rnt Identity, rnu Zero, rnv-rny Row0-Row3; getters
 /// roi..rpc M11..M33; rpt static Invert, rpx Inverted; rqc/rqd/rqe ExtractTranslation/Scale/
-/// Rotation; rqg..rqz the Create* family; rrc Mult.
+/// Rotation; rqg..rqz the Create* family.
 /// </summary>
 [Serializable]
 [StructLayout(LayoutKind.Sequential)]
@@ -308,8 +308,6 @@ public struct Matrix42 : IEquatable<Matrix42>
         r.Row3 = ColorValue.Transform(left.Row3, right);
         return r;
     }
-
-    public static Matrix42 rrc(Matrix42 left, Matrix42 right) => Mult(left, right);
 
     public static Matrix42 CreateTranslation(float x, float y, float z)
     {

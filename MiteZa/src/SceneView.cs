@@ -2124,7 +2124,7 @@ internal sealed class SceneView
 						translation.Z = 0f;
 					}
 					Matrix42 move = Matrix42.rqp(translation);
-					PrintSession.SetBaseTransform(Matrix42.rrc(PrintSession.GetBaseTransform(), move));
+					PrintSession.SetBaseTransform(Matrix42.Mult(PrintSession.GetBaseTransform(), move));
 				}
 				// Eye, up and target are read back from the inverse view matrix so mouse and
 				// 3D-mouse navigation share the same camera state.
@@ -2219,7 +2219,7 @@ internal sealed class SceneView
 		{
 			projectionMatrix = projection.Value;
 		}
-		ColorValue world = ColorValue.Transform(clip, Matrix42.rpt(Matrix42.rrc(viewMatrix, projectionMatrix)));
+		ColorValue world = ColorValue.Transform(clip, Matrix42.rpt(Matrix42.Mult(viewMatrix, projectionMatrix)));
 		// Divides by w to leave homogeneous space.
 		return new Vector32(world.X, world.Y, world.Z) / world.W;
 	}
