@@ -17,7 +17,7 @@ sealed class SliceFileImporter : ImporterBase
 {
     bool mesh = true;
     float smoothv = 1;
-    bool sed = false;
+    bool parallel = false;
     bool separate = false;
     bool adjustHollow = true;
     int adjustHollowStep = 80;
@@ -30,11 +30,11 @@ sealed class SliceFileImporter : ImporterBase
     /// allowScaleOnImport and autoPlaceSingle are switched off here whatever the caller passes; every
     /// other flag is stored as given.
     /// </summary>
-    public SliceFileImporter(CompletionCallback callback, ProgressCallback progress, string filename, bool mesh, float smoothv, bool justSep, bool adjustHollow, int adjustHollowStep, bool sed, bool separate) : base(callback, progress, filename)
+    public SliceFileImporter(CompletionCallback callback, ProgressCallback progress, string filename, bool mesh, float smoothv, bool justSep, bool adjustHollow, int adjustHollowStep, bool parallel, bool separate) : base(callback, progress, filename)
     {
         this.mesh = mesh;
         this.smoothv = smoothv;
-        this.sed = sed;
+        this.parallel = parallel;
         this.adjustHollow = adjustHollow;
         this.adjustHollowStep = adjustHollowStep;
         this.allowScaleOnImport = false;
@@ -235,7 +235,7 @@ sealed class SliceFileImporter : ImporterBase
                 {
                     // Each item here has the layered geometry as its first child, either added
                     // directly or during the split above.
-                    ContourMesher pf2 = new ContourMesher(item.Name, (GeometryLayer2)item.GetChildren().First(), true, this.smoothv, this.sed);
+                    ContourMesher pf2 = new ContourMesher(item.Name, (GeometryLayer2)item.GetChildren().First(), true, this.smoothv, this.parallel);
                     pf2.Build();
                     FoldableMesh pjo = pf2.CreateMesh();
                     if (adjustHollow)
