@@ -16,7 +16,7 @@ internal sealed class ScriptTemplate
     public string EvaluationErrors = "";
 
     private string gcp_t;
-    private List<ItemRecord> pl;
+    private List<ItemRecord> segments;
 
     private bool isValid;
     private string ex;
@@ -28,7 +28,7 @@ internal sealed class ScriptTemplate
     public ScriptTemplate(string t)
     {
         gcp_t = t;
-        pl = [];
+        segments = [];
         if (t.Length == 0)
         {
             isValid = true;
@@ -65,7 +65,7 @@ internal sealed class ScriptTemplate
 
     public List<ItemRecord> GetSegments()
     {
-        return pl;
+        return segments;
     }
 
     public bool IsBalanced()
@@ -85,7 +85,7 @@ internal sealed class ScriptTemplate
 
     public void SetSegments(List<ItemRecord> p)
     {
-        pl = p;
+        segments = p;
     }
 
     public void SetBalanced(bool v)
