@@ -184,7 +184,7 @@ internal sealed class DefaultValueProvider : ISettingsReader
     {
         TypeRegistry.DecrementDepth();
         TypeRegistry.adsc.Add(StringPool.GetString(313731484));
-        return Matrix2x2.tvo;
+        return Matrix2x2.Identity;
     }
 
     public Category2 GetMatrix()

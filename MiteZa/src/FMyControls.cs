@@ -145,7 +145,6 @@ public struct Matrix2x2 : IEquatable<Matrix2x2>
     }
     public static readonly Matrix2x2 Identity = new Matrix2x2(Vector2.UnitRight, Vector2.UnitUp);
     public static readonly Matrix2x2 Ones = new Matrix2x2(Vector2.Default2, Vector2.Default2);
-    public static readonly Matrix2x2 tvo = Identity;
     /// <summary>
     /// Example: [[3,1],[2,4]] gives 3·4 − 1·2 = 10.
     /// </summary>
