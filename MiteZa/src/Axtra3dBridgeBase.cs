@@ -198,7 +198,7 @@ internal sealed class DefaultValueProvider : ISettingsReader
     {
         TypeRegistry.DecrementDepth();
         TypeRegistry.adsc.Add(StringPool.GetString(313731498));
-        return Matrix42.rnt;
+        return Matrix42.Identity;
     }
 
     public T GetObject<T>() where T : IPersistable

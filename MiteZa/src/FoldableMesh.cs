@@ -59,11 +59,11 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     [NonSerialized]
     private LineMesh creaseMesh;
     private float scale = 1f;
-    protected Matrix42 transform = Matrix42.rnt;
+    protected Matrix42 transform = Matrix42.Identity;
     private short propertyCount = 13;
-    public Matrix42 pendingTransform = Matrix42.rnt;
-    public Matrix42 pendingInverse = Matrix42.rnt;
-    protected Matrix42 normalTransform = Matrix42.rnt;
+    public Matrix42 pendingTransform = Matrix42.Identity;
+    public Matrix42 pendingInverse = Matrix42.Identity;
+    protected Matrix42 normalTransform = Matrix42.Identity;
     protected int vertexBufferId = -1;
     protected int normalBufferId = -1;
     protected int indexBufferId = -1;
@@ -1422,10 +1422,10 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
 
     public void ResetTransforms()
     {
-        transform = Matrix42.rnt;
-        normalTransform = Matrix42.rnt;
-        pendingTransform = Matrix42.rnt;
-        pendingInverse = Matrix42.rnt;
+        transform = Matrix42.Identity;
+        normalTransform = Matrix42.Identity;
+        pendingTransform = Matrix42.Identity;
+        pendingInverse = Matrix42.Identity;
     }
 
     /// <summary>
@@ -1525,17 +1525,17 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     }
 
     /// <summary>
-    /// Returns rnu when nothing is pending. Otherwise returns the pending delta and clears it
+    /// Returns Zero when nothing is pending. Otherwise returns the pending delta and clears it
     /// together with its inverse.
     /// </summary>
     public Matrix42 TakePendingTransform()
     {
-        Matrix42 result = Matrix42.rnu;
-        if (pendingTransform != Matrix42.rnt)
+        Matrix42 result = Matrix42.Zero;
+        if (pendingTransform != Matrix42.Identity)
         {
             result = pendingTransform;
-            pendingTransform = Matrix42.rnt;
-            pendingInverse = Matrix42.rnt;
+            pendingTransform = Matrix42.Identity;
+            pendingInverse = Matrix42.Identity;
         }
         return result;
     }
@@ -1673,7 +1673,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         // The pending transform is multiplied in only for the duration of this draw and undone by
         // pendingInverse further down. The two must stay paired, or transform drifts by one delta
         // every frame.
-        if (PrintSession.History.IsInteracting && pendingTransform != Matrix42.rnt && !PrintSession.IsSliceTracking)
+        if (PrintSession.History.IsInteracting && pendingTransform != Matrix42.Identity && !PrintSession.IsSliceTracking)
         {
             transform *= pendingTransform;
             normalTransform = transform.rpx();
@@ -1691,7 +1691,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         texture?.Unbind();
         // This undoes the temporary multiply above using the same condition. If it is not undone,
         // the pending delta would be applied again on the next draw.
-        if (PrintSession.History.IsInteracting && pendingTransform != Matrix42.rnt && !PrintSession.IsSliceTracking)
+        if (PrintSession.History.IsInteracting && pendingTransform != Matrix42.Identity && !PrintSession.IsSliceTracking)
         {
             transform *= pendingInverse;
             normalTransform = transform.rpx();

@@ -23,7 +23,7 @@ sealed class LinePlacementTool : SetupPage
     {
         // Loads this matrix before the other uniforms so each segment is drawn with the same
         // transform.
-        Matrix42 transform = Matrix42.rnt;
+        Matrix42 transform = Matrix42.Identity;
         Load(ref transform);
         widthOption.ApplyTransform(ref color);
         // The slice range is read again on every call, so each segment follows the current session

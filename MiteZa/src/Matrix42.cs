@@ -42,10 +42,6 @@ public struct Matrix42 : IEquatable<Matrix42>
 
     public static readonly Matrix42 Zero = new Matrix42(ColorValue.None2, ColorValue.None2, ColorValue.None2, ColorValue.None2);
 
-    public static readonly Matrix42 rnt = Identity;
-
-    public static readonly Matrix42 rnu = Zero;
-
     public static readonly Matrix42 Empty = Zero;
 
     public ColorValue rnv { get => Row0; set => Row0 = value; }

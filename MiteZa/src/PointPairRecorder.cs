@@ -28,7 +28,7 @@ internal sealed class PointPairRecorder : SetupPage
 	/// </summary>
 	public void RecordPoints(Vector32 color, float zoom, Vector32 offset, float angle, ColorValue size, uint selectionLimit)
 	{
-		Matrix42 o = Matrix42.rnt;
+		Matrix42 o = Matrix42.Identity;
 		Load(ref o);
 		OriginStore.ApplyTransform(ref size);
 		Vector32 value = PrintSession.GetSliceRange();

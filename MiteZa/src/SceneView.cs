@@ -820,7 +820,7 @@ internal sealed class SceneView
 		ApplyGuideState();
 		PrintSession.ResetMarkers();
 		items.CommitAll();
-		selectionTriangles.Draw(Matrix42.rnt, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().SelectionColor), false);
+		selectionTriangles.Draw(Matrix42.Identity, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().SelectionColor), false);
 		DrawHelpers();
 		if (PrintSession.IsCustomToolActive())
 		{
@@ -1146,13 +1146,13 @@ internal sealed class SceneView
 		{
 			item.DrawTip();
 		}
-		nodePoints.Draw(Matrix42.rnt, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().NodeColor), 20f);
-		targetPoints.Draw(Matrix42.rnt, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().NodeColor), 15f);
-		nodeLines.DrawLines(Matrix42.rnt, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().NodeLineColor), 3f);
-		outlineLines.DrawLines(Matrix42.rnt, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().NodeLineColor), 3f);
-		markerTriangles.Draw(Matrix42.rnt, SkiaHelpers.ToHsla(SKColors.Gray), false);
-		gridTriangles.Draw(Matrix42.rnt, SkiaHelpers.ToHsla(SKColors.Gray), false);
-		selectionOutline.Draw(Matrix42.rnt, SkiaHelpers.ToHsla(SKColors.Gray), true);
+		nodePoints.Draw(Matrix42.Identity, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().NodeColor), 20f);
+		targetPoints.Draw(Matrix42.Identity, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().NodeColor), 15f);
+		nodeLines.DrawLines(Matrix42.Identity, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().NodeLineColor), 3f);
+		outlineLines.DrawLines(Matrix42.Identity, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().NodeLineColor), 3f);
+		markerTriangles.Draw(Matrix42.Identity, SkiaHelpers.ToHsla(SKColors.Gray), false);
+		gridTriangles.Draw(Matrix42.Identity, SkiaHelpers.ToHsla(SKColors.Gray), false);
+		selectionOutline.Draw(Matrix42.Identity, SkiaHelpers.ToHsla(SKColors.Gray), true);
 		SKColor supportColor = PrintSession.GetAppSettings().SupportPreviewColor;
 		supportNodes.ForEach(node => node.DrawBody(supportColor));
 		supportBeams.ForEach(beam => beam.Draw(supportColor));
@@ -2196,8 +2196,8 @@ internal sealed class SceneView
 
 	private Vector32 Unproject(Vector32 a, Matrix42? view, Matrix42? projection)
 	{
-		// Returns the zero vector when the given view equals rnu.
-		if (view.HasValue && view.Value == Matrix42.rnu)
+		// Returns the zero vector when the given view equals Zero.
+		if (view.HasValue && view.Value == Matrix42.Zero)
 		{
 			return default(Vector32);
 		}

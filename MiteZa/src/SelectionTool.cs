@@ -98,7 +98,7 @@ internal sealed class SelectionTool : ActionCommandBase
             {
                 // Each outline is drawn with the selection colour and a width of 4, between the
                 // layout manager's two calls.
-                ServiceLocator.GetLayoutManager().ApplyTool(Matrix42.rnt, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().SelectionColor), 4);
+                ServiceLocator.GetLayoutManager().ApplyTool(Matrix42.Identity, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().SelectionColor), 4);
                 tmp.DrawWireframe();
                 ServiceLocator.GetLayoutManager().ResetProgram();
             }

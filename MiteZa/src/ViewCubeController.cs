@@ -196,7 +196,7 @@ internal sealed class ViewCubeController
             axisRenderer.BuildEdgeMesh(lines);
         }
 
-        axisRenderer.DrawWireframe(Matrix42.rnt, 10f);
+        axisRenderer.DrawWireframe(Matrix42.Identity, 10f);
     }
 
     private void DrawAxisLabels()

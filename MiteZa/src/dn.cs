@@ -28,7 +28,7 @@ internal abstract class RenderItem : IResettable, IPickable
     protected int RotationHandle = -1;
     protected int OutlineHandle = -1;
 
-    public Matrix42 Mode = Matrix42.rnt;
+    public Matrix42 Mode = Matrix42.Identity;
     public bool Dirty = true;
 
     public RenderItem(string title, int resolution) { Title = title; Resolution = resolution; }
@@ -599,7 +599,7 @@ internal sealed class LayerRenderer2
         }
         else
         {
-            this.Placement = Matrix42.rnt;
+            this.Placement = Matrix42.Identity;
         }
 
         if (background.HasValue)
