@@ -684,9 +684,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         // max afterwards. The result is the same because translation shifts every point equally.
         foreach (Vector32 v in source)
         {
-            p.VectorX = v.VectorX * m.rnv.VectorX + v.VectorY * m.rnw.VectorX + v.Amount * m.rnx.VectorX;
-            p.VectorY = v.VectorX * m.rnv.VectorY + v.VectorY * m.rnw.VectorY + v.Amount * m.rnx.VectorY;
-            p.Amount = v.VectorX * m.rnv.Amount + v.VectorY * m.rnw.Amount + v.Amount * m.rnx.Amount;
+            p.VectorX = v.VectorX * m.Row0.VectorX + v.VectorY * m.Row1.VectorX + v.Amount * m.Row2.VectorX;
+            p.VectorY = v.VectorX * m.Row0.VectorY + v.VectorY * m.Row1.VectorY + v.Amount * m.Row2.VectorY;
+            p.Amount = v.VectorX * m.Row0.Amount + v.VectorY * m.Row1.Amount + v.Amount * m.Row2.Amount;
             // Points that transform to NaN are skipped so that they cannot poison the bounds. An
             // empty or all-NaN source leaves min at float.MaxValue and max at float.MinValue.
             if (float.IsNaN(p.VectorX) || float.IsNaN(p.VectorY) || float.IsNaN(p.Amount))
@@ -700,8 +700,8 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             if (p.VectorY > max.VectorY) max.VectorY = p.VectorY;
             if (p.Amount > max.Amount) max.Amount = p.Amount;
         }
-        min += m.rny.GetXyz();
-        max += m.rny.GetXyz();
+        min += m.Row3.GetXyz();
+        max += m.Row3.GetXyz();
         return new BoundingBox3(min, max);
     }
 
@@ -806,9 +806,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         for (int i = 0; i < GetTriangles().Length; i++)
         {
             n = GetTriangles()[i].Normal;
-            result[i].VectorX = n.VectorX * m.rnv.VectorX + n.VectorY * m.rnv.VectorY + n.Amount * m.rnv.Amount;
-            result[i].VectorY = n.VectorX * m.rnw.VectorX + n.VectorY * m.rnw.VectorY + n.Amount * m.rnw.Amount;
-            result[i].Amount = n.VectorX * m.rnx.VectorX + n.VectorY * m.rnx.VectorY + n.Amount * m.rnx.Amount;
+            result[i].VectorX = n.VectorX * m.Row0.VectorX + n.VectorY * m.Row0.VectorY + n.Amount * m.Row0.Amount;
+            result[i].VectorY = n.VectorX * m.Row1.VectorX + n.VectorY * m.Row1.VectorY + n.Amount * m.Row1.Amount;
+            result[i].Amount = n.VectorX * m.Row2.VectorX + n.VectorY * m.Row2.VectorY + n.Amount * m.Row2.Amount;
         }
         if (m.roi() != 1f || m.ros() != 1f || m.rpc() != 1f)
         {
@@ -836,9 +836,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         for (int i = 0; i < vertexNormals.Length; i++)
         {
             n = vertexNormals[i];
-            result[i].VectorX = n.VectorX * m.rnv.VectorX + n.VectorY * m.rnv.VectorY + n.Amount * m.rnv.Amount;
-            result[i].VectorY = n.VectorX * m.rnw.VectorX + n.VectorY * m.rnw.VectorY + n.Amount * m.rnw.Amount;
-            result[i].Amount = n.VectorX * m.rnx.VectorX + n.VectorY * m.rnx.VectorY + n.Amount * m.rnx.Amount;
+            result[i].VectorX = n.VectorX * m.Row0.VectorX + n.VectorY * m.Row0.VectorY + n.Amount * m.Row0.Amount;
+            result[i].VectorY = n.VectorX * m.Row1.VectorX + n.VectorY * m.Row1.VectorY + n.Amount * m.Row1.Amount;
+            result[i].Amount = n.VectorX * m.Row2.VectorX + n.VectorY * m.Row2.VectorY + n.Amount * m.Row2.Amount;
         }
         if (m.roi() != 1f || m.ros() != 1f || m.rpc() != 1f)
         {
@@ -910,14 +910,14 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
 
     /// <summary>
     /// Allocation-free form of TransformToWorld. It applies the basis rows and then adds the
-    /// translation row rny.
+    /// translation row Row3.
     /// </summary>
     public void TransformToWorldTo(ref Vector32 point, out Vector32 result)
     {
         result = default(Vector32);
-        result.VectorX = point.VectorX * transform.rnv.VectorX + point.VectorY * transform.rnw.VectorX + point.Amount * transform.rnx.VectorX + transform.rny.VectorX;
-        result.VectorY = point.VectorX * transform.rnv.VectorY + point.VectorY * transform.rnw.VectorY + point.Amount * transform.rnx.VectorY + transform.rny.VectorY;
-        result.Amount = point.VectorX * transform.rnv.Amount + point.VectorY * transform.rnw.Amount + point.Amount * transform.rnx.Amount + transform.rny.Amount;
+        result.VectorX = point.VectorX * transform.Row0.VectorX + point.VectorY * transform.Row1.VectorX + point.Amount * transform.Row2.VectorX + transform.Row3.VectorX;
+        result.VectorY = point.VectorX * transform.Row0.VectorY + point.VectorY * transform.Row1.VectorY + point.Amount * transform.Row2.VectorY + transform.Row3.VectorY;
+        result.Amount = point.VectorX * transform.Row0.Amount + point.VectorY * transform.Row1.Amount + point.Amount * transform.Row2.Amount + transform.Row3.Amount;
     }
 
     public Vector32 GetWorldVertexAt(int index)
@@ -939,10 +939,10 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     {
         Vector32[] result = new Vector32[GetVertices().Length];
         Matrix42 m = transform;
-        ColorValue row0 = m.rnv;
-        ColorValue row1 = m.rnw;
-        ColorValue row2 = m.rnx;
-        ColorValue offset = m.rny;
+        ColorValue row0 = m.Row0;
+        ColorValue row1 = m.Row1;
+        ColorValue row2 = m.Row2;
+        ColorValue offset = m.Row3;
         Vector32[] source = GetVertices();
         int count = GetVertices().Length;
         for (int i = 0; i < count; i++)
@@ -962,10 +962,10 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     public void ApplyTransformTo(ref Matrix42 matrix, Vector32[] points)
     {
         Matrix42 m = matrix;
-        ColorValue row0 = m.rnv;
-        ColorValue row1 = m.rnw;
-        ColorValue row2 = m.rnx;
-        ColorValue offset = m.rny;
+        ColorValue row0 = m.Row0;
+        ColorValue row1 = m.Row1;
+        ColorValue row2 = m.Row2;
+        ColorValue offset = m.Row3;
         int count = points.Length;
         for (int i = 0; i < count; i++)
         {
@@ -1446,28 +1446,28 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         normalTransform = transform.rpx();
         // Each translation axis is checked on its own with a tolerance of 1e-05. A Z shift dirties
         // the support volume; an X or Y shift dirties only the translation state.
-        if (!MathUtil.IsZeroWithin(delta.rny.GetXyz().Amount, 1e-05f))
+        if (!MathUtil.IsZeroWithin(delta.Row3.GetXyz().Amount, 1e-05f))
         {
             supportDirty = true;
             anyDirty = true;
         }
-        if (!MathUtil.IsZeroWithin(delta.rny.GetXyz().VectorX, 1e-05f))
+        if (!MathUtil.IsZeroWithin(delta.Row3.GetXyz().VectorX, 1e-05f))
         {
             translationDirty = true;
             anyDirty = true;
         }
-        if (!MathUtil.IsZeroWithin(delta.rny.GetXyz().VectorY, 1e-05f))
+        if (!MathUtil.IsZeroWithin(delta.Row3.GetXyz().VectorY, 1e-05f))
         {
             translationDirty = true;
             anyDirty = true;
         }
         // The length of each basis row is the scale along that axis. For example, rows of length
         // 2, 2 and 2 give scaleX = scaleY = scaleZ = 2.
-        Vector32 axis = delta.rnv.GetXyz();
+        Vector32 axis = delta.Row0.GetXyz();
         float scaleX = axis.Length();
-        axis = delta.rnw.GetXyz();
+        axis = delta.Row1.GetXyz();
         float scaleY = axis.Length();
-        axis = delta.rnx.GetXyz();
+        axis = delta.Row2.GetXyz();
         float scaleZ = axis.Length();
         if (!MathUtil.IsOneWithin(scaleX, 1e-05f) || !MathUtil.IsOneWithin(scaleY, 1e-05f) || !MathUtil.IsOneWithin(scaleZ, 1e-05f))
         {
@@ -2263,11 +2263,11 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         float dot = 0f;
         float area = 0f;
         float areaSum = 0f;
-        Vector32 axis = transform.rnv.GetXyz();
+        Vector32 axis = transform.Row0.GetXyz();
         float scaleX = axis.Length();
-        axis = transform.rnw.GetXyz();
+        axis = transform.Row1.GetXyz();
         float scaleY = axis.Length();
-        axis = transform.rnx.GetXyz();
+        axis = transform.Row2.GetXyz();
         float scaleZ = axis.Length();
         Vector32 work1 = Vector32.None2;
         Vector32 work2 = Vector32.None2;

@@ -44,14 +44,6 @@ public struct Matrix42 : IEquatable<Matrix42>
 
     public static readonly Matrix42 Empty = Zero;
 
-    public ColorValue rnv { get => Row0; set => Row0 = value; }
-
-    public ColorValue rnw { get => Row1; set => Row1 = value; }
-
-    public ColorValue rnx { get => Row2; set => Row2 = value; }
-
-    public ColorValue rny { get => Row3; set => Row3 = value; }
-
     public float M11() => Row0.X;
     public float M12() => Row0.Y;
     public float M13() => Row0.Z;

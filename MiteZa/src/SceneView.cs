@@ -2128,9 +2128,9 @@ internal sealed class SceneView
 				}
 				// Eye, up and target are read back from the inverse view matrix so mouse and
 				// 3D-mouse navigation share the same camera state.
-				PrintSession.SliceTop = PrintSession.GetBaseTransform().rpx().rny.GetXyz();
-				PrintSession.SliceBottom = PrintSession.GetBaseTransform().rpx().rnw.GetXyz();
-				PrintSession.MinPoint = PrintSession.SliceTop - PrintSession.GetBaseTransform().rpx().rnx.GetXyz() * spaceMouseDistance;
+				PrintSession.SliceTop = PrintSession.GetBaseTransform().rpx().Row3.GetXyz();
+				PrintSession.SliceBottom = PrintSession.GetBaseTransform().rpx().Row1.GetXyz();
+				PrintSession.MinPoint = PrintSession.SliceTop - PrintSession.GetBaseTransform().rpx().Row2.GetXyz() * spaceMouseDistance;
 			}
 			else
 			{
