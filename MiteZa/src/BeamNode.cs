@@ -251,9 +251,9 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     Vector32.Transform(ref this.Position, ref a, out this.Position);
     // Sizes scale only when all three scale factors are positive and none equals 1. The X factor
     // is then used for width, depth and the widths of the attached beam ends.
-    if ((double) a.roi() > 0.0 && (double) a.ros() > 0.0 && (double) a.rpc() > 0.0 && (double) a.roi() != 1.0 && (double) a.ros() != 1.0 && (double) a.rpc() != 1.0)
+    if ((double) a.M11() > 0.0 && (double) a.M22() > 0.0 && (double) a.M33() > 0.0 && (double) a.M11() != 1.0 && (double) a.M22() != 1.0 && (double) a.M33() != 1.0)
     {
-      float num = a.roi();
+      float num = a.M11();
       this.Width *= num;
       this.Depth *= num;
       foreach (Beam beam in this.Connections)

@@ -106,7 +106,7 @@ internal static class CoreExtensions
 
     public static bool HasNegativeDeterminant(this Matrix42 a)
     {
-        return a.roi() * a.ros() * a.rpc() < 0;
+        return a.M11() * a.M22() * a.M33() < 0;
     }
 
     /// <summary>

@@ -810,7 +810,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             result[i].VectorY = n.VectorX * m.Row1.VectorX + n.VectorY * m.Row1.VectorY + n.Amount * m.Row1.Amount;
             result[i].Amount = n.VectorX * m.Row2.VectorX + n.VectorY * m.Row2.VectorY + n.Amount * m.Row2.Amount;
         }
-        if (m.roi() != 1f || m.ros() != 1f || m.rpc() != 1f)
+        if (m.M11() != 1f || m.M22() != 1f || m.M33() != 1f)
         {
             for (int i = 0; i < GetTriangles().Length; i++)
             {
@@ -840,7 +840,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             result[i].VectorY = n.VectorX * m.Row1.VectorX + n.VectorY * m.Row1.VectorY + n.Amount * m.Row1.Amount;
             result[i].Amount = n.VectorX * m.Row2.VectorX + n.VectorY * m.Row2.VectorY + n.Amount * m.Row2.Amount;
         }
-        if (m.roi() != 1f || m.ros() != 1f || m.rpc() != 1f)
+        if (m.M11() != 1f || m.M22() != 1f || m.M33() != 1f)
         {
             for (int i = 0; i < vertexNormals.Length; i++)
             {
@@ -1492,19 +1492,19 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         // Nonzero off-diagonal terms mean a rotation or shear, which moves the mesh relative to
         // the build plate. Translation and support state are then marked stale as well as the
         // general flag.
-        if (!MathUtil.IsZeroWithin(delta.roy(), 1e-05f) || !MathUtil.IsZeroWithin(delta.rom(), 1e-05f))
+        if (!MathUtil.IsZeroWithin(delta.M31(), 1e-05f) || !MathUtil.IsZeroWithin(delta.M13(), 1e-05f))
         {
             anyDirty = true;
             translationDirty = true;
             supportDirty = true;
         }
-        if (!MathUtil.IsZeroWithin(delta.rou(), 1e-05f) || !MathUtil.IsZeroWithin(delta.rpa(), 1e-05f))
+        if (!MathUtil.IsZeroWithin(delta.M23(), 1e-05f) || !MathUtil.IsZeroWithin(delta.M32(), 1e-05f))
         {
             anyDirty = true;
             translationDirty = true;
             supportDirty = true;
         }
-        if (!MathUtil.IsZeroWithin(delta.rok(), 1e-05f) || !MathUtil.IsZeroWithin(delta.roq(), 1e-05f))
+        if (!MathUtil.IsZeroWithin(delta.M12(), 1e-05f) || !MathUtil.IsZeroWithin(delta.M21(), 1e-05f))
         {
             anyDirty = true;
         }

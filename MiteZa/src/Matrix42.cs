@@ -78,16 +78,6 @@ public struct Matrix42 : IEquatable<Matrix42>
     public float GetM43() => Row3.Z;
     public float GetM44() => Row3.W;
 
-    public float roi() => Row0.X;
-    public float rok() => Row0.Y;
-    public float rom() => Row0.Z;
-    public float roq() => Row1.X;
-    public float ros() => Row1.Y;
-    public float rou() => Row1.Z;
-    public float roy() => Row2.X;
-    public float rpa() => Row2.Y;
-    public float rpc() => Row2.Z;
-
     /// <summary>Element at (row, column), both 0-3.</summary>
     public float this[int rowIndex, int columnIndex]
     {
