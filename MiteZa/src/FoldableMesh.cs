@@ -579,7 +579,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
 
     public Vector32 GetTransformMatrix()
     {
-        return transform.rqd();
+        return transform.ExtractScale();
     }
 
     public Vector32 GetTriangleNormal(int face)
@@ -1780,7 +1780,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
 
     public virtual Category2 CreateRenderHandle()
     {
-        return Category2.gzo(transform.rqe(true));
+        return Category2.gzo(transform.ExtractRotation(true));
     }
 
     public virtual void DrawEdges()

@@ -123,13 +123,9 @@ public struct Matrix42 : IEquatable<Matrix42>
 
     public Vector32 GetTranslation() => ExtractTranslation();
 
-    public Vector32 rqc() => ExtractTranslation();
-
     public Vector32 ExtractScale() => new Vector32(Row0.GetXyz().Length(), Row1.GetXyz().Length(), Row2.GetXyz().Length());
 
     public Vector32 GetScale() => ExtractScale();
-
-    public Vector32 rqd() => ExtractScale();
 
     public float GetScaleX() => Row0.GetXyz().Length();
 
@@ -194,8 +190,6 @@ public struct Matrix42 : IEquatable<Matrix42>
     }
 
     public Quaternion2 GetRotation(bool rowNormalise) => ExtractRotation(rowNormalise);
-
-    public Quaternion2 rqe(bool rowNormalise) => ExtractRotation(rowNormalise);
 
     /// <summary>The rotation as angles in radians: roll in X, pitch in Y, yaw in Z.</summary>
     public Vector32 RotationPitchYawRoll() => ExtractRotation().ToEulerAngles();

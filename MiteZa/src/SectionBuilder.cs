@@ -85,7 +85,7 @@ internal sealed class SectionBuilder : StyledControl, IReportSession, System.IDi
   {
     // The target size is in world units, but meshing happens in the mesh's local space, so it is
     // divided by the mean axis scale; a target of 2 with scales 2, 2, 2 gives a local size of 1.
-    Vector32 scale = mesh.GetDisplayedTransform(false).rqd();
+    Vector32 scale = mesh.GetDisplayedTransform(false).ExtractScale();
     float num = (scale.X + scale.Y + scale.Z) / 3f;
     float size = this.targetSize / num;
     Tuple<Vector32[], Triangle[]> tuple = MeshTriangulation.BuildMesh(isCancelled, mesh.GetVertices(), mesh.GetTriangles(), size, this.subdivisionLevel, sourceIndices, resultIndices);
