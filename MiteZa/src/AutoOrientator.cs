@@ -94,7 +94,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
           Matrix42 rotation = Matrix42.rqn(angles.X * MathUtil.DegToRad) * Matrix42.rqm(angles.Y * MathUtil.DegToRad);
           // Face normals are brought into the rotated frame through this inverse instead of
           // rotating each normal by the forward matrix.
-          Matrix42 inverse = Matrix42.rpt(rotation);
+          Matrix42 inverse = Matrix42.Invert(rotation);
           RenderState state = new RenderState();
           state.Transform = rotation;
           state.Scale = angles.X;
@@ -192,7 +192,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
           best = candidates.OrderBy<RenderState, float>(candidate => candidate.Width).First<RenderState>();
         PrintSession.IsOrthographic = true;
         Vector32 center = model.GetBoundingBox().aefc();
-        Matrix42 inverseDisplayed = solid.GetDisplayedTransform(false).rpx();
+        Matrix42 inverseDisplayed = solid.GetDisplayedTransform(false).Inverted();
         // The transform removes the displayed transform, then reapplies its rotation part together
         // with the chosen rotation, matching the frame used for the candidate bounds.
         Matrix42 transform = inverseDisplayed * Matrix42.rqq(solid.GetDisplayedTransform(false).ExtractScale()) * best.Transform;

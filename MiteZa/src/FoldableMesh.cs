@@ -731,7 +731,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     }
 
     /// <summary>
-    /// Normals go through normalTransform, which is kept as transform.rpx() after every change, and
+    /// Normals go through normalTransform, which is kept as transform.Inverted() after every change, and
     /// are re-normalised because a scaled transform does not keep unit length.
     /// </summary>
     public Vector32 TransformNormal(Vector32 normal)
@@ -1439,11 +1439,11 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         if (PrintSession.History.IsInteracting || PrintSession.IsOrthographic)
         {
             pendingTransform *= delta;
-            pendingInverse = pendingTransform.rpx();
+            pendingInverse = pendingTransform.Inverted();
             return;
         }
         transform *= delta;
-        normalTransform = transform.rpx();
+        normalTransform = transform.Inverted();
         // Each translation axis is checked on its own with a tolerance of 1e-05. A Z shift dirties
         // the support volume; an X or Y shift dirties only the translation state.
         if (!MathUtil.IsZeroWithin(delta.Row3.GetXyz().Amount, 1e-05f))
@@ -1676,7 +1676,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         if (PrintSession.History.IsInteracting && pendingTransform != Matrix42.Identity && !PrintSession.IsSliceTracking)
         {
             transform *= pendingTransform;
-            normalTransform = transform.rpx();
+            normalTransform = transform.Inverted();
         }
         if (ShouldRender())
         {
@@ -1694,7 +1694,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         if (PrintSession.History.IsInteracting && pendingTransform != Matrix42.Identity && !PrintSession.IsSliceTracking)
         {
             transform *= pendingInverse;
-            normalTransform = transform.rpx();
+            normalTransform = transform.Inverted();
             // When this setting is off, the mesh is drawn a second time at its committed transform
             // in flat grey with blending, so the pending position and the original are both
             // visible.

@@ -206,8 +206,6 @@ public struct Matrix42 : IEquatable<Matrix42>
 
     public Matrix42 Inverse() => Inverted();
 
-    public Matrix42 rpx() => Inverted();
-
     public static Matrix42 Invert(Matrix42 mat)
     {
         float[,] a = new float[4, 8];
@@ -268,8 +266,6 @@ public struct Matrix42 : IEquatable<Matrix42>
     }
 
     public static Matrix42 Inverse(Matrix42 mat) => Invert(mat);
-
-    public static Matrix42 rpt(Matrix42 mat) => Invert(mat);
 
     public static Matrix42 Mult(Matrix42 left, Matrix42 right)
     {

@@ -1590,10 +1590,10 @@ internal sealed class SceneView
 		// Pitch is applied first about the right axis captured at press, starting from the press
 		// eye. The up vector is then recomputed from that axis, and finally both eye and up are
 		// yawed about world up. This keeps the horizon level. Reversing the order would tilt it.
-		PrintSession.SliceTop = Vector32.Transform(startEye - PrintSession.MinPoint, pitchRotation.rpx()) + PrintSession.MinPoint;
+		PrintSession.SliceTop = Vector32.Transform(startEye - PrintSession.MinPoint, pitchRotation.Inverted()) + PrintSession.MinPoint;
 		PrintSession.SliceBottom = Vector32.Cross(rightAxis, PrintSession.SliceTop - PrintSession.MinPoint).Normalized();
-		PrintSession.SliceTop = Vector32.Transform(PrintSession.SliceTop - PrintSession.MinPoint, yawRotation.rpx()) + PrintSession.MinPoint;
-		PrintSession.SliceBottom = Vector32.Transform(PrintSession.SliceBottom, yawRotation.rpx());
+		PrintSession.SliceTop = Vector32.Transform(PrintSession.SliceTop - PrintSession.MinPoint, yawRotation.Inverted()) + PrintSession.MinPoint;
+		PrintSession.SliceBottom = Vector32.Transform(PrintSession.SliceBottom, yawRotation.Inverted());
 	}
 
 	private bool ShowLiveSupportHelp(int a, int d)
@@ -2128,9 +2128,9 @@ internal sealed class SceneView
 				}
 				// Eye, up and target are read back from the inverse view matrix so mouse and
 				// 3D-mouse navigation share the same camera state.
-				PrintSession.SliceTop = PrintSession.GetBaseTransform().rpx().Row3.GetXyz();
-				PrintSession.SliceBottom = PrintSession.GetBaseTransform().rpx().Row1.GetXyz();
-				PrintSession.MinPoint = PrintSession.SliceTop - PrintSession.GetBaseTransform().rpx().Row2.GetXyz() * spaceMouseDistance;
+				PrintSession.SliceTop = PrintSession.GetBaseTransform().Inverted().Row3.GetXyz();
+				PrintSession.SliceBottom = PrintSession.GetBaseTransform().Inverted().Row1.GetXyz();
+				PrintSession.MinPoint = PrintSession.SliceTop - PrintSession.GetBaseTransform().Inverted().Row2.GetXyz() * spaceMouseDistance;
 			}
 			else
 			{
@@ -2219,7 +2219,7 @@ internal sealed class SceneView
 		{
 			projectionMatrix = projection.Value;
 		}
-		ColorValue world = ColorValue.Transform(clip, Matrix42.rpt(Matrix42.Mult(viewMatrix, projectionMatrix)));
+		ColorValue world = ColorValue.Transform(clip, Matrix42.Invert(Matrix42.Mult(viewMatrix, projectionMatrix)));
 		// Divides by w to leave homogeneous space.
 		return new Vector32(world.X, world.Y, world.Z) / world.W;
 	}

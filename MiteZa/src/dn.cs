@@ -594,7 +594,7 @@ internal sealed class LayerRenderer2
         if (placement.HasValue)
         {
             this.Placement = placement.Value;
-            this.FallbackPlacement = placement.Value.rpx();
+            this.FallbackPlacement = placement.Value.Inverted();
             this._hasPlacement = true;
         }
         else
@@ -664,9 +664,9 @@ internal sealed class LayerRenderer2
                 AppBootstrap.GetDeviceService().GlFrontFace(del.Ccw);
             }
 
-            // Applies the rpx form of the same placement, the one FallbackPlacement holds, so the
+            // Applies the Inverted form of the same placement, the one FallbackPlacement holds, so the
             // target's transform is restored.
-            Target.ApplyTransformState(this.Placement.rpx());
+            Target.ApplyTransformState(this.Placement.Inverted());
         }
 
         Target.ApplyScale(1f);
