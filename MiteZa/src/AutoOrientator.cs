@@ -78,7 +78,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
         // stays exact.
         int completed = 0;
         int total = directions.Count;
-        Matrix42 baseRotation = Matrix42.rqq(solid.GetDisplayedTransform(false).ExtractScale());
+        Matrix42 baseRotation = Matrix42.CreateScale(solid.GetDisplayedTransform(false).ExtractScale());
         Action<int, ParallelLoopState> evaluateRotation = (index, loopState) =>
         {
           // Cancellation is checked before each rotation; iterations already running still finish
@@ -195,7 +195,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
         Matrix42 inverseDisplayed = solid.GetDisplayedTransform(false).Inverted();
         // The transform removes the displayed transform, then reapplies its rotation part together
         // with the chosen rotation, matching the frame used for the candidate bounds.
-        Matrix42 transform = inverseDisplayed * Matrix42.rqq(solid.GetDisplayedTransform(false).ExtractScale()) * best.Transform;
+        Matrix42 transform = inverseDisplayed * Matrix42.CreateScale(solid.GetDisplayedTransform(false).ExtractScale()) * best.Transform;
         Vector32 middle = (best.maxCorner + best.minCorner) / 2f;
         // Only X and Y are shifted, so the candidate's centre lands on the model's original
         // bounding-box centre.
@@ -228,7 +228,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
   public RenderState FindLargestConnectedPatch(FoldableMesh mesh, StlModel model)
   {
     PolylineNode best = null;
-    Matrix42 displayRotation = Matrix42.rqq(mesh.GetDisplayedTransform(false).ExtractScale());
+    Matrix42 displayRotation = Matrix42.CreateScale(mesh.GetDisplayedTransform(false).ExtractScale());
     int triangleCount = mesh.CountTriangles();
     bool[] visited = new bool[triangleCount];
     int visitedCount = 0;
@@ -320,7 +320,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
 
   public RenderState FindLargestFlatSurface(FoldableMesh mesh, StlModel model)
   {
-    Matrix42 displayRotation = Matrix42.rqq(mesh.GetDisplayedTransform(false).ExtractScale());
+    Matrix42 displayRotation = Matrix42.CreateScale(mesh.GetDisplayedTransform(false).ExtractScale());
     int count = mesh.CountTriangles();
     int progressStep = count / 100;
     int progress = 0;

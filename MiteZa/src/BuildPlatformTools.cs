@@ -221,7 +221,7 @@ internal static class BuildPlatformTools
                     var bitmap = SKBitmap.Decode(stlPath);
                     var outlines2 = new SliceOutlines(cacheKey);
 
-                    var img = new GeometryTextureFill(bitmap, Matrix42.rqq(machine.SizeX, machine.SizeY, 1f));
+                    var img = new GeometryTextureFill(bitmap, Matrix42.CreateScale(machine.SizeX, machine.SizeY, 1f));
 
                     outlines2.GetChildren().Add(img);
                     PrintSession.ComponentCache.TryAdd(cacheKey, outlines2);

@@ -33,8 +33,8 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
         templateVertices.CopyTo(GetVertices(), 0);
         ConnectNeighbors();
         SupportBuilder.SharedTimer.Stop();
-        Matrix42 scale = Matrix42.rqq(radius);
-        Matrix42 translation = Matrix42.rqp(position);
+        Matrix42 scale = Matrix42.CreateScale(radius);
+        Matrix42 translation = Matrix42.CreateTranslation(position);
         // Scaling comes before translation so the sphere grows about the origin and only then
         // moves to the center.
         ApplyTransformState(scale);

@@ -1412,12 +1412,12 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
 
     public virtual void TranslateBy(float x, float y, float z)
     {
-        ApplyTransformState(Matrix42.rqp(x, y, z));
+        ApplyTransformState(Matrix42.CreateTranslation(x, y, z));
     }
 
     public void ScaleBy(float x, float y, float z, Vector32 center)
     {
-        ApplyTransformState(Matrix42.rqq(x, y, z, center));
+        ApplyTransformState(Matrix42.CreateScale(x, y, z, center));
     }
 
     public void ResetTransforms()

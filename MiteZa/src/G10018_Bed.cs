@@ -35,11 +35,11 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
         BuildGeometry(height / dist, byHalf, widthHalf);
 
 
-        Matrix42 scaling = Matrix42.rqq(1, 1, dist, Vector32.None2);
+        Matrix42 scaling = Matrix42.CreateScale(1, 1, dist, Vector32.None2);
 
         Matrix42 rotation = Matrix42.rqj(Vector32.Up2, c2 - c1, Vector32.None2);
 
-        Matrix42 translation = Matrix42.rqp(c1.X, c1.Y, c1.Z);
+        Matrix42 translation = Matrix42.CreateTranslation(c1.X, c1.Y, c1.Z);
 
         // The order is scale, then rotate Up2 onto c2 - c1, then move to c1. Scaling after the
         // rotation would stretch along the wrong axis.

@@ -373,7 +373,7 @@ internal abstract class ImporterBase : StyledControl
 			float inch = 25.4f;
 			// Computes where the lowest point lands after scaling by 25.4 around the centre, so
 			// the part can then be shifted to sit at z = 0.
-			float scaledBottom = Vector32.Transform(new Vector32(0f, 0f, bottom), Matrix42.rqq(inch, inch, inch, center)).Z;
+			float scaledBottom = Vector32.Transform(new Vector32(0f, 0f, bottom), Matrix42.CreateScale(inch, inch, inch, center)).Z;
 			part.TransformChildren(inch, inch, inch, center);
 			// Moves the scaled part so its centre is at x, y = 0 and its new bottom at z = 0.
 			part.ScaleChildren(0f - center.X, 0f - center.Y, 0f - scaledBottom);
@@ -458,7 +458,7 @@ internal abstract class ImporterBase : StyledControl
 				{
 					item.Translate(offset);
 				}
-				movedStl.ApplyTransform(Matrix42.rqp(offset));
+				movedStl.ApplyTransform(Matrix42.CreateTranslation(offset));
 			}
 			else if (part is FLinkedCopy movedCopy)
 			{

@@ -87,16 +87,16 @@ internal sealed class LineBuffer : RenderItem
     public static void ApplyScaledToShared(Vector32 position, ColorValue color, float scale)
     {
         // Both static helpers draw through the one shared instance, placed with
-        // Matrix42.rqp(position).
+        // Matrix42.CreateTranslation(position).
         LineBuffer target = AppBootstrap.GetMainForm().lwf.pointBuffer;
-        Matrix42 matrix = Matrix42.rqp(position);
+        Matrix42 matrix = Matrix42.CreateTranslation(position);
         target.ApplyScaled(matrix, color, scale);
     }
 
     public static void ApplyModeToShared(Vector32 position, uint selectionId)
     {
         LineBuffer target = AppBootstrap.GetMainForm().lwf.pointBuffer;
-        Matrix42 matrix = Matrix42.rqp(position);
+        Matrix42 matrix = Matrix42.CreateTranslation(position);
         target.ApplyMode(matrix, selectionId);
     }
 }

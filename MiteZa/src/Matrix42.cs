@@ -286,10 +286,6 @@ public struct Matrix42 : IEquatable<Matrix42>
 
     public static Matrix42 CreateTranslation(Vector32 v) => CreateTranslation(v.X, v.Y, v.Z);
 
-    public static Matrix42 rqp(float x, float y, float z) => CreateTranslation(x, y, z);
-
-    public static Matrix42 rqp(Vector32 v) => CreateTranslation(v.X, v.Y, v.Z);
-
     public static Matrix42 Translate(float x, float y, float z) => CreateTranslation(x, y, z);
 
     public static Matrix42 Translate(Vector32 v) => CreateTranslation(v.X, v.Y, v.Z);
@@ -311,14 +307,6 @@ public struct Matrix42 : IEquatable<Matrix42>
 
     /// <summary>Scale about a centre point: move the centre to the origin, scale, move back.</summary>
     public static Matrix42 CreateScale(float x, float y, float z, Vector32 center) => About(CreateScale(x, y, z), center);
-
-    public static Matrix42 rqq(float scale) => CreateScale(scale, scale, scale);
-
-    public static Matrix42 rqq(Vector32 scale) => CreateScale(scale.X, scale.Y, scale.Z);
-
-    public static Matrix42 rqq(float x, float y, float z) => CreateScale(x, y, z);
-
-    public static Matrix42 rqq(float x, float y, float z, Vector32 center) => CreateScale(x, y, z, center);
 
     public static Matrix42 Scale(float x, float y, float z) => CreateScale(x, y, z);
 

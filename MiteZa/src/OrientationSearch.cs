@@ -199,9 +199,9 @@ internal sealed class OrientationSearch : StyledControl, IReportSession, IDispos
 
             // Moves the reference centre to the origin, undoes the best angle, then moves to this
             // group's centre, so the reference box lands on this group.
-            Matrix42 toOrigin = Matrix42.rqp(-reference.bounds.Center());
+            Matrix42 toOrigin = Matrix42.CreateTranslation(-reference.bounds.Center());
             Matrix42 rotation = Matrix42.rqo(-group.weight * MathUtil.DegToRad);
-            Matrix42 fromOrigin = Matrix42.rqp(group.bounds.Center());
+            Matrix42 fromOrigin = Matrix42.CreateTranslation(group.bounds.Center());
             Matrix42 transform = toOrigin * rotation * fromOrigin;
             for (int c = 0; c < 8; c++)
             {

@@ -63,8 +63,8 @@ internal sealed class PartImporter : BackgroundJobBase, IReportSession, System.I
 				center = partMesh.mesh.GetBounds().GetCenter();
 				scale = partMesh.GetOpacity();
 				partMesh.source.GetChildren().First().ScaleBy(scale, scale, scale, center);
-				partMesh.source.GetBoundingBox().Transform(Matrix42.rqq(scale, scale, scale, center));
-				partMesh.source.GetClipBox().Transform(Matrix42.rqq(scale, scale, scale, center));
+				partMesh.source.GetBoundingBox().Transform(Matrix42.CreateScale(scale, scale, scale, center));
+				partMesh.source.GetClipBox().Transform(Matrix42.CreateScale(scale, scale, scale, center));
 			}
 			if (!string.IsNullOrEmpty(partMesh.GetLabel()))
 			{

@@ -116,11 +116,11 @@ internal sealed class PixelGridPreview : BaseGlTexture
 		{
 			return;
 		}
-		Matrix42 left = Matrix42.rqq(GetWidth2(), GetHeight2(), 1f);
+		Matrix42 left = Matrix42.CreateScale(GetWidth2(), GetHeight2(), 1f);
 		float num = (centerOnHeight ? (GetHeight2() / 2f) : 0f);
 		// Order is offset, rotate, then translate to the origin, so centring happens in the
 		// label's own frame.
-		transform = Matrix42.rqp(0f, num, 0f) * Matrix42.rqo(rotation * MathUtil.DegToRad) * Matrix42.rqp(position.X, position.Y, position.Z);
+		transform = Matrix42.CreateTranslation(0f, num, 0f) * Matrix42.rqo(rotation * MathUtil.DegToRad) * Matrix42.CreateTranslation(position.X, position.Y, position.Z);
 		Bind(true);
 		AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(left * transform);
 		Unbind();

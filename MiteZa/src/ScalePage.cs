@@ -399,7 +399,7 @@ internal sealed class ScalePage : ComponentBase
 			// The pivot is the bounding-box centre in X and Y but the model's base height in Z, so
 			// scaling keeps the model resting on the same base.
 			center.Amount = item.GetBaseHeight();
-			Matrix42.rqq(scaleX, scaleY, scaleZ, center);
+			Matrix42.CreateScale(scaleX, scaleY, scaleZ, center);
 			item.TransformChildren(scaleX, scaleY, scaleZ, center);
 		}
 		// IsOrthographic is set only around the transforms and cleared before the document state

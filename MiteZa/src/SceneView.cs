@@ -2100,17 +2100,17 @@ internal sealed class SceneView
 				{
 					if (rotateY != 0f)
 					{
-						Matrix42 toPivot = Matrix42.rqp(pivot);
+						Matrix42 toPivot = Matrix42.CreateTranslation(pivot);
 						Matrix42 spin = Matrix42.rqo(rotateY);
-						PrintSession.SetBaseTransform(Matrix42.rqp(-pivot) * spin * toPivot * PrintSession.GetBaseTransform());
+						PrintSession.SetBaseTransform(Matrix42.CreateTranslation(-pivot) * spin * toPivot * PrintSession.GetBaseTransform());
 					}
 				}
 				else if (rotation.Length() > 0f)
 				{
 					Matrix42 turn = Matrix42.rql(Quaternion2.FromAxisAngle(rotation, rotation.Length()));
 					Vector32 viewPivot = Vector32.Transform(pivot, PrintSession.GetBaseTransform());
-					Matrix42 toPivot = Matrix42.rqp(viewPivot);
-					Matrix42 fromPivot = Matrix42.rqp(-viewPivot);
+					Matrix42 toPivot = Matrix42.CreateTranslation(viewPivot);
+					Matrix42 fromPivot = Matrix42.CreateTranslation(-viewPivot);
 					PrintSession.SetBaseTransform(PrintSession.GetBaseTransform() * fromPivot * turn * toPivot);
 				}
 				if (translation.Length() > 0f)
@@ -2123,7 +2123,7 @@ internal sealed class SceneView
 						PrintSession.ScaleY *= zoom;
 						translation.Z = 0f;
 					}
-					Matrix42 move = Matrix42.rqp(translation);
+					Matrix42 move = Matrix42.CreateTranslation(translation);
 					PrintSession.SetBaseTransform(Matrix42.Mult(PrintSession.GetBaseTransform(), move));
 				}
 				// Eye, up and target are read back from the inverse view matrix so mouse and

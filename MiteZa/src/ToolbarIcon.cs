@@ -70,7 +70,7 @@ internal sealed class ToolbarIcon
 
     private void DrawRegion(float width, float height, float x, float y, uint id)
     {
-        Matrix42 region = Matrix42.rqq(width, height, 1f) * Matrix42.rqp(x, y, 0f) * transform;
+        Matrix42 region = Matrix42.CreateScale(width, height, 1f) * Matrix42.CreateTranslation(x, y, 0f) * transform;
         AppBootstrap.GetMainForm().Canvas.planeRenderer.DrawSelected(region, id);
     }
 

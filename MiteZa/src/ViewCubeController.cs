@@ -82,7 +82,7 @@ internal sealed class ViewCubeController
         }
 
         PrintSession.SetBaseTransform(new Matrix42(new Category2(baseTransform)) *
-            Matrix42.rqp(0f, 0f, distance));
+            Matrix42.CreateTranslation(0f, 0f, distance));
 
         foreach (ToolbarIcon face in faces)
         {
@@ -102,7 +102,7 @@ internal sealed class ViewCubeController
                 - PrintSession.MinPoint.Z > 0f)
             {
                 ShadowSprite.Bind(true);
-                AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(Matrix42.rqq(1.4f) * Matrix42.rqp(0f, 0f, -0.6f));
+                AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(Matrix42.CreateScale(1.4f) * Matrix42.CreateTranslation(0f, 0f, -0.6f));
                 ShadowSprite.Unbind();
             }
 
@@ -147,7 +147,7 @@ internal sealed class ViewCubeController
 
         if (picking)
         {
-            Matrix42 transform = Matrix42.rqq(icon, icon, 1f) * Matrix42.rqp(x, y, z);
+            Matrix42 transform = Matrix42.CreateScale(icon, icon, 1f) * Matrix42.CreateTranslation(x, y, z);
             // Id 39 matches compassId, so a click here goes to the compass branch of
             // OnFaceClicked.
             AppBootstrap.GetMainForm().lwf.planeRenderer.DrawSelected(transform, 39u);
@@ -251,10 +251,10 @@ internal sealed class ViewCubeController
                 angle *= -1f;
             }
 
-            Matrix42 transform = Matrix42.rqq(labelWidth, labelHeight, 1f)
+            Matrix42 transform = Matrix42.CreateScale(labelWidth, labelHeight, 1f)
                 * Matrix42.rqm(90f * MathUtil.DegToRad)
                 * Matrix42.rqo(angle)
-                * Matrix42.rqp(position.X, position.Y, position.Z);
+                * Matrix42.CreateTranslation(position.X, position.Y, position.Z);
             sprite.Bind(true);
             AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(transform);
             sprite.Unbind();
@@ -323,7 +323,7 @@ internal sealed class ViewCubeController
                                 ResourceStrings.GetString058(),
                                 11u, new List<uint>() { 30, 29, 28, 27 },
                                 new List<uint>() { 31, 32, 33, 34 },
-                                Matrix42.rqp(0f, 0f, 0.5f)));
+                                Matrix42.CreateTranslation(0f, 0f, 0.5f)));
 
         faces.Add(new ToolbarIcon(-Vector32.Up2,
                                 ResourceStrings.GetText186(),
@@ -331,7 +331,7 @@ internal sealed class ViewCubeController
                                 new List<uint>() { 22, 19, 20, 21 },
                                 new List<uint>() { 38, 37, 36, 35 },
                                 Matrix42.rqm(180f * MathUtil.DegToRad)
-                                * Matrix42.rqp(0f, 0f, -0.5f)));
+                                * Matrix42.CreateTranslation(0f, 0f, -0.5f)));
 
         faces.Add(new ToolbarIcon(-Vector32.UnitX,
                                 ResourceStrings.ResourceText013(),
@@ -340,7 +340,7 @@ internal sealed class ViewCubeController
                                 new List<uint>() { 31, 34, 38, 35 },
                                 Matrix42.rqm(90f * MathUtil.DegToRad)
                                 * Matrix42.rqo(-90f * MathUtil.DegToRad)
-                                * Matrix42.rqp(-0.5f, 0f, 0f)));
+                                * Matrix42.CreateTranslation(-0.5f, 0f, 0f)));
 
         faces.Add(new ToolbarIcon(Vector32.UnitX,
                                 ResourceStrings.ResourceString313700550(),
@@ -349,7 +349,7 @@ internal sealed class ViewCubeController
                                 new List<uint>() { 33, 32, 36, 37 },
                                 Matrix42.rqm(90f * MathUtil.DegToRad)
                                 * Matrix42.rqo(90f * MathUtil.DegToRad)
-                                * Matrix42.rqp(0.5f, 0f, 0f)));
+                                * Matrix42.CreateTranslation(0.5f, 0f, 0f)));
 
         faces.Add(new ToolbarIcon(-Vector32.Front,
                                 ResourceStrings.LocalizedString034(),
@@ -357,7 +357,7 @@ internal sealed class ViewCubeController
                                 new List<uint>() { 23, 27, 24, 19 },
                                 new List<uint>() { 34, 33, 37, 38 },
                                 Matrix42.rqm(90f * MathUtil.DegToRad)
-                                * Matrix42.rqp(0f, -0.5f, 0f)));
+                                * Matrix42.CreateTranslation(0f, -0.5f, 0f)));
 
         faces.Add(new ToolbarIcon(Vector32.Front,
                                 ResourceStrings.GetText157(),
@@ -366,7 +366,7 @@ internal sealed class ViewCubeController
                                 new List<uint>() { 32, 31, 35, 36 },
                                 Matrix42.rqm(90f * MathUtil.DegToRad)
                                 * Matrix42.rqo(180f * MathUtil.DegToRad)
-                                * Matrix42.rqp(0f, 0.5f, 0f)));
+                                * Matrix42.CreateTranslation(0f, 0.5f, 0f)));
 
         ShadowSprite = CreateShadow(50);
     }
