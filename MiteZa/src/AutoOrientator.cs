@@ -89,9 +89,9 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
             return;
           }
           Vector2 angles = directions[index];
-          // The X angle feeds rqn and the Y angle feeds rqm; the angles are kept in Scale and
+          // The X angle feeds CreateRotationY and the Y angle feeds CreateRotationX; the angles are kept in Scale and
           // Offset so the chosen candidate records which rotation it came from.
-          Matrix42 rotation = Matrix42.rqn(angles.X * MathUtil.DegToRad) * Matrix42.rqm(angles.Y * MathUtil.DegToRad);
+          Matrix42 rotation = Matrix42.CreateRotationY(angles.X * MathUtil.DegToRad) * Matrix42.CreateRotationX(angles.Y * MathUtil.DegToRad);
           // Face normals are brought into the rotated frame through this inverse instead of
           // rotating each normal by the forward matrix.
           Matrix42 inverse = Matrix42.Invert(rotation);

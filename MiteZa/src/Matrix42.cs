@@ -344,12 +344,6 @@ public struct Matrix42 : IEquatable<Matrix42>
         return m;
     }
 
-    public static Matrix42 rqm(float angle) => CreateRotationX(angle);
-
-    public static Matrix42 rqn(float angle) => CreateRotationY(angle);
-
-    public static Matrix42 rqo(float angle) => CreateRotationZ(angle);
-
     public static Matrix42 RotationZ(float angle) => CreateRotationZ(angle);
 
     /// <summary>Rotation about Z by an angle in radians.</summary>

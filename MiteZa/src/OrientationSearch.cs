@@ -169,7 +169,7 @@ internal sealed class OrientationSearch : StyledControl, IReportSession, IDispos
             Vector32[] rotated = new Vector32[displayVertices.Length];
             foreach (float angle in angles)
             {
-                Matrix42 turn = Matrix42.rqo(angle * MathUtil.DegToRad);
+                Matrix42 turn = Matrix42.CreateRotationZ(angle * MathUtil.DegToRad);
                 for (int t = 0; t < displayVertices.Length; t++)
                 {
                     rotated[t] = Vector32.Transform(displayVertices[t], turn);
@@ -200,7 +200,7 @@ internal sealed class OrientationSearch : StyledControl, IReportSession, IDispos
             // Moves the reference centre to the origin, undoes the best angle, then moves to this
             // group's centre, so the reference box lands on this group.
             Matrix42 toOrigin = Matrix42.CreateTranslation(-reference.bounds.Center());
-            Matrix42 rotation = Matrix42.rqo(-group.weight * MathUtil.DegToRad);
+            Matrix42 rotation = Matrix42.CreateRotationZ(-group.weight * MathUtil.DegToRad);
             Matrix42 fromOrigin = Matrix42.CreateTranslation(group.bounds.Center());
             Matrix42 transform = toOrigin * rotation * fromOrigin;
             for (int c = 0; c < 8; c++)

@@ -120,7 +120,7 @@ internal sealed class PixelGridPreview : BaseGlTexture
 		float num = (centerOnHeight ? (GetHeight2() / 2f) : 0f);
 		// Order is offset, rotate, then translate to the origin, so centring happens in the
 		// label's own frame.
-		transform = Matrix42.CreateTranslation(0f, num, 0f) * Matrix42.rqo(rotation * MathUtil.DegToRad) * Matrix42.CreateTranslation(position.X, position.Y, position.Z);
+		transform = Matrix42.CreateTranslation(0f, num, 0f) * Matrix42.CreateRotationZ(rotation * MathUtil.DegToRad) * Matrix42.CreateTranslation(position.X, position.Y, position.Z);
 		Bind(true);
 		AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(left * transform);
 		Unbind();

@@ -2101,7 +2101,7 @@ internal sealed class SceneView
 					if (rotateY != 0f)
 					{
 						Matrix42 toPivot = Matrix42.CreateTranslation(pivot);
-						Matrix42 spin = Matrix42.rqo(rotateY);
+						Matrix42 spin = Matrix42.CreateRotationZ(rotateY);
 						PrintSession.SetBaseTransform(Matrix42.CreateTranslation(-pivot) * spin * toPivot * PrintSession.GetBaseTransform());
 					}
 				}

@@ -481,7 +481,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
         // start.
         Vector2 value = line.second.Xy() - line.first.Xy();
         float num = (float)System.Math.Atan2(value.VectorY, value.VectorX);
-        Matrix42 transform = Matrix42.rqm(MathUtil.DegToRad * 90f) * Matrix42.rqo(num) * Matrix42.CreateTranslation(line.first);
+        Matrix42 transform = Matrix42.CreateRotationX(MathUtil.DegToRad * 90f) * Matrix42.CreateRotationZ(num) * Matrix42.CreateTranslation(line.first);
         foreach (Triangle2 item in list2)
         {
             item.ApplyTransform(transform);

@@ -252,8 +252,8 @@ internal sealed class ViewCubeController
             }
 
             Matrix42 transform = Matrix42.CreateScale(labelWidth, labelHeight, 1f)
-                * Matrix42.rqm(90f * MathUtil.DegToRad)
-                * Matrix42.rqo(angle)
+                * Matrix42.CreateRotationX(90f * MathUtil.DegToRad)
+                * Matrix42.CreateRotationZ(angle)
                 * Matrix42.CreateTranslation(position.X, position.Y, position.Z);
             sprite.Bind(true);
             AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(transform);
@@ -330,7 +330,7 @@ internal sealed class ViewCubeController
                                 12u,
                                 new List<uint>() { 22, 19, 20, 21 },
                                 new List<uint>() { 38, 37, 36, 35 },
-                                Matrix42.rqm(180f * MathUtil.DegToRad)
+                                Matrix42.CreateRotationX(180f * MathUtil.DegToRad)
                                 * Matrix42.CreateTranslation(0f, 0f, -0.5f)));
 
         faces.Add(new ToolbarIcon(-Vector32.UnitX,
@@ -338,8 +338,8 @@ internal sealed class ViewCubeController
                                 13u,
                                 new List<uint>() { 26, 30, 23, 22 },
                                 new List<uint>() { 31, 34, 38, 35 },
-                                Matrix42.rqm(90f * MathUtil.DegToRad)
-                                * Matrix42.rqo(-90f * MathUtil.DegToRad)
+                                Matrix42.CreateRotationX(90f * MathUtil.DegToRad)
+                                * Matrix42.CreateRotationZ(-90f * MathUtil.DegToRad)
                                 * Matrix42.CreateTranslation(-0.5f, 0f, 0f)));
 
         faces.Add(new ToolbarIcon(Vector32.UnitX,
@@ -347,8 +347,8 @@ internal sealed class ViewCubeController
                                 14u,
                                 new List<uint>() { 24, 28, 25, 20 },
                                 new List<uint>() { 33, 32, 36, 37 },
-                                Matrix42.rqm(90f * MathUtil.DegToRad)
-                                * Matrix42.rqo(90f * MathUtil.DegToRad)
+                                Matrix42.CreateRotationX(90f * MathUtil.DegToRad)
+                                * Matrix42.CreateRotationZ(90f * MathUtil.DegToRad)
                                 * Matrix42.CreateTranslation(0.5f, 0f, 0f)));
 
         faces.Add(new ToolbarIcon(-Vector32.Front,
@@ -356,7 +356,7 @@ internal sealed class ViewCubeController
                                 15u,
                                 new List<uint>() { 23, 27, 24, 19 },
                                 new List<uint>() { 34, 33, 37, 38 },
-                                Matrix42.rqm(90f * MathUtil.DegToRad)
+                                Matrix42.CreateRotationX(90f * MathUtil.DegToRad)
                                 * Matrix42.CreateTranslation(0f, -0.5f, 0f)));
 
         faces.Add(new ToolbarIcon(Vector32.Front,
@@ -364,8 +364,8 @@ internal sealed class ViewCubeController
                                 16u,
                                 new List<uint>() { 25, 29, 26, 21 },
                                 new List<uint>() { 32, 31, 35, 36 },
-                                Matrix42.rqm(90f * MathUtil.DegToRad)
-                                * Matrix42.rqo(180f * MathUtil.DegToRad)
+                                Matrix42.CreateRotationX(90f * MathUtil.DegToRad)
+                                * Matrix42.CreateRotationZ(180f * MathUtil.DegToRad)
                                 * Matrix42.CreateTranslation(0f, 0.5f, 0f)));
 
         ShadowSprite = CreateShadow(50);
