@@ -184,7 +184,7 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
         {
             int i;
 
-            Matrix42 imove = Matrix42.rqh(Vector32.Up2, n * (float)(2 * Math.PI / num));
+            Matrix42 imove = Matrix42.CreateFromAxisAngle(Vector32.Up2, n * (float)(2 * Math.PI / num));
 
             for (i = 0; i < 12; i++)
             {

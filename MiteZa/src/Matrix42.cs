@@ -380,8 +380,6 @@ public struct Matrix42 : IEquatable<Matrix42>
             new ColorValue(0f, 0f, 0f, 1f));
     }
 
-    public static Matrix42 rqh(Vector32 axis, float angle) => CreateFromAxisAngle(axis, angle);
-
     public static Matrix42 AngleAxis(Vector32 axis, float angle) => CreateFromAxisAngle(axis, angle);
 
     public static Matrix42 CreateRotation(Vector32 axis, float angle) => CreateFromAxisAngle(axis, angle);
@@ -458,8 +456,6 @@ public struct Matrix42 : IEquatable<Matrix42>
             new ColorValue(2f * (xz + wy), 2f * (yz - wx), 1f - 2f * (xx + yy), 0f),
             new ColorValue(0f, 0f, 0f, 1f));
     }
-
-    public static Matrix42 rql(Quaternion2 q) => CreateFromQuaternion(q);
 
     public static Matrix42 CreateOrthographicOffCenter(float left, float right, float bottom, float top, float zNear, float zFar)
     {

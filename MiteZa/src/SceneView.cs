@@ -1585,8 +1585,8 @@ internal sealed class SceneView
 		float pitch = -2f * ((float)Math.Atan2(pointY.X, pointY.Y) - (float)Math.Atan2(rotateStartY.X, rotateStartY.Y));
 		Vector2 pointX = SceneLayout().ToSymmetricPoint(x, GetWidth());
 		float yaw = -2f * ((float)Math.Atan2(pointX.Y, pointX.X) - (float)Math.Atan2(rotateStartX.Y, rotateStartX.X));
-		Matrix42 pitchRotation = Matrix42.rql(Quaternion2.FromAxisAngle(rightAxis, pitch));
-		Matrix42 yawRotation = Matrix42.rql(Quaternion2.FromAxisAngle(Vector32.Up2, yaw));
+		Matrix42 pitchRotation = Matrix42.CreateFromQuaternion(Quaternion2.FromAxisAngle(rightAxis, pitch));
+		Matrix42 yawRotation = Matrix42.CreateFromQuaternion(Quaternion2.FromAxisAngle(Vector32.Up2, yaw));
 		// Pitch is applied first about the right axis captured at press, starting from the press
 		// eye. The up vector is then recomputed from that axis, and finally both eye and up are
 		// yawed about world up. This keeps the horizon level. Reversing the order would tilt it.
@@ -2107,7 +2107,7 @@ internal sealed class SceneView
 				}
 				else if (rotation.Length() > 0f)
 				{
-					Matrix42 turn = Matrix42.rql(Quaternion2.FromAxisAngle(rotation, rotation.Length()));
+					Matrix42 turn = Matrix42.CreateFromQuaternion(Quaternion2.FromAxisAngle(rotation, rotation.Length()));
 					Vector32 viewPivot = Vector32.Transform(pivot, PrintSession.GetBaseTransform());
 					Matrix42 toPivot = Matrix42.CreateTranslation(viewPivot);
 					Matrix42 fromPivot = Matrix42.CreateTranslation(-viewPivot);

@@ -68,7 +68,7 @@ internal sealed class SupportCircle : FoldableMesh, IPersistable {
         Tangent = cross.Normalized();
         int segments = 16;
         // Rotation of 2π/16 about the normal; sixteen steps close the ring.
-        Matrix42 rotation = Matrix42.rqh(d, (float)(6.283185307179586 / segments));
+        Matrix42 rotation = Matrix42.CreateFromAxisAngle(d, (float)(6.283185307179586 / segments));
         Rim = new List<Vector32>();
         _batch.Clear();
         Vector32 current = Tangent;
