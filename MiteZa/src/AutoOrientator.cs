@@ -308,7 +308,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     state.IsEnabled = true;
     // Turns the winning normal to face -Z about the model centre, which places that face on the
     // plate.
-    state.Transform = Matrix42.rqj(best.Anchor, new Vector32(0f, 0f, -1f), model.GetBoundingBox().aefc());
+    state.Transform = Matrix42.CreateRotationBetween(best.Anchor, new Vector32(0f, 0f, -1f), model.GetBoundingBox().aefc());
     for (int index = 0; index < mesh.GetVertices().Length; ++index)
     {
       Vector32 vertex = Vector32.Transform(mesh.GetVertices()[index], displayRotation * state.Transform);
@@ -415,7 +415,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     // largest is null and the next line throws.
     PolylineNode largest = groups.OrderByDescending<PolylineNode, float>(group => group.Thickness).FirstOrDefault<PolylineNode>();
     state.IsEnabled = true;
-    state.Transform = Matrix42.rqj(largest.Anchor, new Vector32(0f, 0f, -1f), model.GetBoundingBox().aefc());
+    state.Transform = Matrix42.CreateRotationBetween(largest.Anchor, new Vector32(0f, 0f, -1f), model.GetBoundingBox().aefc());
     for (int index = 0; index < mesh.GetVertices().Length; ++index)
     {
       Vector32 vertex = Vector32.Transform(mesh.GetVertices()[index], displayRotation * state.Transform);

@@ -1391,7 +1391,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
 
     public void ApplyRotation(Vector32 first, Vector32 second, Vector32 third, bool update)
     {
-        ApplyTransformState(Matrix42.rqj(first, second, third));
+        ApplyTransformState(Matrix42.CreateRotationBetween(first, second, third));
     }
 
     /// <summary>
@@ -1401,7 +1401,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     {
         if (x != 0f || y != 0f || z != 0f)
         {
-            ApplyTransformState(Matrix42.rqj(x, y, z, center));
+            ApplyTransformState(Matrix42.CreateRotation(x, y, z, center));
         }
     }
 

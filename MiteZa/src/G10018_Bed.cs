@@ -37,7 +37,7 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
 
         Matrix42 scaling = Matrix42.CreateScale(1, 1, dist, Vector32.None2);
 
-        Matrix42 rotation = Matrix42.rqj(Vector32.Up2, c2 - c1, Vector32.None2);
+        Matrix42 rotation = Matrix42.CreateRotationBetween(Vector32.Up2, c2 - c1, Vector32.None2);
 
         Matrix42 translation = Matrix42.CreateTranslation(c1.X, c1.Y, c1.Z);
 

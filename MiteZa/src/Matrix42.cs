@@ -363,8 +363,6 @@ public struct Matrix42 : IEquatable<Matrix42>
 
     public static Matrix42 Rotation(float x, float y, float z, Vector32 center) => CreateRotation(x, y, z, center);
 
-    public static Matrix42 rqj(float x, float y, float z, Vector32 center) => CreateRotation(x, y, z, center);
-
     /// <summary>Rotation of angle radians about axis (OpenTK Matrix4.CreateFromAxisAngle).</summary>
     public static Matrix42 CreateFromAxisAngle(Vector32 axis, float angle)
     {
@@ -413,10 +411,6 @@ public struct Matrix42 : IEquatable<Matrix42>
     /// <summary>Rotation between two directions; normalize is kept for the callers' signature:
     /// the directions are always brought to unit length.</summary>
     public static Matrix42 CreateRotationBetween(ref Vector32 from, ref Vector32 to, bool normalize) => CreateRotationBetween(from, to);
-
-    public static Matrix42 rqg(ref Vector32 from, ref Vector32 to, bool normalize) => CreateRotationBetween(from, to);
-
-    public static Matrix42 rqj(Vector32 from, Vector32 to, Vector32 center) => CreateRotationBetween(from, to, center);
 
     public static Matrix42 CreateRotation(Vector32 from, Vector32 to, Vector32 center) => CreateRotationBetween(from, to, center);
 

@@ -68,7 +68,7 @@ internal sealed class SpiralMeshBuilder : RenderableMesh {
         Vector32 up = Vector32.Up2;
         // Rotation onto the segment direction comes first, then translation to start, so scaling
         // and length are set in local space.
-        Matrix42 transform = Matrix42.rqg(ref up, ref direction, false) * Matrix42.CreateTranslation(start.VectorX, start.VectorY, start.Amount);
+        Matrix42 transform = Matrix42.CreateRotationBetween(ref up, ref direction, false) * Matrix42.CreateTranslation(start.VectorX, start.VectorY, start.Amount);
         for (j = 0; j < this.Adjacency.Length; j++) {
             // Template z is only 0 or 1; below 0.5 marks the start ring, which keeps its z and
             // gets startScale.
