@@ -435,8 +435,6 @@ public struct Matrix42 : IEquatable<Matrix42>
         return new Matrix42(new ColorValue(Vector32.UnitX - 2f * n.X * n, 0f), new ColorValue(Vector32.UnitY - 2f * n.Y * n, 0f), new ColorValue(Vector32.UnitZ - 2f * n.Z * n, 0f), new ColorValue(2f * Vector32.Dot(center, n) * n, 1f));
     }
 
-    public static Matrix42 rqk(Vector32 center, Vector32 normal) => CreateFromFrame(center, normal);
-
     /// <summary>Rotation by angles in degrees about X, Y, Z, then a translation.</summary>
     public static Matrix42 CreateTransform(float x, float y, float z, Vector32 translation) => CreateRotation(x, y, z) * CreateTranslation(translation);
 
