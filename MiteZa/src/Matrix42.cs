@@ -464,13 +464,9 @@ public struct Matrix42 : IEquatable<Matrix42>
         return m;
     }
 
-    public static Matrix42 rqu(float left, float right, float bottom, float top, float zNear, float zFar) => CreateOrthographicOffCenter(left, right, bottom, top, zNear, zFar);
-
     public static Matrix42 CreateOrthographic(float width, float height, float zNear, float zFar) => CreateOrthographicOffCenter(-width / 2f, width / 2f, -height / 2f, height / 2f, zNear, zFar);
 
     public static Matrix42 Orthographic(float width, float height, float zNear, float zFar) => CreateOrthographic(width, height, zNear, zFar);
-
-    public static Matrix42 rqt(float width, float height, float zNear, float zFar) => CreateOrthographic(width, height, zNear, zFar);
 
     public static Matrix42 CreatePerspectiveFieldOfView(float fovy, float aspect, float zNear, float zFar)
     {
@@ -495,8 +491,6 @@ public struct Matrix42 : IEquatable<Matrix42>
             new ColorValue(0f, 0f, d, 0f));
     }
 
-    public static Matrix42 rqv(float fovy, float aspect, float zNear, float zFar) => CreatePerspectiveFieldOfView(fovy, aspect, zNear, zFar);
-
     /// <summary>View matrix of a camera at eye looking at target (OpenTK Matrix4.LookAt).</summary>
     public static Matrix42 LookAt(Vector32 eye, Vector32 target, Vector32 up)
     {
@@ -511,8 +505,6 @@ public struct Matrix42 : IEquatable<Matrix42>
     }
 
     public static Matrix42 CreateLookAt(Vector32 eye, Vector32 target, Vector32 up) => LookAt(eye, target, up);
-
-    public static Matrix42 rqz(Vector32 eye, Vector32 target, Vector32 up) => LookAt(eye, target, up);
 
     private static Matrix42 About(Matrix42 m, Vector32 center) => CreateTranslation(-center) * m * CreateTranslation(center);
 

@@ -649,8 +649,8 @@ internal sealed class SceneView
 			// World units per pixel, used by PanOrtho to turn pixel drags into world moves. For
 			// example, an extent of 300 over 600 px gives 0.5.
 			PrintSession.SliceHeight = num2 / (float)GetWidth();
-			PrintSession.SetAuxTransform(Matrix42.rqt(num2, num3, nearPlane, farPlane));
-			PrintSession.SetBaseTransform(Matrix42.rqz(PrintSession.SliceTop, PrintSession.MinPoint, PrintSession.SliceBottom));
+			PrintSession.SetAuxTransform(Matrix42.CreateOrthographic(num2, num3, nearPlane, farPlane));
+			PrintSession.SetBaseTransform(Matrix42.LookAt(PrintSession.SliceTop, PrintSession.MinPoint, PrintSession.SliceBottom));
 		}
 		else
 		{
@@ -660,7 +660,7 @@ internal sealed class SceneView
 				farPlane = 50000f;
 				// The perspective field of view is π/5 (36°). The near plane at 1 keeps depth
 				// precision usable up to the 50000 far plane.
-				PrintSession.SetAuxTransform(Matrix42.rqv((float)Math.PI / 5f, num, nearPlane, farPlane));
+				PrintSession.SetAuxTransform(Matrix42.CreatePerspectiveFieldOfView((float)Math.PI / 5f, num, nearPlane, farPlane));
 			}
 			else
 			{
@@ -670,10 +670,10 @@ internal sealed class SceneView
 				float num6 = 0f;
 				nearPlane = -25000f;
 				farPlane = 25000f;
-				PrintSession.SetAuxTransform(Matrix42.rqu(num4 / -2f, num4 / 2f, num5 / -2f + num6, num5 / 2f + num6, nearPlane, farPlane));
+				PrintSession.SetAuxTransform(Matrix42.CreateOrthographicOffCenter(num4 / -2f, num4 / 2f, num5 / -2f + num6, num5 / 2f + num6, nearPlane, farPlane));
 			}
 			PrintSession.SliceBottom.Normalize();
-			PrintSession.SetBaseTransform(Matrix42.rqz(PrintSession.SliceTop, PrintSession.MinPoint, PrintSession.SliceBottom));
+			PrintSession.SetBaseTransform(Matrix42.LookAt(PrintSession.SliceTop, PrintSession.MinPoint, PrintSession.SliceBottom));
 		}
 		// The slider is null until the first frame builds overlays. Slice markers are then left as
 		// they are.
@@ -1002,7 +1002,7 @@ internal sealed class SceneView
 	public void DrawColoredPlane(SKColor a, int d, int o, float zOffset)
 	{
 		PrintSession.SaveTransforms();
-		PrintSession.SetAuxTransform(Matrix42.rqu(0f, d, 0f, o, -1000f, 1000f));
+		PrintSession.SetAuxTransform(Matrix42.CreateOrthographicOffCenter(0f, d, 0f, o, -1000f, 1000f));
 		planeRenderer.Draw(d, o, d / 2, o / 2, zOffset, SkiaHelpers.ToHsla(a), DrawLayer.Overlay);
 		PrintSession.RestoreTransforms();
 	}
@@ -1098,7 +1098,7 @@ internal sealed class SceneView
 		PrintSession.SaveTransforms();
 		// A pixel-space orthographic projection with depth testing off. Each call must be paired
 		// with FinishFrame, which restores transforms and depth testing.
-		PrintSession.SetAuxTransform(Matrix42.rqu(0f, ssizeX, 0f, ssizeY, -1f, 1f));
+		PrintSession.SetAuxTransform(Matrix42.CreateOrthographicOffCenter(0f, ssizeX, 0f, ssizeY, -1f, 1f));
 	}
 
 	public void DrawBitmap(int ssizeX, int ssizeY, Vector2 b, SKBitmap sKBitmap)

@@ -67,7 +67,7 @@ internal sealed class ViewCubeController
             // Orthographic extent 0.0175 times 150 gives 2.625 units, enough to hold the unit cube
             // and the 1.5-long axes.
             orthoScale = 0.0175f;
-            PrintSession.SetAuxTransform(Matrix42.rqt(
+            PrintSession.SetAuxTransform(Matrix42.CreateOrthographic(
                 orthoScale * cubeSize,
                 orthoScale * cubeSize,
                 -100f,
@@ -78,7 +78,7 @@ internal sealed class ViewCubeController
             // The perspective branch pulls the camera back another half unit to keep the cube
             // inside the 45 degree field of view.
             distance -= 0.5f;
-            PrintSession.SetAuxTransform(Matrix42.rqv(0.7853982f, 1f, 0.1f, 10f));
+            PrintSession.SetAuxTransform(Matrix42.CreatePerspectiveFieldOfView(0.7853982f, 1f, 0.1f, 10f));
         }
 
         PrintSession.SetBaseTransform(new Matrix42(new Category2(baseTransform)) *
