@@ -3,10 +3,7 @@ using System.Runtime.InteropServices;
 
 /// <summary>
 /// 4x4 float matrix in OpenTK Matrix4 layout and convention: four rows in sequence (64 bytes),
-/// row vectors (v * M), translation in Row3, products apply left to right. The scrambled names
-/// follow Matrix4's declaration order: fields rnt Identity, rnu Zero, rnv-rny Row0-Row3; getters
-/// roi..rpc M11..M33; rpt static Invert, rpx Inverted; rqc/rqd/rqe ExtractTranslation/Scale/
-/// Rotation; rqg..rqz the Create* family.
+/// row vectors (v * M), translation in Row3, products apply left to right.
 /// </summary>
 [Serializable]
 [StructLayout(LayoutKind.Sequential)]
