@@ -191,7 +191,7 @@ internal sealed class DefaultValueProvider : ISettingsReader
     {
         TypeRegistry.DecrementDepth();
         TypeRegistry.adsc.Add(StringPool.GetString(313731538));
-        return Category2.gxy;
+        return Category2.Identity;
     }
 
     public Matrix42 GetTransform()

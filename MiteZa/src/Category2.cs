@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 /// <summary>
 /// 3x3 float matrix in OpenTK Matrix3 layout (three rows in sequence, 36 bytes), row vectors.
-/// gyh..gyx are the element getters M11..M33, gzo CreateFromQuaternion, gxy the Identity constant.
+/// gyh..gyx are the element getters M11..M33.
 /// </summary>
 [Serializable]
 [StructLayout(LayoutKind.Sequential)]
@@ -36,8 +36,6 @@ public struct Category2 : IEquatable<Category2>
     }
 
     public static readonly Category2 Identity = new Category2(Vector32.UnitX, Vector32.UnitY, Vector32.UnitZ);
-
-    public static readonly Category2 gxy = Identity;
 
     public Vector32 AxisX => Row0;
 
@@ -83,8 +81,6 @@ public struct Category2 : IEquatable<Category2>
     public float gyx() => Row2.Z;
 
     public static Category2 CreateFromQuaternion(Quaternion2 q) => new Category2(Matrix42.CreateFromQuaternion(q));
-
-    public static Category2 gzo(Quaternion2 q) => CreateFromQuaternion(q);
 
     public static bool operator ==(Category2 left, Category2 right) => left.Row0 == right.Row0 && left.Row1 == right.Row1 && left.Row2 == right.Row2;
 

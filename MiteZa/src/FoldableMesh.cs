@@ -1780,7 +1780,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
 
     public virtual Category2 CreateRenderHandle()
     {
-        return Category2.gzo(transform.ExtractRotation(true));
+        return Category2.CreateFromQuaternion(transform.ExtractRotation(true));
     }
 
     public virtual void DrawEdges()
