@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 
 /// <summary>
 /// 3x3 float matrix in OpenTK Matrix3 layout (three rows in sequence, 36 bytes), row vectors.
-/// gyh..gyx are the element getters M11..M33.
 /// </summary>
 [Serializable]
 [StructLayout(LayoutKind.Sequential)]
@@ -70,15 +69,15 @@ public struct Category2 : IEquatable<Category2>
 
     public float GetTrace() => Row0.X + Row1.Y + Row2.Z;
 
-    public float gyh() => Row0.X;
-    public float gyj() => Row0.Y;
-    public float gyl() => Row0.Z;
-    public float gyn() => Row1.X;
-    public float gyp() => Row1.Y;
-    public float gyr() => Row1.Z;
-    public float gyt() => Row2.X;
-    public float gyv() => Row2.Y;
-    public float gyx() => Row2.Z;
+    public float M11() => Row0.X;
+    public float M12() => Row0.Y;
+    public float M13() => Row0.Z;
+    public float M21() => Row1.X;
+    public float M22() => Row1.Y;
+    public float M23() => Row1.Z;
+    public float M31() => Row2.X;
+    public float M32() => Row2.Y;
+    public float M33() => Row2.Z;
 
     public static Category2 CreateFromQuaternion(Quaternion2 q) => new Category2(Matrix42.CreateFromQuaternion(q));
 

@@ -19,6 +19,6 @@ internal sealed class ParameterSender : LabelledItem
         GlApi api = AppBootstrap.GetDeviceService();
         // Sends the nine matrix values in the order the Category2 accessors are listed, with
         // transpose passed through unchanged.
-        api.GlUniformMatrix3(this.Index, transpose, matrix.gyh(), matrix.gyj(), matrix.gyl(), matrix.gyn(), matrix.gyp(), matrix.gyr(), matrix.gyt(), matrix.gyv(), matrix.gyx());
+        api.GlUniformMatrix3(this.Index, transpose, matrix.M11(), matrix.M12(), matrix.M13(), matrix.M21(), matrix.M22(), matrix.M23(), matrix.M31(), matrix.M32(), matrix.M33());
     }
 }
