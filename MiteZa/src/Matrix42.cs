@@ -426,7 +426,7 @@ public struct Matrix42 : IEquatable<Matrix42>
     }
 
     /// <summary>Mirror across the plane through center with the given normal (its callers copy across a plane and Refold turns the mirrored winding back).</summary>
-    public static Matrix42 CreateFromFrame(Vector32 center, Vector32 normal)
+    public static Matrix42 CreateReflection(Vector32 center, Vector32 normal)
     {
         Vector32 n = normal.Normalized();
         return new Matrix42(new ColorValue(Vector32.UnitX - 2f * n.X * n, 0f), new ColorValue(Vector32.UnitY - 2f * n.Y * n, 0f), new ColorValue(Vector32.UnitZ - 2f * n.Z * n, 0f), new ColorValue(2f * Vector32.Dot(center, n) * n, 1f));

@@ -156,7 +156,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
         }
         // The copy transform comes from two vertices of the circle; RefreshState builds the same
         // transform for its preview.
-        Matrix42 transform = Matrix42.CreateFromFrame(circle.GetWorldVertexAt(circle.Center), circle.GetTransformedVertex(circle.Normal));
+        Matrix42 transform = Matrix42.CreateReflection(circle.GetWorldVertexAt(circle.Center), circle.GetTransformedVertex(circle.Normal));
         SelectionHelper.ShowBusy();
         SceneItemGroup group = new SceneItemGroup(ActiveView, null, null, null, false);
         // Copies go into a new group that is added to the document in one call, then the view is
@@ -202,7 +202,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
                 SupportCircle circle = AppBootstrap.GetMainForm().lwf.aigr;
                 secondaryControl.SetIsVisible(true);
                 caption.SetTitle(string.Empty);
-                Matrix42 transform = Matrix42.CreateFromFrame(circle.GetWorldVertexAt(circle.Center), circle.GetTransformedVertex(circle.Normal));
+                Matrix42 transform = Matrix42.CreateReflection(circle.GetWorldVertexAt(circle.Center), circle.GetTransformedVertex(circle.Normal));
                 // This preview copy writes into the main form's own buffers, not into a document
                 // group.
                 ActiveView?.CopySelection(ref transform, copyOption.__ne074c53568eaede92b955960(), AppBootstrap.GetMainForm().lwf.previewVisuals, AppBootstrap.GetMainForm().lwf.previewTexts, AppBootstrap.GetMainForm().lwf.previewElements);

@@ -666,7 +666,7 @@ internal sealed class SupportEditor : ComponentBase
                 }
                 // The plane preview places the support's first mesh at the circle centre, oriented
                 // along the circle normal vertex.
-                Matrix42 transform = Matrix42.CreateFromFrame(circle.GetWorldVertexAt(circle.Center), circle.GetTransformedVertex(circle.Normal));
+                Matrix42 transform = Matrix42.CreateReflection(circle.GetWorldVertexAt(circle.Center), circle.GetTransformedVertex(circle.Normal));
                 AppBootstrap.GetMainForm().SceneView.AddBillboard(supports[0].GetChildren().First<FoldableMesh>(), transform, new SKColor?(baseColor), lineWidth);
             }
         }
@@ -973,7 +973,7 @@ internal sealed class SupportEditor : ComponentBase
         // child.
         BasicMeshSupport copy = (BasicMeshSupport)supports[0].Clone();
         SupportCircle circle = AppBootstrap.GetMainForm().SceneView.ActiveSupportCircle;
-        Matrix42 transform = Matrix42.CreateFromFrame(circle.GetWorldVertexAt(circle.Center), circle.GetTransformedVertex(circle.Normal));
+        Matrix42 transform = Matrix42.CreateReflection(circle.GetWorldVertexAt(circle.Center), circle.GetTransformedVertex(circle.Normal));
         copy.GetChildren().First<FoldableMesh>().ApplyTransformState(transform);
         copy.GetChildren().First<FoldableMesh>().Refold();
         ElementBinding binding = new ElementBinding(model, copy);
