@@ -268,7 +268,7 @@ internal abstract class ActionCommandBase
         AppBootstrap.GetMainForm()?.lyh(false);
         if (!string.IsNullOrEmpty(text))
         {
-            AppBootstrap.GetMainForm().lwf.ShowNotice(text);
+            AppBootstrap.GetMainForm().Canvas.ShowNotice(text);
         }
 
         // All five subscriptions share this tool's id so Deactivate can drop them together in one
@@ -313,7 +313,7 @@ internal abstract class ActionCommandBase
 
         AppBootstrap.GetMainForm()?.lyh(true);
         // Unlike Activate, these calls run whether or not a title was shown.
-        AppBootstrap.GetMainForm().lwf.HideNotice();
+        AppBootstrap.GetMainForm().Canvas.HideNotice();
         // Subclass cleanup runs last, after shared session state has been restored.
         OnUnloaded();
     }

@@ -51,7 +51,7 @@ internal sealed partial class AddHoleTool
         }
         float diameter = PrintSession.GetCurrentSupportProfile().DrainageHoleSettings.DiameterOutside;
         GetHoleAxis(segment.Source, segment.Start, segment.End, diameter, out Vector32 outside, out Vector32 inside);
-        AppBootstrap.GetMainForm().lwf.AddLabelAt(outside, inside, PrintSession.GetAppSettings().NodeColor, 2f);
+        AppBootstrap.GetMainForm().Canvas.AddLabelAt(outside, inside, PrintSession.GetAppSettings().NodeColor, 2f);
     }
 
     /// <summary>

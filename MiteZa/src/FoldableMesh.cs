@@ -1756,9 +1756,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             {
                 return false;
             }
-            return HasFlag(AppBootstrap.GetMainForm().lwf.aifg);
+            return HasFlag(AppBootstrap.GetMainForm().Canvas.aifg);
         }
-        return HasFlag(AppBootstrap.GetMainForm().lwf.aifg);
+        return HasFlag(AppBootstrap.GetMainForm().Canvas.aifg);
     }
 
     /// <summary>
@@ -1950,7 +1950,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             IEnumerable<SupportPoint> enabled = points.Where(p => p.IsEnabled);
             // More than 500 enabled tips, when that option holds, are skipped entirely to keep
             // drawing responsive.
-            if (enabled.Count() > 500 && AppBootstrap.GetMainForm().lwf.IsAnimating())
+            if (enabled.Count() > 500 && AppBootstrap.GetMainForm().Canvas.IsAnimating())
             {
                 return;
             }

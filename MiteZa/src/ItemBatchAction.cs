@@ -42,10 +42,10 @@ internal sealed class ItemBatchAction : ActionCommandBase
     {
         // If items already exist and the new one belongs to a different model than the first, the
         // screen types are re-registered before recording.
-        if (AppBootstrap.GetMainForm().lwf.aige.GetCount() > 0
-            && !ReferenceEquals(e.model, AppBootstrap.GetMainForm().lwf.aige.Items.First().Owner))
+        if (AppBootstrap.GetMainForm().Canvas.aige.GetCount() > 0
+            && !ReferenceEquals(e.model, AppBootstrap.GetMainForm().Canvas.aige.Items.First().Owner))
         {
-            AppBootstrap.GetMainForm().lwf.RegisterScreenTypes();
+            AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
         }
 
         PrintSession.ActiveDocument.RecordAction(
@@ -69,10 +69,10 @@ internal sealed class ItemBatchAction : ActionCommandBase
     /// </summary>
     private void OnGroupChanged(GroupChangedEventArgs e)
     {
-        if (AppBootstrap.GetMainForm().lwf.aige.GetCount() > 0
-            && !ReferenceEquals(AppBootstrap.GetMainForm().lwf.aige.Items.First().Owner, e.model))
+        if (AppBootstrap.GetMainForm().Canvas.aige.GetCount() > 0
+            && !ReferenceEquals(AppBootstrap.GetMainForm().Canvas.aige.Items.First().Owner, e.model))
         {
-            AppBootstrap.GetMainForm().lwf.RegisterScreenTypes();
+            AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
         }
 
         PrintSession.ActiveDocument.RecordAction(
@@ -94,10 +94,10 @@ internal sealed class ItemBatchAction : ActionCommandBase
     /// </summary>
     private void OnLinkedEditRequest(LinkedEditRequest e)
     {
-        if (AppBootstrap.GetMainForm().lwf.aige.GetCount() > 0
-            && !ReferenceEquals(AppBootstrap.GetMainForm().lwf.aige.Items.First().Owner, e.Model))
+        if (AppBootstrap.GetMainForm().Canvas.aige.GetCount() > 0
+            && !ReferenceEquals(AppBootstrap.GetMainForm().Canvas.aige.Items.First().Owner, e.Model))
         {
-            AppBootstrap.GetMainForm().lwf.RegisterScreenTypes();
+            AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
         }
 
         PrintSession.ActiveDocument.RecordAction(
@@ -112,19 +112,19 @@ internal sealed class ItemBatchAction : ActionCommandBase
     {
         // Equality rather than greater-or-equal, so it fires once exactly when the count lands on
         // BatchSize, e.g. the third item with BatchSize 3.
-        if (BatchSize > 0 && AppBootstrap.GetMainForm().lwf.aige.GetCount() == BatchSize)
+        if (BatchSize > 0 && AppBootstrap.GetMainForm().Canvas.aige.GetCount() == BatchSize)
         {
             GetOnEnter()?.Invoke();
-            AppBootstrap.GetMainForm().lwf.RegisterScreenTypes();
+            AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
         }
     }
 
     public override void __n73debcef49708db6003656fa()
     {
         GetOnEnter()?.Invoke();
-        AppBootstrap.GetMainForm().lwf.RegisterScreenTypes();
+        AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
         // Unlike CheckBatchComplete, this path also resets the scene after re-registering.
-        AppBootstrap.GetMainForm().lwf.ResetScene();
+        AppBootstrap.GetMainForm().Canvas.ResetScene();
     }
 
     public override void Activate()
@@ -141,11 +141,11 @@ internal sealed class ItemBatchAction : ActionCommandBase
         // scale; nothing happens on an empty collection.
         MessageBus.GetInstance().Subscribe<eu>(args =>
         {
-            if (AppBootstrap.GetMainForm().lwf.aige.GetCount() == 0)
+            if (AppBootstrap.GetMainForm().Canvas.aige.GetCount() == 0)
                 return;
 
             float scale = AppBootstrap.GetMainForm().GetToolScale();
-            foreach (PickablePanel panel in AppBootstrap.GetMainForm().lwf.aige.Items)
+            foreach (PickablePanel panel in AppBootstrap.GetMainForm().Canvas.aige.Items)
             {
                 panel.SetScale(scale);
             }

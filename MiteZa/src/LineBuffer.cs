@@ -88,14 +88,14 @@ internal sealed class LineBuffer : RenderItem
     {
         // Both static helpers draw through the one shared instance, placed with
         // Matrix42.CreateTranslation(position).
-        LineBuffer target = AppBootstrap.GetMainForm().lwf.pointBuffer;
+        LineBuffer target = AppBootstrap.GetMainForm().Canvas.pointBuffer;
         Matrix42 matrix = Matrix42.CreateTranslation(position);
         target.ApplyScaled(matrix, color, scale);
     }
 
     public static void ApplyModeToShared(Vector32 position, uint selectionId)
     {
-        LineBuffer target = AppBootstrap.GetMainForm().lwf.pointBuffer;
+        LineBuffer target = AppBootstrap.GetMainForm().Canvas.pointBuffer;
         Matrix42 matrix = Matrix42.CreateTranslation(position);
         target.ApplyMode(matrix, selectionId);
     }

@@ -848,7 +848,7 @@ public sealed partial class MainForm : Form, IEditorHost
         {
             MiteZa.fcode.ui.SiApp.SiGetEventData val = new MiteZa.fcode.ui.SiApp.SiGetEventData();
             MiteZa.fcode.ui.SiApp.SiGetEventWinInit(val, msg.Msg, msg.WParam, msg.LParam);
-            AppBootstrap.GetMainForm()?.lwf?.OnSpaceMouseEvent(val);
+            AppBootstrap.GetMainForm()?.Canvas?.OnSpaceMouseEvent(val);
         }
 
         base.WndProc(ref msg);

@@ -18,7 +18,6 @@ internal sealed class MainPresenter
     private IEditorHost guiBridge;
     public SceneView Canvas;
     public SceneView Viewport => Canvas;
-    public SceneView lwf => Canvas;
     public SceneView SceneView => Canvas;
     public SceneView Workspace => Canvas;
     public SceneView sceneView => Canvas;

@@ -52,8 +52,8 @@ internal sealed class OrientToFaceTool : DocumentBase
         Vector32 position = mesh.Start;
         // For the picked segment, End holds the face normal, not an end point.
         Vector32 normal = mesh.End;
-        AppBootstrap.GetMainForm().lwf.AddLabelAt(position, position + normal * num, PrintSession.GetAppSettings().NodeColor, 2f);
-        AppBootstrap.GetMainForm().lwf.SetGridOverlay(BuildOverlayRenderer.BuildArrow(position, position + normal * num, PrintSession.GetAppSettings().NodeColor));
+        AppBootstrap.GetMainForm().Canvas.AddLabelAt(position, position + normal * num, PrintSession.GetAppSettings().NodeColor, 2f);
+        AppBootstrap.GetMainForm().Canvas.SetGridOverlay(BuildOverlayRenderer.BuildArrow(position, position + normal * num, PrintSession.GetAppSettings().NodeColor));
     }
 
     public void OnDeactivated()

@@ -122,7 +122,7 @@ internal sealed class PixelGridPreview : BaseGlTexture
 		// label's own frame.
 		transform = Matrix42.CreateTranslation(0f, num, 0f) * Matrix42.CreateRotationZ(rotation * MathUtil.DegToRad) * Matrix42.CreateTranslation(position.X, position.Y, position.Z);
 		Bind(true);
-		AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(left * transform);
+		AppBootstrap.GetMainForm().Canvas.planeRenderer.Draw(left * transform);
 		Unbind();
 	}
 }

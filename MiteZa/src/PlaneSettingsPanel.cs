@@ -143,7 +143,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
 
     protected override void OnSecondaryChanged(object sender, EventArgs e)
     {
-        SupportCircle circle = AppBootstrap.GetMainForm().lwf.aigr;
+        SupportCircle circle = AppBootstrap.GetMainForm().Canvas.aigr;
         // A copy needs both the support circle and its inner value, plus a pinned view; without
         // them it leaves the scene unchanged.
         if (circle == null || circle.Model == null)
@@ -196,23 +196,23 @@ internal sealed class PlaneSettingsPanel : ComponentBase
             normalXInput.SetIsVisible(directionGroup.GetSelectedEnum() == PlaneDirection.Custom);
             normalYInput.SetIsVisible(directionGroup.GetSelectedEnum() == PlaneDirection.Custom);
             normalZInput.SetIsVisible(directionGroup.GetSelectedEnum() == PlaneDirection.Custom);
-            AppBootstrap.GetMainForm().lwf.aili(false);
-            if (AppBootstrap.GetMainForm().lwf.aigr != null & hasSelection)
+            AppBootstrap.GetMainForm().Canvas.aili(false);
+            if (AppBootstrap.GetMainForm().Canvas.aigr != null & hasSelection)
             {
-                SupportCircle circle = AppBootstrap.GetMainForm().lwf.aigr;
+                SupportCircle circle = AppBootstrap.GetMainForm().Canvas.aigr;
                 secondaryControl.SetIsVisible(true);
                 caption.SetTitle(string.Empty);
                 Matrix42 transform = Matrix42.CreateReflection(circle.GetWorldVertexAt(circle.Center), circle.GetTransformedVertex(circle.Normal));
                 // This preview copy writes into the main form's own buffers, not into a document
                 // group.
-                ActiveView?.CopySelection(ref transform, copyOption.__ne074c53568eaede92b955960(), AppBootstrap.GetMainForm().lwf.previewVisuals, AppBootstrap.GetMainForm().lwf.previewTexts, AppBootstrap.GetMainForm().lwf.previewElements);
+                ActiveView?.CopySelection(ref transform, copyOption.__ne074c53568eaede92b955960(), AppBootstrap.GetMainForm().Canvas.previewVisuals, AppBootstrap.GetMainForm().Canvas.previewTexts, AppBootstrap.GetMainForm().Canvas.previewElements);
             }
             else
             {
                 secondaryControl.SetIsVisible(false);
                 // The caption explains why no copy is available: no circle, or no pinned
                 // selection.
-                if (AppBootstrap.GetMainForm().lwf.aigr == null)
+                if (AppBootstrap.GetMainForm().Canvas.aigr == null)
                 {
                     caption.SetTitle(ResourceStrings.GetText268());
                 }
@@ -290,7 +290,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
         base.Dispose();
         ClearActiveView();
         // Passes true here, where RefreshState always passes false, when the panel is closed.
-        AppBootstrap.GetMainForm().lwf.aili(true);
+        AppBootstrap.GetMainForm().Canvas.aili(true);
         MessageBus.GetInstance().Publish(new ToggleOptions());
     }
 

@@ -39,7 +39,7 @@ internal sealed class PointProbeTool : ActionCommandBase {
     // Rebuilds the cursor bitmap so that it matches the new radius.
     AppBootstrap.GetMainForm().lyb(popupSelectAll.Bitmap);
 
-    AppBootstrap.GetMainForm().lwf.aiid(HoverState.Down);
+    AppBootstrap.GetMainForm().Canvas.aiid(HoverState.Down);
 
     MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, false, false, true));
   }
@@ -63,14 +63,14 @@ internal sealed class PointProbeTool : ActionCommandBase {
     if (GetPrimaryHits() == null) return;
 
     // The search uses half of searchRadius.
-    var hObjectIds = AppBootstrap.GetMainForm().lwf.PickBuffer().GatherPixelsInRadius(x, z, searchRadius / 2, hitThrottle, true);
+    var hObjectIds = AppBootstrap.GetMainForm().Canvas.PickBuffer().GatherPixelsInRadius(x, z, searchRadius / 2, hitThrottle, true);
 
     if (hObjectIds.Count <= 0) return;
     var locker1 = new List<Triangle2>();
     var locker2 = new List<int>();
 
     StlModel fi = null;
-    var range = AppBootstrap.GetMainForm().lwf.UpdatePickRay(new SKPointI(x, y), null, null);
+    var range = AppBootstrap.GetMainForm().Canvas.UpdatePickRay(new SKPointI(x, y), null, null);
 
     foreach (var tmpObjectId in hObjectIds) {
       fi = PrintSession.Models.FirstOrDefault(a => a.ContainsLayer(tmpObjectId));
@@ -107,7 +107,7 @@ internal sealed class PointProbeTool : ActionCommandBase {
 
     // Handlers are registered under this tool's id.
     MessageBus.GetInstance().Subscribe<ItemBinding>((ItemBinding a) => {
-      SetSecondaryHits(AppBootstrap.GetMainForm().lwf.aigd.GetItems().ToList());
+      SetSecondaryHits(AppBootstrap.GetMainForm().Canvas.aigd.GetItems().ToList());
       SetPrimaryHits(new List<Triangle2>());
       hitThrottle.ResetAllEntries();
     }, GetId());
@@ -117,14 +117,14 @@ internal sealed class PointProbeTool : ActionCommandBase {
     MessageBus.GetInstance().Subscribe<IndexHolder>(Z_AxisChange, GetId());
 
     SetSearchRadius(searchRadius);
-    AppBootstrap.GetMainForm().lwf.aiid(HoverState.Down);
+    AppBootstrap.GetMainForm().Canvas.aiid(HoverState.Down);
   }
 
   public override void Deactivate(bool bCallBefore) {
     base.Deactivate(bCallBefore);
 
     AppBootstrap.GetMainForm().lyb(null);
-    AppBootstrap.GetMainForm().lwf.aiid(HoverState.Down);
+    AppBootstrap.GetMainForm().Canvas.aiid(HoverState.Down);
 
     GetOnExit()?.Invoke();
   }

@@ -607,8 +607,8 @@ internal sealed class SceneView
 		PrintSession.ScaleY = 1f;
 		// Aspect comes from the main form's view, not this instance, and a zero height would give
 		// an infinite ratio.
-		float num = (float)AppBootstrap.GetMainForm().lwf.GetWidth();
-		float num2 = AppBootstrap.GetMainForm().lwf.GetHeight();
+		float num = (float)AppBootstrap.GetMainForm().Canvas.GetWidth();
+		float num2 = AppBootstrap.GetMainForm().Canvas.GetHeight();
 		float num3 = num / num2;
 		// Camera distance is chosen so the bed (×1.5 margin) fits horizontally, unless the height
 		// would not fit. For example, a machine of 200 × 200 × 300 at aspect 1.6 gives 300 wide;
@@ -1109,7 +1109,7 @@ internal sealed class SceneView
 		// The position is rounded to whole pixels to keep bitmap text sharp.
 		b.X = (float)Math.Round(b.X, 0);
 		b.Y = (float)Math.Round(b.Y, 0);
-		AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(sKBitmap.Width, sKBitmap.Height, b.X, b.Y, 0.9f);
+		AppBootstrap.GetMainForm().Canvas.planeRenderer.Draw(sKBitmap.Width, sKBitmap.Height, b.X, b.Y, 0.9f);
 		texture.Unbind();
 		FinishFrame();
 		// The temporary texture is released right after drawing. It is created anew on every call.
@@ -1929,16 +1929,16 @@ internal sealed class SceneView
 
 	public void AddPreview(ItemBuffer a)
 	{
-		AppBootstrap.GetMainForm().lwf.previewVisuals.AddRange(a.pendingEdges);
-		AppBootstrap.GetMainForm().lwf.previewTexts.AddRange(a.pendingNodes);
-		AppBootstrap.GetMainForm().lwf.previewElements.AddRange(a.pendingGroups);
+		AppBootstrap.GetMainForm().Canvas.previewVisuals.AddRange(a.pendingEdges);
+		AppBootstrap.GetMainForm().Canvas.previewTexts.AddRange(a.pendingNodes);
+		AppBootstrap.GetMainForm().Canvas.previewElements.AddRange(a.pendingGroups);
 	}
 
 	public void AddNodes(ItemBuffer a)
 	{
-		AppBootstrap.GetMainForm().lwf.supportNodes.AddRange(a.pendingEdges);
-		AppBootstrap.GetMainForm().lwf.supportBeams.AddRange(a.pendingNodes);
-		AppBootstrap.GetMainForm().lwf.supportElements.AddRange(a.pendingGroups);
+		AppBootstrap.GetMainForm().Canvas.supportNodes.AddRange(a.pendingEdges);
+		AppBootstrap.GetMainForm().Canvas.supportBeams.AddRange(a.pendingNodes);
+		AppBootstrap.GetMainForm().Canvas.supportElements.AddRange(a.pendingGroups);
 	}
 
 	public void RegisterViewTypes()

@@ -25,10 +25,10 @@ sealed class ToolbarCommand : ActionCommandBase
     // only selects.
     if (groupIndex > 0)
     {
-      if (AppBootstrap.GetMainForm().lwf.aige.GetCount() == groupIndex)
+      if (AppBootstrap.GetMainForm().Canvas.aige.GetCount() == groupIndex)
       {
         GetOnEnter()?.Invoke();
-        AppBootstrap.GetMainForm().lwf.RegisterScreenTypes();
+        AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
       }
     }
   }
@@ -36,8 +36,8 @@ sealed class ToolbarCommand : ActionCommandBase
   public override void __n73debcef49708db6003656fa()
   {
     GetOnEnter()?.Invoke();
-    AppBootstrap.GetMainForm().lwf.RegisterScreenTypes();
-    AppBootstrap.GetMainForm().lwf.ResetScene();
+    AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
+    AppBootstrap.GetMainForm().Canvas.ResetScene();
   }
 
   public override void Activate()

@@ -102,7 +102,7 @@ internal sealed class ViewCubeController
                 - PrintSession.MinPoint.Z > 0f)
             {
                 ShadowSprite.Bind(true);
-                AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(Matrix42.CreateScale(1.4f) * Matrix42.CreateTranslation(0f, 0f, -0.6f));
+                AppBootstrap.GetMainForm().Canvas.planeRenderer.Draw(Matrix42.CreateScale(1.4f) * Matrix42.CreateTranslation(0f, 0f, -0.6f));
                 ShadowSprite.Unbind();
             }
 
@@ -150,18 +150,18 @@ internal sealed class ViewCubeController
             Matrix42 transform = Matrix42.CreateScale(icon, icon, 1f) * Matrix42.CreateTranslation(x, y, z);
             // Id 39 matches compassId, so a click here goes to the compass branch of
             // OnFaceClicked.
-            AppBootstrap.GetMainForm().lwf.planeRenderer.DrawSelected(transform, 39u);
+            AppBootstrap.GetMainForm().Canvas.planeRenderer.DrawSelected(transform, 39u);
         }
         else if (PrintSession.SupportMode == ViewMode2.Normal)
         {
             CubeSprite.Bind(true);
-            AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(icon, icon, x, y, z);
+            AppBootstrap.GetMainForm().Canvas.planeRenderer.Draw(icon, icon, x, y, z);
             CubeSprite.Unbind();
         }
         else
         {
             CompassSprite.Bind(true);
-            AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(icon, icon, x, y, z);
+            AppBootstrap.GetMainForm().Canvas.planeRenderer.Draw(icon, icon, x, y, z);
             CompassSprite.Unbind();
         }
 
@@ -256,7 +256,7 @@ internal sealed class ViewCubeController
                 * Matrix42.CreateRotationZ(angle)
                 * Matrix42.CreateTranslation(position.X, position.Y, position.Z);
             sprite.Bind(true);
-            AppBootstrap.GetMainForm().lwf.planeRenderer.Draw(transform);
+            AppBootstrap.GetMainForm().Canvas.planeRenderer.Draw(transform);
             sprite.Unbind();
         }
     }
@@ -310,7 +310,7 @@ internal sealed class ViewCubeController
         {
             ToolbarCommands.IsometricView.ApplyViewSettings(null, null);
         }
-        AppBootstrap.GetMainForm().lwf.RotateToAxis(direction);
+        AppBootstrap.GetMainForm().Canvas.RotateToAxis(direction);
     }
 
     private void CreateFaces()

@@ -350,10 +350,10 @@ internal sealed class ImageEditorPage : ProgressDialogBase
             PaintToolController tool = new PaintToolController(DeviceRole.Secondary, OnPaintToolCancelled, () =>
             {
                 this.selectionApplied = true;
-                this.faceSelectionList.SetItems(System.Linq.Enumerable.ToList(AppBootstrap.GetMainForm().lwf.aigd.afti()));
+                this.faceSelectionList.SetItems(System.Linq.Enumerable.ToList(AppBootstrap.GetMainForm().Canvas.aigd.afti()));
                 if (this.faceSelectionList.GetItems().Count > 0)
                 {
-                    AppBootstrap.GetMainForm().lwf.aikt(AppBootstrap.GetMainForm().lwf.aigd.afti());
+                    AppBootstrap.GetMainForm().Canvas.aikt(AppBootstrap.GetMainForm().Canvas.aigd.afti());
                     // IsSelectedModel indexes the first list item, so it is only used inside the
                     // Count > 0 branch.
                     MiteZa.objects.StlModel model = System.Linq.Enumerable.FirstOrDefault(PrintSession.Models, IsSelectedModel);
@@ -366,7 +366,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
                 {
                     ActiveFilter = null;
                 }
-                AppBootstrap.GetMainForm().lwf.aile();
+                AppBootstrap.GetMainForm().Canvas.aile();
                 PrintSession.ResetActiveTool();
                 this.faceSelectionList.SetIsReadOnly(false);
                 this.__nb8dcbcb8c8c1afef1327b272();
@@ -379,9 +379,9 @@ internal sealed class ImageEditorPage : ProgressDialogBase
             if (PrintSession.SetActiveTool(tool, false))
             {
                 this.faceSelectionList.SetIsReadOnly(true);
-                this.previousSelection = System.Linq.Enumerable.ToList(AppBootstrap.GetMainForm().lwf.GetSelectionOutline());
-                AppBootstrap.GetMainForm().lwf.aiku();
-                AppBootstrap.GetMainForm().lwf.aigd.aftk(this.previousSelection, true);
+                this.previousSelection = System.Linq.Enumerable.ToList(AppBootstrap.GetMainForm().Canvas.GetSelectionOutline());
+                AppBootstrap.GetMainForm().Canvas.aiku();
+                AppBootstrap.GetMainForm().Canvas.aigd.aftk(this.previousSelection, true);
                 this.OnActiveChanged(false);
             }
             this.__nb8dcbcb8c8c1afef1327b272();
@@ -390,7 +390,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         this.faceSelectionList.__nc67f358c1feaf39d5f88f91e(OnSelectionCancelled);
         this.faceSelectionList.AddClosed((object sender, System.EventArgs e) =>
         {
-            AppBootstrap.GetMainForm().lwf.ClearSelectionOutline();
+            AppBootstrap.GetMainForm().Canvas.ClearSelectionOutline();
             ActiveFilter = null;
             this.__nb8dcbcb8c8c1afef1327b272();
         });
@@ -500,9 +500,9 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         // An empty saved selection is not restored, leaving whatever the tool left.
         if (this.previousSelection.Count > 0)
         {
-            AppBootstrap.GetMainForm().lwf.SetSelectionOutline(this.previousSelection);
+            AppBootstrap.GetMainForm().Canvas.SetSelectionOutline(this.previousSelection);
         }
-        AppBootstrap.GetMainForm().lwf.aile();
+        AppBootstrap.GetMainForm().Canvas.aile();
         this.faceSelectionList.SetIsReadOnly(false);
         this.OnActiveChanged(true);
         this.__nb8dcbcb8c8c1afef1327b272();
@@ -569,7 +569,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         // main thread.
         SelectionHelper.InvokeOnMain(() =>
         {
-            AppBootstrap.GetMainForm().lwf.ClearSelectionOutline();
+            AppBootstrap.GetMainForm().Canvas.ClearSelectionOutline();
             this.faceSelectionList.Reset();
             PrintSession.GetActiveOverlay()?.WriteLine(message);
             base.FinishWithMessage(null);

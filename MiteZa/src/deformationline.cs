@@ -519,11 +519,11 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 	public override void Dispose()
 	{
 		base.Dispose();
-		AppBootstrap.GetMainForm().lwf.ailf();
+		AppBootstrap.GetMainForm().Canvas.ailf();
 		ResetState();
 		cells.Clear();
 		componentIds = null;
-		AppBootstrap.GetMainForm().lwf.aili(true);
+		AppBootstrap.GetMainForm().Canvas.aili(true);
 		MessageBus.GetInstance().Publish(new ToggleOptions());
 	}
 
@@ -531,11 +531,11 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 	{
 		// isLoaded stays true for the whole redraw and is set back to false at the end.
 		isLoaded = true;
-		AppBootstrap.GetMainForm().lwf.aili(true);
-		AppBootstrap.GetMainForm().lwf.ResetScene();
+		AppBootstrap.GetMainForm().Canvas.aili(true);
+		AppBootstrap.GetMainForm().Canvas.ResetScene();
 		if (baseComponent != -1)
 		{
-			AppBootstrap.GetMainForm().lwf.AddAnnotation(baseBounds);
+			AppBootstrap.GetMainForm().Canvas.AddAnnotation(baseBounds);
 			baseText.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313611788) + ResourceStrings.LocalizedString0372() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
 			baseLabel.__n8675f6d22d43604343e168a7(true);
 		}
@@ -564,18 +564,18 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		{
 			// These are the twelve box edges. Corners 0 to 3 form one face and 4 to 7 the opposite
 			// face, and corners i and i+4 are joined.
-			AppBootstrap.GetMainForm().lwf.aiko(cell.corners[0], cell.corners[1], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().lwf.aiko(cell.corners[1], cell.corners[2], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().lwf.aiko(cell.corners[2], cell.corners[3], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().lwf.aiko(cell.corners[3], cell.corners[0], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().lwf.aiko(cell.corners[4], cell.corners[5], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().lwf.aiko(cell.corners[5], cell.corners[6], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().lwf.aiko(cell.corners[6], cell.corners[7], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().lwf.aiko(cell.corners[7], cell.corners[4], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().lwf.aiko(cell.corners[0], cell.corners[4], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().lwf.aiko(cell.corners[1], cell.corners[5], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().lwf.aiko(cell.corners[2], cell.corners[6], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().lwf.aiko(cell.corners[3], cell.corners[7], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[0], cell.corners[1], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[1], cell.corners[2], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[2], cell.corners[3], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[3], cell.corners[0], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[4], cell.corners[5], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[5], cell.corners[6], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[6], cell.corners[7], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[7], cell.corners[4], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[0], cell.corners[4], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[1], cell.corners[5], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[2], cell.corners[6], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[3], cell.corners[7], SKColors.Gray, 2f);
 		}
 		if (!HasPinnedFloor())
 		{
@@ -593,7 +593,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 					StructureModel floor = ActiveFloor;
 					if (floor != null)
 					{
-						floor.CopySelection(ref cell.mode, previewToggle.__ne074c53568eaede92b955960(), AppBootstrap.GetMainForm().lwf.previewVisuals, AppBootstrap.GetMainForm().lwf.previewTexts, AppBootstrap.GetMainForm().lwf.previewElements);
+						floor.CopySelection(ref cell.mode, previewToggle.__ne074c53568eaede92b955960(), AppBootstrap.GetMainForm().Canvas.previewVisuals, AppBootstrap.GetMainForm().Canvas.previewTexts, AppBootstrap.GetMainForm().Canvas.previewElements);
 					}
 				}
 				applyEntry.__n8675f6d22d43604343e168a7(true);
