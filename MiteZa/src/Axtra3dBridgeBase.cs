@@ -22,56 +22,56 @@ internal sealed class DefaultValueProvider : ISettingsReader
     public Dictionary<Single, List<List<PointPair3>>> GetPointPairLayers()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731116));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731116));
         return new Dictionary<Single, List<List<PointPair3>>>();
     }
 
     public SortedDictionary<Single, List<Vector2[]>> GetSortedHeightMap()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731083));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731083));
         return new SortedDictionary<Single, List<Vector2[]>>();
     }
 
     public List<List<Edge>> GetLayerGroups()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731301));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731301));
         return new List<List<Edge>>();
     }
 
     public List<Int32> GetIntList()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731262));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731262));
         return new List<Int32>();
     }
 
     public List<Guid> GetIdList()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731248));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731248));
         return new List<Guid>();
     }
 
     public BoundingBox3 GetVector()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731524));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731524));
         return new BoundingBox3();
     }
 
     public Boolean GetBool()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731361));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731361));
         return false;
     }
 
     public Byte GetByte()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731688));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731688));
         // Scalar numeric defaults are 1, not 0, except GetShortValue; code that divides or scales
         // by these values gets a neutral factor.
         return 1;
@@ -80,7 +80,7 @@ internal sealed class DefaultValueProvider : ISettingsReader
     public Byte[] GetByteArray()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731512));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731512));
         // Array getters return null rather than an empty array, so a caller must check for null
         // before reading the length.
         return null;
@@ -89,70 +89,70 @@ internal sealed class DefaultValueProvider : ISettingsReader
     public Color GetColor()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731402));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731402));
         return Color.White;
     }
 
     public SkiaSharp.SKColor GetSkColor()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731390));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731390));
         return SkiaSharp.SKColors.White;
     }
 
     public Double GetDouble()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731703));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731703));
         return 1.0;
     }
 
     public Double[] GetDoubleArray()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731433));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731433));
         return null;
     }
 
     public Single[] GetFloatArray()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731449));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731449));
         return null;
     }
 
     public Triangle[] GetItemArray()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731648));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731648));
         return null;
     }
 
     public Single GetFloat()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731335));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731335));
         return 1.0f;
     }
 
     public Guid GetGuid()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731635));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731635));
         return Guid.Empty;
     }
 
     public Int32 GetInt()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731679));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731679));
         return 1;
     }
 
     public Int32[] GetIntArray()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731622));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731622));
         return null;
     }
 
@@ -161,21 +161,21 @@ internal sealed class DefaultValueProvider : ISettingsReader
         TypeRegistry.DecrementDepth();
         // As in GetObject, the type name is appended so that list requests for different element
         // types are recorded separately.
-        TypeRegistry.adsc.Add(StringPool.GetString(313731596) + typeof(T).Name);
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731596) + typeof(T).Name);
         return new List<T>();
     }
 
     public Int64 GetLong()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731456));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731456));
         return 1;
     }
 
     public DateTime GetTimestamp()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731235));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731235));
         // One tick past DateTime.MinValue, so the value is distinct from default(DateTime).
         return new DateTime(1);
     }
@@ -183,21 +183,21 @@ internal sealed class DefaultValueProvider : ISettingsReader
     public Matrix2x2 GetBounds()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731484));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731484));
         return Matrix2x2.Identity;
     }
 
     public Category2 GetMatrix()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731538));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731538));
         return Category2.Identity;
     }
 
     public Matrix42 GetTransform()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731498));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731498));
         return Matrix42.Identity;
     }
 
@@ -206,7 +206,7 @@ internal sealed class DefaultValueProvider : ISettingsReader
         TypeRegistry.DecrementDepth();
         // The recorded entry is the pooled prefix followed by the requested type's name, so
         // requests for different T can be told apart.
-        TypeRegistry.adsc.Add(StringPool.GetString(313731611) + typeof(T).Name);
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731611) + typeof(T).Name);
         // T needs a public parameterless constructor; Activator.CreateInstance throws at run time
         // if it lacks one, after the request has already been recorded.
         return (T)Activator.CreateInstance(typeof(T));
@@ -215,70 +215,70 @@ internal sealed class DefaultValueProvider : ISettingsReader
     public Int16 GetShort()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731347));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731347));
         return 1;
     }
 
     public String GetText()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731417));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731417));
         return String.Empty;
     }
 
     public UInt32 GetUInt()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731579));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731579));
         return 1;
     }
 
     public Vector2 GetTriangle()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731566));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731566));
         return Vector2.One;
     }
 
     public Vector2[] GetTriangleArray()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731667));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731667));
         return null;
     }
 
     public Vector32 GetPoint()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731470));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731470));
         return Vector32.One;
     }
 
     public Vector32[] GetPointArray()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731376));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731376));
         return null;
     }
 
     public ColorValue GetQuad()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731552));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731552));
         return ColorValue.One;
     }
 
     public Quad2[] GetSegmentArray()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731585));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731585));
         return null;
     }
 
     public MiteZa.objects.FSupportGeometryType GetGeometryType()
     {
         TypeRegistry.DecrementDepth();
-        TypeRegistry.adsc.Add(StringPool.GetString(313731218));
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731218));
         return MiteZa.objects.FSupportGeometryType.Cylinder;
     }
 
@@ -286,8 +286,8 @@ internal sealed class DefaultValueProvider : ISettingsReader
     {
         TypeRegistry.DecrementDepth();
         // Records the same pooled string as GetText, so the two requests cannot be told apart in
-        // adsc.
-        TypeRegistry.adsc.Add(StringPool.GetString(313731417));
+        // SecondPassNames.
+        TypeRegistry.SecondPassNames.Add(StringPool.GetString(313731417));
         return String.Empty;
     }
 }

@@ -50,14 +50,14 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
     }
     public new void WriteProperties(DataWriter writer)
     {
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
         {
             base.WriteProperties(writer);
         }
     }
     public new void ReadProperties(ISettingsReader reader)
     {
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
         {
             base.ReadProperties(reader);
         }

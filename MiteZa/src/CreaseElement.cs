@@ -99,8 +99,8 @@ internal sealed class CreaseElement : Part2, IPersistable
 
   public void Serialize(DataWriter writer)
   {
-    // The base part data is written only when adse is off.
-    if (!TypeRegistry.adse)
+    // The base part data is written only when IsValidating is off.
+    if (!TypeRegistry.IsValidating)
     {
       base.WriteProperties(writer);
     }

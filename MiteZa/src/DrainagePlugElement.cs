@@ -9,13 +9,13 @@ internal sealed class DrainagePlugElement : SceneObject, IPersistable
     /// </summary>
     public void WriteProperties(DataWriter a)
     {
-        if (!TypeRegistry.adse) base.WriteProperties(a);
+        if (!TypeRegistry.IsValidating) base.WriteProperties(a);
         TypeRegistry.ApplyDepth(a, PropertyCount);
     }
 
     public void ReadProperties(ISettingsReader a)
     {
-        if (!TypeRegistry.adse) base.ReadProperties(a);
+        if (!TypeRegistry.IsValidating) base.ReadProperties(a);
         TypeRegistry.LoadDepth(a);
     }
 

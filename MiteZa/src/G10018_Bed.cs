@@ -73,11 +73,11 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
 
     /// <summary>
     /// ReadData must consume exactly what is written here and in the same order, under the same
-    /// TypeRegistry.adse condition. PropertyCount counts the single value written after the depth.
+    /// TypeRegistry.IsValidating condition. PropertyCount counts the single value written after the depth.
     /// </summary>
     public void WriteData(DataWriter writer)
     {
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
         {
             base.WriteProperties(writer);
         }
@@ -87,7 +87,7 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
 
     public void ReadData(ISettingsReader reader)
     {
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
         {
             base.ReadProperties(reader);
         }

@@ -115,7 +115,7 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
     {
         // WriteData and ReadState must keep the same field order: offset, primary groups,
         // secondary groups, then layers.
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
             base.WriteProperties(writer);
         TypeRegistry.ApplyDepth(writer, PropertyCount);
         // The point count is written first so that ReadState can restore it before the groups.
@@ -130,7 +130,7 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
     {
         // Base state is read only under the same flag check that WriteData uses, so both sides
         // agree on whether it is present.
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
             base.ReadProperties(reader);
 
         TypeRegistry.LoadDepth(reader);

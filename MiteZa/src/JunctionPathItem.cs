@@ -10,12 +10,12 @@ using System.Linq;
     public JunctionPathItem() {
         }
     public new void WriteProperties(DataWriter writer) {
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
             base.WriteProperties(writer);
         TypeRegistry.ApplyDepth(writer, PropertyCount);
         }
     public new void ReadProperties(ISettingsReader reader) {
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
             base.ReadProperties(reader);
         TypeRegistry.LoadDepth(reader);
         }

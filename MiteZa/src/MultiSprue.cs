@@ -8,11 +8,11 @@ internal sealed class MultiSprue : AttachedLine, IPersistable
 {
     public new void WriteProperties(DataWriter data)
     {
-        if (!TypeRegistry.adse) { base.WriteProperties(data); } { TypeRegistry.ApplyDepth(data, PropertyCount); }
+        if (!TypeRegistry.IsValidating) { base.WriteProperties(data); } { TypeRegistry.ApplyDepth(data, PropertyCount); }
     }
     public new void ReadProperties(ISettingsReader data)
     {
-        if (!TypeRegistry.adse) { base.ReadProperties(data); } { TypeRegistry.LoadDepth(data); }
+        if (!TypeRegistry.IsValidating) { base.ReadProperties(data); } { TypeRegistry.LoadDepth(data); }
     }
     public short PropertyCount { get { return (short)0; } }
     public MultiSprue Duplicate()

@@ -189,9 +189,9 @@ internal sealed class SupportTipBuilder : AttachedLine, IPersistable
 
     public new void WriteProperties(DataWriter writer)
     {
-        // When TypeRegistry.adse is set, base data is skipped and only the depth marker is
+        // When TypeRegistry.IsValidating is set, base data is skipped and only the depth marker is
         // written; ApplyPostProcess must follow the same rule so reads stay in step with writes.
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
         {
             base.WriteProperties(writer);
         }
@@ -201,7 +201,7 @@ internal sealed class SupportTipBuilder : AttachedLine, IPersistable
 
     public new void ReadProperties(ISettingsReader reader)
     {
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
         {
             base.ReadProperties(reader);
         }

@@ -44,12 +44,12 @@ internal sealed class SliceOutlines : StlModel, IPersistable
     }
 
     /// <summary>
-    /// The base model properties are written only when TypeRegistry.adse is false; reading must
+    /// The base model properties are written only when TypeRegistry.IsValidating is false; reading must
     /// follow the same rule to stay aligned.
     /// </summary>
     public new void WriteProperties(DataWriter writer)
     {
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
         {
             base.WriteProperties(writer);
         }
@@ -58,7 +58,7 @@ internal sealed class SliceOutlines : StlModel, IPersistable
 
     public new void ReadProperties(ISettingsReader reader)
     {
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
         {
             base.ReadProperties(reader);
         }

@@ -13,12 +13,12 @@ internal sealed class SprueSingle : AttachedLine, IPersistable
     }
 
     /// <summary>
-    /// Base data is written only when TypeRegistry.adse is false, but the depth record is always
+    /// Base data is written only when TypeRegistry.IsValidating is false, but the depth record is always
     /// written, so readers must expect it either way.
     /// </summary>
     public new void WriteProperties(DataWriter writer)
     {
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
         {
             base.WriteProperties(writer);
         }
@@ -26,12 +26,12 @@ internal sealed class SprueSingle : AttachedLine, IPersistable
     }
 
     /// <summary>
-    /// Mirrors Serialize: base state is read only when TypeRegistry.adse is false, and LoadDepth
+    /// Mirrors Serialize: base state is read only when TypeRegistry.IsValidating is false, and LoadDepth
     /// always runs last.
     /// </summary>
     public new void ReadProperties(ISettingsReader reader)
     {
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
         {
             base.ReadProperties(reader);
         }

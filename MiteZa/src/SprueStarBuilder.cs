@@ -22,14 +22,14 @@ internal sealed class SprueStarBuilder : AttachedLine, IPersistable
 
     public new void WriteProperties(DataWriter a)
     {
-        // When TypeRegistry.adse is set, base data is skipped, but the depth is always written.
-        if (!TypeRegistry.adse)
+        // When TypeRegistry.IsValidating is set, base data is skipped, but the depth is always written.
+        if (!TypeRegistry.IsValidating)
             base.WriteProperties(a);
         TypeRegistry.ApplyDepth(a, PropertyCount);
     }
     public void ReadProperties(ISettingsReader a)
     {
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
             base.ReadProperties(a);
         // Reads mirror Serialize, so base properties are read only under the same flag.
         TypeRegistry.LoadDepth(a);

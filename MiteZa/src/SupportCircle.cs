@@ -38,9 +38,9 @@ internal sealed class SupportCircle : FoldableMesh, IPersistable {
 
     public new void WriteProperties(DataWriter a)
     {
-        // The base mesh data is written only when adse is false; ReadData must use the same
+        // The base mesh data is written only when IsValidating is false; ReadData must use the same
         // condition to keep the stream aligned.
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
         {
             base.WriteProperties(a);
         }
@@ -50,7 +50,7 @@ internal sealed class SupportCircle : FoldableMesh, IPersistable {
 
     public new void ReadProperties(ISettingsReader a)
     {
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
         {
             base.ReadProperties(a);
         }

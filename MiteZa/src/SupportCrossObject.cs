@@ -23,9 +23,9 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
 
     public void WriteProperties(DataWriter writer)
     {
-        // Base properties are written only when adse is false. ReadState checks the same flag, so
+        // Base properties are written only when IsValidating is false. ReadState checks the same flag, so
         // both sides must keep matching.
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
         {
             base.WriteProperties(writer);
         }
@@ -34,7 +34,7 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
 
     public void ReadProperties(ISettingsReader reader)
     {
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
         {
             base.__nd4d8281b32c71c7e37c2dc68(reader);
         }

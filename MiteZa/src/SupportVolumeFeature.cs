@@ -18,7 +18,7 @@ internal class SupportVolumeFeature : SceneObject, IPersistable
 	{
 		// When the flag is set, base state is neither written nor read, so both paths must check
 		// the same flag for the stream to stay aligned.
-		if (!TypeRegistry.adse)
+		if (!TypeRegistry.IsValidating)
 		{
 			base.WriteProperties(writer);
 		}
@@ -29,7 +29,7 @@ internal class SupportVolumeFeature : SceneObject, IPersistable
 
 	public void ReadProperties(ISettingsReader reader)
 	{
-		if (!TypeRegistry.adse)
+		if (!TypeRegistry.IsValidating)
 		{
 			base.ReadProperties(reader);
 		}

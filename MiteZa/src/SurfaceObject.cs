@@ -60,7 +60,7 @@ internal sealed class SurfaceObject : Part2, IPersistable {
   public short PropertyCount { get { return 7; } }
 
   public void Serialize(DataWriter pOutput) {
-    if (TypeRegistry.adse == false) {
+    if (TypeRegistry.IsValidating == false) {
       base.WriteProperties(pOutput);
     }
     // Field order here must match Deserialize exactly, since the values are read back by position.
@@ -76,7 +76,7 @@ internal sealed class SurfaceObject : Part2, IPersistable {
   }
 
   public void Deserialize(ISettingsReader pInput) {
-    if (TypeRegistry.adse == false) {
+    if (TypeRegistry.IsValidating == false) {
       base.ReadProperties(pInput);
     }
     TypeRegistry.LoadDepth(pInput);

@@ -19,7 +19,7 @@ internal sealed class TipBeamBuilder : AttachedLine, IPersistable
 
     public new void WriteProperties(DataWriter writer)
     {
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
         {
             base.WriteProperties(writer);
         }
@@ -29,7 +29,7 @@ internal sealed class TipBeamBuilder : AttachedLine, IPersistable
 
     public new void ReadProperties(ISettingsReader reader)
     {
-        if (!TypeRegistry.adse)
+        if (!TypeRegistry.IsValidating)
         {
             base.ReadProperties(reader);
         }

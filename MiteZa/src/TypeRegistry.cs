@@ -10,7 +10,6 @@ internal static class TypeRegistry
 
     public static bool IsValidating;
 
-    public static bool adse => IsValidating;
 
     
 
@@ -38,7 +37,6 @@ internal static class TypeRegistry
 
     public static System.Collections.Generic.List<string> SecondPassNames = new System.Collections.Generic.List<string>();
 
-    public static System.Collections.Generic.List<string> adsc => SecondPassNames;
 
     private static System.Collections.Generic.Dictionary<int, System.Type> typesById;
 

@@ -27,9 +27,9 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
     }
     public void WriteProperties(DataWriter writer)
 	{
-		// Base properties are written only when adse is false. ApplyPlacement reads them under the
+		// Base properties are written only when IsValidating is false. ApplyPlacement reads them under the
 		// same condition, so the two must stay in step.
-		if (!TypeRegistry.adse)
+		if (!TypeRegistry.IsValidating)
 		{
 			base.WriteProperties(writer);
 		}
@@ -37,7 +37,7 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
 	}
     public void ReadProperties(ISettingsReader reader)
 	{
-		if (!TypeRegistry.adse)
+		if (!TypeRegistry.IsValidating)
 		{
 			base.__nd4d8281b32c71c7e37c2dc68(reader);
 		}

@@ -30,7 +30,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 
 	public void WriteProperties(DataWriter writer)
 	{
-		if (!TypeRegistry.adse)
+		if (!TypeRegistry.IsValidating)
 		{
 			base.WriteProperties(writer);
 		}
@@ -39,7 +39,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 
 	public void ReadProperties(ISettingsReader reader)
 	{
-		if (!TypeRegistry.adse)
+		if (!TypeRegistry.IsValidating)
 		{
 			base.__nd4d8281b32c71c7e37c2dc68(reader);
 		}

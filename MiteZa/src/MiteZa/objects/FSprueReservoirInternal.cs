@@ -25,7 +25,7 @@ namespace MiteZa.objects
 
         public new void WriteProperties(DataWriter writer)
         {
-            if (!TypeRegistry.adse)
+            if (!TypeRegistry.IsValidating)
             {
                 base.WriteProperties(writer);
             }
@@ -34,7 +34,7 @@ namespace MiteZa.objects
 
         public new void ReadProperties(ISettingsReader reader)
         {
-            if (!TypeRegistry.adse)
+            if (!TypeRegistry.IsValidating)
             {
                 base.ReadProperties(reader);
             }
