@@ -284,7 +284,7 @@ public class MeshToolTests : IDisposable
         var cube = Place("hollow", new ConnectedMesh(SKColors.Gray, shell));
         // PageCache's run: models in view, cell size 4, diameter 1, joined.
         var node = RunJob(done => new FaceMeshBuilder((m, s, t, n) => { }, done, PrintSession.GetModelsForView().ToList(), 4f, 1f, true));
-        PrintSession.ActiveDocument.agvm(node, false);
+        PrintSession.ActiveDocument.RecordAction(node, false);
         var lattice = Assert.Single(cube.GetChildren2().OfType<StructureModel>());
         Assert.NotEmpty(lattice.GetBeams());
     }

@@ -230,7 +230,7 @@ internal sealed class SupportGeneratorPanel : ComponentBase
         {
             batch.Add(new StoreItemCommand(existing));
         }
-        PrintSession.ActiveDocument.agvm(batch, false);
+        PrintSession.ActiveDocument.RecordAction(batch, false);
         SelectionHelper.HideBusy();
     }
 

@@ -35,7 +35,7 @@ internal sealed class LayerPreviewPage : DocumentBase
                 // results are dropped.
                 if (obj is CompositeNode node && node.HasChildren())
                 {
-                    PrintSession.ActiveDocument.agvm(node, false);
+                    PrintSession.ActiveDocument.RecordAction(node, false);
                 }
             },
             new List<StlModel>() { stl }, 0.3f, 50000000, null

@@ -330,7 +330,7 @@ internal sealed class CompactSliceCurvesCommand : DocumentBase
 
         if (command.HasChildren())
         {
-            PrintSession.ActiveDocument.agvm(command, false);
+            PrintSession.ActiveDocument.RecordAction(command, false);
         }
 
         SelectionHelper.HideBusy();

@@ -131,7 +131,7 @@ internal sealed class GroupedExportPanel : ComponentBase
                             // replaced by the trimmed copy.
                             node.Add(new ItemBinding2(stlModel, meshCopy));
                         }
-                        PrintSession.ActiveDocument.agvm(node, false);
+                        PrintSession.ActiveDocument.RecordAction(node, false);
                     }
                 }
             }

@@ -100,7 +100,7 @@ internal sealed class ImageSliceTask : StyledControl, IReportSession, IDisposabl
         // stopped the run.
         if (results.HasChildren())
         {
-            PrintSession.ActiveDocument.agvm(results, false);
+            PrintSession.ActiveDocument.RecordAction(results, false);
         }
 
         DebugDraw.StopTimer(StringPool.GetString(313724016));

@@ -266,7 +266,7 @@ internal abstract class ImporterBase : StyledControl
 		// rendering are left untouched.
 		if (commandHistory.HasChildren())
 		{
-			PrintSession.ActiveDocument.agvm(commandHistory, accNotify: false);
+			PrintSession.ActiveDocument.RecordAction(commandHistory, merge: false);
 			if (PrintSession.GetAppSettings().SelectImportedObject && !replaceExisting && !AppBootstrap.Headless)
 			{
 				ToolbarCommands.ResetObjects.ResetObjects(importedParts);

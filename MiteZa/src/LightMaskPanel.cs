@@ -137,7 +137,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
             {
                 item.IsVisible = false;
             }
-            PrintSession.ActiveDocument.agvm(new SelectedStlItem(model), false);
+            PrintSession.ActiveDocument.RecordAction(new SelectedStlItem(model), false);
             PrintSession.SetIsSessionActive(true);
             AppBootstrap.GetLogger().ShowInfo(ResourceStrings.ResourceText083());
             ToolbarCommands.Slice.RaiseChanged();
@@ -387,7 +387,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
             y = machine.SizeY / -2f + box_depth / 2f;
         }
 
-        PrintSession.ActiveDocument.agvm(new SelectedStlItem(model), false);
+        PrintSession.ActiveDocument.RecordAction(new SelectedStlItem(model), false);
     }
 
     protected override void OnSecondaryChanged(object sender, EventArgs e)

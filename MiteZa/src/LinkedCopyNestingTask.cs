@@ -158,7 +158,7 @@ internal sealed class LinkedCopyNestingTask : BackgroundJobBase, IReportSession,
         if (nodes.HasChildren())
         {
             // Every new node is added in one call, and only when there is at least one.
-            PrintSession.ActiveDocument.agvm(nodes, false);
+            PrintSession.ActiveDocument.RecordAction(nodes, false);
         }
         if (runNesting)
         {

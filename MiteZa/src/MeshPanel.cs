@@ -360,7 +360,7 @@ internal sealed class MeshPanel : ComponentBase
         }
 
         composite.Add(new ItemBinding2(target, mesh));
-        PrintSession.ActiveDocument.agvm(composite, false);
+        PrintSession.ActiveDocument.RecordAction(composite, false);
 
         //Reset the preview to the change result.
         setNewTarget(target);

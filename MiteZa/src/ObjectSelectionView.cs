@@ -75,7 +75,7 @@ internal sealed class ObjectSelectionView : ComponentBase
 		}
 		if (composite.HasChildren())
 		{
-			PrintSession.ActiveDocument.agvm(composite, false);
+			PrintSession.ActiveDocument.RecordAction(composite, false);
 		}
 		SelectionHelper.HideBusy();
 	}

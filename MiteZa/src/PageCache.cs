@@ -104,7 +104,7 @@ internal sealed class PageCache : ProgressDialogBase
             if (!hasError && string.IsNullOrEmpty(errorList))
             {
                 CompositeNode o = (CompositeNode)result;
-                PrintSession.ActiveDocument.agvm(o, false);
+                PrintSession.ActiveDocument.RecordAction(o, false);
 
                 // When the finish-infill option is checked, the change event is raised only after
                 // the mesh has been added to the document.
@@ -383,7 +383,7 @@ internal sealed class DeleteSupportsCommand : ToolWindowBase
             // The document is not called when no selected part had supports.
             if (list.HasChildren())
             {
-                PrintSession.ActiveDocument.agvm(list, false);
+                PrintSession.ActiveDocument.RecordAction(list, false);
             }
         }
     }

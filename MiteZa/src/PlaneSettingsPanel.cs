@@ -162,7 +162,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
         // Copies go into a new group that is added to the document in one call, then the view is
         // cleared and history recorded.
         ActiveView?.CopySelection(ref transform, copyOption.__ne074c53568eaede92b955960(), group.Solids, group.Edges, group.Notes);
-        PrintSession.ActiveDocument.agvm(group, false);
+        PrintSession.ActiveDocument.RecordAction(group, false);
         ActiveView?.HideForLayer(0u);
         selectionTool.ResetSelectionState();
         ClearActiveView();

@@ -1946,10 +1946,10 @@ internal sealed class SceneView
 		selectionTriangles.Clear();
 		if (PrintSession.ActiveDocument != null)
 		{
-			PrintSession.ActiveDocument.agvx(typeof(ItemSelector));
-			PrintSession.ActiveDocument.agvx(typeof(TriangleSelectionStep));
-			PrintSession.ActiveDocument.agvx(typeof(DistinctItemSet));
-			PrintSession.ActiveDocument.agvx(typeof(UniqueItemSelector));
+			PrintSession.ActiveDocument.RemoveActionsOfType(typeof(ItemSelector));
+			PrintSession.ActiveDocument.RemoveActionsOfType(typeof(TriangleSelectionStep));
+			PrintSession.ActiveDocument.RemoveActionsOfType(typeof(DistinctItemSet));
+			PrintSession.ActiveDocument.RemoveActionsOfType(typeof(UniqueItemSelector));
 		}
 	}
 
@@ -1962,8 +1962,8 @@ internal sealed class SceneView
 		items.Clear();
 		if (PrintSession.ActiveDocument != null)
 		{
-			PrintSession.ActiveDocument.agvx(typeof(ItemSelectionNotifier));
-			PrintSession.ActiveDocument.agvx(typeof(ItemAddAction));
+			PrintSession.ActiveDocument.RemoveActionsOfType(typeof(ItemSelectionNotifier));
+			PrintSession.ActiveDocument.RemoveActionsOfType(typeof(ItemAddAction));
 		}
 	}
 
@@ -1984,7 +1984,7 @@ internal sealed class SceneView
 		labels.Clear();
 		if (PrintSession.ActiveDocument != null)
 		{
-			PrintSession.ActiveDocument.agvx(typeof(SourceHandlerBinding));
+			PrintSession.ActiveDocument.RemoveActionsOfType(typeof(SourceHandlerBinding));
 		}
 	}
 

@@ -43,7 +43,7 @@ internal sealed class SelectionTool : ActionCommandBase
         if (SelectedItems.Where(item => item.Points == linemesh).Count() > 0)
         {
             ChildItem tmp = SelectedItems.First(u => u.Points == linemesh);
-            PrintSession.ActiveDocument.agvm(new ItemRemovalAction(tmp, SelectedItems), false);
+            PrintSession.ActiveDocument.RecordAction(new ItemRemovalAction(tmp, SelectedItems), false);
             return;
         }
         var fanimcom = new ChildItem()
@@ -58,7 +58,7 @@ internal sealed class SelectionTool : ActionCommandBase
         fanimcom.Material.BuildEdgeMesh(fanimcom, layer.GetDisplayedTransform(false), SkiaHelpers.ToHsv(PrintSession.GetAppSettings().SelectionColor));
         // Adding and removing both go through the active document as actions, never by editing the
         // list directly.
-        PrintSession.ActiveDocument.agvm(new ChildItemEntry(fanimcom, SelectedItems), false);
+        PrintSession.ActiveDocument.RecordAction(new ChildItemEntry(fanimcom, SelectedItems), false);
     }
 
     private void OnFacesCollected(FacesCollectedEvent dataView)

@@ -134,7 +134,7 @@ internal sealed class SplitCurvesCommand : DocumentBase {
         // Changes are applied only if there are some and the task was not cancelled, so a
         // cancelled run leaves the scene unchanged.
         if (changes.HasChildren() && !PrintSession.GetActiveOverlay().IsBusy())
-            PrintSession.ActiveDocument.agvm(changes, false);
+            PrintSession.ActiveDocument.RecordAction(changes, false);
 
         // Always signals completion, even when the changes were not applied.
         task.Style?.Invoke(false, null, null);

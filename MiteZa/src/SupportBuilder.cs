@@ -984,7 +984,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         }
         // Operations are applied to the document before the foot is added. Feet are added
         // separately, each with their own call.
-        PrintSession.ActiveDocument.agvm(GetOperations(), heightAdjusted);
+        PrintSession.ActiveDocument.RecordAction(GetOperations(), heightAdjusted);
         this.AddFoot();
         CompleteStep();
     }
@@ -1153,12 +1153,12 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         if (GetProfile().SupportFootType == SupportFootType.BasePlate)
         {
             BasePlateSupport aSupportBasePlate = new BasePlateSupport(ResourceStrings.GetText162(), GetCurrentObject(), GetProfile().SupportBasePlateSetting);
-            PrintSession.ActiveDocument.agvm(new ElementBinding(GetCurrentObject(), aSupportBasePlate), true);
+            PrintSession.ActiveDocument.RecordAction(new ElementBinding(GetCurrentObject(), aSupportBasePlate), true);
         }
         else if (GetProfile().SupportFootType == SupportFootType.FeetConnector)
         {
             SupportFeetConnector aFeetConnectorStructure = new SupportFeetConnector(GetCurrentObject(), GetProfile().SupportFeetConnectorSettings);
-            PrintSession.ActiveDocument.agvm(new ElementBinding(GetCurrentObject(), aFeetConnectorStructure), true);
+            PrintSession.ActiveDocument.RecordAction(new ElementBinding(GetCurrentObject(), aFeetConnectorStructure), true);
         }
     }
 

@@ -126,7 +126,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
         // The document is changed only when at least one model produced supports.
         if (supportNodes.HasChildren())
         {
-            PrintSession.ActiveDocument.agvm(supportNodes, false);
+            PrintSession.ActiveDocument.RecordAction(supportNodes, false);
         }
 
         stopwatch.Stop();

@@ -153,7 +153,7 @@ internal sealed class SelectionTool2 : ComponentBase
         }
 
         node.Add(new ItemSelectionNotifier(new PickablePanel(model, data.startPoint, data.endPoint, null, null, 0.5f)));
-        PrintSession.ActiveDocument.agvm(node, false);
+        PrintSession.ActiveDocument.RecordAction(node, false);
         __nb8dcbcb8c8c1afef1327b272();
     }
 
@@ -318,7 +318,7 @@ internal sealed class PathTool : ComponentBase
         ConnectedMesh combined = ConnectedMesh.CombineMeshes(new List<FoldableMesh> { mesh, wall }, mesh.GetColor());
 
         ItemBinding2 binding = new ItemBinding2(model, combined);
-        PrintSession.ActiveDocument.agvm(binding, false);
+        PrintSession.ActiveDocument.RecordAction(binding, false);
 
         SelectionHelper.HideBusy();
 

@@ -93,7 +93,6 @@ internal sealed class UndoHistory
 		ApplyPendingChanges();
 	}
 
-	public void agvm(IProgressReporter action, bool accNotify) => RecordAction(action, accNotify);
 
 	
 
@@ -287,7 +286,6 @@ internal sealed class UndoHistory
 		redoStack = keptRedo;
 	}
 
-	public void agvx(Type actionType) => RemoveActionsOfType(actionType);
 
 	public List<Tuple<string, string>> GetUndoDescriptions()
 	{

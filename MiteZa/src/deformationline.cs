@@ -480,7 +480,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 			if (!cancelled && string.IsNullOrEmpty(message))
 			{
 				SceneItemGroup group = (SceneItemGroup)result;
-				PrintSession.ActiveDocument.agvm(group, false);
+				PrintSession.ActiveDocument.RecordAction(group, false);
 			}
 			MessageBus.GetInstance().Publish(new ToggleOptions());
 			applyEntry.__n8675f6d22d43604343e168a7(true);
