@@ -134,9 +134,9 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
     {
         // The area is cached and recomputed only while the flag is set: 4πr², so r = 2 gives about
         // 50.27.
-        if (agmo)
+        if (areaDirty)
         {
-            agmo = false;
+            areaDirty = false;
             float radius = Radius();
             SetSurfaceArea(12.566371f * radius * radius);
         }
@@ -144,9 +144,9 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
     }
     public override float ComputeVolume()
     {
-        if (agmn)
+        if (volumeDirty)
         {
-            agmn = false;
+            volumeDirty = false;
             float radius = Radius();
             // 4.1887903 is 4π/3; r = 2 gives about 33.51.
             SetVolume(4.1887903f * radius * radius * radius);

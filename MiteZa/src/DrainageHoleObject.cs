@@ -50,10 +50,10 @@ internal sealed class DrainageHoleObject : SceneObject, IPersistable
     public override void ApplyDefaultBorder()
     {
         // This assumes at least one child. First() throws on an empty child list.
-        this.GetChildren().First().agma.SetAll(false);
-        this.GetChildren().First().agma.Enabled = true;
-        this.GetChildren().First().agma.TranslateEnabled = true;
-        this.GetChildren().First().agma.ScaleFree = true;
+        this.GetChildren().First().Gumball.SetAll(false);
+        this.GetChildren().First().Gumball.Enabled = true;
+        this.GetChildren().First().Gumball.TranslateEnabled = true;
+        this.GetChildren().First().Gumball.ScaleFree = true;
     }
 
     public override void ApplySettings(FAttachedObjectSettings settings)

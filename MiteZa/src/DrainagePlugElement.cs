@@ -36,8 +36,8 @@ internal sealed class DrainagePlugElement : SceneObject, IPersistable
     public override void ResetFlags()
     {
         // The flags are set on the first child only; any other children are left unchanged.
-        GetChildren().First().agma.gad(false);
-        GetChildren().First().agma.fzr = true;
-        GetChildren().First().agma.fzs = true;
+        GetChildren().First().Gumball.gad(false);
+        GetChildren().First().Gumball.fzr = true;
+        GetChildren().First().Gumball.fzs = true;
     }
 }

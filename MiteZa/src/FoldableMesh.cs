@@ -73,10 +73,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     public bool translationDirty = true;
     public bool anyDirty = true;
 
-    public ref GumballFlags agma => ref gumballFlags;
     public ref GumballFlags Gumball => ref gumballFlags;
-    public ref bool agmn => ref volumeDirty;
-    public ref bool agmo => ref areaDirty;
 
     private static object syncRoot = new object();
 

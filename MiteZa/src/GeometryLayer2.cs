@@ -37,7 +37,7 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
         SetLayers(new SortedDictionary<float, List<Vector2[]>>());
         SetVertices(new Vector32[0]);
         SetTriangles(new Triangle[0]);
-        agma = new GumballFlags(true, false, false, false)
+        Gumball = new GumballFlags(true, false, false, false)
         {
             ScaleFree     = true,
             RotateEnabled = false
@@ -537,7 +537,7 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
     /// <inheritdoc/>
     public override float ComputeVolume()
     {
-        // The volume is computed once and cached until agmn is set again.
+        // The volume is computed once and cached until volumeDirty is set again.
         if (volumeDirty)
         {
             float volume = 0f;

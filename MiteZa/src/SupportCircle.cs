@@ -21,7 +21,7 @@ internal sealed class SupportCircle : FoldableMesh, IPersistable {
         // Base mesh stays empty; the ring lives only in the quad batch.
         SetVertices(new Vector32[0]);
         SetTriangles(new Triangle[0]);
-        agma = new GumballFlags(true, true, false, false);
+        Gumball = new GumballFlags(true, true, false, false);
         Radius = t;
         SetScale(0.65f);
         SetSelected(true);
@@ -32,7 +32,7 @@ internal sealed class SupportCircle : FoldableMesh, IPersistable {
     /// Whether the gizmo shows its rotation handles for this plane: the circle's own gumball
     /// flags, set in the constructor.
     /// </summary>
-    public bool Rotation => agma.ShowRotation;
+    public bool Rotation => Gumball.ShowRotation;
 
     public short PropertyCount => 0;
 

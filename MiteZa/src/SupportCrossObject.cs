@@ -61,10 +61,10 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
         {
             // Every flag is cleared first. Then only enable, translate and free scaling are turned
             // back on.
-            child.agma.SetAll(false);
-            child.agma.Enabled = true;
-            child.agma.TranslateEnabled = true;
-            child.agma.ScaleFree = true;
+            child.Gumball.SetAll(false);
+            child.Gumball.Enabled = true;
+            child.Gumball.TranslateEnabled = true;
+            child.Gumball.ScaleFree = true;
         }
     }
 

@@ -51,10 +51,10 @@ internal class SupportVolumeFeature : SceneObject, IPersistable
 	{
 		foreach (FoldableMesh item in GetMeshes())
 		{
-			item.agma.SetAll(false);
-			item.agma.Enabled = true;
-			item.agma.TranslateEnabled = true;
-			item.agma.ScaleFree = true;
+			item.Gumball.SetAll(false);
+			item.Gumball.Enabled = true;
+			item.Gumball.TranslateEnabled = true;
+			item.Gumball.ScaleFree = true;
 		}
 	}
 

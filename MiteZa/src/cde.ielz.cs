@@ -60,10 +60,10 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
         // first.
         foreach (FoldableMesh mesh in this.GetChildren())
         {
-            mesh.agma.SetAll(false);
-            mesh.agma.Enabled = true;
-            mesh.agma.TranslateEnabled = true;
-            mesh.agma.ScaleFree = true;
+            mesh.Gumball.SetAll(false);
+            mesh.Gumball.Enabled = true;
+            mesh.Gumball.TranslateEnabled = true;
+            mesh.Gumball.ScaleFree = true;
         }
     }
     public static System.Collections.Generic.List<Vector32> CollectSupportPoints(MiteZa.objects.StlModel model, float height)

@@ -73,10 +73,10 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 	{
 		foreach (FoldableMesh item in GetChildren())
 		{
-			item.agma.SetAll(false);
-			item.agma.Enabled = true;
-			item.agma.TranslateEnabled = true;
-			item.agma.ScaleFree = true;
+			item.Gumball.SetAll(false);
+			item.Gumball.Enabled = true;
+			item.Gumball.TranslateEnabled = true;
+			item.Gumball.ScaleFree = true;
 		}
 	}
 
