@@ -36,8 +36,8 @@ internal sealed class DrainagePlugElement : SceneObject, IPersistable
     public override void ResetFlags()
     {
         // The flags are set on the first child only; any other children are left unchanged.
-        GetChildren().First().Gumball.gad(false);
-        GetChildren().First().Gumball.fzr = true;
-        GetChildren().First().Gumball.fzs = true;
+        GetChildren().First().Gumball.SetAll(false);
+        GetChildren().First().Gumball.Enabled = true;
+        GetChildren().First().Gumball.TranslateEnabled = true;
     }
 }

@@ -20,9 +20,7 @@ public struct GumballFlags : IPersistable
 
     public bool LockAxes;
 
-    public bool fzr { get => Enabled; set => Enabled = value; }
 
-    public bool fzs { get => TranslateEnabled; set => TranslateEnabled = value; }
 
     /// <summary>
     /// The transforms argument sets all three transform flags and scales sets all three scale
@@ -136,7 +134,6 @@ public struct GumballFlags : IPersistable
         return result;
     }
 
-    public void gad(bool a) => SetAll(a);
 
     public void SetAll(bool a)
     {
