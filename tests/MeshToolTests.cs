@@ -396,7 +396,7 @@ public class MeshToolTests : IDisposable
         ToolbarCommands.ProfileRefresh, ToolbarCommands.ExportActionItem, ToolbarCommands.ToolActivation
     };
 
-    private static int SelectedFaces() => AppBootstrap.GetMainForm().Canvas.aigd.GetItems().Count;
+    private static int SelectedFaces() => AppBootstrap.GetMainForm().Canvas.selectionTriangles.GetItems().Count;
 
     [Theory]
     [InlineData(0, 10, 1)]

@@ -221,7 +221,7 @@ internal sealed class CreaseElement : Part2, IPersistable
     }
     // Hover brightens by 30 on top of whichever color was chosen, so a selected element under the
     // cursor is shown brighter too.
-    if (HitTest(AppBootstrap.GetMainForm().Canvas.aifg))
+    if (HitTest(AppBootstrap.GetMainForm().Canvas.hoveredId))
     {
       result = SkiaHelpers.OffsetChannels(result, 30);
     }

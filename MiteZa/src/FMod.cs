@@ -188,7 +188,7 @@ internal sealed class SupportGeneratorPanel : ComponentBase
     public override void Dispose()
     {
         base.Dispose();
-        AppBootstrap.GetMainForm().Canvas.aili(true);
+        AppBootstrap.GetMainForm().Canvas.ClearTransient(true);
         MessageBus.GetInstance().Publish(new ToggleOptions());
     }
 
@@ -239,7 +239,7 @@ internal sealed class SupportGeneratorPanel : ComponentBase
         // The isLoaded flag is set while the preview is rebuilt and cleared after; the early
         // return leaves it set.
         isLoaded = true;
-        AppBootstrap.GetMainForm().Canvas.aili(true);
+        AppBootstrap.GetMainForm().Canvas.ClearTransient(true);
         string platformFile = PrintSession.GetCurrentBuildPlatform().BpPlatformStlFileName;
         if (string.IsNullOrEmpty(platformFile) || !PrintSession.ComponentCache.ContainsKey(platformFile))
         {
@@ -253,7 +253,7 @@ internal sealed class SupportGeneratorPanel : ComponentBase
             ConnectedMesh mesh = BuildMesh(outlines);
             if (mesh != null)
             {
-                AppBootstrap.GetMainForm().Canvas.aikm(mesh, default(Matrix42?), default(SKColor?), 0.5f);
+                AppBootstrap.GetMainForm().Canvas.AddBillboard(mesh, default(Matrix42?), default(SKColor?), 0.5f);
                 caption.SetTitle(string.Empty);
             }
             else

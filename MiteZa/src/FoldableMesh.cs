@@ -1753,9 +1753,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             {
                 return false;
             }
-            return HasFlag(AppBootstrap.GetMainForm().Canvas.aifg);
+            return HasFlag(AppBootstrap.GetMainForm().Canvas.hoveredId);
         }
-        return HasFlag(AppBootstrap.GetMainForm().Canvas.aifg);
+        return HasFlag(AppBootstrap.GetMainForm().Canvas.hoveredId);
     }
 
     /// <summary>

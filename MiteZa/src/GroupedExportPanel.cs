@@ -55,7 +55,7 @@ internal sealed class GroupedExportPanel : ComponentBase
     protected void OnItemsCounted(ConnectionSet a)
     {
         int num;
-        num = AppBootstrap.GetMainForm().Canvas.aigd.afth();
+        num = AppBootstrap.GetMainForm().Canvas.selectionTriangles.afth();
         infoBox.SetTitle(num.ToString() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
     }
     /// <summary>
@@ -65,7 +65,7 @@ internal sealed class GroupedExportPanel : ComponentBase
     protected override void OnSecondaryChanged(object a, System.EventArgs d)
     {
         SelectionHelper.ShowBusy();
-        using (System.Collections.Generic.IEnumerator<System.Linq.IGrouping<System.Guid, Triangle2>> enumerator = System.Linq.Enumerable.GroupBy<Triangle2, System.Guid>(AppBootstrap.GetMainForm().Canvas.aigd.GetItems(), (Triangle2 b) => b.GetGroupId()).GetEnumerator())
+        using (System.Collections.Generic.IEnumerator<System.Linq.IGrouping<System.Guid, Triangle2>> enumerator = System.Linq.Enumerable.GroupBy<Triangle2, System.Guid>(AppBootstrap.GetMainForm().Canvas.selectionTriangles.GetItems(), (Triangle2 b) => b.GetGroupId()).GetEnumerator())
         {
             while (enumerator.MoveNext())
             {
@@ -137,7 +137,7 @@ internal sealed class GroupedExportPanel : ComponentBase
             }
         }
         // Cleanup runs after the loop, also when it ends early.
-        AppBootstrap.GetMainForm().Canvas.aile();
+        AppBootstrap.GetMainForm().Canvas.RegisterViewTypes();
         infoBox.SetTitle(string.Empty);
         SelectionHelper.HideBusy();
         MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
@@ -153,9 +153,9 @@ internal sealed class GroupedExportPanel : ComponentBase
     public override void Dispose()
     {
         base.Dispose();
-        AppBootstrap.GetMainForm().Canvas.aile();
+        AppBootstrap.GetMainForm().Canvas.RegisterViewTypes();
         AppBootstrap.GetMainForm().lyb(null);
-        AppBootstrap.GetMainForm().Canvas.aiid(HoverState.Normal);
+        AppBootstrap.GetMainForm().Canvas.SetHoverState(HoverState.Normal);
         MessageBus.GetInstance().Publish(new ToggleOptions());
     }
     protected override void OnActiveChanged(bool a)

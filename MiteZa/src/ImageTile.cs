@@ -360,7 +360,7 @@ internal sealed class ImageTile: LayoutElement
 				// margin 4, width 800, label 120 and x 30 gives 30 - 60 = -30, raised to 4. A
 				// label wider than the container minus both margins ends at the Min bound, left of
 				// the margin.
-				num = Math.Min(Container.aihz() - ScaledMargin() - GetIconHovered().GetWidth(), num);
+				num = Math.Min(Container.GetWidth() - ScaledMargin() - GetIconHovered().GetWidth(), num);
 				DrawFrame(num, y, GetIconHovered().GetWidth(), GetIconHovered().GetHeight(), Depth, SkiaSharp.SKColors.White, GetIconHovered(), false);
 			}
 		}
@@ -382,7 +382,7 @@ internal sealed class ImageTile: LayoutElement
 			{
 				float num = x - GetIconHovered().GetWidth() / 2;
 				num = Math.Max(ScaledMargin(), num);
-				num = Math.Min(Container.aihz() - ScaledMargin() - GetIconHovered().GetWidth(), num);
+				num = Math.Min(Container.GetWidth() - ScaledMargin() - GetIconHovered().GetWidth(), num);
 				// Same horizontal clamp as the downward list, but the label sits above y, so its
 				// bottom edge rests on y.
 				DrawFrame(num, y - GetIconHovered().GetHeight(), GetIconHovered().GetWidth(), GetIconHovered().GetHeight(), Depth, SkiaSharp.SKColors.White, GetIconHovered(), false);

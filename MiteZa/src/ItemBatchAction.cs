@@ -42,8 +42,8 @@ internal sealed class ItemBatchAction : ActionCommandBase
     {
         // If items already exist and the new one belongs to a different model than the first, the
         // screen types are re-registered before recording.
-        if (AppBootstrap.GetMainForm().Canvas.aige.GetCount() > 0
-            && !ReferenceEquals(e.model, AppBootstrap.GetMainForm().Canvas.aige.Items.First().Owner))
+        if (AppBootstrap.GetMainForm().Canvas.items.GetCount() > 0
+            && !ReferenceEquals(e.model, AppBootstrap.GetMainForm().Canvas.items.Items.First().Owner))
         {
             AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
         }
@@ -69,8 +69,8 @@ internal sealed class ItemBatchAction : ActionCommandBase
     /// </summary>
     private void OnGroupChanged(GroupChangedEventArgs e)
     {
-        if (AppBootstrap.GetMainForm().Canvas.aige.GetCount() > 0
-            && !ReferenceEquals(AppBootstrap.GetMainForm().Canvas.aige.Items.First().Owner, e.model))
+        if (AppBootstrap.GetMainForm().Canvas.items.GetCount() > 0
+            && !ReferenceEquals(AppBootstrap.GetMainForm().Canvas.items.Items.First().Owner, e.model))
         {
             AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
         }
@@ -94,8 +94,8 @@ internal sealed class ItemBatchAction : ActionCommandBase
     /// </summary>
     private void OnLinkedEditRequest(LinkedEditRequest e)
     {
-        if (AppBootstrap.GetMainForm().Canvas.aige.GetCount() > 0
-            && !ReferenceEquals(AppBootstrap.GetMainForm().Canvas.aige.Items.First().Owner, e.Model))
+        if (AppBootstrap.GetMainForm().Canvas.items.GetCount() > 0
+            && !ReferenceEquals(AppBootstrap.GetMainForm().Canvas.items.Items.First().Owner, e.Model))
         {
             AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
         }
@@ -112,7 +112,7 @@ internal sealed class ItemBatchAction : ActionCommandBase
     {
         // Equality rather than greater-or-equal, so it fires once exactly when the count lands on
         // BatchSize, e.g. the third item with BatchSize 3.
-        if (BatchSize > 0 && AppBootstrap.GetMainForm().Canvas.aige.GetCount() == BatchSize)
+        if (BatchSize > 0 && AppBootstrap.GetMainForm().Canvas.items.GetCount() == BatchSize)
         {
             GetOnEnter()?.Invoke();
             AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
@@ -141,11 +141,11 @@ internal sealed class ItemBatchAction : ActionCommandBase
         // scale; nothing happens on an empty collection.
         MessageBus.GetInstance().Subscribe<eu>(args =>
         {
-            if (AppBootstrap.GetMainForm().Canvas.aige.GetCount() == 0)
+            if (AppBootstrap.GetMainForm().Canvas.items.GetCount() == 0)
                 return;
 
             float scale = AppBootstrap.GetMainForm().GetToolScale();
-            foreach (PickablePanel panel in AppBootstrap.GetMainForm().Canvas.aige.Items)
+            foreach (PickablePanel panel in AppBootstrap.GetMainForm().Canvas.items.Items)
             {
                 panel.SetScale(scale);
             }

@@ -317,7 +317,7 @@ internal sealed class ItemGridControl : LayoutElement
 			IsLocked = inside;
 			result = true;
 			__nceda31838964c005168a7fb1();
-			Container.aiid((HoverState)(IsLocked ? 2 : 1));
+			Container.SetHoverState((HoverState)(IsLocked ? 2 : 1));
 		}
 		if (column != hoverColumn || row != hoverRow)
 		{

@@ -117,7 +117,7 @@ internal sealed class MeshPanel : ComponentBase
     {
         // Shows the count reported by the preview, followed by a fixed suffix and a localized unit
         // text.
-        currentInfo.SetTitle(AppBootstrap.GetMainForm().Canvas.aigd.afth().ToString() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
+        currentInfo.SetTitle(AppBootstrap.GetMainForm().Canvas.selectionTriangles.afth().ToString() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
     }
 
     /// <summary>
@@ -127,7 +127,7 @@ internal sealed class MeshPanel : ComponentBase
     {
         // Clears the preview before the target changes so shapes from the previous model do not
         // remain.
-        AppBootstrap.GetMainForm().Canvas.aile();
+        AppBootstrap.GetMainForm().Canvas.RegisterViewTypes();
         //If we are trying to set the new target with an empty result..
         if(a==null)
         {
@@ -329,7 +329,7 @@ internal sealed class MeshPanel : ComponentBase
         // selected.
         if (!SelectionHelper.SelectItem(target)) return;
 
-        AppBootstrap.GetMainForm().Canvas.aile();
+        AppBootstrap.GetMainForm().Canvas.RegisterViewTypes();
         SelectionHelper.ShowBusy();
 
         CompositeNode composite = new CompositeNode();
@@ -379,8 +379,8 @@ internal sealed class MeshPanel : ComponentBase
     public override void Dispose()
     {
         base.Dispose();
-        AppBootstrap.GetMainForm().Canvas.aile();
-        AppBootstrap.GetMainForm().Canvas.aili(true);
+        AppBootstrap.GetMainForm().Canvas.RegisterViewTypes();
+        AppBootstrap.GetMainForm().Canvas.ClearTransient(true);
         target = null;
         MessageBus.GetInstance().Publish(new ToggleOptions());
     }
@@ -400,8 +400,8 @@ internal sealed class MeshPanel : ComponentBase
         isLoaded = true;
         if (target != null)
         {
-            AppBootstrap.GetMainForm().Canvas.aili(true);
-            AppBootstrap.GetMainForm().Canvas.aile();
+            AppBootstrap.GetMainForm().Canvas.ClearTransient(true);
+            AppBootstrap.GetMainForm().Canvas.RegisterViewTypes();
             SelectionHelper.ShowBusy();
             ConnectedMesh mesh = (ConnectedMesh)target.GetChildren().First();
             DebugDraw.FlushShapes();
@@ -421,8 +421,8 @@ internal sealed class MeshPanel : ComponentBase
             }
             // Preview run: the triangles are computed but not written to the mesh.
             List<Triangle2> addedTriangles = closeBoundaryLoops(mesh, false);
-            AppBootstrap.GetMainForm().Canvas.aigd.AddItems(addedTriangles, false);
-            currentInfo.SetTitle(AppBootstrap.GetMainForm().Canvas.aigd.afth().ToString() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
+            AppBootstrap.GetMainForm().Canvas.selectionTriangles.AddItems(addedTriangles, false);
+            currentInfo.SetTitle(AppBootstrap.GetMainForm().Canvas.selectionTriangles.afth().ToString() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
             SelectionHelper.HideBusy();
             MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
         }

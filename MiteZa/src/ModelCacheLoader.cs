@@ -644,7 +644,7 @@ internal sealed class ArrowButton : LayoutElement
             result = true;
             this.img = SkiaHelpers.OffsetChannels(this.img, this.IsLocked ? 15 : -15);
             this.__nceda31838964c005168a7fb1();
-            this.Container.aiid(this.IsLocked ? HoverState.Hover : HoverState.Normal);
+            this.Container.SetHoverState(this.IsLocked ? HoverState.Hover : HoverState.Normal);
         }
         return result;
     }

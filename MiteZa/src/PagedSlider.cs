@@ -600,7 +600,7 @@ internal sealed class PagedSlider : LayoutElement
         if (flag != IsLocked)
         {
             result = true;
-            Container.aiid(flag ? HoverState.Hover : HoverState.Normal);
+            Container.SetHoverState(flag ? HoverState.Hover : HoverState.Normal);
             handlesDirty = true;
         }
         IsLocked = flag;

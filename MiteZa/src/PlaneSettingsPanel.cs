@@ -143,7 +143,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
 
     protected override void OnSecondaryChanged(object sender, EventArgs e)
     {
-        SupportCircle circle = AppBootstrap.GetMainForm().Canvas.aigr;
+        SupportCircle circle = AppBootstrap.GetMainForm().Canvas.titleBanner;
         // A copy needs both the support circle and its inner value, plus a pinned view; without
         // them it leaves the scene unchanged.
         if (circle == null || circle.Model == null)
@@ -196,10 +196,10 @@ internal sealed class PlaneSettingsPanel : ComponentBase
             normalXInput.SetIsVisible(directionGroup.GetSelectedEnum() == PlaneDirection.Custom);
             normalYInput.SetIsVisible(directionGroup.GetSelectedEnum() == PlaneDirection.Custom);
             normalZInput.SetIsVisible(directionGroup.GetSelectedEnum() == PlaneDirection.Custom);
-            AppBootstrap.GetMainForm().Canvas.aili(false);
-            if (AppBootstrap.GetMainForm().Canvas.aigr != null & hasSelection)
+            AppBootstrap.GetMainForm().Canvas.ClearTransient(false);
+            if (AppBootstrap.GetMainForm().Canvas.titleBanner != null & hasSelection)
             {
-                SupportCircle circle = AppBootstrap.GetMainForm().Canvas.aigr;
+                SupportCircle circle = AppBootstrap.GetMainForm().Canvas.titleBanner;
                 secondaryControl.SetIsVisible(true);
                 caption.SetTitle(string.Empty);
                 Matrix42 transform = Matrix42.CreateReflection(circle.GetWorldVertexAt(circle.Center), circle.GetTransformedVertex(circle.Normal));
@@ -212,7 +212,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
                 secondaryControl.SetIsVisible(false);
                 // The caption explains why no copy is available: no circle, or no pinned
                 // selection.
-                if (AppBootstrap.GetMainForm().Canvas.aigr == null)
+                if (AppBootstrap.GetMainForm().Canvas.titleBanner == null)
                 {
                     caption.SetTitle(ResourceStrings.GetText268());
                 }
@@ -290,7 +290,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
         base.Dispose();
         ClearActiveView();
         // Passes true here, where RefreshState always passes false, when the panel is closed.
-        AppBootstrap.GetMainForm().Canvas.aili(true);
+        AppBootstrap.GetMainForm().Canvas.ClearTransient(true);
         MessageBus.GetInstance().Publish(new ToggleOptions());
     }
 

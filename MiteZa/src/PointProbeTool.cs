@@ -39,7 +39,7 @@ internal sealed class PointProbeTool : ActionCommandBase {
     // Rebuilds the cursor bitmap so that it matches the new radius.
     AppBootstrap.GetMainForm().lyb(popupSelectAll.Bitmap);
 
-    AppBootstrap.GetMainForm().Canvas.aiid(HoverState.Down);
+    AppBootstrap.GetMainForm().Canvas.SetHoverState(HoverState.Down);
 
     MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, false, false, true));
   }
@@ -107,7 +107,7 @@ internal sealed class PointProbeTool : ActionCommandBase {
 
     // Handlers are registered under this tool's id.
     MessageBus.GetInstance().Subscribe<ItemBinding>((ItemBinding a) => {
-      SetSecondaryHits(AppBootstrap.GetMainForm().Canvas.aigd.GetItems().ToList());
+      SetSecondaryHits(AppBootstrap.GetMainForm().Canvas.selectionTriangles.GetItems().ToList());
       SetPrimaryHits(new List<Triangle2>());
       hitThrottle.ResetAllEntries();
     }, GetId());
@@ -117,14 +117,14 @@ internal sealed class PointProbeTool : ActionCommandBase {
     MessageBus.GetInstance().Subscribe<IndexHolder>(Z_AxisChange, GetId());
 
     SetSearchRadius(searchRadius);
-    AppBootstrap.GetMainForm().Canvas.aiid(HoverState.Down);
+    AppBootstrap.GetMainForm().Canvas.SetHoverState(HoverState.Down);
   }
 
   public override void Deactivate(bool bCallBefore) {
     base.Deactivate(bCallBefore);
 
     AppBootstrap.GetMainForm().lyb(null);
-    AppBootstrap.GetMainForm().Canvas.aiid(HoverState.Down);
+    AppBootstrap.GetMainForm().Canvas.SetHoverState(HoverState.Down);
 
     GetOnExit()?.Invoke();
   }

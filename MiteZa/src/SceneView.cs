@@ -29,7 +29,6 @@ internal sealed class SceneView
 
 	public uint hoveredId;
 
-	public uint aifg => hoveredId;
 
 	private long lastMoveTime;
 
@@ -89,7 +88,6 @@ internal sealed class SceneView
 
 	public QuadBatch selectionTriangles;
 
-	public QuadBatch aigd => selectionTriangles;
 
 	
 
@@ -105,7 +103,6 @@ internal sealed class SceneView
 
 	public ItemCollection items;
 
-	public ItemCollection aige => items;
 
 	
 
@@ -159,7 +156,6 @@ internal sealed class SceneView
 
 	public SupportCircle titleBanner;
 
-	public SupportCircle aigr => titleBanner;
 
 	
 
@@ -259,7 +255,6 @@ internal sealed class SceneView
 		return host.GetPriority();
 	}
 
-	public int aihz() => GetWidth();
 
 	
 
@@ -299,7 +294,6 @@ internal sealed class SceneView
 		host.SetHoverState(state);
 	}
 
-	public void aiid(HoverState state) => SetHoverState(state);
 
 	public DragTracker SceneLayout()
 	{
@@ -1817,7 +1811,6 @@ internal sealed class SceneView
 		billboards.Add(obj);
 	}
 
-	public void aikm(FoldableMesh a, Matrix42? b, SKColor? color, float valuefordouble) => AddBillboard(a, b, color, valuefordouble);
 
 	public void AddAnnotation(BoundingBox3 a)
 	{
@@ -1832,7 +1825,6 @@ internal sealed class SceneView
 		outlineLines.AddSegment(new DimensionLine(src, dst, framecolor, null, rounded, false, false));
 	}
 
-	public void aiko(Vector32 a, Vector32 b, SKColor color, float rounded) => AddLabel(a, b, color, rounded);
 
 	
 
@@ -1875,9 +1867,7 @@ internal sealed class SceneView
 
 	public void ClearSelection() => ClearSelectionOutline();
 
-	public void aikt(List<Triangle2> a) => SetSelectionOutline(a);
 
-	public void aiku() => ClearSelectionOutline();
 
 	public void ClearHighlightedFaces() => ClearSelectionOutline();
 
@@ -1953,7 +1943,6 @@ internal sealed class SceneView
 		}
 	}
 
-	public void aile() => RegisterViewTypes();
 
 	public void EndFaceSelection() => RegisterViewTypes();
 
@@ -1967,7 +1956,6 @@ internal sealed class SceneView
 		}
 	}
 
-	public void ailf() => RegisterScreenTypes();
 
 	
 
@@ -2029,7 +2017,6 @@ internal sealed class SceneView
 		}
 	}
 
-	public void aili(bool a) => ClearTransient(a);
 
 	
 

@@ -144,7 +144,7 @@ internal sealed class SurfaceObject : Part2, IPersistable {
       if (IsSelected()) { a = PrintSession.GetAppSettings().SelectionColor; }
 
       // Under the cursor, the colour is shifted by 30 per channel to show the hover.
-      if (HitTest(AppBootstrap.GetMainForm().Canvas.aifg)) {
+      if (HitTest(AppBootstrap.GetMainForm().Canvas.hoveredId)) {
         a = SkiaHelpers.OffsetChannels(a, 30);
       }
 

@@ -36,7 +36,7 @@ internal sealed class TextLabel : LayoutElement
 		if (Container != null)
 		{
 			// The width is a third of the container, but at least 400 scaled units.
-			Width = (float)Math.Round(Math.Max(Container.aihz() / 3f, 400f * GetScale()));
+			Width = (float)Math.Round(Math.Max(Container.GetWidth() / 3f, 400f * GetScale()));
 			Height = (float)((double)GetScale() * Math.Round(24.0));
 			Arrange();
 		}

@@ -109,7 +109,7 @@ internal sealed class SelectionTool2 : ComponentBase
     private void PlaceText(bool autoPlace) {
         if (!PrintSession.IsCustomToolActive()) return;
 
-        if (!autoPlace && AppBootstrap.GetMainForm().Canvas.aige.Items.Count != 2)
+        if (!autoPlace && AppBootstrap.GetMainForm().Canvas.items.Items.Count != 2)
             return;
 
         if (textBox.__n1664f8e7f9cdd2306dbd39dc().Length == 0)
@@ -124,7 +124,7 @@ internal sealed class SelectionTool2 : ComponentBase
             ToolbarCommands.Text.ajjg(settings);
         }
 
-        AppBootstrap.GetMainForm().Canvas.ailf();
+        AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
         __nb8dcbcb8c8c1afef1327b272();
     }
 
@@ -134,14 +134,14 @@ internal sealed class SelectionTool2 : ComponentBase
         }
         else if (model != data.model) {
             model = data.model;
-            AppBootstrap.GetMainForm().Canvas.ailf();
+            AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
         }
 
         if (useNameCheck.__ne074c53568eaede92b955960() && textBox.__n1664f8e7f9cdd2306dbd39dc() != model.Name) {
             textBox.__nb1373c6852ea7d915392f4ea(model.Name.Replace(StringPool.GetString(313769306), string.Empty));
         }
 
-        List<PickablePanel> anchors = AppBootstrap.GetMainForm().Canvas.aige.Items;
+        List<PickablePanel> anchors = AppBootstrap.GetMainForm().Canvas.items.Items;
         CompositeNode node = new CompositeNode();
         if (anchors.Count == 2) {
             float firstDistance = (anchors[0].anchor - data.startPoint).Length();
@@ -160,7 +160,7 @@ internal sealed class SelectionTool2 : ComponentBase
     private TextShapeSettings CreateSettings(bool autoPlace) {
         if (model == null) return null;
         if (textBox.__n1664f8e7f9cdd2306dbd39dc().Length == 0) return null;
-        if (!autoPlace && AppBootstrap.GetMainForm().Canvas.aige.Items.Count != 2)
+        if (!autoPlace && AppBootstrap.GetMainForm().Canvas.items.Items.Count != 2)
             return null;
 
         Vector32 firstPoint = Vector32.None2;
@@ -169,8 +169,8 @@ internal sealed class SelectionTool2 : ComponentBase
         Vector32 firstNormal = Vector32.None2;
         Vector32 secondNormal = Vector32.None2;
         if (!autoPlace) {
-            PickablePanel first = AppBootstrap.GetMainForm().Canvas.aige.Items[0];
-            PickablePanel second = AppBootstrap.GetMainForm().Canvas.aige.Items[1];
+            PickablePanel first = AppBootstrap.GetMainForm().Canvas.items.Items[0];
+            PickablePanel second = AppBootstrap.GetMainForm().Canvas.items.Items[1];
             firstPoint = first.anchor;
             secondPoint = second.anchor;
             firstNormal = first.alignment;
@@ -198,12 +198,12 @@ internal sealed class SelectionTool2 : ComponentBase
     {
         if (!PrintSession.IsCustomToolActive()) return;
         isLoaded = true;
-        AppBootstrap.GetMainForm().Canvas.aili(true);
+        AppBootstrap.GetMainForm().Canvas.ClearTransient(true);
         secondaryControl.__n8675f6d22d43604343e168a7(false);
         TextShapeSettings settings = CreateSettings(false);
         if (settings != null) {
             FoldableMesh preview = ToolbarCommands.Text.ajji(settings);
-            AppBootstrap.GetMainForm().Canvas.aikm(preview, null, SKColors.LightGray, 1f);
+            AppBootstrap.GetMainForm().Canvas.AddBillboard(preview, null, SKColors.LightGray, 1f);
 
             secondaryControl.__n8675f6d22d43604343e168a7(true);
         }
@@ -221,8 +221,8 @@ internal sealed class SelectionTool2 : ComponentBase
 
     public override void Dispose() {
         base.Dispose();
-        AppBootstrap.GetMainForm().Canvas.aili(true);
-        AppBootstrap.GetMainForm().Canvas.ailf();
+        AppBootstrap.GetMainForm().Canvas.ClearTransient(true);
+        AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
         MessageBus.GetInstance().Publish(new ToggleOptions());
     }
 
@@ -343,7 +343,7 @@ internal sealed class PathTool : ComponentBase
     }
 
     private void SelectModel(StlModel selected) {
-        AppBootstrap.GetMainForm().Canvas.aili(false);
+        AppBootstrap.GetMainForm().Canvas.ClearTransient(false);
 
         if (selected == null) return;
 
@@ -358,7 +358,7 @@ internal sealed class PathTool : ComponentBase
 
         ConnectedMesh preview = BuildWall(mesh, false);
         if (preview != null) {
-            AppBootstrap.GetMainForm().Canvas.aikm(preview, null, null, 0.5f);
+            AppBootstrap.GetMainForm().Canvas.AddBillboard(preview, null, null, 0.5f);
         }
     }
 
@@ -416,7 +416,7 @@ internal sealed class PathTool : ComponentBase
     public override void Dispose() {
         base.Dispose();
 
-        AppBootstrap.GetMainForm().Canvas.aili(true);
+        AppBootstrap.GetMainForm().Canvas.ClearTransient(true);
 
         PrintSession.ViewFlag9 = false;
         PrintSession.ViewFlag2 = false;

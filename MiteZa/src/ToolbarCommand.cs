@@ -25,7 +25,7 @@ sealed class ToolbarCommand : ActionCommandBase
     // only selects.
     if (groupIndex > 0)
     {
-      if (AppBootstrap.GetMainForm().Canvas.aige.GetCount() == groupIndex)
+      if (AppBootstrap.GetMainForm().Canvas.items.GetCount() == groupIndex)
       {
         GetOnEnter()?.Invoke();
         AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();

@@ -31,7 +31,7 @@ internal sealed class UniqueItemSelector : Timestamp, IProgressReporter {
             this.skipNextRemoval = false;
         }
         else {
-            AppBootstrap.GetMainForm().Canvas.aigd.RemoveItemsByKey(this.GetItems());
+            AppBootstrap.GetMainForm().Canvas.selectionTriangles.RemoveItemsByKey(this.GetItems());
         }
 
         // The removed list goes in the second slot, while Advance passes its list in the first.
@@ -39,7 +39,7 @@ internal sealed class UniqueItemSelector : Timestamp, IProgressReporter {
     }
 
     public void Advance() {
-        QuadBatch batch = AppBootstrap.GetMainForm().Canvas.aigd;
+        QuadBatch batch = AppBootstrap.GetMainForm().Canvas.selectionTriangles;
         // Adds back the same list Begin removed, keeping the batch in step with the toggles.
         batch.AddItems(this.GetItems(), true);
         MessageBus.GetInstance().Publish<ConnectionSet>(new ConnectionSet(this.GetItems(), null));

@@ -350,10 +350,10 @@ internal sealed class ImageEditorPage : ProgressDialogBase
             PaintToolController tool = new PaintToolController(DeviceRole.Secondary, OnPaintToolCancelled, () =>
             {
                 this.selectionApplied = true;
-                this.faceSelectionList.SetItems(System.Linq.Enumerable.ToList(AppBootstrap.GetMainForm().Canvas.aigd.afti()));
+                this.faceSelectionList.SetItems(System.Linq.Enumerable.ToList(AppBootstrap.GetMainForm().Canvas.selectionTriangles.afti()));
                 if (this.faceSelectionList.GetItems().Count > 0)
                 {
-                    AppBootstrap.GetMainForm().Canvas.aikt(AppBootstrap.GetMainForm().Canvas.aigd.afti());
+                    AppBootstrap.GetMainForm().Canvas.SetSelectionOutline(AppBootstrap.GetMainForm().Canvas.selectionTriangles.afti());
                     // IsSelectedModel indexes the first list item, so it is only used inside the
                     // Count > 0 branch.
                     MiteZa.objects.StlModel model = System.Linq.Enumerable.FirstOrDefault(PrintSession.Models, IsSelectedModel);
@@ -366,7 +366,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
                 {
                     ActiveFilter = null;
                 }
-                AppBootstrap.GetMainForm().Canvas.aile();
+                AppBootstrap.GetMainForm().Canvas.RegisterViewTypes();
                 PrintSession.ResetActiveTool();
                 this.faceSelectionList.SetIsReadOnly(false);
                 this.__nb8dcbcb8c8c1afef1327b272();
@@ -380,8 +380,8 @@ internal sealed class ImageEditorPage : ProgressDialogBase
             {
                 this.faceSelectionList.SetIsReadOnly(true);
                 this.previousSelection = System.Linq.Enumerable.ToList(AppBootstrap.GetMainForm().Canvas.GetSelectionOutline());
-                AppBootstrap.GetMainForm().Canvas.aiku();
-                AppBootstrap.GetMainForm().Canvas.aigd.aftk(this.previousSelection, true);
+                AppBootstrap.GetMainForm().Canvas.ClearSelectionOutline();
+                AppBootstrap.GetMainForm().Canvas.selectionTriangles.aftk(this.previousSelection, true);
                 this.OnActiveChanged(false);
             }
             this.__nb8dcbcb8c8c1afef1327b272();
@@ -502,7 +502,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         {
             AppBootstrap.GetMainForm().Canvas.SetSelectionOutline(this.previousSelection);
         }
-        AppBootstrap.GetMainForm().Canvas.aile();
+        AppBootstrap.GetMainForm().Canvas.RegisterViewTypes();
         this.faceSelectionList.SetIsReadOnly(false);
         this.OnActiveChanged(true);
         this.__nb8dcbcb8c8c1afef1327b272();

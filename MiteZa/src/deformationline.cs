@@ -519,11 +519,11 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 	public override void Dispose()
 	{
 		base.Dispose();
-		AppBootstrap.GetMainForm().Canvas.ailf();
+		AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
 		ResetState();
 		cells.Clear();
 		componentIds = null;
-		AppBootstrap.GetMainForm().Canvas.aili(true);
+		AppBootstrap.GetMainForm().Canvas.ClearTransient(true);
 		MessageBus.GetInstance().Publish(new ToggleOptions());
 	}
 
@@ -531,7 +531,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 	{
 		// isLoaded stays true for the whole redraw and is set back to false at the end.
 		isLoaded = true;
-		AppBootstrap.GetMainForm().Canvas.aili(true);
+		AppBootstrap.GetMainForm().Canvas.ClearTransient(true);
 		AppBootstrap.GetMainForm().Canvas.ResetScene();
 		if (baseComponent != -1)
 		{
@@ -564,18 +564,18 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		{
 			// These are the twelve box edges. Corners 0 to 3 form one face and 4 to 7 the opposite
 			// face, and corners i and i+4 are joined.
-			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[0], cell.corners[1], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[1], cell.corners[2], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[2], cell.corners[3], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[3], cell.corners[0], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[4], cell.corners[5], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[5], cell.corners[6], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[6], cell.corners[7], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[7], cell.corners[4], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[0], cell.corners[4], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[1], cell.corners[5], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[2], cell.corners[6], SKColors.Gray, 2f);
-			AppBootstrap.GetMainForm().Canvas.aiko(cell.corners[3], cell.corners[7], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.AddLabel(cell.corners[0], cell.corners[1], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.AddLabel(cell.corners[1], cell.corners[2], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.AddLabel(cell.corners[2], cell.corners[3], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.AddLabel(cell.corners[3], cell.corners[0], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.AddLabel(cell.corners[4], cell.corners[5], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.AddLabel(cell.corners[5], cell.corners[6], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.AddLabel(cell.corners[6], cell.corners[7], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.AddLabel(cell.corners[7], cell.corners[4], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.AddLabel(cell.corners[0], cell.corners[4], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.AddLabel(cell.corners[1], cell.corners[5], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.AddLabel(cell.corners[2], cell.corners[6], SKColors.Gray, 2f);
+			AppBootstrap.GetMainForm().Canvas.AddLabel(cell.corners[3], cell.corners[7], SKColors.Gray, 2f);
 		}
 		if (!HasPinnedFloor())
 		{
