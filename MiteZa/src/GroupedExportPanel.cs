@@ -55,7 +55,7 @@ internal sealed class GroupedExportPanel : ComponentBase
     protected void OnItemsCounted(ConnectionSet a)
     {
         int num;
-        num = AppBootstrap.GetMainForm().Canvas.selectionTriangles.afth();
+        num = AppBootstrap.GetMainForm().Canvas.selectionTriangles.GetItemCount();
         infoBox.SetTitle(num.ToString() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
     }
     /// <summary>

@@ -117,7 +117,7 @@ internal sealed class MeshPanel : ComponentBase
     {
         // Shows the count reported by the preview, followed by a fixed suffix and a localized unit
         // text.
-        currentInfo.SetTitle(AppBootstrap.GetMainForm().Canvas.selectionTriangles.afth().ToString() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
+        currentInfo.SetTitle(AppBootstrap.GetMainForm().Canvas.selectionTriangles.GetItemCount().ToString() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
     }
 
     /// <summary>
@@ -422,7 +422,7 @@ internal sealed class MeshPanel : ComponentBase
             // Preview run: the triangles are computed but not written to the mesh.
             List<Triangle2> addedTriangles = closeBoundaryLoops(mesh, false);
             AppBootstrap.GetMainForm().Canvas.selectionTriangles.AddItems(addedTriangles, false);
-            currentInfo.SetTitle(AppBootstrap.GetMainForm().Canvas.selectionTriangles.afth().ToString() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
+            currentInfo.SetTitle(AppBootstrap.GetMainForm().Canvas.selectionTriangles.GetItemCount().ToString() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
             SelectionHelper.HideBusy();
             MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
         }

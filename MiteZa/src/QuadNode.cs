@@ -224,14 +224,11 @@ internal sealed class QuadBatch : RenderItem
     {
         return items.Count;
     }
-    public int afth() => GetItemCount();
     public List<Triangle2> GetItems()
     {
         return items;
     }
     public List<Triangle2> GetTriangles() => GetItems();
-    public List<Triangle2> afti() => GetItems();
-    public void aftk(List<Triangle2> newItems, bool skipExisting) => AddItems(newItems, skipExisting);
     /// <summary>
     /// Slots are reset to None2 because the whole array is uploaded, not just the filled part.
     /// </summary>

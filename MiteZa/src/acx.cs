@@ -350,10 +350,10 @@ internal sealed class ImageEditorPage : ProgressDialogBase
             PaintToolController tool = new PaintToolController(DeviceRole.Secondary, OnPaintToolCancelled, () =>
             {
                 this.selectionApplied = true;
-                this.faceSelectionList.SetItems(System.Linq.Enumerable.ToList(AppBootstrap.GetMainForm().Canvas.selectionTriangles.afti()));
+                this.faceSelectionList.SetItems(System.Linq.Enumerable.ToList(AppBootstrap.GetMainForm().Canvas.selectionTriangles.GetItems()));
                 if (this.faceSelectionList.GetItems().Count > 0)
                 {
-                    AppBootstrap.GetMainForm().Canvas.SetSelectionOutline(AppBootstrap.GetMainForm().Canvas.selectionTriangles.afti());
+                    AppBootstrap.GetMainForm().Canvas.SetSelectionOutline(AppBootstrap.GetMainForm().Canvas.selectionTriangles.GetItems());
                     // IsSelectedModel indexes the first list item, so it is only used inside the
                     // Count > 0 branch.
                     MiteZa.objects.StlModel model = System.Linq.Enumerable.FirstOrDefault(PrintSession.Models, IsSelectedModel);
@@ -381,7 +381,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
                 this.faceSelectionList.SetIsReadOnly(true);
                 this.previousSelection = System.Linq.Enumerable.ToList(AppBootstrap.GetMainForm().Canvas.GetSelectionOutline());
                 AppBootstrap.GetMainForm().Canvas.ClearSelectionOutline();
-                AppBootstrap.GetMainForm().Canvas.selectionTriangles.aftk(this.previousSelection, true);
+                AppBootstrap.GetMainForm().Canvas.selectionTriangles.AddItems(this.previousSelection, true);
                 this.OnActiveChanged(false);
             }
             this.__nb8dcbcb8c8c1afef1327b272();
