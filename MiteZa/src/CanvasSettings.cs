@@ -247,12 +247,12 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
         int triangleStart = triangleOffset;
         for (int index = 0; index < templateTriangles.Length; index++)
         {
-            triangles[triangleOffset].Vertices.ahfd = templateTriangles[index].Vertices.ahfd + vertexOffset;
-            triangles[triangleOffset].Vertices.ahfe = templateTriangles[index].Vertices.ahfe + vertexOffset;
-            triangles[triangleOffset].Vertices.ahff = templateTriangles[index].Vertices.ahff + vertexOffset;
-            triangles[triangleOffset].Neighbors.ahfd = templateTriangles[index].Neighbors.ahfd + triangleStart;
-            triangles[triangleOffset].Neighbors.ahfe = templateTriangles[index].Neighbors.ahfe + triangleStart;
-            triangles[triangleOffset].Neighbors.ahff = templateTriangles[index].Neighbors.ahff + triangleStart;
+            triangles[triangleOffset].Vertices.First = templateTriangles[index].Vertices.First + vertexOffset;
+            triangles[triangleOffset].Vertices.Second = templateTriangles[index].Vertices.Second + vertexOffset;
+            triangles[triangleOffset].Vertices.Third = templateTriangles[index].Vertices.Third + vertexOffset;
+            triangles[triangleOffset].Neighbors.First = templateTriangles[index].Neighbors.First + triangleStart;
+            triangles[triangleOffset].Neighbors.Second = templateTriangles[index].Neighbors.Second + triangleStart;
+            triangles[triangleOffset].Neighbors.Third = templateTriangles[index].Neighbors.Third + triangleStart;
             triangles[triangleOffset].Normal.VectorX = templateTriangles[index].Normal.VectorX;
             triangles[triangleOffset].Normal.VectorY = templateTriangles[index].Normal.VectorY;
             triangles[triangleOffset].Normal.Amount = templateTriangles[index].Normal.Amount;

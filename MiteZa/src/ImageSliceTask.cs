@@ -195,12 +195,12 @@ internal sealed class ImageSliceTask : StyledControl, IReportSession, IDisposabl
             foreach (int face in selectedFaces)
             {
                 Triangle triangle = triangles[face];
-                int neighbor0 = triangle.Neighbors.ahfd;
-                int neighbor1 = triangle.Neighbors.ahfe;
-                int neighbor2 = triangle.Neighbors.ahff;
-                int vertex0 = triangle.Vertices.ahfd;
-                int vertex1 = triangle.Vertices.ahfe;
-                int vertex2 = triangle.Vertices.ahff;
+                int neighbor0 = triangle.Neighbors.First;
+                int neighbor1 = triangle.Neighbors.Second;
+                int neighbor2 = triangle.Neighbors.Third;
+                int vertex0 = triangle.Vertices.First;
+                int vertex1 = triangle.Vertices.Second;
+                int vertex2 = triangle.Vertices.Third;
                 // Neighbour 0 shares the edge between vertex 0 and vertex 1, neighbour 1 the edge
                 // between vertex 1 and 2, and neighbour 2 the edge between vertex 2 and 0.
                 if (neighbor0 != -1 && !selected[neighbor0])

@@ -122,12 +122,12 @@ internal sealed class SphereMesh : RenderableMesh
         int firstTriangle = triangleOffset;
         for (int i = 0; i < Faces.Length; i++)
         {
-            triangles[triangleOffset].Vertices.ahfd = Faces[i].Vertices.ahfd + vertexOffset;
-            triangles[triangleOffset].Vertices.ahfe = Faces[i].Vertices.ahfe + vertexOffset;
-            triangles[triangleOffset].Vertices.ahff = Faces[i].Vertices.ahff + vertexOffset;
-            triangles[triangleOffset].Neighbors.ahfd = Faces[i].Neighbors.ahfd + firstTriangle;
-            triangles[triangleOffset].Neighbors.ahfe = Faces[i].Neighbors.ahfe + firstTriangle;
-            triangles[triangleOffset].Neighbors.ahff = Faces[i].Neighbors.ahff + firstTriangle;
+            triangles[triangleOffset].Vertices.First = Faces[i].Vertices.First + vertexOffset;
+            triangles[triangleOffset].Vertices.Second = Faces[i].Vertices.Second + vertexOffset;
+            triangles[triangleOffset].Vertices.Third = Faces[i].Vertices.Third + vertexOffset;
+            triangles[triangleOffset].Neighbors.First = Faces[i].Neighbors.First + firstTriangle;
+            triangles[triangleOffset].Neighbors.Second = Faces[i].Neighbors.Second + firstTriangle;
+            triangles[triangleOffset].Neighbors.Third = Faces[i].Neighbors.Third + firstTriangle;
             triangles[triangleOffset].Normal.VectorX = Faces[i].Normal.VectorX;
             triangles[triangleOffset].Normal.VectorY = Faces[i].Normal.VectorY;
             triangles[triangleOffset].Normal.Amount = Faces[i].Normal.Amount;

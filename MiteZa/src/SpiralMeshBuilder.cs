@@ -87,12 +87,12 @@ internal sealed class SpiralMeshBuilder : RenderableMesh {
             vertexIndex++;
             }
         for (i = 0; i < this.Faces.Length; i++) {
-            triangles[triangleIndex].Vertices.ahfd = this.Faces[i].Vertices.ahfd + hv;
-            triangles[triangleIndex].Vertices.ahfe = this.Faces[i].Vertices.ahfe + hv;
-            triangles[triangleIndex].Vertices.ahff = this.Faces[i].Vertices.ahff + hv;
-            triangles[triangleIndex].Neighbors.ahfd = this.Faces[i].Neighbors.ahfd + hl;
-            triangles[triangleIndex].Neighbors.ahfe = this.Faces[i].Neighbors.ahfe + hl;
-            triangles[triangleIndex].Neighbors.ahff = this.Faces[i].Neighbors.ahff + hl;
+            triangles[triangleIndex].Vertices.First = this.Faces[i].Vertices.First + hv;
+            triangles[triangleIndex].Vertices.Second = this.Faces[i].Vertices.Second + hv;
+            triangles[triangleIndex].Vertices.Third = this.Faces[i].Vertices.Third + hv;
+            triangles[triangleIndex].Neighbors.First = this.Faces[i].Neighbors.First + hl;
+            triangles[triangleIndex].Neighbors.Second = this.Faces[i].Neighbors.Second + hl;
+            triangles[triangleIndex].Neighbors.Third = this.Faces[i].Neighbors.Third + hl;
             triangles[triangleIndex].ComputeNormal(vertices, out triangles[triangleIndex].Normal);
             triangleIndex++;
             }

@@ -1113,9 +1113,9 @@ public sealed class VolumeMesher {
                 float distance;
                 Vector32 gridPoint;
                 Vector32 toVertex;
-                int indexA = Owner.mesh.GetTriangles()[triangleIndex].Vertices.ahfd;
-                int indexB = Owner.mesh.GetTriangles()[triangleIndex].Vertices.ahfe;
-                int indexC = Owner.mesh.GetTriangles()[triangleIndex].Vertices.ahff;
+                int indexA = Owner.mesh.GetTriangles()[triangleIndex].Vertices.First;
+                int indexB = Owner.mesh.GetTriangles()[triangleIndex].Vertices.Second;
+                int indexC = Owner.mesh.GetTriangles()[triangleIndex].Vertices.Third;
                 Vector32 vertexA = Vertices[indexA];
                 Vector32 vertexB = Vertices[indexB];
                 Vector32 vertexC = Vertices[indexC];

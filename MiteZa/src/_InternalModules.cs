@@ -552,9 +552,6 @@ public struct IntTriple : System.IEquatable<IntTriple>
     public int First;
     public int Second;
     public int Third;
-    public int ahfd { get => First; set => First = value; }
-    public int ahfe { get => Second; set => Second = value; }
-    public int ahff { get => Third; set => Third = value; }
     public int i1 { get => First; set => First = value; }
     public int i2 { get => Second; set => Second = value; }
     public int i3 { get => Third; set => Third = value; }
