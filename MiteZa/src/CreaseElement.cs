@@ -172,9 +172,9 @@ internal sealed class CreaseElement : Part2, IPersistable
       wireframe.BuildEdgeMesh(array, null);
     }
     wireframe.Mode = mesh.GetDisplayedTransform(false);
-    // With ajon set the renderer is reset and nothing is drawn, though the transform above is
+    // With PickingMode set the renderer is reset and nothing is drawn, though the transform above is
     // still applied.
-    if (PrintSession.ajon)
+    if (PrintSession.PickingMode)
     {
       wireframe.Reset();
       return;

@@ -27,7 +27,7 @@ internal sealed class DeviceStatusTool : DocumentBase
 
         // An already active paint tool is switched to editing instead of being replaced.
         if (PrintSession.IsActiveTool(typeof(PaintToolController)))
-            ((PaintToolController)PrintSession.ajme).ApplyMode(DeviceRole.Editing);
+            ((PaintToolController)PrintSession.ActiveTool).ApplyMode(DeviceRole.Editing);
         else
             if (PrintSession.SetActiveTool(new PaintToolController(DeviceRole.Editing, null, null), false))
             MessageBus.GetInstance().Publish(new ToggleOptions(true, true, false, true, false, true));

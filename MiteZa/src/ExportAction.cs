@@ -31,7 +31,7 @@ internal sealed class ExportAction : DocumentBase
         // kept.
         if (PrintSession.IsActiveTool(typeof(PaintToolController)))
         {
-            ((PaintToolController)PrintSession.ajme).ApplyMode(DeviceRole.Export);
+            ((PaintToolController)PrintSession.ActiveTool).ApplyMode(DeviceRole.Export);
             return;
         }
         // Options are published only when the new tool was accepted as active.

@@ -1782,7 +1782,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
 
     public virtual void DrawEdges()
     {
-        if (PrintSession.ajon || PrintSession.ExitRequested)
+        if (PrintSession.PickingMode || PrintSession.ExitRequested)
         {
             return;
         }

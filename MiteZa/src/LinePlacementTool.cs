@@ -38,7 +38,7 @@ sealed class LinePlacementTool : SetupPage
         endPoint.ApplyTransform(ref endValue);
         // The index is only written when the session flag is set; otherwise it is -1, which stands
         // outside the uint index range.
-        if (PrintSession.ajon)
+        if (PrintSession.PickingMode)
         {
             indexSetter.SetValue((int)index);
             return;

@@ -33,7 +33,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
         // calls below depend on it having been set.
         if (PrintSession.IsActiveTool(typeof(PlaneSelectionTool)))
         {
-            selectionTool = (PlaneSelectionTool)PrintSession.ajme;
+            selectionTool = (PlaneSelectionTool)PrintSession.ActiveTool;
             selectionTool.SetKeepActive(keepActiveOption.__ne074c53568eaede92b955960());
             selectionTool.SetHidden(true);
         }

@@ -39,7 +39,7 @@ internal sealed class PointPairRecorder : SetupPage
 		SecondPointStore.ApplyTransform(ref value3);
 		// When the session flag is off, -1 goes in place of the limit, so the shader reads that as
 		// no limit.
-		if (PrintSession.ajon)
+		if (PrintSession.PickingMode)
 		{
 			// The uint cast to int wraps values above int.MaxValue to negative, which would look
 			// like the -1 sentinel.

@@ -107,7 +107,6 @@ internal static class PrintSession
     public static RenderPass SliceMode = RenderPass.Shaded;
     public static List<StlModel> SelectedModels = new List<StlModel>();
     public static ActionCommandBase ActiveTool = new EmptyPanel();
-    public static ActionCommandBase ajme => ActiveTool;
     public static ActionCommandBase ActiveCommand => ActiveTool;
     public static ViewMode ProjectionMode = ViewMode.Perspective;
     public static bool IsModified = false;
@@ -165,7 +164,6 @@ internal static class PrintSession
     /// Set while the scene is drawn into the pick buffer, where objects draw their pick ids instead of colours.
     /// </summary>
     public static bool PickingMode = false;
-    public static bool ajon => PickingMode;
     /// <summary>
     /// Set when the licence check asks the application to close; the view exits on its next guard check.
     /// </summary>

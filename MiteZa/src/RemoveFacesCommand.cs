@@ -112,7 +112,7 @@ internal sealed class ViewportPreferences : SetupPage
 		// Smooth shading is also on while a mesh is rendering, even when the history flag is off.
 		smoothShadingParameter.SetValue(PrintSession.History.kcf || RenderableMesh.IsRendering);
 		// Draw flags are zeroed when the session flag is off, so the shader receives 0.
-		if (!PrintSession.ajon)
+		if (!PrintSession.PickingMode)
 		{
 			drawFlags = 0u;
 		}

@@ -818,7 +818,7 @@ internal sealed class SceneView
 		DrawHelpers();
 		if (PrintSession.IsCustomToolActive())
 		{
-			PrintSession.ajme.OnShown();
+			PrintSession.ActiveTool.OnShown();
 		}
 		if (PrintSession.History.GetSelectedCount() > 0)
 		{
@@ -1295,7 +1295,7 @@ internal sealed class SceneView
 		}
 		if (!mouseDown)
 		{
-			if (PrintSession.IsCustomToolActive() && PrintSession.ajme.GetIsLoading())
+			if (PrintSession.IsCustomToolActive() && PrintSession.ActiveTool.GetIsLoading())
 			{
 				UpdatePickRay(new SKPointI(x, y));
 				MessageBus.GetInstance().Publish(new ScheduledEntry(btn, x, y, flippedY, pickRay));
@@ -1353,7 +1353,7 @@ internal sealed class SceneView
 				}
 				else if (PrintSession.IsCustomToolActive())
 				{
-					if (PrintSession.ajme.GetIsHighlighted())
+					if (PrintSession.ActiveTool.GetIsHighlighted())
 					{
 						// A rubber-band rectangle starts only after moving more than 5 px on both
 						// axes from the press and only with no hidden-flagged overlay. The size is
@@ -1363,7 +1363,7 @@ internal sealed class SceneView
 							selectionRect = new SKSizeI(x - mouseDownPoint.X, flippedY - mouseDownPoint.Y);
 						}
 					}
-					else if (PrintSession.ajme.GetIsExpanded())
+					else if (PrintSession.ActiveTool.GetIsExpanded())
 					{
 						UpdatePickRay(new SKPointI(x, y));
 						MessageBus.GetInstance().Publish(new ScheduledEntry(btn, x, y, flippedY, pickRay));

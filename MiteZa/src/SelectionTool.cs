@@ -90,7 +90,7 @@ internal sealed class SelectionTool : ActionCommandBase
         {
             tmp = i.Material;
             // When that flag is set the outlines are reset instead of drawn.
-            if (PrintSession.ajon)
+            if (PrintSession.PickingMode)
             {
                 tmp.Reset();
             }

@@ -71,7 +71,7 @@ internal sealed class SliceOutlines : StlModel, IPersistable
     /// </summary>
     public override void RelayoutChildren()
     {
-        if (PrintSession.ajon)
+        if (PrintSession.PickingMode)
         {
             return;
         }

@@ -29,7 +29,7 @@ internal sealed class StartupPlugin : DocumentBase
         base.OnChanged(a);
         if (PrintSession.IsActiveTool(typeof(PaintToolController)))
         {
-            ((PaintToolController)PrintSession.ajme).ApplyMode(DeviceRole.Paint);
+            ((PaintToolController)PrintSession.ActiveTool).ApplyMode(DeviceRole.Paint);
             return;
         }
         // Option toggles are published only when the new paint tool is actually accepted.

@@ -129,7 +129,7 @@ internal sealed class SurfaceObject : Part2, IPersistable {
     }
     siErrorHighlightedMesh.Mode = pParameter.GetDisplayedTransform(false);
 
-    if (PrintSession.ajon) {
+    if (PrintSession.PickingMode) {
       siErrorHighlightedMesh.Reset();
     } else {
       ServiceLocator.GetSlicerManager().ApplyOptions(pParameter.GetDisplayedTransform(false), SkiaHelpers.ToHsla(HighlightColor), false, false, false);

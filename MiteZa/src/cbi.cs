@@ -55,9 +55,9 @@ internal sealed class ViewStateSnapshot : SetupPage
         extendedFlag.SetValue(PrintSession.History.kcf || RenderableMesh.IsRendering);
 
 
-        // The caller's flag is forwarded only while PrintSession.ajon is set; otherwise 0 is
+        // The caller's flag is forwarded only while PrintSession.PickingMode is set; otherwise 0 is
         // written.
-        if(!PrintSession.ajon)
+        if(!PrintSession.PickingMode)
         {
             flag = 0;
         }

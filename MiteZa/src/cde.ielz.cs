@@ -437,8 +437,8 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
                 // removed.
                 this.GetChildren().First().SetScale(0.3f);
             }
-            // When ajon is set, the base relayout is skipped as well.
-            if (PrintSession.ajon)
+            // When PickingMode is set, the base relayout is skipped as well.
+            if (PrintSession.PickingMode)
             {
                 return;
             }

@@ -531,7 +531,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 				{
 					GetChildren().First().SetScale(0.3f);
 				}
-				if (PrintSession.ajon)
+				if (PrintSession.PickingMode)
 				{
 					return;
 				}
