@@ -5,8 +5,8 @@ using SkiaSharp;
 #nullable disable
 
 /// <summary>
-/// Accumulates aaxv and aaxw per cell for each added segment, then Build groups the cells by row
-/// (aaxu) and sorts each row.
+/// Accumulates Cover and Area per cell for each added segment, then Build groups the cells by row
+/// (Y) and sorts each row.
 /// </summary>
 internal sealed class SpanTable
 {
@@ -34,8 +34,8 @@ internal sealed class SpanTable
       this.maxX = -int.MaxValue;
       this.maxY = -int.MaxValue;
       this.built = false;
-      this.styleCell.aaxz();
-      this.currentCell.aaxz();
+      this.styleCell.Reset();
+      this.currentCell.Reset();
       // Wider segments are split in AddSegment. This keeps dx bounded, and so keeps the products
       // with dx bounded too.
       this.maxSegmentWidth = 16384 << PixelPacking.bitsPerSample;
@@ -45,8 +45,8 @@ internal sealed class SpanTable
     {
       // Cell storage keeps its capacity. Only the count and bounds restart.
       this.cellCount = 0;
-      this.currentCell.aaxz();
-      this.styleCell.aaxz();
+      this.currentCell.Reset();
+      this.styleCell.Reset();
       this.built = false;
       this.minX = int.MaxValue;
       this.minY = int.MaxValue;
@@ -116,8 +116,8 @@ internal sealed class SpanTable
           step = -1;
         }
         delta = first - fracY1;
-        this.currentCell.aaxv += delta;
-        this.currentCell.aaxw += twiceFracX * delta;
+        this.currentCell.Cover += delta;
+        this.currentCell.Area += twiceFracX * delta;
         row += step;
         this.SetCurrentCell(column, row);
         // This is 2*first - scale: +scale for each full row when moving down, -scale when moving
@@ -126,15 +126,15 @@ internal sealed class SpanTable
         int area = twiceFracX * delta;
         while (row != lastRow)
         {
-          this.currentCell.aaxv = delta;
-          this.currentCell.aaxw = area;
+          this.currentCell.Cover = delta;
+          this.currentCell.Area = area;
           row += step;
           this.SetCurrentCell(column, row);
         }
         // Last partial row, from the boundary just crossed to fracY2.
         delta = fracY2 - scale + first;
-        this.currentCell.aaxv += delta;
-        this.currentCell.aaxw += twiceFracX * delta;
+        this.currentCell.Cover += delta;
+        this.currentCell.Area += twiceFracX * delta;
         return;
       }
       // Starting from this product, delta is the x distance to the first row boundary. C# division
@@ -208,10 +208,10 @@ internal sealed class SpanTable
       this.AddCurrentCell();
       // The pending cell is left with zero values, so AddCurrentCell skips it if it is flushed
       // again.
-      this.currentCell.aaxt = int.MaxValue;
-      this.currentCell.aaxu = int.MaxValue;
-      this.currentCell.aaxv = 0;
-      this.currentCell.aaxw = 0;
+      this.currentCell.X = int.MaxValue;
+      this.currentCell.Y = int.MaxValue;
+      this.currentCell.Cover = 0;
+      this.currentCell.Area = 0;
       // With no cells, built stays false and columnRanges is not sized, so Build runs again next
       // time.
       if (this.cellCount == 0)
@@ -225,7 +225,7 @@ internal sealed class SpanTable
       Segment[] source = this.cells.Items;
       for (int index = 0; index < this.cellCount; ++index)
       {
-        int rangeIndex = source[index].aaxu - this.minY;
+        int rangeIndex = source[index].Y - this.minY;
         ++ranges[rangeIndex].Start;
       }
       // Exclusive prefix sum turns counts into start offsets. Example: counts 2, 0, 3 give starts
@@ -242,7 +242,7 @@ internal sealed class SpanTable
       // Scatters cells into their row slots in input order. Length ends equal to the row's count.
       for (int index = 0; index < this.cellCount; ++index)
       {
-        int rangeIndex = source[index].aaxu - this.minY;
+        int rangeIndex = source[index].Y - this.minY;
         int start = ranges[rangeIndex].Start;
         int length = ranges[rangeIndex].Length;
         sorted[start + length] = source[index];
@@ -273,28 +273,28 @@ internal sealed class SpanTable
     public bool IsBuilt() => this.built;
 
     /// <summary>
-    /// When aayc reports a change, the pending cell is flushed and a zeroed cell starts at (x, y).
+    /// When DiffersFrom reports a change, the pending cell is flushed and a zeroed cell starts at (x, y).
     /// </summary>
     private void SetCurrentCell(int x, int y)
     {
-      if (!this.currentCell.aayc(x, y, this.styleCell))
+      if (!this.currentCell.DiffersFrom(x, y, this.styleCell))
         return;
       this.AddCurrentCell();
-      this.currentCell.aayb(this.styleCell);
-      this.currentCell.aaxt = x;
-      this.currentCell.aaxu = y;
-      this.currentCell.aaxv = 0;
-      this.currentCell.aaxw = 0;
+      this.currentCell.SetStyle(this.styleCell);
+      this.currentCell.X = x;
+      this.currentCell.Y = y;
+      this.currentCell.Cover = 0;
+      this.currentCell.Area = 0;
     }
 
     private void AddCurrentCell()
     {
-      // Cells with both aaxv and aaxw zero are skipped. Past 0x400000 cells, further cells are
+      // Cells with both Cover and Area zero are skipped. Past 0x400000 cells, further cells are
       // dropped.
-      if ((this.currentCell.aaxw | this.currentCell.aaxv) == 0 || this.cellCount >= 0x400000)
+      if ((this.currentCell.Area | this.currentCell.Cover) == 0 || this.cellCount >= 0x400000)
         return;
       this.EnsureCellCapacity();
-      this.cells.ToArray()[this.cellCount].aaya(this.currentCell);
+      this.cells.ToArray()[this.cellCount].CopyFrom(this.currentCell);
       ++this.cellCount;
     }
 
@@ -330,8 +330,8 @@ internal sealed class SpanTable
       if (column == lastColumn)
       {
         delta = y2 - y1;
-        this.currentCell.aaxv += delta;
-        this.currentCell.aaxw += (fracX1 + fracX2) * delta;
+        this.currentCell.Cover += delta;
+        this.currentCell.Area += (fracX1 + fracX2) * delta;
         return;
       }
       int product = (PixelPacking.levelCount - fracX1) * (y2 - y1);
@@ -352,9 +352,9 @@ internal sealed class SpanTable
         --delta;
         remainder += dx;
       }
-      this.currentCell.aaxv += delta;
+      this.currentCell.Cover += delta;
       // first is the x fraction of the boundary being left: levelCount going right, 0 going left.
-      this.currentCell.aaxw += (fracX1 + first) * delta;
+      this.currentCell.Area += (fracX1 + first) * delta;
       column += step;
       this.SetCurrentCell(column, row);
       y1 += delta;
@@ -380,17 +380,17 @@ internal sealed class SpanTable
             remainder -= dx;
             ++delta;
           }
-          this.currentCell.aaxv += delta;
-          this.currentCell.aaxw += PixelPacking.levelCount * delta;
+          this.currentCell.Cover += delta;
+          this.currentCell.Area += PixelPacking.levelCount * delta;
           y1 += delta;
           column += step;
           this.SetCurrentCell(column, row);
         }
       }
       delta = y2 - y1;
-      this.currentCell.aaxv += delta;
+      this.currentCell.Cover += delta;
       // The final cell is entered at the boundary opposite first.
-      this.currentCell.aaxw += (fracX2 + PixelPacking.levelCount - first) * delta;
+      this.currentCell.Area += (fracX2 + PixelPacking.levelCount - first) * delta;
     }
 
     private struct ColumnRange

@@ -5,44 +5,41 @@
 internal struct Segment
 {
     /// <summary>Column.</summary>
-    public int aaxt;
+    public int X;
     /// <summary>Row.</summary>
-    public int aaxu;
+    public int Y;
     /// <summary>Cover.</summary>
-    public int aaxv;
+    public int Cover;
     /// <summary>Area.</summary>
-    public int aaxw;
+    public int Area;
 
-    public int X => aaxt;
-    public int Cover => aaxv;
-    public int Area => aaxw;
 
     /// <summary>Copies position, cover and area from another cell.</summary>
-    public void aaya(Segment other)
+    public void CopyFrom(Segment other)
     {
-        aaxt = other.aaxt;
-        aaxu = other.aaxu;
-        aaxv = other.aaxv;
-        aaxw = other.aaxw;
+        X = other.X;
+        Y = other.Y;
+        Cover = other.Cover;
+        Area = other.Area;
     }
 
     /// <summary>Takes the style of the given cell; plain cells carry no style.</summary>
-    public void aayb(Segment style)
+    public void SetStyle(Segment style)
     {
     }
 
     /// <summary>True when (x, y) is a different cell from this one.</summary>
-    public bool aayc(int x, int y, Segment style)
+    public bool DiffersFrom(int x, int y, Segment style)
     {
-        return x != aaxt || y != aaxu;
+        return x != X || y != Y;
     }
 
     /// <summary>Resets to the "no cell" state: position at int.MaxValue, nothing accumulated.</summary>
-    public void aaxz()
+    public void Reset()
     {
-        aaxt = int.MaxValue;
-        aaxu = int.MaxValue;
-        aaxv = 0;
-        aaxw = 0;
+        X = int.MaxValue;
+        Y = int.MaxValue;
+        Cover = 0;
+        Area = 0;
     }
 }

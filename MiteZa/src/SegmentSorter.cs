@@ -49,17 +49,17 @@ internal sealed class SegmentSorter
 
         // j stops at the first key greater than the pivot, and saveEnd stops at the first key
         // smaller than it. For example, keys 5,3,8,1 are swapped to 5,3,1,8.
-        while (j < endIndex && toSort[i].aaxt >= toSort[j].aaxt)
+        while (j < endIndex && toSort[i].X >= toSort[j].X)
             j++;
-        while (saveEnd > startIndex && toSort[i].aaxt <= toSort[saveEnd].aaxt)
+        while (saveEnd > startIndex && toSort[i].X <= toSort[saveEnd].X)
             saveEnd--;
 
         while (j < saveEnd)
         {
             (toSort[j], toSort[saveEnd]) = (toSort[saveEnd], toSort[j]);
-            while (j < endIndex && toSort[i].aaxt >= toSort[j].aaxt)
+            while (j < endIndex && toSort[i].X >= toSort[j].X)
                 j++;
-            while (saveEnd > startIndex && toSort[i].aaxt <= toSort[saveEnd].aaxt)
+            while (saveEnd > startIndex && toSort[i].X <= toSort[saveEnd].X)
                 saveEnd--;
         }
 
