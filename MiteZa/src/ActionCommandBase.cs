@@ -265,7 +265,7 @@ internal abstract class ActionCommandBase
     public virtual void Activate()
     {
         var text = BuildTitle();
-        AppBootstrap.GetMainForm()?.lyh(false);
+        AppBootstrap.GetMainForm()?.SetEditingEnabled(false);
         if (!string.IsNullOrEmpty(text))
         {
             AppBootstrap.GetMainForm().Canvas.ShowNotice(text);
@@ -311,7 +311,7 @@ internal abstract class ActionCommandBase
             PrintSession.PopDocument();
         }
 
-        AppBootstrap.GetMainForm()?.lyh(true);
+        AppBootstrap.GetMainForm()?.SetEditingEnabled(true);
         // Unlike Activate, these calls run whether or not a title was shown.
         AppBootstrap.GetMainForm().Canvas.HideNotice();
         // Subclass cleanup runs last, after shared session state has been restored.

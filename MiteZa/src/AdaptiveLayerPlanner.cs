@@ -32,7 +32,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
         // can also run from a worker thread.
         if ( SelectionHelper.IsOnMainThread() )
         {
-            AppBootstrap.GetMainForm().lya( HoverState.Busy );
+            AppBootstrap.GetMainForm().SetPanelMode( HoverState.Busy );
             AppBootstrap.GetConfigService().SendFile( ResourceStrings.GetText227(), AlertLevel.Info, LogLevel.ann );
             MessageBus.GetInstance().Publish< ToggleOptions >( new ToggleOptions() );
         }
@@ -241,7 +241,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
         if ( SelectionHelper.IsOnMainThread() )
         {
             AppBootstrap.GetConfigService().StartJob( LogLevel.ann );
-            AppBootstrap.GetMainForm().lya( HoverState.Normal );
+            AppBootstrap.GetMainForm().SetPanelMode( HoverState.Normal );
         }
 
         MessageBus.GetInstance().Publish< LayersChangedEvent >( new LayersChangedEvent() );

@@ -44,7 +44,7 @@ internal sealed partial class BasicSupport2 : DocumentBase
             SetActive(true);
             Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
             AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetCurrentSupportProfile().SupportBasicSettings);
-            AppBootstrap.GetMainForm().lxj(panel, document, true);
+            AppBootstrap.GetMainForm().ActivateTool(panel, document, true);
         }
     }
 

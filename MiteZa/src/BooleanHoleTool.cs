@@ -47,7 +47,7 @@ internal sealed partial class BooleanHoleTool : DocumentBase
             // The panel is built on the current support profile's drainage hole settings, so hole
             // parameters follow the chosen profile.
             AttachedObjectPanel2 panel = new(document, true, PrintSession.GetCurrentSupportProfile().DrainageHoleSettings);
-            AppBootstrap.GetMainForm().lxj(panel, document, true);
+            AppBootstrap.GetMainForm().ActivateTool(panel, document, true);
         }
     }
 

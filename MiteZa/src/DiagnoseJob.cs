@@ -31,7 +31,7 @@ internal sealed class DiagnoseJob : DocumentBase
 		base.OnChanged(e);
 		// The panel is only attached when the main form's check for SizeSettingsPanel returns
 		// true.
-		if (AppBootstrap.GetMainForm().lxk<SizeSettingsPanel>())
+		if (AppBootstrap.GetMainForm().IsActiveToolType<SizeSettingsPanel>())
 		{
 			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313721217), false);
 			SizeSettingsPanel panel = new SizeSettingsPanel(document);

@@ -34,7 +34,7 @@ internal sealed class DisplacementTextureCommand
 
     // The image editor page is attached only when the main form reports true for ImageEditorPage,
     // so a change alone opens no editor.
-    if (AppBootstrap.GetMainForm().lxk<ImageEditorPage>())
+    if (AppBootstrap.GetMainForm().IsActiveToolType<ImageEditorPage>())
     {
       Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313600271), false);
       Attach(new ImageEditorPage(document), document);

@@ -154,7 +154,7 @@ internal sealed class GroupedExportPanel : ComponentBase
     {
         base.Dispose();
         AppBootstrap.GetMainForm().Canvas.RegisterViewTypes();
-        AppBootstrap.GetMainForm().lyb(null);
+        AppBootstrap.GetMainForm().SetPreviewImage(null);
         AppBootstrap.GetMainForm().Canvas.SetHoverState(HoverState.Normal);
         MessageBus.GetInstance().Publish(new ToggleOptions());
     }

@@ -29,9 +29,9 @@ internal sealed class InfillCommand : DocumentBase
     protected override void OnChanged(EventArgs e)
     {
         base.OnChanged(e);
-        // The page is only built and attached when the main form's lxk check for PageCache passes;
+        // The page is only built and attached when the main form's IsActiveToolType check for PageCache passes;
         // otherwise the command does nothing beyond the base handling.
-        if (AppBootstrap.GetMainForm().lxk<PageCache>())
+        if (AppBootstrap.GetMainForm().IsActiveToolType<PageCache>())
         {
             Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313728202), false);
             PageCache page = new PageCache(document);

@@ -51,7 +51,7 @@ internal sealed partial class InternalSupportFeature : ToolWindowBase
 			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
 			// The panel edits the internal-support setting of the current support profile.
 			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, true, PrintSession.GetCurrentSupportProfile().SupportInternalSetting);
-			AppBootstrap.GetMainForm().lxj(panel, document, true);
+			AppBootstrap.GetMainForm().ActivateTool(panel, document, true);
 		}
 	}
 

@@ -742,7 +742,6 @@ internal sealed class MainPresenter
 
     public void ShowPanel(ToolBase panel, Document document, bool focus) => ActivateTool(panel, document, focus);
 
-    public void lxj(ToolBase panel, Document document, bool createNew) => ActivateTool(panel, document, createNew);
 
     private bool Set_GuiBridge_Tool_AddNew(ToolBase Tool, bool force)
     {
@@ -820,7 +819,6 @@ internal sealed class MainPresenter
         return true;
     }
 
-    public bool lxk<T>() => IsActiveToolType<T>();
 
     public bool CanOpen<T>() => IsActiveToolType<T>();
 
@@ -1041,14 +1039,12 @@ internal sealed class MainPresenter
         guiBridge.SetCursorMode(movabilityStatus);
     }
 
-    public void lya(HoverState movabilityStatus) => SetPanelMode(movabilityStatus);
 
     public void SetPreviewImage(SKBitmap drawingLayer)
     {
         guiBridge.SetCustomCursor(drawingLayer);
     }
 
-    public void lyb(SKBitmap drawingLayer) => SetPreviewImage(drawingLayer);
 
     public void SetCursorImage(SKBitmap drawingLayer) => SetPreviewImage(drawingLayer);
 
@@ -1123,7 +1119,6 @@ internal sealed class MainPresenter
         Canvas.SetOverlayEnabled(value);
     }
 
-    public void lyh(bool value) => SetEditingEnabled(value);
 
     public double GetHostScale()
     {

@@ -28,7 +28,7 @@ internal sealed class MirrorCommand : DocumentBase
     {
         base.OnChanged(e);
         // A new panel is created only when the main form's check on FlipMirrorPanel returns true.
-        if (AppBootstrap.GetMainForm().lxk<FlipMirrorPanel>())
+        if (AppBootstrap.GetMainForm().IsActiveToolType<FlipMirrorPanel>())
         {
             Document doc = AppBootstrap.Dialogs2.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313728924), false);
             FlipMirrorPanel panel = new FlipMirrorPanel(doc);

@@ -42,7 +42,7 @@ internal sealed class PlatformClosureTool : ToolWindowBase
         }
 
         // The panel is only created when the main form check passes.
-        if (AppBootstrap.GetMainForm().lxk<SupportGeneratorPanel>())
+        if (AppBootstrap.GetMainForm().IsActiveToolType<SupportGeneratorPanel>())
         {
             Document line = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313727834), false);
 

@@ -37,7 +37,7 @@ internal sealed class PointProbeTool : ActionCommandBase {
     var popupSelectAll = new CrossMarkPainter(searchRadius);
 
     // Rebuilds the cursor bitmap so that it matches the new radius.
-    AppBootstrap.GetMainForm().lyb(popupSelectAll.Bitmap);
+    AppBootstrap.GetMainForm().SetPreviewImage(popupSelectAll.Bitmap);
 
     AppBootstrap.GetMainForm().Canvas.SetHoverState(HoverState.Down);
 
@@ -123,7 +123,7 @@ internal sealed class PointProbeTool : ActionCommandBase {
   public override void Deactivate(bool bCallBefore) {
     base.Deactivate(bCallBefore);
 
-    AppBootstrap.GetMainForm().lyb(null);
+    AppBootstrap.GetMainForm().SetPreviewImage(null);
     AppBootstrap.GetMainForm().Canvas.SetHoverState(HoverState.Down);
 
     GetOnExit()?.Invoke();

@@ -67,7 +67,7 @@ internal sealed class PrintChecksCommand : DocumentBase
         {
             // The page is built only when the main form check for MachinePageViewModel returns
             // true, and it is built with the current ActiveProfile.
-            if (AppBootstrap.GetMainForm().lxk<MachinePageViewModel>())
+            if (AppBootstrap.GetMainForm().IsActiveToolType<MachinePageViewModel>())
             {
                 Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313695613), false);
                 MachinePageViewModel dialog = new MachinePageViewModel(document, AppBootstrap.ResourceProvider.GetPathProvider(), ActiveProfile);

@@ -66,7 +66,7 @@ abstract class ProgressDialogBase : ComponentBase
         progressIndicator.__nc542bba40667ccb1447020c0(0);
         caption.SetFileName(StringPool.GetString(313760837));
         primaryControl.SetIsVisible(false);
-        AppBootstrap.GetMainForm()?.lyh(false);
+        AppBootstrap.GetMainForm()?.SetEditingEnabled(false);
         source.ProcessPendingEvents();
         DebugDraw.LogDebugOutput(StringPool.GetString(313615941));
     }
@@ -82,7 +82,7 @@ abstract class ProgressDialogBase : ComponentBase
     /// </summary>
     protected virtual void ShowIdleState(string message)
     {
-        AppBootstrap.GetMainForm()?.lyh(true);
+        AppBootstrap.GetMainForm()?.SetEditingEnabled(true);
         progressIndicator.SetIsLocked(false);
         progressIndicator.__nc542bba40667ccb1447020c0(0);
         primaryControl.SetIsVisible(true);

@@ -46,7 +46,7 @@ internal sealed class RemoveFacesCommand : DocumentBase
 			SetHighlighted(true);
 			SetActive(true);
 			// The panel's secondary click is bound to pressing Enter in the tool.
-			if (AppBootstrap.GetMainForm().lxk<GroupedExportPanel>())
+			if (AppBootstrap.GetMainForm().IsActiveToolType<GroupedExportPanel>())
 			{
 				Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313732886), false);
 				GroupedExportPanel panel = new GroupedExportPanel(document);

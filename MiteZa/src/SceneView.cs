@@ -1340,7 +1340,7 @@ internal sealed class SceneView
 			{
 				if (PrintSession.History.IsInteracting)
 				{
-					AppBootstrap.GetMainForm().lya(HoverState.Move);
+					AppBootstrap.GetMainForm().SetPanelMode(HoverState.Move);
 					ValueRange startRay = pickRay;
 					UpdatePickRay(new SKPointI(x, y));
 					ValueRange referenceLine = pickRay;
@@ -1474,7 +1474,7 @@ internal sealed class SceneView
 					ToolbarCommands.ClickHandling.HandleClick(id, button, pickRay, x, y, flippedY, mouseDownTicks);
 				}
 			}
-			AppBootstrap.GetMainForm().lya(HoverState.Default);
+			AppBootstrap.GetMainForm().SetPanelMode(HoverState.Default);
 			Invalidate(true);
 		}
 		// The licence check runs on every release, even when no press was tracked.
@@ -1524,7 +1524,7 @@ internal sealed class SceneView
 
 	private void PanOrtho(int x, int y)
 	{
-		AppBootstrap.GetMainForm().lya(HoverState.Pan);
+		AppBootstrap.GetMainForm().SetPanelMode(HoverState.Pan);
 		float num = PrintSession.SliceHeight * (float)(x - mouseDownPoint.X);
 		// mouseDownPoint.Y is flipped, so height − Y recovers the raw press y. The pan is measured
 		// in raw pixels, then scaled by world units per pixel.
@@ -1560,7 +1560,7 @@ internal sealed class SceneView
 
 	private void Pan(int x, int y)
 	{
-		AppBootstrap.GetMainForm().lya(HoverState.Pan);
+		AppBootstrap.GetMainForm().SetPanelMode(HoverState.Pan);
 		UpdatePickRay(new SKPointI(x, y), startProjection, startView);
 		Vector32 hit = GeometryMath.RayLineIntersection(pickRay, PrintSession.SliceTop - PrintSession.MinPoint, PrintSession.MinPoint);
 		// Eye and target shift by the opposite of the anchor's movement, so the grabbed world
@@ -1571,7 +1571,7 @@ internal sealed class SceneView
 
 	private void Rotate(int x, int y)
 	{
-		AppBootstrap.GetMainForm().lya(HoverState.Rotate);
+		AppBootstrap.GetMainForm().SetPanelMode(HoverState.Rotate);
 		Vector2 pointY = SceneLayout().ToMirroredPoint(y, GetHeight());
 		// Rotation angles come from the change in atan2 angle of the mirrored or symmetric cursor
 		// point since the press, doubled and negated. Each axis is computed independently from its
@@ -1726,11 +1726,11 @@ internal sealed class SceneView
 		GetIdleTimer().Start();
 		if (delta > 0)
 		{
-			AppBootstrap.GetMainForm().lya(HoverState.ZoomIn);
+			AppBootstrap.GetMainForm().SetPanelMode(HoverState.ZoomIn);
 		}
 		else
 		{
-			AppBootstrap.GetMainForm().lya(HoverState.ZoomOut);
+			AppBootstrap.GetMainForm().SetPanelMode(HoverState.ZoomOut);
 		}
 		UpdatePickRay(new SKPointI(x, y));
 		// The anchor is where the ray under the cursor meets the plane through the target along
@@ -1780,7 +1780,7 @@ internal sealed class SceneView
 	protected void OnIdleTick(object a, ElapsedEventArgs d)
 	{
 		GetIdleTimer().Stop();
-		AppBootstrap.GetMainForm().lya(HoverState.Default);
+		AppBootstrap.GetMainForm().SetPanelMode(HoverState.Default);
 		// The elapsed event arrives on a timer thread. Invalidate marshals the refresh to the main
 		// thread.
 		Invalidate(true);

@@ -50,7 +50,7 @@ internal sealed partial class SingleSupportCommand : DocumentBase
 			SetActive(true);
 			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
 			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, mInitialRun: true, PrintSession.GetCurrentSupportProfile().SupportSingleSetting);
-			AppBootstrap.GetMainForm().lxj(panel, document, createNew: true);
+			AppBootstrap.GetMainForm().ActivateTool(panel, document, force: true);
 		}
 	}
 

@@ -39,7 +39,7 @@ internal sealed partial class SprueStarSettingsCommand : DocumentBase
 			SetActive(true);
 			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313748856), true);
 			AttachedObjectPanel2 panel = new AttachedObjectPanel2(document, mInitialRun: true, PrintSession.GetAppSettings().SprueStarInternalSettings);
-			AppBootstrap.GetMainForm().lxj(panel, document, createNew: true);
+			AppBootstrap.GetMainForm().ActivateTool(panel, document, force: true);
 		}
 	}
 

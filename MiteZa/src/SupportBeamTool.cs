@@ -36,7 +36,7 @@ internal sealed partial class SupportBeamTool : DocumentBase {
             // The panel edits the current support profile's internal-prop settings, so values
             // picked here feed later beams.
             var panel = new AttachedObjectPanel2(document, true, PrintSession.GetCurrentSupportProfile().SupportInternalPropSettings);
-            AppBootstrap.GetMainForm().lxj(panel, document, true);
+            AppBootstrap.GetMainForm().ActivateTool(panel, document, true);
         }
     }
     private void ApplyRecord(ObjectRecord record) => CreateBeam(record.Model, record.PointA, record.PointB);

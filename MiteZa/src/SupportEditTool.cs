@@ -55,11 +55,11 @@ sealed class SupportEditTool : DocumentBase
         // faces, it falls back to the selection or the attached-object settings.
         if (DimensionOverlayView.CollectFaces().Count > 0)
         {
-            if (AppBootstrap.GetMainForm().lxk<DimensionOverlayView>())
+            if (AppBootstrap.GetMainForm().IsActiveToolType<DimensionOverlayView>())
             {
                 Document document = AppBootstrap.Dialogs2.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313748856), true);
                 DimensionOverlayView editor = new DimensionOverlayView(document);
-                AppBootstrap.GetMainForm().lxj(editor, document, true);
+                AppBootstrap.GetMainForm().ActivateTool(editor, document, true);
 
                 editor.ReloadFromSelection();
 
@@ -94,7 +94,7 @@ sealed class SupportEditTool : DocumentBase
 
             Document panelDocument = AppBootstrap.Dialogs2.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313748856), true);
             AttachedObjectPanel2 panel = new AttachedObjectPanel2(panelDocument, false, settings);
-            AppBootstrap.GetMainForm().lxj(panel, panelDocument, true);
+            AppBootstrap.GetMainForm().ActivateTool(panel, panelDocument, true);
         }
     }
     #endregion

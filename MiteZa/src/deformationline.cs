@@ -430,7 +430,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 			AppBootstrap.GetConfigService().StartJob(LogLevel.Status);
 			MessageBus.GetInstance().Publish(new ToggleOptions());
 			FinishWithMessage(ResourceStrings.LocalizedString007());
-			AppBootstrap.GetMainForm()?.lyh(false);
+			AppBootstrap.GetMainForm()?.SetEditingEnabled(false);
 			__nb8dcbcb8c8c1afef1327b272();
 		});
 	}
@@ -463,7 +463,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		applyEntry.SetFileName(ResourceStrings.GetText234());
 		progressIndicator.__nc542bba40667ccb1447020c0(0);
 		caption.__nb1373c6852ea7d915392f4ea(string.Empty);
-		AppBootstrap.GetMainForm()?.lyh(false);
+		AppBootstrap.GetMainForm()?.SetEditingEnabled(false);
 		baseLabel.__n8675f6d22d43604343e168a7(false);
 		resultEntry.__n8675f6d22d43604343e168a7(false);
 		cellsLabel.__n8675f6d22d43604343e168a7(false);
@@ -493,7 +493,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 			PrintSession.GetActiveOverlay().Dispose();
 			// Clearing the overlay re-enables the click and linked-edit handlers.
 			PrintSession.SetActiveOverlay(null);
-			AppBootstrap.GetMainForm()?.lyh(true);
+			AppBootstrap.GetMainForm()?.SetEditingEnabled(true);
 			__nb8dcbcb8c8c1afef1327b272();
 		});
 	}
@@ -635,7 +635,7 @@ internal sealed class FloorTool : DocumentBase {
 	{
 		base.OnChanged(e);
 		// A GridPanel is attached only when the main form check for that type succeeds.
-		if (AppBootstrap.GetMainForm().lxk<GridPanel>())
+		if (AppBootstrap.GetMainForm().IsActiveToolType<GridPanel>())
 		{
 			Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313643068), false);
 			GridPanel panel = new GridPanel(document);

@@ -398,7 +398,7 @@ internal sealed class NestingPlugin : DocumentBase
     protected override void OnChanged(EventArgs e)
     {
         base.OnChanged(e);
-        if (AppBootstrap.GetMainForm().lxk<NestingSettingsPanel>())
+        if (AppBootstrap.GetMainForm().IsActiveToolType<NestingSettingsPanel>())
         {
             var document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313593940), false);
             var panel = new NestingSettingsPanel(document, ShouldUseEldera());
