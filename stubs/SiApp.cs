@@ -107,7 +107,7 @@ public static class SiApp
     {
         private readonly int[] axes = new int[6];
 
-        public int[] arqg() => axes;
+        public int[] GetAxes() => axes;
     }
 
     /// <summary>Command data of an event: pressed count and command id.</summary>
@@ -128,9 +128,9 @@ public static class SiApp
 
         public SiEventType arpw() => Type;
 
-        public SiMotionData arpy() => motion;
+        public SiMotionData GetMotionData() => motion;
 
-        public SiCommandData arpz() => command;
+        public SiCommandData GetCommandData() => command;
     }
 
     /// <summary>No 3D-mouse driver is installed.</summary>

@@ -2048,7 +2048,7 @@ internal sealed class SceneView
 		{
 			return;
 		}
-		if (siEvent.arpw().Equals(MiteZa.fcode.ui.SiApp.SiEventType.SI_MOTION_EVENT))
+		if (siEvent.Type.Equals(MiteZa.fcode.ui.SiApp.SiEventType.SI_MOTION_EVENT))
 		{
 			float speed = PrintSession.GetAppSettings().Mouse3DSpeed * 0.3f;
 			bool lockHorizon = PrintSession.GetAppSettings().Mouse3DLockHorizon;
@@ -2070,16 +2070,16 @@ internal sealed class SceneView
 				// Translation speed scales with the eye's distance from the origin (÷30), so moves
 				// feel similar at any zoom.
 				float moveScale = 0.001f * ((pivot - PrintSession.SliceTop).Length() / 30f) * speed;
-				float moveX = (0f - siEvent.arpy().arqg()[0]) * moveScale * sign;
-				float moveY = (0f - siEvent.arpy().arqg()[1]) * moveScale * sign;
-				float moveZ = siEvent.arpy().arqg()[2] * moveScale * sign;
+				float moveX = (0f - siEvent.GetMotionData().GetAxes()[0]) * moveScale * sign;
+				float moveY = (0f - siEvent.GetMotionData().GetAxes()[1]) * moveScale * sign;
+				float moveZ = siEvent.GetMotionData().GetAxes()[2] * moveScale * sign;
 				Vector32 translation = new Vector32(moveX, moveY, moveZ);
 				float rotateScale = 0.0008f * speed;
 				// Tilt and spin are scaled by tan of half the 0.628 rad field of view. Roll uses a
 				// flat half factor.
-				float rotateX = (0f - siEvent.arpy().arqg()[3]) * rotateScale * (float)Math.Tan(fov / 2.0) * sign;
-				float rotateY = (0f - siEvent.arpy().arqg()[4]) * rotateScale * (float)Math.Tan(fov / 2.0) * sign;
-				float rotateZ = (0f - siEvent.arpy().arqg()[5]) * rotateScale * 0.5f;
+				float rotateX = (0f - siEvent.GetMotionData().GetAxes()[3]) * rotateScale * (float)Math.Tan(fov / 2.0) * sign;
+				float rotateY = (0f - siEvent.GetMotionData().GetAxes()[4]) * rotateScale * (float)Math.Tan(fov / 2.0) * sign;
+				float rotateZ = (0f - siEvent.GetMotionData().GetAxes()[5]) * rotateScale * 0.5f;
 				Vector32 rotation = new Vector32(rotateX, rotateY, rotateZ);
 				// With the horizon locked, only the spin about the vertical axis is used, applied
 				// around the pivot.
@@ -2106,7 +2106,7 @@ internal sealed class SceneView
 					// eye, and z translation is dropped.
 					if (PrintSession.SupportMode == ViewMode2.Orthographic && translation.Z != 0f)
 					{
-						float zoom = 1f + speed * (siEvent.arpy().arqg()[2] / 10000f) * Math.Max(PrintSession.ScaleY, 1f);
+						float zoom = 1f + speed * (siEvent.GetMotionData().GetAxes()[2] / 10000f) * Math.Max(PrintSession.ScaleY, 1f);
 						PrintSession.ScaleY *= zoom;
 						translation.Z = 0f;
 					}
@@ -2123,11 +2123,11 @@ internal sealed class SceneView
 			{
 				Vector32 origin = Vector32.None2;
 				float moveScale = 0.001f * ((origin - PrintSession.SliceTop).Length() / 30f) * speed;
-				float moveX = siEvent.arpy().arqg()[0] * moveScale;
-				float moveY = 0f - siEvent.arpy().arqg()[2] * moveScale;
+				float moveX = siEvent.GetMotionData().GetAxes()[0] * moveScale;
+				float moveY = 0f - siEvent.GetMotionData().GetAxes()[2] * moveScale;
 				// In fixed views the second axis zooms by adjusting the orthographic scale
 				// directly.
-				float zoomStep = 0f - siEvent.arpy().arqg()[1] * 0.0001f;
+				float zoomStep = 0f - siEvent.GetMotionData().GetAxes()[1] * 0.0001f;
 				PrintSession.ScaleX += zoomStep;
 				if (PrintSession.SupportMode == ViewMode2.Bottom || PrintSession.SupportMode == ViewMode2.Top)
 				{
@@ -2148,33 +2148,33 @@ internal sealed class SceneView
 			ApplyProjection();
 			Invalidate(false);
 		}
-		else if (siEvent.arpw().Equals(MiteZa.fcode.ui.SiApp.SiEventType.SI_ZERO_EVENT))
+		else if (siEvent.Type.Equals(MiteZa.fcode.ui.SiApp.SiEventType.SI_ZERO_EVENT))
 		{
 			// The zero event ends the motion burst. The next motion recaptures the target
 			// distance.
 			spaceMouseActive = false;
 			Invalidate(true);
 		}
-		else if (siEvent.arpw().Equals(MiteZa.fcode.ui.SiApp.SiEventType.SI_CMD_EVENT))
+		else if (siEvent.Type.Equals(MiteZa.fcode.ui.SiApp.SiEventType.SI_CMD_EVENT))
 		{
 			// Only button presses (positive press count) trigger view commands.
-			if (siEvent.arpz().Pressed <= 0)
+			if (siEvent.GetCommandData().Pressed <= 0)
 			{
 				return;
 			}
-			if (siEvent.arpz().FunctionNumber == MiteZa.fcode.ui.SiApp.V3DCMD.V3DCMD_VIEW_TOP)
+			if (siEvent.GetCommandData().FunctionNumber == MiteZa.fcode.ui.SiApp.V3DCMD.V3DCMD_VIEW_TOP)
 			{
 				ToolbarCommands.TopView.RaiseChanged();
 			}
-			else if (siEvent.arpz().FunctionNumber == MiteZa.fcode.ui.SiApp.V3DCMD.V3DCMD_VIEW_BOTTOM)
+			else if (siEvent.GetCommandData().FunctionNumber == MiteZa.fcode.ui.SiApp.V3DCMD.V3DCMD_VIEW_BOTTOM)
 			{
 				ToolbarCommands.BottomView.RaiseChanged();
 			}
-			else if (siEvent.arpz().FunctionNumber == MiteZa.fcode.ui.SiApp.V3DCMD.V3DCMD_VIEW_LEFT)
+			else if (siEvent.GetCommandData().FunctionNumber == MiteZa.fcode.ui.SiApp.V3DCMD.V3DCMD_VIEW_LEFT)
 			{
 				ToolbarCommands.LeftView.RaiseChanged();
 			}
-			else if (siEvent.arpz().FunctionNumber == MiteZa.fcode.ui.SiApp.V3DCMD.V3DCMD_VIEW_FRONT)
+			else if (siEvent.GetCommandData().FunctionNumber == MiteZa.fcode.ui.SiApp.V3DCMD.V3DCMD_VIEW_FRONT)
 			{
 				ToolbarCommands.FrontView.RaiseChanged();
 			}
