@@ -99,7 +99,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
         stopwatch.Stop();
         DebugDraw.LogElapsed(StringPool.GetString(313762317), stopwatch);
         stopwatch.Restart();
-        // Every layer is processed in parallel. Each call adds to the gtt counters of the objects
+        // Every layer is processed in parallel. Each call adds to the ObjectCounts counters of the objects
         // present on that layer.
         ParallelHelper.ParallelForCancellable(PrintSession.GetAppSettings().CPUSlicingMultiThreaded, true, StringPool.GetString(313762547), () => false, 0, a.Count, (int num, ParallelLoopState parallelLoopState) => {
             this.GenerateSupports(a[num].GetParts(), a[num].LayerNrZeroBased);
@@ -107,17 +107,17 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
         stopwatch.Stop();
         DebugDraw.LogElapsed(StringPool.GetString(313762517), stopwatch);
         // This pass runs after both marking passes. At each grid point it walks the layers from
-        // top to bottom and counts unbroken runs where gtu and gtt are both nonzero. It then
-        // writes the position in the run back into gtu. For example, three marked layers in a row
+        // top to bottom and counts unbroken runs where SupportDepths and ObjectCounts are both nonzero. It then
+        // writes the position in the run back into SupportDepths. For example, three marked layers in a row
         // get 1, 2 and 3 from the top, and any gap restarts the count at 1.
         foreach (SupportLine supportLayerContainer in this.supportLines) {
             foreach (ScanlineData supportPolygon in supportLayerContainer.Segments) {
                 num = 1;
-                for (k = 0; k < supportPolygon.gts.Count; k++) {
+                for (k = 0; k < supportPolygon.YPositions.Count; k++) {
                     num = 1;
                     for (alpha = a.Count - 1; alpha >= 0; alpha--) {
-                        byte b = supportPolygon.gtu[k, alpha];
-                        byte b2 = supportPolygon.gtt[k, alpha];
+                        byte b = supportPolygon.SupportDepths[k, alpha];
+                        byte b2 = supportPolygon.ObjectCounts[k, alpha];
                         if (b == 0 || b2 == 0) {
                             num = 1;
                         } else {
@@ -125,7 +125,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                             // value already stored, which is the 255 marker set by
                             // ApplySupportToObjects.
                             if (num < 256) {
-                                supportPolygon.gtu[k, alpha] = (byte)num;
+                                supportPolygon.SupportDepths[k, alpha] = (byte)num;
                             }
                             num++;
                         }
@@ -158,7 +158,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
     /// <summary>
     /// At each grid point, a vertical line from twice the machine height down to -1 is cut through
     /// the object's mesh. Any layer whose Z value falls within a resulting segment is marked 255 in
-    /// gtu. The check stops at the first segment that matches.
+    /// SupportDepths. The check stops at the first segment that matches.
     /// </summary>
     public void ApplySupportToObjects(List<Layer> a) {
         foreach (SupportLine supportLine in supportLines) {
@@ -171,9 +171,9 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                     ScanlineData supportPolygons_ = supportLine.Segments[k];
                     List<PointPair3> lineSegments = new List<PointPair3>();
                     List<ColorValue> colors = new List<ColorValue>();
-                    for (int alpha_ = 0; alpha_ < supportPolygons_.gts.Count; alpha_++) {
-                        double Y = supportPolygons_.gts[alpha_];
-                        double x = supportPolygons_.gtr;
+                    for (int alpha_ = 0; alpha_ < supportPolygons_.YPositions.Count; alpha_++) {
+                        double Y = supportPolygons_.YPositions[alpha_];
+                        double x = supportPolygons_.X;
                         lineSegments.Clear();
                         colors.Clear();
                         Vector32 _min = new Vector32((float)x, (float)Y, PrintSession.GetCurrentMachine().SizeZ * 2);
@@ -187,7 +187,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                                     // These arrays are also written by other passes, so every
                                     // write goes through lockObject.
                                     lock (this.lockObject) {
-                                        supportPolygons_.gtu[alpha_, layerNr] = byte.MaxValue;
+                                        supportPolygons_.SupportDepths[alpha_, layerNr] = byte.MaxValue;
                                     }
                                     break;
                                 }
@@ -210,9 +210,9 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                 ParallelHelper.ParallelForCancellable(PrintSession.GetAppSettings().CPUSlicingMultiThreaded, true, StringPool.GetString(313762491) + stl.Name, () => false, 0, supportLayerContainer.Segments.Count, delegate (int k, ParallelLoopState parallelLoopState) {
                     ScanlineData supportPolygons_ = supportLayerContainer.Segments[k];
                     List<PointPair3> lineSegments = new List<PointPair3>();
-                    for (int alpha_ = 0; alpha_ < supportPolygons_.gts.Count; alpha_++) {
-                        double Y = supportPolygons_.gts[alpha_];
-                        double x = supportPolygons_.gtr;
+                    for (int alpha_ = 0; alpha_ < supportPolygons_.YPositions.Count; alpha_++) {
+                        double Y = supportPolygons_.YPositions[alpha_];
+                        double x = supportPolygons_.X;
                         lineSegments.Clear();
 
                         Vector32 @return = -Vector32.Up2;
@@ -262,7 +262,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                                 foreach (PointPair3 segment in lineSegments) {
                                     if (segment.IntersectsX(z)) {
                                         lock (this.lockObject) {
-                                            supportPolygons_.gtu[alpha_, layerNr] = byte.MaxValue;
+                                            supportPolygons_.SupportDepths[alpha_, layerNr] = byte.MaxValue;
                                         }
                                         break;
                                     }
@@ -277,7 +277,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
     /// <summary>
     /// Layer d is filled in for every object with polygons flagged anvs. The object's area is inset
     /// by 1.05 dot radii so that a whole dot fits inside the outline. Grid points that fall inside
-    /// the filled spans get their gtt counter raised.
+    /// the filled spans get their ObjectCounts counter raised.
     /// </summary>
     public void GenerateSupports(List<Polygon> a, int d) {
         foreach (IGrouping<Guid, Polygon> group in a.Where(p => p.anvs).GroupBy(p => p.anvl)) {
@@ -332,10 +332,10 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                                 // The counter is stored in the column of layer d.
                                 int layerIndex = d;
                                 ScanlineData scanline = supportLine.Segments[row];
-                                for (int l = 0; l < scanline.gts.Count; l++) {
-                                    if (segment.IntersectsY(scanline.gts[l])) {
+                                for (int l = 0; l < scanline.YPositions.Count; l++) {
+                                    if (segment.IntersectsY(scanline.YPositions[l])) {
                                         lock (lockObject) {
-                                            scanline.gtt[l, layerIndex]++;
+                                            scanline.ObjectCounts[l, layerIndex]++;
                                         }
                                     }
                                 }
@@ -384,14 +384,14 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
             int num3 = 0;
             foreach (ScanlineData supportPolygon in supportLayerContainer.Segments) {
                 // loops over points on the layer
-                for (int j = 0; j < supportPolygon.gts.Count; j++) {
-                    if (supportPolygon.gtu[j, d] != 0 && supportPolygon.gtt[j, d] != 0) { //if alpha value is not 0 this tells where a texture has to be placed for this layer
+                for (int j = 0; j < supportPolygon.YPositions.Count; j++) {
+                    if (supportPolygon.SupportDepths[j, d] != 0 && supportPolygon.ObjectCounts[j, d] != 0) { //if alpha value is not 0 this tells where a texture has to be placed for this layer
                         // generate the actual path for this point
-                        double num4 = supportPolygon.gts[j];
-                        double y = supportPolygon.gtr;
-                        int num5 = supportPolygon.gtu[j, d];
+                        double num4 = supportPolygon.YPositions[j];
+                        double y = supportPolygon.X;
+                        int num5 = supportPolygon.SupportDepths[j, d];
                         List<Vector2d> list2 = new List<Vector2d>(this.dotShape.Count);
-                        // The value in gtu is the support depth and is at least 1 here. A depth
+                        // The value in SupportDepths is the support depth and is at least 1 here. A depth
                         // below alphaCount picks textures[depth - 1], which is scaled by depth /
                         // alphaCount. For example, with alphaCount 40 and depth 10 the dot is
                         // drawn at 0.25 of full size. Any deeper value uses the full dotShape.
@@ -404,7 +404,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                                 list2.Add(this.dotShape[k] + new Vector2d(y, num4)); //DOT center pos
                             }
                         }
-                        // The dot is offset to (gtr, gts[j]). It takes its Z value and its
+                        // The dot is offset to (X, YPositions[j]). It takes its Z value and its
                         // remaining properties from the first matching polygon of the same object
                         // on this layer.
                         Polygon polygon = new Polygon(list2, num, whatever[0].WalkIndex, false,
