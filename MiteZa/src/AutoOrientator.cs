@@ -25,7 +25,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     this.baseHeight = options.awdu;
     this.overhangAngle = options.awdv;
     this.models = options.selectedObjects;
-    this.buildVolume = BuildPlatformTools.GetBuildBox(null, null).aefd();
+    this.buildVolume = BuildPlatformTools.GetBuildBox(null, null).Size();
   }
 
   protected override void __nc885941863de6cebb31da6e7()
@@ -191,7 +191,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
         else
           best = candidates.OrderBy<RenderState, float>(candidate => candidate.Width).First<RenderState>();
         PrintSession.IsOrthographic = true;
-        Vector32 center = model.GetBoundingBox().aefc();
+        Vector32 center = model.GetBoundingBox().Center();
         Matrix42 inverseDisplayed = solid.GetDisplayedTransform(false).Inverted();
         // The transform removes the displayed transform, then reapplies its rotation part together
         // with the chosen rotation, matching the frame used for the candidate bounds.
@@ -308,7 +308,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     state.IsEnabled = true;
     // Turns the winning normal to face -Z about the model centre, which places that face on the
     // plate.
-    state.Transform = Matrix42.CreateRotationBetween(best.Anchor, new Vector32(0f, 0f, -1f), model.GetBoundingBox().aefc());
+    state.Transform = Matrix42.CreateRotationBetween(best.Anchor, new Vector32(0f, 0f, -1f), model.GetBoundingBox().Center());
     for (int index = 0; index < mesh.GetVertices().Length; ++index)
     {
       Vector32 vertex = Vector32.Transform(mesh.GetVertices()[index], displayRotation * state.Transform);
@@ -415,7 +415,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     // largest is null and the next line throws.
     PolylineNode largest = groups.OrderByDescending<PolylineNode, float>(group => group.Thickness).FirstOrDefault<PolylineNode>();
     state.IsEnabled = true;
-    state.Transform = Matrix42.CreateRotationBetween(largest.Anchor, new Vector32(0f, 0f, -1f), model.GetBoundingBox().aefc());
+    state.Transform = Matrix42.CreateRotationBetween(largest.Anchor, new Vector32(0f, 0f, -1f), model.GetBoundingBox().Center());
     for (int index = 0; index < mesh.GetVertices().Length; ++index)
     {
       Vector32 vertex = Vector32.Transform(mesh.GetVertices()[index], displayRotation * state.Transform);

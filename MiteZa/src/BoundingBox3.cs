@@ -220,11 +220,7 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
     }
 
     public Vector32 GetCenter() => Center();
-    public Vector32 aefc() => Center();
     public Vector32 GetSize() => Size();
-    public Vector32 aefd() => Size();
-    public Vector32 aeez() => GetMin();
-    public Vector32 aeex() => GetMax();
 
     public Vector32 Center()
     {

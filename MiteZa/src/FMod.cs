@@ -217,7 +217,7 @@ internal sealed class SupportGeneratorPanel : ComponentBase
         // bounds.
         model.GetChildren().Clear();
         model.GetChildren().Add(mesh);
-        model.SetPlacement(mesh.GetBounds().aefd());
+        model.SetPlacement(mesh.GetBounds().Size());
         model.GetTotalWidth();
         model.GetTotalHeight();
         model.SetMode(ObjectKind.SupportBase);

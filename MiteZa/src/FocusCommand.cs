@@ -69,7 +69,7 @@ internal sealed class FocusCommand : DocumentBase {
 		// Set last so the item ends visible whichever branch ran, including when it started
 		// hidden.
 		item.IsVisible = true;
-		ToolbarCommands.DefaultView.ResetCamera(item.GetBoundingBox().aefc() + 3f * item.GetBoundingBox().aefd(), item.GetBoundingBox().aefc());
+		ToolbarCommands.DefaultView.ResetCamera(item.GetBoundingBox().Center() + 3f * item.GetBoundingBox().Size(), item.GetBoundingBox().Center());
 		MessageBus.GetInstance().Publish(new SelectionChangedMessage());
         MessageBus.GetInstance().Publish(new ToggleOptions(true, true, false, true, false, true));
 		PrintSession.UpdateModelCounts();

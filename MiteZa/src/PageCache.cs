@@ -305,7 +305,7 @@ internal sealed class PartReportCommand : DocumentBase
         // Every model in the session is reported, not only the selected ones.
         foreach (StlModel sEntity in PrintSession.Models)
         {
-            AppBootstrap.WriteHeadlessLine(sEntity.Id.ToString() + StringPool.GetString(313765082) + sEntity.Name + StringPool.GetString(313765082) + sEntity.GetTotalWidth().ToString(StringPool.GetString(313762683)) + StringPool.GetString(313595484) + CoreExtensions.ToFormattedString(sEntity.GetClipBox().aeez(), StringPool.GetString(313762683)) + StringPool.GetString(313595471) + CoreExtensions.ToFormattedString(sEntity.GetClipBox().aeex(), StringPool.GetString(313762683)));
+            AppBootstrap.WriteHeadlessLine(sEntity.Id.ToString() + StringPool.GetString(313765082) + sEntity.Name + StringPool.GetString(313765082) + sEntity.GetTotalWidth().ToString(StringPool.GetString(313762683)) + StringPool.GetString(313595484) + CoreExtensions.ToFormattedString(sEntity.GetClipBox().GetMin(), StringPool.GetString(313762683)) + StringPool.GetString(313595471) + CoreExtensions.ToFormattedString(sEntity.GetClipBox().GetMax(), StringPool.GetString(313762683)));
         }
 
         return CommandResult.Success;

@@ -345,7 +345,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
                 // Gap between the model's lowest bounding-box Z and the requested height above the
                 // base. For example, base 0, amount 5 and a model bottom at 3 gives 2, so the
                 // model is moved. Gaps under 0.001 are treated as already aligned.
-                float num = GetCurrentObject().GetBaseHeight() + GetProfile().PlaceAboveBaseAmount - GetCurrentObject().GetBoundingBox().aeez().Z;
+                float num = GetCurrentObject().GetBaseHeight() + GetProfile().PlaceAboveBaseAmount - GetCurrentObject().GetBoundingBox().GetMin().Z;
                 if (GetProfile().PlaceAboveBase && Abs(num) > 0.001f)
                 {
                     // The orthographic flag is set only for the duration of the height offset and
@@ -361,9 +361,9 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
             // collects every operation added to the document later on. Otherwise an empty node is
             // used.
             SetOperations((item.GetChildren2().Count > 0) ? item.SplitChildren(true, true) : new CompositeNode());
-            Vector32 position = item.GetBoundingBox().aeez();
-            item.GetBoundingBox().aeex();
-            gridJob.Bounds = item.GetBoundingBox().aefd();
+            Vector32 position = item.GetBoundingBox().GetMin();
+            item.GetBoundingBox().GetMax();
+            gridJob.Bounds = item.GetBoundingBox().Size();
             // The base height is the model base plus a value taken from slicer entry 0. It is
             // passed to every crease and surface Draw call.
             SetBaseHeight(GetCurrentObject().GetBaseHeight() + PrintSession.GetSlicer().GetItem(0).Center);
@@ -1172,8 +1172,8 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         float num = 6f * this.GetSupportDiameter();
         float aDistanceForPostRaySmoothingSqrd = num * num;
         float num2 = num;
-        Vector32 position = GetCurrentObject().GetBoundingBox().aeez();
-        Vector32 size = GetCurrentObject().GetBoundingBox().aefd();
+        Vector32 position = GetCurrentObject().GetBoundingBox().GetMin();
+        Vector32 size = GetCurrentObject().GetBoundingBox().Size();
         // At least one bucket per axis, so a model that is flat in X or Y still gets a valid grid.
         int num3 = Max(1, (int)Ceiling((double)(size.X / (double)num2)));
         int num4 = Max(1, (int)Ceiling((double)(size.Y / (double)num2)));
@@ -1490,8 +1490,8 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         {
             num = 1;
         }
-        Vector32 size = GetCurrentObject().GetBoundingBox().aefd();
-        Vector32 position = GetCurrentObject().GetBoundingBox().aeez();
+        Vector32 size = GetCurrentObject().GetBoundingBox().Size();
+        Vector32 position = GetCurrentObject().GetBoundingBox().GetMin();
         float num2 = (float)Sqrt((double)(size.X * size.Y / (float)num));
         int num3 = (int)Ceiling((double)(size.X / num2));
         int num4 = (int)Ceiling((double)(size.Y / num2));

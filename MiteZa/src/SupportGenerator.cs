@@ -49,7 +49,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
             mesh = System.Linq.Enumerable.First<FoldableMesh>((IEnumerable<FoldableMesh>)stlObject.GetChildren());
             vertices = mesh.GetDisplayVertices();
             transformedVertices = mesh.GetTransformedVertices();
-            size = stlObject.GetBoundingBox().aefd();
+            size = stlObject.GetBoundingBox().Size();
             float b = System.Math.Max(size.VectorX, System.Math.Max(size.VectorY, size.Amount));
             float tipDiameter = volumeSettings.TipDiameter;
             // Ray-casting cell size grows with the largest model dimension but stays within half

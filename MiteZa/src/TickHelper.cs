@@ -42,7 +42,7 @@ internal static class TickHelper
 					// Bounds are computed lazily, so fill them before reading the clip box.
 					item.UpdateBounds();
 				}
-				Vector32 corner = item.GetClipBox().aeex();
+				Vector32 corner = item.GetClipBox().GetMax();
 				if (corner.Amount > maxZ)
 				{
 					maxZ = corner.Amount;
@@ -62,7 +62,7 @@ internal static class TickHelper
 		float minZ = float.MaxValue;
 		foreach (StlModel item in models)
 		{
-			minZ = Math.Min(minZ, item.GetBoundingBox().aeez().Amount);
+			minZ = Math.Min(minZ, item.GetBoundingBox().GetMin().Amount);
 		}
 		// An empty list returns 0 instead of float.MaxValue.
 		if (minZ.Equals(float.MaxValue))
