@@ -170,12 +170,12 @@ internal sealed class ContourMerger : SliceStepBase
             {
                 var unifiedContour = new Polygon(
                     PolylineTools.SimplifyPolyline(GeometryHelpers.FromClipperPath(unifiedPoints[polyIndex]), simplifyTolerance),
-                    parentTemplate.anvp,
+                    parentTemplate.Elevation,
                     templateContour.WalkIndex,
                     false,
                     parentTemplate.Priority,
                     true, 
-                    templateContour.anvl,
+                    templateContour.Id,
                     templateContour.GetParentId(),
                     parentTemplate.GetPadding());
                 // New contours are added to the list passed in by the caller, so the current level

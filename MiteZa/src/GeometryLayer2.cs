@@ -409,7 +409,7 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
             newDisplay.transform = self.transform;
             foreach (var polygon in body.GetItems())
             {
-                var layerZ = (float)polygon.anvp;
+                var layerZ = (float)polygon.Elevation;
                 var loop = new Vector2[polygon.Vertices.Count];
                 // Reusing i is allowed because the layer pass has finished.
                 for (i = 0; i < polygon.Vertices.Count; i++)

@@ -151,7 +151,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                 min = Vector2d.ComponentMax(w.MaxBounds, min);
                 max = Vector2d.ComponentMin(w.MinBounds, max);
             }
-            o = new SupportLine(t.Value[0].anvl, max, min, horizontalInterval, verticalInterval, halfVerticalInterval, d);
+            o = new SupportLine(t.Value[0].Id, max, min, horizontalInterval, verticalInterval, halfVerticalInterval, d);
             supportLines.Add(o);
         }
     }
@@ -275,12 +275,12 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
         }
     }
     /// <summary>
-    /// Layer d is filled in for every object with polygons flagged anvs. The object's area is inset
+    /// Layer d is filled in for every object with polygons flagged IsHole. The object's area is inset
     /// by 1.05 dot radii so that a whole dot fits inside the outline. Grid points that fall inside
     /// the filled spans get their ObjectCounts counter raised.
     /// </summary>
     public void GenerateSupports(List<Polygon> a, int d) {
-        foreach (IGrouping<Guid, Polygon> group in a.Where(p => p.anvs).GroupBy(p => p.anvl)) {
+        foreach (IGrouping<Guid, Polygon> group in a.Where(p => p.IsHole).GroupBy(p => p.Id)) {
             List<List<ClipperLib.IntPoint>> paths = new List<List<ClipperLib.IntPoint>>();
             foreach (Polygon polygon in group) {
                 paths.Add(GeometryHelpers.ToClipperPath(polygon.Vertices));
@@ -326,8 +326,8 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                             if (j % 2 == 0) {
                                 Vector2d start = points[j];
                                 Vector2d end = points[j + 1];
-                                Vector32 from = CoreExtensions.ToFloat(new Point3D(start.X, start.Y, a[0].anvp));
-                                Vector32 to = CoreExtensions.ToFloat(new Point3D(end.X, end.Y, a[0].anvp));
+                                Vector32 from = CoreExtensions.ToFloat(new Point3D(start.X, start.Y, a[0].Elevation));
+                                Vector32 to = CoreExtensions.ToFloat(new Point3D(end.X, end.Y, a[0].Elevation));
                                 PointPair3 segment = new PointPair3(from, to);
                                 // The counter is stored in the column of layer d.
                                 int layerIndex = d;
@@ -374,11 +374,11 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
         this.GroupByGuid(a);
         List<Polygon> list = new List<Polygon>();
         foreach (SupportLine supportLayerContainer in this.supportLines) {
-            var lines = a.Where(a => a.anvl == supportLayerContainer.Id && a.anvs).ToList();
+            var lines = a.Where(a => a.Id == supportLayerContainer.Id && a.IsHole).ToList();
             whatever = lines;
             if (whatever.Count == 0) { continue; }
             int objectid = lines[0].Priority;
-            double num = lines[0].anvp;
+            double num = lines[0].Elevation;
             Guid fromexternal = lines[0].GetParentId();
             float num2 = lines[0].GetPadding();
             int num3 = 0;

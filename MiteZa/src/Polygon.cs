@@ -35,10 +35,7 @@ public sealed class Polygon
     public int Priority;
     public bool ForceClockwise;
     public bool IsHole;
-    public double anvp { get => Elevation; set => Elevation = value; }
     public double Z => Elevation;
-    public System.Guid anvl => Id;
-    public bool anvs => IsHole;
     public bool IsClosed => IsHole;
     public bool IsCurve => ForceClockwise;
     /// <summary>

@@ -277,7 +277,7 @@ internal sealed class WelbeTiaExportJob : ExportBase
         // kind. If no layer holds any, it stays 0.
         foreach (Layer lay in awec)
         {
-            if (lay.GetParts().Where(x => x.anvs == with_support).ToList().Count > 0)
+            if (lay.GetParts().Where(x => x.IsHole == with_support).ToList().Count > 0)
             {
                 thick = (float)lay.ZMmBottom;
                 break;
@@ -300,7 +300,7 @@ internal sealed class WelbeTiaExportJob : ExportBase
         {
             // Only contours whose support flag matches this part are written, so each layer is
             // split between part 1 (without support) and part 2 (with support).
-            var formflaech = layer.GetParts().Where(x => x.anvs == withsupport).ToList();
+            var formflaech = layer.GetParts().Where(x => x.IsHole == withsupport).ToList();
             // Layers with no contour of this kind produce no output at all for this part.
             if (formflaech.Count == 0)
                 return;
