@@ -1,6 +1,6 @@
 /// <summary>
 /// A detected surface point for array and cross supports: position on the model and the surface
-/// normal there. lkd and lke are the same two values under the names the cross-support code uses.
+/// normal there.
 /// </summary>
 internal sealed class PathPoint
 {
@@ -13,6 +13,4 @@ internal sealed class PathPoint
         Normal = normal;
     }
 
-    public Vector32 lkd => Position;
-    public Vector32 lke => Normal;
 }

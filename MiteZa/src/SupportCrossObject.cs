@@ -121,7 +121,7 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
             // Points that share the exact same X value form one chain. Grouping compares float
             // values exactly, so points that differ by rounding end up in separate chains.
             foreach (IGrouping<float, PathPoint> group in from p in points
-                                            group p by p.lkd.VectorX)
+                                            group p by p.Position.VectorX)
             {
                 BuildSegmentChain(group.ToList(), triangles, settings);
             }
@@ -150,7 +150,7 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
         {
             // Wall points are pushed WallObjectDistance out along the contact normal, the same way
             // as in BuildTipBeams.
-            Vector32 wallPoint = points[i].lkd + settings.WallObjectDistance * points[i].lke.Normalized();
+            Vector32 wallPoint = points[i].Position + settings.WallObjectDistance * points[i].Normal.Normalized();
             wallPoints.Add(wallPoint);
         }
         int j;
@@ -167,13 +167,13 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
             Vector2 normal = MathUtil.Transform(direction, rotation);
             Vector32 halfThickness = new Vector32(normal * settings.Thickness * 0.5f);
             Vector32 midpoint = (end + start) / 2f;
-            float gap = BuildWallPanel(settings, triangles, wallPoints[j], wallPoints[j + 1], points[j].lke, points[j + 1].lke, halfThickness, direction, normal);
+            float gap = BuildWallPanel(settings, triangles, wallPoints[j], wallPoints[j + 1], points[j].Normal, points[j + 1].Normal, halfThickness, direction, normal);
             BuildCrossBar(settings, triangles, midpoint, normal, direction, gap);
             if (j == 0)
             {
-                AddTipContact(settings, points[0].lkd, points[0].lke, wallPoints[j], direction, true, false);
+                AddTipContact(settings, points[0].Position, points[0].Normal, wallPoints[j], direction, true, false);
             }
-            AddTipContact(settings, points[j + 1].lkd, points[j + 1].lke, wallPoints[j + 1], direction, false, j + 1 == wallPoints.Count - 1);
+            AddTipContact(settings, points[j + 1].Position, points[j + 1].Normal, wallPoints[j + 1], direction, false, j + 1 == wallPoints.Count - 1);
         }
     }
 
