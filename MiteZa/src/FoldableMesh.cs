@@ -2059,7 +2059,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             Vector32[] points = new Vector32[GetCreases().Length * 2];
             for (int i = 0; i < GetCreases().Length; i++)
             {
-                points[i * 2] = GetVertices()[GetCreases()[i].acva];
+                points[i * 2] = GetVertices()[GetCreases()[i].X];
                 points[i * 2 + 1] = GetVertices()[GetCreases()[i].Y];
             }
             creaseMesh.SetPoints(points);
@@ -2076,7 +2076,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         List<List<Edge>> chains = new List<List<Edge>>();
         foreach (Quad2 crease in creaseLists[start])
         {
-            GridCell edge = MakeCreaseEdge(crease.acva, crease.Y, crease.Z, crease.W, faceNormals, points, minLength, maxAngle);
+            GridCell edge = MakeCreaseEdge(crease.X, crease.Y, crease.Z, crease.W, faceNormals, points, minLength, maxAngle);
             if (!edge.IsVisible)
             {
                 continue;
@@ -2124,7 +2124,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 {
                     continue;
                 }
-                GridCell edge = MakeCreaseEdge(crease.acva, crease.Y, crease.Z, crease.W, faceNormals, points, minLength, maxAngle);
+                GridCell edge = MakeCreaseEdge(crease.X, crease.Y, crease.Z, crease.W, faceNormals, points, minLength, maxAngle);
                 if (edge.IsVisible && edge.IsLocked)
                 {
                     if (!upwardOnly || !(edge.GetSecond().Amount < edge.GetFirst().Amount))

@@ -6,7 +6,6 @@ public struct Quad2 : IEquatable<Quad2>
     public int Y;
     public int Z;
     public int W;
-    public int acva => X;
     public Quad2(int x, int y, int z, int w)
     {
         X = x;

@@ -847,9 +847,9 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
             }
             foreach (Quad2 item in list)
             {
-                if (!visited[item.acva] && !visited[item.Y])
+                if (!visited[item.X] && !visited[item.Y])
                 {
-                    GridCell creaseEdge = GetMeshModel().MakeCreaseEdge(item.acva, item.Y, item.Z, item.W, GetSurfacePoints(), GetSurfaceNormals(), GetProfile().CriticalAngle, criticalCosine);
+                    GridCell creaseEdge = GetMeshModel().MakeCreaseEdge(item.X, item.Y, item.Z, item.W, GetSurfacePoints(), GetSurfaceNormals(), GetProfile().CriticalAngle, criticalCosine);
                     if (!creaseEdge.IsLocked || !creaseEdge.IsVisible)
                     {
                         continue;
