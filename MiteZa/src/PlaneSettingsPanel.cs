@@ -242,13 +242,13 @@ internal sealed class PlaneSettingsPanel : ComponentBase
     {
         // Flips the part's state for that layer: hide it if any of it is selected, otherwise show
         // it.
-        if (request.Part.IsAnySelected(request.aean))
+        if (request.Part.IsAnySelected(request.Index))
         {
-            request.Part.HideForLayer(request.aean);
+            request.Part.HideForLayer(request.Index);
         }
         else
         {
-            request.Part.ShowForLayer(request.aean);
+            request.Part.ShowForLayer(request.Index);
         }
         ActiveView = request.Part;
         RefreshState();

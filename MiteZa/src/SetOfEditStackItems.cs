@@ -91,8 +91,6 @@ internal sealed class LinkedEditRequest : ConnectionBase
 	public uint Index;
 	public Guid Key;
 
-	// The picked index, under the name the plane and deformation panels read it by.
-	public uint aean => Index;
 
 	public LinkedEditRequest(StlModel model, StructureModel part, uint index, Vector32 startPoint, Vector32 endPoint, Guid key)
 	{

@@ -327,13 +327,13 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		}
 		// Each request toggles the part's visibility on the given layer. ActiveFloor is set in
 		// either branch.
-		if (request.Part.IsAnySelected(request.aean))
+		if (request.Part.IsAnySelected(request.Index))
 		{
-			request.Part.HideForLayer(request.aean);
+			request.Part.HideForLayer(request.Index);
 		}
 		else
 		{
-			request.Part.ShowForLayer(request.aean);
+			request.Part.ShowForLayer(request.Index);
 		}
 		ActiveFloor = request.Part;
 		__nb8dcbcb8c8c1afef1327b272();
