@@ -31,19 +31,16 @@ internal abstract class ExportBase : PrintJob
 
     protected void Configure(bool value) => SetIsPrepared(value);
 
-    protected int aweg { get => SliceCount; set => SliceCount = value; }
 
     protected int Level { get => SliceCount; set => SliceCount = value; }
 
     protected int ExportOption { get => SliceCount; set => SliceCount = value; }
 
-    protected string awed => FilePath;
 
     protected string OutputPath => FilePath;
 
     protected string OutputDirectory => FilePath;
 
-    protected List<Layer> awec => Slices;
 
     protected List<Layer> Layers => Slices;
 

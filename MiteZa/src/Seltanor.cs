@@ -218,7 +218,7 @@ internal sealed class GcodeExportJob : ExportBase
         // The full constructor turns the flag on and takes its file name from the machine. The
         // path-only constructor leaves it off and never sets a file name.
         this.SetIsPrepared(true);
-        this.aweg = w;
+        this.SliceCount = w;
         this.SetGcodeFilename(d.GcodeFilename);
     }
 
@@ -239,7 +239,7 @@ internal sealed class GcodeExportJob : ExportBase
 
     public override string GetOutputName()
     {
-        return this.awed;
+        return this.FilePath;
     }
 
     public override void AppendFromList(List<Layer> a)
@@ -250,9 +250,9 @@ internal sealed class GcodeExportJob : ExportBase
             o = w;
             // The layer's index is the count before adding it, so indices follow list order
             // starting at 0. Repeated calls continue numbering from where the last call stopped.
-            CaptureMemoryUsage t = new CaptureMemoryUsage(this.awec.Count, o.ZMm, o.TMm, null);
+            CaptureMemoryUsage t = new CaptureMemoryUsage(this.Slices.Count, o.ZMm, o.TMm, null);
             t.AssignParts(o.GetParts());
-            this.awec.Add(t);
+            this.Slices.Add(t);
         }
     }
 
@@ -260,15 +260,15 @@ internal sealed class GcodeExportJob : ExportBase
     {
         // Nothing is written when no layers have been added. In that case neither surrounding step
         // runs either.
-        if (this.awec.Count == 0)
+        if (this.Slices.Count == 0)
         {
             return;
         }
         this.__nf89221d8e82b65bf890151f8();
         // The output file is always placed inside the output folder, using the name taken from the
         // machine settings.
-        string d = this.awed + FileSystemUtils.GetDirectorySeparator() + this.GetGcodeFilename();
-        new GCodeExporter(null, null, d, this.awec).SetActive(true);
+        string d = this.FilePath + FileSystemUtils.GetDirectorySeparator() + this.GetGcodeFilename();
+        new GCodeExporter(null, null, d, this.Slices).SetActive(true);
         this.__n7b1e085047f8c4acf6f3c8a2();
     }
 

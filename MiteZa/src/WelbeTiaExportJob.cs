@@ -38,7 +38,7 @@ internal sealed class WelbeTiaExportJob : ExportBase
         laserpenetration = StringPool.GetString(313563063);
         SetFilePath(filename, StringPool.GetString(313769262));
         SetIsPrepared(false);
-        aweg = nocopies;
+        SliceCount = nocopies;
 
         // The preview is resized to 512x512 before it is stored.
         GetBitmaps().Add(SkiaHelpers.Resize(bmap, 512, 512));
@@ -101,7 +101,7 @@ internal sealed class WelbeTiaExportJob : ExportBase
 
     public override string GetOutputPath()
     {
-        return awed;
+        return FilePath;
     }
 
     public override void LoadLayers(List<Layer> alayers)
@@ -110,9 +110,9 @@ internal sealed class WelbeTiaExportJob : ExportBase
         {
             // Each new layer's index is the current count, so appending to a list that already has
             // layers keeps the numbering continuous.
-            LayerMemoryEstimator jynxlay = new LayerMemoryEstimator(awec.Count, jynlay.ZMm, jynlay.TMm, null);
+            LayerMemoryEstimator jynxlay = new LayerMemoryEstimator(Slices.Count, jynlay.ZMm, jynlay.TMm, null);
             jynxlay.AssignParts(jynlay.GetParts());
-            awec.Add(jynxlay);
+            Slices.Add(jynxlay);
         }
     }
 
@@ -121,7 +121,7 @@ internal sealed class WelbeTiaExportJob : ExportBase
     /// </summary>
     public override bool __nefbe2b77a94604104895bc36()
     {
-        if (FileSystemUtils.DeleteFileWithConfirmation(awed))
+        if (FileSystemUtils.DeleteFileWithConfirmation(FilePath))
             return true;
         else return false;
     }
@@ -193,11 +193,11 @@ internal sealed class WelbeTiaExportJob : ExportBase
     public override void SaveArchive(Func<bool> CancelRequested) //standalone
     {
         // With no layers loaded, nothing is written and no file is created.
-        if (awec.Count == 0)
+        if (Slices.Count == 0)
             return;
 
         // FileMode.Create overwrites any existing file at the output path.
-        using (FileStream zipToOpen = new FileStream(awed, FileMode.Create))
+        using (FileStream zipToOpen = new FileStream(FilePath, FileMode.Create))
         using (ZipArchive archive = new ZipArchive(zipToOpen, ZipArchiveMode.Create, false))
         {
             //[content type]
@@ -275,7 +275,7 @@ internal sealed class WelbeTiaExportJob : ExportBase
         float thick = 0;
         // The part's start height is the bottom Z of the first layer that holds contours of this
         // kind. If no layer holds any, it stays 0.
-        foreach (Layer lay in awec)
+        foreach (Layer lay in Slices)
         {
             if (lay.GetParts().Where(x => x.IsHole == with_support).ToList().Count > 0)
             {
@@ -288,7 +288,7 @@ internal sealed class WelbeTiaExportJob : ExportBase
                          thick.ToString(StringPool.GetString(313723746)) + StringPool.GetString(313561953));
 
 
-        foreach (Layer lay in awec)
+        foreach (Layer lay in Slices)
             WriteLayer(writer, lay, with_support);
 
 
