@@ -11,9 +11,6 @@ internal sealed class LayerSet
     public List<PolygonNode> margin_expanded_for_render;
     public List<PolygonNode> margin_expanded_for_render_base;
     public List<PointPair3> polydata_infill;
-    public List<PolygonNode> abct => margin_expanded;
-    public List<PolygonNode> abcv => margin_expanded_for_render_base;
-    public List<PointPair3> abcw => polydata_infill;
     public List<PolygonNode> surfaces => polydata;
     public List<PolygonNode> polygons => margin_expanded;
     public List<PolygonNode> polygonInfills => margin_expanded_for_render;

@@ -70,9 +70,9 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
             LayerSet layers = VolumeSupportTool.BuildVolumeSupport(volumeSettings);
             if (volumeSettings.InfillType == MiteZa.fsettings.VolumeSupportInfillType.Solid)
             {
-                if (layers.abct != null)
+                if (layers.margin_expanded != null)
                 {
-                    BuildSolidSupport(layers.abct, volumeSettings, raycast, transformedVertices, vertices, supports, tips);
+                    BuildSolidSupport(layers.margin_expanded, volumeSettings, raycast, transformedVertices, vertices, supports, tips);
                 }
             }
             else
@@ -397,9 +397,9 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
     private void BuildWallSupport (LayerSet layers, VolumeSupportSettings settings, VolumeMesher rayCasting, Vector32[] verts, Vector32[] tris, System.Collections.Generic.List<Triangle2> triangles, System.Collections.Generic.List<Annotation> tips)
     {
         int outputCntr = 0;
-        if (settings.OuterWall && layers.abcv != null)
+        if (settings.OuterWall && layers.margin_expanded_for_render_base != null)
         {
-            foreach (PolygonNode polygon in layers.abcv)
+            foreach (PolygonNode polygon in layers.margin_expanded_for_render_base)
             {
                 for (int j = 0; j < polygon.Points.Length; j++)
                 {
@@ -417,16 +417,16 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
                 return;
             }
 
-            GetWriter()?.Invoke(ResourceStrings.ResourceString313697849() + StringPool.GetString(313760837) + outputCntr.ToString() + StringPool.GetString(313761022) + layers.abcv.Count.ToString(), outputCntr, layers.abcv.Count, string.Empty);
+            GetWriter()?.Invoke(ResourceStrings.ResourceString313697849() + StringPool.GetString(313760837) + outputCntr.ToString() + StringPool.GetString(313761022) + layers.margin_expanded_for_render_base.Count.ToString(), outputCntr, layers.margin_expanded_for_render_base.Count, string.Empty);
         }
 
         outputCntr = 0;
-        if (layers.abcw == null)
+        if (layers.polydata_infill == null)
         {
             return;
         }
 
-        foreach (PointPair3 pair2 in layers.abcw)
+        foreach (PointPair3 pair2 in layers.polydata_infill)
         {
             BuildWallSegment(pair2, settings.InfillWallThickness, settings, rayCasting, verts, tris, triangles, tips, ref outputCntr);
             if (stopped)
@@ -434,7 +434,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
                 return;
             }
 
-            GetWriter()?.Invoke(ResourceStrings.LocalizedString080() + StringPool.GetString(313760837) + outputCntr.ToString() + StringPool.GetString(313761022) + layers.abcw.Count.ToString(), outputCntr, layers.abcw.Count, string.Empty);
+            GetWriter()?.Invoke(ResourceStrings.LocalizedString080() + StringPool.GetString(313760837) + outputCntr.ToString() + StringPool.GetString(313761022) + layers.polydata_infill.Count.ToString(), outputCntr, layers.polydata_infill.Count, string.Empty);
         }
     }
 
