@@ -256,7 +256,7 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
         }
         // With a pending transform, the mesh is drawn twice: once at the combined transform in the
         // selection or body color, and once in gray at the displayed transform.
-        if (PrintSession.History.kcf && pendingTransform != Matrix42.Identity && !PrintSession.IsSliceTracking)
+        if (PrintSession.History.IsInteracting && pendingTransform != Matrix42.Identity && !PrintSession.IsSliceTracking)
         {
             ServiceLocator.GetCameraManager().ApplyOutsideTableStyle(GetCombinedTransform(),
                 IsSelected() ? SkiaHelpers.ToHsla(PrintSession.GetAppSettings().SelectionColor) : SkiaHelpers.ToHsla(GetColor()), false);

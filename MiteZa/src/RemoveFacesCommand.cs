@@ -108,9 +108,9 @@ internal sealed class ViewportPreferences : SetupPage
 		adjacentSelectionColor.ApplyTransform(ref argb);
 		Vector32 magnification = PrintSession.GetSliceRange();
 		viewDirection.ApplyPosition(ref magnification);
-		showGridParameter.SetValue(PrintSession.History.kcf);
+		showGridParameter.SetValue(PrintSession.History.IsInteracting);
 		// Smooth shading is also on while a mesh is rendering, even when the history flag is off.
-		smoothShadingParameter.SetValue(PrintSession.History.kcf || RenderableMesh.IsRendering);
+		smoothShadingParameter.SetValue(PrintSession.History.IsInteracting || RenderableMesh.IsRendering);
 		// Draw flags are zeroed when the session flag is off, so the shader receives 0.
 		if (!PrintSession.PickingMode)
 		{

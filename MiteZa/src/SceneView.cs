@@ -781,7 +781,7 @@ internal sealed class SceneView
 		{
 			BuildOverlayRenderer.DrawBitmapOverlay(GetWidth(), GetHeight(), GetZoom());
 		}
-		// Cross-sections are skipped while the history object's kcf flag is set.
+		// Cross-sections are skipped while the history object's IsInteracting flag is set.
 		if (PrintSession.IsSliceActive && PrintSession.GetAppSettings().DrawCrossSection && !PrintSession.History.IsInteracting)
 		{
 			SKColor sectionColor = PrintSession.GetAppSettings().CrossSectionColor;
@@ -800,7 +800,7 @@ internal sealed class SceneView
 		}
 		BuildOverlayRenderer.Render();
 		// Culling is turned off for the model draw when slicing is shown without caps, with both
-		// limits, or while kcf is set, so the open interiors of clipped meshes stay visible.
+		// limits, or while IsInteracting is set, so the open interiors of clipped meshes stay visible.
 		// ApplyGuideState restores the configured state afterwards.
 		if (PrintSession.IsSliceActive && (!PrintSession.GetAppSettings().DrawCrossSection || (PrintSession.HasLowerSlice && PrintSession.HasUpperSlice) || PrintSession.History.IsInteracting))
 		{
@@ -1417,7 +1417,7 @@ internal sealed class SceneView
 			}
 			if (PrintSession.History.IsInteracting && !overlayHandled)
 			{
-				// In the kcf state the click is still processed only when kcg is set. Stale models
+				// In the IsInteracting state the click is still processed only when ActivePart is set. Stale models
 				// reload and matching children are notified before the history object gets the
 				// final ray.
 				handleClick = PrintSession.History.ActivePart != null;
@@ -1502,7 +1502,7 @@ internal sealed class SceneView
 
 	private void UpdateHover(int a, int d)
 	{
-		// Hover highlighting is skipped while the camera moves, during kcf drags, and in SliceMode
+		// Hover highlighting is skipped while the camera moves, during IsInteracting drags, and in SliceMode
 		// 0.
 		if (!PrintSession.GetAppSettings().HighLightOnMouseOver || IsAnimating() || PrintSession.History.IsInteracting)
 		{

@@ -74,7 +74,7 @@ internal sealed class SupportVolumeRenderer : IDisposable
     }
     public static void RecalculateSupport(SupportVolumeRenderer renderer)
     {
-        if (PrintSession.History.kcf)
+        if (PrintSession.History.IsInteracting)
         {
             return;
         }

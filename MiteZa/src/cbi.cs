@@ -47,12 +47,12 @@ internal sealed class ViewStateSnapshot : SetupPage
         viewportState.ApplyPosition(ref sliceRange);
 
 
-        showFlag.SetValue(PrintSession.History.kcf);
+        showFlag.SetValue(PrintSession.History.IsInteracting);
 
 
         // extendedFlag is true whenever showFlag is, and also while RenderableMesh.IsRendering is
         // true.
-        extendedFlag.SetValue(PrintSession.History.kcf || RenderableMesh.IsRendering);
+        extendedFlag.SetValue(PrintSession.History.IsInteracting || RenderableMesh.IsRendering);
 
 
         // The caller's flag is forwarded only while PrintSession.PickingMode is set; otherwise 0 is

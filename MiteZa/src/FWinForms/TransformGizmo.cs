@@ -1193,9 +1193,7 @@ namespace FWinForms
         }
 
         // Other names callers use for the members above.
-        public bool kcf => IsInteracting;
         public bool IsDragging => IsInteracting;
-        public StlModel kcg => ActivePart;
         public Matrix42 DragMatrix => Orientation;
         public bool HasDragMatrix() => IsMoving();
         public bool IsDrawReady() => HasEditableSelection();
@@ -1203,12 +1201,6 @@ namespace FWinForms
         public void SetGizmoMode(int amountOfSelectedObjects) => SetSelectedCount(amountOfSelectedObjects);
         public Vector32 Refresh() => RecalculateCenter();
         public Vector32 MarkDirty() => RecalculateCenter();
-        public void kdm(uint ID, ValueRange newRayEnd) => ActivateHandle(ID, newRayEnd);
-        public void kdn(StlModel currentClickedFStl, Vector32 newPoint) => AttachToPart(currentClickedFStl, newPoint);
-        public void kdo(ValueRange rayStart, ValueRange rayEnd) => HandleDragMove(rayStart, rayEnd);
-        public void kdp(ValueRange rayStart) => EndDrag(rayStart);
-        public int kdr() => GetSelectedCount();
-        public void kdx(bool isPicking) => DrawGumball(isPicking);
 
         /// <summary>
         /// Builds a unit 3×3 grid, three lines per direction from -0.5 to 0.5. The first colour is
