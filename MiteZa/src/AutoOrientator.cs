@@ -108,16 +108,16 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
             state.minCorner = Vector32.ComponentMin(vertices[vertex], state.minCorner);
             state.maxCorner = Vector32.ComponentMax(vertices[vertex], state.maxCorner);
           }
-          state.aary = state.maxCorner - state.minCorner;
+          state.Size = state.maxCorner - state.minCorner;
           // The fit test uses strict comparisons, so an extent exactly equal to the build volume
           // still counts as not fitting.
-          if (state.aary.X < this.buildVolume.X && state.aary.Y < this.buildVolume.Y && state.aary.Z < this.buildVolume.Z)
+          if (state.Size.X < this.buildVolume.X && state.Size.Y < this.buildVolume.Y && state.Size.Z < this.buildVolume.Z)
             state.IsEnabled = true;
-          // aase holds the rotated Z extent, which is the build height the Speed goal minimises.
-          state.aase = state.aary.Z;
+          // BuildHeight holds the rotated Z extent, which is the build height the Speed goal minimises.
+          state.BuildHeight = state.Size.Z;
           // Height holds the footprint area X times Y, which the MaximumObjects goal minimises;
           // the field name does not match its content.
-          state.Height = state.aary.X * state.aary.Y;
+          state.Height = state.Size.X * state.Size.Y;
           if (this.optimization == AutoOrientateOptimization.Surface)
           {
             for (int face = 0; face < solid.GetTriangles().Length; ++face)
@@ -153,7 +153,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
                 // The centroid height above the lowest point weights each face's area, so downward
                 // faces high above the plate cost more.
                 float height = 0.3333333f * (first.Z + second.Z + third.Z) - state.minCorner.Z;
-                state.aash += height * solid.GetTriangles()[face].ComputeArea(ref first, ref second, ref third);
+                state.UnsupportedVolume += height * solid.GetTriangles()[face].ComputeArea(ref first, ref second, ref third);
               }
             }
           }
@@ -181,9 +181,9 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
         if (this.optimization == AutoOrientateOptimization.MaximumObjects)
           best = candidates.OrderBy<RenderState, float>(candidate => candidate.Height).First<RenderState>();
         else if (this.optimization == AutoOrientateOptimization.Speed)
-          best = candidates.OrderBy<RenderState, float>(candidate => candidate.aase).First<RenderState>();
+          best = candidates.OrderBy<RenderState, float>(candidate => candidate.BuildHeight).First<RenderState>();
         else if (this.optimization == AutoOrientateOptimization.MinimizeUnsupportedVolume)
-          best = candidates.OrderBy<RenderState, float>(candidate => candidate.aash).First<RenderState>();
+          best = candidates.OrderBy<RenderState, float>(candidate => candidate.UnsupportedVolume).First<RenderState>();
         else if (this.optimization == AutoOrientateOptimization.LargestFlatSurface)
           best = candidates.First<RenderState>();
         else if (this.optimization == AutoOrientateOptimization.MinimizeIslandCount)

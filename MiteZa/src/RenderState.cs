@@ -8,9 +8,9 @@ internal sealed class RenderState
     public float Width;
     public float Height;
     public float Depth;
-    public Vector32 aary;
-    public float aase;
-    public float aash;
+    public Vector32 Size;
+    public float BuildHeight;
+    public float UnsupportedVolume;
     public int Count;
     public bool IsEnabled;
     public float Spacing;
