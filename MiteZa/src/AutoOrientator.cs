@@ -20,10 +20,10 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
   public AutoOrientator(ProgressCallback callback, ExportContext context, Machine machine, OrientOptions options)
     : base(context, callback)
   {
-    this.optimization = options.awds;
-    this.stepCount = options.awdt;
-    this.baseHeight = options.awdu;
-    this.overhangAngle = options.awdv;
+    this.optimization = options.OptimizeOrientationFor;
+    this.stepCount = options.AmountOfCalculations;
+    this.baseHeight = options.MoveToHeightAbovePlatform;
+    this.overhangAngle = options.CriticalBuildAngle;
     this.models = options.selectedObjects;
     this.buildVolume = BuildPlatformTools.GetBuildBox(null, null).Size();
   }

@@ -403,10 +403,10 @@ internal sealed class SliceOptimizationRunner : ProgressDialogBase
             // The count is turned into a square grid side, truncated. For example, 10 gives 3.
             int gridSize = (int)Math.Sqrt((double)_countInput.Value);
             OrientOptions options = new OrientOptions();
-            options.awdt = gridSize;
-            options.awdv = _secondaryInput.__ne074c53568eaede92b955960();
-            options.awdu = _primaryInput.__ne074c53568eaede92b955960();
-            options.awds = _optimizationSelector.GetSelectedEnum();
+            options.AmountOfCalculations = gridSize;
+            options.CriticalBuildAngle = _secondaryInput.__ne074c53568eaede92b955960();
+            options.MoveToHeightAbovePlatform = _primaryInput.__ne074c53568eaede92b955960();
+            options.OptimizeOrientationFor = _optimizationSelector.GetSelectedEnum();
             options.selectedObjects = models;
             ShowRunningState();
             // If background work did not start, the dialog leaves its running state at once.

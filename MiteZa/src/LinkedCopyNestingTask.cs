@@ -60,10 +60,10 @@ internal sealed class LinkedCopyNestingTask : BackgroundJobBase, IReportSession,
             }
             OrientOptions options = new OrientOptions
             {
-                awdt = 8,
-                awdv = criticalAngle,
-                awdu = 0f,
-                awds = item.Optimization,
+                AmountOfCalculations = 8,
+                CriticalBuildAngle = criticalAngle,
+                MoveToHeightAbovePlatform = 0f,
+                OptimizeOrientationFor = item.Optimization,
                 selectedObjects = new List<MiteZa.objects.StlModel>
                 {
                     item.Part

@@ -89,8 +89,4 @@ internal sealed class OrientOptions : PartSelector
     }
 
     // Names the orientation callers use (G10018_Bed, AutoOrientator, LinkedCopyNestingTask).
-    public MiteZa.fsettings.AutoOrientateOptimization awds { get => OptimizeOrientationFor; set => OptimizeOrientationFor = value; }
-    public int awdt { get => AmountOfCalculations; set => AmountOfCalculations = value; }
-    public float awdu { get => MoveToHeightAbovePlatform; set => MoveToHeightAbovePlatform = value; }
-    public float awdv { get => CriticalBuildAngle; set => CriticalBuildAngle = value; }
 }
