@@ -9,7 +9,7 @@ public sealed class CacheSlot
 
 	public byte[] Buffer => Data;
 
-	public bool ackx;
+	public bool InUse;
 
 	public CacheSlot(int size)
 	{

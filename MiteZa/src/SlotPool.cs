@@ -26,7 +26,7 @@ public sealed class SlotPool
         lock (lockObject)
         {
             // Reuses the first slot not marked in use, clearing its data, before growing the list.
-            CacheSlot slot = slots.FirstOrDefault(s => !s.ackx);  // next unused element
+            CacheSlot slot = slots.FirstOrDefault(s => !s.InUse);  // next unused element
             if (slot != null)
             {
                 slotIndices[owner] = slots.IndexOf(slot);
@@ -38,7 +38,7 @@ public sealed class SlotPool
                 slotIndices[owner] = slots.Count;
                 slots.Add(slot);
             }
-            slot.ackx = true;
+            slot.InUse = true;
             return slot;
         }
     }
@@ -58,7 +58,7 @@ public sealed class SlotPool
         lock (lockObject)
         {
             int index = slotIndices[owner];
-            slots[index].ackx = false;
+            slots[index].InUse = false;
         }
     }
 }
