@@ -1,15 +1,15 @@
 /// <summary>
-/// A volume-support tip: aaxd is the lower end of the tip beam (below the surface), aaxe the
+/// A volume-support tip: Lower is the lower end of the tip beam (below the surface), Upper the
 /// upper end inside the model where the tip head sits.
 /// </summary>
 internal struct Annotation
 {
-    public Vector32 aaxd;
-    public Vector32 aaxe;
+    public Vector32 Lower;
+    public Vector32 Upper;
 
     public Annotation(Vector32 lower, Vector32 upper)
     {
-        aaxd = lower;
-        aaxe = upper;
+        Lower = lower;
+        Upper = upper;
     }
 }

@@ -98,8 +98,8 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
                     int offsetf = 0;
                     foreach (Annotation tip in tips)
                     {
-                        Vector32 end = tip.aaxd;
-                        Vector32 start = tip.aaxe;
+                        Vector32 end = tip.Lower;
+                        Vector32 start = tip.Upper;
                         // Both calls write at the running offsets and advance them, so the head
                         // and beam of each tip pack one after another into the shared arrays.
                         AppContext.Current2.WriteVertices(array3, array2, ref offsetf, ref offsetv, ref start, volumeSettings.TipDiameter);
