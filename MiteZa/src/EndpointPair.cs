@@ -6,7 +6,6 @@ internal sealed class EndpointPair
     public SupportPoint options;
     public Vector32 source;
     public Vector32 destination;
-    public ref Vector32 aave => ref source;
 
     public EndpointPair(Vector32 source, Vector32 destination, SupportPoint options)
     {

@@ -350,7 +350,7 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
                     {
                         // The bounds test is a cheap filter that runs before the per-polygon
                         // overlap checks.
-                        if (tempPolygon.IsInside(body.minBounds, body.aarr))
+                        if (tempPolygon.IsInside(body.minBounds, body.maxBounds))
                         {
                             var previousLayerPolygons = body.GetItems().Where(polygon => polygon.Priority == i - 1);
                             foreach (var polygon in previousLayerPolygons)

@@ -1328,9 +1328,9 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
             item.UpdateWorldPosition(GetMeshModel());
             item.Reset(GetSupportDiameterTop(), GetSupportSpacing(), GetProfile());
             item.ValidatePosition(PrintSession.GetCurrentMachine());
-            // Points whose value in aiab has a NaN component are marked invalid, but they stay in
+            // Points whose value in ReflectedTip has a NaN component are marked invalid, but they stay in
             // the list.
-            if (CoreExtensions.HasNaN(item.aiab))
+            if (CoreExtensions.HasNaN(item.ReflectedTip))
             {
                 item.SetColorCode(ColorCode.Invalid);
             }
@@ -1396,12 +1396,12 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
     }
 
     /// <summary>
-    /// Samples the contact grid a quarter cell from the point, in the direction of aiab. A negative
+    /// Samples the contact grid a quarter cell from the point, in the direction of ReflectedTip. A negative
     /// field value there marks the point as obstructed.
     /// </summary>
     private bool IsObstructed(SupportPoint point)
     {
-        Vector32 vector = point.aiab - point.WorldPosition;
+        Vector32 vector = point.ReflectedTip - point.WorldPosition;
         Vector32 vector2 = vector.Normalized();
         Vector32 position = point.WorldPosition + GetContactGrid().CellSize / 4f * vector2;
         if (GetContactGrid().SampleField(ref position) < 0f)
@@ -1519,12 +1519,12 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
 
         internal bool MatchesSegment(SupportPoint point)
         {
-            return this.Filter.Contains(ref point.aiab);
+            return this.Filter.Contains(ref point.ReflectedTip);
         }
 
         internal bool MatchesCandidate(EndpointPair candidate)
         {
-            return this.Filter.Contains(ref candidate.aave);
+            return this.Filter.Contains(ref candidate.source);
         }
     }
 

@@ -40,7 +40,6 @@ public sealed class SupportPoint : IPersistable, IPickable {
     public List<SupportPoint> CloneChildren = new List<SupportPoint>();
     public List<SupportPoint> Ancestors = new List<SupportPoint>();
     public float Scale = 0.7f;
-    public ref Vector32 aiab => ref ReflectedTip;
     public ref Vector32 ShaftEnd => ref ReflectedTip;
     public ref Vector32 StartPosition => ref ReflectedTip;
     public ref Vector32 ShaftSource => ref BasePosition;
