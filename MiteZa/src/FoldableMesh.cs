@@ -2331,7 +2331,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             // overhang area times the profile value.
             if (PrintSession.GetCurrentMachine().Type == MiteZa.fsettings.MachineType.Inkjet)
             {
-                float bottom = PrintSession.GetCurrentMachine().InkjetSupportBottomLayers * overhangArea * PrintSession.GetCurrentPrintProfile().atih();
+                float bottom = PrintSession.GetCurrentMachine().InkjetSupportBottomLayers * overhangArea * PrintSession.GetCurrentPrintProfile().GetLayerThicknessMm();
                 supportVolume += bottom;
             }
             supportDirty = false;

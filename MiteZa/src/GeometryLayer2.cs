@@ -518,17 +518,17 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
         // Set bounding box info
         if (GetLayers().Keys.Count > 0)
         {
-            // The minimum z is always 0. The maximum z gains a full atih() when the first layer is
+            // The minimum z is always 0. The maximum z gains a full GetLayerThicknessMm() when the first layer is
             // at 0, and half of that otherwise.
             if (GetLayers().Keys.First() == 0)
             {
                 min.Z = 0;
-                max.Z += PrintSession.GetCurrentPrintProfile().atih();
+                max.Z += PrintSession.GetCurrentPrintProfile().GetLayerThicknessMm();
             }
             else
             {
                 min.Z = 0;
-                max.Z += 0.5f * PrintSession.GetCurrentPrintProfile().atih();
+                max.Z += 0.5f * PrintSession.GetCurrentPrintProfile().GetLayerThicknessMm();
             }
         }
         SetBounds(new BoundingBox3(min, max));
@@ -542,7 +542,7 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
         {
             float volume = 0f;
             volumeDirty = false;
-            float layerThickness = PrintSession.GetCurrentPrintProfile().atih();
+            float layerThickness = PrintSession.GetCurrentPrintProfile().GetLayerThicknessMm();
             foreach (var layer in GetLayers())
             {
                 foreach (var loop in layer.Value)

@@ -36,7 +36,7 @@ internal sealed class SupportVolumeRenderer : IDisposable
             {
                 return;
             }
-            if (lastLayerHeight != PrintSession.GetCurrentPrintProfile().atih())
+            if (lastLayerHeight != PrintSession.GetCurrentPrintProfile().GetLayerThicknessMm())
             {
                 InvalidateSupportVolumes();
             }
@@ -247,7 +247,7 @@ internal sealed class SupportVolumeRenderer : IDisposable
         }
         float bottomVolume = 0f;
         lastBottomLayers = PrintSession.GetCurrentMachine().InkjetSupportBottomLayers;
-        lastLayerHeight = PrintSession.GetCurrentPrintProfile().atih();
+        lastLayerHeight = PrintSession.GetCurrentPrintProfile().GetLayerThicknessMm();
         if (lastBottomLayers != 0)
         {
             // Example: 3 layers × 5000 pixels × 0.01 mm² × 0.1 mm layer height adds 15 mm³.

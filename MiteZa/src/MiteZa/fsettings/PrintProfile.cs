@@ -1705,9 +1705,6 @@ namespace MiteZa.fsettings
             return LayerThickness / 1000.0f;
         }
 
-        // Other name callers use for GetLayerThicknessMm.
-        public float atih() => GetLayerThicknessMm();
-
         /// <summary>
         /// Each warning list returns a masked placeholder list when the profile cannot be edited,
         /// so protected values are not shown. Otherwise it lists only the settings whose rights
