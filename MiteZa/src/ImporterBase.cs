@@ -475,7 +475,7 @@ internal abstract class ImporterBase : StyledControl
 
 	public virtual void ReplaceMatchingPart(MiteZa.objects.StlModel part)
 	{
-		List<Guid> selectedIds = ToolbarCommands.ReplaceFile.kjn;
+		List<Guid> selectedIds = ToolbarCommands.ReplaceFile.SelectedIds;
 		MiteZa.objects.StlModel existing = null;
 		// With exactly one model selected, that model is replaced; otherwise the first model with
 		// the same name is.

@@ -8,7 +8,6 @@ internal sealed class ReplaceFileCommand : DocumentBase
 {
     public List<Guid> SelectedIds = new List<Guid>();
 
-    public List<Guid> kjn => SelectedIds;
 
     public ReplaceFileCommand()
         : base(StringPool.GetString(313594164))
