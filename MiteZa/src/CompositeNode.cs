@@ -55,7 +55,6 @@ public sealed class CompositeNode : Timestamp, IProgressReporter
     // Names callers use for Add and HasChildren: a group runs its children when it is recorded.
     public void Execute(IProgressReporter child) => Add(child);
 
-    public void jej(IProgressReporter child) => Add(child);
 
     public bool HasContent() => HasChildren();
 

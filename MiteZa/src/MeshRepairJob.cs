@@ -561,7 +561,7 @@ internal sealed class MeshRepairJob : StyledControl, IReportSession, IDisposable
 		FoldableMesh originalMesh = currentModel.GetChildren().FirstOrDefault();
 		repairedMesh.ApplyTransformState(originalMesh.GetDisplayedTransform(false));
 		ItemBinding2 binding = new ItemBinding2(currentModel, new List<FoldableMesh> { repairedMesh });
-		Report.GetConfig().jej(binding);
+		Report.GetConfig().Add(binding);
 		Report.GetErrors().Add(StringPool.GetString(313764361) + currentModel.Name);
 		// The delta is formatted with a custom pattern, for example a mesh going from 1200 to 1180
 		// triangles gives -20.
