@@ -47,7 +47,6 @@ internal sealed class DisplacementTextureCommand
 
   public void ClearBusy() => SetActive(false);
 
-  public CommandResult ipf(ProgressCallback a, CompletionCallback d, DisplacementSettings o) => ExecuteCommand(a, d, o);
 
   /// <summary>
   /// Checks run in a fixed order: license, then the selection report, then an empty selection. Only

@@ -551,7 +551,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
             this.ShowRunningState();
             // If the command does not report background work, the completion callback will never
             // fire, so the page is finished here with no message.
-            if (ToolbarCommands.DisplacementTexture.ipf(new ProgressCallback(ReportProgress), new CompletionCallback(this.OnProcessingCompleted), settings) != CommandResult.BackgroundWorkStarted)
+            if (ToolbarCommands.DisplacementTexture.ExecuteCommand(new ProgressCallback(ReportProgress), new CompletionCallback(this.OnProcessingCompleted), settings) != CommandResult.BackgroundWorkStarted)
             {
                 this.__n08107ffab46f0827358754d1(null);
                 return;
