@@ -415,7 +415,6 @@ internal sealed class NestingPlugin : DocumentBase
         return HasPaidLicense();
     }
 
-    public CommandResult eud(ProgressCallback progress, ExportContext context, NestingSettings settings, bool active) => StartNesting(progress, context, settings, active);
 
     public CommandResult StartNesting(ProgressCallback progress, ExportContext context, NestingSettings settings, bool active)
     {
