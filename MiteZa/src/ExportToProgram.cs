@@ -31,7 +31,7 @@ internal sealed class ExportToProgram : DocumentBase
 
         // Only a ValueEventArgs carries the payload passed on as text.
         if (echoArgs is ValueEventArgs echo)
-            ToolbarCommands.StlLinkExport.agtp(echo.GetPayload().ToString());
+            ToolbarCommands.StlLinkExport.PrepareExport(echo.GetPayload().ToString());
     }
     
     /// <summary>

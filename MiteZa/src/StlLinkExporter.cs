@@ -37,7 +37,6 @@ internal sealed class StlLinkExporter : DocumentBase
 		PrepareExport(PrintSession.GetCurrentMachine().StlLinkPath);
 	}
 
-	public void agtp(string stlLinkPath) => PrepareExport(stlLinkPath);
 
 	/// <summary>
 	/// With no link path set, the user is asked to pick one; declining or cancelling the picker
