@@ -219,10 +219,6 @@ internal sealed class TextCommand : DocumentBase
 		SetActive(false);
 	}
 
-	public CommandResult ajjg(TextShapeSettings settings) => Execute(settings);
-
-	public FoldableMesh ajji(TextShapeSettings settings) => BuildTextShape(settings);
-
 	public CommandResult Execute(TextShapeSettings settings)
 	{
 		if (settings.selectedObjects.Count == 0)

@@ -121,7 +121,7 @@ internal sealed class SelectionTool2 : ComponentBase
         TextShapeSettings settings = CreateSettings(autoPlace);
         if (settings != null) {
             settings.AutoPlace = autoPlace;
-            ToolbarCommands.Text.ajjg(settings);
+            ToolbarCommands.Text.Execute(settings);
         }
 
         AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
@@ -202,7 +202,7 @@ internal sealed class SelectionTool2 : ComponentBase
         secondaryControl.__n8675f6d22d43604343e168a7(false);
         TextShapeSettings settings = CreateSettings(false);
         if (settings != null) {
-            FoldableMesh preview = ToolbarCommands.Text.ajji(settings);
+            FoldableMesh preview = ToolbarCommands.Text.BuildTextShape(settings);
             AppBootstrap.GetMainForm().Canvas.AddBillboard(preview, null, SKColors.LightGray, 1f);
 
             secondaryControl.__n8675f6d22d43604343e168a7(true);
