@@ -35,8 +35,6 @@ internal sealed class DeselectAllCommand : DocumentBase
   /// With the select-items tool active, only support parts are deselected. Otherwise models,
   /// children, markers, linked copies and helper tips are reset and history is cleared.
   /// </summary>
-  public void aebz(bool qOne) => ClearSelection(qOne);
-
   public void ClearSelection(bool recordLinkChanged)
   {
     // The paste counter restarts on every deselect.

@@ -273,7 +273,7 @@ internal abstract class ImporterBase : StyledControl
 			}
 			else
 			{
-				ToolbarCommands.DeselectAll.aebz(qOne: true);
+				ToolbarCommands.DeselectAll.ClearSelection(recordLinkChanged: true);
 			}
 			if (refreshAfterImport)
 			{

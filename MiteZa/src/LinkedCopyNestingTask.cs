@@ -114,7 +114,7 @@ internal sealed class LinkedCopyNestingTask : BackgroundJobBase, IReportSession,
             }
         }
 
-        ToolbarCommands.DeselectAll.aebz(false);
+        ToolbarCommands.DeselectAll.ClearSelection(false);
         foreach (OrientationSettings item2 in from a in orientationSettings
                                               where a.IsEnabled
                                               select a)

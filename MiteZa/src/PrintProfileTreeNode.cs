@@ -213,7 +213,7 @@ internal sealed class PrintProfileTreeNode : FTreeNode
 		// Runs before the model lookup, so it happens even when no matching model is found.
 		if (!PrintSession.GetIsSupportsHidden() && !PrintSession.GetIsSupportsVisible())
 		{
-			ToolbarCommands.DeselectAll.aebz(false);
+			ToolbarCommands.DeselectAll.ClearSelection(false);
 		}
 		var model = PrintSession.Models.FirstOrDefault(IsParentModel);
 		if (model == null)
