@@ -302,6 +302,6 @@ internal sealed class CopyCommand : DocumentBase
     {
         base.OnChanged(a);
         // Each copy resets this paste counter to zero.
-        PasteCommand.aphi = 0;
+        PasteCommand.PasteCount = 0;
     }
 }

@@ -13,8 +13,6 @@ internal sealed class PasteCommand : DocumentBase
     /// </summary>
     public static int PasteCount = 0;
 
-    public static int aphi { get => PasteCount; set => PasteCount = value; }
-
     public PasteCommand() : base(StringPool.GetString(313774287))
     {
         SetTag(StringPool.GetString(313727432));
