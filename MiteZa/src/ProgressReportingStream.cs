@@ -15,7 +15,6 @@ internal sealed class ProgressReportingStream : Stream
     /// Null unless checksumming was requested in the constructor.
     /// </summary>
     public Crc32Calculator Checksum;
-    public Crc32Calculator aony => Checksum;
 
     private long totalLength;
 

@@ -57,7 +57,7 @@ internal sealed class ProjectFileSaver : FileOperationBase
                     writer.Flush();
                     buffered.Flush();
                     progress.Flush();
-                    writer.Write(progress.aony.crc);
+                    writer.Write(progress.Checksum.crc);
                 }
             }
         }
