@@ -276,7 +276,7 @@ internal sealed class ItemGroupControl : LayoutElement
                             bool flag6 = num < items.Count;
                             if (flag6)
                             {
-                                items[num].aipd.Invoke(this, System.EventArgs.Empty);
+                                items[num].Click.Invoke(this, System.EventArgs.Empty);
                             }
                         }
                     }

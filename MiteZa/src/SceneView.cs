@@ -2371,7 +2371,7 @@ internal sealed class SceneView
 		}
 		if (list.Count > 0)
 		{
-			list[0].aipi = true;
+			list[0].HasTopBorder = true;
 			list[list.Count - 1].HasBottomBorder = true;
 		}
 		ItemGroupControl item2 = new ItemGroupControl(StringPool.GetString(313616200), list, this, UiTheme.GetHeaderColor(), UiTheme.PickContrastColor(0.3f), Anchor.TopMid);

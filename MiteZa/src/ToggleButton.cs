@@ -26,16 +26,6 @@ internal sealed class ToggleButton : LayoutElement
         NeedsRefresh = true;
     }
 
-    /// <summary>Click handler, as the groups invoke it.</summary>
-    public EventHandler aipd => Click;
-
-    /// <summary>Border above the caption (set on the first button of a column).</summary>
-    public bool aipi
-    {
-        get => HasTopBorder;
-        set => HasTopBorder = value;
-    }
-
     public bool IsChecked()
     {
         return isChecked;
