@@ -27,8 +27,6 @@ internal sealed class DragLimits : IDisposable
 
 	public static bool UseIntegerIds = false;
 
-	public static bool aclp => UseIntegerIds;
-
 	public static uint SnapshotVersion = 11u;
 
 	private static uint nextId = 1000u;

@@ -28,7 +28,7 @@ internal sealed class PickSupportTool : SetupPage
         Enabled.SetValue(enabled);
         Kind.SetValue((int)mode);
         Delay.SetItemWeight(20f);
-        Color.SetValue(DragLimits.aclp);
+        Color.SetValue(DragLimits.UseIntegerIds);
     }
 
     /// <summary>
