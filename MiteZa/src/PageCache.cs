@@ -66,8 +66,8 @@ internal sealed class PageCache : ProgressDialogBase
 
     protected override void OnSecondaryChanged(object sender, EventArgs e)
     {
-        // When aeny is set, the same trigger cancels the running task instead of starting another.
-        if (!aeny)
+        // When isRunning is set, the same trigger cancels the running task instead of starting another.
+        if (!isRunning)
         {
             // The models are copied into a list when the job starts, so selection changes while it
             // runs do not alter its input. Minimum deviation is passed before surface deviation.

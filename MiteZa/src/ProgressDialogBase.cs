@@ -13,7 +13,6 @@ abstract class ProgressDialogBase : ComponentBase
     protected ProgressBar progressIndicator;
     protected bool showElapsedTime;
     protected bool isRunning = false;
-    protected bool aeny => isRunning;
     #endregion
 
     #region Methods

@@ -527,8 +527,8 @@ internal sealed class ImageEditorPage : ProgressDialogBase
             AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString313703934() + StringPool.GetString(313616719));
             return;
         }
-        DebugDraw.LogDebugOutput(StringPool.GetString(313610717) + aeny.ToString());
-        if (!aeny)
+        DebugDraw.LogDebugOutput(StringPool.GetString(313610717) + isRunning.ToString());
+        if (!isRunning)
         {
             // Falls back to all enabled models when none are in the current view. With none at all
             // it returns silently.
