@@ -34,7 +34,7 @@ internal sealed class LayerStack
     /// <summary>
     /// The sliced outlines of this layer.
     /// </summary>
-    public List<SlicedLayer> lit()
+    public List<SlicedLayer> GetLayers()
     {
         return layers;
     }

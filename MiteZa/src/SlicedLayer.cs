@@ -136,7 +136,7 @@ internal sealed partial class SlicedLayer
     /// </summary>
     private List<List<IntPoint>> CollectObjectPaths(LayerStack layer)
     {
-        var sameObjectLayers = layer.lit().Where(OverlapsLayer).ToList();
+        var sameObjectLayers = layer.GetLayers().Where(OverlapsLayer).ToList();
         List<List<IntPoint>> objectPolygons = new List<List<IntPoint>>();
 
         foreach (var item in sameObjectLayers.Where(stl => stl.GetOuterContour().Count > 0))
