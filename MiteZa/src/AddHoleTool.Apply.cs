@@ -37,13 +37,13 @@ internal sealed partial class AddHoleTool
 
     private void OnHolePathSelected(PathSegment segment)
     {
-        lnq(segment);
+        PreviewHoleAxis(segment);
     }
 
     /// <summary>
     /// Hover preview: the axis of the hole that a click at the segment's point would make.
     /// </summary>
-    public static void lnq(PathSegment segment)
+    public static void PreviewHoleAxis(PathSegment segment)
     {
         if (segment?.Source == null)
         {

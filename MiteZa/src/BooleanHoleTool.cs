@@ -35,7 +35,7 @@ internal sealed partial class BooleanHoleTool : DocumentBase
         // tool inactive again.
         var command = new ActionCommand(ResourceStrings.GetText020(), CutHole, CancelHoleCreation, true);
 
-        command.SetOnCommand(AddHoleTool.lnq);
+        command.SetOnCommand(AddHoleTool.PreviewHoleAxis);
 
         // The tool is highlighted and the settings panel opened only if the session accepts it as
         // the active tool; if it is refused, nothing here changes.
