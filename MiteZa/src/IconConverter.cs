@@ -22,11 +22,6 @@ internal sealed class IconConverter : IFileStore
         }
     }
 
-    public static System.Drawing.Icon lzw(SKBitmap bitmap)
-    {
-        return ToIcon(bitmap);
-    }
-
     /// <summary>
     /// Returns the icon the system shows for the file, or null when the file is missing.
     /// </summary>

@@ -31,7 +31,7 @@ public sealed partial class MainForm : Form, IEditorHost
 
         SuspendLayout();
 
-        Icon = IconConverter.lzw(UiTheme.GetIconBitmap());
+        Icon = IconConverter.ToIcon(UiTheme.GetIconBitmap());
 
         Name = UiTheme.GetPreviewText();
 
