@@ -25,16 +25,16 @@ internal sealed partial class BasicSupport2 : DocumentBase
     }
 
     /// <summary>
-    /// Runs when the tool is chosen. The batch action routes every kind of input to hru, so placing
+    /// Runs when the tool is chosen. The batch action routes every kind of input to PreviewSupport, so placing
     /// supports shares one code path.
     /// </summary>
     protected override void OnChanged(EventArgs a)
     {
         base.OnChanged(a);
-        ItemBatchAction action = new ItemBatchAction(ResourceStrings.GetText031(), new Action(hrv), new Action(OnCancel), true, 1, true);
+        ItemBatchAction action = new ItemBatchAction(ResourceStrings.GetText031(), new Action(ApplySupports), new Action(OnCancel), true, 1, true);
         action.SetOnCommand(new Action<PathSegment>(ApplyState));
-        // A connection supplies no existing id, so hru gets null and treats this as a new support.
-        action.SetOnPayload(new Action<ConnectionArgs>(args => hru(args.owner, args.startVector, args.endVector, null)));
+        // A connection supplies no existing id, so PreviewSupport gets null and treats this as a new support.
+        action.SetOnPayload(new Action<ConnectionArgs>(args => PreviewSupport(args.owner, args.startVector, args.endVector, null)));
         action.SetOnEvent(new Action<ObjectRecord>(ApplyRecord));
         // The highlight, active state and settings panel are set up only when the session accepts
         // this as the active tool.
@@ -51,19 +51,19 @@ internal sealed partial class BasicSupport2 : DocumentBase
     private void ApplyRecord(ObjectRecord record)
     {
         // Records carry an existing Guid, unlike segments and connections, which pass null.
-        hru(record.Model, record.PointA, record.PointB, new Guid?(record.Id));
+        PreviewSupport(record.Model, record.PointA, record.PointB, new Guid?(record.Id));
     }
 
     public void ApplyState(PathSegment segment)
     {
-        hru(segment.Source, segment.Start, segment.End, null);
+        PreviewSupport(segment.Source, segment.Start, segment.End, null);
     }
 
     /// <summary>
     /// Hover preview of a basic support under the point; with an id the support hangs from that
     /// member of the existing structure instead of touching the part.
     /// </summary>
-    private void hru(StlModel model, Vector32 point, Vector32 normal, Guid? id)
+    private void PreviewSupport(StlModel model, Vector32 point, Vector32 normal, Guid? id)
     {
         ItemBuffer buffer = new ItemBuffer();
         SupportBody.BuildSupportGeometry(ref point, ref normal, id, PrintSession.GetCurrentSupportProfile().SupportBasicSettings, model, buffer, true, null);
@@ -73,7 +73,7 @@ internal sealed partial class BasicSupport2 : DocumentBase
     /// <summary>
     /// Builds a basic support at every picked point and commits them per model.
     /// </summary>
-    private void hrv()
+    private void ApplySupports()
     {
         foreach (var picks in ManualSupportPlacement.PicksByModel())
         {
