@@ -35,11 +35,11 @@ internal sealed partial class InternalSupportFeature : ToolWindowBase
 		base.OnChanged(e);
 		// Each change event builds a new batch action wiring picks, payloads and records to the
 		// same geometry call.
-		ItemBatchAction action = new ItemBatchAction(ResourceStrings.GetText031(), abnl, OnCancel, true, 0, true);
+		ItemBatchAction action = new ItemBatchAction(ResourceStrings.GetText031(), ApplySupports, OnCancel, true, 0, true);
 		action.SetOnCommand(ApplyPointSet);
 		action.SetOnPayload(delegate(ConnectionArgs args)
 		{
-			abnj(args.owner, args.startVector, args.endVector);
+			PreviewSupport(args.owner, args.startVector, args.endVector);
 		});
 		action.SetOnEvent(ApplyRecord);
 		// The panel and highlight are set up only when the session accepts this action as the
@@ -56,24 +56,24 @@ internal sealed partial class InternalSupportFeature : ToolWindowBase
 	}
 
 	/// <summary>
-	/// Records, picked point sets and connection payloads all end in one abnj call with a source,
+	/// Records, picked point sets and connection payloads all end in one PreviewSupport call with a source,
 	/// start and end.
 	/// </summary>
 	private void ApplyRecord(ObjectRecord record)
 	{
-		abnj(record.Model, record.PointA, record.PointB);
+		PreviewSupport(record.Model, record.PointA, record.PointB);
 	}
 
 	public void ApplyPointSet(PathSegment segment)
 	{
-		abnj(segment.Source, segment.Start, segment.End);
+		PreviewSupport(segment.Source, segment.Start, segment.End);
 	}
 
 	/// <summary>
 	/// Hover preview of the internal support joining the points picked on this model and the
 	/// hovered point.
 	/// </summary>
-	private void abnj(StlModel model, Vector32 point, Vector32 normal)
+	private void PreviewSupport(StlModel model, Vector32 point, Vector32 normal)
 	{
 		List<PickablePanel> picks = ManualSupportPlacement.PicksOn(model);
 		List<Vector32> points = picks.Select(p => p.anchor).ToList();
@@ -86,7 +86,7 @@ internal sealed partial class InternalSupportFeature : ToolWindowBase
 	/// <summary>
 	/// Joins the points picked on each model into one internal support and commits it.
 	/// </summary>
-	private void abnl()
+	private void ApplySupports()
 	{
 		foreach (var picks in ManualSupportPlacement.PicksByModel())
 		{
