@@ -36,11 +36,11 @@ internal sealed partial class SingleSupportCommand : DocumentBase
 	protected override void OnChanged(EventArgs eventArgs)
 	{
 		base.OnChanged(eventArgs);
-		ItemBatchAction action = new ItemBatchAction(ResourceStrings.GetText031(), arao, HideSupportPanel, true, 1, true);
+		ItemBatchAction action = new ItemBatchAction(ResourceStrings.GetText031(), ApplySupports, HideSupportPanel, true, 1, true);
 		action.SetOnCommand(new Action<PathSegment>(ApplyFromSelection));
 		// Connection payloads carry no fourth value, so null is passed, the same as for a selected
 		// segment.
-		action.SetOnPayload(new Action<ConnectionArgs>((ConnectionArgs args) => aran(args.owner, args.startVector, args.endVector, null)));
+		action.SetOnPayload(new Action<ConnectionArgs>((ConnectionArgs args) => PreviewSupport(args.owner, args.startVector, args.endVector, null)));
 		action.SetOnEvent(new Action<ObjectRecord>(ApplyFromRecord));
 		// The handlers must be attached before the tool is activated so no input arrives without
 		// them.
@@ -56,19 +56,19 @@ internal sealed partial class SingleSupportCommand : DocumentBase
 
 	private void ApplyFromRecord(ObjectRecord createSupportStruct)
 	{
-		aran(createSupportStruct.Model, createSupportStruct.PointA, createSupportStruct.PointB, createSupportStruct.Id);
+		PreviewSupport(createSupportStruct.Model, createSupportStruct.PointA, createSupportStruct.PointB, createSupportStruct.Id);
 	}
 
 	public void ApplyFromSelection(PathSegment routableObject)
 	{
-		aran(routableObject.Source, routableObject.Start, routableObject.End, null);
+		PreviewSupport(routableObject.Source, routableObject.Start, routableObject.End, null);
 	}
 
 	/// <summary>
 	/// Hover preview of a single support under the point; with an id it hangs from that member of
 	/// the existing structure.
 	/// </summary>
-	private void aran(StlModel model, Vector32 point, Vector32 normal, Guid? id)
+	private void PreviewSupport(StlModel model, Vector32 point, Vector32 normal, Guid? id)
 	{
 		ItemBuffer buffer = new ItemBuffer();
 		SingleSupportElement.BuildSupports(ref point, ref normal, id, PrintSession.GetCurrentSupportProfile().SupportSingleSetting, model, buffer, true, null);
@@ -78,7 +78,7 @@ internal sealed partial class SingleSupportCommand : DocumentBase
 	/// <summary>
 	/// Builds a single support at every picked point and commits them per model.
 	/// </summary>
-	private void arao()
+	private void ApplySupports()
 	{
 		foreach (var picks in ManualSupportPlacement.PicksByModel())
 		{
