@@ -33,7 +33,7 @@ internal sealed partial class SprueStarSettingsCommand : DocumentBase
 	protected override void OnChanged(EventArgs eventArgs)
 	{
 		base.OnChanged(eventArgs);
-		if (PrintSession.SetActiveTool(new ItemBatchAction(ResourceStrings.LocalizedString1962(), aqzz, HideSettingsPanel, true, 0, false), false))
+		if (PrintSession.SetActiveTool(new ItemBatchAction(ResourceStrings.LocalizedString1962(), ApplyStarSprue, HideSettingsPanel, true, 0, false), false))
 		{
 			SetHighlighted(true);
 			SetActive(true);
@@ -46,7 +46,7 @@ internal sealed partial class SprueStarSettingsCommand : DocumentBase
 	/// <summary>
 	/// The points picked on each model become one star sprue joined at their centre.
 	/// </summary>
-	public void aqzz()
+	public void ApplyStarSprue()
 	{
 		CompositeNode composite = new CompositeNode();
 		foreach (var picks in ManualSupportPlacement.PicksByModel())
