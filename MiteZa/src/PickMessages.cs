@@ -28,11 +28,6 @@ internal sealed class FacesCollectedEvent : ConnectionBase
         return faceIds;
     }
 
-    public System.Collections.Generic.HashSet<uint> aoko()
-    {
-        return faceIds;
-    }
-
     public ValueRange GetRange()
     {
         return range;

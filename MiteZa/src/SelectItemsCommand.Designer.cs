@@ -19,7 +19,7 @@ internal sealed class SelectItemsCommand : ActionCommandBase
     private void SetStatusBarSelF(FacesCollectedEvent a)
     {
         int under = 0;
-        foreach (uint item in a.aoko())
+        foreach (uint item in a.GetFaceIds())
         {
             StlModel good = PrintSession.Models.FirstOrDefault(e => e.HasSupportForId(item));
             if (good != null)
