@@ -99,7 +99,7 @@ internal sealed class ToolbarDefinition
     public MiteZa.fsettings.FToolbar BuildToolbar()
     {
         var toolbar = new MiteZa.fsettings.FToolbar(GetTitle());
-        toolbar.assv(GetSubItems());
+        toolbar.SetCommands(GetSubItems());
         toolbar.DeleteAble = IsDeletable();
         toolbar.ShowInMenu = IsShownInMenu();
         toolbar.ShowInToolbar = IsShownInToolbar();

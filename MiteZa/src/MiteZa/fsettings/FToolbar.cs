@@ -95,7 +95,7 @@ namespace MiteZa.fsettings
         /// <summary>
         /// Sets the command ids to the titles of the given commands, in their order.
         /// </summary>
-        internal void assv(List<DocumentBase> commands)
+        internal void SetCommands(List<DocumentBase> commands)
         {
             CommandsIds = commands.Select(c => c.Title()).ToList();
         }
