@@ -90,7 +90,7 @@ namespace MiteZa.fsettings
         /// <summary>
         /// Maps the stored int onto CustomValueKind for callers that branch on the kind.
         /// </summary>
-        public CustomValueKind atbb()
+        public CustomValueKind GetKind()
         {
             // The cast is not checked: an int with no matching CustomValueKind member still yields
             // a value, which then matches no named case.

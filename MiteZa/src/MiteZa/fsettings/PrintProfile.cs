@@ -299,7 +299,7 @@ namespace MiteZa.fsettings
                     }
                     if (cv != null)
                     {
-                        if (mv.atbb() == CustomValueKind.ANumberType)
+                        if (mv.GetKind() == CustomValueKind.ANumberType)
                         {
                             if (mv.VDecimals == 0)
                             {
@@ -325,7 +325,7 @@ namespace MiteZa.fsettings
                                 }
                             }
                         }
-                        else if (mv.atbb() == CustomValueKind.ATextType)
+                        else if (mv.GetKind() == CustomValueKind.ATextType)
                         {
                             ret.Add(new TextValueNode(mv.VVariableName, cv.PVValue));
                         }
