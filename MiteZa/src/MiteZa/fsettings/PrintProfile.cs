@@ -1563,9 +1563,9 @@ namespace MiteZa.fsettings
 
             foreach (var cv in customvalues)
             {
-                // Each entry goes through atjt(Guid.Empty) before it is added, so the copy does
+                // Each entry goes through CloneForPrintProfile(Guid.Empty) before it is added, so the copy does
                 // not hold the original's entry objects.
-                ret.customvalues.Add(cv.atjt(Guid.Empty));
+                ret.customvalues.Add(cv.CloneForPrintProfile(Guid.Empty));
             }
 
             // Syncing against the target drops values that machine t does not define and adds t's

@@ -51,7 +51,7 @@ namespace MiteZa.fsettings
         /// <summary>
         /// Copy of this value for the print profile printProfileId.
         /// </summary>
-        public PrintProfileCustomValues atjt(Guid printProfileId)
+        public PrintProfileCustomValues CloneForPrintProfile(Guid printProfileId)
         {
             PrintProfileCustomValues copy = (PrintProfileCustomValues)MemberwiseClone();
             copy.PVPrintProfileId = printProfileId;
