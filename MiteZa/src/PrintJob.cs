@@ -537,7 +537,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
 
             if (file.FTypeId == MachineExportFileType.JobXml)
             {
-                slicejob.atve(path);
+                slicejob.SaveSlices(path);
             }
             else if (file.FTypeId == MachineExportFileType.LightMask)
             {

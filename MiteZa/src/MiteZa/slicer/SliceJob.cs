@@ -43,7 +43,7 @@ namespace MiteZa.slicer {
         /// <summary>
         /// Writes the per-layer list (the "sliced" file) as indented JSON to path.
         /// </summary>
-        public bool atve(string path) {
+        public bool SaveSlices(string path) {
             return JsonFile.SaveJson<List<Slice>>(Slices, path, true);
         }
     }
