@@ -758,7 +758,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
                 ResourceStrings.GetString204() + StringPool.GetString(313730604));
 
             SliceBuildConfig sliceConfig = new SliceBuildConfig(PrintSession.GetCurrentPrintProfile(), PrintSession.GetCurrentMachine());
-            sliceConfig.atxa(FilePath + FileSystemUtils.GetDirectorySeparator());
+            sliceConfig.Save(FilePath + FileSystemUtils.GetDirectorySeparator());
 
             MiteZa.slicer.creationworkshop.manifest cwsmanifest =
                 new MiteZa.slicer.creationworkshop.manifest(slicejob);

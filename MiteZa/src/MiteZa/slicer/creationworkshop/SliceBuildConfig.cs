@@ -87,7 +87,7 @@ namespace MiteZa.slicer.creationworkshop {
         /// Writes the profile into the folder (which ends with a separator); false when it cannot
         /// be written.
         /// </summary>
-        public bool atxa(string folder) {
+        public bool Save(string folder) {
             return WriteXml(this, Path.Combine(folder, GetFileName(folder)));
         }
 

@@ -36,7 +36,7 @@ namespace MiteZa.slicer.creationworkshop {
 
         /// <summary>
         /// Writes manifest.xml into the folder (which ends with a separator), naming the profile
-        /// file SliceBuildConfig.atxa writes there; false when it cannot be written.
+        /// file SliceBuildConfig.Save writes there; false when it cannot be written.
         /// </summary>
         public bool atxh(string folder) {
             SliceProfile = new ManifestEntry(SliceBuildConfig.GetFileName(folder));
