@@ -762,7 +762,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
 
             MiteZa.slicer.creationworkshop.manifest cwsmanifest =
                 new MiteZa.slicer.creationworkshop.manifest(slicejob);
-            cwsmanifest.atxh(FilePath + FileSystemUtils.GetDirectorySeparator());
+            cwsmanifest.Save(FilePath + FileSystemUtils.GetDirectorySeparator());
 
             GCodeExporter2 cwsTextFileExporter = new GCodeExporter2(true);
 

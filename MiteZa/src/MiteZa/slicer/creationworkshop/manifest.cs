@@ -38,7 +38,7 @@ namespace MiteZa.slicer.creationworkshop {
         /// Writes manifest.xml into the folder (which ends with a separator), naming the profile
         /// file SliceBuildConfig.Save writes there; false when it cannot be written.
         /// </summary>
-        public bool atxh(string folder) {
+        public bool Save(string folder) {
             SliceProfile = new ManifestEntry(SliceBuildConfig.GetFileName(folder));
             return SliceBuildConfig.WriteXml(this, Path.Combine(folder, "manifest.xml"));
         }
