@@ -121,7 +121,7 @@ internal sealed class AnycubicZipJob : FileExporter
             GetLayersControllerManifest().Layers[count].avui = layer.ExposureTimeSeconds;
             item.AssignParts(layer.GetParts());
             Slices.Add(item);
-            GetLayerData().aera(item);
+            GetLayerData().AddLayer(item);
         }
     }
 
@@ -139,7 +139,7 @@ internal sealed class AnycubicZipJob : FileExporter
         // before the archive is disposed.
         using (System.IO.Stream entryStream = zipArchive.CreateEntry(StringPool.GetString(313564245)).Open())
         {
-            cjo.aeqz(entryStream, GetLayerData());
+            cjo.Write(entryStream, GetLayerData());
         }
         WritePreviews();
     }

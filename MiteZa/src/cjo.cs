@@ -53,7 +53,7 @@ internal sealed class cjo
     /// <summary>
     /// Takes the values of one layer from its outlines.
     /// </summary>
-    public void aera(ShapeRecord record)
+    public void AddLayer(ShapeRecord record)
     {
         int index = record.LayerNrZeroBased;
         if (index < 0 || index >= layerCount)
@@ -71,7 +71,7 @@ internal sealed class cjo
         maxContourAreas[index] = record.MaxContourArea;
     }
 
-    public static void aeqz(Stream stream, cjo scene)
+    public static void Write(Stream stream, cjo scene)
     {
         BinaryWriter writer = new BinaryWriter(stream);
         writer.Write(FixedText("ANYCUBIC-PWSZ", 16));
