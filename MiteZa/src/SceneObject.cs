@@ -84,12 +84,6 @@ public class SceneObject : Part, IPersistable
         return GetChildren();
     }
 
-    public string awbe
-    {
-        get => Name;
-        set => Name = value;
-    }
-
     /// <summary>
     /// Writes the Part properties, then the settings. ReadProperties reads them back in this
     /// order.

@@ -80,7 +80,7 @@ sealed class SupportEditTool : DocumentBase
             System.Collections.Generic.List<SceneObject> selection = PrintSession.GetVisibleSubObjects();
             // If the only visible sub-object matches the given name, the toolbar command is raised
             // instead.
-            if (selection.Count == 1 && selection[0].awbe.Equals(ResourceStrings.GetString166()))
+            if (selection.Count == 1 && selection[0].Name.Equals(ResourceStrings.GetString166()))
             {
                 ToolbarCommands.VolumeSupport.RaiseChanged();
                 return;
