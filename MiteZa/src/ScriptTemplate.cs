@@ -19,7 +19,7 @@ internal sealed class ScriptTemplate
     private List<ItemRecord> segments;
 
     private bool isValid;
-    private string ex;
+    private string parseError;
 
     /// <summary>
     /// Empty text, or text starting with ";(", is treated as balanced with no segments, so nothing
@@ -32,7 +32,7 @@ internal sealed class ScriptTemplate
         if (t.Length == 0)
         {
             isValid = true;
-            ex = "";
+            parseError = "";
             return;
         }
         // The length guard makes indexing t[1] safe; a single character falls through to normal
@@ -42,7 +42,7 @@ internal sealed class ScriptTemplate
             if (t[0] == ';' & t[1] == '(')
             {
                 isValid = true;
-                ex = "";
+                parseError = "";
                 return;
             }
         }
@@ -75,7 +75,7 @@ internal sealed class ScriptTemplate
 
     public string GetParseError()
     {
-        return ex;
+        return parseError;
     }
 
     public void SetSourceText(string gc)
@@ -95,7 +95,7 @@ internal sealed class ScriptTemplate
 
     public void SetParseError(string v)
     {
-        ex = v;
+        parseError = v;
     }
 
     /// <summary>
@@ -140,11 +140,11 @@ internal sealed class ScriptTemplate
         if (k == 0)
         {
             isValid = true;
-            ex = "";
+            parseError = "";
             return;
         }
         isValid = false;
-        ex = ResourceStrings.ResourceString229();
+        parseError = ResourceStrings.ResourceString229();
         EvaluationErrors = ResourceStrings.ResourceString217();
     }
 
