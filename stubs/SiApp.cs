@@ -126,8 +126,6 @@ public static class SiApp
 
         public SiEventType Type { get; set; }
 
-        public SiEventType arpw() => Type;
-
         public SiMotionData GetMotionData() => motion;
 
         public SiCommandData GetCommandData() => command;

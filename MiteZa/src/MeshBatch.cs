@@ -26,8 +26,6 @@ internal sealed class MeshBatch
     /// </summary>
     public Vector2d maxBounds = new Vector2d(double.MinValue);
 
-    public Vector2d aarr => maxBounds;
-
     /// <summary>
     /// Returns the live list, so adding to it directly skips the bounds update done by AddItem.
     /// </summary>
