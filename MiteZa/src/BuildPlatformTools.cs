@@ -227,9 +227,9 @@ internal static class BuildPlatformTools
                     PrintSession.ComponentCache.TryAdd(cacheKey, outlines2);
 
                     // The cache entry is added first, then the key is removed from ajle, then a
-                    // bzq message is published. Listeners therefore see the entry in the cache.
+                    // PlatformCacheChangedMessage message is published. Listeners therefore see the entry in the cache.
                     PrintSession.CachedKeys.Remove(cacheKey);
-                    MessageBus.GetInstance().Publish<bzq>(new bzq());
+                    MessageBus.GetInstance().Publish<PlatformCacheChangedMessage>(new PlatformCacheChangedMessage());
                     return;
                 }
                 
@@ -300,7 +300,7 @@ internal static class BuildPlatformTools
                     // TryAdd keeps any entry already added by a concurrent load for the same key.
                     PrintSession.ComponentCache.TryAdd(cacheKey, outlines);
                     PrintSession.CachedKeys.Remove(cacheKey);
-                    MessageBus.GetInstance().Publish<bzq>(new bzq());
+                    MessageBus.GetInstance().Publish<PlatformCacheChangedMessage>(new PlatformCacheChangedMessage());
                 }
             }
             catch (Exception ex)

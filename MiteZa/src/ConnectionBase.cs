@@ -181,7 +181,7 @@ internal sealed class IdentifiedElement : ConnectionBase
 /// <summary>
 /// A build-platform entry was added to or removed from the cache.
 /// </summary>
-internal sealed class bzq : ConnectionBase
+internal sealed class PlatformCacheChangedMessage : ConnectionBase
 {
 }
 

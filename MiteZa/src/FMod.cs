@@ -32,7 +32,7 @@ internal sealed class SupportGeneratorPanel : ComponentBase
         Initialize();
 
         MessageBus.GetInstance().Subscribe<AreasChangedArgs>(OnAreasChanged, GetInstanceId());
-        MessageBus.GetInstance().Subscribe<bzq>(OnRefreshRequested, GetInstanceId());
+        MessageBus.GetInstance().Subscribe<PlatformCacheChangedMessage>(OnRefreshRequested, GetInstanceId());
 
         __nb8dcbcb8c8c1afef1327b272();
     }
@@ -79,7 +79,7 @@ internal sealed class SupportGeneratorPanel : ComponentBase
         __nb8dcbcb8c8c1afef1327b272();
     }
 
-    void OnRefreshRequested(bzq args)
+    void OnRefreshRequested(PlatformCacheChangedMessage args)
     {
         __nb8dcbcb8c8c1afef1327b272();
     }
