@@ -188,7 +188,7 @@ internal sealed class PlatformCacheChangedMessage : ConnectionBase
 /// <summary>
 /// The state shown by text overlays changed.
 /// </summary>
-internal sealed class aeg : ConnectionBase
+internal sealed class OverlayStateChangedMessage : ConnectionBase
 {
 }
 

@@ -19,7 +19,7 @@ internal sealed class TextOverlayLayer : LayoutElement
         __nceda31838964c005168a7fb1();
         // Any change of display state or machine state rebuilds the overlay text.
         MessageBus.GetInstance().Subscribe<DisplayFlagState>(OnDisplayFlagChanged);
-        MessageBus.GetInstance().Subscribe<aeg>(OnStateChanged);
+        MessageBus.GetInstance().Subscribe<OverlayStateChangedMessage>(OnStateChanged);
         MessageBus.GetInstance().Subscribe<RefreshEvent>(e =>
         {
         });
@@ -37,7 +37,7 @@ internal sealed class TextOverlayLayer : LayoutElement
         UpdateText();
     }
 
-    private void OnStateChanged(aeg e)
+    private void OnStateChanged(OverlayStateChangedMessage e)
     {
         UpdateText();
     }
