@@ -195,7 +195,7 @@ internal sealed class OverlayStateChangedMessage : ConnectionBase
 /// <summary>
 /// Profile data changed.
 /// </summary>
-internal sealed class alz : ConnectionBase
+internal sealed class ProfileDataChangedMessage : ConnectionBase
 {
 }
 

@@ -30,7 +30,7 @@ internal sealed class ProfileSelectionPanel : ComponentBase
         Initialize();
         MessageBus.GetInstance().Subscribe<AreasChangedArgs>(new Action<AreasChangedArgs>(OnAreasChanged), GetInstanceId());
         MessageBus.GetInstance().Subscribe<SettingsChangedMessage>(new Action<SettingsChangedMessage>(OnSettingsChanged), GetInstanceId());
-        MessageBus.GetInstance().Subscribe<alz>(new Action<alz>(OnDataChanged), GetInstanceId());
+        MessageBus.GetInstance().Subscribe<ProfileDataChangedMessage>(new Action<ProfileDataChangedMessage>(OnDataChanged), GetInstanceId());
         MessageBus.GetInstance().Subscribe<RefreshEvent>(new Action<RefreshEvent>(OnRefresh), GetInstanceId());
         MessageBus.GetInstance().Subscribe<bsl>(new Action<bsl>(OnStateChanged), GetInstanceId());
     }
@@ -89,7 +89,7 @@ internal sealed class ProfileSelectionPanel : ComponentBase
     {
         RefreshSelections(StringPool.GetString(313616790));
     }
-    private void OnDataChanged(alz message)
+    private void OnDataChanged(ProfileDataChangedMessage message)
     {
         RefreshSelections(StringPool.GetString(313617011));
     }
