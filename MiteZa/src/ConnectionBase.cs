@@ -202,6 +202,6 @@ internal sealed class ProfileDataChangedMessage : ConnectionBase
 /// <summary>
 /// The session state changed.
 /// </summary>
-internal sealed class bsl : ConnectionBase
+internal sealed class SessionStateChangedMessage : ConnectionBase
 {
 }

@@ -32,7 +32,7 @@ internal sealed class ProfileSelectionPanel : ComponentBase
         MessageBus.GetInstance().Subscribe<SettingsChangedMessage>(new Action<SettingsChangedMessage>(OnSettingsChanged), GetInstanceId());
         MessageBus.GetInstance().Subscribe<ProfileDataChangedMessage>(new Action<ProfileDataChangedMessage>(OnDataChanged), GetInstanceId());
         MessageBus.GetInstance().Subscribe<RefreshEvent>(new Action<RefreshEvent>(OnRefresh), GetInstanceId());
-        MessageBus.GetInstance().Subscribe<bsl>(new Action<bsl>(OnStateChanged), GetInstanceId());
+        MessageBus.GetInstance().Subscribe<SessionStateChangedMessage>(new Action<SessionStateChangedMessage>(OnStateChanged), GetInstanceId());
     }
     /// <summary>
     /// Captions come from the machine list, the machine editor's tabs and the white-label profile
@@ -97,7 +97,7 @@ internal sealed class ProfileSelectionPanel : ComponentBase
     {
         RefreshSelections(StringPool.GetString(313616970));
     }
-    private void OnStateChanged(bsl message)
+    private void OnStateChanged(SessionStateChangedMessage message)
     {
         RefreshSelections(StringPool.GetString(313616928));
     }
