@@ -449,7 +449,7 @@ public class MeshToolTests : IDisposable
         foreach (var p in points)
             bus.Publish(new ScheduledEntry(EntrySource.Left, p.X, p.Y, h - p.Y, view.UpdatePickRay(p)));
         var last = points.Last();
-        bus.Publish(new aes(EntrySource.Left, last.X, last.Y, h - last.Y, view.UpdatePickRay(last)));
+        bus.Publish(new PointerReleasedEvent(EntrySource.Left, last.X, last.Y, h - last.Y, view.UpdatePickRay(last)));
     }
 
     [Theory]

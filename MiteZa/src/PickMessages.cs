@@ -1,6 +1,4 @@
 // MessageBus messages that carry a pick ray (ValueRange).
-// The paint tool waits for the release the scene view publishes as aes.
-global using PointerReleasedEvent = aes;
 
 /// <summary>
 /// Face ids collected by a box selection while a custom tool is active, with the pick ray of the
@@ -38,7 +36,7 @@ internal sealed class FacesCollectedEvent : ConnectionBase
 /// The mouse button was released over the scene while a custom tool is active: button, position,
 /// flipped y and the pick ray, as ScheduledEntry carries them for the press.
 /// </summary>
-internal sealed class aes : ConnectionBase
+internal sealed class PointerReleasedEvent : ConnectionBase
 {
     public EntrySource Source;
 
@@ -50,7 +48,7 @@ internal sealed class aes : ConnectionBase
 
     public ValueRange Target;
 
-    public aes(EntrySource source, int x, int y, int flippedY, ValueRange target)
+    public PointerReleasedEvent(EntrySource source, int x, int y, int flippedY, ValueRange target)
     {
         Source = source;
         X = x;

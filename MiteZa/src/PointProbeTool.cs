@@ -53,7 +53,7 @@ internal sealed class PointProbeTool : ActionCommandBase {
   void doMouseloc(ScheduledEntry entry) {
     PickPoint(false, entry.GetInterval(), entry.GetCount(), entry.GetLimit());
   }
-  void onFooundCI(aes obj) {
+  void onFooundCI(PointerReleasedEvent obj) {
     hitThrottle.ResetAllEntries();
     SetSecondaryHits(null);
   }
@@ -113,7 +113,7 @@ internal sealed class PointProbeTool : ActionCommandBase {
     }, GetId());
 
     MessageBus.GetInstance().Subscribe<ScheduledEntry>(doMouseloc, GetId());
-    MessageBus.GetInstance().Subscribe<aes>(onFooundCI, GetId());
+    MessageBus.GetInstance().Subscribe<PointerReleasedEvent>(onFooundCI, GetId());
     MessageBus.GetInstance().Subscribe<IndexHolder>(Z_AxisChange, GetId());
 
     SetSearchRadius(searchRadius);

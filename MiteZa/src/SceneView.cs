@@ -1413,7 +1413,7 @@ internal sealed class SceneView
 			if (!overlayHandled && PrintSession.IsCustomToolActive())
 			{
 				UpdatePickRay(new SKPointI(x, y));
-				MessageBus.GetInstance().Publish(new aes(button, x, y, flippedY, pickRay));
+				MessageBus.GetInstance().Publish(new PointerReleasedEvent(button, x, y, flippedY, pickRay));
 			}
 			if (PrintSession.History.IsInteracting && !overlayHandled)
 			{
