@@ -556,7 +556,7 @@ public sealed class UiElementFactory : IServiceFactory
       string unit = "-",
       string toolTip = "")
     {
-      return new dgl(label, value, minimum, maximum, increment, unit, toolTip);
+      return new IntInputField(label, value, minimum, maximum, increment, unit, toolTip);
     }
 
     public IValueControl CreateRangeToggleItem(

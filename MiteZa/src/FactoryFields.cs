@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using SkiaSharp;
 
 /// <summary>
-/// Editor fields that UiElementFactory creates and no other file declares: the int input (dgl), the
+/// Editor fields that UiElementFactory creates and no other file declares: the int input (IntInputField), the
 /// image combo box (cnd), the path/text field (boh), the colour button (ColorPickerButton) and the
 /// host of a plug-in control (PropertyEditorView). Like ValueSlider, the generic accessors map
 /// onto control properties: IsVisible is Enabled, IsLocked is Visible, Order is Height, Depth is
@@ -74,7 +74,7 @@ public abstract class FactoryField : UserControl, IVisualItem, INamedObject
 /// Whole-number input: spinner limited to minimum..maximum in steps of increment, with the unit
 /// behind it. Changed fires on every edit, Saved when the value is committed (Enter or leaving).
 /// </summary>
-public sealed class dgl : FactoryField, IntEditor
+public sealed class IntInputField : FactoryField, IntEditor
 {
     private readonly NumericUpDown input = new NumericUpDown { TextAlign = HorizontalAlignment.Right };
     private readonly Label caption = new Label { AutoSize = true, Dock = DockStyle.Left };
@@ -82,7 +82,7 @@ public sealed class dgl : FactoryField, IntEditor
     private EventHandler stateChanged;
     private EventHandler saved;
 
-    public dgl(string label, int value = 1, int minimum = 0, int maximum = 5, int increment = 1, string unit = "-", string toolTip = "") : base(label)
+    public IntInputField(string label, int value = 1, int minimum = 0, int maximum = 5, int increment = 1, string unit = "-", string toolTip = "") : base(label)
     {
         input.Minimum = minimum;
         input.Maximum = maximum;
