@@ -579,7 +579,7 @@ public sealed class UiElementFactory : IServiceFactory
       List<string> items,
       List<SKBitmap> images = null)
     {
-      return new cnd(label, items, images);
+      return new ImageComboField(label, items, images);
     }
 
     public Label2 CreateGroupItem(string title, List<INamedObject> items = null) => new PartGroupBox(title, items);

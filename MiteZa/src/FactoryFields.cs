@@ -6,7 +6,7 @@ using SkiaSharp;
 
 /// <summary>
 /// Editor fields that UiElementFactory creates and no other file declares: the int input (IntInputField), the
-/// image combo box (cnd), the path/text field (boh), the colour button (ColorPickerButton) and the
+/// image combo box (ImageComboField), the path/text field (boh), the colour button (ColorPickerButton) and the
 /// host of a plug-in control (PropertyEditorView). Like ValueSlider, the generic accessors map
 /// onto control properties: IsVisible is Enabled, IsLocked is Visible, Order is Height, Depth is
 /// Width, GroupId/ParentId are Location X/Y.
@@ -138,12 +138,12 @@ public sealed class IntInputField : FactoryField, IntEditor
 /// Drop-down list addressed by index; with images, each entry is drawn with its picture (same
 /// index) before the text.
 /// </summary>
-public sealed class cnd : FactoryField, ComboControl
+public sealed class ImageComboField : FactoryField, ComboControl
 {
     private readonly ComboBox combo = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
     private readonly List<Bitmap> pictures = new List<Bitmap>();
 
-    public cnd(string label, List<string> items, List<SKBitmap> images = null) : base(label)
+    public ImageComboField(string label, List<string> items, List<SKBitmap> images = null) : base(label)
     {
         combo.Items.AddRange((items ?? new List<string>()).ToArray());
         if (images != null && images.Count > 0)
