@@ -625,7 +625,7 @@ public sealed class UiElementFactory : IServiceFactory
 
     public TreeControl CreateNullItem() => new FolderTreeView();
 
-    public ExportSink CreatePathItem(string label, string path) => new boh(label, path);
+    public ExportSink CreatePathItem(string label, string path) => new PathTextField(label, path);
 
     public IItemList<T> CreateItemList<T>(string label, string toolTip) => new ItemCountButton<T>(label, toolTip);
 }

@@ -6,7 +6,7 @@ using SkiaSharp;
 
 /// <summary>
 /// Editor fields that UiElementFactory creates and no other file declares: the int input (IntInputField), the
-/// image combo box (ImageComboField), the path/text field (boh), the colour button (ColorPickerButton) and the
+/// image combo box (ImageComboField), the path/text field (PathTextField), the colour button (ColorPickerButton) and the
 /// host of a plug-in control (PropertyEditorView). Like ValueSlider, the generic accessors map
 /// onto control properties: IsVisible is Enabled, IsLocked is Visible, Order is Height, Depth is
 /// Width, GroupId/ParentId are Location X/Y.
@@ -193,12 +193,12 @@ public sealed class ImageComboField : FactoryField, ComboControl
 /// Text field holding a path or file-name template; the button beside it raises EditRequested,
 /// on which the owners open the picker (PartTreeDialog) themselves and write the result back.
 /// </summary>
-public sealed class boh : FactoryField, ExportSink
+public sealed class PathTextField : FactoryField, ExportSink
 {
     private readonly TextBox box = new TextBox();
     private readonly Button editButton = new Button { Text = "...", Width = 26, Dock = DockStyle.Right };
 
-    public boh(string label, string path) : base(label)
+    public PathTextField(string label, string path) : base(label)
     {
         box.Text = path ?? string.Empty;
         Place(box, null);
