@@ -49,6 +49,6 @@ internal sealed class SupportShapeBuilder : GlyphRenderer
 /// <summary>
 /// The part list panel's icon (PartListPanel).
 /// </summary>
-internal sealed class awu : GlyphRenderer
+internal sealed class PartListIcon : GlyphRenderer
 {
 }

@@ -403,7 +403,7 @@ internal sealed class PartListPanel : ComponentBase
     private GridLayout gridLayout;
     private IScene scene;
     private List<FTreeNode> pendingNodes = new List<FTreeNode>();
-    public PartListPanel(Document tabWithTextBox) : base(tabWithTextBox, ResourceStrings.ResourceString313727444() + StringPool.GetString(313623006) + ResourceStrings.ResourceString313782957(), typeof(awu))
+    public PartListPanel(Document tabWithTextBox) : base(tabWithTextBox, ResourceStrings.ResourceString313727444() + StringPool.GetString(313623006) + ResourceStrings.ResourceString313782957(), typeof(PartListIcon))
     {
         Initialize();
 
