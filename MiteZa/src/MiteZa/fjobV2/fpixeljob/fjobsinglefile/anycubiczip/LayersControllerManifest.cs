@@ -11,7 +11,7 @@ internal sealed class LayersControllerManifest
     /// Starts empty so Count is zero, not a null dereference, for an instance made by the
     /// parameterless constructor.
     /// </summary>
-    private agu[] layers = Array.Empty<agu>();
+    private AnycubicLayerParameters[] layers = Array.Empty<AnycubicLayerParameters>();
 
     /// <summary>
     /// Always derived from Layers, so it cannot differ from the number of entries written under
@@ -21,7 +21,7 @@ internal sealed class LayersControllerManifest
     public int Count => Layers.Length;
 
     [JsonPropertyName("paras")]
-    public agu[] Layers
+    public AnycubicLayerParameters[] Layers
     {
         get
         {
@@ -39,11 +39,11 @@ internal sealed class LayersControllerManifest
 
     public LayersControllerManifest(Machine machine, PrintProfile printProfile, int count)
     {
-        Layers = new agu[count];
+        Layers = new AnycubicLayerParameters[count];
         // One entry per layer, each built from its zero-based index.
         for (int index = 0; index < count; index++)
         {
-            Layers[index] = new agu(machine, printProfile, index);
+            Layers[index] = new AnycubicLayerParameters(machine, printProfile, index);
         }
     }
 }

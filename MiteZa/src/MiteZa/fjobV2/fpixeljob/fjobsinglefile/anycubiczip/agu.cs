@@ -9,7 +9,7 @@ namespace MiteZa.fjobV2.fpixeljob.fjobsinglefile.anycubiczip;
 /// and lift of one layer. Times are in seconds and speeds in mm/s, the units of the format.
 /// </summary>
 [Serializable]
-internal sealed class agu
+internal sealed class AnycubicLayerParameters
 {
     [JsonPropertyName("exposure_time")]
     public float avui { get; set; }
@@ -38,7 +38,7 @@ internal sealed class agu
     [JsonPropertyName("zup_speed")]
     public float avun { get; set; }
 
-    public agu()
+    public AnycubicLayerParameters()
     {
     }
 
@@ -46,7 +46,7 @@ internal sealed class agu
     /// Values of the layer at the zero-based index as the profile prints it: bottom layers take
     /// the bottom exposure and lift. The profile has milliseconds and mm/min.
     /// </summary>
-    public agu(Machine machine, PrintProfile profile, int index)
+    public AnycubicLayerParameters(Machine machine, PrintProfile profile, int index)
     {
         bool bottom = index < profile.ExposureNrOfBottomLayers;
         float thickness = profile.GetLayerThicknessMm();
