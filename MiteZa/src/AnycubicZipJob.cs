@@ -16,7 +16,7 @@ internal sealed class AnycubicZipJob : FileExporter
 
     private EnvironmentInfo metadata;
 
-    private cjo layerData;
+    private AnycubicSceneSlice layerData;
 
     private System.IO.Compression.ZipArchive zipArchive;
 
@@ -39,7 +39,7 @@ internal sealed class AnycubicZipJob : FileExporter
         // thousand times smaller than the summary uses.
         SetExposureSettings(new PrintSummary(profile, usage / 1000f, (float)profile.CalculatePrintSeconds(machine, layerCount)));
         SetMetadata(new EnvironmentInfo());
-        SetLayerData(new cjo(machine, profile, layerCount));
+        SetLayerData(new AnycubicSceneSlice(machine, profile, layerCount));
         // Each of the three previews is resized from the one thumbnail to the dimensions the
         // settings manifest gives for it.
         SKBitmap firstPreview = SkiaHelpers.ResizeBitmap(thumbnail, GetSettingsManifest().awrb.awrz[0], GetSettingsManifest().awrb.awrz[1]);
@@ -90,12 +90,12 @@ internal sealed class AnycubicZipJob : FileExporter
         metadata = info;
     }
 
-    public cjo GetLayerData()
+    public AnycubicSceneSlice GetLayerData()
     {
         return layerData;
     }
 
-    public void SetLayerData(cjo data)
+    public void SetLayerData(AnycubicSceneSlice data)
     {
         layerData = data;
     }
@@ -139,7 +139,7 @@ internal sealed class AnycubicZipJob : FileExporter
         // before the archive is disposed.
         using (System.IO.Stream entryStream = zipArchive.CreateEntry(StringPool.GetString(313564245)).Open())
         {
-            cjo.Write(entryStream, GetLayerData());
+            AnycubicSceneSlice.Write(entryStream, GetLayerData());
         }
         WritePreviews();
     }

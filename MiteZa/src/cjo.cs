@@ -9,7 +9,7 @@ using MiteZa.fsettings;
 /// bounds, object count and largest object area). Bounds are millimetres from the screen centre
 /// with Y pointing down; all values are little-endian.
 /// </summary>
-internal sealed class cjo
+internal sealed class AnycubicSceneSlice
 {
     private readonly int layerCount;
 
@@ -32,7 +32,7 @@ internal sealed class cjo
     /// <summary>
     /// Layers not yet added keep the top height the profile gives them and no area.
     /// </summary>
-    public cjo(Machine machine, PrintProfile profile, int layerCount)
+    public AnycubicSceneSlice(Machine machine, PrintProfile profile, int layerCount)
     {
         this.layerCount = layerCount;
         heights = new float[layerCount];
@@ -71,7 +71,7 @@ internal sealed class cjo
         maxContourAreas[index] = record.MaxContourArea;
     }
 
-    public static void Write(Stream stream, cjo scene)
+    public static void Write(Stream stream, AnycubicSceneSlice scene)
     {
         BinaryWriter writer = new BinaryWriter(stream);
         writer.Write(FixedText("ANYCUBIC-PWSZ", 16));
