@@ -41,7 +41,7 @@ internal sealed class UdpTransferClient : TCPUnsupervisedBase, IDisposable
         this.listeningPort = listeningPort;
         // The same socket both listens on listeningPort and sends, so printers reply to that port.
         _UdpListener = new UdpClient(this.listeningPort);
-        _UdpListen _UdpListen = new _UdpListen();
+        UdpReceiveState _UdpListen = new UdpReceiveState();
         _UdpListen.Endpoint = new IPEndPoint(IPAddress.Any, listeningPort);
         _UdpListen.Client = _UdpListener;
         listening = true;
@@ -325,7 +325,7 @@ internal sealed class UdpTransferClient : TCPUnsupervisedBase, IDisposable
         {
             return;
         }
-        var res = (_UdpListen)ar.AsyncState;
+        var res = (UdpReceiveState)ar.AsyncState;
         byte[] receiveBytes;
         try
         {

@@ -5,7 +5,7 @@ using System.Net.Sockets;
 /// State handed through UdpClient.BeginReceive: the listening socket and the endpoint that
 /// EndReceive fills (by ref, so a field) with the sender of each datagram.
 /// </summary>
-internal sealed class _UdpListen
+internal sealed class UdpReceiveState
 {
     public IPEndPoint Endpoint;
 
