@@ -1374,12 +1374,12 @@ public abstract class PrintJob : IDisposable, IVariableProvider
 
             if (fileExtension.Equals(StringPool.GetString(313771955)))
             {
-                return new alc(fileName);
+                return new ResinPrintFile3(fileName);
             }
 
             if (fileExtension.Equals(StringPool.GetString(313770933)) || fileExtension.Equals(StringPool.GetString(313770972)))
             {
-                return new cel(fileName);
+                return new CbddlpDecoder(fileName);
             }
 
             if (fileExtension.Equals(StringPool.GetString(313771919)) || fileExtension.Equals(StringPool.GetString(313770083)) || fileExtension.Equals(StringPool.GetString(313769995)) ||
@@ -1461,7 +1461,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
         }
         else if (machine.SliceFormatId == SliceFormat.PWS)
         {
-            printJob = new alc(filePath, machine, printProfile, bitmap, imageWidth, imageHeight);
+            printJob = new ResinPrintFile3(filePath, machine, printProfile, bitmap, imageWidth, imageHeight);
         }
         else if (machine.SliceFormatId == SliceFormat.PW0 ||
                  machine.SliceFormatId == SliceFormat.PWMS ||
@@ -1499,7 +1499,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
         }
         else if (machine.SliceFormatId == SliceFormat.PWS_Anycubic)
         {
-            printJob = new alc(filePath, machine, printProfile, bitmap, imageWidth, imageHeight);
+            printJob = new ResinPrintFile3(filePath, machine, printProfile, bitmap, imageWidth, imageHeight);
         }
         else if (machine.SliceFormatId == SliceFormat.PHZ_SonicMini)
         {
@@ -1515,7 +1515,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
         }
         else if (machine.SliceFormatId == SliceFormat.Svg)
         {
-            printJob = new cem(filePath, machine, printProfile, bitmap, imageWidth, imageHeight);
+            printJob = new SvgExportJob(filePath, machine, printProfile, bitmap, imageWidth, imageHeight);
         }
         else if (machine.SliceFormatId == SliceFormat.GCode_SLA)
         {
@@ -1542,7 +1542,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
         }
         else if (machine.SliceFormatId == SliceFormat.GOO || machine.SliceFormatId == SliceFormat.PRZ)
         {
-            printJob = new cel(filePath, machine, printProfile, bitmap, imageWidth, imageHeight);
+            printJob = new CbddlpDecoder(filePath, machine, printProfile, bitmap, imageWidth, imageHeight);
         }
         else if (machine.SliceFormatId == SliceFormat.Welbetia_3MF)
         {
