@@ -139,7 +139,7 @@ internal sealed class ItemBatchAction : ActionCommandBase
 
         // When the message arrives, every existing panel is rescaled to the current main-form
         // scale; nothing happens on an empty collection.
-        MessageBus.GetInstance().Subscribe<eu>(args =>
+        MessageBus.GetInstance().Subscribe<SettingsChangedMessage>(args =>
         {
             if (AppBootstrap.GetMainForm().Canvas.items.GetCount() == 0)
                 return;
