@@ -544,7 +544,7 @@ public sealed class UiElementFactory : IServiceFactory
       string unit = "-",
       string toolTip = "")
     {
-      return new ccq(label, value, minimum, maximum, increment, unit, toolTip);
+      return new LabeledNumericUpDown(label, value, minimum, maximum, increment, unit, toolTip);
     }
 
     public IntEditor CreateRangeItem(
@@ -590,10 +590,10 @@ public sealed class UiElementFactory : IServiceFactory
       SKColor color,
       int size = 1)
     {
-      return new bam(color, size);
+      return new SeparatorLine(color, size);
     }
 
-    public ProgressBar CreateSeparatorItem() => new cgc();
+    public ProgressBar CreateSeparatorItem() => new NamedProgressBar();
 
     public ImageView CreateImageItem(
       int width = 16,
@@ -621,7 +621,7 @@ public sealed class UiElementFactory : IServiceFactory
 
     public IEditorView CreateEditorView(string[] lines) => new ScriptEditor(lines);
 
-    public IMessageBox CreateMessageBox(int kind) => new cgy(kind);
+    public IMessageBox CreateMessageBox(int kind) => new ThumbnailListView(kind);
 
     public TreeControl CreateNullItem() => new FolderTreeView();
 
