@@ -20,4 +20,3 @@ global using ClearBuffer = OpenTK.Graphics.OpenGL.ReadBufferMode;
 // few System.Drawing.Imaging.PixelFormat uses name that type in full.
 global using Boolean = System.Boolean;
 global using PixelFormat = OpenTK.Graphics.OpenGL.PixelFormat;
-global using del = OpenTK.Graphics.OpenGL.FrontFaceDirection;

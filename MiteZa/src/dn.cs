@@ -643,7 +643,7 @@ internal sealed class LayerRenderer2
             // switched to Cw for the draw. RestoreState sets it back to Ccw.
             if (CoreExtensions.HasNegativeDeterminant(this.Placement))
             {
-                AppBootstrap.GetDeviceService().GlFrontFace(del.Cw);
+                AppBootstrap.GetDeviceService().GlFrontFace(FrontFaceDirection.Cw);
             }
 
             Target.ApplyTransformState(this.Placement);
@@ -660,7 +660,7 @@ internal sealed class LayerRenderer2
         {
             if (CoreExtensions.HasNegativeDeterminant(this.Placement))
             {
-                AppBootstrap.GetDeviceService().GlFrontFace(del.Ccw);
+                AppBootstrap.GetDeviceService().GlFrontFace(FrontFaceDirection.Ccw);
             }
 
             // Applies the Inverted form of the same placement, the one FallbackPlacement holds, so the
