@@ -1,5 +1,5 @@
 /// <summary>
-/// Result codes of the SuperfineSDK calls in ResinSlicerSdk (____.cs). Only UnknownError is named
+/// Result codes of the SuperfineSDK calls in ResinSlicerSdk (ResinSlicerSdk.cs). Only UnknownError is named
 /// by the code; any code without a member is reported under it.
 /// </summary>
 internal enum SdkErrorCode

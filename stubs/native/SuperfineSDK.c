@@ -1,6 +1,6 @@
 /*
  * Stand-in for SuperfineSDK.dll, the 3WN printer vendor's native slicing library that
- * ResinSlicerSdk (MiteZa/src/____.cs) and SlicerBridge (MiteZa/src/SlicerBridge.cs) call
+ * ResinSlicerSdk (MiteZa/src/ResinSlicerSdk.cs) and SlicerBridge (MiteZa/src/SlicerBridge.cs) call
  * through P/Invoke for the ThreeWn (.3wn) print file. No registry serves that library. This is a
  * plain stand-in that lets the program's code run: it keeps what it is given (printer type, resin
  * data, session, temp folder, file name, model, profile name, thread number, layers handed over),
