@@ -3,7 +3,7 @@ global using ResourceObject = BuildObject;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-// The 3MF core objects read by ThreeMfImporter.ReadModel (form9.cs): <resources><object id name
+// The 3MF core objects read by ThreeMfImporter.ReadModel (BaseGlTexture.cs): <resources><object id name
 // pid pindex><mesh><vertices>...</vertices><triangles>...</triangles></mesh></object>. Resources
 // lists them as ResourceObject, the importer as BuildObject: one class under both names.
 
