@@ -1,4 +1,3 @@
 // Shader kinds and shader parameters under the names ShaderProgram and ShaderProgram2 use.
-global using ajm = OpenTK.Graphics.OpenGL.ShaderType;
 global using ShaderKind = OpenTK.Graphics.OpenGL.ShaderType;
 global using nc = OpenTK.Graphics.OpenGL.ShaderParameter;

@@ -2,7 +2,7 @@ using System;
 
 internal sealed class ShaderProgram
 {
-    public ShaderProgram(ajm type, string alt, string[] searchVenders = null)
+    public ShaderProgram(ShaderKind type, string alt, string[] searchVenders = null)
     {
         this.Owner = type;
         this.SetDefines(searchVenders);
@@ -71,7 +71,7 @@ internal sealed class ShaderProgram
 
     private string[] searchVenders;
 
-    public ajm Owner;
+    public ShaderKind Owner;
 
     public string AttributeName;
 
