@@ -1,3 +1,2 @@
-// Shader kinds and shader parameters under the names ShaderProgram and ShaderProgram2 use.
+// Shader kinds under the name ShaderProgram and ShaderProgram2 use.
 global using ShaderKind = OpenTK.Graphics.OpenGL.ShaderType;
-global using nc = OpenTK.Graphics.OpenGL.ShaderParameter;

@@ -33,12 +33,12 @@ internal sealed class ShaderProgram
         this.bufferlocation = AppBootstrap.GetDeviceService().GlCreateShader((ShaderType)this.Owner);
         AppBootstrap.GetDeviceService().GlShaderSource(this.bufferlocation, this.AttributeName);
         AppBootstrap.GetDeviceService().GlCompileShader(this.bufferlocation);
-        AppBootstrap.GetDeviceService().GlGetShader(this.bufferlocation, nc.CompileStatus, out this.CompileStatus);
+        AppBootstrap.GetDeviceService().GlGetShader(this.bufferlocation, ShaderParameter.CompileStatus, out this.CompileStatus);
         // CompileStatus starts at 1, so a shader never compiled reports success.
         if (this.CompileStatus != 1)
         {
             int num = 0;
-            AppBootstrap.GetDeviceService().GlGetShader(this.bufferlocation, nc.InfoLogLength, out num);
+            AppBootstrap.GetDeviceService().GlGetShader(this.bufferlocation, ShaderParameter.InfoLogLength, out num);
             this.InfoLog = AppBootstrap.GetDeviceService().GlGetShaderInfoLog(this.bufferlocation);
             this.InfoLog = this.Owner.ToString() + StringPool.GetString(313618897) + this.InfoLog.Replace(StringPool.GetString(313758690), Environment.NewLine);
         }
