@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 
 // The AMF object tree read by AmfImporter and written by AdditiveManufacturingExporter
-// (G10018_Bed.cs): <object id><mesh><vertices><vertex><coordinates><x/><y/><z/>...</vertices>
+// (CylinderMesh.cs): <object id><mesh><vertices><vertex><coordinates><x/><y/><z/>...</vertices>
 // <volume materialid><triangle><v1/><v2/><v3/></triangle></volume></mesh></object>. AMF has no
 // XML namespace.
 
