@@ -88,5 +88,5 @@ internal sealed class OrientOptions : PartSelector
         }
     }
 
-    // Names the orientation callers use (G10018_Bed, AutoOrientator, LinkedCopyNestingTask).
+    // Names the orientation callers use (SliceOptimizationRunner, AutoOrientator, LinkedCopyNestingTask).
 }
