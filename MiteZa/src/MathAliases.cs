@@ -5,6 +5,4 @@ global using Vector64 = FLanguage.Vector2d;
 global using Point2D = FLanguage.Vector2d;
 global using PlanarVector = FLanguage.Vector2d;
 global using PointD = FLanguage.Vector2d;
-global using Vector3D = FLanguage.Vector2d;
-global using Vector3d = FLanguage.Vector2d;
 global using MarginLength = FLanguage.Vector2d;

@@ -175,7 +175,7 @@ public abstract class SliceDataBase : Layer
 			{
 				// Outlines are cloned with a zero shift so that applying the offset does not
 				// change the caller's polygons.
-				list.Add(item.CloneWithOffset(item.Id, Vector3d.Zero));
+				list.Add(item.CloneWithOffset(item.Id, Vector2d.Zero));
 			}
 			EmptyStream modelLayer = new EmptyStream(LayerNrOneBased, ZMm, TMm);
 			modelLayer.SetParts(list);
@@ -186,7 +186,7 @@ public abstract class SliceDataBase : Layer
 				where !polygon.IsNotHole()
 				select polygon)
 			{
-				list2.Add(item2.CloneWithOffset(item2.Id, Vector3d.Zero));
+				list2.Add(item2.CloneWithOffset(item2.Id, Vector2d.Zero));
 			}
 			EmptyStream supportLayer = new EmptyStream(LayerNrOneBased, ZMm, TMm);
 			supportLayer.SetParts(list2);

@@ -443,9 +443,9 @@ internal sealed class TrackBuilder
                 return candidate.Id == linkedCopy.GetOriginalId();
             }))
             {
-                Vector3D offset = CoreExtensions.ToDouble(linkedCopy.GetRelativeOffset().ToVector());
+                Vector2d offset = CoreExtensions.ToDouble(linkedCopy.GetRelativeOffset().ToVector());
                 // A zero offset would exactly duplicate the original, so no copy is made for it.
-                if (!offset.Equals(Vector3D.Zero))
+                if (!offset.Equals(Vector2d.Zero))
                 {
                     ContourBuilder item2 = item.ShiftedCopy(linkedCopy.Id, offset);
                     list.Add(item2);
@@ -529,7 +529,7 @@ internal sealed class TrackBuilder
                 }
                 foreach (Vector2[] item2 in geometry.GetLayers()[num6])
                 {
-                    List<Vector3D> list3 = new List<Vector3D>(item2.Length);
+                    List<Vector2d> list3 = new List<Vector2d>(item2.Length);
                     for (int i = 0; i < item2.Length; i++)
                     {
                         list3.Add(CoreExtensions.ToDouble(geometry.TransformToWorld(new Vector32(item2[i], num6)).ToVector()));

@@ -5,8 +5,8 @@ namespace FLanguage;
 
 /// <summary>
 /// 2-D double vector (OpenTK Vector2d: X, Y in sequence). The program writes it under several
-/// names (Vector2D, Vector2d, Vector64, Point2D, PlanarVector, Vector3D in
-/// TrackBuilder; aliases in MathAliases.cs) and once qualified as FLanguage.Vector2d.
+/// names (Vector2D, Vector2d, Vector64, Point2D, PlanarVector; aliases in
+/// MathAliases.cs) and once qualified as FLanguage.Vector2d.
 /// </summary>
 [Serializable]
 [StructLayout(LayoutKind.Sequential)]
