@@ -279,7 +279,7 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
     {
         float radius = 0.5f;
         double longitudeStep = 6.283185307179586 / Segments;
-        double latitudeStep = 3.141592653589793 / Segments;
+        double latitudeStep = Math.PI / Segments;
         // Three slots per triangle. Each longitude column gives one cap triangle at each pole and
         // two per inner band, so 2 + 2*(Segments-2) = 2*Segments-2 triangles; with Segments 13
         // that is 13*24 = 312 triangles and 936 entries.

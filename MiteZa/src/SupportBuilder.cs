@@ -497,7 +497,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         {
             num = 30f;
         }
-        return (float)Cos((double)num * 3.141592653589793 / 180.0);
+        return (float)Cos((double)num * PI / 180.0);
     }
 
     private PointSampling GetPointSampling()
