@@ -235,8 +235,8 @@ internal sealed class ContourMesher
         int row2;
         int row3;
         // Start values of ±float.MaxValue make the first point seen set both bounds.
-        this.boundsMin = new Vector32(3.40282347E+38f);
-        this.boundsMax = new Vector32(-3.40282347E+38f);
+        this.boundsMin = new Vector32(float.MaxValue);
+        this.boundsMax = new Vector32(float.MinValue);
         foreach (KeyValuePair<float, List<Vector2[]>> layer in this.GetGeometry().GetLayers())
         {
             this.boundsMin.Z = Math.Min(layer.Key, this.boundsMin.Z);
@@ -361,7 +361,7 @@ internal sealed class ContourMesher
                     Vector2 edge = polygon[next] - polygon[i];
                     float invLengthSq = 1f / Vector2.Dot(edge, edge);
                     float t = 0f;
-                    float distance = 3.40282347E+38f;
+                    float distance = float.MaxValue;
                     Vector2 point = Vector2.Zero;
                     for (int y = minY; y <= maxY; y++)
                     {
@@ -646,7 +646,7 @@ internal sealed class ContourMesher
                         Vector2 edge = polygon[next] - polygon[i];
                         float invLengthSq = 1f / Vector2.Dot(edge, edge);
                         float t = 0f;
-                        float distance = 3.40282347E+38f;
+                        float distance = float.MaxValue;
                         Vector2 point = Vector2.Zero;
                         for (int y = minY; y <= maxY; y++)
                         {
