@@ -13,7 +13,7 @@ internal sealed class ActiveSelectionPanel : ComponentBase
     {
         Initialize();
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(new Action<SelectionChangedMessage>(OnSelectionChanged), GetInstanceId());
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
     protected override void CreateControls()
     {
@@ -40,9 +40,9 @@ internal sealed class ActiveSelectionPanel : ComponentBase
     }
     private void OnSelectionChanged(SelectionChangedMessage msg)
     {
-        this.__nb8dcbcb8c8c1afef1327b272();
+        this.RefreshPanel();
     }
-    protected override void __nb8dcbcb8c8c1afef1327b272()
+    protected override void RefreshPanel()
     {
         this.isLoaded = true;
         // When no job is busy, the button keeps whichever job it showed before.

@@ -152,7 +152,7 @@ internal sealed class AnalysisSettingsView : ProgressDialogBase {
         UpdateView();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272() => UpdateView();
+    protected override void RefreshPanel() => UpdateView();
     private void UpdateView() {
         // No refresh while an overlay is showing, such as during a running job.
         if(PrintSession.GetActiveOverlay() != null)

@@ -342,7 +342,7 @@ internal sealed class ArraySupportPlacer : ComponentBase
         return true;
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272() => RequestUpdate();
+    protected override void RefreshPanel() => RequestUpdate();
     private void RequestUpdate()
     {
         SelectionHelper.InvokeOnMain(new Action(UpdateCommand));

@@ -214,7 +214,7 @@ sealed class AttachedObjectPanel2 : ComponentBase
         RefreshView();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272() => RefreshView();
+    protected override void RefreshPanel() => RefreshView();
     private void RefreshView()
     {
         // applyToAll is read first, since it decides whether the button counts matching objects or

@@ -77,7 +77,7 @@ internal sealed class BoundingBoxEditor : ComponentBase
         UpdatePreview();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272() => UpdatePreview();
+    protected override void RefreshPanel() => UpdatePreview();
     private void UpdatePreview()
     {
         if (!isReady)

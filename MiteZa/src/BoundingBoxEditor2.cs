@@ -51,7 +51,7 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
         secondaryControl.SetIsLocked(false);
         // The panel refreshes whenever the selection changes.
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     /// <summary>
@@ -130,10 +130,10 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
 
     private void OnSelectionChanged(SelectionChangedMessage message)
     {
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272()
+    protected override void RefreshPanel()
     {
         // While isLoaded is set, setting the position fields must not raise MoveTo; the flag is
         // cleared at the end.

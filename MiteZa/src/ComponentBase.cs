@@ -166,7 +166,7 @@ internal abstract class ComponentBase : ToolBase, IDisposable
     {
         AppBootstrap.GetMainForm().CloseActiveTool();
     }
-    protected abstract void __nb8dcbcb8c8c1afef1327b272();
+    protected abstract void RefreshPanel();
     protected abstract void OnSecondaryChanged(object sender, EventArgs e);
     protected virtual void OnActiveChanged(bool active)
     {

@@ -351,7 +351,7 @@ internal sealed class SliceOptimizationRunner : ProgressDialogBase
     {
         Initialize();
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(new Action<SelectionChangedMessage>(OnSelectionChanged), GetInstanceId());
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     /// <summary>
@@ -440,15 +440,15 @@ internal sealed class SliceOptimizationRunner : ProgressDialogBase
         {
             return;
         }
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     private void OnSelectionChanged(SelectionChangedMessage message)
     {
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272()
+    protected override void RefreshPanel()
     {
         // The refresh is skipped while an overlay is active.
         if (PrintSession.GetActiveOverlay() != null)

@@ -283,7 +283,7 @@ internal sealed partial class DimensionOverlayView : ComponentBase
 
     private void OnInputChanged(object sender, EventArgs e)
     {
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     private void OnBaseHeightChanged(object sender, EventArgs e)
@@ -496,7 +496,7 @@ internal sealed partial class DimensionOverlayView : ComponentBase
         LoadFromSelection();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272()
+    protected override void RefreshPanel()
     {
         RenderOverlay();
     }

@@ -150,7 +150,7 @@ internal sealed class ExposureSettingsPage : ProgressDialogBase
             .ToList();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272() => UpdateState();
+    protected override void RefreshPanel() => UpdateState();
     private void UpdateState()
     {
         // While an overlay is active, the panel state is left unchanged.

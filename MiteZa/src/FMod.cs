@@ -34,7 +34,7 @@ internal sealed class SupportGeneratorPanel : ComponentBase
         MessageBus.GetInstance().Subscribe<AreasChangedArgs>(OnAreasChanged, GetInstanceId());
         MessageBus.GetInstance().Subscribe<PlatformCacheChangedMessage>(OnRefreshRequested, GetInstanceId());
 
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     protected override void CreateControls()
@@ -76,20 +76,20 @@ internal sealed class SupportGeneratorPanel : ComponentBase
 
     void OnValueChanged(object sender, EventArgs e)
     {
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     void OnRefreshRequested(PlatformCacheChangedMessage args)
     {
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     void OnAreasChanged(AreasChangedArgs args)
     {
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272()
+    protected override void RefreshPanel()
     {
         // Rebuilds run on the main thread because the triggers include message-bus events as well
         // as control changes.

@@ -546,14 +546,14 @@ internal sealed class ModelImportPanel : ComponentBase
     {
         this.type = in_type;
         this.Initialize();
-        this.__nb8dcbcb8c8c1afef1327b272();
+        this.RefreshPanel();
     }
     public ModelImportPanel(Document in_manager, string in_mitezaName, string in_name) : base(in_manager, (DocumentBase)ToolbarCommands.Refresh)
     {
         this.mitezaName = in_mitezaName;
         this.name = in_name;
         this.Initialize();
-        this.__nb8dcbcb8c8c1afef1327b272();
+        this.RefreshPanel();
     }
     protected override void CreateControls()
     {
@@ -572,7 +572,7 @@ internal sealed class ModelImportPanel : ComponentBase
     protected override void OnSecondaryChanged(object sender, System.EventArgs e)
     {
     }
-    protected override void __nb8dcbcb8c8c1afef1327b272()
+    protected override void RefreshPanel()
     {
         if (PrintSession.GetActiveOverlay() != null)
         {

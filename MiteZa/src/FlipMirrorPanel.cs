@@ -18,7 +18,7 @@ internal sealed class FlipMirrorPanel : ComponentBase
         this.Initialize();
         // The panel refreshes whenever the selection changes.
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(new Action<SelectionChangedMessage>(this.OnSelectionChanged), this.GetInstanceId());
-        this.__nb8dcbcb8c8c1afef1327b272();
+        this.RefreshPanel();
     }
     protected override void CreateControls()
     {
@@ -63,9 +63,9 @@ internal sealed class FlipMirrorPanel : ComponentBase
     }
     private void OnSelectionChanged(SelectionChangedMessage a)
     {
-        this.__nb8dcbcb8c8c1afef1327b272();
+        this.RefreshPanel();
     }
-    protected override void __nb8dcbcb8c8c1afef1327b272()
+    protected override void RefreshPanel()
     {
         // While an overlay is active the panel state is left as it is.
         if (PrintSession.GetActiveOverlay() != null)

@@ -156,7 +156,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
 		MessageBus.GetInstance().Subscribe<SupportSegmentData>(OnSegmentClicked, GetInstanceId());
 		MessageBus.GetInstance().Subscribe<LinkedEditRequest>(OnLinkedEdit, GetInstanceId());
-		__nb8dcbcb8c8c1afef1327b272();
+		RefreshPanel();
 	}
 
 	/// <summary>
@@ -262,7 +262,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 				PrintSession.GetActiveOverlay().SetActive(false);
 			}
 		}
-		__nb8dcbcb8c8c1afef1327b272();
+		RefreshPanel();
 	}
 
 	private int GetComponentIndex(int triangle)
@@ -336,7 +336,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 			request.Part.ShowForLayer(request.Index);
 		}
 		ActiveFloor = request.Part;
-		__nb8dcbcb8c8c1afef1327b272();
+		RefreshPanel();
 	}
 
 	private bool HasPinnedFloor()
@@ -352,7 +352,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		return true;
 	}
 
-	protected override void __nb8dcbcb8c8c1afef1327b272()
+	protected override void RefreshPanel()
 	{
 		// Handlers and task callbacks can arrive off the UI thread, so the redraw is marshalled to
 		// the main thread.
@@ -364,7 +364,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		if (PrintSession.GetActiveOverlay() == null)
 		{
 			ResetState();
-			__nb8dcbcb8c8c1afef1327b272();
+			RefreshPanel();
 		}
 	}
 
@@ -431,7 +431,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 			MessageBus.GetInstance().Publish(new ToggleOptions());
 			FinishWithMessage(ResourceStrings.LocalizedString007());
 			AppBootstrap.GetMainForm()?.SetEditingEnabled(false);
-			__nb8dcbcb8c8c1afef1327b272();
+			RefreshPanel();
 		});
 	}
 
@@ -494,7 +494,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 			// Clearing the overlay re-enables the click and linked-edit handlers.
 			PrintSession.SetActiveOverlay(null);
 			AppBootstrap.GetMainForm()?.SetEditingEnabled(true);
-			__nb8dcbcb8c8c1afef1327b272();
+			RefreshPanel();
 		});
 	}
 

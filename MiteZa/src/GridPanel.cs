@@ -129,7 +129,7 @@ internal sealed class GridPanel : ComponentBase
         SelectionHelper.HideBusy();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272() => RefreshPreview();
+    protected override void RefreshPanel() => RefreshPreview();
     private void RefreshPreview()
     {
         // isLoaded is true only while the preview mesh is rebuilt and shown.

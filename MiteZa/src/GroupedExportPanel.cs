@@ -13,7 +13,7 @@ internal sealed class GroupedExportPanel : ComponentBase
     {
         Initialize();
         MessageBus.GetInstance().Subscribe<ConnectionSet>(new System.Action<ConnectionSet>(OnItemsCounted), GetInstanceId());
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
     protected override void CreateControls()
     {
@@ -142,7 +142,7 @@ internal sealed class GroupedExportPanel : ComponentBase
         SelectionHelper.HideBusy();
         MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
     }
-    protected override void __nb8dcbcb8c8c1afef1327b272()
+    protected override void RefreshPanel()
     {
         SelectionHelper.InvokeOnMain(new System.Action(this.UpdateOptionVisibility));
     }
@@ -165,7 +165,7 @@ internal sealed class GroupedExportPanel : ComponentBase
     }
     private void OnSplitOptionChanged(object a, System.EventArgs d)
     {
-        this.__nb8dcbcb8c8c1afef1327b272();
+        this.RefreshPanel();
     }
     /// <summary>
     /// The isLoaded flag is set around the visibility change and cleared afterwards.

@@ -284,7 +284,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
     {
         this.Initialize();
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
-        this.__nb8dcbcb8c8c1afef1327b272();
+        this.RefreshPanel();
         PrintSession.IsSnapEnabled = true;
         // The page always starts with no image. OnSecondaryChanged refuses to run until a file or
         // library image sets imagePath.
@@ -369,7 +369,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
                 AppBootstrap.GetMainForm().Canvas.RegisterViewTypes();
                 PrintSession.ResetActiveTool();
                 this.faceSelectionList.SetIsReadOnly(false);
-                this.__nb8dcbcb8c8c1afef1327b272();
+                this.RefreshPanel();
                 this.OnActiveChanged(true);
             });
             tool.SetIsOverlay(false);
@@ -384,7 +384,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
                 AppBootstrap.GetMainForm().Canvas.selectionTriangles.AddItems(this.previousSelection, true);
                 this.OnActiveChanged(false);
             }
-            this.__nb8dcbcb8c8c1afef1327b272();
+            this.RefreshPanel();
         });
         this.faceSelectionList.AddValidated(OnSelectionValidated);
         this.faceSelectionList.__nc67f358c1feaf39d5f88f91e(OnSelectionCancelled);
@@ -392,7 +392,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         {
             AppBootstrap.GetMainForm().Canvas.ClearSelectionOutline();
             ActiveFilter = null;
-            this.__nb8dcbcb8c8c1afef1327b272();
+            this.RefreshPanel();
         });
         this.openFileEntry.AddNameChanged(OnOpenFileClicked);
         this.libraryFileEntry.AddNameChanged(OnLibraryClicked);
@@ -480,7 +480,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
     private void OnSelectionCancelled(object sender, System.EventArgs e)
     {
         PrintSession.SetActiveTool(new EmptyPanel(), true);
-        this.__nb8dcbcb8c8c1afef1327b272();
+        this.RefreshPanel();
     }
 
     private void OnSelectionValidated(object sender, System.EventArgs e)
@@ -505,17 +505,17 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         AppBootstrap.GetMainForm().Canvas.RegisterViewTypes();
         this.faceSelectionList.SetIsReadOnly(false);
         this.OnActiveChanged(true);
-        this.__nb8dcbcb8c8c1afef1327b272();
+        this.RefreshPanel();
     }
 
     private void OnRefreshRequested(object sender, System.EventArgs e)
     {
-        this.__nb8dcbcb8c8c1afef1327b272();
+        this.RefreshPanel();
     }
 
     private void OnSelectionChanged(SelectionChangedMessage message)
     {
-        this.__nb8dcbcb8c8c1afef1327b272();
+        this.RefreshPanel();
     }
 
     protected override void OnSecondaryChanged(object sender, System.EventArgs e)
@@ -614,7 +614,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         return settings;
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272()
+    protected override void RefreshPanel()
     {
         // isLoaded is true only while the active state is recomputed and reset afterwards.
         this.isLoaded = true;

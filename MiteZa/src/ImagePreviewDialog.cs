@@ -77,7 +77,7 @@ internal sealed class ImagePreviewDialog : ComponentBase
         base.Dispose();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272()
+    protected override void RefreshPanel()
     {
     }
 

@@ -631,7 +631,7 @@ internal sealed class LateralSupportPanel : ProgressDialogBase
 		MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
 	}
 
-	protected override void __nb8dcbcb8c8c1afef1327b272() => RefreshControls();
+	protected override void RefreshPanel() => RefreshControls();
 	private void RefreshControls()
 	{
 		// isLoaded is true only while the control states below are being set.

@@ -810,7 +810,7 @@ internal sealed class MachinePageViewModel : ComponentBase {
 
         base.Dispose();
     }
-    protected override void __nb8dcbcb8c8c1afef1327b272()
+    protected override void RefreshPanel()
     {
         isLoaded = true;
         isLoaded = false;

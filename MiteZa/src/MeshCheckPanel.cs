@@ -37,7 +37,7 @@ internal sealed class MeshCheckPanel : ProgressDialogBase
         Initialize();
         // Recounts whenever the selection changes.
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     protected override void CreateControls()
@@ -183,10 +183,10 @@ internal sealed class MeshCheckPanel : ProgressDialogBase
 
     private void OnSelectionChanged(SelectionChangedMessage message)
     {
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272()
+    protected override void RefreshPanel()
     {
         // Skipped while a task overlay exists, so counts do not update mid-run.
         if (PrintSession.GetActiveOverlay() != null)

@@ -87,7 +87,7 @@ internal sealed class MeshPanel : ComponentBase
         {
             maxSidUpperBound.SetIsVisible(changeBackgroundColor.__ne074c53568eaede92b955960());
             minSid.SetIsVisible(changeBackgroundColor.__ne074c53568eaede92b955960());
-            __nb8dcbcb8c8c1afef1327b272();
+            RefreshPanel();
         });
     }
 
@@ -95,10 +95,10 @@ internal sealed class MeshPanel : ComponentBase
     /// Trigger the optimized mesh calculations
     /// </summary>
     private void onValueChanged(object? sender, EventArgs? e) =>
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
 
     private void scsNewSelection(DocumentResetMessage a) =>
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
 
     /// <summary>
     /// Handle the object picke
@@ -141,7 +141,7 @@ internal sealed class MeshPanel : ComponentBase
         ((ConnectedMesh)a.GetChildren().First()).BuildBoundaryLoopsIndexed();
         SelectionHelper.HideBusy();
         //Trigger the calculation
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     /// <summary>
@@ -373,7 +373,7 @@ internal sealed class MeshPanel : ComponentBase
     /// Preview work is always marshalled to the main thread, since it is triggered from controls
     /// and bus messages.
     /// </summary>
-    protected override void __nb8dcbcb8c8c1afef1327b272() =>
+    protected override void RefreshPanel() =>
         SelectionHelper.InvokeOnMain(updatePreview);
 
     public override void Dispose()

@@ -51,7 +51,7 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
         MessageBus.GetInstance().Subscribe<AreasChangedArgs>(OnAreasChanged, GetInstanceId());
         MessageBus.GetInstance().Subscribe<NestAreaChangedMessage>(OnNestAreaChanged, GetInstanceId());
         // UpdateControls syncs the areas first, which gives the machine its area list.
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
         RefreshAreaList();
     }
 
@@ -545,7 +545,7 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
         SyncAreas();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272() => UpdateControls();
+    protected override void RefreshPanel() => UpdateControls();
     private void UpdateControls()
     {
         // Nothing is refreshed while an overlay is shown, which includes the result text shown

@@ -455,7 +455,7 @@ internal sealed class PartListPanel : ComponentBase
         SelectionHelper.InvokeOnMain(SyncTreeNodes);
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272()
+    protected override void RefreshPanel()
     {
         isLoaded = true;
         isLoaded = false;

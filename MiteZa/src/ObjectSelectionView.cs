@@ -18,7 +18,7 @@ internal sealed class ObjectSelectionView : ComponentBase
 	{
 		Initialize();
 		MessageBus.GetInstance().Subscribe<ItemList>(OnItemsSelected, GetInstanceId());
-		__nb8dcbcb8c8c1afef1327b272();
+		RefreshPanel();
 		// Runs after RefreshControls, so the secondary control starts unlocked.
 		secondaryControl.SetIsLocked(false);
 	}
@@ -80,7 +80,7 @@ internal sealed class ObjectSelectionView : ComponentBase
 		SelectionHelper.HideBusy();
 	}
 
-	protected override void __nb8dcbcb8c8c1afef1327b272()
+	protected override void RefreshPanel()
 	{
 		SelectionHelper.InvokeOnMain(ApplyState);
 	}

@@ -17,7 +17,7 @@ internal sealed class PageCache : ProgressDialogBase
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(new Action<SelectionChangedMessage>(OnSelectionChanged), GetInstanceId());
         // Runs once at construction so the group's visibility matches the selection before the
         // first change message arrives.
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     #endregion
@@ -136,10 +136,10 @@ internal sealed class PageCache : ProgressDialogBase
 
     private void OnSelectionChanged(SelectionChangedMessage message)
     {
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272()
+    protected override void RefreshPanel()
     {
         // While an overlay job is active, selection changes do not toggle the page.
         if (PrintSession.GetActiveOverlay() != null)

@@ -162,7 +162,7 @@ internal sealed class PartsPreviewView : ComponentBase
         RefreshDisplayData();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272() => RefreshDisplayData();
+    protected override void RefreshPanel() => RefreshDisplayData();
     private void RefreshDisplayData()
     {
         // While the template is being edited the box keeps the edited text.

@@ -160,7 +160,7 @@ internal sealed class PatternPanel : ComponentBase
     /// The flag stays set while the panel refreshes, so control changes made here do not re-enter
     /// the value handlers.
     /// </summary>
-    protected override void __nb8dcbcb8c8c1afef1327b272() => UpdateState();
+    protected override void RefreshPanel() => UpdateState();
     private void UpdateState()
     {
         isLoaded = true;

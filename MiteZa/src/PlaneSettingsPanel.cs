@@ -176,7 +176,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
         RefreshState();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272() => RefreshState();
+    protected override void RefreshPanel() => RefreshState();
     private void RefreshState()
     {
         // Read before moving to the main thread so the whole refresh uses a single value.

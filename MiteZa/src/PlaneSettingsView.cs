@@ -174,7 +174,7 @@ internal sealed class PlaneSettingsView : ComponentBase
 		MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
 	}
 
-	protected override void __nb8dcbcb8c8c1afef1327b272() => RefreshControls();
+	protected override void RefreshPanel() => RefreshControls();
 	private void RefreshControls()
 	{
 		SelectionHelper.InvokeOnMain(ApplyState);

@@ -123,7 +123,7 @@ abstract class ProgressDialogBase : ComponentBase
         // The active overlay is disposed and cleared before the idle state is shown.
         PrintSession.GetActiveOverlay()?.Dispose(); PrintSession.SetActiveOverlay(null);
         ShowIdleState(message);
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     protected void __n08107ffab46f0827358754d1(string message) => FinishWithMessage(message);

@@ -6,7 +6,7 @@ internal sealed class ResinSelectionPanel : ComponentBase {
     public ResinSelectionPanel(Document document) : base(document, (DocumentBase)ToolbarCommands.ShowSliceProperties) {
         Initialize();
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(new System.Action<SelectionChangedMessage>(OnSelectionChanged), GetInstanceId());
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     protected override void CreateControls()
@@ -18,10 +18,10 @@ internal sealed class ResinSelectionPanel : ComponentBase {
 
     private void OnSelectionChanged(SelectionChangedMessage message)
     {
-        this.__nb8dcbcb8c8c1afef1327b272();
+        this.RefreshPanel();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272()
+    protected override void RefreshPanel()
     {
         // isLoaded is set only for the duration of the update.
         isLoaded = true;

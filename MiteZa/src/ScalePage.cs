@@ -65,7 +65,7 @@ internal sealed class ScalePage : ComponentBase
 		Initialize();
 		secondaryControl.SetIsLocked(false);
 		MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(OnSelectionChanged, GetInstanceId());
-		__nb8dcbcb8c8c1afef1327b272();
+		RefreshPanel();
 		UpdateShrinkageLabels();
 	}
 
@@ -155,7 +155,7 @@ internal sealed class ScalePage : ComponentBase
 				model.FitToViewport(fitSizeInput.__ne074c53568eaede92b955960(), true, Math.Max(1, (int)fitCountInput.__ne074c53568eaede92b955960()), true);
 				PrintSession.IsOrthographic = false;
 				PrintSession.ApplyDocumentState(false);
-				__nb8dcbcb8c8c1afef1327b272();
+				RefreshPanel();
 				PrintSession.UpdateModelCounts();
 				MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
 			}
@@ -219,7 +219,7 @@ internal sealed class ScalePage : ComponentBase
 	{
 	}
 
-	protected override void __nb8dcbcb8c8c1afef1327b272()
+	protected override void RefreshPanel()
 	{
 		// isLoaded stays true while the inputs are filled, so their change handlers do not call
 		// ApplyScale. It must be cleared at the end or all editing stops.
@@ -293,7 +293,7 @@ internal sealed class ScalePage : ComponentBase
 
 	private void OnSelectionChanged(SelectionChangedMessage message)
 	{
-		__nb8dcbcb8c8c1afef1327b272();
+		RefreshPanel();
 	}
 
 	private void OnSizeZChanged(object sender, EventArgs e)
@@ -408,7 +408,7 @@ internal sealed class ScalePage : ComponentBase
 		PrintSession.ApplyDocumentState(false);
 		// The inputs are re-read after scaling so they show the new transform and size. This is
 		// safe because isLoaded suppresses their change handlers.
-		__nb8dcbcb8c8c1afef1327b272();
+		RefreshPanel();
 		PrintSession.UpdateModelCounts();
 		MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
 	}

@@ -17,7 +17,7 @@ internal sealed partial class SizeSettingsPanel : ProgressDialogBase
         Initialize();
         // Any selection change re-checks whether the action is available.
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(new System.Action<SelectionChangedMessage>(OnSelectionChanged), GetInstanceId());
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     protected override void CreateControls()
@@ -97,10 +97,10 @@ internal sealed partial class SizeSettingsPanel : ProgressDialogBase
 
     private void OnSelectionChanged(SelectionChangedMessage message)
     {
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272()
+    protected override void RefreshPanel()
     {
         // Availability stays frozen while an overlay is active, so selection changes cannot toggle
         // it mid-run.

@@ -108,7 +108,7 @@ internal sealed class SliceJobPage : ProgressDialogBase
 		UpdateSummary();
 	}
 
-	protected override void __nb8dcbcb8c8c1afef1327b272() => UpdateSummary();
+	protected override void RefreshPanel() => UpdateSummary();
 	private void UpdateSummary()
 	{
 		// While an optimizer overlay is active the summary is left untouched.

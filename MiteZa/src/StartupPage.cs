@@ -47,7 +47,7 @@ internal sealed class StartupPage : ProgressDialogBase
 
         // Selection changes re-run RefreshState, keyed by this page's instance id.
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(new Action<SelectionChangedMessage>(OnSelectionChanged), GetInstanceId());
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     protected override void CreateControls()
@@ -146,10 +146,10 @@ internal sealed class StartupPage : ProgressDialogBase
 
     private void OnSelectionChanged(SelectionChangedMessage message)
     {
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272()
+    protected override void RefreshPanel()
     {
         // While a job overlay is active, selection changes do not alter visibility.
         if (PrintSession.GetActiveOverlay() != null)

@@ -220,7 +220,7 @@ internal sealed class StashEditor : ComponentBase
     /// Skipped while an overlay is active; isLoaded is set only for the time the controls are
     /// pushed into the session.
     /// </summary>
-    protected override void __nb8dcbcb8c8c1afef1327b272() => ItemsModified();
+    protected override void RefreshPanel() => ItemsModified();
     private void ItemsModified()
     {
         if (PrintSession.GetActiveOverlay() != null)

@@ -822,7 +822,7 @@ internal sealed class SupportController : ComponentBase
     /// while UpdateButtons is marshalled to the main thread, so nested refreshes triggered by that
     /// update return early.
     /// </summary>
-    protected override void __nb8dcbcb8c8c1afef1327b272() => RefreshView();
+    protected override void RefreshPanel() => RefreshView();
     private void RefreshView()
     {
         if (PrintSession.GetActiveOverlay() != null)

@@ -593,7 +593,7 @@ internal sealed class SupportEditor : ComponentBase
         endOffset = Vector32.None2;
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272() => UpdateDisplay();
+    protected override void RefreshPanel() => UpdateDisplay();
     private void UpdateDisplay()
     {
         // While an overlay is active the preview is left untouched.

@@ -33,7 +33,7 @@ internal sealed class SupportSettingsPanel2 : ProgressDialogBase {
         // The subscription is keyed to the instance id so the selection handler is tied to this
         // panel.
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(new Action<SelectionChangedMessage>(OnSelectionChanged), GetInstanceId());
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     protected override void CreateControls() {
@@ -192,13 +192,13 @@ internal sealed class SupportSettingsPanel2 : ProgressDialogBase {
         if (PrintSession.GetActiveOverlay() != null) {
             return;
         }
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     /// <summary>
     /// Skipped while an overlay is active, so a running analysis keeps its layout.
     /// </summary>
-    protected override void __nb8dcbcb8c8c1afef1327b272() {
+    protected override void RefreshPanel() {
         if (PrintSession.GetActiveOverlay() != null) {
             return;
         }

@@ -125,7 +125,7 @@ internal sealed class SurfaceSettingsPanel : ProgressDialogBase
         Notify3DUpdate();
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272() => Notify3DUpdate();
+    protected override void RefreshPanel() => Notify3DUpdate();
     private void Notify3DUpdate()
     {
         // Skipped while a job overlay is active, so the display stays frozen during slicing.

@@ -42,9 +42,9 @@ internal sealed class SelectionTool2 : ComponentBase
             if (model == null) {
                 model = holder.Owner.Owner;
             }
-            __nb8dcbcb8c8c1afef1327b272();
+            RefreshPanel();
         }), GetInstanceId());
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     /// <summary>
@@ -90,18 +90,18 @@ internal sealed class SelectionTool2 : ComponentBase
 
         textBox.AddChanged(TextChangedEvent);
         spacingInput.__nf3fe9a5798972a7872503a0e(SpacingChangedEvent);
-        heightInput.__nf3fe9a5798972a7872503a0e(delegate(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); });
-        depthInput.__nf3fe9a5798972a7872503a0e(delegate(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); });
+        heightInput.__nf3fe9a5798972a7872503a0e(delegate(object sender, EventArgs e) { RefreshPanel(); });
+        depthInput.__nf3fe9a5798972a7872503a0e(delegate(object sender, EventArgs e) { RefreshPanel(); });
         placementSelector.AddSelectionListener(PlacementChangedEvent);
         fontList.AddFinished(FontChangedEvent);
         mirrorCheck.AddSelectionChanged(MirrorChangedEvent);
         useNameCheck.AddSelectionChanged(UseNameChangedEvent);
-        refreshCheck.AddSelectionChanged(delegate(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); });
+        refreshCheck.AddSelectionChanged(delegate(object sender, EventArgs e) { RefreshPanel(); });
         placeEntry.AddNameChanged(PlaceEntryChangedEvent);
     }
 
     private void TextChangedEvent(object sender, EventArgs e) {
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     protected override void OnSecondaryChanged(object sender, EventArgs e) { PlaceText(false); }
@@ -125,7 +125,7 @@ internal sealed class SelectionTool2 : ComponentBase
         }
 
         AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     private void OnSegmentPicked(SupportSegmentData data) {
@@ -154,7 +154,7 @@ internal sealed class SelectionTool2 : ComponentBase
 
         node.Add(new ItemSelectionNotifier(new PickablePanel(model, data.startPoint, data.endPoint, null, null, 0.5f)));
         PrintSession.ActiveDocument.RecordAction(node, false);
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     private TextShapeSettings CreateSettings(bool autoPlace) {
@@ -194,7 +194,7 @@ internal sealed class SelectionTool2 : ComponentBase
         };
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272()
+    protected override void RefreshPanel()
     {
         if (!PrintSession.IsCustomToolActive()) return;
         isLoaded = true;
@@ -226,15 +226,15 @@ internal sealed class SelectionTool2 : ComponentBase
         MessageBus.GetInstance().Publish(new ToggleOptions());
     }
 
-    private void SpacingChangedEvent(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); }
+    private void SpacingChangedEvent(object sender, EventArgs e) { RefreshPanel(); }
 
-    private void PlacementChangedEvent(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); }
+    private void PlacementChangedEvent(object sender, EventArgs e) { RefreshPanel(); }
 
-    private void FontChangedEvent(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); }
+    private void FontChangedEvent(object sender, EventArgs e) { RefreshPanel(); }
 
-    private void MirrorChangedEvent(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); }
+    private void MirrorChangedEvent(object sender, EventArgs e) { RefreshPanel(); }
 
-    private void UseNameChangedEvent(object sender, EventArgs e) { __nb8dcbcb8c8c1afef1327b272(); }
+    private void UseNameChangedEvent(object sender, EventArgs e) { RefreshPanel(); }
 }
 
 internal sealed class PathTool : ComponentBase
@@ -265,7 +265,7 @@ internal sealed class PathTool : ComponentBase
             SelectModel(PrintSession.GetModelsForView().First<StlModel>());
         }
 
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     /// <summary>
@@ -289,12 +289,12 @@ internal sealed class PathTool : ComponentBase
         ToolbarCommands.ResetObjects.ResetObjects(new List<StlModel> { data.model });
 
         SelectModel(data.model);
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     private void OnCommit(CommitEvent commit) {
         SelectModel(PrintSession.GetVisibleModels().FirstOrDefault<StlModel>());
-        __nb8dcbcb8c8c1afef1327b272();
+        RefreshPanel();
     }
 
     protected override void OnSecondaryChanged(object sender, EventArgs e)
@@ -330,7 +330,7 @@ internal sealed class PathTool : ComponentBase
         MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272() {
+    protected override void RefreshPanel() {
 
         SelectionHelper.InvokeOnMain(() => {
             isLoaded = true;

@@ -607,7 +607,7 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
         #endregion
     }
 
-    protected override void __nb8dcbcb8c8c1afef1327b272() => ElementValueChanged();
+    protected override void RefreshPanel() => ElementValueChanged();
 
     private void ElementValueChanged()
     {
