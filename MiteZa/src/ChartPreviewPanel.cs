@@ -19,7 +19,7 @@ internal sealed class ChartPreviewPanel : ControlPanelBase
     }
     public bool IsChecked()
     {
-        return previewToggle.__ne074c53568eaede92b955960();
+        return previewToggle.GetValue();
     }
     private void BuildLayout(string caption)
     {

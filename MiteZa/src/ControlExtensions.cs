@@ -37,8 +37,6 @@ internal static class ControlExtensions
 
     public static bool GetValue(this IPreviewItem item) => item.GetIsSelected();
 
-    public static bool __ne074c53568eaede92b955960(this IPreviewItem item) => item.GetIsSelected();
-
     public static bool GetChecked(this IPreviewItem item) => item.GetIsSelected();
 
     public static void AddControls(this GridLayout grid, params object[] cells) => grid.AddRow(cells);
@@ -50,8 +48,6 @@ internal static class ControlExtensions
     public static void AddElement(this GridLayout grid, params object[] cells) => grid.AddRow(cells);
 
     public static List<INamedObject> __n777c873fd9d9ce1c7626ece1(this GridLayout grid) => grid.GetChildren();
-
-    public static int __ne074c53568eaede92b955960(this IntEditor editor) => editor.GetValue();
 
     public static void __nc542bba40667ccb1447020c0(this IntEditor editor, int value) => editor.SetValue(value);
 

@@ -404,8 +404,8 @@ internal sealed class SliceOptimizationRunner : ProgressDialogBase
             int gridSize = (int)Math.Sqrt((double)_countInput.Value);
             OrientOptions options = new OrientOptions();
             options.AmountOfCalculations = gridSize;
-            options.CriticalBuildAngle = _secondaryInput.__ne074c53568eaede92b955960();
-            options.MoveToHeightAbovePlatform = _primaryInput.__ne074c53568eaede92b955960();
+            options.CriticalBuildAngle = _secondaryInput.GetValue();
+            options.MoveToHeightAbovePlatform = _primaryInput.GetValue();
             options.OptimizeOrientationFor = _optimizationSelector.GetSelectedEnum();
             options.selectedObjects = models;
             ShowRunningState();

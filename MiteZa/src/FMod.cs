@@ -111,7 +111,7 @@ internal sealed class SupportGeneratorPanel : ComponentBase
 
             // Skips outlines whose bounds do not overlap, within 0.001, the clip box of any
             // enabled model.
-            if (_onlyNearModels.__ne074c53568eaede92b955960())
+            if (_onlyNearModels.GetValue())
             {
                 bool touching = false;
                 QuadNode bounds = GeometryHelpers.ComputeInflatedBounds(points, 0f);
@@ -133,17 +133,17 @@ internal sealed class SupportGeneratorPanel : ComponentBase
             // The outline is grown by the wall thickness and simplified; every other ring is
             // derived from this outer ring. With thickness 2 and offset 2, the top ring sits 2
             // inside it and the top's inner ring 4 inside it.
-            List<Vector2> outer = GeometryHelpers.OffsetPolygonOutline(points, _thickness.__ne074c53568eaede92b955960());
+            List<Vector2> outer = GeometryHelpers.OffsetPolygonOutline(points, _thickness.GetValue());
             outer = PolylineTools.SimplifyPolyline(outer, 0.1f);
             // The bottom face is inset 0.5 from the outer ring; the outer side wall then slopes
             // from it at height 0 to the outer ring at 0.5.
             List<Vector2> inner = GeometryHelpers.OffsetPolygonOutline(outer, -0.5f);
-            List<Vector2> wallInner = GeometryHelpers.OffsetPolygonOutline(outer, -_thickness.__ne074c53568eaede92b955960());
+            List<Vector2> wallInner = GeometryHelpers.OffsetPolygonOutline(outer, -_thickness.GetValue());
             // Inner rings are reversed so they wind opposite to the outer ring and act as holes in
             // the layer faces.
             wallInner.Reverse();
-            List<Vector2> topInner = GeometryHelpers.OffsetPolygonOutline(outer, -(_offset.__ne074c53568eaede92b955960() + _thickness.__ne074c53568eaede92b955960()));
-            List<Vector2> top = GeometryHelpers.OffsetPolygonOutline(outer, -_offset.__ne074c53568eaede92b955960());
+            List<Vector2> topInner = GeometryHelpers.OffsetPolygonOutline(outer, -(_offset.GetValue() + _thickness.GetValue()));
+            List<Vector2> top = GeometryHelpers.OffsetPolygonOutline(outer, -_offset.GetValue());
             // An offset that swallows the whole outline aborts the entire mesh, not just this
             // outline.
             if (top.Count == 0)
@@ -167,14 +167,14 @@ internal sealed class SupportGeneratorPanel : ComponentBase
             {
                 topLayer.Add(topInner);
             }
-            triangles.AddRange(FaceBuilder.BuildLayerFaces(topLayer, _height.__ne074c53568eaede92b955960(), false, 5000f, null));
+            triangles.AddRange(FaceBuilder.BuildLayerFaces(topLayer, _height.GetValue(), false, 5000f, null));
 
-            triangles.AddRange(FaceBuilder.BuildSheetFaces(outer, top, 0.5f, _height.__ne074c53568eaede92b955960(), false));
+            triangles.AddRange(FaceBuilder.BuildSheetFaces(outer, top, 0.5f, _height.GetValue(), false));
             triangles.AddRange(FaceBuilder.BuildSheetFaces(outer, inner, 0.5f, 0f, true));
             if (topInner.Count > 0)
             {
                 // Inner wall runs from the bottom hole at 0 up to the top hole at the set height.
-                triangles.AddRange(FaceBuilder.BuildSheetFaces(wallInner, topInner, 0f, _height.__ne074c53568eaede92b955960(), true));
+                triangles.AddRange(FaceBuilder.BuildSheetFaces(wallInner, topInner, 0f, _height.GetValue(), true));
             }
         }
 

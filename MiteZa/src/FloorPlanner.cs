@@ -252,7 +252,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 				AppBootstrap.GetConfigService().SendFile(ResourceStrings.ResourceString112(), AlertLevel.Info, LogLevel.Status);
 				// The clicked component is passed as the final argument. The secondary action
 				// passes -1 there instead.
-				PrintSession.SetActiveOverlay(new OrientationSearch(new ProgressCallback(ReportProgress), new CompletionCallback(OnSearchFinished), (SearchMode)searchModeInput.Value, model, vertices, spacingInput.__ne074c53568eaede92b955960(), baseComponent, componentIds, componentCount, component));
+				PrintSession.SetActiveOverlay(new OrientationSearch(new ProgressCallback(ReportProgress), new CompletionCallback(OnSearchFinished), (SearchMode)searchModeInput.Value, model, vertices, spacingInput.GetValue(), baseComponent, componentIds, componentCount, component));
 				baseLabel.__n8675f6d22d43604343e168a7(false);
 				resultEntry.__n8675f6d22d43604343e168a7(false);
 				applyEntry.__n8675f6d22d43604343e168a7(false);
@@ -381,7 +381,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 				return;
 			}
 			AppBootstrap.GetConfigService().SendFile(ResourceStrings.ResourceString112(), AlertLevel.Info, LogLevel.Status);
-			PrintSession.SetActiveOverlay(new OrientationSearch(new ProgressCallback(ReportProgress), new CompletionCallback(OnSearchFinished), (SearchMode)searchModeInput.Value, model, vertices, spacingInput.__ne074c53568eaede92b955960(), baseComponent, componentIds, componentCount, -1));
+			PrintSession.SetActiveOverlay(new OrientationSearch(new ProgressCallback(ReportProgress), new CompletionCallback(OnSearchFinished), (SearchMode)searchModeInput.Value, model, vertices, spacingInput.GetValue(), baseComponent, componentIds, componentCount, -1));
 			baseLabel.__n8675f6d22d43604343e168a7(false);
 			resultEntry.__n8675f6d22d43604343e168a7(false);
 			applyEntry.__n8675f6d22d43604343e168a7(false);
@@ -456,7 +456,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		{
 			return;
 		}
-		PrintSession.SetActiveOverlay(new ApplyTransformTask(new ProgressCallback(ReportProgress), new CompletionCallback(OnApplyFinished), model, ActiveFloor, cells, previewToggle.__ne074c53568eaede92b955960()));
+		PrintSession.SetActiveOverlay(new ApplyTransformTask(new ProgressCallback(ReportProgress), new CompletionCallback(OnApplyFinished), model, ActiveFloor, cells, previewToggle.GetValue()));
 		progressIndicator.__n81839aeb06525317e4368d3e(true);
 		caption.__n81839aeb06525317e4368d3e(true);
 		applyEntry.__n8675f6d22d43604343e168a7(true);
@@ -593,7 +593,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 					StructureModel floor = ActiveFloor;
 					if (floor != null)
 					{
-						floor.CopySelection(ref cell.mode, previewToggle.__ne074c53568eaede92b955960(), AppBootstrap.GetMainForm().Canvas.previewVisuals, AppBootstrap.GetMainForm().Canvas.previewTexts, AppBootstrap.GetMainForm().Canvas.previewElements);
+						floor.CopySelection(ref cell.mode, previewToggle.GetValue(), AppBootstrap.GetMainForm().Canvas.previewVisuals, AppBootstrap.GetMainForm().Canvas.previewTexts, AppBootstrap.GetMainForm().Canvas.previewElements);
 					}
 				}
 				applyEntry.__n8675f6d22d43604343e168a7(true);

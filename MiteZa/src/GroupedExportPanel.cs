@@ -94,11 +94,11 @@ internal sealed class GroupedExportPanel : ComponentBase
                         // Crease edges are rebuilt because removing triangles changes the mesh
                         // topology.
                         meshCopy.BuildCreaseEdges(0, 100, false);
-                        if (this.splitOption.__ne074c53568eaede92b955960())
+                        if (this.splitOption.GetValue())
                         {
                             System.Collections.Generic.List<ConnectedMesh> parts = meshCopy.SplitComponents();
                             int num = 0;
-                            if (this.largestOnlyOption.__ne074c53568eaede92b955960())
+                            if (this.largestOnlyOption.GetValue())
                             {
                                 // Ties on triangle count keep the earlier part, since
                                 // OrderByDescending is a stable sort. An empty part list adds
@@ -175,7 +175,7 @@ internal sealed class GroupedExportPanel : ComponentBase
         this.isLoaded = true;
         // The largest-only choice means something only when splitting is on, so it is shown only
         // then.
-        this.largestOnlyOption.SetIsVisible(this.splitOption.__ne074c53568eaede92b955960());
+        this.largestOnlyOption.SetIsVisible(this.splitOption.GetValue());
         this.isLoaded = false;
     }
 }

@@ -410,8 +410,8 @@ internal sealed class ImageEditorPage : ProgressDialogBase
     {
         // Amplitude above 1 is clamped for the preview only. For example, 2.5 gives 1 and 0.3
         // stays 0.3. CreateSettings still sends the raw amplitude.
-        ScaleLimit = System.Math.Min(this.amplitudeInput.__ne074c53568eaede92b955960(), 1f);
-        ScaleValue = this.sizeInput.__ne074c53568eaede92b955960();
+        ScaleLimit = System.Math.Min(this.amplitudeInput.GetValue(), 1f);
+        ScaleValue = this.sizeInput.GetValue();
     }
 
     private void OnOpenFileClicked(object sender, System.EventArgs e)
@@ -579,11 +579,11 @@ internal sealed class ImageEditorPage : ProgressDialogBase
     private DisplacementSettings CreateSettings()
     {
         DisplacementSettings settings = new DisplacementSettings();
-        settings.Amplitude = this.amplitudeInput.__ne074c53568eaede92b955960();
-        settings.MaxEdgeLength = this.maxEdgeLengthInput.__ne074c53568eaede92b955960();
-        settings.MaxTriangleCount = this.maxTriangleCountInput.__ne074c53568eaede92b955960();
-        settings.Offset = this.offsetInput.__ne074c53568eaede92b955960();
-        settings.Size = this.sizeInput.__ne074c53568eaede92b955960();
+        settings.Amplitude = this.amplitudeInput.GetValue();
+        settings.MaxEdgeLength = this.maxEdgeLengthInput.GetValue();
+        settings.MaxTriangleCount = this.maxTriangleCountInput.GetValue();
+        settings.Offset = this.offsetInput.GetValue();
+        settings.Size = this.sizeInput.GetValue();
         settings.DisplacementMapFilePath = imagePath;
         if (this.faceSelectionList.GetItems().Count > 0)
         {

@@ -641,7 +641,6 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     }
 
     public float GetValue() => get_Value();
-    public float __ne074c53568eaede92b955960() => get_Value();
     public float FloatValue { get => get_Value(); set => set_Value(value); }
     public void SetValue(float value) => set_Value(value);
     public void __nc542bba40667ccb1447020c0(float value) => set_Value(value);

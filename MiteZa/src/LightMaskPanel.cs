@@ -149,7 +149,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
             {
                 // The grid size comes from the editors, not the machine, so an unsaved change to
                 // the point count is previewed at once.
-                HeatmapRenderer renderer = new HeatmapRenderer(machine.PixelsX, machine.PixelsY, line_mask_x_num.__ne074c53568eaede92b955960(), line_mask_y_num.__ne074c53568eaede92b955960(), machine.SizeX, machine.SizeY, GetByteValuesText());
+                HeatmapRenderer renderer = new HeatmapRenderer(machine.PixelsX, machine.PixelsY, line_mask_x_num.GetValue(), line_mask_y_num.GetValue(), machine.SizeX, machine.SizeY, GetByteValuesText());
                 SkiaSharp.SKBitmap img = renderer.BuildBitmap();
                 using (BitmapViewer editor_image = new BitmapViewer(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313604199), true), img, ResourceStrings.ResourceText028()))
                 {
@@ -173,7 +173,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
         string mask = string.Empty;
         foreach (INamedObject node in line_input_list.__n777c873fd9d9ce1c7626ece1())
         {
-            mask = mask + ((NumericInput)node).__ne074c53568eaede92b955960().ToString(StringPool.GetString(313640000)) + StringPool.GetString(313754504);
+            mask = mask + ((NumericInput)node).GetValue().ToString(StringPool.GetString(313640000)) + StringPool.GetString(313754504);
         }
 
         return mask;
@@ -189,8 +189,8 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
 
         line_mask_view.ClearAllControls();
 
-        int value_per_row = line_mask_x_num.__ne074c53568eaede92b955960();
-        int num = line_mask_y_num.__ne074c53568eaede92b955960();
+        int value_per_row = line_mask_x_num.GetValue();
+        int num = line_mask_y_num.GetValue();
 
         // One column is added per value in a row, each taking an equal share of the width; for
         // example 8 columns get 12.5 each.
@@ -233,7 +233,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
         string mask = string.Empty;
         foreach (INamedObject node in pixel_input_list.__n777c873fd9d9ce1c7626ece1())
         {
-            mask = mask + ((IntEditor)node).__ne074c53568eaede92b955960().ToString() + StringPool.GetString(313754504);
+            mask = mask + ((IntEditor)node).GetValue().ToString() + StringPool.GetString(313754504);
         }
 
         return mask;
@@ -248,8 +248,8 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
 
         pixel_mask_view.ClearAllControls();
 
-        int value_per_row = line_mask_x_num.__ne074c53568eaede92b955960();
-        int num = line_mask_y_num.__ne074c53568eaede92b955960();
+        int value_per_row = line_mask_x_num.GetValue();
+        int num = line_mask_y_num.GetValue();
 
         for (int rows = 0; rows < value_per_row; rows++)
         {
@@ -334,8 +334,8 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
     {
         if (AppBootstrap.GetLogger().Confirm(ResourceStrings.GetText126(), ResourceStrings.GetText119()))
         {
-            machine.LightMaskPointsX = line_mask_x_num.__ne074c53568eaede92b955960();
-            machine.LightMaskPointsY = line_mask_y_num.__ne074c53568eaede92b955960();
+            machine.LightMaskPointsX = line_mask_x_num.GetValue();
+            machine.LightMaskPointsY = line_mask_y_num.GetValue();
             SetByteValues(string.Empty);
             SetMmValues(string.Empty);
         }
@@ -400,13 +400,13 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
     /// </summary>
     protected override void OnPrimaryChanged(object sender, EventArgs e)
     {
-        machine.LightMaskPointsX = line_mask_x_num.__ne074c53568eaede92b955960();
-        machine.LightMaskPointsY = line_mask_y_num.__ne074c53568eaede92b955960();
+        machine.LightMaskPointsX = line_mask_x_num.GetValue();
+        machine.LightMaskPointsY = line_mask_y_num.GetValue();
 
         machine.LightMaskValuesBytes = GetByteValuesText();
         machine.LightMaskValuesMm = GetMmValuesText();
 
-        HeatmapRenderer renderer = new HeatmapRenderer(machine.PixelsX, machine.PixelsY, line_mask_x_num.__ne074c53568eaede92b955960(), line_mask_y_num.__ne074c53568eaede92b955960(), machine.SizeX, machine.SizeY, GetByteValuesText());
+        HeatmapRenderer renderer = new HeatmapRenderer(machine.PixelsX, machine.PixelsY, line_mask_x_num.GetValue(), line_mask_y_num.GetValue(), machine.SizeX, machine.SizeY, GetByteValuesText());
         try
         {
             using (SkiaSharp.SKBitmap img = renderer.BuildBitmap())

@@ -217,7 +217,7 @@ internal sealed class MachineSelectionViewModel
     {
       this.SetControlsEnabled(false);
       this.captionLabel.SetFileName(ResourceStrings.GetText301());
-      this.settingsManager.DownloadMachine(100, state.Machine.TypeId, this.previewItem.__ne074c53568eaede92b955960(), new ProgressCallback(state.ReportConnectProgress), new CompletionCallback(this.OnMachineLoaded));
+      this.settingsManager.DownloadMachine(100, state.Machine.TypeId, this.previewItem.GetValue(), new ProgressCallback(state.ReportConnectProgress), new CompletionCallback(this.OnMachineLoaded));
     }
   }
 

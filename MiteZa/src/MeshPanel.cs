@@ -32,8 +32,8 @@ internal sealed class MeshPanel : ComponentBase
         MessageBus.GetInstance().Subscribe<ConnectionSet>(OnTimerTick, GetInstanceId());
         MessageBus.GetInstance().Subscribe<SupportSegmentData>(onSupportPicked, GetInstanceId());
         MessageBus.GetInstance().Subscribe<DocumentResetMessage>(scsNewSelection, GetInstanceId());
-        maxSidUpperBound.SetIsVisible(changeBackgroundColor.__ne074c53568eaede92b955960());
-        minSid.SetIsVisible(changeBackgroundColor.__ne074c53568eaede92b955960());
+        maxSidUpperBound.SetIsVisible(changeBackgroundColor.GetValue());
+        minSid.SetIsVisible(changeBackgroundColor.GetValue());
         // A target is picked automatically only when exactly one candidate model exists; otherwise
         // the panel waits for a pick.
         if (PrintSession.CountVisibleModels() == 1)
@@ -85,8 +85,8 @@ internal sealed class MeshPanel : ComponentBase
         minSid.AddChanged(onValueChanged);
         changeBackgroundColor.AddSelectionChanged((sender, e) =>
         {
-            maxSidUpperBound.SetIsVisible(changeBackgroundColor.__ne074c53568eaede92b955960());
-            minSid.SetIsVisible(changeBackgroundColor.__ne074c53568eaede92b955960());
+            maxSidUpperBound.SetIsVisible(changeBackgroundColor.GetValue());
+            minSid.SetIsVisible(changeBackgroundColor.GetValue());
             RefreshPanel();
         });
     }
@@ -155,10 +155,10 @@ internal sealed class MeshPanel : ComponentBase
         List<List<IndexPair>> loops = item.CollectLoops();
         List<Triangle2> resultList = new List<Triangle2>();
         Triangle[] triangles = item.CopyTriangles();
-        float angleTolerance = angleFlatTolerance.__ne074c53568eaede92b955960();
+        float angleTolerance = angleFlatTolerance.GetValue();
         foreach (var tmpLine in loops)
         {
-            for (int i = 0; i < maximumLoop.__ne074c53568eaede92b955960(); i++)
+            for (int i = 0; i < maximumLoop.GetValue(); i++)
             {
                 List<Triangle> addedFaces = new();
                 List<IndexPair> keptLines = new();
@@ -340,10 +340,10 @@ internal sealed class MeshPanel : ComponentBase
         mesh.BuildCreaseEdges(0, 100, false);
 
         //Initialize the check for the change background color
-        if (changeBackgroundColor.__ne074c53568eaede92b955960())
+        if (changeBackgroundColor.GetValue())
         {
-            var configuredMinSid=minSid.__ne074c53568eaede92b955960();
-            var configuredMaxSid=maxSidUpperBound.__ne074c53568eaede92b955960();
+            var configuredMinSid=minSid.GetValue();
+            var configuredMaxSid=maxSidUpperBound.GetValue();
             var creaseLevels = mesh.ComputeCreaseLevels(configuredMinSid);
             List<int> smoothIndices=new List<int>();
             for(int i=0;i< creaseLevels.Length;i++)
@@ -406,13 +406,13 @@ internal sealed class MeshPanel : ComponentBase
             ConnectedMesh mesh = (ConnectedMesh)target.GetChildren().First();
             DebugDraw.FlushShapes();
             AppBootstrap.GetMainForm().Canvas.ResetScene();
-            if (changeBackgroundColor.__ne074c53568eaede92b955960())
+            if (changeBackgroundColor.GetValue())
             {
-                int[] creaseLevels = mesh.ComputeCreaseLevels(minSid.__ne074c53568eaede92b955960());
+                int[] creaseLevels = mesh.ComputeCreaseLevels(minSid.GetValue());
                 for (int i = 0; i < creaseLevels.Length; i++)
                 {
                     // Only vertices exactly at the minimum level are highlighted in the preview.
-                    if (creaseLevels[i] == minSid.__ne074c53568eaede92b955960())
+                    if (creaseLevels[i] == minSid.GetValue())
                     {
                         Vector32 vertex = mesh.GetWorldVertexAt(i);
                         AppBootstrap.GetMainForm().Canvas.AddTarget(vertex);

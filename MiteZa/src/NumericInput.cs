@@ -8,7 +8,6 @@ using SkiaSharp;
 public interface NumericInput : IVisualItem, INamedObject
 {
     float GetValue();
-    float __ne074c53568eaede92b955960();
     float FloatValue { get; set; }
     void SetValue(float value);
     void __nc542bba40667ccb1447020c0(float value);

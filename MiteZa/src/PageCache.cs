@@ -71,7 +71,7 @@ internal sealed class PageCache : ProgressDialogBase
         {
             // The models are copied into a list when the job starts, so selection changes while it
             // runs do not alter its input. Minimum deviation is passed before surface deviation.
-            PrintSession.SetActiveOverlay(new FaceMeshBuilder(new ProgressCallback(ReportProgress), new CompletionCallback(OnMeshCompleted), ((IEnumerable<StlModel>)PrintSession.GetModelsForView()).ToList<StlModel>(), _numMinDeviation.__ne074c53568eaede92b955960(), _numSurfDeviation.__ne074c53568eaede92b955960(), _chkPreview.__ne074c53568eaede92b955960()));
+            PrintSession.SetActiveOverlay(new FaceMeshBuilder(new ProgressCallback(ReportProgress), new CompletionCallback(OnMeshCompleted), ((IEnumerable<StlModel>)PrintSession.GetModelsForView()).ToList<StlModel>(), _numMinDeviation.GetValue(), _numSurfDeviation.GetValue(), _chkPreview.GetValue()));
             ShowRunningState();
             // The overlay is deactivated right after it is set; it stays registered as the active
             // overlay, which blocks re-evaluation of the enabled state.
@@ -108,7 +108,7 @@ internal sealed class PageCache : ProgressDialogBase
 
                 // When the finish-infill option is checked, the change event is raised only after
                 // the mesh has been added to the document.
-                if (_chkFinishInfill.__ne074c53568eaede92b955960())
+                if (_chkFinishInfill.GetValue())
                 {
                     ToolbarCommands.TransparentView.RaiseChanged();
                 }

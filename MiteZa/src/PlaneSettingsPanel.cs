@@ -34,7 +34,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
         if (PrintSession.IsActiveTool(typeof(PlaneSelectionTool)))
         {
             selectionTool = (PlaneSelectionTool)PrintSession.ActiveTool;
-            selectionTool.SetKeepActive(keepActiveOption.__ne074c53568eaede92b955960());
+            selectionTool.SetKeepActive(keepActiveOption.GetValue());
             selectionTool.SetHidden(true);
         }
         // A single visible model is chosen first; otherwise the first model for the view is used
@@ -104,7 +104,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
     {
         if (selectionTool != null)
         {
-            selectionTool.SetKeepActive(keepActiveOption.__ne074c53568eaede92b955960());
+            selectionTool.SetKeepActive(keepActiveOption.GetValue());
         }
     }
 
@@ -161,7 +161,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
         SceneItemGroup group = new SceneItemGroup(ActiveView, null, null, null, false);
         // Copies go into a new group that is added to the document in one call, then the view is
         // cleared and history recorded.
-        ActiveView?.CopySelection(ref transform, copyOption.__ne074c53568eaede92b955960(), group.Solids, group.Edges, group.Notes);
+        ActiveView?.CopySelection(ref transform, copyOption.GetValue(), group.Solids, group.Edges, group.Notes);
         PrintSession.ActiveDocument.RecordAction(group, false);
         ActiveView?.HideForLayer(0u);
         selectionTool.ResetSelectionState();
@@ -205,7 +205,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
                 Matrix42 transform = Matrix42.CreateReflection(circle.GetWorldVertexAt(circle.Center), circle.GetTransformedVertex(circle.Normal));
                 // This preview copy writes into the main form's own buffers, not into a document
                 // group.
-                ActiveView?.CopySelection(ref transform, copyOption.__ne074c53568eaede92b955960(), AppBootstrap.GetMainForm().Canvas.previewVisuals, AppBootstrap.GetMainForm().Canvas.previewTexts, AppBootstrap.GetMainForm().Canvas.previewElements);
+                ActiveView?.CopySelection(ref transform, copyOption.GetValue(), AppBootstrap.GetMainForm().Canvas.previewVisuals, AppBootstrap.GetMainForm().Canvas.previewTexts, AppBootstrap.GetMainForm().Canvas.previewElements);
             }
             else
             {
@@ -271,7 +271,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
         {
             // The custom normal is built from the three inputs and passed through Normalized before it
             // is used.
-            normal = new Vector32(normalXInput.__ne074c53568eaede92b955960(), normalYInput.__ne074c53568eaede92b955960(), normalZInput.__ne074c53568eaede92b955960()).Normalized();
+            normal = new Vector32(normalXInput.GetValue(), normalYInput.GetValue(), normalZInput.GetValue()).Normalized();
         }
         return normal;
     }

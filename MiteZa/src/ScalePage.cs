@@ -152,7 +152,7 @@ internal sealed class ScalePage : ComponentBase
 				PrintSession.IsOrthographic = true;
 				// The count is clamped to at least 1, so a zero or negative entry still fits one
 				// copy.
-				model.FitToViewport(fitSizeInput.__ne074c53568eaede92b955960(), true, Math.Max(1, (int)fitCountInput.__ne074c53568eaede92b955960()), true);
+				model.FitToViewport(fitSizeInput.GetValue(), true, Math.Max(1, (int)fitCountInput.GetValue()), true);
 				PrintSession.IsOrthographic = false;
 				PrintSession.ApplyDocumentState(false);
 				RefreshPanel();
@@ -187,16 +187,16 @@ internal sealed class ScalePage : ComponentBase
 
 	private void UpdateShrinkageLabels()
 	{
-		shrinkageXLabel.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313759784) + shrinkageXInput.__ne074c53568eaede92b955960().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
-		shrinkageYLabel.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313759784) + shrinkageYInput.__ne074c53568eaede92b955960().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
-		shrinkageZLabel.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313759784) + shrinkageZInput.__ne074c53568eaede92b955960().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
+		shrinkageXLabel.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313759784) + shrinkageXInput.GetValue().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
+		shrinkageYLabel.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313759784) + shrinkageYInput.GetValue().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
+		shrinkageZLabel.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313759784) + shrinkageZInput.GetValue().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
 	}
 
 	private void OnApplyShrinkage(object sender, EventArgs e)
 	{
-		float scaleX = shrinkageXInput.__ne074c53568eaede92b955960();
-		float scaleY = shrinkageYInput.__ne074c53568eaede92b955960();
-		float scaleZ = shrinkageZInput.__ne074c53568eaede92b955960();
+		float scaleX = shrinkageXInput.GetValue();
+		float scaleY = shrinkageYInput.GetValue();
+		float scaleZ = shrinkageZInput.GetValue();
 		// A scale of exactly 1 on every axis is skipped. The inputs are reset to 1 either way, so
 		// shrinkage is applied only once.
 		if (scaleX != 1f || scaleY != 1f || scaleZ != 1f)
@@ -287,7 +287,7 @@ internal sealed class ScalePage : ComponentBase
 			break;
 		}
 		}
-		uniformScaleLabel.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313759784) + uniformScaleInput.__ne074c53568eaede92b955960().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
+		uniformScaleLabel.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313759784) + uniformScaleInput.GetValue().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
 		isLoaded = false;
 	}
 
@@ -304,11 +304,11 @@ internal sealed class ScalePage : ComponentBase
 			// The ratio is the desired size over the first model's current size. For example, 50
 			// over 25 gives 2, applied as a relative factor to every selected model. A zero
 			// current size gives an infinite ratio.
-			float ratio = sizeZInput.__ne074c53568eaede92b955960() / model.GetBoundingBox().Size().Amount;
+			float ratio = sizeZInput.GetValue() / model.GetBoundingBox().Size().Amount;
 			// The other axes follow the ratio only when keep-proportions is on; otherwise they are
 			// scaled by 1 and stay unchanged.
-			float scaleX = (keepProportionsToggle.__ne074c53568eaede92b955960() ? ratio : 1f);
-			float scaleY = (keepProportionsToggle.__ne074c53568eaede92b955960() ? ratio : 1f);
+			float scaleX = (keepProportionsToggle.GetValue() ? ratio : 1f);
+			float scaleY = (keepProportionsToggle.GetValue() ? ratio : 1f);
 			ApplyScale(scaleX, scaleY, ratio, false, false);
 		}
 	}
@@ -318,9 +318,9 @@ internal sealed class ScalePage : ComponentBase
 		if (!isLoaded)
 		{
 			MiteZa.objects.StlModel model = PrintSession.GetModelsForView().First();
-			float ratio = sizeYInput.__ne074c53568eaede92b955960() / model.GetBoundingBox().Size().VectorY;
-			float scaleX = (keepProportionsToggle.__ne074c53568eaede92b955960() ? ratio : 1f);
-			float scaleZ = (keepProportionsToggle.__ne074c53568eaede92b955960() ? ratio : 1f);
+			float ratio = sizeYInput.GetValue() / model.GetBoundingBox().Size().VectorY;
+			float scaleX = (keepProportionsToggle.GetValue() ? ratio : 1f);
+			float scaleZ = (keepProportionsToggle.GetValue() ? ratio : 1f);
 			ApplyScale(scaleX, ratio, scaleZ, false, false);
 		}
 	}
@@ -330,9 +330,9 @@ internal sealed class ScalePage : ComponentBase
 		if (!isLoaded)
 		{
 			MiteZa.objects.StlModel model = PrintSession.GetModelsForView().First();
-			float ratio = sizeXInput.__ne074c53568eaede92b955960() / model.GetBoundingBox().Size().VectorX;
-			float scaleY = (keepProportionsToggle.__ne074c53568eaede92b955960() ? ratio : 1f);
-			float scaleZ = (keepProportionsToggle.__ne074c53568eaede92b955960() ? ratio : 1f);
+			float ratio = sizeXInput.GetValue() / model.GetBoundingBox().Size().VectorX;
+			float scaleY = (keepProportionsToggle.GetValue() ? ratio : 1f);
+			float scaleZ = (keepProportionsToggle.GetValue() ? ratio : 1f);
 			ApplyScale(ratio, scaleY, scaleZ, false, false);
 		}
 	}
@@ -341,7 +341,7 @@ internal sealed class ScalePage : ComponentBase
 	{
 		if (!isLoaded)
 		{
-			float scale = uniformScaleInput.__ne074c53568eaede92b955960();
+			float scale = uniformScaleInput.GetValue();
 			// A uniform value is an absolute target scale (toAbsolute), not a multiplier.
 			ApplyScale(scale, scale, scale, true, false);
 		}

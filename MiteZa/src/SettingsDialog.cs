@@ -81,7 +81,7 @@ internal sealed class SettingsDialog : ControlPanelBase
 
         // Every FSettings property whose type matches this group's exact runtime type is replaced,
         // so the edited copy becomes the stored default.
-        if (_saveAsDefault.__ne074c53568eaede92b955960())
+        if (_saveAsDefault.GetValue())
         {
             foreach (PropertyInfo t in typeof(FSettings).GetProperties())
             {

@@ -137,7 +137,7 @@ internal sealed class SelectionTool2 : ComponentBase
             AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
         }
 
-        if (useNameCheck.__ne074c53568eaede92b955960() && textBox.__n1664f8e7f9cdd2306dbd39dc() != model.Name) {
+        if (useNameCheck.GetValue() && textBox.__n1664f8e7f9cdd2306dbd39dc() != model.Name) {
             textBox.__nb1373c6852ea7d915392f4ea(model.Name.Replace(StringPool.GetString(313769306), string.Empty));
         }
 
@@ -179,11 +179,11 @@ internal sealed class SelectionTool2 : ComponentBase
 
         return new TextShapeSettings {
             PartId = model.Id,
-            Depth = depthInput.__ne074c53568eaede92b955960(),
+            Depth = depthInput.GetValue(),
             FontFamily = fontNames[fontList.GetSelectedIndex()],
-            Height = heightInput.__ne074c53568eaede92b955960(),
-            Spacing = spacingInput.__ne074c53568eaede92b955960(),
-            Mirror = mirrorCheck.__ne074c53568eaede92b955960(),
+            Height = heightInput.GetValue(),
+            Spacing = spacingInput.GetValue(),
+            Mirror = mirrorCheck.GetValue(),
             Text = textBox.__n1664f8e7f9cdd2306dbd39dc(),
             Point2 = firstPoint,
             Normal1 = firstNormal,
