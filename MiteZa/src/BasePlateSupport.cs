@@ -58,13 +58,13 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 
 	public BasePlateSupport CloneSupport()
 	{
-		BasePlateSupport basePlate = (BasePlateSupport)__ne5786031783a3837976abec7();
+		BasePlateSupport basePlate = (BasePlateSupport)CreateClone();
 		return basePlate;
 	}
 
-	protected override Part __ne5786031783a3837976abec7()
+	protected override Part CreateClone()
 	{
-		BasePlateSupport obj = (BasePlateSupport)base.__ne5786031783a3837976abec7();
+		BasePlateSupport obj = (BasePlateSupport)base.CreateClone();
 		obj.SetSettings(GetSettings().Clone());
 		return obj;
 	}

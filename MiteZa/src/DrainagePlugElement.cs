@@ -21,12 +21,12 @@ internal sealed class DrainagePlugElement : SceneObject, IPersistable
 
     public DrainagePlugElement CloneTyped()
     {
-        return (DrainagePlugElement)__ne5786031783a3837976abec7();
+        return (DrainagePlugElement)CreateClone();
     }
 
-    protected override Part __ne5786031783a3837976abec7()
+    protected override Part CreateClone()
     {
-        return (DrainagePlugElement)base.__ne5786031783a3837976abec7();
+        return (DrainagePlugElement)base.CreateClone();
     }
 
     /// <summary>

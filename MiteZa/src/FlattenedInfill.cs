@@ -25,8 +25,8 @@ internal sealed class FlattenedInfill : SceneObject, IPersistable
 	/// <summary>
 	/// Clone this instance
 	/// </summary>
-	public FlattenedInfill Copy() => (FlattenedInfill)__ne5786031783a3837976abec7();
+	public FlattenedInfill Copy() => (FlattenedInfill)CreateClone();
 
 	/// <inheritdoc/>
-	protected override Part __ne5786031783a3837976abec7() => (FlattenedInfill)base.__ne5786031783a3837976abec7();
+	protected override Part CreateClone() => (FlattenedInfill)base.CreateClone();
 }

@@ -38,14 +38,14 @@ internal sealed class InfillItem : AttachedLine, IPersistable
 
     public InfillItem CloneInfill()
     {
-        return (InfillItem)__ne5786031783a3837976abec7();
+        return (InfillItem)CreateClone();
     }
 
     /// <summary>
     /// Returns a copy made by the base class, cast to InfillItem.
     /// </summary>
-    protected override Part __ne5786031783a3837976abec7()
+    protected override Part CreateClone()
     {
-        return (InfillItem)base.__ne5786031783a3837976abec7();
+        return (InfillItem)base.CreateClone();
     }
 }

@@ -20,8 +20,8 @@ using System.Linq;
         TypeRegistry.LoadDepth(reader);
         }
     public new short PropertyCount { get { return 0; } }
-    public JunctionPathItem CloneTyped() { return ((JunctionPathItem)this.__ne5786031783a3837976abec7()); }
-    protected override Part __ne5786031783a3837976abec7() { JunctionPathItem ret = ((JunctionPathItem)base.__ne5786031783a3837976abec7()); ret.SetSettings(this.GetSettings().Clone()); return ret; }
+    public JunctionPathItem CloneTyped() { return ((JunctionPathItem)this.CreateClone()); }
+    protected override Part CreateClone() { JunctionPathItem ret = ((JunctionPathItem)base.CreateClone()); ret.SetSettings(this.GetSettings().Clone()); return ret; }
     /// <summary>
     /// Both lists must be non-empty and the same length; First and Last throw on empty input, and
     /// index i_ is read from each.

@@ -48,9 +48,9 @@ internal sealed class LatticeSplitSupport : AttachedLine, IPersistable
         return finalClone;
     }
 
-    protected override Part __ne5786031783a3837976abec7()
+    protected override Part CreateClone()
     {
-        LatticeSplitSupport clone_base = (LatticeSplitSupport)base.__ne5786031783a3837976abec7();
+        LatticeSplitSupport clone_base = (LatticeSplitSupport)base.CreateClone();
         LatticeSplitSupport _this = clone_base;
         // Gives the clone its own copy of the settings, so a change on one part does not reach the
         // other.

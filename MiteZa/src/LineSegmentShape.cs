@@ -25,9 +25,9 @@ internal sealed class LineSegmentShape : VisitableNode {
 		this.thickness = value;
 	}
 	public LineSegmentShape CloneSegment() {
-		return (LineSegmentShape)this.__ne5786031783a3837976abec7();
+		return (LineSegmentShape)this.CreateClone();
 	}
-	protected new VisitableNode __ne5786031783a3837976abec7() {
+	protected new VisitableNode CreateClone() {
 		LineSegmentShape clone = (LineSegmentShape)base.Clone();
 		clone.Start = this.Start;
 		clone.End = this.End;

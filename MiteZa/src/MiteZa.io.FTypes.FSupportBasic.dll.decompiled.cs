@@ -36,12 +36,12 @@ internal sealed class SupportBody : AttachedLine, IPersistable
 
 	public SupportBody CloneSupport()
 	{
-		return (SupportBody)__ne5786031783a3837976abec7();
+		return (SupportBody)CreateClone();
 	}
 
-	protected override Part __ne5786031783a3837976abec7()
+	protected override Part CreateClone()
 	{
-		SupportBody obj = (SupportBody)base.__ne5786031783a3837976abec7();
+		SupportBody obj = (SupportBody)base.CreateClone();
 		// The geometry is cloned so the copy can be edited without changing the original support.
 		obj.SetSettings(GetSettings().Clone());
 		return obj;

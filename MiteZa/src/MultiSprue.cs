@@ -18,13 +18,13 @@ internal sealed class MultiSprue : AttachedLine, IPersistable
     public MultiSprue Duplicate()
     {
         MultiSprue obj = this;
-        MultiSprue copy = (MultiSprue)obj.__ne5786031783a3837976abec7();
+        MultiSprue copy = (MultiSprue)obj.CreateClone();
         return copy;
     }
 
-    protected override Part __ne5786031783a3837976abec7()
+    protected override Part CreateClone()
     {
-        MultiSprue copy = (MultiSprue)base.__ne5786031783a3837976abec7();
+        MultiSprue copy = (MultiSprue)base.CreateClone();
         // The copy gets its own settings clone, so later changes to one object do not reach the
         // other.
         copy.SetSettings(GetSettings().Clone());

@@ -214,15 +214,15 @@ internal sealed class SupportTipBuilder : AttachedLine, IPersistable
     /// </summary>
     public SupportTipBuilder CloneTyped()
     {
-        return (SupportTipBuilder)__ne5786031783a3837976abec7();
+        return (SupportTipBuilder)CreateClone();
     }
 
     /// <summary>
     /// Creates a copy of instance.
     /// </summary>
-    protected override Part __ne5786031783a3837976abec7()
+    protected override Part CreateClone()
     {
-        SupportTipBuilder fStl = (SupportTipBuilder)base.__ne5786031783a3837976abec7();
+        SupportTipBuilder fStl = (SupportTipBuilder)base.CreateClone();
         // The GetSettings data is copied separately after the base clone, so the clone does not share it
         // with the source.
         fStl.SetSettings(GetSettings().Clone());

@@ -154,10 +154,10 @@ public class Part : IPersistable, IVariableProvider
 
     public Part Clone()
     {
-        return __ne5786031783a3837976abec7();
+        return CreateClone();
     }
 
-    protected virtual Part __ne5786031783a3837976abec7()
+    protected virtual Part CreateClone()
     {
         // MemberwiseClone copies the name, visibility, placement, profile id and template as they
         // are; the child list, flags and Id are replaced below so the clone shares no meshes with

@@ -154,12 +154,12 @@ public class SceneObject : Part, IPersistable
 
     protected virtual Part CreateCopy()
     {
-        return __ne5786031783a3837976abec7();
+        return CreateClone();
     }
 
-    protected override Part __ne5786031783a3837976abec7()
+    protected override Part CreateClone()
     {
-        return base.__ne5786031783a3837976abec7();
+        return base.CreateClone();
     }
 
     public SceneObject Duplicate()

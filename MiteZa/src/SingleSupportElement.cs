@@ -27,11 +27,11 @@ internal sealed class SingleSupportElement : AttachedLine, IPersistable {
 	}
 
 	public new SingleSupportElement Duplicate() {
-		return (SingleSupportElement)__ne5786031783a3837976abec7();
+		return (SingleSupportElement)CreateClone();
 	}
 
-	protected override Part __ne5786031783a3837976abec7() {
-		SingleSupportElement obj = base.__ne5786031783a3837976abec7() as SingleSupportElement;
+	protected override Part CreateClone() {
+		SingleSupportElement obj = base.CreateClone() as SingleSupportElement;
 		obj.SetSettings(GetSettings().Clone());
 		return obj;
 	}

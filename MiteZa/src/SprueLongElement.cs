@@ -44,14 +44,14 @@ internal sealed class SprueLongElement : AttachedLine, IPersistable
 
     public SprueLongElement CloneSprue()
     {
-        return (SprueLongElement)__ne5786031783a3837976abec7();
+        return (SprueLongElement)CreateClone();
     }
 
-    protected override Part __ne5786031783a3837976abec7()
+    protected override Part CreateClone()
     {
         // The settings are cloned so that the copy does not share its settings object with the
         // original.
-        SprueLongElement copy = (SprueLongElement)base.__ne5786031783a3837976abec7();
+        SprueLongElement copy = (SprueLongElement)base.CreateClone();
         copy.SetSettings(GetSettings().Clone());
         return copy;
     }

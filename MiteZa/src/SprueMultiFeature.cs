@@ -41,13 +41,13 @@ sealed class SprueMultiFeature : AttachedLine, IPersistable
 
     public SprueMultiFeature CopyFeature()
     {
-        var o = (SprueMultiFeature)__ne5786031783a3837976abec7();
+        var o = (SprueMultiFeature)CreateClone();
         return o;
     }
 
-    protected override Part __ne5786031783a3837976abec7()
+    protected override Part CreateClone()
     {
-        var o = (SprueMultiFeature)base.__ne5786031783a3837976abec7();
+        var o = (SprueMultiFeature)base.CreateClone();
 
         // The copy gets its own cloned settings, so later changes to one feature do not resize the
         // other.

@@ -40,12 +40,12 @@ sealed class SprueRingElement : AttachedLine, IPersistable
     /// <summary>
     /// direkte Repräsentation
     /// </summary>
-    public SprueRingElement CloneRing() { return (SprueRingElement)__ne5786031783a3837976abec7(); }
+    public SprueRingElement CloneRing() { return (SprueRingElement)CreateClone(); }
 
     /// <summary>
     /// The settings are cloned, so the copy does not share its settings object with the original.
     /// </summary>
-    protected override Part __ne5786031783a3837976abec7() { SprueRingElement o = (SprueRingElement)base.__ne5786031783a3837976abec7(); o.SetSettings(GetSettings().Clone()); return o; }
+    protected override Part CreateClone() { SprueRingElement o = (SprueRingElement)base.CreateClone(); o.SetSettings(GetSettings().Clone()); return o; }
 
     /// <summary>
     /// Create Lines

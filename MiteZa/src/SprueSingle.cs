@@ -48,16 +48,16 @@ internal sealed class SprueSingle : AttachedLine, IPersistable
 
     public SprueSingle Clone()
     {
-        return (SprueSingle)__ne5786031783a3837976abec7();
+        return (SprueSingle)CreateClone();
     }
 
     /// <summary>
     /// The settings object is cloned so that the copy and the original never share one settings
     /// instance.
     /// </summary>
-    protected override Part __ne5786031783a3837976abec7()
+    protected override Part CreateClone()
     {
-        SprueSingle sprue = (SprueSingle)base.__ne5786031783a3837976abec7();
+        SprueSingle sprue = (SprueSingle)base.CreateClone();
         sprue.SetSettings(GetSettings().Clone());
         return sprue;
     }

@@ -47,12 +47,12 @@ internal sealed class SprueStarBuilder : AttachedLine, IPersistable
 
     public SprueStarBuilder BuildModel()
     {
-        return (SprueStarBuilder)this.__ne5786031783a3837976abec7();
+        return (SprueStarBuilder)this.CreateClone();
     }
 
-    protected override Part __ne5786031783a3837976abec7()
+    protected override Part CreateClone()
     {
-        var attachedobject = (SprueStarBuilder)base.__ne5786031783a3837976abec7();
+        var attachedobject = (SprueStarBuilder)base.CreateClone();
         attachedobject.SetSettings(GetSettings().Clone());
         return attachedobject;
     }

@@ -43,12 +43,12 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
 
     public SupportCrossObject Duplicate()
     {
-        return (SupportCrossObject)__ne5786031783a3837976abec7();
+        return (SupportCrossObject)CreateClone();
     }
 
-    protected override Part __ne5786031783a3837976abec7()
+    protected override Part CreateClone()
     {
-        SupportCrossObject copy = (SupportCrossObject)base.__ne5786031783a3837976abec7();
+        SupportCrossObject copy = (SupportCrossObject)base.CreateClone();
         // Settings are cloned so that the copy does not share the settings object with the
         // original.
         copy.SetSettings(GetSettings().Clone());

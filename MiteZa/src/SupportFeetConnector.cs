@@ -45,11 +45,11 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
 	}
     public SupportFeetConnector Clone()
     {
-        return (SupportFeetConnector)this.__ne5786031783a3837976abec7();
+        return (SupportFeetConnector)this.CreateClone();
     }
-    protected override Part __ne5786031783a3837976abec7()
+    protected override Part CreateClone()
     {
-        SupportFeetConnector copy = (SupportFeetConnector)base.__ne5786031783a3837976abec7();
+        SupportFeetConnector copy = (SupportFeetConnector)base.CreateClone();
         // The settings are cloned too, so editing the copy does not change the original.
         copy.SetSettings(this.GetSettings().Clone());
         return copy;

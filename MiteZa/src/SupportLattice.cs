@@ -43,8 +43,8 @@ internal sealed class SupportLattice : AttachedLine, IPersistable {
     /// <summary>
     /// The settings are cloned so the copy never shares a settings instance with the original.
     /// </summary>
-    protected override Part __ne5786031783a3837976abec7() {
-        var tmp = (SupportLattice)(base.__ne5786031783a3837976abec7());
+    protected override Part CreateClone() {
+        var tmp = (SupportLattice)(base.CreateClone());
         tmp.SetSettings(GetSettings().Clone());
         return tmp;
     }

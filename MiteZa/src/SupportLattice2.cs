@@ -135,16 +135,16 @@ internal sealed class SupportLattice2 : SceneObject, IPersistable
 
     public SupportLattice2 CloneLattice()
     {
-        return (SupportLattice2)__ne5786031783a3837976abec7();
+        return (SupportLattice2)CreateClone();
     }
 
     /// <summary>
     /// The settings are cloned too, so editing the copy's settings leaves this object's settings
     /// unchanged.
     /// </summary>
-    protected override Part __ne5786031783a3837976abec7()
+    protected override Part CreateClone()
     {
-        SupportLattice2 clone = (SupportLattice2)base.__ne5786031783a3837976abec7();
+        SupportLattice2 clone = (SupportLattice2)base.CreateClone();
         clone.SetSettings(GetSettings().Clone());
         return clone;
     }

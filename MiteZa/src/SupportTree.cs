@@ -21,11 +21,11 @@ internal sealed class SupportTree : AttachedLine, IPersistable {
     }
 
     public SupportTree CloneSupportTree() {
-        return (SupportTree)__ne5786031783a3837976abec7();
+        return (SupportTree)CreateClone();
     }
 
-    protected override Part __ne5786031783a3837976abec7() {
-        var item = (SupportTree)base.__ne5786031783a3837976abec7();
+    protected override Part CreateClone() {
+        var item = (SupportTree)base.CreateClone();
         item.SetSettings(GetSettings().Clone());
         return item;
     }

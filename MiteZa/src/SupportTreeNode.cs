@@ -24,16 +24,16 @@ internal sealed class SupportTreeNode : AttachedLine, IPersistable
 
 	public SupportTreeNode Duplicate()
 	{
-		return (SupportTreeNode)__ne5786031783a3837976abec7();
+		return (SupportTreeNode)CreateClone();
 	}
 
 
 	/// <summary>
 	/// The support data is deep-copied so edits to the copy do not reach the original node.
 	/// </summary>
-	protected override Part __ne5786031783a3837976abec7()
+	protected override Part CreateClone()
 	{
-		SupportTreeNode c = (SupportTreeNode)base.__ne5786031783a3837976abec7();
+		SupportTreeNode c = (SupportTreeNode)base.CreateClone();
 		c.SetSettings(GetSettings().Clone());
 		return c;
 	}

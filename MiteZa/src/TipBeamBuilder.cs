@@ -39,12 +39,12 @@ internal sealed class TipBeamBuilder : AttachedLine, IPersistable
 
     public TipBeamBuilder CloneTyped()
     {
-        return (TipBeamBuilder)this.__ne5786031783a3837976abec7();
+        return (TipBeamBuilder)this.CreateClone();
     }
 
-    protected override Part __ne5786031783a3837976abec7()
+    protected override Part CreateClone()
     {
-        var obj = (TipBeamBuilder)base.__ne5786031783a3837976abec7();
+        var obj = (TipBeamBuilder)base.CreateClone();
         obj.SetSettings(GetSettings().Clone());
         return obj;
     }

@@ -98,7 +98,7 @@ namespace MiteZa.fobject
         {
             // The source reference is shared rather than copied. The gumball and any pending move
             // are reset, so a clone starts with no in-progress drag.
-            var copy = (FLinkedCopy)base.__ne5786031783a3837976abec7();
+            var copy = (FLinkedCopy)base.CreateClone();
             copy.source = source;
 
             copy.SetOriginalId(GetOriginalId());

@@ -48,12 +48,12 @@ namespace MiteZa.objects
 
         public FSprueReservoirInternal Clone()
         {
-            return (FSprueReservoirInternal)__ne5786031783a3837976abec7();
+            return (FSprueReservoirInternal)CreateClone();
         }
 
-        protected override Part __ne5786031783a3837976abec7()
+        protected override Part CreateClone()
         {
-            FSprueReservoirInternal copy = (FSprueReservoirInternal)base.__ne5786031783a3837976abec7();
+            FSprueReservoirInternal copy = (FSprueReservoirInternal)base.CreateClone();
             copy.SetSettings(GetSettings().Clone());
             return copy;
         }

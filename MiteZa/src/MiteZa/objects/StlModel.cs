@@ -239,7 +239,7 @@ namespace MiteZa.objects
 
 		public StlModel Clone3()
 		{
-			return (StlModel)__ne5786031783a3837976abec7();
+			return (StlModel)CreateClone();
 		}
 
 		/// <summary>
@@ -247,9 +247,9 @@ namespace MiteZa.objects
 		/// Children and support data are copied over with their parent set to the clone, so nothing
 		/// is shared with the source.
 		/// </summary>
-		protected override Part __ne5786031783a3837976abec7()
+		protected override Part CreateClone()
 		{
-			StlModel clone = (StlModel)base.__ne5786031783a3837976abec7();
+			StlModel clone = (StlModel)base.CreateClone();
 			clone.SetMode(GetMode());
 			clone.SetShowObjectNames(GetShowObjectNames());
 			clone.SetChildren2(new List<SceneObject>());
