@@ -24,7 +24,7 @@ public class SupportTests : IDisposable
             this.corners = corners;
         }
 
-        protected override void __nc885941863de6cebb31da6e7()
+        protected override void ExecuteCore()
         {
             int[] faces = { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
             var vertices = new List<Vector32>();

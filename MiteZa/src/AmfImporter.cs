@@ -10,7 +10,7 @@ internal sealed class AmfImporter : ImporterBase {
     /// <summary>
     /// An empty or null source path throws before the archive is opened.
     /// </summary>
-    protected override void __nc885941863de6cebb31da6e7() {
+    protected override void ExecuteCore() {
         if (string.IsNullOrEmpty(GetSourcePath())) {
             throw new System.ArgumentNullException(StringPool.GetString(313568711));
         }

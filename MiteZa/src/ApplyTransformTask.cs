@@ -21,7 +21,7 @@ internal sealed class ApplyTransformTask : StyledControl
         connectToExisting = connect;
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         SceneItemGroup group = new SceneItemGroup(structure, null, null, null, false);
         for (int i = 0; i < cells.Count; i++)

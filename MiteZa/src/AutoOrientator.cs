@@ -28,7 +28,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     this.buildVolume = BuildPlatformTools.GetBuildBox(null, null).Size();
   }
 
-  protected override void __nc885941863de6cebb31da6e7()
+  protected override void ExecuteCore()
   {
     // Integer division: 360 / stepCount truncates before the float conversion, so a stepCount of 7
     // gives 51° steps rather than 51.43°; a stepCount of zero throws DivideByZeroException.

@@ -40,7 +40,7 @@ public abstract class BackgroundJobBase : IReportSession, IDisposable
         writer = value;
     }
 
-    protected abstract void __nc885941863de6cebb31da6e7();
+    protected abstract void ExecuteCore();
 
     //
     // Summary:
@@ -152,7 +152,7 @@ public abstract class BackgroundJobBase : IReportSession, IDisposable
         Initialize();
         try
         {
-            __nc885941863de6cebb31da6e7();
+            ExecuteCore();
         }
         catch (Exception ex)
         {

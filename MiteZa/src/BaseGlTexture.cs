@@ -314,7 +314,7 @@ internal sealed class ThreeMfImporter : ImporterBase
         this.hasPartTransforms = true;
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         bool flag = string.IsNullOrEmpty(this.GetSourcePath());
         if (flag)

@@ -18,7 +18,7 @@ internal sealed class BatchProcessJob : StyledControl, IReportSession, System.ID
         this.program = new CompositeNode();
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         Stopwatch watch = new Stopwatch();
         watch.Start();

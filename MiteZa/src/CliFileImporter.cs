@@ -54,7 +54,7 @@ internal sealed class CliFileImporter : ImporterBase
         this.ySliceStack = value;
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         using (Stream inStream = File.OpenRead(base.GetSourcePath()))
         {

@@ -289,7 +289,7 @@ internal sealed class MeshProcessingTask : BackgroundJobBase, IReportSession, ID
     /// Models whose first child is missing or not a ConnectedMesh are skipped and report no
     /// progress.
     /// </summary>
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         foreach (StlModel model in models)
         {

@@ -23,7 +23,7 @@ sealed class ComponentLabeler : StyledControl, IReportSession {
     ptools = (SliceRendererBase)pOriginal;
   }
 
-  protected override void __nc885941863de6cebb31da6e7() {//RunInBackground
+  protected override void ExecuteCore() {//RunInBackground
     defectPoints = new DisplaySettings(ptools.SliceCount);
     deflects = Enumerable.Range(0, ptools.SliceCount).Select(_ => new List<RangeTracker>()).ToList();
     objectsCount = new int[ptools.SliceCount];

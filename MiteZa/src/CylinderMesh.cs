@@ -521,7 +521,7 @@ internal sealed class AdditiveManufacturingExporter : FileOperationBase
         this.firstObjectStartIndex = v;
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         MemoryStream tempStream = null;
         if (string.IsNullOrEmpty(this.GetSourcePath()))

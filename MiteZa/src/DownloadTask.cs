@@ -15,7 +15,7 @@ internal sealed class DownloadTask : StyledControl, IReportSession, IDisposable
         PDownloadURI = c;
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         using (var wc = new WebClient())
         {

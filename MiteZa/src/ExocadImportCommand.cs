@@ -35,7 +35,7 @@ sealed class ExocadImportCommand : StlImporter
         autoPlaceSingle = true;
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         // An empty path fails with an exception, not with a message through the result callback.
         if (string.IsNullOrEmpty(GetSourcePath()))

@@ -27,7 +27,7 @@ internal sealed class CliExporter : FileOperationBase
         LinkedCopies = PrintSession.GetSliceableLinkedCopies();
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         if (string.IsNullOrEmpty(GetSourcePath()))
         {

@@ -179,7 +179,7 @@ internal sealed class FaceMeshBuilder : StyledControl, IReportSession, IDisposab
         this.componentAreas = value;
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         // The stop flag is checked per model, per ray and after each group, so a stop takes effect
         // within one ray.

@@ -1052,7 +1052,7 @@ internal sealed class CallbackTask : StyledControl
 		Callback = callback;
 	}
 
-	protected override void __nc885941863de6cebb31da6e7()
+	protected override void ExecuteCore()
 	{
 		// A null callback makes the task do nothing instead of throwing.
 		Callback?.Invoke();

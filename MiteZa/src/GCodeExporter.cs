@@ -189,7 +189,7 @@ internal sealed class GCodeExporter : FileOperationBase
     }
 
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
 
 

@@ -226,7 +226,7 @@ sealed class GCodeImporter : ImporterBase
     {
         result = value;
     }
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         // The source path is required even when a stream is given, because it names the model.
         if (string.IsNullOrEmpty(GetSourcePath()))

@@ -26,7 +26,7 @@ internal sealed class ImageSliceTask : StyledControl, IReportSession, IDisposabl
     /// Runs the displacement per selected model and hands every finished mesh to the active
     /// document in one call at the end.
     /// </summary>
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         Stopwatch stopwatch = new Stopwatch();
         stopwatch.Start();

@@ -32,7 +32,7 @@ internal sealed class LinkedCopyNestingTask : BackgroundJobBase, IReportSession,
         this.rotationsToTry = rotationsToTry;
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         // Collected before copies are added, so every enabled part is nested even when it gets no
         // copies; full clones are appended to this list below.

@@ -257,7 +257,7 @@ internal sealed class MultipartFileUploader : StyledControl, IReportSession, IDi
 		}
 		return string.Empty;
 	}
-	protected override void __nc885941863de6cebb31da6e7() {
+	protected override void ExecuteCore() {
 		this.UploadAsync();
 	}
 	public async Task UploadAsync() {

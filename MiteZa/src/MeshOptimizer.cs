@@ -54,7 +54,7 @@ internal sealed class MeshOptimizer : StyledControl, IReportSession, IDisposable
         this.useTriangleCount = useTriangleCount;
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         foreach (StlModel model in models)
         {

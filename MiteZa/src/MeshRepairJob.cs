@@ -71,7 +71,7 @@ internal sealed class MeshRepairJob : StyledControl, IReportSession, IDisposable
 	/// Runs every model through the repair sequence and stops the whole batch at the first failure,
 	/// so later models keep their original meshes.
 	/// </summary>
-	protected override void __nc885941863de6cebb31da6e7()
+	protected override void ExecuteCore()
 	{
 		FoldableMesh mesh = null;
 		// This first pass checks the triangle limit before any upload starts, so an oversized

@@ -58,7 +58,7 @@ internal sealed class MeshSliceJob : StyledControl, IReportSession, System.IDisp
 	/// Each step checks stopped so a cancel takes effect between stages; a model with no mesh child
 	/// is skipped and the loop goes on to the next model.
 	/// </summary>
-	protected override void __nc885941863de6cebb31da6e7()
+	protected override void ExecuteCore()
 	{
 		foreach (StlModel stl in models)
 		{

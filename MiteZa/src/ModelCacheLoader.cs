@@ -116,7 +116,7 @@ internal sealed class ModelCacheLoader : ImporterBase
         return text;
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         if (!this.LoadModelDefinition())
         {

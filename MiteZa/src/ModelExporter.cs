@@ -13,7 +13,7 @@ internal sealed class ModelExporter : FileOperationBase
     {
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         // The callback's first argument is true only when the index update fails; every later
         // outcome, including success, passes false.

@@ -365,7 +365,7 @@ internal sealed class NestingPlanner : BackgroundJobBase
         PrintSession.ApplyDocumentState(false);
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         // Each distinct base height of the visible normal selected parts is planned as its own
         // run, so parts on different levels never compete for the same space.

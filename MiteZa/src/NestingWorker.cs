@@ -11,7 +11,7 @@ using MiteZa.objects;
 /// </summary>
 internal sealed class NestingWorker : BackgroundJobBase
 {
-  protected override void __nc885941863de6cebb31da6e7()
+  protected override void ExecuteCore()
   {
     List<QuadNode> hulls = null;
     NestingWorker.RotationFilter filter = null;

@@ -22,7 +22,7 @@ internal sealed class ObjExporter : FileOperationBase {
         this.meshes = value;
     }
 
-    protected override void __nc885941863de6cebb31da6e7() {
+    protected override void ExecuteCore() {
         BeginProgress();
         System.Diagnostics.Stopwatch stopWatch = new System.Diagnostics.Stopwatch();
         stopWatch.Start();

@@ -20,7 +20,7 @@ internal sealed class ObjImporter : ImporterBase
     /// <summary>
     /// Imports the file at the source path; an empty path throws before any file is opened.
     /// </summary>
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         if (string.IsNullOrEmpty(GetSourcePath()))
             throw new ArgumentNullException("settings_general_stl_open_error");

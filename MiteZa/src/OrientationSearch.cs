@@ -32,7 +32,7 @@ internal sealed class OrientationSearch : StyledControl, IReportSession, IDispos
         mode = searchMode;
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         GetWriter().Invoke(ResourceStrings.ResourceString112(), 0, 10, string.Empty);
         FoldableMesh mesh = model.GetChildren().First();

@@ -30,7 +30,7 @@ internal sealed class PartImporter : BackgroundJobBase, IReportSession, System.I
 	/// the extra copies. The copies are placed only after the first batch has been executed, so
 	/// they see its final positions.
 	/// </summary>
-	protected override void __nc885941863de6cebb31da6e7()
+	protected override void ExecuteCore()
 	{
 		Vector32 corner = default(Vector32);
 		CompositeNode history = new CompositeNode();

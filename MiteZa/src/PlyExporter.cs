@@ -19,7 +19,7 @@ internal sealed class PlyExporter : FileOperationBase
         firstFaceFromFStl = new List<int>();
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         if (string.IsNullOrEmpty(GetSourcePath()))
         {

@@ -43,7 +43,7 @@ internal sealed class PlyImporter : ImporterBase
     /// Requires a source path; the header is read first so the element list and format flags are
     /// set before either body loader runs on the same stream.
     /// </summary>
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         if (string.IsNullOrEmpty(GetSourcePath()))
             throw new System.ArgumentNullException(StringPool.GetString(313568711));

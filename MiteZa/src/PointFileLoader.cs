@@ -10,7 +10,7 @@ internal sealed class PointFileLoader : ImporterBase
     {
         hasPartTransforms = true;
     }
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         // StreamReader is opened with ASCII and a 2048-byte buffer, detecting a byte order mark if
         // present.

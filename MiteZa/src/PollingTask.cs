@@ -14,7 +14,7 @@ internal sealed class PollingTask : BackgroundJobBase
 	/// The callback is invoked with false at the end in every case, after any success or error
 	/// report.
 	/// </summary>
-	protected override void __nc885941863de6cebb31da6e7()
+	protected override void ExecuteCore()
 	{
 		try
 		{

@@ -22,7 +22,7 @@ internal sealed class ProgramLoadTask : StyledControl
     /// Reports the job through Style, with true meaning failure or an early stop, then always
     /// reports the job itself at the end, even after a failure.
     /// </summary>
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         printJob = PrintJob.CreateFromFile(this.filePath, this.isFolder);
 

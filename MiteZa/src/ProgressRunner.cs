@@ -19,7 +19,7 @@ internal sealed class ProgressRunner : StyledControl, IReportSession, IDisposabl
         resultNode = new CompositeNode();
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         StlModel model = default(StlModel);
         foreach (StlModel item in models)

@@ -20,7 +20,7 @@ internal sealed class ProjectFileLoader : ImporterBase
     /// A missing source path throws; a file that fails the format check does not throw but leaves
     /// errorMessage set and imports nothing.
     /// </summary>
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         if (string.IsNullOrEmpty(this.GetSourcePath()))
         {

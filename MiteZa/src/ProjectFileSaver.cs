@@ -12,7 +12,7 @@ internal sealed class ProjectFileSaver : FileOperationBase
     {
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         if (string.IsNullOrEmpty(GetSourcePath()))
         {

@@ -37,7 +37,7 @@ internal sealed class SectionBuilder : StyledControl, IReportSession, System.IDi
   /// Models with no mesh child are skipped and add no entry to SectionGroups, so SectionGroups
   /// lines up with models only when every model has a mesh.
   /// </summary>
-  protected override void __nc885941863de6cebb31da6e7()
+  protected override void ExecuteCore()
   {
     foreach (StlModel stl in this.models)
     {

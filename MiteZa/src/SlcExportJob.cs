@@ -31,7 +31,7 @@ internal sealed class SlcExportJob: FileOperationBase{
         LinkedCopies = GetFilteredLinkedCopies(asTempFile);
     }
 
-    protected override void __nc885941863de6cebb31da6e7(){
+    protected override void ExecuteCore(){
         // A null or empty target path stops the export before any slicing work is done.
         if (string.IsNullOrEmpty(GetSourcePath())){ throw new ArgumentNullException("No file name"); }
         BeginProgress();

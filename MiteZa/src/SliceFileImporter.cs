@@ -43,7 +43,7 @@ sealed class SliceFileImporter : ImporterBase
         this.justSep = justSep;
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         // The stream is disposed when ReadSlices returns or throws, so a truncated file leaves no
         // open handle.

@@ -94,7 +94,7 @@ internal sealed class SliceJob2 : StyledControl, IReportSession, IDisposable {
 		return previewBitmap;
 	}
 
-	protected override void __nc885941863de6cebb31da6e7() {
+	protected override void ExecuteCore() {
 		// A full collection before slicing frees memory from any earlier job.
 		GC.Collect();
 		StorageHelper.TryResetDirectory();

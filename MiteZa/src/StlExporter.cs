@@ -46,7 +46,7 @@ internal sealed class StlExporter : FileOperationBase
     /// Writes either one file per model and per linked copy into a folder, or everything into a
     /// single file, then reports completion through the result callback.
     /// </summary>
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         if (string.IsNullOrEmpty(GetSourcePath()))
         {

@@ -35,7 +35,7 @@ class StlImporter : ImporterBase
         allowScaleOnImport = false;
         autoPlaceSingle = false;
     }
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         if (String.IsNullOrEmpty(GetSourcePath()))
         {

@@ -28,7 +28,7 @@ internal sealed class StlcExporter : FileOperationBase {
 	/// <summary>
 	/// Fails before any work when no target path is set.
 	/// </summary>
-	protected override void __nc885941863de6cebb31da6e7() {
+	protected override void ExecuteCore() {
 		if (string.IsNullOrEmpty(GetSourcePath())) {
 			throw new ArgumentNullException(StringPool.GetString(313568711));
 		}

@@ -26,7 +26,7 @@ internal sealed class StlcImporter : ImporterBase
         this.mesh = a;
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         // The source path is required before the file is opened.
         if (string.IsNullOrEmpty(this.GetSourcePath()))

@@ -59,7 +59,7 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 		findShallowParts = generateShallowParts;
 	}
 
-	protected override void __nc885941863de6cebb31da6e7()
+	protected override void ExecuteCore()
 	{
 		AppBootstrap.GetConfigService().SendFile(ResourceStrings.GetText228(), AlertLevel.Trace, LogLevel.Diagnostics);
 		foreach (StlModel item in models)

@@ -291,7 +291,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
     /// stepCounter are reset at the end of each model. The result callback fires once, after all
     /// models, with the stopped flag. The running flag is cleared only after that callback.
     /// </summary>
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         if (System.Diagnostics.Debugger.IsAttached)
         {

@@ -49,7 +49,7 @@ internal sealed class SupportGenerationTask : StyledControl, IReportSession, IDi
 	/// Hollows each model, optionally reduces the inner mesh, merges it with the outer mesh and
 	/// collects one result per model. The stopped flag is checked between every stage.
 	/// </summary>
-	protected override void __nc885941863de6cebb31da6e7()
+	protected override void ExecuteCore()
 	{
 		Stopwatch watch = new Stopwatch();
 		watch.Start();

@@ -24,7 +24,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
 
     private static float wallGap = 0.1f;
 
-    protected override void __nc885941863de6cebb31da6e7 ()
+    protected override void ExecuteCore ()
     {
         System.Diagnostics.Stopwatch stopwatch;
         System.Collections.Generic.List<Triangle2> supports;

@@ -108,7 +108,7 @@ internal sealed class SvgExporter : FileOperationBase
         _CurrentLayer = layer;
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         // The export stops before progress starts if there is no target path.
         if (string.IsNullOrEmpty(GetSourcePath()))

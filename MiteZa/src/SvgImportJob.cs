@@ -30,7 +30,7 @@ internal sealed class SvgImportJob : ImporterBase {
 	private void SetSvgModel(SvgFileDisplay model) {
 		svgModel = model;
 	}
-	protected override void __nc885941863de6cebb31da6e7() {
+	protected override void ExecuteCore() {
 		ImportSvg(GetSourcePath());
 	}
 	private void ImportSvg(string path) {

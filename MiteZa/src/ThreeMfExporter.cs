@@ -23,7 +23,7 @@ internal sealed class ThreeMfExporter : FileOperationBase
     {
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         if (string.IsNullOrEmpty(this.GetSourcePath()))
         {

@@ -33,7 +33,7 @@ internal sealed class UpdateChecker : StyledControl, IReportSession, IDisposable
         urlString = newVal;
     }
 
-    protected override void __nc885941863de6cebb31da6e7()
+    protected override void ExecuteCore()
     {
         using WebClient client = new WebClient();
         try
