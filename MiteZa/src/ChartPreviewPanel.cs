@@ -26,8 +26,8 @@ internal sealed class ChartPreviewPanel : ControlPanelBase
         InitializeCharts(true);
         // A single full-width column, so the caption and toggle stack vertically.
         layout.AddColumns(new float[1] { 100f });
-        layout.__n0df8ebce75f2e9fae65329bb(new object[1] { caption });
-        layout.__n0df8ebce75f2e9fae65329bb(new object[1] { previewToggle });
+        layout.AddRow(new object[1] { caption });
+        layout.AddRow(new object[1] { previewToggle });
         secondarySeries.SetIsLocked(false);
         ((Document)baseControl).AddItems(new INamedObject[] { layout, chart });
     }

@@ -43,8 +43,6 @@ internal static class ControlExtensions
 
     public static void AddCells(this GridLayout grid, params object[] cells) => grid.AddRow(cells);
 
-    public static void __n0df8ebce75f2e9fae65329bb(this GridLayout grid, params object[] cells) => grid.AddRow(cells);
-
     public static void AddElement(this GridLayout grid, params object[] cells) => grid.AddRow(cells);
 
     public static List<INamedObject> __n777c873fd9d9ce1c7626ece1(this GridLayout grid) => grid.GetChildren();

@@ -48,11 +48,11 @@ internal sealed class SupportGeneratorPanel : ComponentBase
         _onlyNearModels = AppBootstrap.ControlFactory.__n8271098fc9a1388f2d77ffeb(StringPool.GetString(313610642), ResourceStrings.ResourceText317(), false, string.Empty);
 
         _grid.AddColumns(new float[] { 60f, 40f });
-        _grid.__n0df8ebce75f2e9fae65329bb(new object[] { ResourceStrings.ResourceString313703662() });
-        _grid.__n0df8ebce75f2e9fae65329bb(new object[] { ResourceStrings.LocalizedString099(), _height });
-        _grid.__n0df8ebce75f2e9fae65329bb(new object[] { ResourceStrings.ResourceText304(), _offset });
-        _grid.__n0df8ebce75f2e9fae65329bb(new object[] { ResourceStrings.GetString020(), _thickness });
-        _grid.__n0df8ebce75f2e9fae65329bb(new object[] { _onlyNearModels });
+        _grid.AddRow(new object[] { ResourceStrings.ResourceString313703662() });
+        _grid.AddRow(new object[] { ResourceStrings.LocalizedString099(), _height });
+        _grid.AddRow(new object[] { ResourceStrings.ResourceText304(), _offset });
+        _grid.AddRow(new object[] { ResourceStrings.GetString020(), _thickness });
+        _grid.AddRow(new object[] { _onlyNearModels });
 
         _panel.AddChild(_grid);
         source.AddItems(new INamedObject[] { _panel, layout });

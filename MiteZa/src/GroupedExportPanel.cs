@@ -23,20 +23,20 @@ internal sealed class GroupedExportPanel : ComponentBase
             50f,
             50f
         });
-        grid.__n0df8ebce75f2e9fae65329bb(new object[]
+        grid.AddRow(new object[]
         {
             ResourceStrings.ResourceString313701712()
         });
-        grid.__n0df8ebce75f2e9fae65329bb(new object[]
+        grid.AddRow(new object[]
         {
             splitOption
         });
-        grid.__n0df8ebce75f2e9fae65329bb(new object[]
+        grid.AddRow(new object[]
         {
             largestOnlyOption
         });
         infoBox.__n892a811dec57bf0b70236300();
-        grid.__n0df8ebce75f2e9fae65329bb(new object[]
+        grid.AddRow(new object[]
         {
             ResourceStrings.ResourceString305(),
             infoBox

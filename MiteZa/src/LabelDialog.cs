@@ -60,11 +60,11 @@ internal sealed class LabelDialog : ControlPanelBase
     {
       100f
     });
-    this.grid.__n0df8ebce75f2e9fae65329bb(new object[]
+    this.grid.AddRow(new object[]
     {
       caption
     });
-    this.grid.__n0df8ebce75f2e9fae65329bb(new object[]
+    this.grid.AddRow(new object[]
     {
       this.textBox
     });

@@ -209,7 +209,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
                 temp.__nc542bba40667ccb1447020c0(6f);
                 inputs.Add(temp);
             }
-            line_input_list.__n0df8ebce75f2e9fae65329bb(inputs.ToArray());
+            line_input_list.AddRow(inputs.ToArray());
         }
         // An empty string yields no pieces, so every cell keeps its default; this is how the clear
         // buttons reset the grid.
@@ -264,7 +264,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
                 IntEditor temp = AppBootstrap.ViewRegistry.CreateRangeItem(i.ToString() + StringPool.GetString(313758032) + ii.ToString(), 255, 0, 255, 1, StringPool.GetString(313760863), string.Empty);
                 inputs.Add(temp);
             }
-            pixel_input_list.__n0df8ebce75f2e9fae65329bb(inputs.ToArray());
+            pixel_input_list.AddRow(inputs.ToArray());
         }
         string[] l_points = points_mask.Split(new string[] { StringPool.GetString(313754504) }, StringSplitOptions.RemoveEmptyEntries);
         if (l_points.Length != 0)

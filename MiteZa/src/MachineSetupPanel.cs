@@ -95,29 +95,29 @@ internal sealed class MachineSetupPanel : ControlPanelBase
 		fileGrid.AddColumns(new float[2] { 80f, 20f });
 		// Each call adds one grid row whose cells follow the column widths declared just before
 		// it.
-		fileGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { fileNameField });
+		fileGrid.AddRow(new object[1] { fileNameField });
 		fileGroup.AddChild(fileGrid);
 		filterGrid.AddColumns(new float[2] { 80f, 20f });
 		filterTextBox.SetMultiline(true);
 		filterTextBox.SetOrder(150);
-		filterGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { filterTextBox });
+		filterGrid.AddRow(new object[1] { filterTextBox });
 		// The empty first cell places the file entry under the text box's row.
-		filterGrid.__n0df8ebce75f2e9fae65329bb(new object[2] { string.Empty, fileEntry });
+		filterGrid.AddRow(new object[2] { string.Empty, fileEntry });
 		filterGroup.AddChild(filterGrid);
 		imageGrid.AddColumns(new float[1] { 100f });
-		imageGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { ResourceStrings.LocalizedString223() });
-		imageGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { stripsView });
-		imageGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { ResourceStrings.ResourceString313697813() });
-		imageGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { filteredView });
-		imageGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { string.Empty });
+		imageGrid.AddRow(new object[1] { ResourceStrings.LocalizedString223() });
+		imageGrid.AddRow(new object[1] { stripsView });
+		imageGrid.AddRow(new object[1] { ResourceStrings.ResourceString313697813() });
+		imageGrid.AddRow(new object[1] { filteredView });
+		imageGrid.AddRow(new object[1] { string.Empty });
 		// Images take the left half and the chart the right half.
 		previewGrid.AddColumns(new float[2] { 50f, 50f });
-		previewGrid.__n0df8ebce75f2e9fae65329bb(new object[2] { imageGrid, chartView });
+		previewGrid.AddRow(new object[2] { imageGrid, chartView });
 		previewGroup.AddChild(previewGrid);
 		mainGrid.AddColumns(new float[1] { 100f });
-		mainGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { fileGroup });
-		mainGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { filterGroup });
-		mainGrid.__n0df8ebce75f2e9fae65329bb(new object[1] { previewGroup });
+		mainGrid.AddRow(new object[1] { fileGroup });
+		mainGrid.AddRow(new object[1] { filterGroup });
+		mainGrid.AddRow(new object[1] { previewGroup });
 		((Document)baseControl).AddItems(new INamedObject[2] { mainGrid, chart });
 	}
 

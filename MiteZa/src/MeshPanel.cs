@@ -52,22 +52,22 @@ internal sealed class MeshPanel : ComponentBase
         BuildThreeColumnLayout();
 
         mainLayout.AddColumns(new float[] { 50, 50 });
-        mainLayout.__n0df8ebce75f2e9fae65329bb(new object[] { ResourceStrings.ResourceString332() });
+        mainLayout.AddRow(new object[] { ResourceStrings.ResourceString332() });
         currentTarget.__n892a811dec57bf0b70236300();
-        mainLayout.__n0df8ebce75f2e9fae65329bb(new object[] { ResourceStrings.ResourceString313708502(), currentTarget });
+        mainLayout.AddRow(new object[] { ResourceStrings.ResourceString313708502(), currentTarget });
         currentInfo.__n892a811dec57bf0b70236300();
-        mainLayout.__n0df8ebce75f2e9fae65329bb(new object[] { ResourceStrings.ResourceString305(), currentInfo });
+        mainLayout.AddRow(new object[] { ResourceStrings.ResourceString305(), currentInfo });
         angleFlatTolerance.SetNote(ResourceStrings.ResourceText147());
-        mainLayout.__n0df8ebce75f2e9fae65329bb(new object[] { ResourceStrings.ResourceText146(), angleFlatTolerance });
+        mainLayout.AddRow(new object[] { ResourceStrings.ResourceText146(), angleFlatTolerance });
         maximumLoop.SetNote(ResourceStrings.LocalizedString264());
-        mainLayout.__n0df8ebce75f2e9fae65329bb(new object[] { ResourceStrings.LocalizedString263(), maximumLoop });
+        mainLayout.AddRow(new object[] { ResourceStrings.LocalizedString263(), maximumLoop });
 
         advancedLayout.AddColumns(new float[] { 50, 50 });
-        advancedLayout.__n0df8ebce75f2e9fae65329bb(new object[] { ResourceStrings.LocalizedString1722() });
-        advancedLayout.__n0df8ebce75f2e9fae65329bb(new object[] { changeBackgroundColor });
-        advancedLayout.__n0df8ebce75f2e9fae65329bb(new object[] { ResourceStrings.ResourceText290(), minSid });
+        advancedLayout.AddRow(new object[] { ResourceStrings.LocalizedString1722() });
+        advancedLayout.AddRow(new object[] { changeBackgroundColor });
+        advancedLayout.AddRow(new object[] { ResourceStrings.ResourceText290(), minSid });
         maxSidUpperBound.SetNote(ResourceStrings.LocalizedString264());
-        advancedLayout.__n0df8ebce75f2e9fae65329bb(new object[] { ResourceStrings.LocalizedString263(), maxSidUpperBound });
+        advancedLayout.AddRow(new object[] { ResourceStrings.LocalizedString263(), maxSidUpperBound });
 
         toolBoxView.AddChild(mainLayout);
         advancedLabel.AddChild(advancedLayout);

@@ -56,10 +56,10 @@ internal sealed class PageCache : ProgressDialogBase
         _chkFinishInfill = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313613091), ResourceStrings.GetString003(), false, string.Empty);
         // Two columns at 70 and 30, so labels take the wider share and inputs sit on the right.
         _gridLayout.AddColumns(new float[] { 70f, 30f });
-        _gridLayout.__n0df8ebce75f2e9fae65329bb(new object[] { _lblHeader });
-        _gridLayout.__n0df8ebce75f2e9fae65329bb(new object[] { _lblSurfDeviation, _numSurfDeviation });
-        _gridLayout.__n0df8ebce75f2e9fae65329bb(new object[] { _lblMinDeviation, _numMinDeviation });
-        _gridLayout.__n0df8ebce75f2e9fae65329bb(new object[] { _chkFinishInfill });
+        _gridLayout.AddRow(new object[] { _lblHeader });
+        _gridLayout.AddRow(new object[] { _lblSurfDeviation, _numSurfDeviation });
+        _gridLayout.AddRow(new object[] { _lblMinDeviation, _numMinDeviation });
+        _gridLayout.AddRow(new object[] { _chkFinishInfill });
         _guiGroup.AddChild(_gridLayout);
         source.AddItems(new INamedObject[] { _guiGroup, layout });
     }

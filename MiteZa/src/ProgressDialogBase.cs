@@ -37,8 +37,8 @@ abstract class ProgressDialogBase : ComponentBase
         if (addToLayout)
         {
             layout.AddColumns(new float[] { 30f, 40f, 30f });
-            layout.__n0df8ebce75f2e9fae65329bb(new object[] { primaryControl, progressIndicator, secondaryControl });
-            layout.__n0df8ebce75f2e9fae65329bb(new object[] { caption });
+            layout.AddRow(new object[] { primaryControl, progressIndicator, secondaryControl });
+            layout.AddRow(new object[] { caption });
         }
     }
 
