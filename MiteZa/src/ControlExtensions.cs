@@ -47,10 +47,6 @@ internal static class ControlExtensions
 
     public static List<INamedObject> __n777c873fd9d9ce1c7626ece1(this GridLayout grid) => grid.GetChildren();
 
-    public static void __nc542bba40667ccb1447020c0(this IntEditor editor, int value) => editor.SetValue(value);
-
-    public static void __nc542bba40667ccb1447020c0(this ProgressBar bar, int value) => bar.SetValue(value);
-
     public static int GetValue(this IValueControl control) => control.Value;
 
     public static string GetSelectedPath(this FileDialog dialog) => dialog.GetFileName();

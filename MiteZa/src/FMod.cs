@@ -60,9 +60,9 @@ internal sealed class SupportGeneratorPanel : ComponentBase
 
     protected override void OnLoaded()
     {
-        _height.__nc542bba40667ccb1447020c0(5f);
-        _thickness.__nc542bba40667ccb1447020c0(2f);
-        _offset.__nc542bba40667ccb1447020c0(2f);
+        _height.SetValue(5f);
+        _thickness.SetValue(2f);
+        _offset.SetValue(2f);
         _onlyNearModels.SetIsSelected(true);
     }
 

@@ -461,7 +461,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		caption.__n81839aeb06525317e4368d3e(true);
 		applyEntry.__n8675f6d22d43604343e168a7(true);
 		applyEntry.SetFileName(ResourceStrings.GetText234());
-		progressIndicator.__nc542bba40667ccb1447020c0(0);
+		progressIndicator.SetValue(0);
 		caption.__nb1373c6852ea7d915392f4ea(string.Empty);
 		AppBootstrap.GetMainForm()?.SetEditingEnabled(false);
 		baseLabel.__n8675f6d22d43604343e168a7(false);

@@ -643,7 +643,6 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     public float GetValue() => get_Value();
     public float FloatValue { get => get_Value(); set => set_Value(value); }
     public void SetValue(float value) => set_Value(value);
-    public void __nc542bba40667ccb1447020c0(float value) => set_Value(value);
     public void SetMinimum(float value) => set_Minimum(value);
     public void SetMaximum(float value) => set_Maximum(value);
     public void SetIncrement(float value) => set_Increment(value);

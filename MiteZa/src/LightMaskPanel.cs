@@ -49,8 +49,8 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
     {
         machine = m;
         BuildLayout();
-        line_mask_x_num.__nc542bba40667ccb1447020c0(m.LightMaskPointsX);
-        line_mask_y_num.__nc542bba40667ccb1447020c0(m.LightMaskPointsY);
+        line_mask_x_num.SetValue(m.LightMaskPointsX);
+        line_mask_y_num.SetValue(m.LightMaskPointsY);
         SetMmValues(m.LightMaskValuesMm);
         SetByteValues(m.LightMaskValuesBytes);
 
@@ -206,7 +206,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
             {
                 NumericInput temp = AppBootstrap.ViewRegistry.CreateBoxItem(i.ToString() + StringPool.GetString(313769127) + ii.ToString(), 6f, 0f, 100f, 1f, StringPool.GetString(313760863), string.Empty);
                 temp.SetDecimals(2);
-                temp.__nc542bba40667ccb1447020c0(6f);
+                temp.SetValue(6f);
                 inputs.Add(temp);
             }
             line_input_list.AddRow(inputs.ToArray());
@@ -220,7 +220,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
             {
                 if (line_input_list.__n777c873fd9d9ce1c7626ece1().Count > i)
                 {
-                    ((NumericInput)line_input_list.__n777c873fd9d9ce1c7626ece1()[i]).__nc542bba40667ccb1447020c0(float.Parse(l_points[i]));
+                    ((NumericInput)line_input_list.__n777c873fd9d9ce1c7626ece1()[i]).SetValue(float.Parse(l_points[i]));
                 }
             }
         }
@@ -273,7 +273,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
             {
                 if (pixel_input_list.__n777c873fd9d9ce1c7626ece1().Count > i)
                 {
-                    ((IntEditor)pixel_input_list.__n777c873fd9d9ce1c7626ece1()[i]).__nc542bba40667ccb1447020c0(int.Parse(l_points[i]));
+                    ((IntEditor)pixel_input_list.__n777c873fd9d9ce1c7626ece1()[i]).SetValue(int.Parse(l_points[i]));
                 }
             }
         }

@@ -10,7 +10,6 @@ public interface NumericInput : IVisualItem, INamedObject
     float GetValue();
     float FloatValue { get; set; }
     void SetValue(float value);
-    void __nc542bba40667ccb1447020c0(float value);
 
     float GetMinimum();
     void SetMinimum(float value);

@@ -62,7 +62,7 @@ abstract class ProgressDialogBase : ComponentBase
         secondaryControl.SetPreview(IconCache.GetIcon(typeof(CrossGuidePainter), default(int?)));
 
         secondaryControl.SetFileName(ResourceStrings.GetText234());
-        progressIndicator.__nc542bba40667ccb1447020c0(0);
+        progressIndicator.SetValue(0);
         caption.SetFileName(StringPool.GetString(313760837));
         primaryControl.SetIsVisible(false);
         AppBootstrap.GetMainForm()?.SetEditingEnabled(false);
@@ -83,7 +83,7 @@ abstract class ProgressDialogBase : ComponentBase
     {
         AppBootstrap.GetMainForm()?.SetEditingEnabled(true);
         progressIndicator.SetIsLocked(false);
-        progressIndicator.__nc542bba40667ccb1447020c0(0);
+        progressIndicator.SetValue(0);
         primaryControl.SetIsVisible(true);
         OnActiveChanged(true);
         caption.SetIsLocked(false);
@@ -153,7 +153,7 @@ abstract class ProgressDialogBase : ComponentBase
                 }
             }
 
-            progressIndicator.__nc542bba40667ccb1447020c0(MathUtil.Clamp(percent, 0, 100));
+            progressIndicator.SetValue(MathUtil.Clamp(percent, 0, 100));
 
             if (showElapsedTime)
             {

@@ -167,9 +167,9 @@ internal sealed class ScalePage : ComponentBase
 
 	private void OnLoadShrinkage(object sender, EventArgs e)
 	{
-		shrinkageXInput.__nc542bba40667ccb1447020c0(PrintSession.GetCurrentPrintProfile().ShrinkageScaleX);
-		shrinkageYInput.__nc542bba40667ccb1447020c0(PrintSession.GetCurrentPrintProfile().ShrinkageScaleY);
-		shrinkageZInput.__nc542bba40667ccb1447020c0(PrintSession.GetCurrentPrintProfile().ShrinkageScaleZ);
+		shrinkageXInput.SetValue(PrintSession.GetCurrentPrintProfile().ShrinkageScaleX);
+		shrinkageYInput.SetValue(PrintSession.GetCurrentPrintProfile().ShrinkageScaleY);
+		shrinkageZInput.SetValue(PrintSession.GetCurrentPrintProfile().ShrinkageScaleZ);
 		if (PrintSession.GetCurrentPrintProfile().ShrinkageScaleCorrection)
 		{
 			AppBootstrap.GetLogger().ShowNotice(ResourceStrings.LocalizedString0762());
@@ -203,9 +203,9 @@ internal sealed class ScalePage : ComponentBase
 		{
 			ApplyScale(scaleX, scaleY, scaleZ, false, false);
 		}
-		shrinkageXInput.__nc542bba40667ccb1447020c0(1f);
-		shrinkageYInput.__nc542bba40667ccb1447020c0(1f);
-		shrinkageZInput.__nc542bba40667ccb1447020c0(1f);
+		shrinkageXInput.SetValue(1f);
+		shrinkageYInput.SetValue(1f);
+		shrinkageZInput.SetValue(1f);
 	}
 
 	private void OnInchToMm(object sender, EventArgs e)
@@ -230,10 +230,10 @@ internal sealed class ScalePage : ComponentBase
 		case 0:
 			scaleTitle.SetIsVisible(false);
 			sizeTitle.SetIsVisible(false);
-			uniformScaleInput.__nc542bba40667ccb1447020c0(1f);
-			sizeXInput.__nc542bba40667ccb1447020c0(1f);
-			sizeYInput.__nc542bba40667ccb1447020c0(1f);
-			sizeZInput.__nc542bba40667ccb1447020c0(1f);
+			uniformScaleInput.SetValue(1f);
+			sizeXInput.SetValue(1f);
+			sizeYInput.SetValue(1f);
+			sizeZInput.SetValue(1f);
 			break;
 		case 1:
 		{
@@ -242,10 +242,10 @@ internal sealed class ScalePage : ComponentBase
 			fitTitle.SetIsVisible(true);
 			MiteZa.objects.StlModel model = PrintSession.GetModelsForView().First();
 			Vector32 transform = model.GetChildren().First().GetTransformMatrix();
-			uniformScaleInput.__nc542bba40667ccb1447020c0(transform.VectorX);
-			sizeXInput.__nc542bba40667ccb1447020c0(model.GetBoundingBox().Size().VectorX);
-			sizeYInput.__nc542bba40667ccb1447020c0(model.GetBoundingBox().Size().VectorY);
-			sizeZInput.__nc542bba40667ccb1447020c0(model.GetBoundingBox().Size().Amount);
+			uniformScaleInput.SetValue(transform.VectorX);
+			sizeXInput.SetValue(model.GetBoundingBox().Size().VectorX);
+			sizeYInput.SetValue(model.GetBoundingBox().Size().VectorY);
+			sizeZInput.SetValue(model.GetBoundingBox().Size().Amount);
 			break;
 		}
 		default:
@@ -270,18 +270,18 @@ internal sealed class ScalePage : ComponentBase
 			// shared X scale shown as the uniform scale; otherwise 1 is shown.
 			if (scalesX.Count + scalesY.Count + scalesZ.Count == 3)
 			{
-				uniformScaleInput.__nc542bba40667ccb1447020c0(scalesX[0]);
+				uniformScaleInput.SetValue(scalesX[0]);
 			}
 			else
 			{
-				uniformScaleInput.__nc542bba40667ccb1447020c0(1f);
+				uniformScaleInput.SetValue(1f);
 			}
 			// With several models the size inputs show the combined bounds, but the size title is
 			// hidden.
 			BoundingBox3 bounds = new BoundingBox3(models, false);
-			sizeXInput.__nc542bba40667ccb1447020c0(bounds.Size().VectorX);
-			sizeYInput.__nc542bba40667ccb1447020c0(bounds.Size().VectorY);
-			sizeZInput.__nc542bba40667ccb1447020c0(bounds.Size().Amount);
+			sizeXInput.SetValue(bounds.Size().VectorX);
+			sizeYInput.SetValue(bounds.Size().VectorY);
+			sizeZInput.SetValue(bounds.Size().Amount);
 			scaleTitle.SetIsVisible(true);
 			sizeTitle.SetIsVisible(false);
 			break;
