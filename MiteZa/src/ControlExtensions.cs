@@ -11,8 +11,6 @@ internal static class ControlExtensions
 {
     public static void SetEnabled(this INamedObject item, bool enabled) => item.SetIsVisible(enabled);
 
-    public static void __n8675f6d22d43604343e168a7(this INamedObject item, bool enabled) => item.SetIsVisible(enabled);
-
     public static void SetVisible(this INamedObject item, bool visible) => item.SetIsLocked(visible);
 
     public static void __n81839aeb06525317e4368d3e(this INamedObject item, bool visible) => item.SetIsLocked(visible);

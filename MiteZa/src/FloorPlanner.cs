@@ -253,9 +253,9 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 				// The clicked component is passed as the final argument. The secondary action
 				// passes -1 there instead.
 				PrintSession.SetActiveOverlay(new OrientationSearch(new ProgressCallback(ReportProgress), new CompletionCallback(OnSearchFinished), (SearchMode)searchModeInput.Value, model, vertices, spacingInput.GetValue(), baseComponent, componentIds, componentCount, component));
-				baseLabel.__n8675f6d22d43604343e168a7(false);
-				resultEntry.__n8675f6d22d43604343e168a7(false);
-				applyEntry.__n8675f6d22d43604343e168a7(false);
+				baseLabel.SetEnabled(false);
+				resultEntry.SetEnabled(false);
+				applyEntry.SetEnabled(false);
 				ShowRunningState();
 				// From here on the overlay is non-null, so further clicks and linked edits are
 				// ignored until it is cleared.
@@ -382,9 +382,9 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 			}
 			AppBootstrap.GetConfigService().SendFile(ResourceStrings.ResourceString112(), AlertLevel.Info, LogLevel.Status);
 			PrintSession.SetActiveOverlay(new OrientationSearch(new ProgressCallback(ReportProgress), new CompletionCallback(OnSearchFinished), (SearchMode)searchModeInput.Value, model, vertices, spacingInput.GetValue(), baseComponent, componentIds, componentCount, -1));
-			baseLabel.__n8675f6d22d43604343e168a7(false);
-			resultEntry.__n8675f6d22d43604343e168a7(false);
-			applyEntry.__n8675f6d22d43604343e168a7(false);
+			baseLabel.SetEnabled(false);
+			resultEntry.SetEnabled(false);
+			applyEntry.SetEnabled(false);
 			ShowRunningState();
 			PrintSession.GetActiveOverlay().SetActive(false);
 		}
@@ -443,7 +443,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		{
 			PrintSession.GetActiveOverlay()?.Open2();
 			applyEntry.SetFileName(ResourceStrings.GetText236());
-			applyEntry.__n8675f6d22d43604343e168a7(false);
+			applyEntry.SetEnabled(false);
 			caption.__nb1373c6852ea7d915392f4ea(string.Empty);
 			return;
 		}
@@ -459,14 +459,14 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		PrintSession.SetActiveOverlay(new ApplyTransformTask(new ProgressCallback(ReportProgress), new CompletionCallback(OnApplyFinished), model, ActiveFloor, cells, previewToggle.GetValue()));
 		progressIndicator.__n81839aeb06525317e4368d3e(true);
 		caption.__n81839aeb06525317e4368d3e(true);
-		applyEntry.__n8675f6d22d43604343e168a7(true);
+		applyEntry.SetEnabled(true);
 		applyEntry.SetFileName(ResourceStrings.GetText234());
 		progressIndicator.SetValue(0);
 		caption.__nb1373c6852ea7d915392f4ea(string.Empty);
 		AppBootstrap.GetMainForm()?.SetEditingEnabled(false);
-		baseLabel.__n8675f6d22d43604343e168a7(false);
-		resultEntry.__n8675f6d22d43604343e168a7(false);
-		cellsLabel.__n8675f6d22d43604343e168a7(false);
+		baseLabel.SetEnabled(false);
+		resultEntry.SetEnabled(false);
+		cellsLabel.SetEnabled(false);
 		PrintSession.GetActiveOverlay().SetActive(false);
 	}
 
@@ -483,7 +483,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 				PrintSession.ActiveDocument.RecordAction(group, false);
 			}
 			MessageBus.GetInstance().Publish(new ToggleOptions());
-			applyEntry.__n8675f6d22d43604343e168a7(true);
+			applyEntry.SetEnabled(true);
 			applyEntry.SetFileName(ResourceStrings.GetText321());
 			progressIndicator.__n81839aeb06525317e4368d3e(false);
 			caption.__n81839aeb06525317e4368d3e(false);
@@ -537,12 +537,12 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		{
 			AppBootstrap.GetMainForm().Canvas.AddAnnotation(baseBounds);
 			baseText.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313611788) + ResourceStrings.LocalizedString0372() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
-			baseLabel.__n8675f6d22d43604343e168a7(true);
+			baseLabel.SetEnabled(true);
 		}
 		else
 		{
 			baseText.__nb1373c6852ea7d915392f4ea(ResourceStrings.GetText269());
-			baseLabel.__n8675f6d22d43604343e168a7(false);
+			baseLabel.SetEnabled(false);
 		}
 		RefreshOptions();
 		// One cell uses a different label string from several cells. Zero cells shows the default
@@ -559,7 +559,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		{
 			cellsText.__nb1373c6852ea7d915392f4ea(cells.Count.ToString() + StringPool.GetString(313760837) + ResourceStrings.LocalizedString0392());
 		}
-		cellsLabel.__n8675f6d22d43604343e168a7(cells.Count > 0);
+		cellsLabel.SetEnabled(cells.Count > 0);
 		foreach (GridAccumulator cell in cells)
 		{
 			// These are the twelve box edges. Corners 0 to 3 form one face and 4 to 7 the opposite
@@ -580,7 +580,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		if (!HasPinnedFloor())
 		{
 			floorText.__nb1373c6852ea7d915392f4ea(ResourceStrings.ResourceString313703911());
-			applyEntry.__n8675f6d22d43604343e168a7(false);
+			applyEntry.SetEnabled(false);
 		}
 		else
 		{
@@ -596,11 +596,11 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 						floor.CopySelection(ref cell.mode, previewToggle.GetValue(), AppBootstrap.GetMainForm().Canvas.previewVisuals, AppBootstrap.GetMainForm().Canvas.previewTexts, AppBootstrap.GetMainForm().Canvas.previewElements);
 					}
 				}
-				applyEntry.__n8675f6d22d43604343e168a7(true);
+				applyEntry.SetEnabled(true);
 			}
 			else
 			{
-				applyEntry.__n8675f6d22d43604343e168a7(false);
+				applyEntry.SetEnabled(false);
 			}
 		}
 		isLoaded = false;

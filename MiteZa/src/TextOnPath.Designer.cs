@@ -199,15 +199,15 @@ internal sealed class SelectionTool2 : ComponentBase
         if (!PrintSession.IsCustomToolActive()) return;
         isLoaded = true;
         AppBootstrap.GetMainForm().Canvas.ClearTransient(true);
-        secondaryControl.__n8675f6d22d43604343e168a7(false);
+        secondaryControl.SetEnabled(false);
         TextShapeSettings settings = CreateSettings(false);
         if (settings != null) {
             FoldableMesh preview = ToolbarCommands.Text.BuildTextShape(settings);
             AppBootstrap.GetMainForm().Canvas.AddBillboard(preview, null, SKColors.LightGray, 1f);
 
-            secondaryControl.__n8675f6d22d43604343e168a7(true);
+            secondaryControl.SetEnabled(true);
         }
-        placeEntry.__n8675f6d22d43604343e168a7(model != null);
+        placeEntry.SetEnabled(model != null);
         isLoaded = false;
 
         MessageBus.GetInstance().Publish(new ToggleOptions());
@@ -216,7 +216,7 @@ internal sealed class SelectionTool2 : ComponentBase
     protected override void OnActiveChanged(bool active) {
         base.OnActiveChanged(active);
 
-        titleLabel.__n8675f6d22d43604343e168a7(active);
+        titleLabel.SetEnabled(active);
     }
 
     public override void Dispose() {
@@ -427,6 +427,6 @@ internal sealed class PathTool : ComponentBase
     protected override void OnActiveChanged(bool active) {
         base.OnActiveChanged(active);
 
-        titleLabel.__n8675f6d22d43604343e168a7(active);
+        titleLabel.SetEnabled(active);
     }
 }
