@@ -13,8 +13,6 @@ internal static class ControlExtensions
 
     public static void SetVisible(this INamedObject item, bool visible) => item.SetIsLocked(visible);
 
-    public static void __n81839aeb06525317e4368d3e(this INamedObject item, bool visible) => item.SetIsLocked(visible);
-
     public static void SetEnabled(this Document view, bool enabled) => view.Enabled = enabled;
 
     public static string GetText(this StatusLabel label) => label.Caption;

@@ -457,8 +457,8 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 			return;
 		}
 		PrintSession.SetActiveOverlay(new ApplyTransformTask(new ProgressCallback(ReportProgress), new CompletionCallback(OnApplyFinished), model, ActiveFloor, cells, previewToggle.GetValue()));
-		progressIndicator.__n81839aeb06525317e4368d3e(true);
-		caption.__n81839aeb06525317e4368d3e(true);
+		progressIndicator.SetVisible(true);
+		caption.SetVisible(true);
 		applyEntry.SetEnabled(true);
 		applyEntry.SetFileName(ResourceStrings.GetText234());
 		progressIndicator.SetValue(0);
@@ -485,8 +485,8 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 			MessageBus.GetInstance().Publish(new ToggleOptions());
 			applyEntry.SetEnabled(true);
 			applyEntry.SetFileName(ResourceStrings.GetText321());
-			progressIndicator.__n81839aeb06525317e4368d3e(false);
-			caption.__n81839aeb06525317e4368d3e(false);
+			progressIndicator.SetVisible(false);
+			caption.SetVisible(false);
 			// The reset drops the model, the cells and the floor, so the next click starts a fresh
 			// selection.
 			ResetState();

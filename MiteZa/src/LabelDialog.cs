@@ -68,7 +68,7 @@ internal sealed class LabelDialog : ControlPanelBase
     {
       this.textBox
     });
-    this.secondarySeries.__n81839aeb06525317e4368d3e(false);
+    this.secondarySeries.SetVisible(false);
     ((Document)this.baseControl).AddItems(new INamedObject[]
     {
       this.grid,
