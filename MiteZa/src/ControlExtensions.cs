@@ -23,8 +23,6 @@ internal static class ControlExtensions
 
     public static void SetFileName(this StatusLabel label, string text) => label.Caption = text;
 
-    public static void __nb1373c6852ea7d915392f4ea(this StatusLabel label, string text) => label.Caption = text;
-
     public static void SetBold(this StatusLabel label, bool bold) => label.Bold = bold;
 
     public static void SetAlertLevel(this StatusLabel label, AlertLevel level) => label.ApplyStyle(level);

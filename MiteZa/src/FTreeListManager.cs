@@ -536,7 +536,6 @@ public interface TextBox2 : IVisualItem, INamedObject {
     string GetFileName();
     void SetFileName(string text);
     string __n1664f8e7f9cdd2306dbd39dc();
-    void __nb1373c6852ea7d915392f4ea(string text);
 }
 
 /// <summary>

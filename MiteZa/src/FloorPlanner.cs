@@ -444,7 +444,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 			PrintSession.GetActiveOverlay()?.Open2();
 			applyEntry.SetFileName(ResourceStrings.GetText236());
 			applyEntry.SetEnabled(false);
-			caption.__nb1373c6852ea7d915392f4ea(string.Empty);
+			caption.SetText(string.Empty);
 			return;
 		}
 		if (model == null || baseComponent == -1)
@@ -462,7 +462,7 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		applyEntry.SetEnabled(true);
 		applyEntry.SetFileName(ResourceStrings.GetText234());
 		progressIndicator.SetValue(0);
-		caption.__nb1373c6852ea7d915392f4ea(string.Empty);
+		caption.SetText(string.Empty);
 		AppBootstrap.GetMainForm()?.SetEditingEnabled(false);
 		baseLabel.SetEnabled(false);
 		resultEntry.SetEnabled(false);
@@ -536,12 +536,12 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		if (baseComponent != -1)
 		{
 			AppBootstrap.GetMainForm().Canvas.AddAnnotation(baseBounds);
-			baseText.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313611788) + ResourceStrings.LocalizedString0372() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
+			baseText.SetText(StringPool.GetString(313611788) + ResourceStrings.LocalizedString0372() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
 			baseLabel.SetEnabled(true);
 		}
 		else
 		{
-			baseText.__nb1373c6852ea7d915392f4ea(ResourceStrings.GetText269());
+			baseText.SetText(ResourceStrings.GetText269());
 			baseLabel.SetEnabled(false);
 		}
 		RefreshOptions();
@@ -549,15 +549,15 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		// text.
 		if (cells.Count == 1)
 		{
-			cellsText.__nb1373c6852ea7d915392f4ea(cells.Count.ToString() + StringPool.GetString(313760837) + ResourceStrings.LocalizedString0372());
+			cellsText.SetText(cells.Count.ToString() + StringPool.GetString(313760837) + ResourceStrings.LocalizedString0372());
 		}
 		else if (cells.Count == 0)
 		{
-			cellsText.__nb1373c6852ea7d915392f4ea(ResourceStrings.ResourceString313706961());
+			cellsText.SetText(ResourceStrings.ResourceString313706961());
 		}
 		else
 		{
-			cellsText.__nb1373c6852ea7d915392f4ea(cells.Count.ToString() + StringPool.GetString(313760837) + ResourceStrings.LocalizedString0392());
+			cellsText.SetText(cells.Count.ToString() + StringPool.GetString(313760837) + ResourceStrings.LocalizedString0392());
 		}
 		cellsLabel.SetEnabled(cells.Count > 0);
 		foreach (GridAccumulator cell in cells)
@@ -579,12 +579,12 @@ internal sealed class FloorPlanner : ProgressDialogBase {
 		}
 		if (!HasPinnedFloor())
 		{
-			floorText.__nb1373c6852ea7d915392f4ea(ResourceStrings.ResourceString313703911());
+			floorText.SetText(ResourceStrings.ResourceString313703911());
 			applyEntry.SetEnabled(false);
 		}
 		else
 		{
-			floorText.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313611788) + ResourceStrings.LocalizedString2372() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
+			floorText.SetText(StringPool.GetString(313611788) + ResourceStrings.LocalizedString2372() + StringPool.GetString(313760837) + ResourceStrings.ResourceString313708541());
 			if (cells.Count > 0)
 			{
 				// Each cell's mode is passed by reference into the floor preview, once per cell.

@@ -288,7 +288,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         PrintSession.IsSnapEnabled = true;
         // The page always starts with no image. OnSecondaryChanged refuses to run until a file or
         // library image sets imagePath.
-        this.imagePathTextBox.__nb1373c6852ea7d915392f4ea(string.Empty);
+        this.imagePathTextBox.SetText(string.Empty);
         this.imagePath = string.Empty;
     }
 
@@ -437,7 +437,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
             if (bytes != null)
             {
                 SkiaSharp.SKBitmap bitmap = SkiaSharp.SKBitmap.Decode(bytes);
-                this.imagePathTextBox.__nb1373c6852ea7d915392f4ea(media.Title);
+                this.imagePathTextBox.SetText(media.Title);
                 imagePath = media.GetOriginalFilePath();
                 this.SetImage(bitmap);
             }
@@ -448,7 +448,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
     {
         SkiaSharp.SKBitmap bitmap = SkiaSharp.SKBitmap.Decode(path);
         this.SetImage(bitmap);
-        this.imagePathTextBox.__nb1373c6852ea7d915392f4ea(path);
+        this.imagePathTextBox.SetText(path);
         imagePath = path;
     }
 

@@ -21,7 +21,7 @@ internal sealed class LabelDialog : ControlPanelBase
   {
     this.BuildLayout(caption);
     // The initial text is set after the layout is built.
-    this.textBox.__nb1373c6852ea7d915392f4ea(text);
+    this.textBox.SetText(text);
   }
 
   public string GetLabel()

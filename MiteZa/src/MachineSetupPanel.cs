@@ -207,7 +207,7 @@ internal sealed class MachineSetupPanel : ControlPanelBase
 			if (PartTreeDialog.IsOpen)
 			{
 				owner.fileNameField.__ne23b2d2ded34498bd562af31(dialog.GetOutputPath());
-				owner.filterTextBox.__nb1373c6852ea7d915392f4ea(owner.calibration.ExportLookupTable(owner.fileNameField.__nb7481454037ae848560625cd()));
+				owner.filterTextBox.SetText(owner.calibration.ExportLookupTable(owner.fileNameField.__nb7481454037ae848560625cd()));
 				owner.ApplyFilter();
 			}
 		}

@@ -187,9 +187,9 @@ internal sealed class ScalePage : ComponentBase
 
 	private void UpdateShrinkageLabels()
 	{
-		shrinkageXLabel.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313759784) + shrinkageXInput.GetValue().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
-		shrinkageYLabel.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313759784) + shrinkageYInput.GetValue().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
-		shrinkageZLabel.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313759784) + shrinkageZInput.GetValue().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
+		shrinkageXLabel.SetText(StringPool.GetString(313759784) + shrinkageXInput.GetValue().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
+		shrinkageYLabel.SetText(StringPool.GetString(313759784) + shrinkageYInput.GetValue().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
+		shrinkageZLabel.SetText(StringPool.GetString(313759784) + shrinkageZInput.GetValue().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
 	}
 
 	private void OnApplyShrinkage(object sender, EventArgs e)
@@ -287,7 +287,7 @@ internal sealed class ScalePage : ComponentBase
 			break;
 		}
 		}
-		uniformScaleLabel.__nb1373c6852ea7d915392f4ea(StringPool.GetString(313759784) + uniformScaleInput.GetValue().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
+		uniformScaleLabel.SetText(StringPool.GetString(313759784) + uniformScaleInput.GetValue().ToString(StringPool.GetString(313764334)) + StringPool.GetString(313762152));
 		isLoaded = false;
 	}
 

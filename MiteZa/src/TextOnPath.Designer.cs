@@ -138,7 +138,7 @@ internal sealed class SelectionTool2 : ComponentBase
         }
 
         if (useNameCheck.GetValue() && textBox.__n1664f8e7f9cdd2306dbd39dc() != model.Name) {
-            textBox.__nb1373c6852ea7d915392f4ea(model.Name.Replace(StringPool.GetString(313769306), string.Empty));
+            textBox.SetText(model.Name.Replace(StringPool.GetString(313769306), string.Empty));
         }
 
         List<PickablePanel> anchors = AppBootstrap.GetMainForm().Canvas.items.Items;
@@ -253,7 +253,7 @@ internal sealed class PathTool : ComponentBase
         PrintSession.ViewFlag9 = true;
         PrintSession.ViewFlag2 = true;
 
-        nameBox.__nb1373c6852ea7d915392f4ea(String.Empty);
+        nameBox.SetText(String.Empty);
 
         MessageBus.GetInstance().Subscribe<SupportSegmentData>(new Action<SupportSegmentData>(OnSegmentPicked), GetInstanceId());
         MessageBus.GetInstance().Subscribe<CommitEvent>(new Action<CommitEvent>(OnCommit), GetInstanceId());
@@ -324,7 +324,7 @@ internal sealed class PathTool : ComponentBase
 
         processedModels.Clear();
         model = null;
-        nameBox.__nb1373c6852ea7d915392f4ea(String.Empty);
+        nameBox.SetText(String.Empty);
         ToolbarCommands.DeselectAll.RaiseChanged();
 
         MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
@@ -348,7 +348,7 @@ internal sealed class PathTool : ComponentBase
         if (selected == null) return;
 
         model = selected;
-        nameBox.__nb1373c6852ea7d915392f4ea(selected.Name);
+        nameBox.SetText(selected.Name);
 
         SelectionHelper.ShowBusy();
         ConnectedMesh mesh = (ConnectedMesh)selected.GetChildren().First();
