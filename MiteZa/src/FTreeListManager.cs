@@ -535,7 +535,6 @@ public interface TextBox2 : IVisualItem, INamedObject {
     string GetTitle();
     string GetFileName();
     void SetFileName(string text);
-    string __n1664f8e7f9cdd2306dbd39dc();
 }
 
 /// <summary>

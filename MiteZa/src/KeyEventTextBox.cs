@@ -120,7 +120,6 @@ public sealed class KeyEventTextBox : System.Windows.Forms.TextBox, TextBox2, IV
     public void SetTitle(string text) => Text = text;
     public string GetFileName() => Text;
     public void SetFileName(string text) => Text = text;
-    public string __n1664f8e7f9cdd2306dbd39dc() => Text;
     public bool IsEnabled() => Enabled;
     public void SetEnabled(bool value) => Enabled = value;
     public void SetReadOnly(bool value) => ReadOnly = value;

@@ -83,7 +83,7 @@ internal sealed class LabelDialog : ControlPanelBase
     // and GetChecked false.
     dialog.SetChecked(true);
     // The text is read at the moment of the event, so later edits are not picked up.
-    dialog.SetLabel(textBox.__n1664f8e7f9cdd2306dbd39dc());
+    dialog.SetLabel(textBox.GetText());
   }
 
   /// <summary>

@@ -142,7 +142,7 @@ internal sealed class MachineSetupPanel : ControlPanelBase
 	/// </summary>
 	private void ApplyFilter()
 	{
-		if (calibration.TryParseFilter(filterTextBox.__n1664f8e7f9cdd2306dbd39dc()))
+		if (calibration.TryParseFilter(filterTextBox.GetText()))
 		{
 			calibration.filterActive = true;
 			stripsView.__n1ad43d016742898ccf18805c(calibration.RenderGrayscaleStrips(stripsView.GetWidth(), stripsView.GetHeight()));
@@ -188,7 +188,7 @@ internal sealed class MachineSetupPanel : ControlPanelBase
 
 	public string FilePath()
 	{
-		return filterTextBox.__n1664f8e7f9cdd2306dbd39dc();
+		return filterTextBox.GetText();
 	}
 
 	private sealed class PickerContext

@@ -112,7 +112,7 @@ internal sealed class SelectionTool2 : ComponentBase
         if (!autoPlace && AppBootstrap.GetMainForm().Canvas.items.Items.Count != 2)
             return;
 
-        if (textBox.__n1664f8e7f9cdd2306dbd39dc().Length == 0)
+        if (textBox.GetText().Length == 0)
             return;
 
         if (model == null)
@@ -137,7 +137,7 @@ internal sealed class SelectionTool2 : ComponentBase
             AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();
         }
 
-        if (useNameCheck.GetValue() && textBox.__n1664f8e7f9cdd2306dbd39dc() != model.Name) {
+        if (useNameCheck.GetValue() && textBox.GetText() != model.Name) {
             textBox.SetText(model.Name.Replace(StringPool.GetString(313769306), string.Empty));
         }
 
@@ -159,7 +159,7 @@ internal sealed class SelectionTool2 : ComponentBase
 
     private TextShapeSettings CreateSettings(bool autoPlace) {
         if (model == null) return null;
-        if (textBox.__n1664f8e7f9cdd2306dbd39dc().Length == 0) return null;
+        if (textBox.GetText().Length == 0) return null;
         if (!autoPlace && AppBootstrap.GetMainForm().Canvas.items.Items.Count != 2)
             return null;
 
@@ -184,7 +184,7 @@ internal sealed class SelectionTool2 : ComponentBase
             Height = heightInput.GetValue(),
             Spacing = spacingInput.GetValue(),
             Mirror = mirrorCheck.GetValue(),
-            Text = textBox.__n1664f8e7f9cdd2306dbd39dc(),
+            Text = textBox.GetText(),
             Point2 = firstPoint,
             Normal1 = firstNormal,
             Normal2 = secondNormal,
