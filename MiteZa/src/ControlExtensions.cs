@@ -39,8 +39,6 @@ internal static class ControlExtensions
 
     public static void AddElement(this GridLayout grid, params object[] cells) => grid.AddRow(cells);
 
-    public static List<INamedObject> __n777c873fd9d9ce1c7626ece1(this GridLayout grid) => grid.GetChildren();
-
     public static int GetValue(this IValueControl control) => control.Value;
 
     public static string GetSelectedPath(this FileDialog dialog) => dialog.GetFileName();

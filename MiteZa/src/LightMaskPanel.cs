@@ -171,7 +171,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
     public string GetMmValuesText()
     {
         string mask = string.Empty;
-        foreach (INamedObject node in line_input_list.__n777c873fd9d9ce1c7626ece1())
+        foreach (INamedObject node in line_input_list.GetChildren())
         {
             mask = mask + ((NumericInput)node).GetValue().ToString(StringPool.GetString(313640000)) + StringPool.GetString(313754504);
         }
@@ -218,9 +218,9 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
         {
             for (int i = 0; i < l_points.Length; i++)
             {
-                if (line_input_list.__n777c873fd9d9ce1c7626ece1().Count > i)
+                if (line_input_list.GetChildren().Count > i)
                 {
-                    ((NumericInput)line_input_list.__n777c873fd9d9ce1c7626ece1()[i]).SetValue(float.Parse(l_points[i]));
+                    ((NumericInput)line_input_list.GetChildren()[i]).SetValue(float.Parse(l_points[i]));
                 }
             }
         }
@@ -231,7 +231,7 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
     public string GetByteValuesText()
     {
         string mask = string.Empty;
-        foreach (INamedObject node in pixel_input_list.__n777c873fd9d9ce1c7626ece1())
+        foreach (INamedObject node in pixel_input_list.GetChildren())
         {
             mask = mask + ((IntEditor)node).GetValue().ToString() + StringPool.GetString(313754504);
         }
@@ -271,9 +271,9 @@ internal sealed partial class LightMaskPanel : ControlPanelBase
         {
             for (int i = 0; i < l_points.Length; i++)
             {
-                if (pixel_input_list.__n777c873fd9d9ce1c7626ece1().Count > i)
+                if (pixel_input_list.GetChildren().Count > i)
                 {
-                    ((IntEditor)pixel_input_list.__n777c873fd9d9ce1c7626ece1()[i]).SetValue(int.Parse(l_points[i]));
+                    ((IntEditor)pixel_input_list.GetChildren()[i]).SetValue(int.Parse(l_points[i]));
                 }
             }
         }
