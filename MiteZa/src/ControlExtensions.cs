@@ -43,10 +43,6 @@ internal static class ControlExtensions
 
     public static string GetSelectedPath(this FileDialog dialog) => dialog.GetFileName();
 
-    public static string __nb7481454037ae848560625cd(this ExportSink sink) => sink.GetName4();
-
-    public static void __ne23b2d2ded34498bd562af31(this ExportSink sink, string text) => sink.SetName4(text);
-
     /// <summary>
     /// A panel is shown as a dialog through its Update.
     /// </summary>

@@ -183,7 +183,7 @@ internal sealed class MachineSetupPanel : ControlPanelBase
 
 	public string FileName()
 	{
-		return fileNameField.__nb7481454037ae848560625cd();
+		return fileNameField.GetName4();
 	}
 
 	public string FilePath()
@@ -201,13 +201,13 @@ internal sealed class MachineSetupPanel : ControlPanelBase
 		{
 			// Choosing a file replaces the filter text with that file's exported lookup table and
 			// reapplies it, so the text box reflects the file contents.
-			PartTreeDialog dialog = new PartTreeDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313635669), true), ResourceStrings.ResourceText255() + StringPool.GetString(313760837) + ResourceStrings.LocalizedString032(), owner.fileNameField.__nb7481454037ae848560625cd(), types, null);
+			PartTreeDialog dialog = new PartTreeDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313635669), true), ResourceStrings.ResourceText255() + StringPool.GetString(313760837) + ResourceStrings.LocalizedString032(), owner.fileNameField.GetName4(), types, null);
 			dialog.__n052786cc4e11f40ad12774f3();
 			// Checks a static flag on the dialog type, not a result from this instance.
 			if (PartTreeDialog.IsOpen)
 			{
-				owner.fileNameField.__ne23b2d2ded34498bd562af31(dialog.GetOutputPath());
-				owner.filterTextBox.SetText(owner.calibration.ExportLookupTable(owner.fileNameField.__nb7481454037ae848560625cd()));
+				owner.fileNameField.SetName4(dialog.GetOutputPath());
+				owner.filterTextBox.SetText(owner.calibration.ExportLookupTable(owner.fileNameField.GetName4()));
 				owner.ApplyFilter();
 			}
 		}
