@@ -358,7 +358,6 @@ public class LicenceAndHelpTests
         public void SetDefaultFileName(string p) { }
         public int GetFilterIndex() => 0;
         public void SetFilterIndex(int index) { }
-        public bool __n052786cc4e11f40ad12774f3() => true;
         public string GetTitle() => string.Empty;
         public void SetTitle(string title) { }
         public void SetFilter(System.Collections.Generic.List<TypeKey> keys, bool showAll) { }

@@ -43,11 +43,6 @@ internal static class ControlExtensions
 
     public static string GetSelectedPath(this FileDialog dialog) => dialog.GetFileName();
 
-    /// <summary>
-    /// A panel is shown as a dialog through its Update.
-    /// </summary>
-    public static void __n052786cc4e11f40ad12774f3(this ControlPanelBase panel) => panel.Update();
-
     public static T GetSelectedValue<T>(this EnumSelector<T> selector) where T : Enum => selector.GetValue();
 
     public static T GetSelected<T>(this EnumSelector<T> selector) where T : Enum => selector.GetValue();

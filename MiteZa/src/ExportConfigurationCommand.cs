@@ -31,7 +31,7 @@ internal sealed class ExportConfigurationCommand : DocumentBase
 		using (DialogBase dialog = AppBootstrap.Dialogs2.__nb55d19ce6a5eee9ff74b3e3b())
 		{
 			dialog.__n3835b360d604027d2f7399c1(new List<TypeKey> { new TypeKey("Xml file", "*.xml") }, false);
-			if (dialog.__n052786cc4e11f40ad12774f3())
+			if (dialog.ShowDialog())
 			{
 				// The chosen file path is carried in LicensePath.
 				var setting = new LicensePathSetting();

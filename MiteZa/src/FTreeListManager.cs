@@ -221,7 +221,6 @@ public interface DialogBase : IDisposable {
     int GetFilterIndex();
     void SetFilterIndex(int index);
     bool ShowDialog();
-    bool __n052786cc4e11f40ad12774f3();
     string GetTitle();
     void SetTitle(string title);
     void SetFilter(List<TypeKey> keys, bool showAll);

@@ -44,6 +44,6 @@ internal sealed class HttpUploadTool : DocumentBase
         string httpUploadUrl = PrintSession.GetCurrentMachine().HttpUploadUrl;
         // Called from the menu with a null path, which passes to the upload view model as is.
         string buildfile = path;
-        new FileUploadViewModel(form, window, httpUploadUrl, buildfile).__n052786cc4e11f40ad12774f3();
+        new FileUploadViewModel(form, window, httpUploadUrl, buildfile).Update();
     }
 }

@@ -428,7 +428,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
     private void OnLibraryClicked(object sender, System.EventArgs e)
     {
         ItemBrowser browser = new ItemBrowser(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313594145), true), ListState.Images, ResourceStrings.ResourceString140(), false);
-        browser.__n052786cc4e11f40ad12774f3();
+        browser.Update();
         if (browser.SelectedItems.Count > 0)
         {
             CachedMedia media = browser.SelectedItems[0];

@@ -202,7 +202,7 @@ internal sealed class MachineSetupPanel : ControlPanelBase
 			// Choosing a file replaces the filter text with that file's exported lookup table and
 			// reapplies it, so the text box reflects the file contents.
 			PartTreeDialog dialog = new PartTreeDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313635669), true), ResourceStrings.ResourceText255() + StringPool.GetString(313760837) + ResourceStrings.LocalizedString032(), owner.fileNameField.GetName4(), types, null);
-			dialog.__n052786cc4e11f40ad12774f3();
+			dialog.Update();
 			// Checks a static flag on the dialog type, not a result from this instance.
 			if (PartTreeDialog.IsOpen)
 			{

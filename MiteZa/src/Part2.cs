@@ -515,7 +515,7 @@ internal sealed class ExportJobPlugin : DocumentBase
                 // Offers only the file types whose normalized name equals the exporter's extension
                 // with the separator string removed.
                 dialog.__n3835b360d604027d2f7399c1(UiTheme.acyr.Where(type => type.GetNormalizedName() == exporter.FileExtension.Replace(StringPool.GetString(313757245), string.Empty)).ToList(), false);
-                if (!dialog.__n052786cc4e11f40ad12774f3())
+                if (!dialog.ShowDialog())
                     return;
 
                 job.FilePath = dialog.__n1e274ca642c2cd069095ad8c();
@@ -526,7 +526,7 @@ internal sealed class ExportJobPlugin : DocumentBase
             using (var dialog = AppBootstrap.ResourceProvider.GetLogger())
             {
                 dialog.__n3835b360d604027d2f7399c1(UiTheme.acyr.Where(type => type.GetNormalizedName() == job.ZipExtension).ToList(), false);
-                if (!dialog.__n052786cc4e11f40ad12774f3())
+                if (!dialog.ShowDialog())
                     return;
 
                 // The chosen path is stored without its zip extension.

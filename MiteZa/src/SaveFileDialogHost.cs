@@ -84,7 +84,6 @@ internal sealed class SaveFileDialogHost : DialogBase, IDisposable
     public void SetDefaultFileName(string path) => FileName = path;
     public int GetFilterIndex() => FilterIndex;
     public void SetFilterIndex(int index) => FilterIndex = index;
-    public bool __n052786cc4e11f40ad12774f3() => ShowDialog();
     public string GetTitle() => Title;
     public void SetTitle(string title) => Title = title;
     public void SetFileTypes(List<TypeKey> keys, bool showAll) => SetFilter(keys, showAll);
