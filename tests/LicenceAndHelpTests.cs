@@ -353,7 +353,6 @@ public class LicenceAndHelpTests
         public bool ShowDialog() => true;
         public string GetSelectedPath() => path;
         public string GetFileName() => path;
-        public string __n1e274ca642c2cd069095ad8c() => path;
         public void SetFileName(string p) { }
         public void SetDefaultFileName(string p) { }
         public int GetFilterIndex() => 0;
@@ -362,7 +361,6 @@ public class LicenceAndHelpTests
         public void SetTitle(string title) { }
         public void SetFilter(System.Collections.Generic.List<TypeKey> keys, bool showAll) { }
         public void SetFileTypes(System.Collections.Generic.List<TypeKey> keys, bool showAll) { }
-        public void __n3835b360d604027d2f7399c1(System.Collections.Generic.List<TypeKey> keys, bool showAll) { }
         public void SetFilter(string p, string name) { }
         public bool HasKnownExtension() => true;
         public string GetFileExtension() => Path.GetExtension(path);

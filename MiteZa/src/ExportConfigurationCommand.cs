@@ -30,12 +30,12 @@ internal sealed class ExportConfigurationCommand : DocumentBase
 	{
 		using (DialogBase dialog = AppBootstrap.Dialogs2.__nb55d19ce6a5eee9ff74b3e3b())
 		{
-			dialog.__n3835b360d604027d2f7399c1(new List<TypeKey> { new TypeKey("Xml file", "*.xml") }, false);
+			dialog.SetFilter(new List<TypeKey> { new TypeKey("Xml file", "*.xml") }, false);
 			if (dialog.ShowDialog())
 			{
 				// The chosen file path is carried in LicensePath.
 				var setting = new LicensePathSetting();
-				setting.LicensePath = dialog.__n1e274ca642c2cd069095ad8c();
+				setting.LicensePath = dialog.GetFileName();
 				ExportToFile(setting);
 			}
 		}

@@ -215,7 +215,6 @@ internal struct LookupEntry {
 public interface DialogBase : IDisposable {
     string GetFileName();
     string GetSelectedPath();
-    string __n1e274ca642c2cd069095ad8c();
     void SetFileName(string path);
     void SetDefaultFileName(string path);
     int GetFilterIndex();
@@ -225,7 +224,6 @@ public interface DialogBase : IDisposable {
     void SetTitle(string title);
     void SetFilter(List<TypeKey> keys, bool showAll);
     void SetFileTypes(List<TypeKey> keys, bool showAll);
-    void __n3835b360d604027d2f7399c1(List<TypeKey> keys, bool showAll);
     void SetFilter(string path, string name);
     bool HasKnownExtension();
     string GetFileExtension();

@@ -514,23 +514,23 @@ internal sealed class ExportJobPlugin : DocumentBase
             {
                 // Offers only the file types whose normalized name equals the exporter's extension
                 // with the separator string removed.
-                dialog.__n3835b360d604027d2f7399c1(UiTheme.acyr.Where(type => type.GetNormalizedName() == exporter.FileExtension.Replace(StringPool.GetString(313757245), string.Empty)).ToList(), false);
+                dialog.SetFilter(UiTheme.acyr.Where(type => type.GetNormalizedName() == exporter.FileExtension.Replace(StringPool.GetString(313757245), string.Empty)).ToList(), false);
                 if (!dialog.ShowDialog())
                     return;
 
-                job.FilePath = dialog.__n1e274ca642c2cd069095ad8c();
+                job.FilePath = dialog.GetFileName();
             }
         }
         else if (job.Zipped)
         {
             using (var dialog = AppBootstrap.ResourceProvider.GetLogger())
             {
-                dialog.__n3835b360d604027d2f7399c1(UiTheme.acyr.Where(type => type.GetNormalizedName() == job.ZipExtension).ToList(), false);
+                dialog.SetFilter(UiTheme.acyr.Where(type => type.GetNormalizedName() == job.ZipExtension).ToList(), false);
                 if (!dialog.ShowDialog())
                     return;
 
                 // The chosen path is stored without its zip extension.
-                job.FilePath = dialog.__n1e274ca642c2cd069095ad8c().Replace(StringPool.GetString(313757245) + job.ZipExtension, string.Empty);
+                job.FilePath = dialog.GetFileName().Replace(StringPool.GetString(313757245) + job.ZipExtension, string.Empty);
             }
         }
         else

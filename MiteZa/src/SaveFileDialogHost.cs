@@ -79,7 +79,6 @@ internal sealed class SaveFileDialogHost : DialogBase, IDisposable
 
     public string GetFileName() => FileName;
     public string GetSelectedPath() => FileName;
-    public string __n1e274ca642c2cd069095ad8c() => FileName;
     public void SetFileName(string path) => FileName = path;
     public void SetDefaultFileName(string path) => FileName = path;
     public int GetFilterIndex() => FilterIndex;
@@ -87,7 +86,6 @@ internal sealed class SaveFileDialogHost : DialogBase, IDisposable
     public string GetTitle() => Title;
     public void SetTitle(string title) => Title = title;
     public void SetFileTypes(List<TypeKey> keys, bool showAll) => SetFilter(keys, showAll);
-    public void __n3835b360d604027d2f7399c1(List<TypeKey> keys, bool showAll) => SetFilter(keys, showAll);
 
     public string GetSuggestedName()
     {
