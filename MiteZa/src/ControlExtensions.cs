@@ -49,12 +49,6 @@ internal static class ControlExtensions
 
     public static T GetSelectedEnum<T>(this EnumSelector<T> selector) where T : Enum => selector.GetValue();
 
-    // An item list's edit click (the button while the list is editable) and its cancel click (the
-    // status icon while it is read-only).
-    public static void __na397917aecd286debaee8d67<T>(this IItemList<T> list, EventHandler handler) => list.AddItemsChanged(handler);
-
-    public static void __nc67f358c1feaf39d5f88f91e<T>(this IItemList<T> list, EventHandler handler) => list.AddSelectionMade(handler);
-
     public static void AddSelectedValueChanged<T>(this EnumSelector<T> selector, EventHandler handler) where T : Enum => selector.AddSelectionListener(handler);
 
     /// <summary>

@@ -343,7 +343,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
     protected override void OnInitialized()
     {
         base.OnInitialized();
-        this.faceSelectionList.__na397917aecd286debaee8d67((object sender, System.EventArgs e) =>
+        this.faceSelectionList.AddItemsChanged((object sender, System.EventArgs e) =>
         {
             // The second callback runs when painting is applied. It copies the painted faces into
             // the list and, if any exist, takes the filter box from the model of the first face.
@@ -387,7 +387,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
             this.RefreshPanel();
         });
         this.faceSelectionList.AddValidated(OnSelectionValidated);
-        this.faceSelectionList.__nc67f358c1feaf39d5f88f91e(OnSelectionCancelled);
+        this.faceSelectionList.AddCanceled(OnSelectionCancelled);
         this.faceSelectionList.AddClosed((object sender, System.EventArgs e) =>
         {
             AppBootstrap.GetMainForm().Canvas.ClearSelectionOutline();
