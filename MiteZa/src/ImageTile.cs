@@ -96,7 +96,7 @@ internal sealed class ImageTile: LayoutElement
 		{
 			isSelected = c;
 			// The host is null until the tile is placed in a grid, hence the null check.
-			host?.__nceda31838964c005168a7fb1();
+			host?.MarkDirty();
 		};
 		actions.OnEnabled = delegate(bool c)
 		{
@@ -259,7 +259,7 @@ internal sealed class ImageTile: LayoutElement
 		// The greyscale copy is rebuilt on every Create, so an icon change also refreshes the
 		// disabled look.
 		m_currentTextureRedError = SkiaHelpers.ToGrayscale(m_currentTexture);
-		__nceda31838964c005168a7fb1();
+		MarkDirty();
 		// Forces the hovered label to be rebuilt on the next combo render.
 		m_needInit = true;
 	}

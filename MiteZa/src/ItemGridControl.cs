@@ -56,7 +56,7 @@ internal sealed class ItemGridControl : LayoutElement
 	{
 		if (enable != Autoflow)
 		{
-			__nceda31838964c005168a7fb1();
+			MarkDirty();
 		}
 		foreach (ImageTile value in items)
 		{
@@ -113,7 +113,7 @@ internal sealed class ItemGridControl : LayoutElement
 		Width = items.Count * cellSize + 2f * ScaledMargin();
 		Height = cellSize;
 		Arrange();
-		__nceda31838964c005168a7fb1();
+		MarkDirty();
 	}
 
 	public void CollapseExpanded()
@@ -316,7 +316,7 @@ internal sealed class ItemGridControl : LayoutElement
 		{
 			IsLocked = inside;
 			result = true;
-			__nceda31838964c005168a7fb1();
+			MarkDirty();
 			Container.SetHoverState((HoverState)(IsLocked ? 2 : 1));
 		}
 		if (column != hoverColumn || row != hoverRow)
@@ -324,7 +324,7 @@ internal sealed class ItemGridControl : LayoutElement
 			result = true;
 			hoverColumn = column;
 			hoverRow = row;
-			__nceda31838964c005168a7fb1();
+			MarkDirty();
 		}
 		return result;
 	}
@@ -407,6 +407,6 @@ internal sealed class ItemGridControl : LayoutElement
 			}
 		}
 		Relayout();
-		__nceda31838964c005168a7fb1();
+		MarkDirty();
 	}
 }

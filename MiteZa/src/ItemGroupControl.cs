@@ -40,7 +40,7 @@ internal sealed class ItemGroupControl : LayoutElement
         bool flag = value != Autoflow;
         if (flag)
         {
-            __nceda31838964c005168a7fb1();
+            MarkDirty();
         }
 
         foreach (ToggleButton item in items)
@@ -76,7 +76,7 @@ internal sealed class ItemGroupControl : LayoutElement
                     Width += spacing;
                 }
 
-                items[i].__nceda31838964c005168a7fb1();
+                items[i].MarkDirty();
                 num += items[i].Width + spacing;
             }
 
@@ -93,7 +93,7 @@ internal sealed class ItemGroupControl : LayoutElement
             }
 
             Arrange();
-            __nceda31838964c005168a7fb1();
+            MarkDirty();
         }
     }
 
@@ -301,6 +301,6 @@ internal sealed class ItemGroupControl : LayoutElement
     public override void OnAttached()
     {
         LayoutItems();
-        __nceda31838964c005168a7fb1();
+        MarkDirty();
     }
 }

@@ -85,7 +85,7 @@ internal abstract class LayoutElement : IResettable
         // Only a real change marks the element for refresh.
         if (value != Autoflow)
         {
-            __nceda31838964c005168a7fb1();
+            MarkDirty();
         }
         Autoflow = value;
     }
@@ -230,11 +230,11 @@ internal abstract class LayoutElement : IResettable
         }
     }
 
-    public virtual void __nceda31838964c005168a7fb1()
+    public virtual void MarkDirty()
     {
         NeedsRefresh = true;
     }
-    public void Invalidate() => __nceda31838964c005168a7fb1();
+    public void Invalidate() => MarkDirty();
 
     /// <summary>
     /// Liefert einen spezifischen Namen für ein Item.

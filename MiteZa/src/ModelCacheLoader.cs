@@ -510,7 +510,7 @@ internal sealed class ArrowButton : LayoutElement
         this.clickHandler = a;
         this.SetMargin(0f);
         this.RecalculateSize();
-        this.__nceda31838964c005168a7fb1();
+        this.MarkDirty();
     }
 
     public void RecalculateSize()
@@ -643,7 +643,7 @@ internal sealed class ArrowButton : LayoutElement
             this.IsLocked = hit;
             result = true;
             this.img = SkiaHelpers.OffsetChannels(this.img, this.IsLocked ? 15 : -15);
-            this.__nceda31838964c005168a7fb1();
+            this.MarkDirty();
             this.Container.SetHoverState(this.IsLocked ? HoverState.Hover : HoverState.Normal);
         }
         return result;
@@ -682,6 +682,6 @@ internal sealed class ArrowButton : LayoutElement
     public override void OnAttached()
     {
         this.RecalculateSize();
-        this.__nceda31838964c005168a7fb1();
+        this.MarkDirty();
     }
 }

@@ -51,7 +51,7 @@ internal sealed class PagedSlider : LayoutElement
         UpdateLayout();
         // All four dirty flags are set, so the first Refresh builds every texture before anything
         // is drawn.
-        __nceda31838964c005168a7fb1();
+        MarkDirty();
         // This subscription is removed again in Apply. Both calls build the delegate from
         // OnLayersChanged on this same instance.
         MessageBus.GetInstance().Subscribe<LayersChangedEvent>(new Action<LayersChangedEvent>(OnLayersChanged), default(Guid));
@@ -187,7 +187,7 @@ internal sealed class PagedSlider : LayoutElement
         return result;
     }
 
-    public override void __nceda31838964c005168a7fb1()
+    public override void MarkDirty()
     {
         this.labelsDirty = true;
         this.handlesDirty = true;

@@ -17,7 +17,7 @@ internal sealed class TextLabel : LayoutElement
 		img = background;
 		Foreground = foreground;
 		UpdateSize();
-		__nceda31838964c005168a7fb1();
+		MarkDirty();
 	}
 
 	public TextLabel(string text, SceneView view, AlertLevel level, Anchor anchor)
@@ -28,7 +28,7 @@ internal sealed class TextLabel : LayoutElement
 		img = UiTheme.GetModeColor(level);
 		Foreground = SKColors.White;
 		UpdateSize();
-		__nceda31838964c005168a7fb1();
+		MarkDirty();
 	}
 
 	private void UpdateSize()
@@ -165,6 +165,6 @@ internal sealed class TextLabel : LayoutElement
 	public override void OnAttached()
 	{
 		UpdateSize();
-		__nceda31838964c005168a7fb1();
+		MarkDirty();
 	}
 }

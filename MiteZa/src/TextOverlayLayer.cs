@@ -16,7 +16,7 @@ internal sealed class TextOverlayLayer : LayoutElement
         Foreground = foreground;
         Joinable = false;
         UpdateScale();
-        __nceda31838964c005168a7fb1();
+        MarkDirty();
         // Any change of display state or machine state rebuilds the overlay text.
         MessageBus.GetInstance().Subscribe<DisplayFlagState>(OnDisplayFlagChanged);
         MessageBus.GetInstance().Subscribe<OverlayStateChangedMessage>(OnStateChanged);
@@ -68,7 +68,7 @@ internal sealed class TextOverlayLayer : LayoutElement
         templateRenderer.AddSource(PrintSession.Geometry);
         templateRenderer.RenderTemplate(template);
         text = templateRenderer.GetOutput();
-        __nceda31838964c005168a7fb1();
+        MarkDirty();
     }
 
     private string GetDefaultTemplate()
@@ -168,7 +168,7 @@ internal sealed class TextOverlayLayer : LayoutElement
     public override void OnAttached()
     {
         UpdateScale();
-        __nceda31838964c005168a7fb1();
+        MarkDirty();
     }
 
     /// <summary>
