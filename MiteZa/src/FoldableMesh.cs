@@ -1648,7 +1648,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         // The vertex array object id is kept in elementBufferId. Apply therefore releases that id
         // as a vertex array, not as a buffer.
         gl.GlGenVertexArrays(1, out elementBufferId);
-        gl.__nbbe8ad0cd5659b36e683aea2(elementBufferId);
+        gl.GlBindVertexArray(elementBufferId);
         vertexBufferId = gl.__n72bdf62166efe73381eada8f();
         normalBufferId = gl.__n72bdf62166efe73381eada8f();
         gl.GlBindBuffer(BufferTarget.ArrayBuffer, vertexBufferId);
@@ -1661,7 +1661,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         gl.GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(normals.Length * Vector32.SizeInBytes), normals, BufferUsage.StaticDraw);
         gl.GlEnableVertexAttribArray(1);
         gl.GlVertexAttribPointer(1, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
-        gl.__nbbe8ad0cd5659b36e683aea2(0);
+        gl.GlBindVertexArray(0);
         gl.GlBindBuffer(BufferTarget.ArrayBuffer, 0);
     }
 
@@ -1768,11 +1768,11 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         {
             ResetState();
         }
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(elementBufferId);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(elementBufferId);
         // Vertices are drawn unindexed, three per face, which matches the per-corner layout that
         // UploadFlatBuffers writes.
         AppBootstrap.GetDeviceService().GlDrawArrays(PrimitiveType.Triangles, 0, drawCount * 3);
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(0);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(0);
     }
 
     public virtual Category2 CreateRenderHandle()

@@ -3,8 +3,6 @@
 /// </summary>
 internal static class GlApiExtensions
 {
-    public static void __nbbe8ad0cd5659b36e683aea2(this GlApi gl, int vertexArray) => gl.GlBindVertexArray(vertexArray);
-
     public static void BindVertexBuffer(this GlApi gl, int vertexArray) => gl.GlBindVertexArray(vertexArray);
 
     public static void BindBuffer(this GlApi gl, int vertexArray) => gl.GlBindVertexArray(vertexArray);
@@ -28,8 +26,6 @@ internal static class GlApiExtensions
 
     public static void __nb438d3791bb8bafb90d865bc(this GlApi gl, float lineWidth) => gl.GlLineWidth(lineWidth);
 
-    public static void __nf6e8020621577860b630ba86(this GlApi gl, BufferTarget target, int buffer) => gl.GlBindBuffer(target, buffer);
-
     public static void __nee44a52208df9ee9208d93ea(this GlApi gl, PrimitiveType mode, int first, int count) => gl.GlDrawArrays(mode, first, count);
 
     public static void DrawArrays(this GlApi gl, PrimitiveType mode, int first, int count) => gl.GlDrawArrays(mode, first, count);
@@ -37,8 +33,6 @@ internal static class GlApiExtensions
     public static int __n72bdf62166efe73381eada8f(this GlApi gl) => gl.GlGenBuffer();
 
     public static void __na1783b3cc2364258cfccdce9(this GlApi gl, int buffer) => gl.GlDeleteBuffer(buffer);
-
-    public static void __n4ce5409feee0cca01b665b20(this GlApi gl, FramebufferTarget target, int framebuffer) => gl.GlBindFramebuffer(target, framebuffer);
 
     public static void __nfc3a61e7b52675a3c921a46e(this GlApi gl, int index) => gl.GlEnableVertexAttribArray(index);
 

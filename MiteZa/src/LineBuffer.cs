@@ -22,17 +22,17 @@ internal sealed class LineBuffer : RenderItem
         }
 
         AppBootstrap.GetDeviceService().GlGenVertexArrays(1, out LayoutHandle);
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(LayoutHandle);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(LayoutHandle);
         BoundsHandle = AppBootstrap.GetDeviceService().__n72bdf62166efe73381eada8f();
-        AppBootstrap.GetDeviceService().__nf6e8020621577860b630ba86(BufferTarget.ArrayBuffer, BoundsHandle);
+        AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
         // Byte size is vertex count times Vector32.SizeInBytes, the same value used
         // as the stride below, so the two must stay in step.
         AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new System.IntPtr(this.vertices.Length * Vector32.SizeInBytes), this.vertices, BufferUsage.StaticDraw);
         // Slot 0 reads three Float components per vertex, starting at offset 0.
         AppBootstrap.GetDeviceService().__nca3eea2e884ac5286fd5162b(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().__nfc3a61e7b52675a3c921a46e(0);
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(0);
-        AppBootstrap.GetDeviceService().__nf6e8020621577860b630ba86(BufferTarget.ArrayBuffer, 0);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(0);
+        AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
     }
 
     protected override void UpdateBuffers()
@@ -49,11 +49,11 @@ internal sealed class LineBuffer : RenderItem
 
         ChartViewport viewport = ServiceLocator.GetPrinterManager();
         viewport.UpdateViewport(matrix, color, scale);
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(this.LayoutHandle);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(this.LayoutHandle);
         // Draws ItemCount points from index 0; after replacing vertices, ResetState must run again
         // so the uploaded data matches this count.
         AppBootstrap.GetDeviceService().__nee44a52208df9ee9208d93ea(PrimitiveType.Points, 0, this.ItemCount);
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(0);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(0);
         // Pairs with the UpdateViewport call above and runs after the draw.
         ServiceLocator.GetPrinterManager().ResetProgram();
     }
@@ -67,9 +67,9 @@ internal sealed class LineBuffer : RenderItem
 
         PickSupportTool picker = ServiceLocator.GetPreviewManager();
         picker.UpdateSelection(matrix, OverlayMode.Highlight, selectionId, false);
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(this.LayoutHandle);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(this.LayoutHandle);
         AppBootstrap.GetDeviceService().__nee44a52208df9ee9208d93ea(PrimitiveType.Points, 0, this.ItemCount);
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(0);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(0);
         ServiceLocator.GetPreviewManager().ResetProgram();
     }
 

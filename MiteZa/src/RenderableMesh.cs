@@ -100,7 +100,7 @@ internal abstract class RenderableMesh : IResettable
         NormalBuffer = new VertexBuffer<Vector32>(Normals);
         NormalBuffer.ResetState();
         AppBootstrap.GetDeviceService().GlGenVertexArrays(1, out BufferId);
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(BufferId);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(BufferId);
         VertexBuffer.Bind();
         AppBootstrap.GetDeviceService().__nca3eea2e884ac5286fd5162b(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().__nfc3a61e7b52675a3c921a46e(0);
@@ -109,8 +109,8 @@ internal abstract class RenderableMesh : IResettable
         AppBootstrap.GetDeviceService().__nfc3a61e7b52675a3c921a46e(1);
         // Both bindings are cleared at the end so later setup cannot change this mesh's state by
         // accident.
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(0);
-        AppBootstrap.GetDeviceService().__nf6e8020621577860b630ba86(BufferTarget.ArrayBuffer, 0);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(0);
+        AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
         NeedsRebuild = false;
     }
 

@@ -93,10 +93,10 @@ internal sealed class SphereMesh : RenderableMesh
             ResetState();
         }
         ServiceLocator.GetUndoManager().ExecuteExposureStep(position, size, SkiaHelpers.ToHsla(color), 0u);
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(BufferId);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(BufferId);
         AppBootstrap.GetDeviceService().__nee44a52208df9ee9208d93ea(PrimitiveType.Triangles, 0, GetVertexCount());
         // Unbinds the buffer again so later draws do not inherit it.
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(0);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(0);
         ServiceLocator.GetSlicerManager().ResetProgram();
     }
 
@@ -107,9 +107,9 @@ internal sealed class SphereMesh : RenderableMesh
             ResetState();
         }
         ServiceLocator.GetUndoManager().ExecuteExposureStep(position, size, SkiaHelpers.ToHsla(color), flags);
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(BufferId);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(BufferId);
         AppBootstrap.GetDeviceService().__nee44a52208df9ee9208d93ea(PrimitiveType.Triangles, 0, GetVertexCount());
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(0);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(0);
         ServiceLocator.GetSlicerManager().ResetProgram();
     }
 

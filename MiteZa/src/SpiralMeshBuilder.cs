@@ -106,10 +106,10 @@ internal sealed class SpiralMeshBuilder : RenderableMesh {
             this.ResetState();
             }
         ServiceLocator.GetInputManager().RecordPoints(start, v1, end, v2, SkiaHelpers.ToHsla(color), flags);
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(this.BufferId);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(this.BufferId);
         AppBootstrap.GetDeviceService().__nee44a52208df9ee9208d93ea(PrimitiveType.Triangles, 0, this.GetVertexCount());
         // Unbinding afterwards keeps later draws from using this buffer by accident.
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(0);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(0);
         ServiceLocator.GetInputManager().ResetProgram();
         }
 

@@ -138,7 +138,7 @@ internal sealed class SupportVolumeRenderer : IDisposable
         Height = height;
         pixelBuffer = new float[Width * Height * 4];
         AppBootstrap.GetDeviceService().GlGenFramebuffers(1, out framebuffer);
-        AppBootstrap.GetDeviceService().__n4ce5409feee0cca01b665b20(FramebufferTarget.Framebuffer, framebuffer);
+        AppBootstrap.GetDeviceService().GlBindFramebuffer(FramebufferTarget.Framebuffer, framebuffer);
         AppBootstrap.GetDeviceService().GlGenRenderbuffers(1, out colorRenderbuffer);
         AppBootstrap.GetDeviceService().GlBindRenderbuffer(RenderbufferTarget.Renderbuffer, colorRenderbuffer);
         // A 16-bit float color target lets summed depths exceed 1 without clamping to 8-bit range.
@@ -159,7 +159,7 @@ internal sealed class SupportVolumeRenderer : IDisposable
             SecondaryCachePath = framebufferStatus;
         }
         AppBootstrap.GetDeviceService().GlBindRenderbuffer(RenderbufferTarget.Renderbuffer, 0);
-        AppBootstrap.GetDeviceService().__n4ce5409feee0cca01b665b20(FramebufferTarget.Framebuffer, previousFramebuffer);
+        AppBootstrap.GetDeviceService().GlBindFramebuffer(FramebufferTarget.Framebuffer, previousFramebuffer);
         // Any GL error or incomplete framebuffer keeps IsInitialized false and is logged instead.
         if (!HasCachePaths())
         {
@@ -188,7 +188,7 @@ internal sealed class SupportVolumeRenderer : IDisposable
         int previousFramebuffer = AppBootstrap.GetDeviceService().GlGetInteger(GlParameter.FramebufferBinding);
         int[] viewport = new int[4];
         AppBootstrap.GetDeviceService().GlGetIntegers(GlParameter.Viewport, viewport);
-        AppBootstrap.GetDeviceService().__n4ce5409feee0cca01b665b20(FramebufferTarget.Framebuffer, framebuffer);
+        AppBootstrap.GetDeviceService().GlBindFramebuffer(FramebufferTarget.Framebuffer, framebuffer);
         // Viewport is set to the buffer size so one pixel maps to one cell of pixelSize by
         // pixelSize.
         AppBootstrap.GetDeviceService().GlViewport(0, 0, Width, Height);
@@ -262,7 +262,7 @@ internal sealed class SupportVolumeRenderer : IDisposable
         AppBootstrap.GetDeviceService().GlEnable(GlCapability.CullFace);
         ServiceLocator.GetDialogManager().__n3d68ee5811b04489ed97f368();
         PrintSession.RestoreTransforms();
-        AppBootstrap.GetDeviceService().__n4ce5409feee0cca01b665b20(FramebufferTarget.Framebuffer, previousFramebuffer);
+        AppBootstrap.GetDeviceService().GlBindFramebuffer(FramebufferTarget.Framebuffer, previousFramebuffer);
         AppBootstrap.GetDeviceService().GlViewport(viewport[0], viewport[1], viewport[2], viewport[3]);
         // Multisampling is turned back on only when the anti-aliasing setting asks for it.
         if (PrintSession.GetAppSettings().AntiAliasingInterface != MiteZa.fsettings.AntiAliasing.off)

@@ -30,13 +30,13 @@ internal sealed class VertexBuffer<T0> : IResettable where T0 : struct
         if (bufferHandle != -1) Apply();
 
         bufferHandle = AppBootstrap.GetDeviceService().__n72bdf62166efe73381eada8f();
-        AppBootstrap.GetDeviceService().__nf6e8020621577860b630ba86(BufferTarget.ArrayBuffer, bufferHandle);
+        AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, bufferHandle);
         // Size in bytes is element count times marshalled size, e.g. 300 elements of 12 bytes
         // upload 3600 bytes.
         AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, new System.IntPtr(data.Length * ElementSize), data, BufferUsage.StaticDraw);
         // The target is unbound afterwards so later buffer calls cannot write into this buffer by
         // accident.
-        AppBootstrap.GetDeviceService().__nf6e8020621577860b630ba86(BufferTarget.ArrayBuffer, 0);
+        AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
         NeedsUpload = false;
     }
 
@@ -44,7 +44,7 @@ internal sealed class VertexBuffer<T0> : IResettable where T0 : struct
     {
         // Uploads lazily, so the first Bind creates the buffer.
         if (NeedsUpload) ResetState();
-        AppBootstrap.GetDeviceService().__nf6e8020621577860b630ba86(BufferTarget.ArrayBuffer, bufferHandle);
+        AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, bufferHandle);
     }
 
     public void MarkDirty()

@@ -121,13 +121,13 @@ internal sealed class VertexBuffer2 : RenderItem
     public override void ResetState()
     {
         AppBootstrap.GetDeviceService().GlGenVertexArrays(1, out this.LayoutHandle);
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(this.LayoutHandle);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(this.LayoutHandle);
         this.BoundsHandle = AppBootstrap.GetDeviceService().__n72bdf62166efe73381eada8f();
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, this.BoundsHandle);
         AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(this.lineVertexData.Length * Vector32.SizeInBytes), this.lineVertexData, BufferUsage.StreamDraw);
         AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(0);
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(0);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(0);
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
     }
 
@@ -152,10 +152,10 @@ internal sealed class VertexBuffer2 : RenderItem
         }
         ChartViewport viewport = ServiceLocator.GetPrinterManager();
         viewport.UpdateViewport(mesh, matrix, lineWidth);
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(this.LayoutHandle);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(this.LayoutHandle);
         // Only the first ItemCount points are drawn; the rest of the buffer is ignored.
         AppBootstrap.GetDeviceService().GlDrawArrays(PrimitiveType.Points, 0, this.ItemCount);
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(0);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(0);
         ServiceLocator.GetPrinterManager().ResetProgram();
     }
 
@@ -163,9 +163,9 @@ internal sealed class VertexBuffer2 : RenderItem
     {
         PickSupportTool picker = ServiceLocator.GetPreviewManager();
         picker.UpdateSelection(this.Mode, OverlayMode.Highlight, this);
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(this.LayoutHandle);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(this.LayoutHandle);
         AppBootstrap.GetDeviceService().GlDrawArrays(PrimitiveType.Points, 0, this.ItemCount);
-        AppBootstrap.GetDeviceService().__nbbe8ad0cd5659b36e683aea2(0);
+        AppBootstrap.GetDeviceService().GlBindVertexArray(0);
         ServiceLocator.GetPreviewManager().ResetProgram();
     }
 
