@@ -1649,8 +1649,8 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         // as a vertex array, not as a buffer.
         gl.GlGenVertexArrays(1, out elementBufferId);
         gl.GlBindVertexArray(elementBufferId);
-        vertexBufferId = gl.__n72bdf62166efe73381eada8f();
-        normalBufferId = gl.__n72bdf62166efe73381eada8f();
+        vertexBufferId = gl.GlGenBuffer();
+        normalBufferId = gl.GlGenBuffer();
         gl.GlBindBuffer(BufferTarget.ArrayBuffer, vertexBufferId);
         gl.GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(positions.Length * Vector32.SizeInBytes), positions, BufferUsage.StaticDraw);
         gl.GlEnableVertexAttribArray(0);

@@ -30,14 +30,6 @@ internal static class GlApiExtensions
 
     public static void DrawArrays(this GlApi gl, PrimitiveType mode, int first, int count) => gl.GlDrawArrays(mode, first, count);
 
-    public static int __n72bdf62166efe73381eada8f(this GlApi gl) => gl.GlGenBuffer();
-
-    public static void __na1783b3cc2364258cfccdce9(this GlApi gl, int buffer) => gl.GlDeleteBuffer(buffer);
-
-    public static void __nfc3a61e7b52675a3c921a46e(this GlApi gl, int index) => gl.GlEnableVertexAttribArray(index);
-
-    public static void __nca3eea2e884ac5286fd5162b(this GlApi gl, int index, int size, AttribType type, bool normalized, int stride, int offset) => gl.GlVertexAttribPointer(index, size, type, normalized, stride, offset);
-
     public static void __n50d548ef607577540e08dead(this GlApi gl, float red, float green, float blue, float alpha) => gl.GlClearColor(red, green, blue, alpha);
 
     public static void ReadPixels<T>(this GlApi gl, int x, int y, int width, int height, PixelFormat format, PixelType type, T[] pixels) where T : struct => gl.GlReadPixels(x, y, width, height, format, type, pixels);

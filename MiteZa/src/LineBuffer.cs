@@ -23,14 +23,14 @@ internal sealed class LineBuffer : RenderItem
 
         AppBootstrap.GetDeviceService().GlGenVertexArrays(1, out LayoutHandle);
         AppBootstrap.GetDeviceService().GlBindVertexArray(LayoutHandle);
-        BoundsHandle = AppBootstrap.GetDeviceService().__n72bdf62166efe73381eada8f();
+        BoundsHandle = AppBootstrap.GetDeviceService().GlGenBuffer();
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
         // Byte size is vertex count times Vector32.SizeInBytes, the same value used
         // as the stride below, so the two must stay in step.
         AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new System.IntPtr(this.vertices.Length * Vector32.SizeInBytes), this.vertices, BufferUsage.StaticDraw);
         // Slot 0 reads three Float components per vertex, starting at offset 0.
-        AppBootstrap.GetDeviceService().__nca3eea2e884ac5286fd5162b(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
-        AppBootstrap.GetDeviceService().__nfc3a61e7b52675a3c921a46e(0);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(0);
         AppBootstrap.GetDeviceService().GlBindVertexArray(0);
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
     }

@@ -145,18 +145,18 @@ internal abstract class RenderItem : IResettable, IPickable
 
         if (BoundsHandle != -1)
         {
-            AppBootstrap.GetDeviceService().__na1783b3cc2364258cfccdce9(BoundsHandle);
+            AppBootstrap.GetDeviceService().GlDeleteBuffer(BoundsHandle);
             BoundsHandle = -1;
         }
         if (RotationHandle != -1)
         {
-            AppBootstrap.GetDeviceService().__na1783b3cc2364258cfccdce9(RotationHandle);
+            AppBootstrap.GetDeviceService().GlDeleteBuffer(RotationHandle);
             RotationHandle = -1;
         }
 
         if (OutlineHandle != -1)
         {
-            AppBootstrap.GetDeviceService().__na1783b3cc2364258cfccdce9(OutlineHandle);
+            AppBootstrap.GetDeviceService().GlDeleteBuffer(OutlineHandle);
             OutlineHandle = -1;
         }
 

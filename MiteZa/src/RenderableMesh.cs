@@ -102,11 +102,11 @@ internal abstract class RenderableMesh : IResettable
         AppBootstrap.GetDeviceService().GlGenVertexArrays(1, out BufferId);
         AppBootstrap.GetDeviceService().GlBindVertexArray(BufferId);
         VertexBuffer.Bind();
-        AppBootstrap.GetDeviceService().__nca3eea2e884ac5286fd5162b(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
-        AppBootstrap.GetDeviceService().__nfc3a61e7b52675a3c921a46e(0);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(0);
         NormalBuffer.Bind();
-        AppBootstrap.GetDeviceService().__nca3eea2e884ac5286fd5162b(1, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
-        AppBootstrap.GetDeviceService().__nfc3a61e7b52675a3c921a46e(1);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(1);
         // Both bindings are cleared at the end so later setup cannot change this mesh's state by
         // accident.
         AppBootstrap.GetDeviceService().GlBindVertexArray(0);

@@ -29,7 +29,7 @@ internal sealed class VertexBuffer<T0> : IResettable where T0 : struct
         // An existing handle is released first, so a re-upload never leaks the old buffer.
         if (bufferHandle != -1) Apply();
 
-        bufferHandle = AppBootstrap.GetDeviceService().__n72bdf62166efe73381eada8f();
+        bufferHandle = AppBootstrap.GetDeviceService().GlGenBuffer();
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, bufferHandle);
         // Size in bytes is element count times marshalled size, e.g. 300 elements of 12 bytes
         // upload 3600 bytes.
@@ -61,7 +61,7 @@ internal sealed class VertexBuffer<T0> : IResettable where T0 : struct
         MarkDirty();
         if (bufferHandle != -1)
         {
-            AppBootstrap.GetDeviceService().__na1783b3cc2364258cfccdce9(bufferHandle);
+            AppBootstrap.GetDeviceService().GlDeleteBuffer(bufferHandle);
             bufferHandle = -1;
         }
     }

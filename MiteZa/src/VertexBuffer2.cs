@@ -122,7 +122,7 @@ internal sealed class VertexBuffer2 : RenderItem
     {
         AppBootstrap.GetDeviceService().GlGenVertexArrays(1, out this.LayoutHandle);
         AppBootstrap.GetDeviceService().GlBindVertexArray(this.LayoutHandle);
-        this.BoundsHandle = AppBootstrap.GetDeviceService().__n72bdf62166efe73381eada8f();
+        this.BoundsHandle = AppBootstrap.GetDeviceService().GlGenBuffer();
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, this.BoundsHandle);
         AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(this.lineVertexData.Length * Vector32.SizeInBytes), this.lineVertexData, BufferUsage.StreamDraw);
         AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
