@@ -18,19 +18,11 @@ internal static class GlApiExtensions
     /// </summary>
     public static void SetCapability(this GlApi gl, GlCapability capability) => gl.GlDisable(capability);
 
-    public static string __n6e2a2bbee685db86b5b37059(this GlApi gl, StringName name) => gl.GlGetString(name);
-
     public static void BindTexture(this GlApi gl, TextureTarget target, int texture) => gl.GlBindTexture(target, texture);
 
     public static void SetLineWidth(this GlApi gl, float lineWidth) => gl.GlLineWidth(lineWidth);
 
-    public static void __nb438d3791bb8bafb90d865bc(this GlApi gl, float lineWidth) => gl.GlLineWidth(lineWidth);
-
-    public static void __nee44a52208df9ee9208d93ea(this GlApi gl, PrimitiveType mode, int first, int count) => gl.GlDrawArrays(mode, first, count);
-
     public static void DrawArrays(this GlApi gl, PrimitiveType mode, int first, int count) => gl.GlDrawArrays(mode, first, count);
-
-    public static void __n50d548ef607577540e08dead(this GlApi gl, float red, float green, float blue, float alpha) => gl.GlClearColor(red, green, blue, alpha);
 
     public static void ReadPixels<T>(this GlApi gl, int x, int y, int width, int height, PixelFormat format, PixelType type, T[] pixels) where T : struct => gl.GlReadPixels(x, y, width, height, format, type, pixels);
 

@@ -52,7 +52,7 @@ internal sealed class LineBuffer : RenderItem
         AppBootstrap.GetDeviceService().GlBindVertexArray(this.LayoutHandle);
         // Draws ItemCount points from index 0; after replacing vertices, ResetState must run again
         // so the uploaded data matches this count.
-        AppBootstrap.GetDeviceService().__nee44a52208df9ee9208d93ea(PrimitiveType.Points, 0, this.ItemCount);
+        AppBootstrap.GetDeviceService().GlDrawArrays(PrimitiveType.Points, 0, this.ItemCount);
         AppBootstrap.GetDeviceService().GlBindVertexArray(0);
         // Pairs with the UpdateViewport call above and runs after the draw.
         ServiceLocator.GetPrinterManager().ResetProgram();
@@ -68,7 +68,7 @@ internal sealed class LineBuffer : RenderItem
         PickSupportTool picker = ServiceLocator.GetPreviewManager();
         picker.UpdateSelection(matrix, OverlayMode.Highlight, selectionId, false);
         AppBootstrap.GetDeviceService().GlBindVertexArray(this.LayoutHandle);
-        AppBootstrap.GetDeviceService().__nee44a52208df9ee9208d93ea(PrimitiveType.Points, 0, this.ItemCount);
+        AppBootstrap.GetDeviceService().GlDrawArrays(PrimitiveType.Points, 0, this.ItemCount);
         AppBootstrap.GetDeviceService().GlBindVertexArray(0);
         ServiceLocator.GetPreviewManager().ResetProgram();
     }

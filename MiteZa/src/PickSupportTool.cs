@@ -22,7 +22,7 @@ internal sealed class PickSupportTool : SetupPage
         // Line mode sets the device value to 20; ResetProgram puts it back to 1.
         if (mode == OverlayMode.Lines)
         {
-            AppBootstrap.GetDeviceService().__nb438d3791bb8bafb90d865bc(20f);
+            AppBootstrap.GetDeviceService().GlLineWidth(20f);
         }
         Index.SetValue((int)index);
         Enabled.SetValue(enabled);
@@ -40,7 +40,7 @@ internal sealed class PickSupportTool : SetupPage
         Load(ref matrix);
         if (mode == OverlayMode.Lines)
         {
-            AppBootstrap.GetDeviceService().__nb438d3791bb8bafb90d865bc(20f);
+            AppBootstrap.GetDeviceService().GlLineWidth(20f);
         }
         pickable.SetPick();
         Index.SetValue((int)pickable.GetFlags());
@@ -54,7 +54,7 @@ internal sealed class PickSupportTool : SetupPage
     /// </summary>
     public override void ResetProgram()
     {
-        AppBootstrap.GetDeviceService().__nb438d3791bb8bafb90d865bc(1f);
+        AppBootstrap.GetDeviceService().GlLineWidth(1f);
         base.ResetProgram();
     }
 }

@@ -446,7 +446,7 @@ internal sealed class SceneView
 			AppBootstrap.GetDeviceService().EnableDebugOutput(new Action<string>(DebugDraw.Log));
 		}
 		CollectGlInfo();
-		AppBootstrap.GetDeviceService().__n50d548ef607577540e08dead(1f, 1f, 1f, 1f);
+		AppBootstrap.GetDeviceService().GlClearColor(1f, 1f, 1f, 1f);
 		AppBootstrap.GetDeviceService().GlClearStencil(0);
 		AppBootstrap.GetDeviceService().GlCullFace(CullFaceMode.Back);
 		ApplyGuideState();
@@ -774,7 +774,7 @@ internal sealed class SceneView
 			PickBuffer().MarkDirty();
 		}
 		ColorValue background = SkiaHelpers.ToHsla(UiTheme.GetBackgroundColor());
-		AppBootstrap.GetDeviceService().__n50d548ef607577540e08dead(background.X, background.Y, background.Z, 1f);
+		AppBootstrap.GetDeviceService().GlClearColor(background.X, background.Y, background.Z, 1f);
 		AppBootstrap.GetDeviceService().GlClear(StateFlag.ColorBufferBit | StateFlag.DepthBufferBit | StateFlag.StencilBufferBit);
 		BuildOverlayRenderer.DrawBed(GetWidth(), GetHeight());
 		if (!UiTheme.auxiliaryFlag2)

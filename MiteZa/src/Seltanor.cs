@@ -592,7 +592,7 @@ internal sealed class ProgressDialog : SetupPage
     public void ShowAtHeight(Matrix42 a, float d)
     {
         // The same device call with 1 runs both when showing and when resetting.
-        AppBootstrap.GetDeviceService().__nb438d3791bb8bafb90d865bc(1f);
+        AppBootstrap.GetDeviceService().GlLineWidth(1f);
         this.Load(ref a);
         this.ProgressTracker.SetItemWeight(d);
     }
@@ -600,7 +600,7 @@ internal sealed class ProgressDialog : SetupPage
     public override void ResetProgram()
     {
         base.ResetProgram();
-        AppBootstrap.GetDeviceService().__nb438d3791bb8bafb90d865bc(1f);
+        AppBootstrap.GetDeviceService().GlLineWidth(1f);
     }
 }
 

@@ -94,7 +94,7 @@ internal sealed class SphereMesh : RenderableMesh
         }
         ServiceLocator.GetUndoManager().ExecuteExposureStep(position, size, SkiaHelpers.ToHsla(color), 0u);
         AppBootstrap.GetDeviceService().GlBindVertexArray(BufferId);
-        AppBootstrap.GetDeviceService().__nee44a52208df9ee9208d93ea(PrimitiveType.Triangles, 0, GetVertexCount());
+        AppBootstrap.GetDeviceService().GlDrawArrays(PrimitiveType.Triangles, 0, GetVertexCount());
         // Unbinds the buffer again so later draws do not inherit it.
         AppBootstrap.GetDeviceService().GlBindVertexArray(0);
         ServiceLocator.GetSlicerManager().ResetProgram();
@@ -108,7 +108,7 @@ internal sealed class SphereMesh : RenderableMesh
         }
         ServiceLocator.GetUndoManager().ExecuteExposureStep(position, size, SkiaHelpers.ToHsla(color), flags);
         AppBootstrap.GetDeviceService().GlBindVertexArray(BufferId);
-        AppBootstrap.GetDeviceService().__nee44a52208df9ee9208d93ea(PrimitiveType.Triangles, 0, GetVertexCount());
+        AppBootstrap.GetDeviceService().GlDrawArrays(PrimitiveType.Triangles, 0, GetVertexCount());
         AppBootstrap.GetDeviceService().GlBindVertexArray(0);
         ServiceLocator.GetSlicerManager().ResetProgram();
     }

@@ -107,7 +107,7 @@ internal sealed class SpiralMeshBuilder : RenderableMesh {
             }
         ServiceLocator.GetInputManager().RecordPoints(start, v1, end, v2, SkiaHelpers.ToHsla(color), flags);
         AppBootstrap.GetDeviceService().GlBindVertexArray(this.BufferId);
-        AppBootstrap.GetDeviceService().__nee44a52208df9ee9208d93ea(PrimitiveType.Triangles, 0, this.GetVertexCount());
+        AppBootstrap.GetDeviceService().GlDrawArrays(PrimitiveType.Triangles, 0, this.GetVertexCount());
         // Unbinding afterwards keeps later draws from using this buffer by accident.
         AppBootstrap.GetDeviceService().GlBindVertexArray(0);
         ServiceLocator.GetInputManager().ResetProgram();

@@ -192,7 +192,7 @@ internal sealed class SupportVolumeRenderer : IDisposable
         // Viewport is set to the buffer size so one pixel maps to one cell of pixelSize by
         // pixelSize.
         AppBootstrap.GetDeviceService().GlViewport(0, 0, Width, Height);
-        AppBootstrap.GetDeviceService().__n50d548ef607577540e08dead(0, 0, 0, 0);
+        AppBootstrap.GetDeviceService().GlClearColor(0, 0, 0, 0);
         AppBootstrap.GetDeviceService().GlClear(StateFlag.ColorBufferBit | StateFlag.DepthBufferBit);
         GlHelper.DisableMultisample();
         AppBootstrap.GetDeviceService().GlDisable(GlCapability.Blend);
