@@ -68,9 +68,9 @@ internal sealed class SupportGeneratorPanel : ComponentBase
 
     protected override void OnInitialized()
     {
-        _thickness.__nf3fe9a5798972a7872503a0e(OnValueChanged);
-        _height.__nf3fe9a5798972a7872503a0e(OnValueChanged);
-        _offset.__nf3fe9a5798972a7872503a0e(OnValueChanged);
+        _thickness.AddValueChanged(OnValueChanged);
+        _height.AddValueChanged(OnValueChanged);
+        _offset.AddValueChanged(OnValueChanged);
         _onlyNearModels.AddSelectionChanged(OnValueChanged);
     }
 

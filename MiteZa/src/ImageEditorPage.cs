@@ -396,8 +396,8 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         });
         this.openFileEntry.AddNameChanged(OnOpenFileClicked);
         this.libraryFileEntry.AddNameChanged(OnLibraryClicked);
-        this.amplitudeInput.__nf3fe9a5798972a7872503a0e(OnInputChanged);
-        this.sizeInput.__nf3fe9a5798972a7872503a0e(OnInputChanged);
+        this.amplitudeInput.AddValueChanged(OnInputChanged);
+        this.sizeInput.AddValueChanged(OnInputChanged);
     }
 
     private void OnInputChanged(object sender, System.EventArgs e)

@@ -649,7 +649,6 @@ public sealed class LabeledNumericUpDown : UserControl, NumericInput, IVisualIte
     public void SetDecimals(int value) => set_DecimalPlaces(value);
     public void SetUnit(string value) => set_LabelText(value);
     public void AddValueChanged(EventHandler eventHandler) => AddValueChangedHandler(eventHandler);
-    public void __nf3fe9a5798972a7872503a0e(EventHandler eventHandler) => AddValueChangedHandler(eventHandler);
     public event EventHandler ValueChanged { add => AddValueChangedHandler(value); remove => UnsubscribeInnerValueChanged(value); }
     public void AddChanged(EventHandler eventHandler) => Leave += eventHandler;
     public void AddKeyDownHandler(EventHandler eventHandler) => _numericUpDown.KeyDown += (s, e) => eventHandler(s, e);

@@ -81,7 +81,7 @@ internal sealed class MeshPanel : ComponentBase
     protected override void OnInitialized()
     {
         maximumLoop.AddChanged(onValueChanged);
-        angleFlatTolerance.__nf3fe9a5798972a7872503a0e(onValueChanged);
+        angleFlatTolerance.AddValueChanged(onValueChanged);
         minSid.AddChanged(onValueChanged);
         changeBackgroundColor.AddSelectionChanged((sender, e) =>
         {

@@ -32,7 +32,6 @@ public interface NumericInput : IVisualItem, INamedObject
     /// </summary>
     void AddValueChangedHandler(EventHandler eventHandler);
     void AddValueChanged(EventHandler eventHandler);
-    void __nf3fe9a5798972a7872503a0e(EventHandler eventHandler);
     event EventHandler ValueChanged;
 
     void AddValueCommitted(EventHandler eventHandler);

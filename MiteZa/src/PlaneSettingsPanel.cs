@@ -92,9 +92,9 @@ internal sealed class PlaneSettingsPanel : ComponentBase
         base.OnInitialized();
         // All three normal inputs and the direction group share one handler, so any change to the
         // plane refreshes the selection.
-        normalXInput.__nf3fe9a5798972a7872503a0e(OnPlaneInputChanged);
-        normalYInput.__nf3fe9a5798972a7872503a0e(OnPlaneInputChanged);
-        normalZInput.__nf3fe9a5798972a7872503a0e(OnPlaneInputChanged);
+        normalXInput.AddValueChanged(OnPlaneInputChanged);
+        normalYInput.AddValueChanged(OnPlaneInputChanged);
+        normalZInput.AddValueChanged(OnPlaneInputChanged);
         directionGroup.SelectionChanged += OnPlaneInputChanged;
         copyOption.AddSelectionChanged(OnCopyOptionChanged);
         keepActiveOption.AddSelectionChanged(OnKeepActiveChanged);

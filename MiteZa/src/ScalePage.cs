@@ -139,11 +139,11 @@ internal sealed class ScalePage : ComponentBase
 		resetButton.AddNameChanged(OnResetScale);
 		inchButton.AddNameChanged(OnInchToMm);
 		applyShrinkageButton.AddNameChanged(OnApplyShrinkage);
-		uniformScaleInput.__nf3fe9a5798972a7872503a0e(OnUniformScaleChanged);
+		uniformScaleInput.AddValueChanged(OnUniformScaleChanged);
 		loadShrinkageButton.AddNameChanged(OnLoadShrinkage);
-		sizeXInput.__nf3fe9a5798972a7872503a0e(OnSizeXChanged);
-		sizeYInput.__nf3fe9a5798972a7872503a0e(OnSizeYChanged);
-		sizeZInput.__nf3fe9a5798972a7872503a0e(OnSizeZChanged);
+		sizeXInput.AddValueChanged(OnSizeXChanged);
+		sizeYInput.AddValueChanged(OnSizeYChanged);
+		sizeZInput.AddValueChanged(OnSizeZChanged);
 		fitButton.AddNameChanged(delegate
 		{
 			MiteZa.objects.StlModel model = PrintSession.GetModelsForView().FirstOrDefault();
@@ -160,9 +160,9 @@ internal sealed class ScalePage : ComponentBase
 				MessageBus.GetInstance().Publish(new ToggleOptions(true, false, false, true, false, true));
 			}
 		});
-		shrinkageXInput.__nf3fe9a5798972a7872503a0e(OnShrinkageValueChanged);
-		shrinkageYInput.__nf3fe9a5798972a7872503a0e(OnShrinkageValueChanged);
-		shrinkageZInput.__nf3fe9a5798972a7872503a0e(OnShrinkageValueChanged);
+		shrinkageXInput.AddValueChanged(OnShrinkageValueChanged);
+		shrinkageYInput.AddValueChanged(OnShrinkageValueChanged);
+		shrinkageZInput.AddValueChanged(OnShrinkageValueChanged);
 	}
 
 	private void OnLoadShrinkage(object sender, EventArgs e)

@@ -89,9 +89,9 @@ internal sealed class SelectionTool2 : ComponentBase
         base.OnInitialized();
 
         textBox.AddChanged(TextChangedEvent);
-        spacingInput.__nf3fe9a5798972a7872503a0e(SpacingChangedEvent);
-        heightInput.__nf3fe9a5798972a7872503a0e(delegate(object sender, EventArgs e) { RefreshPanel(); });
-        depthInput.__nf3fe9a5798972a7872503a0e(delegate(object sender, EventArgs e) { RefreshPanel(); });
+        spacingInput.AddValueChanged(SpacingChangedEvent);
+        heightInput.AddValueChanged(delegate(object sender, EventArgs e) { RefreshPanel(); });
+        depthInput.AddValueChanged(delegate(object sender, EventArgs e) { RefreshPanel(); });
         placementSelector.AddSelectionListener(PlacementChangedEvent);
         fontList.AddFinished(FontChangedEvent);
         mirrorCheck.AddSelectionChanged(MirrorChangedEvent);
