@@ -470,7 +470,7 @@ internal sealed class ImageTile: LayoutElement
 		return false;
 	}
 
-	public override bool __n1ecfc0ffecca6be461125ee9(MiteZa.fservices.KeyService.FKey k)
+	public override bool HandleKey(MiteZa.fservices.KeyService.FKey k)
 	{
 		return false;
 	}

@@ -388,7 +388,7 @@ internal sealed class ItemGridControl : LayoutElement
 		return false;
 	}
 
-	public override bool __n1ecfc0ffecca6be461125ee9(MiteZa.fservices.KeyService.FKey k)
+	public override bool HandleKey(MiteZa.fservices.KeyService.FKey k)
 	{
 		return false;
 	}

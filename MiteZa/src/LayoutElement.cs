@@ -42,7 +42,7 @@ internal abstract class LayoutElement : IResettable
     public abstract bool Intersects(int X, int Y, int b, bool press);
     public abstract void MoveBy(int X, int Y);
     public abstract bool TryResize(int X, int Y);
-    public abstract bool __n1ecfc0ffecca6be461125ee9(FKey key);
+    public abstract bool HandleKey(FKey key);
     public abstract void OnAttached();
     public abstract void Apply();
 

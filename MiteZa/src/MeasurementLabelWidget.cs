@@ -306,7 +306,7 @@ internal sealed class MeasurementLabelWidget : LayoutElement {
 		return false;
 	}
 
-	public override bool __n1ecfc0ffecca6be461125ee9(MiteZa.fservices.KeyService.FKey a) {
+	public override bool HandleKey(MiteZa.fservices.KeyService.FKey a) {
 		return false;
 	}
 

@@ -352,7 +352,7 @@ internal sealed class PagedSlider : LayoutElement
     /// Up, PageUp and Home step forward, while Down, PageDown and End step back. In range mode the
     /// arrows and page keys move the end handle, and only Home and End move the start handle.
     /// </summary>
-    public override bool __n1ecfc0ffecca6be461125ee9(MiteZa.fservices.KeyService.FKey key)
+    public override bool HandleKey(MiteZa.fservices.KeyService.FKey key)
     {
         int num = 0;
         if (key == MiteZa.fservices.KeyService.FKey.PageUp || key == MiteZa.fservices.KeyService.FKey.Home || key == MiteZa.fservices.KeyService.FKey.Up)

@@ -204,7 +204,7 @@ sealed class ProgressBadge : LayoutElement
 
     public override bool TryResize(int a, int b) { return false; }
 
-    public override bool __n1ecfc0ffecca6be461125ee9(KeyService.FKey a)
+    public override bool HandleKey(KeyService.FKey a)
     {
         return false;
     }

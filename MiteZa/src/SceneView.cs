@@ -1165,7 +1165,7 @@ internal sealed class SceneView
 	{
 		foreach (LayoutElement item in Overlays())
 		{
-			item.__n1ecfc0ffecca6be461125ee9(a);
+			item.HandleKey(a);
 		}
 	}
 

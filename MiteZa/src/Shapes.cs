@@ -449,7 +449,7 @@ internal sealed class TextButton : LayoutElement
         }
         return false;
     }
-    public override bool __n1ecfc0ffecca6be461125ee9(MiteZa.fservices.KeyService.FKey key)
+    public override bool HandleKey(MiteZa.fservices.KeyService.FKey key)
     {
         return false;
     }

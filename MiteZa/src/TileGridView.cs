@@ -352,7 +352,7 @@ internal sealed class TileGridView : LayoutElement
         return false;
     }
 
-    public override bool __n1ecfc0ffecca6be461125ee9(KeyService.FKey key)
+    public override bool HandleKey(KeyService.FKey key)
     {
         return false;
     }

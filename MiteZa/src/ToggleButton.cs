@@ -119,7 +119,7 @@ internal sealed class ToggleButton : LayoutElement
         return false;
     }
 
-    public override bool __n1ecfc0ffecca6be461125ee9(MiteZa.fservices.KeyService.FKey key)
+    public override bool HandleKey(MiteZa.fservices.KeyService.FKey key)
     {
         return false;
     }
