@@ -324,9 +324,7 @@ internal abstract class ActionCommandBase
     /// </summary>
     public bool HasChanges() => GetIsBlocking();
 
-    public void ApplyChanges() => __n73debcef49708db6003656fa();
-
-    public virtual void __n73debcef49708db6003656fa()
+    public virtual void ApplyChanges()
     {
         Action action = GetOnEnter();
         if (action == null)

@@ -485,7 +485,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
 
     private void OnSelectionValidated(object sender, System.EventArgs e)
     {
-        PrintSession.ActiveTool.__n73debcef49708db6003656fa();
+        PrintSession.ActiveTool.ApplyChanges();
     }
 
     private void OnPaintToolCancelled()

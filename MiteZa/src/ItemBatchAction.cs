@@ -119,7 +119,7 @@ internal sealed class ItemBatchAction : ActionCommandBase
         }
     }
 
-    public override void __n73debcef49708db6003656fa()
+    public override void ApplyChanges()
     {
         GetOnEnter()?.Invoke();
         AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();

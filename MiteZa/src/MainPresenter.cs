@@ -356,7 +356,7 @@ internal sealed class MainPresenter
             {
                 if (PrintSession.ActiveCommand.GetIsBlocking())
                 {
-                    PrintSession.ActiveCommand.__n73debcef49708db6003656fa();
+                    PrintSession.ActiveCommand.ApplyChanges();
                 }
             }
             else if (Get_Tool() != null && guiBridge.IsPanelOpen(PanelSlot.Tool) && Get_Tool().CanConfirm())

@@ -126,7 +126,7 @@ internal sealed class StashEditor : ComponentBase
     }
     private void OnListValidated(object sender, EventArgs e)
     {
-        PrintSession.ActiveCommand.__n73debcef49708db6003656fa();
+        PrintSession.ActiveCommand.ApplyChanges();
     }
     /// <summary>
     /// Runs both on a real cancel and when a finished pick resets the tool; LoadFlag tells the two

@@ -33,7 +33,7 @@ sealed class ToolbarCommand : ActionCommandBase
     }
   }
 
-  public override void __n73debcef49708db6003656fa()
+  public override void ApplyChanges()
   {
     GetOnEnter()?.Invoke();
     AppBootstrap.GetMainForm().Canvas.RegisterScreenTypes();

@@ -792,7 +792,7 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
 
     private void FaceList_Validated(object sender, EventArgs e)
     {
-        PrintSession.ActiveTool.__n73debcef49708db6003656fa();
+        PrintSession.ActiveTool.ApplyChanges();
     }
 
     private void FaceList_Canceled(object sender, EventArgs e)
@@ -826,7 +826,7 @@ internal sealed class VolumeSupportPanel : ProgressDialogBase
 
     private void PointList_Validated(object sender, EventArgs e)
     {
-        PrintSession.ActiveTool.__n73debcef49708db6003656fa();
+        PrintSession.ActiveTool.ApplyChanges();
     }
 
     private void PropertyListView_ValueChanged(object sender, EventArgs e)
