@@ -45,7 +45,7 @@ internal sealed class VertexBuffer2 : RenderItem
         this.resizeLines(1);
         this.lineVertexData[this.ItemCount] = point;
         this.ItemCount++;
-        this.__n5602bf39feec07dfec253c7d();
+        this.UploadVertexData();
     }
 
     public void Add(List<Vector32> points)
@@ -56,14 +56,14 @@ internal sealed class VertexBuffer2 : RenderItem
             this.lineVertexData[this.ItemCount] = item;
             this.ItemCount++;
         }
-        this.__n5602bf39feec07dfec253c7d();
+        this.UploadVertexData();
     }
 
     public void Add(PickablePanel newline)
     {
         this.Add(newline.anchor);
         this.lines.Add(newline);
-        this.__n5602bf39feec07dfec253c7d();
+        this.UploadVertexData();
     }
 
     public void Add(List<PickablePanel> lines)
@@ -79,7 +79,7 @@ internal sealed class VertexBuffer2 : RenderItem
         // Rebuilds from the remaining panels so the array stays packed; slots past the new
         // ItemCount keep old values but are not drawn.
         this.resetCurrentVertexDataFromLineData();
-        this.__n5602bf39feec07dfec253c7d();
+        this.UploadVertexData();
     }
 
     private void resetCurrentVertexDataFromLineData()
@@ -89,7 +89,7 @@ internal sealed class VertexBuffer2 : RenderItem
             this.lineVertexData[i] = this.lines[i].anchor;
         }
         this.ItemCount = this.lines.Count;
-        this.__n5602bf39feec07dfec253c7d();
+        this.UploadVertexData();
     }
 
     /// <summary>
@@ -135,8 +135,8 @@ internal sealed class VertexBuffer2 : RenderItem
     /// Re-uploads the entire array, sized by its length, so the GPU copy matches after any change
     /// or growth.
     /// </summary>
-    protected override void UpdateBuffers() => __n5602bf39feec07dfec253c7d();
-    private void __n5602bf39feec07dfec253c7d()
+    protected override void UpdateBuffers() => UploadVertexData();
+    private void UploadVertexData()
     {
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, this.BoundsHandle);
         AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(this.lineVertexData.Length * Vector32.SizeInBytes), this.lineVertexData, BufferUsage.StreamDraw);
