@@ -552,7 +552,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 		}
 	}
 
-	public override void __nbed86618b56a661ae133cbdd(float dx, float dy, float degree, Vector32 actionCenter)
+	public override void RotateNodes(float dx, float dy, float degree, Vector32 actionCenter)
 	{
 		// Only a pure rotation is forwarded; any move, or a zero angle, leaves the children
 		// untouched.

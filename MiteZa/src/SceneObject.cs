@@ -310,10 +310,10 @@ public class SceneObject : Part, IPersistable
 
     public virtual void Rotate(float x, float y, float z, Vector32 center)
     {
-        __nbed86618b56a661ae133cbdd(x, y, z, center);
+        RotateNodes(x, y, z, center);
     }
 
-    public virtual void __nbed86618b56a661ae133cbdd(float x, float y, float z, Vector32 center)
+    public virtual void RotateNodes(float x, float y, float z, Vector32 center)
     {
         base.RotateChildren(x, y, z, center);
     }

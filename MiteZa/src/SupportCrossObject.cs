@@ -497,7 +497,7 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
         }
     }
 
-    public override void __nbed86618b56a661ae133cbdd(float angleX, float angleY, float angleZ, Vector32 center)
+    public override void RotateNodes(float angleX, float angleY, float angleZ, Vector32 center)
     {
         // Only a rotation with a non-zero Z angle is applied. A rotation only about X or Y leaves
         // the children unchanged.

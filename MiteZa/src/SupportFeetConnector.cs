@@ -449,7 +449,7 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
         }
         base.RelayoutChildren();
     }
-    public override void __nbed86618b56a661ae133cbdd(float angleX, float angleY, float angleZ, Vector32 center)
+    public override void RotateNodes(float angleX, float angleY, float angleZ, Vector32 center)
     {
         // Only pure Z rotations are applied. A base lying on the plate cannot tilt, so rotations
         // with X or Y parts are ignored.

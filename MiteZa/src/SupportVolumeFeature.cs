@@ -115,7 +115,7 @@ internal class SupportVolumeFeature : SceneObject, IPersistable
 		}
 	}
 
-	public override void __nbed86618b56a661ae133cbdd(float x, float y, float z, Vector32 center)
+	public override void RotateNodes(float x, float y, float z, Vector32 center)
 	{
 		// A zero third angle leaves every mesh unrotated, even when the other two angles are
 		// non-zero.
