@@ -41,7 +41,7 @@ internal sealed class ContourMerger : SliceStepBase
     /// Processes STL data.
     /// </summary>
     /// <param name="models">A list of STL objects.</param>
-    public override void __n2037c18bb7ceeb37b89bb0e7(List<StlModel> models)
+    public override void PrepareModels(List<StlModel> models)
     {
         foreach (var model in models)
         {

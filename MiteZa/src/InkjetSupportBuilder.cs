@@ -83,7 +83,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
     }
     #endregion
     #region InkjetSupportStructure
-    public override void __n2037c18bb7ceeb37b89bb0e7(List<StlModel> a) {
+    public override void PrepareModels(List<StlModel> a) {
     }
 
     public override void OnComplete(List<Layer> a) {

@@ -43,7 +43,7 @@ internal sealed class LayerRasterizer : ByteWriterBase
         _machineZPositionTransformation = new Vector32(machine.SizeX / 2f, machine.SizeY / 2f, machine.SizeZ);
     }
 
-    public override void __n2037c18bb7ceeb37b89bb0e7(List<StlModel> models)
+    public override void PrepareModels(List<StlModel> models)
     {
         var sw = StartTimer();
 

@@ -113,7 +113,7 @@ internal sealed class SliceJob2 : StyledControl, IReportSession, IDisposable {
 		sliceOperations = CreateSupportOperations();
 		supportSteps = CreateSupportModifiers();
 		foreach (SliceStepBase step in supportSteps) {
-			step.__n2037c18bb7ceeb37b89bb0e7(PrintSession.GetSliceableModels(false));
+			step.PrepareModels(PrintSession.GetSliceableModels(false));
 		}
 		// Layer thickness is multiplied by 0.001 to get the slice height, e.g. 50 gives 0.05.
 		trackBuilder = CreateSlicer(PrintSession.GetSliceableModels(false), PrintSession.GetSliceableLinkedCopies(), sliceOperations, supportSteps, IsBusy, layerThickness * 0.001f, sliceWatch);
@@ -145,7 +145,7 @@ internal sealed class SliceJob2 : StyledControl, IReportSession, IDisposable {
 			renderWatch.Start();
 			pixelFilters = CreateLayerFilters();
 			foreach (TimedTask filter in pixelFilters) {
-				filter.__n2037c18bb7ceeb37b89bb0e7(PrintSession.GetSliceableModels(false));
+				filter.PrepareModels(PrintSession.GetSliceableModels(false));
 			}
 			postProcessors = CreatePostProcessors();
 			GetExporter().WriteOutput(pixelFilters, postProcessors, directWriteToDisk, IsBusy);

@@ -39,7 +39,7 @@ public abstract class TimedTask {
         enabled = value;
     }
 
-    public virtual void __n2037c18bb7ceeb37b89bb0e7(System.Collections.Generic.List<MiteZa.objects.StlModel> models) {
+    public virtual void PrepareModels(System.Collections.Generic.List<MiteZa.objects.StlModel> models) {
     }
 
     /// <summary>
