@@ -419,7 +419,6 @@ public interface ImageView : INamedObject {
     SKBitmap GetImage();
     void SetImage(SKBitmap image);
     void SetThumbnail(SKBitmap image);
-    void __n1ad43d016742898ccf18805c(SKBitmap image);
     int GetWidth();
     int GetHeight();
     bool IsSelected();

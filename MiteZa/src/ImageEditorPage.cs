@@ -458,7 +458,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
         {
             // Large images are scaled down to fit 1500 pixels before they become a GL texture.
             bitmap = SkiaHelpers.ScaleToFit(bitmap, 1500f, true);
-            this.imageView.__n1ad43d016742898ccf18805c(bitmap);
+            this.imageView.SetImage(bitmap);
             // The previous texture is handed to GlHelper before the static reference is replaced,
             // so it is not lost while still allocated.
             if (CurrentSnapshot != null)

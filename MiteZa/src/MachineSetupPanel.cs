@@ -145,14 +145,14 @@ internal sealed class MachineSetupPanel : ControlPanelBase
 		if (calibration.TryParseFilter(filterTextBox.GetText()))
 		{
 			calibration.filterActive = true;
-			stripsView.__n1ad43d016742898ccf18805c(calibration.RenderGrayscaleStrips(stripsView.GetWidth(), stripsView.GetHeight()));
-			filteredView.__n1ad43d016742898ccf18805c(calibration.CreateFilteredBitmap(filteredView.GetWidth(), filteredView.GetHeight()));
+			stripsView.SetImage(calibration.RenderGrayscaleStrips(stripsView.GetWidth(), stripsView.GetHeight()));
+			filteredView.SetImage(calibration.CreateFilteredBitmap(filteredView.GetWidth(), filteredView.GetHeight()));
 			// The chart plots all 256 lookup entries, one per gray input level from 0 to 255.
 			for (int i = 0; i < 256; i++)
 			{
 				lookupChart.YValues[i] = calibration.filterTable[i];
 			}
-			chartView.__n1ad43d016742898ccf18805c(lookupChart.RenderChart(chartView.GetWidth(), chartView.GetHeight()));
+			chartView.SetImage(lookupChart.RenderChart(chartView.GetWidth(), chartView.GetHeight()));
 			// Set only after a successful parse. A later failure does not clear it.
 			SetLoaded(true);
 		}

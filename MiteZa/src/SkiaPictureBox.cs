@@ -125,7 +125,6 @@ public sealed class SkiaPictureBox : PictureBox, ImageView, INamedObject
 
     public void SetImage(SKBitmap value) => SetPicture(value);
     public void SetThumbnail(SKBitmap value) => SetPicture(value);
-    public void __n1ad43d016742898ccf18805c(SKBitmap value) => SetPicture(value);
     public int GetWidth() => Width;
     public int GetHeight() => Height;
     public bool IsSelected() => HasBorder();
