@@ -522,7 +522,6 @@ public interface TextBox2 : IVisualItem, INamedObject {
     void SetReadOnly(bool value);
     void SetVisible(bool value);
     void MakeReadOnly();
-    void __n892a811dec57bf0b70236300();
     void AddChanged(EventHandler handler);
     void RemoveChanged(EventHandler handler);
     void AddKeyCaptured(EventHandler handler);

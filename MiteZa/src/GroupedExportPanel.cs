@@ -35,7 +35,7 @@ internal sealed class GroupedExportPanel : ComponentBase
         {
             largestOnlyOption
         });
-        infoBox.__n892a811dec57bf0b70236300();
+        infoBox.MakeReadOnly();
         grid.AddRow(new object[]
         {
             ResourceStrings.ResourceString305(),

@@ -124,7 +124,6 @@ public sealed class KeyEventTextBox : System.Windows.Forms.TextBox, TextBox2, IV
     public void SetEnabled(bool value) => Enabled = value;
     public void SetReadOnly(bool value) => ReadOnly = value;
     public void SetVisible(bool value) => Visible = value;
-    public void __n892a811dec57bf0b70236300() => MakeReadOnly();
 
     public bool Wrapping
     {

@@ -53,9 +53,9 @@ internal sealed class MeshPanel : ComponentBase
 
         mainLayout.AddColumns(new float[] { 50, 50 });
         mainLayout.AddRow(new object[] { ResourceStrings.ResourceString332() });
-        currentTarget.__n892a811dec57bf0b70236300();
+        currentTarget.MakeReadOnly();
         mainLayout.AddRow(new object[] { ResourceStrings.ResourceString313708502(), currentTarget });
-        currentInfo.__n892a811dec57bf0b70236300();
+        currentInfo.MakeReadOnly();
         mainLayout.AddRow(new object[] { ResourceStrings.ResourceString305(), currentInfo });
         angleFlatTolerance.SetNote(ResourceStrings.ResourceText147());
         mainLayout.AddRow(new object[] { ResourceStrings.ResourceText146(), angleFlatTolerance });
