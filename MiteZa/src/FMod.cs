@@ -42,10 +42,10 @@ internal sealed class SupportGeneratorPanel : ComponentBase
         BuildThreeColumnLayout();
         _panel = AppBootstrap.ControlFactory.__n80a3855caf47d6c55e55fef3(ResourceStrings.ResourceString313727834(), null);
         _grid = AppBootstrap.ControlFactory.__n2d6df8083f91be2f9a9d2874(null);
-        _height = AppBootstrap.ControlFactory.__na616362cbc01325b4be4c028(StringPool.GetString(313599254), 5f, 1f, 50f, 1f, StringPool.GetString(313765065), string.Empty);
-        _thickness = AppBootstrap.ControlFactory.__na616362cbc01325b4be4c028(StringPool.GetString(313598979), 5f, 1f, 50f, 1f, StringPool.GetString(313765065), string.Empty);
-        _offset = AppBootstrap.ControlFactory.__na616362cbc01325b4be4c028(StringPool.GetString(313610657), 5f, 1f, 50f, 1f, StringPool.GetString(313765065), string.Empty);
-        _onlyNearModels = AppBootstrap.ControlFactory.__n8271098fc9a1388f2d77ffeb(StringPool.GetString(313610642), ResourceStrings.ResourceText317(), false, string.Empty);
+        _height = AppBootstrap.ControlFactory.CreateNumericInput(StringPool.GetString(313599254), 5f, 1f, 50f, 1f, StringPool.GetString(313765065), string.Empty);
+        _thickness = AppBootstrap.ControlFactory.CreateNumericInput(StringPool.GetString(313598979), 5f, 1f, 50f, 1f, StringPool.GetString(313765065), string.Empty);
+        _offset = AppBootstrap.ControlFactory.CreateNumericInput(StringPool.GetString(313610657), 5f, 1f, 50f, 1f, StringPool.GetString(313765065), string.Empty);
+        _onlyNearModels = AppBootstrap.ControlFactory.CreateCheckBox(StringPool.GetString(313610642), ResourceStrings.ResourceText317(), false, string.Empty);
 
         _grid.AddColumns(new float[] { 60f, 40f });
         _grid.AddRow(new object[] { ResourceStrings.ResourceString313703662() });

@@ -15,8 +15,6 @@ internal static class ServiceFactoryNames
 
     public static NumericInput CreateFloatInput(this IServiceFactory factory, string label, float value, float minimum, float maximum, float increment, string unit, string toolTip) => factory.CreateBoxItem(label, value, minimum, maximum, increment, unit, toolTip);
 
-    public static NumericInput __na616362cbc01325b4be4c028(this IServiceFactory factory, string label, float value, float minimum, float maximum, float increment, string unit, string toolTip) => factory.CreateBoxItem(label, value, minimum, maximum, increment, unit, toolTip);
-
     public static IValueControl CreateIntInput(this IServiceFactory factory, string label, int value, int minimum, int maximum, int increment, string unit, bool isEnabled, string toolTip) => factory.CreateRangeToggleItem(label, value, minimum, maximum, increment, unit, isEnabled, toolTip);
 
     public static GridLayout CreateGridLayout(this IServiceFactory factory, List<INamedObject> children) => factory.CreateMultiGroupItem(children);
@@ -37,11 +35,7 @@ internal static class ServiceFactoryNames
 
     public static TextBox2 CreateTextBox(this IServiceFactory factory, string label, string text) => factory.CreateTextItem(label, text);
 
-    public static TextBox2 __na322ace49fba005a7c218518(this IServiceFactory factory, string label, string text) => factory.CreateTextItem(label, text);
-
     public static IPreviewItem CreateCheckBox(this IServiceFactory factory, string name, string text, bool isSelected, string toolTip) => factory.CreatePreviewItem(name, text, isSelected, toolTip);
-
-    public static IPreviewItem __n8271098fc9a1388f2d77ffeb(this IServiceFactory factory, string name, string text, bool isSelected, string toolTip) => factory.CreatePreviewItem(name, text, isSelected, toolTip);
 
     public static IFileEntry CreateEntry(this IServiceFactory factory, EventHandler onClick, string fileName, SKBitmap preview, string toolTip) => factory.CreateFileEntry(onClick, fileName, preview, toolTip);
 

@@ -17,7 +17,7 @@ internal sealed class SettingsDialog : ControlPanelBase
 
     static bool _mc;
 
-    IPreviewItem _saveAsDefault = AppBootstrap.ControlFactory.__n8271098fc9a1388f2d77ffeb(StringPool.GetString(313639647), ResourceStrings.ResourceString313701108(), false, string.Empty);
+    IPreviewItem _saveAsDefault = AppBootstrap.ControlFactory.CreateCheckBox(StringPool.GetString(313639647), ResourceStrings.ResourceString313701108(), false, string.Empty);
 
     public SettingsDialog(IPanelView parentbox, ItemContainer m, SettingsFormat s, FSubSettings t) : base(parentbox, ResourceStrings.ResourceText324(), true, false, false)
     {

@@ -243,8 +243,8 @@ internal sealed class PathTool : ComponentBase
 
     private Label2 titleLabel = AppBootstrap.ControlFactory.__n80a3855caf47d6c55e55fef3(ResourceStrings.ResourceString302(), null);
     private GridLayout layout = AppBootstrap.ControlFactory.__n2d6df8083f91be2f9a9d2874(null);
-    private IPreviewItem previewCheck = AppBootstrap.ControlFactory.__n8271098fc9a1388f2d77ffeb(StringPool.GetString(313599219), ResourceStrings.ResourceString330(), true, String.Empty);
-    private TextBox2 nameBox = AppBootstrap.ControlFactory.__na322ace49fba005a7c218518(StringPool.GetString(313606192), String.Empty);
+    private IPreviewItem previewCheck = AppBootstrap.ControlFactory.CreateCheckBox(StringPool.GetString(313599219), ResourceStrings.ResourceString330(), true, String.Empty);
+    private TextBox2 nameBox = AppBootstrap.ControlFactory.CreateTextBox(StringPool.GetString(313606192), String.Empty);
     private HashSet<Guid> processedModels = new HashSet<Guid>();
 
     public PathTool(Document document) : base(document, ToolbarCommands.ExtrudeHoles) {
