@@ -40,8 +40,8 @@ internal sealed class SupportGeneratorPanel : ComponentBase
     protected override void CreateControls()
     {
         BuildThreeColumnLayout();
-        _panel = AppBootstrap.ControlFactory.__n80a3855caf47d6c55e55fef3(ResourceStrings.ResourceString313727834(), null);
-        _grid = AppBootstrap.ControlFactory.__n2d6df8083f91be2f9a9d2874(null);
+        _panel = AppBootstrap.ControlFactory.CreateGroup(ResourceStrings.ResourceString313727834(), null);
+        _grid = AppBootstrap.ControlFactory.CreateGridLayout(null);
         _height = AppBootstrap.ControlFactory.CreateNumericInput(StringPool.GetString(313599254), 5f, 1f, 50f, 1f, StringPool.GetString(313765065), string.Empty);
         _thickness = AppBootstrap.ControlFactory.CreateNumericInput(StringPool.GetString(313598979), 5f, 1f, 50f, 1f, StringPool.GetString(313765065), string.Empty);
         _offset = AppBootstrap.ControlFactory.CreateNumericInput(StringPool.GetString(313610657), 5f, 1f, 50f, 1f, StringPool.GetString(313765065), string.Empty);

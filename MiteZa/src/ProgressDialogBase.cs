@@ -23,15 +23,15 @@ abstract class ProgressDialogBase : ComponentBase
     /// </summary>
     protected void InitializeControls(bool addToLayout)
     {
-        layout = AppBootstrap.ControlFactory.__n2d6df8083f91be2f9a9d2874(null); // multicolumn row
+        layout = AppBootstrap.ControlFactory.CreateGridLayout(null); // multicolumn row
 
-        primaryControl = AppBootstrap.ControlFactory.__nced76373a806d71928f80af4(new EventHandler(OnPrimaryClick), ResourceStrings.GetText280(),
+        primaryControl = AppBootstrap.ControlFactory.CreateButton(new EventHandler(OnPrimaryClick), ResourceStrings.GetText280(),
             IconCache.GetIcon(typeof(CrossGuidePainter), default(int?)), null);
 
-        secondaryControl = AppBootstrap.ControlFactory.__nced76373a806d71928f80af4(new EventHandler(OnSecondaryChanged), ResourceStrings.ResourceText312(),
+        secondaryControl = AppBootstrap.ControlFactory.CreateButton(new EventHandler(OnSecondaryChanged), ResourceStrings.ResourceText312(),
             IconCache.GetIcon(typeof(PolylineIconDrawer), default(int?)), null);
 
-        caption = AppBootstrap.ControlFactory.__n3b17be18f7e9d9b78f3e5454(StringPool.GetString(313760837));
+        caption = AppBootstrap.ControlFactory.CreateStatusLabel(StringPool.GetString(313760837));
         progressIndicator = AppBootstrap.ControlFactory.__n7107e1c53fcc39b67a328c1b();
 
         if (addToLayout)

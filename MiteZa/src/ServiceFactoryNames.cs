@@ -21,8 +21,6 @@ internal static class ServiceFactoryNames
 
     public static GridLayout CreateGrid(this IServiceFactory factory, List<INamedObject> children) => factory.CreateMultiGroupItem(children);
 
-    public static GridLayout __n2d6df8083f91be2f9a9d2874(this IServiceFactory factory, List<INamedObject> children) => factory.CreateMultiGroupItem(children);
-
     public static Label2 CreateLabel(this IServiceFactory factory, string title, List<INamedObject> children) => factory.CreateGroupItem(title, children);
 
     public static StatusLabel CreateLabel(this IServiceFactory factory, string text) => factory.CreateFolderItem(text);
@@ -30,8 +28,6 @@ internal static class ServiceFactoryNames
     public static Label2 CreateGroup(this IServiceFactory factory, string title, List<INamedObject> children) => factory.CreateGroupItem(title, children);
 
     public static Label2 CreateSection(this IServiceFactory factory, string title, List<INamedObject> children) => factory.CreateGroupItem(title, children);
-
-    public static Label2 __n80a3855caf47d6c55e55fef3(this IServiceFactory factory, string title, List<INamedObject> children) => factory.CreateGroupItem(title, children);
 
     public static TextBox2 CreateTextBox(this IServiceFactory factory, string label, string text) => factory.CreateTextItem(label, text);
 
@@ -45,11 +41,7 @@ internal static class ServiceFactoryNames
 
     public static ChartSeries CreateChartSeries(this IServiceFactory factory) => factory.CreateLayoutItem();
 
-    public static IFileEntry __nced76373a806d71928f80af4(this IServiceFactory factory, EventHandler onClick, string fileName, SKBitmap preview, string toolTip) => factory.CreateFileEntry(onClick, fileName, preview, toolTip);
-
     public static StatusLabel CreateStatusLabel(this IServiceFactory factory, string text) => factory.CreateFolderItem(text);
-
-    public static StatusLabel __n3b17be18f7e9d9b78f3e5454(this IServiceFactory factory, string text) => factory.CreateFolderItem(text);
 
     public static ProgressBar __n7107e1c53fcc39b67a328c1b(this IServiceFactory factory) => factory.CreateSeparatorItem();
 

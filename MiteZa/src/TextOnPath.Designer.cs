@@ -241,8 +241,8 @@ internal sealed class PathTool : ComponentBase
 {
     private StlModel model;
 
-    private Label2 titleLabel = AppBootstrap.ControlFactory.__n80a3855caf47d6c55e55fef3(ResourceStrings.ResourceString302(), null);
-    private GridLayout layout = AppBootstrap.ControlFactory.__n2d6df8083f91be2f9a9d2874(null);
+    private Label2 titleLabel = AppBootstrap.ControlFactory.CreateGroup(ResourceStrings.ResourceString302(), null);
+    private GridLayout layout = AppBootstrap.ControlFactory.CreateGridLayout(null);
     private IPreviewItem previewCheck = AppBootstrap.ControlFactory.CreateCheckBox(StringPool.GetString(313599219), ResourceStrings.ResourceString330(), true, String.Empty);
     private TextBox2 nameBox = AppBootstrap.ControlFactory.CreateTextBox(StringPool.GetString(313606192), String.Empty);
     private HashSet<Guid> processedModels = new HashSet<Guid>();
