@@ -32,7 +32,7 @@ abstract class ProgressDialogBase : ComponentBase
             IconCache.GetIcon(typeof(PolylineIconDrawer), default(int?)), null);
 
         caption = AppBootstrap.ControlFactory.CreateStatusLabel(StringPool.GetString(313760837));
-        progressIndicator = AppBootstrap.ControlFactory.__n7107e1c53fcc39b67a328c1b();
+        progressIndicator = AppBootstrap.ControlFactory.CreateProgressBar();
 
         if (addToLayout)
         {

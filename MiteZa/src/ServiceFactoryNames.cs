@@ -43,7 +43,7 @@ internal static class ServiceFactoryNames
 
     public static StatusLabel CreateStatusLabel(this IServiceFactory factory, string text) => factory.CreateFolderItem(text);
 
-    public static ProgressBar __n7107e1c53fcc39b67a328c1b(this IServiceFactory factory) => factory.CreateSeparatorItem();
+    public static ProgressBar CreateProgressBar(this IServiceFactory factory) => factory.CreateSeparatorItem();
 
     public static IEditorView CreateEditor(this IServiceFactory factory, string[] lines) => factory.CreateEditorView(lines);
 
