@@ -28,7 +28,7 @@ internal sealed class ExportConfigurationCommand : DocumentBase
 	/// </summary>
 	protected override void OnChanged(EventArgs e)
 	{
-		using (DialogBase dialog = AppBootstrap.Dialogs2.__nb55d19ce6a5eee9ff74b3e3b())
+		using (DialogBase dialog = AppBootstrap.Dialogs2.CreateSaveDialog())
 		{
 			dialog.SetFilter(new List<TypeKey> { new TypeKey("Xml file", "*.xml") }, false);
 			if (dialog.ShowDialog())

@@ -30,7 +30,7 @@ internal sealed class MirrorCommand : DocumentBase
         // A new panel is created only when the main form's check on FlipMirrorPanel returns true.
         if (AppBootstrap.GetMainForm().IsActiveToolType<FlipMirrorPanel>())
         {
-            Document doc = AppBootstrap.Dialogs2.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313728924), false);
+            Document doc = AppBootstrap.Dialogs2.CreateDocument(StringPool.GetString(313728924), false);
             FlipMirrorPanel panel = new FlipMirrorPanel(doc);
             Attach(panel, doc);
         }

@@ -122,7 +122,7 @@ internal sealed class PrintProfileTreeNode : FTreeNode
 		}
 		if (target != null)
 		{
-			using (IColorMapper colorMapper = AppBootstrap.Dialogs2.__nbfb37f30af8665aa99804da7())
+			using (IColorMapper colorMapper = AppBootstrap.Dialogs2.CreateColorDialog())
 			{
 				var pickedColor = colorMapper.MapColor(FColor);
 				// SKColor.Empty from the mapper is treated as a cancelled pick, so neither the
@@ -173,7 +173,7 @@ internal sealed class PrintProfileTreeNode : FTreeNode
 				profiles.Add(PrintSession.MaterialPrintProfile);
 			}
 		}
-		var picker = new PrintProfilePicker(AppBootstrap.Dialogs2.__na54a09b08be9f209738565b2("Print material profiles", true), profiles, new Guid?(AlnoTorProfileId));
+		var picker = new PrintProfilePicker(AppBootstrap.Dialogs2.CreateDialogHost("Print material profiles", true), profiles, new Guid?(AlnoTorProfileId));
 		picker.Update();
 		if (picker.SelectedProfile != null)
 		{

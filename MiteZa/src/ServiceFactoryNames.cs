@@ -58,19 +58,11 @@ internal static class AppServicesNames
 {
     public static Document CreateDocument(this IAppServices services, string path, bool readOnly) => services.OpenFile(path, readOnly);
 
-    public static Document __n7a85e4c549ab9c28a2d1753b(this IAppServices services, string path, bool readOnly) => services.OpenFile(path, readOnly);
-
     public static IPanelView CreateDialogHost(this IAppServices services, string name, bool show) => services.CreateEntry(name, show);
 
     public static IPanelView GetIcon(this IAppServices services, string name, bool show) => services.CreateEntry(name, show);
 
-    public static IPanelView __na54a09b08be9f209738565b2(this IAppServices services, string name, bool show) => services.CreateEntry(name, show);
-
     public static DialogBase CreateSaveDialog(this IAppServices services) => services.GetLogger();
 
-    public static DialogBase __nb55d19ce6a5eee9ff74b3e3b(this IAppServices services) => services.GetLogger();
-
     public static IColorMapper CreateColorDialog(this IAppServices services) => services.GetColorMapper();
-
-    public static IColorMapper __nbfb37f30af8665aa99804da7(this IAppServices services) => services.GetColorMapper();
 }

@@ -65,7 +65,7 @@ internal sealed class SettingsDialog : ControlPanelBase
     public static bool ShowAndConfirm(ItemContainer m, SettingsFormat s, FSubSettings t)
     {
         _mc = false;
-        SettingsDialog c = new SettingsDialog(AppBootstrap.Dialogs2.__na54a09b08be9f209738565b2(StringPool.GetString(313639631), true), m, s, t);
+        SettingsDialog c = new SettingsDialog(AppBootstrap.Dialogs2.CreateDialogHost(StringPool.GetString(313639631), true), m, s, t);
 
         AppBootstrap.SetWorkspace(c);
         c.Update();

@@ -57,7 +57,7 @@ sealed class SupportEditTool : DocumentBase
         {
             if (AppBootstrap.GetMainForm().IsActiveToolType<DimensionOverlayView>())
             {
-                Document document = AppBootstrap.Dialogs2.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313748856), true);
+                Document document = AppBootstrap.Dialogs2.CreateDocument(StringPool.GetString(313748856), true);
                 DimensionOverlayView editor = new DimensionOverlayView(document);
                 AppBootstrap.GetMainForm().ActivateTool(editor, document, true);
 
@@ -92,7 +92,7 @@ sealed class SupportEditTool : DocumentBase
             if (settings == null)
                 return;
 
-            Document panelDocument = AppBootstrap.Dialogs2.__n7a85e4c549ab9c28a2d1753b(StringPool.GetString(313748856), true);
+            Document panelDocument = AppBootstrap.Dialogs2.CreateDocument(StringPool.GetString(313748856), true);
             AttachedObjectPanel2 panel = new AttachedObjectPanel2(panelDocument, false, settings);
             AppBootstrap.GetMainForm().ActivateTool(panel, panelDocument, true);
         }
