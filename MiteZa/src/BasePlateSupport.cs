@@ -41,7 +41,7 @@ internal sealed class BasePlateSupport : SceneObject, IPersistable
 	{
 		if (!TypeRegistry.IsValidating)
 		{
-			base.__nd4d8281b32c71c7e37c2dc68(reader);
+			base.LoadState(reader);
 		}
 		TypeRegistry.LoadDepth(reader);
 	}

@@ -122,11 +122,6 @@ public class SceneObject : Part, IPersistable
         ReadProperties(reader);
     }
 
-    public void __nd4d8281b32c71c7e37c2dc68(ISettingsReader reader)
-    {
-        ReadProperties(reader);
-    }
-
     public void WriteHeader(ISettingsReader reader)
     {
         ReadProperties(reader);

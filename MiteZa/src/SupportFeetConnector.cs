@@ -39,7 +39,7 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
 	{
 		if (!TypeRegistry.IsValidating)
 		{
-			base.__nd4d8281b32c71c7e37c2dc68(reader);
+			base.LoadState(reader);
 		}
 		TypeRegistry.LoadDepth(reader);
 	}
