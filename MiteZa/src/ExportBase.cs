@@ -48,11 +48,7 @@ internal abstract class ExportBase : PrintJob
 
     protected string GetFileNamePattern() => GetSliceFileName();
 
-    protected void __nf89221d8e82b65bf890151f8() => PrepareOutputFolder();
-
     protected void BeginExport() => PrepareOutputFolder();
-
-    protected void __n7b1e085047f8c4acf6f3c8a2() => Finish();
 
     protected void EndExport() => Finish();
 

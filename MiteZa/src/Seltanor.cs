@@ -264,12 +264,12 @@ internal sealed class GcodeExportJob : ExportBase
         {
             return;
         }
-        this.__nf89221d8e82b65bf890151f8();
+        this.PrepareOutputFolder();
         // The output file is always placed inside the output folder, using the name taken from the
         // machine settings.
         string d = this.FilePath + FileSystemUtils.GetDirectorySeparator() + this.GetGcodeFilename();
         new GCodeExporter(null, null, d, this.Slices).SetActive(true);
-        this.__n7b1e085047f8c4acf6f3c8a2();
+        this.Finish();
     }
 
     protected override void OnStepChanged(int a)
