@@ -553,7 +553,7 @@ internal sealed class ImageEditorPage : ProgressDialogBase
             // fire, so the page is finished here with no message.
             if (ToolbarCommands.DisplacementTexture.ExecuteCommand(new ProgressCallback(ReportProgress), new CompletionCallback(this.OnProcessingCompleted), settings) != CommandResult.BackgroundWorkStarted)
             {
-                this.__n08107ffab46f0827358754d1(null);
+                this.FinishWithMessage(null);
                 return;
             }
         }

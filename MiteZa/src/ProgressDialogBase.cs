@@ -126,8 +126,6 @@ abstract class ProgressDialogBase : ComponentBase
         RefreshPanel();
     }
 
-    protected void __n08107ffab46f0827358754d1(string message) => FinishWithMessage(message);
-
     protected virtual void ReportProgress(string message, int done, int total, string detail)
     {
         // Progress is ignored unless an overlay is open.
