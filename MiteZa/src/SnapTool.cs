@@ -21,8 +21,6 @@ internal sealed class SnapTool : SetupPage
         SnapSettings.SetValue(enabled);
     }
 
-    public void __n3d68ee5811b04489ed97f368() => ResetProgram();
-
     public override void ResetProgram()
     {
         base.ResetProgram();

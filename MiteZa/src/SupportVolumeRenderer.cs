@@ -260,7 +260,7 @@ internal sealed class SupportVolumeRenderer : IDisposable
         AppBootstrap.GetDeviceService().GlDisable(GlCapability.Blend);
         AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
         AppBootstrap.GetDeviceService().GlEnable(GlCapability.CullFace);
-        ServiceLocator.GetDialogManager().__n3d68ee5811b04489ed97f368();
+        ServiceLocator.GetDialogManager().ResetProgram();
         PrintSession.RestoreTransforms();
         AppBootstrap.GetDeviceService().GlBindFramebuffer(FramebufferTarget.Framebuffer, previousFramebuffer);
         AppBootstrap.GetDeviceService().GlViewport(viewport[0], viewport[1], viewport[2], viewport[3]);
