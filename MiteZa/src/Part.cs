@@ -178,8 +178,6 @@ public class Part : IPersistable, IVariableProvider
         return cloned;
     }
 
-    public long __naff665a1f0bf7f7eda0f6b52() => GetMemoryUsage();
-
     public virtual long GetMemoryUsage()
     {
         long sumSize = 0L;

@@ -36,7 +36,7 @@ internal sealed class ProjectFileSaver : FileOperationBase
             long totalSize = 0L;
             foreach (Part part in project.GetStlObjects())
             {
-                totalSize += part.__naff665a1f0bf7f7eda0f6b52();
+                totalSize += part.GetMemoryUsage();
             }
             // The expected size gets a 10% margin, so progress shows about 91% when the parts' own
             // total has been written.
