@@ -223,16 +223,6 @@ public class SceneObject : Part, IPersistable
         return true;
     }
 
-    public void __n183ff6cda2ee44c9207cb496()
-    {
-        OnAfterLoad();
-    }
-
-    public bool __n2f55a56c8b0a7fd8bf4b9b8c(uint id)
-    {
-        return ContainsLayer(id);
-    }
-
     /// <summary>
     /// Redraw of the children (Part.RelayoutChildren), reached under either name.
     /// </summary>

@@ -1429,7 +1429,7 @@ internal sealed class SceneView
 					}
 					foreach (SceneObject child in model.GetChildren2().Where(c => c.GetIsStale()))
 					{
-						child.__n183ff6cda2ee44c9207cb496();
+						child.OnAfterLoad();
 					}
 				}
 				PrintSession.History.EndDrag(pickRay);
@@ -1631,7 +1631,7 @@ internal sealed class SceneView
 		{
 			return false;
 		}
-		SceneObject child = model.GetChildren2().Where(p => p.__n2f55a56c8b0a7fd8bf4b9b8c(id)).FirstOrDefault();
+		SceneObject child = model.GetChildren2().Where(p => p.ContainsLayer(id)).FirstOrDefault();
 		if (child == null)
 		{
 			return false;
