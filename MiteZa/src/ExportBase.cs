@@ -245,10 +245,10 @@ internal abstract class ExportBase : PrintJob
 
     public override bool InitExport()
     {
-        return __nefbe2b77a94604104895bc36();
+        return InitExportCore();
     }
 
-    public virtual bool __nefbe2b77a94604104895bc36()
+    public virtual bool InitExportCore()
     {
         return base.InitExport();
     }

@@ -119,7 +119,7 @@ internal sealed class WelbeTiaExportJob : ExportBase
     /// <summary>
     /// Returns whether the output file was deleted.
     /// </summary>
-    public override bool __nefbe2b77a94604104895bc36()
+    public override bool InitExportCore()
     {
         if (FileSystemUtils.DeleteFileWithConfirmation(FilePath))
             return true;
