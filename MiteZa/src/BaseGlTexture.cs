@@ -10,7 +10,7 @@ using MiteZa.objects;
 
 public class BaseGlTexture : IResettable
 {
-    public TextureWrap WrapMode = TextureWrap.Repeat;
+    public TextureWrapMode WrapMode = TextureWrapMode.Repeat;
 
     /// <summary>
     /// Mipmapping is switched off here even though the field starts as true, so a texture built
@@ -109,8 +109,8 @@ public class BaseGlTexture : IResettable
             // These are the standard OpenGL enum values: linear-mipmap-linear for minification and
             // linear for magnification. They only make sense when GenerateMipmap runs after the
             // upload below.
-            AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture2D, TextureParameter.TextureMinFilter, 9987);
-            AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture2D, TextureParameter.TextureMagFilter, 9729);
+            AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9987);
+            AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
         }
         else
         {
@@ -119,26 +119,26 @@ public class BaseGlTexture : IResettable
             {
                 // Nearest filtering on both axes keeps hard pixel edges. It only applies when
                 // mipmapping is off.
-                AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture2D, TextureParameter.TextureMinFilter, 9728);
-                AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture2D, TextureParameter.TextureMagFilter, 9728);
+                AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9728);
+                AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9728);
             }
             else
             {
-                AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture2D, TextureParameter.TextureMinFilter, 9729);
-                AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture2D, TextureParameter.TextureMagFilter, 9729);
+                AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
+                AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
             }
         }
-        AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture2D, TextureParameter.TextureWrapS, (int)this.WrapMode);
-        AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture2D, TextureParameter.TextureWrapT, (int)this.WrapMode);
+        AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, (int)this.WrapMode);
+        AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, (int)this.WrapMode);
         // The internal format is always RGBA, while pixelFormat describes how the bytes in the CPU
         // buffer are laid out.
-        AppBootstrap.GetDeviceService().GlTexImage2D(TextureTarget.Texture2D, 0, ExternalFormat.Rgba, this.GetWidth(), this.GetHeight(), 0, this.pixelFormat, PixelType.UnsignedByte, this.GetPixels());
+        AppBootstrap.GetDeviceService().GlTexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, this.GetWidth(), this.GetHeight(), 0, this.pixelFormat, PixelType.UnsignedByte, this.GetPixels());
         bool flag4 = this.IsMipmapEnabled();
         if (flag4)
         {
             // Mipmaps must be generated after TexImage2D, because they are built from level 0 as
             // just uploaded.
-            AppBootstrap.GetDeviceService().GlGenerateMipmap(MipmapTarget.Texture2D);
+            AppBootstrap.GetDeviceService().GlGenerateMipmap(GenerateMipmapTarget.Texture2D);
         }
         AppBootstrap.GetDeviceService().BindTexture(TextureTarget.Texture2D, 0);
         // The CPU copy is dropped after upload. A later ResetState without a new LoadBitmap or
@@ -236,14 +236,14 @@ public class BaseGlTexture : IResettable
         bool flag2 = blend;
         if (flag2)
         {
-            AppBootstrap.GetDeviceService().Enable(GlCapability.Blend);
+            AppBootstrap.GetDeviceService().Enable(EnableCap.Blend);
             // Colour is blended by source alpha, while destination alpha is kept (Zero, One), so
             // the framebuffer's alpha is never changed by this draw.
             AppBootstrap.GetDeviceService().GlBlendFuncSeparate(BlendFactor.SrcAlpha, BlendFactor.OneMinusSrcAlpha, BlendFactor.Zero, BlendFactor.One);
         }
         else
         {
-            AppBootstrap.GetDeviceService().Disable(GlCapability.Blend);
+            AppBootstrap.GetDeviceService().Disable(EnableCap.Blend);
         }
         AppBootstrap.GetDeviceService().BindTexture(TextureTarget.Texture2D, this.textureId);
     }
@@ -251,7 +251,7 @@ public class BaseGlTexture : IResettable
     public void Unbind()
     {
         AppBootstrap.GetDeviceService().BindTexture(TextureTarget.Texture2D, 0);
-        AppBootstrap.GetDeviceService().Disable(GlCapability.Blend);
+        AppBootstrap.GetDeviceService().Disable(EnableCap.Blend);
     }
 
     public void MarkDirty()

@@ -230,7 +230,7 @@ internal sealed class ToolPanel : SetupPage
     public void ApplyTool(Matrix42 section, ColorValue circle, float line)
     {
         AppBootstrap.GetDeviceService().SetLineWidth(1f);
-        AppBootstrap.GetDeviceService().SetCapability(GlCapability.CullFace);
+        AppBootstrap.GetDeviceService().SetCapability(EnableCap.CullFace);
         Load(ref section);
         YSlider.SetItemWeight(AppBootstrap.GetMainForm().View.GetScaleY());
         XSlider.SetItemWeight(AppBootstrap.GetMainForm().View.GetScaleX());
@@ -241,7 +241,7 @@ internal sealed class ToolPanel : SetupPage
     public void ApplyTool(Matrix42 section, float line)
     {
         AppBootstrap.GetDeviceService().SetLineWidth(1f);
-        AppBootstrap.GetDeviceService().SetCapability(GlCapability.CullFace);
+        AppBootstrap.GetDeviceService().SetCapability(EnableCap.CullFace);
         Load(ref section);
         YSlider.SetItemWeight(AppBootstrap.GetMainForm().View.GetScaleY());
         XSlider.SetItemWeight(AppBootstrap.GetMainForm().View.GetScaleX());
@@ -253,7 +253,7 @@ internal sealed class ToolPanel : SetupPage
         // Load is called twice in this overload.
         Load(ref section);
         AppBootstrap.GetDeviceService().SetLineWidth(1f);
-        AppBootstrap.GetDeviceService().SetCapability(GlCapability.CullFace);
+        AppBootstrap.GetDeviceService().SetCapability(EnableCap.CullFace);
         Load(ref section);
         YSlider.SetItemWeight(AppBootstrap.GetMainForm().View.GetScaleY());
         XSlider.SetItemWeight(AppBootstrap.GetMainForm().View.GetScaleX());

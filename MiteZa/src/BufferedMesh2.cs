@@ -131,18 +131,18 @@ internal sealed class BufferedMesh2 : FoldableMesh, IPersistable
     	sourceMesh?.VertexBuffer.Bind();
 
     	AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(0);
-    	AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+    	AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
 
     	sourceMesh?.NormalBuffer.Bind();
 
     	AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(1);
-    	AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+    	AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
 
     	colorBufferId = AppBootstrap.GetDeviceService().GlGenBuffer();
     	AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, colorBufferId);
-    	AppBootstrap.GetDeviceService().GlBufferData<ColorValue>(BufferTarget.ArrayBuffer, new IntPtr(instanceColors.Length * ColorValue.SizeInBytes), instanceColors, BufferUsage.StaticDraw);
+    	AppBootstrap.GetDeviceService().GlBufferData<ColorValue>(BufferTarget.ArrayBuffer, new IntPtr(instanceColors.Length * ColorValue.SizeInBytes), instanceColors, BufferUsageHint.StaticDraw);
     	AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(2);
-    	AppBootstrap.GetDeviceService().GlVertexAttribPointer(2, 4, AttribType.Float, false, ColorValue.SizeInBytes, 0);
+    	AppBootstrap.GetDeviceService().GlVertexAttribPointer(2, 4, VertexAttribPointerType.Float, false, ColorValue.SizeInBytes, 0);
     	// A divisor of 1 advances the colour once per instance rather than once per vertex, which
     	// gives each copy a single colour.
     	AppBootstrap.GetDeviceService().GlVertexAttribDivisor(2, 1);
@@ -151,9 +151,9 @@ internal sealed class BufferedMesh2 : FoldableMesh, IPersistable
     	{
     		overlayBufferId = AppBootstrap.GetDeviceService().GlGenBuffer();
     		AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, overlayBufferId);
-    		AppBootstrap.GetDeviceService().GlBufferData<ColorValue>(BufferTarget.ArrayBuffer, new IntPtr(instanceOverlayColors.Length * ColorValue.SizeInBytes), instanceOverlayColors, BufferUsage.StaticDraw);
+    		AppBootstrap.GetDeviceService().GlBufferData<ColorValue>(BufferTarget.ArrayBuffer, new IntPtr(instanceOverlayColors.Length * ColorValue.SizeInBytes), instanceOverlayColors, BufferUsageHint.StaticDraw);
     		AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(3);
-    		AppBootstrap.GetDeviceService().GlVertexAttribPointer(3, 4, AttribType.Float, false, ColorValue.SizeInBytes, 0);
+    		AppBootstrap.GetDeviceService().GlVertexAttribPointer(3, 4, VertexAttribPointerType.Float, false, ColorValue.SizeInBytes, 0);
     		AppBootstrap.GetDeviceService().GlVertexAttribDivisor(3, 1);
     	}
 

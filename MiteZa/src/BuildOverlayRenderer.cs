@@ -746,9 +746,9 @@ internal sealed class BuildOverlayRenderer
         // The orthographic projection times the scale to the viewport size makes the unit quad at
         // ±0.5 fill the viewport.
         PrintSession.SetBaseTransform(Matrix42.CreateOrthographic(width, height, -1f, 1f) * Matrix42.CreateScale(width, height, 1f));
-        AppBootstrap.GetDeviceService().Disable(GlCapability.DepthTest);
+        AppBootstrap.GetDeviceService().Disable(EnableCap.DepthTest);
         BedMesh.ApplyTransform(Matrix42.Identity);
-        AppBootstrap.GetDeviceService().Enable(GlCapability.DepthTest);
+        AppBootstrap.GetDeviceService().Enable(EnableCap.DepthTest);
         PrintSession.RestoreTransforms();
     }
 
@@ -765,11 +765,11 @@ internal sealed class BuildOverlayRenderer
         {
             color = new SKColor(120, 120, 120);
         }
-        AppBootstrap.GetDeviceService().Enable(GlCapability.Blend);
+        AppBootstrap.GetDeviceService().Enable(EnableCap.Blend);
         // Colour is alpha-blended while destination alpha is kept as it is.
         AppBootstrap.GetDeviceService().GlBlendFuncSeparate(BlendFactor.SrcAlpha, BlendFactor.OneMinusSrcAlpha, BlendFactor.Zero, BlendFactor.One);
         AppBootstrap.GetMainForm().Canvas.planeRenderer.Draw(width, height, x + width / 2f + padding, y + height / 2f + -offsetY, rotation, SkiaHelpers.ToHsla(color), DrawLayer.Overlay);
-        AppBootstrap.GetDeviceService().Disable(GlCapability.Blend);
+        AppBootstrap.GetDeviceService().Disable(EnableCap.Blend);
     }
 
     /// <summary>
@@ -800,7 +800,7 @@ internal sealed class BuildOverlayRenderer
             }
         }
         PrintSession.SaveTransforms();
-        AppBootstrap.GetDeviceService().Disable(GlCapability.DepthTest);
+        AppBootstrap.GetDeviceService().Disable(EnableCap.DepthTest);
         if (PageImage == null || BitmapDirty)
         {
             BitmapDirty = false;
@@ -864,7 +864,7 @@ internal sealed class BuildOverlayRenderer
         PageImage.Bind(true);
         PageImageMesh.Draw(Matrix42.Identity);
         PageImage.Unbind();
-        AppBootstrap.GetDeviceService().Enable(GlCapability.DepthTest);
+        AppBootstrap.GetDeviceService().Enable(EnableCap.DepthTest);
         PrintSession.RestoreTransforms();
     }
 

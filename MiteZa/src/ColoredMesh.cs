@@ -124,14 +124,14 @@ internal sealed class ColoredMesh : RenderItem
 
         // Vertices
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
-        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, new IntPtr(vertices.Length * Vector32.SizeInBytes), vertices, BufferUsage.StreamDraw);
-        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, new IntPtr(vertices.Length * Vector32.SizeInBytes), vertices, BufferUsageHint.StreamDraw);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(0);
 
         // Colors
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, RotationHandle);
-        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, new IntPtr(colors.Length * Vector32.SizeInBytes), colors, BufferUsage.StaticDraw);
-        AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, new IntPtr(colors.Length * Vector32.SizeInBytes), colors, BufferUsageHint.StaticDraw);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(1);
 
         AppBootstrap.GetDeviceService().GlBindVertexArray(0);
@@ -143,11 +143,11 @@ internal sealed class ColoredMesh : RenderItem
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
         // Uploads the full capacity, not just ItemCount, so the GPU buffer size follows array
         // growth from EnsureCapacity.
-        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, new IntPtr(vertices.Length * Vector32.SizeInBytes), vertices, BufferUsage.StreamDraw);
+        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, new IntPtr(vertices.Length * Vector32.SizeInBytes), vertices, BufferUsageHint.StreamDraw);
 
         // Colors
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, RotationHandle);
-        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, new IntPtr(colors.Length * Vector32.SizeInBytes), colors, BufferUsage.StaticDraw);
+        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, new IntPtr(colors.Length * Vector32.SizeInBytes), colors, BufferUsageHint.StaticDraw);
 
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
     }

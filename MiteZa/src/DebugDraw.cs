@@ -374,13 +374,13 @@ internal static class DebugDraw
 
 		AppBootstrap.GetDeviceService().GlGenRenderbuffers(1, out color_rb_id);
 		AppBootstrap.GetDeviceService().BindRenderbuffer(RenderbufferTarget.Renderbuffer, color_rb_id);
-		AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferFormat.Rgba16f, w, h);
+		AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.Rgba16f, w, h);
 
 		AppBootstrap.GetDeviceService().GlFramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.ColorAttachment0, RenderbufferTarget.Renderbuffer, color_rb_id);
 
 		AppBootstrap.GetDeviceService().GlGenRenderbuffers(1, out depth_rb_id);
 		AppBootstrap.GetDeviceService().BindRenderbuffer(RenderbufferTarget.Renderbuffer, depth_rb_id);
-		AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferFormat.Depth24Stencil8, w, h);
+		AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.Depth24Stencil8, w, h);
 
 		AppBootstrap.GetDeviceService().GlFramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.DepthStencilAttachment, RenderbufferTarget.Renderbuffer, depth_rb_id);
 
@@ -413,7 +413,7 @@ internal static class DebugDraw
 	public static void SaveFloatDepth(int a, int b, float c, float d, string fn)
 	{
 		float[] data = new float[a * b];
-		AppBootstrap.GetDeviceService().GlReadBuffer(ClearBuffer.None);
+		AppBootstrap.GetDeviceService().GlReadBuffer(ReadBufferMode.None);
 		AppBootstrap.GetDeviceService().ReadPixels<float>(0, 0, a, b, PixelFormat.DepthComponent, PixelType.Float, data);
 
 		byte[] ssao_data = new byte[a * b];
@@ -446,7 +446,7 @@ internal static class DebugDraw
 	{
 		// Four bytes per pixel, matching the Bgra read format and the Bgra8888 bitmap.
 		byte[] data = new byte[a * b * 4];
-		AppBootstrap.GetDeviceService().GlReadBuffer(ClearBuffer.ColorAttachment0);
+		AppBootstrap.GetDeviceService().GlReadBuffer(ReadBufferMode.ColorAttachment0);
 		AppBootstrap.GetDeviceService().ReadPixels<byte>(0, 0, a, b, PixelFormat.Bgra, PixelType.UnsignedByte, data);
 
 		using (var img = SkiaHelpers.CreateBitmapFromBytes(data, a, b, SKColorType.Bgra8888))

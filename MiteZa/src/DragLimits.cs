@@ -65,7 +65,7 @@ internal sealed class DragLimits : IDisposable
 	/// </summary>
 	public void Reinitialize(int width, int height)
 	{
-		int num = AppBootstrap.GetDeviceService().GlGetInteger(GlParameter.FramebufferBinding);
+		int num = AppBootstrap.GetDeviceService().GlGetInteger(GetPName.FramebufferBinding);
 		Dispose();
 		Width = width;
 		Height = height;
@@ -79,16 +79,16 @@ internal sealed class DragLimits : IDisposable
 		// four 8-bit RGBA channels.
 		if (UseIntegerIds)
 		{
-			AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferFormat.R32ui, Width, Height);
+			AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.R32ui, Width, Height);
 		}
 		else
 		{
-			AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferFormat.Rgba8, Width, Height);
+			AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.Rgba8, Width, Height);
 		}
 		AppBootstrap.GetDeviceService().GlFramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.ColorAttachment0, RenderbufferTarget.Renderbuffer, colorRenderbufferId);
 		AppBootstrap.GetDeviceService().GlGenRenderbuffers(1, out depthRenderbufferId);
 		AppBootstrap.GetDeviceService().GlBindRenderbuffer(RenderbufferTarget.Renderbuffer, depthRenderbufferId);
-		AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferFormat.Depth24Stencil8, Width, Height);
+		AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.Depth24Stencil8, Width, Height);
 		AppBootstrap.GetDeviceService().GlFramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.DepthStencilAttachment, RenderbufferTarget.Renderbuffer, depthRenderbufferId);
 		AppBootstrap.GetDeviceService().GlBindRenderbuffer(RenderbufferTarget.Renderbuffer, 0);
 		AppBootstrap.GetDeviceService().GlBindFramebuffer(FramebufferTarget.Framebuffer, num);
@@ -212,7 +212,7 @@ internal sealed class DragLimits : IDisposable
 		AppBootstrap.GetMainForm().Viewport.FlushEngine();
 		// The current framebuffer and picking flag are saved here and restored at the end of the
 		// method.
-		int num = AppBootstrap.GetDeviceService().GlGetInteger(GlParameter.FramebufferBinding);
+		int num = AppBootstrap.GetDeviceService().GlGetInteger(GetPName.FramebufferBinding);
 		bool num2 = PrintSession.PickingMode;
 		PrintSession.PickingMode = true;
 		AppBootstrap.GetDeviceService().GlBindFramebuffer(FramebufferTarget.Framebuffer, framebufferId);
@@ -224,15 +224,15 @@ internal sealed class DragLimits : IDisposable
 		{
 			AppBootstrap.GetDeviceService().GlClearColor(1f, 1f, 1f, 1f);
 		}
-		AppBootstrap.GetDeviceService().GlClear(StateFlag.ColorBufferBit | StateFlag.DepthBufferBit | StateFlag.StencilBufferBit);
+		AppBootstrap.GetDeviceService().GlClear(ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit | ClearBufferMask.StencilBufferBit);
 		// Multisampling, blending and dithering would mix neighbouring colours and corrupt the ids
 		// packed into colour bytes.
 		GlHelper.DisableMultisample();
-		AppBootstrap.GetDeviceService().GlDisable(GlCapability.Blend);
-		AppBootstrap.GetDeviceService().GlDisable(GlCapability.Dither);
+		AppBootstrap.GetDeviceService().GlDisable(EnableCap.Blend);
+		AppBootstrap.GetDeviceService().GlDisable(EnableCap.Dither);
 		if (!AppBootstrap.IsCrossPlatform)
 		{
-			AppBootstrap.GetDeviceService().GlDisable(GlCapability.FramebufferSrgb);
+			AppBootstrap.GetDeviceService().GlDisable(EnableCap.FramebufferSrgb);
 		}
 		PrintSession.EnableSliceMarkers();
 		PrintSession.ResetAllItemStates();
@@ -257,7 +257,7 @@ internal sealed class DragLimits : IDisposable
 			AppBootstrap.GetMainForm().Viewport.HelperTips.ForEach(tip => tip.Reset());
 		}
 		AppBootstrap.GetMainForm().Viewport.SelectionSet().Render(Width, Height, AppBootstrap.GetMainForm().Viewport.GetZoom(), true);
-		AppBootstrap.GetDeviceService().GlReadBuffer(ClearBuffer.ColorAttachment0);
+		AppBootstrap.GetDeviceService().GlReadBuffer(ReadBufferMode.ColorAttachment0);
 		if (UseIntegerIds)
 		{
 			AppBootstrap.GetDeviceService().GlReadPixels(0, 0, Width, Height, PixelFormat.RedInteger, PixelType.UnsignedInt, pickIds);

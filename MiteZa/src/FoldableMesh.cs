@@ -1652,15 +1652,15 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         vertexBufferId = gl.GlGenBuffer();
         normalBufferId = gl.GlGenBuffer();
         gl.GlBindBuffer(BufferTarget.ArrayBuffer, vertexBufferId);
-        gl.GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(positions.Length * Vector32.SizeInBytes), positions, BufferUsage.StaticDraw);
+        gl.GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(positions.Length * Vector32.SizeInBytes), positions, BufferUsageHint.StaticDraw);
         gl.GlEnableVertexAttribArray(0);
         // Attribute 0 is position and attribute 1 is normal, both three floats with a stride of
         // one Vector32. The shader bindings depend on this numbering.
-        gl.GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+        gl.GlVertexAttribPointer(0, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
         gl.GlBindBuffer(BufferTarget.ArrayBuffer, normalBufferId);
-        gl.GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(normals.Length * Vector32.SizeInBytes), normals, BufferUsage.StaticDraw);
+        gl.GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(normals.Length * Vector32.SizeInBytes), normals, BufferUsageHint.StaticDraw);
         gl.GlEnableVertexAttribArray(1);
-        gl.GlVertexAttribPointer(1, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+        gl.GlVertexAttribPointer(1, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
         gl.GlBindVertexArray(0);
         gl.GlBindBuffer(BufferTarget.ArrayBuffer, 0);
     }
@@ -1677,7 +1677,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         }
         if (ShouldRender())
         {
-            AppBootstrap.GetDeviceService().GlEnable(GlCapability.Blend);
+            AppBootstrap.GetDeviceService().GlEnable(EnableCap.Blend);
         }
         ServiceLocator.GetFileManager().RenderCell(GetDisplayedTransform(false), GetDisplayedTransform(true), SkiaHelpers.ToHsla(GetColor()), PrintSession.SliceMode, GetScale(), IsSelected(), clip, ShouldPick(), default(ColorValue?), filter);
         if (!PrintSession.History.IsInteracting)
@@ -1697,10 +1697,10 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             // visible.
             if (!PrintSession.GetAppSettings().CollisionDetectionGroundPlane)
             {
-                AppBootstrap.GetDeviceService().GlEnable(GlCapability.Blend);
+                AppBootstrap.GetDeviceService().GlEnable(EnableCap.Blend);
                 ServiceLocator.GetFileManager().RenderCell(GetDisplayedTransform(false), GetDisplayedTransform(true), SkiaHelpers.ToHsla(new SKColor(127, 127, 127)), RenderPass.Default, 1f, false, null, false, new ColorValue(0.5f, 0.5f, 0.5f, 1f), default(ImageFilter?));
                 RenderBuffers();
-                AppBootstrap.GetDeviceService().GlDisable(GlCapability.Blend);
+                AppBootstrap.GetDeviceService().GlDisable(EnableCap.Blend);
             }
         }
         PrepareDraw();
@@ -1793,19 +1793,19 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         AppBootstrap.GetDeviceService().GlLineWidth(2f);
         if (PrintSession.ViewFlag1 && nonManifoldEdges != null)
         {
-            AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
+            AppBootstrap.GetDeviceService().GlDisable(EnableCap.DepthTest);
             foreach (IndexPair edge in nonManifoldEdges)
             {
                 WireframeRenderer.DrawLine(GetWorldVertexAt(edge.FirstIndex), GetWorldVertexAt(edge.SecondIndex), SkiaHelpers.ToHsla(SKColors.Pink), 2f);
             }
-            AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
+            AppBootstrap.GetDeviceService().GlEnable(EnableCap.DepthTest);
         }
         // loopIndex carries over from the boundary loops into the hole loops, so hole colors
         // continue the same sequence instead of repeating it.
         int loopIndex = 0;
         if (PrintSession.ViewFlag2 && boundaryLoops != null)
         {
-            AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
+            AppBootstrap.GetDeviceService().GlDisable(EnableCap.DepthTest);
             foreach (List<IndexPair> loop in boundaryLoops)
             {
                 SKColor loopColor = PrintSession.GetSectionColor(loopIndex);
@@ -1815,11 +1815,11 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 }
                 loopIndex++;
             }
-            AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
+            AppBootstrap.GetDeviceService().GlEnable(EnableCap.DepthTest);
         }
         if (PrintSession.ViewFlag9 && holeLoops != null)
         {
-            AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
+            AppBootstrap.GetDeviceService().GlDisable(EnableCap.DepthTest);
             foreach (List<IndexPair> loop in holeLoops)
             {
                 SKColor loopColor = PrintSession.GetSectionColor(loopIndex);
@@ -1829,16 +1829,16 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 }
                 loopIndex++;
             }
-            AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
+            AppBootstrap.GetDeviceService().GlEnable(EnableCap.DepthTest);
         }
         if (PrintSession.ViewFlag3 && openEdges != null)
         {
-            AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
+            AppBootstrap.GetDeviceService().GlDisable(EnableCap.DepthTest);
             foreach (IndexPair edge in openEdges)
             {
                 WireframeRenderer.DrawLine(GetWorldVertexAt(edge.FirstIndex), GetWorldVertexAt(edge.SecondIndex), SkiaHelpers.ToHsla(SKColors.Purple), 2f);
             }
-            AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
+            AppBootstrap.GetDeviceService().GlEnable(EnableCap.DepthTest);
         }
         if (PrintSession.ViewFlag4 && intersectingPairs != null)
         {
@@ -1860,7 +1860,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         }
         if (PrintSession.ViewFlag5 && highlightedFaces != null)
         {
-            AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
+            AppBootstrap.GetDeviceService().GlDisable(EnableCap.DepthTest);
             foreach (int face in highlightedFaces)
             {
                 for (int i = 0, j = 1; i < 3; i++, j++)
@@ -1872,11 +1872,11 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                     WireframeRenderer.DrawLine(GetWorldVertexAt(GetTriangles()[face].Vertices[i]), GetWorldVertexAt(GetTriangles()[face].Vertices[j]), SkiaHelpers.ToHsla(SKColors.GreenYellow), 2f);
                 }
             }
-            AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
+            AppBootstrap.GetDeviceService().GlEnable(EnableCap.DepthTest);
         }
         if (PrintSession.ViewFlag6 && degenerateFaces != null)
         {
-            AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
+            AppBootstrap.GetDeviceService().GlDisable(EnableCap.DepthTest);
             foreach (int[] face in degenerateFaces)
             {
                 // When all three corners coincide the face has no edges to draw, so a single
@@ -1895,11 +1895,11 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                     WireframeRenderer.DrawLine(TransformToWorld(GetVertices()[face[i]]), TransformToWorld(GetVertices()[face[j]]), SkiaHelpers.ToHsla(SKColors.HotPink), 4f);
                 }
             }
-            AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
+            AppBootstrap.GetDeviceService().GlEnable(EnableCap.DepthTest);
         }
         if (PrintSession.ViewFlag7 && invertedFaces != null)
         {
-            AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
+            AppBootstrap.GetDeviceService().GlDisable(EnableCap.DepthTest);
             foreach (int face in invertedFaces)
             {
                 IntTriple corners = GetTriangles()[face].Vertices;
@@ -1917,7 +1917,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                     WireframeRenderer.DrawLine(TransformToWorld(GetVertices()[corners[i]]), TransformToWorld(GetVertices()[corners[j]]), SkiaHelpers.ToHsla(SKColors.Magenta), 4f);
                 }
             }
-            AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
+            AppBootstrap.GetDeviceService().GlEnable(EnableCap.DepthTest);
         }
     }
 
@@ -2024,7 +2024,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         DrawCreases();
         if (ShouldRender())
         {
-            AppBootstrap.GetDeviceService().GlDisable(GlCapability.Blend);
+            AppBootstrap.GetDeviceService().GlDisable(EnableCap.Blend);
         }
     }
 

@@ -58,7 +58,7 @@ internal interface GlApi
     /// <summary>
     /// The data size is given in bytes as nint, not as an element count.
     /// </summary>
-    void GlBufferData<T2>(BufferTarget target, nint dataSize, T2[] data, BufferUsage usage) where T2 : struct;
+    void GlBufferData<T2>(BufferTarget target, nint dataSize, T2[] data, BufferUsageHint usage) where T2 : struct;
 
     /// <summary>
     /// The offset and size are in bytes, and the range must fit inside the buffer already allocated
@@ -66,9 +66,9 @@ internal interface GlApi
     /// </summary>
     void GlBufferSubData<T2>(BufferTarget target, nint offset, nint dataSize, T2[] data) where T2 : struct;
 
-    FramebufferStatus GlCheckFramebufferStatus(FramebufferTarget target);
+    FramebufferErrorCode GlCheckFramebufferStatus(FramebufferTarget target);
 
-    void GlClear(StateFlag mask);
+    void GlClear(ClearBufferMask mask);
 
     /// <summary>
     /// The int overload is separate from the float overload with values 0 to 1.
@@ -111,9 +111,9 @@ internal interface GlApi
 
     void GlDetachShader(int program, int shader);
 
-    void GlDisable(GlCapability capability);
+    void GlDisable(EnableCap capability);
 
-    void GlEnable(GlCapability capability);
+    void GlEnable(EnableCap capability);
 
     void GlDrawArrays(PrimitiveType mode, int first, int count);
 
@@ -132,7 +132,7 @@ internal interface GlApi
 
     int GlGenBuffer();
 
-    void GlGenerateMipmap(MipmapTarget target);
+    void GlGenerateMipmap(GenerateMipmapTarget target);
 
     /// <summary>
     /// Generate calls give back a single name through the out parameter.
@@ -154,9 +154,9 @@ internal interface GlApi
 
     void EnableDebugOutput(Action<string> action);
 
-    int GlGetInteger(GlParameter parameter);
+    int GlGetInteger(GetPName parameter);
 
-    void GlGetIntegers(GlParameter parameter, int[] values);
+    void GlGetIntegers(GetPName parameter, int[] values);
 
     string GlGetProgramInfoLog(int program);
 
@@ -178,7 +178,7 @@ internal interface GlApi
 
     void GlScissor(int x, int y, int width, int height);
 
-    void GlReadBuffer(ClearBuffer buffer);
+    void GlReadBuffer(ReadBufferMode buffer);
 
     void GlDrawBuffer(DrawBufferMode buffer);
 
@@ -192,12 +192,12 @@ internal interface GlApi
     /// </summary>
     void GlReadPixelsPointer(int x, int y, int width, int height, PixelFormat format, PixelType type, nint pixels);
 
-    void GlRenderbufferStorage(RenderbufferTarget target, RenderbufferFormat format, int width, int height);
+    void GlRenderbufferStorage(RenderbufferTarget target, RenderbufferStorage format, int width, int height);
 
     /// <summary>
     /// Allocates multisampled storage with the given sample count.
     /// </summary>
-    void GlRenderbufferStorageMultisample(RenderbufferTarget target, int samples, RenderbufferFormat format, int width, int height);
+    void GlRenderbufferStorageMultisample(RenderbufferTarget target, int samples, RenderbufferStorage format, int width, int height);
 
     void GlShaderSource(int shader, string source);
 
@@ -209,11 +209,11 @@ internal interface GlApi
 
     void GlStencilOp(StencilOp stencilFail, StencilOp depthFail, StencilOp depthPass);
 
-    void GlTexImage2D<T>(TextureTarget target, int level, ExternalFormat internalFormat, int width, int height, int border, PixelFormat format, PixelType type, T[] pixels) where T : struct;
+    void GlTexImage2D<T>(TextureTarget target, int level, PixelInternalFormat internalFormat, int width, int height, int border, PixelFormat format, PixelType type, T[] pixels) where T : struct;
 
-    void GlTexImage3D<T>(TextureTarget target, int level, ExternalFormat internalFormat, int width, int height, int depth, int border, PixelFormat format, PixelType type, T[] pixels) where T : struct;
+    void GlTexImage3D<T>(TextureTarget target, int level, PixelInternalFormat internalFormat, int width, int height, int depth, int border, PixelFormat format, PixelType type, T[] pixels) where T : struct;
 
-    void GlTexParameter(TextureTarget target, TextureParameter parameter, int value);
+    void GlTexParameter(TextureTarget target, TextureParameterName parameter, int value);
 
     void GlUniform1Int(int location, int value);
 
@@ -231,7 +231,7 @@ internal interface GlApi
 
     void GlUniformMatrix3(int location, bool transpose, float m11, float m12, float m13, float m21, float m22, float m23, float m31, float m32, float m33);
 
-    void GlVertexAttribPointer(int index, int size, AttribType type, bool normalized, int stride, int offset);
+    void GlVertexAttribPointer(int index, int size, VertexAttribPointerType type, bool normalized, int stride, int offset);
 
     /// <summary>
     /// A divisor of 0 advances the attribute per vertex, and n advances it once every n instances.

@@ -7,16 +7,16 @@ internal static class GlApiExtensions
 
     public static void BindBuffer(this GlApi gl, int vertexArray) => gl.GlBindVertexArray(vertexArray);
 
-    public static void TexParameter(this GlApi gl, TextureTarget target, TextureParameter parameter, int value) => gl.GlTexParameter(target, parameter, value);
+    public static void TexParameter(this GlApi gl, TextureTarget target, TextureParameterName parameter, int value) => gl.GlTexParameter(target, parameter, value);
 
-    public static void Enable(this GlApi gl, GlCapability capability) => gl.GlEnable(capability);
+    public static void Enable(this GlApi gl, EnableCap capability) => gl.GlEnable(capability);
 
-    public static void Disable(this GlApi gl, GlCapability capability) => gl.GlDisable(capability);
+    public static void Disable(this GlApi gl, EnableCap capability) => gl.GlDisable(capability);
 
     /// <summary>
     /// Line drawing turns face culling off, because the wide-line triangles face either way.
     /// </summary>
-    public static void SetCapability(this GlApi gl, GlCapability capability) => gl.GlDisable(capability);
+    public static void SetCapability(this GlApi gl, EnableCap capability) => gl.GlDisable(capability);
 
     public static void BindTexture(this GlApi gl, TextureTarget target, int texture) => gl.GlBindTexture(target, texture);
 

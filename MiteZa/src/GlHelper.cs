@@ -44,7 +44,7 @@ internal sealed class GlHelper
     {
         // Skipped on cross-platform builds, where the Multisample capability is not toggled here.
         if (AppBootstrap.IsCrossPlatform) return;
-        AppBootstrap.GetDeviceService().GlEnable(GlCapability.Multisample);
+        AppBootstrap.GetDeviceService().GlEnable(EnableCap.Multisample);
     }
 
     /// <summary>
@@ -53,7 +53,7 @@ internal sealed class GlHelper
     public static void DisableMultisample()
     {
         if (AppBootstrap.IsCrossPlatform) return;
-        AppBootstrap.GetDeviceService().GlDisable(GlCapability.Multisample);
+        AppBootstrap.GetDeviceService().GlDisable(EnableCap.Multisample);
     }
 
     /// <summary>
@@ -66,8 +66,8 @@ internal sealed class GlHelper
     {
         // check FBO status
         AppBootstrap.GetDeviceService().GlBindFramebuffer(FramebufferTarget.Framebuffer, a);
-        FramebufferStatus o = AppBootstrap.GetDeviceService().GlCheckFramebufferStatus(FramebufferTarget.Framebuffer);
-        if (o != FramebufferStatus.FramebufferComplete)
+        FramebufferErrorCode o = AppBootstrap.GetDeviceService().GlCheckFramebufferStatus(FramebufferTarget.Framebuffer);
+        if (o != FramebufferErrorCode.FramebufferComplete)
         {
             d = o.ToString();
             return true;

@@ -88,12 +88,12 @@ internal sealed class GlStandIn : GlApi
     {
     }
 
-    public FramebufferStatus GlCheckFramebufferStatus(FramebufferTarget target)
+    public FramebufferErrorCode GlCheckFramebufferStatus(FramebufferTarget target)
     {
-        return FramebufferStatus.FramebufferComplete;
+        return FramebufferErrorCode.FramebufferComplete;
     }
 
-    public void GlClear(StateFlag mask)
+    public void GlClear(ClearBufferMask mask)
     {
     }
 
@@ -175,11 +175,11 @@ internal sealed class GlStandIn : GlApi
     {
     }
 
-    public void GlDisable(GlCapability capability)
+    public void GlDisable(EnableCap capability)
     {
     }
 
-    public void GlEnable(GlCapability capability)
+    public void GlEnable(EnableCap capability)
     {
     }
 
@@ -212,7 +212,7 @@ internal sealed class GlStandIn : GlApi
         return ++lastName;
     }
 
-    public void GlGenerateMipmap(MipmapTarget target)
+    public void GlGenerateMipmap(GenerateMipmapTarget target)
     {
     }
 
@@ -250,17 +250,17 @@ internal sealed class GlStandIn : GlApi
     {
     }
 
-    public int GlGetInteger(GlParameter parameter)
+    public int GlGetInteger(GetPName parameter)
     {
         // The renderer it stands in for is OpenGL 3.3, the least the view accepts.
-        if (parameter == GlParameter.MajorVersion || parameter == GlParameter.MinorVersion)
+        if (parameter == GetPName.MajorVersion || parameter == GetPName.MinorVersion)
             return 3;
-        return parameter == GlParameter.MaxRenderbufferSize || parameter == GlParameter.MaxViewportDims ? 16384 : 0;
+        return parameter == GetPName.MaxRenderbufferSize || parameter == GetPName.MaxViewportDims ? 16384 : 0;
     }
 
-    public void GlGetIntegers(GlParameter parameter, int[] values)
+    public void GlGetIntegers(GetPName parameter, int[] values)
     {
-        if (parameter == GlParameter.MaxViewportDims)
+        if (parameter == GetPName.MaxViewportDims)
         {
             values[0] = 16384;
             values[1] = 16384;
@@ -312,7 +312,7 @@ internal sealed class GlStandIn : GlApi
     {
     }
 
-    public void GlReadBuffer(ClearBuffer buffer)
+    public void GlReadBuffer(ReadBufferMode buffer)
     {
     }
 
@@ -324,11 +324,11 @@ internal sealed class GlStandIn : GlApi
     {
     }
 
-    public void GlRenderbufferStorage(RenderbufferTarget target, RenderbufferFormat format, int width, int height)
+    public void GlRenderbufferStorage(RenderbufferTarget target, RenderbufferStorage format, int width, int height)
     {
     }
 
-    public void GlRenderbufferStorageMultisample(RenderbufferTarget target, int samples, RenderbufferFormat format, int width, int height)
+    public void GlRenderbufferStorageMultisample(RenderbufferTarget target, int samples, RenderbufferStorage format, int width, int height)
     {
     }
 
@@ -352,7 +352,7 @@ internal sealed class GlStandIn : GlApi
     {
     }
 
-    public void GlTexParameter(TextureTarget target, TextureParameter parameter, int value)
+    public void GlTexParameter(TextureTarget target, TextureParameterName parameter, int value)
     {
     }
 
@@ -380,7 +380,7 @@ internal sealed class GlStandIn : GlApi
     {
     }
 
-    public void GlVertexAttribPointer(int index, int size, AttribType type, bool normalized, int stride, int offset)
+    public void GlVertexAttribPointer(int index, int size, VertexAttribPointerType type, bool normalized, int stride, int offset)
     {
     }
 
@@ -398,7 +398,7 @@ internal sealed class GlStandIn : GlApi
         return default;
     }
 
-    public void GlBufferData<T2>(BufferTarget target, nint dataSize, T2[] data, BufferUsage usage) where T2 : struct
+    public void GlBufferData<T2>(BufferTarget target, nint dataSize, T2[] data, BufferUsageHint usage) where T2 : struct
     {
     }
 
@@ -410,11 +410,11 @@ internal sealed class GlStandIn : GlApi
     {
     }
 
-    public void GlTexImage2D<T>(TextureTarget target, int level, ExternalFormat internalFormat, int width, int height, int border, PixelFormat format, PixelType type, T[] pixels) where T : struct
+    public void GlTexImage2D<T>(TextureTarget target, int level, PixelInternalFormat internalFormat, int width, int height, int border, PixelFormat format, PixelType type, T[] pixels) where T : struct
     {
     }
 
-    public void GlTexImage3D<T>(TextureTarget target, int level, ExternalFormat internalFormat, int width, int height, int depth, int border, PixelFormat format, PixelType type, T[] pixels) where T : struct
+    public void GlTexImage3D<T>(TextureTarget target, int level, PixelInternalFormat internalFormat, int width, int height, int depth, int border, PixelFormat format, PixelType type, T[] pixels) where T : struct
     {
     }
 }

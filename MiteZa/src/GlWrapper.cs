@@ -81,7 +81,7 @@ public sealed class GlWrapper : GlApi
 
     public void GlBlitFramebuffer(int srcX0, int srcY0,
         int srcX1, int srcY1, int dstX0, int dstY0, int dstX1, int dstY1,
-        StateFlag mask, BlitFramebufferFilter filter)
+        ClearBufferMask mask, BlitFramebufferFilter filter)
     {
         OpenTK.Graphics.OpenGL.GL.BlitFramebuffer(srcX0, srcY0,
         srcX1, srcY1, dstX0, dstY0, dstX1, dstY1,
@@ -189,7 +189,7 @@ public sealed class GlWrapper : GlApi
         OpenTK.Graphics.OpenGL.GL.BindVertexArray(a);
     }
 
-    public void GlBufferData<T2>(BufferTarget a, IntPtr d, T2[] o, BufferUsage t) where T2 : struct
+    public void GlBufferData<T2>(BufferTarget a, IntPtr d, T2[] o, BufferUsageHint t) where T2 : struct
     {
         OpenTK.Graphics.OpenGL.GL.BufferData<T2>(a, d, o, t);
     }
@@ -199,12 +199,12 @@ public sealed class GlWrapper : GlApi
         OpenTK.Graphics.OpenGL.GL.BufferSubData<T2>(a, d, o, t);
     }
 
-    public FramebufferStatus GlCheckFramebufferStatus(FramebufferTarget a)
+    public FramebufferErrorCode GlCheckFramebufferStatus(FramebufferTarget a)
     {
         return OpenTK.Graphics.OpenGL.GL.CheckFramebufferStatus(a);
     }
 
-    public void GlClear(StateFlag a)
+    public void GlClear(ClearBufferMask a)
     {
         OpenTK.Graphics.OpenGL.GL.Clear(a);
     }
@@ -305,12 +305,12 @@ public sealed class GlWrapper : GlApi
         OpenTK.Graphics.OpenGL.GL.DetachShader(a, d);
     }
 
-    public void GlDisable(GlCapability a)
+    public void GlDisable(EnableCap a)
     {
         OpenTK.Graphics.OpenGL.GL.Disable(a);
     }
 
-    public void GlEnable(GlCapability a)
+    public void GlEnable(EnableCap a)
     {
         OpenTK.Graphics.OpenGL.GL.Enable(a);
     }
@@ -354,7 +354,7 @@ public sealed class GlWrapper : GlApi
         return OpenTK.Graphics.OpenGL.GL.GenBuffer();
     }
 
-    public void GlGenerateMipmap(MipmapTarget a)
+    public void GlGenerateMipmap(GenerateMipmapTarget a)
     {
         OpenTK.Graphics.OpenGL.GL.GenerateMipmap(a);
     }
@@ -389,12 +389,12 @@ public sealed class GlWrapper : GlApi
         return OpenTK.Graphics.OpenGL.GL.GetError();
     }
 
-    public int GlGetInteger(GlParameter a)
+    public int GlGetInteger(GetPName a)
     {
         return OpenTK.Graphics.OpenGL.GL.GetInteger(a);
     }
 
-    public void GlGetIntegers(GlParameter a, int[] d)
+    public void GlGetIntegers(GetPName a, int[] d)
     {
         OpenTK.Graphics.OpenGL.GL.GetInteger(a, d);
     }
@@ -449,7 +449,7 @@ public sealed class GlWrapper : GlApi
         OpenTK.Graphics.OpenGL.GL.Scissor(a, d, o, t);
     }
 
-    public void GlReadBuffer(ClearBuffer a)
+    public void GlReadBuffer(ReadBufferMode a)
     {
         OpenTK.Graphics.OpenGL.GL.ReadBuffer(a);
     }
@@ -469,12 +469,12 @@ public sealed class GlWrapper : GlApi
         OpenTK.Graphics.OpenGL.GL.ReadPixels(a, d, o, t, w, @as, by);
     }
 
-    public void GlRenderbufferStorage(RenderbufferTarget a, RenderbufferFormat d, int o, int t)
+    public void GlRenderbufferStorage(RenderbufferTarget a, RenderbufferStorage d, int o, int t)
     {
         OpenTK.Graphics.OpenGL.GL.RenderbufferStorage(a, d, o, t);
     }
 
-    public void GlRenderbufferStorageMultisample(RenderbufferTarget a, int d, RenderbufferFormat o, int t, int w)
+    public void GlRenderbufferStorageMultisample(RenderbufferTarget a, int d, RenderbufferStorage o, int t, int w)
     {
         OpenTK.Graphics.OpenGL.GL.RenderbufferStorageMultisample(a, d, o, t, w);
     }
@@ -509,17 +509,17 @@ public sealed class GlWrapper : GlApi
         OpenTK.Graphics.OpenGL.GL.StencilOp(a, d, o);
     }
 
-    public void GlTexImage2D<T>(TextureTarget a, int d, ExternalFormat o, int t, int w, int @as, PixelFormat by, PixelType @do, T[] id) where T : struct
+    public void GlTexImage2D<T>(TextureTarget a, int d, PixelInternalFormat o, int t, int w, int @as, PixelFormat by, PixelType @do, T[] id) where T : struct
     {
         OpenTK.Graphics.OpenGL.GL.TexImage2D<T>(a, d, o, t, w, @as, by, @do, id);
     }
 
-    public void GlTexImage3D<T>(TextureTarget a, int d, ExternalFormat o, int t, int w, int @as, int by, PixelFormat @do, PixelType id, T[] @if) where T : struct
+    public void GlTexImage3D<T>(TextureTarget a, int d, PixelInternalFormat o, int t, int w, int @as, int by, PixelFormat @do, PixelType id, T[] @if) where T : struct
     {
         OpenTK.Graphics.OpenGL.GL.TexImage3D<T>(a, d, o, t, w, @as, by, @do, id, @if);
     }
 
-    public void GlTexParameter(TextureTarget a, TextureParameter d, int o)
+    public void GlTexParameter(TextureTarget a, TextureParameterName d, int o)
     {
         OpenTK.Graphics.OpenGL.GL.TexParameter(a, d, o);
     }
@@ -562,7 +562,7 @@ public sealed class GlWrapper : GlApi
         OpenTK.Graphics.OpenGL.GL.UniformMatrix3(alocation, atranspose, ref matrix);
     }
 
-    public void GlVertexAttribPointer(int a, int d, AttribType o, bool t, int w, int @as)
+    public void GlVertexAttribPointer(int a, int d, VertexAttribPointerType o, bool t, int w, int @as)
     {
         OpenTK.Graphics.OpenGL.GL.VertexAttribPointer(a, d, o, t, w, @as);
     }

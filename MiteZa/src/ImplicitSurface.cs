@@ -126,7 +126,7 @@ internal abstract class ImplicitSurface : IResettable
         var w = AppBootstrap.GetMainForm().Viewport.GetWidth();
         var h = AppBootstrap.GetMainForm().Viewport.GetHeight();
         PrintSession.EnableSliceMarkers();
-        AppBootstrap.GetDeviceService().Enable(GlCapability.Blend);
+        AppBootstrap.GetDeviceService().Enable(EnableCap.Blend);
         // Taken before SaveTransforms so the shader still gets the scene transform while the quad
         // is drawn in screen pixels.
         var previousTransform = PrintSession.GetCombinedTransformRef();
@@ -145,7 +145,7 @@ internal abstract class ImplicitSurface : IResettable
         // or blending active for later draws.
         PrintSession.RestoreTransforms();
         PrintSession.DisableSliceMarkers();
-        AppBootstrap.GetDeviceService().Disable(GlCapability.Blend);
+        AppBootstrap.GetDeviceService().Disable(EnableCap.Blend);
 
         // Corners are passed as (GetMax, GetMin), the same swapped order the point sampler uses.
         var e = new BoundingBox3(GetMax(), GetMin());

@@ -27,9 +27,9 @@ internal sealed class LineBuffer : RenderItem
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
         // Byte size is vertex count times Vector32.SizeInBytes, the same value used
         // as the stride below, so the two must stay in step.
-        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new System.IntPtr(this.vertices.Length * Vector32.SizeInBytes), this.vertices, BufferUsage.StaticDraw);
+        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new System.IntPtr(this.vertices.Length * Vector32.SizeInBytes), this.vertices, BufferUsageHint.StaticDraw);
         // Slot 0 reads three Float components per vertex, starting at offset 0.
-        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(0);
         AppBootstrap.GetDeviceService().GlBindVertexArray(0);
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);

@@ -29,8 +29,8 @@ internal sealed class LineMesh : RenderItem
         BoundsHandle = AppBootstrap.GetDeviceService().GlGenBuffer();
         RotationHandle = AppBootstrap.GetDeviceService().GlGenBuffer();
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
-        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, new IntPtr(points.Length * Vector32.SizeInBytes), points, BufferUsage.StaticDraw);
-        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, new IntPtr(points.Length * Vector32.SizeInBytes), points, BufferUsageHint.StaticDraw);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(0);
 
         AppBootstrap.GetDeviceService().GlBindVertexArray(0);
@@ -43,7 +43,7 @@ internal sealed class LineMesh : RenderItem
         if (points == null) return;
 
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
-        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, new IntPtr(points.Length * Vector32.SizeInBytes), points, BufferUsage.StaticDraw);
+        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, new IntPtr(points.Length * Vector32.SizeInBytes), points, BufferUsageHint.StaticDraw);
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
     }
 

@@ -138,12 +138,12 @@ sealed class LineVertexBuffer : RenderItem
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
         // Attribute 0 is position and attribute 1 is color, each three floats with a stride of one
         // Vector32.
-        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(positions.Length * Vector32.SizeInBytes), positions, BufferUsage.StreamDraw);
-        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(positions.Length * Vector32.SizeInBytes), positions, BufferUsageHint.StreamDraw);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(0);
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, RotationHandle);
-        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(colors.Length * Vector32.SizeInBytes), colors, BufferUsage.StaticDraw);
-        AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(colors.Length * Vector32.SizeInBytes), colors, BufferUsageHint.StaticDraw);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(1);
         AppBootstrap.GetDeviceService().GlBindVertexArray(0);
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
@@ -153,9 +153,9 @@ sealed class LineVertexBuffer : RenderItem
     protected override void UpdateBuffers()
     {
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
-        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(positions.Length * Vector32.SizeInBytes), positions, BufferUsage.StaticDraw);
+        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(positions.Length * Vector32.SizeInBytes), positions, BufferUsageHint.StaticDraw);
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, RotationHandle);
-        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(colors.Length * Vector32.SizeInBytes), colors, BufferUsage.StaticDraw);
+        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(colors.Length * Vector32.SizeInBytes), colors, BufferUsageHint.StaticDraw);
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
     }
 

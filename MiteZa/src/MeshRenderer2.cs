@@ -22,15 +22,15 @@ internal sealed class MeshRenderer2 : RenderItem
         this.BoundsHandle = AppBootstrap.GetDeviceService().GlGenBuffer();
         this.RotationHandle = AppBootstrap.GetDeviceService().GlGenBuffer();
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, this.BoundsHandle);
-        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new System.IntPtr(vertices.Length * Vector32.SizeInBytes), vertices, BufferUsage.StaticDraw);
+        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new System.IntPtr(vertices.Length * Vector32.SizeInBytes), vertices, BufferUsageHint.StaticDraw);
         // Attribute 0 is the position: three floats per vertex, tightly packed at stride
         // Vector32.SizeInBytes.
-        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(0);
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, this.RotationHandle);
-        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new System.IntPtr(colors.Length * Vector32.SizeInBytes), colors, BufferUsage.StaticDraw);
+        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new System.IntPtr(colors.Length * Vector32.SizeInBytes), colors, BufferUsageHint.StaticDraw);
         // Attribute 1 is the colour, read from the second buffer with the normalise flag set.
-        AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 3, AttribType.Float, true, Vector32.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 3, VertexAttribPointerType.Float, true, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(1);
         // Unbind the vertex array before the buffer so later buffer binds do not change this
         // layout.

@@ -170,16 +170,16 @@ internal sealed class MeshRenderer : RenderItem
 		AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
 		// Uploads the full array length, including unused slots, so the buffer size follows the
 		// array growth.
-		AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, (IntPtr)(_points.Length * Vector32.SizeInBytes), _points, BufferUsage.StreamDraw);
-		AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+		AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, (IntPtr)(_points.Length * Vector32.SizeInBytes), _points, BufferUsageHint.StreamDraw);
+		AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
 		AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(0);
 		AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, RotationHandle);
-		AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, (IntPtr)(_normals.Length * Vector32.SizeInBytes), _normals, BufferUsage.StreamDraw);
-		AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 3, AttribType.Float, true, Vector32.SizeInBytes, 0);
+		AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, (IntPtr)(_normals.Length * Vector32.SizeInBytes), _normals, BufferUsageHint.StreamDraw);
+		AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 3, VertexAttribPointerType.Float, true, Vector32.SizeInBytes, 0);
 		AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(1);
 		AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, OutlineHandle);
-		AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, (IntPtr)(_colors.Length * Vector32.SizeInBytes), _colors, BufferUsage.StaticDraw);
-		AppBootstrap.GetDeviceService().GlVertexAttribPointer(2, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+		AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, (IntPtr)(_colors.Length * Vector32.SizeInBytes), _colors, BufferUsageHint.StaticDraw);
+		AppBootstrap.GetDeviceService().GlVertexAttribPointer(2, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
 		AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(2);
 		AppBootstrap.GetDeviceService().GlBindVertexArray(0);
 		AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
@@ -187,11 +187,11 @@ internal sealed class MeshRenderer : RenderItem
 	protected override void UpdateBuffers()
 	{
 		AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
-		AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, (IntPtr)(_points.Length * Vector32.SizeInBytes), _points, BufferUsage.StreamDraw);
+		AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, (IntPtr)(_points.Length * Vector32.SizeInBytes), _points, BufferUsageHint.StreamDraw);
 		AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, RotationHandle);
-		AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, (IntPtr)(_normals.Length * Vector32.SizeInBytes), _normals, BufferUsage.StreamDraw);
+		AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, (IntPtr)(_normals.Length * Vector32.SizeInBytes), _normals, BufferUsageHint.StreamDraw);
 		AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, OutlineHandle);
-		AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, (IntPtr)(_colors.Length * Vector32.SizeInBytes), _colors, BufferUsage.StaticDraw);
+		AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, (IntPtr)(_colors.Length * Vector32.SizeInBytes), _colors, BufferUsageHint.StaticDraw);
 		AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
 	}
 	public void Draw(Matrix42 matrix)

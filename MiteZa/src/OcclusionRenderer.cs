@@ -165,7 +165,7 @@ internal sealed class OcclusionRenderer : IDisposable
 
         // The caller's framebuffer binding is saved and restored so building the offscreen target
         // leaves the on-screen rendering untouched.
-        int previousFramebuffer = AppBootstrap.GetDeviceService().GlGetInteger(GlParameter.FramebufferBinding);
+        int previousFramebuffer = AppBootstrap.GetDeviceService().GlGetInteger(GetPName.FramebufferBinding);
         Dispose();
 
         width = newWidth;
@@ -178,12 +178,12 @@ internal sealed class OcclusionRenderer : IDisposable
 
         AppBootstrap.GetDeviceService().GlGenRenderbuffers(1, out colorRenderbuffer);
         AppBootstrap.GetDeviceService().GlBindRenderbuffer(RenderbufferTarget.Renderbuffer, colorRenderbuffer);
-        AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferFormat.Rgba8, width, height);
+        AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.Rgba8, width, height);
         AppBootstrap.GetDeviceService().GlFramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.ColorAttachment0, RenderbufferTarget.Renderbuffer, colorRenderbuffer);
 
         AppBootstrap.GetDeviceService().GlGenRenderbuffers(1, out depthRenderbuffer);
         AppBootstrap.GetDeviceService().GlBindRenderbuffer(RenderbufferTarget.Renderbuffer, depthRenderbuffer);
-        AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferFormat.Depth24Stencil8, width, height);
+        AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.Depth24Stencil8, width, height);
         AppBootstrap.GetDeviceService().GlFramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.DepthStencilAttachment, RenderbufferTarget.Renderbuffer, depthRenderbuffer);
 
         AppBootstrap.GetDeviceService().GlBindRenderbuffer(RenderbufferTarget.Renderbuffer, 0);
@@ -222,17 +222,17 @@ internal sealed class OcclusionRenderer : IDisposable
         if (!this.isInitialized)
             return false;
 
-        int num = AppBootstrap.GetDeviceService().GlGetInteger(GlParameter.FramebufferBinding);
+        int num = AppBootstrap.GetDeviceService().GlGetInteger(GetPName.FramebufferBinding);
         int[] array = new int[4];
-        AppBootstrap.GetDeviceService().GlGetIntegers(GlParameter.Viewport, array);
+        AppBootstrap.GetDeviceService().GlGetIntegers(GetPName.Viewport, array);
 
         AppBootstrap.GetDeviceService().GlBindFramebuffer(FramebufferTarget.Framebuffer, framebuffer);
         AppBootstrap.GetDeviceService().GlViewport(0, 0, width, height);
         GlHelper.DisableMultisample();
-        AppBootstrap.GetDeviceService().GlDisable(GlCapability.Blend);
-        AppBootstrap.GetDeviceService().GlDisable(GlCapability.Dither);
+        AppBootstrap.GetDeviceService().GlDisable(EnableCap.Blend);
+        AppBootstrap.GetDeviceService().GlDisable(EnableCap.Dither);
         if (!AppBootstrap.IsCrossPlatform)
-            AppBootstrap.GetDeviceService().GlDisable(GlCapability.FramebufferSrgb);
+            AppBootstrap.GetDeviceService().GlDisable(EnableCap.FramebufferSrgb);
 
         PrintSession.SaveTransforms();
 
@@ -279,12 +279,12 @@ internal sealed class OcclusionRenderer : IDisposable
 
         AppBootstrap.GetDeviceService().GlDepthMask(true);
         AppBootstrap.GetDeviceService().GlColorMask(true, true, true, true);
-        AppBootstrap.GetDeviceService().GlDisable(GlCapability.CullFace);
+        AppBootstrap.GetDeviceService().GlDisable(EnableCap.CullFace);
         AppBootstrap.GetDeviceService().GlCullFace(CullFaceMode.Back);
         AppBootstrap.GetDeviceService().GlClearDepth(1f);
-        AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
+        AppBootstrap.GetDeviceService().GlEnable(EnableCap.DepthTest);
         AppBootstrap.GetDeviceService().GlDepthFunc(DepthFunction.Less);
-        AppBootstrap.GetDeviceService().GlDisable(GlCapability.StencilTest);
+        AppBootstrap.GetDeviceService().GlDisable(EnableCap.StencilTest);
 
         PrintSession.RestoreTransforms();
         AppBootstrap.GetDeviceService().GlBindFramebuffer(FramebufferTarget.Framebuffer, num);
@@ -294,7 +294,7 @@ internal sealed class OcclusionRenderer : IDisposable
             GlHelper.EnableMultisample();
         }
         // Clears the restored framebuffer, so whatever was drawn there before this call is lost.
-        AppBootstrap.GetDeviceService().GlClear(StateFlag.ColorBufferBit | StateFlag.DepthBufferBit);
+        AppBootstrap.GetDeviceService().GlClear(ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit);
         return wasInterference || wasInterferenceHole;
     }
     /// <summary>
@@ -307,26 +307,26 @@ internal sealed class OcclusionRenderer : IDisposable
         AppBootstrap.GetDeviceService().GlClearDepth(0f);
         AppBootstrap.GetDeviceService().GlClearColor(0f, 0f, 0f, 0f);
         AppBootstrap.GetDeviceService().GlColorMask(true, true, true, true);
-        AppBootstrap.GetDeviceService().GlClear(StateFlag.ColorBufferBit | StateFlag.DepthBufferBit);
+        AppBootstrap.GetDeviceService().GlClear(ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit);
         AppBootstrap.GetDeviceService().GlDepthFunc(DepthFunction.Always);
-        AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
-        AppBootstrap.GetDeviceService().GlDisable(GlCapability.StencilTest);
+        AppBootstrap.GetDeviceService().GlEnable(EnableCap.DepthTest);
+        AppBootstrap.GetDeviceService().GlDisable(EnableCap.StencilTest);
         AppBootstrap.GetDeviceService().GlColorMask(false, false, false, false);
-        AppBootstrap.GetDeviceService().GlDisable(GlCapability.CullFace);
+        AppBootstrap.GetDeviceService().GlDisable(EnableCap.CullFace);
         DrawModels(depthModels, true, depthWithChildren);
 
         AppBootstrap.GetDeviceService().GlDepthMask(false);
-        AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
+        AppBootstrap.GetDeviceService().GlEnable(EnableCap.DepthTest);
         // Front faces that pass the depth test add one to the stencil and back faces subtract one;
         // pixels where the counts differ are left nonzero.
         AppBootstrap.GetDeviceService().GlStencilMask(uint.MaxValue);
         AppBootstrap.GetDeviceService().GlClearStencil(0);
-        AppBootstrap.GetDeviceService().GlClear(StateFlag.StencilBufferBit);
+        AppBootstrap.GetDeviceService().GlClear(ClearBufferMask.StencilBufferBit);
         AppBootstrap.GetDeviceService().GlDepthFunc(DepthFunction.Less);
-        AppBootstrap.GetDeviceService().GlEnable(GlCapability.StencilTest);
+        AppBootstrap.GetDeviceService().GlEnable(EnableCap.StencilTest);
         AppBootstrap.GetDeviceService().GlStencilFunc(StencilFunction.Always, 0, 0u);
         AppBootstrap.GetDeviceService().GlStencilOp(StencilOp.Keep, StencilOp.Keep, StencilOp.IncrWrap);
-        AppBootstrap.GetDeviceService().GlEnable(GlCapability.CullFace);
+        AppBootstrap.GetDeviceService().GlEnable(EnableCap.CullFace);
         AppBootstrap.GetDeviceService().GlCullFace(CullFaceMode.Back);
         DrawModels(stencilModels, false, stencilWithChildren);
 
@@ -337,16 +337,16 @@ internal sealed class OcclusionRenderer : IDisposable
 
         AppBootstrap.GetDeviceService().GlColorMask(true, true, true, true);
         AppBootstrap.GetDeviceService().GlDepthMask(true);
-        AppBootstrap.GetDeviceService().GlEnable(GlCapability.StencilTest);
-        AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
-        AppBootstrap.GetDeviceService().GlDisable(GlCapability.CullFace);
+        AppBootstrap.GetDeviceService().GlEnable(EnableCap.StencilTest);
+        AppBootstrap.GetDeviceService().GlDisable(EnableCap.DepthTest);
+        AppBootstrap.GetDeviceService().GlDisable(EnableCap.CullFace);
         // A white quad is drawn only where the stencil is nonzero, so any nonzero red byte in the
         // readback means interference.
         AppBootstrap.GetDeviceService().GlStencilFunc(StencilFunction.Notequal, 0, uint.MaxValue);
         AppBootstrap.GetDeviceService().GlStencilOp(StencilOp.Keep, StencilOp.Keep, StencilOp.Keep);
 
         AppBootstrap.GetMainForm().Viewport.planeRenderer.Draw(viewSize, viewSize, centerX, centerY, planeZ, SkiaHelpers.ToHsla(SKColors.White), DrawLayer.Overlay);
-        AppBootstrap.GetDeviceService().GlReadBuffer(ClearBuffer.ColorAttachment0);
+        AppBootstrap.GetDeviceService().GlReadBuffer(ReadBufferMode.ColorAttachment0);
         AppBootstrap.GetDeviceService().GlReadPixels(0, 0, width, height, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
         bool wasInterferenced = false;
         // Only the red byte of each pixel is checked; the scan stops at the first hit.

@@ -337,12 +337,12 @@ internal sealed class VertexBufferMesh : RenderItem
         BoundsHandle = AppBootstrap.GetDeviceService().GlGenBuffer();
         RotationHandle = AppBootstrap.GetDeviceService().GlGenBuffer();
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
-        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, (IntPtr)(vertices.Length * Vector32.SizeInBytes), vertices, BufferUsage.StaticDraw);
-        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, (IntPtr)(vertices.Length * Vector32.SizeInBytes), vertices, BufferUsageHint.StaticDraw);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(0);
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, RotationHandle);
-        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, (IntPtr)(normals.Length * Vector32.SizeInBytes), normals, BufferUsage.StaticDraw);
-        AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, (IntPtr)(normals.Length * Vector32.SizeInBytes), normals, BufferUsageHint.StaticDraw);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(1);
         // Unbinding the vertex array before the array buffer keeps later buffer binds from
         // altering this layout.

@@ -449,12 +449,12 @@ internal sealed class QuadBatch : RenderItem
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
         // Buffers are sized to the whole array, not to ItemCount, so unused slots are uploaded
         // too. Clear fills them with None2.
-        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(vertices.Length * Vector32.SizeInBytes), vertices, BufferUsage.StreamDraw);
-        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(vertices.Length * Vector32.SizeInBytes), vertices, BufferUsageHint.StreamDraw);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(0);
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, RotationHandle);
-        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(normals.Length * Vector32.SizeInBytes), normals, BufferUsage.StreamDraw);
-        AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 3, AttribType.Float, true, Vector32.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(normals.Length * Vector32.SizeInBytes), normals, BufferUsageHint.StreamDraw);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 3, VertexAttribPointerType.Float, true, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(1);
         AppBootstrap.GetDeviceService().GlBindVertexArray(0);
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
@@ -462,9 +462,9 @@ internal sealed class QuadBatch : RenderItem
     protected override void UpdateBuffers()
     {
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
-        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(vertices.Length * Vector32.SizeInBytes), vertices, BufferUsage.StreamDraw);
+        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(vertices.Length * Vector32.SizeInBytes), vertices, BufferUsageHint.StreamDraw);
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, RotationHandle);
-        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(normals.Length * Vector32.SizeInBytes), normals, BufferUsage.StreamDraw);
+        AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(normals.Length * Vector32.SizeInBytes), normals, BufferUsageHint.StreamDraw);
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);
     }
     public void Draw(Matrix42 matrix, ColorValue color, bool capture)
@@ -489,13 +489,13 @@ internal sealed class QuadBatch : RenderItem
                 // The negative polygon offset pulls the lines toward the viewer. This lets the
                 // outline pass the depth test against the filled triangles drawn at the same
                 // depth.
-                AppBootstrap.GetDeviceService().GlEnable(GlCapability.PolygonOffsetLine);
+                AppBootstrap.GetDeviceService().GlEnable(EnableCap.PolygonOffsetLine);
                 AppBootstrap.GetDeviceService().GlPolygonOffset(0f, -1f);
                 AppBootstrap.GetDeviceService().GlPolygonMode(MaterialFace.FrontAndBack, PolygonMode.Line);
                 AppBootstrap.GetDeviceService().GlDrawArrays(PrimitiveType.Triangles, 0, ItemCount);
                 // Fill mode and the offset are restored so later draws are not drawn as lines.
                 AppBootstrap.GetDeviceService().GlPolygonMode(MaterialFace.FrontAndBack, PolygonMode.Fill);
-                AppBootstrap.GetDeviceService().GlDisable(GlCapability.PolygonOffsetLine);
+                AppBootstrap.GetDeviceService().GlDisable(EnableCap.PolygonOffsetLine);
             }
         }
         ServiceLocator.GetSlicerManager().ResetProgram();

@@ -33,17 +33,17 @@ sealed class QuadRenderer : RenderItem
         // Byte size is element count times Vector32.SizeInBytes; a 6-vertex quad with 12-byte
         // vectors uploads 72 bytes.
         AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer,
-            (IntPtr)(this.vertexData.Length * Vector32.SizeInBytes), this.vertexData, BufferUsage.StaticDraw);
+            (IntPtr)(this.vertexData.Length * Vector32.SizeInBytes), this.vertexData, BufferUsageHint.StaticDraw);
         // Attribute 0 is the position: three floats per vertex, tightly packed from offset 0.
-        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(0);
 
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, RotationHandle);
         AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer,
-            (IntPtr)(this.uvData.Length * Vector2.SizeInBytes), this.uvData, BufferUsage.StaticDraw);
+            (IntPtr)(this.uvData.Length * Vector2.SizeInBytes), this.uvData, BufferUsageHint.StaticDraw);
         // Attribute 1 is the UV pair; it goes into the second buffer, so RotationHandle must be
         // bound before this pointer is set.
-        AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 2, AttribType.Float, true, Vector2.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 2, VertexAttribPointerType.Float, true, Vector2.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(1);
 
         // The vertex array is unbound before the array buffer so the buffer binding recorded in it
@@ -92,7 +92,7 @@ sealed class QuadRenderer : RenderItem
     /// </summary>
     public void DrawSelected(Matrix42 a, uint d)
     {
-        AppBootstrap.GetDeviceService().GlDisable(GlCapability.CullFace);
+        AppBootstrap.GetDeviceService().GlDisable(EnableCap.CullFace);
 
         H.GetPreviewManager().UpdateSelection(a, OverlayMode.Depth, d, false);
         AppBootstrap.GetMainForm().Viewport.SupportQuad.Draw();
@@ -177,7 +177,7 @@ sealed class QuadRenderer : RenderItem
                       * Matrix42.CreateRotationBetween(Vector32.Up2, axis, Vector32.None2)
                       * Matrix42.CreateRotation(a);
 
-        AppBootstrap.GetDeviceService().GlDisable(GlCapability.CullFace);
+        AppBootstrap.GetDeviceService().GlDisable(EnableCap.CullFace);
 
         H.GetPreviewManager().UpdateSelection(transform, OverlayMode.Depth, d, false);
         AppBootstrap.GetMainForm().Viewport.SupportQuad.Draw();

@@ -102,10 +102,10 @@ internal abstract class RenderableMesh : IResettable
         AppBootstrap.GetDeviceService().GlGenVertexArrays(1, out BufferId);
         AppBootstrap.GetDeviceService().GlBindVertexArray(BufferId);
         VertexBuffer.Bind();
-        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(0);
         NormalBuffer.Bind();
-        AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 3, AttribType.Float, false, Vector32.SizeInBytes, 0);
+        AppBootstrap.GetDeviceService().GlVertexAttribPointer(1, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(1);
         // Both bindings are cleared at the end so later setup cannot change this mesh's state by
         // accident.

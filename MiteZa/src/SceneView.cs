@@ -425,11 +425,11 @@ internal sealed class SceneView
 	{
 		if (cullFaces)
 		{
-			AppBootstrap.GetDeviceService().GlEnable(GlCapability.CullFace);
+			AppBootstrap.GetDeviceService().GlEnable(EnableCap.CullFace);
 		}
 		else
 		{
-			AppBootstrap.GetDeviceService().GlDisable(GlCapability.CullFace);
+			AppBootstrap.GetDeviceService().GlDisable(EnableCap.CullFace);
 		}
 	}
 
@@ -442,7 +442,7 @@ internal sealed class SceneView
 		AppBootstrap.SetConfigService(new AnnotationController(this));
 		if (System.Diagnostics.Debugger.IsAttached)
 		{
-			AppBootstrap.GetDeviceService().GlEnable(GlCapability.DebugOutput);
+			AppBootstrap.GetDeviceService().GlEnable(EnableCap.DebugOutput);
 			AppBootstrap.GetDeviceService().EnableDebugOutput(new Action<string>(DebugDraw.Log));
 		}
 		CollectGlInfo();
@@ -450,14 +450,14 @@ internal sealed class SceneView
 		AppBootstrap.GetDeviceService().GlClearStencil(0);
 		AppBootstrap.GetDeviceService().GlCullFace(CullFaceMode.Back);
 		ApplyGuideState();
-		AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
+		AppBootstrap.GetDeviceService().GlEnable(EnableCap.DepthTest);
 		// Color blends by source alpha, while destination alpha is kept (Zero, One), so the
 		// framebuffer alpha is never changed by drawing.
 		AppBootstrap.GetDeviceService().GlBlendFuncSeparate(BlendFactor.SrcAlpha, BlendFactor.OneMinusSrcAlpha, BlendFactor.Zero, BlendFactor.One);
 		if (!AppBootstrap.IsCrossPlatform)
 		{
-			AppBootstrap.GetDeviceService().GlEnable(GlCapability.ProgramPointSize);
-			AppBootstrap.GetDeviceService().GlEnable(GlCapability.PointSprite);
+			AppBootstrap.GetDeviceService().GlEnable(EnableCap.ProgramPointSize);
+			AppBootstrap.GetDeviceService().GlEnable(EnableCap.PointSprite);
 		}
 		ServiceLocator.ResetAll();
 		TextResources.ValueA = AppBootstrap.GetDeviceService().GlGetString(StringName.Vendor);
@@ -533,8 +533,8 @@ internal sealed class SceneView
 	{
 		SetStatusText(StringPool.GetString(313614526));
 		int[] array = new int[2];
-		int major = AppBootstrap.GetDeviceService().GlGetInteger(GlParameter.MajorVersion);
-		int minor = AppBootstrap.GetDeviceService().GlGetInteger(GlParameter.MinorVersion);
+		int major = AppBootstrap.GetDeviceService().GlGetInteger(GetPName.MajorVersion);
+		int minor = AppBootstrap.GetDeviceService().GlGetInteger(GetPName.MinorVersion);
 		if (major < 3)
 		{
 			string format = major + StringPool.GetString(313757245) + minor;
@@ -549,13 +549,13 @@ internal sealed class SceneView
 			.AppendLine();
 		obj.Append(StringPool.GetString(313614704)).Append(AppBootstrap.GetDeviceService().GlGetString(StringName.ShadingLanguageVersion))
 			.AppendLine();
-		AppBootstrap.GetDeviceService().GlGetInteger(GlParameter.MaxRenderbufferSize);
-		AppBootstrap.GetDeviceService().GlGetIntegers(GlParameter.MaxViewportDims, array);
+		AppBootstrap.GetDeviceService().GlGetInteger(GetPName.MaxRenderbufferSize);
+		AppBootstrap.GetDeviceService().GlGetIntegers(GetPName.MaxViewportDims, array);
 		obj.Append(StringPool.GetString(313614680)).Append(array[0]).Append(StringPool.GetString(313641261))
 			.Append(array[1])
 			.AppendLine();
 		int[] array2 = new int[1];
-		AppBootstrap.GetDeviceService().GlGetIntegers(GlParameter.MaxRenderbufferSize, array2);
+		AppBootstrap.GetDeviceService().GlGetIntegers(GetPName.MaxRenderbufferSize, array2);
 		obj.Append(StringPool.GetString(313614644)).Append(array2[0]).AppendLine();
 		obj.Append(StringPool.GetString(313614610)).Append(Encoding.Default.BodyName).Append(StringPool.GetString(313614842))
 			.Append(Encoding.Default.WebName)
@@ -742,7 +742,7 @@ internal sealed class SceneView
 			SetBusy(true);
 			if (PrintSession.GetAppSettings().LogOpenGLErrors)
 			{
-				AppBootstrap.GetDeviceService().GlEnable(GlCapability.DebugOutput);
+				AppBootstrap.GetDeviceService().GlEnable(EnableCap.DebugOutput);
 				AppBootstrap.GetDeviceService().EnableDebugOutput(new Action<string>(DebugDraw.Log));
 			}
 		}
@@ -775,7 +775,7 @@ internal sealed class SceneView
 		}
 		ColorValue background = SkiaHelpers.ToHsla(UiTheme.GetBackgroundColor());
 		AppBootstrap.GetDeviceService().GlClearColor(background.X, background.Y, background.Z, 1f);
-		AppBootstrap.GetDeviceService().GlClear(StateFlag.ColorBufferBit | StateFlag.DepthBufferBit | StateFlag.StencilBufferBit);
+		AppBootstrap.GetDeviceService().GlClear(ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit | ClearBufferMask.StencilBufferBit);
 		BuildOverlayRenderer.DrawBed(GetWidth(), GetHeight());
 		if (!UiTheme.auxiliaryFlag2)
 		{
@@ -804,7 +804,7 @@ internal sealed class SceneView
 		// ApplyGuideState restores the configured state afterwards.
 		if (PrintSession.IsSliceActive && (!PrintSession.GetAppSettings().DrawCrossSection || (PrintSession.HasLowerSlice && PrintSession.HasUpperSlice) || PrintSession.History.IsInteracting))
 		{
-			AppBootstrap.GetDeviceService().GlDisable(GlCapability.CullFace);
+			AppBootstrap.GetDeviceService().GlDisable(EnableCap.CullFace);
 		}
 		// Slice clipping is active only around the model draw, then disabled so later helpers and
 		// overlays are not clipped.
@@ -896,7 +896,7 @@ internal sealed class SceneView
 
 	private void DrawCrossSection(SKColor a, bool drawPreview, bool drawAfter)
 	{
-		AppBootstrap.GetDeviceService().GlEnable(GlCapability.CullFace);
+		AppBootstrap.GetDeviceService().GlEnable(EnableCap.CullFace);
 		// With both slice limits set, the section is drawn only on the side the eye is beyond. The
 		// other limit is disabled while drawing so its clip does not hide the cap.
 		if (PrintSession.HasUpperSlice && PrintSession.HasLowerSlice)
@@ -941,16 +941,16 @@ internal sealed class SceneView
 	{
 		PrintSession.EnableSliceMarkers();
 		PrintSession.IsSliceTracking = true;
-		AppBootstrap.GetDeviceService().GlEnable(GlCapability.StencilTest);
+		AppBootstrap.GetDeviceService().GlEnable(EnableCap.StencilTest);
 		AppBootstrap.GetDeviceService().GlStencilMask(uint.MaxValue);
 		// 127 is the neutral count for the stencil comparison below. Raising or lowering it here
 		// without changing the reference in the Less test breaks the cap fill.
 		AppBootstrap.GetDeviceService().GlClearStencil(127);
-		AppBootstrap.GetDeviceService().GlClear(StateFlag.StencilBufferBit);
+		AppBootstrap.GetDeviceService().GlClear(ClearBufferMask.StencilBufferBit);
 		// Color and depth writes are off so this pass only counts faces into the stencil buffer.
 		AppBootstrap.GetDeviceService().GlColorMask(false, false, false, false);
 		AppBootstrap.GetDeviceService().GlDepthMask(false);
-		AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
+		AppBootstrap.GetDeviceService().GlDisable(EnableCap.DepthTest);
 		// Stencil pass for the cross-section. The stencil is cleared to 127. With depth testing
 		// off, front faces always pass and increment (IncrWrap as depth-pass op). Back faces
 		// always fail the stencil test and decrement (DecrWrap as stencil-fail op). Pixels where a
@@ -959,7 +959,7 @@ internal sealed class SceneView
 		AppBootstrap.GetDeviceService().GlStencilFuncSeparate(StencilFace.Back, StencilFunction.Never, 1, uint.MaxValue);
 		AppBootstrap.GetDeviceService().GlStencilOp(StencilOp.IncrWrap, StencilOp.DecrWrap, StencilOp.DecrWrap);
 		// Culling must be off so both front and back faces reach the stencil ops above.
-		AppBootstrap.GetDeviceService().GlDisable(GlCapability.CullFace);
+		AppBootstrap.GetDeviceService().GlDisable(EnableCap.CullFace);
 		// drawPreview and drawAfter select which model set contributes faces to the stencil: both,
 		// only the post-parts set, or only the enabled models.
 		if (drawPreview & drawAfter)
@@ -974,12 +974,12 @@ internal sealed class SceneView
 		{
 			PrintSession.ActivateEnabledModels();
 		}
-		AppBootstrap.GetDeviceService().GlEnable(GlCapability.CullFace);
+		AppBootstrap.GetDeviceService().GlEnable(EnableCap.CullFace);
 		// A mask of 0 stops the cap plane draw from altering the counts it is tested against.
 		AppBootstrap.GetDeviceService().GlStencilMask(0u);
 		AppBootstrap.GetDeviceService().GlColorMask(true, true, true, true);
 		AppBootstrap.GetDeviceService().GlDepthMask(true);
-		AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
+		AppBootstrap.GetDeviceService().GlEnable(EnableCap.DepthTest);
 		// The cap plane is drawn only where 127 < stencil value, which are the pixels that
 		// received more front than back faces, i.e. inside a cut solid.
 		AppBootstrap.GetDeviceService().GlStencilFunc(StencilFunction.Less, 127, uint.MaxValue);
@@ -989,7 +989,7 @@ internal sealed class SceneView
 		// The plane uses a screen-sized orthographic projection at z 1000, covering the whole
 		// viewport. The stencil limits it to the section.
 		DrawColoredPlane(planeColor, GetWidth(), GetHeight(), 1000f);
-		AppBootstrap.GetDeviceService().GlDisable(GlCapability.StencilTest);
+		AppBootstrap.GetDeviceService().GlDisable(EnableCap.StencilTest);
 		PrintSession.IsSliceTracking = false;
 	}
 
@@ -1088,7 +1088,7 @@ internal sealed class SceneView
 
 	public static void BeginOverlay(int ssizeX, int ssizeY)
 	{
-		AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
+		AppBootstrap.GetDeviceService().GlDisable(EnableCap.DepthTest);
 		PrintSession.SaveTransforms();
 		// A pixel-space orthographic projection with depth testing off. Each call must be paired
 		// with FinishFrame, which restores transforms and depth testing.
@@ -1113,7 +1113,7 @@ internal sealed class SceneView
 	public static void FinishFrame()
 	{
 		PrintSession.RestoreTransforms();
-		AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
+		AppBootstrap.GetDeviceService().GlEnable(EnableCap.DepthTest);
 	}
 
 	private void DrawHelpers()

@@ -163,7 +163,7 @@ public sealed class SliceLayerCache : IDisposable
     }
     // Depth testing is off while the overlays are drawn so they show through the model. It is
     // turned back on at the end, and every path after this point reaches that line.
-    AppBootstrap.GetDeviceService().Disable(GlCapability.DepthTest);
+    AppBootstrap.GetDeviceService().Disable(EnableCap.DepthTest);
     if (this.cupContours != null && (PrintSession.GetAppSettings().ShowCups || this.IsPreview))
     {
       if (!this.cupMesh.HasLayout())
@@ -213,7 +213,7 @@ public sealed class SliceLayerCache : IDisposable
         this.shallowPartsRenderer.BuildFaceBuffers(this.shallowPartQuads, SkiaHelpers.ToHsv(PrintSession.GetAppSettings().ShallowPartsColor));
       this.shallowPartsRenderer.ApplyTransform(transform);
     }
-    AppBootstrap.GetDeviceService().Enable(GlCapability.DepthTest);
+    AppBootstrap.GetDeviceService().Enable(EnableCap.DepthTest);
   }
 
   public void Refresh(StlModel stl)

@@ -408,7 +408,7 @@ public abstract class SliceRendererBase : PrintJob
         }
 
         if (GetIsDirty())
-            AppBootstrap.GetDeviceService().Enable(GlCapability.Blend);
+            AppBootstrap.GetDeviceService().Enable(EnableCap.Blend);
     }
 
     private List<HeatmapItem> GetHeatmaps()

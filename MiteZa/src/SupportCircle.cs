@@ -94,10 +94,10 @@ internal sealed class SupportCircle : FoldableMesh, IPersistable {
     {
         // Blending is enabled only for this draw so the colour's alpha of 150 shows as
         // translucent, then switched back.
-        AppBootstrap.GetDeviceService().GlEnable(GlCapability.Blend);
+        AppBootstrap.GetDeviceService().GlEnable(EnableCap.Blend);
         Matrix42 transform = GetCombinedTransform();
         _batch.Draw(transform, SkiaHelpers.ToHsla(new SkiaSharp.SKColor(125, 125, 0, 150)), false);
-        AppBootstrap.GetDeviceService().GlDisable(GlCapability.Blend);
+        AppBootstrap.GetDeviceService().GlDisable(EnableCap.Blend);
     }
 
     public override void Apply()

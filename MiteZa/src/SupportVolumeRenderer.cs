@@ -132,7 +132,7 @@ internal sealed class SupportVolumeRenderer : IDisposable
         }
         // The caller's framebuffer binding is saved and restored at the end so allocation leaves
         // the current target unchanged.
-        int previousFramebuffer = AppBootstrap.GetDeviceService().GlGetInteger(GlParameter.FramebufferBinding);
+        int previousFramebuffer = AppBootstrap.GetDeviceService().GlGetInteger(GetPName.FramebufferBinding);
         Dispose();
         Width = width;
         Height = height;
@@ -142,11 +142,11 @@ internal sealed class SupportVolumeRenderer : IDisposable
         AppBootstrap.GetDeviceService().GlGenRenderbuffers(1, out colorRenderbuffer);
         AppBootstrap.GetDeviceService().GlBindRenderbuffer(RenderbufferTarget.Renderbuffer, colorRenderbuffer);
         // A 16-bit float color target lets summed depths exceed 1 without clamping to 8-bit range.
-        AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferFormat.Rgba16f, Width, Height);
+        AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.Rgba16f, Width, Height);
         AppBootstrap.GetDeviceService().GlFramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.ColorAttachment0, RenderbufferTarget.Renderbuffer, colorRenderbuffer);
         AppBootstrap.GetDeviceService().GlGenRenderbuffers(1, out depthRenderbuffer);
         AppBootstrap.GetDeviceService().GlBindRenderbuffer(RenderbufferTarget.Renderbuffer, depthRenderbuffer);
-        AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferFormat.Depth24Stencil8, Width, Height);
+        AppBootstrap.GetDeviceService().GlRenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.Depth24Stencil8, Width, Height);
         AppBootstrap.GetDeviceService().GlFramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.DepthStencilAttachment, RenderbufferTarget.Renderbuffer, depthRenderbuffer);
         string errorText = string.Empty;
         if (GlHelper.GetError(out errorText))
@@ -185,23 +185,23 @@ internal sealed class SupportVolumeRenderer : IDisposable
         {
             return false;
         }
-        int previousFramebuffer = AppBootstrap.GetDeviceService().GlGetInteger(GlParameter.FramebufferBinding);
+        int previousFramebuffer = AppBootstrap.GetDeviceService().GlGetInteger(GetPName.FramebufferBinding);
         int[] viewport = new int[4];
-        AppBootstrap.GetDeviceService().GlGetIntegers(GlParameter.Viewport, viewport);
+        AppBootstrap.GetDeviceService().GlGetIntegers(GetPName.Viewport, viewport);
         AppBootstrap.GetDeviceService().GlBindFramebuffer(FramebufferTarget.Framebuffer, framebuffer);
         // Viewport is set to the buffer size so one pixel maps to one cell of pixelSize by
         // pixelSize.
         AppBootstrap.GetDeviceService().GlViewport(0, 0, Width, Height);
         AppBootstrap.GetDeviceService().GlClearColor(0, 0, 0, 0);
-        AppBootstrap.GetDeviceService().GlClear(StateFlag.ColorBufferBit | StateFlag.DepthBufferBit);
+        AppBootstrap.GetDeviceService().GlClear(ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit);
         GlHelper.DisableMultisample();
-        AppBootstrap.GetDeviceService().GlDisable(GlCapability.Blend);
-        AppBootstrap.GetDeviceService().GlDisable(GlCapability.Dither);
+        AppBootstrap.GetDeviceService().GlDisable(EnableCap.Blend);
+        AppBootstrap.GetDeviceService().GlDisable(EnableCap.Dither);
         if (!AppBootstrap.IsCrossPlatform)
         {
-            AppBootstrap.GetDeviceService().GlDisable(GlCapability.FramebufferSrgb);
+            AppBootstrap.GetDeviceService().GlDisable(EnableCap.FramebufferSrgb);
         }
-        AppBootstrap.GetDeviceService().GlDisable(GlCapability.CullFace);
+        AppBootstrap.GetDeviceService().GlDisable(EnableCap.CullFace);
         PrintSession.SaveTransforms();
         BoundingBox3 bounds = model.GetBoundingBox();
         float extent = bounds.Size().VectorX;
@@ -221,14 +221,14 @@ internal sealed class SupportVolumeRenderer : IDisposable
         // First pass draws with depth testing, before blending is enabled.
         ServiceLocator.GetDialogManager().ApplySnap(transform, displayedTransform, false);
         model.GetChildren().First().RenderBuffers();
-        AppBootstrap.GetDeviceService().GlEnable(GlCapability.Blend);
+        AppBootstrap.GetDeviceService().GlEnable(EnableCap.Blend);
         // The second pass adds each fragment's output with blend One, One and no depth test, so
         // overlapping surfaces accumulate per pixel.
         AppBootstrap.GetDeviceService().GlBlendFunc(BlendFactor.One, BlendFactor.One);
-        AppBootstrap.GetDeviceService().GlDisable(GlCapability.DepthTest);
+        AppBootstrap.GetDeviceService().GlDisable(EnableCap.DepthTest);
         ServiceLocator.GetDialogManager().ApplySnap(transform, displayedTransform, true);
         model.GetChildren().First().RenderBuffers();
-        AppBootstrap.GetDeviceService().GlReadBuffer(ClearBuffer.ColorAttachment0);
+        AppBootstrap.GetDeviceService().GlReadBuffer(ReadBufferMode.ColorAttachment0);
         AppBootstrap.GetDeviceService().GlReadPixels<float>(0, 0, Width, Height, PixelFormat.Rgba, PixelType.Float, pixelBuffer);
         float volume = 0f;
         int pixelCount = pixelBuffer.Length / 4;
@@ -257,9 +257,9 @@ internal sealed class SupportVolumeRenderer : IDisposable
         // Blend, depth test and culling are reset to the states the normal view uses before the
         // saved framebuffer and viewport are restored.
         AppBootstrap.GetDeviceService().GlBlendFuncSeparate(BlendFactor.SrcAlpha, BlendFactor.OneMinusSrcAlpha, BlendFactor.Zero, BlendFactor.One);
-        AppBootstrap.GetDeviceService().GlDisable(GlCapability.Blend);
-        AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
-        AppBootstrap.GetDeviceService().GlEnable(GlCapability.CullFace);
+        AppBootstrap.GetDeviceService().GlDisable(EnableCap.Blend);
+        AppBootstrap.GetDeviceService().GlEnable(EnableCap.DepthTest);
+        AppBootstrap.GetDeviceService().GlEnable(EnableCap.CullFace);
         ServiceLocator.GetDialogManager().ResetProgram();
         PrintSession.RestoreTransforms();
         AppBootstrap.GetDeviceService().GlBindFramebuffer(FramebufferTarget.Framebuffer, previousFramebuffer);

@@ -261,12 +261,12 @@ public sealed class SurfaceSelection : Part2, IPersistable
         {
             // Blending is on while the half-transparent color is drawn and is turned off
             // afterwards so later draws are not affected.
-            AppBootstrap.GetDeviceService().Enable(GlCapability.Blend);
+            AppBootstrap.GetDeviceService().Enable(EnableCap.Blend);
             // An alpha of 0.5 lets the model show through the marked faces.
             ServiceLocator.GetSlicerManager().ApplyOptions(context.GetDisplayedTransform(false), SkiaHelpers.ToHslaWithAlpha(GetSurfaceColor(), 0.5f), true, false, false);
             mesh.RenderFrame();
             ServiceLocator.GetSlicerManager().ResetProgram();
-            AppBootstrap.GetDeviceService().Disable(GlCapability.Blend);
+            AppBootstrap.GetDeviceService().Disable(EnableCap.Blend);
         }
     }
 

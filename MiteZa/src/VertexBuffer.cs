@@ -33,7 +33,7 @@ internal sealed class VertexBuffer<T0> : IResettable where T0 : struct
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, bufferHandle);
         // Size in bytes is element count times marshalled size, e.g. 300 elements of 12 bytes
         // upload 3600 bytes.
-        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, new System.IntPtr(data.Length * ElementSize), data, BufferUsage.StaticDraw);
+        AppBootstrap.GetDeviceService().GlBufferData(BufferTarget.ArrayBuffer, new System.IntPtr(data.Length * ElementSize), data, BufferUsageHint.StaticDraw);
         // The target is unbound afterwards so later buffer calls cannot write into this buffer by
         // accident.
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, 0);

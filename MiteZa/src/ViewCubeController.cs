@@ -52,7 +52,7 @@ internal sealed class ViewCubeController
         // Viewport is a square of cubeSize times scale, 10 pixels from the right and bottom edges;
         // at scale 1 and width 1920 it starts at x 1760.
         AppBootstrap.GetDeviceService().GlViewport(width - 10 - size, height - 10 - size, size, size);
-        AppBootstrap.GetDeviceService().GlEnable(GlCapability.DepthTest);
+        AppBootstrap.GetDeviceService().GlEnable(EnableCap.DepthTest);
         float distance, orthoScale;
         Matrix42 baseTransform = PrintSession.GetBaseTransform();
         PrintSession.GetAuxTransform();
@@ -127,7 +127,7 @@ internal sealed class ViewCubeController
             CubeSprite = new BaseGlTexture(
                 IconCache.GetIcon(typeof(SupportDefaults), null),
                 StringPool.GetString(313614993) + Guid.NewGuid().ToString());
-            CubeSprite.WrapMode = TextureWrap.ClampToEdge;
+            CubeSprite.WrapMode = TextureWrapMode.ClampToEdge;
         }
 
         if (CompassSprite == null)
@@ -135,7 +135,7 @@ internal sealed class ViewCubeController
             CompassSprite = new BaseGlTexture(
                 IconCache.GetIcon(typeof(TimedRangeCommand), null),
                 StringPool.GetString(313614993) + Guid.NewGuid().ToString());
-            CompassSprite.WrapMode = TextureWrap.ClampToEdge;
+            CompassSprite.WrapMode = TextureWrapMode.ClampToEdge;
         }
 
         float icon = iconSize * scale;

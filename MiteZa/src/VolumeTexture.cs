@@ -26,7 +26,7 @@ internal sealed class VolumeTexture : IResettable
 
     private float[] voxelData;
 
-    public TextureWrap WrapMode = TextureWrap.ClampToEdge;
+    public TextureWrapMode WrapMode = TextureWrapMode.ClampToEdge;
 
     public VolumeTexture(string name)
     {
@@ -108,19 +108,19 @@ internal sealed class VolumeTexture : IResettable
         // Bind the texture object
         AppBootstrap.GetDeviceService().BindTexture(TextureTarget.Texture3D, TextureHandle);
         // Set the texture behaviors
-        AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture3D, TextureParameter.TextureMinFilter,
+        AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture3D, TextureParameterName.TextureMinFilter,
                 9729);
-        AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture3D, TextureParameter.TextureMagFilter,
+        AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture3D, TextureParameterName.TextureMagFilter,
                 9729);
-        AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture3D, TextureParameter.TextureWrapS,
+        AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture3D, TextureParameterName.TextureWrapS,
                 (int)WrapMode);
-        AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture3D, TextureParameter.TextureWrapT,
+        AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture3D, TextureParameterName.TextureWrapT,
                 (int)WrapMode);
-        AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture3D, TextureParameter.TextureWrapR,
+        AppBootstrap.GetDeviceService().TexParameter(TextureTarget.Texture3D, TextureParameterName.TextureWrapR,
                 (int)WrapMode);
         // Specify the texture's data
         AppBootstrap.GetDeviceService().GlTexImage3D<float>(TextureTarget.Texture3D, 0,
-                ExternalFormat.R32f, GetWidth(), GetHeight(), GetDepth(), 0, PixelFormat.Red,
+                PixelInternalFormat.R32f, GetWidth(), GetHeight(), GetDepth(), 0, PixelFormat.Red,
                 PixelType.Float, GetVoxelData());
         // Unbind
         AppBootstrap.GetDeviceService().BindTexture(TextureTarget.Texture3D, 0);

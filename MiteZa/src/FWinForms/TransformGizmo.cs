@@ -974,7 +974,7 @@ namespace FWinForms
             {
                 return;
             }
-            AppBootstrap.GetDeviceService().Disable(GlCapability.DepthTest);
+            AppBootstrap.GetDeviceService().Disable(EnableCap.DepthTest);
             float discRadius;
             bool isFullView = PrintSession.SupportMode == ViewMode2.Perspective || PrintSession.SupportMode == ViewMode2.Isometric;
             // The gumball size follows the view so it looks about the same size on screen. It is
@@ -1128,9 +1128,9 @@ namespace FWinForms
                 }
                 else
                 {
-                    AppBootstrap.GetDeviceService().Enable(GlCapability.Blend);
+                    AppBootstrap.GetDeviceService().Enable(EnableCap.Blend);
                     QuadRenderer.DrawQuad(GetPosition(), GumballSize * 0.3f, GumballSize * 0.3f, PrintSession.ViewDepth, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().PlaneGumballColor));
-                    AppBootstrap.GetDeviceService().Disable(GlCapability.Blend);
+                    AppBootstrap.GetDeviceService().Disable(EnableCap.Blend);
                 }
             }
             // Undo the Orientation applied above. Labels are placed in untransformed world space,
@@ -1179,7 +1179,7 @@ namespace FWinForms
                     drawLabel(translation.VectorX.ToString("F5") + " mm " + translation.Amount.ToString("F5") + " mm", new Vector32(GetPosition().VectorX - GumballSize * 2f, GetPosition().VectorY, GetPosition().Amount - GumballSize * 2f), null);
                 }
             }
-            AppBootstrap.GetDeviceService().Enable(GlCapability.DepthTest);
+            AppBootstrap.GetDeviceService().Enable(EnableCap.DepthTest);
         }
 
         internal bool IsMoving()
