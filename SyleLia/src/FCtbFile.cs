@@ -232,7 +232,7 @@ namespace SyleLia
             }
             writer.Write(preview.ImageWidth);
             writer.Write(preview.ImageHeight);
-            writer.Write(offset + (uint)FCtbFormat.PreviewHeaderSize);
+            writer.Write(offset + FCtbFormat.PreviewHeaderSize);
             writer.Write((uint)data.Length);
             writer.Write(new byte[16]);
             writer.Write(data.ToArray());
@@ -360,7 +360,7 @@ namespace SyleLia
             writer.Write(head.normalLayerDropHeight2);
             writer.Write(head.normalLayerDropSpeed2);
             writer.Write(head.restTimeAfterLift);
-            writer.Write(slicerOffset + (uint)FCtbFormat.SlicerInfoSize);
+            writer.Write(slicerOffset + FCtbFormat.SlicerInfoSize);
             writer.Write((uint)machineName.Length);
             // Anti-alias flag, padding, per-layer settings, modification time in minutes since
             // 1970, anti-alias level, software version.
