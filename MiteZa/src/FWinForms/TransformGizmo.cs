@@ -351,7 +351,7 @@ namespace FWinForms
             {
                 if (stl.GetIsStale())
                 {
-                    allSelectedFObjects.Add((Part)stl);
+                    allSelectedFObjects.Add(stl);
                     SetPosition(GetPosition() + stl.GetBoundingBox().Center());
                     if (stl.GetChildren().Count > 0)
                     {
@@ -372,7 +372,7 @@ namespace FWinForms
                 {
                     if (child.GetIsStale())
                     {
-                        allSelectedFObjects.Add((Part)child);
+                        allSelectedFObjects.Add(child);
                         SetPosition(GetPosition() + child.GetAggregateBounds());
                         StructureModel structure = child as StructureModel;
                         if (structure != null)
@@ -401,7 +401,7 @@ namespace FWinForms
                     {
                         selectedOutlines.Add(outline);
                     }
-                    allSelectedFObjects.Add((Part)linked);
+                    allSelectedFObjects.Add(linked);
                     SetPosition(GetPosition() + linked.GetAggregateBounds());
                     Handles.IntersectWith(linked.Gumball);
                 }
@@ -1210,12 +1210,12 @@ namespace FWinForms
         private List<DimensionLine> createPlaneGridLines(SKColor firstColor, SKColor secondColor)
         {
             List<DimensionLine> lines = new List<DimensionLine>();
-            lines.Add(new DimensionLine(new Vector32(-0.5f, -0.5f, 0f), new Vector32(0.5f, -0.5f, 0f), firstColor, (string)null, 1f, false, false));
-            lines.Add(new DimensionLine(new Vector32(-0.5f, 0f, 0f), new Vector32(0.5f, 0f, 0f), firstColor, (string)null, 1f, false, false));
-            lines.Add(new DimensionLine(new Vector32(-0.5f, 0.5f, 0f), new Vector32(0.5f, 0.5f, 0f), firstColor, (string)null, 1f, false, false));
-            lines.Add(new DimensionLine(new Vector32(-0.5f, -0.5f, 0f), new Vector32(-0.5f, 0.5f, 0f), secondColor, (string)null, 1f, false, false));
-            lines.Add(new DimensionLine(new Vector32(0f, -0.5f, 0f), new Vector32(0f, 0.5f, 0f), secondColor, (string)null, 1f, false, false));
-            lines.Add(new DimensionLine(new Vector32(0.5f, -0.5f, 0f), new Vector32(0.5f, 0.5f, 0f), secondColor, (string)null, 1f, false, false));
+            lines.Add(new DimensionLine(new Vector32(-0.5f, -0.5f, 0f), new Vector32(0.5f, -0.5f, 0f), firstColor, null, 1f, false, false));
+            lines.Add(new DimensionLine(new Vector32(-0.5f, 0f, 0f), new Vector32(0.5f, 0f, 0f), firstColor, null, 1f, false, false));
+            lines.Add(new DimensionLine(new Vector32(-0.5f, 0.5f, 0f), new Vector32(0.5f, 0.5f, 0f), firstColor, null, 1f, false, false));
+            lines.Add(new DimensionLine(new Vector32(-0.5f, -0.5f, 0f), new Vector32(-0.5f, 0.5f, 0f), secondColor, null, 1f, false, false));
+            lines.Add(new DimensionLine(new Vector32(0f, -0.5f, 0f), new Vector32(0f, 0.5f, 0f), secondColor, null, 1f, false, false));
+            lines.Add(new DimensionLine(new Vector32(0.5f, -0.5f, 0f), new Vector32(0.5f, 0.5f, 0f), secondColor, null, 1f, false, false));
             return lines;
         }
 

@@ -2498,7 +2498,7 @@ namespace MiteZa.fsettings
                     // factor 1000 turns that into milliseconds. For 5 mm at 50 mm/min: 5 / 0.8333
                     // = 6 s, which is 6000 ms. The cast truncates each term separately.
                     inseconds = inseconds + (int)((1000 * ZLiftDistance / (ZLiftSpeedBottom / 60.0)));
-                    inseconds = inseconds + (int)(ExposureTimeBottom);
+                    inseconds = inseconds + ExposureTimeBottom;
                     // A bottom retract speed of zero is replaced by the normal retract speed, the
                     // same rule CalculatePrintSeconds uses.
                     var speed = ZLiftSpeedRetractBottom == 0 ? ZLiftSpeedRetract : ZLiftSpeedRetractBottom;
@@ -2507,7 +2507,7 @@ namespace MiteZa.fsettings
                 else
                 {
                     inseconds = inseconds + (int)((1000 * ZLiftDistance / (ZLiftSpeed / 60.0)));
-                    inseconds = inseconds + (int)(ExposureTime);
+                    inseconds = inseconds + ExposureTime;
                     inseconds = inseconds + (int)((1000 * ZLiftDistance / (ZLiftSpeedRetract / 60.0)));
                 }
             }
@@ -2609,7 +2609,7 @@ namespace MiteZa.fsettings
                 // AverageLayerTime. Their lift and exposure settings are not read here.
                 total = count * AverageLayerTime;
             }
-            return (int)(total / 1000);
+            return total / 1000;
         }
 
 

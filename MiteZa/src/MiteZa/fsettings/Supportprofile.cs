@@ -597,22 +597,22 @@ namespace MiteZa.fsettings
                 // because its settings are filled unconditionally above.
                 if (SupportStructureType == SupportStructureType.SinglePoles)
                 {
-                    SupportSingleSetting.DiameterBottom = (float)Diameter;
-                    SupportSingleSetting.DiameterTop = (float)TipDiameter;
-                    SupportSingleSetting.DiameterMiddle = (float)Diameter;
-                    SupportSingleSetting.DiameterFootBottom = (float)FootDiameterBottom;
-                    SupportSingleSetting.DiameterFootTop = (float)FootDiameterTop;
-                    SupportSingleSetting.FootHeight = (float)FootHeight;
-                    SupportSingleSetting.TipBeamDiameter = (float)TipBeamDiameter;
-                    SupportSingleSetting.TipContactDepth = (float)TipContactDepth;
+                    SupportSingleSetting.DiameterBottom = Diameter;
+                    SupportSingleSetting.DiameterTop = TipDiameter;
+                    SupportSingleSetting.DiameterMiddle = Diameter;
+                    SupportSingleSetting.DiameterFootBottom = FootDiameterBottom;
+                    SupportSingleSetting.DiameterFootTop = FootDiameterTop;
+                    SupportSingleSetting.FootHeight = FootHeight;
+                    SupportSingleSetting.TipBeamDiameter = TipBeamDiameter;
+                    SupportSingleSetting.TipContactDepth = TipContactDepth;
 
-                    SupportInternalSetting.DiameterBottom = (float)Diameter;
-                    SupportInternalSetting.DiameterTop = (float)TipDiameter;
-                    SupportInternalSetting.DiameterMiddle = (float)Diameter;
+                    SupportInternalSetting.DiameterBottom = Diameter;
+                    SupportInternalSetting.DiameterTop = TipDiameter;
+                    SupportInternalSetting.DiameterMiddle = Diameter;
                     
-                    SupportInternalSetting.TipBeamDiameter = (float)TipBeamDiameter;
-                    SupportInternalSetting.TipContactDepth = (float)TipContactDepth;
-                    SupportInternalSetting.TipFootBeamDiameter = (float)TipBeamDiameter;
+                    SupportInternalSetting.TipBeamDiameter = TipBeamDiameter;
+                    SupportInternalSetting.TipContactDepth = TipContactDepth;
+                    SupportInternalSetting.TipFootBeamDiameter = TipBeamDiameter;
                     // This overrides the DiameterBottom assigned from Diameter a few lines up, so
                     // the migrated value is TipBeamDiameter * 1.2; with the field default 0.4 that
                     // gives 0.48.
@@ -620,19 +620,19 @@ namespace MiteZa.fsettings
                 }
                 else if (SupportStructureType == SupportStructureType.CrossSupport)
                 {
-                    SupportCrossSettings.TipBeamDiameter = (float)TipBeamDiameter;
-                    SupportCrossSettings.DiameterTop = (float)TipDiameter;
-                    SupportCrossSettings.TipContactDepth = (float)TipContactDepth;
+                    SupportCrossSettings.TipBeamDiameter = TipBeamDiameter;
+                    SupportCrossSettings.DiameterTop = TipDiameter;
+                    SupportCrossSettings.TipContactDepth = TipContactDepth;
                 }
                 else if (SupportStructureType == SupportStructureType.Lattice)
                 {
-                    SupportLatticeSetting.Diameter = (float)Diameter;
-                    SupportLatticeSetting.DiameterTop = (float)TipDiameter;
-                    SupportLatticeSetting.FootHeight = (float)FootHeight;
-                    SupportLatticeSetting.DiameterFootBottom = (float)FootDiameterBottom;
-                    SupportLatticeSetting.DiameterFootTop = (float)FootDiameterTop;
-                    SupportLatticeSetting.TipBeamDiameter = (float)TipBeamDiameter;
-                    SupportLatticeSetting.TipContactDepth = (float)TipContactDepth;
+                    SupportLatticeSetting.Diameter = Diameter;
+                    SupportLatticeSetting.DiameterTop = TipDiameter;
+                    SupportLatticeSetting.FootHeight = FootHeight;
+                    SupportLatticeSetting.DiameterFootBottom = FootDiameterBottom;
+                    SupportLatticeSetting.DiameterFootTop = FootDiameterTop;
+                    SupportLatticeSetting.TipBeamDiameter = TipBeamDiameter;
+                    SupportLatticeSetting.TipContactDepth = TipContactDepth;
                 }
             }
         }

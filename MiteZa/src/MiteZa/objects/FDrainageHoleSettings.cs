@@ -24,7 +24,7 @@ namespace MiteZa.objects
         /// <summary>
         /// Three values follow the depth marker: two diameters and the plug flag.
         /// </summary>
-        public new short PropertyCount => (short)3;
+        public new short PropertyCount => 3;
 
         /// <summary>
         /// Hides rather than overrides the base method, so a call through an

@@ -231,8 +231,8 @@ namespace MiteZa.objects
             // With AHeight 240, 11 * (240 / 12) is 220; subtracting wide gives 180 for the lower
             // end of the legs.
             float botpos = 11 * (AHeight / 12) - (int)wide;
-            SKPoint midtopref = new SKPoint((float)(AWidth / 4), (float)(AHeight / 12));
-            SKPoint midref = new SKPoint((float)(AWidth / 2), (float)(AHeight / 4));
+            SKPoint midtopref = new SKPoint(AWidth / 4, AHeight / 12);
+            SKPoint midref = new SKPoint(AWidth / 2, AHeight / 4);
             SKPoint lefttop = new SKPoint(leftpos, gaptop);
             SKPoint leftbot = new SKPoint(leftpos, botpos);
             SKPoint leftfoot = new SKPoint(leftpos, 11 * (AHeight / 12) - 10);

@@ -1259,7 +1259,7 @@ namespace MiteZa.objects
 				{
 					for (int i = 0; i < 3; i++)
 					{
-						selected[(int)mesh.GetTriangles()[face].VertexIndices[i]] = true;
+						selected[mesh.GetTriangles()[face].VertexIndices[i]] = true;
 					}
 				}
 			}
