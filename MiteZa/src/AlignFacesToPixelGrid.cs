@@ -135,7 +135,7 @@ internal sealed class AlignFacesToPixelGrid : DocumentBase
   /// </summary>
   public static void MoveObject(Part node, Vector32 snapPoint, bool saveChange)
   {
-    if ((double) snapPoint.X == 0.0 && (double) snapPoint.Y == 0.0)
+    if (snapPoint.X == 0.0 && snapPoint.Y == 0.0)
       return;
     if (saveChange)
       PrintSession.IsOrthographic = true;
@@ -162,8 +162,8 @@ internal sealed class AlignFacesToPixelGrid : DocumentBase
     // An explicit scale overrides the overlay's current grid step.
     if (scale.HasValue)
       step = scale.Value;
-    float cellX = (float) step * pixelPitch.X;
-    float cellY = (float) step * pixelPitch.Y;
+    float cellX = step * pixelPitch.X;
+    float cellY = step * pixelPitch.Y;
     // AwayFromZero makes an exact half-cell round the same way on both sides of zero.
     float snappedX = (float) Math.Round((double) (shifted.X / cellX), MidpointRounding.AwayFromZero) * cellX - center.X;
     float snappedY = (float) Math.Round((double) (shifted.Y / cellY), MidpointRounding.AwayFromZero) * cellY - center.Y;

@@ -37,7 +37,7 @@ internal sealed class AnycubicZipJob : FileExporter
         SetLayersControllerManifest(new MiteZa.fjobV2.fpixeljob.fjobsinglefile.anycubiczip.LayersControllerManifest(machine, profile, layerCount));
         // Usage is divided by 1000 before it is stored in the summary, so it is passed in units a
         // thousand times smaller than the summary uses.
-        SetExposureSettings(new PrintSummary(profile, usage / 1000f, (float)profile.CalculatePrintSeconds(machine, layerCount)));
+        SetExposureSettings(new PrintSummary(profile, usage / 1000f, profile.CalculatePrintSeconds(machine, layerCount)));
         SetMetadata(new EnvironmentInfo());
         SetLayerData(new AnycubicSceneSlice(machine, profile, layerCount));
         // Each of the three previews is resized from the one thumbnail to the dimensions the

@@ -48,7 +48,7 @@ internal sealed class ArcGeometry
         // Adding 4 keeps the helper from being parallel to most unit axes, so the cross product
         // gives a usable perpendicular start direction.
         Vector32 helper = new Vector32(4f + axis[0], 4f + axis[0] + axis[1], 4f + axis[0] + axis[1] + axis[2]);
-        Matrix42 rotation = Matrix42.CreateRotationAbout(axis, (float)(Math.PI * 2.0 / (double)count), center);
+        Matrix42 rotation = Matrix42.CreateRotationAbout(axis, (float)(Math.PI * 2.0 / count), center);
         Vector32 origin = center;
         float distance = radius;
         Vector32 perpendicular = Vector32.Cross(helper, axis);
@@ -67,7 +67,7 @@ internal sealed class ArcGeometry
     public static List<Vector32> SampleSpiral(Vector32 axis, Vector32 center, Vector32 start, Vector32 middle, Vector32 end, float scale, int segments)
     {
         List<Vector32> list = new List<Vector32>();
-        Matrix42 rotation = Matrix42.CreateRotationAbout(axis, (float)(Math.PI * 2.0 / (double)segments), center);
+        Matrix42 rotation = Matrix42.CreateRotationAbout(axis, (float)(Math.PI * 2.0 / segments), center);
         // This rotates forward by a tiny step, 2*pi/10000. If that moves away from the middle
         // point, the direction is reversed so the sweep passes through it.
         Matrix42 probe = Matrix42.CreateRotationAbout(axis, 0.0006283185f, center);
@@ -75,7 +75,7 @@ internal sealed class ArcGeometry
         Vector32 probed = Vector32.Transform(point, probe) - middle;
         if (probed.LengthSquared() > (point - middle).LengthSquared())
         {
-            rotation = Matrix42.CreateRotationAbout(axis, -(float)(Math.PI * 2.0 / (double)segments), center);
+            rotation = Matrix42.CreateRotationAbout(axis, -(float)(Math.PI * 2.0 / segments), center);
         }
 
         float firstAngle = scale * MathUtil.AngleBetween(start - center, middle - center) * MathUtil.DegToRad;

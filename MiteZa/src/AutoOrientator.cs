@@ -329,7 +329,7 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
       areas[index] = mesh.GetTriangles()[index].ComputeAreaMagnitude(mesh.GetVertices());
     int bins = 10;
     // Normal components lie in [-1, 1], so ten bins across a span of 2 give a bin width of 0.2.
-    float binSize = 2f / (float) bins;
+    float binSize = 2f / bins;
     float binScale = 1f / binSize;
     float[,,] binAreas = new float[bins, bins, bins];
     List<int>[,,] binFaces = new List<int>[bins, bins, bins];
@@ -442,16 +442,16 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
       foreach (int face in vertexFaces[segment.Id])
       {
         bool facesDown = MathUtil.AcosRad(-normals[face].Z) * MathUtil.RadToDeg <= this.overhangAngle;
-        if (marks[face] == (byte) 0)
+        if (marks[face] == 0)
         {
           if (facesDown)
           {
-            marks[face] = (byte) 1;
+            marks[face] = 1;
             area += mesh.GetFaceArea(face);
             queue.Enqueue(face);
           }
           else
-            marks[face] = (byte) 2;
+            marks[face] = 2;
         }
         else if (facesDown)
           ++touching;
@@ -462,16 +462,16 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
         for (int edge = 0; edge < 3; ++edge)
         {
           int neighbour = mesh.GetTriangles()[current].Neighbors[edge];
-          if (neighbour != -1 && marks[neighbour] == (byte) 0)
+          if (neighbour != -1 && marks[neighbour] == 0)
           {
             if (MathUtil.AcosRad(-normals[neighbour].Z) * MathUtil.RadToDeg <= this.overhangAngle)
             {
-              marks[neighbour] = (byte) 1;
+              marks[neighbour] = 1;
               area += mesh.GetFaceArea(neighbour);
               queue.Enqueue(neighbour);
             }
             else
-              marks[neighbour] = (byte) 2;
+              marks[neighbour] = 2;
           }
         }
       }
@@ -487,24 +487,24 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
     {
       // Marks are cleared so the floating-point pass measures its downward regions afresh with the
       // stricter test used below.
-      Array.Clear((Array) marks, 0, marks.Length);
+      Array.Clear(marks, 0, marks.Length);
       foreach (int vertex in floatingVertices)
       {
         Queue<int> queue = new Queue<int>();
         float area = 0f;
         foreach (int face in vertexFaces[vertex])
         {
-          if (marks[face] == (byte) 0)
+          if (marks[face] == 0)
           {
             // Here any downward-facing normal counts, not only faces within overhangAngle.
             if (normals[face].Z < 0f)
             {
-              marks[face] = (byte) 1;
+              marks[face] = 1;
               area += mesh.GetFaceArea(face);
               queue.Enqueue(face);
             }
             else
-              marks[face] = (byte) 2;
+              marks[face] = 2;
           }
         }
         while (queue.Count > 0)
@@ -513,16 +513,16 @@ internal sealed class AutoOrientator : BackgroundJobBase, IReportSession, IDispo
           for (int edge = 0; edge < 3; ++edge)
           {
             int neighbour = mesh.GetTriangles()[current].Neighbors[edge];
-            if (neighbour != -1 && marks[neighbour] == (byte) 0)
+            if (neighbour != -1 && marks[neighbour] == 0)
             {
               if (normals[neighbour].Z < 0f)
               {
-                marks[neighbour] = (byte) 1;
+                marks[neighbour] = 1;
                 area += mesh.GetFaceArea(neighbour);
                 queue.Enqueue(neighbour);
               }
               else
-                marks[neighbour] = (byte) 2;
+                marks[neighbour] = 2;
             }
           }
         }

@@ -26,6 +26,6 @@ internal sealed partial class BatchTestPanel
 		logGrid.AddRow(new object[] { progressBar });
 		logGrid.AddRow(new object[] { overallProgressBar });
 		logGrid.AddRow(new object[] { logBox });
-		((Document)baseControl).AddItems(new INamedObject[] { titleLabel, logGrid, chart });
+		baseControl.AddItems(new INamedObject[] { titleLabel, logGrid, chart });
 	}
 }

@@ -641,7 +641,7 @@ public sealed class Beam : BaseElement, IPersistable, IPickable
 		// face count, and the mask equals DragLimits.Selected. The sum is done in long so that a
 		// flags value near uint.MaxValue cannot wrap around. For example, flags 100 with 24 faces
 		// accepts ids 100 to 123.
-		return id >= this.GetFlags() && (long)id < (long)this.GetFlags() + this.GetId() && DragLimits.Selected == this.GetMask();
+		return id >= this.GetFlags() && id < this.GetFlags() + this.GetId() && DragLimits.Selected == this.GetMask();
 	}
 
 	public BeamNode HitTestNode(ref Vector32 point)

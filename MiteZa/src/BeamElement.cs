@@ -337,7 +337,7 @@ public sealed class BeamElement : IPersistable, BaseElement, IPickable
     public bool CanDraw()
     {
         bool result;
-        if ((int)StructureModel.GetLatticeMode() != 0)
+        if (StructureModel.GetLatticeMode() != 0)
         {
             result = false;
         }

@@ -193,9 +193,9 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     else
     {
       float num5 = 0.5f * this.Width;
-      a.X = (double) this.Position.X - (double) num5 < (double) a.X ? this.Position.X - num5 : a.X;
-      a.Y = (double) this.Position.Y - (double) num5 < (double) a.Y ? this.Position.Y - num5 : a.Y;
-      a.Z = (double) this.Position.Z - (double) num5 < (double) a.Z ? this.Position.Z - num5 : a.Z;
+      a.X = this.Position.X - (double) num5 < a.X ? this.Position.X - num5 : a.X;
+      a.Y = this.Position.Y - (double) num5 < a.Y ? this.Position.Y - num5 : a.Y;
+      a.Z = this.Position.Z - (double) num5 < a.Z ? this.Position.Z - num5 : a.Z;
     }
   }
 
@@ -216,9 +216,9 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     else
     {
       float num5 = 0.5f * this.Width;
-      a.X = (double) this.Position.X + (double) num5 > (double) a.X ? this.Position.X + num5 : a.X;
-      a.Y = (double) this.Position.Y + (double) num5 > (double) a.Y ? this.Position.Y + num5 : a.Y;
-      a.Z = (double) this.Position.Z + (double) num5 > (double) a.Z ? this.Position.Z + num5 : a.Z;
+      a.X = this.Position.X + (double) num5 > a.X ? this.Position.X + num5 : a.X;
+      a.Y = this.Position.Y + (double) num5 > a.Y ? this.Position.Y + num5 : a.Y;
+      a.Z = this.Position.Z + (double) num5 > a.Z ? this.Position.Z + num5 : a.Z;
     }
   }
 
@@ -377,7 +377,7 @@ public sealed class BeamNode : BaseElement, IPersistable, IPickable
     uint num = a;
     // A value hits this node when it falls in [flags, flags + id) and the mask matches. The sum is
     // done in long so that a large flags value cannot overflow.
-    return num >= this.GetFlags() && (long) num < (long) this.GetFlags() + (long) this.GetId() && DragLimits.Selected == this.GetMask();
+    return num >= this.GetFlags() && num < this.GetFlags() + this.GetId() && DragLimits.Selected == this.GetMask();
   }
 
   /// <summary>

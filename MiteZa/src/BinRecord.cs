@@ -328,7 +328,7 @@ internal sealed class BitmapViewer : ControlPanelBase
         onlyImage = AppBootstrap.ViewRegistry.CreateImageItem(photoWidth, photoHeight, image, null, null);
         onlyImage.SetStretched(true);
         InitializeCharts(true);
-        ((Document)ap).AddItems(new INamedObject[] { onlyImage });
+        ap.AddItems(new INamedObject[] { onlyImage });
     }
     protected override void OnPrimaryChanged(object sender, EventArgs e)
     {

@@ -323,7 +323,7 @@ internal sealed partial class CbddlpDecoder : FileExporter
 	{
 		// Z is the middle of the layer. For example, index 2 with LayerHeight 0.05 gives 0.025 +
 		// 0.1 = 0.125.
-		CompressedLayer lineObj = new CompressedLayer(height, 0.5f * LayerHeight + (float)height * LayerHeight, LayerHeight);
+		CompressedLayer lineObj = new CompressedLayer(height, 0.5f * LayerHeight + height * LayerHeight, LayerHeight);
 		lineObj.WriteTo(stream, this);
 		Slices.Add(lineObj);
 	}

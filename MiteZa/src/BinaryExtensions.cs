@@ -38,9 +38,9 @@ internal static class BinaryExtensions
     public static void WriteUInt24BigEndian(this BinaryWriter writer, uint value)
     {
         var bytes = BitConverter.GetBytes(value);
-        writer.Write((byte)bytes[2]);
-        writer.Write((byte)bytes[1]);
-        writer.Write((byte)bytes[0]);
+        writer.Write(bytes[2]);
+        writer.Write(bytes[1]);
+        writer.Write(bytes[0]);
     }
 
     /// <summary>
@@ -50,9 +50,9 @@ internal static class BinaryExtensions
     public static void WriteInt24BigEndian(this BinaryWriter writer, int value)
     {
         var bytes = BitConverter.GetBytes(value);
-        writer.Write((byte)bytes[2]);
-        writer.Write((byte)bytes[1]);
-        writer.Write((byte)bytes[0]);
+        writer.Write(bytes[2]);
+        writer.Write(bytes[1]);
+        writer.Write(bytes[0]);
     }
 
     public static void WriteInt32BigEndian(this BinaryWriter writer, int value)
@@ -75,7 +75,7 @@ internal static class BinaryExtensions
         var bytes = reader.ReadBytes(3);
         // Bytes 01 02 03 become 0x010203, which is 66051. The high byte is always zero, so the
         // result is never negative.
-        return BitConverter.ToInt32(new byte[] { (byte)bytes[2], (byte)bytes[1], (byte)bytes[0], (byte)0 }, 0);
+        return BitConverter.ToInt32(new byte[] { bytes[2], bytes[1], bytes[0], 0 }, 0);
     }
 
     public static ushort ReadUInt16BigEndian(this BinaryReader reader)

@@ -27,10 +27,10 @@ internal sealed class BitmapTextItem : Element
     layout.GetShowBorder();
     if (this.GetIcon() != null)
     {
-      canvas.DrawBitmap(this.GetIcon(), new SKPoint(rect.Left, rect.Top), (SKPaint) null);
+      canvas.DrawBitmap(this.GetIcon(), new SKPoint(rect.Left, rect.Top), null);
       // Shifts the text start past the icon plus the layout spacing, matching the width used in
       // Measure.
-      rect.Left += (float) this.GetIcon().Width + layout.GetSpacing();
+      rect.Left += this.GetIcon().Width + layout.GetSpacing();
     }
     SKFont font = UiTheme.GetFont(this.GetText());
     using (SKPaint skPaint = new SKPaint())
@@ -49,7 +49,7 @@ internal sealed class BitmapTextItem : Element
       return this.DesiredSize;
     float iconWidth = 0.0f;
     if (this.GetIcon() != null)
-      iconWidth = layout.GetSpacing() + (float) this.GetIcon().Width;
+      iconWidth = layout.GetSpacing() + this.GetIcon().Width;
     layout.GetShowBorder();
     using (SKPaint skPaint = new SKPaint(UiTheme.GetFont(this.GetText())))
       this.DesiredSize = SkiaHelpers.MeasureWrappedText(UiTheme.GetFont(this.GetText()), this.GetText(), layout.GetInnerWidth() - iconWidth);
@@ -57,7 +57,7 @@ internal sealed class BitmapTextItem : Element
     {
       this.DesiredSize.Width += iconWidth;
       // The row is at least as tall as the icon, even for one short line of text.
-      this.DesiredSize.Height = Math.Max((float) this.GetIcon().Height, this.DesiredSize.Height);
+      this.DesiredSize.Height = Math.Max(this.GetIcon().Height, this.DesiredSize.Height);
     }
     return this.DesiredSize;
   }

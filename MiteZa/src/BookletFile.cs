@@ -328,7 +328,7 @@ internal sealed class CachedMedia : IPersistable
     public float GetOriginalSizeMb()
     {
         // Decimal megabytes, not MiB. For example, 2,500,000 bytes gives 2.5.
-        return (float)OriginalFileSize / (1000.0f * 1000.0f);
+        return OriginalFileSize / (1000.0f * 1000.0f);
     }
 
     /// <summary>

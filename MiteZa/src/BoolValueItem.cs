@@ -28,7 +28,7 @@ internal sealed class BoolValueItem : ConfigEntry
     public override void CollectValues(List<string> settingnamelist, List<double> settingvaluelist)
     {
         settingnamelist.Add(this.GetKey());
-        settingvaluelist.Add((double)(this.GetFlag() ? 1 : 0));
+        settingvaluelist.Add(this.GetFlag() ? 1 : 0);
     }
     /// <summary>
     /// Copies the other entry's flag into this one only when both key and exact runtime type match;

@@ -344,7 +344,7 @@ internal sealed class DelaunayTriangulator
             long offsetY = point.Y - polygon[i].Y;
             // This is the X where the edge crosses the ray's Y, minus the point's X. For example,
             // an edge from (10,0) to (20,10) with the point at (0,5) gives 10 + 5*10/10 - 0 = 15.
-            distance = polygon[i].X + (double)(offsetY * deltaX) / (double)deltaY - point.X;
+            distance = polygon[i].X + offsetY * deltaX / (double)deltaY - point.X;
             if (distance < minDistance)
             {
                 edgeStart = i;

@@ -375,9 +375,9 @@ internal sealed class BuildOverlayRenderer
             // axes.
             axisLength = Math.Min(PrintSession.GetCurrentMachine().SizeY / 4f, PrintSession.GetCurrentMachine().SizeX / 4f);
             List<DimensionLine> axes = new List<DimensionLine>();
-            axes.Add(new DimensionLine(origin, origin + new Vector32(axisLength, 0f, 0f), PrintSession.GetAppSettings().XAxisColor, (string)null, 1f, false, false));
-            axes.Add(new DimensionLine(origin, origin + new Vector32(0f, axisLength, 0f), PrintSession.GetAppSettings().YAxisColor, (string)null, 1f, false, false));
-            axes.Add(new DimensionLine(origin, origin + new Vector32(0f, 0f, axisLength), PrintSession.GetAppSettings().ZAxisColor, (string)null, 1f, false, false));
+            axes.Add(new DimensionLine(origin, origin + new Vector32(axisLength, 0f, 0f), PrintSession.GetAppSettings().XAxisColor, null, 1f, false, false));
+            axes.Add(new DimensionLine(origin, origin + new Vector32(0f, axisLength, 0f), PrintSession.GetAppSettings().YAxisColor, null, 1f, false, false));
+            axes.Add(new DimensionLine(origin, origin + new Vector32(0f, 0f, axisLength), PrintSession.GetAppSettings().ZAxisColor, null, 1f, false, false));
             AxesMesh.BuildEdgeMesh(axes);
         }
         AxesMesh.DrawWireframe(Matrix42.Identity, 3f);
@@ -472,16 +472,16 @@ internal sealed class BuildOverlayRenderer
             SKColor color = SKColors.Purple;
             if (machine.InkjetMachineType == InkjetType.Rectangular || machine.InkjetMachineType == InkjetType.None)
             {
-                lines.Add(new DimensionLine(new Vector32(startX, startY, z), new Vector32(startX + sizeX, startY, z), color, (string)null, 1f, false, false));
+                lines.Add(new DimensionLine(new Vector32(startX, startY, z), new Vector32(startX + sizeX, startY, z), color, null, 1f, false, false));
                 // Swath lines start one swath width above the bottom edge; the plate edges are
                 // added separately, so a swath count that overfills the plate can draw lines past
                 // the top.
                 for (int swath = 1; swath <= machine.NrOfSwaths; swath++)
                 {
                     float offset = swath * machine.SwathWidth;
-                    lines.Add(new DimensionLine(new Vector32(startX, startY + offset, z), new Vector32(startX + sizeX, startY + offset, z), color, (string)null, 1f, false, false));
+                    lines.Add(new DimensionLine(new Vector32(startX, startY + offset, z), new Vector32(startX + sizeX, startY + offset, z), color, null, 1f, false, false));
                 }
-                lines.Add(new DimensionLine(new Vector32(startX, startY + sizeY, z), new Vector32(startX + sizeX, startY + sizeY, z), color, (string)null, 1f, false, false));
+                lines.Add(new DimensionLine(new Vector32(startX, startY + sizeY, z), new Vector32(startX + sizeX, startY + sizeY, z), color, null, 1f, false, false));
             }
             else if (machine.InkjetMachineType == InkjetType.Circular)
             {
@@ -500,7 +500,7 @@ internal sealed class BuildOverlayRenderer
                         float y1 = radius * (float)Math.Sin(angleStep * i);
                         float x2 = radius * (float)Math.Cos(angleStep * (i + 1));
                         float y2 = radius * (float)Math.Sin(angleStep * (i + 1));
-                        lines.Add(new DimensionLine(new Vector32(x1, y1, z), new Vector32(x2, y2, z), color, (string)null, 1f, false, false));
+                        lines.Add(new DimensionLine(new Vector32(x1, y1, z), new Vector32(x2, y2, z), color, null, 1f, false, false));
                     }
                 }
             }
@@ -552,11 +552,11 @@ internal sealed class BuildOverlayRenderer
                     right = machine.SizeX / 2f - machine.InkjetBucketPaddingXDir;
                     wallX = left + machine.InkjetBucketModelWallWidthMm;
                 }
-                lines.Add(new DimensionLine(new Vector32(left, bottom, z), new Vector32(right, bottom, z), color, (string)null, 1f, false, false));
-                lines.Add(new DimensionLine(new Vector32(left, top, z), new Vector32(right, top, z), color, (string)null, 1f, false, false));
-                lines.Add(new DimensionLine(new Vector32(left, bottom, z), new Vector32(left, top, z), color, (string)null, 1f, false, false));
-                lines.Add(new DimensionLine(new Vector32(right, bottom, z), new Vector32(right, top, z), color, (string)null, 1f, false, false));
-                lines.Add(new DimensionLine(new Vector32(wallX, bottom, z), new Vector32(wallX, top, z), color, (string)null, 1f, false, false));
+                lines.Add(new DimensionLine(new Vector32(left, bottom, z), new Vector32(right, bottom, z), color, null, 1f, false, false));
+                lines.Add(new DimensionLine(new Vector32(left, top, z), new Vector32(right, top, z), color, null, 1f, false, false));
+                lines.Add(new DimensionLine(new Vector32(left, bottom, z), new Vector32(left, top, z), color, null, 1f, false, false));
+                lines.Add(new DimensionLine(new Vector32(right, bottom, z), new Vector32(right, top, z), color, null, 1f, false, false));
+                lines.Add(new DimensionLine(new Vector32(wallX, bottom, z), new Vector32(wallX, top, z), color, null, 1f, false, false));
                 // Dividers split the bucket height evenly by the bucket count; the 0.1 tolerance
                 // stops float drift from adding a divider on the top edge.
                 float bucketPitch = (top - bottom) / machine.InkjetBucketCount;
@@ -564,11 +564,11 @@ internal sealed class BuildOverlayRenderer
                 {
                     if (machine.InkjetBucketOnRight)
                     {
-                        lines.Add(new DimensionLine(new Vector32(wallX, y, z), new Vector32(right, y, z), color, (string)null, 1f, false, false));
+                        lines.Add(new DimensionLine(new Vector32(wallX, y, z), new Vector32(right, y, z), color, null, 1f, false, false));
                     }
                     else
                     {
-                        lines.Add(new DimensionLine(new Vector32(wallX, y, z), new Vector32(left, y, z), color, (string)null, 1f, false, false));
+                        lines.Add(new DimensionLine(new Vector32(wallX, y, z), new Vector32(left, y, z), color, null, 1f, false, false));
                     }
                 }
             }

@@ -67,7 +67,7 @@ internal sealed class CacheSyncController : ControlPanelBase
         detailLayout.AddRow(new object[] { panelHost });
         mainLayout.AddColumns(new float[] { 30f, 70f });
         mainLayout.AddRow(new object[] { tree, detailLayout });
-        ((Document)baseControl).AddItems(new INamedObject[] { mainLayout, chart });
+        baseControl.AddItems(new INamedObject[] { mainLayout, chart });
         tree.SelectionChanged += OnTreeSelectionChanged;
         fileEntry.AddNameChanged(new EventHandler(OnRefreshRequested));
         MessageBus.GetInstance().Subscribe<TextPayload>(OnTextPayload);

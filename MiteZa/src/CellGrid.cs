@@ -47,8 +47,8 @@ internal sealed class CellGrid
             return;
         }
 
-        cellWidth = width / (float)subRowCount;
-        cellHeight = height / (float)subColumnCount;
+        cellWidth = width / subRowCount;
+        cellHeight = height / subColumnCount;
 
         for (int i = 0; i < subRowCount; i++)
         {

@@ -29,7 +29,7 @@ internal sealed class ChartPreviewPanel : ControlPanelBase
         layout.AddRow(new object[1] { caption });
         layout.AddRow(new object[1] { previewToggle });
         secondarySeries.SetIsLocked(false);
-        ((Document)baseControl).AddItems(new INamedObject[] { layout, chart });
+        baseControl.AddItems(new INamedObject[] { layout, chart });
     }
     /// <summary>
     /// Overridden with empty bodies, so series changes do nothing in this panel.

@@ -79,7 +79,7 @@ internal sealed class CliFileImporter : ImporterBase
             while (true)
             {
 
-                bo += (char)br.ReadChar();
+                bo += br.ReadChar();
 
                 if (bo.EndsWith("$$HEADEREND"))
                     break;
@@ -344,7 +344,7 @@ internal sealed class CliFileImporter : ImporterBase
             if (stack.GetMode2() != PrintSession.GetCurrentPrintProfile().LayerThickness)
             {
                 var pp = PrintSession.GetCurrentMachine().printprofiles.FirstOrDefault(
-                    u => CoreExtensions.IsApproximately(u.LayerThickness, (float)stack.GetMode2(), 0.01f));
+                    u => CoreExtensions.IsApproximately(u.LayerThickness, stack.GetMode2(), 0.01f));
                 if (pp != null)
                 {
                     PrintSession.SelectPrintProfile(pp.PId);

@@ -107,7 +107,7 @@ internal sealed class CompensatedOffset : BaseStep
                     // Steps from bottom toward normal, leaving out both ends. Example: bottom 0.2,
                     // normal 0.1, 3 transition layers, step -0.025, giving 0.175, 0.15 and 0.125.
                     int num4 = layerNr - bottomLayerCount + 1;
-                    double num5 = (num - num2) / (double)(1 + transitionLayerCount);
+                    double num5 = (num - num2) / (1 + transitionLayerCount);
                     num3 = num2 + num4 * num5;
                 }
             }

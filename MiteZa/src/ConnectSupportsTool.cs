@@ -108,7 +108,7 @@ internal sealed class ConnectSupportsTool : DocumentBase {
                     //We add the new object mesh to the transaction
                     ItemBinding2 operationProjectionMeshImage = new ItemBinding2(
                         currentStl,
-                        (FoldableMesh)mergedMesh
+                        mergedMesh
                     );
 
                     // The merged mesh is bound to the part before the support changes are added,

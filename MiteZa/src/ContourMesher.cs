@@ -274,8 +274,8 @@ internal sealed class ContourMesher
         // The grid is extended on every side by twice padding cells. For example, cellSize 0.1 and
         // padding 10 give a margin of 2.0 in X and Y. This leaves room for the distance band and
         // guarantees an outside border.
-        float marginXY = (this.GetCellSize() * 2f) * (float)this.GetPadding();
-        float marginZ = (this.GetLayerHeight() * 2f) * (float)this.GetPadding();
+        float marginXY = (this.GetCellSize() * 2f) * this.GetPadding();
+        float marginZ = (this.GetLayerHeight() * 2f) * this.GetPadding();
         this.SetOrigin(this.boundsMin - new Vector32(marginXY, marginXY, marginZ));
         Vector32 upperCorner = this.boundsMax + new Vector32(marginXY, marginXY, marginZ);
         // The +1 counts both end points. A 5.0-wide outline with a 2.0 margin on each side at
@@ -287,7 +287,7 @@ internal sealed class ContourMesher
         // no edge ever reached. Later steps compare against +farDistance and -farDistance with
         // exact equality, so a point must keep this exact value, or its exact negation, until
         // those checks run.
-        this.SetFarDistance(((float)(this.GetGridSizeX() + this.GetGridSizeY() + this.GetGridSizeZ()) * this.GetCellSize()));
+        this.SetFarDistance(((this.GetGridSizeX() + this.GetGridSizeY() + this.GetGridSizeZ()) * this.GetCellSize()));
         // In parallel mode each group allocates its own buffers, so the shared fields are created
         // only here for the sequential path.
         if (!this.useParallel)
@@ -347,10 +347,10 @@ internal sealed class ContourMesher
                 for (int i = 0; i < polygon.Length; i++)
                 {
                     int next = (i + 1) % polygon.Length;
-                    double startX = ((double)polygon[i].X - originX) / cellSize;
-                    double endX = ((double)polygon[next].X - originX) / cellSize;
-                    double startY = ((double)polygon[i].Y - originY) / cellSize;
-                    double endY = ((double)polygon[next].Y - originY) / cellSize;
+                    double startX = (polygon[i].X - originX) / cellSize;
+                    double endX = (polygon[next].X - originX) / cellSize;
+                    double startY = (polygon[i].Y - originY) / cellSize;
+                    double endY = (polygon[next].Y - originY) / cellSize;
                     // Distances are computed only within padding cells of the edge's bounding box.
                     // Points further away keep farDistance, which is what the cap checks rely on.
                     // maxX and maxY add one extra cell because the cast to int truncates.
@@ -365,10 +365,10 @@ internal sealed class ContourMesher
                     Vector2 point = Vector2.Zero;
                     for (int y = minY; y <= maxY; y++)
                     {
-                        point.Y = (float)y * this.GetCellSize() + this.GetOrigin().Y;
+                        point.Y = y * this.GetCellSize() + this.GetOrigin().Y;
                         for (int x = minX; x <= maxX; x++)
                         {
-                            point.X = (float)x * this.GetCellSize() + this.GetOrigin().X;
+                            point.X = x * this.GetCellSize() + this.GetOrigin().X;
                             t = Vector2.Dot(point - polygon[i], edge) * invLengthSq;
                             // Clamping t to [0,1] measures distance to the segment rather than to
                             // the infinite line. A zero-length edge gives an infinite invLengthSq.
@@ -394,7 +394,7 @@ internal sealed class ContourMesher
                             if (Math.Abs(endX - startX) > 0d)
                             {
                                 double slope = (endY - startY) / (endX - startX);
-                                crossX = startX + ((double)y - startY) / slope;
+                                crossX = startX + (y - startY) / slope;
                             }
                             // A crossing left of the grid is moved to column 0 so it still counts
                             // for the whole row. A crossing at or beyond gridSizeX lies right of
@@ -538,7 +538,7 @@ internal sealed class ContourMesher
             RandomUtil.FillArray(this.GetCurrentField(), this.GetFarDistance());
             // Crossing counts belong to one slice only and must be zeroed before the next slice is
             // scanned.
-            RandomUtil.FillArray(this.GetCrossings(), (short)0);
+            RandomUtil.FillArray(this.GetCrossings(), 0);
             processed++;
             Logger.Write(processed, this.GetGeometry().GetLayers().Count, ResourceStrings.ResourceString313704378(), this.name);
         }
@@ -574,9 +574,9 @@ internal sealed class ContourMesher
         // The SortedDictionary orders the slices by height, so that each group holds a contiguous
         // run.
         SortedDictionary<float, List<Vector2[]>> layers = new SortedDictionary<float, List<Vector2[]>>(this.GetGeometry().GetLayers());
-        decimal divisor = (decimal)groupCount;
+        decimal divisor = groupCount;
         int groupCounter = 0;
-        int groupSize = Convert.ToInt32(Math.Ceiling((decimal)layers.Count / divisor));
+        int groupSize = Convert.ToInt32(Math.Ceiling(layers.Count / divisor));
         foreach (IGrouping<int, KeyValuePair<float, List<Vector2[]>>> layerGroup in 
             from layer in layers
             group layer by (groupCounter++) / groupSize)
@@ -635,10 +635,10 @@ internal sealed class ContourMesher
                     for (int i = 0; i < polygon.Length; i++)
                     {
                         int next = (i + 1) % polygon.Length;
-                        double startX = ((double)polygon[i].X - originX) / cellSize;
-                        double endX = ((double)polygon[next].X - originX) / cellSize;
-                        double startY = ((double)polygon[i].Y - originY) / cellSize;
-                        double endY = ((double)polygon[next].Y - originY) / cellSize;
+                        double startX = (polygon[i].X - originX) / cellSize;
+                        double endX = (polygon[next].X - originX) / cellSize;
+                        double startY = (polygon[i].Y - originY) / cellSize;
+                        double endY = (polygon[next].Y - originY) / cellSize;
                         int minX = MathUtil.Clamp((int)Math.Min(startX, endX) - this.GetPadding(), 0, this.GetGridSizeX() - 1);
                         int maxX = MathUtil.Clamp((int)Math.Max(startX, endX) + this.GetPadding() + 1, 0, this.GetGridSizeX() - 1);
                         int minY = MathUtil.Clamp((int)Math.Min(startY, endY) - this.GetPadding(), 0, this.GetGridSizeY() - 1);
@@ -650,10 +650,10 @@ internal sealed class ContourMesher
                         Vector2 point = Vector2.Zero;
                         for (int y = minY; y <= maxY; y++)
                         {
-                            point.Y = (float)y * this.GetCellSize() + this.GetOrigin().Y;
+                            point.Y = y * this.GetCellSize() + this.GetOrigin().Y;
                             for (int x = minX; x <= maxX; x++)
                             {
-                                point.X = (float)x * this.GetCellSize() + this.GetOrigin().X;
+                                point.X = x * this.GetCellSize() + this.GetOrigin().X;
                                 t = Vector2.Dot(point - polygon[i], edge) * invLengthSq;
                                 if (t < 0f)
                                 {
@@ -678,7 +678,7 @@ internal sealed class ContourMesher
                                 if (Math.Abs(endX - startX) > 0d)
                                 {
                                     double slope = (endX - startX) / (endY - startY);
-                                    crossX = startX + ((double)y - startY) * slope;
+                                    crossX = startX + (y - startY) * slope;
                                 }
                                 int column = (int)Math.Ceiling(crossX);
                                 if ((y >= startY && y < endY) || (y > endY && y <= startY))
@@ -791,7 +791,7 @@ internal sealed class ContourMesher
                 RandomUtil.CopyJaggedArray(group.GetBiases(), group.GetWeights());
                 RandomUtil.CopyJaggedArray(group.GetGradients(), group.GetBiases());
                 RandomUtil.FillArray(group.GetGradients(), this.GetFarDistance());
-                RandomUtil.FillArray(group.GetPixelRows(), (short)0);
+                RandomUtil.FillArray(group.GetPixelRows(), 0);
                 processed++;
                 sliceIndex++;
             }
@@ -840,12 +840,12 @@ internal sealed class ContourMesher
 
     private void LoadCell(SupportBuffers cell, int x, int y, int layer)
     {
-        double x0 = this.GetOrigin().X + this.GetCellSize() * (float)x;
-        double y0 = this.GetOrigin().Y + this.GetCellSize() * (float)y;
-        double z0 = this.GetOrigin().Z + this.GetLayerHeight() * (float)layer;
-        double x1 = this.GetOrigin().X + this.GetCellSize() * (float)(x + 1);
-        double y1 = this.GetOrigin().Y + this.GetCellSize() * (float)(y + 1);
-        double z1 = this.GetOrigin().Z + this.GetLayerHeight() * (float)(layer + 1);
+        double x0 = this.GetOrigin().X + this.GetCellSize() * x;
+        double y0 = this.GetOrigin().Y + this.GetCellSize() * y;
+        double z0 = this.GetOrigin().Z + this.GetLayerHeight() * layer;
+        double x1 = this.GetOrigin().X + this.GetCellSize() * (x + 1);
+        double y1 = this.GetOrigin().Y + this.GetCellSize() * (y + 1);
+        double z1 = this.GetOrigin().Z + this.GetLayerHeight() * (layer + 1);
         cell.slots[0].X = x0;
         cell.slots[0].Y = y0;
         cell.slots[0].Z = z0;
@@ -883,12 +883,12 @@ internal sealed class ContourMesher
     }
     private void LoadCell(SupportBuffers cell, int x, int y, int layer, float[][] lower, float[][] upper)
     {
-        double x0 = this.GetOrigin().X + this.GetCellSize() * (float)x;
-        double y0 = this.GetOrigin().Y + this.GetCellSize() * (float)y;
-        double z0 = this.GetOrigin().Z + this.GetLayerHeight() * (float)layer;
-        double x1 = this.GetOrigin().X + this.GetCellSize() * (float)(x + 1);
-        double y1 = this.GetOrigin().Y + this.GetCellSize() * (float)(y + 1);
-        double z1 = this.GetOrigin().Z + this.GetLayerHeight() * (float)(layer + 1);
+        double x0 = this.GetOrigin().X + this.GetCellSize() * x;
+        double y0 = this.GetOrigin().Y + this.GetCellSize() * y;
+        double z0 = this.GetOrigin().Z + this.GetLayerHeight() * layer;
+        double x1 = this.GetOrigin().X + this.GetCellSize() * (x + 1);
+        double y1 = this.GetOrigin().Y + this.GetCellSize() * (y + 1);
+        double z1 = this.GetOrigin().Z + this.GetLayerHeight() * (layer + 1);
         cell.slots[0].X = x0;
         cell.slots[0].Y = y0;
         cell.slots[0].Z = z0;
@@ -930,7 +930,7 @@ internal sealed class ContourMesher
     private void AdvanceCell(SupportBuffers cell, int x, int y, int layer)
     {
         double previousX = cell.slots[1].X;
-        double nextX = this.GetOrigin().X + this.GetCellSize() * (float)(x + 1);
+        double nextX = this.GetOrigin().X + this.GetCellSize() * (x + 1);
         cell.slots[0].X = previousX;
         cell.slots[1].X = nextX;
         cell.slots[2].X = nextX;
@@ -951,7 +951,7 @@ internal sealed class ContourMesher
     private void AdvanceCell(SupportBuffers cell, int x, int y, int layer, float[][] lower, float[][] upper)
     {
         double previousX = cell.slots[1].X;
-        double nextX = this.GetOrigin().X + this.GetCellSize() * (float)(x + 1);
+        double nextX = this.GetOrigin().X + this.GetCellSize() * (x + 1);
         cell.slots[0].X = previousX;
         cell.slots[1].X = nextX;
         cell.slots[2].X = nextX;
@@ -999,7 +999,7 @@ internal sealed class ContourMesher
             {
                 int corner0 = MarchingCubesMesher.EdgeCorners[j, 0];
                 int corner1 = MarchingCubesMesher.EdgeCorners[j, 1];
-                this.InterpolateEdge(ref cell.slots[corner0], ref cell.slots[corner1], (double)cell.weights[corner0], (double)cell.weights[corner1], ref edgePoints[j]);
+                this.InterpolateEdge(ref cell.slots[corner0], ref cell.slots[corner1], cell.weights[corner0], cell.weights[corner1], ref edgePoints[j]);
             }
             bit = bit << 1;
         }

@@ -20,6 +20,6 @@ internal sealed partial class CrashReporter
 		CloseButton.AddRow(new object[] { ProgressBar });
 		CloseButton.AddRow(new object[] { ProgressLabel });
 		CloseButton.AddRow(new object[] { SendButton, RetryButton, DismissButton });
-		((Document)baseControl).AddItems(new INamedObject[] { Logger, ErrorPanel, CloseButton });
+		baseControl.AddItems(new INamedObject[] { Logger, ErrorPanel, CloseButton });
 	}
 }

@@ -37,7 +37,7 @@ internal sealed class Crc32Calculator
         {
             byte index = (byte)crc;
             index ^= buffer[position];
-            crc = table[(int)index] ^ crc >> 8;
+            crc = table[index] ^ crc >> 8;
             position++;
         }
     }
@@ -51,7 +51,7 @@ internal sealed class Crc32Calculator
             {
                 byte index = (byte)crc;
                 index ^= chunk[position];
-                crc = table[(int)index] ^ crc >> 8;
+                crc = table[index] ^ crc >> 8;
             }
         }
     }
@@ -60,6 +60,6 @@ internal sealed class Crc32Calculator
     {
         byte index = (byte)crc;
         index ^= value;
-        crc = table[(int)index] ^ crc >> 8;
+        crc = table[index] ^ crc >> 8;
     }
 }

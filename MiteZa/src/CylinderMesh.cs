@@ -401,7 +401,7 @@ internal sealed class SliceOptimizationRunner : ProgressDialogBase
                 return;
             }
             // The count is turned into a square grid side, truncated. For example, 10 gives 3.
-            int gridSize = (int)Math.Sqrt((double)_countInput.Value);
+            int gridSize = (int)Math.Sqrt(_countInput.Value);
             OrientOptions options = new OrientOptions();
             options.AmountOfCalculations = gridSize;
             options.CriticalBuildAngle = _secondaryInput.GetValue();

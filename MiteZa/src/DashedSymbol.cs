@@ -19,7 +19,7 @@ internal sealed class DashedSymbol : TreeItemBase
     private GridLayout gridLayout = AppBootstrap.ControlFactory.CreateGridLayout(null);
     private bool gridAdded;
 
-    public DashedSymbol() : base(StringPool.GetString(313783161), ResourceStrings.LocalizedString2012(), (Type)null, (List<TreeItemBase>)null)
+    public DashedSymbol() : base(StringPool.GetString(313783161), ResourceStrings.LocalizedString2012(), null, null)
     {
     }//end function
 

@@ -46,7 +46,7 @@ internal sealed class DiameterDialog : ControlPanelBase
         {
             string.Empty
         });
-        ((Document)this.baseControl).AddItems(new INamedObject[]
+        this.baseControl.AddItems(new INamedObject[]
         {
             this.contentLayout,
             this.chart

@@ -47,7 +47,7 @@ internal sealed class DitheredOvalMask : ByteWriterBase
 		// FadeEdges into no-ops.
 		if (edgeWidth > 1E-06f)
 		{
-			float pixelSize = displayWidth / (float)imageWidth;
+			float pixelSize = displayWidth / imageWidth;
 			// Converts the edge width into whole pixels, truncating; for example 0.2 over a pixel
 			// size of 0.05 gives a radius of 4.
 			edgeRadius = (int)(edgeWidth / pixelSize);
@@ -68,7 +68,7 @@ internal sealed class DitheredOvalMask : ByteWriterBase
 		int halfPeriod = period / 2;
 		// The grid lines are lineWidth pixels thick in a 30-pixel cell; dimPercent 25 gives (1 -
 		// 0.5) * 30 = 15 lines.
-		int lineWidth = (int)Math.Round((1.0 - Math.Sqrt(dimPercent / 100.0)) * (double)period);
+		int lineWidth = (int)Math.Round((1.0 - Math.Sqrt(dimPercent / 100.0)) * period);
 		evenPattern = new byte[width * height];
 		oddPattern = new byte[width * height];
 		for (int x = 0; x < width; x++)

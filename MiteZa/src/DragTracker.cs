@@ -55,7 +55,7 @@ internal sealed class DragTracker {
 	public Vector2 ToSymmetricPoint(int position, int size) {
 		// Maps 0..size to -1..1 with Y = 1 - |X|; size zero divides by zero. Position size/4 gives
 		// (-0.5, 0.5) before normalizing.
-		Vector2 point = new Vector2((float)position / (float)size * 2f - 1f, 0f);
+		Vector2 point = new Vector2(position / (float)size * 2f - 1f, 0f);
 		if (point.X < 0f) {
 			point.Y = point.X + 1f;
 		}
@@ -66,7 +66,7 @@ internal sealed class DragTracker {
 	}
 
 	public Vector2 ToMirroredPoint(int position, int size) {
-		Vector2 point = new Vector2((float)position / (float)size * 2f - 1f, 0f);
+		Vector2 point = new Vector2(position / (float)size * 2f - 1f, 0f);
 		if (point.X < 0f) {
 			point.Y = point.X + 1f;
 		}

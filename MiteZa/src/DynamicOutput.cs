@@ -73,7 +73,7 @@ internal sealed class ItemBatchSync : ControlPanelBase
 		grid.AddRow(new object[1] { StringPool.GetString(313760837) });
 		grid.AddRow(new object[1] { selector });
 		label.AddChild(grid);
-		((Document)baseControl).AddItems(new INamedObject[2] { label, chart });
+		baseControl.AddItems(new INamedObject[2] { label, chart });
 	}
 
 	protected override void OnPrimaryChanged(object sender, EventArgs e)

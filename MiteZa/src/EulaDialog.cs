@@ -37,7 +37,7 @@ internal sealed class EulaDialog : ControlPanelBase
         rowsmargin.AddColumns(new float[] { 100 });
         rowsmargin.AddRow(new object[] { eula_lines });
         rowsmargin.AddRow(new object[] { header_eula });
-        ((Document)baseControl).AddItems(new INamedObject[] { rowsmargin, chart });
+        baseControl.AddItems(new INamedObject[] { rowsmargin, chart });
     }
     protected override void OnSecondaryChanged(object sender, EventArgs e)
     {

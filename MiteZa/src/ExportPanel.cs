@@ -46,7 +46,7 @@ internal sealed class ExportPanel : ControlPanelBase
     this.outputLayout.AddRow(new object[] { this.outputNameBox });
     this.outputLayout.AddRow(new object[] { this.progressBar });
     this.outputLabel.AddChild(this.outputLayout);
-    ((Document) this.baseControl).AddItems(new INamedObject[] { this.targetLabel, this.outputLabel, this.chart });
+    this.baseControl.AddItems(new INamedObject[] { this.targetLabel, this.outputLabel, this.chart });
     this.refreshEntry.AddNameChanged(new EventHandler(this.OnRefreshTargetsClick));
     this.browseEntry.AddNameChanged(new EventHandler(this.OnBrowseClick));
     this.SetEditable(true);

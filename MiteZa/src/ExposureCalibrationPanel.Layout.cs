@@ -21,6 +21,6 @@ internal sealed partial class ExposureCalibrationPanel
         resultGrid.AddRow(new object[] { doseOutput });
         resultGrid.AddRow(new object[] { exposureOutput });
         calibrationLabel.AddChild(resultGrid);
-        ((Document)baseControl).AddItems(new INamedObject[] { inputLabel, calibrationLabel, chart });
+        baseControl.AddItems(new INamedObject[] { inputLabel, calibrationLabel, chart });
     }
 }

@@ -352,7 +352,7 @@ internal sealed class AboutPage : ControlPanelBase
 
         mainGrid.AddRow(logoView, textGrid);
         secondarySeries.SetIsLocked(false);
-        ((Document)baseControl).AddItems(new INamedObject[] { mainGrid, chart });
+        baseControl.AddItems(new INamedObject[] { mainGrid, chart });
     }
     
     /// <summary>

@@ -542,13 +542,13 @@ internal sealed class ModelImportPanel : ComponentBase
     private System.Type type;
     private ModelInfoView view;
 
-    public ModelImportPanel(Document in_manager, System.Type in_type) : base(in_manager, (DocumentBase)ToolbarCommands.Refresh)
+    public ModelImportPanel(Document in_manager, System.Type in_type) : base(in_manager, ToolbarCommands.Refresh)
     {
         this.type = in_type;
         this.Initialize();
         this.RefreshPanel();
     }
-    public ModelImportPanel(Document in_manager, string in_mitezaName, string in_name) : base(in_manager, (DocumentBase)ToolbarCommands.Refresh)
+    public ModelImportPanel(Document in_manager, string in_mitezaName, string in_name) : base(in_manager, ToolbarCommands.Refresh)
     {
         this.mitezaName = in_mitezaName;
         this.name = in_name;

@@ -144,7 +144,7 @@ internal static class FileImportExport
         if (fileInfo.Length > 500000000L && PrintSession.GetAppSettings().WarnForLargeFile)
         {
             // Size is shown in decimal megabytes, truncated toward zero.
-            long num = (long)((float)fileInfo.Length / 1000000f);
+            long num = (long)(fileInfo.Length / 1000000f);
             if (!AppBootstrap.GetLogger().ConfirmWithLevel(string.Format(ResourceStrings.LocalizedString297(), fileInfo.Name, num.ToString()), ResourceStrings.GetString179(), AlertLevel.Warning))
             {
                 return;

@@ -21,7 +21,7 @@ internal sealed class FilePicker : ControlPanelBase
         layout.AddColumns(new float[] { 100f });
         layout.AddRow(new object[] { pathBox });
         layout.AddRow(new object[] { browseEntry });
-        ((Document)baseControl).AddItems(new INamedObject[] { layout, chart });
+        baseControl.AddItems(new INamedObject[] { layout, chart });
         browseEntry.AddNameChanged(new EventHandler(OnBrowseClick));
     }
 

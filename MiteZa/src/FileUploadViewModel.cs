@@ -38,7 +38,7 @@ internal sealed class FileUploadViewModel : ControlPanelBase
         this.uploadLayout.AddRow(new object[] { this.remoteNameBox });
         this.uploadLayout.AddRow(new object[] { this.progressBar });
         this.uploadLabel.AddChild(this.uploadLayout);
-        ((Document)this.baseControl).AddItems(new INamedObject[] { this.uploadLabel, this.chart });
+        this.baseControl.AddItems(new INamedObject[] { this.uploadLabel, this.chart });
         this.browseEntry.AddNameChanged(new EventHandler(this.OnBrowseClick));
         this.SetEditable(true);
     }

@@ -44,7 +44,7 @@ internal sealed class FlagRange
     {
         uint current = a;
         // The comparison is widened to long so that start plus length cannot overflow uint.
-        if(current >= first_vtx_number && (long) current < (long) first_vtx_number + using_flags.Length)
+        if(current >= first_vtx_number && current < first_vtx_number + using_flags.Length)
         {
             return true;
         }

@@ -13,7 +13,7 @@ internal sealed class FlipMirrorPanel : ComponentBase
     private IPreviewItem flipYBox;
     private IPreviewItem flipZBox;
     private IPreviewItem copyBox;
-    public FlipMirrorPanel(Document a) : base(a, (DocumentBase)ToolbarCommands.Mirror)
+    public FlipMirrorPanel(Document a) : base(a, ToolbarCommands.Mirror)
     {
         this.Initialize();
         // The panel refreshes whenever the selection changes.

@@ -3167,7 +3167,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 }
                 if (own.Amount < 0f && other.Amount > 0f || own.Amount > 0f && other.Amount < 0f)
                 {
-                    DebugDraw.AddPrimitive(new DimensionLine(GetVertices()[from], GetVertices()[to], SKColors.Red, (string)null, 3f, false, false));
+                    DebugDraw.AddPrimitive(new DimensionLine(GetVertices()[from], GetVertices()[to], SKColors.Red, null, 3f, false, false));
                 }
             }
         }
@@ -3335,7 +3335,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         {
             sum += TransformToWorld(GetFaceCentroid(face));
         }
-        return sum / (float)faces.Count;
+        return sum / faces.Count;
     }
 
     /// <summary>
