@@ -89,7 +89,7 @@ internal sealed class GCodeExportPage : ControlPanelBase {
         gcodeLayout.AddRow(new object[] { ResourceStrings.LocalizedString265(), endGCodeEditor });
         gcodeLayout.AddRow(new object[] { ResourceStrings.LocalizedString052(), lineFormatTextBox });
         gcodeLayout.AddRow(new object[] { ResourceStrings.ResourceText070(), extraTextBox });
-        ((Document)baseControl).AddItems(new INamedObject[] { mainLayout, gcodeLayout, chart });
+        baseControl.AddItems(new INamedObject[] { mainLayout, gcodeLayout, chart });
     }
     private void OnHelpClicked(object sender, EventArgs e) {
         ToolbarCommands.HelpContents.OpenPage(StringPool.GetString(313599086));

@@ -352,7 +352,7 @@ internal sealed class GCodeExporter : FileOperationBase
                 PrintSession.GetCurrentMachine().GCodeEnd);
 
 
-        using (Stream stm = (Stream)File.Create(filename))
+        using (Stream stm = File.Create(filename))
         using (StreamWriter writer = new StreamWriter(stm, Encoding.ASCII))
         {
             if (PrintSession.GetCurrentMachine().GCodeLineEnding == MiteZa.fjobV2.machineexportfiles.gcode_zaxis.GCodeEndOfLineChar.CR)

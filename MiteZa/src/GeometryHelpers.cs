@@ -1435,7 +1435,7 @@ internal sealed class GeometryHelpers
     {
         Vector2[] array = new Vector2[count];
         // The step is 2π/count as a float, and the first vertex lies on +X at angle 0.
-        float num = 6.28318548f / (float)count;
+        float num = 6.28318548f / count;
         float num2 = 0f;
         for (int i = 0; i < count; i++)
         {
@@ -2494,7 +2494,7 @@ internal sealed class GeometryHelpers
         System.Collections.Generic.List<System.Collections.Generic.List<Vector2>> result = new System.Collections.Generic.List<System.Collections.Generic.List<Vector2>>();
         foreach (FClipper2.Path64 item in paths)
         {
-            if (((System.Collections.Generic.List<FClipper2.Point64>)item).Count <= 0)
+            if (item.Count <= 0)
             {
                 continue;
             }

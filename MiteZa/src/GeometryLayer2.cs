@@ -359,7 +359,7 @@ internal sealed class GeometryLayer2 : FoldableMesh, IPersistable
                                 // the shape relation is not 0. One hit is enough, so the loop
                                 // breaks.
                                 if (polygon.IsInside(tempPolygon) &&
-                                    (int)GeometryHelpers.ClassifyShapeRelation(tempPolygon, polygon, false) != 0)
+                                    GeometryHelpers.ClassifyShapeRelation(tempPolygon, polygon, false) != 0)
                                 {
                                     matchingBodies.Add(body);
                                     break;

@@ -84,13 +84,13 @@ internal sealed class GrayscaleCalibration : ByteWriterBase
             {
                 p.IsAntialias = false;
                 p.Style = SKPaintStyle.Fill;
-                float f = (float)width / 256.0f;
+                float f = width / 256.0f;
                 p.StrokeWidth = 1.1f * f;
                 for (int i = 0; i < 256; i++)
                 {
                     byte v = (byte)i;
                     p.Color = new SKColor(v, v, v);
-                    canvas.DrawLine(i * f, 0.0f, i * f, (float)height, p);
+                    canvas.DrawLine(i * f, 0.0f, i * f, height, p);
                 }
             }
         }

@@ -9,7 +9,7 @@ internal sealed class GroupedExportPanel : ComponentBase
     private IPreviewItem splitOption = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313610834), ResourceStrings.LocalizedString1852(), true, string.Empty);
     private IPreviewItem largestOnlyOption = AppBootstrap.ViewRegistry.CreatePreviewItem(StringPool.GetString(313610814), ResourceStrings.LocalizedString281(), true, string.Empty);
     private TextBox2 infoBox = AppBootstrap.ViewRegistry.CreateTextItem(StringPool.GetString(313607768), string.Empty);
-    public GroupedExportPanel(Document a) : base(a, (DocumentBase)ToolbarCommands.RemoveFaces)
+    public GroupedExportPanel(Document a) : base(a, ToolbarCommands.RemoveFaces)
     {
         Initialize();
         MessageBus.GetInstance().Subscribe<ConnectionSet>(new System.Action<ConnectionSet>(OnItemsCounted), GetInstanceId());

@@ -71,7 +71,7 @@ internal sealed class HeatmapItem : BaseGlTexture, IPickable
   /// True only when place lies in the range [flags, flags + 2) and the mask equals
   /// DragLimits.Selected; the width of 2 comes from GetId.
   /// </summary>
-  public bool HasFlag(uint place) => place >= this.GetFlags() && (long) place < (long) this.GetFlags() + this.GetId() && DragLimits.Selected == this.GetMask();
+  public bool HasFlag(uint place) => place >= this.GetFlags() && place < this.GetFlags() + this.GetId() && DragLimits.Selected == this.GetMask();
 
   public void Reset()
   {
@@ -91,10 +91,10 @@ internal sealed class HeatmapItem : BaseGlTexture, IPickable
     if (PrintSession.PickingMode)
     {
       ((IPickable) this).SetPick();
-      QuadRenderer.DrawQuadIndexed(headstampCenter, (float) signX * quadWidth, (float) signY * quadHeight, Vector32.Up2, this.GetFlags());
+      QuadRenderer.DrawQuadIndexed(headstampCenter, signX * quadWidth, signY * quadHeight, Vector32.Up2, this.GetFlags());
     }
     else
-      QuadRenderer.DrawQuad(headstampCenter, (float) signX * quadWidth, (float) signY * quadHeight, Vector32.Up2);
+      QuadRenderer.DrawQuad(headstampCenter, signX * quadWidth, signY * quadHeight, Vector32.Up2);
     this.Unbind();
     // Corners are stored unsigned, so the grid and frame ignore the mirroring applied to the quad.
     this.bottomLeft = new Vector2((float) ((double) quadWidth * -1.0 / 2.0), (float) ((double) quadHeight * -1.0 / 2.0));
@@ -106,8 +106,8 @@ internal sealed class HeatmapItem : BaseGlTexture, IPickable
       if (PrintSession.SupportMode == ViewMode2.Slices || PrintSession.SupportMode == ViewMode2.Heatmap)
       {
         float minGap = PrintSession.GetCurrentMachine().SizeX * 1.5f * PrintSession.ScaleX;
-        float cellWidth = quadWidth / (float) this.GetWidth();
-        float cellHeight = quadHeight / (float) this.GetHeight();
+        float cellWidth = quadWidth / this.GetWidth();
+        float cellHeight = quadHeight / this.GetHeight();
         // Example: minGap 30 and cellWidth 0.2 give gap 150, under 250, so a line is drawn for
         // every pixel column and row.
         float gap = minGap / cellWidth;
@@ -122,13 +122,13 @@ internal sealed class HeatmapItem : BaseGlTexture, IPickable
           while (index1 < this.GetWidth())
           {
             // The 0.001 lift keeps the lines just above the texture plane at the same height.
-            LineMesh.DrawLineBetween(new Vector32((float) ((double) this.bottomLeft.X + (double) index1 * (double) cellWidth), this.bottomLeft.Y, height + 1f / 1000f), new Vector32((float) ((double) this.bottomLeft.X + (double) index1 * (double) cellWidth), this.topLeft.Y, height + 1f / 1000f), SkiaHelpers.ToHsla(new SKColor((byte) 100, (byte) 100, (byte) 100)));
+            LineMesh.DrawLineBetween(new Vector32((float) (this.bottomLeft.X + index1 * (double) cellWidth), this.bottomLeft.Y, height + 1f / 1000f), new Vector32((float) (this.bottomLeft.X + index1 * (double) cellWidth), this.topLeft.Y, height + 1f / 1000f), SkiaHelpers.ToHsla(new SKColor(100, 100, 100)));
             index1 += step;
           }
           int index2 = 0;
           while (index2 < this.GetHeight())
           {
-            LineMesh.DrawLineBetween(new Vector32(this.bottomLeft.X, (float) ((double) this.bottomLeft.Y + (double) index2 * (double) cellHeight), height + 1f / 1000f), new Vector32(this.bottomRight.X, (float) ((double) this.bottomLeft.Y + (double) index2 * (double) cellHeight), height + 0.001f), SkiaHelpers.ToHsla(new SKColor((byte) 100, (byte) 100, (byte) 100)));
+            LineMesh.DrawLineBetween(new Vector32(this.bottomLeft.X, (float) (this.bottomLeft.Y + index2 * (double) cellHeight), height + 1f / 1000f), new Vector32(this.bottomRight.X, (float) (this.bottomLeft.Y + index2 * (double) cellHeight), height + 0.001f), SkiaHelpers.ToHsla(new SKColor(100, 100, 100)));
             index2 += step;
           }
           GlHelper.EnableMultisample();
@@ -156,15 +156,15 @@ internal sealed class HeatmapItem : BaseGlTexture, IPickable
     {
       if (!byteSet.Contains(pixel))
         byteSet.Add(pixel);
-      if (pixel == (byte) 0)
+      if (pixel == 0)
         ++stats.BlackPixels;
       else
         ++stats.BuildPixels;
     }
     // Pixel size comes from the width only, so square pixels are assumed. Example: 100 mm over
     // 1000 pixels gives 0.1 mm, and 500 build pixels give 5 mm².
-    float pixelSize = stats.WidthMm / (float) stats.PixelWidth;
-    stats.SurfaceMm2 = pixelSize * pixelSize * (float) stats.BuildPixels;
+    float pixelSize = stats.WidthMm / stats.PixelWidth;
+    stats.SurfaceMm2 = pixelSize * pixelSize * stats.BuildPixels;
     // Lists each distinct byte value once, in ascending order.
     stats.UniquePixels = string.Join<byte>(StringPool.GetString(313768996), (IEnumerable<byte>) Enumerable.OrderBy<byte, byte>((IEnumerable<byte>) byteSet.ToArray<byte>(), (Func<byte, byte>) (pixel => pixel)));
     return stats;

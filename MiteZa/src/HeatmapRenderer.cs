@@ -150,8 +150,8 @@ sealed class HeatmapRenderer
         SKBitmap bitmap = new SKBitmap(GetWidth(), GetHeight(), SKColorType.Bgra8888, SKAlphaType.Unpremul);
         // Spacing between sample points is truncated to whole pixels; with 1000 px, 40 px padding
         // and 5 columns the step is 240, and a grid of one column or one row divides by zero here.
-        int columnStep = (int)((float)(GetWidth() - paddingX) / (float)(GetColumns() - 1));  // padding of 8 mm
-        int rowStep = (int)((float)(GetHeight() - paddingY) / (float)(GetRows() - 1));  // padding of 2.5 mm
+        int columnStep = (int)((GetWidth() - paddingX) / (float)(GetColumns() - 1));  // padding of 8 mm
+        int rowStep = (int)((GetHeight() - paddingY) / (float)(GetRows() - 1));  // padding of 2.5 mm
         using var canvas = new SKCanvas(bitmap);
         canvas.Clear(SKColors.Black);
         stopwatch.Start();

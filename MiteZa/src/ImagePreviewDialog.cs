@@ -43,7 +43,7 @@ internal sealed class ImagePreviewDialog : ComponentBase
                 int width = 350;
                 // Height keeps the aspect ratio at a 350 px width; a 700×400 image becomes
                 // 350×200.
-                int height = (int)((float)width / (float)sKBitmap.Width * (float)sKBitmap.Height);
+                int height = (int)(width / (float)sKBitmap.Width * sKBitmap.Height);
                 SKBitmap sKBitmap2 = SkiaHelpers.Resize(sKBitmap, width, height);
                 // Clicking the image opens the same Url as the link.
                 imageView = AppBootstrap.ControlFactory.CreateImageView(sKBitmap2.Width, sKBitmap2.Height, sKBitmap2, OnOpenClicked, null);

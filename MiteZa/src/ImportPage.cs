@@ -89,7 +89,7 @@ internal sealed class ImportPage : ControlPanelBase
         optionsGrid.AddRow(new object[] { progressBar });
         optionsLabel.AddChild(optionsGrid);
         InitializeCharts(true);
-        ((Document)baseControl).AddItems(new INamedObject[] { headerLabel, optionsLabel, chart });
+        baseControl.AddItems(new INamedObject[] { headerLabel, optionsLabel, chart });
         HookSelectionEvents();
         MessageBus.GetInstance().Subscribe<SelectionArgs>(new Action<SelectionArgs>(OnSelectionChanged), GetIdentifier());
         view.SetCanExecute(new Func<bool>(SubmitSelection));

@@ -23,9 +23,9 @@ internal sealed partial class InkjetSupportGenerator : PrintJobBase {
         // Each colour is narrowed to a byte. Layers are matched against these exact values, so the
         // model, support and background colours must differ from each other and from the hole
         // colour.
-        this._backgroundColor = (byte)Math.Min(Math.Max((byte)machineSettings.InkjetBgColor, (byte)0), (byte)255);
-        this._modelColor = (byte)Math.Min(Math.Max((byte)machineSettings.InkjetModelColor, (byte)0), (byte)255);
-        this._supportColor = (byte)Math.Min(Math.Max((byte)machineSettings.InkjetSupportColor, (byte)0), (byte)255);
+        this._backgroundColor = Math.Min(Math.Max((byte)machineSettings.InkjetBgColor, (byte)0), (byte)255);
+        this._modelColor = Math.Min(Math.Max((byte)machineSettings.InkjetModelColor, (byte)0), (byte)255);
+        this._supportColor = Math.Min(Math.Max((byte)machineSettings.InkjetSupportColor, (byte)0), (byte)255);
         // Pixel pitch in mm per pixel. Every mm setting below is divided by it, and the result is
         // truncated to whole pixels.
         this._pixelSizeX = machineSettings.SizeX / machineSettings.PixelsX;
@@ -88,7 +88,7 @@ internal sealed partial class InkjetSupportGenerator : PrintJobBase {
     private void BuildSquarePattern(int holeSize, int nWallWidth) {
         int x;
         int y;
-        int halfSize = (int)(holeSize / 2);
+        int halfSize = holeSize / 2;
         this._supportPattern = new byte[this._patternWidth * this._patternHeight];
         for (y = 0; y < this._patternHeight; y++) {
             for (x = 0; x < this._patternWidth; x++) {
@@ -109,7 +109,7 @@ internal sealed partial class InkjetSupportGenerator : PrintJobBase {
             int y1;
             // For example, step 5 of 10 with nWallWidth 10 gives nhsw 5. With a 20 px cell that
             // gives border (20 - 5) / 2 = 7, so a 6 px hole sits in the middle.
-            int nhsw = (int)(((double)step / (double)this._transitionSteps) * nWallWidth);
+            int nhsw = (int)((step / (double)this._transitionSteps) * nWallWidth);
             int border = (this._patternWidth - nhsw) / 2;
             byte[] im = new byte[this._patternWidth * this._patternHeight];
             for (y1 = 0; y1 < this._patternHeight; y1++) {
@@ -132,7 +132,7 @@ internal sealed partial class InkjetSupportGenerator : PrintJobBase {
         this._supportTransitionPatterns = new List<byte[]>();
         int cellSize = wallWidth + holeSize;
         for (int step = 1; step <= this._transitionSteps; step++) {
-            int nhsw = (int)(((double)step / (double)this._transitionSteps) * wallWidth);
+            int nhsw = (int)((step / (double)this._transitionSteps) * wallWidth);
             // Keeps the cell size constant while the wall grows, so the transition patterns keep
             // the same period as the main grid.
             int nws = cellSize - nhsw;

@@ -5,9 +5,9 @@ internal sealed class InkjetSupportLayers : PrintJobBase {
         this.name = name;
         // Casting to byte first truncates out-of-range values, so the clamp itself never changes
         // the result.
-        backgroundColor = (byte)System.Math.Min(System.Math.Max((byte)machine.InkjetBgColor, (byte)0), (byte)255);
-        modelColor = (byte)System.Math.Min(System.Math.Max((byte)machine.InkjetModelColor, (byte)0), (byte)255);
-        supportColor = (byte)System.Math.Min(System.Math.Max((byte)machine.InkjetSupportColor, (byte)0), (byte)255);
+        backgroundColor = System.Math.Min(System.Math.Max((byte)machine.InkjetBgColor, (byte)0), (byte)255);
+        modelColor = System.Math.Min(System.Math.Max((byte)machine.InkjetModelColor, (byte)0), (byte)255);
+        supportColor = System.Math.Min(System.Math.Max((byte)machine.InkjetSupportColor, (byte)0), (byte)255);
     }
 
     /// <summary>

@@ -69,7 +69,7 @@ internal sealed class LabelDialog : ControlPanelBase
       this.textBox
     });
     this.secondarySeries.SetVisible(false);
-    ((Document)this.baseControl).AddItems(new INamedObject[]
+    this.baseControl.AddItems(new INamedObject[]
     {
       this.grid,
       this.chart

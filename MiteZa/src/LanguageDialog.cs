@@ -64,7 +64,7 @@ sealed class LanguageDialog : ControlPanelBase
         packageLayout.AddRow(new object[] { statusLabel });
         packageGroup.AddChild(packageLayout);
         secondarySeries.SetIsLocked(false);
-        ((Document)baseControl).AddItems(new INamedObject[] { cultureGroup, packageGroup, chart });
+        baseControl.AddItems(new INamedObject[] { cultureGroup, packageGroup, chart });
     }
 
     /// <summary>

@@ -7,7 +7,7 @@ internal sealed class JobPropertiesPanel : GlyphRenderer
 		// Five lines, 0.18 apart, from y=1 up to y=0.28.
 		for (int i = 0; i < 5; i++)
 		{
-			DrawLine(0.15f, 1f - (float)i * 0.18f, 1f, 1f - (float)i * 0.18f, UiTheme.GetFillColor(), 2f);
+			DrawLine(0.15f, 1f - i * 0.18f, 1f, 1f - i * 0.18f, UiTheme.GetFillColor(), 2f);
 		}
 		// Handle first, then the outer disc, then an inner disc in the background colour, which
 		// leaves a ring.

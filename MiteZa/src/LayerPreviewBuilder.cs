@@ -63,7 +63,7 @@ internal sealed class PlanarHoleFillCommand : DocumentBase
 				}
 				else
 				{
-					fil.Add(new ItemBinding2(i, (FoldableMesh)wars.Secondary));
+					fil.Add(new ItemBinding2(i, wars.Secondary));
 				}
 			}
 		}
@@ -251,7 +251,7 @@ internal sealed class LayerPreviewBuilder : ItemSequence, ILayerBuilder
 				int margin = 16;
 				// Example: a height of 232 with 100 layers gives 2 px rows. drawHeight keeps each
 				// row at least 1 px tall.
-				float rowHeight = (float)(height - 2 * margin) / (float)ItemCount();
+				float rowHeight = (height - 2 * margin) / (float)ItemCount();
 				float drawHeight = Math.Max(1f, rowHeight);
 				float maxThickness = GetItems().Max(x => x.Thickness);
 				float minThickness = GetItems().Min(x => x.Thickness);

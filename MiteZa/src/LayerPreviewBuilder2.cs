@@ -48,7 +48,7 @@ internal sealed class LayerPreviewBuilder2
 		foreach (EdgeLink item in Segments)
 		{
 			// Segments are drawn as red 4-unit lines without labels or fill.
-			new DimensionLine(CoreExtensions.ToFloat(item.StartPoint), CoreExtensions.ToFloat(item.EndPoint), SKColors.Red, (string)null, 4f, false, false);
+			new DimensionLine(CoreExtensions.ToFloat(item.StartPoint), CoreExtensions.ToFloat(item.EndPoint), SKColors.Red, null, 4f, false, false);
 		}
 		foreach (Triangle2 item2 in HighlightedPaths)
 		{

@@ -209,7 +209,7 @@ internal sealed class LayerRenderer : SetupPage
 		{
 			// The preview boundary is considered only for a selected model, or when exactly one
 			// visible model has mode 0.
-			if (selected || PrintSession.Models.Count((StlModel stl) => (int)stl.GetMode() == 0 && stl.IsVisible) == 1)
+			if (selected || PrintSession.Models.Count((StlModel stl) => stl.GetMode() == 0 && stl.IsVisible) == 1)
 			{
 				bool canEdit = false;
 				// The boundary is editable only with no viewport selection, no pending items and

@@ -21,6 +21,6 @@ internal sealed partial class LightMaskPanel
         scene.AddLinkedObject(nameof(pixel_layout), ResourceStrings.LocalizedString074(), pixel_layout, true, null);
         model_layout.AddColumns(new float[] { 50f, 50f });
         model_layout.AddRow(new object[] { load_mask_model, preview_mask_model });
-        ((Document)baseControl).AddItems(new INamedObject[] { points_layout, scene, model_layout, chart });
+        baseControl.AddItems(new INamedObject[] { points_layout, scene, model_layout, chart });
     }
 }

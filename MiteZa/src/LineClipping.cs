@@ -177,7 +177,7 @@ internal static class LineClipping
             if (v0x == v1x) return false;
 
             int xx = ((o0 & 4) != 0) ? bounds.MinX : bounds.MaxX;
-            y = (int)((double)(xx - v0x) * (double)(v1y - v0y) / (double)(v1x - v0x) + v0y);
+            y = (int)((xx - v0x) * (double)(v1y - v0y) / (v1x - v0x) + v0y);
             x = xx;
         }
 
@@ -189,7 +189,7 @@ internal static class LineClipping
             if (v0y == v1y) return false;
 
             int yy = ((o0 & 8) != 0) ? bounds.MinY : bounds.MaxY;
-            x = (int)((double)(yy - v0y) * (double)(v1x - v0x) / (double)(v1y - v0y) + v0x);
+            x = (int)((yy - v0y) * (double)(v1x - v0x) / (v1y - v0y) + v0x);
             y = yy;
         }
 

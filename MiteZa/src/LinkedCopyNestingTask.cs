@@ -194,7 +194,7 @@ internal sealed class LinkedCopyNestingTask : BackgroundJobBase, IReportSession,
                 }
             }
 
-            ToolbarCommands.Nesting.StartNesting(GetWriter(), (ExportContext)null, nesting, true);
+            ToolbarCommands.Nesting.StartNesting(GetWriter(), null, nesting, true);
             NestAreaFactory.ClearNestAreas();
         }
         // Success is reported once all steps finish, whether or not nesting ran.

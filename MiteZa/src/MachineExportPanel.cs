@@ -70,7 +70,7 @@ internal sealed class MachineExportPanel : ControlPanelBase {
         contentGrid.AddRow(new object[] { contentLabel });
         contentGrid.AddRow(new object[] { txtFileContent });
         contentSection.AddChild(contentGrid);
-        ((Document)baseControl).AddItems(new INamedObject[] { generalSection, previewSection, contentSection, chart });
+        baseControl.AddItems(new INamedObject[] { generalSection, previewSection, contentSection, chart });
         // The values are set before the type listener is added, so the file's own name is kept.
         rgFormats.SetValue(exportFile.FTypeId);
         cbLineEnding.SetValue(exportFile.FLineEnding);

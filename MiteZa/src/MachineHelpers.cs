@@ -678,7 +678,7 @@ internal static class MachineHelpers {
                 try {
                     graphics.Clear(SKColors.Black);
                     graphics.RotateDegrees(45);
-                    int heyCutX = (int)(returnBmp.Height / 2);
+                    int heyCutX = returnBmp.Height / 2;
                     // Offsetting by half the height keeps the rotated image inside the square
                     // after rotating about the origin.
                     graphics.DrawBitmap(returnBmp, new SKPoint(heyCutX, -heyCutX));

@@ -251,7 +251,7 @@ internal sealed class MachineListView : TreeItemBase
                 {
                     new TypeKey(UiTheme.GetDisplayLabel(), UiTheme.GetDisplayLabel())
                 }, false);
-                if ((bool)saveDialog.ShowDialog())
+                if (saveDialog.ShowDialog())
                 {
                     try
                     {
@@ -284,7 +284,7 @@ internal sealed class MachineListView : TreeItemBase
             ConfirmDialog folderDialog = AppBootstrap.ResourceProvider.GetStorage();
             try
             {
-                if ((bool)folderDialog.ShowPicker())
+                if (folderDialog.ShowPicker())
                 {
                     try
                     {
@@ -321,7 +321,7 @@ internal sealed class MachineListView : TreeItemBase
     {
         using (FileDialog openDialog = AppBootstrap.ResourceProvider.GetPathProvider())
         {
-            if ((bool)openDialog.Show(UiTheme.layerOptions, true, true, ResourceStrings.LocalizedString170(), -1))
+            if (openDialog.Show(UiTheme.layerOptions, true, true, ResourceStrings.LocalizedString170(), -1))
             {
                 // Each file reports its own result, so one bad file does not stop the rest from
                 // importing.
@@ -491,7 +491,7 @@ internal sealed class MachineListView : TreeItemBase
             // Optionen abfragen
             MergeOptionsDialog mergeDialog = new MergeOptionsDialog(AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313609751), true));
             mergeDialog.Update();
-            if ((bool)mergeDialog.Cancelled)
+            if (mergeDialog.Cancelled)
             {
                 // abgebrochen
                 return;

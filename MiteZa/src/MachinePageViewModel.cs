@@ -64,7 +64,7 @@ internal sealed class MachinePageViewModel : ComponentBase {
     /// The path is the file to upload (the slice output); LoadMachine builds the connector of the
     /// current machine, and a change of machine reloads the page.
     /// </summary>
-    public MachinePageViewModel(Document document, FileDialog dialog, string filePath) : base(document, (DocumentBase)ToolbarCommands.PrintChecks)
+    public MachinePageViewModel(Document document, FileDialog dialog, string filePath) : base(document, ToolbarCommands.PrintChecks)
     {
         fileDialog = dialog;
         Initialize();

@@ -55,7 +55,7 @@ internal sealed class MachineSelectionPanel : ControlPanelBase
 		sideLayout.AddControls(new object[] { statusLabel });
 		sideLayout.AddControls(new object[] { machineList });
 		mainLayout.AddControls(new object[] { sideLayout, previewImage });
-		((Document)baseControl).AddItems(new INamedObject[] { mainLayout, chart });
+		baseControl.AddItems(new INamedObject[] { mainLayout, chart });
 	}
 
 	protected override void OnPrimaryChanged(object sender, EventArgs e)

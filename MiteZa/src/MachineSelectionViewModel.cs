@@ -56,7 +56,7 @@ internal sealed class MachineSelectionViewModel
     this.layout.AddRow(new object[] { this.previewItem });
     this.layout.AddRow(new object[] { this.fileEntry });
     this.layout.AddRow(new object[] { this.progressBar });
-    ((Document) this.baseControl).AddItems(new INamedObject[] { this.layout, this.chart });
+    this.baseControl.AddItems(new INamedObject[] { this.layout, this.chart });
     this.searchBox.AddChanged(new EventHandler(this.OnSearchChanged));
     this.typeSelector.AddFinished(new EventHandler(this.OnTypeChanged));
     this.machineList.AddFinished(new EventHandler(this.OnSelectionChanged));

@@ -89,7 +89,7 @@ internal sealed class MachineSettingsPanel2 : ControlPanelBase
 		settingsGrid.AddRow(supportProfileList);
 		settingsGrid.AddRow(infoLabel);
 		layoutGrid.AddRow(settingsGrid, machineImage);
-		((Document)baseControl).AddItems(new INamedObject[] { layoutGrid, chart });
+		baseControl.AddItems(new INamedObject[] { layoutGrid, chart });
 		// The support label and list are locked according to the legend setting, and
 		// OnPrimaryChanged only applies a support profile under that same setting.
 		supportLabel.SetIsLocked(UiTheme.GetShowLegend());

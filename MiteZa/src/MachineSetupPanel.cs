@@ -118,7 +118,7 @@ internal sealed class MachineSetupPanel : ControlPanelBase
 		mainGrid.AddRow(new object[1] { fileGroup });
 		mainGrid.AddRow(new object[1] { filterGroup });
 		mainGrid.AddRow(new object[1] { previewGroup });
-		((Document)baseControl).AddItems(new INamedObject[2] { mainGrid, chart });
+		baseControl.AddItems(new INamedObject[2] { mainGrid, chart });
 	}
 
 	private void OnFilterChanged(object sender, EventArgs e)

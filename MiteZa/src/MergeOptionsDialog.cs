@@ -68,7 +68,7 @@ internal sealed class MergeOptionsDialog : ControlPanelBase
         secondaryGroup.AddChild(secondaryLayout);
         mainLayout.AddControls(primaryGroup);
         mainLayout.AddControls(secondaryGroup);
-        ((Document)baseControl).AddItems(new INamedObject[] { mainLayout, chart });
+        baseControl.AddItems(new INamedObject[] { mainLayout, chart });
     }
 
     /// <summary>

@@ -983,7 +983,7 @@ internal sealed class MeshBuilder
         // The padding factor 1.1 makes the radius 10% more than half the bounding-box diagonal, so
         // the root triangle's inscribed circle encloses every input point with a margin. For a 60
         // by 80 box the diagonal is 100 and the radius is 55.
-        double radius = 1.1 * 0.5 * Math.Sqrt((double)size.SquaredLength());
+        double radius = 1.1 * 0.5 * Math.Sqrt(size.SquaredLength());
         // Dividing by 0.57735026919 (tan 30°) multiplies by about 1.732. That is the half base of
         // an equilateral triangle whose inscribed circle has this radius, so 55 gives about 95.26.
         double halfBase = radius / 0.57735026919;

@@ -399,8 +399,8 @@ internal sealed class MeshOptimizer : StyledControl, IReportSession, IDisposable
         // Each removed triangle's two outer neighbors are linked to each other to close the gap; a
         // missing neighbor (negative) is skipped.
         IntRange firstNeighbors = first.GetNeighborsExcept(secondIndex);
-        Triangle? firstStart = firstNeighbors.Start >= 0 ? ((Triangle?)a.GetTriangles()[firstNeighbors.Start]) : null;
-        Triangle? firstEnd = firstNeighbors.End >= 0 ? ((Triangle?)a.GetTriangles()[firstNeighbors.End]) : null;
+        Triangle? firstStart = firstNeighbors.Start >= 0 ? a.GetTriangles()[firstNeighbors.Start] : null;
+        Triangle? firstEnd = firstNeighbors.End >= 0 ? a.GetTriangles()[firstNeighbors.End] : null;
         for (int j = 0; j < 3; j++)
         {
             if (firstStart.HasValue)
@@ -421,8 +421,8 @@ internal sealed class MeshOptimizer : StyledControl, IReportSession, IDisposable
             }
         }
         IntRange secondNeighbors = second.GetNeighborsExcept(firstIndex);
-        Triangle? secondStart = secondNeighbors.Start >= 0 ? ((Triangle?)a.GetTriangles()[secondNeighbors.Start]) : null;
-        Triangle? secondEnd = secondNeighbors.End >= 0 ? ((Triangle?)a.GetTriangles()[secondNeighbors.End]) : null;
+        Triangle? secondStart = secondNeighbors.Start >= 0 ? a.GetTriangles()[secondNeighbors.Start] : null;
+        Triangle? secondEnd = secondNeighbors.End >= 0 ? a.GetTriangles()[secondNeighbors.End] : null;
         for (int k = 0; k < 3; k++)
         {
             if (secondStart.HasValue)

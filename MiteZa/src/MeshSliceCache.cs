@@ -147,7 +147,7 @@ internal sealed class MeshSliceCache {
         if  (index >= this.DepthCells)
             return;
         using (FileStream fileStream = File.Open (this.LayerFilePath (z), FileMode.Open)) {
-            using (BinaryReader binaryReader = new BinaryReader ((Stream)fileStream, System.Text.Encoding.UTF8, false)) {
+            using (BinaryReader binaryReader = new BinaryReader (fileStream, System.Text.Encoding.UTF8, false)) {
                 int num = binaryReader.ReadInt32 ();
                 List<RecordHeader> numList = new List<RecordHeader> (num);
                 for (int index1 = 0; index1 < num; ++index1) {

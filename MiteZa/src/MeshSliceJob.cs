@@ -97,7 +97,7 @@ internal sealed class MeshSliceJob : StyledControl, IReportSession, System.IDisp
 				break;
 			}
 			GetWriter().Invoke(ResourceStrings.LocalizedString185(), 60, 100, stl.Name);
-			ItemBinding2 binding = new ItemBinding2(stl, new List<FoldableMesh> { (FoldableMesh)mesher.BuildMesh() });
+			ItemBinding2 binding = new ItemBinding2(stl, new List<FoldableMesh> { mesher.BuildMesh() });
 			results.Add(binding);
 			// Each model's volume data is large, so memory is reclaimed before the next model is
 			// meshed.

@@ -14,7 +14,7 @@ internal sealed class MultiSprue : AttachedLine, IPersistable
     {
         if (!TypeRegistry.IsValidating) { base.ReadProperties(data); } { TypeRegistry.LoadDepth(data); }
     }
-    public short PropertyCount { get { return (short)0; } }
+    public short PropertyCount { get { return 0; } }
     public MultiSprue Duplicate()
     {
         MultiSprue obj = this;

@@ -72,7 +72,7 @@ internal sealed class NanoDlpUploadPanel : ControlPanelBase
         profileLayout.AddRow(new object[] { fileTextBox });
         profileLayout.AddRow(new object[] { progressBar });
         profileLabel.AddChild(profileLayout);
-        ((Document)baseControl).AddItems(new INamedObject[] { urlLabel, profileLabel, chart });
+        baseControl.AddItems(new INamedObject[] { urlLabel, profileLabel, chart });
         if (!string.IsNullOrEmpty(path))
         {
             sourceCombo.SetSelectedIndex(2);
@@ -379,7 +379,7 @@ internal sealed class NanoDlpUploadPanel : ControlPanelBase
             string tempPath = AppBootstrap.GetAppDataFolder() + StringPool.GetString(313571265);
             // The export writes to a file under the app data folder, and the bytes are read back
             // from there.
-            new SlcExportJob((ExportContext)null, new ProgressCallback(ReportSliceProgress), tempPath, settings, selectedOnlyCheck.GetIsSelected()).SetActive(true);
+            new SlcExportJob(null, new ProgressCallback(ReportSliceProgress), tempPath, settings, selectedOnlyCheck.GetIsSelected()).SetActive(true);
             data = File.ReadAllBytes(tempPath);
             fileName = StringPool.GetString(313571248);
             SetStatus(string.Empty);

@@ -105,7 +105,7 @@ sealed class NestPatternPreviewPanel : ControlPanelBase
       settingsLabel,
       previewImage
     });
-    ((Document)baseControl).AddItems(new INamedObject[]
+    baseControl.AddItems(new INamedObject[]
     {
       mainGrid,
       chart
@@ -138,8 +138,8 @@ sealed class NestPatternPreviewPanel : ControlPanelBase
         // The grid is centred on the bed. The span is (count-1) times the distance, and half an
         // item is subtracted because circles are placed by their top-left corner. With bed 3000,
         // 10 items 300 apart and size 200: (3000-2700)/2-100 = 50.
-        float startX = ((float)machine.SizeX - (float)(x0 - 1) * lateralDistance) / 2f - (sizeX / 2f);
-        float startY = ((float)machine.SizeY - (float)(y0 - 1) * depthDistance) / 2f - (sizeX / 2f);
+        float startX = ((float)machine.SizeX - (x0 - 1) * lateralDistance) / 2f - (sizeX / 2f);
+        float startY = ((float)machine.SizeY - (y0 - 1) * depthDistance) / 2f - (sizeX / 2f);
         SKPaint sKPaint = new SKPaint();
         sKPaint.Style = SKPaintStyle.Fill;
         sKPaint.Color = SKColors.White;
@@ -152,8 +152,8 @@ sealed class NestPatternPreviewPanel : ControlPanelBase
         {
           for (int j = 0; j < y0; j++)
           {
-            float x = startX + (float)i * lateralDistance;
-            float y = startY + (float)j * depthDistance;
+            float x = startX + i * lateralDistance;
+            float y = startY + j * depthDistance;
             float radius = sizeX / 2f * scaleRatio;
             // Each circle is filled white, then stroked black with the same geometry to give it an
             // outline.

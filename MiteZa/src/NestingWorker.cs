@@ -75,7 +75,7 @@ internal sealed class NestingWorker : BackgroundJobBase
     // Runs after all floors are done, so per-floor moves are not applied one by one.
     PrintSession.ApplyDocumentState(false);
     this.running = false;
-    this.resultCallback?.Invoke(false, (string) null);
+    this.resultCallback?.Invoke(false, null);
   }
 
   public NestingWorker(ProgressCallback progress, ExportContext context, NestingSettings settings)
@@ -147,12 +147,12 @@ internal sealed class NestingWorker : BackgroundJobBase
     /// Uses the same 3-decimal rounding as the floor list in Execute, so the equality test matches
     /// that floor's value exactly.
     /// </summary>
-    internal bool MatchesAngle(StlModel a) => a.GetMode() == ObjectKind.Model && a.IsVisible && (double) (float) Math.Round((double) a.GetBaseHeight(), 3) == (double) this.Angle;
+    internal bool MatchesAngle(StlModel a) => a.GetMode() == ObjectKind.Model && a.IsVisible && (double) (float) Math.Round((double) a.GetBaseHeight(), 3) == this.Angle;
 
     /// <summary>
     /// Uses the same 3-decimal rounding as MatchesAngle, so a copy shares its floor with the parts.
     /// </summary>
-    internal bool MatchesAngleCopy(FLinkedCopy a) => a.IsVisible && (double) (float) Math.Round((double) a.GetScale(), 3) == (double) this.Angle;
+    internal bool MatchesAngleCopy(FLinkedCopy a) => a.IsVisible && (double) (float) Math.Round((double) a.GetScale(), 3) == this.Angle;
   }
 
   private sealed class ItemIdMatcher

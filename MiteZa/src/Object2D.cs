@@ -271,7 +271,7 @@ internal sealed class LightMaskFilter : ByteWriterBase
 				if (data[index] == 255)
 					data[index] = _mask[index];
 				else if (data[index] > 0 && data[index] < 255)
-					data[index] = (byte)(((float)data[index] / 255f) * (float)_mask[index]);
+					data[index] = (byte)((data[index] / 255f) * _mask[index]);
 			}
 		StopTimer(sw);
 	}
@@ -293,7 +293,7 @@ internal sealed class LightMaskFilter : ByteWriterBase
 			if (data[i] == 255)
 				data[i] = _mask[index];
 			else if (data[i] > 0 && data[i] < 255)
-				data[i] = (byte)(((float)data[i] / 255f) * (float)_mask[index]);
+				data[i] = (byte)((data[i] / 255f) * _mask[index]);
 		}
 
 		StopTimer(sw);

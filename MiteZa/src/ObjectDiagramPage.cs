@@ -39,7 +39,7 @@ internal sealed class ObjectDiagramPage : ToolWindowBase
             // colour.
             mesh = ConnectedMesh.CombineMeshes(model.GetAllParts(false).ToList<FoldableMesh>(), PrintSession.GetAppSettings().NodeLineColor);
             sceneObject = new SceneObject(model, new FAttachedObjectSettings(), ResourceStrings.LocalizedString2522());
-            sceneObject.GetChildren().Add((FoldableMesh)mesh);
+            sceneObject.GetChildren().Add(mesh);
             root.Add(new ElementBinding(model, sceneObject));
         }
         // The preview is replaced with the new root even when no models are visible and it is

@@ -46,7 +46,7 @@ internal sealed class ObjectGraphPage : ControlPanelBase
 		grid.AddCells(new object[1] { modelList });
 		grid.AddCells(new object[1] { previewItem });
 		containerLabel.AddChild(grid);
-		((Document)baseControl).AddItems(new INamedObject[2] { containerLabel, chart });
+		baseControl.AddItems(new INamedObject[2] { containerLabel, chart });
 	}
 
 	/// <summary>

@@ -14,7 +14,7 @@ internal sealed class ObjectSelectionView : ComponentBase
 	private GridLayout grid = AppBootstrap.ViewRegistry.CreateMultiGroupItem(null);
 
 	public ObjectSelectionView(Document document)
-		: base(document, (DocumentBase)ToolbarCommands.Smooth)
+		: base(document, ToolbarCommands.Smooth)
 	{
 		Initialize();
 		MessageBus.GetInstance().Subscribe<ItemList>(OnItemsSelected, GetInstanceId());
