@@ -858,11 +858,11 @@ internal sealed class PagedSlider : LayoutElement
         sKPaint.Color = color;
         if (hovered)
         {
-            sKCanvas.DrawCircle((float)(num / 2), (float)(num2 / 2), (num - 2f) / 2f, sKPaint);
+            sKCanvas.DrawCircle(num / 2, num2 / 2, (num - 2f) / 2f, sKPaint);
         }
         else
         {
-            sKCanvas.DrawCircle((float)(num / 2), (float)(num2 / 2), (num - 3f) / 2f, sKPaint);
+            sKCanvas.DrawCircle(num / 2, num2 / 2, (num - 3f) / 2f, sKPaint);
         }
         sKPaint.Dispose();
         sKCanvas.Dispose();
@@ -895,7 +895,7 @@ internal sealed class PagedSlider : LayoutElement
         sKPaint.Color = this.Foreground;
         sKPaint.Style = SKPaintStyle.Fill;
         sKPaint.IsAntialias = true;
-        sKCanvas.DrawRoundRect(1f, 1f, (float)(sKBitmap.Width - 2), (float)(sKBitmap.Height - 2), this.ScaledSpacing(), this.ScaledSpacing(), sKPaint);
+        sKCanvas.DrawRoundRect(1f, 1f, sKBitmap.Width - 2, sKBitmap.Height - 2, this.ScaledSpacing(), this.ScaledSpacing(), sKPaint);
         sKPaint.Dispose();
         float num2 = (sKBitmap.Height - 4) / 3f;
         SKColor sKColor = UiTheme.PickContrastColor(0.3f);

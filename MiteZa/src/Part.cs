@@ -478,7 +478,7 @@ public class Part : IPersistable, IVariableProvider
     {
         foreach (var element in GetChildren())
         {
-            element.Draw(null, (ImageFilter?)null, null);
+            element.Draw(null, null, null);
         }
     }
 

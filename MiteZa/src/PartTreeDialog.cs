@@ -245,7 +245,7 @@ internal sealed class PartTreeDialog : ControlPanelBase
             }
         };
         secondarySeries.SetIsLocked(false);
-        ((Document)baseControl).AddItems(new INamedObject[]
+        baseControl.AddItems(new INamedObject[]
         {
             mainLayout,
             chart

@@ -101,10 +101,10 @@ internal sealed class PixelGridPreview : BaseGlTexture
 			SetHeight(PrintSession.SliceHeight * 25f);
 		}
 		// Width keeps the bitmap's aspect ratio; a 200x40 bitmap at height 2 gives width 10.
-		SetWidth(GetHeight2() * (float)GetWidth() / (float)GetHeight());
+		SetWidth(GetHeight2() * GetWidth() / GetHeight());
 		// A label turned by 90 degrees runs along Y, so it is checked against the machine's Y size
 		// instead of X.
-		if ((double)rotation == 90.0 || (double)rotation == -90.0)
+		if (rotation == 90.0 || rotation == -90.0)
 		{
 			if (GetWidth2() > PrintSession.GetCurrentMachine().SizeY * 0.8f)
 			{

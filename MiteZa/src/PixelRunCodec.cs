@@ -1017,7 +1017,7 @@ internal static class PixelRunCodec
                 }
                 else
                 {
-                    runs.Add((uint)1);
+                    runs.Add(1);
                 }
             }
 

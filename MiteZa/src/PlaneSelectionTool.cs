@@ -107,7 +107,7 @@ sealed class PlaneSelectionTool : ActionCommandBase
         AppBootstrap.GetMainForm()?.Workspace?.ClearTitleBanner();
         if (hit.model != null)
         {
-            BeginSelection(hit.model, new Vector32?(hit.startPoint), (Vector32?)null);
+            BeginSelection(hit.model, new Vector32?(hit.startPoint), null);
         }
     }
     public void OnPanelOpened(PanelOpenedEvent a)

@@ -30,7 +30,7 @@ internal sealed class PlaneSettingsView : ComponentBase
 	private PlaneSelectionTool tool;
 
 	public PlaneSettingsView(Document document)
-		: base(document, (DocumentBase)ToolbarCommands.PlaneCut)
+		: base(document, ToolbarCommands.PlaneCut)
 	{
 		Initialize();
 		// tool stays null unless a PlaneSelectionTool is active, and the BeginSelection calls

@@ -449,7 +449,7 @@ sealed class Polygon2
         var pOriginalMergedConts = PolygonMath.ConvexHull(this.WorkVertices);
         int i, j;
 
-        var ww = Math.Atan2((double)v.Y, (double)v.X);
+        var ww = Math.Atan2(v.Y, v.X);
         if (ww < 0) ww += Math.PI;
 
         var res = new List<LongPoint>();
@@ -467,7 +467,7 @@ sealed class Polygon2
 
                     var v2 = pOriginalMergedConts[i2] - pOriginalMergedConts[i];
 
-                    var r = Math.Atan2((double)v2.Y, (double)v2.X);
+                    var r = Math.Atan2(v2.Y, v2.X);
                     if (r < 0) r += Math.PI;
                     var dif = ww - r;
 
@@ -491,7 +491,7 @@ sealed class Polygon2
         // Longer edges are added first, up to line_num angles.
         foreach (var c in res.OrderByDescending(r => r.X))
         {
-            Angles.Add((double)c.Y);
+            Angles.Add(c.Y);
             cou++;
             if (cou == line_num) break;
         }

@@ -624,7 +624,7 @@ internal static class PolygonMath
             LongPoint p1 = points[first]; 
             LongPoint p2 = points[last];
             LongPoint p = points[0];
-            double lineLength = (double)0;
+            double lineLength = 0;
             LongPoint v = default(LongPoint);
             for (i = first + 1; i < last; ++i)
             {
@@ -707,7 +707,7 @@ internal static class PolygonMath
             LongPoint p1 = points[first];
             LongPoint p2 = points[last];
             LongPoint p = points[0];
-            double lineLength = (double)0;
+            double lineLength = 0;
             LongPoint v = default(LongPoint);
             for (i = first + 1; i < last; ++i)
             {

@@ -756,7 +756,7 @@ internal sealed class PolylineTools
                 float pieceLength = length / pieces;
                 for (step = 1; step < pieces; step++)
                 {
-                    result.Add(current + (float)step * (direction * (float)pieceLength));
+                    result.Add(current + step * (direction * (float)pieceLength));
                 }
             }
         }

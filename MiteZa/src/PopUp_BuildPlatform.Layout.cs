@@ -25,6 +25,6 @@ internal sealed partial class BuildPlatformEditor
         platformGrid.AddRow(new object[] { C_p_es__BpPlatformStlColor });
         platformGrid.AddRow(new object[] { previewButton });
         platformHeader.AddChild(platformGrid);
-        ((Document)baseControl).AddItems(new INamedObject[] { nameHeader, deadZoneHeader, platformHeader, chart });
+        baseControl.AddItems(new INamedObject[] { nameHeader, deadZoneHeader, platformHeader, chart });
     }
 }

@@ -18,7 +18,7 @@ internal sealed partial class PrintProfilePicker : ControlPanelBase
 		InitializeCharts(true);
 		layout.AddColumns(new float[] { 100f });
 		layout.AddRow(new object[] { profileList });
-		((Document)baseControl).AddItems(new INamedObject[] { layout, chart });
+		baseControl.AddItems(new INamedObject[] { layout, chart });
 		profileList.FObjects = profiles;
 		// Without an id, or with one no listed profile has, the list keeps its first entry.
 		if (selectedId.HasValue)

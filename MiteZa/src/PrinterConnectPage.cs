@@ -188,7 +188,7 @@ internal sealed class PrinterConnectPage : ControlPanelBase
         mainLayout.AddColumns(new float[] { 50f, 50f });
         mainLayout.AddRow(new object[] { leftLayout, rightLayout });
         mainLayout.AddRow(new object[] { logLayout });
-        ((Document)baseControl).AddItems(new INamedObject[] { mainLayout, chart });
+        baseControl.AddItems(new INamedObject[] { mainLayout, chart });
 
         if (connector.GetHost().SupportsRemoteFileName() && !string.IsNullOrEmpty(filePath))
         {

@@ -49,7 +49,7 @@ internal sealed partial class ProfileSettingsPage : ControlPanelBase
         this.grid03 = Grid(this.numericInput01, this.customTextBox, this.numericInput02, this.colorField, this.customOptionCheck, this.customExportSink, this.priceLabel, this.densityLabel);
         this.sectionLabel02.AddChild(this.grid03);
         this.grid01 = f.CreateMultiGroupItem(null);
-        this.grid01.AddColumn(2, true, (float)defaultSize);
+        this.grid01.AddColumn(2, true, defaultSize);
         this.grid01.AddColumn(2, false, 100f);
         this.grid01.AddRow(this.previewImage, this.sectionLabel01);
 
@@ -319,7 +319,7 @@ internal sealed partial class ProfileSettingsPage : ControlPanelBase
         this.panelHost = f.CreateListBoxItem(defaultSize);
         // The host holds one item: the sections stand as the rows of one column.
         this.panelHost.AddItem(Grid(new object[] { this.grid01, this.sectionLabel02, this.sectionLabel03, this.singleLayerLabel, this.adaptiveLabel, this.formulaLabel, this.dataTableLabel, this.sectionLabel04, this.sectionLabel05, this.sectionLabel06, this.sectionLabel07, this.sectionLabel08, this.sectionLabel09, this.sectionLabel10, this.sectionLabel11, this.sectionLabel12, this.sectionLabel13, this.sectionLabel14, this.sectionLabel15, this.sectionLabel16, this.sectionLabel17, this.sectionLabel18, this.sectionLabel19 }));
-        ((Document)this.baseControl).AddItems(new INamedObject[] { this.panelHost, this.chart });
+        this.baseControl.AddItems(new INamedObject[] { this.panelHost, this.chart });
         view.SetCanExecute(handlers.ValidateProfileName);
 
         // Values are loaded with the previews held back, then the previews are drawn once.

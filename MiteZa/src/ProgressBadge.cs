@@ -37,7 +37,7 @@ sealed class ProgressBadge : LayoutElement
         if (Container == null) return;
 
         // The badge is a third of the container's width, but never narrower than 400 scaled units.
-        this.Width = Math.Max((float)(Container.GetWidth() / 3), 400 * GetScale());
+        this.Width = Math.Max(Container.GetWidth() / 3, 400 * GetScale());
         this.Height = 40 * GetScale();
         Arrange();
     }

@@ -187,7 +187,7 @@ internal sealed class TextFieldPanel : ControlPanelBase
         grid.AddRow(new object[] { label });
         textBox.SetMultiline(true);
         grid.AddRow(new object[] { textBox });
-        ((Document)baseControl).AddItems(new INamedObject[] { grid, chart });
+        baseControl.AddItems(new INamedObject[] { grid, chart });
     }
     /// <summary>
     /// The stored text is synced only when the primary change event fires, so GetText returns the

@@ -20,15 +20,15 @@ internal sealed class RandomUtil
 		
 		internal Vector2 ToSecondaryFloat(Point2D point)
 		{
-			double num = (double)point.X;
-			double num2 = (double)point.Y;
+			double num = point.X;
+			double num2 = point.Y;
 			// Narrowing to float drops precision; converting back does not restore the original
 			// doubles.
 			return new Vector2((float)num, (float)num2);
 		}
 		internal Point2D ToPrimaryDouble(Vector2 point)
 		{
-			return new Point2D((double)point.X, (double)point.Y);
+			return new Point2D(point.X, point.Y);
 		}
 		internal Vector32 ToFloatTriple(Point3D point)
 		{
@@ -38,7 +38,7 @@ internal sealed class RandomUtil
 		}
 		internal Point3D ToDoubleTriple(Vector32 point)
 		{
-			return new Point3D((double)point.X, (double)point.Y, (double)point.Z);
+			return new Point3D(point.X, point.Y, point.Z);
 		}
 	}
 

@@ -274,7 +274,7 @@ internal sealed class ResinPrintFile : FileExporter
         this.endFlag = 0;
         // Profile layer thickness is kept in micrometres. For example, 50 gives a layer height of
         // 0.05 mm, and 200 layers at that height give a total height of 10 mm.
-        this.HeightTotal = (float)totalNrOfLayers * ((float)profile.LayerThickness / 1000f);
+        this.HeightTotal = totalNrOfLayers * ((float)profile.LayerThickness / 1000f);
         this.LayerHeightMilimeter = (float)profile.LayerThickness / 1000f;
         this.ExposureTimeSeconds = profile.ExposureTime / 1000f;
         this.ExposureBottomTimeSeconds = profile.ExposureTimeBottom / 1000f;
@@ -308,7 +308,7 @@ internal sealed class ResinPrintFile : FileExporter
         this.tableInt2 = 0;
         // The header field named as unused is fixed at 1, while the level actually applied is the
         // sample count for the profile's anti-aliasing setting.
-        this.AntiAliasLevel = (int)PrintProfile.GetSampleCount(profile.AntiAliasing);
+        this.AntiAliasLevel = PrintProfile.GetSampleCount(profile.AntiAliasing);
         this.tableInt3 = 17367040;
         this.tableFloat8 = 0f;
         this.tableFloat9 = 0f;

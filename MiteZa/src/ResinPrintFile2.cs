@@ -155,7 +155,7 @@ internal sealed class ResinPrintFile2 : FileExporter
 
     #region File Format Variables
 
-    private static byte[] EoL => [(byte)13, (byte)10];
+    private static byte[] EoL => [13, 10];
 
     private SKSizeI[] ArraySize => this.Sizes;
 

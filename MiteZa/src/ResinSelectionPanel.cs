@@ -3,7 +3,7 @@
 /// </summary>
 internal sealed class ResinSelectionPanel : ComponentBase {
     private ITagged resinInfo;
-    public ResinSelectionPanel(Document document) : base(document, (DocumentBase)ToolbarCommands.ShowSliceProperties) {
+    public ResinSelectionPanel(Document document) : base(document, ToolbarCommands.ShowSliceProperties) {
         Initialize();
         MessageBus.GetInstance().Subscribe<SelectionChangedMessage>(new System.Action<SelectionChangedMessage>(OnSelectionChanged), GetInstanceId());
         RefreshPanel();

@@ -276,7 +276,7 @@ internal sealed class ResinSliceFile : FileExporter
             // slices already present.
             RleBitmap rleBitmap = new RleBitmap(Slices.Count, item.ZMm, item.TMm);
             rleBitmap.AssignParts(item.GetParts());
-            Slices.Add((Layer)rleBitmap);
+            Slices.Add(rleBitmap);
         }
     }
 
@@ -363,8 +363,8 @@ internal sealed class ResinSliceFile : FileExporter
         if (sliceIndex == 0)
         {
             SetSliceSize(new IntRange((int)rleBitmap.Width, (int)rleBitmap.Height));
-            SetImageSize(new Vector2((float)rleBitmap.Width * (float)XyResolution, (float)rleBitmap.Height * (float)XyResolution));
+            SetImageSize(new Vector2(rleBitmap.Width * (float)XyResolution, rleBitmap.Height * (float)XyResolution));
         }
-        Slices.Add((Layer)rleBitmap);
+        Slices.Add(rleBitmap);
     }
 }

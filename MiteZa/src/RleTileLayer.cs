@@ -117,7 +117,7 @@ internal sealed class RleTileLayer : SliceDataBase
             }
             // End row is clamped to the last image row. A start row beyond the image makes the
             // loop empty.
-            int last = System.Math.Min((int)end, file.ResolutionY - 1);
+            int last = System.Math.Min(end, file.ResolutionY - 1);
             for (y = start; y <= last; y++)
             {
                 int index = x + (y * file.ResolutionX);

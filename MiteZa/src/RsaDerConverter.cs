@@ -10,12 +10,12 @@ using System.Security.Cryptography;
 internal sealed class RsaDerConverter {
     public static byte[] ExportPublicKey(ref RSAParameters parameters) {
         using System.IO.MemoryStream stream = new System.IO.MemoryStream();
-        System.IO.BinaryWriter writer = new System.IO.BinaryWriter((System.IO.Stream)stream);
+        System.IO.BinaryWriter writer = new System.IO.BinaryWriter(stream);
         // Outer SEQUENCE tag; its length is known only after the inner content is built, so the
         // integers go to a separate stream first.
         writer.Write((byte)48);
         using (System.IO.MemoryStream inner = new System.IO.MemoryStream()) {
-            System.IO.BinaryWriter innerWriter = new System.IO.BinaryWriter((System.IO.Stream)inner);
+            System.IO.BinaryWriter innerWriter = new System.IO.BinaryWriter(inner);
             WriteInteger(innerWriter, parameters.Modulus, isUnsigned: true);
             WriteInteger(innerWriter, parameters.Exponent, isUnsigned: true);
             int length = (int)inner.Length;
@@ -31,7 +31,7 @@ internal sealed class RsaDerConverter {
     /// </summary>
     public static void ImportPublicKey(string base64, ref RSAParameters parameters) {
         using System.IO.MemoryStream stream = new System.IO.MemoryStream(Convert.FromBase64String(base64));
-        using System.IO.BinaryReader reader = new System.IO.BinaryReader((System.IO.Stream)stream);
+        using System.IO.BinaryReader reader = new System.IO.BinaryReader(stream);
         reader.ReadByte();
         ReadLength(reader);
         // -1 means no padding, so the leading sign zero is dropped and nothing is added.
@@ -43,10 +43,10 @@ internal sealed class RsaDerConverter {
 
     public static byte[] ExportPrivateKey(ref RSAParameters parameters) {
         using System.IO.MemoryStream stream = new System.IO.MemoryStream();
-        System.IO.BinaryWriter writer = new System.IO.BinaryWriter((System.IO.Stream)stream);
+        System.IO.BinaryWriter writer = new System.IO.BinaryWriter(stream);
         writer.Write((byte)48);
         using (System.IO.MemoryStream inner = new System.IO.MemoryStream()) {
-            System.IO.BinaryWriter innerWriter = new System.IO.BinaryWriter((System.IO.Stream)inner);
+            System.IO.BinaryWriter innerWriter = new System.IO.BinaryWriter(inner);
             // A single zero byte writes the version INTEGER 0 that leads a PKCS#1 private key.
             WriteInteger(innerWriter, new byte[1], isUnsigned: true);
             WriteInteger(innerWriter, parameters.Modulus, isUnsigned: true);
@@ -70,7 +70,7 @@ internal sealed class RsaDerConverter {
     /// </summary>
     public static void ImportPrivateKey(string base64, ref RSAParameters parameters) {
         using System.IO.MemoryStream stream = new System.IO.MemoryStream(Convert.FromBase64String(base64));
-        using System.IO.BinaryReader reader = new System.IO.BinaryReader((System.IO.Stream)stream);
+        using System.IO.BinaryReader reader = new System.IO.BinaryReader(stream);
         reader.ReadByte();
         ReadLength(reader);
         // Skips the version integer.

@@ -88,7 +88,7 @@ internal static class TickHelper
 		{
 			// Each layer sits at the middle of its slab: step 0.2 puts layer 0 at 0.1 and layer 1
 			// at 0.3.
-			LayerInfo item = new LayerInfo(step, (float)i * step + halfStep, i);
+			LayerInfo item = new LayerInfo(step, i * step + halfStep, i);
 			list.Add(item);
 		}
 		return list;

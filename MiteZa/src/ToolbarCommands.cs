@@ -859,7 +859,7 @@ internal static class ToolbarCommands
                 {
                     // Each candidate must be a CommandItemBase, otherwise this cast throws
                     // InvalidCastException.
-                    extraCommandsToBeAvailable.Add((CommandItemBase)cmd);
+                    extraCommandsToBeAvailable.Add(cmd);
                 }
             }
         }

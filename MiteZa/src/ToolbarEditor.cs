@@ -72,7 +72,7 @@ sealed class ToolbarEditor : TreeItemBase
     /// <summary>
     /// The page is listed under the name new toolbars are given by default.
     /// </summary>
-    public ToolbarEditor() : base(nameof(ToolbarEditor), ResourceStrings.ResourceString055(), (Type)null, null)
+    public ToolbarEditor() : base(nameof(ToolbarEditor), ResourceStrings.ResourceString055(), null, null)
     {
     }
 

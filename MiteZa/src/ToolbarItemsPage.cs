@@ -56,7 +56,7 @@ internal sealed class ToolbarItemsPage : ControlPanelBase
             grid.AddRow(new object[] { preview });
         }
 
-        ((Document)baseControl).AddItems(new INamedObject[] { grid, chart });
+        baseControl.AddItems(new INamedObject[] { grid, chart });
     }
 
     /// <summary>

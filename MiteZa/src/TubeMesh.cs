@@ -48,15 +48,15 @@ internal sealed class TubeMesh : RenderableMesh
         this.Vertices2 = new Vector32[Sides * trianglesPerSide * cornersPerTriangle];
         radius = 0.5f;
         // With Sides = 4 the step is pi/2, so the outer points sit at 0, 90, 180 and 270 degrees.
-        step = Math.PI * 2.0 / (double)Sides;
+        step = Math.PI * 2.0 / Sides;
         double startAngle = 0.0;
         // The bar width is 0.2 and the half width is 0.1, both relative to the 0.5 radius.
         float width = 0.4f * radius;
         float halfWidth = 0.5f * width;
         for (side = 0; side < Sides; side++)
         {
-            float x = radius * (float)Math.Cos(startAngle + (double)side * step);
-            float y = radius * (float)Math.Sin(startAngle + (double)side * step);
+            float x = radius * (float)Math.Cos(startAngle + side * step);
+            float y = radius * (float)Math.Sin(startAngle + side * step);
             Vector2 outer = new Vector2(x, y);
             direction = outer.Normalized();
             Vector2 offset = new Vector2(0f - direction.VectorY, direction.VectorX) * halfWidth;

@@ -102,8 +102,8 @@ internal static class TypeRegistry
             if (arr != null && arr.Length != 0)
             {
                 FileTypeAttribute attribute = arr[0] as FileTypeAttribute;
-                typesById.Add((int)attribute.TypeId, type);
-                idsByType.Add(type, (int)attribute.TypeId);
+                typesById.Add(attribute.TypeId, type);
+                idsByType.Add(type, attribute.TypeId);
             }
         }
     }

@@ -51,7 +51,7 @@ internal sealed class ItemBrowser : ControlPanelBase
         layout.AddRow(new object[] { mediaEditorTreeListDataAccess });
         layout.AddRow(new object[] { infoMessage });
         layout.AddRow(new object[] { progressBar });
-        ((Document)baseControl).AddItems(new INamedObject[] { layout, chart });
+        baseControl.AddItems(new INamedObject[] { layout, chart });
         modelComboBox.FObjects = ReflectionMapper.ToOptions(supportModels);
         searchTextBox.AddChanged(new EventHandler(OnSearchText));
         modelComboBox.AddFinished(new EventHandler(OnSearchTextCleared));

@@ -61,7 +61,7 @@ internal sealed class UpdatePanel : ControlPanelBase
         mainLayout.AddRow(new object[] { progressBar });
         mainLayout.AddRow(new object[] { statusLabel });
         titleLabel.AddChild(mainLayout);
-        ((Document)baseControl).AddItems(new INamedObject[] { titleLabel, chart });
+        baseControl.AddItems(new INamedObject[] { titleLabel, chart });
         versionList.AddFinished(new EventHandler(OnVersionSelectionChanged));
         stableOnlyCheck.AddSelectionChanged(new EventHandler(OnStableOnlyChanged));
         checkEntry.AddNameChanged(new EventHandler(OnCheckClick));

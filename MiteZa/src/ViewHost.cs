@@ -21,7 +21,7 @@ internal sealed class ViewHost : ControlPanelBase
         InitializeCharts(true);
         layout.AddColumns(new float[] { 100f });
         layout.AddRow(new object[] { keyInput });
-        ((Document)baseControl).AddItems(new INamedObject[] { layout, chart });
+        baseControl.AddItems(new INamedObject[] { layout, chart });
         view.SetCanExecute(Activate);
     }
 

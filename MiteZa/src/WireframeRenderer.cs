@@ -24,15 +24,15 @@ internal sealed class WireframeRenderer : RenderItem
         RotationHandle = gl.GlGenBuffer();
         OutlineHandle = gl.GlGenBuffer();
         gl.GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
-        gl.GlBufferData(BufferTarget.ArrayBuffer, (nint)(vertices.Length * Vector32.SizeInBytes), vertices, BufferUsageHint.StaticDraw);
+        gl.GlBufferData(BufferTarget.ArrayBuffer, vertices.Length * Vector32.SizeInBytes, vertices, BufferUsageHint.StaticDraw);
         gl.GlVertexAttribPointer(0, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
         gl.GlEnableVertexAttribArray(0);
         gl.GlBindBuffer(BufferTarget.ArrayBuffer, RotationHandle);
-        gl.GlBufferData(BufferTarget.ArrayBuffer, (nint)(normals.Length * Vector32.SizeInBytes), normals, BufferUsageHint.StaticDraw);
+        gl.GlBufferData(BufferTarget.ArrayBuffer, normals.Length * Vector32.SizeInBytes, normals, BufferUsageHint.StaticDraw);
         gl.GlVertexAttribPointer(1, 3, VertexAttribPointerType.Float, true, Vector32.SizeInBytes, 0);
         gl.GlEnableVertexAttribArray(1);
         gl.GlBindBuffer(BufferTarget.ArrayBuffer, OutlineHandle);
-        gl.GlBufferData(BufferTarget.ArrayBuffer, (nint)(colors.Length * Vector32.SizeInBytes), colors, BufferUsageHint.StaticDraw);
+        gl.GlBufferData(BufferTarget.ArrayBuffer, colors.Length * Vector32.SizeInBytes, colors, BufferUsageHint.StaticDraw);
         gl.GlVertexAttribPointer(2, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
         gl.GlEnableVertexAttribArray(2);
         gl.GlBindVertexArray(0);
@@ -46,11 +46,11 @@ internal sealed class WireframeRenderer : RenderItem
     protected override void UpdateBuffers() {
         GlApi gl = AppBootstrap.GetDeviceService();
         gl.GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
-        gl.GlBufferData(BufferTarget.ArrayBuffer, (nint)(vertices.Length * Vector32.SizeInBytes), vertices, BufferUsageHint.StreamDraw);
+        gl.GlBufferData(BufferTarget.ArrayBuffer, vertices.Length * Vector32.SizeInBytes, vertices, BufferUsageHint.StreamDraw);
         gl.GlBindBuffer(BufferTarget.ArrayBuffer, RotationHandle);
-        gl.GlBufferData(BufferTarget.ArrayBuffer, (nint)(normals.Length * Vector32.SizeInBytes), normals, BufferUsageHint.StreamDraw);
+        gl.GlBufferData(BufferTarget.ArrayBuffer, normals.Length * Vector32.SizeInBytes, normals, BufferUsageHint.StreamDraw);
         gl.GlBindBuffer(BufferTarget.ArrayBuffer, OutlineHandle);
-        gl.GlBufferData(BufferTarget.ArrayBuffer, (nint)(colors.Length * Vector32.SizeInBytes), colors, BufferUsageHint.StaticDraw);
+        gl.GlBufferData(BufferTarget.ArrayBuffer, colors.Length * Vector32.SizeInBytes, colors, BufferUsageHint.StaticDraw);
         gl.GlBindBuffer(BufferTarget.ArrayBuffer, 0);
     }
 

@@ -40,7 +40,7 @@ internal sealed class WorkflowEditor : TreeItemBase
     /// <summary>
     /// The page is listed under the name new workflows are given by default.
     /// </summary>
-    public WorkflowEditor() : base(nameof(WorkflowEditor), ResourceStrings.ResourceString055(), (Type)null, null)
+    public WorkflowEditor() : base(nameof(WorkflowEditor), ResourceStrings.ResourceString055(), null, null)
     {
     }
 

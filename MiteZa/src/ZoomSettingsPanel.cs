@@ -48,7 +48,7 @@ internal sealed class ZoomSettingsPanel : ControlPanelBase
         layout.AddControls(new object[1] { zoomCombo });
         layout.AddControls(new object[1] { customZoomInput });
         panelLabel.AddChild(layout);
-        ((Document)baseControl).AddItems(new INamedObject[2] { panelLabel, chart });
+        baseControl.AddItems(new INamedObject[2] { panelLabel, chart });
     }
 
     private void OnCustomZoomChanged(object sender, EventArgs e)

@@ -533,7 +533,7 @@ internal sealed class ChoiceEditorDialog : ControlPanelBase
             }
             grid.AddRow(new object[] { GetSourceItems().GetRows()[i], textBox });
         }
-        ((Document)baseControl).AddItems(new INamedObject[] { grid, chart });
+        baseControl.AddItems(new INamedObject[] { grid, chart });
     }
 
     protected override void OnPrimaryChanged(object sender, EventArgs e)
