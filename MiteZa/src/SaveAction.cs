@@ -66,7 +66,7 @@ internal sealed class SaveAction : ControlPanelBase
         mainLayout.AddControls(tipDiameterInput);
         mainLayout.AddControls(diameterInput);
         mainLayout.AddControls(footHeightInput);
-        ((Document)baseControl).AddItems(new INamedObject[] { mainLayout, chart });
+        baseControl.AddItems(new INamedObject[] { mainLayout, chart });
     }
 
     /// <summary>

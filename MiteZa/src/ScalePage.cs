@@ -59,7 +59,7 @@ internal sealed class ScalePage : ComponentBase
 	private IFileEntry inchButton;
 
 	public ScalePage(Document document)
-		: base(document, (DocumentBase)ToolbarCommands.Scale)
+		: base(document, ToolbarCommands.Scale)
 	{
 		document.IsCompact(true);
 		Initialize();

@@ -89,8 +89,8 @@ internal sealed partial class ScanlineRasterizer : MeshEdgeSet
         double halfHeight = (double)size.VectorY * 0.5;
         // Scale factors map model units to the target range; a zero size component gives an
         // infinite or NaN scale, since the division is done in double.
-        double scaleX = (double)range.Start / (double)size.VectorX;
-        double scaleY = (double)range.End / (double)size.VectorY;
+        double scaleX = range.Start / (double)size.VectorX;
+        double scaleY = range.End / (double)size.VectorY;
         // A sorted table holds cells from a finished render pass, so it is cleared before new
         // edges are added.
         if (spans.IsBuilt())

@@ -601,7 +601,7 @@ internal sealed class SceneView
 		PrintSession.ScaleY = 1f;
 		// Aspect comes from the main form's view, not this instance, and a zero height would give
 		// an infinite ratio.
-		float num = (float)AppBootstrap.GetMainForm().Canvas.GetWidth();
+		float num = AppBootstrap.GetMainForm().Canvas.GetWidth();
 		float num2 = AppBootstrap.GetMainForm().Canvas.GetHeight();
 		float num3 = num / num2;
 		// Camera distance is chosen so the bed (×1.5 margin) fits horizontally, unless the height
@@ -631,7 +631,7 @@ internal sealed class SceneView
 		{
 			SetHeight(1);
 		}
-		float num = (float)GetWidth() / (float)GetHeight();
+		float num = GetWidth() / (float)GetHeight();
 		if (MpExtensions.IsValidValue(PrintSession.SupportMode))
 		{
 			float num2 = PrintSession.CameraDistance * PrintSession.ScaleX;
@@ -642,7 +642,7 @@ internal sealed class SceneView
 			farPlane = 10000f;
 			// World units per pixel, used by PanOrtho to turn pixel drags into world moves. For
 			// example, an extent of 300 over 600 px gives 0.5.
-			PrintSession.SliceHeight = num2 / (float)GetWidth();
+			PrintSession.SliceHeight = num2 / GetWidth();
 			PrintSession.SetAuxTransform(Matrix42.CreateOrthographic(num2, num3, nearPlane, farPlane));
 			PrintSession.SetBaseTransform(Matrix42.LookAt(PrintSession.SliceTop, PrintSession.MinPoint, PrintSession.SliceBottom));
 		}
@@ -680,7 +680,7 @@ internal sealed class SceneView
 
 	public float GetAspectRatio()
 	{
-		return (float)GetWidth() / (float)GetHeight();
+		return GetWidth() / (float)GetHeight();
 	}
 
 	public float GetMinBound() => nearPlane;
@@ -1525,10 +1525,10 @@ internal sealed class SceneView
 	private void PanOrtho(int x, int y)
 	{
 		AppBootstrap.GetMainForm().SetPanelMode(HoverState.Pan);
-		float num = PrintSession.SliceHeight * (float)(x - mouseDownPoint.X);
+		float num = PrintSession.SliceHeight * (x - mouseDownPoint.X);
 		// mouseDownPoint.Y is flipped, so height − Y recovers the raw press y. The pan is measured
 		// in raw pixels, then scaled by world units per pixel.
-		float num2 = PrintSession.SliceHeight * (float)(y - (GetHeight() - mouseDownPoint.Y));
+		float num2 = PrintSession.SliceHeight * (y - (GetHeight() - mouseDownPoint.Y));
 		// Each fixed orthographic view maps screen x and y onto different world axes and signs.
 		// Eye and target move by the same amount so the view direction is unchanged.
 		if (PrintSession.SupportMode == ViewMode2.Top)
@@ -2192,8 +2192,8 @@ internal sealed class SceneView
 		ColorValue clip = default(ColorValue);
 		// Window to normalized device coordinates: x maps 0..width to −1..1, y is flipped, and
 		// depth 0..1 maps to −1..1.
-		clip.X = (a.X - (float)array[0]) / (float)array[2] * 2f - 1f;
-		clip.Y = 1f - (a.Y - (float)array[1]) / (float)array[3] * 2f;
+		clip.X = (a.X - array[0]) / array[2] * 2f - 1f;
+		clip.Y = 1f - (a.Y - array[1]) / array[3] * 2f;
 		clip.Z = a.Z * 2f - 1f;
 		clip.W = 1f;
 		Matrix42 viewMatrix = PrintSession.GetBaseTransform();
@@ -2237,7 +2237,7 @@ internal sealed class SceneView
 		Vector32 projected = ScreenToPlane(p);
 		// NDC −1..1 back to pixels. For example, x 0 on an 800 px view gives 400. y is bottom-up
 		// here.
-		return new Vector2((projected.X + 1f) / 2f * (float)windowX, (projected.Y + 1f) / 2f * (float)windowY);
+		return new Vector2((projected.X + 1f) / 2f * windowX, (projected.Y + 1f) / 2f * windowY);
 	}
 
 	public Vector32 PickPosition(StlModel model, uint id, ValueRange ray)
@@ -2326,13 +2326,13 @@ internal sealed class SceneView
 			return;
 		}
 		List<ImageTile> list = new List<ImageTile>();
-		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.MachineStatus, this));
-		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.ShowEditor, this));
-		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.DeviceStatus, this));
-		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.StartupExtension, this));
-		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.ProfileRefresh, this));
-		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.ExportActionItem, this));
-		list.Add(new ImageTile((CommandItemBase)ToolbarCommands.ToolActivation, this));
+		list.Add(new ImageTile(ToolbarCommands.MachineStatus, this));
+		list.Add(new ImageTile(ToolbarCommands.ShowEditor, this));
+		list.Add(new ImageTile(ToolbarCommands.DeviceStatus, this));
+		list.Add(new ImageTile(ToolbarCommands.StartupExtension, this));
+		list.Add(new ImageTile(ToolbarCommands.ProfileRefresh, this));
+		list.Add(new ImageTile(ToolbarCommands.ExportActionItem, this));
+		list.Add(new ImageTile(ToolbarCommands.ToolActivation, this));
 		ItemGridControl item = new ItemGridControl(StringPool.GetString(313616220), list, this, Anchor.BottomMid);
 		Overlays().Add(item);
 	}
@@ -2391,7 +2391,7 @@ internal sealed class SceneView
 			DocumentBase command = ToolbarCommands.FindCommandByName(item3);
 			if (command != null)
 			{
-				list2.Add(new ImageTile((CommandItemBase)command, this));
+				list2.Add(new ImageTile(command, this));
 			}
 		}
 		ItemGridControl item4 = new ItemGridControl(StringPool.GetString(313614747), list2, this, Anchor.TopLeft);
@@ -2405,7 +2405,7 @@ internal sealed class SceneView
 			DocumentBase command2 = ToolbarCommands.FindCommandByName(item5);
 			if (command2 != null)
 			{
-				list4.Add(new ImageTile((CommandItemBase)command2, this));
+				list4.Add(new ImageTile(command2, this));
 			}
 		}
 		ItemGridControl item6 = new ItemGridControl(StringPool.GetString(313614720), list4, this, Anchor.TopRight);
@@ -2443,7 +2443,7 @@ internal sealed class SceneView
 			DocumentBase command = ToolbarCommands.FindCommandByName(commandsId);
 			if (command != null)
 			{
-				list.Add(new ImageTile((CommandItemBase)command, this));
+				list.Add(new ImageTile(command, this));
 			}
 		}
 		ItemGridControl item = new ItemGridControl(StringPool.GetString(313614767), list, this, Anchor.TopMid);

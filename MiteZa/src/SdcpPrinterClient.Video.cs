@@ -28,7 +28,7 @@ sealed partial class SdcpPrinterClient
                 // FFmpeg takes the network timeout in microseconds.
                 if (timeoutSeconds > 0)
                 {
-                    ffmpeg.av_dict_set(&options, "timeout", ((long)timeoutSeconds * 1000000L).ToString(), 0);
+                    ffmpeg.av_dict_set(&options, "timeout", (timeoutSeconds * 1000000L).ToString(), 0);
                 }
                 AVFormatContext* opened = null;
                 if (ffmpeg.avformat_open_input(&opened, url, null, &options) == 0)

@@ -45,8 +45,8 @@ internal sealed class SectionBuilder : StyledControl, IReportSession, System.IDi
       FoldableMesh mesh = model.GetChildren().FirstOrDefault<FoldableMesh>();
       if (mesh == null)
         continue;
-      List<int> sourceIndices = (List<int>) null;
-      List<int> resultIndices = (List<int>) null;
+      List<int> sourceIndices = null;
+      List<int> resultIndices = null;
       // Index groups are used only when there is exactly one group per model; otherwise BuildMesh
       // gets null lists and SectionGroups stays empty.
       if (this.indexGroups != null && this.indexGroups.Count == this.models.Count)

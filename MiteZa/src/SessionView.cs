@@ -32,7 +32,7 @@ internal sealed class SessionView : ControlPanelBase
         layout.AddControls(new object[] { progressBar });
         primarySeries.SetIsLocked(false);
         progressBar.SetIsLocked(true);
-        ((Document)baseControl).AddItems(new INamedObject[] { layout, chart });
+        baseControl.AddItems(new INamedObject[] { layout, chart });
     }
 
     protected override void OnPrimaryChanged(object sender, EventArgs e)

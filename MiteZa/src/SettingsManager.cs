@@ -454,7 +454,7 @@ internal sealed class SettingsManager
     {
         // The double division keeps fractions; for example 512 of 2048 bytes gives 25. The clamp
         // keeps the result in 0..100, including when the total is unknown.
-        int num = MathUtil.Clamp((int)((double)e.BytesReceived / (double)e.TotalBytesToReceive * 100.0), 0, 100);
+        int num = MathUtil.Clamp((int)(e.BytesReceived / (double)e.TotalBytesToReceive * 100.0), 0, 100);
         string arg = $"{ResourceStrings.ResourceString160()}{StringPool.GetString(313760777)}{e.BytesReceived}{StringPool.GetString(313761022)}{e.TotalBytesToReceive}";
         ProgressFunction?.Invoke(arg, num, 100, string.Empty);
     }

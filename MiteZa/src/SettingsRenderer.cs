@@ -160,7 +160,7 @@ internal sealed partial class SettingsRenderer : IDisposable
         {
             if (settingFields[i].FieldType == typeof(float))
             {
-                settingFields[i].SetValue(settings, (float)_numericBoxes[settingFields[i].Name].GetValue());
+                settingFields[i].SetValue(settings, _numericBoxes[settingFields[i].Name].GetValue());
             }
             else if (settingFields[i].FieldType == typeof(int))
             {

@@ -49,6 +49,6 @@ internal static class ShapeIntegrals
 		float endInner = 0.4f * endHalf;
 		// The cross-section of each of the count pieces is half the size by 0.4 of that, and the
 		// area is integrated linearly along the length.
-		return 1f / 6f * length * (2f * startHalf * startInner + startHalf * endInner + endHalf * startInner + 2f * endHalf * endInner) * (float)count;
+		return 1f / 6f * length * (2f * startHalf * startInner + startHalf * endInner + endHalf * startInner + 2f * endHalf * endInner) * count;
 	}
 }

@@ -341,7 +341,7 @@ internal static class SkiaHelpers
         float hue = color.Hue;
         // x is the HSV saturation, 1 - min/max, and is 0 for black so that the division by zero is
         // avoided.
-        x = max == 0 ? 0 : 1f - (float)min / (float)max;
+        x = max == 0 ? 0 : 1f - min / (float)max;
         float l = max / 255f;
         // Rotates the hue by 180 degrees and keeps saturation and value. For example, hue 30
         // becomes 210.
@@ -934,9 +934,9 @@ internal static class SkiaHelpers
     public static SKBitmap ResizeBitmap(SKBitmap original, int width, int height)
     {
         // original bitmap pixels
-        SKRect originalData = new SKRect(0, 0, (float)original.Width, (float)original.Height);
+        SKRect originalData = new SKRect(0, 0, original.Width, original.Height);
         // snapshot of the original bitmap - pasted and streched by dimensions
-        SKRect snapshot = new SKRect(0, 0, (float)width, (float)height);
+        SKRect snapshot = new SKRect(0, 0, width, height);
         // destination bitmap with new dimensions
         SKBitmap bt_scale = SkiaHelpers.CreateBlankBitmap(width, height);
         using (SKCanvas g = new SKCanvas(bt_scale))
@@ -995,12 +995,12 @@ internal static class SkiaHelpers
     {
         // Keeps the aspect ratio. For example, 400x300 resized to width 200 gives height 150. The
         // fractional height is truncated by CreateBlankBitmap.
-        float height = (float)(original.Height * width) / (float)original.Width;
+        float height = original.Height * width / (float)original.Width;
 
         // original bitmap pixels
-        SKRect originalData = new SKRect(0, 0, (float)original.Width, (float)original.Height);
+        SKRect originalData = new SKRect(0, 0, original.Width, original.Height);
         // snapshot of the original bitmap - pasted and streched by dimensions
-        SKRect snapshot = new SKRect(0, 0, (float)width, (float)height);
+        SKRect snapshot = new SKRect(0, 0, width, (float)height);
         // destination bitmap with new dimensions
         SKBitmap bt_scale = SkiaHelpers.CreateBlankBitmap(width, height);
         using (SKCanvas g = new SKCanvas(bt_scale))
@@ -1495,9 +1495,9 @@ internal static class SkiaHelpers
         int halfTriangleWidth = (triangleLength - 2) / 2;
 
         // The shaft stops at the base of the head so the thick stroke does not poke past the tip.
-        Vector2 distance3 = distance2 + ((distance - distance2).Normalized() * (float)triangleLength);
+        Vector2 distance3 = distance2 + ((distance - distance2).Normalized() * triangleLength);
         Vector2 distance4 = distance2 - distance;
-        Vector2 distance5 = distance4.Normalized() * (float)halfTriangleWidth;
+        Vector2 distance5 = distance4.Normalized() * halfTriangleWidth;
         // Base corners are taken perpendicular to the direction of the line on each side of its
         // base.
         Vector2 distance6 = distance3 + new Vector2(-distance5.VectorY, distance5.VectorX);
@@ -1585,7 +1585,7 @@ internal static class SkiaHelpers
         if (_colors.Length == 0) { return target; }
         // Each value gets a band of height/count. Bar lengths are relative to the maximum, so the
         // largest bar spans the full width.
-        float rw = (float)height / (float)_colors.Length;
+        float rw = height / (float)_colors.Length;
         float max = Enumerable.Max(_colors);
         using (SKCanvas g = new SKCanvas(target))
         {
@@ -1594,8 +1594,8 @@ internal static class SkiaHelpers
                 float y = 0;
                 // A maximum of 0 (all zeros) gives NaN widths, and negative values give negative
                 // widths.
-                float w = (float)((float)_colors[i] / (float)max) * width;
-                float h = (float)(i) * rw;
+                float w = (float)(_colors[i] / (float)max) * width;
+                float h = i * rw;
 
                 using (SKPaint p = new SKPaint())
                 {

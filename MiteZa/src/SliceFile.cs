@@ -1482,7 +1482,7 @@ internal sealed class SliceFile : FileExporter
         {
             // The machine block is not read sequentially. It starts at extendedOffset, wherever
             // the preview section ended.
-            SeekTo(r, (long)extendedOffset);
+            SeekTo(r, extendedOffset);
             machineBlob = r.ReadBytes(12);
             Unknown8 = r.ReadUInt32();
             Unknown9 = r.ReadUInt32();
@@ -1559,7 +1559,7 @@ internal sealed class SliceFile : FileExporter
             // ExtendedFieldFour holds the absolute offset of the second preview image, which is
             // read before the block at ExtendedFieldThree. The order of the seeks does not matter
             // because each one is absolute.
-            SeekTo(r, (long)ExtendedFieldFour());
+            SeekTo(r, ExtendedFieldFour());
             lastBlobB = r.ReadBytes(12);
             lastFieldB = r.ReadUInt32();
             lastWidth = r.ReadInt32();
@@ -1573,7 +1573,7 @@ internal sealed class SliceFile : FileExporter
         {
             // ExtendedFieldThree holds the absolute offset of the block holding LastOffsetA,
             // LastOffsetB and LastFieldA.
-            SeekTo(r, (long)ExtendedFieldThree());
+            SeekTo(r, ExtendedFieldThree());
             lastBlobA = r.ReadBytes(12);
             SetLastOffsetA(r.ReadUInt32());
             SetLastOffsetB(r.ReadUInt32());
@@ -1598,7 +1598,7 @@ internal sealed class SliceFile : FileExporter
     /// </summary>
     protected override void WriteLayer(Stream s, int i)
     {
-        LayerRecord t = new LayerRecord(i, 0.5f * ZThickness + (float)i * ZThickness, ZThickness, 0f, 0f, 0f);
+        LayerRecord t = new LayerRecord(i, 0.5f * ZThickness + i * ZThickness, ZThickness, 0f, 0f, 0f);
         t.WriteTo(s, this);
         Slices.Add(t);
     }

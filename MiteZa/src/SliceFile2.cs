@@ -792,7 +792,7 @@ internal sealed class SliceFile2 : FileExporter
             ExtendedReserved = binaryReader.ReadInt32();
         // Jumps to the first preview's sub-header, which LayerTableOffset points at in files this
         // class writes.
-        s.Position = (long)LayerTableOffset;
+        s.Position = LayerTableOffset;
         PreviewOneWidth = binaryReader.ReadInt32();
         PreviewOneHeight = binaryReader.ReadInt32();
         PreviewOneOffset = binaryReader.ReadInt32();
@@ -800,18 +800,18 @@ internal sealed class SliceFile2 : FileExporter
         binaryReader.ReadBytes(16);
         // The sizes come from the file, so they are checked before seeking and allocating.
         CheckPreviewBounds(s, PreviewOneWidth, PreviewOneHeight, PreviewOneOffset, PreviewOneLength);
-        s.Position = (long)PreviewOneOffset;
+        s.Position = PreviewOneOffset;
         PreviewOneData = binaryReader.ReadBytes(PreviewOneLength);
         SkiaSharp.SKBitmap sKBitmap = SkiaHelpers.CreateBitmapFromBytes(PixelRunCodec.DecodeRgb555Runs(PreviewOneData, PreviewOneWidth, PreviewOneHeight), PreviewOneWidth, PreviewOneHeight, new SkiaSharp.SKColorType?(SkiaSharp.SKColorType.Bgra8888));
         GetBitmaps().Add(sKBitmap);
-        s.Position = (long)SecondPreviewOffset;
+        s.Position = SecondPreviewOffset;
         PreviewTwoWidth = binaryReader.ReadInt32();
         PreviewTwoHeight = binaryReader.ReadInt32();
         PreviewTwoOffset = binaryReader.ReadInt32();
         PreviewTwoLength = binaryReader.ReadInt32();
         binaryReader.ReadBytes(16);
         CheckPreviewBounds(s, PreviewTwoWidth, PreviewTwoHeight, PreviewTwoOffset, PreviewTwoLength);
-        s.Position = (long)PreviewTwoOffset;
+        s.Position = PreviewTwoOffset;
         PreviewTwoData = binaryReader.ReadBytes(PreviewTwoLength);
         SkiaSharp.SKBitmap sKBitmap2 = SkiaHelpers.CreateBitmapFromBytes(PixelRunCodec.DecodeRgb555Runs(PreviewTwoData, PreviewTwoWidth, PreviewTwoHeight), PreviewTwoWidth, PreviewTwoHeight, new SkiaSharp.SKColorType?(SkiaSharp.SKColorType.Bgra8888));
         GetBitmaps().Add(sKBitmap2);
@@ -836,7 +836,7 @@ internal sealed class SliceFile2 : FileExporter
             Reserved9 = binaryReader.ReadInt32();
         }
         // Leaves the stream at the start of the layer records for whatever reads the layers next.
-        s.Position = (long)LayerTableEnd;
+        s.Position = LayerTableEnd;
         SetSliceGeometry(BedWidthMm, BedHeightMm, ResolutionX, ResolutionY, LayerCount);
     }
 
@@ -858,7 +858,7 @@ internal sealed class SliceFile2 : FileExporter
         // Exposure and off delay are written as 0 here.
         BinRecord record = new BinRecord(layerIndex, 0.5f * LayerHeightMm + layerIndex * LayerHeightMm, LayerHeightMm, 0.0f, 0.0f);
         record.WriteTo(s, this);
-        Slices.Add((Layer)record);
+        Slices.Add(record);
     }
 }
 [MenuItem("Save", CommandCategory.File, "Save your work as the current file. Gives the ability to enter a filename if the current work hasn't been saved yet.", 0)]

@@ -360,13 +360,13 @@ internal sealed class SliceJob2 : StyledControl, IReportSession, IDisposable {
 		long operationTotal = sliceOperations.Sum((BaseStep operation) => operation.TotalMilliseconds);
 		// The ratio is summed step time over wall time; above 1 means the steps overlapped across
 		// threads. A sum of 3000 ms in 1000 ms gives 3.
-		list.Add(StringPool.GetString(313763429) + trackBuilder.OperationsWatch.ElapsedMilliseconds + StringPool.GetString(313763394) + ((float)operationTotal / (float)trackBuilder.OperationsWatch.ElapsedMilliseconds).ToString(StringPool.GetString(313763359)));
+		list.Add(StringPool.GetString(313763429) + trackBuilder.OperationsWatch.ElapsedMilliseconds + StringPool.GetString(313763394) + (operationTotal / (float)trackBuilder.OperationsWatch.ElapsedMilliseconds).ToString(StringPool.GetString(313763359)));
 		foreach (BaseStep operation in sliceOperations) {
 			// Each step's share spreads wall time by its part of the summed time, e.g. 600 of 3000
 			// ms over 1000 ms wall gives 200 ms and 0.2. A zero total or zero wall time gives NaN
 			// or infinity rather than an exception.
-			float operationShare = (float)operation.TotalMilliseconds / (float)operationTotal * (float)trackBuilder.OperationsWatch.ElapsedMilliseconds;
-			float operationFraction = operationShare / (float)trackBuilder.OperationsWatch.ElapsedMilliseconds;
+			float operationShare = operation.TotalMilliseconds / (float)operationTotal * trackBuilder.OperationsWatch.ElapsedMilliseconds;
+			float operationFraction = operationShare / trackBuilder.OperationsWatch.ElapsedMilliseconds;
 			list.Add(StringPool.GetString(313763348) + operation.GetLabel() + StringPool.GetString(313760777) + operationShare.ToString(StringPool.GetString(313763240)) + StringPool.GetString(313763336) + operationFraction.ToString(StringPool.GetString(313763582)));
 		}
 		list.Add(string.Empty);
@@ -385,24 +385,24 @@ internal sealed class SliceJob2 : StyledControl, IReportSession, IDisposable {
 			// Render total adds filter, encode, render and dispose times; the shares below split
 			// renderWatch time in the same proportions.
 			long renderTotal = pixelFilters.Sum((TimedTask filter) => filter.TotalMilliseconds) + renderer.EncodeMilliseconds + renderer.RenderMilliseconds + renderer.DisposeMilliseconds;
-			list.Add(StringPool.GetString(313763503) + renderWatch.ElapsedMilliseconds + StringPool.GetString(313763394) + ((float)renderTotal / (float)renderWatch.ElapsedMilliseconds).ToString(StringPool.GetString(313763359)));
-			float renderShare = (float)renderer.RenderMilliseconds / (float)renderTotal * (float)renderWatch.ElapsedMilliseconds;
-			float renderFraction = renderShare / (float)renderWatch.ElapsedMilliseconds;
+			list.Add(StringPool.GetString(313763503) + renderWatch.ElapsedMilliseconds + StringPool.GetString(313763394) + (renderTotal / (float)renderWatch.ElapsedMilliseconds).ToString(StringPool.GetString(313763359)));
+			float renderShare = renderer.RenderMilliseconds / (float)renderTotal * renderWatch.ElapsedMilliseconds;
+			float renderFraction = renderShare / renderWatch.ElapsedMilliseconds;
 			list.Add(StringPool.GetString(313763465) + renderShare.ToString(StringPool.GetString(313763240)) + StringPool.GetString(313763336) + renderFraction.ToString(StringPool.GetString(313763582)));
 			foreach (TimedTask filter in pixelFilters) {
-				float filterShare = (float)filter.TotalMilliseconds / (float)renderTotal * (float)renderWatch.ElapsedMilliseconds;
-				float filterFraction = filterShare / (float)renderWatch.ElapsedMilliseconds;
+				float filterShare = filter.TotalMilliseconds / (float)renderTotal * renderWatch.ElapsedMilliseconds;
+				float filterFraction = filterShare / renderWatch.ElapsedMilliseconds;
 				list.Add(StringPool.GetString(313763348) + filter.Describe() + StringPool.GetString(313763644) + filterShare.ToString(StringPool.GetString(313763240)) + StringPool.GetString(313763622) + filterFraction.ToString(StringPool.GetString(313763582)));
 			}
-			float encodeShare = (float)renderer.EncodeMilliseconds / (float)renderTotal * (float)renderWatch.ElapsedMilliseconds;
-			float encodeFraction = encodeShare / (float)renderWatch.ElapsedMilliseconds;
+			float encodeShare = renderer.EncodeMilliseconds / (float)renderTotal * renderWatch.ElapsedMilliseconds;
+			float encodeFraction = encodeShare / renderWatch.ElapsedMilliseconds;
 			list.Add(StringPool.GetString(313763608) + encodeShare.ToString(StringPool.GetString(313763240)) + StringPool.GetString(313763336) + encodeFraction.ToString(StringPool.GetString(313763582)));
-			float cleanupShare = (float)renderer.CleanupMilliseconds / (float)renderTotal * (float)renderWatch.ElapsedMilliseconds;
-			float cleanupFraction = cleanupShare / (float)renderWatch.ElapsedMilliseconds;
+			float cleanupShare = renderer.CleanupMilliseconds / (float)renderTotal * renderWatch.ElapsedMilliseconds;
+			float cleanupFraction = cleanupShare / renderWatch.ElapsedMilliseconds;
 			list.Add(StringPool.GetString(313763815) + cleanupShare.ToString(StringPool.GetString(313763240)) + StringPool.GetString(313763336) + cleanupFraction.ToString(StringPool.GetString(313763582)));
 			if (directWriteToDisk) {
-				float disposeShare = (float)renderer.DisposeMilliseconds / (float)renderTotal * (float)renderWatch.ElapsedMilliseconds;
-				float disposeFraction = disposeShare / (float)renderWatch.ElapsedMilliseconds;
+				float disposeShare = renderer.DisposeMilliseconds / (float)renderTotal * renderWatch.ElapsedMilliseconds;
+				float disposeFraction = disposeShare / renderWatch.ElapsedMilliseconds;
 				list.Add(StringPool.GetString(313763787) + disposeShare.ToString(StringPool.GetString(313763240)) + StringPool.GetString(313763336) + disposeFraction.ToString(StringPool.GetString(313763582)));
 			} else {
 				list.Add(StringPool.GetString(313763757));

@@ -427,7 +427,7 @@ public sealed class SliceLayerCache : IDisposable
     this.rasterTexture = new BaseGlTexture("llat" + this.model.Id.ToString());
     // The grayscale raster is expanded to four bytes per pixel with alpha 255. For example, a 100
     // by 50 raster of 5,000 bytes becomes 20,000 bytes.
-    byte[] pixelBytes = SkiaHelpers.ExpandGrayToBgra(this.rasterData, (byte) 255);
+    byte[] pixelBytes = SkiaHelpers.ExpandGrayToBgra(this.rasterData, 255);
     this.rasterTexture.LoadRaw(pixelBytes, this.rasterInfo.AtlasWidth, this.rasterInfo.AtlasHeight, PixelFormat.Rgba);
   }
 

@@ -106,7 +106,7 @@ internal sealed class SliceSetupPanel : ControlPanelBase
         this.objectsGrid.AddRow(new object[] { this.progressText });
         this.objectsGrid.AddRow(new object[] { this.progressBar });
         this.objectsTitle.AddChild(this.objectsGrid);
-        ((Document)this.baseControl).AddItems(new INamedObject[] { this.headerLabel, this.outputTitle, this.objectsTitle, this.chart });
+        this.baseControl.AddItems(new INamedObject[] { this.headerLabel, this.outputTitle, this.objectsTitle, this.chart });
         this.RestoreSelection(PrintSession.GetCurrentMachine().Id, PrintSession.GetCurrentPrintProfile().PId);
         this.machineList.AddFinished(new EventHandler(this.OnMachineSelected));
         this.profileList.AddFinished(new EventHandler(this.OnProfileSelected));

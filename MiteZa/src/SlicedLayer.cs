@@ -362,8 +362,8 @@ internal sealed partial class SlicedLayer
                             draw = false;
                             b = -1;
                         }
-                        Vector64 point1 = CoreExtensions.Rotate(row[j] + (double)(d * b) * overlap, -angle);
-                        Vector64 point2 = CoreExtensions.Rotate(row[j + 1] + (double)(d * -b) * overlap, -angle);
+                        Vector64 point1 = CoreExtensions.Rotate(row[j] + d * b * overlap, -angle);
+                        Vector64 point2 = CoreExtensions.Rotate(row[j + 1] + d * -b * overlap, -angle);
 
                         if (connectToPrevious)
                         {

@@ -84,7 +84,7 @@ internal sealed class SoftwareRenderer : IDisposable {
         cameraPosition = position;
         cameraTarget = target;
         if (mode == ViewMode2.Perspective) {
-            float aspect = (float)imageWidth / (float)imageHeight;
+            float aspect = imageWidth / (float)imageHeight;
             // The field of view is in radians, about 36 degrees. Near is 1 and far is 10000, so
             // geometry closer than 1 unit or beyond 10000 units from the eye falls outside the
             // depth range.

@@ -19,8 +19,8 @@ internal sealed class SphereMesh : RenderableMesh
     {
         int triangle = 0;
         float radius = 0.5f;
-        double azimuthStep = (double)Math.PI * 2.0 / (double)Slices;
-        double polarStep = Math.PI / (double)Slices;
+        double azimuthStep = Math.PI * 2.0 / Slices;
+        double polarStep = Math.PI / Slices;
         // Each column has one triangle at each pole ring and two per middle ring, giving
         // 2*Slices-2 triangles; with Slices 9 that is 9*16*3 = 432 vertices.
         Vertices2 = new Vector32[Slices * (Slices * 2 - 2) * 3];
@@ -35,10 +35,10 @@ internal sealed class SphereMesh : RenderableMesh
             for (int j = 0; j < Slices; j++)
             {
                 int nextRing = j + 1;
-                double azimuth = (double)i * azimuthStep + azimuthOffset;
-                double nextAzimuth = (double)nextSlice * azimuthStep + azimuthOffset;
-                double polar = (double)j * polarStep;
-                double nextPolar = (double)nextRing * polarStep;
+                double azimuth = i * azimuthStep + azimuthOffset;
+                double nextAzimuth = nextSlice * azimuthStep + azimuthOffset;
+                double polar = j * polarStep;
+                double nextPolar = nextRing * polarStep;
                 // At the top ring the upper edge collapses to the pole, so a single triangle
                 // replaces the quad.
                 if (j == 0)

@@ -103,7 +103,7 @@ internal sealed class SplitCurvesCommand : DocumentBase {
                     ObjectListDisplay partSlcObject = new ObjectListDisplay(slcObject.Name.Replace(StringPool.GetString(313769253),
                         string.Empty) + StringPool.GetString(313769127) + idx + StringPool.GetString(313769253));
 
-                    partSlcObject.GetChildren().Add((FoldableMesh)part);
+                    partSlcObject.GetChildren().Add(part);
                     partSlcObject.SetObjectNames(slc.GetObjectNames().ToList());
                     partSlcObject.SetSpacing(slc.GetSpacing());
                     changes.Add(new SelectedStlItem(partSlcObject));
@@ -112,7 +112,7 @@ internal sealed class SplitCurvesCommand : DocumentBase {
                     SvgFileDisplay svgPartObject = new SvgFileDisplay(slcObject.Name.Replace(StringPool.GetString(313769240),
                         string.Empty) + StringPool.GetString(313769127) + idx + StringPool.GetString(313769240));
 
-                    svgPartObject.GetChildren().Add((FoldableMesh)part);
+                    svgPartObject.GetChildren().Add(part);
                     changes.Add(new SelectedStlItem(svgPartObject));
                 }
                 else if (slcObject is NamedObjectDisplay) {
@@ -121,7 +121,7 @@ internal sealed class SplitCurvesCommand : DocumentBase {
                                                    StringPool.GetString(313601323),
                                                    string.Empty) + StringPool.GetString(313769127) +
                                                idx + StringPool.GetString(313601323));
-                    namedPartObject.GetChildren().Add((FoldableMesh)part);
+                    namedPartObject.GetChildren().Add(part);
                     changes.Add(new SelectedStlItem(namedPartObject));
                 }
 

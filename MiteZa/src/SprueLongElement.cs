@@ -83,11 +83,11 @@ internal sealed class SprueLongElement : AttachedLine, IPersistable
             // DiameterMiddle.
             if (i == 0 || i == segemnts)
             {
-                node = new TraceSegment(GetModel(), NodeKind2.Extern, a + (float)i * help * length, settings.DiameterObject, 0f, NodeFlag.Axisnorth, 1f);
+                node = new TraceSegment(GetModel(), NodeKind2.Extern, a + i * help * length, settings.DiameterObject, 0f, NodeFlag.Axisnorth, 1f);
             }
             else
             {
-                node = new TraceSegment(GetModel(), NodeKind2.Intern, a + (float)i * help * length, settings.DiameterMiddle, 0f, NodeFlag.Axisnorth, 1f);
+                node = new TraceSegment(GetModel(), NodeKind2.Intern, a + i * help * length, settings.DiameterMiddle, 0f, NodeFlag.Axisnorth, 1f);
             }
             nodes.Add(node);
         }

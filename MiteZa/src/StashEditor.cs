@@ -9,7 +9,7 @@ using System.Linq;
 /// </summary>
 internal sealed class StashEditor : ComponentBase
 {
-    public StashEditor(Document document) : base(document, (DocumentBase)ToolbarCommands.ZBleedCorrection)
+    public StashEditor(Document document) : base(document, ToolbarCommands.ZBleedCorrection)
     {
         Initialize();
 

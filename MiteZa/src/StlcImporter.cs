@@ -75,7 +75,7 @@ internal sealed class StlcImporter : ImporterBase
                         long available = zipArchiveEntry.Length - 8L;
                         // Counts are widened to long so a large header cannot overflow the size
                         // check, and a bogus size fails before any arrays are allocated.
-                        if (num < 0 || num2 < 0 || (long)num * 12L + (long)num2 * 12L > available)
+                        if (num < 0 || num2 < 0 || num * 12L + num2 * 12L > available)
                         {
                             throw new global::System.IO.InvalidDataException();
                         }

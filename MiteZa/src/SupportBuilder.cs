@@ -1182,7 +1182,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         {
             for (int j = 0; j < num3; j++)
             {
-                array[i * num3 + j] = new FrameOutliner(position + new Vector32((float)j * num2, (float)i * num2, 0f), new Vector32(num2, num2, size.Z));
+                array[i * num3 + j] = new FrameOutliner(position + new Vector32(j * num2, i * num2, 0f), new Vector32(num2, num2, size.Z));
             }
         }
         foreach (SupportPoint item in points)
@@ -1492,7 +1492,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         }
         Vector32 size = GetCurrentObject().GetBoundingBox().Size();
         Vector32 position = GetCurrentObject().GetBoundingBox().GetMin();
-        float num2 = (float)Sqrt((double)(size.X * size.Y / (float)num));
+        float num2 = (float)Sqrt((double)(size.X * size.Y / num));
         int num3 = (int)Ceiling((double)(size.X / num2));
         int num4 = (int)Ceiling((double)(size.Y / num2));
         FrameOutliner[] array = new FrameOutliner[num3 * num4];
@@ -1500,7 +1500,7 @@ internal sealed class SupportBuilder : BackgroundJobBase, IReportSession, IDispo
         {
             for (int j = 0; j < num3; j++)
             {
-                array[i * num3 + j] = new FrameOutliner(position + new Vector32((float)j * num2, (float)i * num2, 0f), new Vector32(num2, num2, size.Z));
+                array[i * num3 + j] = new FrameOutliner(position + new Vector32(j * num2, i * num2, 0f), new Vector32(num2, num2, size.Z));
             }
         }
         foreach (SupportPoint item in points)

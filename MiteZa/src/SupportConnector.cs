@@ -33,7 +33,7 @@ internal sealed class SupportConnector : SceneObject, IPersistable
 
     public short PropertyCount
     {
-        get { return (short)1; }
+        get { return 1; }
     }
 
     public void ReadProperties(ISettingsReader reader)

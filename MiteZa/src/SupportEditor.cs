@@ -138,7 +138,7 @@ internal sealed class SupportEditor : ComponentBase
     /// </summary>
     private float circleRadius = 10f;
 
-    public SupportEditor(Document document) : base(document, (DocumentBase)ToolbarCommands.Eyewear)
+    public SupportEditor(Document document) : base(document, ToolbarCommands.Eyewear)
     {
         Initialize();
         SetEnabled(true);
@@ -1101,18 +1101,18 @@ internal sealed class SupportEditor : ComponentBase
             Vector32 edge = start - end;
             // With 5 segments, interior samples j = 1..4 sit at 20%, 40%, 60% and 80% along the
             // edge, each cast from the matching raised point.
-            float stepLength = edge.Length() / (float)segments;
+            float stepLength = edge.Length() / segments;
             edge = end - start;
             Vector32 step = stepLength * edge.Normalized();
             edge = raisedStart - raisedEnd;
-            float raisedStepLength = edge.Length() / (float)segments;
+            float raisedStepLength = edge.Length() / segments;
             edge = raisedEnd - raisedStart;
             Vector32 raisedStep = raisedStepLength * edge.Normalized();
             List<RayTriangle> hits = new List<RayTriangle>();
             for (int j = 1; j < segments; j++)
             {
-                Vector32 target = start + (float)j * step;
-                Vector32 origin = raisedStart + (float)j * raisedStep;
+                Vector32 target = start + j * step;
+                Vector32 origin = raisedStart + j * raisedStep;
                 RayTriangle? hit = CastToModel(origin, target);
                 if (hit != null)
                 {
@@ -1179,7 +1179,7 @@ internal sealed class SupportEditor : ComponentBase
         Vector32 center = Vector32.None2;
         foreach (ContourPoint point in points)
         {
-            center += 1f / (float)points.Count * point.Position;
+            center += 1f / points.Count * point.Position;
         }
         Tuple<Vector32, Vector32> axes = plane.Value.FindBounds();
         foreach (ContourPoint point in points)
@@ -1210,7 +1210,7 @@ internal sealed class SupportEditor : ComponentBase
         Vector32 center = Vector32.None2;
         foreach (ContourPoint point in points)
         {
-            center += 1f / (float)points.Count * point.Position;
+            center += 1f / points.Count * point.Position;
         }
         float depth = cheekDepthInput.GetValue();
         float width = cheekWidthInput.GetValue();
@@ -1256,19 +1256,19 @@ internal sealed class SupportEditor : ComponentBase
         Vector32 topPlusCenter = Vector32.None2;
         foreach (Vector32 point in topPlus)
         {
-            topPlusCenter += 1f / (float)points.Count * point;
+            topPlusCenter += 1f / points.Count * point;
         }
         Vector32 topMinusCenter = Vector32.None2;
         foreach (Vector32 point in topMinus)
         {
-            topMinusCenter += 1f / (float)points.Count * point;
+            topMinusCenter += 1f / points.Count * point;
         }
         // The sign of each top ring's centre against the plane decides which side its apex goes
         // to, so the caps meet the right ring.
         int plusSide = Math.Sign(plane.Value.GetProjection(topPlusCenter));
         int minusSide = Math.Sign(plane.Value.GetProjection(topMinusCenter));
-        Vector32 plusApex = center + (float)plusSide * plane.Value.GetDirection() * 0.5f * thickness;
-        Vector32 minusApex = center + (float)minusSide * plane.Value.GetDirection() * 0.5f * thickness;
+        Vector32 plusApex = center + plusSide * plane.Value.GetDirection() * 0.5f * thickness;
+        Vector32 minusApex = center + minusSide * plane.Value.GetDirection() * 0.5f * thickness;
         for (int j = 0; j < topPlus.Count; j++)
         {
             int next = (j + 1) % topPlus.Count;
@@ -1317,8 +1317,8 @@ internal sealed class SupportEditor : ComponentBase
             return;
         }
         SKBitmap bitmap = new SKBitmap(width, height, false);
-        float imageWidth = (float)bitmap.Width;
-        float imageHeight = (float)bitmap.Height;
+        float imageWidth = bitmap.Width;
+        float imageHeight = bitmap.Height;
         float left = imageWidth / 12f;
         float middle = imageWidth / 2f;
         float inner = imageWidth / 2f + imageWidth / 6f;
@@ -1660,8 +1660,8 @@ internal sealed class SupportEditor : ComponentBase
             return;
         }
         SKBitmap bitmap = new SKBitmap(width, height, false);
-        float imageWidth = (float)bitmap.Width;
-        float imageHeight = (float)bitmap.Height;
+        float imageWidth = bitmap.Width;
+        float imageHeight = bitmap.Height;
         float column1 = imageWidth / 7f;
         float column2 = 2f * column1;
         float column3 = 3f * column1;
@@ -1878,8 +1878,8 @@ internal sealed class SupportEditor : ComponentBase
             center += point.Position;
             normal += point.Normal;
         }
-        center /= (float)points.Count;
-        Vector32 averageNormal = normal / (float)points.Count;
+        center /= points.Count;
+        Vector32 averageNormal = normal / points.Count;
         normal = averageNormal.Normalized();
         // For example, an anchor centre at z = 60 puts the second control at z = 20.
         float third = center.Amount / 3f;
@@ -1994,11 +1994,11 @@ internal sealed class SupportEditor : ComponentBase
         List<Vector32> tangents = new List<Vector32>();
         // Samples about one point per 5 units of arc length, at least 10 steps.
         int steps = (int)Math.Max(columnCurve.ArcLength(10) / 5f, 10f);
-        float step = 1f / (float)steps;
+        float step = 1f / steps;
         float t = 0f;
         for (int i = 0; i <= steps; i++)
         {
-            t = (float)i * step;
+            t = i * step;
             if (t > 1f)
             {
                 t = 1f;
@@ -2050,8 +2050,8 @@ internal sealed class SupportEditor : ComponentBase
         Vector32 normal = Vector32.None2;
         foreach (ContourPoint point in points)
         {
-            center += 1f / (float)points.Count * point.Position;
-            normal += 1f / (float)points.Count * point.Normal;
+            center += 1f / points.Count * point.Position;
+            normal += 1f / points.Count * point.Normal;
         }
         // The plane normal is flipped to agree with the average pick normal so the planar axes
         // keep a stable handedness.
@@ -2179,7 +2179,7 @@ internal sealed class SupportEditor : ComponentBase
         // One step per 10 units of arc length, at least 10 steps.
         int steps = (int)Math.Max(curve.ArcLength(10) / 10f, 10f);
         List<Triangle2> triangles = new List<Triangle2>();
-        float step = 1f / (float)steps;
+        float step = 1f / steps;
         float t = 0f;
         Vector32 startTangent = curve.TangentAt(0f);
         Vector32 tangent = Vector32.None2;
@@ -2225,12 +2225,12 @@ internal sealed class SupportEditor : ComponentBase
             {
                 centroid += point;
             }
-            centroid /= (float)outline.Count;
+            centroid /= outline.Count;
             List<Vector32> ring = new List<Vector32>();
             List<Vector32> previous = outline.ToList<Vector32>();
             for (int k = 1; k <= steps; k++)
             {
-                t = (float)k * step;
+                t = k * step;
                 if (t > 1f)
                 {
                     t = 1f;
@@ -2539,7 +2539,7 @@ internal sealed class SupportEditor : ComponentBase
                 triangles.Add(new Triangle2(upper - halfWidth, upperCurve + halfDepth, upperCurve - halfDepth));
                 triangles.Add(new Triangle2(upper + halfWidth, upper - halfWidth, lower + halfWidth));
                 triangles.Add(new Triangle2(upper - halfWidth, lower - halfWidth, lower + halfWidth));
-                float step = (lowerT - upperT) / (float)segments;
+                float step = (lowerT - upperT) / segments;
                 Vector32 previousPoint = upperCurve;
                 Vector32 previousPlus = Vector32.None2;
                 Vector32 currentPlus = Vector32.None2;
@@ -2553,7 +2553,7 @@ internal sealed class SupportEditor : ComponentBase
                     // the lower curve point.
                     if (i != segments - 1 && i != segments - 2)
                     {
-                        Vector32 currentPoint = curve.PointAt(upperT + (float)i * step);
+                        Vector32 currentPoint = curve.PointAt(upperT + i * step);
                         if (i == segments)
                         {
                             currentPoint = lowerCurve;

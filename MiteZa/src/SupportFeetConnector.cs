@@ -70,10 +70,10 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
     {
         Vector32 point = default;
         System.Collections.Generic.List<Vector32> points = new System.Collections.Generic.List<Vector32>();
-        StructureModel structure = model.FindAttachedByKey((AttachmentKind)0);
+        StructureModel structure = model.FindAttachedByKey(0);
         if (structure != null)
         {
-            var positions = from node in structure.GetNodes() where node.Alignment == (NodeKind)0 select node.Position;
+            var positions = from node in structure.GetNodes() where node.Alignment == 0 select node.Position;
             foreach (Vector32 position in positions)
             {
                 point = position;

@@ -91,7 +91,7 @@ internal sealed class SupportGenerationTask : StyledControl, IReportSession, IDi
 			ConnectedMesh p = ConnectedMesh.MergeMeshes(new List<FoldableMesh>() { cut, oLayer }, oLayer.GetColor());
 			p.BuildCreaseEdges(60, 100, true);
 
-			ItemBinding2 treemaker = new ItemBinding2(stl, new List<FoldableMesh>() { (FoldableMesh)p });
+			ItemBinding2 treemaker = new ItemBinding2(stl, new List<FoldableMesh>() { p });
 			mResults.Add(treemaker);
 		}
 		watch.Stop();

@@ -522,7 +522,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
         // share of the length. Example: length 10 with distance 3 gives 3 tips at 1.67, 5 and
         // 8.33.
         int val = System.Math.Max(1, (int)(num / settings.TipDistance));
-        float num2 = num / (float)val;
+        float num2 = num / val;
         float num3 = num2 / 2f;
         Vector2 value = (line.second - line.first).Xy().Normalized();
         Vector2 value2 = value * num2;
@@ -530,8 +530,8 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
         float num5 = PrintSession.GetAngleCosine(settings.TipMaxSurfaceAngle);
         for (int i = 0; i < val; i++)
         {
-            Vector2 value3 = line.first.Xy() + num3 * value + (float)i * value2;
-            float xpos = num3 + (float)i * num4;
+            Vector2 value3 = line.first.Xy() + num3 * value + i * value2;
+            float xpos = num3 + i * num4;
             float height = InterpolateHeight(xpos, groundPoints);
             Vector32 point = new Vector32(value3, height);
             // No tip is placed where the surface near the point is steeper than the maximum tip
@@ -625,7 +625,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
         Vector2[] array = new Vector2[System.Math.Max(minSampleCount, (int)(length / pixelRay))];
         // The tiny offset nudges rays off exact edges and vertices of the mesh.
         Vector2 position = pair.first.Xy() + new Vector2(0.0013f, 0.0013f);
-        Vector2 value2 = (pair.second.Xy() - pair.first.Xy()) / (float)(array.Length - 1);
+        Vector2 value2 = (pair.second.Xy() - pair.first.Xy()) / (array.Length - 1);
         float num2 = value2.Length();
         int num3 = 0;
         for (int i = 0; i < array.Length; i++)
@@ -633,7 +633,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
             Vector32 next = new Vector32(position, 0.1f);
             Vector32 next2 = new Vector32(position, 10000f);
             List<ColorValue> list = new List<ColorValue>();
-            array[i].VectorX = (float)i * num2;
+            array[i].VectorX = i * num2;
             // Samples that miss, or that hit an upward surface, default to 1.5 times the
             // thickness. Returns null if no sample found a downward surface.
             array[i].VectorY = System.Math.Abs(pixelRay * 1.5f);
@@ -721,7 +721,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
         System.Collections.Generic.List<System.Collections.Generic.List<Vector2>> list = new System.Collections.Generic.List<System.Collections.Generic.List<Vector2>>();
         System.Collections.Generic.List<Vector2> leftFloor = new System.Collections.Generic.List<Vector2>();
         float x2 = pair.Length();
-        float step = x2 / (float)(groundPoints.Length - 1);
+        float step = x2 / (groundPoints.Length - 1);
         float radius = settings.DrainageHoleDiameter / 2f;
         // Drainage holes are only cut when the hole fits the segment length plus twice the
         // thickness.
@@ -731,7 +731,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
         int num3 = (int)(x2 / num2);
         // The holes are spaced evenly: gap = (length − n·diameter)/(n+1), where n comes from a
         // pitch of 2.75 radii. Example: length 20, radius 1 gives n = 7 and gap = 0.75.
-        float num4 = (x2 - (float)num3 * 2f * radius) / (float)(num3 + 1);
+        float num4 = (x2 - num3 * 2f * radius) / (num3 + 1);
         if (flag)
         {
             for (float xpos = num4 + radius; xpos < x2 - travel; xpos += num4 + 2f * radius)
@@ -763,7 +763,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
         for (int num5 = 0; num5 < groundPoints.Length; num5++)
         {
             int num6 = groundPoints.Length - num5 - 1;
-            leftFloor.Add(new Vector2(0f + (float)num6 * step, groundPoints[num6].VectorY - settings.VerticalPartOffset));
+            leftFloor.Add(new Vector2(0f + num6 * step, groundPoints[num6].VectorY - settings.VerticalPartOffset));
         }
 
         list.Add(leftFloor);
@@ -773,18 +773,18 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
     private System.Collections.Generic.List<Vector2> BuildLineSupportOutline (ref PointPair3 pair, VolumeSupportSettings settings, Vector2[] groundPoints)
     {
         System.Collections.Generic.List<Vector2> list = new System.Collections.Generic.List<Vector2>();
-        float num = pair.Length() / (float)(groundPoints.Length - 1);
+        float num = pair.Length() / (groundPoints.Length - 1);
         for (int i = 0; i < groundPoints.Length; i++)
         {
             // The line-tip strip runs from just under the wall top up to WallTipDepth above the
             // surface, closed back to front.
-            list.Add(new Vector2((float)i * num, groundPoints[i].VectorY - settings.VerticalPartOffset - wallGap));
+            list.Add(new Vector2(i * num, groundPoints[i].VectorY - settings.VerticalPartOffset - wallGap));
         }
 
         for (int j = 0; j < groundPoints.Length; j++)
         {
             int index = groundPoints.Length - j - 1;
-            list.Add(new Vector2(0f + (float)index * num, groundPoints[index].VectorY + settings.WallTipDepth));
+            list.Add(new Vector2(0f + index * num, groundPoints[index].VectorY + settings.WallTipDepth));
         }
 
         return list;

@@ -1671,22 +1671,22 @@ internal sealed class SupportLattice2 : SceneObject, IPersistable
     {
         _startTimer(StringPool.GetString(313618530));
         ConnectedMesh lattice = BuildLatticeMesh();
-        GetChildren().Add((FoldableMesh)lattice);
+        GetChildren().Add(lattice);
         _stopTimer(StringPool.GetString(313618530));
 
         _startTimer(StringPool.GetString(313618519));
         ConnectedMesh tips = _buildTipMesh();
-        GetChildren().Add((FoldableMesh)tips);
+        GetChildren().Add(tips);
         _stopTimer(StringPool.GetString(313618519));
 
         _startTimer(StringPool.GetString(313618500));
         ConnectedMesh bridges = _buildBridgeMesh();
-        GetChildren().Add((FoldableMesh)bridges);
+        GetChildren().Add(bridges);
         _stopTimer(StringPool.GetString(313618500));
 
         _startTimer(StringPool.GetString(313618481));
         ConnectedMesh platformTips = _buildPlatformTipMesh();
-        GetChildren().Add((FoldableMesh)platformTips);
+        GetChildren().Add(platformTips);
         _stopTimer(StringPool.GetString(313618481));
     }
 

@@ -13,6 +13,6 @@ internal sealed partial class SupportModePanel
 		gridLayout.AddRow(new object[] { openOption });
 		gridLayout.AddRow(new object[] { closedOption });
 		gridLayout.AddRow(new object[] { nowarpOption });
-		((Document)baseControl).AddItems(new INamedObject[] { gridLayout });
+		baseControl.AddItems(new INamedObject[] { gridLayout });
 	}
 }

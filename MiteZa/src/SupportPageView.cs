@@ -28,8 +28,8 @@ internal sealed class SupportPageView : ControlPanelBase
 	{
 		InitializeCharts(true);
 		baseControl.SetWidth(500);
-		((Document)baseControl).AddItems(new INamedObject[] { renderer.ViewHost });
-		((Document)baseControl).AddItems(new INamedObject[] { chart });
+		baseControl.AddItems(new INamedObject[] { renderer.ViewHost });
+		baseControl.AddItems(new INamedObject[] { chart });
 	}
 
 	public void ApplyProfile()

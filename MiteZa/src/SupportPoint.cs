@@ -204,7 +204,7 @@ public sealed class SupportPoint : IPersistable, IPickable {
             return true;
         }
 
-        return PointType == (LineStyle)0;
+        return PointType == 0;
     }
 
     public void UpdateWorldPosition(FoldableMesh a)
@@ -226,7 +226,7 @@ public sealed class SupportPoint : IPersistable, IPickable {
         SkiaSharp.SKColor Color = PrintSession.GetAppSettings().HelperTipColor;
         if (PrintSession.GetAppSettings().SupportTipColorsByPointType)
         {
-            if (PointType == (LineStyle)0)
+            if (PointType == 0)
             {
                 Color = PrintSession.GetAppSettings().ZMinimaColor;
             }
@@ -313,7 +313,7 @@ public sealed class SupportPoint : IPersistable, IPickable {
             return SkiaSharp.SKColors.Green;
         }
 
-        if (ColorCode == (ColorCode)0)
+        if (ColorCode == 0)
         {
             return SkiaSharp.SKColors.Gray;
         }

@@ -40,7 +40,7 @@ internal static class SupportProfileTools
     // partial.
     using var fileStream = new FileStream(path, FileMode.Create);
     var xmlSerializer = new XmlSerializer(typeof(fsettings.SupportProfile));
-    var xmlWriter = XmlWriter.Create((Stream)fileStream, TextUtilities.CreateWriterSettings());
+    var xmlWriter = XmlWriter.Create(fileStream, TextUtilities.CreateWriterSettings());
     try
     {
       xmlSerializer.Serialize(xmlWriter, profile);

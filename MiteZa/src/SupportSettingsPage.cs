@@ -102,12 +102,12 @@ sealed class SupportSettingsPage : ControlPanelBase
             tabView.SetOrder(800);
             panelHost = AppBootstrap.ViewRegistry.CreateListBoxItem(400);
             panelHost.AddItem((INamedObject)tabView);
-            ((Document)baseControl).AddItems(new INamedObject[] { mainLayout, panelHost, chart });
+            baseControl.AddItems(new INamedObject[] { mainLayout, panelHost, chart });
         }
         else
         {
             tabView.SetOrder(480);
-            ((Document)baseControl).AddItems(new INamedObject[] { mainLayout, tabView, chart });
+            baseControl.AddItems(new INamedObject[] { mainLayout, tabView, chart });
         }
     }
 

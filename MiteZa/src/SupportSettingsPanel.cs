@@ -102,7 +102,7 @@ internal sealed class SupportSettingsPanel : ControlPanelBase
     this.optionsLayout.AddRow(new object[] { this.progressBar });
     this.optionsLabel.AddChild(this.optionsLayout);
     this.InitializeCharts(true);
-    ((Document) this.baseControl).AddItems(new INamedObject[] { this.headerLabel, this.nestLabel, this.optionsLabel, this.chart });
+    this.baseControl.AddItems(new INamedObject[] { this.headerLabel, this.nestLabel, this.optionsLabel, this.chart });
     this.selectAllCheck.AddSelectionChanged(new EventHandler(this.OnSelectAllChanged));
     this.allVersionEditor.AddChanged(new EventHandler(this.OnAllVersionChanged));
     this.allOptimizationSelector.AddSelectionListener(new EventHandler(this.OnAllOptimizationChanged));
