@@ -40,15 +40,15 @@ internal sealed class ArrangeToolPage : DocumentBase
 
     // Each transform is a rotation about Z followed by a 43-unit shift along X. The two differ
     // only in the sign of the angle and of the shift.
-    Matrix42 rackrot = Matrix42.CreateRotation(0f, 0f, 90f, Vector32.None2) * Matrix42.CreateTranslation(43f, 0f, 0f);
-    Matrix42 cingotrot = Matrix42.CreateRotation(0f, 0f, -90f, Vector32.None2) * Matrix42.CreateTranslation(-43f, 0f, 0f);
+    Matrix42 rackrot = Matrix42.CreateRotation(0f, 0f, 90f, Vector32.Zero) * Matrix42.CreateTranslation(43f, 0f, 0f);
+    Matrix42 cingotrot = Matrix42.CreateRotation(0f, 0f, -90f, Vector32.Zero) * Matrix42.CreateTranslation(-43f, 0f, 0f);
 
     Matrix42 trotM = rackrot;
 
     // An odd model count picks the negative side and an even count keeps the positive one, so the
     // side alternates from one import to the next.
     if (PrintSession.Models.Count % 2 != 0)
-      trotM = Matrix42.CreateRotation(0f, 0f, -90f, Vector32.None2) * Matrix42.CreateTranslation(-43f, 0f, 0f);
+      trotM = Matrix42.CreateRotation(0f, 0f, -90f, Vector32.Zero) * Matrix42.CreateTranslation(-43f, 0f, 0f);
 
     // With exactly two enabled models, this overrides the parity choice. If the first model's
     // centre is right of X=0, the new parts take the negative side.

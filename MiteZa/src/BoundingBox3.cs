@@ -80,7 +80,7 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
 
         best = new Vector32(float.MaxValue);
         worst = new Vector32(float.MinValue);
-        vertex = Vector32.None2;
+        vertex = Vector32.Zero;
         Triangle[] triangles = mesh.GetTriangles();
         foreach (int id in triangleIds)
         {
@@ -324,7 +324,7 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
     public Vector32 PointAt(MiteZa.fsettings.BoundingBoxSideLocation BboxSide)
     {
         int t = (int)BboxSide;
-        Vector32 point = Vector32.None2;
+        Vector32 point = Vector32.Zero;
         if (t / 9 == 0)
         {
             point.VectorX = GetMin().VectorX;
@@ -448,7 +448,7 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
 
         Vector32 newMin = new Vector32(float.MaxValue);
         Vector32 newMax = new Vector32(float.MinValue);
-        Vector32 transformed = Vector32.None2;
+        Vector32 transformed = Vector32.Zero;
 
         corners = Corners();
         for (i = 0; i < corners.Length; i++)

@@ -400,11 +400,11 @@ internal sealed class BuildOverlayRenderer
         float labelHeight;
         if (PrintSession.SupportMode == ViewMode2.Perspective)
         {
-            labelHeight = (Vector32.None2 - PrintSession.SliceTop).Length() / 70f;
+            labelHeight = (Vector32.Zero - PrintSession.SliceTop).Length() / 70f;
         }
         else if (PrintSession.SupportMode == ViewMode2.Orbit)
         {
-            labelHeight = (Vector32.None2 - PrintSession.SliceTop).Length() / 130f;
+            labelHeight = (Vector32.Zero - PrintSession.SliceTop).Length() / 130f;
         }
         else
         {

@@ -292,7 +292,7 @@ internal static class BuildPlatformTools
                         if ((machine.SizeX > machine.SizeY && bd.Size().VectorY > bd.Size().VectorX)
                             || (machine.SizeX < machine.SizeY && bd.Size().VectorY < bd.Size().VectorX))
                         {
-                            m0.ApplyRotation(0, 0, 90, Vector32.None2, false);
+                            m0.ApplyRotation(0, 0, 90, Vector32.Zero, false);
                         }
                     }
 

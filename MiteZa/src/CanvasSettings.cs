@@ -117,7 +117,7 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
     {
         // An equal-weight average of all vertices; with no vertices this divides by zero.
         float weight = 1.0f / GetVertices().Length;
-        Vector32 sum = Vector32.None2;
+        Vector32 sum = Vector32.Zero;
         for (int index = 0; index < GetVertices().Length; index++)
         {
             sum += weight * TransformToWorld(GetVertices()[index]);
@@ -375,9 +375,9 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
             positions[positionOffset].Amount = MeshVertices[index].Amount * scale + center.Amount;
             positionOffset++;
         }
-        Vector32 edgeA = Vector32.None2;
-        Vector32 edgeB = Vector32.None2;
-        Vector32 normal = Vector32.None2;
+        Vector32 edgeA = Vector32.Zero;
+        Vector32 edgeB = Vector32.Zero;
+        Vector32 normal = Vector32.Zero;
         int baseIndex = 0;
         // Normals come from the scaled, translated positions, not from MeshNormals, and this cross
         // product is not normalized here, so its length grows with the square of scale.

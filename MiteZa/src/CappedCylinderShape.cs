@@ -32,8 +32,8 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
         Vector32 to_pos_up = Up - Down;
         float height_distance = to_pos_up.length();
 
-        Matrix42 matrix = Matrix42.generate_scaled_n_rotate_matrix(1f, 1f, height_distance, Vector32.None2);
-        Matrix42 matrixB = Matrix42.generate_rotation_matrix(Vector32.Up2, Up - Down, Vector32.None2);
+        Matrix42 matrix = Matrix42.generate_scaled_n_rotate_matrix(1f, 1f, height_distance, Vector32.Zero);
+        Matrix42 matrixB = Matrix42.generate_rotation_matrix(Vector32.Up2, Up - Down, Vector32.Zero);
         Matrix42 matrixT = Matrix42.generate_translation_matrix(Down.VectorX, Down.VectorY, Down.Amount);
         // Order matters: scale first while the shape still lies on Z, then rotate Z onto the up
         // direction, then translate to the base point.
@@ -117,7 +117,7 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
         int nTriangles = (PrintSession.GetAppSettings().MeshDetail + 1) * 8;
 
         List<Vector32> vertices = new List<Vector32>();
-        vertices.Add(Vector32.None2);
+        vertices.Add(Vector32.Zero);
         vertices.Add(new Vector32(radius_down, 0f, 0f));
         vertices.Add(new Vector32(radius_down, 0f, 0.1f));
         vertices.Add(new Vector32(radius_middle, 0f, 0.3f));
@@ -125,7 +125,7 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
         vertices.Add(new Vector32(radius_up, 0f, 0.9f));
         vertices.Add(new Vector32(radius_up, 0f, 1f));
         vertices.Add(Vector32.Up2);
-        List<Triangle2> tri = StripBuilder.BuildRadialSegments(nTriangles, Vector32.None2, Vector32.Up2, vertices, null);
+        List<Triangle2> tri = StripBuilder.BuildRadialSegments(nTriangles, Vector32.Zero, Vector32.Up2, vertices, null);
         LoadTriangles(tri);
     }
 
@@ -191,7 +191,7 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
     /// </summary>
     public float GetHeight()
     {
-        Vector32 v2 = TransformToWorld(Vector32.None2);
+        Vector32 v2 = TransformToWorld(Vector32.Zero);
         return (TransformToWorld(Vector32.Up2) - v2).length();
     }
 }

@@ -124,7 +124,7 @@ internal static class ClusterAnalysis
             DebugDraw.LogDebugOutput(StringPool.GetString(313717367) + iteration);
             for (int i = 0; i < clusterCount; i++)
             {
-                sums[i] = Vector32.None2;
+                sums[i] = Vector32.Zero;
                 counts[i] = 0;
             }
             for (int j = 0; j < points.Count; j++)

@@ -35,8 +35,8 @@ internal sealed class ColoredMesh : RenderItem
         // ItemCount are never uploaded as old geometry.
         for (int i = 0; i < vertices.Length; i++)
         {
-            vertices[i] = Vector32.None2;
-            colors[i] = Vector32.None2;
+            vertices[i] = Vector32.Zero;
+            colors[i] = Vector32.Zero;
         }
     }
 

@@ -35,9 +35,9 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
         BuildGeometry(height / dist, byHalf, widthHalf);
 
 
-        Matrix42 scaling = Matrix42.CreateScale(1, 1, dist, Vector32.None2);
+        Matrix42 scaling = Matrix42.CreateScale(1, 1, dist, Vector32.Zero);
 
-        Matrix42 rotation = Matrix42.CreateRotationBetween(Vector32.Up2, c2 - c1, Vector32.None2);
+        Matrix42 rotation = Matrix42.CreateRotationBetween(Vector32.Up2, c2 - c1, Vector32.Zero);
 
         Matrix42 translation = Matrix42.CreateTranslation(c1.X, c1.Y, c1.Z);
 

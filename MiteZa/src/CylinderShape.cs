@@ -45,7 +45,7 @@ internal sealed class CylinderShape : ConnectedMesh, IPersistable
         List<Vector32> profile = new List<Vector32>();
         if (_has_cover_down)
         {
-            profile.Add(Vector32.None2);
+            profile.Add(Vector32.Zero);
         }
         profile.Add(new Vector32(GetBottomRadius(), 0f, 0f));
         profile.Add(new Vector32(GetTopRadius(), 0f, 1f));
@@ -53,13 +53,13 @@ internal sealed class CylinderShape : ConnectedMesh, IPersistable
         {
             profile.Add(Vector32.Up2);
         }
-        LoadTriangles(StripBuilder.BuildRadialSegments(SegmentCount(), Vector32.None2, Vector32.Up2, profile, null));
+        LoadTriangles(StripBuilder.BuildRadialSegments(SegmentCount(), Vector32.Zero, Vector32.Up2, profile, null));
 
         // Scale first while the shape still lies on Z, then rotate Z onto the axis, then move to
         // the base point.
         float height = (Up - Down).Length();
-        ApplyTransformState(Matrix42.generate_scaled_n_rotate_matrix(1f, 1f, height, Vector32.None2));
-        ApplyTransformState(Matrix42.generate_rotation_matrix(Vector32.Up2, Up - Down, Vector32.None2));
+        ApplyTransformState(Matrix42.generate_scaled_n_rotate_matrix(1f, 1f, height, Vector32.Zero));
+        ApplyTransformState(Matrix42.generate_rotation_matrix(Vector32.Up2, Up - Down, Vector32.Zero));
         ApplyTransformState(Matrix42.generate_translation_matrix(Down.VectorX, Down.VectorY, Down.Amount));
 
         // Bounds stay in local space, before the transforms above.

@@ -233,12 +233,12 @@ internal static class DebugDraw
 		// height.
 		if (PrintSession.SupportMode == ViewMode2.Perspective)
 		{
-			d = Vector32.None2 - PrintSession.SliceTop;
+			d = Vector32.Zero - PrintSession.SliceTop;
 			s = d.Length() / 70f;
 		}
 		else if (PrintSession.SupportMode == ViewMode2.Orthographic)
 		{
-			d = Vector32.None2 - PrintSession.SliceTop;
+			d = Vector32.Zero - PrintSession.SliceTop;
 			s = d.Length() / 130f;
 		}
 		else

@@ -74,9 +74,9 @@ public struct DimensionLine
         }
         else
         {
-            ArrowLeft = Vector32.None2;
-            ArrowRight = Vector32.None2;
-            ArrowDirection = Vector32.None2;
+            ArrowLeft = Vector32.Zero;
+            ArrowRight = Vector32.Zero;
+            ArrowDirection = Vector32.Zero;
             ShowDimension = false;
         }
     }
@@ -110,9 +110,9 @@ public struct DimensionLine
         }
         else
         {
-            ArrowLeft = Vector32.None2;
-            ArrowRight = Vector32.None2;
-            ArrowDirection = Vector32.None2;
+            ArrowLeft = Vector32.Zero;
+            ArrowRight = Vector32.Zero;
+            ArrowDirection = Vector32.Zero;
             ShowDimension = false;
         }
     }

@@ -17,10 +17,10 @@ public struct Edge : IEquatable<Edge>
         SecondIndex = secondIndex;
         FirstSourceIndex = firstSourceIndex;
         SecondSourceIndex = secondSourceIndex;
-        FirstValue = Vector32.None2;
-        SecondValue = Vector32.None2;
-        TransformedOffset = Vector32.None2;
-        Offset = Vector32.None2;
+        FirstValue = Vector32.Zero;
+        SecondValue = Vector32.Zero;
+        TransformedOffset = Vector32.Zero;
+        Offset = Vector32.Zero;
     }
 
     public Edge(GridCell key)
@@ -37,7 +37,7 @@ public struct Edge : IEquatable<Edge>
 
     public Edge Resolve(FoldableMesh data, Vector32[] points, Vector32[] normals)
     {
-        Vector32 coplanarNormal = Vector32.None2;
+        Vector32 coplanarNormal = Vector32.Zero;
         if (FirstSourceIndex == -1 && SecondSourceIndex != -1)
         {
             coplanarNormal = data.GetTriangles()[SecondSourceIndex].Normal;

@@ -111,7 +111,7 @@ internal sealed class TopViewExporter : DocumentBase
 
         try
         {
-            skia.SetCamera(new Vector32(0f, 0f, 10000f), Vector32.None2, ViewMode2.Top,
+            skia.SetCamera(new Vector32(0f, 0f, 10000f), Vector32.Zero, ViewMode2.Top,
                 PrintSession.GetCurrentMachine().SizeX);
             skia.FillColor(SKColors.White, false, null);
             // One counter numbers models first and then linked copies, so label numbers run on
@@ -175,7 +175,7 @@ internal sealed class TopViewExporter : DocumentBase
             float viewWidth = bounds.Size().VectorX;
             float viewHeight = bounds.Size().Amount;
             var eye = new Vector32(0f, 0f, 10000f);
-            Vector32 target = Vector32.None2;
+            Vector32 target = Vector32.Zero;
 
             if (view == ViewMode2.Top || view == ViewMode2.Bottom)
             {

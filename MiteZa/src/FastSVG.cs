@@ -346,13 +346,13 @@ internal static class MathUtil
     }
 
     /// <summary>
-    /// Compares only Z. Returns the first point with the smallest Z distance, or Vector32.None2
+    /// Compares only Z. Returns the first point with the smallest Z distance, or Vector32.Zero
     /// when the list is empty or every distance is NaN.
     /// </summary>
     public static Vector32 NearestTo(List<Vector32> a, Vector32 b)
     {
         // result.
-        Vector32 c = Vector32.None2;
+        Vector32 c = Vector32.Zero;
         float min_dist = float.MaxValue;
         for (int i = 0; i < a.Count; i++)
         {

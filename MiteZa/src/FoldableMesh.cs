@@ -650,7 +650,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     {
         Vector32 min = new Vector32(float.MaxValue);
         Vector32 max = new Vector32(float.MinValue);
-        Vector32 p = Vector32.None2;
+        Vector32 p = Vector32.Zero;
         Matrix42 m = transform;
         if (extra.HasValue)
         {
@@ -710,7 +710,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     {
         Vector32 min = new Vector32(float.MaxValue);
         Vector32 max = new Vector32(float.MinValue);
-        Vector32 p = Vector32.None2;
+        Vector32 p = Vector32.Zero;
         foreach (int face in faces)
         {
             for (int k = 0; k < 3; k++)
@@ -798,7 +798,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     public Vector32[] GetDisplayVertices()
     {
         Vector32[] result = new Vector32[GetTriangles().Length];
-        Vector32 n = Vector32.None2;
+        Vector32 n = Vector32.Zero;
         Matrix42 m = normalTransform;
         for (int i = 0; i < GetTriangles().Length; i++)
         {
@@ -828,7 +828,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             BuildAdjacency();
         }
         Vector32[] result = new Vector32[GetVertices().Length];
-        Vector32 n = Vector32.None2;
+        Vector32 n = Vector32.Zero;
         Matrix42 m = normalTransform;
         for (int i = 0; i < vertexNormals.Length; i++)
         {
@@ -2266,9 +2266,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         float scaleY = axis.Length();
         axis = transform.Row2.GetXyz();
         float scaleZ = axis.Length();
-        Vector32 work1 = Vector32.None2;
-        Vector32 work2 = Vector32.None2;
-        Vector32 work3 = Vector32.None2;
+        Vector32 work1 = Vector32.Zero;
+        Vector32 work2 = Vector32.Zero;
+        Vector32 work3 = Vector32.Zero;
         Triangle[] tris = GetTriangles();
         Vector32[] verts = GetVertices();
         for (int i = 0; i < GetTriangles().Length; i++)
@@ -2358,7 +2358,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     {
         float totalVolume = 0f;
         float tetra = 0f;
-        Vector32 centroid = Vector32.None2;
+        Vector32 centroid = Vector32.Zero;
         for (int i = 0; i < GetTriangles().Length; i++)
         {
             Vector32 a = GetVertices()[GetTriangles()[i].Vertices[0]];
@@ -2633,7 +2633,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         {
             int count = vertexNeighbors[v].Count;
             float weight = 1f / count;
-            Vector32 sum = Vector32.None2;
+            Vector32 sum = Vector32.Zero;
             for (int j = 0; j < count; j++)
             {
                 sum += weight * GetVertices()[vertexNeighbors[v][j]];
@@ -2670,7 +2670,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             int vertex = vertexList[i];
             int count = vertexNeighbors[vertex].Count;
             float weight = 1f / count;
-            Vector32 sum = Vector32.None2;
+            Vector32 sum = Vector32.Zero;
             for (int j = 0; j < count; j++)
             {
                 sum += weight * GetVertices()[vertexNeighbors[vertex][j]];
@@ -3077,7 +3077,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         {
             minHeight = firstLayer.Center;
         }
-        Vector32 normal = Vector32.None2;
+        Vector32 normal = Vector32.Zero;
         int count = GetVertices().Length;
         for (int v = 0; v < count; v++)
         {
@@ -3319,7 +3319,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
 
     public Vector32 SumPoints(List<int> faces)
     {
-        Vector32 sum = Vector32.None2;
+        Vector32 sum = Vector32.Zero;
         foreach (int face in faces)
         {
             sum += GetTransformedVertex(face);
@@ -3330,7 +3330,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
 
     public Vector32 AveragePoints(List<int> faces)
     {
-        Vector32 sum = Vector32.None2;
+        Vector32 sum = Vector32.Zero;
         foreach (int face in faces)
         {
             sum += TransformToWorld(GetFaceCentroid(face));

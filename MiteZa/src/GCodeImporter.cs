@@ -276,7 +276,7 @@ sealed class GCodeImporter : ImporterBase
         int counter = 0;
         int lineCounter = 0;
         float zValue = 0.0f;
-        var currentPosition = Vector32.None2;
+        var currentPosition = Vector32.Zero;
         // The min and max start at opposite extremes, so the first point becomes both bounds. If
         // no move is found the box stays inverted.
         Vector32 lastPosition = new Vector32(float.MaxValue);
@@ -420,7 +420,7 @@ sealed class GCodeImporter : ImporterBase
                 // places them in scene space. An axis missing from the line keeps the previous
                 // position.
                 var newPosition = new Vector32(xchanged ? newPositionX + rootPosition.X : currentPosition.X, ychanged ? newPositionY + rootPosition.Y : currentPosition.Y, zValue);
-                // The first segment starts at Vector32.None2, so the first XY move draws a line
+                // The first segment starts at Vector32.Zero, so the first XY move draws a line
                 // from that start point.
                 var line1 = new DimensionLine(currentPosition, newPosition, currentColor, null, scalefactor, false, false);
                 // Offset and TextColor carry the feed rate and its colour so the preview can be

@@ -135,7 +135,7 @@ internal sealed class HeatmapItem : BaseGlTexture, IPickable
         }
       }
       if (this.selected)
-        WireframeRenderer.DrawRectangle(new Vector2(quadWidth, quadHeight), Vector32.None2, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().SelectionColor), 5f);
+        WireframeRenderer.DrawRectangle(new Vector2(quadWidth, quadHeight), Vector32.Zero, SkiaHelpers.ToHsla(PrintSession.GetAppSettings().SelectionColor), 5f);
     }
   }
 

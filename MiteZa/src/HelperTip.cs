@@ -1,11 +1,11 @@
 /// <summary>
-/// Marker sphere that can be drawn and picked. position and anchor start as Vector32.None2.
+/// Marker sphere that can be drawn and picked. position and anchor start as Vector32.Zero.
 /// </summary>
 internal sealed class HelperTip : IPickable
 {
-    public Vector32 position = Vector32.None2;
+    public Vector32 position = Vector32.Zero;
 
-    public Vector32 anchor = Vector32.None2;
+    public Vector32 anchor = Vector32.Zero;
 
     private float size;
 

@@ -49,7 +49,7 @@ internal abstract class ImplicitSurface : IResettable
         // cubic. Spans of 2, 4 and 1 give a step of 0.01. A zero or negative span gives a step of
         // zero or less, and the loops below would then never finish.
         float h = MathUtil.Min3(d.VectorX, d.VectorY, d.Amount);
-        var p2 = Vector32.None2;
+        var p2 = Vector32.Zero;
         for (float x = GetMax().VectorX; x < GetMin().VectorX; x += h)
         {
             p2.VectorX = x;

@@ -384,7 +384,7 @@ internal abstract class ImporterBase : StyledControl
 	public static QuadNode PlaceImportedPart(Part part, MiteZa.code.ImportPartPlacement placement, List<QuadNode> occupied)
 	{
 		MiteZa.objects.StlModel stl = part as MiteZa.objects.StlModel;
-		Vector32 offset = Vector32.None2;
+		Vector32 offset = Vector32.Zero;
 		BoundingBox3 box = null;
 		if (stl != null)
 		{
@@ -420,7 +420,7 @@ internal abstract class ImporterBase : StyledControl
 		case ImportPartPlacement.Center:
 		case ImportPartPlacement.None:
 			// None keeps the part where it is; Center uses the offset to the origin.
-			offset = ((placement == ImportPartPlacement.Center) ? toOrigin : Vector32.None2);
+			offset = ((placement == ImportPartPlacement.Center) ? toOrigin : Vector32.Zero);
 			break;
 		default:
 		{

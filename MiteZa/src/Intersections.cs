@@ -18,7 +18,7 @@ sealed class Intersections
 
         // Only the first exactly zero normal is checked. The point is judged by that edge's
         // segment alone, even if it would lie on another edge.
-        if (normal2 == Vector32.None2)
+        if (normal2 == Vector32.Zero)
         {
             DimensionLine edge01 = new DimensionLine(v0, v1, SkiaSharp.SKColors.Red);
             if (edge01.Contains(point))
@@ -28,7 +28,7 @@ sealed class Intersections
 
             return false;
         }
-        if (normal0 == Vector32.None2)
+        if (normal0 == Vector32.Zero)
         {
             DimensionLine edge12 = new DimensionLine(v1, v2, SkiaSharp.SKColors.Red);
             if (edge12.Contains(point))
@@ -38,7 +38,7 @@ sealed class Intersections
 
             return false;
         }
-        if (normal1 == Vector32.None2)
+        if (normal1 == Vector32.Zero)
         {
             DimensionLine edge02 = new DimensionLine(v0, v2, SkiaSharp.SKColors.Red);
             if (edge02.Contains(point))
@@ -262,7 +262,7 @@ sealed class Intersections
         }
 
         Vector32 offset, current = default;
-        Vector32 sum = Vector32.None2;
+        Vector32 sum = Vector32.Zero;
 
         foreach (Vector32 point in points)
         {
@@ -303,7 +303,7 @@ sealed class Intersections
             return null;
         }
 
-        Vector32 normal = Vector32.None2;
+        Vector32 normal = Vector32.Zero;
         if (maxDet == detX)
         {
             normal = new Vector32(detX, xz * yz - xy * zz, xy * yz - xz * yy);
@@ -415,7 +415,7 @@ sealed class Intersections
 
 
         float startA = 0.0f, endA = 0.0f;
-        Vector32 pointA0 = Vector32.None2, pointA1 = Vector32.None2;
+        Vector32 pointA0 = Vector32.Zero, pointA1 = Vector32.Zero;
         // Picks the vertex that sits alone on one side of second's plane. Both of its edges then
         // cross the plane. The crossing lies at t = d_lone / (d_lone - d_other) along each edge.
         // Example: d0 = 2, d1 = -1 gives t = 2/3 from a0 toward a1.
@@ -450,7 +450,7 @@ sealed class Intersections
 
 
         float startB = 0.0f, endB = 0.0f;
-        Vector32 pointB0 = Vector32.None2, pointB1 = Vector32.None2;
+        Vector32 pointB0 = Vector32.Zero, pointB1 = Vector32.Zero;
         if ((distB0 >= 0.0f && distB1 <= 0.0f && distB2 <= 0.0f) || (distB0 <= 0.0f && distB1 >= 0.0f && distB2 >= 0.0f))
         {
             startB = projB0 + (projB1 - projB0) * distB0 / (distB0 - distB1);
@@ -536,7 +536,7 @@ sealed class Intersections
         // Crossing the axis with a parallel helper would give a zero vector, so Up is replaced
         // when the axis equals it or its opposite exactly.
         Vector32 helper = Vector32.Up;
-        if (axis == Vector32.Up || axis == Vector32.None2 - Vector32.Up)
+        if (axis == Vector32.Up || axis == Vector32.Zero - Vector32.Up)
         {
             helper = Vector32.Front;
         }
@@ -950,8 +950,8 @@ sealed class Intersections
 
         float startA = 0.0f;
         float endA = 0.0f;
-        Vector32 pointA0 = Vector32.None2;
-        Vector32 pointA1 = Vector32.None2;
+        Vector32 pointA0 = Vector32.Zero;
+        Vector32 pointA1 = Vector32.Zero;
 
         if ((distA0 >= 0.0f && distA1 <= 0.0f && distA2 <= 0.0f) || (distA0 <= 0.0f && distA1 >= 0.0f && distA2 >= 0.0f))
         {
@@ -985,8 +985,8 @@ sealed class Intersections
 
         float startB = 0.0f, endB = 0.0f;
 
-        Vector32 pointB0 = Vector32.None2;
-        Vector32 pointB1 = Vector32.None2;
+        Vector32 pointB0 = Vector32.Zero;
+        Vector32 pointB1 = Vector32.Zero;
 
         if ((distB0 >= 0.0f && distB1 <= 0.0f && distB2 <= 0.0f) || (distB0 <= 0.0f && distB1 >= 0.0f && distB2 >= 0.0f))
         {
@@ -1126,8 +1126,8 @@ sealed class Intersections
 
         float startA = 0.0f;
         float endA = 0.0f;
-        Vector32 pointA0 = Vector32.None2;
-        Vector32 pointA1 = Vector32.None2;
+        Vector32 pointA0 = Vector32.Zero;
+        Vector32 pointA1 = Vector32.Zero;
 
         if ((distA0 >= 0 && distA1 <= 0 && distA2 <= 0) || (distA0 <= 0 && distA1 >= 0 && distA2 >= 0))
         {
@@ -1160,8 +1160,8 @@ sealed class Intersections
 
         float startB = 0.0f;
         float endB = 0.0f;
-        Vector32 pointB0 = Vector32.None2;
-        Vector32 pointB1 = Vector32.None2;
+        Vector32 pointB0 = Vector32.Zero;
+        Vector32 pointB1 = Vector32.Zero;
 
         if ((distB0 >= 0 && distB1 <= 0 && distB2 <= 0) || (distB0 <= 0 && distB1 >= 0 && distB2 >= 0))
         {
@@ -1287,8 +1287,8 @@ sealed class Intersections
     /// </summary>
     public static bool ComputeTriangleInterval(ref Vector32 a0, ref Vector32 a1, ref Vector32 a2, ref Vector32 b0, ref Vector32 b1, ref Vector32 b2, out Vector32 segmentStart, out Vector32 segmentEnd, out Vector32 normal)
     {
-        segmentStart = Vector32.None2;
-        segmentEnd = Vector32.None2;
+        segmentStart = Vector32.Zero;
+        segmentEnd = Vector32.Zero;
 
         Vector32 edge1 = a1 - a0;
         Vector32 edge2 = a2 - a0;

@@ -53,7 +53,7 @@ internal sealed class IsometricViewCommand : ToolWindowBase
         if (pan != null)
             PrintSession.SliceTop = (Vector32)pan;
         PrintSession.SliceBottom = Vector32.Up2;
-        PrintSession.MinPoint = Vector32.None2;
+        PrintSession.MinPoint = Vector32.Zero;
         if (rot != null)
             PrintSession.MinPoint = (Vector32)rot;
         MessageBus.GetInstance().Publish(new ToggleOptions(true, false,true, true, false, true));

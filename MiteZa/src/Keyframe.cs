@@ -12,9 +12,9 @@ internal struct Keyframe {
     /// </summary>
     public Keyframe(bool empty) {
         this.HasValue = false;
-        this.InHandle = Vector32.None2;
+        this.InHandle = Vector32.Zero;
         this.Weight = 0f;
-        this.OutHandle = Vector32.None2;
+        this.OutHandle = Vector32.Zero;
     }
     public Keyframe(Vector32 inHandle, Vector32 outHandle, float weight) {
         this.HasValue = true;

@@ -143,7 +143,7 @@ internal sealed class LateralSupportCommand : DocumentBase
 	private static Vector32 FindPlaneNormal(List<Vector32> points, out Vector32 highestPoint)
 	{
 		float maxHeight = float.MinValue;
-		highestPoint = Vector32.None2;
+		highestPoint = Vector32.Zero;
 		foreach (Vector32 point in points)
 		{
 			if (point.Amount > maxHeight)
@@ -181,8 +181,8 @@ internal sealed class LateralSupportCommand : DocumentBase
 		StlModel model = settings.selectedObjects[0];
 		EnsureMesher(model, settings);
 		float topHeight = -1000f;
-		Vector32 direction = Vector32.Zero2;
-		Vector32 anchor = Vector32.None2;
+		Vector32 direction = Vector32.Zero;
+		Vector32 anchor = Vector32.Zero;
 		ScaleRange range = new ScaleRange(EntryCache[model.Id], settings.ModelOffset);
 		ImplicitSurface shape = null;
 		if (settings.Shape == LateralSupportShape.BoundingBox)

@@ -557,8 +557,8 @@ internal sealed class JoinSliceCurvesCommand : DocumentBase
                     // new layer.
                     count += curv.Value.Sum(x => x.Length);
                     var lst = new List<Vector2[]>();
-                    Vector32 pt = Vector32.None2;
-                    Vector32 npTemp = Vector32.None2;
+                    Vector32 pt = Vector32.Zero;
+                    Vector32 npTemp = Vector32.Zero;
                     // Each point is moved into world space with the displayed transform of its own
                     // part, so parts placed apart stay apart after the join.
                     Matrix42 mt = dat.GetDisplayedTransform(false);

@@ -26,8 +26,8 @@ internal struct LightBeam
     this.SetEnabled(false);
     this.Color = SkiaSharp.SKColors.HotPink;
     this.SetWidth(2f);
-    this.SetLowerBound(Vector32.None2);
-    this.SetUpperBound(Vector32.None2);
+    this.SetLowerBound(Vector32.Zero);
+    this.SetUpperBound(Vector32.Zero);
   }
 
   public readonly Vector32 GetOrigin() => this.origin;

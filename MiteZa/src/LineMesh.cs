@@ -164,7 +164,7 @@ internal sealed class LineMesh : RenderItem
         var dif = d - a;
         // Stretches a unit line along X to the length of the segment, turns it toward d and moves
         // it to a. When a equals d the length is zero and the direction is undefined.
-        var BindMat = Matrix42.CreateScale(dif.Length(), 1, 1) * Matrix42.CreateRotation(Vector32.UnitX, dif.Normalized(), Vector32.None2) * Matrix42.CreateTranslation(a);
+        var BindMat = Matrix42.CreateScale(dif.Length(), 1, 1) * Matrix42.CreateRotation(Vector32.UnitX, dif.Normalized(), Vector32.Zero) * Matrix42.CreateTranslation(a);
         ServiceLocator.GetCameraManager().ApplyOutsideTableStyle(BindMat, o, false);
         AppBootstrap.GetMainForm().Scene.axisLine.Draw();
         ServiceLocator.GetCameraManager().ResetProgram();

@@ -26,8 +26,8 @@ sealed class LineVertexBuffer : RenderItem
         ItemCount = 0;
         for (int i = 0; i < positions.Length; i++)
         {
-            positions[i] = Vector32.None2;
-            colors[i] = Vector32.None2;
+            positions[i] = Vector32.Zero;
+            colors[i] = Vector32.Zero;
         }
     }
 

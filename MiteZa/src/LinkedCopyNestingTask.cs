@@ -136,7 +136,7 @@ internal sealed class LinkedCopyNestingTask : BackgroundJobBase, IReportSession,
                         {
                             linkedCopies = new System.Collections.Generic.List<MiteZa.fobject.FLinkedCopy>();
                         }
-                        MiteZa.fobject.FLinkedCopy linkedCopy = new MiteZa.fobject.FLinkedCopy(item2.Part, Vector32.None2);
+                        MiteZa.fobject.FLinkedCopy linkedCopy = new MiteZa.fobject.FLinkedCopy(item2.Part, Vector32.Zero);
                         nodes.Add(new LinkedCopyItem2(linkedCopy));
                         linkedCopies.Add(linkedCopy);
                     }

@@ -276,7 +276,7 @@ internal sealed class MainPresenter
             {
                 // Starts at None2, but the enclosing condition admits only the four combinations
                 // below, so one of them always replaces it.
-                Vector32 direction = Vector32.None2;
+                Vector32 direction = Vector32.Zero;
 
                 if (args == (FKey.Escape | FKey.F1 | FKey.F3 | FKey.OemBackslash | FKey.Control))
                 {

@@ -555,7 +555,7 @@ internal sealed class MeshOptimizer : StyledControl, IReportSession, IDisposable
                 Vector32 v2 = a.GetVertices()[triangle.Vertices[2]];
                 Vector32 cross = Vector32.Cross(v1 - v0, v2 - v0);
                 Vector32 oldNormal = cross.Normalized();
-                Vector32 newNormal = Vector32.None2;
+                Vector32 newNormal = Vector32.Zero;
                 if (triangle.Vertices[0] == vertex)
                 {
                     cross = Vector32.Cross(v1 - newPosition, v2 - newPosition);

@@ -219,13 +219,13 @@ internal sealed class MeshPanel : ComponentBase
                         float maxEdgeSquared = Math.Max(Math.Max(edgeToFirst.LengthSquared(), edgeToLast.LengthSquared()), closingEdge.LengthSquared());
                         float maxEdge = (float)Math.Sqrt(maxEdgeSquared);
 
-                        var neighborNormal = Vector32.None2;
+                        var neighborNormal = Vector32.Zero;
                         if (lineSegment1.Marker != -2) neighborNormal += triangles[lineSegment1.Marker].Normal;
                         if (lineSegment2.Marker != -2) neighborNormal += triangles[lineSegment2.Marker].Normal;
                         // When a neighbouring face exists and its summed normal points the same
                         // way as the corner, the corner is convex relative to the surface and is
                         // skipped.
-                        if (neighborNormal != Vector32.None2)
+                        if (neighborNormal != Vector32.Zero)
                         {
                             var cornerNormal = Vector32.Cross(cornerPoint - firstPoint, lastPoint - cornerPoint).Normalized();
                             if (Vector32.Dot(neighborNormal.Normalized(), cornerNormal) > 0f)

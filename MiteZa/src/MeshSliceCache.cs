@@ -54,8 +54,8 @@ internal sealed class MeshSliceCache {
         this._buffer2 = new List<RecordHeader>[this.HeightCells][];
         this._buffer3 = new List<PackedHeader>[this.WidthCells][];
         this._buffer4 = new List<PackedHeader>[this.HeightCells][];
-        this.MinBounds = Vector32.None2;
-        this.MaxBounds = Vector32.None2;
+        this.MinBounds = Vector32.Zero;
+        this.MaxBounds = Vector32.Zero;
         this.MinBounds.VectorX = -boundX / 2.0f + OriginX * this.CellSizeX;
         this.MinBounds.VectorY = -boundY / 2.0f + OriginY * this.CellSizeY;
         this.MinBounds.Amount = OriginZ * voxelSize;

@@ -82,9 +82,9 @@ internal static class MeshSmoothing
 		int count = triangles.Length;
 		float ratio = 20f;
 		float area = 0f;
-		Vector32 scratchA = Vector32.None2;
-		Vector32 scratchB = Vector32.None2;
-		Vector32 scratchC = Vector32.None2;
+		Vector32 scratchA = Vector32.Zero;
+		Vector32 scratchB = Vector32.Zero;
+		Vector32 scratchC = Vector32.Zero;
 		for (int i = 0; i < count; i++)
 		{
 			IntTriple tri = triangles[i].Vertices;

@@ -101,7 +101,7 @@ internal sealed class MoveAction : DocumentBase
         if (ToolStripParameter.RotationX == 0 && ToolStripParameter.RotationY == 0 && ToolStripParameter.RotationZ == 0) /* if 0 =>we do not have to do something*/
             return;
 
-        Vector32 center = Vector32.None2;
+        Vector32 center = Vector32.Zero;
 
         // The shared centre is computed once over all models before any of them rotates. Computing
         // it inside the loop would move it as each model turns.

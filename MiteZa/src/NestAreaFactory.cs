@@ -75,8 +75,8 @@ internal static class NestAreaFactory {
 			return;
 		}
 		int i, next;
-		Vector32 start = Vector32.None2;
-		Vector32 end = Vector32.None2;
+		Vector32 start = Vector32.Zero;
+		Vector32 end = Vector32.Zero;
 		start.Z = z;
 		end.Z = z;
 		float lineWidth = area.Selected ? 4 : 2;

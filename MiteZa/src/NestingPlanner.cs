@@ -328,7 +328,7 @@ internal sealed class NestingPlanner : BackgroundJobBase
                 // Only models are rotated; linked copies are only moved.
                 if (item.Rotation != 0.0)
                 {
-                    model.Rotate(0, 0, (float)item.Rotation, Vector32.None2);
+                    model.Rotate(0, 0, (float)item.Rotation, Vector32.Zero);
                 }
                 model.ScaleChildren(offset);
             }

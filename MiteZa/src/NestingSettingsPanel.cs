@@ -675,7 +675,7 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
             // The cursor position is found by intersecting the view ray with the plate plane, so
             // the rectangle follows the mouse until the second corner is picked.
             var vertex2 = GeometryMath.RayLineIntersection(a.Target, Vector32.Up2,
-                              Vector32.None2) +
+                              Vector32.Zero) +
                           new Vector32(0f, 0f, num);
             var vertex3 = new Vector32(vertex2.X, vertex.Y, num);
             var vertex4 = new Vector32(vertex.X, vertex2.Y, num);
@@ -706,7 +706,7 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
             var vertex3 = AppBootstrap.GetMainForm().Viewer.PointPicker.Points.Last().anchor +
                           new Vector32(0f, 0f, num);
             var vertex4 = GeometryMath.RayLineIntersection(a.Target, Vector32.Up2,
-                Vector32.None2) + new Vector32(0f, 0f, num);
+                Vector32.Zero) + new Vector32(0f, 0f, num);
             AppBootstrap.GetMainForm().Viewer.DrawLine(vertex3, vertex4, highlightColor, 2f);
             // With two or more points the polygon is closed through the cursor back to the first
             // point.

@@ -42,7 +42,7 @@ internal sealed class NestingWorker : BackgroundJobBase
       for (int index = 0; index < list.Count; ++index)
       {
         NestingWorker.ItemIdMatcher matcher = new NestingWorker.ItemIdMatcher();
-        Vector32 relativeTo = Vector32.None2;
+        Vector32 relativeTo = Vector32.Zero;
         matcher.Placement = list[index];
         // Moves the item's center to the origin, so adding the placer's position puts the center
         // there.

@@ -46,11 +46,11 @@ internal sealed class MeshRenderer : RenderItem
 	{
 		ItemCount = 0;
 		for (int i = 0; i < _points.Length; i++)
-			_points[i] = Vector32.None2;
+			_points[i] = Vector32.Zero;
 		for (int i = 0; i < _normals.Length; i++)
-			_normals[i] = Vector32.None2;
+			_normals[i] = Vector32.Zero;
 		for (int i = 0; i < _colors.Length; i++)
-			_colors[i] = Vector32.None2;
+			_colors[i] = Vector32.Zero;
 		_triangles.Clear();
 	}
 	public void AddTriangle(Triangle2 triangle)
@@ -107,7 +107,7 @@ internal sealed class MeshRenderer : RenderItem
 	/// </summary>
 	private void RebuildBuffers()
 	{
-		var v = Vector32.None2;
+		var v = Vector32.Zero;
 		for (int i = 0; i < _triangles.Count; i++)
 		{
 			// Each triangle is pushed out along its own normal by _normalOffset; a normal of

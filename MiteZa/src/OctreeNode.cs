@@ -189,7 +189,7 @@ public sealed class OctreeNode
         for (int oi = 0; oi < theOrigPoints.Length; ++oi)
         {
             if (theOrigPoints[oi].Length() < 0.001f)
-                theOrigPoints[oi] = Vector32.None2;
+                theOrigPoints[oi] = Vector32.Zero;
             else
                 theOrigPoints[oi].Normalize();
         }
@@ -311,7 +311,7 @@ public sealed class OctreeNode
         GetWorldCorners(ref SvolBBox.BoxMin, ref SvolBBox.BoxMax, msg, spsn);
         GetWorldCorners(ref DvolBBox.BoxMin, ref DvolBBox.BoxMax, oVerts, dpsn);
         for (int p = 0; p < orgPts.Length; ++p)
-            if (orgPts[p] == Vector32.None2)
+            if (orgPts[p] == Vector32.Zero)
                 continue;
             else
             {
@@ -385,7 +385,7 @@ public sealed class OctreeNode
                 DebugDraw.LogDebugOutput(StringPool.GetString(313622518));
                 break;
             case SphereBounds cy:
-                Vector32 borigin = Vector32.None2;
+                Vector32 borigin = Vector32.Zero;
                 // The radius is rescaled by transforming a point at distance radius along X
                 // together with the origin and measuring their distance.
                 Vector32 bbasePlacement = new Vector32(cy.GetRadius(), 0, 0);

@@ -64,7 +64,7 @@ sealed class OrientToPlaneCommand : DocumentBase
             LightBeam? PLANE_NORMAL = Intersections.FitPlane(val.ToList());
             if (PLANE_NORMAL.HasValue)
             {
-                Vector32 normal = Vector32.None2;
+                Vector32 normal = Vector32.Zero;
                 AppBootstrap.GetMainForm().Workspace.PointSelection.Items.ForEach(delegate (PickablePanel v)
                 {
                     normal += v.alignment;

@@ -28,7 +28,7 @@ public class Part : IPersistable, IVariableProvider
     /// </summary>
     public Part()
     {
-        SetPlacement(Vector32.None2);
+        SetPlacement(Vector32.Zero);
 
         IsVisible = true;
     }
@@ -45,7 +45,7 @@ public class Part : IPersistable, IVariableProvider
 
         SetChildren(new List<FoldableMesh>());
 
-        SetPlacement(Vector32.None2);
+        SetPlacement(Vector32.Zero);
     }
 
     [LocalizedKey("PartId")]
@@ -320,7 +320,7 @@ public class Part : IPersistable, IVariableProvider
             float z = GetChildren().Average(element => element.GetBoundsCenter().Amount);
             return new Vector32(x, y, z);
         }
-        return Vector32.None2;
+        return Vector32.Zero;
     }
 
     public virtual void RotateChildren(float x, float y, float z, Vector32 pivot)

@@ -134,7 +134,7 @@ internal sealed class PartImporter : BackgroundJobBase, IReportSession, System.I
 				{
 					if (linkedCopies)
 					{
-						FLinkedCopy linked = new FLinkedCopy(partMesh.source, Vector32.None2);
+						FLinkedCopy linked = new FLinkedCopy(partMesh.source, Vector32.Zero);
 						QuadNode placedLinked = ImporterBase.PlaceImportedPart(linked, placementOption, list);
 						list.Add(placedLinked);
 						copies.Add(new LinkedCopyItem2(linked));

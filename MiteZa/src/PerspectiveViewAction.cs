@@ -62,7 +62,7 @@ internal sealed class PerspectiveViewAction : ToolWindowBase
         }
 
         PrintSession.SliceBottom = Vector32.Up2;
-        PrintSession.MinPoint = Vector32.None2;
+        PrintSession.MinPoint = Vector32.Zero;
 
         if (minPoint != null)
         {

@@ -69,7 +69,7 @@ internal sealed class PerspectiveViewCommand : ToolWindowBase {
         // Only above 101 percent does the target move to the mean of the enabled models' box
         // centers; at normal zoom it stays on the volume center.
         if (PrintSession.CountEnabledModels() > 0 && zoomPercent > 101f) {
-            Vector32 sum = Vector32.None2;
+            Vector32 sum = Vector32.Zero;
             foreach (StlModel model in PrintSession.GetEnabledModels()) {
                 sum += model.GetClipBox().GetCenter();
             }

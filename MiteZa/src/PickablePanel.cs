@@ -10,8 +10,8 @@ internal sealed class PickablePanel : IPickable
 {
     public Guid? ItemId = null;
     public Guid? ParentId = null;
-    public Vector32 anchor = Vector32.None2;
-    public Vector32 alignment = Vector32.None2;
+    public Vector32 anchor = Vector32.Zero;
+    public Vector32 alignment = Vector32.Zero;
     public StlModel Owner;
     private string label = string.Empty;
     private float scale;

@@ -90,11 +90,11 @@ internal sealed class PixelGridPreview : BaseGlTexture
 		// label) and the slice height otherwise.
 		if (PrintSession.SupportMode == ViewMode2.Standard)
 		{
-			SetHeight((Vector32.None2 - PrintSession.SliceTop).Length() / 70f);
+			SetHeight((Vector32.Zero - PrintSession.SliceTop).Length() / 70f);
 		}
 		else if (PrintSession.SupportMode == ViewMode2.Extended)
 		{
-			SetHeight((Vector32.None2 - PrintSession.SliceTop).Length() / 130f);
+			SetHeight((Vector32.Zero - PrintSession.SliceTop).Length() / 130f);
 		}
 		else
 		{

@@ -40,8 +40,8 @@ internal sealed class PointCloud
   public void MergeClosestPair(PointCloud other)
   {
     float minDistance = float.MaxValue;
-    Vector32 otherPoint = Vector32.None2;
-    Vector32 ownPoint = Vector32.None2;
+    Vector32 otherPoint = Vector32.Zero;
+    Vector32 ownPoint = Vector32.Zero;
     // When either cloud is empty no pair is found and the bridge is built from the None2
     // placeholders.
     foreach (PointPair3 otherPair in other.Points)

@@ -178,7 +178,7 @@ internal sealed class PolylineTools
         var nextPosition = startOffset;
         Vector32 position;
         var fraction = 0f;
-        var lastPosition = Vector32.None2;
+        var lastPosition = Vector32.Zero;
         bool skip;
         skip = false;
         Vector32 start;
@@ -270,9 +270,9 @@ internal sealed class PolylineTools
         float nextPosition = offset;
         Vector32 sample;
         float fraction = 0;
-        sample = Vector32.None2;
+        sample = Vector32.Zero;
         Vector32 lastSample;
-        lastSample = Vector32.None2;
+        lastSample = Vector32.Zero;
         var minDistanceSquared = spacing * spacing;
         var segmentCount = closed ? points.Count : points.Count - 1;
         for (i = 0; i < segmentCount; i++)

@@ -1223,7 +1223,7 @@ internal static class PrintSession
         {
             return new BoundingBox3(min, max);
         }
-        return new BoundingBox3(Vector32.None2, Vector32.None2);
+        return new BoundingBox3(Vector32.Zero, Vector32.Zero);
     }
 
     public static ILayerBuilder GetSlicer()

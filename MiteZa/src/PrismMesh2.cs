@@ -25,27 +25,27 @@ internal struct PrismMesh2
   public int Level;
 
   /// <summary>
-  /// Every corner starts as Vector32.None2 and the count as 12; BuildGeometry fills in the real
+  /// Every corner starts as Vector32.Zero and the count as 12; BuildGeometry fills in the real
   /// values.
   /// </summary>
   public PrismMesh2()
   {
-    this.BottomCorner1 = Vector32.None2;
-    this.BottomCorner2 = Vector32.None2;
-    this.BottomCorner3 = Vector32.None2;
-    this.BottomCorner4 = Vector32.None2;
-    this.MidCorner1 = Vector32.None2;
-    this.MidCorner2 = Vector32.None2;
-    this.MidCorner3 = Vector32.None2;
-    this.MidCorner4 = Vector32.None2;
-    this.TopCorner1 = Vector32.None2;
-    this.TopCorner2 = Vector32.None2;
-    this.TopCorner3 = Vector32.None2;
-    this.TopCorner4 = Vector32.None2;
-    this.OuterCorner1 = Vector32.None2;
-    this.OuterCorner2 = Vector32.None2;
-    this.OuterCorner3 = Vector32.None2;
-    this.OuterCorner4 = Vector32.None2;
+    this.BottomCorner1 = Vector32.Zero;
+    this.BottomCorner2 = Vector32.Zero;
+    this.BottomCorner3 = Vector32.Zero;
+    this.BottomCorner4 = Vector32.Zero;
+    this.MidCorner1 = Vector32.Zero;
+    this.MidCorner2 = Vector32.Zero;
+    this.MidCorner3 = Vector32.Zero;
+    this.MidCorner4 = Vector32.Zero;
+    this.TopCorner1 = Vector32.Zero;
+    this.TopCorner2 = Vector32.Zero;
+    this.TopCorner3 = Vector32.Zero;
+    this.TopCorner4 = Vector32.Zero;
+    this.OuterCorner1 = Vector32.Zero;
+    this.OuterCorner2 = Vector32.Zero;
+    this.OuterCorner3 = Vector32.Zero;
+    this.OuterCorner4 = Vector32.Zero;
     this.meshId = -1;
     this.VertexCount = 12;
     this.Level = 0;

@@ -236,9 +236,9 @@ internal sealed class QuadBatch : RenderItem
     {
         ItemCount = 0;
         for (int index = 0; index < vertices.Length; index++)
-            vertices[index] = Vector32.None2;
+            vertices[index] = Vector32.Zero;
         for (int index = 0; index < normals.Length; index++)
-            normals[index] = Vector32.None2;
+            normals[index] = Vector32.Zero;
         items.Clear();
         keys.Clear();
     }
@@ -399,7 +399,7 @@ internal sealed class QuadBatch : RenderItem
     /// </summary>
     private void RebuildBuffers()
     {
-        Vector32 offset = Vector32.None2;
+        Vector32 offset = Vector32.Zero;
         int index = 0;
         while (index < items.Count)
         {

@@ -108,10 +108,10 @@ public struct Quaternion2 : IEquatable<Quaternion2>
     /// </summary>
     public Vector32 ToEulerAngles()
     {
-        Vector32 r = Vector32.None2;
+        Vector32 r = Vector32.Zero;
 
         // Z is computed first but reads only fields, so the order of the three lines does not
-        // matter; r starts from Vector32.None2 and every component is overwritten.
+        // matter; r starts from Vector32.Zero and every component is overwritten.
         r.Z = (float)Math.Atan2((double)(2f * (w * GetZ() + GetX() * GetY())), (double)(1f - 2f * (GetY() * GetY() + GetZ() * GetZ())));
         r.Y = (float)Math.Asin((double)(2f * (w * GetY() - GetZ() * GetX())));
         r.X = (float)Math.Atan2((double)(2f * (w * GetX() + GetY() * GetZ())), (double)(1f - 2f * (GetX() * GetX() + GetY() * GetY())));

@@ -24,5 +24,5 @@ internal sealed class RenderState
     /// </summary>
     public Vector32 minCorner = new Vector32(float.MaxValue, float.MaxValue, float.MaxValue);
     public Vector32 maxCorner = new Vector32(float.MinValue, float.MinValue, float.MinValue);
-    public Vector32 Origin = Vector32.None2;
+    public Vector32 Origin = Vector32.Zero;
 }

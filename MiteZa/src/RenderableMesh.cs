@@ -62,7 +62,7 @@ internal abstract class RenderableMesh : IResettable
     protected void ComputeNormals()
     {
         Normals = new Vector32[Vertices2.Length];
-        Vector32 normal = Vector32.None2;
+        Vector32 normal = Vector32.Zero;
         for (int i = 0; i < Vertices2.Length / 3; i++)
         {
             Vector32 edge1 = Vertices2[i * 3 + 1] - Vertices2[i * 3];

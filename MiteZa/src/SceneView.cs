@@ -480,13 +480,13 @@ internal sealed class SceneView
 		axisLine = new LineMesh(StringPool.GetString(313614414));
 		axisLine.SetPoints(new Vector32[2]
 		{
-			Vector32.None2,
+			Vector32.Zero,
 			Vector32.UnitX
 		});
 		edgeMesh = new WireframeRenderer(StringPool.GetString(313614398));
 		edgeMesh.BuildEdgeMesh(new Vector32[2]
 		{
-			Vector32.None2,
+			Vector32.Zero,
 			Vector32.UnitX
 		}, null);
 		cylinder = new BufferedMesh(0f, StringPool.GetString(313614371));
@@ -501,7 +501,7 @@ internal sealed class SceneView
 		square.BuildSquare();
 		pointBuffer = new LineBuffer(StringPool.GetString(313614542));
 		// A one-point buffer at the origin.
-		pointBuffer.SetVertices(new Vector32[1] { Vector32.None2 });
+		pointBuffer.SetVertices(new Vector32[1] { Vector32.Zero });
 		AppContext.InitializeAll();
 		// Initialized goes true only after every buffer exists. Paint and input are refused before
 		// that via CanInteract.
@@ -2062,7 +2062,7 @@ internal sealed class SceneView
 					// rebuilt from the view matrix at a constant distance.
 					spaceMouseDistance = (PrintSession.MinPoint - PrintSession.SliceTop).Length();
 				}
-				Vector32 pivot = Vector32.None2;
+				Vector32 pivot = Vector32.Zero;
 				// cameraMode flips the sign of all motion, moving the camera instead of the
 				// object.
 				float sign = (cameraMode ? 1 : (-1));
@@ -2121,7 +2121,7 @@ internal sealed class SceneView
 			}
 			else
 			{
-				Vector32 origin = Vector32.None2;
+				Vector32 origin = Vector32.Zero;
 				float moveScale = 0.001f * ((origin - PrintSession.SliceTop).Length() / 30f) * speed;
 				float moveX = siEvent.GetMotionData().GetAxes()[0] * moveScale;
 				float moveY = 0f - siEvent.GetMotionData().GetAxes()[2] * moveScale;
@@ -2245,12 +2245,12 @@ internal sealed class SceneView
 		Triangle2 triangle = model.FindSupportTriangle(id, true);
 		if (triangle == null)
 		{
-			return Vector32.None2;
+			return Vector32.Zero;
 		}
 		Vector32? hit = Intersections.RayTriangleIntersection(triangle, ray);
 		if (!hit.HasValue)
 		{
-			return Vector32.None2;
+			return Vector32.Zero;
 		}
 		return hit.Value;
 	}

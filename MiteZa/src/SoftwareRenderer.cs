@@ -136,7 +136,7 @@ internal sealed class SoftwareRenderer : IDisposable {
             SetCamera(position, bounds.Center(), ViewMode2.Perspective, 1);
             int i;
             for (i = 0; i < corners.Length; i++) {
-                projected = Vector32.None2;
+                projected = Vector32.Zero;
                 Project(ref corners[i], out projected);
                 if (projected.X < 0 || (projected.X > imageWidth) || projected.Y < 0 || projected.Y > imageHeight) {
                     fits = false;
@@ -304,7 +304,7 @@ internal sealed class SoftwareRenderer : IDisposable {
         // A zero normal means "compute it from the vertices". When the caller passed a reference
         // into mesh data, the computed normal is written back through that ref and overwrites the
         // stored value.
-        if (normal.Equals(Vector32.None2)) {
+        if (normal.Equals(Vector32.Zero)) {
             Vector32 edge2 = c - a;
             Vector32 edge1 = b - a;
             Vector32.Cross(ref edge1, ref edge2, out normal);
@@ -316,7 +316,7 @@ internal sealed class SoftwareRenderer : IDisposable {
         Rasterize(ref p0, ref p1, ref p2, ref pixelColor);
     }
     public void DrawAxes(float length) {
-        var origin = Vector32.None2;
+        var origin = Vector32.Zero;
 
         var xAxis = new Vector32(length, 0, 0);
         var yAxis = new Vector32(0, length, 0);
@@ -408,12 +408,12 @@ internal sealed class SoftwareRenderer : IDisposable {
             // Each group of 3 vertices forms one triangle. Any extra 1 or 2 vertices at the end
             // are ignored.
             Parallel.For(0, vertices.Length / 3, i => {
-                var normal = Vector32.None2;
+                var normal = Vector32.Zero;
                 DrawTriangle(ref vertices[i * 3], ref vertices[i * 3 + 1], ref vertices[i * 3 + 2], ref colorVector, ref normal);
             });
         } else {
             for (int i = 0; i < vertices.Length / 3; i++) {
-                var normal = Vector32.None2;
+                var normal = Vector32.Zero;
                 DrawTriangle(ref vertices[i * 3], ref vertices[i * 3 + 1], ref vertices[i * 3 + 2], ref colorVector, ref normal);
             }
         }
@@ -525,8 +525,8 @@ internal sealed class SoftwareRenderer : IDisposable {
         colorVector = ToVector4(SKColors.SkyBlue);
         if (useParallel) {
             Parallel.ForEach(layer.GetLayers(), level => {
-                var start = Vector32.None2;
-                var end = Vector32.None2;
+                var start = Vector32.Zero;
+                var end = Vector32.Zero;
                 foreach (var polygon in level.Value) {
                     for (int i = 0; i < polygon.Length; i++) {
                         // Wraps around to index 0 so that every polygon is drawn closed. A polygon
@@ -545,8 +545,8 @@ internal sealed class SoftwareRenderer : IDisposable {
                 }
             });
         } else {
-            var start = Vector32.None2;
-            var end = Vector32.None2;
+            var start = Vector32.Zero;
+            var end = Vector32.Zero;
             foreach (var level in layer.GetLayers()) {
                 foreach (var polygon in level.Value) {
                     for (int i = 0; i < polygon.Length; i++) {
@@ -637,9 +637,9 @@ internal sealed class SoftwareRenderer : IDisposable {
         var p0 = new IntVector32(a);
         var p1 = new IntVector32(b);
         var p2 = new IntVector32(c);
-        var barycentric = Vector32.None2;
-        Vector32 u = Vector32.None2,
-            v = Vector32.None2;
+        var barycentric = Vector32.Zero;
+        Vector32 u = Vector32.Zero,
+            v = Vector32.Zero;
         var minX = Math.Min(Math.Min(p1.X, p2.X), p0.X);
         var minY = Math.Min(Math.Min(p1.Y, p2.Y), p0.Y);
         var maxX = Math.Max(Math.Max(p1.X, p2.X), p0.X);

@@ -84,8 +84,8 @@ internal sealed partial class SpatialTreeBuilder
 
         Stack<(int, int)> stack = new Stack<(int, int)>();
         stack.Push((0, 0));
-        Vector32 center = Vector32.None2;
-        Vector32 size = Vector32.None2;
+        Vector32 center = Vector32.Zero;
+        Vector32 size = Vector32.Zero;
         int[] scratch = new int[_maxnodes];
 
         while (stack.Count > 0)

@@ -335,7 +335,7 @@ internal sealed class StlExporter : FileOperationBase
     {
         if (!offset.HasValue)
         {
-            offset = Vector32.None2;
+            offset = Vector32.Zero;
         }
         // The linked-copy offset is combined with the negated machine origin, so exported
         // coordinates are relative to the machine origin. For example, with origin (10, 5) and
@@ -373,7 +373,7 @@ internal sealed class StlExporter : FileOperationBase
     {
         if (!offset.HasValue)
         {
-            offset = Vector32.None2;
+            offset = Vector32.Zero;
         }
         Vector32 machineOffset = offset.Value + new Vector32(-PrintSession.GetCurrentMachine().OriginX, -PrintSession.GetCurrentMachine().OriginY, 0f);
         string format = StringPool.GetString(313566043);

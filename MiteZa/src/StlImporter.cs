@@ -123,8 +123,8 @@ class StlImporter : ImporterBase
         if (numberOfTris < 40000000)
         {
             byte[] content = objectReader.ReadBytes(numberOfTris * 50);
-            Vector32 v0 = Vector32.None2, v1 = Vector32.None2;
-            Vector32 vN = Vector32.None2;
+            Vector32 v0 = Vector32.Zero, v1 = Vector32.Zero;
+            Vector32 vN = Vector32.Zero;
             for (int i = 0; i < numberOfTris; i++)
             {
                 // Copies only the 48 float bytes; the 2-byte attribute word at the end of each
@@ -323,8 +323,8 @@ class StlImporter : ImporterBase
         objectReader.BaseStream.Position = 0;
 
         string[] onesplit;
-        Vector32 first = Vector32.None2, second = Vector32.None2, third = Vector32.None2;
-        Vector32 normal = Vector32.None2;
+        Vector32 first = Vector32.Zero, second = Vector32.Zero, third = Vector32.Zero;
+        Vector32 normal = Vector32.Zero;
         // n marks a parsed normal, v1..v3 the parsed vertices, and inter that a facet is open; all
         // are reset at each facet start.
         bool n = false, v1 = false, v2 = false, v3 = false, inter = false;

@@ -144,11 +144,11 @@ sealed class StripBuilder
 
     /// <summary>
     /// Linear search over every point of every contour; with no points at all it returns
-    /// Vector32.None2.
+    /// Vector32.Zero.
     /// </summary>
     private static Vector32 FindNearestPoint(Vector32 _Point, List<List<Vector32>> _Contours)
     {
-        Vector32 nearest = Vector32.None2;
+        Vector32 nearest = Vector32.Zero;
         float bestDistance = float.MaxValue;
         foreach (List<Vector32> contour in _Contours)
         {

@@ -109,16 +109,16 @@ internal sealed class SupportEditor : ComponentBase
 
     /// <summary>
     /// The four offsets below are user drags of the curve helper tips, added on top of the computed
-    /// Bezier points in BuildColumnCurve. Vector32.None2 means no drag, and they are reset together
+    /// Bezier points in BuildColumnCurve. Vector32.Zero means no drag, and they are reset together
     /// whenever picking restarts.
     /// </summary>
-    private Vector32 startOffset = Vector32.None2;
+    private Vector32 startOffset = Vector32.Zero;
 
-    private Vector32 firstControlOffset = Vector32.None2;
+    private Vector32 firstControlOffset = Vector32.Zero;
 
-    private Vector32 secondControlOffset = Vector32.None2;
+    private Vector32 secondControlOffset = Vector32.Zero;
 
-    private Vector32 endOffset = Vector32.None2;
+    private Vector32 endOffset = Vector32.Zero;
 
     /// <summary>
     /// Collects every triangle built by BuildTipMesh, BuildColumnMesh and BuildBranchMesh during
@@ -481,10 +481,10 @@ internal sealed class SupportEditor : ComponentBase
             // Starting a new pick discards earlier curve handle drags so the curve is recomputed
             // from the new anchors.
             endOffsetXY = Vector2.Default2;
-            startOffset = Vector32.None2;
-            firstControlOffset = Vector32.None2;
-            secondControlOffset = Vector32.None2;
-            endOffset = Vector32.None2;
+            startOffset = Vector32.Zero;
+            firstControlOffset = Vector32.Zero;
+            secondControlOffset = Vector32.Zero;
+            endOffset = Vector32.Zero;
             PrintSession.SetActiveTool(basePlateTool, false);
         });
         tipsApplyButton.AddNameChanged(OnTipsApplyClicked);
@@ -587,10 +587,10 @@ internal sealed class SupportEditor : ComponentBase
         supportTriangles.Clear();
         endOffsetXY = Vector2.Default2;
         circleRadius = 10f;
-        startOffset = Vector32.None2;
-        firstControlOffset = Vector32.None2;
-        secondControlOffset = Vector32.None2;
-        endOffset = Vector32.None2;
+        startOffset = Vector32.Zero;
+        firstControlOffset = Vector32.Zero;
+        secondControlOffset = Vector32.Zero;
+        endOffset = Vector32.Zero;
     }
 
     protected override void RefreshPanel() => UpdateDisplay();
@@ -688,10 +688,10 @@ internal sealed class SupportEditor : ComponentBase
             {
                 AppBootstrap.GetMainForm().SceneView.RegisterLabelTypes();
                 endOffsetXY = Vector2.Default2;
-                startOffset = Vector32.None2;
-                firstControlOffset = Vector32.None2;
-                secondControlOffset = Vector32.None2;
-                endOffset = Vector32.None2;
+                startOffset = Vector32.Zero;
+                firstControlOffset = Vector32.Zero;
+                secondControlOffset = Vector32.Zero;
+                endOffset = Vector32.Zero;
             }
             tipsPickButton.SetFileName(ResourceStrings.GetText234());
             List<ContourPoint> tipPoints = ToContourPoints(anchors);
@@ -702,7 +702,7 @@ internal sealed class SupportEditor : ComponentBase
                 DrawCurvePreview(tipPoints);
                 // The tip outline is the anchor polygon offset inward by half the tip size; only
                 // the first outline is used.
-                List<Vector32> tipOutline = BuildOutlines(tipPoints, tipSizeInput.GetValue(), EyewearColumnShape.TipShape, Vector32.None2)[0];
+                List<Vector32> tipOutline = BuildOutlines(tipPoints, tipSizeInput.GetValue(), EyewearColumnShape.TipShape, Vector32.Zero)[0];
                 // Lifts the outline 0.01 along the normal so the red lines are not hidden inside
                 // the surface.
                 Vector32 lift = 0.01f * tipPoints[0].Normal;
@@ -870,7 +870,7 @@ internal sealed class SupportEditor : ComponentBase
             string pointName = StringPool.GetString(313613052) + args.scene.Id.ToString();
             // Branch points are labelled with the prefix plus the group id, so each support
             // collects its own pair.
-            PickablePanel panel = new PickablePanel(args.model, args.minBound, Vector32.None2, pointName, null, 0.5f);
+            PickablePanel panel = new PickablePanel(args.model, args.minBound, Vector32.Zero, pointName, null, 0.5f);
             CompositeNode node = new CompositeNode();
             node.Add(new ItemSelectionNotifier(panel));
             // When the support already has two points, the one nearer the new pick is removed in
@@ -1176,7 +1176,7 @@ internal sealed class SupportEditor : ComponentBase
         {
             return points;
         }
-        Vector32 center = Vector32.None2;
+        Vector32 center = Vector32.Zero;
         foreach (ContourPoint point in points)
         {
             center += 1f / points.Count * point.Position;
@@ -1207,7 +1207,7 @@ internal sealed class SupportEditor : ComponentBase
         {
             return null;
         }
-        Vector32 center = Vector32.None2;
+        Vector32 center = Vector32.Zero;
         foreach (ContourPoint point in points)
         {
             center += 1f / points.Count * point.Position;
@@ -1253,12 +1253,12 @@ internal sealed class SupportEditor : ComponentBase
         triangles.AddRange(StripBuilder.BuildStrip(lowerMinus, upperMinus, true));
         triangles.AddRange(StripBuilder.BuildStrip(upperPlus, topPlus, false));
         triangles.AddRange(StripBuilder.BuildStrip(upperMinus, topMinus, true));
-        Vector32 topPlusCenter = Vector32.None2;
+        Vector32 topPlusCenter = Vector32.Zero;
         foreach (Vector32 point in topPlus)
         {
             topPlusCenter += 1f / points.Count * point;
         }
-        Vector32 topMinusCenter = Vector32.None2;
+        Vector32 topMinusCenter = Vector32.Zero;
         foreach (Vector32 point in topMinus)
         {
             topMinusCenter += 1f / points.Count * point;
@@ -1871,8 +1871,8 @@ internal sealed class SupportEditor : ComponentBase
     /// </summary>
     private void BuildColumnCurve(List<ContourPoint> points)
     {
-        Vector32 center = Vector32.None2;
-        Vector32 normal = Vector32.None2;
+        Vector32 center = Vector32.Zero;
+        Vector32 normal = Vector32.Zero;
         foreach (ContourPoint point in points)
         {
             center += point.Position;
@@ -1884,7 +1884,7 @@ internal sealed class SupportEditor : ComponentBase
         // For example, an anchor centre at z = 60 puts the second control at z = 20.
         float third = center.Amount / 3f;
         ValueRange ray = new ValueRange(center, normal);
-        LightBeam ground = new LightBeam(Vector32.Up2, Vector32.None2);
+        LightBeam ground = new LightBeam(Vector32.Up2, Vector32.Zero);
         float distance = ground.IntersectSegment(ray);
         // The ground point is a fifth of the way along the normal ray to z = 0, projected onto the
         // ground.
@@ -1905,17 +1905,17 @@ internal sealed class SupportEditor : ComponentBase
         float reach = 10f;
         if (supports.Count == 2)
         {
-            Vector32 upperCentroid = Vector32.None2;
-            Vector32 lowerCentroid = Vector32.None2;
-            Vector32 upperNormal = Vector32.None2;
-            Vector32 lowerNormal = Vector32.None2;
+            Vector32 upperCentroid = Vector32.Zero;
+            Vector32 lowerCentroid = Vector32.Zero;
+            Vector32 upperNormal = Vector32.Zero;
+            Vector32 lowerNormal = Vector32.Zero;
             foreach (BasicMeshSupport support in supports)
             {
                 Vector32 centroid = support.GetChildren().First<FoldableMesh>().GetCentroid();
                 LightBeam? plane = Intersections.FitPlane(support.GetChildren().First<FoldableMesh>().GetTransformedVertices().ToList<Vector32>());
                 if (plane != null)
                 {
-                    if (upperCentroid == Vector32.None2)
+                    if (upperCentroid == Vector32.Zero)
                     {
                         upperCentroid = centroid;
                         upperNormal = plane.Value.GetDirection();
@@ -1945,7 +1945,7 @@ internal sealed class SupportEditor : ComponentBase
             // With two supports and anchors above the upper one, the controls go 10 units off the
             // upper support and 15 units off the lower one. The end drops straight below the
             // second control.
-            if (upperCentroid != Vector32.None2 && lowerCentroid != Vector32.None2 && center.Amount > upperCentroid.Amount)
+            if (upperCentroid != Vector32.Zero && lowerCentroid != Vector32.Zero && center.Amount > upperCentroid.Amount)
             {
                 firstControl = firstControlOffset + upperCentroid + upperNormal * reach;
                 secondControl = secondControlOffset + lowerCentroid + lowerNormal * reach * 1.5f;
@@ -2046,8 +2046,8 @@ internal sealed class SupportEditor : ComponentBase
             return null;
         }
         LightBeam plane = fit.Value;
-        Vector32 center = Vector32.None2;
-        Vector32 normal = Vector32.None2;
+        Vector32 center = Vector32.Zero;
+        Vector32 normal = Vector32.Zero;
         foreach (ContourPoint point in points)
         {
             center += 1f / points.Count * point.Position;
@@ -2182,15 +2182,15 @@ internal sealed class SupportEditor : ComponentBase
         float step = 1f / steps;
         float t = 0f;
         Vector32 startTangent = curve.TangentAt(0f);
-        Vector32 tangent = Vector32.None2;
+        Vector32 tangent = Vector32.Zero;
         List<List<Vector32>> ends = new List<List<Vector32>>();
         int outlineIndex = 0;
         int longestEdge = -1;
         int matchIndex = -1;
-        Vector32 outerSlotA = Vector32.None2;
-        Vector32 outerSlotB = Vector32.None2;
-        Vector32 innerSlotA = Vector32.None2;
-        Vector32 innerSlotB = Vector32.None2;
+        Vector32 outerSlotA = Vector32.Zero;
+        Vector32 outerSlotB = Vector32.Zero;
+        Vector32 innerSlotA = Vector32.Zero;
+        Vector32 innerSlotB = Vector32.Zero;
         float maxLength = float.MinValue;
         // The slot goes on the longest outer edge. The inner vertex nearest that edge's end is
         // matched so both walls open at the same place.
@@ -2220,7 +2220,7 @@ internal sealed class SupportEditor : ComponentBase
         }
         foreach (List<Vector32> outline in outlines)
         {
-            Vector32 centroid = Vector32.None2;
+            Vector32 centroid = Vector32.Zero;
             foreach (Vector32 point in outline)
             {
                 centroid += point;
@@ -2541,10 +2541,10 @@ internal sealed class SupportEditor : ComponentBase
                 triangles.Add(new Triangle2(upper - halfWidth, lower - halfWidth, lower + halfWidth));
                 float step = (lowerT - upperT) / segments;
                 Vector32 previousPoint = upperCurve;
-                Vector32 previousPlus = Vector32.None2;
-                Vector32 currentPlus = Vector32.None2;
-                Vector32 previousMinus = Vector32.None2;
-                Vector32 currentMinus = Vector32.None2;
+                Vector32 previousPlus = Vector32.Zero;
+                Vector32 currentPlus = Vector32.Zero;
+                Vector32 previousMinus = Vector32.Zero;
+                Vector32 currentMinus = Vector32.Zero;
                 Vector32 lowerPlus = lower + halfWidth;
                 Vector32 lowerMinus = lower - halfWidth;
                 for (int i = 1; i <= segments; i++)

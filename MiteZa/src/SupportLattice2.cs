@@ -316,8 +316,8 @@ internal sealed class SupportLattice2 : SceneObject, IPersistable
         float diameter;
         CellFlags current;
 
-        Vector32 m = Vector32.None2;
-        Vector32 q = Vector32.None2;
+        Vector32 m = Vector32.Zero;
+        Vector32 q = Vector32.Zero;
 
         diameter = _settingsx.ColumnThickness;
         for (fz = 1; fz < _latticeSizeZ - 1; fz++)
@@ -959,7 +959,7 @@ internal sealed class SupportLattice2 : SceneObject, IPersistable
         // of 20 with a limit of 6 gives 3 passes, checking levels h-6, h-12 and h-18 of each
         // column.
         int passes = (int)(maxHeight / _settingsx.MaxVerticalUnsupportedHeight);
-        Vector32 probe = Vector32.None2;
+        Vector32 probe = Vector32.Zero;
         for (pass = 1; pass <= passes; pass++)
         {
             for (fx = 1; fx < _latticeSizeX - 1; fx++)
@@ -1119,8 +1119,8 @@ internal sealed class SupportLattice2 : SceneObject, IPersistable
         int filled = 0;
         int topLevel = -1;
         List<ColorValue> hits;
-        Vector32 start = Vector32.None2;
-        Vector32 end = Vector32.None2;
+        Vector32 start = Vector32.Zero;
+        Vector32 end = Vector32.Zero;
         Vector32 hitPoint, nearest;
 
         foreach (PointPair3 segment in segments)
@@ -1216,8 +1216,8 @@ internal sealed class SupportLattice2 : SceneObject, IPersistable
         float thickness;
         int modX = 1;
         int modY = 1;
-        Vector32 from = Vector32.None2;
-        Vector32 to = Vector32.None2;
+        Vector32 from = Vector32.Zero;
+        Vector32 to = Vector32.Zero;
 
         thickness = _settingsx.ColumnThickness;
         for (fx = 0; fx < _latticeSizeX; fx++)
@@ -1443,9 +1443,9 @@ internal sealed class SupportLattice2 : SceneObject, IPersistable
         int bestY = 0;
         float bestDistance = float.MaxValue;
         float distance;
-        Vector32 gridPoint = Vector32.None2;
-        Vector32 tipEnd = Vector32.None2;
-        Vector32 direction = Vector32.None2;
+        Vector32 gridPoint = Vector32.Zero;
+        Vector32 tipEnd = Vector32.Zero;
+        Vector32 direction = Vector32.Zero;
 
         for (dx = from; dx < to; dx++)
         {
@@ -1821,10 +1821,10 @@ internal sealed class SupportLattice2 : SceneObject, IPersistable
     {
         BeamNode joint, tip, columnNode;
         Beam column, tipBeam, connector;
-        Vector32 direction = Vector32.None2;
-        Vector32 contact = Vector32.None2;
-        Vector32 tipEnd = Vector32.None2;
-        Vector32 referencePoint = Vector32.None2;
+        Vector32 direction = Vector32.Zero;
+        Vector32 contact = Vector32.Zero;
+        Vector32 tipEnd = Vector32.Zero;
+        Vector32 referencePoint = Vector32.Zero;
 
         foreach (SupportRecord record in _supportstoMake)
         {
@@ -1853,10 +1853,10 @@ internal sealed class SupportLattice2 : SceneObject, IPersistable
     {
         BeamNode joint, tip, columnNode;
         Beam column, tipBeam, connector;
-        Vector32 direction = Vector32.None2;
-        Vector32 contact = Vector32.None2;
-        Vector32 tipEnd = Vector32.None2;
-        Vector32 referencePoint = Vector32.None2;
+        Vector32 direction = Vector32.Zero;
+        Vector32 contact = Vector32.Zero;
+        Vector32 tipEnd = Vector32.Zero;
+        Vector32 referencePoint = Vector32.Zero;
 
         // Side tips are used only if their cell still exists (or is anchored) after pruning, and
         // no diagonal holds it from below. They point upward at the model above the column.
@@ -1972,12 +1972,12 @@ internal sealed class SupportLattice2 : SceneObject, IPersistable
     private void _addBridges(List<BeamNode> nodes, List<Beam> beams, ShapeKind shape, float factor)
     {
         float directLimit = (_settingsx.ColumnThickness + _settingsx.TopBeamLength) * 1.5f;
-        Vector32 startDirection = Vector32.None2;
-        Vector32 startContact = Vector32.None2;
-        Vector32 startEnd = Vector32.None2;
-        Vector32 endDirection = Vector32.None2;
-        Vector32 endContact = Vector32.None2;
-        Vector32 endEnd = Vector32.None2;
+        Vector32 startDirection = Vector32.Zero;
+        Vector32 startContact = Vector32.Zero;
+        Vector32 startEnd = Vector32.Zero;
+        Vector32 endDirection = Vector32.Zero;
+        Vector32 endContact = Vector32.Zero;
+        Vector32 endEnd = Vector32.Zero;
 
         foreach (PointGroup group in _topStructurePoints)
         {
@@ -2024,10 +2024,10 @@ internal sealed class SupportLattice2 : SceneObject, IPersistable
         float halfTop = _settingsx.DiameterTop / 2f;
         float minHeight = halfTop + 0.1f;
         float maxTipHeight = _settingsx.TopBeamLength;
-        Vector32 direction = Vector32.None2;
-        Vector32 contact = Vector32.None2;
-        Vector32 tipEnd = Vector32.None2;
-        Vector32 footPoint = Vector32.None2;
+        Vector32 direction = Vector32.Zero;
+        Vector32 contact = Vector32.Zero;
+        Vector32 tipEnd = Vector32.Zero;
+        Vector32 footPoint = Vector32.Zero;
 
         foreach (PointPair2 pair in _platformTips)
         {
@@ -2329,10 +2329,10 @@ internal sealed class SupportLattice2 : SceneObject, IPersistable
         Vector32[] vertices = new Vector32[recordCount * (2 * cylinderVertices + 2 * profileVertices)];
         Triangle[] triangles = new Triangle[recordCount * (2 * cylinderFaces + 2 * profileFaces)];
 
-        Vector32 direction = Vector32.None2;
-        Vector32 contact = Vector32.None2;
-        Vector32 tipEnd = Vector32.None2;
-        Vector32 gridPoint = Vector32.None2;
+        Vector32 direction = Vector32.Zero;
+        Vector32 contact = Vector32.Zero;
+        Vector32 tipEnd = Vector32.Zero;
+        Vector32 gridPoint = Vector32.Zero;
         float halfColumn = _settingsx.ColumnThickness / 2f;
         float halfTop = _settingsx.DiameterTop / 2f;
         float halfTip = _settingsx.TipBeamDiameter / 2f;
@@ -2426,11 +2426,11 @@ internal sealed class SupportLattice2 : SceneObject, IPersistable
 
         Vector32[] vertices = new Vector32[vertexCount];
         Triangle[] triangles = new Triangle[triangleCount];
-        Vector32 startDirection = Vector32.None2;
-        Vector32 startContact = Vector32.None2;
-        Vector32 endDirection = Vector32.None2;
-        Vector32 endContact = Vector32.None2;
-        Vector32 endEnd = Vector32.None2;
+        Vector32 startDirection = Vector32.Zero;
+        Vector32 startContact = Vector32.Zero;
+        Vector32 endDirection = Vector32.Zero;
+        Vector32 endContact = Vector32.Zero;
+        Vector32 endEnd = Vector32.Zero;
         float halfColumn = _settingsx.ColumnThickness / 2f;
         float halfTop = _settingsx.DiameterTop / 2f;
         float halfTip = _settingsx.TipBeamDiameter / 2f;
@@ -2518,11 +2518,11 @@ internal sealed class SupportLattice2 : SceneObject, IPersistable
 
         Vector32[] vertices = new Vector32[vertexCount];
         Triangle[] triangles = new Triangle[triangleCount];
-        Vector32 direction = Vector32.None2;
-        Vector32 contact = Vector32.None2;
-        Vector32 tipEnd = Vector32.None2;
-        Vector32 footPoint = Vector32.None2;
-        Vector32 footTop = Vector32.None2;
+        Vector32 direction = Vector32.Zero;
+        Vector32 contact = Vector32.Zero;
+        Vector32 tipEnd = Vector32.Zero;
+        Vector32 footPoint = Vector32.Zero;
+        Vector32 footTop = Vector32.Zero;
         int triangleIndex = 0;
         int vertexIndex = 0;
 

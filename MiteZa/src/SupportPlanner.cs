@@ -68,7 +68,7 @@ internal sealed class SupportPlanner
 
         // The zero tilt goes first so a candidate straight along the offset direction is always
         // tried before any tilted one.
-        directions.Insert(0, Vector32.None2);
+        directions.Insert(0, Vector32.Zero);
 
         Vector32 candidate = result.originRange;
 
@@ -230,7 +230,7 @@ internal sealed class SupportPlanner
         // taken as the landing point.
         mesher.Intersect(ref end, ref floor, 0, hits);
 
-        Vector32 highest = Vector32.None2;
+        Vector32 highest = Vector32.Zero;
 
         foreach (ColorValue hit in hits)
         {
@@ -442,7 +442,7 @@ internal sealed class SupportPlanner
 
         List<ColorValue> hits = new List<ColorValue>();
 
-        Vector32 target = Vector32.None2;
+        Vector32 target = Vector32.Zero;
 
         Vector32 origin = point;
 

@@ -58,8 +58,8 @@ public sealed class SupportPoint : IPersistable, IPickable {
         Document = a;
         Origin = d;
         Direction = o;
-        WorldPosition = Vector32.None2;
-        WorldDirection = Vector32.None2;
+        WorldPosition = Vector32.Zero;
+        WorldDirection = Vector32.Zero;
         PointType = t;
         Indices = by;
         IsCollapsed = false;

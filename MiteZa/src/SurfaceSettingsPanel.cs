@@ -138,18 +138,18 @@ internal sealed class SurfaceSettingsPanel : ProgressDialogBase
         warningLabel.SetIsLocked(false);
         if (PrintSession.GetModelCountCategory() > 0)
         {
-            Vector32 dsize = Vector32.None2;
+            Vector32 dsize = Vector32.Zero;
             foreach (StlModel dh in PrintSession.GetModelsForView())
             {
                 // Keeps the model whose bounding box has the longest diagonal; the None2 check
                 // lets the first model always be taken.
-                if (dh.GetBoundingBox().Size().Length() > dsize.Length() || dsize == Vector32.None2)
+                if (dh.GetBoundingBox().Size().Length() > dsize.Length() || dsize == Vector32.Zero)
                 {
                     dsize = dh.GetBoundingBox().Size();
                 }
             }
 
-            if (dsize != Vector32.None2)
+            if (dsize != Vector32.Zero)
             {
                 float mx = dsize.VectorX / stepInput.GetValue();
                 float my = dsize.VectorY / stepInput.GetValue();

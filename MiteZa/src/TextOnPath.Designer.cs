@@ -163,11 +163,11 @@ internal sealed class SelectionTool2 : ComponentBase
         if (!autoPlace && AppBootstrap.GetMainForm().Canvas.items.Items.Count != 2)
             return null;
 
-        Vector32 firstPoint = Vector32.None2;
-        Vector32 secondPoint = Vector32.None2;
+        Vector32 firstPoint = Vector32.Zero;
+        Vector32 secondPoint = Vector32.Zero;
 
-        Vector32 firstNormal = Vector32.None2;
-        Vector32 secondNormal = Vector32.None2;
+        Vector32 firstNormal = Vector32.Zero;
+        Vector32 secondNormal = Vector32.Zero;
         if (!autoPlace) {
             PickablePanel first = AppBootstrap.GetMainForm().Canvas.items.Items[0];
             PickablePanel second = AppBootstrap.GetMainForm().Canvas.items.Items[1];

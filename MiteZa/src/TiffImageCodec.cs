@@ -283,8 +283,8 @@ public struct RayTriangle {
         // A distance of -1 stands for no hit yet, the same value IntersectRay returns on a miss.
         this.SetHitDistance(-1f);
         this.Mesh = mesh;
-        this.SetHitNormal(Vector32.None2);
-        this.SetHitPoint(Vector32.None2);
+        this.SetHitNormal(Vector32.Zero);
+        this.SetHitPoint(Vector32.Zero);
     }
     public readonly float GetHitDistance() {
         ref readonly RayTriangle ray = ref this;
@@ -323,19 +323,19 @@ public struct RayTriangle {
         Vector32 c01 = Vector32.Cross(d0, d1);
         // A zero cross product means the point is in line with that edge, so the test falls back
         // to checking the point against the edge segment.
-        if (c01 == Vector32.None2) {
+        if (c01 == Vector32.Zero) {
             DimensionLine edge = new DimensionLine(v0, v1, SKColors.Red, null, 1f, false, false);
             if (edge.Contains(point)) {
                 return true;
             }
             return false;
-        } else if (c12 == Vector32.None2) {
+        } else if (c12 == Vector32.Zero) {
             DimensionLine edge = new DimensionLine(v1, v2, SKColors.Red, null, 1f, false, false);
             if (edge.Contains(point)) {
                 return true;
             }
             return false;
-        } else if (c20 == Vector32.None2) {
+        } else if (c20 == Vector32.Zero) {
             DimensionLine edge = new DimensionLine(v0, v2, SKColors.Red, null, 1f, false, false);
             if (edge.Contains(point)) {
                 return true;

@@ -31,7 +31,7 @@ public struct Triangle : IEquatable<Triangle>
 	}
 	public static readonly Triangle Unset = new Triangle
 	{
-		Normal = Vector32.None2,
+		Normal = Vector32.Zero,
 		Vertices = IntTriple.Zero,
 		Neighbors = IntTriple.MinusOne
 	};

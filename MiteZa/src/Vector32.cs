@@ -98,15 +98,9 @@ public struct Vector32 : IEquatable<Vector32>
 
     public float z { get => Z; set => Z = value; }
 
-    public static readonly Vector32 None2 = new Vector32(0f, 0f, 0f);
-
-    public static readonly Vector32 Zero = None2;
-
-    public static readonly Vector32 Zero2 = None2;
+    public static readonly Vector32 Zero = new Vector32(0f, 0f, 0f);
 
     public static readonly Vector32 One = new Vector32(1f, 1f, 1f);
-
-    public static readonly Vector32 One2 = One;
 
     public static readonly Vector32 UnitX = new Vector32(1f, 0f, 0f);
 
@@ -341,7 +335,7 @@ public struct Vector32 : IEquatable<Vector32>
     /// <summary>Parses "x, y, z" or "(x; y; z)" (invariant culture, separators , ; or blanks).</summary>
     public static bool TryParse(string text, out Vector32 result)
     {
-        result = None2;
+        result = Zero;
         if (text == null)
         {
             return false;

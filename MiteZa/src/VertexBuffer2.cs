@@ -34,7 +34,7 @@ internal sealed class VertexBuffer2 : RenderItem
         // and stale points would otherwise stay on the GPU.
         for (int i = 0; i < this.lineVertexData.Length; i++)
         {
-            this.lineVertexData[i] = Vector32.None2;
+            this.lineVertexData[i] = Vector32.Zero;
         }
         this.lines.Clear();
     }

@@ -286,7 +286,7 @@ internal sealed class ViewCubeController
 
         // Summing the positions of every face sharing the id makes an edge or corner click point
         // between two or three faces before normalising.
-        Vector32 direction = Vector32.None2;
+        Vector32 direction = Vector32.Zero;
 
         foreach (ToolbarIcon face in faces)
         {

@@ -749,7 +749,7 @@ public sealed class VolumeMesher {
         SupportBuffers cell = BuildCell(cellX, cellY, cellZ);
         var mesher = new MarchingCubesMesher(this, 0f, true);
         System.Collections.Generic.List<Triangle2> triangles = mesher.PolygonizeCell(cell);
-        result = Vector32.None2;
+        result = Vector32.Zero;
         bestDistance = float.MaxValue;
         foreach (Triangle2 triangle in triangles) {
             triangle.ComputeNormal();
@@ -849,10 +849,10 @@ public sealed class VolumeMesher {
         ColorValue hitValue;
         ValueRange segment = new ValueRange(clippedStart, clippedEnd - clippedStart);
         hit = false;
-        cellMin = Vector32.None2;
-        cellMax = Vector32.None2;
-        enterPoint = Vector32.None2;
-        exitPoint = Vector32.None2;
+        cellMin = Vector32.Zero;
+        cellMax = Vector32.Zero;
+        enterPoint = Vector32.Zero;
+        exitPoint = Vector32.Zero;
         for (z = minZ; z < maxZ; z++) {
             for (y = minY; y < maxY; y++) {
                 for (x = minX; x < maxX; x++) {
@@ -1147,8 +1147,8 @@ public sealed class VolumeMesher {
                 maxY = MathUtil.Clamp((int) MathUtil.Max3(gridA.VectorY, gridB.VectorY, gridC.VectorY) + MarginCells + 1, 0, Owner.CountY - 1);
                 minZ = MathUtil.Clamp((int) MathUtil.Min3(gridA.Amount, gridB.Amount, gridC.Amount) - MarginCells, 0, Owner.CountZ - 1);
                 maxZ = MathUtil.Clamp((int) MathUtil.Max3(gridA.Amount, gridB.Amount, gridC.Amount) + MarginCells + 1, 0, Owner.CountZ - 1);
-                gridPoint = Vector32.None2;
-                toVertex = Vector32.None2;
+                gridPoint = Vector32.Zero;
+                toVertex = Vector32.Zero;
                 for (int z = minZ; z <= maxZ; z++) {
                     gridPoint.Amount = (z * CellStep) + Min.Amount;
                     toVertex.Amount = vertexA.Amount - gridPoint.Amount;

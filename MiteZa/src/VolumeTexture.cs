@@ -149,7 +149,7 @@ internal sealed class VolumeTexture : IResettable
         // X varies fastest, then Y, then Z. The index below and the width, height and depth passed
         // to TexImage3D rely on this order.
         float[] data = new float[countX * countY * countZ];
-        Vector32 point = Vector32.None2;
+        Vector32 point = Vector32.Zero;
         for (int z = 0; z < countZ; z++)
         {
             point.Z = min.Z + z * step;

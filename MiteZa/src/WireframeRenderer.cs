@@ -97,7 +97,7 @@ internal sealed class WireframeRenderer : RenderItem
 
         // Scale is applied first, then the shape is turned from Up2 towards direction, then moved
         // to position.
-        Matrix42 transform = Matrix42.CreateScale(scaleX, scaleY, 1.0f) * Matrix42.CreateOrientation(Vector32.Up2, direction, Vector32.None2) * Matrix42.CreateTranslation(position);
+        Matrix42 transform = Matrix42.CreateScale(scaleX, scaleY, 1.0f) * Matrix42.CreateOrientation(Vector32.Up2, direction, Vector32.Zero) * Matrix42.CreateTranslation(position);
         ServiceLocator.GetLayoutManager().ApplyTool(transform, width);
 
         GlApi gl = AppBootstrap.GetDeviceService();
@@ -298,7 +298,7 @@ internal sealed class WireframeRenderer : RenderItem
 
         // The line shape is stretched along X by the segment length, turned from UnitZ to the
         // segment direction and placed at start.
-        Matrix42 wtt = Matrix42.CreateScale(v.Length(), 1, 1.0f) * Matrix42.CreateOrientation(Vector32.UnitZ, v.Normalized(), Vector32.None2) * Matrix42.CreateTranslation(start);
+        Matrix42 wtt = Matrix42.CreateScale(v.Length(), 1, 1.0f) * Matrix42.CreateOrientation(Vector32.UnitZ, v.Normalized(), Vector32.Zero) * Matrix42.CreateTranslation(start);
         ServiceLocator.GetLayoutManager().ApplyTool(wtt, color, width);
 
         AppBootstrap.GetMainForm().Primitives.edgeMesh.DrawWireframe();
@@ -306,7 +306,7 @@ internal sealed class WireframeRenderer : RenderItem
     }
 
     public static void DrawMarker(Vector32 position, Vector32 direction, float size, ColorValue color, float width) {
-        Matrix42 wtt = Matrix42.CreateScale(size, size, 1.0f) * Matrix42.CreateOrientation(Vector32.Up2, direction, Vector32.None2) * Matrix42.CreateTranslation(position);
+        Matrix42 wtt = Matrix42.CreateScale(size, size, 1.0f) * Matrix42.CreateOrientation(Vector32.Up2, direction, Vector32.Zero) * Matrix42.CreateTranslation(position);
         ServiceLocator.GetLayoutManager().ApplyTool(wtt, color, width);
 
         AppBootstrap.GetMainForm().Primitives.quarterArc.DrawWireframe();
@@ -314,7 +314,7 @@ internal sealed class WireframeRenderer : RenderItem
     }
 
     public static void DrawRing(Vector32 position, Vector32 direction, float size, ColorValue color, float width) {
-        Matrix42 wtt = Matrix42.CreateScale(size, size, 1.0f) * Matrix42.CreateOrientation(Vector32.Up2, direction, Vector32.None2) * Matrix42.CreateTranslation(position);
+        Matrix42 wtt = Matrix42.CreateScale(size, size, 1.0f) * Matrix42.CreateOrientation(Vector32.Up2, direction, Vector32.Zero) * Matrix42.CreateTranslation(position);
         ServiceLocator.GetLayoutManager().ApplyTool(wtt, color, width);
 
         AppBootstrap.GetMainForm().Primitives.fullCircle.DrawWireframe();
@@ -326,7 +326,7 @@ internal sealed class WireframeRenderer : RenderItem
         // vector.
         Vector32 v = end - start;
 
-        Matrix42 wtt = Matrix42.CreateScale(v.Length(), 1, 1.0f) * Matrix42.CreateOrientation(Vector32.UnitZ, v.Normalized(), Vector32.None2) * Matrix42.CreateTranslation(start);
+        Matrix42 wtt = Matrix42.CreateScale(v.Length(), 1, 1.0f) * Matrix42.CreateOrientation(Vector32.UnitZ, v.Normalized(), Vector32.Zero) * Matrix42.CreateTranslation(start);
         ServiceLocator.GetLayoutManager().ApplyTool(wtt, color);
 
         AppBootstrap.GetMainForm().Primitives.edgeMesh.DrawWireframe();
@@ -337,7 +337,7 @@ internal sealed class WireframeRenderer : RenderItem
     /// This draws the ring shape with the marker transform; width is not passed on.
     /// </summary>
     public static void DrawMarkerColored(Vector32 position, Vector32 direction, float size, uint color, float width) {
-        Matrix42 wtt = Matrix42.CreateScale(size, size, 1.0f) * Matrix42.CreateOrientation(Vector32.Up2, direction, Vector32.None2) * Matrix42.CreateTranslation(position);
+        Matrix42 wtt = Matrix42.CreateScale(size, size, 1.0f) * Matrix42.CreateOrientation(Vector32.Up2, direction, Vector32.Zero) * Matrix42.CreateTranslation(position);
         ServiceLocator.GetLayoutManager().ApplyTool(wtt, color);
 
         AppBootstrap.GetMainForm().Primitives.fullCircle.DrawWireframe();

@@ -46,9 +46,9 @@ namespace FWinForms
         Vector32 pendingPosition;
         int m_amountOfSelectedObjects;
         bool m_limitDragToBuildPlatform;
-        Vector32 translationInOtherCoordSystem = Vector32.None2;
+        Vector32 translationInOtherCoordSystem = Vector32.Zero;
         Vector33 rotationInOtherCoordSystem = Vector33.Zero;
-        Vector32 xyzRotationAxis = Vector32.None2;
+        Vector32 xyzRotationAxis = Vector32.Zero;
         Vector33 lastBoundingBoxRotation = Vector33.Zero;
         BaseGlTexture labelTexture = new BaseGlTexture(StringPool.GetString(313622468));
         SKColor gumballColor = SKColors.Black;
@@ -60,8 +60,8 @@ namespace FWinForms
         float[] discLineThicknesses = new float[] { 1.0f, 0.75f, 0.5f, 0.25f };
         float discThicknessOffset = 0.4f;
         public Matrix42 Orientation = Matrix42.Identity;
-        Vector32 m_relativeMinPosition = Vector32.None2;
-        Vector32 m_relativeMaxPosition = Vector32.None2;
+        Vector32 m_relativeMinPosition = Vector32.Zero;
+        Vector32 m_relativeMaxPosition = Vector32.Zero;
 
 
         public Vector32 GetPosition()
@@ -564,7 +564,7 @@ namespace FWinForms
         {
             if (XMoveActive || YMoveActive || ZMoveActive || PlaneCActive || PlaneBActive || PlaneAActive || CenterActive || ActivePart != null)
             {
-                Vector32 resultVectorInMovementCoordSystem = Vector32.None2;
+                Vector32 resultVectorInMovementCoordSystem = Vector32.Zero;
                 Vector32 lastPoint;
                 Vector32 currentPoint;
                 if (XMoveActive)
@@ -711,7 +711,7 @@ namespace FWinForms
             PlaneBActive = false;
             PlaneCActive = false;
             CenterActive = false;
-            translationInOtherCoordSystem = Vector32.None2;
+            translationInOtherCoordSystem = Vector32.Zero;
             rotationInOtherCoordSystem = Vector33.Zero;
             lastBoundingBoxRotation = Vector33.Zero;
 
@@ -800,8 +800,8 @@ namespace FWinForms
             // Orientation.
             ActivePart = null;
             Orientation = Matrix42.Identity;
-            m_relativeMaxPosition = Vector32.None2;
-            m_relativeMinPosition = Vector32.None2;
+            m_relativeMaxPosition = Vector32.Zero;
+            m_relativeMinPosition = Vector32.Zero;
             m_limitDragToBuildPlatform = false;
             m_highlightedFObjects.Clear();
         }
@@ -836,8 +836,8 @@ namespace FWinForms
         /// </summary>
         private void updateDragLimits()
         {
-            m_relativeMaxPosition = Vector32.None2;
-            m_relativeMinPosition = Vector32.None2;
+            m_relativeMaxPosition = Vector32.Zero;
+            m_relativeMinPosition = Vector32.Zero;
             m_limitDragToBuildPlatform = false;
             if (!PrintSession.GetAppSettings().LimitDragToBuildPlatform)
             {
@@ -877,8 +877,8 @@ namespace FWinForms
             // This is the room per axis. With a build box from 0 to 200 and parts spanning 50 to
             // 120, X may move up to +80 and down to -50. The comparison against None2 keeps each
             // limit from crossing it.
-            m_relativeMaxPosition = Vector32.Max(buildBox.GetMax() - combined.GetMax(), Vector32.None2);
-            m_relativeMinPosition = Vector32.Min(buildBox.GetMin() - combined.GetMin(), Vector32.None2);
+            m_relativeMaxPosition = Vector32.Max(buildBox.GetMax() - combined.GetMax(), Vector32.Zero);
+            m_relativeMinPosition = Vector32.Min(buildBox.GetMin() - combined.GetMin(), Vector32.Zero);
             m_limitDragToBuildPlatform = true;
         }
 
@@ -1271,8 +1271,8 @@ namespace FWinForms
                         if (currentLoop.supportPaths != null && !currentLoop.isComputingSupports && triangle.IntersectsXY(currentLoop.GetClipBox()))
                         {
                             float minIntersectDist = float.MaxValue;
-                            Vector32 point1FromMinIntersectDist = Vector32.None2;
-                            Vector32 point2FromMinIntersectDist = Vector32.None2;
+                            Vector32 point1FromMinIntersectDist = Vector32.Zero;
+                            Vector32 point2FromMinIntersectDist = Vector32.Zero;
                             foreach (PolygonNode triangle1 in stl.supportPaths)
                             {
                                 Vector2[] intersectPositions1Transformed = new Vector2[triangle1.Points.Length];

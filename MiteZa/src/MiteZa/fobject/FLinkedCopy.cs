@@ -147,7 +147,7 @@ namespace MiteZa.fobject
         public Vector32 GetRelativeOffset()
         {
             if (!HasSource())
-                return Vector32.None2;
+                return Vector32.Zero;
 
             // For example, an offset of (10,0,5) with the source center at (4,0,5) gives a
             // relative offset of (6,0,0).
@@ -350,7 +350,7 @@ namespace MiteZa.fobject
         public Vector32 GetAggregateBounds()
         {
             if (!HasSource())
-                return Vector32.None2;
+                return Vector32.Zero;
             return CreateOutline(true).Center();
         }
 

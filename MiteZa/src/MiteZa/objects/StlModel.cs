@@ -1575,7 +1575,7 @@ namespace MiteZa.objects
 		public override List<ConfigEntry> GetVariables()
 		{
 			List<ConfigEntry> list = base.GetVariables();
-			BoundingBox3 box = new BoundingBox3(Vector32.None2, Vector32.One);
+			BoundingBox3 box = new BoundingBox3(Vector32.Zero, Vector32.One);
 			if (GetBoundingBox() != null)
 			{
 				box = GetBoundingBox();
