@@ -16,7 +16,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
     /// <summary> minimum and maximum layer thickness in millimetres. </summary>
     public float MinLayerThickness, MaxLayerThickness;
 
-    private Vector2 _pixelPitch = Vector2.Default2;
+    private Vector2 _pixelPitch = Vector2.Zero;
 
     public AdaptiveLayerPlanner() : base(false, true, false)
     {

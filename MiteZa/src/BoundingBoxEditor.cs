@@ -114,13 +114,13 @@ internal sealed class BoundingBoxEditor : ComponentBase
         {
             // The current box is drawn in the sky color, the snapped box in the OK color, and a
             // 2-wide line joins the anchor to its snapped position.
-            DrawRectangle(box, UiTheme.GetSkyColor(), 1f, Vector2.Default2);
+            DrawRectangle(box, UiTheme.GetSkyColor(), 1f, Vector2.Zero);
             DrawRectangle(box, UiTheme.GetModeOkColor(), 1f, offset.ToVector2());
             AppBootstrap.GetMainForm().Viewport.AddLabel(new Vector32(anchor.ToVector2(), 0.01f), new Vector32((anchor + offset).ToVector2(), 0.01f), UiTheme.GetModeOkColor(), 2f);
         }
         else
         {
-            DrawRectangle(box, UiTheme.GetModeOkColor(), 1f, Vector2.Default2);
+            DrawRectangle(box, UiTheme.GetModeOkColor(), 1f, Vector2.Zero);
         }
     }
 

@@ -281,7 +281,7 @@ internal static class BuildPlatformTools
                             m0.TranslateBy(0, 0, -bd.GetMax().Amount - 0.0001f);
                         }
 
-                        if (m0.GetBounds().Center().Xy() != Vector2.Default2)
+                        if (m0.GetBounds().Center().Xy() != Vector2.Zero)
                         {
                             // Uses bd, the bounds taken before the z shift. Only x and y are used
                             // here, and the shift does not change them.

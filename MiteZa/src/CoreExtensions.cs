@@ -203,7 +203,7 @@ internal static class CoreExtensions
     public static Vector2 Rotate(this Vector2 a, double howMuch)
     {
         double num = MathUtil.DegToRad * howMuch;
-        Vector2 result = Vector2.Default2;
+        Vector2 result = Vector2.Zero;
         result.X = (float)(a.X * Math.Cos(num) - a.Y * Math.Sin(num));
         result.Y = (float)(a.X * Math.Sin(num) + a.Y * Math.Cos(num));
         return result;

@@ -144,7 +144,7 @@ public struct Matrix2x2 : IEquatable<Matrix2x2>
         Row2 = new Vector2(m21, m22);
     }
     public static readonly Matrix2x2 Identity = new Matrix2x2(Vector2.UnitRight, Vector2.UnitUp);
-    public static readonly Matrix2x2 Ones = new Matrix2x2(Vector2.Default2, Vector2.Default2);
+    public static readonly Matrix2x2 Ones = new Matrix2x2(Vector2.Zero, Vector2.Zero);
     /// <summary>
     /// Example: [[3,1],[2,4]] gives 3·4 − 1·2 = 10.
     /// </summary>

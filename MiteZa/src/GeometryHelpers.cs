@@ -631,9 +631,9 @@ internal sealed class GeometryHelpers
             }
         }
 
-        // Default2 is returned when nothing hits, so a real hit at that value cannot be told
+        // Zero is returned when nothing hits, so a real hit at that value cannot be told
         // apart.
-        return Vector2.Default2;
+        return Vector2.Zero;
     }
 
     /// <summary>
@@ -887,12 +887,12 @@ internal sealed class GeometryHelpers
     /// </summary>
     public static float ComputePolygonDistance(Vector2[] first, Vector2[] second, out Vector2 firstPoint, out Vector2 secondPoint)
     {
-        firstPoint = Vector2.Default2;
-        secondPoint = Vector2.Default2;
+        firstPoint = Vector2.Zero;
+        secondPoint = Vector2.Zero;
 
         if (PolygonsOverlap(first, second))
         {
-            // -1 marks overlap, and the out points then stay at Default2.
+            // -1 marks overlap, and the out points then stay at Zero.
             return -1;
         }
 
@@ -901,7 +901,7 @@ internal sealed class GeometryHelpers
         int n;
         float m;
 
-        Vector2 buffer = Vector2.Default2;
+        Vector2 buffer = Vector2.Zero;
         lenSqrd = float.MaxValue;
 
         s0 = first.Length;
@@ -948,7 +948,7 @@ internal sealed class GeometryHelpers
     /// </summary>
     public static float ComputeSignedDistanceToShape(PolygonNode shape, Vector2 point)
     {
-        Vector2 buffer = Vector2.Default2;
+        Vector2 buffer = Vector2.Zero;
 
         float minDist = float.MaxValue;
         int i;

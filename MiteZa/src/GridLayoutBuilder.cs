@@ -28,7 +28,7 @@ internal static class GridLayoutBuilder
     // 10 that is 15 across and about 17.32 down.
     float columnStep = 1.5f * radius;
     rowStep = (float)System.Math.Sqrt(3) * radius;
-    hexagon = GeometryHelpers.GenerateCirclePoints(Vector2.Default2, radius, 6, true);
+    hexagon = GeometryHelpers.GenerateCirclePoints(Vector2.Zero, radius, 6, true);
     float halfRowStep = rowStep / 2;
     List<PointPair3> segments = new List<PointPair3>();
     float minY = shapes.Min(a => a.MinCorner.VectorY);

@@ -595,15 +595,15 @@ sealed class Intersections
         // an edge is not reported.
         if (lowZ >= -halfLength && highZ <= halfLength)
         {
-            if (GeometryHelpers.DistanceToSegment(lowest.ToVector2(), middle.ToVector2(), Vector2.Default2) <= radiusSquared)
+            if (GeometryHelpers.DistanceToSegment(lowest.ToVector2(), middle.ToVector2(), Vector2.Zero) <= radiusSquared)
             {
                 return true;
             }
-            if (GeometryHelpers.DistanceToSegment(middle.ToVector2(), highest.ToVector2(), Vector2.Default2) <= radiusSquared)
+            if (GeometryHelpers.DistanceToSegment(middle.ToVector2(), highest.ToVector2(), Vector2.Zero) <= radiusSquared)
             {
                 return true;
             }
-            if (GeometryHelpers.DistanceToSegment(lowest.ToVector2(), highest.ToVector2(), Vector2.Default2) <= radiusSquared)
+            if (GeometryHelpers.DistanceToSegment(lowest.ToVector2(), highest.ToVector2(), Vector2.Zero) <= radiusSquared)
             {
                 return true;
             }
@@ -619,12 +619,12 @@ sealed class Intersections
                 if (midZ >= halfLength)
                 {
                     DimensionLine lowMidBoth = ClipSegment(lowMid, -halfLength, halfLength);
-                    if (GeometryHelpers.DistanceToSegment(lowMidBoth.Start.ToVector2(), lowMidBoth.End.ToVector2(), Vector2.Default2) <= radiusSquared)
+                    if (GeometryHelpers.DistanceToSegment(lowMidBoth.Start.ToVector2(), lowMidBoth.End.ToVector2(), Vector2.Zero) <= radiusSquared)
                     {
                         return true;
                     }
                     DimensionLine lowHighBoth = ClipSegment(lowHigh, -halfLength, halfLength);
-                    if (GeometryHelpers.DistanceToSegment(lowHighBoth.Start.ToVector2(), lowHighBoth.End.ToVector2(), Vector2.Default2) <= radiusSquared)
+                    if (GeometryHelpers.DistanceToSegment(lowHighBoth.Start.ToVector2(), lowHighBoth.End.ToVector2(), Vector2.Zero) <= radiusSquared)
                     {
                         return true;
                     }
@@ -633,12 +633,12 @@ sealed class Intersections
                 if (midZ <= -halfLength)
                 {
                     DimensionLine lowHighCapped = ClipSegment(lowHigh, -halfLength, halfLength);
-                    if (GeometryHelpers.DistanceToSegment(lowHighCapped.Start.ToVector2(), lowHighCapped.End.ToVector2(), Vector2.Default2) <= radiusSquared)
+                    if (GeometryHelpers.DistanceToSegment(lowHighCapped.Start.ToVector2(), lowHighCapped.End.ToVector2(), Vector2.Zero) <= radiusSquared)
                     {
                         return true;
                     }
                     DimensionLine midHighCapped = ClipSegment(midHigh, -halfLength, halfLength);
-                    if (GeometryHelpers.DistanceToSegment(midHighCapped.Start.ToVector2(), midHighCapped.End.ToVector2(), Vector2.Default2) <= radiusSquared)
+                    if (GeometryHelpers.DistanceToSegment(midHighCapped.Start.ToVector2(), midHighCapped.End.ToVector2(), Vector2.Zero) <= radiusSquared)
                     {
                         return true;
                     }
@@ -646,19 +646,19 @@ sealed class Intersections
                 }
 
                 DimensionLine lowHighMiddle = ClipSegment(lowHigh, -halfLength, halfLength);
-                if (GeometryHelpers.DistanceToSegment(lowHighMiddle.Start.ToVector2(), lowHighMiddle.End.ToVector2(), Vector2.Default2) <= radiusSquared)
+                if (GeometryHelpers.DistanceToSegment(lowHighMiddle.Start.ToVector2(), lowHighMiddle.End.ToVector2(), Vector2.Zero) <= radiusSquared)
                 {
                     return true;
                 }
 
                 DimensionLine lowMidFromBottom = ClipSegment(lowMid, -halfLength, null);
-                if (GeometryHelpers.DistanceToSegment(lowMidFromBottom.Start.ToVector2(), lowMidFromBottom.End.ToVector2(), Vector2.Default2) <= radiusSquared)
+                if (GeometryHelpers.DistanceToSegment(lowMidFromBottom.Start.ToVector2(), lowMidFromBottom.End.ToVector2(), Vector2.Zero) <= radiusSquared)
                 {
                     return true;
                 }
 
                 DimensionLine midHighToTop = ClipSegment(midHigh, null, halfLength);
-                if (GeometryHelpers.DistanceToSegment(midHighToTop.Start.ToVector2(), midHighToTop.End.ToVector2(), Vector2.Default2) <= radiusSquared)
+                if (GeometryHelpers.DistanceToSegment(midHighToTop.Start.ToVector2(), midHighToTop.End.ToVector2(), Vector2.Zero) <= radiusSquared)
                 {
                     return true;
                 }
@@ -669,12 +669,12 @@ sealed class Intersections
                 if (midZ <= -halfLength)
                 {
                     DimensionLine lowHighFromBottom = ClipSegment(lowHigh, -halfLength, null);
-                    if (GeometryHelpers.DistanceToSegment(lowHighFromBottom.Start.ToVector2(), lowHighFromBottom.End.ToVector2(), Vector2.Default2) <= radiusSquared)
+                    if (GeometryHelpers.DistanceToSegment(lowHighFromBottom.Start.ToVector2(), lowHighFromBottom.End.ToVector2(), Vector2.Zero) <= radiusSquared)
                     {
                         return true;
                     }
                     DimensionLine midHighFromBottom = ClipSegment(midHigh, -halfLength, null);
-                    if (GeometryHelpers.DistanceToSegment(midHighFromBottom.Start.ToVector2(), midHighFromBottom.End.ToVector2(), Vector2.Default2) <= radiusSquared)
+                    if (GeometryHelpers.DistanceToSegment(midHighFromBottom.Start.ToVector2(), midHighFromBottom.End.ToVector2(), Vector2.Zero) <= radiusSquared)
                     {
                         return true;
                     }
@@ -686,16 +686,16 @@ sealed class Intersections
                     // highZ > halfLength was handled above. So the middle-highest edge needs no
                     // clipping.
                     DimensionLine lowMidAboveBottom = ClipSegment(lowMid, -halfLength, null);
-                    if (GeometryHelpers.DistanceToSegment(lowMidAboveBottom.Start.ToVector2(), lowMidAboveBottom.End.ToVector2(), Vector2.Default2) <= radiusSquared)
+                    if (GeometryHelpers.DistanceToSegment(lowMidAboveBottom.Start.ToVector2(), lowMidAboveBottom.End.ToVector2(), Vector2.Zero) <= radiusSquared)
                     {
                         return true;
                     }
                     DimensionLine lowHighAboveBottom = ClipSegment(lowHigh, -halfLength, null);
-                    if (GeometryHelpers.DistanceToSegment(lowHighAboveBottom.Start.ToVector2(), lowHighAboveBottom.End.ToVector2(), Vector2.Default2) <= radiusSquared)
+                    if (GeometryHelpers.DistanceToSegment(lowHighAboveBottom.Start.ToVector2(), lowHighAboveBottom.End.ToVector2(), Vector2.Zero) <= radiusSquared)
                     {
                         return true;
                     }
-                    if (GeometryHelpers.DistanceToSegment(middle.ToVector2(), highest.ToVector2(), Vector2.Default2) <= radiusSquared)
+                    if (GeometryHelpers.DistanceToSegment(middle.ToVector2(), highest.ToVector2(), Vector2.Zero) <= radiusSquared)
                     {
                         return true;
                     }
@@ -712,30 +712,30 @@ sealed class Intersections
             if (midZ >= halfLength)
             {
                 DimensionLine lowMidToTop = ClipSegment(lowMid, null, halfLength);
-                if (GeometryHelpers.DistanceToSegment(lowMidToTop.Start.ToVector2(), lowMidToTop.End.ToVector2(), Vector2.Default2) <= radiusSquared)
+                if (GeometryHelpers.DistanceToSegment(lowMidToTop.Start.ToVector2(), lowMidToTop.End.ToVector2(), Vector2.Zero) <= radiusSquared)
                 {
                     return true;
                 }
                 DimensionLine lowHighToTop = ClipSegment(lowHigh, null, halfLength);
 
-                if (GeometryHelpers.DistanceToSegment(lowHighToTop.Start.ToVector2(), lowHighToTop.End.ToVector2(), Vector2.Default2) <= radiusSquared)
+                if (GeometryHelpers.DistanceToSegment(lowHighToTop.Start.ToVector2(), lowHighToTop.End.ToVector2(), Vector2.Zero) <= radiusSquared)
                 {
                     return true;
                 }
                 return false;
             }
             DimensionLine lowHighBelowTop = ClipSegment(lowHigh, null, halfLength);
-            if (GeometryHelpers.DistanceToSegment(lowHighBelowTop.Start.ToVector2(), lowHighBelowTop.End.ToVector2(), Vector2.Default2) <= radiusSquared)
+            if (GeometryHelpers.DistanceToSegment(lowHighBelowTop.Start.ToVector2(), lowHighBelowTop.End.ToVector2(), Vector2.Zero) <= radiusSquared)
             {
                 return true;
             }
             DimensionLine midHighBelowTop = ClipSegment(midHigh, null, halfLength);
 
-            if (GeometryHelpers.DistanceToSegment(midHighBelowTop.Start.ToVector2(), midHighBelowTop.End.ToVector2(), Vector2.Default2) <= radiusSquared)
+            if (GeometryHelpers.DistanceToSegment(midHighBelowTop.Start.ToVector2(), midHighBelowTop.End.ToVector2(), Vector2.Zero) <= radiusSquared)
             {
                 return true;
             }
-            if (GeometryHelpers.DistanceToSegment(lowest.ToVector2(), middle.ToVector2(), Vector2.Default2) <= radiusSquared)
+            if (GeometryHelpers.DistanceToSegment(lowest.ToVector2(), middle.ToVector2(), Vector2.Zero) <= radiusSquared)
             {
                 return true;
             }

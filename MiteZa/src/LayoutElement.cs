@@ -425,7 +425,7 @@ internal struct EdgeSegment
     {
         // A part index of -1 marks a segment with no part, which is never on a segment.
         if (this.PartIndex == -1) return false;
-        Vector2 pt = Vector2.Default2;
+        Vector2 pt = Vector2.Zero;
         // Index into points by PartIndex; any other index must be valid for the array.
         return GeometryHelpers.IsRightOfEdge(pt, CoreExtensions.ToFloat(this.End - this.Start), points[this.PartIndex].ToVector2());
     }

@@ -352,7 +352,7 @@ internal sealed class NestPlacer
 	{
 		this.others = others;
 		this.main = main;
-		this.main.MoveCenterTo(Vector2.Default2); // 0 0 0 is the start for a reason
+		this.main.MoveCenterTo(Vector2.Zero); // 0 0 0 is the start for a reason
 		this.anchor = empty;
 		spacing = offset;
 		origin = pSplitOrigin;
@@ -372,7 +372,7 @@ internal sealed class NestPlacer
 
 	public Vector2 ComputeOriginPoint()
 	{
-		Vector2 mainOrigin = Vector2.Default2;
+		Vector2 mainOrigin = Vector2.Zero;
 
 		if (origin == MiteZa.fsettings.NestOrigin.Center)
 			mainOrigin = main.MoveCenterTo(originPoint);
@@ -466,7 +466,7 @@ internal sealed class NestPlacer
 			}
 			// Main is re-centred at zero before moving, so the translation sets its final centre
 			// to newpoint.
-			main.MoveCenterTo(Vector2.Default2);
+			main.MoveCenterTo(Vector2.Zero);
 			main.Translate(newpoint);
 			return newpoint;
 		}

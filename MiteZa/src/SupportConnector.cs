@@ -116,7 +116,7 @@ internal sealed class SupportConnector : SceneObject, IPersistable
             Vector2 start = basePoints[0];
             basePoints.RemoveAt(0);
 
-            Vector2 end = Vector2.Default2;
+            Vector2 end = Vector2.Zero;
             float nearest = float.MaxValue;
             foreach (Vector2 candidate in basePoints)
             {

@@ -130,7 +130,7 @@ internal sealed class SupportEditor : ComponentBase
     /// <summary>
     /// Extra XY shift of the curve end point on the ground; reset together with the other offsets.
     /// </summary>
-    private Vector2 endOffsetXY = Vector2.Default2;
+    private Vector2 endOffsetXY = Vector2.Zero;
 
     /// <summary>
     /// Radius of a new support circle; GetMainAxis overwrites it with half the longest bounding-box
@@ -480,7 +480,7 @@ internal sealed class SupportEditor : ComponentBase
             }
             // Starting a new pick discards earlier curve handle drags so the curve is recomputed
             // from the new anchors.
-            endOffsetXY = Vector2.Default2;
+            endOffsetXY = Vector2.Zero;
             startOffset = Vector32.Zero;
             firstControlOffset = Vector32.Zero;
             secondControlOffset = Vector32.Zero;
@@ -585,7 +585,7 @@ internal sealed class SupportEditor : ComponentBase
         branchMesh = null;
         columnCurve = null;
         supportTriangles.Clear();
-        endOffsetXY = Vector2.Default2;
+        endOffsetXY = Vector2.Zero;
         circleRadius = 10f;
         startOffset = Vector32.Zero;
         firstControlOffset = Vector32.Zero;
@@ -687,7 +687,7 @@ internal sealed class SupportEditor : ComponentBase
             if (anchors.Count < 3)
             {
                 AppBootstrap.GetMainForm().SceneView.RegisterLabelTypes();
-                endOffsetXY = Vector2.Default2;
+                endOffsetXY = Vector2.Zero;
                 startOffset = Vector32.Zero;
                 firstControlOffset = Vector32.Zero;
                 secondControlOffset = Vector32.Zero;

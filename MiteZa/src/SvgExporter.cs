@@ -20,7 +20,7 @@ internal sealed class SvgExporter : FileOperationBase
     int _CurrentLayer;
     bool _SizeLimitToBoundingBox;
     MiteZa.fsettings.FExportSvgSettings _SvgSettings;
-    Vector2 _DispOffset = Vector2.Default2;
+    Vector2 _DispOffset = Vector2.Zero;
 
     public SvgExporter(ExportContext bf, ProgressCallback p, string fi, MiteZa.fsettings.FExportSvgSettings st, bool esf) : base(bf, p, fi, esf)
     {

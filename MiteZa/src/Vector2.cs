@@ -37,9 +37,7 @@ public struct Vector2 : IEquatable<Vector2>
 
     public float VectorY { get => Y; set => Y = value; }
 
-    public static readonly Vector2 Default2 = new Vector2(0f, 0f);
-
-    public static readonly Vector2 Zero = Default2;
+    public static readonly Vector2 Zero = new Vector2(0f, 0f);
 
     public static readonly Vector2 One = new Vector2(1f, 1f);
 
@@ -129,7 +127,7 @@ public struct Vector2 : IEquatable<Vector2>
     /// <summary>Parses "x, y" or "(x; y)" (invariant culture, separators , ; or blanks).</summary>
     public static bool TryParse(string text, out Vector2 result)
     {
-        result = Default2;
+        result = Zero;
         if (text == null)
         {
             return false;

@@ -1839,7 +1839,7 @@ namespace MiteZa.objects
 						{
 							Vector2 start = centers[0];
 							centers.RemoveAt(0);
-							Vector2 end = Vector2.Default2;
+							Vector2 end = Vector2.Zero;
 							float nearest = float.MaxValue;
 
 							foreach (Vector2 candidate in centers)
