@@ -219,7 +219,7 @@ internal sealed class GCodeExporter : FileOperationBase
         // footer tokens read the totals at the end.
         PrintSession.TotalWeight = 0.0M;
         PrintSession.TotalTime = 0.0;
-        PrintSession.AlignmentX = PlanarVector.None2;
+        PrintSession.AlignmentX = PlanarVector.Zero;
         PrintSession.EstimatedFilament = 0.0f;
 
         sw2.Restart();

@@ -999,7 +999,7 @@ internal sealed class GeometryHelpers
             SupportSegment curr = item;
             // A segment endpoint equal to the query point means the point is a vertex, reported as
             // 'v'.
-            if (curr.Start == Vector2D.Default2 || curr.End == Vector2D.Default2)
+            if (curr.Start == Vector2D.Zero || curr.End == Vector2D.Zero)
             {
                 return 'v';
             }

@@ -121,8 +121,8 @@ internal static class PrintSession
     public static float EstimatedFilament = 0f;
     public static float EstimatedMass = 0f;
     public static float EstimatedCost = 0f;
-    public static PlanarVector AlignmentX = PlanarVector.None2;
-    public static PlanarVector AlignmentY = PlanarVector.None2;
+    public static PlanarVector AlignmentX = PlanarVector.Zero;
+    public static PlanarVector AlignmentY = PlanarVector.Zero;
     public static int BelowPlatformCount = 0;
     public static string BelowPlatformNames = string.Empty;
     public static int OutsidePlatformCount = 0;

@@ -34,10 +34,6 @@ public struct Vector2d : IEquatable<Vector2d>
 
     public static readonly Vector2d Zero = new Vector2d(0.0, 0.0);
 
-    public static readonly Vector2d Default2 = Zero;
-
-    public static readonly Vector2d None2 = Zero;
-
     public static readonly Vector2d UnitX = new Vector2d(1.0, 0.0);
 
     public static readonly Vector2d UnitY = new Vector2d(0.0, 1.0);
