@@ -67,9 +67,9 @@ public struct ColorValue : IEquatable<ColorValue>
 
     public float Radius { get => W; set => W = value; }
 
-    public static readonly ColorValue None2 = new ColorValue(0f, 0f, 0f, 0f);
+    public static readonly ColorValue Zero = new ColorValue(0f, 0f, 0f, 0f);
 
-    public static readonly ColorValue Default = None2;
+    public static readonly ColorValue Default = Zero;
 
     public static readonly ColorValue One = new ColorValue(1f, 1f, 1f, 1f);
 

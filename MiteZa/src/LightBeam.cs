@@ -97,7 +97,7 @@ internal struct LightBeam
     List<Vector32> points)
   {
     // The bounds are stored here so that OffsetByBounds uses the same two axes these entries were
-    // measured against. Until this runs or the bounds are set directly, both stay at None2 from
+    // measured against. Until this runs or the bounds are set directly, both stay at Zero from
     // the constructor.
     Tuple<Vector32, Vector32> tuple = this.FindBounds();
     this.SetLowerBound(tuple.Item1);

@@ -274,7 +274,7 @@ internal sealed class MainPresenter
                 args == (FKey.F1 | FKey.F7 | FKey.OemBackslash | FKey.Control) ||
                 args == (FKey.Escape | FKey.F7 | FKey.OemBackslash | FKey.Control))
             {
-                // Starts at None2, but the enclosing condition admits only the four combinations
+                // Starts at Zero, but the enclosing condition admits only the four combinations
                 // below, so one of them always replaces it.
                 Vector32 direction = Vector32.Zero;
 

@@ -37,7 +37,7 @@ public struct Matrix42 : IEquatable<Matrix42>
     public static readonly Matrix42 Identity = new Matrix42(
         new ColorValue(1f, 0f, 0f, 0f), new ColorValue(0f, 1f, 0f, 0f), new ColorValue(0f, 0f, 1f, 0f), new ColorValue(0f, 0f, 0f, 1f));
 
-    public static readonly Matrix42 Zero = new Matrix42(ColorValue.None2, ColorValue.None2, ColorValue.None2, ColorValue.None2);
+    public static readonly Matrix42 Zero = new Matrix42(ColorValue.Zero, ColorValue.Zero, ColorValue.Zero, ColorValue.Zero);
 
     public static readonly Matrix42 Empty = Zero;
 

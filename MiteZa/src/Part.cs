@@ -305,7 +305,7 @@ public class Part : IPersistable, IVariableProvider
     {
         // Selected children take precedence: the result is the mean of their bounds centers, e.g.
         // centers at x = 0 and x = 10 give x = 5. With no selection all children are averaged, and
-        // with no children the result is None2.
+        // with no children the result is Zero.
         if (GetChildren().Where(element => element.IsSelected()).Count() > 0)
         {
             float x = GetChildren().Where(element => element.IsSelected()).Average(element => element.GetBoundsCenter().VectorX);
@@ -432,7 +432,7 @@ public class Part : IPersistable, IVariableProvider
             }
             return element.GetFaceCentroid(index);
         }
-        // With no matching child the result is the default vector, not None2.
+        // With no matching child the result is the default vector, not Zero.
         return default(Vector32);
     }
 

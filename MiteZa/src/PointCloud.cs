@@ -42,7 +42,7 @@ internal sealed class PointCloud
     float minDistance = float.MaxValue;
     Vector32 otherPoint = Vector32.Zero;
     Vector32 ownPoint = Vector32.Zero;
-    // When either cloud is empty no pair is found and the bridge is built from the None2
+    // When either cloud is empty no pair is found and the bridge is built from the Zero
     // placeholders.
     foreach (PointPair3 otherPair in other.Points)
     {

@@ -154,9 +154,9 @@ internal static class PrintSession
     public static Vector32 BoundsUpperLimit = new Vector32(float.MaxValue);
     public static float UnsetZ = -1000000f;
     public static float SliceTolerance = 0.02f;
-    public static ColorValue LowerSliceMarker = ColorValue.None2;
-    public static ColorValue UpperSliceMarker = ColorValue.None2;
-    public static ColorValue PendingMarker = ColorValue.None2;
+    public static ColorValue LowerSliceMarker = ColorValue.Zero;
+    public static ColorValue UpperSliceMarker = ColorValue.Zero;
+    public static ColorValue PendingMarker = ColorValue.Zero;
     public static bool IsSliceActive = false;
     public static bool IsSliceTracking = false;
     public static bool IsLayerPreview => IsSliceActive;
@@ -1208,7 +1208,7 @@ internal static class PrintSession
     public static BoundingBox3 GetModelBounds()
     {
         // These starting values act as sentinels. If no enabled model exists, min and max keep
-        // them, and an empty box made from None2 corners is returned.
+        // them, and an empty box made from Zero corners is returned.
         Vector32 initialMin = new Vector32(float.MaxValue);
         Vector32 initialMax = new Vector32(float.MinValue);
         Vector32 min = new Vector32(float.MaxValue);
@@ -1984,11 +1984,11 @@ internal static class PrintSession
 
     public static ColorValue GetSliceMarker(int index)
     {
-        // When markers are disabled, every index returns None2 even if heights are set. Index 0 is
-        // the lower marker and 1 is the upper; any other index returns None2.
+        // When markers are disabled, every index returns Zero even if heights are set. Index 0 is
+        // the lower marker and 1 is the upper; any other index returns Zero.
         if (!sliceMarkersEnabled)
         {
-            return ColorValue.None2;
+            return ColorValue.Zero;
         }
         if (index == 1)
         {
@@ -1998,7 +1998,7 @@ internal static class PrintSession
         {
             return LowerSliceMarker;
         }
-        return ColorValue.None2;
+        return ColorValue.Zero;
     }
 
     public static bool IsAboveSliceRange(Vector32 point)
@@ -2058,8 +2058,8 @@ internal static class PrintSession
         IsSliceActive = false;
         HasLowerSlice = false;
         HasUpperSlice = false;
-        LowerSliceMarker = ColorValue.None2;
-        UpperSliceMarker = ColorValue.None2;
+        LowerSliceMarker = ColorValue.Zero;
+        UpperSliceMarker = ColorValue.Zero;
         LowerSliceIndex = -1;
         UpperSliceIndex = -1;
         if (GetAppSettings().SliceTrackBarDouble)

@@ -230,7 +230,7 @@ internal sealed class QuadBatch : RenderItem
     }
     public List<Triangle2> GetTriangles() => GetItems();
     /// <summary>
-    /// Slots are reset to None2 because the whole array is uploaded, not just the filled part.
+    /// Slots are reset to Zero because the whole array is uploaded, not just the filled part.
     /// </summary>
     public void Clear()
     {
@@ -448,7 +448,7 @@ internal sealed class QuadBatch : RenderItem
         RotationHandle = AppBootstrap.GetDeviceService().GlGenBuffer();
         AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
         // Buffers are sized to the whole array, not to ItemCount, so unused slots are uploaded
-        // too. Clear fills them with None2.
+        // too. Clear fills them with Zero.
         AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(vertices.Length * Vector32.SizeInBytes), vertices, BufferUsageHint.StreamDraw);
         AppBootstrap.GetDeviceService().GlVertexAttribPointer(0, 3, VertexAttribPointerType.Float, false, Vector32.SizeInBytes, 0);
         AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(0);

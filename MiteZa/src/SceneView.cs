@@ -908,7 +908,7 @@ internal sealed class SceneView
 			{
 				PrintSession.DisableSliceMarkers();
 				PrintSession.HasUpperSlice = false;
-				PrintSession.UpperSliceMarker = ColorValue.None2;
+				PrintSession.UpperSliceMarker = ColorValue.Zero;
 				DrawSectionPass(a, drawPreview, drawAfter);
 			}
 			// The eye is above the upper slice height: draw with only the upper marker active.
@@ -916,7 +916,7 @@ internal sealed class SceneView
 			{
 				PrintSession.DisableSliceMarkers();
 				PrintSession.HasLowerSlice = false;
-				PrintSession.LowerSliceMarker = ColorValue.None2;
+				PrintSession.LowerSliceMarker = ColorValue.Zero;
 				PrintSession.HasUpperSlice = true;
 				PrintSession.UpperSliceMarker = upperMarker;
 				DrawSectionPass(a, drawPreview, drawAfter);

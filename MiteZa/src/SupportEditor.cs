@@ -2482,7 +2482,7 @@ internal sealed class SupportEditor : ComponentBase
 
     /// <summary>
     /// Walks the curve in steps of 0.01 and returns the first point from which the target lies
-    /// above and steeper than the given angle. Returns ColorValue.None2 if none qualifies.
+    /// above and steeper than the given angle. Returns ColorValue.Zero if none qualifies.
     /// </summary>
     private ColorValue FindCurvePoint(BezierCurve curve, Vector32 point, float angle)
     {
@@ -2495,7 +2495,7 @@ internal sealed class SupportEditor : ComponentBase
                 return new ColorValue(curvePoint, t);
             }
         }
-        return ColorValue.None2;
+        return ColorValue.Zero;
     }
 
     private ConnectedMesh BuildBranchMesh(List<PickablePanel> points, float angle, BezierCurve curve, float width, float depth, float offset)

@@ -48,7 +48,7 @@ public sealed class SupportPoint : IPersistable, IPickable {
     public Beam MainBeam { get => BeamInfo; set => BeamInfo = value; }
 
     /// <summary>
-    /// World position and direction start as None2 until UpdateWorldPosition runs; Scale is taken
+    /// World position and direction start as Zero until UpdateWorldPosition runs; Scale is taken
     /// from the first entry of the support model's GetShapes list when one exists, otherwise it stays
     /// 0.7.
     /// </summary>

@@ -141,7 +141,7 @@ internal sealed class SurfaceSettingsPanel : ProgressDialogBase
             Vector32 dsize = Vector32.Zero;
             foreach (StlModel dh in PrintSession.GetModelsForView())
             {
-                // Keeps the model whose bounding box has the longest diagonal; the None2 check
+                // Keeps the model whose bounding box has the longest diagonal; the Zero check
                 // lets the first model always be taken.
                 if (dh.GetBoundingBox().Size().Length() > dsize.Length() || dsize == Vector32.Zero)
                 {

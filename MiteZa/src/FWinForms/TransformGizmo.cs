@@ -875,7 +875,7 @@ namespace FWinForms
                 combined.Union(bounds[i]);
             }
             // This is the room per axis. With a build box from 0 to 200 and parts spanning 50 to
-            // 120, X may move up to +80 and down to -50. The comparison against None2 keeps each
+            // 120, X may move up to +80 and down to -50. The comparison against Zero keeps each
             // limit from crossing it.
             m_relativeMaxPosition = Vector32.Max(buildBox.GetMax() - combined.GetMax(), Vector32.Zero);
             m_relativeMinPosition = Vector32.Min(buildBox.GetMin() - combined.GetMin(), Vector32.Zero);
