@@ -718,7 +718,7 @@ internal sealed class ArraySupportPlacer : ComponentBase
     }
 
     /// <summary>
-    /// Projects each position onto the model by a ray along Up2 from 0.2 below it. Positions with
+    /// Projects each position onto the model by a ray along Up from 0.2 below it. Positions with
     /// no hit are dropped, so the result can be shorter than the input and its indexes need not
     /// match finalPositions.
     /// </summary>
@@ -739,7 +739,7 @@ internal sealed class ArraySupportPlacer : ComponentBase
         {
             var center = points[i];
 
-            ValueRange rayFC = new ValueRange(new Vector32(center.VectorX, center.VectorY, center.VectorZ - 0.2f), Vector32.Up2);
+            ValueRange rayFC = new ValueRange(new Vector32(center.VectorX, center.VectorY, center.VectorZ - 0.2f), Vector32.Up);
 
             RayTriangle? detected = targetModel.FindNearestCandidate(rayFC);
 
@@ -818,7 +818,7 @@ internal sealed class ArraySupportPlacer : ComponentBase
             {
                 // A second ray is cast downward from 0.1 below the upper hit, to find the model
                 // surface beneath for the prop's lower end.
-                ValueRange ray = new ValueRange(detectedsPoints[c] + new Vector32(0f, 0f, -0.1f), -Vector32.Up2);
+                ValueRange ray = new ValueRange(detectedsPoints[c] + new Vector32(0f, 0f, -0.1f), -Vector32.Up);
 
                 RayTriangle? detected = targetModel.FindNearestCandidate(ray);
 

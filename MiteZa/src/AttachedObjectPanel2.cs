@@ -372,7 +372,7 @@ sealed class MeshBuilder2
             {
                 // Each group keeps the matrix of the first loop that created its key; later loops
                 // in the same group reuse it for the inverse transform.
-                var vec = Matrix42.FromDirection(sym.Value.GetDirection(), Vector32.Up2, Vector32.Zero);
+                var vec = Matrix42.FromDirection(sym.Value.GetDirection(), Vector32.Up, Vector32.Zero);
                 var list2 = new List<Vector32>();
                 foreach (Vector32 point in listPrim)
                 {

@@ -47,7 +47,7 @@ public sealed class AxisAlignedBox : VisitableNode
         {
             Vector32.Right,
             Vector32.Front,
-            Vector32.Up2,
+            Vector32.Up,
             Vector32.Cross(edge0, edge1),
             Vector32.Cross(Vector32.Right, edge0),
             Vector32.Cross(Vector32.Right, edge1),
@@ -55,9 +55,9 @@ public sealed class AxisAlignedBox : VisitableNode
             Vector32.Cross(Vector32.Front, edge0),
             Vector32.Cross(Vector32.Front, edge1),
             Vector32.Cross(Vector32.Front, edge2),
-            Vector32.Cross(Vector32.Up2, edge0),
-            Vector32.Cross(Vector32.Up2, edge1),
-            Vector32.Cross(Vector32.Up2, edge2)
+            Vector32.Cross(Vector32.Up, edge0),
+            Vector32.Cross(Vector32.Up, edge1),
+            Vector32.Cross(Vector32.Up, edge2)
         };
         for (int i = 0; i < 13; i++)
         {

@@ -32,6 +32,6 @@ internal sealed class BottomViewCommand : ToolWindowBase
         DisableToolbarItems();
         SetActive(true);
         PrintSession.SupportMode = ViewMode2.Bottom;
-        AppBootstrap.GetMainForm().Canvas.RotateToAxis(-Vector32.Up2);
+        AppBootstrap.GetMainForm().Canvas.RotateToAxis(-Vector32.Up);
     }
 }

@@ -404,13 +404,13 @@ internal sealed class BoundingBox
     {
         // Each plane gets an outward normal and a point on it. The min planes use the negated axis
         // and pass through the min corner, and the max planes pass through the max corner. X uses
-        // Vector32.Front, Y uses Right and Z uses Up2.
+        // Vector32.Front, Y uses Right and Z uses Up.
         SetMinXPlane(new LightBeam(-1f * Vector32.Front, GetMin()));
         SetMaxXPlane(new LightBeam(Vector32.Front, GetMax()));
         SetMinYPlane(new LightBeam(-1f * Vector32.Right, GetMin()));
         SetMaxYPlane(new LightBeam(Vector32.Right, GetMax()));
-        SetMinZPlane(new LightBeam(-1f * Vector32.Up2, GetMin()));
-        SetMaxZPlane(new LightBeam(Vector32.Up2, GetMax()));
+        SetMinZPlane(new LightBeam(-1f * Vector32.Up, GetMin()));
+        SetMaxZPlane(new LightBeam(Vector32.Up, GetMax()));
     }
 
     /// <summary>

@@ -33,7 +33,7 @@ internal sealed class BoxShape : FoldableMesh, IPersistable
         if (axis.Length() > 0f && (System.Math.Abs(axis.VectorX) > 1e-6f || System.Math.Abs(axis.VectorY) > 1e-6f))
         {
             Vector32 direction = axis.Normalized();
-            xAxis = Vector32.Cross(Vector32.Up2, direction).Normalized();
+            xAxis = Vector32.Cross(Vector32.Up, direction).Normalized();
             yAxis = Vector32.Cross(direction, xAxis);
         }
         Vector32 halfX = width / 2f * xAxis;

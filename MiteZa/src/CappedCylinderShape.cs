@@ -33,7 +33,7 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
         float height_distance = to_pos_up.length();
 
         Matrix42 matrix = Matrix42.generate_scaled_n_rotate_matrix(1f, 1f, height_distance, Vector32.Zero);
-        Matrix42 matrixB = Matrix42.generate_rotation_matrix(Vector32.Up2, Up - Down, Vector32.Zero);
+        Matrix42 matrixB = Matrix42.generate_rotation_matrix(Vector32.Up, Up - Down, Vector32.Zero);
         Matrix42 matrixT = Matrix42.generate_translation_matrix(Down.VectorX, Down.VectorY, Down.Amount);
         // Order matters: scale first while the shape still lies on Z, then rotate Z onto the up
         // direction, then translate to the base point.
@@ -124,8 +124,8 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
         vertices.Add(new Vector32(radius_middle, 0f, 0.7f));
         vertices.Add(new Vector32(radius_up, 0f, 0.9f));
         vertices.Add(new Vector32(radius_up, 0f, 1f));
-        vertices.Add(Vector32.Up2);
-        List<Triangle2> tri = StripBuilder.BuildRadialSegments(nTriangles, Vector32.Zero, Vector32.Up2, vertices, null);
+        vertices.Add(Vector32.Up);
+        List<Triangle2> tri = StripBuilder.BuildRadialSegments(nTriangles, Vector32.Zero, Vector32.Up, vertices, null);
         LoadTriangles(tri);
     }
 
@@ -192,6 +192,6 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
     public float GetHeight()
     {
         Vector32 v2 = TransformToWorld(Vector32.Zero);
-        return (TransformToWorld(Vector32.Up2) - v2).length();
+        return (TransformToWorld(Vector32.Up) - v2).length();
     }
 }

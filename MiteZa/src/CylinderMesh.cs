@@ -30,18 +30,18 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
 
         float dist = (c2 - c1).Length();
 
-        // The mesh is built in unit height and later scaled by dist along Up2, so height is
+        // The mesh is built in unit height and later scaled by dist along Up, so height is
         // divided by dist to keep its real size after scaling.
         BuildGeometry(height / dist, byHalf, widthHalf);
 
 
         Matrix42 scaling = Matrix42.CreateScale(1, 1, dist, Vector32.Zero);
 
-        Matrix42 rotation = Matrix42.CreateRotationBetween(Vector32.Up2, c2 - c1, Vector32.Zero);
+        Matrix42 rotation = Matrix42.CreateRotationBetween(Vector32.Up, c2 - c1, Vector32.Zero);
 
         Matrix42 translation = Matrix42.CreateTranslation(c1.X, c1.Y, c1.Z);
 
-        // The order is scale, then rotate Up2 onto c2 - c1, then move to c1. Scaling after the
+        // The order is scale, then rotate Up onto c2 - c1, then move to c1. Scaling after the
         // rotation would stretch along the wrong axis.
         ApplyTransformState(scaling);
         ApplyTransformState(rotation);
@@ -155,7 +155,7 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
 
     /// <summary>
     /// Builds num segments of 8 vertices and 12 triangles each. Segment n is the same box rotated
-    /// about Up2 by n*2π/num. For example, num = 4 gives 32 vertices, 48 triangles and 90° steps.
+    /// about Up by n*2π/num. For example, num = 4 gives 32 vertices, 48 triangles and 90° steps.
     /// </summary>
     public void BuildGeometry(float length, float width1, float width2)
     {
@@ -177,14 +177,14 @@ internal sealed class CylinderMesh : FoldableMesh, IPersistable
         Vector32[] crossVetices = { new Vector32(0f, -widthmult, length), new Vector32(width1, -widthmult, length), new Vector32(width1, widthmult, length), new Vector32(0f, widthmult, length), new Vector32(0f, -widthmult, 1f - length), new Vector32(width2, -widthmult, 1f - length), new Vector32(width2, widthmult, 1f - length), new Vector32(0f, widthmult, 1f - length) };
         int[,] tris = { { 0, 2, 1 }, { 0, 3, 2 }, { 4, 5, 6 }, { 4, 6, 7 }, { 0, 1, 4 }, { 1, 5, 4 }, { 1, 2, 5 }, { 2, 6, 5 }, { 3, 6, 2 }, { 3, 7, 6 }, { 0, 4, 7 }, { 0, 7, 3 } };
 
-        Vector32[] normals = { -Vector32.Up2, -Vector32.Up2, Vector32.Up2, Vector32.Up2, -Vector32.Front, -Vector32.Front, Vector32.UnitX, Vector32.UnitX, Vector32.Front, Vector32.Front, -Vector32.UnitX, -Vector32.UnitX };
+        Vector32[] normals = { -Vector32.Up, -Vector32.Up, Vector32.Up, Vector32.Up, -Vector32.Front, -Vector32.Front, Vector32.UnitX, Vector32.UnitX, Vector32.Front, Vector32.Front, -Vector32.UnitX, -Vector32.UnitX };
 
 
         for (int n = 0; n < num; n++)
         {
             int i;
 
-            Matrix42 imove = Matrix42.CreateFromAxisAngle(Vector32.Up2, n * (float)(2 * Math.PI / num));
+            Matrix42 imove = Matrix42.CreateFromAxisAngle(Vector32.Up, n * (float)(2 * Math.PI / num));
 
             for (i = 0; i < 12; i++)
             {

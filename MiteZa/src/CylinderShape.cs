@@ -51,15 +51,15 @@ internal sealed class CylinderShape : ConnectedMesh, IPersistable
         profile.Add(new Vector32(GetTopRadius(), 0f, 1f));
         if (_has_cover_up)
         {
-            profile.Add(Vector32.Up2);
+            profile.Add(Vector32.Up);
         }
-        LoadTriangles(StripBuilder.BuildRadialSegments(SegmentCount(), Vector32.Zero, Vector32.Up2, profile, null));
+        LoadTriangles(StripBuilder.BuildRadialSegments(SegmentCount(), Vector32.Zero, Vector32.Up, profile, null));
 
         // Scale first while the shape still lies on Z, then rotate Z onto the axis, then move to
         // the base point.
         float height = (Up - Down).Length();
         ApplyTransformState(Matrix42.generate_scaled_n_rotate_matrix(1f, 1f, height, Vector32.Zero));
-        ApplyTransformState(Matrix42.generate_rotation_matrix(Vector32.Up2, Up - Down, Vector32.Zero));
+        ApplyTransformState(Matrix42.generate_rotation_matrix(Vector32.Up, Up - Down, Vector32.Zero));
         ApplyTransformState(Matrix42.generate_translation_matrix(Down.VectorX, Down.VectorY, Down.Amount));
 
         // Bounds stay in local space, before the transforms above.
@@ -201,9 +201,9 @@ internal sealed class CylinderShape : ConnectedMesh, IPersistable
         }
         int segments = unitRing.Length;
         Vector32 axis = top - bottom;
-        Vector32 direction = axis.Length() > 0f ? axis.Normalized() : Vector32.Up2;
+        Vector32 direction = axis.Length() > 0f ? axis.Normalized() : Vector32.Up;
         // Two unit vectors perpendicular to the axis span the rings.
-        Vector32 helper = Math.Abs(direction.Amount) < 0.9f ? Vector32.Up2 : Vector32.Right;
+        Vector32 helper = Math.Abs(direction.Amount) < 0.9f ? Vector32.Up : Vector32.Right;
         Vector32 u = Vector32.Cross(direction, helper).Normalized();
         Vector32 v = Vector32.Cross(direction, u);
         int vertexStart = vertexOffset;

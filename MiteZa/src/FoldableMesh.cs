@@ -749,14 +749,14 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     public Vector32 GetTransformedVertex(Vector32 normal) => TransformNormal(normal);
 
     /// <summary>
-    /// Without cached vertex normals this returns the negation of Up2 rather than building the
+    /// Without cached vertex normals this returns the negation of Up rather than building the
     /// adjacency.
     /// </summary>
     public Vector32 GetCachedVertex(int index)
     {
         if (vertexNormals == null)
         {
-            return -Vector32.Up2;
+            return -Vector32.Up;
         }
         return vertexNormals[index];
     }

@@ -65,7 +65,7 @@ if (downwardCorrection)
 {
 // With low confidence or an almost vertical direction, straight down is used.
 if (confidence < 0.5 || Math.Abs(gv_dir.X) < 0.01f && Math.Abs(gv_dir.Y) < 0.01f)
-gv_dir = -Vector32.Up2;
+gv_dir = -Vector32.Up;
 else
 {
 var gvxy = gv_dir.XY();
@@ -87,7 +87,7 @@ float min_angle = MathUtil.Clamp(PrintSession.GetCriticalAngle() + 5.0f, 0.0f, 8
 if (atan < min_angle)
 {
 if (xy == 0)
-gv_dir = -Vector32.Up2;
+gv_dir = -Vector32.Up;
 else
 gv_dir.Z = (float)(-1.0 * Math.Tan(MathUtil.DegToRad * min_angle) * xy);
 }

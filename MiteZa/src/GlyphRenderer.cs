@@ -344,7 +344,7 @@ internal class GlyphRenderer
             // The negative Atan2 of (dx, dy) turns the half-width offsets so they lie across the
             // segment's direction.
             float angle = -(float)Math.Atan2(end.X - start.X, end.Y - start.Y);
-            Quaternion2 rotation = Quaternion2.FromAxisAngle(Vector32.Up2, angle);
+            Quaternion2 rotation = Quaternion2.FromAxisAngle(Vector32.Up, angle);
             Vector2 startLeft = Vector2
                 .Transform(new Vector2(-fromWidth / 2f, 0f), rotation);
             Vector2 startRight = Vector2

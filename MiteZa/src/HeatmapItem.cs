@@ -91,10 +91,10 @@ internal sealed class HeatmapItem : BaseGlTexture, IPickable
     if (PrintSession.PickingMode)
     {
       ((IPickable) this).SetPick();
-      QuadRenderer.DrawQuadIndexed(headstampCenter, signX * quadWidth, signY * quadHeight, Vector32.Up2, this.GetFlags());
+      QuadRenderer.DrawQuadIndexed(headstampCenter, signX * quadWidth, signY * quadHeight, Vector32.Up, this.GetFlags());
     }
     else
-      QuadRenderer.DrawQuad(headstampCenter, signX * quadWidth, signY * quadHeight, Vector32.Up2);
+      QuadRenderer.DrawQuad(headstampCenter, signX * quadWidth, signY * quadHeight, Vector32.Up);
     this.Unbind();
     // Corners are stored unsigned, so the grid and frame ignore the mirroring applied to the quad.
     this.bottomLeft = new Vector2((float) ((double) quadWidth * -1.0 / 2.0), (float) ((double) quadHeight * -1.0 / 2.0));

@@ -90,7 +90,7 @@ internal sealed class HollowCylinder : ConnectedMesh, IPersistable
         vertices.Add(new Vector32(innerRadius / 2, 0.000f, xStep));
         vertices.Add(new Vector32(innerRadius / 2 + step, 0.000f, 0.000f));
 
-        List<Triangle2> triangles = StripBuilder.BuildRadialSegments(triangleLength, Vector32.Zero, Vector32.Up2, vertices, null);
+        List<Triangle2> triangles = StripBuilder.BuildRadialSegments(triangleLength, Vector32.Zero, Vector32.Up, vertices, null);
 
         LoadTriangles(triangles);
         
@@ -130,7 +130,7 @@ internal sealed class HollowCylinder : ConnectedMesh, IPersistable
     public float GetHeight()
     {
         var a = TransformToWorld(Vector32.Zero);
-        return (TransformToWorld(Vector32.Up2) - a).Length();
+        return (TransformToWorld(Vector32.Up) - a).Length();
 
     }
 }

@@ -215,7 +215,7 @@ internal sealed class InkjetSupportBuilder : SliceStepBase {
                         double x = supportPolygons_.X;
                         lineSegments.Clear();
 
-                        Vector32 @return = -Vector32.Up2;
+                        Vector32 @return = -Vector32.Up;
                         ValueRange rayQuery = new ValueRange(new Vector32((float)x, (float)Y, PrintSession.GetCurrentMachine().SizeZ * 2), @return);
                         var list_ = stl.GetLayoutResult().CastRayFiltered(rayQuery, stl.GetChildren().First());
                         var list = list_.OrderBy(on => on.GetHitDistance()).ToList();

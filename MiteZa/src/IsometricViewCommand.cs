@@ -52,7 +52,7 @@ internal sealed class IsometricViewCommand : ToolWindowBase
             );
         if (pan != null)
             PrintSession.SliceTop = (Vector32)pan;
-        PrintSession.SliceBottom = Vector32.Up2;
+        PrintSession.SliceBottom = Vector32.Up;
         PrintSession.MinPoint = Vector32.Zero;
         if (rot != null)
             PrintSession.MinPoint = (Vector32)rot;

@@ -156,14 +156,14 @@ internal sealed class LateralSupportCommand : DocumentBase
 		if (!plane.HasValue)
 		{
 			// If no plane can be fitted, the result falls back to straight up.
-			return Vector32.Up2;
+			return Vector32.Up;
 		}
 		Vector32 normal = plane.Value.GetDirection();
 		// If the normal's vertical part is under 0.05, the plane is nearly vertical and its sign
 		// is unreliable, so the result falls back to straight up.
 		if (Math.Abs(normal.Amount) < 0.05f)
 		{
-			return Vector32.Up2;
+			return Vector32.Up;
 		}
 		if (normal.Amount > 0f)
 		{
@@ -240,7 +240,7 @@ internal sealed class LateralSupportCommand : DocumentBase
 		bound = shape.GetMidpoint();
 		// The bottom cutter's plane lies at z = 0 at the shape's XY midpoint, with its normal up.
 		// The box corners run from z -1000 to 0.
-		AxisProjector bottom = new AxisProjector(bottomStart, bottomEnd, new Vector32(bound.ToXY(), 0f), Vector32.Up2);
+		AxisProjector bottom = new AxisProjector(bottomStart, bottomEnd, new Vector32(bound.ToXY(), 0f), Vector32.Up);
 		cutters.Add(bottom);
 		bound = shape.GetMax();
 		Vector32 topStart = new Vector32(bound.ToXY(), -1000f);
@@ -249,7 +249,7 @@ internal sealed class LateralSupportCommand : DocumentBase
 		bound = shape.GetMidpoint();
 		// The top cutter uses the same box, with its plane at the top height and its normal down,
 		// so the support ends level with the selection.
-		AxisProjector top = new AxisProjector(topStart, topEnd, new Vector32(bound.ToXY(), topHeight), -Vector32.Up2);
+		AxisProjector top = new AxisProjector(topStart, topEnd, new Vector32(bound.ToXY(), topHeight), -Vector32.Up);
 		cutters.Add(top);
 		if (settings.SubtractBackSide)
 		{

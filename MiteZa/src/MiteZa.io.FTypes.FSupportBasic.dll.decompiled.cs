@@ -62,7 +62,7 @@ internal sealed class SupportBody : AttachedLine, IPersistable
 		{
 			// A free tip is pushed up by TipContactDepth so it reaches into the model instead of
 			// touching only the surface.
-			tipPosition += settings.TipContactDepth * Vector32.Up2;
+			tipPosition += settings.TipContactDepth * Vector32.Up;
 		}
 		else
 		{

@@ -21,7 +21,7 @@ internal sealed class ModelBounds : ImplicitSurface
 		center.Z = points.Average((Vector32 gap) => gap.Z);
 		// When no plane can be fitted, fall back to an upward plane through the point average, so
 		// the bounds still have a plane.
-		LightBeam fittedPlane = Intersections.FitPlane(points).GetValueOrDefault(new LightBeam(Vector32.Up2, center));
+		LightBeam fittedPlane = Intersections.FitPlane(points).GetValueOrDefault(new LightBeam(Vector32.Up, center));
 		plane = fittedPlane;
 		// Flip the normal so its Z is never negative. Distances from GetProjection then keep one
 		// sign convention above and below the plane.

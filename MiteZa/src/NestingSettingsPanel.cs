@@ -674,7 +674,7 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
                          new Vector32(0f, 0f, num);
             // The cursor position is found by intersecting the view ray with the plate plane, so
             // the rectangle follows the mouse until the second corner is picked.
-            var vertex2 = GeometryMath.RayLineIntersection(a.Target, Vector32.Up2,
+            var vertex2 = GeometryMath.RayLineIntersection(a.Target, Vector32.Up,
                               Vector32.Zero) +
                           new Vector32(0f, 0f, num);
             var vertex3 = new Vector32(vertex2.X, vertex.Y, num);
@@ -705,7 +705,7 @@ internal sealed class NestingSettingsPanel : ProgressDialogBase
 
             var vertex3 = AppBootstrap.GetMainForm().Viewer.PointPicker.Points.Last().anchor +
                           new Vector32(0f, 0f, num);
-            var vertex4 = GeometryMath.RayLineIntersection(a.Target, Vector32.Up2,
+            var vertex4 = GeometryMath.RayLineIntersection(a.Target, Vector32.Up,
                 Vector32.Zero) + new Vector32(0f, 0f, num);
             AppBootstrap.GetMainForm().Viewer.DrawLine(vertex3, vertex4, highlightColor, 2f);
             // With two or more points the polygon is closed through the cursor back to the first

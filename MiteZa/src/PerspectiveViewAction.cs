@@ -61,7 +61,7 @@ internal sealed class PerspectiveViewAction : ToolWindowBase
             PrintSession.SliceTop = top.Value;
         }
 
-        PrintSession.SliceBottom = Vector32.Up2;
+        PrintSession.SliceBottom = Vector32.Up;
         PrintSession.MinPoint = Vector32.Zero;
 
         if (minPoint != null)

@@ -261,7 +261,7 @@ internal sealed class PlaneSettingsPanel : ComponentBase
         Vector32 normal = Vector32.UnitX;
         if (direction == PlaneDirection.Z)
         {
-            normal = Vector32.Up2;
+            normal = Vector32.Up;
         }
         if (direction == PlaneDirection.Y)
         {

@@ -66,9 +66,9 @@ internal sealed class PlaneSettingsView : ComponentBase
 		directionLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
 		normalLabel = AppBootstrap.ViewRegistry.CreateFolderItem(string.Empty);
 		directionSelector = AppBootstrap.ViewRegistry.CreateEnumListItem<PlaneDirection>(string.Empty);
-		normalXInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), Vector32.Up2.VectorX, -1f, 1f, 0.01f, string.Empty);
-		normalYInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), Vector32.Up2.VectorY, -1f, 1f, 0.01f, string.Empty);
-		normalZInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), Vector32.Up2.Amount, -1f, 1f, 0.01f, string.Empty);
+		normalXInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), Vector32.Up.VectorX, -1f, 1f, 0.01f, string.Empty);
+		normalYInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), Vector32.Up.VectorY, -1f, 1f, 0.01f, string.Empty);
+		normalZInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), Vector32.Up.Amount, -1f, 1f, 0.01f, string.Empty);
 		rebuildOption = AppBootstrap.ViewRegistry.CreatePreviewItem(Guid.NewGuid().ToString(), string.Empty, false, string.Empty);
 		grid.AddColumns(100f);
 		grid.AddRow(directionLabel);
@@ -191,7 +191,7 @@ internal sealed class PlaneSettingsView : ComponentBase
 		Vector32 normal = Vector32.Right;
 		if (direction == PlaneDirection.Z)
 		{
-			normal = Vector32.Up2;
+			normal = Vector32.Up;
 		}
 		if (direction == PlaneDirection.Y)
 		{

@@ -143,11 +143,11 @@ sealed class QuadRenderer : RenderItem
 
     public static void DrawQuad(Vector32 a, float x, float y, Vector32 axis)
     {
-        // The shared SupportQuad is turned so Up2 lines up with axis, then spun by a, then moved
+        // The shared SupportQuad is turned so Up lines up with axis, then spun by a, then moved
         // to (x, y, 1).
         Matrix42 transform =
                       Matrix42.CreateTranslation(x, y, 1f)
-                      * Matrix42.CreateRotationBetween(Vector32.Up2, axis, Vector32.Zero)
+                      * Matrix42.CreateRotationBetween(Vector32.Up, axis, Vector32.Zero)
                       * Matrix42.CreateRotation(a);
 
         H.GetExportManager().RecordLayout(transform, new ColorValue(1f, 1f, 1f, 1f), DrawLayer.Normal);
@@ -160,7 +160,7 @@ sealed class QuadRenderer : RenderItem
     {
         Matrix42 transform =
                       Matrix42.CreateTranslation(x, y, 1f)
-                      * Matrix42.CreateRotationBetween(Vector32.Up2, axis, Vector32.Zero)
+                      * Matrix42.CreateRotationBetween(Vector32.Up, axis, Vector32.Zero)
                       * Matrix42.CreateRotation(a);
 
         // Unlike the white overload, this one draws on the overlay layer with the given colour.
@@ -174,7 +174,7 @@ sealed class QuadRenderer : RenderItem
     {
         Matrix42 transform =
                       Matrix42.CreateTranslation(x, y, 1f)
-                      * Matrix42.CreateRotationBetween(Vector32.Up2, axis, Vector32.Zero)
+                      * Matrix42.CreateRotationBetween(Vector32.Up, axis, Vector32.Zero)
                       * Matrix42.CreateRotation(a);
 
         AppBootstrap.GetDeviceService().GlDisable(EnableCap.CullFace);

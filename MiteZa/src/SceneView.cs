@@ -574,14 +574,14 @@ internal sealed class SceneView
 	public void RotateToAxis(Vector32 a)
 	{
 		ResetZoom();
-		PrintSession.SliceBottom = Vector32.Up2;
+		PrintSession.SliceBottom = Vector32.Up;
 		// Looking straight along up makes up and view direction parallel, so front is used as the
 		// up vector instead.
-		if (CoreExtensions.IsApproximately(a, Vector32.Up2))
+		if (CoreExtensions.IsApproximately(a, Vector32.Up))
 		{
 			PrintSession.SliceBottom = Vector32.Front;
 		}
-		else if (CoreExtensions.IsApproximately(a, -Vector32.Up2))
+		else if (CoreExtensions.IsApproximately(a, -Vector32.Up))
 		{
 			PrintSession.SliceBottom = -Vector32.Front;
 		}
@@ -1580,7 +1580,7 @@ internal sealed class SceneView
 		Vector2 pointX = SceneLayout().ToSymmetricPoint(x, GetWidth());
 		float yaw = -2f * ((float)Math.Atan2(pointX.Y, pointX.X) - (float)Math.Atan2(rotateStartX.Y, rotateStartX.X));
 		Matrix42 pitchRotation = Matrix42.CreateFromQuaternion(Quaternion2.FromAxisAngle(rightAxis, pitch));
-		Matrix42 yawRotation = Matrix42.CreateFromQuaternion(Quaternion2.FromAxisAngle(Vector32.Up2, yaw));
+		Matrix42 yawRotation = Matrix42.CreateFromQuaternion(Quaternion2.FromAxisAngle(Vector32.Up, yaw));
 		// Pitch is applied first about the right axis captured at press, starting from the press
 		// eye. The up vector is then recomputed from that axis, and finally both eye and up are
 		// yawed about world up. This keeps the horizon level. Reversing the order would tilt it.

@@ -1296,7 +1296,7 @@ internal static class SkiaHelpers
         // turns the local X offsets below perpendicular to the line.
         float angle = -(float)Math.Atan2(b.X - a.X, b.Y - a.Y);
 
-        Quaternion2 rot = Quaternion2.FromAxisAngle(Vector32.Up2, (angle));
+        Quaternion2 rot = Quaternion2.FromAxisAngle(Vector32.Up, (angle));
 
         //vertices from the top of line
 
@@ -1808,7 +1808,7 @@ internal static class SkiaHelpers
     public static void DrawArrowPath(SKCanvas a, SKPoint startPoint, SKPoint endPoint, List<Vector2> arrow)
     {
         float angle = (float)Math.Atan2(endPoint.Y - startPoint.Y, endPoint.X - startPoint.X);
-        Quaternion2 rot = Quaternion2.FromAxisAngle(Vector32.Up2, (angle));
+        Quaternion2 rot = Quaternion2.FromAxisAngle(Vector32.Up, (angle));
 
         Vector2 b = new Vector2(startPoint.X, startPoint.Y);
         Vector2 c = new Vector2(endPoint.X, endPoint.Y);

@@ -30,7 +30,7 @@ internal sealed class SoftwareRenderer : IDisposable {
     public List<ShadedTriangle> ShadedTriangles = new List<ShadedTriangle>();
     Vector32 cameraPosition;
     Vector32 cameraTarget;
-    Vector32 cameraUp = Vector32.Up2;
+    Vector32 cameraUp = Vector32.Up;
     Matrix42 projection;
     Matrix42 view;
     Matrix42 worldViewProjection;

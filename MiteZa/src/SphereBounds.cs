@@ -206,9 +206,9 @@ sealed class SphereBounds : VisitableNode
         var ry2 = new LightBeam(ppy, aabb.BoxMin);
         var ry3 = new LightBeam(Vector32.Right, aabb.BoxMax);
 
-        var ppz = -1f * Vector32.Up2;
+        var ppz = -1f * Vector32.Up;
         var ry4 = new LightBeam(ppz, aabb.BoxMin);
-        var ry5 = new LightBeam(Vector32.Up2, aabb.BoxMax);
+        var ry5 = new LightBeam(Vector32.Up, aabb.BoxMax);
 
         if (!IsSeparatedNegative(ry0))
             return false;
@@ -236,8 +236,8 @@ sealed class SphereBounds : VisitableNode
         var r1 = new LightBeam(Vector32.Front, aabb.BoxMax);
         var r2 = new LightBeam(-1f * Vector32.Right, aabb.BoxMin);
         var r3 = new LightBeam(Vector32.Right, aabb.BoxMax);
-        var r4 = new LightBeam(-1f * Vector32.Up2, aabb.BoxMin);
-        var r5 = new LightBeam(Vector32.Up2, aabb.BoxMax);
+        var r4 = new LightBeam(-1f * Vector32.Up, aabb.BoxMin);
+        var r5 = new LightBeam(Vector32.Up, aabb.BoxMax);
 
         bool bl2 = !IsSeparatedPositive(r2);
         bool bl3 = !IsSeparatedPositive(r3);

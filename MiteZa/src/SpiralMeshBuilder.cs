@@ -65,7 +65,7 @@ internal sealed class SpiralMeshBuilder : RenderableMesh {
         Vector32 direction = (end - start);
         dist = direction.Length();
         direction.Normalize();
-        Vector32 up = Vector32.Up2;
+        Vector32 up = Vector32.Up;
         // Rotation onto the segment direction comes first, then translation to start, so scaling
         // and length are set in local space.
         Matrix42 transform = Matrix42.CreateRotationBetween(ref up, ref direction, false) * Matrix42.CreateTranslation(start.VectorX, start.VectorY, start.Amount);

@@ -190,7 +190,7 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
         LightBeam endBeam = new LightBeam(endNormal, end);
         for (int i = 0; i < 6; i++)
         {
-            ValueRange range = new ValueRange(outline[i], Vector32.Up2);
+            ValueRange range = new ValueRange(outline[i], Vector32.Up);
             float distance = 0f;
             if (i == 4 || i == 0)
             {

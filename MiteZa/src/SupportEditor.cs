@@ -924,7 +924,7 @@ internal sealed class SupportEditor : ComponentBase
     }
 
     /// <summary>
-    /// Picks the axis of the strictly longest bounding-box side. Ties fall through to Up2. Side
+    /// Picks the axis of the strictly longest bounding-box side. Ties fall through to Up. Side
     /// effect: sets circleRadius to half the longest side, for example a 120 x 40 x 30 box gives
     /// Right and a radius of 60. Requires a non-null model.
     /// </summary>
@@ -943,7 +943,7 @@ internal sealed class SupportEditor : ComponentBase
         }
         else
         {
-            result = Vector32.Up2;
+            result = Vector32.Up;
         }
         return result;
     }
@@ -1794,10 +1794,10 @@ internal sealed class SupportEditor : ComponentBase
         float top = model.GetBoundingBox().GetMax().Amount * 0.9f;
         float half = size / 2f;
         List<PickablePanel> anchors = new List<PickablePanel>();
-        anchors.Add(new PickablePanel(model, new Vector32(centerXY.VectorX - half, centerXY.VectorY - half, top), -Vector32.Up2, null, null, 0.5f));
-        anchors.Add(new PickablePanel(model, new Vector32(centerXY.VectorX - half, centerXY.VectorY + half, top), -Vector32.Up2, null, null, 0.5f));
-        anchors.Add(new PickablePanel(model, new Vector32(centerXY.VectorX + half, centerXY.VectorY + half, top), -Vector32.Up2, null, null, 0.5f));
-        anchors.Add(new PickablePanel(model, new Vector32(centerXY.VectorX + half, centerXY.VectorY - half, top), -Vector32.Up2, null, null, 0.5f));
+        anchors.Add(new PickablePanel(model, new Vector32(centerXY.VectorX - half, centerXY.VectorY - half, top), -Vector32.Up, null, null, 0.5f));
+        anchors.Add(new PickablePanel(model, new Vector32(centerXY.VectorX - half, centerXY.VectorY + half, top), -Vector32.Up, null, null, 0.5f));
+        anchors.Add(new PickablePanel(model, new Vector32(centerXY.VectorX + half, centerXY.VectorY + half, top), -Vector32.Up, null, null, 0.5f));
+        anchors.Add(new PickablePanel(model, new Vector32(centerXY.VectorX + half, centerXY.VectorY - half, top), -Vector32.Up, null, null, 0.5f));
         List<BasicMeshSupport> supports = GetMeshSupports();
         if (supports.Count != 2)
         {
@@ -1832,10 +1832,10 @@ internal sealed class SupportEditor : ComponentBase
         Vector2 corner3 = centerXY - across * half;
         Vector2 corner4 = centerXY - across * half + direction.ToXY() * size;
         anchors = new List<PickablePanel>();
-        anchors.Add(new PickablePanel(model, new Vector32(corner1, top), -Vector32.Up2, null, null, 0.5f));
-        anchors.Add(new PickablePanel(model, new Vector32(corner2, top), -Vector32.Up2, null, null, 0.5f));
-        anchors.Add(new PickablePanel(model, new Vector32(corner3, top), -Vector32.Up2, null, null, 0.5f));
-        anchors.Add(new PickablePanel(model, new Vector32(corner4, top), -Vector32.Up2, null, null, 0.5f));
+        anchors.Add(new PickablePanel(model, new Vector32(corner1, top), -Vector32.Up, null, null, 0.5f));
+        anchors.Add(new PickablePanel(model, new Vector32(corner2, top), -Vector32.Up, null, null, 0.5f));
+        anchors.Add(new PickablePanel(model, new Vector32(corner3, top), -Vector32.Up, null, null, 0.5f));
+        anchors.Add(new PickablePanel(model, new Vector32(corner4, top), -Vector32.Up, null, null, 0.5f));
         return anchors;
     }
 
@@ -1884,7 +1884,7 @@ internal sealed class SupportEditor : ComponentBase
         // For example, an anchor centre at z = 60 puts the second control at z = 20.
         float third = center.Amount / 3f;
         ValueRange ray = new ValueRange(center, normal);
-        LightBeam ground = new LightBeam(Vector32.Up2, Vector32.Zero);
+        LightBeam ground = new LightBeam(Vector32.Up, Vector32.Zero);
         float distance = ground.IntersectSegment(ray);
         // The ground point is a fifth of the way along the normal ray to z = 0, projected onto the
         // ground.
@@ -2401,10 +2401,10 @@ internal sealed class SupportEditor : ComponentBase
         for (int i = 0; i < arc.Count - 1; i++)
         {
             int next = i + 1;
-            Vector32 outerCurrent = outerMiddle + radius * outerDirection * arc[i].VectorX + radius * Vector32.Up2 * arc[i].VectorY;
-            Vector32 innerCurrent = innerMiddle + radius * innerDirection * arc[i].VectorX + radius * Vector32.Up2 * arc[i].VectorY;
-            Vector32 outerNext = outerMiddle + radius * outerDirection * arc[next].VectorX + radius * Vector32.Up2 * arc[next].VectorY;
-            Vector32 innerNext = innerMiddle + radius * innerDirection * arc[next].VectorX + radius * Vector32.Up2 * arc[next].VectorY;
+            Vector32 outerCurrent = outerMiddle + radius * outerDirection * arc[i].VectorX + radius * Vector32.Up * arc[i].VectorY;
+            Vector32 innerCurrent = innerMiddle + radius * innerDirection * arc[i].VectorX + radius * Vector32.Up * arc[i].VectorY;
+            Vector32 outerNext = outerMiddle + radius * outerDirection * arc[next].VectorX + radius * Vector32.Up * arc[next].VectorY;
+            Vector32 innerNext = innerMiddle + radius * innerDirection * arc[next].VectorX + radius * Vector32.Up * arc[next].VectorY;
             if (arc[i].VectorX == 0f)
             {
                 outerAnchor = outerSlotA;
@@ -2455,7 +2455,7 @@ internal sealed class SupportEditor : ComponentBase
                 Vector32? hit = mesh.RayPick(ray);
                 if (hit != null)
                 {
-                    PickablePanel anchor = new PickablePanel(model, hit.Value, Vector32.Up2, StringPool.GetString(313613052) + support.Id.ToString(), null, 0.5f);
+                    PickablePanel anchor = new PickablePanel(model, hit.Value, Vector32.Up, StringPool.GetString(313613052) + support.Id.ToString(), null, 0.5f);
                     anchors.Add(anchor);
                 }
             }

@@ -2118,8 +2118,8 @@ internal sealed class SupportLattice2 : SceneObject, IPersistable
         Vector32 left = -Vector32.Right;
         Vector32 front = Vector32.Front;
         Vector32 back = -Vector32.Front;
-        Vector32 up = Vector32.Up2;
-        Vector32 down = -Vector32.Up2;
+        Vector32 up = Vector32.Up;
+        Vector32 down = -Vector32.Up;
         Vector32 normalXpZp = new Vector32(1f, 0f, 1f).Normalized();
         Vector32 normalXnZp = new Vector32(-1f, 0f, 1f).Normalized();
         Vector32 normalXnZn = new Vector32(-1f, 0f, -1f).Normalized();

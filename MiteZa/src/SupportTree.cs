@@ -53,13 +53,13 @@ internal sealed class SupportTree : AttachedLine, IPersistable {
         var avgti = p.Average(d => d.Amount);
         // The shared junction sits under the XZ average of the contacts, dropped d4 + d3 below the
         // lowest contact rather than the average height.
-        var pd = new Vector32(avgtx, avgty, avgti) { Amount = p.OrderBy(id => id.Amount).First().Amount } + Vector32.Up2 * -1f * (d4 + d3);
+        var pd = new Vector32(avgtx, avgty, avgti) { Amount = p.OrderBy(id => id.Amount).First().Amount } + Vector32.Up * -1f * (d4 + d3);
 
         var pj = new List<Vector32>();
         // Each contact gets its own intermediate junction d4 below it; pj lines up with p by
         // index.
         for (var iN = 0; iN < p.Count; iN++)
-            pj.Add(p[iN] - Vector32.Up2 * d4);
+            pj.Add(p[iN] - Vector32.Up * d4);
 
         var pJ = new BeamNode(NodeKind.Junction, ref pd, supportTreeSettings.DiameterJunction2);
         supportTreePiece.Add(pJ);

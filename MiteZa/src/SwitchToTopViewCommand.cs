@@ -32,6 +32,6 @@ internal sealed class SwitchToTopViewCommand : ToolWindowBase
 		DisableToolbarItems();
 		SetActive(true);
 		PrintSession.SupportMode = ViewMode2.Top;
-		AppBootstrap.GetMainForm().SceneView.SetViewDirection(Vector32.Up2);
+		AppBootstrap.GetMainForm().SceneView.SetViewDirection(Vector32.Up);
 	}
 }

@@ -15,8 +15,8 @@ internal sealed class TextShapeSettings : PartSelector
     private bool _mirror = false;
     private Vector32 _point2 = Vector32.Zero;
     private Vector32 _point = Vector32.One;
-    private Vector32 _normal1 = Vector32.Up2;
-    private Vector32 _normal2 = Vector32.Up2;
+    private Vector32 _normal1 = Vector32.Up;
+    private Vector32 _normal2 = Vector32.Up;
 
     private bool _autoPos = false;
 

@@ -19,7 +19,7 @@ sealed class ToolbarCommand : ActionCommandBase
 
   public void HandleSelection(PlacedItem item)
   {
-    Vector32 point = GeometryMath.RayLineIntersection(item.Target, Vector32.Up2, Vector32.Zero);
+    Vector32 point = GeometryMath.RayLineIntersection(item.Target, Vector32.Up, Vector32.Zero);
     PrintSession.ActiveDocument.Execute(new ItemSelectionNotifier(new PickablePanel(point, 0.5f)), false);
     // A picked item commits the command only if its group is the toolbar's active group; group 0
     // only selects.

@@ -131,7 +131,7 @@ internal sealed class TubeMesh : RenderableMesh
         length = axis.Length();
         // If start equals end the length is zero and the axis direction is undefined.
         axis.Normalize();
-        Vector32 up = Vector32.Up2;
+        Vector32 up = Vector32.Up;
         Matrix42 transform = Matrix42.CreateRotationBetween(ref up, ref axis, false) * Matrix42.CreateTranslation(start.VectorX, start.VectorY, start.Amount);
         for (int vertex = 0; vertex < Adjacency.Length; vertex++)
         {

@@ -112,8 +112,6 @@ public struct Vector32 : IEquatable<Vector32>
 
     public static readonly Vector32 Front = UnitY;
 
-    public static readonly Vector32 Up2 = UnitZ;
-
     public static readonly Vector32 Up = UnitZ;
 
     public static readonly Vector32 axisX = UnitX;

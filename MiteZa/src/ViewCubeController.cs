@@ -319,13 +319,13 @@ internal sealed class ViewCubeController
         // until the faces are recreated.
         culture = PrintSession.GetAppSettings().fculture;
 
-        faces.Add(new ToolbarIcon(Vector32.Up2,
+        faces.Add(new ToolbarIcon(Vector32.Up,
                                 ResourceStrings.GetString058(),
                                 11u, new List<uint>() { 30, 29, 28, 27 },
                                 new List<uint>() { 31, 32, 33, 34 },
                                 Matrix42.CreateTranslation(0f, 0f, 0.5f)));
 
-        faces.Add(new ToolbarIcon(-Vector32.Up2,
+        faces.Add(new ToolbarIcon(-Vector32.Up,
                                 ResourceStrings.GetText186(),
                                 12u,
                                 new List<uint>() { 22, 19, 20, 21 },

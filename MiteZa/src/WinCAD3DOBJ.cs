@@ -197,11 +197,11 @@ using System.Collections.Generic;
 		public void BuildCylinder(int number)
 		{
 			// The step angle is 2π / number, e.g. 45° for number = 8.
-			Matrix42 m = Matrix42.AngleAxis(Vector32.Up2, (float)(Math.PI*2/number));
+			Matrix42 m = Matrix42.AngleAxis(Vector32.Up, (float)(Math.PI*2/number));
 			Vector32 one = Vector32.axisX;
 			Vector32 two = Vector32.Transform(one, m);
 			Vector32 center = Vector32.Zero;
-			Vector32 top = Vector32.Up2;
+			Vector32 top = Vector32.Up;
 			Vector32[] newBane = new Vector32[number*6];
 			for(int i = 0;i<number;i++)
 			{
@@ -231,7 +231,7 @@ using System.Collections.Generic;
 			float width = direction.Length() * rate * 0.5f;
 			// The mesh is scaled first, then turned from the up axis to the direction, then moved
 			// to start.
-			Matrix42 m = Matrix42.Scale(width, width, direction.Length()) * Matrix42.RotateBetween(Vector32.Up2, direction.Normalized(), Vector32.Zero) * Matrix42.Translate(start);
+			Matrix42 m = Matrix42.Scale(width, width, direction.Length()) * Matrix42.RotateBetween(Vector32.Up, direction.Normalized(), Vector32.Zero) * Matrix42.Translate(start);
 			ServiceLocator.GetSlicerManager().ApplyOptions(m, color, false, false, false);
 			AppBootstrap.GetMainForm().Canvas.cylinder.RenderFrame();
 			ServiceLocator.GetSlicerManager().ResetProgram();
@@ -245,7 +245,7 @@ using System.Collections.Generic;
 		{
 			Vector32 direction = end - start;
 			float width = direction.Length() * rate * 0.5f;
-			Matrix42 m = Matrix42.Scale(width, width, direction.Length()) * Matrix42.RotateBetween(Vector32.Up2, direction.Normalized(), Vector32.Zero) * Matrix42.Translate(start);
+			Matrix42 m = Matrix42.Scale(width, width, direction.Length()) * Matrix42.RotateBetween(Vector32.Up, direction.Normalized(), Vector32.Zero) * Matrix42.Translate(start);
 			ServiceLocator.GetPreviewManager().UpdateSelection(m, OverlayMode.Shaded, color, false);
 			AppBootstrap.GetMainForm().Canvas.cylinder.RenderFrame();
 			ServiceLocator.GetPreviewManager().ResetProgram();

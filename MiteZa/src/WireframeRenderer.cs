@@ -95,9 +95,9 @@ internal sealed class WireframeRenderer : RenderItem
         if (!TryUpdate())
             return;
 
-        // Scale is applied first, then the shape is turned from Up2 towards direction, then moved
+        // Scale is applied first, then the shape is turned from Up towards direction, then moved
         // to position.
-        Matrix42 transform = Matrix42.CreateScale(scaleX, scaleY, 1.0f) * Matrix42.CreateOrientation(Vector32.Up2, direction, Vector32.Zero) * Matrix42.CreateTranslation(position);
+        Matrix42 transform = Matrix42.CreateScale(scaleX, scaleY, 1.0f) * Matrix42.CreateOrientation(Vector32.Up, direction, Vector32.Zero) * Matrix42.CreateTranslation(position);
         ServiceLocator.GetLayoutManager().ApplyTool(transform, width);
 
         GlApi gl = AppBootstrap.GetDeviceService();
@@ -306,7 +306,7 @@ internal sealed class WireframeRenderer : RenderItem
     }
 
     public static void DrawMarker(Vector32 position, Vector32 direction, float size, ColorValue color, float width) {
-        Matrix42 wtt = Matrix42.CreateScale(size, size, 1.0f) * Matrix42.CreateOrientation(Vector32.Up2, direction, Vector32.Zero) * Matrix42.CreateTranslation(position);
+        Matrix42 wtt = Matrix42.CreateScale(size, size, 1.0f) * Matrix42.CreateOrientation(Vector32.Up, direction, Vector32.Zero) * Matrix42.CreateTranslation(position);
         ServiceLocator.GetLayoutManager().ApplyTool(wtt, color, width);
 
         AppBootstrap.GetMainForm().Primitives.quarterArc.DrawWireframe();
@@ -314,7 +314,7 @@ internal sealed class WireframeRenderer : RenderItem
     }
 
     public static void DrawRing(Vector32 position, Vector32 direction, float size, ColorValue color, float width) {
-        Matrix42 wtt = Matrix42.CreateScale(size, size, 1.0f) * Matrix42.CreateOrientation(Vector32.Up2, direction, Vector32.Zero) * Matrix42.CreateTranslation(position);
+        Matrix42 wtt = Matrix42.CreateScale(size, size, 1.0f) * Matrix42.CreateOrientation(Vector32.Up, direction, Vector32.Zero) * Matrix42.CreateTranslation(position);
         ServiceLocator.GetLayoutManager().ApplyTool(wtt, color, width);
 
         AppBootstrap.GetMainForm().Primitives.fullCircle.DrawWireframe();
@@ -337,7 +337,7 @@ internal sealed class WireframeRenderer : RenderItem
     /// This draws the ring shape with the marker transform; width is not passed on.
     /// </summary>
     public static void DrawMarkerColored(Vector32 position, Vector32 direction, float size, uint color, float width) {
-        Matrix42 wtt = Matrix42.CreateScale(size, size, 1.0f) * Matrix42.CreateOrientation(Vector32.Up2, direction, Vector32.Zero) * Matrix42.CreateTranslation(position);
+        Matrix42 wtt = Matrix42.CreateScale(size, size, 1.0f) * Matrix42.CreateOrientation(Vector32.Up, direction, Vector32.Zero) * Matrix42.CreateTranslation(position);
         ServiceLocator.GetLayoutManager().ApplyTool(wtt, color);
 
         AppBootstrap.GetMainForm().Primitives.fullCircle.DrawWireframe();

@@ -1028,7 +1028,7 @@ namespace FWinForms
             {
                 if (isFullView || PrintSession.SupportMode == ViewMode2.Top)
                 {
-                    drawRotationDisc(Vector32.Up2, PrintSession.GetAppSettings().ZGumballColor, ROTATING_AROUND_Z_AXIS, isPicking, ZRotateActive, -discRadius);
+                    drawRotationDisc(Vector32.Up, PrintSession.GetAppSettings().ZGumballColor, ROTATING_AROUND_Z_AXIS, isPicking, ZRotateActive, -discRadius);
                 }
             }
             if (Handles.ScaleEnabled)
@@ -1056,7 +1056,7 @@ namespace FWinForms
                 {
                     // In the picking pass, a solid quad carrying the handle id takes the place of
                     // the grid drawing.
-                    QuadRenderer.DrawQuadIndexed(xyPlaneCenter, gumballSnapDistanceThreshold * 2f, gumballSnapDistanceThreshold * 2f, Vector32.Up2, MOVING_IN_X_Y_PLANE);
+                    QuadRenderer.DrawQuadIndexed(xyPlaneCenter, gumballSnapDistanceThreshold * 2f, gumballSnapDistanceThreshold * 2f, Vector32.Up, MOVING_IN_X_Y_PLANE);
                 }
                 else
                 {
@@ -1066,7 +1066,7 @@ namespace FWinForms
                     {
                         xyPlaneGrid.BuildEdgeMesh(createPlaneGridLines(PrintSession.GetAppSettings().XGumballColor, PrintSession.GetAppSettings().YGumballColor));
                     }
-                    xyPlaneGrid.DrawSegment(xyPlaneCenter, gumballSnapDistanceThreshold * 2f, gumballSnapDistanceThreshold * 2f, Vector32.Up2, LineWidth);
+                    xyPlaneGrid.DrawSegment(xyPlaneCenter, gumballSnapDistanceThreshold * 2f, gumballSnapDistanceThreshold * 2f, Vector32.Up, LineWidth);
                 }
             }
             if (Handles.IsRotateEnabled() && Math.Abs(viewDirection.VectorY) > discThicknessOffset)
