@@ -114,8 +114,6 @@ public struct Vector32 : IEquatable<Vector32>
 
     public static readonly Vector32 Up = UnitZ;
 
-    public static readonly Vector32 axisX = UnitX;
-
     public static readonly int SizeInBytes = Marshal.SizeOf(typeof(Vector32));
 
     public static readonly int sizeInBytes = SizeInBytes;

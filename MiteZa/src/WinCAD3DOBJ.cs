@@ -198,7 +198,7 @@ using System.Collections.Generic;
 		{
 			// The step angle is 2π / number, e.g. 45° for number = 8.
 			Matrix42 m = Matrix42.AngleAxis(Vector32.Up, (float)(Math.PI*2/number));
-			Vector32 one = Vector32.axisX;
+			Vector32 one = Vector32.UnitX;
 			Vector32 two = Vector32.Transform(one, m);
 			Vector32 center = Vector32.Zero;
 			Vector32 top = Vector32.Up;
