@@ -116,8 +116,6 @@ public struct Vector32 : IEquatable<Vector32>
 
     public static readonly int SizeInBytes = Marshal.SizeOf(typeof(Vector32));
 
-    public static readonly int sizeInBytes = SizeInBytes;
-
     public float Length()
     {
         return (float)Math.Sqrt(X * X + Y * Y + Z * Z);

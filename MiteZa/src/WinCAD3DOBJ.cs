@@ -83,15 +83,15 @@ using System.Collections.Generic;
 			BoundsHandle = AppBootstrap.GetDeviceService().GlGenBuffer();
 			RotationHandle = AppBootstrap.GetDeviceService().GlGenBuffer();
 			AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, BoundsHandle);
-			AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(strokeBane.Length * Vector32.sizeInBytes), strokeBane, BufferUsageHint.StaticDraw);
+			AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(strokeBane.Length * Vector32.SizeInBytes), strokeBane, BufferUsageHint.StaticDraw);
 			// Attribute 0 holds positions: three floats, tightly packed.
-			AppBootstrap.GetDeviceService().GlVertexAttribPointer(0,3,VertexAttribPointerType.Float,false,Vector32.sizeInBytes,0);
+			AppBootstrap.GetDeviceService().GlVertexAttribPointer(0,3,VertexAttribPointerType.Float,false,Vector32.SizeInBytes,0);
 			AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(0);
 			
 			AppBootstrap.GetDeviceService().GlBindBuffer(BufferTarget.ArrayBuffer, RotationHandle);
-			AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(strokerNormal.Length * Vector32.sizeInBytes), strokerNormal, BufferUsageHint.StaticDraw);
+			AppBootstrap.GetDeviceService().GlBufferData<Vector32>(BufferTarget.ArrayBuffer, new IntPtr(strokerNormal.Length * Vector32.SizeInBytes), strokerNormal, BufferUsageHint.StaticDraw);
 			// Attribute 1 holds the normals, with the normalized flag set.
-			AppBootstrap.GetDeviceService().GlVertexAttribPointer(1,3,VertexAttribPointerType.Float,true,Vector32.sizeInBytes,0);
+			AppBootstrap.GetDeviceService().GlVertexAttribPointer(1,3,VertexAttribPointerType.Float,true,Vector32.SizeInBytes,0);
 			AppBootstrap.GetDeviceService().GlEnableVertexAttribArray(1);
 			
 			// Unbind buffers and VAO.
