@@ -44,7 +44,7 @@ internal sealed class MultiSprue : AttachedLine, IPersistable
         var avgIn = new Vector32(avgInX, avgInY, avgInZ);
         // Out vectors are initialized before averaging, so the stem direction depends on that
         // call's result.
-        listOut.ForEach(p => p.Initialize());
+        listOut.ForEach(p => p.Normalize());
         var avgOutPrime = new Vector32(
             listOut.Average(p => p.X),
             listOut.Average(p => p.Y),

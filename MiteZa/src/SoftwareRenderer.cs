@@ -127,7 +127,7 @@ internal sealed class SoftwareRenderer : IDisposable {
         Vector32[] corners = bounds.Corners();
         Vector32 projected, position;
         var offset = corners[4] - bounds.Center();
-        offset.Grow();
+        offset.Normalize();
         position = corners[4] + offset;
         var step = offset.Normalized();
         var fits = false;

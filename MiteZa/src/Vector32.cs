@@ -147,12 +147,6 @@ public struct Vector32 : IEquatable<Vector32>
         return this;
     }
 
-    public Vector32 Initialize() => Normalize();
-
-    /// <summary>Brings the vector to unit length in place (FitViewToBounds starts one unit outside
-    /// the corner).</summary>
-    public Vector32 Grow() => Normalize();
-
     public Vector32 Abs()
     {
         return new Vector32(Math.Abs(X), Math.Abs(Y), Math.Abs(Z));
