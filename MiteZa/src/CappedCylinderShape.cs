@@ -30,7 +30,7 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
         // The unit-height profile is scaled in Z by this length, so the 0.1, 0.3, 0.7 and 0.9
         // profile steps become fractions of the full span.
         Vector32 to_pos_up = Up - Down;
-        float height_distance = to_pos_up.length();
+        float height_distance = to_pos_up.Length();
 
         Matrix42 matrix = Matrix42.generate_scaled_n_rotate_matrix(1f, 1f, height_distance, Vector32.Zero);
         Matrix42 matrixB = Matrix42.generate_rotation_matrix(Vector32.Up, Up - Down, Vector32.Zero);
@@ -192,6 +192,6 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
     public float GetHeight()
     {
         Vector32 v2 = TransformToWorld(Vector32.Zero);
-        return (TransformToWorld(Vector32.Up) - v2).length();
+        return (TransformToWorld(Vector32.Up) - v2).Length();
     }
 }

@@ -48,7 +48,7 @@ internal sealed class SupportTreeNode : AttachedLine, IPersistable
 		// the output lists.
 		if(lengthAxes.Count < 2 || axesViews.Count < 2 || lengthAxes.Count != axesViews.Count) return;
 		// Lowest z wins; on a tie the first such point in list order is taken.
-		Vector32 bestAngle = lengthAxes.OrderBy(x => x.z).FirstOrDefault();
+		Vector32 bestAngle = lengthAxes.OrderBy(x => x.Z).FirstOrDefault();
 		int index = lengthAxes.IndexOf(bestAngle);
 
 		Vector32 bestAngleView = axesViews[index];
@@ -66,10 +66,10 @@ internal sealed class SupportTreeNode : AttachedLine, IPersistable
 		// Each contact is pushed back along its view vector by TipContactDepth so the tip sinks
 		// into the model.
 		Vector32 bestPt = bestAngle - bestAngleView * settings.TipContactDepth;
-		Vector32 avgOtherAxes = new Vector32(otherAxes.Average(x => x.x), otherAxes.Average(x => x.y), otherAxes.Average(x => x.z));
+		Vector32 avgOtherAxes = new Vector32(otherAxes.Average(x => x.X), otherAxes.Average(x => x.Y), otherAxes.Average(x => x.Z));
 		// Middle node sits halfway in z between the other points' average and the lowest point.
 		// Example: average z 10 and lowest z 4 give 10 - 3 = 7.
-		Vector32 morePt = avgOtherAxes + new Vector32(0, 0, -(avgOtherAxes.z - bestAngle.z)/2);
+		Vector32 morePt = avgOtherAxes + new Vector32(0, 0, -(avgOtherAxes.Z - bestAngle.Z)/2);
 		BeamNode footNode = new BeamNode(NodeKind.Tip, ref bestPt, settings.DiameterBottom);
 		BeamNode middleNode = new BeamNode(NodeKind.Middle, ref morePt, settings.DiameterMiddle);
 		Beam move1 = new Beam(SupportGeometryMapping.ToSupportShape(settings.Type), BeamKind.Tip, footNode, middleNode, settings.TipFootBeamDiameter, null);

@@ -92,12 +92,6 @@ public struct Vector32 : IEquatable<Vector32>
 
     public float VectorZ { get => Z; set => Z = value; }
 
-    public float x { get => X; set => X = value; }
-
-    public float y { get => Y; set => Y = value; }
-
-    public float z { get => Z; set => Z = value; }
-
     public static readonly Vector32 Zero = new Vector32(0f, 0f, 0f);
 
     public static readonly Vector32 One = new Vector32(1f, 1f, 1f);
@@ -120,8 +114,6 @@ public struct Vector32 : IEquatable<Vector32>
     {
         return (float)Math.Sqrt(X * X + Y * Y + Z * Z);
     }
-
-    public float length() => Length();
 
     public float GetLength() => Length();
 
