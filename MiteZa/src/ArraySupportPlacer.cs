@@ -462,7 +462,7 @@ internal sealed class ArraySupportPlacer : ComponentBase
         // With two points the spacing is set just below their distance so that one interval fits
         // inside the segment. For example, points 10 apart give a spacing of 9.999.
         if (fitSpacingOption.GetValue() && points.Count == 2)
-            spacingInput.SetValue((points[0] - points[1]).GetLength() - 0.001f);
+            spacingInput.SetValue((points[0] - points[1]).Length() - 0.001f);
 
         // One stopwatch is restarted for each stage, so each log entry covers only its own stage.
         Stopwatch sw = new Stopwatch();

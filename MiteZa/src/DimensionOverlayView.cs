@@ -303,7 +303,7 @@ internal sealed partial class DimensionOverlayView : ComponentBase
             list.Add(new ShapeSnapshot(node)
             {
                 redoScale = value,
-                redoOffset = new Vector32(node.Position.GetX(), offset)
+                redoOffset = new Vector32(node.Position.X, offset)
             });
         }
         ApplyEdits(list);

@@ -115,8 +115,6 @@ public struct Vector32 : IEquatable<Vector32>
         return (float)Math.Sqrt(X * X + Y * Y + Z * Z);
     }
 
-    public float GetLength() => Length();
-
     public float LengthSquared()
     {
         return X * X + Y * Y + Z * Z;
@@ -143,8 +141,6 @@ public struct Vector32 : IEquatable<Vector32>
     {
         return new Vector32(Math.Abs(X), Math.Abs(Y), Math.Abs(Z));
     }
-
-    public float GetX() => X;
 
     /// <summary>The vector widened to double.</summary>
     public Point3D To64() => new Point3D(X, Y, Z);
