@@ -311,7 +311,7 @@ internal sealed class ClickHandler : DocumentBase
 
                     if (source == EntrySource.Left && PrintSession.SupportMode == ViewMode2.Edit)
                     {
-                        clickedMarker.SetLayerSize(pickId, location.origin.ToPlanar());
+                        clickedMarker.SetLayerSize(pickId, location.origin.Xy());
                     }
                 }
                 else

@@ -183,13 +183,13 @@ internal sealed class TopViewExporter : DocumentBase
                 viewHeight = bounds.Size().VectorY;
                 if (view == ViewMode2.Top)
                 {
-                    eye = new Vector32(bounds.Center().GetXY(), distance);
-                    target = new Vector32(bounds.Center().GetXY(), 0f);
+                    eye = new Vector32(bounds.Center().Xy(), distance);
+                    target = new Vector32(bounds.Center().Xy(), 0f);
                 }
                 else
                 {
-                    eye = new Vector32(bounds.Center().GetXY(), -distance);
-                    target = new Vector32(bounds.Center().GetXY(), 0f);
+                    eye = new Vector32(bounds.Center().Xy(), -distance);
+                    target = new Vector32(bounds.Center().Xy(), 0f);
                 }
             }
             else if (view == ViewMode2.Left || view == ViewMode2.Right)

@@ -39,7 +39,7 @@ if(distance >= searchRadius)
 continue;
 
 float z = p.WorldPosition.Z - point.Position.Z;
-float xy = (p.WorldPosition.XY() - point.Position.XY()).Length();
+float xy = (p.WorldPosition.Xy() - point.Position.Xy()).Length();
 // Elevation angle in degrees; straight above gives xy 0, and z/xy becomes infinity so Atan gives
 // 90.
 float angle = MathUtil.RadToDeg * (float)Math.Atan(z / xy);
@@ -68,13 +68,13 @@ if (confidence < 0.5 || Math.Abs(gv_dir.X) < 0.01f && Math.Abs(gv_dir.Y) < 0.01f
 gv_dir = -Vector32.Up;
 else
 {
-var gvxy = gv_dir.XY();
+var gvxy = gv_dir.Xy();
 gv_dir.Z = -gvxy.Length() / MathUtil.TanDeg(confidence);
 }
 }
 else
 {
-var gvxy2 = gv_dir.XY();
+var gvxy2 = gv_dir.Xy();
 double xy = gvxy2.Length();
 double atan = 0;
 if(gv_dir.Z <= 0)

@@ -171,7 +171,7 @@ internal sealed class SvgExporter : FileOperationBase
             BoundingBox3 sBox = new BoundingBox3(_Layers);
             sizeX = sBox.Size().VectorX;
             sizeY = sBox.Size().VectorY;
-            _DispOffset = sBox.GetMin().GetVector2DXY();
+            _DispOffset = sBox.GetMin().Xy();
             Vector2 pitch = MachineHelpers.GetPixelPitch(null);
             // In pixel mode the cropped size is divided by the pixel pitch. A 40 mm
             // box with a 0.05 mm pitch becomes 800 wide.

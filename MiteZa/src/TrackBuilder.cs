@@ -443,7 +443,7 @@ internal sealed class TrackBuilder
                 return candidate.Id == linkedCopy.GetOriginalId();
             }))
             {
-                Vector2d offset = CoreExtensions.ToDouble(linkedCopy.GetRelativeOffset().ToVector());
+                Vector2d offset = CoreExtensions.ToDouble(linkedCopy.GetRelativeOffset().Xy());
                 // A zero offset would exactly duplicate the original, so no copy is made for it.
                 if (!offset.Equals(Vector2d.Zero))
                 {
@@ -532,7 +532,7 @@ internal sealed class TrackBuilder
                     List<Vector2d> list3 = new List<Vector2d>(item2.Length);
                     for (int i = 0; i < item2.Length; i++)
                     {
-                        list3.Add(CoreExtensions.ToDouble(geometry.TransformToWorld(new Vector32(item2[i], num6)).ToVector()));
+                        list3.Add(CoreExtensions.ToDouble(geometry.TransformToWorld(new Vector32(item2[i], num6)).Xy()));
                     }
                     // Outlines with two or fewer points enclose no area and are dropped.
                     if (list3.Count <= 2)

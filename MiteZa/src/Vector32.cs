@@ -169,21 +169,11 @@ public struct Vector32 : IEquatable<Vector32>
         }
     }
 
-    public Vector2 ToVector() => new Vector2(X, Y);
-
     public Vector2 ToVector2() => new Vector2(X, Y);
 
     public Vector2 ToXY() => new Vector2(X, Y);
 
     public Vector2 Xy() => new Vector2(X, Y);
-
-    public Vector2 XY() => new Vector2(X, Y);
-
-    public Vector2 GetXY() => new Vector2(X, Y);
-
-    public Vector2 ToPlanar() => new Vector2(X, Y);
-
-    public Vector2 GetVector2DXY() => new Vector2(X, Y);
 
     public Vector2 ProjectXY() => new Vector2(X, Y);
 
