@@ -429,10 +429,10 @@ sealed class GCodeImporter : ImporterBase
                 line1.TextColor = feedColor;
                 subList.Add(line1);
                 // Both ends of every segment widen the box, so the start point is included too.
-                maxPosition = Vector32.FComputeMaxPosition(currentPosition, maxPosition);
-                lastPosition = Vector32.FComputeMinPosition(currentPosition, lastPosition);
-                maxPosition = Vector32.FComputeMaxPosition(newPosition, maxPosition);
-                lastPosition = Vector32.FComputeMinPosition(newPosition, lastPosition);
+                maxPosition = Vector32.ComponentMax(currentPosition, maxPosition);
+                lastPosition = Vector32.ComponentMin(currentPosition, lastPosition);
+                maxPosition = Vector32.ComponentMax(newPosition, maxPosition);
+                lastPosition = Vector32.ComponentMin(newPosition, lastPosition);
                 currentPosition = newPosition;
             }
             lastfeed = feed;

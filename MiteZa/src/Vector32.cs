@@ -219,10 +219,6 @@ public struct Vector32 : IEquatable<Vector32>
 
     public static void Max(ref Vector32 a, ref Vector32 b, out Vector32 result) => result = ComponentMax(a, b);
 
-    public static Vector32 FComputeMinPosition(Vector32 a, Vector32 b) => ComponentMin(a, b);
-
-    public static Vector32 FComputeMaxPosition(Vector32 a, Vector32 b) => ComponentMax(a, b);
-
     /// <summary>Lowers a bound by margin: bound - margin.</summary>
     public static Vector32 DownBV(Vector32 margin, Vector32 bound) => bound - margin;
 
