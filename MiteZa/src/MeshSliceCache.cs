@@ -33,8 +33,8 @@ internal sealed class MeshSliceCache {
         var bound = fstl.GetBoundingBox ();
         this.LayerId = System.Guid.NewGuid ();
         // Bounds are shrunk by the given margin on both sides before the grid is sized.
-        bound.SetMax (Vector32.DownBV (test, bound.GetMax ()));
-        bound.SetMin (Vector32.UpBV (-test, bound.GetMin ()));
+        bound.SetMax (Vector32.Subtract (bound.GetMax (), test));
+        bound.SetMin (Vector32.Subtract (bound.GetMin (), -test));
         int safeBounds = 0;
         this.CellSizeX = boundX / sizeX;
         this.CellSizeY = boundY / sizeY;

@@ -219,13 +219,6 @@ public struct Vector32 : IEquatable<Vector32>
 
     public static void Max(ref Vector32 a, ref Vector32 b, out Vector32 result) => result = ComponentMax(a, b);
 
-    /// <summary>Lowers a bound by margin: bound - margin.</summary>
-    public static Vector32 DownBV(Vector32 margin, Vector32 bound) => bound - margin;
-
-    /// <summary>Counterpart of DownBV for the other bound; called with the negated margin, so
-    /// bound - margin raises it.</summary>
-    public static Vector32 UpBV(Vector32 margin, Vector32 bound) => bound - margin;
-
     public static float Length(ref Vector32 v) => v.Length();
 
     public static Vector32 Normalize(Vector32 v) => v.Normalized();
