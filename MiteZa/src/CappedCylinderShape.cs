@@ -32,9 +32,9 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
         Vector32 to_pos_up = Up - Down;
         float height_distance = to_pos_up.Length();
 
-        Matrix42 matrix = Matrix42.generate_scaled_n_rotate_matrix(1f, 1f, height_distance, Vector32.Zero);
-        Matrix42 matrixB = Matrix42.generate_rotation_matrix(Vector32.Up, Up - Down, Vector32.Zero);
-        Matrix42 matrixT = Matrix42.generate_translation_matrix(Down.VectorX, Down.VectorY, Down.Amount);
+        Matrix42 matrix = Matrix42.CreateScale(1f, 1f, height_distance, Vector32.Zero);
+        Matrix42 matrixB = Matrix42.CreateRotationBetween(Vector32.Up, Up - Down, Vector32.Zero);
+        Matrix42 matrixT = Matrix42.CreateTranslation(Down.VectorX, Down.VectorY, Down.Amount);
         // Order matters: scale first while the shape still lies on Z, then rotate Z onto the up
         // direction, then translate to the base point.
         ApplyTransformState(matrix);

@@ -58,9 +58,9 @@ internal sealed class CylinderShape : ConnectedMesh, IPersistable
         // Scale first while the shape still lies on Z, then rotate Z onto the axis, then move to
         // the base point.
         float height = (Up - Down).Length();
-        ApplyTransformState(Matrix42.generate_scaled_n_rotate_matrix(1f, 1f, height, Vector32.Zero));
-        ApplyTransformState(Matrix42.generate_rotation_matrix(Vector32.Up, Up - Down, Vector32.Zero));
-        ApplyTransformState(Matrix42.generate_translation_matrix(Down.VectorX, Down.VectorY, Down.Amount));
+        ApplyTransformState(Matrix42.CreateScale(1f, 1f, height, Vector32.Zero));
+        ApplyTransformState(Matrix42.CreateRotationBetween(Vector32.Up, Up - Down, Vector32.Zero));
+        ApplyTransformState(Matrix42.CreateTranslation(Down.VectorX, Down.VectorY, Down.Amount));
 
         // Bounds stay in local space, before the transforms above.
         float maxRadius = System.Math.Max(GetBottomRadius(), GetTopRadius());

@@ -287,8 +287,6 @@ public struct Matrix42 : IEquatable<Matrix42>
 
     public static Matrix42 Translate(Vector32 v) => CreateTranslation(v.X, v.Y, v.Z);
 
-    public static Matrix42 generate_translation_matrix(float x, float y, float z) => CreateTranslation(x, y, z);
-
     public static Matrix42 CreateScale(float x, float y, float z)
     {
         Matrix42 m = Identity;
@@ -308,8 +306,6 @@ public struct Matrix42 : IEquatable<Matrix42>
     public static Matrix42 Scale(float x, float y, float z) => CreateScale(x, y, z);
 
     public static Matrix42 PixelScale(float x, float y, float z) => CreateScale(x, y, z);
-
-    public static Matrix42 generate_scaled_n_rotate_matrix(float x, float y, float z, Vector32 center) => CreateScale(x, y, z, center);
 
     public static Matrix42 CreateRotationX(float angle)
     {
@@ -416,8 +412,6 @@ public struct Matrix42 : IEquatable<Matrix42>
     public static Matrix42 RotateBetween(Vector32 from, Vector32 to, Vector32 center) => CreateRotationBetween(from, to, center);
 
     public static Matrix42 FromDirection(Vector32 from, Vector32 to, Vector32 center) => CreateRotationBetween(from, to, center);
-
-    public static Matrix42 generate_rotation_matrix(Vector32 from, Vector32 to, Vector32 center) => CreateRotationBetween(from, to, center);
 
     /// <summary>Rotation whose rows are the given axes: local X goes to side, Y to forward, Z to up.</summary>
     public static void CreateRotation(Vector32 side, Vector32 forward, Vector32 up, out Matrix42 result)
