@@ -39,8 +39,6 @@ public struct Matrix42 : IEquatable<Matrix42>
 
     public static readonly Matrix42 Zero = new Matrix42(ColorValue.Zero, ColorValue.Zero, ColorValue.Zero, ColorValue.Zero);
 
-    public static readonly Matrix42 Empty = Zero;
-
     public float M11() => Row0.X;
     public float M12() => Row0.Y;
     public float M13() => Row0.Z;

@@ -389,9 +389,9 @@ namespace MiteZa.fobject
 
         public Matrix42 TakePendingTransform()
         {
-            // Returns Matrix42.Empty, not Identity, when nothing is pending. Callers can tell "no
-            // move" apart from a pending move and must check for Empty.
-            var ret = Matrix42.Empty;
+            // Returns Matrix42.Zero, not Identity, when nothing is pending. Callers can tell "no
+            // move" apart from a pending move and must check for Zero.
+            var ret = Matrix42.Zero;
             if(pendingTransform != Matrix42.Identity)
             {
                 ret = pendingTransform;
