@@ -56,23 +56,6 @@ public struct Matrix42 : IEquatable<Matrix42>
     public float M43() => Row3.Z;
     public float M44() => Row3.W;
 
-    public float GetM11() => Row0.X;
-    public float GetM12() => Row0.Y;
-    public float GetM13() => Row0.Z;
-    public float GetM14() => Row0.W;
-    public float GetM21() => Row1.X;
-    public float GetM22() => Row1.Y;
-    public float GetM23() => Row1.Z;
-    public float GetM24() => Row1.W;
-    public float GetM31() => Row2.X;
-    public float GetM32() => Row2.Y;
-    public float GetM33() => Row2.Z;
-    public float GetM34() => Row2.W;
-    public float GetM41() => Row3.X;
-    public float GetM42() => Row3.Y;
-    public float GetM43() => Row3.Z;
-    public float GetM44() => Row3.W;
-
     /// <summary>Element at (row, column), both 0-3.</summary>
     public float this[int rowIndex, int columnIndex]
     {

@@ -447,7 +447,7 @@ internal sealed class SettingsApplier
 	public static void ApplySettings(int location, bool transpose, ref Matrix42 matrix)
 	{
 		// Elements are passed M11..M44 in row order. The transpose flag tells GL how to read them.
-		AppBootstrap.GetDeviceService().GlUniformMatrix4(location, transpose, matrix.GetM11(), matrix.GetM12(), matrix.GetM13(), matrix.GetM14(), matrix.GetM21(), matrix.GetM22(), matrix.GetM23(), matrix.GetM24(), matrix.GetM31(), matrix.GetM32(), matrix.GetM33(), matrix.GetM34(), matrix.GetM41(), matrix.GetM42(), matrix.GetM43(), matrix.GetM44());
+		AppBootstrap.GetDeviceService().GlUniformMatrix4(location, transpose, matrix.M11(), matrix.M12(), matrix.M13(), matrix.M14(), matrix.M21(), matrix.M22(), matrix.M23(), matrix.M24(), matrix.M31(), matrix.M32(), matrix.M33(), matrix.M34(), matrix.M41(), matrix.M42(), matrix.M43(), matrix.M44());
 	}
 }
 internal sealed class NumericParameter4

@@ -750,7 +750,7 @@ internal static class PrintSession
                     // This is a pure translation: the upper 3x3 block is the identity matrix and
                     // only the translation terms may differ. Such a change is flagged as both
                     // translation-only and planar.
-                    if (transform.GetM12() == 0f && transform.GetM21() == 0f && transform.GetM31() == 0f && transform.GetM13() == 0f && transform.GetM23() == 0f && transform.GetM32() == 0f && transform.GetM11() == 1f && transform.GetM22() == 1f && transform.GetM33() == 1f)
+                    if (transform.M12() == 0f && transform.M21() == 0f && transform.M31() == 0f && transform.M13() == 0f && transform.M23() == 0f && transform.M32() == 0f && transform.M11() == 1f && transform.M22() == 1f && transform.M33() == 1f)
                     {
                         translationOnly = true;
                         planarOnly = true;
@@ -758,7 +758,7 @@ internal static class PrintSession
                     // This is a rotation or scale that stays within the XY plane. The XY terms are
                     // non-zero, Z is left unchanged (M33 == 1), and nothing couples Z with X or Y.
                     // Note that the translation-only flag above is not cleared here.
-                    if (transform.GetM11() != 0f && transform.GetM21() != 0f && transform.GetM12() != 0f && transform.GetM22() != 0f && transform.GetM13() == 0f && transform.GetM23() == 0f && transform.GetM33() == 1f && transform.GetM31() == 0f && transform.GetM32() == 0f)
+                    if (transform.M11() != 0f && transform.M21() != 0f && transform.M12() != 0f && transform.M22() != 0f && transform.M13() == 0f && transform.M23() == 0f && transform.M33() == 1f && transform.M31() == 0f && transform.M32() == 0f)
                     {
                         planarOnly = true;
                     }
