@@ -116,8 +116,6 @@ public struct ColorValue : IEquatable<ColorValue>
 
     public Vector32 GetCenter() => GetXyz();
 
-    public Vector32 ToVector() => GetXyz();
-
     public Vector32 ToVector32() => GetXyz();
 
     public Vector32 ToVector3() => GetXyz();

@@ -238,7 +238,7 @@ internal sealed class SupportPlanner
             {
                 if (hit.Amount > highest.Amount)
                 {
-                    highest = hit.ToVector();
+                    highest = hit.GetXyz();
                 }
             }
         }
@@ -286,7 +286,7 @@ internal sealed class SupportPlanner
             {
                 if (hits.Count > 0)
                 {
-                    result.primaryRange = hits[0].ToVector();
+                    result.primaryRange = hits[0].GetXyz();
                 }
             }
             return true;
@@ -318,14 +318,14 @@ internal sealed class SupportPlanner
         if (hits.Count > 0)
         {
             // Sorted by distance from origin, so hits[0] is the surface nearest below.
-            hits = hits.OrderBy(hit => (hit.ToVector() - origin).LengthSquared()).ToList();
+            hits = hits.OrderBy(hit => (hit.GetXyz() - origin).LengthSquared()).ToList();
 
             bool blocked = false;
 
             float pathRadius = 1.2f * radius / 2;
 
             Vector32 pathStart = origin + new Vector32(0, 0, -radius);
-            Vector32 pathEnd = hits[0].ToVector() + new Vector32(0, 0, radius);
+            Vector32 pathEnd = hits[0].GetXyz() + new Vector32(0, 0, radius);
             // The body check only runs when the drop is longer than about two radii, since the
             // path is shortened by one radius at each end.
             if (origin.Amount - hits[0].Amount > 2.01f * radius)
@@ -334,7 +334,7 @@ internal sealed class SupportPlanner
             }
             if (!blocked && profile.InternalSupports)
             {
-                result.primaryRange = hits[0].ToVector();
+                result.primaryRange = hits[0].GetXyz();
                 result.resultKind = ActionKind.PointTooLow;
                 placed = true;
                 if (!IsInSelection(new ValueRange(origin, floor - origin), model))
@@ -458,8 +458,8 @@ internal sealed class SupportPlanner
             {
                 if (hits.Count > 0)
                 {
-                    hits = hits.OrderBy(hit => (hit.ToVector() - origin).LengthSquared()).ToList();
-                    Vector32 foot = hits[0].ToVector();
+                    hits = hits.OrderBy(hit => (hit.GetXyz() - origin).LengthSquared()).ToList();
+                    Vector32 foot = hits[0].GetXyz();
 
                     float footDistance = (foot - origin).Length();
 
