@@ -59,8 +59,6 @@ public struct ColorValue : IEquatable<ColorValue>
 
     public float A { get => W; set => W = value; }
 
-    public float alpha { get => W; set => W = value; }
-
     public float Distance { get => W; set => W = value; }
 
     public float Weight { get => W; set => W = value; }

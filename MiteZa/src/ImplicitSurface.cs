@@ -133,7 +133,7 @@ internal abstract class ImplicitSurface : IResettable
         PrintSession.SaveTransforms();
         PrintSession.SetBaseTransform(Matrix42.Orthographic(w, h, -1, 1) * Matrix42.PixelScale(w, h, 1));
         var color = SkiaHelpers.ToHsla(PrintSession.GetAppSettings().NodeLineColor);
-        color.alpha = 0.5f;
+        color.A = 0.5f;
         // The outline color at half alpha; Blend is enabled above so the plane shows what lies
         // behind it.
         ServiceLocator.GetUpdateManager().ApplyPlacement(Matrix42.Identity, color, previousTransform, volumeTexture);
