@@ -292,13 +292,13 @@ public class SceneEditingTests : IDisposable
         StlModel box = Box();
         var machine = PrintSession.GetCurrentMachine();
         ToolbarCommands.MoveToHeightStep.RaiseChanged();
-        Assert.Equal(machine.BuildTableDistanceLow, Min(box).Amount, 3);
+        Assert.Equal(machine.BuildTableDistanceLow, Min(box).Z, 3);
         ToolbarCommands.HeightAdjust.RaiseChanged();
-        Assert.Equal(machine.BuildTableDistanceHigh, Min(box).Amount, 3);
+        Assert.Equal(machine.BuildTableDistanceHigh, Min(box).Z, 3);
         ToolbarCommands.MoveToHeight.RaiseChanged();
-        Assert.Equal(0, Min(box).Amount, 3);
+        Assert.Equal(0, Min(box).Z, 3);
         ToolbarCommands.Undo.Execute();
-        Assert.Equal(machine.BuildTableDistanceHigh, Min(box).Amount, 3);
+        Assert.Equal(machine.BuildTableDistanceHigh, Min(box).Z, 3);
     }
 
     [Fact]
@@ -357,9 +357,9 @@ public class SceneEditingTests : IDisposable
         WaitForBackgroundWork();
         // A valid orientation: a finite, turned box that does not reach below the platform.
         Vector32 size = box.GetClipBox().GetSize();
-        Assert.False(float.IsNaN(size.VectorX + size.VectorY + size.Amount));
-        Assert.True(size.VectorX + size.VectorY + size.Amount >= 35 - 0.01f);
-        Assert.True(Min(box).Amount >= -0.01f);
+        Assert.False(float.IsNaN(size.VectorX + size.VectorY + size.Z));
+        Assert.True(size.VectorX + size.VectorY + size.Z >= 35 - 0.01f);
+        Assert.True(Min(box).Z >= -0.01f);
     }
 
     [Fact]
@@ -483,13 +483,13 @@ public class SceneEditingTests : IDisposable
     [Fact]
     public void FloorAssignmentPutsTheSelectedPartOnThePickedFloorAndUndoes()
     {
-        float top = Floor().GetBoundingBox().Size().Amount;
+        float top = Floor().GetBoundingBox().Size().Z;
         StlModel box = Box();
         box.ShowForLayer(0);
         Program.AnswerDialogs(() => ToolbarCommands.FloorAssignment.RaiseChanged(), d => { Controls(d).OfType<System.Windows.Forms.ComboBox>().Single().SelectedIndex = 1; return false; });
-        Assert.Equal(top, Min(box).Amount, 2);
+        Assert.Equal(top, Min(box).Z, 2);
         ToolbarCommands.Undo.Execute();
-        Assert.Equal(0, Min(box).Amount, 2);
+        Assert.Equal(0, Min(box).Z, 2);
     }
 
     [Fact]
@@ -498,8 +498,8 @@ public class SceneEditingTests : IDisposable
         StlModel box = Box();
         // The face x = 10 (normal +X) picked: afterwards the box stands 10 high on it.
         ToolbarCommands.OrientToFace.OnFaceSelected(new SupportSegmentData(0, 0, 0, box, new Vector32(10, 10, 2), new Vector32(1, 0, 0), default, 0, default));
-        Assert.Equal(10, box.GetClipBox().GetSize().Amount, 2);
-        Assert.Equal(0, Min(box).Amount, 2);
+        Assert.Equal(10, box.GetClipBox().GetSize().Z, 2);
+        Assert.Equal(0, Min(box).Z, 2);
     }
 
     /// <summary>The index of the box's first face whose three corners all lie on the side <paramref name="onSide"/> picks.</summary>
@@ -516,12 +516,12 @@ public class SceneEditingTests : IDisposable
     {
         StlModel box = Box();
         ToolbarCommands.OrientFace.TryOrientToFace(new SupportSegmentData(0, 0, 0, box, new Vector32(10, 10, 2), new Vector32(1, 0, 0), default, FaceOnPlusX(box), default));
-        Assert.Equal(10, box.GetClipBox().GetSize().Amount, 2);
-        Assert.Equal(0, Min(box).Amount, 2);
+        Assert.Equal(10, box.GetClipBox().GetSize().Z, 2);
+        Assert.Equal(0, Min(box).Z, 2);
         // Two steps: the turn, then the drop.
         ToolbarCommands.Undo.Execute();
         ToolbarCommands.Undo.Execute();
-        Assert.Equal(5, box.GetClipBox().GetSize().Amount, 2);
+        Assert.Equal(5, box.GetClipBox().GetSize().Z, 2);
         Assert.Contains(box, PrintSession.Models);
     }
 
@@ -535,12 +535,12 @@ public class SceneEditingTests : IDisposable
             points.Add(new PickablePanel(box, p, new Vector32(-1, 0, 0)));
         ToolbarCommands.OrientToPlane.OrientToPlane();
         points.Clear();
-        Assert.Equal(10, box.GetClipBox().GetSize().Amount, 2);
-        Assert.Equal(0, Min(box).Amount, 2);
+        Assert.Equal(10, box.GetClipBox().GetSize().Z, 2);
+        Assert.Equal(0, Min(box).Z, 2);
         // Two steps: the turn, then the drop.
         ToolbarCommands.Undo.Execute();
         ToolbarCommands.Undo.Execute();
-        Assert.Equal(5, box.GetClipBox().GetSize().Amount, 2);
+        Assert.Equal(5, box.GetClipBox().GetSize().Z, 2);
         Assert.Contains(box, PrintSession.Models);
     }
 
@@ -571,9 +571,9 @@ public class SceneEditingTests : IDisposable
     public void AlignFaceToPixelGridPutsThePickedVertexOnTheGridAndUndoes()
     {
         StlModel box = ShiftedBox(0.013f, 0.021f, 0);
-        Vector32 corner = new Vector32(box.GetClipBox().GetMax().VectorX, Min(box).VectorY, Min(box).Amount);
+        Vector32 corner = new Vector32(box.GetClipBox().GetMax().VectorX, Min(box).VectorY, Min(box).Z);
         ToolbarCommands.AlignFaces.AlignSelectedFace(new SupportSegmentData(0, 0, 0, box, corner, new Vector32(1, 0, 0), default, FaceOnPlusX(box), default));
-        Vector32 moved = new Vector32(box.GetClipBox().GetMax().VectorX, Min(box).VectorY, Min(box).Amount);
+        Vector32 moved = new Vector32(box.GetClipBox().GetMax().VectorX, Min(box).VectorY, Min(box).Z);
         Assert.Equal(0, (AlignFacesToPixelGrid.SnapToGrid(moved) - moved).Length(), 3);
         Assert.NotEqual(0, (moved - corner).Length(), 3);
         ToolbarCommands.Undo.Execute();
@@ -584,10 +584,10 @@ public class SceneEditingTests : IDisposable
     public void AlignTopFaceToSlicePlaneLiftsItToTheNextLayerTop()
     {
         StlModel box = ShiftedBox(0, 0, 0.013f);
-        float top = box.GetClipBox().GetMax().Amount;
+        float top = box.GetClipBox().GetMax().Z;
         int face = Face(box, v => v.Z > top - 0.01f);
         ToolbarCommands.SliceAlign.ApplyAlignment(new SupportSegmentData(0, 0, 0, box, default, new Vector32(0, 0, 1), default, face, default));
-        float aligned = box.GetClipBox().GetMax().Amount;
+        float aligned = box.GetClipBox().GetMax().Z;
         Assert.True(aligned > top);
         Assert.Contains(PrintSession.GetSlicer().Items(), layer => Math.Abs(layer.GetEnd() - aligned) < 0.001f);
     }
@@ -627,7 +627,7 @@ public class SceneEditingTests : IDisposable
         Field<NumericInput>(page, "uniformScaleInput").SetValue(2);
         Call(page, "OnUniformScaleChanged", null, EventArgs.Empty);
         Assert.Equal(20, box.GetClipBox().GetSize().VectorX, 2);
-        Assert.Equal(10, box.GetClipBox().GetSize().Amount, 2);
+        Assert.Equal(10, box.GetClipBox().GetSize().Z, 2);
         ToolbarCommands.Undo.Execute();
         Assert.Equal(10, box.GetClipBox().GetSize().VectorX, 2);
     }

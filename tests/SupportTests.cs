@@ -95,9 +95,9 @@ public class SupportTests : IDisposable
         Assert.NotEmpty(supports);
         // The profile lifts the part to its height above the base; every support touches the part's
         // lower face and stands on the platform, and the structure is added to the part.
-        float bottom = part.GetBoundingBox().GetMin().Amount;
-        Assert.All(supports, p => Assert.Equal(bottom, p.WorldPosition.Amount, 3));
-        Assert.All(supports, p => Assert.Equal(0f, p.TouchPoint.Amount, 3));
+        float bottom = part.GetBoundingBox().GetMin().Z;
+        Assert.All(supports, p => Assert.Equal(bottom, p.WorldPosition.Z, 3));
+        Assert.All(supports, p => Assert.Equal(0f, p.TouchPoint.Z, 3));
         Assert.Contains(part.GetChildren2(), c => c is StructureModel);
     }
 
@@ -676,16 +676,16 @@ public class SupportTests : IDisposable
             click("tipsPickButton");
             pick(-1f, -1f, 5f); pick(1f, -1f, 5f); pick(0f, 1f, 5f);
             click("tipsApplyButton");
-            Assert.Equal(new[] { 0f, 5.5f }, new[] { bounds(0).GetMin().Amount, bounds(0).GetMax().Amount });
+            Assert.Equal(new[] { 0f, 5.5f }, new[] { bounds(0).GetMin().Z, bounds(0).GetMax().Z });
             click("basePlateApplyButton");
-            Assert.True(part.GetChildren2()[1] is BasePlateSupport && bounds(1).GetMin().Amount == 0f && bounds(1).GetMin().VectorX < bounds(0).GetMin().VectorX && bounds(1).GetMax().VectorX > bounds(0).GetMax().VectorX);
+            Assert.True(part.GetChildren2()[1] is BasePlateSupport && bounds(1).GetMin().Z == 0f && bounds(1).GetMin().VectorX < bounds(0).GetMin().VectorX && bounds(1).GetMax().VectorX > bounds(0).GetMax().VectorX);
             ToolbarCommands.Undo.RaiseChanged();
             // The plane copies the one support named as the cheek's filter (a hidden string) mirrored across the plane picked at z = 5.
             part.GetChildren2().Single().Name = StringPool.GetString(313613026);
             click("planePickButton");
             pick(0f, 0f, 5f);
             click("planeApplyButton");
-            Assert.Equal(new[] { 4.5f, 10f }, new[] { bounds(1).GetMin().Amount, bounds(1).GetMax().Amount });
+            Assert.Equal(new[] { 4.5f, 10f }, new[] { bounds(1).GetMin().Z, bounds(1).GetMax().Z });
             ToolbarCommands.Undo.RaiseChanged();
             ToolbarCommands.Undo.RaiseChanged();
             Assert.Empty(part.GetChildren2());

@@ -100,7 +100,7 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
                 {
                     // Normal z is taken absolute, so upward and downward facing slopes of equal
                     // steepness give the same value.
-                    float integrationZ = Math.Abs( norms[ii].Amount );
+                    float integrationZ = Math.Abs( norms[ii].Z );
 
                     /// skip horizontal faces.
                     if ( integrationZ > 0.99999f ) continue;
@@ -111,8 +111,8 @@ internal sealed class AdaptiveLayerPlanner : ItemSequence, ILayerBuilder
                     Vector32 v2 = vert[ idx[2] ];
 
 
-                    float maxZ = Math.Max( Math.Max( v0.Amount, v1.Amount ), v2.Amount );
-                    float minZ = Math.Min( Math.Min( v0.Amount, v1.Amount ), v2.Amount );
+                    float maxZ = Math.Max( Math.Max( v0.Z, v1.Z ), v2.Z );
+                    float minZ = Math.Min( Math.Min( v0.Z, v1.Z ), v2.Z );
 
                     // Clamped to the last sublayer, so triangles above the sliced height cannot
                     // index past the list; maxID below zero means the triangle lies entirely below

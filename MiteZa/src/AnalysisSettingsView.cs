@@ -172,7 +172,7 @@ internal sealed class AnalysisSettingsView : ProgressDialogBase {
                 // Resolution maps linearly; 100 gives 0, 400 gives 100.
                 float aef = MarchingCubesMesher.ComputeCellSize(item.GetBoundingBox().GetSize(), resolutionInput.GetValue() / 3 - 33);
                 // Despite its name, this holds the smallest bounding-box side.
-                float maxdim = Math.Min(item.GetBoundingBox().GetSize().VectorX, Math.Min(item.GetBoundingBox().GetSize().Amount, item.GetBoundingBox().GetSize().VectorY));
+                float maxdim = Math.Min(item.GetBoundingBox().GetSize().VectorX, Math.Min(item.GetBoundingBox().GetSize().Z, item.GetBoundingBox().GetSize().VectorY));
 
                 max = Math.Max(aef, max);
 

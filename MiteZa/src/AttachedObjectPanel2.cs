@@ -379,7 +379,7 @@ sealed class MeshBuilder2
                     var point2 = Vector32.Transform(point, vec);
                     list2.Add(point2);
                 }
-                var measureVal = list2.First().Amount;
+                var measureVal = list2.First().Z;
                 var dup = false;
                 foreach (var item in dictionary_0.Keys)
                 {

@@ -305,9 +305,9 @@ public sealed class BeamElement : IPersistable, BaseElement, IPickable
             // with a beam rising 10 and a point 4 above its start, the ratio becomes 0.4. A beam
             // whose start and end nodes share a height divides by zero here.
             Vector32 p = GetStartPoint() + new Vector32(0f, 0f, offset);
-            FirstRatio = MathUtil.Clamp((p.Amount - FirstEdge.StartNode.Position.Amount) / (FirstEdge.EndNode.Position.Amount - FirstEdge.StartNode.Position.Amount), 0f, 1f);
+            FirstRatio = MathUtil.Clamp((p.Z - FirstEdge.StartNode.Position.Z) / (FirstEdge.EndNode.Position.Z - FirstEdge.StartNode.Position.Z), 0f, 1f);
             Vector32 p2 = GetEndPoint() + new Vector32(0f, 0f, offset);
-            SecondRatio = MathUtil.Clamp((p2.Amount - SecondEdge.StartNode.Position.Amount) / (SecondEdge.EndNode.Position.Amount - SecondEdge.StartNode.Position.Amount), 0f, 1f);
+            SecondRatio = MathUtil.Clamp((p2.Z - SecondEdge.StartNode.Position.Z) / (SecondEdge.EndNode.Position.Z - SecondEdge.StartNode.Position.Z), 0f, 1f);
             result = offset;
         }
 
@@ -319,9 +319,9 @@ public sealed class BeamElement : IPersistable, BaseElement, IPickable
     /// </summary>
     public float GetMaxOffset()
     {
-        float firstTop = System.Math.Max(FirstEdge.StartNode.Position.Amount, FirstEdge.EndNode.Position.Amount);
-        float secondTop = System.Math.Max(SecondEdge.StartNode.Position.Amount, SecondEdge.EndNode.Position.Amount);
-        return System.Math.Min(firstTop - GetStartPoint().Amount, secondTop - GetEndPoint().Amount);
+        float firstTop = System.Math.Max(FirstEdge.StartNode.Position.Z, FirstEdge.EndNode.Position.Z);
+        float secondTop = System.Math.Max(SecondEdge.StartNode.Position.Z, SecondEdge.EndNode.Position.Z);
+        return System.Math.Min(firstTop - GetStartPoint().Z, secondTop - GetEndPoint().Z);
     }
 
     /// <summary>
@@ -329,9 +329,9 @@ public sealed class BeamElement : IPersistable, BaseElement, IPickable
     /// </summary>
     public float GetMinOffset()
     {
-        float firstBottom = System.Math.Min(FirstEdge.StartNode.Position.Amount, FirstEdge.EndNode.Position.Amount);
-        float secondBottom = System.Math.Min(SecondEdge.StartNode.Position.Amount, SecondEdge.EndNode.Position.Amount);
-        return System.Math.Max(firstBottom - GetStartPoint().Amount, secondBottom - GetEndPoint().Amount);
+        float firstBottom = System.Math.Min(FirstEdge.StartNode.Position.Z, FirstEdge.EndNode.Position.Z);
+        float secondBottom = System.Math.Min(SecondEdge.StartNode.Position.Z, SecondEdge.EndNode.Position.Z);
+        return System.Math.Max(firstBottom - GetStartPoint().Z, secondBottom - GetEndPoint().Z);
     }
 
     public bool CanDraw()

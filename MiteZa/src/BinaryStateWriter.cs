@@ -76,10 +76,10 @@ internal sealed class BinaryStateWriter : DataWriter, IDisposable
                 {
                     writer.Write(item2.first.VectorX);
                     writer.Write(item2.first.VectorY);
-                    writer.Write(item2.first.Amount);
+                    writer.Write(item2.first.Z);
                     writer.Write(item2.second.VectorX);
                     writer.Write(item2.second.VectorY);
-                    writer.Write(item2.second.Amount);
+                    writer.Write(item2.second.Z);
                 }//end foreach
             }//end foreach
         }//end foreach
@@ -278,7 +278,7 @@ internal sealed class BinaryStateWriter : DataWriter, IDisposable
             {
                 writer.Write(value[i].VectorX);
                 writer.Write(value[i].VectorY);
-                writer.Write(value[i].Amount);
+                writer.Write(value[i].Z);
             }//end for
         }
     }//end procedure
@@ -333,10 +333,10 @@ internal sealed class BinaryStateWriter : DataWriter, IDisposable
     {
         writer.Write(value.GetMin().VectorX);
         writer.Write(value.GetMin().VectorY);
-        writer.Write(value.GetMin().Amount);
+        writer.Write(value.GetMin().Z);
         writer.Write(value.GetMax().VectorX);
         writer.Write(value.GetMax().VectorY);
-        writer.Write(value.GetMax().Amount);
+        writer.Write(value.GetMax().Z);
     }//end procedure
 
     public void Write(Matrix42 value)
@@ -366,7 +366,7 @@ internal sealed class BinaryStateWriter : DataWriter, IDisposable
     {
         writer.Write(value.VectorX);
         writer.Write(value.VectorY);
-        writer.Write(value.Amount);
+        writer.Write(value.Z);
     }//end procedure
 
     public void Write(long value)
@@ -427,7 +427,7 @@ internal sealed class BinaryStateWriter : DataWriter, IDisposable
                 writer.Write(value[i].Neighbors.Third);
                 writer.Write(value[i].Normal.VectorX);
                 writer.Write(value[i].Normal.VectorY);
-                writer.Write(value[i].Normal.Amount);
+                writer.Write(value[i].Normal.Z);
             }//end for
         }
     }//end procedure

@@ -387,14 +387,14 @@ internal sealed class BoundingBox
         SetCorners(new Vector32[8]);
         // Bit 0 of the index picks max X, bit 1 max Y and bit 2 max Z (Amount). For example, index
         // 5 (binary 101) is (max X, min Y, max Z).
-        GetCorners()[0] = new Vector32(GetMin().VectorX, GetMin().VectorY, GetMin().Amount);
-        GetCorners()[1] = new Vector32(GetMax().VectorX, GetMin().VectorY, GetMin().Amount);
-        GetCorners()[2] = new Vector32(GetMin().VectorX, GetMax().VectorY, GetMin().Amount);
-        GetCorners()[3] = new Vector32(GetMax().VectorX, GetMax().VectorY, GetMin().Amount);
-        GetCorners()[4] = new Vector32(GetMin().VectorX, GetMin().VectorY, GetMax().Amount);
-        GetCorners()[5] = new Vector32(GetMax().VectorX, GetMin().VectorY, GetMax().Amount);
-        GetCorners()[6] = new Vector32(GetMin().VectorX, GetMax().VectorY, GetMax().Amount);
-        GetCorners()[7] = new Vector32(GetMax().VectorX, GetMax().VectorY, GetMax().Amount);
+        GetCorners()[0] = new Vector32(GetMin().VectorX, GetMin().VectorY, GetMin().Z);
+        GetCorners()[1] = new Vector32(GetMax().VectorX, GetMin().VectorY, GetMin().Z);
+        GetCorners()[2] = new Vector32(GetMin().VectorX, GetMax().VectorY, GetMin().Z);
+        GetCorners()[3] = new Vector32(GetMax().VectorX, GetMax().VectorY, GetMin().Z);
+        GetCorners()[4] = new Vector32(GetMin().VectorX, GetMin().VectorY, GetMax().Z);
+        GetCorners()[5] = new Vector32(GetMax().VectorX, GetMin().VectorY, GetMax().Z);
+        GetCorners()[6] = new Vector32(GetMin().VectorX, GetMax().VectorY, GetMax().Z);
+        GetCorners()[7] = new Vector32(GetMax().VectorX, GetMax().VectorY, GetMax().Z);
     }
 
     /// <summary>
@@ -477,14 +477,14 @@ internal sealed class BoundingBox
         // Build the eight corners of the box
         Vector32[] boxCorners =
         {
-            new Vector32(boxMin.VectorX, boxMax.VectorY, boxMax.Amount),
-            new Vector32(boxMin.VectorX, boxMax.VectorY, boxMin.Amount),
-            new Vector32(boxMin.VectorX, boxMin.VectorY, boxMax.Amount),
-            new Vector32(boxMin.VectorX, boxMin.VectorY, boxMin.Amount),
-            new Vector32(boxMax.VectorX, boxMax.VectorY, boxMax.Amount),
-            new Vector32(boxMax.VectorX, boxMax.VectorY, boxMin.Amount),
-            new Vector32(boxMax.VectorX, boxMin.VectorY, boxMax.Amount),
-            new Vector32(boxMax.VectorX, boxMin.VectorY, boxMin.Amount)
+            new Vector32(boxMin.VectorX, boxMax.VectorY, boxMax.Z),
+            new Vector32(boxMin.VectorX, boxMax.VectorY, boxMin.Z),
+            new Vector32(boxMin.VectorX, boxMin.VectorY, boxMax.Z),
+            new Vector32(boxMin.VectorX, boxMin.VectorY, boxMin.Z),
+            new Vector32(boxMax.VectorX, boxMax.VectorY, boxMax.Z),
+            new Vector32(boxMax.VectorX, boxMax.VectorY, boxMin.Z),
+            new Vector32(boxMax.VectorX, boxMin.VectorY, boxMax.Z),
+            new Vector32(boxMax.VectorX, boxMin.VectorY, boxMin.Z)
         };
 
         // Project the first corner onto the axis
@@ -528,9 +528,9 @@ internal sealed class BoundingBox
         // Calculate the intersection parameter for the maximum y boundary
         float tMaxY = (GetMax().VectorY - ray.origin.VectorY) / ray.step.VectorY;
         // Calculate the intersection parameter for the minimum z boundary
-        float tMinZ = (GetMin().Amount - ray.origin.Amount) / ray.step.Amount;
+        float tMinZ = (GetMin().Z - ray.origin.Z) / ray.step.Z;
         // Calculate the intersection parameter for the maximum z boundary
-        float tMaxZ = (GetMax().Amount - ray.origin.Amount) / ray.step.Amount;
+        float tMaxZ = (GetMax().Z - ray.origin.Z) / ray.step.Z;
 
         // Determine the maximum of the smaller intersection parameters
         // Represents the entry point of the ray into the volume

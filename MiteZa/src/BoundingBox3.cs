@@ -241,47 +241,47 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
     /// </summary>
     public float Volume()
     {
-        return Size().VectorX * Size().VectorY * Size().Amount;
+        return Size().VectorX * Size().VectorY * Size().Z;
     }
 
     public Vector32 MinCorner()
     {
-        return new Vector32(GetMin().VectorX, GetMin().VectorY, GetMin().Amount);
+        return new Vector32(GetMin().VectorX, GetMin().VectorY, GetMin().Z);
     }
 
     public Vector32 CornerXMax()
     {
-        return new Vector32(GetMax().VectorX, GetMin().VectorY, GetMin().Amount);
+        return new Vector32(GetMax().VectorX, GetMin().VectorY, GetMin().Z);
     }
 
     public Vector32 CornerXYMax()
     {
-        return new Vector32(GetMax().VectorX, GetMax().VectorY, GetMin().Amount);
+        return new Vector32(GetMax().VectorX, GetMax().VectorY, GetMin().Z);
     }
 
     public Vector32 CornerYMax()
     {
-        return new Vector32(GetMin().VectorX, GetMax().VectorY, GetMin().Amount);
+        return new Vector32(GetMin().VectorX, GetMax().VectorY, GetMin().Z);
     }
 
     public Vector32 CornerZMax()
     {
-        return new Vector32(GetMin().VectorX, GetMin().VectorY, GetMax().Amount);
+        return new Vector32(GetMin().VectorX, GetMin().VectorY, GetMax().Z);
     }
 
     public Vector32 CornerXZMax()
     {
-        return new Vector32(GetMax().VectorX, GetMin().VectorY, GetMax().Amount);
+        return new Vector32(GetMax().VectorX, GetMin().VectorY, GetMax().Z);
     }
 
     public Vector32 MaxCorner()
     {
-        return new Vector32(GetMax().VectorX, GetMax().VectorY, GetMax().Amount);
+        return new Vector32(GetMax().VectorX, GetMax().VectorY, GetMax().Z);
     }
 
     public Vector32 CornerYZMax()
     {
-        return new Vector32(GetMin().VectorX, GetMax().VectorY, GetMax().Amount);
+        return new Vector32(GetMin().VectorX, GetMax().VectorY, GetMax().Z);
     }
 
     /// <summary>
@@ -305,14 +305,14 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
     public Vector32[] Corners()
     {
         Vector32[] corners = new Vector32[8];
-        corners[0] = new Vector32(GetMin().VectorX, GetMin().VectorY, GetMin().Amount);
-        corners[1] = new Vector32(GetMax().VectorX, GetMin().VectorY, GetMin().Amount);
-        corners[2] = new Vector32(GetMax().VectorX, GetMax().VectorY, GetMin().Amount);
-        corners[3] = new Vector32(GetMin().VectorX, GetMax().VectorY, GetMin().Amount);
-        corners[4] = new Vector32(GetMin().VectorX, GetMin().VectorY, GetMax().Amount);
-        corners[5] = new Vector32(GetMax().VectorX, GetMin().VectorY, GetMax().Amount);
-        corners[6] = new Vector32(GetMax().VectorX, GetMax().VectorY, GetMax().Amount);
-        corners[7] = new Vector32(GetMin().VectorX, GetMax().VectorY, GetMax().Amount);
+        corners[0] = new Vector32(GetMin().VectorX, GetMin().VectorY, GetMin().Z);
+        corners[1] = new Vector32(GetMax().VectorX, GetMin().VectorY, GetMin().Z);
+        corners[2] = new Vector32(GetMax().VectorX, GetMax().VectorY, GetMin().Z);
+        corners[3] = new Vector32(GetMin().VectorX, GetMax().VectorY, GetMin().Z);
+        corners[4] = new Vector32(GetMin().VectorX, GetMin().VectorY, GetMax().Z);
+        corners[5] = new Vector32(GetMax().VectorX, GetMin().VectorY, GetMax().Z);
+        corners[6] = new Vector32(GetMax().VectorX, GetMax().VectorY, GetMax().Z);
+        corners[7] = new Vector32(GetMin().VectorX, GetMax().VectorY, GetMax().Z);
         return corners;
     }
 
@@ -355,15 +355,15 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
         int t3 = t2 % 3;
         if (t3 == 0)
         {
-            point.Amount = GetMin().Amount;
+            point.Z = GetMin().Z;
         }
         else if (t3 == 1)
         {
-            point.Amount = Center().Amount;
+            point.Z = Center().Z;
         }
         else
         {
-            point.Amount = GetMax().Amount;
+            point.Z = GetMax().Z;
         }
 
         return point;
@@ -502,11 +502,11 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
             return false;
         }
 
-        if (GetMax().Amount < other.GetMin().Amount)
+        if (GetMax().Z < other.GetMin().Z)
         {
             return false;
         }
-        if (GetMin().Amount > other.GetMax().Amount)
+        if (GetMin().Z > other.GetMax().Z)
         {
             return false;
         }
@@ -565,9 +565,9 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
         {
             return false;
         }
-        if (other.GetMax().VectorY < GetMax().VectorY && other.GetMin().VectorY > GetMin().VectorY && other.GetMax().Amount < GetMax().Amount)
+        if (other.GetMax().VectorY < GetMax().VectorY && other.GetMin().VectorY > GetMin().VectorY && other.GetMax().Z < GetMax().Z)
         {
-            return other.GetMin().Amount > GetMin().Amount;
+            return other.GetMin().Z > GetMin().Z;
         }
 
         return false;
@@ -586,9 +586,9 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
         {
             return false;
         }
-        if (point.Amount < GetMax().Amount && point.VectorX > GetMin().VectorX && point.VectorY > GetMin().VectorY)
+        if (point.Z < GetMax().Z && point.VectorX > GetMin().VectorX && point.VectorY > GetMin().VectorY)
         {
-            return point.Amount > GetMin().Amount;
+            return point.Z > GetMin().Z;
         }
 
         return false;
@@ -634,7 +634,7 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
     {
         float longest = Size().VectorX;
         longest = System.Math.Max(longest, Size().VectorY);
-        longest = System.Math.Max(longest, Size().Amount);
+        longest = System.Math.Max(longest, Size().Z);
 
         return longest;
     }
@@ -653,8 +653,8 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
         float t1y = ((GetMin().VectorY - p.origin.VectorY) / p.step.VectorY);
         float t2y = ((GetMax().VectorY - p.origin.VectorY) / p.step.VectorY);
 
-        float t1z = ((GetMin().Amount - p.origin.Amount) / p.step.Amount);
-        float t2z = ((GetMax().Amount - p.origin.Amount) / p.step.Amount);
+        float t1z = ((GetMin().Z - p.origin.Z) / p.step.Z);
+        float t2z = ((GetMax().Z - p.origin.Z) / p.step.Z);
 
         // tNear is the latest slab entry and tFar the earliest slab exit. The ray hits the box
         // when tNear <= tFar.
@@ -763,8 +763,8 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
         {
             Vector32 toMax = GetMax() - point;
             Vector32 toMin = point - GetMin();
-            float maxGap = MathUtil.Min3(toMax.VectorX, toMax.VectorY, toMax.Amount);
-            float minGap = MathUtil.Min3(toMin.VectorX, toMin.VectorY, toMin.Amount);
+            float maxGap = MathUtil.Min3(toMax.VectorX, toMax.VectorY, toMax.Z);
+            float minGap = MathUtil.Min3(toMin.VectorX, toMin.VectorY, toMin.Z);
             return -System.Math.Min(maxGap, minGap);
         }
 
@@ -772,7 +772,7 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
         // = 13, dx is 3.
         float dx = MathUtil.Max3(GetMin().VectorX - point.VectorX, 0f, point.VectorX - GetMax().VectorX);
         float dy = MathUtil.Max3(GetMin().VectorY - point.VectorY, 0f, point.VectorY - GetMax().VectorY);
-        float dz = MathUtil.Max3(GetMin().Amount - point.Amount, 0f, point.Amount - GetMax().Amount);
+        float dz = MathUtil.Max3(GetMin().Z - point.Z, 0f, point.Z - GetMax().Z);
         return MathUtil.Sqrt(dx * dx + dy * dy + dz * dz);
     }
 }

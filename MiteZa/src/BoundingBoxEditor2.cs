@@ -164,7 +164,7 @@ internal sealed class BoundingBoxEditor2 : ComponentBase
             var stl = PrintSession.GetModelsForView().First();
             positionX.SetValue(stl.GetBoundingBox().GetMin().VectorX);
             positionY.SetValue(stl.GetBoundingBox().GetMin().VectorY);
-            positionZ.SetValue(stl.GetBoundingBox().GetMin().Amount);
+            positionZ.SetValue(stl.GetBoundingBox().GetMin().Z);
         }
         else
         {

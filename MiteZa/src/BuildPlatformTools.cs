@@ -276,9 +276,9 @@ internal static class BuildPlatformTools
                         var bd = m0.GetBounds();
                         // Drops the mesh so its top sits just below z 0. The extra 0.0001 keeps it
                         // under the model plane.
-                        if (bd.GetMax().Amount != 0.0f)
+                        if (bd.GetMax().Z != 0.0f)
                         {
-                            m0.TranslateBy(0, 0, -bd.GetMax().Amount - 0.0001f);
+                            m0.TranslateBy(0, 0, -bd.GetMax().Z - 0.0001f);
                         }
 
                         if (m0.GetBounds().Center().Xy() != Vector2.Zero)

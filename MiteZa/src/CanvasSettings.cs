@@ -255,14 +255,14 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
             triangles[triangleOffset].Neighbors.Third = templateTriangles[index].Neighbors.Third + triangleStart;
             triangles[triangleOffset].Normal.VectorX = templateTriangles[index].Normal.VectorX;
             triangles[triangleOffset].Normal.VectorY = templateTriangles[index].Normal.VectorY;
-            triangles[triangleOffset].Normal.Amount = templateTriangles[index].Normal.Amount;
+            triangles[triangleOffset].Normal.Z = templateTriangles[index].Normal.Z;
             triangleOffset++;
         }
         for (int index = 0; index < templateVertices.Length; index++)
         {
             vertices[vertexOffset].VectorX = templateVertices[index].VectorX * scale + center.VectorX;
             vertices[vertexOffset].VectorY = templateVertices[index].VectorY * scale + center.VectorY;
-            vertices[vertexOffset].Amount = templateVertices[index].Amount * scale + center.Amount;
+            vertices[vertexOffset].Z = templateVertices[index].Z * scale + center.Z;
             vertexOffset++;
         }
     }
@@ -372,7 +372,7 @@ internal sealed partial class CanvasSettings : FoldableMesh, IPersistable
         {
             positions[positionOffset].VectorX = MeshVertices[index].VectorX * scale + center.VectorX;
             positions[positionOffset].VectorY = MeshVertices[index].VectorY * scale + center.VectorY;
-            positions[positionOffset].Amount = MeshVertices[index].Amount * scale + center.Amount;
+            positions[positionOffset].Z = MeshVertices[index].Z * scale + center.Z;
             positionOffset++;
         }
         Vector32 edgeA = Vector32.Zero;

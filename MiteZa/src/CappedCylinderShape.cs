@@ -34,7 +34,7 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
 
         Matrix42 matrix = Matrix42.CreateScale(1f, 1f, height_distance, Vector32.Zero);
         Matrix42 matrixB = Matrix42.CreateRotationBetween(Vector32.Up, Up - Down, Vector32.Zero);
-        Matrix42 matrixT = Matrix42.CreateTranslation(Down.VectorX, Down.VectorY, Down.Amount);
+        Matrix42 matrixT = Matrix42.CreateTranslation(Down.VectorX, Down.VectorY, Down.Z);
         // Order matters: scale first while the shape still lies on Z, then rotate Z onto the up
         // direction, then translate to the base point.
         ApplyTransformState(matrix);
@@ -139,7 +139,7 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
         SetBottomRadius(scale * GetBottomRadius());
         for (int i = 0; i < GetVertices().Length; ++i)
         {
-            if (GetVertices()[i].Amount < 0.25f)
+            if (GetVertices()[i].Z < 0.25f)
             {
                 GetVertices()[i].VectorX = GetVertices()[i].VectorX * scale;
                 GetVertices()[i].VectorY = GetVertices()[i].VectorY * scale;
@@ -157,7 +157,7 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
         SetTopRadius(scale * GetTopRadius());
         for (int i = 0; i < GetVertices().Length; ++i)
         {
-            if (GetVertices()[i].Amount > 0.75f)
+            if (GetVertices()[i].Z > 0.75f)
             {
                 GetVertices()[i].VectorX = GetVertices()[i].VectorX * scale;
                 GetVertices()[i].VectorY = GetVertices()[i].VectorY * scale;
@@ -176,7 +176,7 @@ internal sealed class CappedCylinderShape : ConnectedMesh, IPersistable
         SetMiddleRadius(scale * GetMiddleRadius());
         for (int i = 0; i < GetVertices().Length; ++i)
         {
-            if (GetVertices()[i].Amount > 0.25f && GetVertices()[i].Amount < 0.75f)
+            if (GetVertices()[i].Z > 0.25f && GetVertices()[i].Z < 0.75f)
             {
                 GetVertices()[i].VectorX = GetVertices()[i].VectorX * scale;
                 GetVertices()[i].VectorY = GetVertices()[i].VectorY * scale;

@@ -177,7 +177,7 @@ internal static class ClusterAnalysis
             {
                 centroids[n].VectorX = sums[n].VectorX;
                 centroids[n].VectorY = sums[n].VectorY;
-                centroids[n].Amount = sums[n].Amount;
+                centroids[n].Z = sums[n].Z;
             }
         }
         return new Tuple<List<Vector32>, int[]>(centroids.ToList(), labels);

@@ -23,7 +23,7 @@ internal sealed class CompositeBounds : ImplicitSurface
         {
             VectorX = surfaces.Max((ImplicitSurface a) => a.GetMin().VectorX),
             VectorY = surfaces.Max((ImplicitSurface a) => a.GetMin().VectorY),
-            Amount = surfaces.Max((ImplicitSurface a) => a.GetMin().Amount)
+            Z = surfaces.Max((ImplicitSurface a) => a.GetMin().Z)
         };
     }
 
@@ -33,7 +33,7 @@ internal sealed class CompositeBounds : ImplicitSurface
         {
             VectorX = surfaces.Min((ImplicitSurface a) => a.GetMax().VectorX),
             VectorY = surfaces.Min((ImplicitSurface a) => a.GetMax().VectorY),
-            Amount = surfaces.Min((ImplicitSurface a) => a.GetMax().Amount)
+            Z = surfaces.Min((ImplicitSurface a) => a.GetMax().Z)
         };
     }
 

@@ -23,7 +23,7 @@ internal sealed class CompositeShape2 : ImplicitSurface
 		{
 			VectorX = shapes.Min((ImplicitSurface a) => a.GetMin().VectorX),
 			VectorY = shapes.Min((ImplicitSurface a) => a.GetMin().VectorY),
-			Amount = shapes.Min((ImplicitSurface a) => a.GetMin().Amount)
+			Z = shapes.Min((ImplicitSurface a) => a.GetMin().Z)
 		};
 	}
 
@@ -34,7 +34,7 @@ internal sealed class CompositeShape2 : ImplicitSurface
 		{
 			VectorX = shapes.Max((ImplicitSurface a) => a.GetMax().VectorX),
 			VectorY = shapes.Max((ImplicitSurface a) => a.GetMax().VectorY),
-			Amount = shapes.Max((ImplicitSurface a) => a.GetMax().Amount)
+			Z = shapes.Max((ImplicitSurface a) => a.GetMax().Z)
 		};
 	}
 

@@ -905,7 +905,7 @@ internal sealed class ContourBuilder
             // real segments; closing segments are skipped.
             if (segment.PartIndex >= 0)
             {
-                var z = GetFaceVectors()[segment.PartIndex].Amount;
+                var z = GetFaceVectors()[segment.PartIndex].Z;
                 polygon.SetLineWidth(Math.Min(z, polygon.GetLineWidth()));
                 polygon.SetTolerance(Math.Max(z, polygon.GetTolerance()));
             }

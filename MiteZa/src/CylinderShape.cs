@@ -60,7 +60,7 @@ internal sealed class CylinderShape : ConnectedMesh, IPersistable
         float height = (Up - Down).Length();
         ApplyTransformState(Matrix42.CreateScale(1f, 1f, height, Vector32.Zero));
         ApplyTransformState(Matrix42.CreateRotationBetween(Vector32.Up, Up - Down, Vector32.Zero));
-        ApplyTransformState(Matrix42.CreateTranslation(Down.VectorX, Down.VectorY, Down.Amount));
+        ApplyTransformState(Matrix42.CreateTranslation(Down.VectorX, Down.VectorY, Down.Z));
 
         // Bounds stay in local space, before the transforms above.
         float maxRadius = System.Math.Max(GetBottomRadius(), GetTopRadius());
@@ -131,7 +131,7 @@ internal sealed class CylinderShape : ConnectedMesh, IPersistable
         Vector32[] points = GetVertices();
         for (int i = 0; i < points.Length; i++)
         {
-            if (top ? points[i].Amount > 0.5f : points[i].Amount < 0.5f)
+            if (top ? points[i].Z > 0.5f : points[i].Z < 0.5f)
             {
                 points[i].VectorX *= scale;
                 points[i].VectorY *= scale;
@@ -203,7 +203,7 @@ internal sealed class CylinderShape : ConnectedMesh, IPersistable
         Vector32 axis = top - bottom;
         Vector32 direction = axis.Length() > 0f ? axis.Normalized() : Vector32.Up;
         // Two unit vectors perpendicular to the axis span the rings.
-        Vector32 helper = Math.Abs(direction.Amount) < 0.9f ? Vector32.Up : Vector32.Right;
+        Vector32 helper = Math.Abs(direction.Z) < 0.9f ? Vector32.Up : Vector32.Right;
         Vector32 u = Vector32.Cross(direction, helper).Normalized();
         Vector32 v = Vector32.Cross(direction, u);
         int vertexStart = vertexOffset;

@@ -74,20 +74,20 @@ internal static class DebugDraw
 	/// </summary>
 	public static void AddCubeWireframe(Vector32 a, Vector32 b, SKColor c, List<DimensionLine> d)
 	{
-		d.Add(new DimensionLine(new Vector32(a.VectorX, a.VectorY, a.Amount), new Vector32(b.VectorX, a.VectorY, a.Amount), c));
-		d.Add(new DimensionLine(new Vector32(a.VectorX, a.VectorY, b.Amount), new Vector32(b.VectorX, a.VectorY, b.Amount), c));
-		d.Add(new DimensionLine(new Vector32(a.VectorX, b.VectorY, a.Amount), new Vector32(b.VectorX, b.VectorY, a.Amount), c));
-		d.Add(new DimensionLine(new Vector32(a.VectorX, b.VectorY, b.Amount), new Vector32(b.VectorX, b.VectorY, b.Amount), c));
+		d.Add(new DimensionLine(new Vector32(a.VectorX, a.VectorY, a.Z), new Vector32(b.VectorX, a.VectorY, a.Z), c));
+		d.Add(new DimensionLine(new Vector32(a.VectorX, a.VectorY, b.Z), new Vector32(b.VectorX, a.VectorY, b.Z), c));
+		d.Add(new DimensionLine(new Vector32(a.VectorX, b.VectorY, a.Z), new Vector32(b.VectorX, b.VectorY, a.Z), c));
+		d.Add(new DimensionLine(new Vector32(a.VectorX, b.VectorY, b.Z), new Vector32(b.VectorX, b.VectorY, b.Z), c));
 
-		d.Add(new DimensionLine(new Vector32(a.VectorX, a.VectorY, a.Amount), new Vector32(a.VectorX, a.VectorY, b.Amount), c));
-		d.Add(new DimensionLine(new Vector32(b.VectorX, a.VectorY, a.Amount), new Vector32(b.VectorX, a.VectorY, b.Amount), c));
-		d.Add(new DimensionLine(new Vector32(b.VectorX, b.VectorY, a.Amount), new Vector32(b.VectorX, b.VectorY, b.Amount), c));
-		d.Add(new DimensionLine(new Vector32(a.VectorX, b.VectorY, a.Amount), new Vector32(a.VectorX, b.VectorY, b.Amount), c));
+		d.Add(new DimensionLine(new Vector32(a.VectorX, a.VectorY, a.Z), new Vector32(a.VectorX, a.VectorY, b.Z), c));
+		d.Add(new DimensionLine(new Vector32(b.VectorX, a.VectorY, a.Z), new Vector32(b.VectorX, a.VectorY, b.Z), c));
+		d.Add(new DimensionLine(new Vector32(b.VectorX, b.VectorY, a.Z), new Vector32(b.VectorX, b.VectorY, b.Z), c));
+		d.Add(new DimensionLine(new Vector32(a.VectorX, b.VectorY, a.Z), new Vector32(a.VectorX, b.VectorY, b.Z), c));
 
-		d.Add(new DimensionLine(new Vector32(a.VectorX, a.VectorY, a.Amount), new Vector32(a.VectorX, b.VectorY, a.Amount), c));
-		d.Add(new DimensionLine(new Vector32(a.VectorX, a.VectorY, b.Amount), new Vector32(a.VectorX, b.VectorY, b.Amount), c));
-		d.Add(new DimensionLine(new Vector32(b.VectorX, a.VectorY, a.Amount), new Vector32(b.VectorX, b.VectorY, a.Amount), c));
-		d.Add(new DimensionLine(new Vector32(b.VectorX, a.VectorY, b.Amount), new Vector32(b.VectorX, b.VectorY, b.Amount), c));
+		d.Add(new DimensionLine(new Vector32(a.VectorX, a.VectorY, a.Z), new Vector32(a.VectorX, b.VectorY, a.Z), c));
+		d.Add(new DimensionLine(new Vector32(a.VectorX, a.VectorY, b.Z), new Vector32(a.VectorX, b.VectorY, b.Z), c));
+		d.Add(new DimensionLine(new Vector32(b.VectorX, a.VectorY, a.Z), new Vector32(b.VectorX, b.VectorY, a.Z), c));
+		d.Add(new DimensionLine(new Vector32(b.VectorX, a.VectorY, b.Z), new Vector32(b.VectorX, b.VectorY, b.Z), c));
 	}
 	public static void AddPolygon(List<Vector32> a, SKColor b, bool c = false)
 	{
@@ -102,7 +102,7 @@ internal static class DebugDraw
 			int ti = i + 1;
 			if (i == a.Count - 1)
 				ti = 0;
-			AddPrimitive(new DimensionLine(new Vector32((float)a[i].VectorX, (float)a[i].VectorY, (float)a[i].Amount), new Vector32((float)a[ti].VectorX, (float)a[ti].VectorY, (float)a[ti].Amount), b));
+			AddPrimitive(new DimensionLine(new Vector32((float)a[i].VectorX, (float)a[i].VectorY, (float)a[i].Z), new Vector32((float)a[ti].VectorX, (float)a[ti].VectorY, (float)a[ti].Z), b));
 		}
 	}
 	public static void AddPolygon(List<Vector2D> a, float b, SKColor c, bool d = false)
@@ -256,7 +256,7 @@ internal static class DebugDraw
 			dir *= -1;
 		// The label is scaled to aspect ratio, laid upright by the 90° X rotation, turned about Z
 		// to face the view direction, then moved to its anchor point.
-		var mat = Matrix42.CreateScale(rot, s, 1f) * Matrix42.CreateRotationX(90 * MathUtil.DegToRad) * Matrix42.CreateRotationX(r * MathUtil.DegToRad) * Matrix42.CreateRotationZ(dir) * Matrix42.CreateTranslation(a.VectorX, a.VectorY, a.Amount);
+		var mat = Matrix42.CreateScale(rot, s, 1f) * Matrix42.CreateRotationX(90 * MathUtil.DegToRad) * Matrix42.CreateRotationX(r * MathUtil.DegToRad) * Matrix42.CreateRotationZ(dir) * Matrix42.CreateTranslation(a.VectorX, a.VectorY, a.Z);
 		b.Bind(true);
 		AppBootstrap.GetMainForm().Viewport.planeRenderer.Draw(mat);
 		b.Unbind();

@@ -118,7 +118,7 @@ internal sealed class ItemBatchSync : ControlPanelBase
 		}
 		// The selector index is offset by the leading entry, so the selector and models must stay
 		// in the same order.
-		return models[selector.GetSelectedIndex() - 1].GetBoundingBox().Size().Amount;
+		return models[selector.GetSelectedIndex() - 1].GetBoundingBox().Size().Z;
 	}
 
 	protected override void OnSecondaryChanged(object sender, EventArgs e)

@@ -173,7 +173,7 @@ internal sealed class TopViewExporter : DocumentBase
             // Width and height default to the side-view axes X and Z for any view not matched
             // below.
             float viewWidth = bounds.Size().VectorX;
-            float viewHeight = bounds.Size().Amount;
+            float viewHeight = bounds.Size().Z;
             var eye = new Vector32(0f, 0f, 10000f);
             Vector32 target = Vector32.Zero;
 
@@ -195,31 +195,31 @@ internal sealed class TopViewExporter : DocumentBase
             else if (view == ViewMode2.Left || view == ViewMode2.Right)
             {
                 viewWidth = bounds.Size().VectorY;
-                viewHeight = bounds.Size().Amount;
+                viewHeight = bounds.Size().Z;
                 if (view == ViewMode2.Left)
                 {
-                    eye = new Vector32(-distance, bounds.Center().VectorY, bounds.Center().Amount);
-                    target = new Vector32(0f, bounds.Center().VectorY, bounds.Center().Amount);
+                    eye = new Vector32(-distance, bounds.Center().VectorY, bounds.Center().Z);
+                    target = new Vector32(0f, bounds.Center().VectorY, bounds.Center().Z);
                 }
                 else
                 {
-                    eye = new Vector32(distance, bounds.Center().VectorY, bounds.Center().Amount);
-                    target = new Vector32(0f, bounds.Center().VectorY, bounds.Center().Amount);
+                    eye = new Vector32(distance, bounds.Center().VectorY, bounds.Center().Z);
+                    target = new Vector32(0f, bounds.Center().VectorY, bounds.Center().Z);
                 }
             }
             else if (view == ViewMode2.Front || view == ViewMode2.Back)
             {
                 viewWidth = bounds.Size().VectorX;
-                viewHeight = bounds.Size().Amount;
+                viewHeight = bounds.Size().Z;
                 if (view == ViewMode2.Front)
                 {
-                    eye = new Vector32(bounds.Center().VectorX, -distance, bounds.Center().Amount);
-                    target = new Vector32(bounds.Center().VectorX, 0f, bounds.Center().Amount);
+                    eye = new Vector32(bounds.Center().VectorX, -distance, bounds.Center().Z);
+                    target = new Vector32(bounds.Center().VectorX, 0f, bounds.Center().Z);
                 }
                 else
                 {
-                    eye = new Vector32(bounds.Center().VectorX, distance, bounds.Center().Amount);
-                    target = new Vector32(bounds.Center().VectorX, 0f, bounds.Center().Amount);
+                    eye = new Vector32(bounds.Center().VectorX, distance, bounds.Center().Z);
+                    target = new Vector32(bounds.Center().VectorX, 0f, bounds.Center().Z);
                 }
             }
 

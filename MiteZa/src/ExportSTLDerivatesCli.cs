@@ -150,8 +150,8 @@ internal sealed class CliExporter : FileOperationBase
         // Bounds are written as min X, Y, Z then max X, Y, Z, taken from all layers passed in.
         header.Add(StringPool.GetString(313568772) + string.Format(StringPool.GetString(313569011), new object[]
         {
-            bounds.GetMin().VectorX, bounds.GetMin().VectorY, bounds.GetMin().Amount,
-            bounds.GetMax().VectorX, bounds.GetMax().VectorY, bounds.GetMax().Amount
+            bounds.GetMin().VectorX, bounds.GetMin().VectorY, bounds.GetMin().Z,
+            bounds.GetMax().VectorX, bounds.GetMax().VectorY, bounds.GetMax().Z
         }));
         header.Add(StringPool.GetString(313568963) + layers.Count.ToString());
         if (ascii)
@@ -353,10 +353,10 @@ internal sealed class FrameOutliner
         var box = new BoundingBox3(Origin, Origin + Extent);
         // Four vertical edges go up from the bottom corners by the extent height, then four lines
         // close the bottom rectangle; the top rectangle is not drawn.
-        DebugDraw.AddLine(box.MinCorner(), box.MinCorner() + new Vector32(0f, 0f, Extent.Amount));
-        DebugDraw.AddLine(box.CornerXMax(), box.CornerXMax() + new Vector32(0f, 0f, Extent.Amount));
-        DebugDraw.AddLine(box.CornerXYMax(), box.CornerXYMax() + new Vector32(0f, 0f, Extent.Amount));
-        DebugDraw.AddLine(box.CornerYMax(), box.CornerYMax() + new Vector32(0f, 0f, Extent.Amount));
+        DebugDraw.AddLine(box.MinCorner(), box.MinCorner() + new Vector32(0f, 0f, Extent.Z));
+        DebugDraw.AddLine(box.CornerXMax(), box.CornerXMax() + new Vector32(0f, 0f, Extent.Z));
+        DebugDraw.AddLine(box.CornerXYMax(), box.CornerXYMax() + new Vector32(0f, 0f, Extent.Z));
+        DebugDraw.AddLine(box.CornerYMax(), box.CornerYMax() + new Vector32(0f, 0f, Extent.Z));
         DebugDraw.AddLine(box.MinCorner(), box.CornerXMax());
         DebugDraw.AddLine(box.CornerXYMax(), box.CornerXMax());
         DebugDraw.AddLine(box.CornerXYMax(), box.CornerYMax());

@@ -285,13 +285,13 @@ sealed class GizmoHandle : ImplicitSurface, IGizmoHandle
         List<Vector32> vertices = new List<Vector32>();
 
         var center = box.Center();
-        vertices.Add(new Vector32(center.VectorX, center.VectorY, center.Amount));
-        vertices.Add(new Vector32(box.GetMax().VectorX, center.VectorY, center.Amount));
-        vertices.Add(new Vector32(box.GetMin().VectorX, center.VectorY, center.Amount));
-        vertices.Add(new Vector32(center.VectorX, box.GetMax().VectorY, center.Amount));
-        vertices.Add(new Vector32(center.VectorX, box.GetMin().VectorY, center.Amount));
-        vertices.Add(new Vector32(center.VectorX, center.VectorY, box.GetMax().Amount));
-        vertices.Add(new Vector32(center.VectorX, center.VectorY, box.GetMin().Amount));
+        vertices.Add(new Vector32(center.VectorX, center.VectorY, center.Z));
+        vertices.Add(new Vector32(box.GetMax().VectorX, center.VectorY, center.Z));
+        vertices.Add(new Vector32(box.GetMin().VectorX, center.VectorY, center.Z));
+        vertices.Add(new Vector32(center.VectorX, box.GetMax().VectorY, center.Z));
+        vertices.Add(new Vector32(center.VectorX, box.GetMin().VectorY, center.Z));
+        vertices.Add(new Vector32(center.VectorX, center.VectorY, box.GetMax().Z));
+        vertices.Add(new Vector32(center.VectorX, center.VectorY, box.GetMin().Z));
 
         return vertices;
     }
@@ -314,35 +314,35 @@ sealed class GizmoHandle : ImplicitSurface, IGizmoHandle
 
         if (vertexId == 1)
         {
-            box.SetMax(new Vector32(point.VectorX, box.GetMax().VectorY, box.GetMax().Amount));
+            box.SetMax(new Vector32(point.VectorX, box.GetMax().VectorY, box.GetMax().Z));
             return;
         }
 
         if (vertexId == 2)
         {
-            box.SetMin(new Vector32(point.VectorX, box.GetMin().VectorY, box.GetMin().Amount));
+            box.SetMin(new Vector32(point.VectorX, box.GetMin().VectorY, box.GetMin().Z));
             return;
         }
 
         if (vertexId == 3)
         {
-            box.SetMax(new Vector32(box.GetMax().VectorX, point.VectorY, box.GetMax().Amount));
+            box.SetMax(new Vector32(box.GetMax().VectorX, point.VectorY, box.GetMax().Z));
             return;
         }
 
         if (vertexId == 4)
         {
-            box.SetMin(new Vector32(box.GetMin().VectorX, point.VectorY, box.GetMin().Amount));
+            box.SetMin(new Vector32(box.GetMin().VectorX, point.VectorY, box.GetMin().Z));
             return;
         }
         if (vertexId == 5)
         {
-            box.SetMax(new Vector32(box.GetMax().VectorX, box.GetMax().VectorY, point.Amount));
+            box.SetMax(new Vector32(box.GetMax().VectorX, box.GetMax().VectorY, point.Z));
             return;
         }
         if (vertexId == 6)
         {
-            box.SetMin(new Vector32(box.GetMin().VectorX, box.GetMin().VectorY, point.Amount));
+            box.SetMin(new Vector32(box.GetMin().VectorX, box.GetMin().VectorY, point.Z));
             return;
         }
     }

@@ -19,7 +19,7 @@ internal static class MathUtil
     {
         if (!IsFinite(a.VectorX)) return false;
         if (!IsFinite(a.VectorY)) return false;
-        return IsFinite(a.Amount);
+        return IsFinite(a.Z);
     }
 
     // Return absolute value of float
@@ -42,7 +42,7 @@ internal static class MathUtil
         // zero never matches.
         if (Math.Abs(a.VectorX - b.VectorX) < tol &&
             Math.Abs(a.VectorY - b.VectorY) < tol &&
-            Math.Abs(a.Amount - b.Amount) < tol)
+            Math.Abs(a.Z - b.Z) < tol)
         {
             return true;
         }
@@ -269,13 +269,13 @@ internal static class MathUtil
         {
             for (int j = 0; j < a.Count; j++)
             {
-                if ((i != j) && Math.Abs(a[i].Amount - a[j].Amount) < b)
+                if ((i != j) && Math.Abs(a[i].Z - a[j].Z) < b)
                 {
                     Vector32 p0 = a[i];
                     Vector32 p1 = a[j];
                     // The merged point keeps the X and Y of a[i] and takes the mean Z, e.g. Z of
                     // 1.0 and 1.2 gives 1.1.
-                    Vector32 p2 = new Vector32(a[i].VectorX, a[i].VectorY, (a[i].Amount + a[j].Amount) / 2.0f);
+                    Vector32 p2 = new Vector32(a[i].VectorX, a[i].VectorY, (a[i].Z + a[j].Z) / 2.0f);
 
                     // Remove drops the first element equal to the value, which may be an earlier
                     // duplicate rather than the one at index i.
@@ -318,7 +318,7 @@ internal static class MathUtil
             // For a close pair only the later point is kept and the loop skips past it. Z values
             // 0, 0.1, 0.2 with dist 0.15 give 0.1, 0.2: the pair (0, 0.1) keeps 0.1, then 0.2 is
             // kept as the last point.
-            if (Math.Abs(a[i].Amount - a[j].Amount) < dist)
+            if (Math.Abs(a[i].Z - a[j].Z) < dist)
             {
                 pts.Add(a[j]);
                 i++; // dont iterate past the skipped point
@@ -356,7 +356,7 @@ internal static class MathUtil
         float min_dist = float.MaxValue;
         for (int i = 0; i < a.Count; i++)
         {
-            float dist = System.Math.Abs(b.Amount - a[i].Amount);
+            float dist = System.Math.Abs(b.Z - a[i].Z);
             if (dist < min_dist)
             {
                 c = a[i];

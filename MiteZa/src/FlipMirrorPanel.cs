@@ -127,7 +127,7 @@ internal sealed class FlipMirrorPanel : ComponentBase
                 float offsetY = (scaleY == -1f) ? current.GetClipBox().GetSize().VectorY : 0f;
                 // Each offset is the clip-box size on every axis being flipped, and zero on axes
                 // left as they are.
-                float offsetZ = (scaleZ == -1f) ? current.GetClipBox().GetSize().Amount : 0f;
+                float offsetZ = (scaleZ == -1f) ? current.GetClipBox().GetSize().Z : 0f;
                 StlModel clone = current.Clone3();
                 clone.TransformChildren(scaleX, scaleY, scaleZ, current.GetBoundingBox().GetCenter());
                 // The offset shift is applied only when Z is not flipped.
@@ -160,24 +160,24 @@ internal sealed class FlipMirrorPanel : ComponentBase
                 // The old bottom is transformed first so the model can be put back on the platform
                 // afterwards; for example, when Z is flipped a model spanning 2 to 10 in Z is
                 // lifted by the 8-unit height.
-                Vector32 bottom = Vector32.Transform(new Vector32(0f, 0f, current2.GetClipBox().GetMin().Amount), transform);
+                Vector32 bottom = Vector32.Transform(new Vector32(0f, 0f, current2.GetClipBox().GetMin().Z), transform);
                 float shift = 0f;
                 if (scaleZ < 0f)
                 {
-                    shift = current2.GetClipBox().GetMax().Amount - current2.GetClipBox().GetMin().Amount;
+                    shift = current2.GetClipBox().GetMax().Z - current2.GetClipBox().GetMin().Z;
                 }
                 current2.TransformChildren(scaleX, scaleY, scaleZ, current2.GetBoundingBox().GetCenter());
                 foreach (FoldableMesh current3 in current2.GetChildren())
                 {
                     // The same Z shift is applied to the direct meshes and to the meshes under
                     // each child object.
-                    current3.Translate(new Vector32(0f, 0f, -bottom.Amount + shift));
+                    current3.Translate(new Vector32(0f, 0f, -bottom.Z + shift));
                 }
                 foreach (SceneObject current4 in current2.GetChildren2())
                 {
                     foreach (FoldableMesh current5 in current4.GetChildren())
                     {
-                        current5.Translate(new Vector32(0f, 0f, -bottom.Amount + shift));
+                        current5.Translate(new Vector32(0f, 0f, -bottom.Z + shift));
                     }
                 }
                 // Any support model is dropped, since it no longer matches the mirrored geometry.

@@ -632,16 +632,16 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         Vector32 max = new Vector32(float.MinValue);
         foreach (Vector32 p in GetVertices())
         {
-            if (float.IsNaN(p.VectorX) || float.IsNaN(p.VectorY) || float.IsNaN(p.Amount))
+            if (float.IsNaN(p.VectorX) || float.IsNaN(p.VectorY) || float.IsNaN(p.Z))
             {
                 continue;
             }
             if (p.VectorX < min.VectorX) min.VectorX = p.VectorX;
             if (p.VectorY < min.VectorY) min.VectorY = p.VectorY;
-            if (p.Amount < min.Amount) min.Amount = p.Amount;
+            if (p.Z < min.Z) min.Z = p.Z;
             if (p.VectorX > max.VectorX) max.VectorX = p.VectorX;
             if (p.VectorY > max.VectorY) max.VectorY = p.VectorY;
-            if (p.Amount > max.Amount) max.Amount = p.Amount;
+            if (p.Z > max.Z) max.Z = p.Z;
         }
         SetBounds(new BoundingBox3(min, max));
     }
@@ -681,21 +681,21 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         // max afterwards. The result is the same because translation shifts every point equally.
         foreach (Vector32 v in source)
         {
-            p.VectorX = v.VectorX * m.Row0.VectorX + v.VectorY * m.Row1.VectorX + v.Amount * m.Row2.VectorX;
-            p.VectorY = v.VectorX * m.Row0.VectorY + v.VectorY * m.Row1.VectorY + v.Amount * m.Row2.VectorY;
-            p.Amount = v.VectorX * m.Row0.Amount + v.VectorY * m.Row1.Amount + v.Amount * m.Row2.Amount;
+            p.VectorX = v.VectorX * m.Row0.VectorX + v.VectorY * m.Row1.VectorX + v.Z * m.Row2.VectorX;
+            p.VectorY = v.VectorX * m.Row0.VectorY + v.VectorY * m.Row1.VectorY + v.Z * m.Row2.VectorY;
+            p.Z = v.VectorX * m.Row0.Amount + v.VectorY * m.Row1.Amount + v.Z * m.Row2.Amount;
             // Points that transform to NaN are skipped so that they cannot poison the bounds. An
             // empty or all-NaN source leaves min at float.MaxValue and max at float.MinValue.
-            if (float.IsNaN(p.VectorX) || float.IsNaN(p.VectorY) || float.IsNaN(p.Amount))
+            if (float.IsNaN(p.VectorX) || float.IsNaN(p.VectorY) || float.IsNaN(p.Z))
             {
                 continue;
             }
             if (p.VectorX < min.VectorX) min.VectorX = p.VectorX;
             if (p.VectorY < min.VectorY) min.VectorY = p.VectorY;
-            if (p.Amount < min.Amount) min.Amount = p.Amount;
+            if (p.Z < min.Z) min.Z = p.Z;
             if (p.VectorX > max.VectorX) max.VectorX = p.VectorX;
             if (p.VectorY > max.VectorY) max.VectorY = p.VectorY;
-            if (p.Amount > max.Amount) max.Amount = p.Amount;
+            if (p.Z > max.Z) max.Z = p.Z;
         }
         min += m.Row3.GetXyz();
         max += m.Row3.GetXyz();
@@ -718,10 +718,10 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 p = points[GetTriangles()[face].Vertices[k]];
                 if (p.VectorX < min.VectorX) min.VectorX = p.VectorX;
                 if (p.VectorY < min.VectorY) min.VectorY = p.VectorY;
-                if (p.Amount < min.Amount) min.Amount = p.Amount;
+                if (p.Z < min.Z) min.Z = p.Z;
                 if (p.VectorX > max.VectorX) max.VectorX = p.VectorX;
                 if (p.VectorY > max.VectorY) max.VectorY = p.VectorY;
-                if (p.Amount > max.Amount) max.Amount = p.Amount;
+                if (p.Z > max.Z) max.Z = p.Z;
             }
         }
         return new BoundingBox3(min, max);
@@ -770,7 +770,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     {
         result.VectorX = 0f;
         result.VectorY = 0f;
-        result.Amount = 0f;
+        result.Z = 0f;
         foreach (int face in vertexTriangles[vertex])
         {
             Triangle tri = GetTriangles()[face];
@@ -803,9 +803,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         for (int i = 0; i < GetTriangles().Length; i++)
         {
             n = GetTriangles()[i].Normal;
-            result[i].VectorX = n.VectorX * m.Row0.VectorX + n.VectorY * m.Row0.VectorY + n.Amount * m.Row0.Amount;
-            result[i].VectorY = n.VectorX * m.Row1.VectorX + n.VectorY * m.Row1.VectorY + n.Amount * m.Row1.Amount;
-            result[i].Amount = n.VectorX * m.Row2.VectorX + n.VectorY * m.Row2.VectorY + n.Amount * m.Row2.Amount;
+            result[i].VectorX = n.VectorX * m.Row0.VectorX + n.VectorY * m.Row0.VectorY + n.Z * m.Row0.Amount;
+            result[i].VectorY = n.VectorX * m.Row1.VectorX + n.VectorY * m.Row1.VectorY + n.Z * m.Row1.Amount;
+            result[i].Z = n.VectorX * m.Row2.VectorX + n.VectorY * m.Row2.VectorY + n.Z * m.Row2.Amount;
         }
         if (m.M11() != 1f || m.M22() != 1f || m.M33() != 1f)
         {
@@ -833,9 +833,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         for (int i = 0; i < vertexNormals.Length; i++)
         {
             n = vertexNormals[i];
-            result[i].VectorX = n.VectorX * m.Row0.VectorX + n.VectorY * m.Row0.VectorY + n.Amount * m.Row0.Amount;
-            result[i].VectorY = n.VectorX * m.Row1.VectorX + n.VectorY * m.Row1.VectorY + n.Amount * m.Row1.Amount;
-            result[i].Amount = n.VectorX * m.Row2.VectorX + n.VectorY * m.Row2.VectorY + n.Amount * m.Row2.Amount;
+            result[i].VectorX = n.VectorX * m.Row0.VectorX + n.VectorY * m.Row0.VectorY + n.Z * m.Row0.Amount;
+            result[i].VectorY = n.VectorX * m.Row1.VectorX + n.VectorY * m.Row1.VectorY + n.Z * m.Row1.Amount;
+            result[i].Z = n.VectorX * m.Row2.VectorX + n.VectorY * m.Row2.VectorY + n.Z * m.Row2.Amount;
         }
         if (m.M11() != 1f || m.M22() != 1f || m.M33() != 1f)
         {
@@ -912,9 +912,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
     public void TransformToWorldTo(ref Vector32 point, out Vector32 result)
     {
         result = default(Vector32);
-        result.VectorX = point.VectorX * transform.Row0.VectorX + point.VectorY * transform.Row1.VectorX + point.Amount * transform.Row2.VectorX + transform.Row3.VectorX;
-        result.VectorY = point.VectorX * transform.Row0.VectorY + point.VectorY * transform.Row1.VectorY + point.Amount * transform.Row2.VectorY + transform.Row3.VectorY;
-        result.Amount = point.VectorX * transform.Row0.Amount + point.VectorY * transform.Row1.Amount + point.Amount * transform.Row2.Amount + transform.Row3.Amount;
+        result.VectorX = point.VectorX * transform.Row0.VectorX + point.VectorY * transform.Row1.VectorX + point.Z * transform.Row2.VectorX + transform.Row3.VectorX;
+        result.VectorY = point.VectorX * transform.Row0.VectorY + point.VectorY * transform.Row1.VectorY + point.Z * transform.Row2.VectorY + transform.Row3.VectorY;
+        result.Z = point.VectorX * transform.Row0.Amount + point.VectorY * transform.Row1.Amount + point.Z * transform.Row2.Amount + transform.Row3.Amount;
     }
 
     public Vector32 GetWorldVertexAt(int index)
@@ -945,9 +945,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         for (int i = 0; i < count; i++)
         {
             Vector32 p = source[i];
-            result[i].VectorX = p.VectorX * row0.VectorX + p.VectorY * row1.VectorX + p.Amount * row2.VectorX + offset.VectorX;
-            result[i].VectorY = p.VectorX * row0.VectorY + p.VectorY * row1.VectorY + p.Amount * row2.VectorY + offset.VectorY;
-            result[i].Amount = p.VectorX * row0.Amount + p.VectorY * row1.Amount + p.Amount * row2.Amount + offset.Amount;
+            result[i].VectorX = p.VectorX * row0.VectorX + p.VectorY * row1.VectorX + p.Z * row2.VectorX + offset.VectorX;
+            result[i].VectorY = p.VectorX * row0.VectorY + p.VectorY * row1.VectorY + p.Z * row2.VectorY + offset.VectorY;
+            result[i].Z = p.VectorX * row0.Amount + p.VectorY * row1.Amount + p.Z * row2.Amount + offset.Amount;
         }
         return result;
     }
@@ -967,9 +967,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         for (int i = 0; i < count; i++)
         {
             Vector32 p = points[i];
-            points[i].VectorX = p.VectorX * row0.VectorX + p.VectorY * row1.VectorX + p.Amount * row2.VectorX + offset.VectorX;
-            points[i].VectorY = p.VectorX * row0.VectorY + p.VectorY * row1.VectorY + p.Amount * row2.VectorY + offset.VectorY;
-            points[i].Amount = p.VectorX * row0.Amount + p.VectorY * row1.Amount + p.Amount * row2.Amount + offset.Amount;
+            points[i].VectorX = p.VectorX * row0.VectorX + p.VectorY * row1.VectorX + p.Z * row2.VectorX + offset.VectorX;
+            points[i].VectorY = p.VectorX * row0.VectorY + p.VectorY * row1.VectorY + p.Z * row2.VectorY + offset.VectorY;
+            points[i].Z = p.VectorX * row0.Amount + p.VectorY * row1.Amount + p.Z * row2.Amount + offset.Amount;
         }
     }
 
@@ -1227,7 +1227,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                     TransformPointTo(ref edge.Start, out edge.End);
                     region.GetEdges().Add(edge);
                 }
-                else if (faceNormals[neighbor].Amount > minZ && faceNormals[neighbor].Amount < maxZ)
+                else if (faceNormals[neighbor].Z > minZ && faceNormals[neighbor].Z < maxZ)
                 {
                     if (!visited[neighbor])
                     {
@@ -1267,7 +1267,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 continue;
             }
             visited[start] = true;
-            if (faceNormals[start].Amount > maxZ)
+            if (faceNormals[start].Z > maxZ)
             {
                 continue;
             }
@@ -1282,7 +1282,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 for (int k = 0; k < 3; k++)
                 {
                     int neighbor = GetTriangles()[face].Neighbors[k];
-                    if (neighbor >= 0 && !visited[neighbor] && faceNormals[neighbor].Amount <= maxZ)
+                    if (neighbor >= 0 && !visited[neighbor] && faceNormals[neighbor].Z <= maxZ)
                     {
                         visited[neighbor] = true;
                         queue.Enqueue(neighbor);
@@ -1311,10 +1311,10 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             }
             boxes[i].Max.VectorX = float.MinValue;
             boxes[i].Max.VectorY = float.MinValue;
-            boxes[i].Max.Amount = float.MinValue;
+            boxes[i].Max.Z = float.MinValue;
             boxes[i].Min.VectorX = float.MaxValue;
             boxes[i].Min.VectorY = float.MaxValue;
-            boxes[i].Min.Amount = float.MaxValue;
+            boxes[i].Min.Z = float.MaxValue;
             boxes[i].Index = i;
             boxes[i].IsValid = true;
             for (int k = 0; k < 3; k++)
@@ -1404,7 +1404,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
 
     public void Translate(Vector32 offset)
     {
-        TranslateBy(offset.VectorX, offset.VectorY, offset.Amount);
+        TranslateBy(offset.VectorX, offset.VectorY, offset.Z);
     }
 
     public virtual void TranslateBy(float x, float y, float z)
@@ -1443,7 +1443,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         normalTransform = transform.Inverted();
         // Each translation axis is checked on its own with a tolerance of 1e-05. A Z shift dirties
         // the support volume; an X or Y shift dirties only the translation state.
-        if (!MathUtil.IsZeroWithin(delta.Row3.GetXyz().Amount, 1e-05f))
+        if (!MathUtil.IsZeroWithin(delta.Row3.GetXyz().Z, 1e-05f))
         {
             supportDirty = true;
             anyDirty = true;
@@ -2083,7 +2083,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             }
             if (edge.IsLocked)
             {
-                if (!upwardOnly || !(edge.GetSecond().Amount < edge.GetFirst().Amount))
+                if (!upwardOnly || !(edge.GetSecond().Z < edge.GetFirst().Z))
                 {
                     if (!visited[edge.Column])
                     {
@@ -2127,7 +2127,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 GridCell edge = MakeCreaseEdge(crease.X, crease.Y, crease.Z, crease.W, faceNormals, points, minLength, maxAngle);
                 if (edge.IsVisible && edge.IsLocked)
                 {
-                    if (!upwardOnly || !(edge.GetSecond().Amount < edge.GetFirst().Amount))
+                    if (!upwardOnly || !(edge.GetSecond().Z < edge.GetFirst().Z))
                     {
                         candidates.Add(edge);
                     }
@@ -2278,7 +2278,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             Vector32 b = verts[corners.Second];
             Vector32 c = verts[corners.Third];
             Vector32 normal = tris[i].Normal;
-            dot = normal.VectorX * a.VectorX + normal.VectorY * a.VectorY + normal.Amount * a.Amount;
+            dot = normal.VectorX * a.VectorX + normal.VectorY * a.VectorY + normal.Z * a.Z;
             area = ArcGeometry.ComputeArea(ref a, ref b, ref c, ref work1, ref work2, ref work3);
             if (!float.IsNaN(area) && !float.IsNaN(dot))
             {
@@ -2315,14 +2315,14 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             {
                 Vector32 normal;
                 TransformPointTo(ref GetTriangles()[i].Normal, out normal);
-                if (normal.Amount >= 0f)
+                if (normal.Z >= 0f)
                 {
                     continue;
                 }
                 Vector32 a = world[GetTriangles()[i].Vertices[0]];
                 Vector32 b = world[GetTriangles()[i].Vertices[1]];
                 Vector32 c = world[GetTriangles()[i].Vertices[2]];
-                float height = 0.3333333f * (a.Amount + b.Amount + c.Amount);
+                float height = 0.3333333f * (a.Z + b.Z + c.Z);
                 float area = GetTriangles()[i].ComputeArea(ref a, ref b, ref c);
                 supportVolume += height * area;
                 overhangArea += area;
@@ -2367,11 +2367,11 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             // Signed volume of the tetrahedron from the origin to a, b, c (the determinant over
             // 6). The face's contribution to the centroid uses (a + b + c) / 4, because the origin
             // is the fourth corner.
-            tetra = (a.VectorX * b.VectorY * c.Amount - a.VectorX * c.VectorY * b.Amount - b.VectorX * a.VectorY * c.Amount + b.VectorX * c.VectorY * a.Amount + c.VectorX * a.VectorY * b.Amount - c.VectorX * b.VectorY * a.Amount) / 6f;
+            tetra = (a.VectorX * b.VectorY * c.Z - a.VectorX * c.VectorY * b.Z - b.VectorX * a.VectorY * c.Z + b.VectorX * c.VectorY * a.Z + c.VectorX * a.VectorY * b.Z - c.VectorX * b.VectorY * a.Z) / 6f;
             totalVolume += tetra;
             centroid.VectorX += (a.VectorX + b.VectorX + c.VectorX) / 4f * tetra;
             centroid.VectorY += (a.VectorY + b.VectorY + c.VectorY) / 4f * tetra;
-            centroid.Amount += (a.Amount + b.Amount + c.Amount) / 4f * tetra;
+            centroid.Z += (a.Z + b.Z + c.Z) / 4f * tetra;
         }
         // A zero total volume, as with an open or flat mesh, makes this divide by zero.
         centroid /= totalVolume;
@@ -3081,7 +3081,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         int count = GetVertices().Length;
         for (int v = 0; v < count; v++)
         {
-            float height = worldPoints[v].Amount;
+            float height = worldPoints[v].Z;
             if (height < minHeight)
             {
                 continue;
@@ -3090,7 +3090,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             int lower = 0;
             foreach (int neighbor in vertexNeighbors[v])
             {
-                float neighborHeight = worldPoints[neighbor].Amount;
+                float neighborHeight = worldPoints[neighbor].Z;
                 if (neighborHeight < height)
                 {
                     lower++;
@@ -3107,7 +3107,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             bool facingDown = false;
             foreach (int face in vertexTriangles[v])
             {
-                if (faceNormals[face].Amount < -0.999999f)
+                if (faceNormals[face].Z < -0.999999f)
                 {
                     facingDown = true;
                 }
@@ -3118,7 +3118,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             }
             ComputeVertexNormal(ref normal, v, faceNormals);
             bool upward = false;
-            if (normal.Amount > 0f)
+            if (normal.Z > 0f)
             {
                 upward = true;
             }
@@ -3165,7 +3165,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
                 {
                     to = GetTriangles()[face].Vertices[k + 1];
                 }
-                if (own.Amount < 0f && other.Amount > 0f || own.Amount > 0f && other.Amount < 0f)
+                if (own.Z < 0f && other.Z > 0f || own.Z > 0f && other.Z < 0f)
                 {
                     DebugDraw.AddPrimitive(new DimensionLine(GetVertices()[from], GetVertices()[to], SKColors.Red, null, 3f, false, false));
                 }
@@ -3188,11 +3188,11 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         Vector32[] normals = GetDisplayVertices();
         for (int face = 0; face < triangles.Length; face++)
         {
-            int side = Math.Sign(normals[face].Amount);
+            int side = Math.Sign(normals[face].Z);
             for (int k = 0; k < 3; k++)
             {
                 int neighbor = GetTriangles()[face].Neighbors[k];
-                if (neighbor >= 0 && !done[neighbor] && Math.Sign(normals[neighbor].Amount) != side)
+                if (neighbor >= 0 && !done[neighbor] && Math.Sign(normals[neighbor].Z) != side)
                 {
                     Vector32 top1 = world[GetTriangles()[face].Vertices[k]];
                     Vector32 top2 = world[GetTriangles()[face].Vertices[(k + 1) % 3]];
@@ -3403,7 +3403,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             Vector32.Dot(ref c, ref b, out dotCB);
             Vector32.Dot(ref a, ref c, out dotAC);
             double denominator = lengthA * lengthB * lengthC + dotAB * lengthC + dotCB * lengthA + dotAC * lengthB;
-            double numerator = a.VectorX * (b.VectorY * c.Amount - c.VectorY * b.Amount) - a.VectorY * (b.VectorX * c.Amount - c.VectorX * b.Amount) + a.Amount * (b.VectorX * c.VectorY - c.VectorX * b.VectorY);
+            double numerator = a.VectorX * (b.VectorY * c.Z - c.VectorY * b.Z) - a.VectorY * (b.VectorX * c.Z - c.VectorX * b.Z) + a.Z * (b.VectorX * c.VectorY - c.VectorX * b.VectorY);
             total += Math.Atan2(numerator, denominator);
         }
         return 2d * total / (4d * Math.PI);
@@ -3422,7 +3422,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         float lengthB = b.Length();
         float lengthC = c.Length();
         double denominator = lengthA * lengthB * lengthC + Vector32.Dot(a, b) * lengthC + Vector32.Dot(c, b) * lengthA + Vector32.Dot(c, a) * lengthB;
-        double numerator = a.VectorX * (b.VectorY * c.Amount - c.VectorY * b.Amount) - a.VectorY * (b.VectorX * c.Amount - c.VectorX * b.Amount) + a.Amount * (b.VectorX * c.VectorY - c.VectorX * b.VectorY);
+        double numerator = a.VectorX * (b.VectorY * c.Z - c.VectorY * b.Z) - a.VectorY * (b.VectorX * c.Z - c.VectorX * b.Z) + a.Z * (b.VectorX * c.VectorY - c.VectorX * b.VectorY);
         return 2d * Math.Atan2(numerator, denominator);
     }
 

@@ -158,7 +158,7 @@ internal sealed class LayerPreviewPage : DocumentBase
             {
                 // After each path the profile moves 0.8 along X, matching the column spacing
                 // passed to GenerateGridPaths.
-                toolbtm[i] = new Vector32(toolbtm[i].VectorX + 0.8f, toolbtm[i].VectorY, toolbtm[i].Amount);
+                toolbtm[i] = new Vector32(toolbtm[i].VectorX + 0.8f, toolbtm[i].VectorY, toolbtm[i].Z);
             }
         }
         return new ConnectedMesh(SKColors.Pink, triangles);

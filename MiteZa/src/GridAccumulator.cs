@@ -59,12 +59,12 @@ internal sealed class GridAccumulator
                 Vector32 point = points[n];
 
                 // Points with any NaN coordinate are skipped.
-                if (!float.IsNaN(point.Amount) && !float.IsNaN(point.VectorX) && !float.IsNaN(point.VectorY))
+                if (!float.IsNaN(point.Z) && !float.IsNaN(point.VectorX) && !float.IsNaN(point.VectorY))
                 {
                     // Only the upper bound is capped; coordinates below -1 give a negative index.
                     int cellX = Math.Min((int)((point.VectorX + 1f) * factor), size - 1);
                     int cellY = Math.Min((int)((point.VectorY + 1f) * factor), size - 1);
-                    int cellZ = Math.Min((int)((point.Amount + 1f) * factor), size - 1);
+                    int cellZ = Math.Min((int)((point.Z + 1f) * factor), size - 1);
                     cellWeights[cellX, cellY, cellZ] += values[n];
                 }
             }

@@ -29,7 +29,7 @@ internal sealed class GridPanel : ComponentBase
     {
         Initialize();
         BoundingBox3 bounds = BuildPlatformTools.GetMachineBounds();
-        heightInput.SetValue(bounds.Size().Amount / 2f);
+        heightInput.SetValue(bounds.Size().Z / 2f);
         columnsInput.SetValue((int)(bounds.Size().VectorX / heightInput.GetValue()) + 2);
         rowsInput.SetValue((int)(bounds.Size().VectorY / heightInput.GetValue()) + 2);
         // Bracing starts five degrees above the session's critical angle.

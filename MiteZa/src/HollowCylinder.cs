@@ -23,7 +23,7 @@ internal sealed class HollowCylinder : ConnectedMesh, IPersistable
 		Matrix42 transform = Matrix42.Scale(1.0f, 1.0f, z);
 		// Moves the bottom to vector3.Amount - z / 2, so the given point ends up at the middle of
 		// the height rather than at the bottom.
-		Matrix42 transformMove = Matrix42.Translate(vector3.VectorX, vector3.VectorY, vector3.Amount - z / 2);
+		Matrix42 transformMove = Matrix42.Translate(vector3.VectorX, vector3.VectorY, vector3.Z - z / 2);
 		ApplyTransformState(transform);
 		ApplyTransformState(transformMove);
 		// These bounds describe the unit mesh before any transform: x and y from -0.5 to 0.5,
@@ -104,7 +104,7 @@ internal sealed class HollowCylinder : ConnectedMesh, IPersistable
 	{
 		for(int i=0;i<GetVertices().Length;i++)
 		{
-			if(GetVertices()[i].Amount < 0.25f)
+			if(GetVertices()[i].Z < 0.25f)
 			{
 				GetVertices()[i].VectorY *= t;
 				GetVertices()[i].VectorX *= t;
@@ -119,7 +119,7 @@ internal sealed class HollowCylinder : ConnectedMesh, IPersistable
 	{
 		for(int i=0;i<GetVertices().Length;i++)
 		{
-			if(GetVertices()[i].Amount > 0.75f)
+			if(GetVertices()[i].Z > 0.75f)
 			{
 				GetVertices()[i].VectorY *= t;
 				GetVertices()[i].VectorX *= t;

@@ -48,7 +48,7 @@ internal abstract class ImplicitSurface : IResettable
         // One step for all three axes, the smallest axis span over resolution, so the grid stays
         // cubic. Spans of 2, 4 and 1 give a step of 0.01. A zero or negative span gives a step of
         // zero or less, and the loops below would then never finish.
-        float h = MathUtil.Min3(d.VectorX, d.VectorY, d.Amount);
+        float h = MathUtil.Min3(d.VectorX, d.VectorY, d.Z);
         var p2 = Vector32.Zero;
         for (float x = GetMax().VectorX; x < GetMin().VectorX; x += h)
         {
@@ -56,9 +56,9 @@ internal abstract class ImplicitSurface : IResettable
             for (float y = GetMax().VectorY; y < GetMin().VectorY; y += h)
             {
                 p2.VectorY = y;
-                for (float z = GetMax().Amount; z < GetMin().Amount; z += h)
+                for (float z = GetMax().Z; z < GetMin().Z; z += h)
                 {
-                    p2.Amount = z;
+                    p2.Z = z;
                     // Points on the surface itself (value zero) are kept along with the interior.
                     if (Evaluate(ref p2) <= 0.0f)
                     {

@@ -281,10 +281,10 @@ sealed class Intersections
 
             xx += offset.VectorX * offset.VectorX;
             xy += offset.VectorX * offset.VectorY;
-            xz += offset.VectorX * offset.Amount;
+            xz += offset.VectorX * offset.Z;
             yy += offset.VectorY * offset.VectorY;
-            yz += offset.VectorY * offset.Amount;
-            zz += offset.Amount * offset.Amount;
+            yz += offset.VectorY * offset.Z;
+            zz += offset.Z * offset.Z;
         }
 
         // Each det is the covariance minor for one axis. The largest one picks the most stable
@@ -547,30 +547,30 @@ sealed class Intersections
         Vector32 local0 = new Vector32();
         local0.VectorX = Vector32.Dot(sideAxis, v0 - center);
         local0.VectorY = Vector32.Dot(upAxis, v0 - center);
-        local0.Amount = Vector32.Dot(axis, v0 - center);
+        local0.Z = Vector32.Dot(axis, v0 - center);
 
         Vector32 local1 = new Vector32();
         local1.VectorX = Vector32.Dot(sideAxis, v1 - center);
         local1.VectorY = Vector32.Dot(upAxis, v1 - center);
-        local1.Amount = Vector32.Dot(axis, v1 - center);
+        local1.Z = Vector32.Dot(axis, v1 - center);
 
         Vector32 local2 = new Vector32();
         local2.VectorX = Vector32.Dot(sideAxis, v2 - center);
         local2.VectorY = Vector32.Dot(upAxis, v2 - center);
-        local2.Amount = Vector32.Dot(axis, v2 - center);
+        local2.Z = Vector32.Dot(axis, v2 - center);
 
         // Sorting by axial coordinate lets the branches below reason about lowest <= middle <=
         // highest. ClipSegment relies on this, because it treats Start as the low end and End as
         // the high end.
         System.Collections.Generic.List<Vector32> sorted = System.Linq.Enumerable.ToList(
-            System.Linq.Enumerable.OrderBy(new System.Collections.Generic.List<Vector32> { local0, local1, local2 }, b => b.Amount));
+            System.Linq.Enumerable.OrderBy(new System.Collections.Generic.List<Vector32> { local0, local1, local2 }, b => b.Z));
         Vector32 lowest = sorted[0];
         Vector32 middle = sorted[1];
         Vector32 highest = sorted[2];
 
-        float lowZ = lowest.Amount;
-        float midZ = middle.Amount;
-        float highZ = highest.Amount;
+        float lowZ = lowest.Z;
+        float midZ = middle.Z;
+        float highZ = highest.Z;
 
         float halfLength = length / 2.0f;
         // DistanceToSegment results are compared with radius squared, so the distances are treated
@@ -755,17 +755,17 @@ sealed class Intersections
         Vector32 direction = (line.End - line.Start).Normalized();
 
         float boundary;
-        if (minZ.HasValue && minZ > (boundary = line.Start.Amount))
+        if (minZ.HasValue && minZ > (boundary = line.Start.Z))
         {
-            float startShift = minZ.Value - line.Start.Amount;
+            float startShift = minZ.Value - line.Start.Z;
 
-            line.Start = line.Start + direction * (startShift / direction.Amount);
+            line.Start = line.Start + direction * (startShift / direction.Z);
         }
-        if (maxZ.HasValue && maxZ < (boundary = line.End.Amount))
+        if (maxZ.HasValue && maxZ < (boundary = line.End.Z))
         {
-            float endShift = line.End.Amount - maxZ.Value;
+            float endShift = line.End.Z - maxZ.Value;
 
-            line.End = line.End - direction * (endShift / direction.Amount);
+            line.End = line.End - direction * (endShift / direction.Z);
         }
 
         return line;
@@ -809,10 +809,10 @@ sealed class Intersections
         corners[1] = box.BoxMin + new Vector32(size.VectorX, 0, 0);
         corners[2] = box.BoxMin + new Vector32(size.VectorX, size.VectorY, 0);
         corners[3] = box.BoxMin + new Vector32(0, size.VectorY, 0);
-        corners[4] = box.BoxMin + new Vector32(0, 0, size.Amount);
-        corners[5] = box.BoxMin + new Vector32(size.VectorX, 0, size.Amount);
+        corners[4] = box.BoxMin + new Vector32(0, 0, size.Z);
+        corners[5] = box.BoxMin + new Vector32(size.VectorX, 0, size.Z);
         corners[6] = box.BoxMax;
-        corners[7] = box.BoxMin + new Vector32(0, size.VectorY, size.Amount);
+        corners[7] = box.BoxMin + new Vector32(0, size.VectorY, size.Z);
 
         Vector32 crossed = Vector32.Cross(center + Vector32.Up, axis);
         Vector32 sideAxis = crossed.Normalized();
@@ -833,15 +833,15 @@ sealed class Intersections
 
             corners[index].VectorX = Vector32.Dot(sideAxis, corner - center);
             corners[index].VectorY = Vector32.Dot(upAxis, corner - center);
-            corners[index].Amount = Vector32.Dot(axis, corner - center);
+            corners[index].Z = Vector32.Dot(axis, corner - center);
 
-            if (corners[index].Amount < minZ)
+            if (corners[index].Z < minZ)
             {
-                minZ = corners[index].Amount;
+                minZ = corners[index].Z;
             }
-            if (corners[index].Amount > maxZ)
+            if (corners[index].Z > maxZ)
             {
-                maxZ = corners[index].Amount;
+                maxZ = corners[index].Z;
             }
         }
 
@@ -1296,9 +1296,9 @@ sealed class Intersections
         Vector32.Cross(ref edge1, ref edge2, out normal);
         normal.Normalize();
 
-        float dist0 = normal.VectorX * (b0.VectorX - a0.VectorX) + normal.VectorY * (b0.VectorY - a0.VectorY) + normal.Amount * (b0.Amount - a0.Amount);
-        float dist1 = normal.VectorX * (b1.VectorX - a0.VectorX) + normal.VectorY * (b1.VectorY - a0.VectorY) + normal.Amount * (b1.Amount - a0.Amount);
-        float dist2 = normal.VectorX * (b2.VectorX - a0.VectorX) + normal.VectorY * (b2.VectorY - a0.VectorY) + normal.Amount * (b2.Amount - a0.Amount);
+        float dist0 = normal.VectorX * (b0.VectorX - a0.VectorX) + normal.VectorY * (b0.VectorY - a0.VectorY) + normal.Z * (b0.Z - a0.Z);
+        float dist1 = normal.VectorX * (b1.VectorX - a0.VectorX) + normal.VectorY * (b1.VectorY - a0.VectorY) + normal.Z * (b1.Z - a0.Z);
+        float dist2 = normal.VectorX * (b2.VectorX - a0.VectorX) + normal.VectorY * (b2.VectorY - a0.VectorY) + normal.Z * (b2.Z - a0.Z);
 
         int positiveCount = 0;
         int negativeCount = 0;

@@ -9,6 +9,6 @@ internal sealed class ItemPositionSetter : LabelledItem
         // A negative index means no target is bound, so nothing is sent to the device.
         if (Index < 0) return;
         AppBootstrap.GetDeviceService().GlUniform3(Index, position.VectorX, position.VectorY,
-            position.Amount);
+            position.Z);
     }
 }

@@ -146,9 +146,9 @@ internal sealed class LateralSupportCommand : DocumentBase
 		highestPoint = Vector32.Zero;
 		foreach (Vector32 point in points)
 		{
-			if (point.Amount > maxHeight)
+			if (point.Z > maxHeight)
 			{
-				maxHeight = point.Amount;
+				maxHeight = point.Z;
 				highestPoint = point;
 			}
 		}
@@ -161,11 +161,11 @@ internal sealed class LateralSupportCommand : DocumentBase
 		Vector32 normal = plane.Value.GetDirection();
 		// If the normal's vertical part is under 0.05, the plane is nearly vertical and its sign
 		// is unreliable, so the result falls back to straight up.
-		if (Math.Abs(normal.Amount) < 0.05f)
+		if (Math.Abs(normal.Z) < 0.05f)
 		{
 			return Vector32.Up;
 		}
-		if (normal.Amount > 0f)
+		if (normal.Z > 0f)
 		{
 			normal *= -1f;
 		}
@@ -201,7 +201,7 @@ internal sealed class LateralSupportCommand : DocumentBase
 			}
 			// The top height is taken before inflating, and inflating is horizontal only, so the
 			// top cutter still sits at the highest selected point.
-			topHeight = box.GetMax().Amount;
+			topHeight = box.GetMax().Z;
 			box.Inflate(settings.ShapeOffset, settings.ShapeOffset, 0f);
 			Vector32 boxMin = box.GetMin();
 			// The box floor is pushed below zero by twice the outer wall, so the volume reaches
@@ -215,14 +215,14 @@ internal sealed class LateralSupportCommand : DocumentBase
 			{
 				FoldableMesh mesh = model.GetChildren().First();
 				List<Vector32> outline = mesh.GetOuterLoop(settings.SelectedFaces);
-				topHeight = outline.Max((Vector32 off) => off.Amount);
+				topHeight = outline.Max((Vector32 off) => off.Z);
 				direction = mesh.SumPoints(settings.SelectedFaces);
 				anchor = mesh.AveragePoints(settings.SelectedFaces);
 				shape = new ModelBounds(outline);
 			}
 			else
 			{
-				topHeight = settings.SelectedPoints.Max((Vector32 point) => point.Amount);
+				topHeight = settings.SelectedPoints.Max((Vector32 point) => point.Z);
 				shape = new ModelBounds(settings.SelectedPoints);
 				direction = FindPlaneNormal(settings.SelectedPoints, out anchor);
 			}

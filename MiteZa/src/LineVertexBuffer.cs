@@ -92,12 +92,12 @@ sealed class LineVertexBuffer : RenderItem
             colors[ItemCount] = SkiaHelpers.ToHsv(color);
             positions[ItemCount].VectorX = points[i].VectorX;
             positions[ItemCount].VectorY = points[i].VectorY;
-            positions[ItemCount].Amount = z;
+            positions[ItemCount].Z = z;
             ItemCount++;
             colors[ItemCount] = SkiaHelpers.ToHsv(color);
             positions[ItemCount].VectorX = points[next].VectorX;
             positions[ItemCount].VectorY = points[next].VectorY;
-            positions[ItemCount].Amount = z;
+            positions[ItemCount].Z = z;
             ItemCount++;
         }
         RequestUpdate();

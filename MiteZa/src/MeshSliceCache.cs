@@ -47,8 +47,8 @@ internal sealed class MeshSliceCache {
         this.OriginY = (int)((bound.GetMin ().VectorY + boundY / 2.0f) / this.CellSizeY);
         int _buffer1_3_1 = (int)((bound.GetMax ().VectorY + boundY / 2.0f) / this.CellSizeY);
         this.HeightCells = _buffer1_3_1 - this.OriginY + safeBounds;
-        this.OriginZ = (int)((bound.GetMin ().Amount + voxelSize / 2.0f) / voxelSize);
-        int _buffer1_4_1 = (int)((bound.GetMax ().Amount + voxelSize / 2.0f) / voxelSize);
+        this.OriginZ = (int)((bound.GetMin ().Z + voxelSize / 2.0f) / voxelSize);
+        int _buffer1_4_1 = (int)((bound.GetMax ().Z + voxelSize / 2.0f) / voxelSize);
         this.DepthCells = _buffer1_4_1 - this.OriginZ + safeBounds;
         this._buffer1 = new List<RecordHeader>[this.WidthCells][];
         this._buffer2 = new List<RecordHeader>[this.HeightCells][];
@@ -58,10 +58,10 @@ internal sealed class MeshSliceCache {
         this.MaxBounds = Vector32.Zero;
         this.MinBounds.VectorX = -boundX / 2.0f + OriginX * this.CellSizeX;
         this.MinBounds.VectorY = -boundY / 2.0f + OriginY * this.CellSizeY;
-        this.MinBounds.Amount = OriginZ * voxelSize;
+        this.MinBounds.Z = OriginZ * voxelSize;
         this.MaxBounds.VectorX = -boundX / 2.0f + (_buffer1_2_1 + safeBounds) * this.CellSizeX;
         this.MaxBounds.VectorY = -boundY / 2.0f + (_buffer1_3_1 + safeBounds) * this.CellSizeY;
-        this.MaxBounds.Amount = (_buffer1_4_1 + safeBounds) * voxelSize;
+        this.MaxBounds.Z = (_buffer1_4_1 + safeBounds) * voxelSize;
         // One pooled slot per depth cell, each a full WidthCells*HeightCells byte image.
         this.helper = new SlotPool (this.DepthCells, this.WidthCells * this.HeightCells);
         this.writeToDisk = writeToDisk_;

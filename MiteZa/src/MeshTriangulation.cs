@@ -266,7 +266,7 @@ internal static class MeshTriangulation
 
         edgeLengths[triIndex].VectorX = ab;
         edgeLengths[triIndex].VectorY = bc;
-        edgeLengths[triIndex].Amount = ca;
+        edgeLengths[triIndex].Z = ca;
 
         if (ab > bc && ab > ca)
         {
@@ -289,7 +289,7 @@ internal static class MeshTriangulation
             return false;
         }
         var c = edgeLengths[triIndex];
-        return c.VectorX > maxLengthSquared || c.VectorY > maxLengthSquared || c.Amount > maxLengthSquared;
+        return c.VectorX > maxLengthSquared || c.VectorY > maxLengthSquared || c.Z > maxLengthSquared;
     }
 
     /// <summary>
@@ -380,14 +380,14 @@ internal static class MeshTriangulation
 
             vertices[vertexCount].VectorX = 0.5f * (ptA.VectorX + ptB.VectorX);
             vertices[vertexCount].VectorY = 0.5f * (ptA.VectorY + ptB.VectorY);
-            vertices[vertexCount].Amount = 0.5f * (ptA.Amount + ptB.Amount);
+            vertices[vertexCount].Z = 0.5f * (ptA.Z + ptB.Z);
             vertexCount++;
 
             newP = vertices[midPointIndex];
 
             float dx = newP.VectorX - ptB.VectorX;
             float dy = newP.VectorY - ptB.VectorY;
-            float dz = newP.Amount - ptB.Amount;
+            float dz = newP.Z - ptB.Z;
 
             // The squared half length is a quarter of the squared edge. For an edge of length 4
             // (16 squared), this gives 4.
@@ -406,7 +406,7 @@ internal static class MeshTriangulation
 
         float dx2 = newP.VectorX - ptC.VectorX;
         float dy2 = newP.VectorY - ptC.VectorY;
-        float dz2 = newP.Amount - ptC.Amount;
+        float dz2 = newP.Z - ptC.Z;
         float dist2 = dx2 * dx2 + dy2 * dy2 + dz2 * dz2;
 
         outHalfLength = halfLength;
@@ -414,11 +414,11 @@ internal static class MeshTriangulation
         var v = edgeLengths[triIndex];
         edgeLengths[newTriID0].VectorX = halfLength;
         edgeLengths[newTriID0].VectorY = dist2;
-        edgeLengths[newTriID0].Amount = v[prevEdge];
+        edgeLengths[newTriID0].Z = v[prevEdge];
 
         edgeLengths[newTriID1].VectorX = halfLength;
         edgeLengths[newTriID1].VectorY = v[nextEdge];
-        edgeLengths[newTriID1].Amount = dist2;
+        edgeLengths[newTriID1].Z = dist2;
 
         // T0 and T1 are adjacent across the new edge mid–C.
         T0.Neighbors.Second = newTriID1;

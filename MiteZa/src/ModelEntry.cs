@@ -83,7 +83,7 @@ internal sealed class ModelEntry
         // This relies on bounds having been set, which only happens when the first child is a
         // ConnectedMesh.
         Vector32 size = GetBounds().Size();
-        string dimensions = string.Format(StringPool.GetString(313600697), size.VectorX, size.VectorY, size.Amount);
+        string dimensions = string.Format(StringPool.GetString(313600697), size.VectorX, size.VectorY, size.Z);
         // Divides by 1000, so 2500 becomes 2.5.
         float volume = GetScale() / 1000f;
         return ResourceStrings.GetString162() + StringPool.GetString(313760777) + volume.ToString(StringPool.GetString(313765072)) + StringPool.GetString(313600658)

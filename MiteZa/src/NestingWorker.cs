@@ -54,14 +54,14 @@ internal sealed class NestingWorker : BackgroundJobBase
           StlModel model = PrintSession.Models.FirstOrDefault<StlModel>(new Func<StlModel, bool>(matcher.MatchesFirstItemId));
           // Drops the part so its lowest Z sits on the floor; e.g. a minimum Z of 3 gives a Z
           // offset of -3.
-          Vector32 floorOffset = new Vector32(0.0f, 0.0f, -model.GetClipBox().GetMin().Amount);
+          Vector32 floorOffset = new Vector32(0.0f, 0.0f, -model.GetClipBox().GetMin().Z);
           relativeTo = offset + floorOffset + new Vector32(position.X, position.Y, 0.0f);
           model.ScaleChildren(relativeTo);
         }
         else if (PrintSession.LinkedCopies.Any<FLinkedCopy>(new Func<FLinkedCopy, bool>(matcher.MatchesCopyId)))
         {
           FLinkedCopy flinkedCopy = PrintSession.LinkedCopies.FirstOrDefault<FLinkedCopy>(new Func<FLinkedCopy, bool>(matcher.MatchesFirstCopyId));
-          Vector32 floorOffset = new Vector32(0.0f, 0.0f, -flinkedCopy.CreateOutline(true).GetMin().Amount);
+          Vector32 floorOffset = new Vector32(0.0f, 0.0f, -flinkedCopy.CreateOutline(true).GetMin().Z);
           relativeTo = offset + floorOffset + new Vector32(position.X, position.Y, 0.0f);
           flinkedCopy.ScaleChildren(relativeTo);
         }

@@ -245,13 +245,13 @@ internal sealed class OcclusionRenderer : IDisposable
             viewSize = occluder.Size().VectorY;
         viewSize *= 1.01f;
 
-        float zMaxOnBack = target.GetClipBox().GetMax().Amount;
-        float zMaxOnFront = target.GetClipBox().GetMin().Amount;
+        float zMaxOnBack = target.GetClipBox().GetMax().Z;
+        float zMaxOnFront = target.GetClipBox().GetMin().Z;
 
         foreach (var stl in obstacles)
         {
-            zMaxOnBack = Math.Max(stl.GetClipBox().GetMax().Amount, zMaxOnBack);
-            zMaxOnFront = Math.Min(stl.GetClipBox().GetMin().Amount, zMaxOnFront);
+            zMaxOnBack = Math.Max(stl.GetClipBox().GetMax().Z, zMaxOnBack);
+            zMaxOnFront = Math.Min(stl.GetClipBox().GetMin().Z, zMaxOnFront);
         }
 
         // The camera sits one unit above the highest clip box and looks straight down; the far

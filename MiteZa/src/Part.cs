@@ -310,14 +310,14 @@ public class Part : IPersistable, IVariableProvider
         {
             float x = GetChildren().Where(element => element.IsSelected()).Average(element => element.GetBoundsCenter().VectorX);
             float y = GetChildren().Where(element => element.IsSelected()).Average(element => element.GetBoundsCenter().VectorY);
-            float z = GetChildren().Where(element => element.IsSelected()).Average(element => element.GetBoundsCenter().Amount);
+            float z = GetChildren().Where(element => element.IsSelected()).Average(element => element.GetBoundsCenter().Z);
             return new Vector32(x, y, z);
         }
         if (GetChildren().Count > 0)
         {
             float x = GetChildren().Average(element => element.GetBoundsCenter().VectorX);
             float y = GetChildren().Average(element => element.GetBoundsCenter().VectorY);
-            float z = GetChildren().Average(element => element.GetBoundsCenter().Amount);
+            float z = GetChildren().Average(element => element.GetBoundsCenter().Z);
             return new Vector32(x, y, z);
         }
         return Vector32.Zero;
@@ -359,7 +359,7 @@ public class Part : IPersistable, IVariableProvider
 
     public virtual void ScaleChildren(Vector32 src)
     {
-        ScaleChildren(src.VectorX, src.VectorY, src.Amount);
+        ScaleChildren(src.VectorX, src.VectorY, src.Z);
     }
 
     public virtual void ResizeChildren(float x, float y, float z)
@@ -562,17 +562,17 @@ public class Part : IPersistable, IVariableProvider
         Vector32 vector = transform.GetTranslation();
         variables.Add(new ScalarParameter2(StringPool.GetString(313620576), vector.VectorX));
         variables.Add(new ScalarParameter2(StringPool.GetString(313620555), vector.VectorY));
-        variables.Add(new ScalarParameter2(StringPool.GetString(313620530), vector.Amount));
+        variables.Add(new ScalarParameter2(StringPool.GetString(313620530), vector.Z));
 
         vector = transform.GetScale();
         variables.Add(new ScalarParameter2(StringPool.GetString(313620509), vector.VectorX));
         variables.Add(new ScalarParameter2(StringPool.GetString(313620490), vector.VectorY));
-        variables.Add(new ScalarParameter2(StringPool.GetString(313620731), vector.Amount));
+        variables.Add(new ScalarParameter2(StringPool.GetString(313620731), vector.Z));
 
         Vector32 rotation = transform.GetRotation(true).ToEulerAngles();
         variables.Add(new ScalarParameter2(StringPool.GetString(313620712), rotation.VectorX));
         variables.Add(new ScalarParameter2(StringPool.GetString(313620689), rotation.VectorY));
-        variables.Add(new ScalarParameter2(StringPool.GetString(313620662), rotation.Amount));
+        variables.Add(new ScalarParameter2(StringPool.GetString(313620662), rotation.Z));
 
         // Reported as 1 only when a material print profile is set, this part has a non-empty
         // profile id and the two ids match; otherwise 0.

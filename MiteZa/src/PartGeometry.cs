@@ -339,7 +339,7 @@ internal sealed class PartGeometry : IVariableProvider
     /// 尺寸Z mm3
     /// </summary>
     [LocalizedKey("SizeZMm3")]
-    public float SizeZMm3 { get => Bounds.Size().Amount; }
+    public float SizeZMm3 { get => Bounds.Size().Z; }
 
     /// <summary>
     /// 切片数量
@@ -394,14 +394,14 @@ internal sealed class PartGeometry : IVariableProvider
         // The original sizes, like the scales, are overwritten rather than summed. With several
         // parts, the last part added wins.
         SizeOriginalYMm = s.GetPlacement().VectorY;
-        SizeOriginalZMm = s.GetPlacement().Amount;
+        SizeOriginalZMm = s.GetPlacement().Z;
 
         //模型缩放
         Vector32 scale = s.GetChildren().First().GetTransformMatrix();
         // The scale is read from the first child only, so a part with no children throws here.
         ScaleX = scale.VectorX;
         ScaleY = scale.VectorY;
-        ScaleZ = scale.Amount;
+        ScaleZ = scale.Z;
 
         //模型面顶点数
         FaceCount += s.GetChildren().First().CountTriangles();

@@ -15,7 +15,7 @@ internal sealed class PieceNudger : Timestamp, IProgressReporter {
   bool pAbsolute;
 
   public PieceNudger(ref Matrix42 pTransformationChanges, StructureModel uinterface, StlModel pFstl, List<BeamElement> objectsToMove, bool pAbsolute = false) {
-    var c = pTransformationChanges.ExtractTranslation().Amount;
+    var c = pTransformationChanges.ExtractTranslation().Z;
     pAxisLimit = c;
     nAxisLimit = -c;
     fstl = pFstl;

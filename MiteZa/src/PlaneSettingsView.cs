@@ -68,7 +68,7 @@ internal sealed class PlaneSettingsView : ComponentBase
 		directionSelector = AppBootstrap.ViewRegistry.CreateEnumListItem<PlaneDirection>(string.Empty);
 		normalXInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), Vector32.Up.VectorX, -1f, 1f, 0.01f, string.Empty);
 		normalYInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), Vector32.Up.VectorY, -1f, 1f, 0.01f, string.Empty);
-		normalZInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), Vector32.Up.Amount, -1f, 1f, 0.01f, string.Empty);
+		normalZInput = AppBootstrap.ViewRegistry.CreateBoxItem(Guid.NewGuid().ToString(), Vector32.Up.Z, -1f, 1f, 0.01f, string.Empty);
 		rebuildOption = AppBootstrap.ViewRegistry.CreatePreviewItem(Guid.NewGuid().ToString(), string.Empty, false, string.Empty);
 		grid.AddColumns(100f);
 		grid.AddRow(directionLabel);

@@ -76,7 +76,7 @@ internal sealed class PointFileLoader : ImporterBase
                 int.Parse(fields[1]);
                 vertices[vertexIndex].VectorX = float.Parse(fields[2]);
                 vertices[vertexIndex].VectorY = float.Parse(fields[3]);
-                vertices[vertexIndex].Amount = float.Parse(fields[4]);
+                vertices[vertexIndex].Z = float.Parse(fields[4]);
                 vertexIndex++;
             }
             catch (Exception)

@@ -231,7 +231,7 @@ internal sealed class PointScatterNode : Part2, IPersistable
         var bounds = mesh.ComputeBoundsOf(faces, projected);
 
         // If the whole region lies below minZ, nothing can be placed.
-        if (bounds.GetMax().Amount < minZ)
+        if (bounds.GetMax().Z < minZ)
         {
             return;
         }
@@ -377,7 +377,7 @@ internal sealed class PointScatterNode : Part2, IPersistable
                 (float)(a2 * Math.Sqrt(a1)) * tris[2];
 
             AddSupportPoint(cap, points, fstl, mesh, node, minZ, assignedTriangleIndex,
-                p.VectorX, p.VectorY, p.Amount, holesPolyS);
+                p.VectorX, p.VectorY, p.Z, holesPolyS);
         }
     }
 
@@ -979,7 +979,7 @@ internal sealed class PointScatterNode : Part2, IPersistable
 
         // Solves the face plane n·v = d for z at (x, y): z = (d − x·nx − y·ny) / nz. A face with
         // nz = 0 makes this a float division by zero.
-        return (planeDistance - x * normal.VectorX - y * normal.VectorY) / normal.Amount;
+        return (planeDistance - x * normal.VectorX - y * normal.VectorY) / normal.Z;
     }
 
     public override void OnPrepare(FoldableMesh mesh)

@@ -464,7 +464,7 @@ public abstract class PrintJob : IDisposable, IVariableProvider
         //Volume skal hentes ud af metoden som returnerer sammentælling af volume på alle modeller der er med til at blive printet.
         slicejob.DimensionX = boundingBox.Size().VectorX; // mm
         slicejob.DimensionY = boundingBox.Size().VectorY; // mm
-        slicejob.DimensionZ = boundingBox.Size().Amount; // mm
+        slicejob.DimensionZ = boundingBox.Size().Z; // mm
         slicejob.AmountOfSlices = Slices.Count; // number of slices / number of vat peels
         slicejob.PreviewImage = StringPool.GetString(313730654);
         slicejob.PreviewImage2 = StringPool.GetString(313730636);

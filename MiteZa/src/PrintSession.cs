@@ -1161,7 +1161,7 @@ internal static class PrintSession
 
     public static bool ShouldHideSupports(float threshold)
     {
-        if (ViewDepth.Amount < threshold)
+        if (ViewDepth.Z < threshold)
         {
             return GetAppSettings().HideSupportsLookingFromBelow;
         }
@@ -1265,18 +1265,18 @@ internal static class PrintSession
             }
             Vector32 min = model.GetClipBox().GetMin();
             Vector32 max = model.GetClipBox().GetMax();
-            if (max.Amount > maxModelZ)
+            if (max.Z > maxModelZ)
             {
-                maxModelZ = max.Amount;
+                maxModelZ = max.Z;
             }
-            if (min.VectorX < deadZone.Min.VectorX || max.VectorX > deadZone.Max.VectorX || min.VectorY < deadZone.Min.VectorY || max.VectorY > deadZone.Max.VectorY || max.Amount > maxHeight)
+            if (min.VectorX < deadZone.Min.VectorX || max.VectorX > deadZone.Max.VectorX || min.VectorY < deadZone.Min.VectorY || max.VectorY > deadZone.Max.VectorY || max.Z > maxHeight)
             {
                 OutsidePlatformCount++;
                 OutsidePlatformNames = OutsidePlatformNames + model.Name + StringPool.GetString(313757252);
             }
             // The tolerance of -0.0001 stops float noise from marking a part that sits on the
             // platform as below it.
-            if (min.Amount < -0.0001f)
+            if (min.Z < -0.0001f)
             {
                 BelowPlatformCount++;
                 BelowPlatformNames = BelowPlatformNames + model.Name + StringPool.GetString(313757252);
@@ -1307,7 +1307,7 @@ internal static class PrintSession
                 }
             }
             // Any model whose lowest point is above zero counts as floating, with no tolerance.
-            if (model.GetMode() == ObjectKind.Model && model.GetClipBox().GetMin().Amount > 0f)
+            if (model.GetMode() == ObjectKind.Model && model.GetClipBox().GetMin().Z > 0f)
             {
                 FloatingPartCount++;
                 FloatingPartNames = FloatingPartNames + model.Name + StringPool.GetString(313757252);
@@ -1331,16 +1331,16 @@ internal static class PrintSession
             {
                 Vector32 min = outline.GetMin();
                 Vector32 max = outline.GetMax();
-                if (max.Amount > maxModelZ)
+                if (max.Z > maxModelZ)
                 {
-                    maxModelZ = max.Amount;
+                    maxModelZ = max.Z;
                 }
-                if (min.VectorX < deadZone.Min.VectorX || max.VectorX > deadZone.Max.VectorX || min.VectorY < deadZone.Min.VectorY || max.VectorY > deadZone.Max.VectorY || max.Amount > maxHeight)
+                if (min.VectorX < deadZone.Min.VectorX || max.VectorX > deadZone.Max.VectorX || min.VectorY < deadZone.Min.VectorY || max.VectorY > deadZone.Max.VectorY || max.Z > maxHeight)
                 {
                     OutsidePlatformCount++;
                     OutsidePlatformNames = OutsidePlatformNames + copy.Name + StringPool.GetString(313757252);
                 }
-                if (min.Amount < -0.0001f)
+                if (min.Z < -0.0001f)
                 {
                     BelowPlatformCount++;
                     BelowPlatformNames = BelowPlatformNames + copy.Name + StringPool.GetString(313757252);
@@ -2012,12 +2012,12 @@ internal static class PrintSession
         // height.
         if (GetAppSettings().SliceTrackBarDouble)
         {
-            if (point.Amount < LowerSliceZ || point.Amount > UpperSliceZ)
+            if (point.Z < LowerSliceZ || point.Z > UpperSliceZ)
             {
                 return true;
             }
         }
-        else if (point.Amount > LowerSliceZ)
+        else if (point.Z > LowerSliceZ)
         {
             return true;
         }

@@ -61,12 +61,12 @@ internal sealed class ResinFileExporter : FileExporter
         // model size
         sizeX = mul.Size().VectorX;
         sizeY = mul.Size().VectorY;
-        sizeZ = mul.Size().Amount;
+        sizeZ = mul.Size().Z;
 
         // set middle
         centerX = mul.Center().VectorX + machine.SizeX / 2f;
         centerY = mul.Center().VectorY + machine.SizeY / 2f;
-        centerZ = mul.Center().Amount;
+        centerZ = mul.Center().Z;
 
         xOffset = 0;
         yOffset = 0;

@@ -245,7 +245,7 @@ internal sealed class ScalePage : ComponentBase
 			uniformScaleInput.SetValue(transform.VectorX);
 			sizeXInput.SetValue(model.GetBoundingBox().Size().VectorX);
 			sizeYInput.SetValue(model.GetBoundingBox().Size().VectorY);
-			sizeZInput.SetValue(model.GetBoundingBox().Size().Amount);
+			sizeZInput.SetValue(model.GetBoundingBox().Size().Z);
 			break;
 		}
 		default:
@@ -261,7 +261,7 @@ internal sealed class ScalePage : ComponentBase
 				// scales look different.
 				float scaleX = (float)Math.Round(transform.VectorX, 4);
 				float scaleY = (float)Math.Round(transform.VectorY, 4);
-				float scaleZ = (float)Math.Round(transform.Amount, 4);
+				float scaleZ = (float)Math.Round(transform.Z, 4);
 				CoreExtensions.AddIfMissing(scalesX, scaleX);
 				CoreExtensions.AddIfMissing(scalesY, scaleY);
 				CoreExtensions.AddIfMissing(scalesZ, scaleZ);
@@ -281,7 +281,7 @@ internal sealed class ScalePage : ComponentBase
 			BoundingBox3 bounds = new BoundingBox3(models, false);
 			sizeXInput.SetValue(bounds.Size().VectorX);
 			sizeYInput.SetValue(bounds.Size().VectorY);
-			sizeZInput.SetValue(bounds.Size().Amount);
+			sizeZInput.SetValue(bounds.Size().Z);
 			scaleTitle.SetIsVisible(true);
 			sizeTitle.SetIsVisible(false);
 			break;
@@ -304,7 +304,7 @@ internal sealed class ScalePage : ComponentBase
 			// The ratio is the desired size over the first model's current size. For example, 50
 			// over 25 gives 2, applied as a relative factor to every selected model. A zero
 			// current size gives an infinite ratio.
-			float ratio = sizeZInput.GetValue() / model.GetBoundingBox().Size().Amount;
+			float ratio = sizeZInput.GetValue() / model.GetBoundingBox().Size().Z;
 			// The other axes follow the ratio only when keep-proportions is on; otherwise they are
 			// scaled by 1 and stay unchanged.
 			float scaleX = (keepProportionsToggle.GetValue() ? ratio : 1f);
@@ -391,14 +391,14 @@ internal sealed class ScalePage : ComponentBase
 				if (perAxis)
 				{
 					scaleY = y / transform.VectorY;
-					scaleZ = z / transform.Amount;
+					scaleZ = z / transform.Z;
 				}
 			}
 			item.GetClipBox().GetMin();
 			Vector32 center = item.GetBoundingBox().Center();
 			// The pivot is the bounding-box centre in X and Y but the model's base height in Z, so
 			// scaling keeps the model resting on the same base.
-			center.Amount = item.GetBaseHeight();
+			center.Z = item.GetBaseHeight();
 			Matrix42.CreateScale(scaleX, scaleY, scaleZ, center);
 			item.TransformChildren(scaleX, scaleY, scaleZ, center);
 		}

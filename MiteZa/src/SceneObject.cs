@@ -211,11 +211,11 @@ public class SceneObject : Part, IPersistable
             BoundingBox3 inner = mesh.ComputeTransformedBounds(null);
             Vector32 min = inner.GetMin();
             Vector32 max = inner.GetMax();
-            if (min.VectorX < outer.GetMin().VectorX || min.VectorY < outer.GetMin().VectorY || min.Amount < outer.GetMin().Amount)
+            if (min.VectorX < outer.GetMin().VectorX || min.VectorY < outer.GetMin().VectorY || min.Z < outer.GetMin().Z)
             {
                 return false;
             }
-            if (max.VectorX > outer.GetMax().VectorX || max.VectorY > outer.GetMax().VectorY || max.Amount > outer.GetMax().Amount)
+            if (max.VectorX > outer.GetMax().VectorX || max.VectorY > outer.GetMax().VectorY || max.Z > outer.GetMax().Z)
             {
                 return false;
             }
@@ -281,7 +281,7 @@ public class SceneObject : Part, IPersistable
 
     public void Translate(Vector32 offset)
     {
-        ScaleChildren(offset.VectorX, offset.VectorY, offset.Amount);
+        ScaleChildren(offset.VectorX, offset.VectorY, offset.Z);
     }
 
     /// <summary>

@@ -163,7 +163,7 @@ internal sealed class SheetNester
 			else if (partOrder == NestingPartOrder.Z_Height)
 			{
 				Pending = (from part in Pending
-				orderby part.Anchor.GetSize().Amount descending
+				orderby part.Anchor.GetSize().Z descending
 				select part).ThenBy((Polygon2 part) => part.IsClosed).ToList();
 			}
 			sorted = true;

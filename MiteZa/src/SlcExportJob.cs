@@ -138,7 +138,7 @@ internal sealed class SlcExportJob: FileOperationBase{
         metadata.Add(string.Format("boundingBox {0:F3} {1:F3} {2:F3} {3:F3} {4:F3} {5:F3}",
         objectcuboid.GetMin().VectorX, objectcuboid.GetMax().VectorX,
             objectcuboid.GetMin().VectorY, objectcuboid.GetMax().VectorY,
-            objectcuboid.GetMin().Amount, objectcuboid.GetMax().Amount));
+            objectcuboid.GetMin().Z, objectcuboid.GetMax().Z));
 
         // The header is written as ASCII text lines, each ended as the end-of-line setting says.
         BinaryWriter writer = new BinaryWriter(outStream, System.Text.Encoding.ASCII);

@@ -75,7 +75,7 @@ internal sealed class SliceOutlines : StlModel, IPersistable
         {
             return;
         }
-        if (PrintSession.ViewSize.Amount < 0f)
+        if (PrintSession.ViewSize.Z < 0f)
         {
             return;
         }
@@ -113,10 +113,10 @@ internal sealed class SliceOutlines : StlModel, IPersistable
         BoundingBox3 bounds = pplane.ComputeTransformedBounds(null);
         // Lowers the plane so its bottom sits at zero for slicing, then raises it back by the same
         // amount afterwards.
-        pplane.TranslateBy(0f, 0f, -bounds.GetMin().Amount);
+        pplane.TranslateBy(0f, 0f, -bounds.GetMin().Z);
         TrackBuilder supportGenerator = new TrackBuilder(new List<LayerInfo>
         {
-            new LayerInfo(bounds.Size().Amount, 0.5f * bounds.Size().Amount, 0)
+            new LayerInfo(bounds.Size().Z, 0.5f * bounds.Size().Z, 0)
         }, PrintSession.GetAppSettings().CPUSlicingMultiThreaded);
         // The cancel check always answers no, so the build runs to the end.
         supportGenerator.IsCancelled = () => false;
@@ -128,7 +128,7 @@ internal sealed class SliceOutlines : StlModel, IPersistable
         supportGenerator.AddItemsFrom(this);
         supportGenerator.Build(PrintSession.GetCurrentPrintProfile().CurveReductionEpsilon);
         List<Polygon> polylist = supportGenerator.Layers[0].GetParts();
-        pplane.TranslateBy(0f, 0f, bounds.GetMin().Amount);
+        pplane.TranslateBy(0f, 0f, bounds.GetMin().Z);
         // Both lists are replaced, so earlier outlines are dropped.
         this.SetOutsideOutlines(new List<List<Vector2d>>());
         this.SetInsideOutlines(new List<List<Vector2d>>());

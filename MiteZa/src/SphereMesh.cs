@@ -130,7 +130,7 @@ internal sealed class SphereMesh : RenderableMesh
             triangles[triangleOffset].Neighbors.Third = Faces[i].Neighbors.Third + firstTriangle;
             triangles[triangleOffset].Normal.VectorX = Faces[i].Normal.VectorX;
             triangles[triangleOffset].Normal.VectorY = Faces[i].Normal.VectorY;
-            triangles[triangleOffset].Normal.Amount = Faces[i].Normal.Amount;
+            triangles[triangleOffset].Normal.Z = Faces[i].Normal.Z;
             triangleOffset++;
         }
         for (int j = 0; j < Adjacency.Length; j++)
@@ -139,7 +139,7 @@ internal sealed class SphereMesh : RenderableMesh
             // (0.5,0,0) becomes center + (1,0,0).
             vertices[vertexOffset].VectorX = Adjacency[j].VectorX * scale + center.VectorX;
             vertices[vertexOffset].VectorY = Adjacency[j].VectorY * scale + center.VectorY;
-            vertices[vertexOffset].Amount = Adjacency[j].Amount * scale + center.Amount;
+            vertices[vertexOffset].Z = Adjacency[j].Z * scale + center.Z;
             vertexOffset++;
         }
     }

@@ -68,11 +68,11 @@ internal sealed class SpiralMeshBuilder : RenderableMesh {
         Vector32 up = Vector32.Up;
         // Rotation onto the segment direction comes first, then translation to start, so scaling
         // and length are set in local space.
-        Matrix42 transform = Matrix42.CreateRotationBetween(ref up, ref direction, false) * Matrix42.CreateTranslation(start.VectorX, start.VectorY, start.Amount);
+        Matrix42 transform = Matrix42.CreateRotationBetween(ref up, ref direction, false) * Matrix42.CreateTranslation(start.VectorX, start.VectorY, start.Z);
         for (j = 0; j < this.Adjacency.Length; j++) {
             // Template z is only 0 or 1; below 0.5 marks the start ring, which keeps its z and
             // gets startScale.
-            if (this.Adjacency[j].Amount < 0.5f) {
+            if (this.Adjacency[j].Z < 0.5f) {
                 vertices[vertexIndex].VectorX = this.Adjacency[j].VectorX * startScale;
                 vertices[vertexIndex].VectorY = this.Adjacency[j].VectorY * startScale;
                 }
@@ -81,7 +81,7 @@ internal sealed class SpiralMeshBuilder : RenderableMesh {
                 vertices[vertexIndex].VectorY = this.Adjacency[j].VectorY * endScale;
                 // Stretches the far ring to the segment length before the transform aligns it with
                 // the direction.
-                vertices[vertexIndex].Amount = dist;
+                vertices[vertexIndex].Z = dist;
                 }
             Vector32.Transform(ref vertices[vertexIndex], ref transform, out vertices[vertexIndex]);
             vertexIndex++;

@@ -135,7 +135,7 @@ class StlImporter : ImporterBase
                     // Floats 3..11 hold the three vertices; floats 0..2 hold the stored normal.
                     trianglesList[i * 3 + v].VectorX = nmm[v * 3 + 3];
                     trianglesList[i * 3 + v].VectorY = nmm[v * 3 + 1 + 3];
-                    trianglesList[i * 3 + v].Amount = nmm[v * 3 + 2 + 3];
+                    trianglesList[i * 3 + v].Z = nmm[v * 3 + 2 + 3];
                 }
 
                 Vector32 v00 = trianglesList[i * 3];
@@ -145,7 +145,7 @@ class StlImporter : ImporterBase
                 {
                     vN.VectorX = nmm[0];
                     vN.VectorY = nmm[1];
-                    vN.Amount = nmm[2];
+                    vN.Z = nmm[2];
                 }
                 else
                 {
@@ -181,7 +181,7 @@ class StlImporter : ImporterBase
                     {
                         trianglesList[i * 3 + x].VectorX = nmm[x * 3 + 3];
                         trianglesList[i * 3 + x].VectorY = nmm[x * 3 + 1 + 3];
-                        trianglesList[i * 3 + x].Amount = nmm[x * 3 + 2 + 3];
+                        trianglesList[i * 3 + x].Z = nmm[x * 3 + 2 + 3];
                     }
                 }
                 if (r * tP < i)
@@ -257,14 +257,14 @@ class StlImporter : ImporterBase
             // misread the dot-separated values.
             holder.GetTriangles()[counter].Normal.VectorX = float.Parse(normalValues[2]);
             holder.GetTriangles()[counter].Normal.VectorY = float.Parse(normalValues[3]);
-            holder.GetTriangles()[counter].Normal.Amount = float.Parse(normalValues[4]);
+            holder.GetTriangles()[counter].Normal.Z = float.Parse(normalValues[4]);
             objectReader.ReadLine();
             for (int v = 0; v < 3; v++)
             {
                 string[] vertexPoints = objectReader.ReadLine().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 trianglesList[counter * 3 + v].VectorX = float.Parse(vertexPoints[1]);
                 trianglesList[counter * 3 + v].VectorY = float.Parse(vertexPoints[2]);
-                trianglesList[counter * 3 + v].Amount = float.Parse(vertexPoints[3]);
+                trianglesList[counter * 3 + v].Z = float.Parse(vertexPoints[3]);
             }
             if (importFailed)
                 holder.GetTriangles()[counter].Normal = Vector32.Cross(trianglesList[1 + counter * 3] - trianglesList[counter * 3], trianglesList[2 + counter * 3] - trianglesList[counter * 3]).Normalized();

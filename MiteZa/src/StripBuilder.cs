@@ -24,8 +24,8 @@ sealed class StripBuilder
                 second = 0;
             }
 
-            Triangle2 first_triangle = new Triangle2() { VertexA = new Vector32(_Teethfirst[first].VectorX, _Teethfirst[first].VectorY, _Teethfirst[first].Amount), VertexB = new Vector32(_Teethfirst[second].VectorX, _Teethfirst[second].VectorY, _Teethfirst[second].Amount), VertexC = new Vector32(_Teethsecond[second].VectorX, _Teethsecond[second].VectorY, _Teethsecond[second].Amount) };
-            Triangle2 second_triangle = new Triangle2() { VertexA = new Vector32(_Teethfirst[first].VectorX, _Teethfirst[first].VectorY, _Teethfirst[first].Amount), VertexB = new Vector32(_Teethsecond[second].VectorX, _Teethsecond[second].VectorY, _Teethsecond[second].Amount), VertexC = new Vector32(_Teethsecond[first].VectorX, _Teethsecond[first].VectorY, _Teethsecond[first].Amount) };
+            Triangle2 first_triangle = new Triangle2() { VertexA = new Vector32(_Teethfirst[first].VectorX, _Teethfirst[first].VectorY, _Teethfirst[first].Z), VertexB = new Vector32(_Teethfirst[second].VectorX, _Teethfirst[second].VectorY, _Teethfirst[second].Z), VertexC = new Vector32(_Teethsecond[second].VectorX, _Teethsecond[second].VectorY, _Teethsecond[second].Z) };
+            Triangle2 second_triangle = new Triangle2() { VertexA = new Vector32(_Teethfirst[first].VectorX, _Teethfirst[first].VectorY, _Teethfirst[first].Z), VertexB = new Vector32(_Teethsecond[second].VectorX, _Teethsecond[second].VectorY, _Teethsecond[second].Z), VertexC = new Vector32(_Teethsecond[first].VectorX, _Teethsecond[first].VectorY, _Teethsecond[first].Z) };
 
             // Swapping B and C flips the winding, so the same rings can face the other way.
             if (_IsCaseUpper)

@@ -758,7 +758,7 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 				padding = polygon.GetPadding();
 				for (int j = 0; j < polygon.Vertices.Count; j++)
 				{
-					if (polygon.GetMeshPoints()[j].Amount > minCosine)
+					if (polygon.GetMeshPoints()[j].Z > minCosine)
 					{
 						int next = (j + 1) % polygon.Vertices.Count;
 						Point2D segment = polygon.Vertices[next] - polygon.Vertices[j];
@@ -802,7 +802,7 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 		// The first guess splits the bounding-box height into 100 layers, and the cell size is
 		// chosen so one cell of sideways spread per layer matches the critical angle: at 45
 		// degrees the cell equals the layer height.
-		float layerHeight = bounds.Size().Amount / 100f;
+		float layerHeight = bounds.Size().Z / 100f;
 		float cellSize = layerHeight / (float)Math.Tan(MathUtil.DegToRad * criticalAngle);
 		float columns = bounds.Size().VectorX / cellSize;
 		float rows = bounds.Size().VectorY / cellSize;
@@ -835,7 +835,7 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 		ImageFilter filter = default(ImageFilter);
 		filter.CellSize.VectorX = cellSize;
 		filter.CellSize.VectorY = cellSize;
-		filter.CellSize.Amount = layerHeight;
+		filter.CellSize.Z = layerHeight;
 		// One extra cell on each axis leaves a margin for the edge dilation.
 		int border = 1;
 		filter.Columns = (int)Math.Ceiling(bounds.Size().VectorX / cellSize) + border;
@@ -854,10 +854,10 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 		// The first slice's elevation is the center of layer 0, so the grid starts half a layer
 		// below it; this needs SliceModel to have removed leading empty layers, or layers[0][0]
 		// would not exist.
-		filter.Min.Amount = (float)layers[0][0].Elevation - 0.5f * layerHeight;
+		filter.Min.Z = (float)layers[0][0].Elevation - 0.5f * layerHeight;
 		filter.Max.VectorX = bounds.Center().VectorX + 0.5f * extent.VectorX;
 		filter.Max.VectorY = bounds.Center().VectorY + 0.5f * extent.VectorY;
-		filter.Max.Amount = filter.Min.Amount + filter.LayerCount * filter.CellSize.Amount;
+		filter.Max.Z = filter.Min.Z + filter.LayerCount * filter.CellSize.Z;
 		byte[][] raster = RasterizeLayers(layers, bounds, filter, cellSize);
 		if (stopped)
 		{
@@ -975,7 +975,7 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 				int column = (int)((position.VectorX - filter.Min.VectorX) / filter.CellSize.VectorX);
 				// The row is flipped because image rows grow downward while Y grows upward.
 				int row = filter.Rows - (int)((position.VectorY - filter.Min.VectorY) / filter.CellSize.VectorY);
-				int layer = (int)((position.Amount - filter.Min.Amount) / filter.CellSize.Amount);
+				int layer = (int)((position.Z - filter.Min.Z) / filter.CellSize.Z);
 				if (layer < 0 || layer >= filter.LayerCount)
 				{
 					continue;
@@ -1203,7 +1203,7 @@ public sealed class SupportAnalyzer : BackgroundJobBase, IReportSession, IDispos
 		byte[] previous = tipMask[0].ToArray();
 		// When the slice stack starts at or near zero height, the first layer rests on the
 		// platform, so the model's own footprint stands in for support instead of the tip mask.
-		if (filter.Min.Amount <= 0.001f)
+		if (filter.Min.Z <= 0.001f)
 		{
 			previous = original[0].ToArray();
 		}

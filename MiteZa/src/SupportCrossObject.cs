@@ -225,25 +225,25 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
         // and end side at 1,2,3), and 6-11 are the same points lifted onto the contact planes
         // through start and end. Of each pair of side points, the lower one is raised to the
         // height of the middle point so the top edge stays level across the thickness.
-        if (outline[6].Amount > outline[10].Amount)
+        if (outline[6].Z > outline[10].Z)
         {
-            outline[6] = new Vector32(outline[6].VectorX, outline[6].VectorY, outline[11].Amount);
+            outline[6] = new Vector32(outline[6].VectorX, outline[6].VectorY, outline[11].Z);
         }
         else
         {
-            outline[10] = new Vector32(outline[10].VectorX, outline[10].VectorY, outline[11].Amount);
+            outline[10] = new Vector32(outline[10].VectorX, outline[10].VectorY, outline[11].Z);
         }
-        if (outline[7].Amount > outline[9].Amount)
+        if (outline[7].Z > outline[9].Z)
         {
-            outline[7] = new Vector32(outline[7].VectorX, outline[7].VectorY, outline[8].Amount);
+            outline[7] = new Vector32(outline[7].VectorX, outline[7].VectorY, outline[8].Z);
         }
         else
         {
-            outline[9] = new Vector32(outline[9].VectorX, outline[9].VectorY, outline[8].Amount);
+            outline[9] = new Vector32(outline[9].VectorX, outline[9].VectorY, outline[8].Z);
         }
         // The lowest of the four top side corners is returned as the panel height. The cross bar
         // uses it so that it never rises above the panel's lowest edge.
-        float gap = System.Math.Min(System.Math.Min(outline[6].Amount, outline[10].Amount), System.Math.Min(outline[7].Amount, outline[9].Amount));
+        float gap = System.Math.Min(System.Math.Min(outline[6].Z, outline[10].Z), System.Math.Min(outline[7].Z, outline[9].Z));
         // These twelve triangles form the sloped top surface and the faces between the middle line
         // and the lifted side points. They are shared by the solid and the hollow panel.
         triangles.Add(new Triangle2(outline[1], outline[2], outline[8]));
@@ -405,7 +405,7 @@ internal sealed class SupportCrossObject : SceneObject, IPersistable
         Vector32 apex = new Vector32(center.VectorX, center.VectorY, height);
         // The top is kept halfWidth below the panel height so the pyramid cap fits under the
         // panel. If the result is negative, it is clamped to 0.1.
-        float topHeight = apex.Amount - halfWidth.Length();
+        float topHeight = apex.Z - halfWidth.Length();
         if (topHeight < 0f)
         {
             topHeight = 0.1f;

@@ -740,7 +740,7 @@ internal sealed class SupportEditor : ComponentBase
                 }
                 // Automatic branches only when fewer than four are picked, a curve exists, and the
                 // curve start is above 50 units.
-                if (branchPoints.Count < 4 && columnCurve != null && columnCurve.StartPoint.Amount > 50f && autoBranchCheck.GetValue())
+                if (branchPoints.Count < 4 && columnCurve != null && columnCurve.StartPoint.Z > 50f && autoBranchCheck.GetValue())
                 {
                     List<PickablePanel> branchAnchors = FindBranchAnchors();
                     // Auto-fill needs the full set of four probe hits (top and bottom on two
@@ -933,11 +933,11 @@ internal sealed class SupportEditor : ComponentBase
         Vector32 result = Vector32.Right;
         BoundingBox3 bounds = model.GetBoundingBox();
         circleRadius = bounds.LongestSide() / 2f;
-        if (bounds.Size().VectorX > bounds.Size().VectorY && bounds.Size().VectorX > bounds.Size().Amount)
+        if (bounds.Size().VectorX > bounds.Size().VectorY && bounds.Size().VectorX > bounds.Size().Z)
         {
             result = Vector32.Right;
         }
-        else if (bounds.Size().VectorY > bounds.Size().VectorX && bounds.Size().VectorY > bounds.Size().Amount)
+        else if (bounds.Size().VectorY > bounds.Size().VectorX && bounds.Size().VectorY > bounds.Size().Z)
         {
             result = Vector32.Front;
         }
@@ -1453,11 +1453,11 @@ internal sealed class SupportEditor : ComponentBase
     {
         BoundingBox3 bounds = target.GetBoundingBox();
         char longestAxis = 'z';
-        if (bounds.Size().VectorX > bounds.Size().VectorY && bounds.Size().VectorX > bounds.Size().Amount)
+        if (bounds.Size().VectorX > bounds.Size().VectorY && bounds.Size().VectorX > bounds.Size().Z)
         {
             longestAxis = 'x';
         }
-        else if (bounds.Size().VectorY > bounds.Size().VectorX && bounds.Size().VectorY > bounds.Size().Amount)
+        else if (bounds.Size().VectorY > bounds.Size().VectorX && bounds.Size().VectorY > bounds.Size().Z)
         {
             longestAxis = 'y';
         }
@@ -1473,7 +1473,7 @@ internal sealed class SupportEditor : ComponentBase
         bool swap = false;
         if (longestAxis == 'x')
         {
-            if (bounds.Size().Amount > bounds.Size().VectorY)
+            if (bounds.Size().Z > bounds.Size().VectorY)
             {
                 secondAxis = 'z';
             }
@@ -1483,7 +1483,7 @@ internal sealed class SupportEditor : ComponentBase
                 swap = true;
             }
         }
-        else if (bounds.Size().VectorX > bounds.Size().Amount)
+        else if (bounds.Size().VectorX > bounds.Size().Z)
         {
             secondAxis = 'x';
             swap = true;
@@ -1632,7 +1632,7 @@ internal sealed class SupportEditor : ComponentBase
         bounds.Transform(transform);
         // Translates so the lowest point sits at the requested height, for example a min z of -3
         // and a height of 5 give +8.
-        float offset = height - bounds.GetMin().Amount;
+        float offset = height - bounds.GetMin().Z;
         if (offset == 0f)
         {
             return;
@@ -1791,7 +1791,7 @@ internal sealed class SupportEditor : ComponentBase
         }
         Vector32 center = model.GetBoundingBox().Center();
         Vector2 centerXY = center.ToXY();
-        float top = model.GetBoundingBox().GetMax().Amount * 0.9f;
+        float top = model.GetBoundingBox().GetMax().Z * 0.9f;
         float half = size / 2f;
         List<PickablePanel> anchors = new List<PickablePanel>();
         anchors.Add(new PickablePanel(model, new Vector32(centerXY.VectorX - half, centerXY.VectorY - half, top), -Vector32.Up, null, null, 0.5f));
@@ -1805,7 +1805,7 @@ internal sealed class SupportEditor : ComponentBase
         }
         BasicMeshSupport upper = supports[0];
         // The upper support is the one whose first child has the higher bounds-centre z.
-        if (supports[0].GetChildren()[0].GetBoundsCenter().Amount < supports[1].GetChildren()[0].GetBoundsCenter().Amount)
+        if (supports[0].GetChildren()[0].GetBoundsCenter().Z < supports[1].GetChildren()[0].GetBoundsCenter().Z)
         {
             upper = supports[1];
         }
@@ -1819,12 +1819,12 @@ internal sealed class SupportEditor : ComponentBase
         center = plane.Value.GetDirection();
         Vector32 direction = center.Normalized();
         // Flips the plane normal to point downward so the square moves away from the support.
-        if (direction.Amount > 0f)
+        if (direction.Z > 0f)
         {
             direction *= -1f;
         }
         center = bounds.Center();
-        center = new Vector32(center.ToXY(), bounds.GetMax().Amount) + 20f * direction;
+        center = new Vector32(center.ToXY(), bounds.GetMax().Z) + 20f * direction;
         centerXY = center.ToXY();
         Vector2 across = new Vector2(-direction.VectorY, direction.VectorX);
         Vector2 corner1 = centerXY + across * half + direction.ToXY() * size;
@@ -1882,7 +1882,7 @@ internal sealed class SupportEditor : ComponentBase
         Vector32 averageNormal = normal / points.Count;
         normal = averageNormal.Normalized();
         // For example, an anchor centre at z = 60 puts the second control at z = 20.
-        float third = center.Amount / 3f;
+        float third = center.Z / 3f;
         ValueRange ray = new ValueRange(center, normal);
         LightBeam ground = new LightBeam(Vector32.Up, Vector32.Zero);
         float distance = ground.IntersectSegment(ray);
@@ -1892,7 +1892,7 @@ internal sealed class SupportEditor : ComponentBase
         Vector32 groundPoint = new Vector32(hit.ToXY(), 0f);
         // For anchors higher than 50 units, the column lands under the model bounds centre
         // instead.
-        if (center.Amount > 50f)
+        if (center.Z > 50f)
         {
             averageNormal = model.GetBoundingBox().Center();
             groundPoint = new Vector32(averageNormal.ToXY(), 0f);
@@ -1920,7 +1920,7 @@ internal sealed class SupportEditor : ComponentBase
                         upperCentroid = centroid;
                         upperNormal = plane.Value.GetDirection();
                     }
-                    else if (upperCentroid.Amount < centroid.Amount)
+                    else if (upperCentroid.Z < centroid.Z)
                     {
                         lowerCentroid = upperCentroid;
                         lowerNormal = upperNormal;
@@ -1932,11 +1932,11 @@ internal sealed class SupportEditor : ComponentBase
                         lowerCentroid = centroid;
                         lowerNormal = plane.Value.GetDirection();
                     }
-                    if (upperNormal.Amount > 0f)
+                    if (upperNormal.Z > 0f)
                     {
                         upperNormal *= -1f;
                     }
-                    if (lowerNormal.Amount > 0f)
+                    if (lowerNormal.Z > 0f)
                     {
                         lowerNormal *= -1f;
                     }
@@ -1945,7 +1945,7 @@ internal sealed class SupportEditor : ComponentBase
             // With two supports and anchors above the upper one, the controls go 10 units off the
             // upper support and 15 units off the lower one. The end drops straight below the
             // second control.
-            if (upperCentroid != Vector32.Zero && lowerCentroid != Vector32.Zero && center.Amount > upperCentroid.Amount)
+            if (upperCentroid != Vector32.Zero && lowerCentroid != Vector32.Zero && center.Z > upperCentroid.Z)
             {
                 firstControl = firstControlOffset + upperCentroid + upperNormal * reach;
                 secondControl = secondControlOffset + lowerCentroid + lowerNormal * reach * 1.5f;
@@ -2249,7 +2249,7 @@ internal sealed class SupportEditor : ComponentBase
                     }
                     if (k == steps)
                     {
-                        moved.Amount = 0f;
+                        moved.Z = 0f;
                     }
                     ring.Add(moved);
                 }
@@ -2355,7 +2355,7 @@ internal sealed class SupportEditor : ComponentBase
         reachesBelowPlate = false;
         foreach (Triangle2 triangle in triangles)
         {
-            if (triangle.VertexB.Amount < -0.01f || triangle.VertexC.Amount < -0.01f || triangle.VertexA.Amount < -0.01f)
+            if (triangle.VertexB.Z < -0.01f || triangle.VertexC.Z < -0.01f || triangle.VertexA.Z < -0.01f)
             {
                 reachesBelowPlate = true;
             }
@@ -2375,7 +2375,7 @@ internal sealed class SupportEditor : ComponentBase
         float margin = 0.1f;
         Vector32 difference = innerFirst - innerLast;
         float available = difference.Length() - 2f * margin;
-        float headroom = outerSlotA.Amount - margin;
+        float headroom = outerSlotA.Z - margin;
         float radius = Math.Min(slotWidth, Math.Min(available, headroom)) / 2f;
         float heightRatio = Math.Min(headroom, 10f) / radius;
         Vector32 outerMiddle = (outerLast + outerFirst) / 2f;
@@ -2439,9 +2439,9 @@ internal sealed class SupportEditor : ComponentBase
             FoldableMesh mesh = support.GetChildren().First<FoldableMesh>();
             BoundingBox3 bounds = mesh.ComputeTransformedBounds(null);
             Vector32 center = bounds.Center();
-            Vector32 top = new Vector32(center.ToXY(), bounds.GetMax().Amount - 5f);
+            Vector32 top = new Vector32(center.ToXY(), bounds.GetMax().Z - 5f);
             center = bounds.Center();
-            Vector32 bottom = new Vector32(center.ToXY(), bounds.GetMin().Amount + 5f);
+            Vector32 bottom = new Vector32(center.ToXY(), bounds.GetMin().Z + 5f);
             List<Vector32> probes = new List<Vector32>();
             probes.Add(top);
             probes.Add(bottom);
@@ -2466,7 +2466,7 @@ internal sealed class SupportEditor : ComponentBase
     private List<ColorValue> DrawBranchGuides(List<Vector32> points, BezierCurve curve, float angle)
     {
         points = (from p in points
-                  orderby p.Amount descending
+                  orderby p.Z descending
                   select p).ToList<Vector32>();
         List<ColorValue> curvePoints = new List<ColorValue>();
         for (int i = 0; i < points.Count; i++)
@@ -2490,7 +2490,7 @@ internal sealed class SupportEditor : ComponentBase
         {
             Vector32 curvePoint = curve.PointAt(t);
             Vector32 offset = point - curvePoint;
-            if (Math.Acos((double)(offset.ToXY().Length() / offset.Length())) * MathUtil.RadToDeg > angle && offset.Amount > 0f)
+            if (Math.Acos((double)(offset.ToXY().Length() / offset.Length())) * MathUtil.RadToDeg > angle && offset.Z > 0f)
             {
                 return new ColorValue(curvePoint, t);
             }
@@ -2509,7 +2509,7 @@ internal sealed class SupportEditor : ComponentBase
             {
                 continue;
             }
-            List<Vector32> positions = group.OrderByDescending((PickablePanel o) => o.anchor.Amount).Select((PickablePanel o) => o.anchor).ToList<Vector32>();
+            List<Vector32> positions = group.OrderByDescending((PickablePanel o) => o.anchor.Z).Select((PickablePanel o) => o.anchor).ToList<Vector32>();
             float pushOut = offset;
             int segments = 10;
             for (int j = 0; j < positions.Count / 2; j++)
@@ -2614,7 +2614,7 @@ internal sealed class SupportEditor : ComponentBase
                 for (int i = 0; i < vertices.Length; i++)
                 {
                     Vector32 vertex = vertices[i];
-                    if (vertex.Amount < 0.1f)
+                    if (vertex.Z < 0.1f)
                     {
                         footprint.Add(vertex.ToXY());
                     }

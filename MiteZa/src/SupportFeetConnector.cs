@@ -78,7 +78,7 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
             {
                 point = position;
                 // Flattened to z=0 so every point lies on the base plane.
-                point.Amount = 0f;
+                point.Z = 0f;
                 points.Add(point);
             }
         }
@@ -89,7 +89,7 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
         }
         // Only models whose lowest point sits less than height above the base height are sliced
         // for footprints. Models lifted higher rely on the support nodes alone.
-        if (bounds.GetMin().Amount - model.GetBaseHeight() < height)
+        if (bounds.GetMin().Z - model.GetBaseHeight() < height)
         {
             try
             {
@@ -125,7 +125,7 @@ internal sealed class SupportFeetConnector : SceneObject, IPersistable
                 System.Collections.Generic.List<Vector32> nearBase = new System.Collections.Generic.List<Vector32>();
                 foreach (Vector32 vertex in vertices)
                 {
-                    if (System.Math.Abs(vertex.Amount) < height)
+                    if (System.Math.Abs(vertex.Z) < height)
                     {
                         nearBase.Add(vertex);
                     }

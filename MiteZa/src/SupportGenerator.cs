@@ -50,7 +50,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
             vertices = mesh.GetDisplayVertices();
             transformedVertices = mesh.GetTransformedVertices();
             size = stlObject.GetBoundingBox().Size();
-            float b = System.Math.Max(size.VectorX, System.Math.Max(size.VectorY, size.Amount));
+            float b = System.Math.Max(size.VectorX, System.Math.Max(size.VectorY, size.Z));
             float tipDiameter = volumeSettings.TipDiameter;
             // Ray-casting cell size grows with the largest model dimension but stays within half
             // to three times the tip diameter. Example: a 300 mm model with a 1 mm tip gives
@@ -282,10 +282,10 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
                     // between paths.
                     if ((lastTip - value2).Length() >= num)
                     {
-                        float end = item7.Amount + settings.TipDepth;
+                        float end = item7.Z + settings.TipDepth;
                         // The tip beam starts below the surface by the offset plus the bottom beam
                         // diameter, and ends TipDepth above the surface inside the model.
-                        float start = item7.Amount - settings.TipBeamDiameterBottom - settings.VerticalPartOffset;
+                        float start = item7.Z - settings.TipBeamDiameterBottom - settings.VerticalPartOffset;
                         tips.Add(new Annotation(new Vector32(value2, start), new Vector32(value2, end)));
                         lastTip = value2;
                     }
@@ -488,19 +488,19 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
             Vector32 value2 = item.VertexB;
             // Vertices pushed below the build plane by the transform or by the thickness are
             // clamped to z = 0.
-            if (value2.Amount < 0f)
+            if (value2.Z < 0f)
             {
                 item.VertexB = new Vector32(value2.Xy(), 0f);
             }
 
             Vector32 value3 = item.fix;
-            if (value3.Amount < 0f)
+            if (value3.Z < 0f)
             {
                 item.fix = new Vector32(value3.Xy(), 0f);
             }
 
             Vector32 value4 = item.VertexA;
-            if (value4.Amount < 0f)
+            if (value4.Z < 0f)
             {
                 item.VertexA = new Vector32(value4.Xy(), 0f);
             }
@@ -536,7 +536,7 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
             Vector32 point = new Vector32(value3, height);
             // No tip is placed where the surface near the point is steeper than the maximum tip
             // angle, judged by the cosine check.
-            if (!(rayCasting.FindNearestVertex(ref point).Amount > num5))
+            if (!(rayCasting.FindNearestVertex(ref point).Z > num5))
             {
                 float end2 = height + settings.TipDepth;
                 float end3 = height - settings.VerticalPartOffset - settings.TipBeamDiameterBottom;
@@ -604,12 +604,12 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
             {
                 ColorValue hit = raycastBuffer[0];
                 Vector32 next2 = hit.GetXyz();
-                if (rayCasting.FindNearestVertex(ref next2).Amount > 0f)
+                if (rayCasting.FindNearestVertex(ref next2).Z > 0f)
                 {
                     return default(float?);
                 }
 
-                return next2.Amount;
+                return next2.Z;
             }
         }
 
@@ -644,13 +644,13 @@ internal sealed class SupportGenerator : StyledControl, IReportSession, System.I
                 {
                     ColorValue hit = list[0];
                     Vector32 next3 = hit.GetXyz();
-                    if (castRay.FindNearestVertex(ref next3).Amount > 0f)
+                    if (castRay.FindNearestVertex(ref next3).Z > 0f)
                     {
                         array[i].VectorY += 0f;
                     }
                     else
                     {
-                        array[i].VectorY = next3.Amount;
+                        array[i].VectorY = next3.Z;
                         num3++;
                     }
                 }

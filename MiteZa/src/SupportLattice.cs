@@ -90,10 +90,10 @@ internal sealed class SupportLattice : AttachedLine, IPersistable {
                     grop.SetHasContact(true);
                     // Height level is truncated to whole Z cells and kept two cells below the
                     // contact; e.g. contact 10 above base with GridSizeZ 2 gives level 3.
-                    int enter = (int)((juj.Amount - modelmin - 2 * settings.GridSizeZ) / settings.GridSizeZ);
+                    int enter = (int)((juj.Z - modelmin - 2 * settings.GridSizeZ) / settings.GridSizeZ);
                     Vector32 pointsup = new Vector32(grop.GetX(), grop.GetY(), modelmin + enter * settings.GridSizeZ);
                     // Keeps the lowest joint among all contacts that reach this node.
-                    if (grop.GetNode() == null || pointsup.Amount < grop.GetNode().Position.Amount) {
+                    if (grop.GetNode() == null || pointsup.Z < grop.GetNode().Position.Z) {
                         // At level zero, or below it for a contact less than two cells above the
                         // base, there is no room for a joint, so a foot is placed on the base instead.
                         if (enter <= 0) {
@@ -121,7 +121,7 @@ internal sealed class SupportLattice : AttachedLine, IPersistable {
             Vector32 pointnorm = contactNormals[optimindex];
             Vector32 juj = item - settings.TipContactDepth * pointnorm;
             // Lower tip end sits six tip diameters below the contact point.
-            Vector32 juj2 = new Vector32(juj.VectorX, juj.VectorY, juj.Amount - 6 * settings.DiameterTop);
+            Vector32 juj2 = new Vector32(juj.VectorX, juj.VectorY, juj.Z - 6 * settings.DiameterTop);
             BeamNode center = new BeamNode(NodeKind.Tip, ref juj, settings.DiameterTop);
             BeamNode lastTop = new BeamNode(NodeKind.Joint, ref juj2, settings.Diameter);
             nodes.Add(center);

@@ -32,7 +32,7 @@ internal sealed class SupportPlanner
 
         // Any vector not parallel to the normal works here; when X or Y is zero the mixed-sign
         // helper can become parallel, so a fixed diagonal is used instead.
-        Vector32 helper = new Vector32(normal.X * 3, normal.Y * -3, normal.Amount * -1);
+        Vector32 helper = new Vector32(normal.X * 3, normal.Y * -3, normal.Z * -1);
 
         if (normal.X == 0 || normal.Y == 0)
         {
@@ -57,14 +57,14 @@ internal sealed class SupportPlanner
         {
             Vector32 ring = MathUtil.CosDeg(i) * axisU + MathUtil.SinDeg(i) * axisV;
 
-            if (ring.Amount > 0.01f) continue;
+            if (ring.Z > 0.01f) continue;
 
             directions.Add(ring);
         }
 
         // Most downward-pointing tilts are tried first, so steeper, shorter drops win over
         // sideways ones.
-        directions = directions.OrderBy(x => x.Amount).ToList();
+        directions = directions.OrderBy(x => x.Z).ToList();
 
         // The zero tilt goes first so a candidate straight along the offset direction is always
         // tried before any tilted one.
@@ -234,9 +234,9 @@ internal sealed class SupportPlanner
 
         foreach (ColorValue hit in hits)
         {
-            if (hit.Amount < end.Amount)
+            if (hit.Amount < end.Z)
             {
-                if (hit.Amount > highest.Amount)
+                if (hit.Amount > highest.Z)
                 {
                     highest = hit.GetXyz();
                 }
@@ -254,7 +254,7 @@ internal sealed class SupportPlanner
         }
 
         // A landing above the plate but far enough down becomes an internal support candidate.
-        if (highest.Amount > 0)
+        if (highest.Z > 0)
         {
             result.resultKind = ActionKind.NotHighEnough;
             result.primaryRange = highest;
@@ -272,7 +272,7 @@ internal sealed class SupportPlanner
     /// </summary>
     static bool TrySupportNearBase(StepResolver result, ref Vector32 point, MiteZa.objects.StlModel model, VolumeMesher mesher, MiteZa.fsettings.SupportProfile profile, float distance, float drop)
     {
-        float height = point.Amount - model.GetBaseHeight();
+        float height = point.Z - model.GetBaseHeight();
         if (height < distance * 1.5f)
         {
             result.resultKind = ActionKind.PointTooLow;
@@ -328,7 +328,7 @@ internal sealed class SupportPlanner
             Vector32 pathEnd = hits[0].GetXyz() + new Vector32(0, 0, radius);
             // The body check only runs when the drop is longer than about two radii, since the
             // path is shortened by one radius at each end.
-            if (origin.Amount - hits[0].Amount > 2.01f * radius)
+            if (origin.Z - hits[0].Amount > 2.01f * radius)
             {
                 blocked = mesher.Intersect(ref pathStart, ref pathEnd, pathRadius, null);
             }
@@ -378,7 +378,7 @@ internal sealed class SupportPlanner
         {
             // Steeper surfaces need a higher lift so the legs can clear them; for a horizontal
             // component of 0.5 and Amount of 0.5 the lift is 2 radii versus a minimum of 3.
-            float needed = reach * slope.Length() / surface.Amount;
+            float needed = reach * slope.Length() / surface.Z;
             if (needed > raise)
             {
                 raise = needed;
@@ -387,13 +387,13 @@ internal sealed class SupportPlanner
 
         // The lift never exceeds the gap to top, except that at least two radii are always
         // allowed.
-        float available = Math.Max(top.Amount - point.Amount, radius * 2);
+        float available = Math.Max(top.Z - point.Z, radius * 2);
         if (available < raise)
         {
             raise = available;
         }
 
-        point.Amount += raise;
+        point.Z += raise;
 
         const float spread = 3;
 

@@ -35,7 +35,7 @@ internal sealed class SupportTree : AttachedLine, IPersistable {
         var d4 = supportTreeSettings.DistanceObject; //shortened names because of variable confusion in the following calculations
         // Height of the lowest contact point above the build base; p must be non-empty or First
         // throws.
-        var conDepth = p.OrderBy(d => d.Amount).First().Amount - fStl.GetBaseHeight();
+        var conDepth = p.OrderBy(d => d.Z).First().Z - fStl.GetBaseHeight();
         // When the lowest point sits too low for the full layout, the object and junction
         // distances shrink in proportion so tips, junction and four foot heights fit.
         if (conDepth < supportTreeSettings.DistanceObject + supportTreeSettings.DistanceJunction + supportTreeSettings.FootHeight * 4f) {
@@ -50,10 +50,10 @@ internal sealed class SupportTree : AttachedLine, IPersistable {
 
         var avgtx = p.Average(d => d.X);
         var avgty = p.Average(d => d.Z);
-        var avgti = p.Average(d => d.Amount);
+        var avgti = p.Average(d => d.Z);
         // The shared junction sits under the XZ average of the contacts, dropped d4 + d3 below the
         // lowest contact rather than the average height.
-        var pd = new Vector32(avgtx, avgty, avgti) { Amount = p.OrderBy(id => id.Amount).First().Amount } + Vector32.Up * -1f * (d4 + d3);
+        var pd = new Vector32(avgtx, avgty, avgti) { Z = p.OrderBy(id => id.Z).First().Z } + Vector32.Up * -1f * (d4 + d3);
 
         var pj = new List<Vector32>();
         // Each contact gets its own intermediate junction d4 below it; pj lines up with p by

@@ -215,7 +215,7 @@ internal sealed class SupportVolumeRenderer : IDisposable
         float pixelSize = extent / Width;
         float pixelArea = pixelSize * pixelSize;
         PrintSession.SetAuxTransform(Matrix42.CreateOrthographic(extent, extent, -10000f, 10000f));
-        PrintSession.SetBaseTransform(Matrix42.LookAt(new Vector32(bounds.Center().Xy(), bounds.GetMax().Amount * 2f), new Vector32(bounds.Center().Xy(), bounds.GetMin().Amount), Vector32.Front));
+        PrintSession.SetBaseTransform(Matrix42.LookAt(new Vector32(bounds.Center().Xy(), bounds.GetMax().Z * 2f), new Vector32(bounds.Center().Xy(), bounds.GetMin().Z), Vector32.Front));
         Matrix42 transform = model.GetChildren().First().GetDisplayedTransform(false);
         Matrix42 displayedTransform = model.GetChildren().First().GetDisplayedTransform(true);
         // First pass draws with depth testing, before blending is enabled.

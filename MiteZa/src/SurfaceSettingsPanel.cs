@@ -153,7 +153,7 @@ internal sealed class SurfaceSettingsPanel : ProgressDialogBase
             {
                 float mx = dsize.VectorX / stepInput.GetValue();
                 float my = dsize.VectorY / stepInput.GetValue();
-                float mz = dsize.Amount / stepInput.GetValue();
+                float mz = dsize.Z / stepInput.GetValue();
 
                 // Cells per axis are size over step. A 100×100×100 box at a step of 0.1 gives 1e9
                 // cells, and 6 × 1e9 / 1e9 gives 6, which is over the limit of 4.

@@ -43,9 +43,9 @@ internal static class TickHelper
 					item.UpdateBounds();
 				}
 				Vector32 corner = item.GetClipBox().GetMax();
-				if (corner.Amount > maxZ)
+				if (corner.Z > maxZ)
 				{
-					maxZ = corner.Amount;
+					maxZ = corner.Z;
 				}
 			}
 		}
@@ -62,7 +62,7 @@ internal static class TickHelper
 		float minZ = float.MaxValue;
 		foreach (StlModel item in models)
 		{
-			minZ = Math.Min(minZ, item.GetBoundingBox().GetMin().Amount);
+			minZ = Math.Min(minZ, item.GetBoundingBox().GetMin().Z);
 		}
 		// An empty list returns 0 instead of float.MaxValue.
 		if (minZ.Equals(float.MaxValue))

@@ -132,12 +132,12 @@ internal sealed class TubeMesh : RenderableMesh
         // If start equals end the length is zero and the axis direction is undefined.
         axis.Normalize();
         Vector32 up = Vector32.Up;
-        Matrix42 transform = Matrix42.CreateRotationBetween(ref up, ref axis, false) * Matrix42.CreateTranslation(start.VectorX, start.VectorY, start.Amount);
+        Matrix42 transform = Matrix42.CreateRotationBetween(ref up, ref axis, false) * Matrix42.CreateTranslation(start.VectorX, start.VectorY, start.Z);
         for (int vertex = 0; vertex < Adjacency.Length; vertex++)
         {
             // The template's Amount is 0 or 1, and 0.5 splits the start ring from the end ring.
             // End vertices get the real length as Z, while start vertices keep their template Z.
-            if (Adjacency[vertex].Amount < 0.5f)
+            if (Adjacency[vertex].Z < 0.5f)
             {
                 vertices[vertexIndex].VectorX = Adjacency[vertex].VectorX * startRadius;
                 vertices[vertexIndex].VectorY = Adjacency[vertex].VectorY * startRadius;
@@ -146,7 +146,7 @@ internal sealed class TubeMesh : RenderableMesh
             {
                 vertices[vertexIndex].VectorX = Adjacency[vertex].VectorX * endRadius;
                 vertices[vertexIndex].VectorY = Adjacency[vertex].VectorY * endRadius;
-                vertices[vertexIndex].Amount = length;
+                vertices[vertexIndex].Z = length;
             }
             // Scaling happens in template space before the rotation and translation, so each
             // radius stays perpendicular to the stroke axis.

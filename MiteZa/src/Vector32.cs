@@ -4,8 +4,7 @@ using System.Runtime.InteropServices;
 
 /// <summary>
 /// 3-D float vector (OpenTK Vector3 layout: X, Y, Z in sequence, 12 bytes), uploaded as is to GL
-/// vertex buffers. The components are also reached as VectorX/VectorY/Amount (VectorZ) and in
-/// lower case.
+/// vertex buffers. The components are also reached as VectorX/VectorY/VectorZ.
 /// </summary>
 [Serializable]
 [StructLayout(LayoutKind.Sequential)]
@@ -87,8 +86,6 @@ public struct Vector32 : IEquatable<Vector32>
     public float VectorX { get => X; set => X = value; }
 
     public float VectorY { get => Y; set => Y = value; }
-
-    public float Amount { get => Z; set => Z = value; }
 
     public float VectorZ { get => Z; set => Z = value; }
 

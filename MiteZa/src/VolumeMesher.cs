@@ -114,7 +114,7 @@ public sealed class VolumeMesher {
         // 7.
         int sizeX = (int) (bounds.Size().VectorX / CellSize) + 1;
         int sizeY = (int) (bounds.Size().VectorY / CellSize) + 1;
-        int sizeZ = (int) (bounds.Size().Amount / CellSize) + 1;
+        int sizeZ = (int) (bounds.Size().Z / CellSize) + 1;
         int j;
         float tolerance = 0.001f;
         if (Math.Abs(sizeX * CellSize - bounds.Size().VectorX) < tolerance) {
@@ -123,7 +123,7 @@ public sealed class VolumeMesher {
         if (Math.Abs(sizeY * CellSize - bounds.Size().VectorY) < tolerance) {
             sizeY++;
         }
-        if (Math.Abs(sizeZ * CellSize - bounds.Size().Amount) < tolerance) {
+        if (Math.Abs(sizeZ * CellSize - bounds.Size().Z) < tolerance) {
             sizeZ++;
         }
         marginCells = 1;
@@ -218,7 +218,7 @@ public sealed class VolumeMesher {
         worker.Owner = this;
         worker.MinX = Origin.VectorX;
         worker.MinY = Origin.VectorY;
-        worker.MinZ = Origin.Amount;
+        worker.MinZ = Origin.Z;
         worker.InvCell = 1d / CellSize;
         // The (y, z) lock split here matches DistanceWorker, so a given grid column always maps to
         // the same lock.
@@ -254,13 +254,13 @@ public sealed class VolumeMesher {
     private float PointTriangleDistanceSquared(ref Vector32 point, ref Vector32 vertexA, ref Vector32 vertexB, ref Vector32 vertexC, ref Vector32 auxA, ref Vector32 auxB) {
         float edge0X = vertexA.VectorX - vertexC.VectorX;
         float edge0Y = vertexA.VectorY - vertexC.VectorY;
-        float edge0Z = vertexA.Amount - vertexC.Amount;
+        float edge0Z = vertexA.Z - vertexC.Z;
         float edge1X = vertexB.VectorX - vertexC.VectorX;
         float edge1Y = vertexB.VectorY - vertexC.VectorY;
-        float edge1Z = vertexB.Amount - vertexC.Amount;
+        float edge1Z = vertexB.Z - vertexC.Z;
         float relativeX = point.VectorX - vertexC.VectorX;
         float relativeY = point.VectorY - vertexC.VectorY;
-        float relativeZ = point.Amount - vertexC.Amount;
+        float relativeZ = point.Z - vertexC.Z;
         float edge0Sq = edge0X * edge0X + edge0Y * edge0Y + edge0Z * edge0Z;
         float edge1Sq = edge1X * edge1X + edge1Y * edge1Y + edge1Z * edge1Z;
         float edgeDot = edge0X * edge1X + edge0Y * edge1Y + edge0Z * edge1Z;
@@ -278,8 +278,8 @@ public sealed class VolumeMesher {
         if (weightA >= 0f && weightB >= 0f && weightC >= 0f) {
             float projectedX = weightA * vertexA.VectorX + weightB * vertexB.VectorX + weightC * vertexC.VectorX;
             float projectedY = weightA * vertexA.VectorY + weightB * vertexB.VectorY + weightC * vertexC.VectorY;
-            float projectedZ = weightA * vertexA.Amount + weightB * vertexB.Amount + weightC * vertexC.Amount;
-            return (projectedX - point.VectorX) * (projectedX - point.VectorX) + ((projectedY - point.VectorY) * (projectedY - point.VectorY)) + ((projectedZ - point.Amount) * (projectedZ - point.Amount));
+            float projectedZ = weightA * vertexA.Z + weightB * vertexB.Z + weightC * vertexC.Z;
+            return (projectedX - point.VectorX) * (projectedX - point.VectorX) + ((projectedY - point.VectorY) * (projectedY - point.VectorY)) + ((projectedZ - point.Z) * (projectedZ - point.Z));
         }
         float first;
         float second;
@@ -314,8 +314,8 @@ public sealed class VolumeMesher {
     private float TriangleDistanceSquared(ref Vector32 point, ref Vector32 toVertex, ref Vector32 edge0, ref Vector32 edge1, float edge0Sq, float edgeDot, float edge1Sq) {
         float baryT;
         float baryS;
-        float dot0 = toVertex.VectorX * edge0.VectorX + toVertex.VectorY * edge0.VectorY + toVertex.Amount * edge0.Amount;
-        float dot1 = toVertex.VectorX * edge1.VectorX + toVertex.VectorY * edge1.VectorY + toVertex.Amount * edge1.Amount;
+        float dot0 = toVertex.VectorX * edge0.VectorX + toVertex.VectorY * edge0.VectorY + toVertex.Z * edge0.Z;
+        float dot1 = toVertex.VectorX * edge1.VectorX + toVertex.VectorY * edge1.VectorY + toVertex.Z * edge1.Z;
         float numer;
         float denom;
         float tmp1;
@@ -437,7 +437,7 @@ public sealed class VolumeMesher {
         // point to the closest point on the triangle.
         float deltaX = toVertex.VectorX + (baryS * edge0.VectorX) + (baryT * edge1.VectorX);
         float deltaY = toVertex.VectorY + (baryS * edge0.VectorY) + (baryT * edge1.VectorY);
-        float deltaZ = toVertex.Amount + (baryS * edge0.Amount) + (baryT * edge1.Amount);
+        float deltaZ = toVertex.Z + (baryS * edge0.Z) + (baryT * edge1.Z);
         return deltaX * deltaX + deltaY * deltaY + deltaZ * deltaZ;
     }
     private void PointSegmentDistanceSquared(ref Vector32 point, ref Vector32 start, ref Vector32 end, ref float result) {
@@ -450,10 +450,10 @@ public sealed class VolumeMesher {
         float segmentZ;
         float toPointX = end.VectorX - point.VectorX;
         float toPointY = end.VectorY - point.VectorY;
-        float toPointZ = end.Amount - point.Amount;
+        float toPointZ = end.Z - point.Z;
         segmentX = end.VectorX - start.VectorX;
         segmentY = end.VectorY - start.VectorY;
-        segmentZ = end.Amount - start.Amount;
+        segmentZ = end.Z - start.Z;
         // A zero-length segment makes this divide by zero and gives NaN. NaN fails both range
         // tests and falls through to the interpolation branch.
         parameter = ((segmentX * toPointX) + (segmentY * toPointY) + (segmentZ * toPointZ)) / ((segmentX * segmentX) + (segmentY * segmentY) + (segmentZ * segmentZ));
@@ -465,20 +465,20 @@ public sealed class VolumeMesher {
         if (parameter < 0f) {
             deltaX = point.VectorX - end.VectorX;
             deltaY = point.VectorY - end.VectorY;
-            deltaZ = point.Amount - end.Amount;
+            deltaZ = point.Z - end.Z;
             result = (deltaX * deltaX) + (deltaY * deltaY) + (deltaZ * deltaZ);
         } else if (parameter > 1f) {
             deltaX = point.VectorX - start.VectorX;
             deltaY = point.VectorY - start.VectorY;
-            deltaZ = point.Amount - start.Amount;
+            deltaZ = point.Z - start.Z;
             result = (deltaX * deltaX) + (deltaY * deltaY) + (deltaZ * deltaZ);
         } else {
             float closestX = parameter * start.VectorX + (1f - parameter) * end.VectorX;
             float closestY = parameter * start.VectorY + (1f - parameter) * end.VectorY;
-            float closestZ = parameter * start.Amount + (1f - parameter) * end.Amount;
+            float closestZ = parameter * start.Z + (1f - parameter) * end.Z;
             deltaX = point.VectorX - closestX;
             deltaY = point.VectorY - closestY;
-            deltaZ = point.Amount - closestZ;
+            deltaZ = point.Z - closestZ;
             result = (deltaX * deltaX) + (deltaY * deltaY) + (deltaZ * deltaZ);
         }
     }
@@ -552,8 +552,8 @@ public sealed class VolumeMesher {
         float highX = 1f + local.VectorX;
         float lowY = 1f - local.VectorY;
         float highY = 1f + local.VectorY;
-        float lowZ = 1f - local.Amount;
-        float highZ = 1f + local.Amount;
+        float lowZ = 1f - local.Z;
+        float highZ = 1f + local.Z;
         sum += lowX * lowY * lowZ * field[x][y][z];
         sum += highX * lowY * lowZ * field[x + 1][y][z];
         sum += highX * highY * lowZ * field[x + 1][y + 1][z];
@@ -579,10 +579,10 @@ public sealed class VolumeMesher {
         var cell = new SupportBuffers();
         double minX = Origin.VectorX + (CellSize * x);
         double minY = Origin.VectorY + (CellSize * y);
-        double minZ = Origin.Amount + (CellSize * z);
+        double minZ = Origin.Z + (CellSize * z);
         double maxX = Origin.VectorX + (CellSize * (x + 1));
         double maxY = Origin.VectorY + (CellSize * (y + 1));
-        double maxZ = Origin.Amount + (CellSize * (z + 1));
+        double maxZ = Origin.Z + (CellSize * (z + 1));
         cell.slots[0].VectorX = minX;
         cell.slots[0].VectorY = minY;
         cell.slots[0].Amount = minZ;
@@ -627,8 +627,8 @@ public sealed class VolumeMesher {
         float maxTX = (boxMax.VectorX - ray.origin.VectorX) * ray.inverseStep.VectorX;
         float minTY = (boxMin.VectorY - ray.origin.VectorY) * ray.inverseStep.VectorY;
         float maxTY = (boxMax.VectorY - ray.origin.VectorY) * ray.inverseStep.VectorY;
-        float minTZ = (boxMin.Amount - ray.origin.Amount) * ray.inverseStep.Amount;
-        float maxTZ = (boxMax.Amount - ray.origin.Amount) * ray.inverseStep.Amount;
+        float minTZ = (boxMin.Z - ray.origin.Z) * ray.inverseStep.Z;
+        float maxTZ = (boxMax.Z - ray.origin.Z) * ray.inverseStep.Z;
         if (float.IsNaN(minTX)) {
             minTX = float.MinValue;
         }
@@ -715,7 +715,7 @@ public sealed class VolumeMesher {
         } else if (alongY) {
             point.VectorY += distance;
         } else {
-            point.Amount += distance;
+            point.Z += distance;
         }
         DebugDraw.AddPoint(point, false, new SKColor?(SKColors.Black), 13f, null);
     }
@@ -739,7 +739,7 @@ public sealed class VolumeMesher {
         // points outside the grid.
         int clampedX = MathUtil.Clamp((int) Math.Floor(gridPosition.VectorX), 0, CountX - 2);
         int clampedY = MathUtil.Clamp((int) Math.Floor(gridPosition.VectorY), 0, CountY - 2);
-        int clampedZ = MathUtil.Clamp((int) Math.Floor(gridPosition.Amount), 0, CountZ - 2);
+        int clampedZ = MathUtil.Clamp((int) Math.Floor(gridPosition.Z), 0, CountZ - 2);
         cellX = clampedX;
         cellY = clampedY;
         int cellZ = clampedZ;
@@ -815,8 +815,8 @@ public sealed class VolumeMesher {
         maxX = MathUtil.Clamp((int) Math.Ceiling(Math.Max(startCell.VectorX, endCell.VectorX)), 0, CountX - 1);
         minY = MathUtil.Clamp((int) Math.Floor(Math.Min(startCell.VectorY, endCell.VectorY)), 0, CountY - 1);
         maxY = MathUtil.Clamp((int) Math.Ceiling(Math.Max(startCell.VectorY, endCell.VectorY)), 0, CountY - 1);
-        minZ = MathUtil.Clamp((int) Math.Floor(Math.Min(startCell.Amount, endCell.Amount)), 0, CountZ - 1);
-        maxZ = MathUtil.Clamp((int) Math.Ceiling(Math.Max(startCell.Amount, endCell.Amount)), 0, CountZ - 1);
+        minZ = MathUtil.Clamp((int) Math.Floor(Math.Min(startCell.Z, endCell.Z)), 0, CountZ - 1);
+        maxZ = MathUtil.Clamp((int) Math.Ceiling(Math.Max(startCell.Z, endCell.Z)), 0, CountZ - 1);
         // Every axis needs at least one cell span, because the loops run while the index is below
         // the maximum. A ray running along a node plane would otherwise visit no cells.
         if (minX == maxX) {
@@ -858,10 +858,10 @@ public sealed class VolumeMesher {
                 for (x = minX; x < maxX; x++) {
                     cellMin.VectorX = x * step + gridOrigin.VectorX;
                     cellMin.VectorY = y * step + gridOrigin.VectorY;
-                    cellMin.Amount = z * step + gridOrigin.Amount;
+                    cellMin.Z = z * step + gridOrigin.Z;
                     cellMax.VectorX = cellMin.VectorX + step;
                     cellMax.VectorY = cellMin.VectorY + step;
-                    cellMax.Amount = cellMin.Amount + step;
+                    cellMax.Z = cellMin.Z + step;
                     if (IntersectBox(ref segment, ref cellMin, ref cellMax, out enter, out exit)) {
                         if (enter >= length) {
                             continue;
@@ -933,7 +933,7 @@ public sealed class VolumeMesher {
         while (index < hits.Count) {
             // Hits whose Amount lies within the tolerance of the reference are skipped as
             // duplicates from neighboring cells.
-            if (!(Math.Abs(hits[index].Amount - reference.Amount) < tolerance)) {
+            if (!(Math.Abs(hits[index].Amount - reference.Z) < tolerance)) {
                 if (inside) {
                     inside = false;
                     if (!skipLeading || segments.Count != 0) {
@@ -960,7 +960,7 @@ public sealed class VolumeMesher {
         // then fall outside [-1, 1], so the interpolation extrapolates.
         int clampedX = MathUtil.Clamp((int) Math.Floor(gridPosition.VectorX), 0, CountX - 2);
         int clampedY = MathUtil.Clamp((int) Math.Floor(gridPosition.VectorY), 0, CountY - 2);
-        int clampedZ = MathUtil.Clamp((int) Math.Floor(gridPosition.Amount), 0, CountZ - 2);
+        int clampedZ = MathUtil.Clamp((int) Math.Floor(gridPosition.Z), 0, CountZ - 2);
         cellX = clampedX;
         cellY = clampedY;
         cellZ = clampedZ;
@@ -977,7 +977,7 @@ public sealed class VolumeMesher {
     public void TranslateXYZ(float x, float y, float z) {
         Origin.VectorX += x;
         Origin.VectorY += y;
-        Origin.Amount += z;
+        Origin.Z += z;
     }
     private sealed class SignScanWorker {
         public VolumeMesher Owner;
@@ -1025,9 +1025,9 @@ public sealed class VolumeMesher {
             double weight0;
             double weight1;
             double weight2;
-            Point3D point0 = new Point3D(corners[0].VectorX, corners[0].VectorY, corners[0].Amount);
-            Point3D point1 = new Point3D(corners[1].VectorX, corners[1].VectorY, corners[1].Amount);
-            Point3D point2 = new Point3D(corners[2].VectorX, corners[2].VectorY, corners[2].Amount);
+            Point3D point0 = new Point3D(corners[0].VectorX, corners[0].VectorY, corners[0].Z);
+            Point3D point1 = new Point3D(corners[1].VectorX, corners[1].VectorY, corners[1].Z);
+            Point3D point2 = new Point3D(corners[2].VectorX, corners[2].VectorY, corners[2].Z);
             x0 = (point0[0] - MinX) * InvCell;
             y0 = (point0[1] - MinY) * InvCell;
             z0 = (point0[2] - MinZ) * InvCell;
@@ -1145,13 +1145,13 @@ public sealed class VolumeMesher {
                 maxX = MathUtil.Clamp((int) MathUtil.Max3(gridA.VectorX, gridB.VectorX, gridC.VectorX) + MarginCells + 1, 0, Owner.CountX - 1);
                 minY = MathUtil.Clamp((int) MathUtil.Min3(gridA.VectorY, gridB.VectorY, gridC.VectorY) - MarginCells, 0, Owner.CountY - 1);
                 maxY = MathUtil.Clamp((int) MathUtil.Max3(gridA.VectorY, gridB.VectorY, gridC.VectorY) + MarginCells + 1, 0, Owner.CountY - 1);
-                minZ = MathUtil.Clamp((int) MathUtil.Min3(gridA.Amount, gridB.Amount, gridC.Amount) - MarginCells, 0, Owner.CountZ - 1);
-                maxZ = MathUtil.Clamp((int) MathUtil.Max3(gridA.Amount, gridB.Amount, gridC.Amount) + MarginCells + 1, 0, Owner.CountZ - 1);
+                minZ = MathUtil.Clamp((int) MathUtil.Min3(gridA.Z, gridB.Z, gridC.Z) - MarginCells, 0, Owner.CountZ - 1);
+                maxZ = MathUtil.Clamp((int) MathUtil.Max3(gridA.Z, gridB.Z, gridC.Z) + MarginCells + 1, 0, Owner.CountZ - 1);
                 gridPoint = Vector32.Zero;
                 toVertex = Vector32.Zero;
                 for (int z = minZ; z <= maxZ; z++) {
-                    gridPoint.Amount = (z * CellStep) + Min.Amount;
-                    toVertex.Amount = vertexA.Amount - gridPoint.Amount;
+                    gridPoint.Z = (z * CellStep) + Min.Z;
+                    toVertex.Z = vertexA.Z - gridPoint.Z;
                     for (int y = minY; y <= maxY; y++) {
                         lockIndex = (y >= HalfCountY ? 1 : 0) | (z < HalfCountZ ? 0 : 2);
                         gridPoint.VectorY = (y * CellStep) + Min.VectorY;
@@ -1160,7 +1160,7 @@ public sealed class VolumeMesher {
                             current = Owner.Field[x][y][z];
                             gridPoint.VectorX = (x * CellStep) + Min.VectorX;
                             toVertex.VectorX = vertexA.VectorX - gridPoint.VectorX;
-                            planeDistance = Math.Abs(toVertex.VectorX * faceNormal.VectorX + toVertex.VectorY * faceNormal.VectorY + toVertex.Amount * faceNormal.Amount);
+                            planeDistance = Math.Abs(toVertex.VectorX * faceNormal.VectorX + toVertex.VectorY * faceNormal.VectorY + toVertex.Z * faceNormal.Z);
                             // The distance to the triangle's plane is a lower bound on the
                             // distance to the triangle. The squared value is compared with the
                             // stored squared distance so that nodes that cannot improve skip the

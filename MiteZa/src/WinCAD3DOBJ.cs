@@ -212,12 +212,12 @@ using System.Collections.Generic;
 				}
 				// For each segment, one triangle goes up to the top point and one goes down to the
 				// center, so the shape is a cone with a closed base.
-				newBane[i*6] = new Vector32(one.VectorX + center.VectorX, one.VectorY + center.VectorY, one.Amount + center.Amount);
-				newBane[i*6+1] = new Vector32(two.VectorX + center.VectorX, two.VectorY + center.VectorY, two.Amount + center.Amount);
+				newBane[i*6] = new Vector32(one.VectorX + center.VectorX, one.VectorY + center.VectorY, one.Z + center.Z);
+				newBane[i*6+1] = new Vector32(two.VectorX + center.VectorX, two.VectorY + center.VectorY, two.Z + center.Z);
 				newBane[i*6+2] = new Vector32(top);
-				newBane[i*6+3] = new Vector32(one.VectorX + center.VectorX, one.VectorY + center.VectorY, one.Amount + center.Amount);
+				newBane[i*6+3] = new Vector32(one.VectorX + center.VectorX, one.VectorY + center.VectorY, one.Z + center.Z);
 				newBane[i*6+4] = new Vector32(center);
-				newBane[i*6+5] = new Vector32(two.VectorX + center.VectorX, two.VectorY + center.VectorY, two.Amount + center.Amount);
+				newBane[i*6+5] = new Vector32(two.VectorX + center.VectorX, two.VectorY + center.VectorY, two.Z + center.Z);
 			}
 			
 			ComputeNormals(newBane);

@@ -176,12 +176,12 @@ internal sealed class WireframeRenderer : RenderItem
             points[i].VectorY = item.Points[iIndex0].VectorY;
             // The contour's level becomes the Amount component before the transform is applied,
             // placing the flat contour at its height.
-            points[i].Amount = item.Level;
+            points[i].Z = item.Level;
             points[i] = Vector32.Transform(points[i], transform);
 
             points[i + 1].VectorX = item.Points[iIndex1].VectorX;
             points[i + 1].VectorY = item.Points[iIndex1].VectorY;
-            points[i + 1].Amount = item.Level;
+            points[i + 1].Z = item.Level;
             points[i + 1] = Vector32.Transform(points[i + 1], transform);
 
             edgeColors[j] = color;

@@ -123,12 +123,12 @@ namespace FWinForms
                     translationVector.VectorY = y_steps * PrintSession.GetAppSettings().GridSnapDistance;
                 }
                 // Z uses the same whole-step rule as X and Y, applied to the Amount component.
-                translationVector.Amount = 0;
-                int z_steps = (int)System.Math.Truncate(translationInOtherCoordSystem.Amount / PrintSession.GetAppSettings().GridSnapDistance);
+                translationVector.Z = 0;
+                int z_steps = (int)System.Math.Truncate(translationInOtherCoordSystem.Z / PrintSession.GetAppSettings().GridSnapDistance);
                 if (z_steps != 0)
                 {
-                    translationInOtherCoordSystem.Amount = translationInOtherCoordSystem.Amount - z_steps * PrintSession.GetAppSettings().GridSnapDistance;
-                    translationVector.Amount = z_steps * PrintSession.GetAppSettings().GridSnapDistance;
+                    translationInOtherCoordSystem.Z = translationInOtherCoordSystem.Z - z_steps * PrintSession.GetAppSettings().GridSnapDistance;
+                    translationVector.Z = z_steps * PrintSession.GetAppSettings().GridSnapDistance;
                 }
             }
             if (PrintSession.IsCustomToolActive())
@@ -163,9 +163,9 @@ namespace FWinForms
                     }
                     // Z is clamped only against the upper limit. Nothing here stops a downward
                     // move below the lower bound.
-                    if (gumballPosition.Amount + translationVector.Amount > m_relativeMaxPosition.Amount)
+                    if (gumballPosition.Z + translationVector.Z > m_relativeMaxPosition.Z)
                     {
-                        translationVector.Amount = m_relativeMaxPosition.Amount - gumballPosition.Amount;
+                        translationVector.Z = m_relativeMaxPosition.Z - gumballPosition.Z;
                     }
                 }
 
@@ -433,7 +433,7 @@ namespace FWinForms
                 {
                     // This is the mean of the summed centres. Two items centred at (0,0,0) and
                     // (10,20,0) give (5,10,0).
-                    SetPosition(new Vector32(GetPosition().VectorX / allSelectedFObjects.Count, GetPosition().VectorY / allSelectedFObjects.Count, GetPosition().Amount / allSelectedFObjects.Count));
+                    SetPosition(new Vector32(GetPosition().VectorX / allSelectedFObjects.Count, GetPosition().VectorY / allSelectedFObjects.Count, GetPosition().Z / allSelectedFObjects.Count));
                 }
                 return GetPosition();
             }
@@ -573,21 +573,21 @@ namespace FWinForms
                     // plane contains the axis and faces the camera as much as it can, using the
                     // view direction with the axis component removed. Only the axis component of
                     // the difference is kept.
-                    lastPoint = GeometryMath.RayLineIntersection(rayStart, new Vector32(0f, -PrintSession.ViewDepth.VectorY, -PrintSession.ViewDepth.Amount), GetPosition());
-                    currentPoint = GeometryMath.RayLineIntersection(rayEnd, new Vector32(0f, -PrintSession.ViewDepth.VectorY, -PrintSession.ViewDepth.Amount), GetPosition());
+                    lastPoint = GeometryMath.RayLineIntersection(rayStart, new Vector32(0f, -PrintSession.ViewDepth.VectorY, -PrintSession.ViewDepth.Z), GetPosition());
+                    currentPoint = GeometryMath.RayLineIntersection(rayEnd, new Vector32(0f, -PrintSession.ViewDepth.VectorY, -PrintSession.ViewDepth.Z), GetPosition());
                     resultVectorInMovementCoordSystem.VectorX = (currentPoint - lastPoint).VectorX;
                 }
                 else if (YMoveActive)
                 {
-                    lastPoint = GeometryMath.RayLineIntersection(rayStart, new Vector32(-PrintSession.ViewDepth.VectorX, 0f, -PrintSession.ViewDepth.Amount), GetPosition());
-                    currentPoint = GeometryMath.RayLineIntersection(rayEnd, new Vector32(-PrintSession.ViewDepth.VectorX, 0f, -PrintSession.ViewDepth.Amount), GetPosition());
+                    lastPoint = GeometryMath.RayLineIntersection(rayStart, new Vector32(-PrintSession.ViewDepth.VectorX, 0f, -PrintSession.ViewDepth.Z), GetPosition());
+                    currentPoint = GeometryMath.RayLineIntersection(rayEnd, new Vector32(-PrintSession.ViewDepth.VectorX, 0f, -PrintSession.ViewDepth.Z), GetPosition());
                     resultVectorInMovementCoordSystem.VectorY = (currentPoint - lastPoint).VectorY;
                 }
                 else if (ZMoveActive)
                 {
                     lastPoint = GeometryMath.RayLineIntersection(rayStart, new Vector32(-PrintSession.ViewDepth.VectorX, -PrintSession.ViewDepth.VectorY, 0f), GetPosition());
                     currentPoint = GeometryMath.RayLineIntersection(rayEnd, new Vector32(-PrintSession.ViewDepth.VectorX, -PrintSession.ViewDepth.VectorY, 0f), GetPosition());
-                    resultVectorInMovementCoordSystem.Amount = (currentPoint - lastPoint).Amount;
+                    resultVectorInMovementCoordSystem.Z = (currentPoint - lastPoint).Z;
                 }
                 else if (PlaneAActive || ActivePart != null)
                 {
@@ -601,14 +601,14 @@ namespace FWinForms
                     lastPoint = GeometryMath.RayLineIntersection(rayStart, new Vector32(0f, 1f, 0f), GetPosition());
                     currentPoint = GeometryMath.RayLineIntersection(rayEnd, new Vector32(0f, 1f, 0f), GetPosition());
                     resultVectorInMovementCoordSystem.VectorX = (currentPoint - lastPoint).VectorX;
-                    resultVectorInMovementCoordSystem.Amount = (currentPoint - lastPoint).Amount;
+                    resultVectorInMovementCoordSystem.Z = (currentPoint - lastPoint).Z;
                 }
                 else if (PlaneCActive)
                 {
                     lastPoint = GeometryMath.RayLineIntersection(rayStart, new Vector32(1f, 0f, 0f), GetPosition());
                     currentPoint = GeometryMath.RayLineIntersection(rayEnd, new Vector32(1f, 0f, 0f), GetPosition());
                     resultVectorInMovementCoordSystem.VectorY = (currentPoint - lastPoint).VectorY;
-                    resultVectorInMovementCoordSystem.Amount = (currentPoint - lastPoint).Amount;
+                    resultVectorInMovementCoordSystem.Z = (currentPoint - lastPoint).Z;
                 }
                 else if (CenterActive)
                 {
@@ -1049,7 +1049,7 @@ namespace FWinForms
             Vector32 viewDirection = Vector32.Normalize(PrintSession.SliceTop - GetPosition());
             // A plane square is drawn only when the view direction has more than 0.4 along that
             // plane's normal. Squares seen almost edge-on are left out.
-            if (Handles.IsTranslateEnabled() && Math.Abs(viewDirection.Amount) > discThicknessOffset)
+            if (Handles.IsTranslateEnabled() && Math.Abs(viewDirection.Z) > discThicknessOffset)
             {
                 Vector32 xyPlaneCenter = GetPosition() + new Vector32(GumballSize, GumballSize, 0f);
                 if (isPicking)
@@ -1104,21 +1104,21 @@ namespace FWinForms
 
             if (Handles.Enabled && PrintSession.SupportMode != ViewMode2.Right && PrintSession.SupportMode != ViewMode2.Left)
             {
-                drawTranslationArrow(PrintSession.GetAppSettings().XGumballColor, MOVING_IN_X_TRANSLATION_DISC, new Vector32(GetPosition().VectorX + GumballSize, GetPosition().VectorY, GetPosition().Amount));
+                drawTranslationArrow(PrintSession.GetAppSettings().XGumballColor, MOVING_IN_X_TRANSLATION_DISC, new Vector32(GetPosition().VectorX + GumballSize, GetPosition().VectorY, GetPosition().Z));
             }
             if (Handles.TranslateEnabled && PrintSession.SupportMode != ViewMode2.Front)
             {
-                drawTranslationArrow(PrintSession.GetAppSettings().YGumballColor, MOVING_IN_Y_TRANSLATION_DISC, new Vector32(GetPosition().VectorX, GetPosition().VectorY + GumballSize, GetPosition().Amount));
+                drawTranslationArrow(PrintSession.GetAppSettings().YGumballColor, MOVING_IN_Y_TRANSLATION_DISC, new Vector32(GetPosition().VectorX, GetPosition().VectorY + GumballSize, GetPosition().Z));
             }
             if (Handles.RotateEnabled && PrintSession.SupportMode != ViewMode2.Top && PrintSession.SupportMode != ViewMode2.Bottom)
             {
-                drawTranslationArrow(PrintSession.GetAppSettings().ZGumballColor, MOVING_IN_Z_TRANSLATION_DISC, new Vector32(GetPosition().VectorX, GetPosition().VectorY, GetPosition().Amount + GumballSize));
+                drawTranslationArrow(PrintSession.GetAppSettings().ZGumballColor, MOVING_IN_Z_TRANSLATION_DISC, new Vector32(GetPosition().VectorX, GetPosition().VectorY, GetPosition().Z + GumballSize));
             }
             // The scale arrow points diagonally in XZ. 0.707 is about 1/√2, so its length stays
             // equal to GumballSize.
             if (Handles.ShowHandles && PrintSession.ProjectionMode == 0)
             {
-                drawTranslationArrow(SKColors.Purple, SCALING_UNIFORMLY, new Vector32(GetPosition().VectorX + 0.707f * GumballSize, GetPosition().VectorY, GetPosition().Amount + 0.707f * GumballSize));
+                drawTranslationArrow(SKColors.Purple, SCALING_UNIFORMLY, new Vector32(GetPosition().VectorX + 0.707f * GumballSize, GetPosition().VectorY, GetPosition().Z + 0.707f * GumballSize));
             }
             if (Handles.LockAxes && isFullView)
             {
@@ -1144,39 +1144,39 @@ namespace FWinForms
                 {
                     // F5 shows five decimal places. Rotation labels show the running total, not
                     // the snapped step.
-                    drawLabel(lastBoundingBoxRotation.X.ToString("F5") + " °", new Vector32(GetPosition().VectorX, GetPosition().VectorY, GetPosition().Amount + GumballSize * 2f), null);
+                    drawLabel(lastBoundingBoxRotation.X.ToString("F5") + " °", new Vector32(GetPosition().VectorX, GetPosition().VectorY, GetPosition().Z + GumballSize * 2f), null);
                 }
                 if (YRotateActive)
                 {
-                    drawLabel(lastBoundingBoxRotation.Y.ToString("F5") + " °", new Vector32(GetPosition().VectorX, GetPosition().VectorY, GetPosition().Amount + GumballSize * 2f), null);
+                    drawLabel(lastBoundingBoxRotation.Y.ToString("F5") + " °", new Vector32(GetPosition().VectorX, GetPosition().VectorY, GetPosition().Z + GumballSize * 2f), null);
                 }
                 if (ZRotateActive)
                 {
-                    drawLabel(lastBoundingBoxRotation.Z.ToString("F5") + " °", new Vector32(GetPosition().VectorX + GumballSize * 2f, GetPosition().VectorY, GetPosition().Amount), null);
+                    drawLabel(lastBoundingBoxRotation.Z.ToString("F5") + " °", new Vector32(GetPosition().VectorX + GumballSize * 2f, GetPosition().VectorY, GetPosition().Z), null);
                 }
                 if (XMoveActive)
                 {
-                    drawLabel(translation.VectorX.ToString("F5") + " mm", new Vector32(GetPosition().VectorX, GetPosition().VectorY - GumballSize * 2f, GetPosition().Amount), null);
+                    drawLabel(translation.VectorX.ToString("F5") + " mm", new Vector32(GetPosition().VectorX, GetPosition().VectorY - GumballSize * 2f, GetPosition().Z), null);
                 }
                 if (YMoveActive)
                 {
-                    drawLabel(translation.VectorY.ToString("F5") + " mm", new Vector32(GetPosition().VectorX - GumballSize * 2f, GetPosition().VectorY, GetPosition().Amount), null);
+                    drawLabel(translation.VectorY.ToString("F5") + " mm", new Vector32(GetPosition().VectorX - GumballSize * 2f, GetPosition().VectorY, GetPosition().Z), null);
                 }
                 if (ZMoveActive)
                 {
-                    drawLabel(translation.Amount.ToString("F5") + " mm", new Vector32(GetPosition().VectorX - GumballSize * 2f, GetPosition().VectorY, GetPosition().Amount), null);
+                    drawLabel(translation.Z.ToString("F5") + " mm", new Vector32(GetPosition().VectorX - GumballSize * 2f, GetPosition().VectorY, GetPosition().Z), null);
                 }
                 if (PlaneAActive)
                 {
-                    drawLabel(translation.VectorX.ToString("F5") + " mm " + translation.VectorY.ToString("F5") + " mm", new Vector32(GetPosition().VectorX - GumballSize * 2f, GetPosition().VectorY - GumballSize * 2f, GetPosition().Amount), null);
+                    drawLabel(translation.VectorX.ToString("F5") + " mm " + translation.VectorY.ToString("F5") + " mm", new Vector32(GetPosition().VectorX - GumballSize * 2f, GetPosition().VectorY - GumballSize * 2f, GetPosition().Z), null);
                 }
                 if (PlaneCActive)
                 {
-                    drawLabel(translation.VectorY.ToString("F5") + " mm " + translation.Amount.ToString("F5") + " mm", new Vector32(GetPosition().VectorX, GetPosition().VectorY - GumballSize * 2f, GetPosition().Amount - GumballSize * 2f), null);
+                    drawLabel(translation.VectorY.ToString("F5") + " mm " + translation.Z.ToString("F5") + " mm", new Vector32(GetPosition().VectorX, GetPosition().VectorY - GumballSize * 2f, GetPosition().Z - GumballSize * 2f), null);
                 }
                 if (PlaneBActive)
                 {
-                    drawLabel(translation.VectorX.ToString("F5") + " mm " + translation.Amount.ToString("F5") + " mm", new Vector32(GetPosition().VectorX - GumballSize * 2f, GetPosition().VectorY, GetPosition().Amount - GumballSize * 2f), null);
+                    drawLabel(translation.VectorX.ToString("F5") + " mm " + translation.Z.ToString("F5") + " mm", new Vector32(GetPosition().VectorX - GumballSize * 2f, GetPosition().VectorY, GetPosition().Z - GumballSize * 2f), null);
                 }
             }
             AppBootstrap.GetDeviceService().Enable(EnableCap.DepthTest);

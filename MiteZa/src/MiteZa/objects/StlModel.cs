@@ -1002,7 +1002,7 @@ namespace MiteZa.objects
 		/// </summary>
 		public void ApplyHeightOffset(float offset)
 		{
-			ScaleChildren(0f, 0f, GetBaseHeight() + offset - GetBoundingBox().GetMin().Amount);
+			ScaleChildren(0f, 0f, GetBaseHeight() + offset - GetBoundingBox().GetMin().Z);
 		}
 
 		/// <summary>
@@ -1132,21 +1132,21 @@ namespace MiteZa.objects
 			}
 			available.VectorX -= 2f * margin;
 			available.VectorY -= 2f * margin;
-			available.Amount -= 2f * margin;
+			available.Z -= 2f * margin;
 			Vector32 size = GetBoundingBox().Size();
 			Vector32 center = GetBoundingBox().Center();
-			float minZ = GetBoundingBox().GetMin().Amount;
+			float minZ = GetBoundingBox().GetMin().Z;
 			if (useClipBox)
 			{
 				size = GetClipBox().Size();
 				center = GetClipBox().Center();
-				minZ = GetClipBox().GetMin().Amount;
+				minZ = GetClipBox().GetMin().Z;
 			}
 			// A zero-size axis (for example a flat model with size Z 0) divides by zero and gives
 			// infinity. Math.Min then picks the finite scale from the other axes.
 			float scaleX = available.VectorX / size.VectorX;
 			float scaleY = available.VectorY / size.VectorY;
-			float scaleZ = available.Amount / size.Amount;
+			float scaleZ = available.Z / size.Z;
 			float scale = Math.Min(scaleX, Math.Min(scaleY, scaleZ));
 			TransformChildren(scale, scale, scale, center);
 			if (placeOnGround)
@@ -1154,7 +1154,7 @@ namespace MiteZa.objects
 				// The old minimum Z is mapped through the same scale about the center, so the
 				// model can be dropped so that its scaled bottom sits at Z 0 and it is centered in
 				// X and Y.
-				float scaledMinZ = Vector32.Transform(new Vector32(0f, 0f, minZ), Matrix42.CreateScale(scale, scale, scale, center)).Amount;
+				float scaledMinZ = Vector32.Transform(new Vector32(0f, 0f, minZ), Matrix42.CreateScale(scale, scale, scale, center)).Z;
 				ScaleChildren(-center.VectorX, -center.VectorY, -scaledMinZ);
 			}
 		}
@@ -1163,7 +1163,7 @@ namespace MiteZa.objects
 		{
 			float offsetX = -GetClipBox().Center().VectorX;
 			float offsetY = -GetClipBox().Center().VectorY;
-			float offsetZ = GetBaseHeight() + -1f * GetBoundingBox().GetMin().Amount;
+			float offsetZ = GetBaseHeight() + -1f * GetBoundingBox().GetMin().Z;
 			if (AllChildrenAreGroups())
 			{
 				offsetZ = 0f;
@@ -1229,7 +1229,7 @@ namespace MiteZa.objects
 			CachedItem cache = new CachedItem();
 			cache.MovedPoints = new List<IndexedPoint>(1000);
 			bool hasSelection = faces != null && faces.Count > 0;
-			float bottom = GetBoundingBox().GetMin().Amount;
+			float bottom = GetBoundingBox().GetMin().Z;
 			float lowest = float.MaxValue;
 			FoldableMesh mesh = GetChildren().First();
 			mesh.BuildAdjacency();
@@ -1271,11 +1271,11 @@ namespace MiteZa.objects
 					// With keepBase set, vertices at or below baseLevel stay where they are. They
 					// still count toward the lowest point, which keeps the later re-grounding
 					// shift consistent.
-					if (keepBase && vertex.Amount <= baseLevel)
+					if (keepBase && vertex.Z <= baseLevel)
 					{
-						if (vertex.Amount < lowest)
+						if (vertex.Z < lowest)
 						{
-							lowest = vertex.Amount;
+							lowest = vertex.Z;
 						}
 					}
 					else
@@ -1291,9 +1291,9 @@ namespace MiteZa.objects
 								// Only downward-facing normals (Z below 0) are considered. A
 								// vertex whose faces all point up or sideways keeps float.MaxValue
 								// and is never lifted.
-								if (normal.Amount < 0f && normal.Amount < minNormalZ)
+								if (normal.Z < 0f && normal.Z < minNormalZ)
 								{
-									minNormalZ = normal.Amount;
+									minNormalZ = normal.Z;
 								}
 							}
 							if (minNormalZ < threshold)
@@ -1310,15 +1310,15 @@ namespace MiteZa.objects
 							}
 						}
 						Vector32 worldVertex = mesh.GetWorldVertexAt(j);
-						if (worldVertex.Amount < lowest)
+						if (worldVertex.Z < lowest)
 						{
-							lowest = worldVertex.Amount;
+							lowest = worldVertex.Z;
 						}
 					}
 				}
-				else if (worldVertices[j].Amount < lowest)
+				else if (worldVertices[j].Z < lowest)
 				{
-					lowest = worldVertices[j].Amount;
+					lowest = worldVertices[j].Z;
 				}
 			}
 			// When the whole mesh is lifted, every vertex is shifted back down so the lowest point
@@ -1362,7 +1362,7 @@ namespace MiteZa.objects
 			{
 				mesh.GetVertices()[point.Index].VectorX = point.X;
 				mesh.GetVertices()[point.Index].VectorY = point.Y;
-				mesh.GetVertices()[point.Index].Amount = point.Z;
+				mesh.GetVertices()[point.Index].Z = point.Z;
 			}
 			mesh.BuildAdjacency();
 			mesh.RecomputeNormals();
@@ -1582,32 +1582,32 @@ namespace MiteZa.objects
 			}
 			list.Add(new ScalarParameter2(StringPool.GetString(313621468), box.GetMin().VectorX));
 			list.Add(new ScalarParameter2(StringPool.GetString(313621454), box.GetMin().VectorY));
-			list.Add(new ScalarParameter2(StringPool.GetString(313621440), box.GetMin().Amount));
+			list.Add(new ScalarParameter2(StringPool.GetString(313621440), box.GetMin().Z));
 			list.Add(new ScalarParameter2(StringPool.GetString(313621426), box.GetMax().VectorX));
 			list.Add(new ScalarParameter2(StringPool.GetString(313621412), box.GetMax().VectorY));
-			list.Add(new ScalarParameter2(StringPool.GetString(313621398), box.GetMax().Amount));
+			list.Add(new ScalarParameter2(StringPool.GetString(313621398), box.GetMax().Z));
 			list.Add(new ScalarParameter2(StringPool.GetString(313621384), box.Size().VectorX));
 			list.Add(new ScalarParameter2(StringPool.GetString(313619579), box.Size().VectorY));
-			list.Add(new ScalarParameter2(StringPool.GetString(313619562), box.Size().Amount));
+			list.Add(new ScalarParameter2(StringPool.GetString(313619562), box.Size().Z));
 			list.Add(new ScalarParameter2(StringPool.GetString(313619549), box.Center().VectorX));
 			list.Add(new ScalarParameter2(StringPool.GetString(313619530), box.Center().VectorY));
-			list.Add(new ScalarParameter2(StringPool.GetString(313619515), box.Center().Amount));
+			list.Add(new ScalarParameter2(StringPool.GetString(313619515), box.Center().Z));
 			if (GetClipBox() != null)
 			{
 				box = GetClipBox();
 			}
 			list.Add(new ScalarParameter2(StringPool.GetString(313619496), box.GetMin().VectorX));
 			list.Add(new ScalarParameter2(StringPool.GetString(313619477), box.GetMin().VectorY));
-			list.Add(new ScalarParameter2(StringPool.GetString(313619710), box.GetMin().Amount));
+			list.Add(new ScalarParameter2(StringPool.GetString(313619710), box.GetMin().Z));
 			list.Add(new ScalarParameter2(StringPool.GetString(313619691), box.GetMax().VectorX));
 			list.Add(new ScalarParameter2(StringPool.GetString(313619668), box.GetMax().VectorY));
-			list.Add(new ScalarParameter2(StringPool.GetString(313619649), box.GetMax().Amount));
+			list.Add(new ScalarParameter2(StringPool.GetString(313619649), box.GetMax().Z));
 			list.Add(new ScalarParameter2(StringPool.GetString(313619626), box.Size().VectorX));
 			list.Add(new ScalarParameter2(StringPool.GetString(313619604), box.Size().VectorY));
-			list.Add(new ScalarParameter2(StringPool.GetString(313619838), box.Size().Amount));
+			list.Add(new ScalarParameter2(StringPool.GetString(313619838), box.Size().Z));
 			list.Add(new ScalarParameter2(StringPool.GetString(313619816), box.Center().VectorX));
 			list.Add(new ScalarParameter2(StringPool.GetString(313619792), box.Center().VectorY));
-			list.Add(new ScalarParameter2(StringPool.GetString(313619768), box.Center().Amount));
+			list.Add(new ScalarParameter2(StringPool.GetString(313619768), box.Center().Z));
 			return list;
 		}
 
@@ -1720,7 +1720,7 @@ namespace MiteZa.objects
 			float borderSize = pixelSize * border;
 			origin = new Vector2(minX - borderSize, minY - borderSize);
 			SoftwareRenderer renderer = new SoftwareRenderer(innerWidth + 2 * border, innerHeight + 2 * border, true);
-			renderer.SetCamera(box.Center() + new Vector32(0f, 0f, box.Size().Amount), new Vector32(box.Center().ToVector2(), 0f), ViewMode2.Top, maxX - minX + 2f * borderSize);
+			renderer.SetCamera(box.Center() + new Vector32(0f, 0f, box.Size().Z), new Vector32(box.Center().ToVector2(), 0f), ViewMode2.Top, maxX - minX + 2f * borderSize);
 			renderer.SetLineColor(SKColors.White);
 			renderer.FillColor(SKColors.Black, false, null);
 			renderer.DrawStl(this, useClipBox, includeSupports);
