@@ -313,7 +313,7 @@ internal sealed class BinaryStateWriter : DataWriter, IDisposable
     {
         writer.Write(value.VectorX);
         writer.Write(value.VectorY);
-        writer.Write(value.Amount);
+        writer.Write(value.Z);
         writer.Write(value.VectorW);
     }//end procedure
 

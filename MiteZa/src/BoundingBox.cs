@@ -385,7 +385,7 @@ internal sealed class BoundingBox
         // A new array replaces the old one on every call, so an array a caller got earlier from
         // GetCorners keeps its old points.
         SetCorners(new Vector32[8]);
-        // Bit 0 of the index picks max X, bit 1 max Y and bit 2 max Z (Amount). For example, index
+        // Bit 0 of the index picks max X, bit 1 max Y and bit 2 max Z. For example, index
         // 5 (binary 101) is (max X, min Y, max Z).
         GetCorners()[0] = new Vector32(GetMin().VectorX, GetMin().VectorY, GetMin().Z);
         GetCorners()[1] = new Vector32(GetMax().VectorX, GetMin().VectorY, GetMin().Z);

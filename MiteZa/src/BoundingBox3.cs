@@ -236,7 +236,7 @@ public sealed class BoundingBox3 : IEquatable<BoundingBox3>
     }
 
     /// <summary>
-    /// Amount is the Z component. A box with one inverted axis gives a negative volume, and one
+    /// A box with one inverted axis gives a negative volume, and one
     /// with two inverted axes gives a positive one.
     /// </summary>
     public float Volume()

@@ -47,8 +47,6 @@ public struct ColorValue : IEquatable<ColorValue>
 
     public float VectorY { get => Y; set => Y = value; }
 
-    public float Amount { get => Z; set => Z = value; }
-
     public float VectorW { get => W; set => W = value; }
 
     public float R { get => X; set => X = value; }

@@ -338,7 +338,7 @@ internal sealed class ContourBuilder
             point = Vector32.Transform(GetMesh().GetVertices()[i], transform).ToDouble();
             // The lookup is indexed by height in thousandths; a height of 1.2345 reads entry 1234,
             // and negative or too-high heights get no layer.
-            index = (int)(point.Amount * 1000.0);
+            index = (int)(point.Z * 1000.0);
             var nextIndex = index + 1;
             layerIndex = -1;
             nextLayerIndex = -1;
@@ -364,22 +364,22 @@ internal sealed class ContourBuilder
                 // A vertex lying almost exactly on a layer height is pushed away from it by the
                 // snap distance, keeping its side. SliceLayer uses strict comparisons, so a vertex
                 // left on the plane would make its edges produce no crossing.
-                if (Math.Abs(layerHeight - point.Amount) < GetSnapDistance())
+                if (Math.Abs(layerHeight - point.Z) < GetSnapDistance())
                 {
-                    if (point.Amount > layerHeight)
+                    if (point.Z > layerHeight)
                     {
-                        point = new Point3D(point.X, point.Y, point.Amount + GetSnapDistance());
+                        point = new Point3D(point.X, point.Y, point.Z + GetSnapDistance());
                     }
                     else
                     {
-                        point = new Point3D(point.X, point.Y, point.Amount - GetSnapDistance());
+                        point = new Point3D(point.X, point.Y, point.Z - GetSnapDistance());
                     }
                 }
             }
 
             GetPoints()[i] = point;
             // NaN heights are kept in the points but excluded from the extents.
-            if (!double.IsNaN(point.Amount))
+            if (!double.IsNaN(point.Z))
             {
                 // start gathers the per-component maximum and end the minimum, starting from the
                 // constructor's MinValue and MaxValue; the bounds below are built from end to
@@ -415,7 +415,7 @@ internal sealed class ContourBuilder
             maxZ = double.MinValue;
             for (corner = 0; corner < 3; corner++)
             {
-                z = GetPoints()[GetMesh().GetTriangles()[triangle].Vertices[corner]].Amount;
+                z = GetPoints()[GetMesh().GetTriangles()[triangle].Vertices[corner]].Z;
                 if (z < minZ)
                 {
                     minZ = z;
@@ -560,13 +560,13 @@ internal sealed class ContourBuilder
             var p2 = GetPoints()[GetMesh().GetTriangles()[triangle].Vertices[2]];
             var x0 = p0.X;
             var y0 = p0.Y;
-            var z0 = p0.Amount;
+            var z0 = p0.Z;
             var x1 = p1.X;
             var y1 = p1.Y;
-            var z1 = p1.Amount;
+            var z1 = p1.Z;
             var x2 = p2.X;
             var y2 = p2.Y;
-            var z2 = p2.Amount;
+            var z2 = p2.Z;
             double ratio;
             var hasStart = false;
             var hasEnd = false;
@@ -582,7 +582,7 @@ internal sealed class ContourBuilder
                 ratio = (height - z0) / (z1 - z0);
                 startPoint.X = x0 + (x1 - x0) * ratio;
                 startPoint.Y = y0 + (y1 - y0) * ratio;
-                startPoint.Amount = z0 + (z1 - z0) * ratio;
+                startPoint.Z = z0 + (z1 - z0) * ratio;
             }
 
             if ((z1 > height && z2 < height) || (z2 > height && z1 < height))
@@ -594,7 +594,7 @@ internal sealed class ContourBuilder
                     ratio = (height - z1) / (z2 - z1);
                     endPoint.X = x1 + (x2 - x1) * ratio;
                     endPoint.Y = y1 + (y2 - y1) * ratio;
-                    endPoint.Amount = z1 + (z2 - z1) * ratio;
+                    endPoint.Z = z1 + (z2 - z1) * ratio;
                 }
                 else
                 {
@@ -603,7 +603,7 @@ internal sealed class ContourBuilder
                     ratio = (height - z1) / (z2 - z1);
                     startPoint.X = x1 + (x2 - x1) * ratio;
                     startPoint.Y = y1 + (y2 - y1) * ratio;
-                    startPoint.Amount = z1 + (z2 - z1) * ratio;
+                    startPoint.Z = z1 + (z2 - z1) * ratio;
                 }
             }
 
@@ -614,7 +614,7 @@ internal sealed class ContourBuilder
                 ratio = (height - z2) / (z0 - z2);
                 endPoint.X = x2 + (x0 - x2) * ratio;
                 endPoint.Y = y2 + (y0 - y2) * ratio;
-                endPoint.Amount = z2 + (z0 - z2) * ratio;
+                endPoint.Z = z2 + (z0 - z2) * ratio;
             }
 
             if (hasStart && hasEnd)

@@ -683,7 +683,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         {
             p.VectorX = v.VectorX * m.Row0.VectorX + v.VectorY * m.Row1.VectorX + v.Z * m.Row2.VectorX;
             p.VectorY = v.VectorX * m.Row0.VectorY + v.VectorY * m.Row1.VectorY + v.Z * m.Row2.VectorY;
-            p.Z = v.VectorX * m.Row0.Amount + v.VectorY * m.Row1.Amount + v.Z * m.Row2.Amount;
+            p.Z = v.VectorX * m.Row0.Z + v.VectorY * m.Row1.Z + v.Z * m.Row2.Z;
             // Points that transform to NaN are skipped so that they cannot poison the bounds. An
             // empty or all-NaN source leaves min at float.MaxValue and max at float.MinValue.
             if (float.IsNaN(p.VectorX) || float.IsNaN(p.VectorY) || float.IsNaN(p.Z))
@@ -803,9 +803,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         for (int i = 0; i < GetTriangles().Length; i++)
         {
             n = GetTriangles()[i].Normal;
-            result[i].VectorX = n.VectorX * m.Row0.VectorX + n.VectorY * m.Row0.VectorY + n.Z * m.Row0.Amount;
-            result[i].VectorY = n.VectorX * m.Row1.VectorX + n.VectorY * m.Row1.VectorY + n.Z * m.Row1.Amount;
-            result[i].Z = n.VectorX * m.Row2.VectorX + n.VectorY * m.Row2.VectorY + n.Z * m.Row2.Amount;
+            result[i].VectorX = n.VectorX * m.Row0.VectorX + n.VectorY * m.Row0.VectorY + n.Z * m.Row0.Z;
+            result[i].VectorY = n.VectorX * m.Row1.VectorX + n.VectorY * m.Row1.VectorY + n.Z * m.Row1.Z;
+            result[i].Z = n.VectorX * m.Row2.VectorX + n.VectorY * m.Row2.VectorY + n.Z * m.Row2.Z;
         }
         if (m.M11() != 1f || m.M22() != 1f || m.M33() != 1f)
         {
@@ -833,9 +833,9 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         for (int i = 0; i < vertexNormals.Length; i++)
         {
             n = vertexNormals[i];
-            result[i].VectorX = n.VectorX * m.Row0.VectorX + n.VectorY * m.Row0.VectorY + n.Z * m.Row0.Amount;
-            result[i].VectorY = n.VectorX * m.Row1.VectorX + n.VectorY * m.Row1.VectorY + n.Z * m.Row1.Amount;
-            result[i].Z = n.VectorX * m.Row2.VectorX + n.VectorY * m.Row2.VectorY + n.Z * m.Row2.Amount;
+            result[i].VectorX = n.VectorX * m.Row0.VectorX + n.VectorY * m.Row0.VectorY + n.Z * m.Row0.Z;
+            result[i].VectorY = n.VectorX * m.Row1.VectorX + n.VectorY * m.Row1.VectorY + n.Z * m.Row1.Z;
+            result[i].Z = n.VectorX * m.Row2.VectorX + n.VectorY * m.Row2.VectorY + n.Z * m.Row2.Z;
         }
         if (m.M11() != 1f || m.M22() != 1f || m.M33() != 1f)
         {
@@ -914,7 +914,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
         result = default(Vector32);
         result.VectorX = point.VectorX * transform.Row0.VectorX + point.VectorY * transform.Row1.VectorX + point.Z * transform.Row2.VectorX + transform.Row3.VectorX;
         result.VectorY = point.VectorX * transform.Row0.VectorY + point.VectorY * transform.Row1.VectorY + point.Z * transform.Row2.VectorY + transform.Row3.VectorY;
-        result.Z = point.VectorX * transform.Row0.Amount + point.VectorY * transform.Row1.Amount + point.Z * transform.Row2.Amount + transform.Row3.Amount;
+        result.Z = point.VectorX * transform.Row0.Z + point.VectorY * transform.Row1.Z + point.Z * transform.Row2.Z + transform.Row3.Z;
     }
 
     public Vector32 GetWorldVertexAt(int index)
@@ -947,7 +947,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             Vector32 p = source[i];
             result[i].VectorX = p.VectorX * row0.VectorX + p.VectorY * row1.VectorX + p.Z * row2.VectorX + offset.VectorX;
             result[i].VectorY = p.VectorX * row0.VectorY + p.VectorY * row1.VectorY + p.Z * row2.VectorY + offset.VectorY;
-            result[i].Z = p.VectorX * row0.Amount + p.VectorY * row1.Amount + p.Z * row2.Amount + offset.Amount;
+            result[i].Z = p.VectorX * row0.Z + p.VectorY * row1.Z + p.Z * row2.Z + offset.Z;
         }
         return result;
     }
@@ -969,7 +969,7 @@ public class FoldableMesh : IPersistable, IResettable, IPickable
             Vector32 p = points[i];
             points[i].VectorX = p.VectorX * row0.VectorX + p.VectorY * row1.VectorX + p.Z * row2.VectorX + offset.VectorX;
             points[i].VectorY = p.VectorX * row0.VectorY + p.VectorY * row1.VectorY + p.Z * row2.VectorY + offset.VectorY;
-            points[i].Z = p.VectorX * row0.Amount + p.VectorY * row1.Amount + p.Z * row2.Amount + offset.Amount;
+            points[i].Z = p.VectorX * row0.Z + p.VectorY * row1.Z + p.Z * row2.Z + offset.Z;
         }
     }
 

@@ -22,7 +22,7 @@ internal sealed class GridPanel : ComponentBase
     private NumericInput angleInput;
 
     /// <summary>
-    /// Seeds height to half the machine bound's Amount and sizes columns and rows so each cell is
+    /// Seeds height to half the machine bound's Z and sizes columns and rows so each cell is
     /// about one height wide, plus two. Example: 200 wide, height 100 gives 200/100+2 = 4 columns.
     /// </summary>
     public GridPanel(Document document) : base(document, ToolbarCommands.Floor)
@@ -83,7 +83,7 @@ internal sealed class GridPanel : ComponentBase
     }
 
     /// <summary>
-    /// Height is reset from the machine's SizeZ, whereas the constructor uses the bounds' Amount.
+    /// Height is reset from the machine's SizeZ, whereas the constructor uses the bounds' Z.
     /// </summary>
     private void OnAreasChanged(AreasChangedArgs args)
     {

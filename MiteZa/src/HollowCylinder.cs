@@ -21,7 +21,7 @@ internal sealed class HollowCylinder : ConnectedMesh, IPersistable
 		// Scaling only along the height stretches the unit-height profile to z; the radii come
 		// straight from d1 and d2.
 		Matrix42 transform = Matrix42.Scale(1.0f, 1.0f, z);
-		// Moves the bottom to vector3.Amount - z / 2, so the given point ends up at the middle of
+		// Moves the bottom to vector3.Z - z / 2, so the given point ends up at the middle of
 		// the height rather than at the bottom.
 		Matrix42 transformMove = Matrix42.Translate(vector3.VectorX, vector3.VectorY, vector3.Z - z / 2);
 		ApplyTransformState(transform);

@@ -526,7 +526,7 @@ sealed class Intersections
 
     /// <summary>
     /// Tests one triangle against a finite cylinder. The cylinder is given by its center, axis,
-    /// radius and full length. The triangle is expressed in a frame whose Amount component runs
+    /// radius and full length. The triangle is expressed in a frame whose Z component runs
     /// along the axis. The parts of its edges within the axial slab [-length/2, length/2] are then
     /// compared, in the cross-section plane, with the radius.
     /// </summary>
@@ -747,7 +747,7 @@ sealed class Intersections
 
     /// <summary>
     /// Moves Start up to minZ and End down to maxZ along the segment. A null bound leaves that end
-    /// as it is. Start is assumed to be the lower end in Amount, as the z-sorted segments built in
+    /// as it is. Start is assumed to be the lower end in Z, as the z-sorted segments built in
     /// TestEdgeAgainstBox provide.
     /// </summary>
     public static DimensionLine ClipSegment(DimensionLine line, float? minZ, float? maxZ)
@@ -802,7 +802,7 @@ sealed class Intersections
         size = box.BoxMax - box.BoxMin;
 
         Vector32[] corners = new Vector32[8];
-        // Corners 0-3 form the BoxMin face at the low Amount value, counter-wise from BoxMin.
+        // Corners 0-3 form the BoxMin face at the low Z value, counter-wise from BoxMin.
         // Corners 4-7 sit above them in the same order. The faces table below indexes this order,
         // so reordering the corners breaks the faces.
         corners[0] = box.BoxMin;

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 /// <summary>
-/// 3-D double vector (OpenTK Vector3d: X, Y, Z in sequence). Z is also Amount/VectorZ, X and Y
+/// 3-D double vector (OpenTK Vector3d: X, Y, Z in sequence). Z is also VectorZ, X and Y
 /// also VectorX/VectorY.
 /// </summary>
 [Serializable]
@@ -42,8 +42,6 @@ public struct Point3D : IEquatable<Point3D>
     public double VectorY { get => Y; set => Y = value; }
 
     public double VectorZ { get => Z; set => Z = value; }
-
-    public double Amount { get => Z; set => Z = value; }
 
     public static readonly Point3D Zero = new Point3D(0.0, 0.0, 0.0);
 

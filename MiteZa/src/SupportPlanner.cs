@@ -234,9 +234,9 @@ internal sealed class SupportPlanner
 
         foreach (ColorValue hit in hits)
         {
-            if (hit.Amount < end.Z)
+            if (hit.Z < end.Z)
             {
-                if (hit.Amount > highest.Z)
+                if (hit.Z > highest.Z)
                 {
                     highest = hit.GetXyz();
                 }
@@ -328,7 +328,7 @@ internal sealed class SupportPlanner
             Vector32 pathEnd = hits[0].GetXyz() + new Vector32(0, 0, radius);
             // The body check only runs when the drop is longer than about two radii, since the
             // path is shortened by one radius at each end.
-            if (origin.Z - hits[0].Amount > 2.01f * radius)
+            if (origin.Z - hits[0].Z > 2.01f * radius)
             {
                 blocked = mesher.Intersect(ref pathStart, ref pathEnd, pathRadius, null);
             }
@@ -377,7 +377,7 @@ internal sealed class SupportPlanner
         if (slope.Length() > 0)
         {
             // Steeper surfaces need a higher lift so the legs can clear them; for a horizontal
-            // component of 0.5 and Amount of 0.5 the lift is 2 radii versus a minimum of 3.
+            // component of 0.5 and Z of 0.5 the lift is 2 radii versus a minimum of 3.
             float needed = reach * slope.Length() / surface.Z;
             if (needed > raise)
             {

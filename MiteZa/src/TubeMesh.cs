@@ -135,7 +135,7 @@ internal sealed class TubeMesh : RenderableMesh
         Matrix42 transform = Matrix42.CreateRotationBetween(ref up, ref axis, false) * Matrix42.CreateTranslation(start.VectorX, start.VectorY, start.Z);
         for (int vertex = 0; vertex < Adjacency.Length; vertex++)
         {
-            // The template's Amount is 0 or 1, and 0.5 splits the start ring from the end ring.
+            // The template's Z is 0 or 1, and 0.5 splits the start ring from the end ring.
             // End vertices get the real length as Z, while start vertices keep their template Z.
             if (Adjacency[vertex].Z < 0.5f)
             {

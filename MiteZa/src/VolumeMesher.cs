@@ -585,28 +585,28 @@ public sealed class VolumeMesher {
         double maxZ = Origin.Z + (CellSize * (z + 1));
         cell.slots[0].VectorX = minX;
         cell.slots[0].VectorY = minY;
-        cell.slots[0].Amount = minZ;
+        cell.slots[0].Z = minZ;
         cell.slots[1].VectorX = maxX;
         cell.slots[1].VectorY = minY;
-        cell.slots[1].Amount = minZ;
+        cell.slots[1].Z = minZ;
         cell.slots[2].VectorX = maxX;
         cell.slots[2].VectorY = minY;
-        cell.slots[2].Amount = maxZ;
+        cell.slots[2].Z = maxZ;
         cell.slots[3].VectorX = minX;
         cell.slots[3].VectorY = minY;
-        cell.slots[3].Amount = maxZ;
+        cell.slots[3].Z = maxZ;
         cell.slots[4].VectorX = minX;
         cell.slots[4].VectorY = maxY;
-        cell.slots[4].Amount = minZ;
+        cell.slots[4].Z = minZ;
         cell.slots[5].VectorX = maxX;
         cell.slots[5].VectorY = maxY;
-        cell.slots[5].Amount = minZ;
+        cell.slots[5].Z = minZ;
         cell.slots[6].VectorX = maxX;
         cell.slots[6].VectorY = maxY;
-        cell.slots[6].Amount = maxZ;
+        cell.slots[6].Z = maxZ;
         cell.slots[7].VectorX = minX;
         cell.slots[7].VectorY = maxY;
-        cell.slots[7].Amount = maxZ;
+        cell.slots[7].Z = maxZ;
         cell.weights[0] = Field[x][y][z];
         cell.weights[1] = Field[x + 1][y][z];
         cell.weights[2] = Field[x + 1][y][z + 1];
@@ -931,9 +931,9 @@ public sealed class VolumeMesher {
         Vector32 reference = segmentStart;
         index = 0;
         while (index < hits.Count) {
-            // Hits whose Amount lies within the tolerance of the reference are skipped as
+            // Hits whose Z lies within the tolerance of the reference are skipped as
             // duplicates from neighboring cells.
-            if (!(Math.Abs(hits[index].Amount - reference.Z) < tolerance)) {
+            if (!(Math.Abs(hits[index].Z - reference.Z) < tolerance)) {
                 if (inside) {
                     inside = false;
                     if (!skipLeading || segments.Count != 0) {

@@ -174,7 +174,7 @@ internal sealed class WireframeRenderer : RenderItem
 
             points[i].VectorX = item.Points[iIndex0].VectorX;
             points[i].VectorY = item.Points[iIndex0].VectorY;
-            // The contour's level becomes the Amount component before the transform is applied,
+            // The contour's level becomes the Z component before the transform is applied,
             // placing the flat contour at its height.
             points[i].Z = item.Level;
             points[i] = Vector32.Transform(points[i], transform);

@@ -122,7 +122,7 @@ namespace FWinForms
                     translationInOtherCoordSystem.VectorY = translationInOtherCoordSystem.VectorY - y_steps * PrintSession.GetAppSettings().GridSnapDistance;
                     translationVector.VectorY = y_steps * PrintSession.GetAppSettings().GridSnapDistance;
                 }
-                // Z uses the same whole-step rule as X and Y, applied to the Amount component.
+                // Z uses the same whole-step rule as X and Y, applied to the Z component.
                 translationVector.Z = 0;
                 int z_steps = (int)System.Math.Truncate(translationInOtherCoordSystem.Z / PrintSession.GetAppSettings().GridSnapDistance);
                 if (z_steps != 0)

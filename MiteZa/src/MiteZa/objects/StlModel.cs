@@ -1286,7 +1286,7 @@ namespace MiteZa.objects
 							foreach (int faceIndex in vertexFaces[j])
 							{
 								// displayVertices is indexed by face number here, so each entry is
-								// used as that face's normal, and Amount is its Z part.
+								// used as that face's normal.
 								Vector32 normal = displayVertices[faceIndex];
 								// Only downward-facing normals (Z below 0) are considered. A
 								// vertex whose faces all point up or sideways keeps float.MaxValue
