@@ -284,33 +284,6 @@ public struct Quaternion2 : IEquatable<Quaternion2>
             left.GetW() * right.GetW() - Vector32.Dot(left.GetVectorPart(), right.GetVectorPart()));
     }
 
-    /// <summary>
-    /// Multiply two instances.
-    /// </summary>
-    /// <param name="left">The left operand of the multiplication.</param>
-    /// <param name="right">The right operand of the multiplication.</param>
-    /// <returns>A new instance containing the multiplication.</returns>
-    public static Quaternion2 Multiply2(Quaternion2 left, Quaternion2 right)
-    {
-        Quaternion2 product;
-        Multiply2(ref left, ref right, out product);
-        return product;
-    }
-
-    /// <summary>
-    /// Multiply two Quaternion instances
-    /// </summary>
-    /// <param name="left">The left operand of the multiplication.</param>
-    /// <param name="right">The right operand of the multiplication.</param>
-    /// <param name="result">A new Quaternion instance containing the multiplication of the inputs.</param>
-    public static void Multiply2(ref Quaternion2 left, ref Quaternion2 right, out Quaternion2 result)
-    {
-        result = new Quaternion2(
-            right.GetW() * left.GetVectorPart() + left.GetW() * right.GetVectorPart() +
-            Vector32.Cross(left.GetVectorPart(), right.GetVectorPart()),
-            left.GetW() * right.GetW() - Vector32.Dot(left.GetVectorPart(), right.GetVectorPart()));
-    }
-
     #endregion
 
     #region public static Quaternion Multiply(Quaternion quaternion, float scale)
@@ -645,9 +618,9 @@ public struct Quaternion2 : IEquatable<Quaternion2>
     /// <returns>A new instance containing the multiplication.</returns>
     public static Quaternion2 operator *(Quaternion2 left, Quaternion2 right)
     {
-        // Multiply2 reads both operands before it writes the new value, so passing left as both
+        // Multiply reads both operands before it writes the new value, so passing left as both
         // input and output is fine here.
-        Multiply2(ref left, ref right, out left);
+        Multiply(ref left, ref right, out left);
         return left;
     }
 
