@@ -70,7 +70,7 @@ internal sealed class LayerRasterizer : ByteWriterBase
             Matrix42 rotationMatrix = Matrix42.CreateRotationY(MathUtil.DegToRad * -90f);
             // The model is rotated so X becomes the slicing axis, and the translation puts the
             // lowest rotated point at Z = 0.
-            Vector32 originTranslation = Vector32.GetOriginTranslation(newModel.MinBounds, rotationMatrix);
+            Vector32 originTranslation = Vector32.Transform(newModel.MinBounds, rotationMatrix);
             Matrix42 invertedOriginTranslation = Matrix42.CreateTranslation(0f, 0f, -originTranslation.Z);
             Matrix42 toMachineCoordinateSystem = rotationMatrix * invertedOriginTranslation;
             // Inverse used after slicing to map slice points back into model space and to restore
@@ -103,7 +103,7 @@ internal sealed class LayerRasterizer : ByteWriterBase
 
             // Second pass: slice along the Y axis
             Matrix42 secondRotationMatrix = Matrix42.CreateRotationX(MathUtil.DegToRad * 90f);
-            originTranslation = Vector32.GetOriginTranslation(newModel.MinBounds, secondRotationMatrix);
+            originTranslation = Vector32.Transform(newModel.MinBounds, secondRotationMatrix);
             invertedOriginTranslation = Matrix42.CreateTranslation(0f, 0f, -originTranslation.Z);
             Matrix42 secondToMachineCoordinateSystem = secondRotationMatrix * invertedOriginTranslation;
             Matrix42 secondOffset = secondToMachineCoordinateSystem.Inverted();

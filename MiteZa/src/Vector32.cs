@@ -281,9 +281,6 @@ public struct Vector32 : IEquatable<Vector32>
 
     public static void TransformNormalInverse(ref Vector32 n, ref Matrix42 inverse, out Vector32 result) => result = TransformNormalInverse(n, inverse);
 
-    /// <summary>Translation that brings the transformed minimum corner to the origin.</summary>
-    public static Vector32 GetOriginTranslation(Vector32 minBounds, Matrix42 transform) => Transform(minBounds, transform);
-
     /// <summary>Parses "x, y, z" or "(x; y; z)" (invariant culture, separators , ; or blanks).</summary>
     public static bool TryParse(string text, out Vector32 result)
     {
