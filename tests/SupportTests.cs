@@ -529,6 +529,10 @@ public class SupportTests : IDisposable
         for (int i = 0; i < 600 && PrintSession.GetActiveOverlay() != null; i++)
             System.Threading.Thread.Sleep(100);
         Assert.Null(PrintSession.GetActiveOverlay());
+        // A job clears the overlay inside its completion block, which in these headless runs goes on
+        // on the job's own thread (re-enabling editing, refreshing its panel); the next test must not
+        // start while it does.
+        System.Threading.Thread.Sleep(200);
     }
 
     [Theory]
