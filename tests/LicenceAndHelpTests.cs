@@ -330,6 +330,53 @@ public class LicenceAndHelpTests
             FileImportExport.ResetScene();
         }
     }
+    [Fact]
+    public void AutoSaveTickThatMeetsARunningSaveLeavesTheTimerForTheNextSave()
+    {
+        Program.StartBehindTheChecks();
+        ModelInScene();
+        var settings = PrintSession.GetAppSettings();
+        string sep = FileSystemUtils.GetDirectorySeparator(), parent = Path.Combine(Path.GetTempPath(), "lic-autosave-busy");
+        string folder = Path.Combine(parent, "a") + sep, vendor = UiTheme.GetVendorName();
+        int minutes = settings.AutoSaveEveryMinutes;
+        if (Directory.Exists(parent))
+            Directory.Delete(parent, true);
+        Directory.CreateDirectory(folder);
+        UiTheme.SetVendorName("." + StringPool.GetString(313766989));
+        settings.AutoSaveFolder = folder;
+        settings.AutoSave = false;
+        try
+        {
+            AutoSaveService.Start();
+            // The first tick (switching auto-save on) meets a save that is still running.
+            AutoSaveService.SaveInProgress = true;
+            settings.AutoSave = true;
+            MessageBus.GetInstance().Publish(new RefreshEvent());
+            System.Threading.Thread.Sleep(500);
+            AutoSaveService.SaveInProgress = false;
+            Assert.Empty(Directory.GetFiles(parent, "a" + sep + "*" + UiTheme.GetVendorName()));
+            // A new interval saves at once on the same timer.
+            settings.AutoSaveEveryMinutes = minutes + 1;
+            MessageBus.GetInstance().Publish(new RefreshEvent());
+            string[] saved = new string[0];
+            for (int i = 0; i < 100 && (saved.Length == 0 || AutoSaveService.SaveInProgress); i++)
+            {
+                System.Threading.Thread.Sleep(100);
+                saved = Directory.GetFiles(parent, "a" + sep + "*" + UiTheme.GetVendorName());
+            }
+            Assert.Single(saved);
+        }
+        finally
+        {
+            AutoSaveService.SaveInProgress = false;
+            settings.AutoSave = false;
+            MessageBus.GetInstance().Publish(new RefreshEvent());
+            settings.AutoSaveEveryMinutes = minutes;
+            settings.AutoSaveFolder = string.Empty;
+            UiTheme.SetVendorName(vendor);
+            FileImportExport.ResetScene();
+        }
+    }
     /// <summary>The program's services with a save dialog that the user answers with the given path.</summary>
     private sealed class SavingServices : IAppServices
     {

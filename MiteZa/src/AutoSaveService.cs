@@ -185,11 +185,9 @@ internal static class AutoSaveService
 	/// </summary>
 	private static void OnTimerTick(object? a)
 	{
-		// A tick that arrives while a save is running disposes the timer, stopping autosave, while
-		// timerRunning stays true.
+		// A tick that arrives while a save is running is skipped; the timer keeps running for the next one.
 		if (SaveInProgress)
 		{
-			autoSaveTimer.Dispose();
 			return;
 		}
 
