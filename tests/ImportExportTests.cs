@@ -828,6 +828,40 @@ public class ImportExportTests : IDisposable
     }
 
     [Fact]
+    public void ASaveBeforeANewSceneThatFailsKeepsTheScene()
+    {
+        CubeInScene();
+        WithMainWindow(() =>
+        {
+            ActionLog before = AppBootstrap.GetLogger();
+            string vendor = FWinForms.UiTheme.GetVendorName(), path = FileImportExport.GetCurrentFilePath();
+            AppBootstrap.SetLogger(new ErrorLog());
+            // The project extension is a hidden string; the test's own stands in for it. The saved file's folder is not there.
+            FWinForms.UiTheme.SetVendorName(".prj");
+            FileImportExport.SetCurrentFilePath(Path.Combine(Folder, "missing", "cube.prj"));
+            try
+            {
+                // Yes to the new-scene prompt's "save first?".
+                ToolbarCommands.Save.NotifyChanged(true, false);
+                for (int i = 0; i < 200 && PrintSession.GetActiveOverlay() != null; i++)
+                {
+                    System.Windows.Forms.Application.DoEvents();
+                    System.Threading.Thread.Sleep(50);
+                }
+                Assert.Null(PrintSession.GetActiveOverlay());
+                Assert.Single(PrintSession.Models);
+            }
+            finally
+            {
+                FileImportExport.ResetAfterExport = false;
+                FileImportExport.SetCurrentFilePath(path);
+                FWinForms.UiTheme.SetVendorName(vendor);
+                AppBootstrap.SetLogger(before);
+            }
+        });
+    }
+
+    [Fact]
     public void StlLinkRefusesAProgramThatIsNotThere()
     {
         Program.StartBehindTheChecks();

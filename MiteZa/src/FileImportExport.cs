@@ -486,16 +486,18 @@ internal static class FileImportExport
             PrintSession.GetActiveOverlay()?.WriteLine(message);
             PrintSession.SetActiveOverlay(null);
             AppBootstrap.GetMainForm().RequestEditMode();
-            // Each flag is cleared before its action, so it runs once per export.
+            // Each flag is cleared before its action, so it runs once per export. A failed save (the
+            // flag, or a message, as ReportResult reads them) keeps the scene: neither action runs.
+            bool saved = !failed && string.IsNullOrEmpty(message);
             if (ResetAfterExport)
             {
                 ResetAfterExport = false;
-                ResetScene();
+                if (saved) ResetScene();
             }
             if (RefreshRequested)
             {
                 RefreshRequested = false;
-                ToolbarCommands.OpenFile.ShowOpenDialog(false, false, null);
+                if (saved) ToolbarCommands.OpenFile.ShowOpenDialog(false, false, null);
             }
             if (ToolbarCommands.Exit.resetMachine)
             {
