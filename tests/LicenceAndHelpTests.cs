@@ -523,7 +523,7 @@ public class LicenceAndHelpTests
     }
 
     /// <summary>Every text the panel's controls show.</summary>
-    private static string ShownText(IPanelView panel)
+    private static string ShownText(object panel)
     {
         var texts = new System.Collections.Generic.List<string>();
         void Collect(System.Windows.Forms.Control control)
@@ -534,6 +534,16 @@ public class LicenceAndHelpTests
         }
         Collect((System.Windows.Forms.Control)panel);
         return string.Join("\n", texts);
+    }
+
+    [Fact]
+    public void TheStartsMediaPreviewShowsATextItemsText()
+    {
+        Program.StartBehindTheChecks();
+        // The tool MainPresenter opens at start for the first cached media item; type 2 is a text item.
+        Document document = AppBootstrap.ResourceProvider.OpenFile(StringPool.GetString(313608696), true);
+        using (new ImagePreviewDialog(document, new CachedMedia { Type = 2, Text = "Resin news" }))
+            Assert.Contains("Resin news", ShownText(document));
     }
 
     [Fact]

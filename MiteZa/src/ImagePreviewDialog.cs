@@ -32,6 +32,7 @@ internal sealed class ImagePreviewDialog : ComponentBase
             // textLabel is added as the row content only when text is present.
             if (!string.IsNullOrEmpty(media.Text))
             {
+                textLabel = AppBootstrap.ControlFactory.CreateStatusLabel(media.Text);
                 grid.AddRow(new object[1] { textLabel });
             }
         }
