@@ -29,6 +29,17 @@ public class GeometryTests
     }
 
     [Fact]
+    public void AQuaternionTimesItsConjugateIsItsSquaredLength()
+    {
+        var q = new Quaternion2(1f, 2f, 3f, 4f);
+
+        Quaternion2 p = q * q.Conjugated();
+
+        Assert.True(p.GetVectorPart().Length() < 1e-5f);
+        Assert.Equal(30f, p.GetW(), 4);
+    }
+
+    [Fact]
     public void ClosestPointOnATriangleBeyondACornerIsThatCorner()
     {
         var corners = new[] { new Vector32(0f, 0f, 0f), new Vector32(10f, 0f, 0f), new Vector32(0f, 10f, 0f) };

@@ -188,12 +188,12 @@ public struct Quaternion2 : IEquatable<Quaternion2>
     }
 
     /// <summary>
-    /// This flips w and leaves the vector part unchanged. Conjugated and the static
-    /// Negate/Conjugate use other sign rules; check each body before swapping one for another.
+    /// This negates the vector part and keeps w, as the static Negate does; the static Conjugate
+    /// gives the inverse. Check each body before swapping one for another.
     /// </summary>
     public void Conjugate()
     {
-        this.SetW(-this.GetW());
+        this.SetVectorPart(-this.GetVectorPart());
     }
 
     public Quaternion2 Conjugated()
