@@ -1153,6 +1153,9 @@ public class SettingsTests
             Assert.Equal(workflow.Steps.Select(s => s.Name), buttons.Select(b => b.Caption));
             Assert.Equal(new[] { true }.Concat(Enumerable.Repeat(false, buttons.Count - 1)), buttons.Select(b => b.IsChecked()));
             Assert.Same(workflow.Steps[0], PrintSession.CurrentStep);
+            // The steps' frame is drawn from the texture that the group's refresh paints first.
+            steps.ResetState();
+            Assert.NotNull(typeof(ItemGroupControl).GetField("texture", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(steps));
         }
         finally
         {

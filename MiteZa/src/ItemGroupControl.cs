@@ -124,8 +124,21 @@ internal sealed class ItemGroupControl : LayoutElement
         return result;
     }
 
+    /// <summary>
+    /// Rebuilds the frame behind the buttons: a rounded panel in the group's shade (img).
+    /// </summary>
     public override void ResetState()
     {
+        texture?.Apply();
+        using (SkiaSharp.SKBitmap bitmap = SkiaHelpers.CreateBlankBitmap(Width, Height))
+        {
+            using (SkiaSharp.SKCanvas canvas = new SkiaSharp.SKCanvas(bitmap))
+            using (SkiaSharp.SKPaint paint = new SkiaSharp.SKPaint() { Color = img, Style = SkiaSharp.SKPaintStyle.Fill, IsAntialias = true })
+            {
+                canvas.DrawRoundRect(0, 0, bitmap.Width, bitmap.Height, ScaledSpacing(), ScaledSpacing(), paint);
+            }
+            texture = new BaseGlTexture(bitmap, GetKind());
+        }
         NeedsRefresh = false;
     }
 
