@@ -396,6 +396,7 @@ internal sealed class OcclusionRenderer : IDisposable
                 transform = proxyItem.GetChildren().First().GetDisplayedTransform(false);
                 ServiceLocator.GetNetworkManager().ApplyOffset(ref transform, immediate);
                 proxyItem.GetChildren().First().RenderBuffers();
+                ServiceLocator.GetNetworkManager().ResetProgram();
             }
         }
     }
