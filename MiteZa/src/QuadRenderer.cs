@@ -120,10 +120,8 @@ sealed class QuadRenderer : RenderItem
             return;
         }
 
-        // The w argument is not used in this overload; the rotation always gets zero for its third
-        // angle.
         Matrix42 translation = Matrix42.CreateTranslation(a, d, 1f);
-        Matrix42 rotation = Matrix42.CreateRotation(o, t, 0f);
+        Matrix42 rotation = Matrix42.CreateRotation(o, t, w);
         Matrix42 matrix = translation * rotation;
         this.Draw(matrix);
     }
