@@ -283,31 +283,17 @@ public class LicenceAndHelpTests
         Program.StartBehindTheChecks();
         ModelInScene();
         var settings = PrintSession.GetAppSettings();
-        // The program's separator is a hidden string, so the folder ends with its stand-in and the
-        // snapshot (folder + time + extension) lands beside the folder; the test moves it in.
-        string sep = FileSystemUtils.GetDirectorySeparator(), parent = Path.Combine(Path.GetTempPath(), "lic-autosave");
-        string folder = Path.Combine(parent, "a") + sep, vendor = UiTheme.GetVendorName();
+        string sep = FileSystemUtils.GetDirectorySeparator(), parent = Path.Combine(Path.GetTempPath(), "lic-autosave"), vendor = UiTheme.GetVendorName();
         ActionLog previousLog = AppBootstrap.GetLogger();
         var log = new AnsweringLog { Reply = false };
-        if (Directory.Exists(parent))
-            Directory.Delete(parent, true);
-        Directory.CreateDirectory(folder);
-        // A brand's project extension (a hidden string that starts with a dot) names the snapshot.
-        UiTheme.SetVendorName("." + StringPool.GetString(313766989));
-        settings.AutoSaveFolder = folder;
-        settings.AutoSave = false;
+        string folder = AutoSaveFolder(parent);
         try
         {
             AutoSaveService.Start();
             // Switching auto-save on in the settings saves at once.
             settings.AutoSave = true;
             MessageBus.GetInstance().Publish(new RefreshEvent());
-            string[] saved = new string[0];
-            for (int i = 0; i < 100 && (saved.Length == 0 || AutoSaveService.SaveInProgress); i++)
-            {
-                System.Threading.Thread.Sleep(100);
-                saved = Directory.GetFiles(parent, "a" + sep + "*" + UiTheme.GetVendorName());
-            }
+            string[] saved = SavedSnapshots(parent);
             settings.AutoSave = false;
             MessageBus.GetInstance().Publish(new RefreshEvent());
             Assert.Single(saved);
@@ -330,21 +316,45 @@ public class LicenceAndHelpTests
             FileImportExport.ResetScene();
         }
     }
+
+    /// <summary>
+    /// An empty auto-save folder "a" under a fresh parent, set in the settings with auto-save off; a brand's project
+    /// extension (a hidden string that starts with a dot) names the snapshots. The program's separator is a hidden
+    /// string, so the folder ends with its stand-in and a snapshot (folder + time + extension) lands beside the folder.
+    /// </summary>
+    private static string AutoSaveFolder(string parent)
+    {
+        string folder = Path.Combine(parent, "a") + FileSystemUtils.GetDirectorySeparator();
+        if (Directory.Exists(parent))
+            Directory.Delete(parent, true);
+        Directory.CreateDirectory(folder);
+        UiTheme.SetVendorName("." + StringPool.GetString(313766989));
+        PrintSession.GetAppSettings().AutoSaveFolder = folder;
+        PrintSession.GetAppSettings().AutoSave = false;
+        return folder;
+    }
+
+    /// <summary>The snapshots beside the auto-save folder, once one is there and no save runs (ten seconds at most).</summary>
+    private static string[] SavedSnapshots(string parent)
+    {
+        string[] saved = new string[0];
+        for (int i = 0; i < 100 && (saved.Length == 0 || AutoSaveService.SaveInProgress); i++)
+        {
+            System.Threading.Thread.Sleep(100);
+            saved = Directory.GetFiles(parent, "a" + FileSystemUtils.GetDirectorySeparator() + "*" + UiTheme.GetVendorName());
+        }
+        return saved;
+    }
+
     [Fact]
     public void AutoSaveTickThatMeetsARunningSaveLeavesTheTimerForTheNextSave()
     {
         Program.StartBehindTheChecks();
         ModelInScene();
         var settings = PrintSession.GetAppSettings();
-        string sep = FileSystemUtils.GetDirectorySeparator(), parent = Path.Combine(Path.GetTempPath(), "lic-autosave-busy");
-        string folder = Path.Combine(parent, "a") + sep, vendor = UiTheme.GetVendorName();
+        string sep = FileSystemUtils.GetDirectorySeparator(), parent = Path.Combine(Path.GetTempPath(), "lic-autosave-busy"), vendor = UiTheme.GetVendorName();
         int minutes = settings.AutoSaveEveryMinutes;
-        if (Directory.Exists(parent))
-            Directory.Delete(parent, true);
-        Directory.CreateDirectory(folder);
-        UiTheme.SetVendorName("." + StringPool.GetString(313766989));
-        settings.AutoSaveFolder = folder;
-        settings.AutoSave = false;
+        AutoSaveFolder(parent);
         try
         {
             AutoSaveService.Start();
@@ -358,13 +368,7 @@ public class LicenceAndHelpTests
             // A new interval saves at once on the same timer.
             settings.AutoSaveEveryMinutes = minutes + 1;
             MessageBus.GetInstance().Publish(new RefreshEvent());
-            string[] saved = new string[0];
-            for (int i = 0; i < 100 && (saved.Length == 0 || AutoSaveService.SaveInProgress); i++)
-            {
-                System.Threading.Thread.Sleep(100);
-                saved = Directory.GetFiles(parent, "a" + sep + "*" + UiTheme.GetVendorName());
-            }
-            Assert.Single(saved);
+            Assert.Single(SavedSnapshots(parent));
         }
         finally
         {
