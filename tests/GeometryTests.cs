@@ -149,6 +149,16 @@ public class GeometryTests
     }
 
     [Fact]
+    public void ACollinearSegmentEndingInsideALongerOneFromTheSameStartOverlapsIt()
+    {
+        var flags = new ValidationFlags();
+        LongPoint start1 = new LongPoint(0, 0), end1 = new LongPoint(2, 0), start2 = new LongPoint(0, 0), end2 = new LongPoint(4, 0);
+
+        Assert.True(PolygonMath.ComputeSegmentIntersection(ref flags, ref start1, ref end1, ref start2, ref end2));
+        Assert.Equal(ActivationMode.CollinearOverlap, flags.mode);
+    }
+
+    [Fact]
     public void SlicingACubeAtMidHeightGivesOneSquareContour()
     {
         Program.StartBehindTheChecks();

@@ -383,6 +383,8 @@ internal static class PolygonMath
                 {
                     if (IsOnSegmentExclusive(ref start2, ref end2, ref start1)) result.IsReadOnly = true;
                     else
+                        if (IsOnSegmentExclusive(ref start2, ref end2, ref end1)) result.IsReadOnly = true;
+                    else
                     {
                         if (start1.Equals(end2) && end1.Equals(start2)
                         || start1.Equals(start2) && end1.Equals(end2))
