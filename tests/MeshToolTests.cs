@@ -163,6 +163,23 @@ public class MeshToolTests : IDisposable
     }
 
     [Fact]
+    public void IntersectingFaces_CrossingFacesOfALargeMeshAreEachFoundOnce()
+    {
+        // Over 1500 faces, so the search runs on its grid (cells of 0.5 here). The first two added
+        // faces have no corner in a shared cell; the last two have corners in the same two cells.
+        var faces = CubeTriangles(0, 0, 0, 100, 12);
+        faces.Add(new Triangle2(new Vector32(10, 10, 50), new Vector32(90, 10, 50), new Vector32(50, 90, 50)));
+        faces.Add(new Triangle2(new Vector32(50, 30, 20), new Vector32(50, 30, 80), new Vector32(50, 70, 50)));
+        faces.Add(new Triangle2(new Vector32(30.1f, 30.1f, 30.2f), new Vector32(30.9f, 30.1f, 30.2f), new Vector32(30.1f, 30.4f, 30.2f)));
+        faces.Add(new Triangle2(new Vector32(30.2f, 30.2f, 30.1f), new Vector32(30.8f, 30.2f, 30.1f), new Vector32(30.5f, 30.2f, 30.4f)));
+        var mesh = new ConnectedMesh(SKColors.Gray, faces);
+
+        mesh.FindIntersections();
+
+        Assert.Equal(new[] { "1728,1729", "1730,1731" }, mesh.intersectingPairs.Select(pair => Math.Min(pair.Row, pair.Column) + "," + Math.Max(pair.Row, pair.Column)).OrderBy(pair => pair));
+    }
+
+    [Fact]
     public void DegenerateFaces_AFaceWithTwoEqualCornersIsReported()
     {
         var faces = CubeTriangles(0, 0, 0, 10);

@@ -1065,8 +1065,13 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 			}
 		}
 
+		// Each face goes into every cell of its bounding box, so crossing faces share a cell even
+		// when their corners do not; lowCells keeps the box's first cell for the pair test below.
+		int[,] lowCells = new int[GetTriangles().Length, 3];
 		for (int face = 0; face < GetTriangles().Length; face++)
 		{
+			int[] low = { resolution - 1, resolution - 1, resolution - 1 };
+			int[] high = { 0, 0, 0 };
 			for (int corner = 0; corner < 3; corner++)
 			{
 				Vector32 vertex = GetVertices()[GetTriangles()[face].Vertices[corner]];
@@ -1097,10 +1102,22 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 				{
 					z = 0;
 				}
-				if (!grid[x, y, z].Contains(face))
+				low[0] = Math.Min(low[0], x); low[1] = Math.Min(low[1], y); low[2] = Math.Min(low[2], z);
+				high[0] = Math.Max(high[0], x); high[1] = Math.Max(high[1], y); high[2] = Math.Max(high[2], z);
+			}
+			for (int x = low[0]; x <= high[0]; x++)
+			{
+				for (int y = low[1]; y <= high[1]; y++)
 				{
-					grid[x, y, z].Add(face);
+					for (int z = low[2]; z <= high[2]; z++)
+					{
+						grid[x, y, z].Add(face);
+					}
 				}
+			}
+			for (int axis = 0; axis < 3; axis++)
+			{
+				lowCells[face, axis] = low[axis];
 			}
 		}
 
@@ -1127,6 +1144,11 @@ public partial class ConnectedMesh : FoldableMesh, IPersistable
 							{
 								int firstFace = cell[first];
 								int secondFace = cell[second];
+								// A pair is tested only in the first cell both boxes share, so it is recorded once.
+								if (Math.Max(lowCells[firstFace, 0], lowCells[secondFace, 0]) != x || Math.Max(lowCells[firstFace, 1], lowCells[secondFace, 1]) != y || Math.Max(lowCells[firstFace, 2], lowCells[secondFace, 2]) != z)
+								{
+									continue;
+								}
 								Tuple<bool, DimensionLine?> result = Intersections.GetTriangleIntersectionSegment(GetVertices(), GetTriangles()[firstFace], GetTriangles()[secondFace], firstFace, secondFace);
 								if (result != null && result.Item1)
 								{
