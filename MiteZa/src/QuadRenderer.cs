@@ -95,7 +95,7 @@ sealed class QuadRenderer : RenderItem
         AppBootstrap.GetDeviceService().GlDisable(EnableCap.CullFace);
 
         H.GetPreviewManager().UpdateSelection(a, OverlayMode.Depth, d, false);
-        AppBootstrap.GetMainForm().Viewport.SupportQuad.Draw();
+        this.Draw();
         H.GetPreviewManager().ResetProgram();
 
         AppBootstrap.GetMainForm().Viewport.ApplyGuideState();
