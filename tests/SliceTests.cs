@@ -223,6 +223,19 @@ public class SliceTests : IDisposable
         Assert.Equal(10, output.ToString().Split('\n').Count(line => line.TrimEnd() == "1" + StringPool.GetString(313764406)));
     }
 
+    /// <summary>
+    /// ThreeWn cancelled during its run, as SliceJob2 runs the writer with its cancel check: the layers
+    /// after the first are never handed over, and Finish still ends the run.
+    /// </summary>
+    [Fact]
+    public void ThreeWnCancelledAfterItsFirstLayerStillFinishes()
+    {
+        var exporter = Assert.IsType<ResinFileExporter>(Slice(SliceFormat.ThreeWn, "box"));
+        int checks = 0;
+        exporter.Run(() => checks++ > 0);
+        Assert.Equal(2, checks);
+    }
+
     public static IEnumerable<object[]> Formats() => new[]
     {
         SliceFormat.Png24, SliceFormat.Png32, SliceFormat.Png8, SliceFormat.Png24_MonoScreenXDir, SliceFormat.CWS, SliceFormat.PulseSlicer_RAV,

@@ -185,7 +185,7 @@ internal sealed class ResinFileExporter : FileExporter
 
     /// <summary>
     /// Waits up to slicingTimeout milliseconds, builds the file, then frees the native session and
-    /// every pinned handle.
+    /// every pinned handle; a layer a cancelled run never reached has none.
     /// </summary>
     public override void Finish()
     {
@@ -201,7 +201,8 @@ internal sealed class ResinFileExporter : FileExporter
         slicer.DisposeSlicer();
         stlHandle.Free();
         foreach (PixelUploader i in Slices)
-            i.pinnedHandle.Free();
+            if (i.pinnedHandle.IsAllocated)
+                i.pinnedHandle.Free();
     }
 
     /// <summary>
