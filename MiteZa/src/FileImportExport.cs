@@ -457,8 +457,8 @@ internal static class FileImportExport
     {
         PrintSession.SetActiveOverlay(operation);
         AppBootstrap.GetMainForm().RequestViewMode();
-        // Only IOException is caught; the overlay stays set in that case because ReportStatus is
-        // not called.
+        // Only IOException is caught; it ends the export through ReportStatus as failed, as a
+        // failing job does, so the overlay is cleared.
         try
         {
             operation.SetActive(false);
@@ -466,6 +466,7 @@ internal static class FileImportExport
         catch (IOException ex)
         {
             AppBootstrap.GetLogger().ShowError(ResourceStrings.ResourceString228() + StringPool.GetString(313760777) + ex.Message);
+            ReportStatus(true, null);
         }
     }
 
