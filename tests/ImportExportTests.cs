@@ -618,6 +618,28 @@ public class ImportExportTests : IDisposable
         }
     }
 
+    [Fact]
+    public void AFailedImportDropsTheImportsQueuedBehindIt()
+    {
+        CubeInScene();
+        ActionLog before = AppBootstrap.GetLogger();
+        AppBootstrap.SetLogger(new ErrorLog());
+        try
+        {
+            // A second file given while the first import runs waits in the queue, as ImportFile queues it.
+            FileImportExport.ImportQueue.Enqueue(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, BinaryStlCube()));
+            // The first import's file lies in a folder that is not there, so it fails.
+            ImportIntoScene(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, Path.Combine(Folder, "missing", "cube.stl")));
+            Assert.Empty(FileImportExport.ImportQueue);
+            Assert.Single(PrintSession.Models);
+        }
+        finally
+        {
+            FileImportExport.ImportQueue.Clear();
+            AppBootstrap.SetLogger(before);
+        }
+    }
+
     /// <summary>The cube in the scene exported by the given writer; gives the file's lines.</summary>
     private static string[] ExportedLines(Func<string, FileOperationBase> exporter, string extension)
     {

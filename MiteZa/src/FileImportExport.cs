@@ -329,14 +329,15 @@ internal static class FileImportExport
                 }
             }
             PrintSession.SetActiveOverlay(null);
-            // A failed import stops the queue: remaining queued importers are not started, and the
-            // callbacks are cleared.
+            // A failed import stops the queue: remaining queued importers are dropped unstarted, and
+            // the callbacks are cleared.
             if (ImportQueue.Count() > 0 && !failed)
             {
                 StartImport(ImportQueue.Dequeue(), false);
             }
             else
             {
+                ImportQueue.Clear();
                 CompletionCallbacks?.Clear();
                 AppBootstrap.GetMainForm()?.RequestEditMode();
                 // The combined page is built only when the last import succeeded and was flagged
