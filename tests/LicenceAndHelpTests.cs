@@ -287,6 +287,9 @@ public class LicenceAndHelpTests
         ActionLog previousLog = AppBootstrap.GetLogger();
         var log = new AnsweringLog { Reply = false };
         string folder = AutoSaveFolder(parent);
+        // The user's folder holds a file of their own beside the snapshots.
+        string notes = Path.Combine(folder, "notes.txt");
+        File.WriteAllText(notes, "notes");
         try
         {
             AutoSaveService.Start();
@@ -301,11 +304,11 @@ public class LicenceAndHelpTests
             string snapshot = Path.Combine(folder, Path.GetFileName(saved[0]).Substring(("a" + sep).Length));
             File.Move(saved[0], snapshot);
 
-            // The next start finds the snapshot and offers it; declining clears the folder.
+            // The next start finds the snapshot and offers it; declining deletes the snapshot and keeps the user's file.
             AppBootstrap.SetLogger(log);
             AutoSaveService.Start();
             Assert.Contains(log.Asked, m => m.Contains(snapshot));
-            Assert.Empty(Directory.GetFiles(folder));
+            Assert.Equal(new[] { notes }, Directory.GetFiles(folder));
         }
         finally
         {

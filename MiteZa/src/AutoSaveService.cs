@@ -60,14 +60,15 @@ internal static class AutoSaveService
 		if (!Directory.Exists(autoSaveFolder)) { return; }
 
 		DirectoryInfo di = new DirectoryInfo(autoSaveFolder);
-		FileInfo[] files = di.GetFiles();
+		// Only this service's snapshots count; other files in the folder are neither offered nor deleted.
+		FileInfo[] files = di.GetFiles().Where(IsSnapshot).ToArray();
 		if (files.Length == 0) { return; }
 
 		// Files, by default, are from the Old to Newest (by time created). We want the Newest first.
 		files = files.OrderByDescending(a => a.Name).ToArray();
 		FileInfo fi = files[0];
 
-		// Only the newest file is checked; if it fails a test, older snapshots are never offered.
+		// Only the newest snapshot is offered; older snapshots never are.
 		if (!fi.Extension.Equals(UiTheme.GetVendorName()))
 		{
 			//Wrong file extension.
@@ -89,10 +90,10 @@ internal static class AutoSaveService
 		
 		warnMessage += fi.FullName + Environment.NewLine;
 
-		// Declining deletes every file in the folder, not just snapshots.
+		// Declining deletes the snapshots in the folder.
 		if (!AppBootstrap.GetLogger().Confirm(warnMessage, ResourceStrings.ResourceString313702345()))
 		{
-			// Restoring not wanted. Remove all files.
+			// Restoring not wanted. Remove the snapshots.
 			ClearSnapshots();
 			return;
 		}
@@ -172,11 +173,23 @@ internal static class AutoSaveService
 		{
 			if (!Directory.Exists(autoSaveFolder)) { return; }
 
-			FileSystemUtils.ClearDirectory(autoSaveFolder);
+			foreach (FileInfo fi in new DirectoryInfo(autoSaveFolder).GetFiles().Where(IsSnapshot))
+			{
+				fi.Delete();
+			}
 		}
 		catch (Exception)
 		{
 		}
+	}
+
+
+	/// <summary>
+	/// A snapshot is named by its Unix time with the vendor extension, as SaveSnapshot names it.
+	/// </summary>
+	private static bool IsSnapshot(FileInfo fi)
+	{
+		return fi.Extension.Equals(UiTheme.GetVendorName()) && long.TryParse(Path.GetFileNameWithoutExtension(fi.Name), out _);
 	}
 
 
