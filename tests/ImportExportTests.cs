@@ -935,6 +935,16 @@ public class ImportExportTests : IDisposable
             // The bottom of the first layer, then the top of each of the 10 layers, each with the cube's square.
             Assert.Equal(11, Occurrences(text, StringPool.GetString(313568907)));
             Assert.Equal(10, Occurrences(text, StringPool.GetString(313569146)));
+
+            // A linked copy beside the cube under the cube's name (a rename checks only the other models' names) gets a file
+            // of its own; the cube's file keeps the cube's layers.
+            MiteZa.objects.StlModel model = PrintSession.Models[0];
+            PrintSession.LinkedCopies.Add(new MiteZa.fobject.FLinkedCopy(model, new Vector32(20f, 0f, 0f)));
+            string both = TempFile(".cli-copies");
+            new CliExporter(null, null, both, CubeLayers()).SetActive(true);
+            string[] files = Directory.GetFiles(Path.GetDirectoryName(both), Path.GetFileName(both) + FileSystemUtils.GetDirectorySeparator() + "*");
+            Assert.Equal(2, files.Length);
+            Assert.Contains(files, f => Occurrences(File.ReadAllText(f), StringPool.GetString(313569146)) == 10);
         }
         finally
         {

@@ -18,6 +18,9 @@ internal sealed class CliExporter : FileOperationBase
 
     private FExportCliSettings _settings;
 
+    // The file names this export has written, so parts that share a name get files of their own.
+    private HashSet<string> _fileNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
     public CliExporter(ExportContext context, ProgressCallback progress, string filePath, List<Layer> layers)
         : base(context, progress, filePath, false)
     {
@@ -51,7 +54,7 @@ internal sealed class CliExporter : FileOperationBase
             }
 
             // Models and linked copies each get their own file, named from the sanitized part
-            // name; two parts with the same name write to the same file and the later one wins.
+            // name; a part whose name an earlier one took gets a number added.
             foreach (StlModel item in StoredObjects)
             {
                 ExportModel_buildDocument(item.Id, item.Name);
@@ -81,6 +84,12 @@ internal sealed class CliExporter : FileOperationBase
         // it does not end up with it twice.
         string nametrim = FileSystemUtils.SanitizeFileName(name).Replace(StringPool.GetString(313601323), string.Empty) +
                           StringPool.GetString(313601323);
+        // A name already written gets "_2", "_3" ... before the extension, e.g. "part_2.ext".
+        for (int i = 2; !_fileNames.Add(nametrim); i++)
+        {
+            nametrim = FileSystemUtils.SanitizeFileName(name).Replace(StringPool.GetString(313601323), string.Empty) + "_" + i +
+                       StringPool.GetString(313601323);
+        }
 
         if (_settings.SeperateSupportFiles)
         {
