@@ -380,6 +380,30 @@ public class ImportExportTests : IDisposable
     }
 
     [Fact]
+    public void SeparateStlAndSlcFilesGiveALinkedCopyUnderTheCubesNameAFileOfItsOwn()
+    {
+        CubeInScene();
+        // A linked copy beside the cube under the cube's name (a rename checks only the other models' names).
+        PrintSession.LinkedCopies.Add(new MiteZa.fobject.FLinkedCopy(PrintSession.Models[0], new Vector32(20f, 0f, 0f)));
+        var slc = PrintSession.GetAppSettings().ExportSlcSettings;
+        bool separate = slc.SeperateFiles;
+        slc.SeperateFiles = true;
+        try
+        {
+            string stlFolder = TempFile(".stl-parts"), slcFolder = TempFile(".slc-parts");
+            Export(new StlExporter(null, null, stlFolder, new MiteZa.fsettings.FExportStlSettings { SeperateFiles = true }, false));
+            Export(new SlcExportJob(null, null, slcFolder, slc, false));
+            // The folder separator is a hidden string: the files lie beside the folder, their names joined by its stand-in.
+            foreach (string folder in new[] { stlFolder, slcFolder })
+                Assert.Equal(2, Directory.GetFiles(Path.GetDirectoryName(folder), Path.GetFileName(folder) + FileSystemUtils.GetDirectorySeparator() + "*").Length);
+        }
+        finally
+        {
+            slc.SeperateFiles = separate;
+        }
+    }
+
+    [Fact]
     public void ImportSvgSliceStack()
     {
         Program.StartBehindTheChecks();

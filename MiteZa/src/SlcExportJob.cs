@@ -17,6 +17,8 @@ Using the SLC export format in the slice command will generate 1 file with all c
 internal sealed class SlcExportJob: FileOperationBase{
     private List<Layer> Slicedta;
     private FExportSlcSettings s;
+    // The file names this export has written, so parts that share a name get files of their own.
+    private HashSet<string> fileNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
     public SlcExportJob(ExportContext context, ProgressCallback progress, string filename, List<Layer> slicedObjects) : base(context, progress, filename, false){
         Slicedta = slicedObjects;
@@ -91,6 +93,9 @@ internal sealed class SlcExportJob: FileOperationBase{
         // Strips any .slc already in the name before adding one, so the extension appears exactly
         // once.
         string filepath = FileSystemUtils.SanitizeFileName(filename).Replace(".slc", string.Empty) + ".slc";
+        // A name already written gets "_2", "_3" ... before the extension, e.g. "part_2.slc".
+        for (int i = 2; !fileNames.Add(filepath); i++)
+            filepath = FileSystemUtils.SanitizeFileName(filename).Replace(".slc", string.Empty) + "_" + i + ".slc";
         if (s.SeperateSupportFiles)
         {
             // An empty suffix is replaced in the settings object itself, so later exports keep the

@@ -12,6 +12,9 @@ internal sealed class StlExporter : FileOperationBase
 {
     private FExportStlSettings settings;
 
+    // The file names this export has written, so parts that share a name get files of their own.
+    private HashSet<string> fileNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
     public StlExporter(ExportContext context, ProgressCallback progress, string path, FExportStlSettings exportSettings, bool selectionOnly, List<StlModel> models = null, List<FLinkedCopy> linkedCopies = null)
         : base(context, progress, path, selectionOnly)
     {
@@ -71,6 +74,11 @@ internal sealed class StlExporter : FileOperationBase
                 // Any existing extension text is stripped from the sanitized name before it is
                 // appended once, so a model named "part.stl" does not become "part.stl.stl".
                 string fileName = string.Concat(FileSystemUtils.SanitizeFileName(model.Name).Replace(extension, string.Empty), extension);
+                // A name already written gets "_2", "_3" ... before the extension, e.g. "part_2.stl".
+                for (int i = 2; !fileNames.Add(fileName); i++)
+                {
+                    fileName = string.Concat(FileSystemUtils.SanitizeFileName(model.Name).Replace(extension, string.Empty), "_", i, extension);
+                }
                 // An empty suffix would give the support file the same name as the model file, so
                 // a default suffix is filled in and stored back into the settings.
                 if (GetSettings().SeperateSupportFiles && string.IsNullOrEmpty(GetSettings().SeperateSupportFilesSuffix))
@@ -111,6 +119,10 @@ internal sealed class StlExporter : FileOperationBase
             foreach (FLinkedCopy copy in LinkedCopies)
             {
                 string fileName = string.Concat(FileSystemUtils.SanitizeFileName(copy.Name).Replace(extension, string.Empty), extension);
+                for (int i = 2; !fileNames.Add(fileName); i++)
+                {
+                    fileName = string.Concat(FileSystemUtils.SanitizeFileName(copy.Name).Replace(extension, string.Empty), "_", i, extension);
+                }
                 if (GetSettings().SeperateSupportFiles && string.IsNullOrEmpty(GetSettings().SeperateSupportFilesSuffix))
                 {
                     GetSettings().SeperateSupportFilesSuffix = StringPool.GetString(313635140);
