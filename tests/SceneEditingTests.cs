@@ -593,6 +593,16 @@ public class SceneEditingTests : IDisposable
     }
 
     [Fact]
+    public void AFaceAlreadyOnALayerTopOrBottomIsNotMovedBySliceAlign()
+    {
+        Box();
+        LayerInfo layer = PrintSession.GetSlicer().Items()[2];
+        Vector32 onTop = new Vector32(0, 0, layer.GetEnd()), onBottom = new Vector32(0, 0, layer.GetStart());
+        Assert.Equal(0, SliceAlignCommand.ComputeOffset(new Triangle2(onTop, onTop + new Vector32(1, 0, 0), onTop + new Vector32(0, 1, 0)), new Vector32(0, 0, 1)).Z);
+        Assert.Equal(0, SliceAlignCommand.ComputeOffset(new Triangle2(onBottom, onBottom + new Vector32(1, 0, 0), onBottom + new Vector32(0, 1, 0)), new Vector32(0, 0, -1)).Z);
+    }
+
+    [Fact]
     public void RotateToolShowsTheGumballWithRotationOnly()
     {
         Box().ShowForLayer(0);

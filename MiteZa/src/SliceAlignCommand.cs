@@ -99,8 +99,8 @@ internal sealed class SliceAlignCommand : DocumentBase
 	/// <summary>
 	/// Returns a pure Z offset. If fc points up (Z &gt; 0), the face's highest vertex is moved up
 	/// to the next layer top above it. Otherwise its lowest vertex is moved down to the next layer
-	/// bottom below it. Example: layer tops at 0.1, 0.2 and 0.3 with the highest vertex at Z 0.15
-	/// give an offset of +0.05.
+	/// bottom below it. A vertex already on a layer top or bottom gives zero. Example: layer tops
+	/// at 0.1, 0.2 and 0.3 with the highest vertex at Z 0.15 give an offset of +0.05.
 	/// </summary>
 	public static Vector32 ComputeOffset( Triangle2 f, Vector32 fc )
 	{
@@ -127,25 +127,25 @@ internal sealed class SliceAlignCommand : DocumentBase
 		{
 			foreach( var al in pl )
 			{
-				if( al.GetEnd() > plane.Z )
+				if( al.GetEnd() >= plane.Z )
 				{
 					re = al.GetEnd() - plane.Z;
 					fo        = true                 ;
 					break;
 				}
 			}
-			// When no layer top lies above the vertex, the target is the last layer's top plus its
-			// thickness.
+			// When no layer top lies at or above the vertex, the target is the last layer's top plus
+			// its thickness.
 			if( !fo) re = pl.Last().GetEnd() + pl.Last().Thickness - plane.Z;
 		}
 		else
 		{
-			// Layers are scanned from the last one down, so the first bottom found below the
-			// vertex is the closest one.
+			// Layers are scanned from the last one down, so the first bottom found at or below
+			// the vertex is the closest one.
 			for( var x = pl.Count - 1; x >= 0; --x )
 			{
 				var al = pl[x];
-				if( al.GetStart() < plane.Z )
+				if( al.GetStart() <= plane.Z )
 				{
 					re = al.GetStart() - plane.Z;
 					fo = true;
