@@ -697,6 +697,19 @@ public class SupportTests : IDisposable
     }
 
     [Fact]
+    public void SettingsEditorsTakeTheFirstGeometryTypeAfterAnother()
+    {
+        Program.StartBehindTheChecks();
+        EnsureMainWindow();
+        // The support panel's editors, filled from one support's settings and then from another's.
+        var renderer = new SettingsRenderer(new FSupportSingleSettings { Type = FSupportGeometryType.Flange3 });
+        renderer.PullSettingValues(new FSupportSingleSettings { Type = FSupportGeometryType.Cylinder });
+        var edited = new FSupportSingleSettings { Type = FSupportGeometryType.Flange3 };
+        renderer.PushEditorValues(edited);
+        Assert.Equal(FSupportGeometryType.Cylinder, edited.Type);
+    }
+
+    [Fact]
     public void PlatformClosureWithoutAPlatformGeometryOnlyReportsIt()
     {
         RaisedPart();

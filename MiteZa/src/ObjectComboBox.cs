@@ -121,8 +121,8 @@ public sealed class ObjectComboBox<TObject> : ComboBox, ISelectableList<TObject>
 
     public void SetSelectedIndex(int value)
     {
-        // Index 0 is never set here. A value of 0 or less leaves the current selection unchanged.
-        if (mObjsName.Count > 0 && value > 0) SelectedIndex = value;
+        // A negative value leaves the current selection unchanged.
+        if (mObjsName.Count > 0 && value >= 0) SelectedIndex = value;
     }
 
     List<TObject> ISelectableList<TObject>.FObjects
