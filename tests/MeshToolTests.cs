@@ -738,6 +738,13 @@ public class MeshToolTests : IDisposable
         Assert.Equal(CommandResult.Success, new TextCommand().Execute(settings));
         var text = Assert.Single(cube.GetChildren2().OfType<BasicMeshSupport>());
         Assert.NotEmpty(text.GetMeshes().Single().GetTriangles());
+        // Picked beside the cube, where the second glyph's ray misses it: that glyph, near the first
+        // pick, lies nearly as flat as the first (the blend leans to the first pick's normal).
+        var beside = new TextShapeSettings { Text = "AB", Height = 3, Depth = 1, Point2 = new Vector32(20, 5, 5), Point2Other = new Vector32(40, 5, 5), Normal1 = new Vector32(0, 0, 1), Normal2 = new Vector32(0, 1, 0) };
+        beside.selectedObjects.Add(cube);
+        Assert.Equal(CommandResult.Success, new TextCommand().Execute(beside));
+        var heights = cube.GetChildren2().OfType<BasicMeshSupport>().Last().GetMeshes().Single().GetVertices().Select(v => v.Z).ToList();
+        Assert.True(heights.Max() - heights.Min() < 3.5f, (heights.Max() - heights.Min()).ToString());
     }
 
     /// <summary>An SLC part as SliceFileImporter builds it, selected: square columns at x over three layers.</summary>

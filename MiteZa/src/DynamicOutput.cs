@@ -441,9 +441,9 @@ internal sealed class TextCommand : DocumentBase
 				Vector32 rayStart = rayOrigin - 10f * rayNormal;
 				ValueRange ray = new ValueRange(rayStart, rayNormal);
 				position = target;
-				// The blend weight is fraction on Normal1, so at fraction 0.25 the result is
-				// 0.25·Normal1 + 0.75·Normal2. This weights toward the far normal near the start.
-				delta = fraction * settings.Normal1 + (1f - fraction) * settings.Normal2;
+				// The blend weight is fraction on Normal2, so at fraction 0.25 the result is
+				// 0.75·Normal1 + 0.25·Normal2, weighted toward the nearer picked normal.
+				delta = (1f - fraction) * settings.Normal1 + fraction * settings.Normal2;
 				normal = delta.Normalize();
 				hits = model.GetLayoutResult().CastRayFiltered(ray, model.GetChildren().First());
 				if (hits.Count > 0)
