@@ -647,6 +647,7 @@ public class ImportExportTests : IDisposable
     {
         CubeInScene();
         ActionLog before = AppBootstrap.GetLogger();
+        bool headless = AppBootstrap.Headless;
         AppBootstrap.SetLogger(new ErrorLog());
         try
         {
@@ -656,9 +657,20 @@ public class ImportExportTests : IDisposable
             ImportIntoScene(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, Path.Combine(Folder, "missing", "cube.stl")));
             Assert.Empty(FileImportExport.ImportQueue);
             Assert.Single(PrintSession.Models);
+            // A good import gathered for the import page, then a failing one behind it: the page is not
+            // shown and the good one is not kept for the next batch's page.
+            FileImportExport.ImportQueue.Enqueue(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, Path.Combine(Folder, "missing", "cube.stl")));
+            // The queued import runs on its own thread and reports headless, as ImportIntoScene's does.
+            AppBootstrap.Headless = true;
+            FileImportExport.StartImport(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, BinaryStlCube()) { skipExisting = true }, true);
+            for (int i = 0; i < 200 && PrintSession.GetActiveOverlay() != null; i++)
+                System.Threading.Thread.Sleep(50);
+            Assert.Empty(FileImportExport.CombinedImports);
         }
         finally
         {
+            AppBootstrap.Headless = headless;
+            FileImportExport.CombinedImports.Clear();
             FileImportExport.ImportQueue.Clear();
             AppBootstrap.SetLogger(before);
         }
