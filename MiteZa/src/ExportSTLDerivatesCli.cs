@@ -84,12 +84,7 @@ internal sealed class CliExporter : FileOperationBase
         // it does not end up with it twice.
         string nametrim = FileSystemUtils.SanitizeFileName(name).Replace(StringPool.GetString(313601323), string.Empty) +
                           StringPool.GetString(313601323);
-        // A name already written gets "_2", "_3" ... before the extension, e.g. "part_2.ext".
-        for (int i = 2; !_fileNames.Add(nametrim); i++)
-        {
-            nametrim = FileSystemUtils.SanitizeFileName(name).Replace(StringPool.GetString(313601323), string.Empty) + "_" + i +
-                       StringPool.GetString(313601323);
-        }
+        nametrim = FileSystemUtils.MakeFileNameUnique(_fileNames, nametrim, StringPool.GetString(313601323));
 
         if (_settings.SeperateSupportFiles)
         {

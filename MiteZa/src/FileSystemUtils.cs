@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Management;
@@ -112,6 +113,20 @@ internal static class FileSystemUtils
 			fn = fn.Replace(newChar, '-');
 		}
 		return fn;
+	}
+
+	/// <summary>
+	/// Gives fileName, or when one export already took it, the name with "_2", "_3" ... before the
+	/// extension (e.g. "part_2.stl"), and records the name given in taken.
+	/// </summary>
+	public static string MakeFileNameUnique(HashSet<string> taken, string fileName, string extension)
+	{
+		string stem = fileName.Substring(0, fileName.Length - extension.Length);
+		for (int i = 2; !taken.Add(fileName); i++)
+		{
+			fileName = stem + "_" + i + extension;
+		}
+		return fileName;
 	}
 
 	public static string SanitizePath(string fn)

@@ -93,9 +93,7 @@ internal sealed class SlcExportJob: FileOperationBase{
         // Strips any .slc already in the name before adding one, so the extension appears exactly
         // once.
         string filepath = FileSystemUtils.SanitizeFileName(filename).Replace(".slc", string.Empty) + ".slc";
-        // A name already written gets "_2", "_3" ... before the extension, e.g. "part_2.slc".
-        for (int i = 2; !fileNames.Add(filepath); i++)
-            filepath = FileSystemUtils.SanitizeFileName(filename).Replace(".slc", string.Empty) + "_" + i + ".slc";
+        filepath = FileSystemUtils.MakeFileNameUnique(fileNames, filepath, ".slc");
         if (s.SeperateSupportFiles)
         {
             // An empty suffix is replaced in the settings object itself, so later exports keep the

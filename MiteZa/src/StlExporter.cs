@@ -74,11 +74,7 @@ internal sealed class StlExporter : FileOperationBase
                 // Any existing extension text is stripped from the sanitized name before it is
                 // appended once, so a model named "part.stl" does not become "part.stl.stl".
                 string fileName = string.Concat(FileSystemUtils.SanitizeFileName(model.Name).Replace(extension, string.Empty), extension);
-                // A name already written gets "_2", "_3" ... before the extension, e.g. "part_2.stl".
-                for (int i = 2; !fileNames.Add(fileName); i++)
-                {
-                    fileName = string.Concat(FileSystemUtils.SanitizeFileName(model.Name).Replace(extension, string.Empty), "_", i, extension);
-                }
+                fileName = FileSystemUtils.MakeFileNameUnique(fileNames, fileName, extension);
                 // An empty suffix would give the support file the same name as the model file, so
                 // a default suffix is filled in and stored back into the settings.
                 if (GetSettings().SeperateSupportFiles && string.IsNullOrEmpty(GetSettings().SeperateSupportFilesSuffix))
@@ -119,10 +115,7 @@ internal sealed class StlExporter : FileOperationBase
             foreach (FLinkedCopy copy in LinkedCopies)
             {
                 string fileName = string.Concat(FileSystemUtils.SanitizeFileName(copy.Name).Replace(extension, string.Empty), extension);
-                for (int i = 2; !fileNames.Add(fileName); i++)
-                {
-                    fileName = string.Concat(FileSystemUtils.SanitizeFileName(copy.Name).Replace(extension, string.Empty), "_", i, extension);
-                }
+                fileName = FileSystemUtils.MakeFileNameUnique(fileNames, fileName, extension);
                 if (GetSettings().SeperateSupportFiles && string.IsNullOrEmpty(GetSettings().SeperateSupportFilesSuffix))
                 {
                     GetSettings().SeperateSupportFilesSuffix = StringPool.GetString(313635140);
