@@ -341,16 +341,12 @@ internal static class FileImportExport
                 CompletionCallbacks?.Clear();
                 AppBootstrap.GetMainForm()?.RequestEditMode();
                 // The combined page is built only when the last import succeeded and was flagged
-                // skipExisting; else the imports gathered for it are dropped.
+                // skipExisting; either way the imports gathered for it are dropped.
                 if (string.IsNullOrEmpty(message) && importer != null && importer.skipExisting)
                 {
                     new ImportPage(CombinedImports, AppBootstrap.ResourceProvider.CreateEntry(StringPool.GetString(313769092), true)).Update();
-                    CombinedImports.Clear();
                 }
-                else
-                {
-                    CombinedImports.Clear();
-                }
+                CombinedImports.Clear();
             }
         });
     }
