@@ -676,6 +676,41 @@ public class ImportExportTests : IDisposable
         }
     }
 
+    [Fact]
+    public void AnImportQueuedWhileAnExportRunsStartsWhenTheExportEnds()
+    {
+        CubeInScene();
+        WithMainWindow(() =>
+        {
+            bool headless = AppBootstrap.Headless;
+            try
+            {
+                // A file given while the export runs waits in the queue, as ImportFile queues it behind the active overlay.
+                FileImportExport.ImportQueue.Enqueue(new StlImporter(FileImportExport.ReportResult, FileImportExport.ReportLocation, BinaryStlCube()));
+                string path = TempFile("." + StringPool.GetString(313769306));
+                File.Delete(path);
+                var exporter = new StlExporter(FileImportExport.ReportStatus, null, path, new MiteZa.fsettings.FExportStlSettings(), false, null, null);
+                exporter.SetWriter((a, b, c, d) => { });
+                PrintSession.SetActiveOverlay(exporter);
+                // The queued import runs on its own thread and reports headless, as ImportIntoScene's does.
+                AppBootstrap.Headless = true;
+                exporter.SetActive(true);
+                for (int i = 0; i < 200 && (PrintSession.GetActiveOverlay() != null || PrintSession.Models.Count < 2); i++)
+                    System.Threading.Thread.Sleep(50);
+                Assert.Empty(FileImportExport.ImportQueue);
+                Assert.Equal(2, PrintSession.Models.Count);
+            }
+            finally
+            {
+                AppBootstrap.Headless = headless;
+                FileImportExport.ImportQueue.Clear();
+                PrintSession.SetActiveOverlay(null);
+                // The window closes without asking to save the scene the import changed.
+                PrintSession.ActiveDocument.ResetChangeCount();
+            }
+        });
+    }
+
     /// <summary>The cube in the scene exported by the given writer; gives the file's lines.</summary>
     private static string[] ExportedLines(Func<string, FileOperationBase> exporter, string extension)
     {

@@ -254,7 +254,7 @@ internal static class FileImportExport
         importer.skipExisting = skipExisting;
         AddToRecentFiles(path);
         // Only one overlay runs at a time; while one is active, imports wait in the queue and
-        // ReportResult starts them in turn.
+        // ReportResult or ReportStatus starts them in turn.
         if (PrintSession.GetActiveOverlay() != null)
         {
             ImportQueue.Enqueue(importer);
@@ -488,6 +488,11 @@ internal static class FileImportExport
             PrintSession.GetActiveOverlay()?.WriteLine(message);
             PrintSession.SetActiveOverlay(null);
             AppBootstrap.GetMainForm().RequestEditMode();
+            // Imports that waited in the queue while the export ran start now, as after an import.
+            if (ImportQueue.Count() > 0)
+            {
+                StartImport(ImportQueue.Dequeue(), false);
+            }
             // Each flag is cleared before its action, so it runs once per export. A failed save (the
             // flag, or a message, as ReportResult reads them) keeps the scene: neither action runs.
             bool saved = !failed && string.IsNullOrEmpty(message);
