@@ -159,6 +159,15 @@ public class GeometryTests
     }
 
     [Fact]
+    public void TheKernelPointSearchOnAClockwiseHoleKeepsEachVertexsTag()
+    {
+        LongPoint[] hole = { new LongPoint(0, 0, 0), new LongPoint(0, 10, 1), new LongPoint(10, 10, 2), new LongPoint(10, 0, 3) };
+
+        Assert.True(PolygonMath.TryFindKernelPoint(hole, out _));
+        Assert.Equal(new[] { 0, 1, 2, 3 }, hole.Select(p => p.Tag));
+    }
+
+    [Fact]
     public void SlicingACubeAtMidHeightGivesOneSquareContour()
     {
         Program.StartBehindTheChecks();

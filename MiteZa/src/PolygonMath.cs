@@ -21,11 +21,9 @@ internal static class PolygonMath
         {
             for (int left = 0, right = points.Length - 1; left < right; left++, right--)
             {
-                long x = points[left].X;
-                long y = points[left].Y;            
+                LongPoint point = points[left];
                 points[left] = points[right];
-                points[right].X = x;
-                points[right].Y = y;
+                points[right] = point;
             }
         }
 
