@@ -377,11 +377,8 @@ public sealed class OctreeNode
         switch (cs)
         {
             case AxisAlignedBox bx:
-                // The AxisAlignedBox case writes into the caller's box, so the passed shape is
-                // changed.
-                bx.BoxMin = frm.TransformVertex(ref bx.BoxMin);
-                bx.BoxMax = frm.TransformVertex(ref bx.BoxMax);
-                localCs = bx;
+                // The moved box is a new one, so the caller's box is left as passed.
+                localCs = new AxisAlignedBox(frm.TransformVertex(ref bx.BoxMin), frm.TransformVertex(ref bx.BoxMax));
                 DebugDraw.LogDebugOutput(StringPool.GetString(313622518));
                 break;
             case SphereBounds cy:
