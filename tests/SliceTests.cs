@@ -366,7 +366,10 @@ public class SliceTests : IDisposable
         }
     }
 
-    /// <summary>G-code templates: a longer variable name is replaced whole, not by a shorter name it starts with.</summary>
+    /// <summary>
+    /// G-code templates: a longer variable name is replaced whole, not by a shorter name it starts with; a whole number
+    /// of 1000 or more (the off time, 1000 ms) is written without group separators.
+    /// </summary>
     [Fact]
     public void GCodeTemplateReplacesLongerNamesWhole()
     {
@@ -375,7 +378,7 @@ public class SliceTests : IDisposable
         string line = new ScriptTemplate("a z_lift_speed_retract_bottom b initial_exposure_time_sec c z_off_time_ms_1 d").RenderTemplate(0, 10, profile, machine, 0, 0);
 
         // Decimal values come out in their pooled number formats.
-        Assert.Equal("a " + StringPool.GetString(313723746) + " b " + StringPool.GetString(313762683) + " c " + profile.ExposureOffTimeBetweenLayers.ToString("N0") + " d", line);
+        Assert.Equal("a " + StringPool.GetString(313723746) + " b " + StringPool.GetString(313762683) + " c " + profile.ExposureOffTimeBetweenLayers + " d", line);
     }
 
     /// <summary>Layer formulas (thickness, exposure): less-or-equal and greater-or-equal pick the branch their comparison gives.</summary>

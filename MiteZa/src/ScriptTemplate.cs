@@ -216,12 +216,12 @@ internal sealed class ScriptTemplate
                     double[] values = new double[] { exposureTimeOfLayer, height, p.ExposureTimeBottom, layerExposureTime, p.ExposureNrOfBottomLayers, notAvailable, p.ExposureOffTimeBetweenLayersBottom, p.ExposureOffTimeBetweenLayers, layer, totalLayers, liftTime, layer, 0d, totalLayers, 0d, 0d, height, p.ZLiftDistanceRetractSlowBottom, p.ZLiftDistanceRetractFastBottom, p.ZLiftDistanceRetractFast, p.ZLiftDistanceRetractSlow, p.ZLiftDistanceFastBottom, p.ZLiftDistanceFast, p.ZLiftDistanceBottom, p.ZLiftDistance, p.ZLiftSpeedRetractFastBottom, p.ZLiftSpeedRetractFast, p.ZLiftSpeedFastBottom, p.ZLiftSpeedFast, p.ZLiftSpeedRetractBottom, p.ZLiftSpeedRetract, p.ZLiftSpeedBottom, p.ZLiftSpeed, p.ZLiftSpeedBottom, p.ZLiftSpeedRetractBottom, p.ZLiftSpeedRetract, p.ExposureOffTimeBetweenLayersBottom, p.ExposureOffTimeBetweenLayers, p.RestTimeBeforeLiftBottom, p.RestTimeBeforeLift, p.RestTimeAfterLiftBottom, p.RestTimeAfterLift, p.TransitionLayers };
                     double r = gcp.GetSource().Evaluate(values);
                     // A result whose fractional part is within 1e-6 of zero is written as a whole
-                    // number with N0, which uses the current culture's group separators.
+                    // number with F0, without the group separators that a machine cannot read.
                     if (!(Math.Abs(r % 1) > 0.000001))
                     {
                         // Replace swaps every occurrence of the label, so repeated identical
                         // formulas are all filled by the first match.
-                        dump = dump.Replace(gcp.GetLabel(), r.ToString("N0"));
+                        dump = dump.Replace(gcp.GetLabel(), r.ToString("F0"));
                     }
                     else
                     {
@@ -279,32 +279,32 @@ internal sealed class ScriptTemplate
         buffer = p.ExposureOffTimeBetweenLayersBottom / 1000f;
         dump = dump.Replace("z_off_time_sec", buffer.ToString(StringPool.GetString(313762683)));
         ibuffer = p.ExposureOffTimeBetweenLayers;
-        dump = dump.Replace("z_off_time_ms_1", ibuffer.ToString("N0"));
+        dump = dump.Replace("z_off_time_ms_1", ibuffer.ToString("F0"));
         ibuffer = p.ExposureOffTimeBetweenLayersBottom;
-        dump = dump.Replace("z_off_time_ms", ibuffer.ToString("N0"));
+        dump = dump.Replace("z_off_time_ms", ibuffer.ToString("F0"));
         // The names ending in _bottom are replaced before their shorter forms at 241 to 245.
         // Otherwise the shorter name would consume the start of the longer one.
         ibuffer = p.ExposureOffTimeBetweenLayersBottom;
-        dump = dump.Replace("z_off_time_bottom", ibuffer.ToString("N0"));
+        dump = dump.Replace("z_off_time_bottom", ibuffer.ToString("F0"));
         ibuffer = p.RestTimeBeforeLiftBottom;
-        dump = dump.Replace("rest_time_before_lift_bottom", ibuffer.ToString("N0"));
+        dump = dump.Replace("rest_time_before_lift_bottom", ibuffer.ToString("F0"));
         ibuffer = p.RestTimeAfterLiftBottom;
-        dump = dump.Replace("rest_time_after_lift_bottom", ibuffer.ToString("N0"));
+        dump = dump.Replace("rest_time_after_lift_bottom", ibuffer.ToString("F0"));
         ibuffer = p.ExposureOffTimeBetweenLayers;
-        dump = dump.Replace("z_off_time", ibuffer.ToString("N0"));
+        dump = dump.Replace("z_off_time", ibuffer.ToString("F0"));
         ibuffer = p.RestTimeBeforeLift;
-        dump = dump.Replace("rest_time_before_lift", ibuffer.ToString("N0"));
+        dump = dump.Replace("rest_time_before_lift", ibuffer.ToString("F0"));
         ibuffer = p.RestTimeAfterLift;
-        dump = dump.Replace("rest_time_after_lift", ibuffer.ToString("N0"));
+        dump = dump.Replace("rest_time_after_lift", ibuffer.ToString("F0"));
         ibuffer = p.TransitionLayers;
-        dump = dump.Replace("transition_layers", ibuffer.ToString("N0"));
+        dump = dump.Replace("transition_layers", ibuffer.ToString("F0"));
         // initial_exposure_time must go before exposure_time, for the same substring reason.
         ibuffer = p.ExposureTimeBottom;
-        dump = dump.Replace("initial_exposure_time", ibuffer.ToString("N0"));
-        dump = dump.Replace("exposure_time", layerExposureTime.ToString("N0"));
+        dump = dump.Replace("initial_exposure_time", ibuffer.ToString("F0"));
+        dump = dump.Replace("exposure_time", layerExposureTime.ToString("F0"));
         ibuffer = p.ExposureNrOfBottomLayers;
-        dump = dump.Replace(StringPool.GetString(313558240), ibuffer.ToString("N0"));
-        dump = dump.Replace(StringPool.GetString(313558227), notAvailable.ToString("N0"));
+        dump = dump.Replace(StringPool.GetString(313558240), ibuffer.ToString("F0"));
+        dump = dump.Replace(StringPool.GetString(313558227), notAvailable.ToString("F0"));
         dump = dump.Replace(StringPool.GetString(313558153), layer.ToString());
         dump = dump.Replace(StringPool.GetString(313558392), totalLayers.ToString());
         dump = dump.Replace(StringPool.GetString(313558374), liftTime.ToString());
