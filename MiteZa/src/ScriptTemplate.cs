@@ -362,7 +362,7 @@ internal sealed class ScriptTemplate
     public int ParseIntegerResult(int layer, int totalLayers, PrintProfile p, Machine m)
     {
         // Check if start of line is a comment.
-        if (GetSourceText()[0] == ';')
+        if (GetSourceText().StartsWith(";"))
         {
             if (!GetSourceText().Contains(StringPool.GetString(313557481)) & !GetSourceText().Contains(StringPool.GetString(313557466)))
             {
